@@ -1,0 +1,26 @@
+using Cameras.Common;
+using Onvif;
+using Onvif.Common;
+using Onvif.Media.Device;
+using ONVIFUnitDriver.Communication;
+using ONVIFUnitDriver.Discovery;
+using UnitDriverBase;
+using UnitDriversInterfaces;
+
+namespace NordaDex
+{
+    class NormetorDiscovery : HybridDiscovery
+    {
+        public NormetorDiscovery()
+          : base()
+        {
+            m_manufacturerName = "Normetor";
+            m_defaultProductType = "Normetor";
+        }
+
+        protected override uint GetDriverGuidDisambiguator()
+        {
+            return 76;
+        }
+    }
+}

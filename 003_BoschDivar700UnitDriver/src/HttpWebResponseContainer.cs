@@ -1,0 +1,9 @@
+using System.Net;
+
+namespace BoschDivar700UnitDriver
+{
+    class HttpWebResponseContainer
+    {
+        public HttpWebResponse response;
+    }
+}

@@ -1,0 +1,311 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Ccr.Core;
+using ONVIFCommunicationLayer;
+using ONVIFCommunicationLayer.PTZ;
+using ONVIFUnitDriver.Ptz;
+using OnvifServicesLatest;
+using PtzService = OnvifServicesLatest.PTZ;
+using UnitDriverBase;
+using UnitDriverCommon;
+using Cameras.Common.Parameters;
+
+namespace ONVIFUnitDriver
+{
+   public partial class OnvifUnit
+   {
+      // PTZ
+      IEnumerator<ITask> EntC213_UnitEnvironment_PtzCaps(ResponseMsg responseMsg)
+      {
+         DebugTrace.Info("ONVIF", m_unitGuid, "GetPtzCaps: Entry.");
+         EntityCapsConfiguration ptzEntityConf = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.Ptz);
+         if (ptzEntityConf != null && ptzEntityConf.Capabilities != null && !String.IsNullOrEmpty(m_ptzServiceXAddr))
+         {
+            PTZConfiguration[] ptzConfigurations = null;
+
+            ITask startInitPtzTask = null;
+            PTZClientCcr ptzClient = null;
+            List<string> ptzConfigurationsTokens = null;
+            uint ptzInstanceId = 0;
+            ptzClient = new PTZClientCcr(m_dispatcherQueue, m_connectParams as OnvifConnectParams, m_ptzServiceXAddr, false);
+            yield return PortSetExtensions.Choice(ptzClient.GetConfigurationsCcr(new PtzService.GetConfigurations()),
+               delegate(PTZConfiguration[] res) { ptzConfigurations = res; },
+               e => responseMsg.HandleError(e)
+               );
+
+            // A failed call, a null result and an empty array all end in the same "not working"
+            // error below.
+            if (responseMsg.IsOk() && ptzConfigurations != null && ptzConfigurations.Length > 0)
+            {
+               ptzConfigurationsTokens = ptzConfigurations.Select(c => c.token).ToList();
+            }
+
+            if (!responseMsg.IsOk() || ptzConfigurationsTokens == null || !ptzConfigurationsTokens.Any())
+            {
+               DebugTrace.Warning("ONVIF", m_unitGuid, "GetPtzCaps: PTZ service client is not working.");
+               responseMsg.SetErrorInfo(GeneralStatusCode.EntityInternalError, "PTZ service client is not working.");
+               // The client is only disposed on this early exit; on later paths it stays owned by
+               // the OnvifPtzVer12 objects created below.
+               ptzClient.Dispose();
+               yield break;
+            }
+
+            bool vsPtzSupport = false;
+            ParamValuePair vsPtzSupportPair;
+            if (m_capsBuilder.Configuration.InternalCapabilities.TryGetValue(ParameterType.VideoSourcePTZSupport,
+               out vsPtzSupportPair))
+            {
+               vsPtzSupportPair.TryGetBoolValue(ref vsPtzSupport);
+            }
+
+            // Iterates over a list it also appends to (see the Add near the end), so the loop
+            // relies on leaving through the break once every PTZ configuration token has been
+            // taken; entries without NumberOfInstancesSpecified are skipped by the filter.
+            foreach (var ptzConfiguration in m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.FindAll(v => v.NumberOfInstancesSpecified))
+            {
+               if (ptzConfiguration.NumberOfInstancesSpecified && ptzConfiguration.NumberOfInstances == 0)
+               {
+                  continue;
+               }
+               // Incremented before any skip below, so instance numbers can have gaps when a
+               // source is skipped after this point.
+               ptzInstanceId++;
+               var vsToken1 = ptzConfiguration.InternalCapabilities.GetPairOfType(ParameterType.VideoSourcesToken).Value;
+               // Assumes each video source entry has at least one sub-entity carrying a
+               // MediaProfileToken; First() and the indexer throw otherwise.
+               var profToken1 = ptzConfiguration.SubEntitiesCapsConfiguration.First().InternalCapabilities[ParameterType.MediaProfileToken].Value;
+               string ptzConfToken1 = null;
+               // Each video source starts from an OK status so a failure on an earlier source does
+               // not block this one.
+               responseMsg.ResetToOkStatus();
+               if (vsPtzSupport)
+               {
+                  PTZConfiguration[] compatiblePtzConfigurations = null;
+                  var op1 = ptzClient.GetCompatibleConfigurationsCcr(new PtzService.GetCompatibleConfigurations { ProfileToken = profToken1 });
+                  yield return PortSetExtensions.Choice(op1,
+                     delegate(PTZConfiguration[] res) { compatiblePtzConfigurations = res; },
+                     e => responseMsg.HandleError(e)
+                     );
+                  if (responseMsg.IsOk() && compatiblePtzConfigurations != null && compatiblePtzConfigurations.Length > 0)
+                  {
+                     // Only configurations the device reported in GetConfigurations and not yet
+                     // assigned qualify; if none remain compatible with this profile, the video
+                     // source gets no PTZ entity.
+                     var ptzConfiguration1 = compatiblePtzConfigurations.FirstOrDefault(c => ptzConfigurationsTokens.Contains(c.token));
+                     if (ptzConfiguration1 == null)
+                     {
+                        continue;
+                     }
+                     ptzConfToken1 = ptzConfiguration1.token;
+                  }
+               }
+
+               if (m_mediaClient != null)
+               {
+                  ReferenceWrapper<string> ptzConfTokenReference = new ReferenceWrapper<string>(ptzConfToken1);
+                  // The token is passed by reference because adding the configuration to the
+                  // profile may choose or replace it; with vsPtzSupport off it starts as null.
+                  startInitPtzTask = new SafeIterativeTask(() => AddPtzConfigurationToProfile_Iterator(responseMsg, profToken1, ptzConfTokenReference));
+                  yield return startInitPtzTask;
+                  ptzConfToken1 = ptzConfTokenReference.Reference;
+               }
+
+               if (!responseMsg.IsOk())
+               {
+                  DebugTrace.Warning("ONVIF", m_unitGuid, String.Format("GetPtzCaps: Unable to add ptz configuration {0} to profile {1}.", ptzConfToken1, profToken1));
+                  continue;
+               }
+               bool isPtzSingleton = false;
+               if (!m_capsBuilder.Configuration.InternalCapabilities.TryGetValue(ParameterType.PtzSingletonPerVideoSource, out vsPtzSupportPair)
+                  || !vsPtzSupportPair.TryGetBoolValue(ref isPtzSingleton) || !isPtzSingleton)
+               {
+                  // Each PTZ configuration is handed to only one video source unless the unit
+                  // declares PtzSingletonPerVideoSource as true; removing the token keeps a later
+                  // source from picking it again through the Contains check.
+                  ptzConfigurationsTokens.Remove(ptzConfToken1);
+               }
+
+               // Copies the template PTZ caps so each video source gets its own capability set.
+               var ptzCaps = new EntityCapsConfiguration(ptzEntityConf);
+
+               m_ptz[vsToken1] = new OnvifPtzVer12(ptzClient, ptzCaps, profToken1, ptzConfToken1);
+
+               responseMsg.ResetToOkStatus();
+               // The lambda reads m_ptz on execution, so the entry must be stored before this task
+               // runs.
+               startInitPtzTask = new SafeIterativeTask(() => PtzInitialization_Iterator(responseMsg, m_ptz[vsToken1]));
+               yield return startInitPtzTask;
+               if (!responseMsg.IsOk())
+               {
+                  DebugTrace.Warning("ONVIF", m_unitGuid, String.Format("GetPtzCaps: Unable to initialize Ptz (PTZ Conf {0}, Video Source {1})", ptzConfToken1, vsToken1));
+                  // An initialization failure stops the whole scan, unlike profile errors, which
+                  // only skip this source; entities already added stay in the builder.
+                  yield break;
+               }
+               var ptz = m_ptz[vsToken1];
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzPanTiltContSupportedDirections, m_ptz[vsToken1].IsContinuousPanTiltSupported);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzRelativeMovementContSupportedDirections, m_ptz[vsToken1].IsContinuousPanTiltSupported);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzZoomContSupportedDirections, m_ptz[vsToken1].IsContinuousZoomSupported);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzRelativeMovementContZoomSupportedDirections, m_ptz[vsToken1].IsContinuousZoomSupported);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzNumOfPresets, m_ptz[vsToken1].MaximumNumberOfPresets);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzSupportedAux, m_ptz[vsToken1].NumberOfAuxiliaryCommands);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzHomePositionSupported, m_ptz[vsToken1].IsHomeSupported);
+               // The casts truncate toward zero, for example a MaxPan of 1.9 is reported as 1.
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzcapsPanMin, (int)m_ptz[vsToken1].MinPan);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzcapsPanMax, (int)m_ptz[vsToken1].MaxPan);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzcapsTiltMin, (int)m_ptz[vsToken1].MinTilt);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzcapsTiltMax, (int)m_ptz[vsToken1].MaxTilt);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzcapsZoomMax, (int)m_ptz[vsToken1].MaxZoomFactor);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzFormatDecimalSupported, true);
+               if (!m_ptz[vsToken1].IsAbsolutePositionSupported)
+               {
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzAbsoluteMovementSupportedDirections, false);
+               }
+               if (!m_ptz[vsToken1].IsRelativePositionSupported)
+               {
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzRelativeMovementSupportedDirections, false);
+               }
+               if (!m_ptz[vsToken1].IsGetPositionSupported)
+               {
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzGetStatusSupported, false);
+               }
+
+               if (m_ptz[vsToken1].IsSphericalSpaceSupported)
+               {
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzSpacePanRangeMax, m_ptz[vsToken1].SphericalSpacePanMax);
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzSpacePanRangeMin, m_ptz[vsToken1].SphericalSpacePanMin);
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzSpaceTiltRangeMax, m_ptz[vsToken1].SphericalSpaceTiltMax);
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzSpaceTiltRangeMin, m_ptz[vsToken1].SphericalSpaceTiltMin);
+               }
+               if (m_ptz[vsToken1].IsUnknownSpacePanTiltSupported)
+               {
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzUnknownSpacePanRangeMax, m_ptz[vsToken1].UnknownSpacePanMax);
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzUnknownSpacePanRangeMin, m_ptz[vsToken1].UnknownSpacePanMin);
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzUnknownSpaceTiltRangeMax, m_ptz[vsToken1].UnknownSpaceTiltMax);
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzUnknownSpaceTiltRangeMin, m_ptz[vsToken1].UnknownSpaceTiltMin);
+               }
+               if (m_ptz[vsToken1].IsZoomFactorSpaceSupported)
+               {
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzSpaceZoomRangeMax, m_ptz[vsToken1].ZoomFactorSpaceMax);
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzSpaceZoomRangeMin, m_ptz[vsToken1].ZoomFactorSpaceMin);
+               }
+               if (m_ptz[vsToken1].IsUnknownSpaceZoomSupported)
+               {
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzUnknownSpaceZoomRangeMax, m_ptz[vsToken1].UnknownSpaceZoomMax);
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzUnknownSpaceZoomRangeMin, m_ptz[vsToken1].UnknownSpaceZoomMin);
+               }
+               // Preset discovery failure is not fatal: preset and absolute movement caps are
+               // switched off and the status is reset so the scan goes on.
+               startInitPtzTask = new SafeIterativeTask(() => PresetsCaps_Iterator(responseMsg, ptz));
+               yield return startInitPtzTask;
+               if (!responseMsg.IsOk())
+               {
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzPanTiltAbsoluteMovementSupported, false);
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PresetWrite, false);
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PresetRecallByToken, false);
+                  responseMsg.ResetToOkStatus();
+               }
+               else
+               {
+                  // A device reporting zero presets gets the same result as a failed query.
+                  var isSupported = (m_ptz[vsToken1].MaximumNumberOfPresets > 0);
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzPanTiltAbsoluteMovementSupported, isSupported);
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PresetWrite, isSupported);
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PresetRecallByToken, isSupported);
+               }
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.DeviceEntityCommandMaxConcurrentCommands, 0);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PresetTourMaxTours, m_ptz[vsToken1].NumberOfPresetTours);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.EntitySecondaryStateManual, m_ptz[vsToken1].IsPresetTourSupported);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.EntitySecondaryStateManualPause, m_ptz[vsToken1].IsPresetTourSupported);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.EntitySecondaryStateSchedule, false);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.EntitySecondaryStateSchedulePause, false);
+
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.EntitySecondaryStatePatrol, false);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.EntitySecondaryStatePatrolPause, false);
+
+               if (m_imagingService != null)
+               {
+                  OnvifLensControl lensCtrl = new OnvifLensControl(m_imagingService, vsToken1);
+                  m_lensControl[vsToken1] = lensCtrl;
+                  startInitPtzTask = new SafeIterativeTask(() => lensCtrl.CapabilitiesInitialization(responseMsg));
+                  yield return startInitPtzTask;
+                  if (responseMsg.IsOk())
+                  {
+                     bool isAbsoluteCaps = false;
+                     ParamValuePair flag;
+                     // Absolute focus is claimed from the internal flag only when the lens also
+                     // reports absolute focus support.
+                     if (ptzCaps.InternalCapabilities.TryGetValue(ParameterType.ImagingFocusAndOpticsControl,
+                        out flag) && flag.TryGetBoolValue(ref isAbsoluteCaps))
+                     {
+                        isAbsoluteCaps &= lensCtrl.IsAbsoluteFocusSupported();
+                     }
+
+                     // Non-short-circuit OR; both operands are plain values here, so the result
+                     // equals ||.
+                     if (lensCtrl.IsFocusSupported() | isAbsoluteCaps)
+                     {
+                        ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzAbsoluteFocusSupported, true);
+                        ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzRelativeFocusSupported, true);
+
+                        if (lensCtrl.IsFocusAutoSupported())
+                        {
+                           ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzAutoModeSupported, true);
+                           ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzFocusAutoModeSupported, true);
+                           ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzFocusAutomaticSupported, true);
+                        }
+                     }
+
+                     if (lensCtrl.IsIrisSupported())
+                     {
+                        ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzAbsoluteIrisSupported, true);
+                        ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzRelativeIrisSupported, true);
+
+                        if (lensCtrl.IsIrisAutoSupported())
+                        {
+                           ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzAutoModeSupported, true);
+                           ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzIrisAutoModeSupported, true);
+                           ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzMechanicIrisSupported, true);
+                        }
+                     }
+                  }
+                  else
+                  {
+                     // Lens failures are logged and cleared; the source keeps its PTZ caps without
+                     // focus or iris, and the null entry marks that no lens control is available.
+                     if (responseMsg.Exception != null)
+                     {
+                        DebugTrace.Warning("ONVIF", responseMsg.UnitGuid, responseMsg.Exception.Message, CommandType.GetDeviceEntityCaps.ToString());
+                     }
+                     responseMsg.ResetToOkStatus();
+                     m_lensControl[vsToken1] = null;
+                  }
+               }
+
+               // Each added entity stands for one PTZ head, while NumberOfPtzInstances carries the
+               // running count.
+               ptzCaps.NumberOfInstances = 1;
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.NumberOfPtzInstances, ptzInstanceId);
+               ptzCaps.InternalCapabilities.UpdateOrAdd(ParameterType.VideoSourcesToken, vsToken1);
+               m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.Add(ptzCaps);
+               // Once every device configuration has been handed out, stop, so later entries
+               // (including caps appended in this loop) get no PTZ.
+               if (!ptzConfigurationsTokens.Any())
+               {
+                  break;
+               }
+            }
+         }
+         else
+         {
+            // Reached when the template has no PTZ caps or the device exposes no PTZ service
+            // address.
+            responseMsg.SetErrorInfo(GeneralStatusCode.ConfigInternalError, "No ptz capabilities.");
+            DebugTrace.Warning("ONVIF", m_unitGuid, "GetPtzCaps: No ptz capabilities.");
+            yield break;
+         }
+         DebugTrace.Info("ONVIF", m_unitGuid, "GetPtzCaps: Exit.");
+      }
+   }
+}

@@ -1,0 +1,38 @@
+using System;
+using System.Data;
+using Lantedor.Sentinel.Resources;
+using Lantedor.Synergis.Common;
+
+namespace Lantedor.Synergis.Reporting.AccessControl;
+
+public class AccessReportResult : ProxyReportResult
+{
+    /// <summary>
+    /// The base merge runs first, then cardholder name columns are added. The AllCardholders row
+    /// has no single cardholder entity, so it gets a resource string as name and empty first and
+    /// last names.
+    /// </summary>
+    protected override bool MergeAssociatedColumns(DataTable dataTable, DataColumn dataColumn)
+    {
+        bool result = base.MergeAssociatedColumns(dataTable, dataColumn);
+        string columnName = dataColumn.ColumnName;
+        if (columnName == "CardholderGuid")
+        {
+            DataColumn dataColumn2 = InsertColumn(dataTable, "CardholderName", typeof(string));
+            DataColumn dataColumn3 = InsertColumn(dataTable, "CardholderFirstName", typeof(string));
+            DataColumn dataColumn4 = InsertColumn(dataTable, "CardholderLastName", typeof(string));
+            foreach (DataRow dataRow in dataTable.Rows)
+            {
+                object obj = dataRow[dataColumn.Ordinal];
+                if (obj is Guid && (Guid)obj == Guids.AllCardholders)
+                {
+                    dataRow[dataColumn2.Ordinal] = TLanguage.GetString(260);
+                    dataRow[dataColumn3.Ordinal] = string.Empty;
+                    dataRow[dataColumn4.Ordinal] = string.Empty;
+                }
+            }
+        }
+
+        return result;
+    }
+}

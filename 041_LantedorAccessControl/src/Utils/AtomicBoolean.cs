@@ -1,0 +1,27 @@
+using System.Threading;
+
+namespace Lantedor.AccessControl.Utils
+{
+    public class AtomicBoolean
+    {
+        private volatile int m_value;
+
+        public bool Value => m_value == 1;
+
+        /// <summary>
+        /// Argument order is new value first, then the expected value. It returns true only when
+        /// the value equalled comparand and was replaced.
+        /// </summary>
+        public bool CompareAndSwap(bool newValue, bool comparand)
+        {
+            var c = comparand ? (int)1 : (int)0;
+            var n = newValue ? (int)1 : (int)0;
+            return Interlocked.CompareExchange(ref m_value, n, c) == c;
+        }
+
+        public void Set(bool value)
+        {
+            m_value = value ? (int)1 : (int)0;
+        }
+    }
+}

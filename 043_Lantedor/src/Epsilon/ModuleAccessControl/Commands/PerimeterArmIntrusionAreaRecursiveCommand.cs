@@ -1,0 +1,59 @@
+namespace Lantedor.Epsilon.ModuleAccessControl.Commands
+{
+    using System;
+    using System.Windows.Media;
+    using System.Windows.Media.Imaging;
+
+    using Lantedor.Epsilon.Common.Interfaces.Commands;
+    using Lantedor.Epsilon.Common.Interfaces.Workspace;
+    using Lantedor.Platform.Common.Core;
+    using Lantedor.Sentinel.Common.Enumerations;
+    using Lantedor.Sentinel.Resources;
+    using Lantedor.Synergis.Common.Config.Enumerations;
+    using Lantedor.Synergis.Common.Enumerations;
+    using Lantedor.Synergis.Windows.Data.Application;
+    using Lantedor.Workspace.Commands;
+
+    /// <summary>
+    /// Command to perimeter arm an intrusion area and all its children
+    /// </summary>
+    [SupportedApplicationType(ApplicationType.SecurityCenter)]
+    [FeatureAvailability("9fa21823-d7a7-4926-960c-1e43dce203cb")]
+    public sealed class PerimeterArmIntrusionAreaRecursiveCommand : WorkspaceCommand
+    {
+        /// <summary>
+        /// Cached at construction so the rendered recursive image is shared by every read of Icon.
+        /// </summary>
+        private readonly ImageSource m_icon;
+
+        /// <inheritdoc/>
+        public override ICommandInfoGroup Group => WorkspaceCommandGroups.IntrusionAreas;
+
+        /// <inheritdoc/>
+        public override ImageSource Icon => m_icon;
+
+        /// <inheritdoc/>
+        public override Guid Id => WorkspaceCommands.IntrusionAreaPerimeterArmRecursive;
+
+        /// <inheritdoc/>
+        public override string Name => TLanguage.GetString(TLanguageID.ArmPerimeterRecursive);
+
+        /// <inheritdoc/>
+        public override int Priority => 8;
+
+        /// <inheritdoc/>
+        public override CommandScope Scope => CommandScope.SecurityDesk;
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="PerimeterArmIntrusionAreaRecursiveCommand"/> class.
+        /// </summary>
+        /// <param name="workspace">The workspace in which the command is handled.</param>
+        public PerimeterArmIntrusionAreaRecursiveCommand(IWorkspace workspace)
+            : base(workspace)
+        {
+            // Uses the perimeter arm image with the recursive overlay. The cast requires the
+            // provider to return a BitmapSource, otherwise construction throws.
+            m_icon = EntityImage.RenderRecursiveImage((BitmapSource)ImageProvider.GetImageSource(Images.SmallImage.ArmPerimeter));
+        }
+    }
+}

@@ -1,0 +1,65 @@
+namespace Lantedor.Platform.Maps.Tiles
+{
+    using GMap.NET;
+    using GMap.NET.Projections;
+    using System;
+
+    public sealed class NonRestrictedMercatorProjection : MercatorProjection
+    {
+        #region Constructor
+
+        public NonRestrictedMercatorProjection()
+        {
+        }
+
+        #endregion
+
+        public static readonly NonRestrictedMercatorProjection Instance = new NonRestrictedMercatorProjection();
+
+        /// <summary>
+        /// Inverse of FromLatLngToPixel with no clamping, so pixels outside the tile matrix give
+        /// longitudes beyond ±180.
+        /// </summary>
+        public override PointLatLng FromPixelToLatLng(long x, long y, int zoom)
+        {
+            var latLng = PointLatLng.Empty;
+
+            var totalSize = GetTileMatrixSizePixel(zoom);
+
+            var newWidth = (double)totalSize.Width;
+            var newHeight = (double)totalSize.Height;
+
+            // Normalised to the range -0.5..0.5 around the matrix centre, with y pointing up.
+            var floatX = (x / newWidth) - 0.5;
+            var floatY = 0.5 - (y / newHeight);
+
+            // The top edge (y = 0) gives about 85.05°, and the centre gives 0°.
+            latLng.Lat = 90 - (360 * Math.Atan(Math.Exp((-floatY) * 2 * Math.PI)) / Math.PI);
+
+            latLng.Lng = 360 * floatX;
+
+            return latLng;
+        }
+
+        public override GPoint FromLatLngToPixel(double lat, double lng, int zoom)
+        {
+            var ret = GPoint.Empty;
+
+            // 12.566... is 4π and 3.14159... is π. Latitude 0, longitude 0 maps to the centre
+            // pixel. Adding 0.5 rounds non-negative values to the nearest pixel.
+            var num = (lng + 180.0) / 360.0;
+            var num2 = Math.Sin((lat * 3.1415926535897931) / 180.0);
+            var num3 = 0.5 - (Math.Log((1.0 + num2) / (1.0 - num2)) / 12.566370614359172);
+
+            var sz = GetTileMatrixSizePixel(zoom);
+
+            var num4 = sz.Width;
+            var num5 = sz.Height;
+
+            ret.X = (long)(num * num4 + 0.5);
+            ret.Y = (long)(num3 * num5 + 0.5);
+
+            return ret;
+        }
+    }
+}

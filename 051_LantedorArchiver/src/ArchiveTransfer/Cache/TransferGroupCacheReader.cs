@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using Lantedor.Archiver.ArchiveTransfer.Common;
+using Lantedor.Diagnostics.Logging;
+
+namespace Lantedor.Archiver.ArchiveTransfer.Cache
+{
+    /// <summary>
+    /// Temporary transfer groups are cached on local disk. These temporary transfer group files will
+    /// be loaded at agent start.
+    /// </summary>
+    public class TransferGroupCacheReader : Loggable
+    {
+        /// <summary>
+        /// Path of the cache folder
+        /// </summary>
+        public string TransferGroupCachePath => GlobalArchiveTransferContext.TransferGroupCachePath;
+
+        /// <summary>
+        /// Add a new transfer group file to local cache folder
+        /// </summary>
+        /// <param name="transferGroupConfig">transfer group config</param>
+        public void AddTransferGroupToCache(ITransferGroupConfig transferGroupConfig)
+        {
+            try
+            {
+                if (transferGroupConfig.Id == Guid.Empty)
+                {
+                    return;
+                }
+
+                using (var ms = new MemoryStream())
+                {
+                    // Serialize config object
+                    var formatter = new BinaryFormatter();
+                    formatter.Serialize(ms, transferGroupConfig);
+
+                    var fileContent = ms.ToArray();
+
+                    File.WriteAllBytes(Path.Combine(TransferGroupCachePath, $"{transferGroupConfig.Id:D}.cache"), fileContent);
+                }
+            }
+            catch (Exception e)
+            {
+                Logger.TraceError("Error while adding temporary transfer group to cache folder. Exception: {0}", e);
+            }
+        }
+
+        /// <summary>
+        /// Delete transfer group file from cache folder
+        /// </summary>
+        /// <param name="transferGroupConfigId"></param>
+        public void DeleteTransferGroupFromCache(Guid transferGroupConfigId)
+        {
+            try
+            {
+                // Delete cache file in archive transfer cache folder
+                if (transferGroupConfigId != Guid.Empty)
+                {
+                    var file = Path.Combine(TransferGroupCachePath, $"{transferGroupConfigId:D}.cache");
+
+                    if (File.Exists(file))
+                    {
+                        File.Delete(file);
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                Logger.TraceError("Error while deleting temporary transfer group from cache folder, transferGroupConfigId: {0}. Exception: {1}", transferGroupConfigId.ToString(), e);
+            }
+        }
+
+        /// <summary>
+        /// Load all transfer groups files from agent cache folder
+        /// </summary>
+        public List<ITransferGroupConfig> LoadTransferGroupsFromCache()
+        {
+            var transferConfig = new List<ITransferGroupConfig>();
+
+            try
+            {
+                var cacheFiles = Directory.GetFiles(TransferGroupCachePath, "*.cache");
+
+                if (!cacheFiles.Any())
+                {
+                    return transferConfig;
+                }
+
+                foreach (var file in cacheFiles)
+                {
+                    var isGuid = Guid.TryParse(Path.GetFileNameWithoutExtension(file), out var transferGroupId);
+
+                    if (isGuid)
+                    {
+                        using (var ms = new MemoryStream(File.ReadAllBytes(file)))
+                        {
+                            // Deserialize config object
+                            var formatter = new BinaryFormatter();
+                            if (formatter.Deserialize(ms) is ITransferGroupConfig config)
+                            {
+                                transferConfig.Add(config);
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                Logger.TraceError("Error while loading temporary transfer groups from cache folder. Exception: {0}", e);
+            }
+
+            return transferConfig;
+        }
+    }
+}

@@ -1,0 +1,72 @@
+using Lantedor.Archiver.Database.Management.Scripts;
+using Lantedor.RoleManagement.Utilities.DatabaseManagement.Upgrades;
+
+namespace Lantedor.Archiver.Database.Management.Upgrades
+{
+   /// <summary>
+   /// Runs the 530003 to 530004 script one GO batch at a time, reporting progress after each.
+   /// </summary>
+   internal class Upgrade_530003_530004_StoredProcs : UpgradeItem
+    {
+        string m_scriptUpgradeItem;
+
+        public Upgrade_530003_530004_StoredProcs()
+           : base(530003, 530004)
+     {
+            // The script is loaded once at construction and changed in place when Execute runs.
+            m_scriptUpgradeItem = Resources.Upgrade_530003_to_530004;
+      }
+
+        protected override void Execute()
+        {
+            UpgradeArchiverDB();
+            
+        }
+
+        private void UpgradeArchiverDB()
+        {
+            string[] scriptParts;
+
+            //split string by command, the delimiter will be E.O.C (End of command => GO)
+            //Looking for GO command 
+            try
+            {
+                // making sure we dont lose last statement-command at end of string
+                m_scriptUpgradeItem = m_scriptUpgradeItem += "\r\n";
+
+                // replace command's delimiter to to something that #won't change# the accurate part of the script (in this case, string constraint )
+                m_scriptUpgradeItem = m_scriptUpgradeItem.Replace("GO\r\n", "~\r\n");
+
+                // removing trailing space at end of string to ensure the string array doesn't include an empty string at the end
+                m_scriptUpgradeItem = m_scriptUpgradeItem.TrimEnd('~', '\r', '\n');
+
+                // split script into command
+                scriptParts = m_scriptUpgradeItem.Split('~');
+            }
+            catch (System.Exception ex)
+            {
+                throw new UpgradeException("Script file could not be loaded.", ex);
+            }
+
+            // Example: a script with 4 GO batches reports 1/4 through 4/4.
+            uint i = 0, count = (uint)scriptParts.Length;
+            
+            var sqlCommand = BuildCommand();
+
+            foreach (string part in scriptParts)
+            {
+                sqlCommand.CommandText = part;
+                sqlCommand.CommandType = System.Data.CommandType.Text;
+                // A batch that throws stops the loop; the batches already run are not undone here.
+                sqlCommand.ExecuteNonQuery();
+                i++;
+
+                OnProgess(i, count);
+            }
+        }
+
+
+
+
+    }
+}

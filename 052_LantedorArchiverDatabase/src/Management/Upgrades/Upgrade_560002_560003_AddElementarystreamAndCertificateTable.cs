@@ -1,0 +1,81 @@
+using System;
+using System.Data;
+using Lantedor.Archiver.Database.Management.Scripts;
+using Lantedor.RoleManagement.Utilities.DatabaseManagement;
+using Lantedor.RoleManagement.Utilities.DatabaseManagement.Upgrades;
+
+namespace Lantedor.Archiver.Database.Management.Upgrades
+{
+    /// <summary>
+    /// This upgrade is to add Elementarystream and Certificate table.
+    /// </summary>
+    public class Upgrade_560002_560003_AddElementarystreamAndCertificateTable : UpgradeItem
+    {
+        private string m_scriptUpgradeItem;
+
+        #region Constructor
+
+        /// <summary>
+        /// Creates a new instance of the Upgrade_560002_560003_AddElementarystreamAndCertificateTable class.
+        /// </summary>
+        public Upgrade_560002_560003_AddElementarystreamAndCertificateTable()
+            : base(560002, 560003)
+        {
+            m_scriptUpgradeItem = Resources.Upgrade_560002_to_560003;
+        }
+
+        #endregion
+
+        #region UpgradeItem Members
+
+        /// <summary>
+        /// Upgrade the database.
+        /// </summary>
+        protected override void Execute()
+        {
+            UpgradeArchiverDB();
+        }
+
+        #endregion
+
+        private void UpgradeArchiverDB()
+        {
+            string[] scriptToUpgradeItems;
+            try
+            {
+                //we add a \r\n at the end so trim won't pass through all the string
+                m_scriptUpgradeItem += "\r\n";
+                //The strings are appended with '' around the arguments, we need to ignore these characters.  
+                //We add some characters that we are 99,9% sure it won't be in the script.
+                m_scriptUpgradeItem = m_scriptUpgradeItem.Replace("GO\r\n", "~\r\n");
+                // Trimming drops the separator from a trailing GO, so the split yields no empty
+                // final batch.
+                m_scriptUpgradeItem = m_scriptUpgradeItem.TrimEnd(new[] { '~', '\r', '\n' });
+                // Each element is one GO-delimited batch; GO is stripped because the server
+                // rejects it inside a command.
+                scriptToUpgradeItems = m_scriptUpgradeItem.Split(new[] { '~' });
+            }
+            catch (Exception ex)
+            {
+                throw new UpgradeException("Script file could not be loaded.", ex);
+            }
+
+            uint progress = 0;
+            // Progress counts batches, so three batches report 1/3, 2/3 and 3/3.
+            uint totalProgress = (uint)scriptToUpgradeItems.Length;
+            var cmd = BuildCommand();
+
+            // Batches run in order on one command; an exception leaves the remaining batches
+            // unexecuted.
+            foreach (var inscriptToUpgradeItem in scriptToUpgradeItems)
+            {
+                cmd.CommandText = inscriptToUpgradeItem;
+                cmd.CommandType = CommandType.Text;
+                // ReSharper disable once UnusedVariable
+                var nb = cmd.ExecuteNonQuery();
+                progress++;
+                OnProgess(progress, totalProgress);
+            }
+        }
+    }
+}

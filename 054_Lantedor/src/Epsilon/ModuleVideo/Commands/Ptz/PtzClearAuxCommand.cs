@@ -1,0 +1,77 @@
+using Lantedor.Epsilon.Common.Interfaces.Commands;
+using Lantedor.Epsilon.Common.Interfaces.Workspace;
+using Lantedor.Sentinel.Common.Enumerations;
+using Lantedor.Sentinel.Resources;
+using Lantedor.Synergis.Common.Config.Enumerations;
+using Lantedor.Workspace.Commands;
+using System;
+using System.Windows.Media;
+
+namespace Lantedor.Epsilon.ModuleVideo.Commands.Ptz
+{
+    /// <summary>
+    /// PtzClearAuxCommand class
+    /// </summary>
+    [FeatureAvailability(new[] { "5fda8299-48d2-413b-98da-f93c07964ddb" })]
+    internal sealed class PtzClearAuxCommand : PtzScratchPadCommand
+    {
+        #region Properties
+
+        /// <summary>
+        /// Gets the type of the argument.
+        /// </summary>
+        public override Type ArgumentType
+        {
+            get { return typeof(int); }
+        }
+
+        /// <summary>
+        /// Gets the group.
+        /// </summary>
+        public override ICommandInfoGroup Group
+        {
+            get { return WorkspaceCommandGroups.Ptz; }
+        }
+
+        /// <summary>
+        /// Gets the icon.
+        /// </summary>
+        public override ImageSource Icon
+        {
+            get { return ImageProvider.GetImageSource(Images.SmallImage.Reset); }
+        }
+
+        /// <summary>
+        /// Gets the unique identifier of the command.
+        /// </summary>
+        public override Guid Id
+        {
+            get { return WorkspaceCommands.PtzClearAux; }
+        }
+
+        /// <summary>
+        /// Gets the name.
+        /// </summary>
+        public override string Name
+        {
+            get { return TLanguage.GetString(3333); }
+        }
+
+        /// <summary>
+        /// Gets the scope.
+        /// </summary>
+        public override CommandScope Scope
+        {
+            get { return CommandScope.Tile; }
+        }
+        #endregion
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="PtzClearAuxCommand"/> class.
+        /// </summary>
+        /// <param name="workspace">The parent workspace</param>
+        public PtzClearAuxCommand(IWorkspace workspace)
+            : base(workspace)
+        { }
+    }
+}

@@ -1,0 +1,77 @@
+using Lantedor.Epsilon.Common.Interfaces.Commands;
+using Lantedor.Epsilon.Common.Interfaces.Workspace;
+using Lantedor.Sentinel.Common.Enumerations;
+using Lantedor.Sentinel.Resources;
+using Lantedor.Workspace.Commands;
+using System;
+using System.Windows.Media;
+
+namespace Lantedor.Epsilon.ModuleVideo.Commands.Ptz
+{
+    /// <summary>
+    /// PtzMenuRightUpCommand class
+    /// </summary>
+    public sealed class PtzMenuRightUpCommand : WorkspaceCommand
+    {
+        #region Properties
+
+        /// <summary>
+        /// Gets the group.
+        /// </summary>
+        public override ICommandInfoGroup Group
+        {
+            get { return WorkspaceCommandGroups.Ptz; }
+        }
+
+        /// <summary>
+        /// Gets the icon.
+        /// </summary>
+        public override ImageSource Icon
+        {
+            get { return ImageProvider.GetImageSource(Images.SmallImage.PtzMenuRightUp); }
+        }
+
+        /// <summary>
+        /// Gets the unique identifier of the command.
+        /// </summary>
+        public override Guid Id
+        {
+            get { return WorkspaceCommands.PtzMenuRightUp; }
+        }
+
+        /// <summary>
+        /// Gets the name.
+        /// </summary>
+        public override string Name
+        {
+            get { return TLanguage.GetString(5800); }
+        }
+
+        /// <summary>
+        /// Gets the scope.
+        /// </summary>
+        public override CommandScope Scope
+        {
+            get { return CommandScope.Tile; }
+        }
+        #endregion
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="PtzMenuRightUpCommand"/> class.
+        /// </summary>
+        /// <param name="workspace">The parent workspace</param>
+        public PtzMenuRightUpCommand(IWorkspace workspace)
+            : base(workspace)
+        { }
+
+        /// <summary>
+        /// Determines whether [is input gesture type supported] [the specified gesture].
+        /// </summary>
+        /// <param name="gesture">The gesture.</param>
+        /// <returns></returns>
+        public override bool IsInputGestureTypeSupported(CommandGesturesType gesture)
+        {
+            return false;
+        }
+    }
+}

@@ -1,0 +1,74 @@
+using System;
+using System.Windows.Media;
+using Lantedor.Epsilon.Common.Interfaces.Commands;
+using Lantedor.Epsilon.Common.Interfaces.Workspace;
+using Lantedor.Sentinel.Common.Enumerations;
+using Lantedor.Sentinel.Resources;
+using Lantedor.Synergis.Common.Config.Enumerations;
+using Lantedor.Workspace.Commands;
+using Lantedor.Platform.Resources;
+
+namespace Lantedor.Epsilon.ModuleVideo.Commands.Ptz
+{
+    /// <summary>
+    /// Represents the PtzPanRight command.
+    /// </summary>
+    [FeatureAvailability("5fda8299-48d2-413b-98da-f93c07964ddb")]
+    public sealed class PtzPanRightCommand : WorkspaceCommand
+    {
+        /// <summary>
+        /// Gets the group of the command.
+        /// </summary>
+        public override ICommandInfoGroup Group => WorkspaceCommandGroups.Ptz;
+
+        /// <summary>
+        /// Gets the icon of the command.
+        /// </summary>
+        public override ImageSource Icon => ImageProvider.GetImageSource(Images.SmallImage.PtzPanRight);
+
+        /// <summary>
+        /// Gets the shape icon.
+        /// </summary>
+        public override System.Windows.Media.Geometry ShapeGeometry => ShapeProvider.GetGeometry(Images.Shape.RightArrow);
+
+        /// <summary>
+        /// Gets the ID of the command.
+        /// </summary>
+        public override Guid Id => WorkspaceCommands.PtzPanRight;
+
+        /// <summary>
+        /// Gets or sets a value indicating whether this command is available only locally.
+        /// </summary>
+        public override bool IsLocalOnly => false;
+
+        /// <summary>
+        /// Gets the display name of the command.
+        /// </summary>
+        public override string Name => TLanguage.GetString(3313);
+
+        /// <summary>
+        /// Gets the scope of the command.
+        /// </summary>
+        public override CommandScope Scope => CommandScope.Local | CommandScope.Remote;
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="PtzPanRightCommand"/> class.
+        /// </summary>
+        /// <param name="workspace">The workspace.</param>
+        public PtzPanRightCommand(IWorkspace workspace)
+            : base(workspace)
+        {
+        }
+
+        /// <summary>
+        /// Gets a value indicating whether this command supports specified input gesture type.
+        /// </summary>
+        public override bool IsInputGestureTypeSupported(CommandGesturesType gesture)
+        {
+            // Only keyboard key bindings are offered for this command; mouse gestures and joystick
+            // buttons are rejected, since joystick pan goes through the pan group with a signed
+            // speed.
+            return gesture.HasFlag(CommandGesturesType.KeyboardKey); // Not the MouseGesture or JoytickButton
+        }
+    }
+}

@@ -1,0 +1,157 @@
+#pragma warning disable 1591
+
+namespace PTZProtocolLib
+{
+
+    #region Enumerations
+
+    #region tagPTZProtocolId
+
+    /// <summary>
+    /// Each integer is the protocol id exchanged with the COM library, so members may be added but
+    /// existing values must never be renumbered.
+    /// </summary>
+    [System.Runtime.InteropServices.TypeIdentifier("15652e6d-78c2-48c9-9fa6-b2b0a34f49f4", "PTZProtocolLib.tagPTZProtocolId")]
+    public enum tagPTZProtocolId
+    {
+        /// <summary>
+        /// Zero means no protocol and is also what a default or uninitialised value of this enum
+        /// holds.
+        /// </summary>
+        PTZPROTOCOLID_NONE = 0,
+        PTZPROTOCOLID_CANON = 1,
+        PTZPROTOCOLID_PELCOP = 2,
+        PTZPROTOCOLID_GYYR = 3,
+        PTZPROTOCOLID_PANASONIC = 4,
+        PTZPROTOCOLID_PHILIPS = 5,
+        PTZPROTOCOLID_KALATEL = 6,
+        PTZPROTOCOLID_SENSORMATIC = 7,
+        PTZPROTOCOLID_RADIAN = 8,
+        PTZPROTOCOLID_VICON_V1X00R = 9,
+        PTZPROTOCOLID_VICON_V15UVS = 10,
+        PTZPROTOCOLID_CANONVCC4 = 11,
+        PTZPROTOCOLID_HYTEC = 12,
+        PTZPROTOCOLID_SAMSUNG = 13,
+        PTZPROTOCOLID_SONY_VISCA = 14,
+        PTZPROTOCOLID_RVISION = 15,
+        PTZPROTOCOLID_VIDEOLARM = 16,
+        PTZPROTOCOLID_PELCOD = 17,
+        PTZPROTOCOLID_GUARDALL = 18,
+        PTZPROTOCOLID_ISS = 19,
+        PTZPROTOCOLID_ASTEL_TC20 = 20,
+        PTZPROTOCOLID_DYNACOLOR = 21,
+        PTZPROTOCOLID_QUICKSET = 22,
+        PTZPROTOCOLID_ISAP = 23,
+        PTZPROTOCOLID_ISAP_QUICKSET = 24,
+        PTZPROTOCOLID_JAVELIN_J0308 = 25,
+        PTZPROTOCOLID_COHU = 26,
+        PTZPROTOCOLID_VIRTUALCAMERA = 27,
+        PTZPROTOCOLID_LILIN = 28,
+        PTZPROTOCOLID_PHILIPSFS = 29,
+        PTZPROTOCOLID_VCL = 30,
+        PTZPROTOCOLID_THERMOVISION = 31,
+        PTZPROTOCOLID_THERMOVISION_QUICKSET = 32,
+        PTZPROTOCOLID_DVTELIP = 33,
+        PTZPROTOCOLID_SAMSUNGSCC = 34,
+        PTZPROTOCOLID_JVC = 35,
+        PTZPROTOCOLID_VIDEOTEC = 36,
+        PTZPROTOCOLID_JVC_MD = 37,
+        PTZPROTOCOLID_ELBEX = 38,
+        PTZPROTOCOLID_LMW = 39,
+        PTZPROTOCOLID_ISAP_QUICKSET_QPT130 = 40,
+        PTZPROTOCOLID_QUICKSET_QPT130 = 41,
+        PTZPROTOCOLID_ELBEX8000 = 42,
+        /// <summary>
+        /// Values jump from 42 to 50 here and leave other gaps further on, so code must not assume
+        /// ids are contiguous or use them as array indexes.
+        /// </summary>
+        PTZPROTOCOLID_AXIS = 50,
+        PTZPROTOCOLID_REDIRECTOR = 51,
+        PTZPROTOCOLID_SONY_SNCRZ25 = 52,
+        PTZPROTOCOLID_SONY_SNCRZ30 = 53,
+        PTZPROTOCOLID_IMAGE_LABS = 54,
+        PTZPROTOCOLID_CNB = 55,
+        PTZPROTOCOLID_360VISION = 56,
+        PTZPROTOCOLID_ULTRAK = 57,
+        PTZPROTOCOLID_AXYS = 58,
+        PTZPROTOCOLID_IR516_THERMAL_CAMERA = 59,
+        PTZPROTOCOLID_IR516_THERMAL_CAMERA_VIDEOTEC = 60,
+        PTZPROTOCOLID_SONY_DATA911 = 61,
+        PTZPROTOCOLID_KALATEL_LEGEND = 62,
+        PTZPROTOCOLID_SONY_SNCRZ50 = 63,
+        PTZPROTOCOLID_LMW_THERMAL = 64,
+        PTZPROTOCOLID_SONY_BRC300 = 65,
+        PTZPROTOCOLID_SONY_VISCAV2 = 66,
+        PTZPROTOCOLID_VIVOTEK = 75,
+        PTZPROTOCOLID_SONY_SNCZ20 = 76,
+        PTZPROTOCOLID_PANASONIC_BBHCM381 = 80,
+        PTZPROTOCOLID_SIEMENS = 81,
+        PTZPROTOCOLID_DSPRITE_ADVANCE_DR4 = 82,
+        PTZPROTOCOLID_SANYO_SSP = 85,
+        PTZPROTOCOLID_PANASONIC_WVNS202 = 86,
+        PTZPROTOCOLID_ERNITEC = 87,
+        PTZPROTOCOLID_BOSCH_BILINX = 88,
+        PTZPROTOCOLID_TOSHIBA_IKWB21A = 110,
+        PTZPROTOCOLID_THOMSON = 111,
+        PTZPROTOCOLID_PANASONIC_WVNW484 = 112,
+        PTZPROTOCOLID_ERNITECI = 113,
+        PTZPROTOCOLID_TOSHIBA_IKWB15A = 120,
+        PTZPROTOCOLID_CANON_VBC50 = 121,
+        PTZPROTOCOLID_CANON_VBC300 = 122,
+        PTZPROTOCOLID_PANASONIC_WVNW964 = 123,
+        PTZPROTOCOLID_PELCOIP = 124,
+        PTZPROTOCOLID_AXIS_GUARDTOUR = 130,
+        PTZPROTOCOLID_LANTEDOR = 131,
+        PTZPROTOCOLID_DIRECTEDPERCEPTIOND47 = 132,
+        PTZPROTOCOLID_PANASONIC_NEW = 133,
+        PTZPROTOCOLID_SONY_SNCRX5XX = 140,
+        PTZPROTOCOLID_JVC_HTTP = 141,
+        PTZPROTOCOLID_IOIMAGE = 142,
+        PTZPROTOCOLID_PANASONIC_WVCS950 = 150,
+        PTZPROTOCOLID_PANASONIC_WVCS850A = 151,
+        PTZPROTOCOLID_SONY_SNCP5 = 152,
+        PTZPROTOCOLID_HYMATOM = 153,
+        PTZPROTOCOLID_SAMSUNG_SNP3750 = 154,
+        PTZPROTOCOLID_GENERICPLUS = 155,
+        PTZPROTOCOLID_BLANK = 160,
+        PTZPROTOCOLID_SONY_SNT_COAXITRON = 161,
+        PTZPROTOCOLID_CHECKPOINT_CLARITY = 162,
+        PTZPROTOCOLID_SANYO_VCCHD5X00 = 163,
+        PTZPROTOCOLID_COMTEX = 164,
+        PTZPROTOCOLID_BOSCH_BICOM = 170,
+        PTZPROTOCOLID_AXIS_RECORDEDTOUR = 180,
+        PTZPROTOCOLID_CANON_VBC60 = 181,
+        PTZPROTOCOLID_PANASONIC_BBHCM381_ZOOM = 182,
+        PTZPROTOCOLID_PELCOD_ZOOM = 183,
+        PTZPROTOCOLID_PANASONIC_BLVT164 = 184,
+        PTZPROTOCOLID_PANASONIC_BBHCM381_NOZOOM = 185,
+        PTZPROTOCOLID_ULTRAK_DIAMOND = 186,
+        PTZPROTOCOLID_PANASONIC_WVNW964_256STEPS = 190,
+        PTZPROTOCOLID_PANASONIC_WVNW964_CONTINUOUS = 200,
+        PTZPROTOCOLID_PANASONIC_WVNW964_SW17x = 201,
+        PTZPROTOCOLID_VT = 202,
+        PTZPROTOCOLID_BOSCH_BICOM_PC = 203,
+        PTZPROTOCOLID_ACTI_DIGITAL = 204,
+        PTZPROTOCOLID_ACTI_ZOOM = 205,
+        PTZPROTOCOLID_SONY_G6 = 206,
+        PTZPROTOCOLID_ACTI_CGI = 207,
+        PTZPROTOCOLID_PANASONIC_WVSPN6R481 = 208,
+        /// <summary>
+        /// LAST is one above the highest assigned id, 208, and can serve as an exclusive upper
+        /// bound; a new protocol must take a value below it and LAST must move up with it.
+        /// </summary>
+        PTZPROTOCOLID_LAST = 209,
+        /// <summary>
+        /// MAX is 255, the largest value one byte can hold, which keeps every id within a single
+        /// byte; no protocol may use a value above it.
+        /// </summary>
+        PTZPROTOCOLID_MAX = 255,
+    }
+
+    #endregion
+
+    #endregion
+
+}
+
+#pragma warning restore 1591

@@ -1,0 +1,8 @@
+using System;
+
+namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
+{
+    public partial class DeviceClientCcr : IDisposable
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using UnitDriverBase;
+
+namespace SunapiCommon.Http
+{
+    /// <summary>
+    /// Sunapi HTTP request message.
+    /// </summary>
+    public abstract class SunapiHttpRequestMsg : RequestMsg
+    {
+    }
+}

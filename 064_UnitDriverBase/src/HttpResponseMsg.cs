@@ -1,0 +1,8 @@
+using UnitDriverCommon;
+
+namespace UnitDriverBase
+{
+    public class HttpResponseMsg : IHttpResponseMsg
+    {
+    }
+}
