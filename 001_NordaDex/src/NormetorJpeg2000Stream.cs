@@ -36,7 +36,7 @@ namespace NordaDex
         {
             if (!m_streamer.StartStreaming())
             {
-                responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.EGeneralFail, "An error occured while starting the stream.");
+                responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.UnknownError, "An error occured while starting the stream.");
                 yield break;
             }
             m_tcpClient.OnConnection += new AsyncTcpClient.OnConnectionDelegate(OnConnection);

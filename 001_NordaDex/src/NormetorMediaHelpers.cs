@@ -213,10 +213,10 @@ namespace NordaDex
 
             // Cropping is applied only when all four ratios are present and parse as doubles. If
             // any one is missing, scale and translate are left unchanged.
-            if (setConfigParams.Params.TryGetValue(ParameterType.CropXRatio, out ParamValuePair pairX) && pairX.TryGetDoubleValue(ref cropXRatio) &&
-                setConfigParams.Params.TryGetValue(ParameterType.CropYRatio, out ParamValuePair pairY) && pairY.TryGetDoubleValue(ref cropYRatio) &&
-                setConfigParams.Params.TryGetValue(ParameterType.CropWidthRatio, out ParamValuePair pairWidth) && pairWidth.TryGetDoubleValue(ref cropWidthRatio) &&
-                setConfigParams.Params.TryGetValue(ParameterType.CropHeightRatio, out ParamValuePair pairHeight) && pairHeight.TryGetDoubleValue(ref cropHeightRatio))
+            if (setConfigParams.Params.TryGetValue(ParameterType.VideoInput_Stream_CropXRatio, out ParamValuePair pairX) && pairX.TryGetDoubleValue(ref cropXRatio) &&
+                setConfigParams.Params.TryGetValue(ParameterType.VideoInput_Stream_CropYRatio, out ParamValuePair pairY) && pairY.TryGetDoubleValue(ref cropYRatio) &&
+                setConfigParams.Params.TryGetValue(ParameterType.VideoInput_Stream_CropWidthRatio, out ParamValuePair pairWidth) && pairWidth.TryGetDoubleValue(ref cropWidthRatio) &&
+                setConfigParams.Params.TryGetValue(ParameterType.VideoInput_Stream_CropHeightRatio, out ParamValuePair pairHeight) && pairHeight.TryGetDoubleValue(ref cropHeightRatio))
             {
                 // The crop is computed after the resolution step, so when it runs its derived size
                 // replaces any requested resolution.

@@ -309,7 +309,7 @@ namespace NordaDex
 
         protected override IEnumerator<ITask> GetPtzCaps(ResponseMsg responseMsg)
         {
-            var encoderCapabilities = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.Ptz);
+            var encoderCapabilities = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.PtzMotor);
             if (encoderCapabilities != null && encoderCapabilities.Capabilities != null && m_imagingService != null)
             {
                 // Get SourceToken for PTZ
@@ -387,7 +387,7 @@ namespace NordaDex
             {
                 // This branch also runs when the imaging service is missing, even if PTZ
                 // configuration caps exist.
-                responseMsg.SetErrorInfo(StatusCode.InvalidRequest, "No imaging capabilities.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "No imaging capabilities.");
                 DebugTrace.Warning("Normetor", m_unitGuid, "Normetor GetPtzCaps: No imaging capabilities.");
             }
         }
@@ -473,7 +473,7 @@ namespace NordaDex
             // through to the base implementation.
             if (encoder != null &&
                 encoder.Type == EntityType.VideoStream &&
-                XmlInterfaceHelpers.ConvertXmlCodecToCodecType(encoder.Params[ParameterType.CodecType].Value) == CodecType.JPEG2000T)
+                XmlInterfaceHelpers.ConvertXmlCodecToCodecType(encoder.Params[ParameterType.CodecType].Value) == CodecType.JPEG2000)
             {
                 requestHandled = true;
 
@@ -486,7 +486,7 @@ namespace NordaDex
                     yield break;
                 }
 
-                var profileTokenPair = encoder.InternalParams.GetPairOfType(ParameterType.ProfileToken);
+                var profileTokenPair = encoder.InternalParams.GetPairOfType(ParameterType.Internal_ONVIF_ProfileToken);
                 // A stream with no profile token is keyed by the empty string, so only one such
                 // stream can run at a time.
                 var profileToken = profileTokenPair != null && !string.IsNullOrEmpty(profileTokenPair.Value) ? profileTokenPair.Value : string.Empty;
@@ -494,7 +494,7 @@ namespace NordaDex
                 // running stream is not replaced while still open.
                 if (m_jpeg2000Streams.ContainsKey(profileToken))
                 {
-                    responseMsg.SetErrorInfo(StatusCode.InvalidParameters, $"Cannot start stream with profile token = {profileToken}");
+                    responseMsg.SetErrorInfo(StatusCode.InvalidParameter, $"Cannot start stream with profile token = {profileToken}");
                     yield break;
                 }
 
@@ -536,11 +536,11 @@ namespace NordaDex
 
             if (encoder != null &&
                 encoder.Type == EntityType.VideoStream &&
-                XmlInterfaceHelpers.ConvertXmlCodecToCodecType(encoder.Params[ParameterType.CodecType].Value) == CodecType.JPEG2000T)
+                XmlInterfaceHelpers.ConvertXmlCodecToCodecType(encoder.Params[ParameterType.CodecType].Value) == CodecType.JPEG2000)
             {
                 requestHandled = true;
 
-                var profileTokenPair = encoder.InternalParams.GetPairOfType(ParameterType.ProfileToken);
+                var profileTokenPair = encoder.InternalParams.GetPairOfType(ParameterType.Internal_ONVIF_ProfileToken);
                 var profileToken = profileTokenPair != null && !string.IsNullOrEmpty(profileTokenPair.Value) ? profileTokenPair.Value : string.Empty;
                 // A stop for an unknown token only logs a warning. The response stays Ok and the
                 // base implementation is not called.
@@ -578,7 +578,7 @@ namespace NordaDex
             EntityCaps encoder = Caps.GetSubEntityCapsFromGuid(sendCommandParams.EntityGuid);
             if (encoder != null &&
                 encoder.Type == EntityType.VideoStream &&
-                XmlInterfaceHelpers.ConvertXmlCodecToCodecType(encoder.Params[ParameterType.CodecType].Value) == CodecType.JPEG2000T)
+                XmlInterfaceHelpers.ConvertXmlCodecToCodecType(encoder.Params[ParameterType.CodecType].Value) == CodecType.JPEG2000)
             {
                 requestHandled = true;
 
@@ -601,12 +601,12 @@ namespace NordaDex
 
                     OnCommand response = responseMsg.ResponseParams as OnCommand;
                     response.Params.Add(uriResponseParam);
-                    response.StatusCode = StatusCode.Ok;
+                    response.StatusCode = StatusCode.OK;
                 }
                 else
                 {
                     // driver implementation should set error
-                    responseMsg.SetErrorInfo(StatusCode.InvalidParameters, $"Unable to get VECToken for stream: {sendCommandParams.EntityGuid}");
+                    responseMsg.SetErrorInfo(StatusCode.InvalidParameter, $"Unable to get VECToken for stream: {sendCommandParams.EntityGuid}");
                     yield break;
                 }
             }
@@ -676,7 +676,7 @@ namespace NordaDex
 
         protected void SetResponseError(ResponseMsg responseMsg, string errorMessage)
         {
-            responseMsg.SetErrorInfo(StatusCode.InvalidParameters, errorMessage);
+            responseMsg.SetErrorInfo(StatusCode.InvalidParameter, errorMessage);
         }
 
         /// <summary>
@@ -709,7 +709,7 @@ namespace NordaDex
 
             if (videoEncoderEnt != null)
             {
-                OnEvent onEvent = new OnEvent(EventType.Motion, videoEncoderEnt.Guid);
+                OnEvent onEvent = new OnEvent(EventType.MotionDetected, videoEncoderEnt.Guid);
 
                 if (motionEventInfo.MotionOn)
                 {

@@ -304,7 +304,7 @@ namespace BoschDivar700UnitDriver
                 !int.TryParse(clientMsg.Parameters[4], out focusSpeed) || !int.TryParse(clientMsg.Parameters[5], out irisSpeed) ||
                 !int.TryParse(clientMsg.Parameters[6], out functionCode))
             {
-                responseMsg.SetErrorInfo(StatusCode.InvalidParam, "Insufficient parameters for ptz command request.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "Insufficient parameters for ptz command request.");
                 yield break;
             }
 
@@ -348,7 +348,7 @@ namespace BoschDivar700UnitDriver
             if (clientMsg.Parameters == null || clientMsg.Parameters.Length < 2 ||
                 !int.TryParse(clientMsg.Parameters[0], out camera) || !int.TryParse(clientMsg.Parameters[1], out number))
             {
-                responseMsg.SetErrorInfo(StatusCode.InvalidParam, "Insufficient parameters for ptz action request.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "Insufficient parameters for ptz action request.");
                 yield break;
             }
 
@@ -418,7 +418,7 @@ namespace BoschDivar700UnitDriver
             if (clientMsg.Parameters == null || clientMsg.Parameters.Length < 2 ||
                 !int.TryParse(clientMsg.Parameters[0], out jobId) || !uint.TryParse(clientMsg.Parameters[1], out map))
             {
-                responseMsg.SetErrorInfo(StatusCode.InvalidParam, "No jobId or stream map found for stream request.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "No jobId or stream map found for stream request.");
                 yield break;
             }
 
@@ -498,7 +498,7 @@ namespace BoschDivar700UnitDriver
 
             if (exceptionFlag)
             {
-                responseMsg.SetErrorInfo(StatusCode.FailGeneric, "Failed to get a response for the query.");
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, "Failed to get a response for the query.");
                 if (videoStream != null)
                 {
                     videoStream.Close();
@@ -588,7 +588,7 @@ namespace BoschDivar700UnitDriver
 
             if (exceptionFlag)
             {
-                responseMsg.SetErrorInfo(StatusCode.FailGeneric, "Failed to get a response for the query.");
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, "Failed to get a response for the query.");
                 if (videoStream != null)
                 {
                     videoStream.Close();
@@ -631,7 +631,7 @@ namespace BoschDivar700UnitDriver
             if (clientMsg.Parameters == null || clientMsg.Parameters.Length < 5 ||
                 !int.TryParse(clientMsg.Parameters[0], out jobId) || !uint.TryParse(clientMsg.Parameters[1], out inputMap))
             {
-                responseMsg.SetErrorInfo(StatusCode.InvalidParam, "Insufficient parameters for playback stream request.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "Insufficient parameters for playback stream request.");
                 yield break;
             }
 
@@ -732,7 +732,7 @@ namespace BoschDivar700UnitDriver
             }
             if (exceptionFlag)
             {
-                responseMsg.SetErrorInfo(StatusCode.FailGeneric, "Failed to get the response for timeline query.");
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, "Failed to get the response for timeline query.");
                 if (sequenceStream != null)
                 {
                     sequenceStream.Close();
@@ -1049,7 +1049,7 @@ namespace BoschDivar700UnitDriver
             // ValidateLogin will return a success code as the first parameter, and as the second it will return the sessionID.
             if (divarResponse.ParamValuePairList.Count < 3 || divarResponse.ParamValuePairList[1].Value != "0")
             {
-                responseMsg.ResponseParams.StatusCode = StatusCode.AccessDenied;
+                responseMsg.ResponseParams.StatusCode = StatusCode.Unauthorized;
                 return null;
             }
 
@@ -1071,7 +1071,7 @@ namespace BoschDivar700UnitDriver
                 {
                     if (divarResponse.ParamValuePairList[0].Value != "1")
                     {
-                        responseMsg.SetErrorInfo(StatusCode.FailGeneric, divarResponse.ParamValuePairList[1].Value.ToString());
+                        responseMsg.SetErrorInfo(StatusCode.UnknownError, divarResponse.ParamValuePairList[1].Value.ToString());
                     }
                 }
             }
@@ -1105,7 +1105,7 @@ namespace BoschDivar700UnitDriver
         {
             if (string.IsNullOrEmpty(m_sessionID))
             {
-                responseMsg.ResponseParams.StatusCode = StatusCode.NotLoggedIn;
+                responseMsg.ResponseParams.StatusCode = StatusCode.Unauthorized;
                 return false;
             }
             return true;

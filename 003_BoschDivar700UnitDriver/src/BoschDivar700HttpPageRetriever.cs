@@ -63,7 +63,7 @@ namespace BoschDivar700UnitDriver
                 }
                 else
                 {
-                    responseMsg.ResponseParams.StatusCode = StatusCode.NOT_IMPLEMENTED;
+                    responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
                 }
             }
             catch (Exception e)

@@ -68,7 +68,7 @@ namespace BoschDivar700UnitDriver
                         
             switch (sendCommandParams.CommandType)
             {
-                case CommandType.PTZ_CONTINUOUS_MOVEMENT:
+                case CommandType.StartPanTilt:
                     {
                         ParamValuePair horizontalSpeedParam;
                         ParamValuePair verticalSpeedParam;
@@ -99,7 +99,7 @@ namespace BoschDivar700UnitDriver
                         }
                         break;
                     }
-                case CommandType.PTZ_STOP:
+                case CommandType.StopPanTilt:
                     RemovePtzFunctionCode((int)EDivar700PtzFunctionCodeType.TurnRight, lastPtzMsg);
                     RemovePtzFunctionCode((int)EDivar700PtzFunctionCodeType.TurnLeft, lastPtzMsg);
                     RemovePtzFunctionCode((int)EDivar700PtzFunctionCodeType.TurnDown, lastPtzMsg);
@@ -109,11 +109,11 @@ namespace BoschDivar700UnitDriver
                     lastPtzMsg.Parameters[(int)BoschDivar700ClientMsg.PtzMsgIndex.TurnVerticalSpeed] = ConvertPtzValueToDivar(0);
                     break;
                     
-                case CommandType.IRIS_CONTINUOUS_MOVEMENT:
+                case CommandType.StartIris:
                     {
                         ParamValuePair irisDirectionParam;
                         ParamValuePair irisSpeedParam;
-                        if (sendCommandParams.Params.TryGetValue(ParameterType.IrisDirection, out irisDirectionParam) &&
+                        if (sendCommandParams.Params.TryGetValue(ParameterType.PTZMotor_IrisDirection, out irisDirectionParam) &&
                             sendCommandParams.Params.TryGetValue(ParameterType.CamIrisSpeed, out irisSpeedParam) &&
                             irisSpeedParam.TryGetIntValue(out mvHorizontalSpeed))
                         {
@@ -126,16 +126,16 @@ namespace BoschDivar700UnitDriver
                         }
                         break;
                     }
-                case CommandType.IRIS_STOP:
+                case CommandType.StopIris:
                     RemovePtzFunctionCode((int)EDivar700PtzFunctionCodeType.AutoFocusOn, lastPtzMsg);
                     RemovePtzFunctionCode((int)EDivar700PtzFunctionCodeType.AutoFocusOff, lastPtzMsg);
                     lastPtzMsg.Parameters[(int)BoschDivar700ClientMsg.PtzMsgIndex.IrisSpeed] = ConvertPtzValueToDivar(0);
                     break;
                     
-                case CommandType.FOCUS_CONTINUOUS_MOVEMENT:
+                case CommandType.StartFocus:
                     {
                         ParamValuePair focusDirectionParam;
-                        if (sendCommandParams.Params.TryGetValue(ParameterType.FocusDirection, out focusDirectionParam))
+                        if (sendCommandParams.Params.TryGetValue(ParameterType.PTZMotor_FocusDirection, out focusDirectionParam))
                         {
                             // The focus request carries no speed, so the fixed default is used.
                             mvHorizontalSpeed = DefaultFocusSpeed;
@@ -147,16 +147,16 @@ namespace BoschDivar700UnitDriver
                         }
                     }
                     break;
-                case CommandType.FOCUS_STOP:
+                case CommandType.StopFocus:
                     RemovePtzFunctionCode((int)EDivar700PtzFunctionCodeType.Reduce, lastPtzMsg);
                     RemovePtzFunctionCode((int)EDivar700PtzFunctionCodeType.Zoom, lastPtzMsg);
                     lastPtzMsg.Parameters[(int)BoschDivar700ClientMsg.PtzMsgIndex.FocusSpeed] = ConvertPtzValueToDivar(0);
                     break;
 
-                case CommandType.ZOOM_CONTINUOUS_MOVEMENT:
+                case CommandType.StartZoom:
                     {
                         ParamValuePair zoomDirectionParam;
-                        if (sendCommandParams.Params.TryGetValue(ParameterType.ZoomDirection, out zoomDirectionParam))
+                        if (sendCommandParams.Params.TryGetValue(ParameterType.PTZMotor_ZoomDirection, out zoomDirectionParam))
                         {
                             // The zoom request carries no speed, so the fixed iris default is used
                             // here.
@@ -169,14 +169,14 @@ namespace BoschDivar700UnitDriver
                         }
                         break;
                     }
-                case CommandType.ZOOM_STOP:
+                case CommandType.StopZoom:
                     RemovePtzFunctionCode((int)EDivar700PtzFunctionCodeType.Withdraw, lastPtzMsg);
                     RemovePtzFunctionCode((int)EDivar700PtzFunctionCodeType.Approach, lastPtzMsg);
                     lastPtzMsg.Parameters[(int)BoschDivar700ClientMsg.PtzMsgIndex.ZoomSpeed] = ConvertPtzValueToDivar(0);
                     break;
                 
-                case CommandType.MOVE_TO_PRESET:
-                case CommandType.SAVE_AS_PRESET:
+                case CommandType.OnUnitGotoPresetPosition:
+                case CommandType.OnUnitSetPresetPosition:
                     {
                         ParamValuePair presetNumberParam;
                         // The same action message shape serves both recall and save. Only the
@@ -186,7 +186,7 @@ namespace BoschDivar700UnitDriver
                         {
                             actionMsg = CreateActionMsg(cameraNumber, mvHorizontalSpeed);
                             actionNumberType = EBoschDivar700MsgParam.ParamPresetNumber;
-                            if (sendCommandParams.CommandType == CommandType.SAVE_AS_PRESET)
+                            if (sendCommandParams.CommandType == CommandType.OnUnitSetPresetPosition)
                                 actionCommand = "PREPOS-SET";
                             else
                                 actionCommand = "PREPOS";
@@ -194,8 +194,8 @@ namespace BoschDivar700UnitDriver
                         break;
                     }
                     
-                case CommandType.PTZ_TURN_ON:
-                case CommandType.PTZ_TURN_OFF:
+                case CommandType.SetAux:
+                case CommandType.ClearAux:
                     {
                         ParamValuePair auxCommandName;
                         // The aux output number is read from the PresetNumber parameter.
@@ -204,7 +204,7 @@ namespace BoschDivar700UnitDriver
                         {
                             actionMsg = CreateActionMsg(cameraNumber, mvHorizontalSpeed);
                             actionNumberType = EBoschDivar700MsgParam.ParamAuxCommand;
-                            if (sendCommandParams.CommandType == CommandType.PTZ_TURN_OFF)
+                            if (sendCommandParams.CommandType == CommandType.ClearAux)
                                 actionCommand = "AUX-OFF";
                             else
                                 actionCommand = "AUX-ON";

@@ -114,7 +114,7 @@ namespace BoschDivar700UnitDriver
             }
             else
             {
-                responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.Unknown, "Playback request for unknown encoder.");
+                responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.UnknownError, "Playback request for unknown encoder.");
                 yield break;
             }
             playbackUnit.Paused = false;
@@ -152,14 +152,14 @@ namespace BoschDivar700UnitDriver
 
             if (!m_runningPlaybackStreams.TryGetValue(unitPlaybackGuid, out playbackUnit))
             {
-                responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.InvalidRequest, "Stream needs to be initialized before playback start.");
+                responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.InvalidParameter, "Stream needs to be initialized before playback start.");
                 yield break;
             }
 
             // Trying to resume an inactive stream that has no depacketizer
             if (playbackUnit.PlaybackDepacketizer == null || playbackUnit.PlaybackDepacketizer.IsStopped())
             {
-                responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.OperationFailed, "Cannot resume the given stream. Reinitialize required.");
+                responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.UnknownError, "Cannot resume the given stream. Reinitialize required.");
                 yield break;
             }
             // Skip reinit request, when resuming a paused instance
@@ -196,7 +196,7 @@ namespace BoschDivar700UnitDriver
                 {
                     // Start time is required for a new request. Without it the stream stays
                     // paused.
-                    responseMsgDivar.SetErrorInfo(UnitDriverCommon.StatusCode.Unknown, "Playback request without start time.");
+                    responseMsgDivar.SetErrorInfo(UnitDriverCommon.StatusCode.UnknownError, "Playback request without start time.");
                     yield break;
                 }
 

@@ -105,7 +105,7 @@ namespace BoschDivar700UnitDriver
         {
             this.m_Caps = this.m_capsBuilder.BuildEntityCaps(
                 this.m_unitGuid,
-                EntityCapsBuilder.GuidScheme.GuidUsedAsIsForAllEntityTypes,
+                EntityCapsBuilder.GuidScheme.Ex,
                 null);
 
             // get cameras present and populate names
@@ -120,7 +120,7 @@ namespace BoschDivar700UnitDriver
             // failure paths, and camMap falls back to all cameras.
             if (!Int32.TryParse(clientResponse.Result, out this.m_unitMaxInputs))
             {
-                responseMsg.ResponseParams.StatusCode = UnitDriverCommon.StatusCode.Reserved;
+                responseMsg.ResponseParams.StatusCode = UnitDriverCommon.StatusCode.InvalidResponseFromUnit;
                 this.m_unitMaxInputs = 32;
             }
             yield return new SafeIterativeTask(() => m_client.QueryPALCameras(responseMsg, clientResponse));
@@ -175,7 +175,7 @@ namespace BoschDivar700UnitDriver
             {
                 ptzMap = 0xFFFFFFFF;
             }
-            foreach (var cam in m_Caps.GetSubEntityCapsList(UnitDriverCommon.EntityType.Ptz))
+            foreach (var cam in m_Caps.GetSubEntityCapsList(UnitDriverCommon.EntityType.PtzMotor))
             {
                 cam.Params.UpdateOrAdd(UnitDriverCommon.ParameterType.Index, (int)cam.Number);
                 // A PTZ head is enabled only when its input exists, is set in the PTZ map and is
@@ -198,7 +198,7 @@ namespace BoschDivar700UnitDriver
             }
             else
             {
-                responseMsg.SetErrorInfo(StatusCode.NetworkError, "The Divar device is unreachable.");
+                responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, "The Divar device is unreachable.");
             }
             yield break;
         }
@@ -236,7 +236,7 @@ namespace BoschDivar700UnitDriver
                 // running.
                 if (!responseMsg.IsOk() || String.IsNullOrEmpty(id) || divarResponse.response == null)
                 {
-                    responseMsg.SetErrorInfo(StatusCode.NetworkError, "The divar was not able to create a new stream for live video.");
+                    responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, "The divar was not able to create a new stream for live video.");
                     if (divarResponse.response != null)
                     {
                         divarResponse.response.Close();
@@ -250,7 +250,7 @@ namespace BoschDivar700UnitDriver
             }
 
             UnitDriverCommon.EntityCaps camerasEntityCaps = Caps.GetSubEntityCapsFromGuid(sendCommandParams.EntityGuid);
-            if (camerasEntityCaps != null && camerasEntityCaps.Type == EntityType.StreamProfile)
+            if (camerasEntityCaps != null && camerasEntityCaps.Type == EntityType.VideoStream)
             {
                 int camera = (int)camerasEntityCaps.ParentCaps.NumberZeroBased;
                 // The bit is set before the transport parameters are checked, so a request that
@@ -267,12 +267,12 @@ namespace BoschDivar700UnitDriver
                         }
                         else
                         {
-                            responseMsg.SetErrorInfo(StatusCode.InvalidProtocol, "No port destination was found for the stream request.");
+                            responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "No port destination was found for the stream request.");
                         }
                     }
                     else if (destinationType.Value == "multicast_udp")
                     {
-                        if (sendCommandParams.Params.TryGetValue(ParameterType.MulticastPort, out port) &&
+                        if (sendCommandParams.Params.TryGetValue(ParameterType.Network_MulticastPort, out port) &&
                             sendCommandParams.Params.TryGetValue(ParameterType.CameraViewIP, out ipAddress) &&
                             sendCommandParams.Params.TryGetValue(ParameterType.CameraViewClientPort, out clientPort))
                         {
@@ -280,17 +280,17 @@ namespace BoschDivar700UnitDriver
                         }
                         else
                         {
-                            responseMsg.SetErrorInfo(StatusCode.InvalidProtocol, "No port destination or address was found for the stream request.");
+                            responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "No port destination or address was found for the stream request.");
                         }
                     }
                     else
                     {
-                        responseMsg.SetErrorInfo(StatusCode.InvalidProtocol, "No implemented delivery protocol was found for the stream request.");
+                        responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "No implemented delivery protocol was found for the stream request.");
                     }
                 }
                 else
                 {
-                    responseMsg.SetErrorInfo(StatusCode.InvalidProtocol, "No delivery protocol was found for the stream request.");
+                    responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "No delivery protocol was found for the stream request.");
                 }
             }
             else
@@ -312,7 +312,7 @@ namespace BoschDivar700UnitDriver
             UnitDriverCommon.EntityCaps camerasEntityCaps = Caps.GetSubEntityCapsFromGuid(sendCommandParams.EntityGuid);
 
             string liveStreamJobId = null;
-            if (camerasEntityCaps != null && camerasEntityCaps.Type == EntityType.StreamProfile)
+            if (camerasEntityCaps != null && camerasEntityCaps.Type == EntityType.VideoStream)
             {
                 int camera = (int)camerasEntityCaps.ParentCaps.NumberZeroBased;
                 // Clearing a bit that is already clear leaves the map unchanged, so repeated stops
@@ -356,7 +356,7 @@ namespace BoschDivar700UnitDriver
             foreach (ParamValuePair p in setConfigParams.Params)
             {
                 ParameterType pt = p.ParamEnum;
-                if (pt == ParameterType.IPS || pt == ParameterType.Resolution)
+                if (pt == ParameterType.IPS || pt == ParameterType.VideoInput_Stream_Resolution)
                 {
                     ConvertAndAddToList(p, list, currentEntityCaps);
                 }
@@ -392,7 +392,7 @@ namespace BoschDivar700UnitDriver
             UnitDriverCommon.EntityCaps currentEntityCaps = Caps.GetSubEntityCapsFromGuid(sendCommandParams.EntityGuid);
             if (currentEntityCaps != null)
             {
-                if (currentEntityCaps.Type == UnitDriverCommon.EntityType.Ptz)
+                if (currentEntityCaps.Type == UnitDriverCommon.EntityType.PtzMotor)
                 {
                     yield return new SafeIterativeTask(() => m_divarPtz.DoSendCommand(responseMsg, sendCommandParams, this.m_client, (int)currentEntityCaps.NumberZeroBased));
                 }
@@ -411,14 +411,14 @@ namespace BoschDivar700UnitDriver
 
             switch (sendCommandParams.CommandType)
             {
-                case CommandType.Play:
+                case CommandType.QueryEvent:
                     // These commands carry their values in reused parameter slots. To holds the
                     // start-time value and UTCOffset holds the end-time value; later they are also
                     // used as request keys.
                     if (sendCommandParams.Params.TryGetValue(ParameterType.To, out ParamValuePair startTime)
                         && sendCommandParams.Params.TryGetValue(ParameterType.UTCOffset, out ParamValuePair endTime))
                     {
-                        UnitDriverCommon.OnEvent startPlayback = new OnEvent(EventType.StartPlayback, sendCommandParams.EntityGuid);
+                        UnitDriverCommon.OnEvent startPlayback = new OnEvent(EventType.PlaybackStartOrResumed, sendCommandParams.EntityGuid);
                         startPlayback.Params.Add(new ParamValuePair(ParameterType.To, startTime.Value));
                         startPlayback.Params.Add(new ParamValuePair(ParameterType.UTCOffset, endTime.Value));
                         startPlayback.Params.Add(new ParamValuePair(ParameterType.StreamProfile, true));
@@ -426,14 +426,14 @@ namespace BoschDivar700UnitDriver
                     }
                     else
                     {
-                        responseMsg.SetErrorInfo(StatusCode.InvalidProtocol, "Missing parameters for query event.");
+                        responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "Missing parameters for query event.");
                     }
                     break;
                 case CommandType.SyncPlayback:
-                case CommandType.QueryTimeline:
+                case CommandType.QuerySequence:
                     if (sendCommandParams.Params.TryGetValue(ParameterType.To, out startTime)
                         && sendCommandParams.Params.TryGetValue(ParameterType.UTCOffset, out endTime)
-                        && sendCommandParams.Params.TryGetValue(ParameterType.Speed, out ParamValuePair speed))
+                        && sendCommandParams.Params.TryGetValue(ParameterType.SerialPort_Speed, out ParamValuePair speed))
                     {
                         bool forward = false;
                         // Speed is read only as a bool forward flag. If it is absent or does not
@@ -486,7 +486,7 @@ namespace BoschDivar700UnitDriver
                     }
                     else
                     {
-                        responseMsg.SetErrorInfo(StatusCode.InvalidProtocol, "Missing parameters for playback.");
+                        responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "Missing parameters for playback.");
                     }
                     break;
                 case CommandType.OmnicastQuery:
@@ -508,7 +508,7 @@ namespace BoschDivar700UnitDriver
                         yield return new SafeIterativeTask(() => m_client.QueryVideoInterval(responseMsg, divarClientMessage));
                     }
                     break;
-                case CommandType.CancelQuery:
+                case CommandType.AbortSequence:
                     if (sendCommandParams.Params.TryGetValue(ParameterType.To, out startTime)
                         && sendCommandParams.Params.TryGetValue(ParameterType.UTCOffset, out endTime)
                         && m_playbackEngine.LiveSequenceQueries.TryGetValue(endTime.Value, out BoschDivar700SequenceList sequenceList))
@@ -521,22 +521,22 @@ namespace BoschDivar700UnitDriver
                     break;
                 // Pause, StepForward and RewindReverse map to initialize, start and pause playback
                 // respectively. Initialize also reports an H.264 codec with a 90 kHz clock.
-                case CommandType.Pause:
+                case CommandType.OpenReplay:
                     yield return new SafeIterativeTask(() => m_playbackEngine.InitializePlayback(responseMsg, sendCommandParams));
-                    commandResponse.Params.Add(new ParamValuePairResponse(ParameterType.Codec, "h264"));
+                    commandResponse.Params.Add(new ParamValuePairResponse(ParameterType.VideoInput_Stream_Codec, "h264"));
                     commandResponse.Params.Add(new ParamValuePairResponse(ParameterType.ClockRate, 90000.ToString()));
                     break;
-                case CommandType.StepForward:
+                case CommandType.OnPlaybackStart:
                     yield return new SafeIterativeTask(() => m_playbackEngine.StartPlayback(responseMsg, sendCommandParams));
                     break;
-                case CommandType.RewindReverse:
+                case CommandType.OnPlaybackPause:
                     yield return new SafeIterativeTask(() => m_playbackEngine.PausePlayback(responseMsg, sendCommandParams));
                     break;
-                case CommandType.Stop:
+                case CommandType.OnPlaybackStop:
                     yield return new SafeIterativeTask(() => m_playbackEngine.StopPlayback(responseMsg, sendCommandParams));
                     break;
                 default:
-                    responseMsg.SetErrorInfo(StatusCode.NetworkError, "Command not supported.");
+                    responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, "Command not supported.");
                     break;
             }
 
@@ -579,7 +579,7 @@ namespace BoschDivar700UnitDriver
                             UnitDriverCommon.EntityCaps currentEntityCaps = Caps.GetSubEntityCaps(EntityType.VideoInput, index + 1);
                             if (currentEntityCaps != null)
                             {
-                                UnitDriverCommon.OnEvent onEvent= new UnitDriverCommon.OnEvent(EventType.VideoLost, currentEntityCaps.Guid);
+                                UnitDriverCommon.OnEvent onEvent= new UnitDriverCommon.OnEvent(EventType.VideoEncoderSignalChanged, currentEntityCaps.Guid);
                                 // A clear bit in the signal map reports the video as present, and
                                 // a set bit reports it as lost.
                                 if ((signalMap &mask) == 0) 

@@ -85,7 +85,7 @@ namespace BoschDivar700UnitDriver
                 {
                     // Authentication is raised to MD5 digest after logon and before the MAC query,
                     // so that query uses the upgraded scheme.
-                    UpgradeAuthSchemeIfNeeded(AuthenticationScheme.kDigest_MD5, connectParams, responseMsg);
+                    UpgradeAuthSchemeIfNeeded(AuthenticationScheme.Digest, connectParams, responseMsg);
                     divarResponse = new BoschDivar700ClientMsg();
                     yield return new SafeIterativeTask(() => client.QueryMacAddress(responseMsg, divarResponse));
                 }
@@ -101,7 +101,7 @@ namespace BoschDivar700UnitDriver
             }
             else
             {
-                responseParams.StatusCode = StatusCode.ERROR;
+                responseParams.StatusCode = StatusCode.UnknownError;
             }
 
             // Always reached, so the caller gets a response even on failure; unitResponseGuid

@@ -85,7 +85,7 @@ namespace EvmeBex
             }
 
             // Always reports success, even when the sub-entity is unknown and no URL is returned.
-            responseParams.StatusCode = StatusCode.EXECUTION_SUCCESSFUL;
+            responseParams.StatusCode = StatusCode.OK;
 
             // Even if the task has failed, mark it as succesful since this command does not return anything
             yield break;

@@ -115,7 +115,7 @@ namespace EvmeBex
             if (m_pinged != null && m_pinged.Value)
                 m_pinged.Value = false;
             else
-                responseMsg.SetErrorInfo(StatusCode.UNIT_NOT_CONNECTED, "Ping timed out.");
+                responseMsg.SetErrorInfo(StatusCode.StatusNotConnected, "Ping timed out.");
             yield break;
         }
 
@@ -201,7 +201,7 @@ namespace EvmeBex
 
             if (setConfigEntityCaps == null)
             {
-                responseMsg.SetErrorInfo(StatusCode.UNIT_NOT_RESPONDING, "Entity capabilities are null");
+                responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, "Entity capabilities are null");
                 DebugTrace.Error(EvmeBex.UnitDriverName, m_unitGuid, "DoSetConfig: Entity capabilities are null");
                 yield break;
             }

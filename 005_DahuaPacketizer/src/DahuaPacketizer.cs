@@ -66,7 +66,7 @@ namespace DahuaPacketizer
         {
             // Playback always uses the video entity type. The non-null callback is what marks the
             // channel as playback.
-            SetForwarder(EntityType.IPVideoSource, guid, streamForwarder, firstFrameTimeCallback);
+            SetForwarder(EntityType.VideoStream, guid, streamForwarder, firstFrameTimeCallback);
         }
 
         /// <summary>
@@ -90,11 +90,11 @@ namespace DahuaPacketizer
                         m_lock.EnterWriteLock();
                         try
                         {
-                            if (entityType == EntityType.IPVideoSource)
+                            if (entityType == EntityType.VideoStream)
                             {
                                 pChannel.VideoStreamForwarder = null;
                             }
-                            else if (entityType == EntityType.AudioSource)
+                            else if (entityType == EntityType.AudioEncoder)
                             {
                                 pChannel.AudioStreamForwarder = null;
                             }

@@ -54,7 +54,7 @@ namespace LanleZa
                 encoderCaps.NumberOfInstances = videoEncodersStatus.Count;
                 m_sdkClient.InitializeChannels(videoEncodersStatus.Count);
 
-                var ptzCaps = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.Ptz);
+                var ptzCaps = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.PtzMotor);
                 if (ptzCaps != null)
                 {
                     // The template PTZ entry is switched off and replaced by one single-instance
@@ -77,7 +77,7 @@ namespace LanleZa
             // Encoders and PTZ entries whose input reports false are dropped. The lookup uses the
             // zero-based number as a key, so each such entity needs a matching entry in the status
             // dictionary or the indexer throws.
-            m_Caps.SubEntities.RemoveAll(entityCaps => (entityCaps.Type == EntityType.VideoEncoder || entityCaps.Type == EntityType.Ptz) && !videoEncodersStatus[(int)entityCaps.NumberZeroBased]);
+            m_Caps.SubEntities.RemoveAll(entityCaps => (entityCaps.Type == EntityType.VideoEncoder || entityCaps.Type == EntityType.PtzMotor) && !videoEncodersStatus[(int)entityCaps.NumberZeroBased]);
         }
 
         //--------------------------------------------------------------
@@ -90,12 +90,12 @@ namespace LanleZa
                 yield return new SafeIterativeTask(() => m_sdkClient.GetStatus(returnSuccess => { success = returnSuccess; }));
 
                 if (!success)
-                    responseMsg.SetErrorInfo(StatusCode.NoneCritical, "Call to GetStatus returned false.");
+                    responseMsg.SetErrorInfo(StatusCode.Warning, "Call to GetStatus returned false.");
             }
             else if (m_sdkClient.IsBadLicense)
                 DebugTrace.Warning("Zalsanix", UnitGuid, ZalsanixHelpers.BuildTraceString("Wrong license number. Current configured license: " + m_sdkClient.License, m_unitGuid));
             else
-                responseMsg.SetErrorInfo(StatusCode.NoneCritical, "SDK Client not connected.");
+                responseMsg.SetErrorInfo(StatusCode.Warning, "SDK Client not connected.");
         }
 
         //--------------------------------------------------------------
@@ -127,7 +127,7 @@ namespace LanleZa
                 // Each stream entity Guid may have only one live forwarder.
                 if (m_currentStreams.ContainsKey(sendCommandParams.EntityGuid))
                 {
-                    responseMsg.SetErrorInfo(StatusCode.NoneCritical, "Zalsanix: The stream is already started.");
+                    responseMsg.SetErrorInfo(StatusCode.Warning, "Zalsanix: The stream is already started.");
                     yield break;
                 }
 
@@ -144,16 +144,16 @@ namespace LanleZa
                         if (sendCommandParams.Params.TryGetValue(ParameterType.PortDestination, out portDestination))
                             streamForwarder = new Forwarder(m_connectParams.ArchiverIPv4, int.Parse(portDestination.Value), ConnectionType.IPv4);
                         else
-                            responseMsg.SetErrorInfo(StatusCode.InvalidArg, "Zalsanix: No port destination was found for the stream request.");
+                            responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "Zalsanix: No port destination was found for the stream request.");
                     }
                     else
                     {
-                        responseMsg.SetErrorInfo(StatusCode.InvalidArg, "Zalsanix: No implemented delivery protocol was found for the stream request.");
+                        responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "Zalsanix: No implemented delivery protocol was found for the stream request.");
                     }
                 }
                 else
                 {
-                    responseMsg.SetErrorInfo(StatusCode.InvalidArg, "Zalsanix: No delivery protocol was found for the stream request.");
+                    responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "Zalsanix: No delivery protocol was found for the stream request.");
                     yield break;
                 }
 
@@ -173,7 +173,7 @@ namespace LanleZa
 
                 if (!streamForwarder.IsConnected() && !streamForwarder.Connect())
                 {
-                    responseMsg.SetErrorInfo(StatusCode.NoneCritical, "Zalsanix: Could not connect to the video stream forwarder.");
+                    responseMsg.SetErrorInfo(StatusCode.Warning, "Zalsanix: Could not connect to the video stream forwarder.");
                     yield break;
                 }
 
@@ -241,7 +241,7 @@ namespace LanleZa
                 if (newLicensePair.TryGetIntValue(out newLicense) && m_sdkClient.License != newLicense)
                 {
                     DebugTrace.Info("Zalsanix", Caps.Guid, ZalsanixHelpers.BuildTraceString("License changed, attempting to reconnect.", m_unitGuid));
-                    responseMsg.SetErrorInfo(StatusCode.NetworkError, "License changed, attempting to reconnect.");
+                    responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, "License changed, attempting to reconnect.");
                 }
             }
             yield break;
@@ -261,7 +261,7 @@ namespace LanleZa
                     {
                         // Quality and resolution change the stored picture settings only; the
                         // caller is told the stream must be restarted for them to apply.
-                        case ParameterType.Quality: SetQuality(channelNumber, param); needsRestartStream = true; break;
+                        case ParameterType.VideoInput_Stream_Quality: SetQuality(channelNumber, param); needsRestartStream = true; break;
                         case ParameterType.StreamResolution: SetStreamResolution(channelNumber, param); needsRestartStream = true; break;
                     }
                 }

@@ -35,7 +35,7 @@ namespace SyteVan
         /// </summary>
         public virtual EntityType GetChannelEntityType()
         {
-            return EntityType.NVRLocalCamera;
+            return EntityType.Camera;
         }
 
       

@@ -76,12 +76,12 @@ namespace DalraVan
                     {
                         // Any parse failure is folded into the offline status so connection
                         // handling sees one failure kind.
-                        responseMsg.SetErrorInfo(StatusCode.hardwareOffline, "Couldn't parse MacAddress returned from unit.");
+                        responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, "Couldn't parse MacAddress returned from unit.");
                     }
                 }
                 else
                 {
-                    responseMsg.SetErrorInfo(StatusCode.hardwareOffline, "MacAddress is missing.");
+                    responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, "MacAddress is missing.");
                 }
             }
 

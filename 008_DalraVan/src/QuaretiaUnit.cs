@@ -87,7 +87,7 @@ namespace DalraVan
 
             // Generate entity GUIDs based on the automatically generated entity capabilities 
             // that were previously saved in memory.
-            m_Caps = m_capsBuilder.BuildEntityCaps(m_unitGuid, EntityCapsBuilder.GuidScheme.Hierarchical, null);
+            m_Caps = m_capsBuilder.BuildEntityCaps(m_unitGuid, EntityCapsBuilder.GuidScheme.Default, null);
 
             DebugTrace.Info("Quaretia", m_unitGuid, "GetCapabilities: Exit.");
         }
@@ -356,7 +356,7 @@ namespace DalraVan
                 yield break;
             }
 
-            responseMsg.ResponseParams.StatusCode = StatusCode.Ok;
+            responseMsg.ResponseParams.StatusCode = StatusCode.OK;
             DebugTrace.Info("Quaretia", m_unitGuid, "DoSendCommand_Ping: Exit.");
         }
 
@@ -404,7 +404,7 @@ namespace DalraVan
                 string uri = $"rtsp://{ipAddress}:{port}/ch{unitId}_{transport}_{typeId}";
 
                 res.Params.Add(new ParamValuePairResponse(ParameterType.Uri, uri));
-                res.StatusCode = StatusCode.Ok;
+                res.StatusCode = StatusCode.OK;
             }
             else
             {
@@ -422,7 +422,7 @@ namespace DalraVan
 
             // The stream is served by the device's RTSP servers, so start and stop report
             // NotSupported and nothing is sent.
-            responseMsg.ResponseParams.StatusCode = StatusCode.NotSupported;
+            responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
 
             DebugTrace.Info("Quaretia", m_unitGuid, "DoSendCommand_StartStream: Exit.");
             yield break;
@@ -433,7 +433,7 @@ namespace DalraVan
         {
             DebugTrace.Info("Quaretia", m_unitGuid, "DoSendCommand_StopStream: Enter.");
 
-            responseMsg.ResponseParams.StatusCode = StatusCode.NotSupported;
+            responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
 
             DebugTrace.Info("Quaretia", m_unitGuid, "DoSendCommand_StopStream: Exit.");
             yield break;
@@ -445,7 +445,7 @@ namespace DalraVan
             DebugTrace.Info("Quaretia", m_unitGuid, "DoSetConfig: Enter.");
 
             // Assume success unless something fails along the way.
-            responseMsg.ResponseParams.StatusCode = StatusCode.Ok;
+            responseMsg.ResponseParams.StatusCode = StatusCode.OK;
 
             yield return new SafeIterativeTask(() => DoSetConfig_MulticastAddress(responseMsg, setConfigParams));
 
@@ -478,7 +478,7 @@ namespace DalraVan
             }
 
             ParamValuePair setPortPair;
-            if (setConfigParams.Params.TryGetValue(ParameterType.MulticastPort, out setPortPair))
+            if (setConfigParams.Params.TryGetValue(ParameterType.Network_MulticastPort, out setPortPair))
             {
                 port = setPortPair.Value;
             }
@@ -557,7 +557,7 @@ namespace DalraVan
                 yield break;
             }
 
-            responseMsg.ResponseParams.StatusCode = StatusCode.Ok;
+            responseMsg.ResponseParams.StatusCode = StatusCode.OK;
             DebugTrace.Info("Quaretia", m_unitGuid, "DoSendCommand_RebootUnit: Exit.");
         }
 
@@ -1014,7 +1014,7 @@ namespace DalraVan
         private IEnumerator<ITask> GetPtzCaps(ResponseMsg responseMsg)
         {
             // Abort PTZ setup if this unit does not have any PTZ sub-entities.
-            EntityCapsConfiguration ptzCaps = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.Ptz);
+            EntityCapsConfiguration ptzCaps = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.PtzMotor);
             // Returns before the Enter trace when the template has no PTZ entity, so the device is
             // never queried.
             if (ptzCaps == null)

@@ -103,7 +103,7 @@ namespace SunapiUnitDriver
                     yield return new SafeIterativeTask(() => m_httpPageRetriever.GetWebPage(requestMsg, responseMsg, internalResponseMsg));
                     // Failure is logged and the response is reset to OK, so a rejected output
                     // command does not fail the whole configuration call.
-                    if (!responseMsg.IsOk() || internalResponseMsg.Params.Contains(SunapiMsgParam.Error))
+                    if (!responseMsg.IsOk() || internalResponseMsg.Params.Contains(SunapiMsgParam.ErrorCode))
                     {
                         responseMsg.ResetToOkStatus();
                         DebugTrace.Error("Sunapi", UnitGuid, "SunapiNvrUnit::DoSetConfig_Output: Error occurred while setting output pin state.");
@@ -129,7 +129,7 @@ namespace SunapiUnitDriver
             var internalResponseMsg = new SunapiHttpResponseMsg();
             yield return new SafeIterativeTask(() => m_httpPageRetriever.GetWebPage(requestMsg, responseMsg, internalResponseMsg));
 
-            if (!responseMsg.IsOk() || internalResponseMsg.Params.Contains(SunapiMsgParam.Error))
+            if (!responseMsg.IsOk() || internalResponseMsg.Params.Contains(SunapiMsgParam.ErrorCode))
             {
                 // On failure the idle state lists stay as they were, so output pin configuration
                 // will report that the pin cannot be found.

@@ -89,10 +89,10 @@ namespace SunapiUnitDriver
                     "SunapiUnit::GetCapabilities: Parsing attributes.cgi/attributes file...");
                 // A null result means the page content could not be parsed; the unit is then
                 // reported as unreachable instead of continuing without attributes.
-                m_attributes = SunapiXmlExplorer.Build(internalResponseMsg.Params.GetValue(SunapiMsgParam.AttributesContent));
+                m_attributes = SunapiXmlExplorer.Build(internalResponseMsg.Params.GetValue(SunapiMsgParam.Attributes));
                 if (m_attributes == null)
                 {
-                    responseMsg.SetErrorInfo(StatusCode.FAILED_TO_CONNECT, "Failed to parse attributes page.");
+                    responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, "Failed to parse attributes page.");
                     yield break;
                 }
                 DebugTrace.Info(
@@ -116,10 +116,10 @@ namespace SunapiUnitDriver
                     m_unitGuid,
                     "SunapiUnit::GetCapabilities: Parsing attributes.cgi/cgis file...");
 
-                m_cgis = SunapiXmlExplorer.Build(internalResponseMsg.Params.GetValue(SunapiMsgParam.AttributesContent));
+                m_cgis = SunapiXmlExplorer.Build(internalResponseMsg.Params.GetValue(SunapiMsgParam.Attributes));
                 if (m_cgis == null)
                 {
-                    responseMsg.SetErrorInfo(StatusCode.FAILED_TO_CONNECT, "Failed to parse attributes page.");
+                    responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, "Failed to parse attributes page.");
                     yield break;
                 }
                 DebugTrace.Info(
@@ -141,7 +141,7 @@ namespace SunapiUnitDriver
                         UnitDriverName,
                         m_unitGuid,
                         "SunapiUnit::GetCaps: Couldn't parse maximum number of channels.");
-                    responseMsg.SetErrorInfo(StatusCode.FAILED_TO_CONNECT, "Couldn't get number of channels supported by unit.");
+                    responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, "Couldn't get number of channels supported by unit.");
                     yield break;
                 }
 
@@ -171,7 +171,7 @@ namespace SunapiUnitDriver
             // even one valid profile.
             if (m_channels == null || m_channels.All(ch => !ch.IsAnyProfileValid()))
             {
-                responseMsg.SetErrorInfo(StatusCode.FAILED_TO_CONNECT, "There was no valid channel created for the device.");
+                responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, "There was no valid channel created for the device.");
                 yield break;
             }
 
@@ -329,7 +329,7 @@ namespace SunapiUnitDriver
             }
 
             SetConfigParams setConfigParams = new SetConfigParams();
-            setConfigParams.Params.UpdateOrAdd(ParameterType.Volume, 1);
+            setConfigParams.Params.UpdateOrAdd(ParameterType.AudioOutput_Volume, 1);
             setConfigParams.Params.UpdateOrAdd(ParameterType.Mute, 1);
 
             // The empty list at the start only lets the two entity lists be joined into one
@@ -444,7 +444,7 @@ namespace SunapiUnitDriver
                 m_unitGuid,
                 "SunapiUnit::DoSendCommand_Ping: Enter.");
 
-            SunapiCgiRequestMsg requestMsg = new SunapiCgiRequestMsg(m_connectParams, SunapiMsgCgi.System, SunapiMsgSubmenu.SystemInformation, SunapiMsgAction.View, null);
+            SunapiCgiRequestMsg requestMsg = new SunapiCgiRequestMsg(m_connectParams, SunapiMsgCgi.System, SunapiMsgSubmenu.DeviceInfo, SunapiMsgAction.View, null);
             SunapiHttpResponseMsg internalResponseMsg = new SunapiHttpResponseMsg();
             yield return new SafeIterativeTask(
                 () => m_httpPageRetriever.GetWebPage(requestMsg, responseMsg, internalResponseMsg)
@@ -452,7 +452,7 @@ namespace SunapiUnitDriver
 
             if (responseMsg.IsOk())
             {
-                string macAddress = internalResponseMsg.Params.GetValue(SunapiMsgParam.SystemMacAddress);
+                string macAddress = internalResponseMsg.Params.GetValue(SunapiMsgParam.MacAddress);
                 if (!string.IsNullOrEmpty(macAddress))
                 {
                     // If no MAC address was stored in the caps, this check fails and the device is
@@ -473,7 +473,7 @@ namespace SunapiUnitDriver
                             "SunapiUnit::DoSendCommand_Ping: MAC address received is different from current unit.");
 
                         // Received mac address is different from expected
-                        responseMsg.SetErrorInfo(StatusCode.DEVICE_CHANGED, "MAC address received differs from current.");
+                        responseMsg.SetErrorInfo(StatusCode.UnrecognizedUnit, "MAC address received differs from current.");
                     }
                 }
                 else
@@ -483,7 +483,7 @@ namespace SunapiUnitDriver
                         m_unitGuid,
                         "SunapiUnit::DoSendCommand_Ping: Webpage does not contain MAC address. Can't validate unit.");
 
-                    responseMsg.SetErrorInfo(StatusCode.FAILED_TO_CONNECT, "Could not retrieve MAC address from webpage.");
+                    responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, "Could not retrieve MAC address from webpage.");
                 }
             }
             else
@@ -570,8 +570,8 @@ namespace SunapiUnitDriver
                 "SunapiUnit::DoSendCommand_Reboot: Enter.");
 
             SunapiValuePairList valuePairList = new SunapiValuePairList();
-            valuePairList.Add(ParamValuePairBuilder<SunapiMsgParam, SunapiValuePair>.Build(SunapiMsgParam.RestartMode, "Restart"));
-            SunapiCgiRequestMsg requestMsg = new SunapiCgiRequestMsg(m_connectParams, SunapiMsgCgi.System, SunapiMsgSubmenu.Reset, SunapiMsgAction.Set, valuePairList);
+            valuePairList.Add(ParamValuePairBuilder<SunapiMsgParam, SunapiValuePair>.Build(SunapiMsgParam.Mode, "Restart"));
+            SunapiCgiRequestMsg requestMsg = new SunapiCgiRequestMsg(m_connectParams, SunapiMsgCgi.System, SunapiMsgSubmenu.Power, SunapiMsgAction.Set, valuePairList);
             SunapiHttpResponseMsg internalResponseMsg = new SunapiHttpResponseMsg();
             yield return new SafeIterativeTask(
                 () => m_httpPageRetriever.GetWebPage(requestMsg, responseMsg,
@@ -672,10 +672,10 @@ namespace SunapiUnitDriver
 
                     case EntityType.VideoEncoder:
                     case EntityType.VideoDecoder:
-                    case EntityType.Ptz:
+                    case EntityType.PtzMotor:
                     case EntityType.AudioEncoder:
                     case EntityType.AudioDecoder:
-                    case EntityType.Speaker:
+                    case EntityType.AudioOutput:
                         if (caps.InternalParams.TryGetValue(ParameterType.CurrentProfileTokenInt, out ParamValuePair p)
                             && p.TryGetIntValue(out int channelNumber))
                         {
@@ -718,8 +718,8 @@ namespace SunapiUnitDriver
 
                 SunapiValuePairList valuePairList = new SunapiValuePairList();
                 string formatString = (p.Value == "normally_open") ? "NormallyOpen" : "NormallyClose";
-                valuePairList.Add(ParamValuePairBuilder<SunapiMsgParam, SunapiValuePair>.Build(SunapiMsgParam.SensorInput, formatString, idx.ToString()));
-                requestMsg = new SunapiCgiRequestMsg(m_connectParams, SunapiMsgCgi.EventSources, SunapiMsgSubmenu.SensorInput, SunapiMsgAction.Update, valuePairList);
+                valuePairList.Add(ParamValuePairBuilder<SunapiMsgParam, SunapiValuePair>.Build(SunapiMsgParam.AlarmInputState, formatString, idx.ToString()));
+                requestMsg = new SunapiCgiRequestMsg(m_connectParams, SunapiMsgCgi.EventSource, SunapiMsgSubmenu.AlarmInput, SunapiMsgAction.Update, valuePairList);
                 internalResponseMsg = new SunapiHttpResponseMsg();
                 yield return new SafeIterativeTask(
                     () => m_httpPageRetriever.GetWebPage(requestMsg, responseMsg,
@@ -728,7 +728,7 @@ namespace SunapiUnitDriver
 
                 // Failures are logged and then cleared, so a pin that was not updated never makes
                 // the whole SetConfig fail.
-                if (!responseMsg.IsOk() || internalResponseMsg.Params.Contains(SunapiMsgParam.Error))
+                if (!responseMsg.IsOk() || internalResponseMsg.Params.Contains(SunapiMsgParam.ErrorCode))
                 {
                     responseMsg.ResetToOkStatus();
                     DebugTrace.Error(
@@ -751,15 +751,15 @@ namespace SunapiUnitDriver
                 SunapiValuePairList valuePairList = new SunapiValuePairList();
                 // Any value other than "open" is sent as NormallyClose.
                 string formatString = (p.Value == "open") ? "NormallyOpen" : "NormallyClose";
-                valuePairList.Add(ParamValuePairBuilder<SunapiMsgParam, SunapiValuePair>.Build(SunapiMsgParam.RelayOutput, formatString, idx.ToString()));
-                requestMsg = new SunapiCgiRequestMsg(m_connectParams, SunapiMsgCgi.Io, SunapiMsgSubmenu.RelayOutput, SunapiMsgAction.Update, valuePairList);
+                valuePairList.Add(ParamValuePairBuilder<SunapiMsgParam, SunapiValuePair>.Build(SunapiMsgParam.AlarmOutputIdleState, formatString, idx.ToString()));
+                requestMsg = new SunapiCgiRequestMsg(m_connectParams, SunapiMsgCgi.Io, SunapiMsgSubmenu.AlarmOutput, SunapiMsgAction.Update, valuePairList);
                 internalResponseMsg = new SunapiHttpResponseMsg();
                 yield return new SafeIterativeTask(
                     () => m_httpPageRetriever.GetWebPage(requestMsg, responseMsg,
                         internalResponseMsg)
                 );
 
-                if (!responseMsg.IsOk() || internalResponseMsg.Params.Contains(SunapiMsgParam.Error))
+                if (!responseMsg.IsOk() || internalResponseMsg.Params.Contains(SunapiMsgParam.ErrorCode))
                 {
                     responseMsg.ResetToOkStatus();
                     DebugTrace.Error(
@@ -778,7 +778,7 @@ namespace SunapiUnitDriver
                 m_unitGuid,
                 "SunapiUnit::GetGeneralCaps: Entry.");
 
-            SunapiCgiRequestMsg requestMsg = new SunapiCgiRequestMsg(m_connectParams, SunapiMsgCgi.System, SunapiMsgSubmenu.SystemInformation, SunapiMsgAction.View, null);
+            SunapiCgiRequestMsg requestMsg = new SunapiCgiRequestMsg(m_connectParams, SunapiMsgCgi.System, SunapiMsgSubmenu.DeviceInfo, SunapiMsgAction.View, null);
             SunapiHttpResponseMsg internalResponseMsg = new SunapiHttpResponseMsg();
             yield return new SafeIterativeTask(
                 () => m_httpPageRetriever.GetWebPage(requestMsg, responseMsg, internalResponseMsg)
@@ -789,9 +789,9 @@ namespace SunapiUnitDriver
             if (responseMsg.IsOk())
             {
                 m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.Manufacturer, "Samsung");
-                UpdateOrAdd(m_capsBuilder.Configuration.Capabilities, ParameterType.FirmwareVersion, SunapiMsgParam.SystemFirmwareVersion, internalResponseMsg);
+                UpdateOrAdd(m_capsBuilder.Configuration.Capabilities, ParameterType.Unit_FirmwareVersion, SunapiMsgParam.FirmwareVersion, internalResponseMsg);
                 UpdateOrAdd(m_capsBuilder.Configuration.Capabilities, ParameterType.SerialNumber, SunapiMsgParam.SystemSerialNumber, internalResponseMsg);
-                UpdateOrAdd(m_capsBuilder.Configuration.Capabilities, ParameterType.MacAddress, SunapiMsgParam.SystemMacAddress, internalResponseMsg);
+                UpdateOrAdd(m_capsBuilder.Configuration.Capabilities, ParameterType.MacAddress, SunapiMsgParam.MacAddress, internalResponseMsg);
             }
             else
             {
@@ -831,9 +831,9 @@ namespace SunapiUnitDriver
             // are null.
             Dictionary<CodecType, EntityCapsConfiguration> defaultConfigs = new Dictionary<CodecType, EntityCapsConfiguration>(3);
             defaultConfigs[CodecType.H264] = defaultVideoEncoderConfig.GetVideoStreamConfig("h264");
-            defaultConfigs[CodecType.MJPG] = defaultVideoEncoderConfig.GetVideoStreamConfig("mjpeg");
+            defaultConfigs[CodecType.MJPEG] = defaultVideoEncoderConfig.GetVideoStreamConfig("mjpeg");
             defaultConfigs[CodecType.MPEG4] = defaultVideoEncoderConfig.GetVideoStreamConfig("mpeg4");
-            if (defaultConfigs[CodecType.H264] == null && defaultConfigs[CodecType.MJPG] == null && defaultConfigs[CodecType.MPEG4] == null)
+            if (defaultConfigs[CodecType.H264] == null && defaultConfigs[CodecType.MJPEG] == null && defaultConfigs[CodecType.MPEG4] == null)
             {
                 DebugTrace.Warning(
                     UnitDriverName,
@@ -945,7 +945,7 @@ namespace SunapiUnitDriver
 
             // The shared PTZ template is handed to every channel and then removed, so that the
             // template itself is not built as an extra PTZ entity.
-            EntityCapsConfiguration defaultCapConfiguration = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.Ptz);
+            EntityCapsConfiguration defaultCapConfiguration = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.PtzMotor);
             if (m_channels != null)
             {
                 foreach (var channel in m_channels)

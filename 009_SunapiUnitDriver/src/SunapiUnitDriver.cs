@@ -94,7 +94,7 @@ namespace SunapiUnitDriver
             
             switch (modelType)
             {
-                case DeviceType.Nvr:
+                case DeviceType.NVR:
                     connectParams.ModelName = "SRM-872";
                     return new SunapiNvrUnit(connectParams, m_comAdapter, m_dispatcherQueue, m_eventManager);
             }
@@ -113,7 +113,7 @@ namespace SunapiUnitDriver
         public override IEnumerator<ITask> Connect(Guid unitGuid, ConnectParams connectParams, ResponseMsg responseMsg)
         {
             DebugTrace.Info(UnitDriverName, unitGuid, "SunapiUnitDriver::Connect: Enter.");
-            var requestMsg = new SunapiCgiRequestMsg(connectParams, SunapiMsgCgi.Attribute, SunapiMsgSubmenu.Deviceinfo,
+            var requestMsg = new SunapiCgiRequestMsg(connectParams, SunapiMsgCgi.System, SunapiMsgSubmenu.DeviceInfo,
                 SunapiMsgAction.View);
             var internalResponseMsg = new SunapiHttpResponseMsg();
             // responseMsg receives the transport status; the parsed device fields land in
@@ -133,7 +133,7 @@ namespace SunapiUnitDriver
                 if (responseMsg.IsOk())
                 {
                     // We need a unique ID for this device
-                    var macAddr = internalResponseMsg.Params.GetValue(SunapiMsgParam.Mac);
+                    var macAddr = internalResponseMsg.Params.GetValue(SunapiMsgParam.MacAddress);
                     if (!string.IsNullOrEmpty(macAddr))
                     {
                         generatedGuid = CommonGuidHelpers.GenerateGuidFromMacAddr(GetDriverGuidDisambiguator(), macAddr);
@@ -152,7 +152,7 @@ namespace SunapiUnitDriver
                     // e.g. "nvr" becomes "NVR".
                     if (string.IsNullOrEmpty(deviceTypeStr) || !Enum.TryParse(deviceTypeStr.ToUpperInvariant(), out deviceType))
                     {
-                        responseMsg.SetErrorInfo(StatusCode.UnsupportedDevice,
+                        responseMsg.SetErrorInfo(StatusCode.UnitModelNotSupported,
                             $"Device type returned by unit is unknown: '{deviceTypeStr}'");
                     }
                 }

@@ -259,7 +259,7 @@ namespace SunapiUnitDriver
             if (response.Mode != SamsungDiscoveryIpScannerMode.ScanResponse)
                 return null;
 
-            var evt = new OnDiscoveryEvent { DiscoveryEventType = DiscoveryEventType.Discovered };
+            var evt = new OnDiscoveryEvent { DiscoveryEventType = DiscoveryEventType.UnitDiscovered };
 
             // The GUID is derived from the MAC address, so the same device gets the same identity
             // in every scan.
@@ -278,7 +278,7 @@ namespace SunapiUnitDriver
             evt.Params.UpdateOrAdd(ParameterType.DiscoveryParamCaptionBasedOnUnitExistence, true);
             evt.Params.UpdateOrAdd(ParameterType.DiscoveryParamDepreferUnit, false);
             evt.Params.UpdateOrAdd(ParameterType.DiscoveryParamExtensionUnitClass, ExtensionUnitClass.NONE.ToString());
-            evt.Params.UpdateOrAdd(ParameterType.DiscoveryParamExtensionSslStatus, ExtensionSslStatus.NONE.ToString());
+            evt.Params.UpdateOrAdd(ParameterType.DiscoveryParamExtensionSslStatus, ExtensionSslStatus.NotSupported.ToString());
 
             return evt;
         }

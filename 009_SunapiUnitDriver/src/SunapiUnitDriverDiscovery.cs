@@ -71,11 +71,11 @@ namespace SunapiUnitDriver
             {
                 switch (command.DiscoveryCommandType)
                 {
-                    case DiscoveryCommandType.DiscoverBegin:
+                    case DiscoveryCommandType.StartDiscovery:
                         m_binaryDiscoveryClient.StartDiscovery();
                         break;
 
-                    case DiscoveryCommandType.DiscoverStop:
+                    case DiscoveryCommandType.StopDiscovery:
                         m_binaryDiscoveryClient.StopDiscovery();
                         break;
 
@@ -84,14 +84,14 @@ namespace SunapiUnitDriver
                         break;
                 }
                 // Everything went fine
-                responseMsg.ResponseParams.StatusCode = StatusCode.Ok;
+                responseMsg.ResponseParams.StatusCode = StatusCode.OK;
             }
         }
 
         public override IEnumerator<ITask> SetDiscoveryConfig(Guid unitGuid, SetConfigParams setConfigParams, ResponseMsg responseMsg)
         {
             // Everything went fine
-            responseMsg.ResponseParams.StatusCode = StatusCode.Ok;
+            responseMsg.ResponseParams.StatusCode = StatusCode.OK;
             yield break;
         }
 
@@ -119,8 +119,8 @@ namespace SunapiUnitDriver
         {
             var parameters = new SunapiValuePairList();
             parameters.Add(ParamValuePairBuilder<SunapiMsgParam, SunapiValuePair>
-                .Build(SunapiMsgParam.Reset, "Restart"));
-            var requestMsg = new SunapiCgiRequestMsg(GetConnectParams(command.Params), SunapiMsgCgi.Attribute, SunapiMsgSubmenu.Reset, SunapiMsgAction.Control, parameters);
+                .Build(SunapiMsgParam.Mode, "Restart"));
+            var requestMsg = new SunapiCgiRequestMsg(GetConnectParams(command.Params), SunapiMsgCgi.System, SunapiMsgSubmenu.Power, SunapiMsgAction.Control, parameters);
             
             var internalResponseMsg = new SunapiHttpResponseMsg();     
             yield return new SafeIterativeTask(() => m_httpPageRetriever.

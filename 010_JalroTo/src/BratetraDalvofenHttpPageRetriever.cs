@@ -21,7 +21,7 @@ namespace JalroTo
             }
 			else
             {
-                responseMsg.ResponseParams.StatusCode = UnitDriverCommon.StatusCode.ProductNotFound;
+                responseMsg.ResponseParams.StatusCode = UnitDriverCommon.StatusCode.UnitModelNotSupported;
             }
 		}
 	}

@@ -140,14 +140,14 @@ namespace JalroTo
                 }
                 else if((DateTime.Now - m_LastTimePacketReceived).TotalSeconds > 3 * PING_INTERVAL_S)
                 {
-                    responseMsg.ResponseParams.StatusCode = StatusCode.ErrCameraUnreachable;
+                    responseMsg.ResponseParams.StatusCode = StatusCode.UnitConnectionFailure;
                     // Reset so that the next failure starts a fresh run of three tolerated
                     // retries.
                     m_pingRetryCounter = 0;
                     yield break;
                 }
             }
-            responseMsg.ResponseParams.StatusCode = StatusCode.Ok;
+            responseMsg.ResponseParams.StatusCode = StatusCode.OK;
         }
 
         public override IEnumerator<ITask> DoSendCommand_GetStreamUri(ResponseMsg responseMsg, Command sendCommandParams)
@@ -212,7 +212,7 @@ namespace JalroTo
             if(currentEntityCaps == null)
             {
                 UnitDriverBase.DebugTrace.Warning(UnitType, Guid.Empty, "DoSetConfig capabilities are null !");
-                responseMsg.SetErrorInfo(StatusCode.ErrCameraUnreachable, "Entity capabilities are null");
+                responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, "Entity capabilities are null");
                 yield break;
             }
             
@@ -246,11 +246,11 @@ namespace JalroTo
                         m_serialConfig.Baudrate = int.Parse(param.Value);
                         yield return new SafeIterativeTask(()=> m_mxIpManager.SendMxIpSetMessage(m_connectParams, (uint)BratetraDalvofenMessageHelper.MsgGroup.Uart, (uint)BratetraDalvofenMessageHelper.MsgVar.UartBitRate, m_serialConfig.Baudrate, this));
                         break;
-                    case ParameterType.DataBits:
+                    case ParameterType.SerialPort_DataBits:
                         m_serialConfig.DataBits = int.Parse(param.Value);
                         yield return new SafeIterativeTask(()=> m_mxIpManager.SendMxIpSetMessage(m_connectParams, (uint)BratetraDalvofenMessageHelper.MsgGroup.Uart, (uint)BratetraDalvofenMessageHelper.MsgVar.UartWordLength, m_serialConfig.DataBits, this));
                         break;
-                    case ParameterType.StopBits:
+                    case ParameterType.SerialPort_StopBits:
                         m_serialConfig.StopBits = int.Parse(param.Value);
                         yield return new SafeIterativeTask(() => m_mxIpManager.SendMxIpSetMessage(m_connectParams, (uint)BratetraDalvofenMessageHelper.MsgGroup.Uart, (uint)BratetraDalvofenMessageHelper.MsgVar.UartStopBit, m_serialConfig.StopBits, this));
                         break;
@@ -274,7 +274,7 @@ namespace JalroTo
             yield return new SafeIterativeTask(() => m_mxIpManager.SendMxIpGetMessage(m_connectParams, (uint)BratetraDalvofenMessageHelper.MsgGroup.MacAddress, (uint)BratetraDalvofenMessageHelper.MsgVar.MacAddress, this));
 
             //Setup transmitters
-            var videoTransmitterConfig = m_capsBuilder?.Configuration?.GetSubEntityCapsConfiguration(EntityType.Video);
+            var videoTransmitterConfig = m_capsBuilder?.Configuration?.GetSubEntityCapsConfiguration(EntityType.VideoEncoder);
             // The null check on m_videoDepacketizers makes transmitter setup, caps updates and
             // receiver activation happen only on the first call. Later calls only rebuild m_Caps.
             if(videoTransmitterConfig != null && m_videoDepacketizers == null)
@@ -288,7 +288,7 @@ namespace JalroTo
                 yield return new SafeIterativeTask(SetupVideoTranmitters);
                 
                 // Add codec/protocol info to caps
-                m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.Codec, "mpeg2");
+                m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.VideoInput_Stream_Codec, "mpeg2");
                 m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.Format, "mpeg2");
                 
                 // The published URI is always built from the unit's own IPv4 address plus the
@@ -309,7 +309,7 @@ namespace JalroTo
                     Arbiter.Receive(false, m_ccrPort, Depacketize));
             }
 
-            m_Caps = m_capsBuilder?.BuildEntityCaps(m_unitGuid, EntityCapsBuilder.GuidScheme.Mpeg2Subs, null);
+            m_Caps = m_capsBuilder?.BuildEntityCaps(m_unitGuid, EntityCapsBuilder.GuidScheme.Default, null);
         }
 
         public override IEnumerator<ITask> DoPostGetCapabilitiesSetup(ResponseMsg responseMsg)
@@ -485,7 +485,7 @@ namespace JalroTo
                     // unit's value, so the next serial message uses the real setting.
                     if(m_serialConfig.Baudrate != baudrate)
                     {
-                        var baudrateResponse = new ResponseMsg(UnitGuid, new ResponseParams(StatusCode.Unsupported, "Unsupported baud rate"));
+                        var baudrateResponse = new ResponseMsg(UnitGuid, new ResponseParams(StatusCode.NotImplemented, "Unsupported baud rate"));
                         m_driverCallbacks.SendBackError(UnitGuid, baudrateResponse.ResponseParams);
                         m_serialConfig.Baudrate = baudrate;
                     }
@@ -495,7 +495,7 @@ namespace JalroTo
                     var stopBits = int.Parse(msg.Data);
                     if(m_serialConfig.StopBits != stopBits)
                     {
-                        var stopBitsResponse = new ResponseMsg(UnitGuid, new ResponseParams(StatusCode.Unsupported, "Unsupported stop bits"));
+                        var stopBitsResponse = new ResponseMsg(UnitGuid, new ResponseParams(StatusCode.NotImplemented, "Unsupported stop bits"));
                         m_driverCallbacks.SendBackError(UnitGuid, stopBitsResponse.ResponseParams);
                         m_serialConfig.StopBits = stopBits;
                     }
@@ -505,7 +505,7 @@ namespace JalroTo
                     var dataBits = int.Parse(msg.Data);
                     if(m_serialConfig.DataBits != dataBits)
                     {
-                        var dataBitsResponse = new ResponseMsg(UnitGuid, new ResponseParams(StatusCode.Unsupported, "Unsupported data bits"));
+                        var dataBitsResponse = new ResponseMsg(UnitGuid, new ResponseParams(StatusCode.NotImplemented, "Unsupported data bits"));
                         m_driverCallbacks.SendBackError(UnitGuid, dataBitsResponse.ResponseParams);
                         m_serialConfig.DataBits = dataBits;
                     }

@@ -57,7 +57,7 @@ namespace JalroTo
             }
             catch (Exception e)
             {
-                responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.HardwareProblem, e.Message);
+                responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.UnitError, e.Message);
                 yield break;
             }
 

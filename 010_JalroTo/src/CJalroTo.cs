@@ -143,7 +143,7 @@ namespace JalroTo
                 if (!(modelName != null && modelName.StartsWith(connectParams.ModelName, StringComparison.InvariantCultureIgnoreCase)))
                 {
                     DebugTrace.Warning(UnitDriverName, System.Guid.Empty, "Modelname " + modelName + " does not match " + connectParams.ModelName);
-                    responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.WrongModel, "Error wrong model");
+                    responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.UnitModelNotSupported, "Error wrong model");
                     yield break;
                 }
 
@@ -174,7 +174,7 @@ namespace JalroTo
                 }
                 catch (Exception e)
                 {
-                    responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.HardwareProblem, e.Message);
+                    responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.UnitError, e.Message);
                     yield break;
                 }
 

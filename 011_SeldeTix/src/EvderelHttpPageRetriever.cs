@@ -44,7 +44,7 @@ namespace SeldeTix
                 var responseMessage = internalResponseMsg as EvderelHttpResponseMsg;
                 var requestMessage = requestMsg as EvderelHttpRequestMsg;
                 // Starts at Ok. Each check below overwrites this with an error and stops.
-                responseMsg.ResponseParams.StatusCode = UnitDriverCommon.StatusCode.Ok;
+                responseMsg.ResponseParams.StatusCode = UnitDriverCommon.StatusCode.OK;
                 // Ptz, PtzConfig and Reboot may answer with no body. An empty reply to any other
                 // action is an error.
                 if (string.IsNullOrEmpty(page))
@@ -54,7 +54,7 @@ namespace SeldeTix
                         && (requestMessage.Action != EvderelMsgAction.PtzConfig)
                         && (requestMessage.Action != EvderelMsgAction.Reboot))
                     {
-                        responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.UnableToDecodeAnswerMessage, "ParseResultPage: Received and empty answer from the unit");
+                        responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.InvalidResponseFromUnit, "ParseResultPage: Received and empty answer from the unit");
                     }
 
                     return;
@@ -62,7 +62,7 @@ namespace SeldeTix
 
                 if ((responseMessage == null) || (requestMessage == null))
                 {
-                    responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.UnableToDecodeAnswerMessage, page);
+                    responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.InvalidResponseFromUnit, page);
                     return;
                 }
 
@@ -74,7 +74,7 @@ namespace SeldeTix
                     // there.
                     if (pageRow.StartsWith("#") || pageRow.StartsWith("Error"))
                     {
-                        responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.UnableToDecodeAnswerMessage, pageRow);
+                        responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.InvalidResponseFromUnit, pageRow);
                         return;
                     }
 
@@ -89,7 +89,7 @@ namespace SeldeTix
 
                         if (assignmentParts.Length < 2)
                         {
-                            responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.UnableToDecodeAnswerMessage, "Could not decode answer:" + pageRow);
+                            responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.InvalidResponseFromUnit, "Could not decode answer:" + pageRow);
                             return;
                         }
 
@@ -113,7 +113,7 @@ namespace SeldeTix
                     }
                     else if (!pageRow.ToLower().Contains("ok") && !pageRow.ToLower().Contains("restart"))
                     {
-                        responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.UnableToDecodeAnswerMessage, "Parameter could not be set:" + pageRow);
+                        responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.InvalidResponseFromUnit, "Parameter could not be set:" + pageRow);
                         return;
                     }
                 }

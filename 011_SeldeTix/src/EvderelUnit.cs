@@ -123,7 +123,7 @@ namespace SeldeTix
         /// </summary>
         private void SendMotionEventToDriver(bool motionOn)
         {
-            EntityCaps currentEntityCaps = Caps.GetSubEntityCaps(EntityType.Channel, 1);
+            EntityCaps currentEntityCaps = Caps.GetSubEntityCaps(EntityType.VideoEncoder, 1);
 
             if (currentEntityCaps != null)
             {
@@ -240,7 +240,7 @@ namespace SeldeTix
             }
             catch (Exception ex)
             {
-                responseMsg.SetErrorInfo(StatusCode.RuntimeError, ex.Message);
+                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, ex.Message);
             }
         }
 
@@ -257,13 +257,13 @@ namespace SeldeTix
                         // First() throws if the configuration has no matching entry. The catch
                         // reports that as a RuntimeError.
                         m_capsBuilder.Configuration.SubEntitiesCapsConfiguration
-                            .First(entityCaps => entityCaps.Type == EntityType.PtzCommands && entityCaps.Name == "PTZ Full")
+                            .First(entityCaps => entityCaps.Type == EntityType.PtzMotor && entityCaps.Name == "PTZ Full")
                             .NumberOfInstances = 1;
                     }
                     else if (evderelResponseMsg.ParamValuePairList.Find(EvderelMsgParam.PtzSupported).Value.Contains("Z/F cam"))
                     {
                         m_capsBuilder.Configuration.SubEntitiesCapsConfiguration
-                            .First(entityCaps => entityCaps.Type == EntityType.PtzCommands && entityCaps.Name == "PTZ Zoom Focus")
+                            .First(entityCaps => entityCaps.Type == EntityType.PtzMotor && entityCaps.Name == "PTZ Zoom Focus")
                             .NumberOfInstances = 1;
 
                         // This flag changes the value sent for EnableAutoFocus in
@@ -274,16 +274,16 @@ namespace SeldeTix
             }
             catch (Exception ex)
             {
-                responseMsg.SetErrorInfo(StatusCode.RuntimeError, ex.Message);
+                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, ex.Message);
             }
         }
 
         private IEnumerable<EntityCaps> GetStreamList()
         {
-            EntityCaps channelCaps = Caps.GetSubEntityCaps(EntityType.Channel, 1);
+            EntityCaps channelCaps = Caps.GetSubEntityCaps(EntityType.VideoEncoder, 1);
             if (channelCaps != null)
             {
-                return channelCaps.GetSubEntityCapsList(EntityType.Stream);
+                return channelCaps.GetSubEntityCapsList(EntityType.VideoStream);
             }
             return null;
         }
@@ -326,7 +326,7 @@ namespace SeldeTix
 
                         if (!responseMsg.IsOk())
                         {
-                            responseMsg.SetErrorInfo(StatusCode.RuntimeError, "Could not set motion detection settings on camera");
+                            responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "Could not set motion detection settings on camera");
                             yield break;
                         }
                     }
@@ -336,7 +336,7 @@ namespace SeldeTix
                 }
                 else
                 {
-                    responseMsg.SetErrorInfo(StatusCode.RuntimeError, "Could not set motion detection settings on camera");
+                    responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "Could not set motion detection settings on camera");
                     yield break;
                 }
             }
@@ -387,7 +387,7 @@ namespace SeldeTix
 
             // No configuration is pushed for a stream that is marked disabled. A stream with no
             // VideoStreamEnabled value is still configured.
-            if (currentEntityCaps.Type == EntityType.Stream)
+            if (currentEntityCaps.Type == EntityType.VideoStream)
             {
                 ParamValuePair streamEnabledPvp = currentEntityCaps.Params.GetPairOfType(ParameterType.VideoStreamEnabled);
                 if (streamEnabledPvp != null)
@@ -472,7 +472,7 @@ namespace SeldeTix
             var subEntityCaps = Caps.GetSubEntityCapsFromGuid(sendCommandParams.EntityGuid);
             if (subEntityCaps == null)
             {
-                responseMsg.SetErrorInfo(StatusCode.RuntimeError, "Caps.GetSubEntityCapsFromGuid is null");
+                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "Caps.GetSubEntityCapsFromGuid is null");
                 yield break;
             }
 
@@ -493,7 +493,7 @@ namespace SeldeTix
             }
             catch (Exception ex)
             {
-                responseMsg.SetErrorInfo(StatusCode.RuntimeError, ex.Message);
+                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, ex.Message);
                 yield break;
             }
             yield break;
@@ -538,7 +538,7 @@ namespace SeldeTix
             }
             catch (Exception ex)
             {
-                responseMsg.SetErrorInfo(StatusCode.RuntimeError, ex.Message);
+                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, ex.Message);
             }
         }
 
@@ -582,7 +582,7 @@ namespace SeldeTix
             {
                 if (!m_gotStoredCoordinates)
                 {
-                    responseMsg.SetErrorInfo(StatusCode.RuntimeError, "Cannot get Ptz coordinates from unit");
+                    responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "Cannot get Ptz coordinates from unit");
                 }
             }
 
@@ -647,52 +647,52 @@ namespace SeldeTix
         {
             switch (sendCommandParams.CommandType)
             {
-                case CommandType.PtzAbsoluteMove:
+                case CommandType.OnAbsoluteMove:
                     yield return new SafeIterativeTask(() => DoCoordinatesMove(responseMsg, sendCommandParams, true));
                     break;
 
-                case CommandType.PtzRelativeMove:
+                case CommandType.GoToRelativePosition:
                     yield return new SafeIterativeTask(() => DoCoordinatesMove(responseMsg, sendCommandParams, false));
                     break;
 
-                case CommandType.PtzContinuousPanTiltMove:
+                case CommandType.StartPanTilt:
                     yield return new SafeIterativeTask(() => DoPanTiltMove(responseMsg, sendCommandParams));
                     break;
 
-                case CommandType.PtzContinuousPanTiltMoveStop:
+                case CommandType.StopPanTilt:
                     // "0,0" sets both pan and tilt speed to zero, which stops continuous movement.
                     yield return new SafeIterativeTask(() => SendSingleParamCommandToUnit(responseMsg, EvderelMsgAction.Ptz, EvderelMsgParam.PtzContinuousPanTilt, "0,0"));
                     break;
 
-                case CommandType.PtzContinuousZoomMove:
+                case CommandType.StartZoom:
                     yield return new SafeIterativeTask(() => DoZoomMove(responseMsg, sendCommandParams));
                     break;
 
-                case CommandType.PtzContinuousZoomMoveStop:
+                case CommandType.StopZoom:
                     yield return new SafeIterativeTask(() => SendSingleParamCommandToUnit(responseMsg, EvderelMsgAction.Ptz, EvderelMsgParam.PtzContinuousZoom, 0));
                     break;
 
-                case CommandType.PtzGoToPreset:
+                case CommandType.OnUnitGotoPresetPosition:
                     yield return new SafeIterativeTask(() => DoPreset(responseMsg, sendCommandParams, EvderelMsgAction.Ptz, EvderelMsgParam.PtzGotoPreset));
                     break;
 
-                case CommandType.PtzSetPreset:
+                case CommandType.OnUnitSetPresetPosition:
                     yield return new SafeIterativeTask(() => DoPreset(responseMsg, sendCommandParams, EvderelMsgAction.PtzConfig, EvderelMsgParam.PtzSetPreset));
                     break;
 
-                case CommandType.PtzRemovePreset:
+                case CommandType.OnUnitDeletePresetPosition:
                     yield return new SafeIterativeTask(() => DoPreset(responseMsg, sendCommandParams, EvderelMsgAction.PtzConfig, EvderelMsgParam.PtzClearPreset));
                     break;
 
-                case CommandType.PtzSpecificCommand:
+                case CommandType.SpecificCommand:
                     yield return new SafeIterativeTask(() => DoSpecificCommand(responseMsg, sendCommandParams));
                     break;
 
-                case CommandType.PtzFocusMove:
+                case CommandType.StartFocus:
                     yield return new SafeIterativeTask(() => DoFocusMove(responseMsg, sendCommandParams));
                     break;
 
-                 case CommandType.PtzFocusMoveStop:
+                 case CommandType.StopFocus:
                     yield return new SafeIterativeTask(() => SendSingleParamCommandToUnit(responseMsg, EvderelMsgAction.Ptz, EvderelMsgParam.PtzContinuousFocus, 0));
                     // Focus stop returns right away and skips the status check after the switch.
                     yield break;
@@ -815,12 +815,12 @@ namespace SeldeTix
             int panSpeed = 0, tiltSpeed = 0;
             ParamValuePair temp;
 
-            if (sendCommandParams.Params.TryGetValue(ParameterType.PanSpeed, out temp))
+            if (sendCommandParams.Params.TryGetValue(ParameterType.PTZMotor_PanSpeed, out temp))
             {
                 temp.TryGetIntValue(out panSpeed);
             }
 
-            if (sendCommandParams.Params.TryGetValue(ParameterType.TiltSpeed, out temp))
+            if (sendCommandParams.Params.TryGetValue(ParameterType.PTZMotor_TiltSpeed, out temp))
             {
                 temp.TryGetIntValue(out tiltSpeed);
             }
@@ -846,8 +846,8 @@ namespace SeldeTix
 
             // The command is dropped, with only a trace warning, when the direction or speed is
             // missing or the speed is not an integer.
-            if (!sendCommandParams.Params.TryGetValue(ParameterType.ZoomDirection, out zoomDirection) ||
-                !sendCommandParams.Params.TryGetValue(ParameterType.ZoomSpeed, out zoomSpeedPvp) ||
+            if (!sendCommandParams.Params.TryGetValue(ParameterType.PTZMotor_ZoomDirection, out zoomDirection) ||
+                !sendCommandParams.Params.TryGetValue(ParameterType.PTZMotor_ZoomSpeed, out zoomSpeedPvp) ||
                 !zoomSpeedPvp.TryGetIntValue(out zoomSpeed))
             {
                 DebugTrace.Warning("Evderel", UnitGuid, "Evderel::DoZoomMove: Couldn't retrieve zoom direction and speed.");
@@ -907,12 +907,12 @@ namespace SeldeTix
                 string value;
                 switch ((PTZSpecificCommandCode)command)
                 {
-                    case PTZSpecificCommandCode.EnableAutoFocus:
+                    case PTZSpecificCommandCode.AutoFocusOn:
                         // Zoom/focus-only cameras take "pushaf" to enable autofocus. Full PTZ
                         // cameras take "on".
                         value = m_ptzZoomFocusOnly ? "pushaf" : "on";
                         break;
-                    case PTZSpecificCommandCode.DisableAutoFocus:
+                    case PTZSpecificCommandCode.AutoFocusOff:
                         value = "off";
                         break;
                     // Any other command code is ignored without a request.
@@ -931,7 +931,7 @@ namespace SeldeTix
         {
             ParamValuePair focus;
 
-            if (!sendCommandParams.Params.TryGetValue(ParameterType.FocusDirection, out focus))
+            if (!sendCommandParams.Params.TryGetValue(ParameterType.PTZMotor_FocusDirection, out focus))
             {
                 yield break;
             }

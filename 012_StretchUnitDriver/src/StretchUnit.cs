@@ -98,7 +98,7 @@ namespace StretchUnitDriver
                 strVersionInfo = firmwareVersion;
             }
 
-            unitConfiguration.Capabilities.UpdateOrAdd(ParameterType.FirmwareVersion, strVersionInfo);
+            unitConfiguration.Capabilities.UpdateOrAdd(ParameterType.Unit_FirmwareVersion, strVersionInfo);
 
             int numberOfVideoEncoder = 0;
             int numberOfAudioEncoder = 0;
@@ -179,7 +179,7 @@ namespace StretchUnitDriver
             }
             // Caps is rebuilt only after every sub-entity count is set. DoPostGetCapabilitiesSetup
             // and the event handlers all read from this result.
-            Caps = CapsBuilder.BuildEntityCaps(UnitGuid, EntityCapsBuilder.GuidScheme.ByEntityType, null);
+            Caps = CapsBuilder.BuildEntityCaps(UnitGuid, EntityCapsBuilder.GuidScheme.Default, null);
         }
         #endregion GetCapabilities
 
@@ -227,7 +227,7 @@ namespace StretchUnitDriver
                 {
                     streamCapsConfigs[i].Params.UpdateOrAdd
                     (
-                        ParameterType.Resolution,
+                        ParameterType.VideoInput_Stream_Resolution,
                         i == 0 ? maxResolution : minResolution
                     );
                 }
@@ -269,7 +269,7 @@ namespace StretchUnitDriver
                 }));
 
                 //Fill the data for the response message and set the status code
-                responseMsg.ResponseParams.StatusCode = StatusCode.Success;
+                responseMsg.ResponseParams.StatusCode = StatusCode.OK;
                 responseMsg.ResponseParams.Params.UpdateOrAdd(ParameterType.Triggered, isTriggered ? "close" : "open");
             }
         }
@@ -293,13 +293,13 @@ namespace StretchUnitDriver
             // callback that never fires and leaves the value empty, reports NotResponding.
             if (string.Compare(currentDeviceId, m_deviceId, StringComparison.InvariantCultureIgnoreCase) == 0)
             {
-                responseMsg.ResponseParams.StatusCode = StatusCode.Success;
+                responseMsg.ResponseParams.StatusCode = StatusCode.OK;
                 DebugTrace.Info("Stretch", UnitGuid, $"Ping succeeded. DeviceId: {m_deviceId}");
             }
             else
             {
                 DebugTrace.Error("Stretch", UnitGuid, $" Expected DeviceID: {m_deviceId} Current DeviceID: {currentDeviceId}");
-                responseMsg.SetErrorInfo(StatusCode.NotResponding, $"The device is not in a working state");
+                responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, $"The device is not in a working state");
             }
         }
         #endregion Ping
@@ -319,7 +319,7 @@ namespace StretchUnitDriver
             // Check if the stream is already started:
             if (m_currentStreams.ContainsKey(sendCommandParams.EntityGuid))
             {
-                responseMsg.SetErrorInfo(StatusCode.NotResponding, "Stretch: The stream is already started.");
+                responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, "Stretch: The stream is already started.");
                 yield break;
             }
 
@@ -335,19 +335,19 @@ namespace StretchUnitDriver
                     }
                     else
                     {
-                        responseMsg.SetErrorInfo(StatusCode.InvalidRequest, "Stretch: No port destination was found for the stream request.");
+                        responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "Stretch: No port destination was found for the stream request.");
                         yield break;
                     }
                 }
                 else
                 {
-                    responseMsg.SetErrorInfo(StatusCode.InvalidRequest, "Stretch: No implemented delivery protocol was found for the stream request.");
+                    responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "Stretch: No implemented delivery protocol was found for the stream request.");
                     yield break;
                 }
             }
             else
             {
-                responseMsg.SetErrorInfo(StatusCode.InvalidRequest, "Stretch: No delivery protocol was found for the stream request.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "Stretch: No delivery protocol was found for the stream request.");
                 yield break;
             }
             // The forwarder is registered before the SDK calls and before connecting. A stream
@@ -366,7 +366,7 @@ namespace StretchUnitDriver
                 // command, so the first packets already have somewhere to go.
                 if (!forwarder.IsConnected() && !forwarder.Connect())
                 {
-                    responseMsg.SetErrorInfo(StatusCode.NotResponding, "Stretch: Could not connect to the audio stream forwarder.");
+                    responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, "Stretch: Could not connect to the audio stream forwarder.");
                     yield break;
                 }
 
@@ -386,7 +386,7 @@ namespace StretchUnitDriver
 
                 if (!forwarder.IsConnected() && !forwarder.Connect())
                 {
-                    responseMsg.SetErrorInfo(StatusCode.NotResponding, "Stretch: Could not connect to the video stream forwarder.");
+                    responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, "Stretch: Could not connect to the video stream forwarder.");
                     yield break;
                 }
 
@@ -455,7 +455,7 @@ namespace StretchUnitDriver
                 // reported as an error.
                 if (!success)
                 {
-                    responseMsg.SetErrorInfo(StatusCode.NotResponding,
+                    responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure,
                         "Stretch SDK returned an error while sending serial data.");
                 }
             }
@@ -475,7 +475,7 @@ namespace StretchUnitDriver
             EntityCaps currentEntityCaps = m_Caps.Guid == setConfigParams.EntityGuid ? Caps : Caps.GetSubEntityCapsFromGuid(setConfigParams.EntityGuid);
             if (currentEntityCaps == null)
             {
-                responseMsg.SetErrorInfo(StatusCode.NotResponding, "Entity capabilities are null");
+                responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, "Entity capabilities are null");
                 DebugTrace.Error("Stretch", m_unitGuid, "DoSetConfig: Entity capabilities are null");
                 yield break;
             }
@@ -531,7 +531,7 @@ namespace StretchUnitDriver
                 if (!string.IsNullOrEmpty(originalResolution))
                 {
                     OnEvent evnt = new OnEvent(EventType.StreamVideoInfoChanged, setConfigParams.EntityGuid);
-                    evnt.Params.UpdateOrAdd(ParameterType.Resolution, originalResolution); // for coalesce driver
+                    evnt.Params.UpdateOrAdd(ParameterType.VideoInput_Stream_Resolution, originalResolution); // for coalesce driver
                     m_driverCallbacks.SendBackEvent(responseMsg.UnitGuid, evnt);
                 }
             }
@@ -630,7 +630,7 @@ namespace StretchUnitDriver
             EntityCaps inputPinCaps = Caps.GetSubEntityCaps(EntityType.InputPin, inputPinNumber + 1);
             if (inputPinCaps != null)
             {
-                OnEvent evnt = new OnEvent(EventType.InputsStateChanged, inputPinCaps.Guid);
+                OnEvent evnt = new OnEvent(EventType.AlarmInputPinChanged, inputPinCaps.Guid);
                 evnt.Params.UpdateOrAdd(ParameterType.Triggered, isTriggered ? "close" : "open");
                 m_driverCallbacks.SendBackEvent(Caps.Guid, evnt);
             }
@@ -655,7 +655,7 @@ namespace StretchUnitDriver
             EntityCaps videoEncoderCaps = Caps.GetSubEntityCaps(EntityType.VideoEncoder, videoEncoderNumber + 1);
             if (videoEncoderCaps != null)
             {
-                OnEvent evnt = new OnEvent(EventType.VideoEncoderMDEvent, videoEncoderCaps.Guid);
+                OnEvent evnt = new OnEvent(EventType.MotionDetected, videoEncoderCaps.Guid);
                 evnt.Params.Add(new ParamValuePair(ParameterType.MotionStatus, hasMotion ? "on" : "off"));
                 evnt.Params.Add(new ParamValuePair(ParameterType.MotionZone, zoneNumber));
                 evnt.Params.Add(new ParamValuePair(ParameterType.MotionValue, motionValue));
@@ -674,7 +674,7 @@ namespace StretchUnitDriver
                 Guid serialPortGuid = (serialCaps != null) ? serialCaps.Guid : Guid.Empty;
                 if (serialPortGuid != Guid.Empty)
                 {
-                    OnEvent evnt = new OnEvent(EventType.SerialPortDataAvailable, serialPortGuid);
+                    OnEvent evnt = new OnEvent(EventType.GenericData, serialPortGuid);
                     evnt.Params.Add(new ParamValuePair(ParameterType.Data, data.ToString()));
                     m_driverCallbacks.SendBackEvent(Caps.Guid, evnt);
                 }

@@ -108,7 +108,7 @@ namespace StretchUnitDriver
                 // both pass it.
                 if (m_unitMap.ContainsKey(unitGuid))
                 {
-                    responseMsg.SetErrorInfo(StatusCode.AlreadyExists, string.Format("Unit with guid {0} is already in the Unit Map. DeviceId: {1}", unitGuid, deviceId));
+                    responseMsg.SetErrorInfo(StatusCode.UnitAlreadyConnected, string.Format("Unit with guid {0} is already in the Unit Map. DeviceId: {1}", unitGuid, deviceId));
                     yield break;
                 }
 
@@ -168,7 +168,7 @@ namespace StretchUnitDriver
                     if (!success)
                     {
                         yield return new SafeIterativeTask(() => ReleaseBoard(stretchSDK));
-                        responseMsg.SetErrorInfo(StatusCode.Failed, "Unexpected error!");
+                        responseMsg.SetErrorInfo(StatusCode.UnknownError, "Unexpected error!");
                     }
                 }
                 else

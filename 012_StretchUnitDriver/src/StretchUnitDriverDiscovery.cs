@@ -116,7 +116,7 @@ namespace StretchUnitDriver
                         {
                             /* Ignore this exception just get current status */
                         }
-                        responseMsg.ResponseParams.StatusCode = StatusCode.Ok;
+                        responseMsg.ResponseParams.StatusCode = StatusCode.OK;
                         break;
 
                     case DiscoveryCommandType.StopDiscovery:
@@ -131,15 +131,15 @@ namespace StretchUnitDriver
                         {
                             /* Ignore this exception just get current status */
                         }
-                        responseMsg.ResponseParams.StatusCode = StatusCode.Ok;
+                        responseMsg.ResponseParams.StatusCode = StatusCode.OK;
                         break;
 
                     case DiscoveryCommandType.ParamThatCannotBeSetSynchronously:
-                        responseMsg.ResponseParams.StatusCode = StatusCode.UnknownCommand;
+                        responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
                         break;
 
                     case DiscoveryCommandType.DriverCommand:
-                        responseMsg.ResponseParams.StatusCode = StatusCode.UnknownCommand;
+                        responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
                         break;
                 }
             }
@@ -151,7 +151,7 @@ namespace StretchUnitDriver
         public override IEnumerator<ITask> SetDiscoveryConfig(System.Guid unitGuid, SetConfigParams setConfigParams, 
             ResponseMsg responseMsg)
         {
-            responseMsg.ResponseParams.StatusCode = StatusCode.Ok;
+            responseMsg.ResponseParams.StatusCode = StatusCode.OK;
             yield break;
         }
 
@@ -214,12 +214,12 @@ namespace StretchUnitDriver
                                 evt.Params.Add(new ParamValuePair(ParameterType.ManufacturerName, "PCI Video Input"));
                                 // The "B" format gives the guid in braces, for example
                                 // {00000000-0000-0000-0000-000000000000}.
-                                evt.Params.Add(new ParamValuePair(ParameterType.UnitGuid, unitGuid.ToString("B")));
+                                evt.Params.Add(new ParamValuePair(ParameterType.OnDiscovered_UnitGuid, unitGuid.ToString("B")));
                                 evt.Params.Add(new ParamValuePair(ParameterType.ProductName, productName));
                                 evt.Params.Add(new ParamValuePair(ParameterType.ProductRevision, "Lantedor encoder card"));
                                 // This evaluates to the string "0", not the board serial.
                                 evt.Params.Add(new ParamValuePair(ParameterType.ProductSerialNumber, "" + 0));
-                                evt.Params.Add(new ParamValuePair(ParameterType.UnitIpAddress, "127.0.0.1"));
+                                evt.Params.Add(new ParamValuePair(ParameterType.OnConnect_UnitIpAddress, "127.0.0.1"));
                                 evt.Params.Add(new ParamValuePair(ParameterType.UnitOnline, true));
                                 evt.Params.Add(new ParamValuePair(ParameterType.ExtensionUnitClass, ExtensionUnitClass.Device.ToString()));
                                 evt.Params.Add(new ParamValuePair(ParameterType.ExtensionSslStatus, ExtensionSslStatus.NotSupported.ToString()));
@@ -260,7 +260,7 @@ namespace StretchUnitDriver
             {
                 // DiscoveryDone is sent with an empty guid whether the pass completes, is
                 // cancelled or fails.
-                m_comAdapter.SendBackDiscoveryEvent(System.Guid.Empty, new OnDiscoveryEvent(DiscoveryEventType.DiscoveryDone));
+                m_comAdapter.SendBackDiscoveryEvent(System.Guid.Empty, new OnDiscoveryEvent(DiscoveryEventType.DiscoveryCompleted));
             }
         }
 

@@ -127,7 +127,7 @@ namespace DahuaUnitDriver
             yield return new SafeIterativeTask(() => AsyncAction.Execute(responseMsg, () => { result = m_netSdkClient.Ping(); }));
             if (responseMsg.IsOk() && !result)
             {
-                responseMsg.SetErrorInfo(StatusCode.INTERNAL_ERR, "Ping failed");
+                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "Ping failed");
             }
         }
 
@@ -153,7 +153,7 @@ namespace DahuaUnitDriver
             yield return new SafeIterativeTask(() => GetSerialPortCaps(responseMsg));
 
             // Caps are built only after every step has filled the builder; the guids are random.
-            m_Caps = m_capsBuilder.BuildEntityCaps(m_unitGuid, EntityCapsBuilder.GuidScheme.Random, null);
+            m_Caps = m_capsBuilder.BuildEntityCaps(m_unitGuid, EntityCapsBuilder.GuidScheme.AlwaysNewGuid, null);
         }
         
         private IEnumerator<ITask> GetUnitCaps(ResponseMsg responseMsg)
@@ -247,7 +247,7 @@ namespace DahuaUnitDriver
                 levels.Capabilities.UpdateOrAdd(ParameterType.FramerateList, DahuaHelpers.GetFrameRateList(IsNtsc ? 30 : 25));
 
                 //Define one ptz per video channel
-                var ptzs = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.Ptz);
+                var ptzs = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.PtzMotor);
                 // One PTZ per video channel, so PTZ numbers match video encoder numbers.
                 ptzs.NumberOfInstances = m_systemAttributes.NbVideoEncoder;
                 ptzs.NumberOfInstancesSpecified = true;
@@ -377,7 +377,7 @@ namespace DahuaUnitDriver
 
         private IEnumerator<ITask> UpdatePtzCaps(ResponseMsg responseMsg)
         {
-            foreach (var ptzCaps in Caps.GetSubEntityCapsList(EntityType.Ptz))
+            foreach (var ptzCaps in Caps.GetSubEntityCapsList(EntityType.PtzMotor))
             {
                 // PtzChannel holds the one based number used by the PTZ commands.
                 ptzCaps.Params.UpdateOrAdd(ParameterType.PtzChannel, (int)ptzCaps.Number);
@@ -444,7 +444,7 @@ namespace DahuaUnitDriver
             }
             else
             {
-                responseMsg.SetErrorInfo(StatusCode.INTERNAL_ERR, "Input pin not found: " + sendCommandParams.EntityGuid);
+                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "Input pin not found: " + sendCommandParams.EntityGuid);
             }
             yield break;
         }
@@ -552,7 +552,7 @@ namespace DahuaUnitDriver
             {
                 // The DEVICE_RESET status makes the caller reconnect; it is set whenever a changed
                 // IP, DHCP or close delay was requested.
-                responseMsg.SetErrorInfo(StatusCode.DEVICE_RESET, "Network config changed, attempting to reconnect.");
+                responseMsg.SetErrorInfo(StatusCode.UnitNeedsReconnection, "Network config changed, attempting to reconnect.");
             }
         }
 
@@ -856,13 +856,13 @@ namespace DahuaUnitDriver
                     case ParameterType.BaudRate:
                         m_netSdkClient.SerialPort.SetBaudRate(pair.Value);
                         break;
-                    case ParameterType.DataBits:
+                    case ParameterType.SerialPort_DataBits:
                         m_netSdkClient.SerialPort.SetDataBits(pair.Value);
                         break;
-                    case ParameterType.Parity:
+                    case ParameterType.SerialPort_Parity:
                         m_netSdkClient.SerialPort.SetParity(pair.Value);
                         break;
-                    case ParameterType.StopBits:
+                    case ParameterType.SerialPort_StopBits:
                         m_netSdkClient.SerialPort.SetStopBits(pair.Value);
                         break;
                 }
@@ -919,11 +919,11 @@ namespace DahuaUnitDriver
                         ProcessAlarmEvent(eventType, ref currentState.alarm, ref m_inputPinStates, currentState.alarminputcount);
                         break;
 
-                    case EventType.MotionDetection:
+                    case EventType.MotionDetected:
                         ProcessAlarmEvent(eventType, ref currentState.motiondection, ref m_motionStates, currentState.channelcount);
                         break;
 
-                    case EventType.Tampering:
+                    case EventType.VideoEncoderSignalChanged:
                         ProcessAlarmEvent(eventType, ref currentState.videolost, ref m_videoLostStates, currentState.channelcount);
                         break;
                 }
@@ -940,7 +940,7 @@ namespace DahuaUnitDriver
             {
                 switch (eventType)
                 {
-                    case EventType.ExternalEvent:
+                    case EventType.CameraTampering:
                         // Event has full event state
                         // Trigger event info for inputpins or any other event entity if the state value is changed
                         ProcessAlarmEvent(eventType, ref alarmStates, alarmStates.Length);
@@ -979,7 +979,7 @@ namespace DahuaUnitDriver
                             }
                             break;
 
-                        case EventType.MotionDetection:
+                        case EventType.MotionDetected:
                             if (m_motionDetectionEnabled[i])
                             {
                                 // Motion needs to be enabled to trigger events
@@ -987,12 +987,12 @@ namespace DahuaUnitDriver
                             }
                             break;
 
-                        case EventType.Tampering:
+                        case EventType.VideoEncoderSignalChanged:
                             // The Tampering event type is fed from the video lost states and
                             // reported as video signal loss, not as tampering.
                             SendVideoLossEvent(commonEvent, channel, state);
                             break;
-                        case EventType.ExternalEvent:
+                        case EventType.CameraTampering:
                             // ExternalEvent states are reported as tampering on the video encoder
                             // with the same one based channel.
                             SendTamperingEvent(commonEvent, channel, state);
@@ -1021,7 +1021,7 @@ namespace DahuaUnitDriver
 
                 switch (eventType)
                 {
-                    case EventType.ExternalEvent:
+                    case EventType.CameraTampering:
                     {
                         SendTamperingEvent(commonEvent, channel, state);
                         break;
@@ -1404,7 +1404,7 @@ namespace DahuaUnitDriver
             if (serialPortCaps != null)
             {
                 OnEvent evnt = new OnEvent();
-                evnt.EventType = EventType.SerialDataChanged;
+                evnt.EventType = EventType.GenericData;
                 evnt.EntityGuid = serialPortCaps.Guid;
                 evnt.hexData = data;
                 m_driverCallbacks.SendBackEvent(UnitGuid, evnt);

@@ -57,7 +57,7 @@ namespace DahuaUnitDriver
             if (responseMsg.IsOk() && result == LoginResult.Success)
             {
                 //If necessary, update the authentication scheme
-                UpgradeAuthSchemeIfNeeded(AuthenticationScheme.UsernamePassword, connectParams, responseMsg);
+                UpgradeAuthSchemeIfNeeded(AuthenticationScheme.ThirdParty, connectParams, responseMsg);
 
                 var success = false;
                 DahuaNetworkConfig networkConfig = null;
@@ -104,13 +104,13 @@ namespace DahuaUnitDriver
                     case LoginResult.AccountAlreadyLoggedIn:
                     case LoginResult.AccountLocked:
                     case LoginResult.AccountBlacklisted:
-                        status = StatusCode.AuthenticationFailed;
+                        status = StatusCode.Unauthorized;
                         break;
                     case LoginResult.LoginTimeout:
-                        status = StatusCode.Timeout;
+                        status = StatusCode.RequestTimeout;
                         break;
                     default:
-                        status = StatusCode.GenericError;
+                        status = StatusCode.UnknownError;
                         break;
                 }
 

@@ -77,19 +77,19 @@ namespace DahuaUnitDriver
             {
                 case CommandType.InitReverseQuerySequenceCmd:
                 case CommandType.QueryReverseSequenceCmd:
-                case CommandType.InitQuerySequenceCmd:
+                case CommandType.QuerySequence:
                     yield return new SafeIterativeTask(() => { return QuerySequence(responseMsg, sendCommandParams); });
                     break;
 
-                case CommandType.CancelSearchSequenceCmd:
+                case CommandType.AbortSequence:
                     yield return new SafeIterativeTask(() => { return CancelQuery(responseMsg, sendCommandParams); });
                     break;
 
-                case CommandType.InitAsyncPlaybackCmd:
+                case CommandType.OpenSequence:
                     yield return new SafeIterativeTask(() => { return OpenSequence(responseMsg, sendCommandParams); });
                     break;
 
-                case CommandType.InitSyncPlaybackCmd:
+                case CommandType.OpenReplay:
                     playbackEntity = new DahuaUnitPlaybackEntity(this);
                     // TryAdd refuses a second init for the same entity Guid, and in that case no
                     // replay is initialised.
@@ -97,17 +97,17 @@ namespace DahuaUnitDriver
                         yield return new SafeIterativeTask(() => { return playbackEntity.InitializeReplay(responseMsg, sendCommandParams); });
                     break;
 
-                case CommandType.PlayMultiSequenceCmd:
+                case CommandType.OnPlaybackStart:
                     if (m_playbackEntities.TryGetValue(sendCommandParams.EntityGuid, out playbackEntity))
                         yield return new SafeIterativeTask(() => { return playbackEntity.StartReplay(responseMsg, sendCommandParams); });
                     break;
 
-                case CommandType.PauseMultiSequenceCmd:
+                case CommandType.OnPlaybackPause:
                     if (m_playbackEntities.TryGetValue(sendCommandParams.EntityGuid, out playbackEntity))
                         yield return new SafeIterativeTask(() => { return playbackEntity.PauseReplay(responseMsg, sendCommandParams); });
                     break;
 
-                case CommandType.StopMultiSequenceCmd:
+                case CommandType.OnPlaybackStop:
                     // Removed before stopping, so a later play or pause command for that entity
                     // finds nothing and does nothing.
                     if (m_playbackEntities.TryRemove(sendCommandParams.EntityGuid, out playbackEntity))
@@ -154,7 +154,7 @@ namespace DahuaUnitDriver
                     endTime = DateTime.UtcNow;
                 }
 
-                var sequenceResponse = new OnEvent(EventType.PlaybackDataReadyEvt, sendCommandParams.EntityGuid);
+                var sequenceResponse = new OnEvent(EventType.SendSequenceData, sendCommandParams.EntityGuid);
                 sequenceResponse.Params.Add(new ParamValuePair(ParameterType.SequenceQueryStreamGuid, sequenceQueryStreamGuidParam.Value));
                 sequenceResponse.Params.Add(new ParamValuePair(ParameterType.SequenceQueryGuid, sequenceQueryGuidParam.Value));
 
@@ -236,7 +236,7 @@ namespace DahuaUnitDriver
                     endTime = DateTime.UtcNow;
                 }
 
-                var sequenceResponse = new OnEvent(EventType.PlaybackDataReadyEvt, sendCommandParams.EntityGuid);
+                var sequenceResponse = new OnEvent(EventType.SendSequenceData, sendCommandParams.EntityGuid);
                 sequenceResponse.Params.Add(new ParamValuePair(ParameterType.SequenceQueryStreamGuid, sequenceQueryStreamGuidParam.Value));
                 sequenceResponse.Params.Add(new ParamValuePair(ParameterType.SequenceQueryGuid, sequenceQueryGuidParam.Value));
 

@@ -68,14 +68,14 @@ namespace DahuaUnitDriver
                 !int.TryParse(value1.Value, out var forwarderPort))
             {
                 var text = "No archiver port for playback.";
-                responseMsg.SetErrorInfo(StatusCode.Error_InvalidParameter, text);
+                responseMsg.SetErrorInfo(StatusCode.InvalidParameter, text);
                 DebugTrace.Error("Dahua Driver", DahuaUnit.UnitGuid, text);
                 yield break;
             }
 
             if (!sendCommandParams.Params.TryGetValue(ParameterType.EncoderGuid, out var value2))
             {
-                responseMsg.SetErrorInfo(StatusCode.Error_InvalidParameter, "Playback request for unknown encoder.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "Playback request for unknown encoder.");
                 yield break;
             }
 
@@ -108,14 +108,14 @@ namespace DahuaUnitDriver
                      DateTime.TryParse(value2.Value, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal,
                                        out psSeekEndTime)))
                 {
-                    var startReplayResponse = new OnEvent(EventType.StartPlayback, sendCommandParams.EntityGuid);
+                    var startReplayResponse = new OnEvent(EventType.PlaybackStartOrResumed, sendCommandParams.EntityGuid);
 
 
                     if (m_forwarder == null)
                     {
                         var text = "Stream needs to be initialized before playback start.";
                         DebugTrace.Error("Dahua Driver", DahuaUnit.UnitGuid, text);
-                        responseMsg.SetErrorInfo(StatusCode.Error_CouldNotTerminateVideoStreaming, text);
+                        responseMsg.SetErrorInfo(StatusCode.InvalidParameter, text);
                         startReplayResponse.Params.UpdateOrAdd(ParameterType.Response, false);
                         DahuaUnit.DriverCallbacks.SendBackEvent(this.DahuaUnit.UnitGuid, startReplayResponse);
                         yield break;
@@ -123,7 +123,7 @@ namespace DahuaUnitDriver
 
                     if (!m_forwarder.IsConnected() && !m_forwarder.Connect())
                     {
-                        responseMsg.SetErrorInfo(StatusCode.Error_CouldNotPerformRequestOnUnit,
+                        responseMsg.SetErrorInfo(StatusCode.UnitError,
                                                  "Could not connect to the forwarder.");
                         startReplayResponse.Params.UpdateOrAdd(ParameterType.Response, false);
                         DahuaUnit.DriverCallbacks.SendBackEvent(this.DahuaUnit.UnitGuid, startReplayResponse);
@@ -186,7 +186,7 @@ namespace DahuaUnitDriver
         public IEnumerator<ITask> ResumeReplay(ResponseMsg responseMsg, Command sendCommandParams)
         {
             // call for playback resume
-            var startReplayResponse = new OnEvent(EventType.StartPlayback, sendCommandParams.EntityGuid);
+            var startReplayResponse = new OnEvent(EventType.PlaybackStartOrResumed, sendCommandParams.EntityGuid);
             if (PlaybackHandles.TryGetValue(sendCommandParams.EntityGuid, out var playHandle))
             {
                 // Buffered data is pushed to the packetizer before the unit is asked to resume, so
@@ -227,7 +227,7 @@ namespace DahuaUnitDriver
             }
             else
             {
-                responseMsg.SetErrorInfo(StatusCode.Error_CouldNotPerformRequestOnUnit,
+                responseMsg.SetErrorInfo(StatusCode.UnitError,
                                          "Attempting to resume playback but no playback handle were found.");
             }
 
@@ -243,7 +243,7 @@ namespace DahuaUnitDriver
             {
                 var text = "Stream needs to be initialized before playback start.";
                 DebugTrace.Error("Dahua Driver", DahuaUnit.UnitGuid, text);
-                responseMsg.SetErrorInfo(StatusCode.Error_CouldNotTerminateVideoStreaming, text);
+                responseMsg.SetErrorInfo(StatusCode.InvalidParameter, text);
                 yield break;
             }
 
@@ -275,7 +275,7 @@ namespace DahuaUnitDriver
                 // The handle and the packetizer forwarder are removed only when a handle existed.
                 // The local forwarder is closed in either case.
                 PlaybackHandles.Remove(sendCommandParams.EntityGuid);
-                Packetizer.RemoveForwarder(EntityType.Playback, sendCommandParams.EntityGuid);
+                Packetizer.RemoveForwarder(EntityType.VideoStream, sendCommandParams.EntityGuid);
             }
 
             if (m_forwarder != null)
@@ -335,7 +335,7 @@ namespace DahuaUnitDriver
             // The first frame time arrives in the unit's local time. Subtracting the SDK time zone
             // offset turns it into the time reported to the video management system.
             firstFrameTime = firstFrameTime - DahuaUnit.SdkClient.TimeZone;
-            var startPlaybackResponse = new OnEvent(EventType.StartPlayback, m_playbackGuid);
+            var startPlaybackResponse = new OnEvent(EventType.PlaybackStartOrResumed, m_playbackGuid);
             startPlaybackResponse.Params.Add(new ParamValuePair(ParameterType.PlaybackCurrentTime,
                                                                 DahuaHelpers.ConvertToOmnicastPlaybackFormat(firstFrameTime)));
             startPlaybackResponse.Params.UpdateOrAdd(ParameterType.Response, true);

@@ -73,7 +73,7 @@ namespace CiscoUnitDriver
             if (responseMsg.IsOk())
             {
                 // A successful login can raise the stored scheme to DIGEST.
-                UpgradeAuthSchemeIfNeeded(AuthenticationScheme.DIGEST, connectParams, responseMsg);
+                UpgradeAuthSchemeIfNeeded(AuthenticationScheme.Digest, connectParams, responseMsg);
 
                 //Retrieve the session ID to be used if any.
                 CiscoMsgParamValuePair sessionIDPair = ciscoResponseMsg.ParamValuePairList.Find(CiscoMsgParam.SessionID);

@@ -70,7 +70,7 @@ namespace CiscoUnitDriver
             }
             catch (Exception e)
             {
-                responseMsg.SetErrorInfo(StatusCode.INTERNAL_ERROR, e.Message);
+                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, e.Message);
                 yield break;
             }
 

@@ -84,13 +84,13 @@ namespace CiscoUnitDriver
                             // A different GUID means another device now answers at this address.
                             if (Caps.Guid != generatedMacGuid)
                             {
-                                responseMsg.SetErrorInfo(StatusCode.INVALID_PARAMETER, string.Format("Expecting guid {0}, but received {1}", Caps.Guid, generatedMacGuid));
+                                responseMsg.SetErrorInfo(StatusCode.InvalidParameter, string.Format("Expecting guid {0}, but received {1}", Caps.Guid, generatedMacGuid));
                             }
                         }
                     }
                     catch (Exception e)
                     {
-                        responseMsg.SetErrorInfo(StatusCode.INTERNAL_ERROR, e.Message);
+                        responseMsg.SetErrorInfo(StatusCode.DriverInternalError, e.Message);
                     }
                 }
             }
@@ -110,7 +110,7 @@ namespace CiscoUnitDriver
             {
                 ParamValuePairResponse geturiresponse = new ParamValuePairResponse()
                 {
-                    ParamEnum = ParameterType.URI
+                    ParamEnum = ParameterType.OnSendCommand_GetURI_URI
                 };
                 // Logs in only when no session is held, so repeated calls do not open extra
                 // sessions on the device.
@@ -140,11 +140,11 @@ namespace CiscoUnitDriver
                     // login above.
                     geturiresponse.Value = string.Format("rtsp://{0}:554/StreamingSetting?version=1.0&sessionID={1}&action=getRTSPStream&ChannelID=1&ChannelName=Channel1", m_connectParams.IPv4, this.m_currentStreamingSessionId);
                     onCommand.Params.Add(geturiresponse);
-                    onCommand.StatusCode = StatusCode.SUCCESS;
+                    onCommand.StatusCode = StatusCode.OK;
                 }
                 else
                 {
-                    onCommand.StatusCode = StatusCode.INTERNAL_ERROR;
+                    onCommand.StatusCode = StatusCode.DriverInternalError;
                 }
             }
         }

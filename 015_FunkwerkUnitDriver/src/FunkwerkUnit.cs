@@ -53,7 +53,7 @@ namespace FunkwerkUnitDriver
 			if (triggeredStreamCaps == null)
 			{
 				// Targeted Stream does not exist (not found in list of entity guids) -> return error
-				responseMsg.SetErrorInfo(StatusCode.UnitNotFound, "The requested stream does not exist.");
+				responseMsg.SetErrorInfo(StatusCode.EntityNotFound, "The requested stream does not exist.");
 				yield break;
 			}
 
@@ -80,7 +80,7 @@ namespace FunkwerkUnitDriver
 						}
 						else
 						{
-							responseMsg.SetErrorInfo(StatusCode.UnitBadRequest, "No port destination was found for the stream request.");
+							responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "No port destination was found for the stream request.");
 						}
 
 						break;
@@ -98,18 +98,18 @@ namespace FunkwerkUnitDriver
 						}
 						else
 						{
-							responseMsg.SetErrorInfo(StatusCode.UnitBadRequest, "No port destination or address was found for the stream request.");
+							responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "No port destination or address was found for the stream request.");
 						}
 
 						break;
 					default:
-						responseMsg.SetErrorInfo(StatusCode.UnitBadRequest, "No implemented delivery protocol was found for the stream request.");
+						responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "No implemented delivery protocol was found for the stream request.");
 						break;
 				}
 			}
 			else
 			{
-				responseMsg.SetErrorInfo(StatusCode.UnitBadRequest, "No delivery protocol was found for the stream request.");
+				responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "No delivery protocol was found for the stream request.");
 			}
 		}
 
@@ -124,7 +124,7 @@ namespace FunkwerkUnitDriver
 			}
 			else
 			{
-				responseMsg.SetErrorInfo(StatusCode.UnitNotFound, "The requested stream does not exist.");
+				responseMsg.SetErrorInfo(StatusCode.EntityNotFound, "The requested stream does not exist.");
 			}
 
 			yield break;

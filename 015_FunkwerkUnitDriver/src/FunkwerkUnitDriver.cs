@@ -72,7 +72,7 @@ namespace FunkwerkUnitDriver
 			}
 
 			// Upgrade auth scheme to negotiated quick pacs scheme if the scheme is not hardcoded
-			UpgradeAuthSchemeIfNeeded(AuthenticationScheme.QuickPacs, connectParams, responseMsg);
+			UpgradeAuthSchemeIfNeeded(AuthenticationScheme.ThirdParty, connectParams, responseMsg);
 
 			yield return new SafeIterativeTask(() => ProcessConnectResponse(unitGuid, connectParams, responseMsg, generatedGuid, connectParams.ModelName, null));
 		}

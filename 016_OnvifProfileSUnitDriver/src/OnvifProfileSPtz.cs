@@ -84,7 +84,7 @@ namespace OnvifProfileSUnitDriver
             // false, so every later command answers ERROR_CONNECTING.
             if (m_profile == null || m_profile.PTZConfiguration == null)
             {
-                responseMsg.SetErrorInfo(StatusCode.ERROR_SETTING_UNIT_INFO, "No ptz Configuration.");
+                responseMsg.SetErrorInfo(StatusCode.UnitError, "No ptz Configuration.");
                 yield break;
             }
 
@@ -101,7 +101,7 @@ namespace OnvifProfileSUnitDriver
             // replaced with a generic message, and the speeds and the ready flag are left unset.
             if( !responseMsg.IsOk() )
             {
-                responseMsg.SetErrorInfo(StatusCode.ERROR_SETTING_UNIT_INFO, "Unable to get ptz node.");
+                responseMsg.SetErrorInfo(StatusCode.UnitError, "Unable to get ptz node.");
                 yield break;
             }
 
@@ -234,7 +234,7 @@ namespace OnvifProfileSUnitDriver
             {
                 switch (sendCommandParams.CommandType)
                 {
-                    case CommandType.MOVE_END:
+                    case CommandType.StartPanTilt:
                         // PAN_TILT_COMMAND supplies the pan speed and PAN_TILT_TRAVELTIME the tilt
                         // speed, both on the -100..100 scale. They are parsed straight into the
                         // speed fields.
@@ -262,18 +262,18 @@ namespace OnvifProfileSUnitDriver
                             }
                             else
                             {
-                                responseMsg.ResponseParams.StatusCode = StatusCode.UNIT_COMMUNICATION_FAILURE;
+                                responseMsg.ResponseParams.StatusCode = StatusCode.CommunicationFailure;
                                 yield break;
                             }
                         }
                         else
                         {
-                            responseMsg.ResponseParams.StatusCode = StatusCode.UNIT_COMMUNICATION_FAILURE;
+                            responseMsg.ResponseParams.StatusCode = StatusCode.CommunicationFailure;
                             yield break;
                         }
 
                         break;
-                    case CommandType.ZOOM_END:
+                    case CommandType.StartZoom:
                         // ZOOM_TRAVELTIME holds the zoom speed; ZOOM_COMMAND only gives the
                         // direction.
                         if (sendCommandParams.Params.TryGetValue(ParameterType.ZOOM_COMMAND, out var zoomParameter) &&
@@ -302,17 +302,17 @@ namespace OnvifProfileSUnitDriver
                             }
                             else
                             {
-                                responseMsg.ResponseParams.StatusCode = StatusCode.UNIT_COMMUNICATION_FAILURE;
+                                responseMsg.ResponseParams.StatusCode = StatusCode.CommunicationFailure;
                                 yield break;
                             }
                         }
                         else
                         {
-                            responseMsg.ResponseParams.StatusCode = StatusCode.UNIT_COMMUNICATION_FAILURE;
+                            responseMsg.ResponseParams.StatusCode = StatusCode.CommunicationFailure;
                             yield break;
                         }
                         break;
-                    case CommandType.MOVE_STOP:
+                    case CommandType.StopPanTilt:
                         // Zeroed so that a later zoom move does not restart pan and tilt.
                         m_nCurrentPanSpeed = 0;
                         m_nCurrentTiltSpeed = 0;
@@ -327,7 +327,7 @@ namespace OnvifProfileSUnitDriver
                             CcrServiceBase.EmptyHandler,
                             exception => SoapFaultHelper.HandleServiceException(responseMsg, exception));
                         break;
-                    case CommandType.ZOOM_STOP:
+                    case CommandType.StopZoom:
                         // Zeroed so that a later pan/tilt move does not restart zoom.
                         m_nCurrentZoomSpeed = 0;
 
@@ -341,7 +341,7 @@ namespace OnvifProfileSUnitDriver
                             CcrServiceBase.EmptyHandler,
                             exception => SoapFaultHelper.HandleServiceException(responseMsg, exception));
                         break;
-                    case CommandType.SET_PRESET:
+                    case CommandType.OnUnitSetPresetPosition:
                         // Counts entries into SET_PRESET, including the retry issued after a
                         // TooManyPresets fault.
                         m_setPresetAttemptCount++;
@@ -354,12 +354,12 @@ namespace OnvifProfileSUnitDriver
                         }
                         else
                         {
-                            responseMsg.ResponseParams.StatusCode = StatusCode.UNIT_COMMUNICATION_FAILURE;
+                            responseMsg.ResponseParams.StatusCode = StatusCode.CommunicationFailure;
                             yield break;
                         }
 
                         break;
-                    case CommandType.GOTO_PRESET:
+                    case CommandType.OnUnitGotoPresetPosition:
                         presetNumber = 0;
                         if (sendCommandParams.Params.TryGetValue(ParameterType.PRESET_NUMBER, out presetNumberParameter) &&
                             presetNumberParameter.TryGetIntValue(out presetNumber))
@@ -368,11 +368,11 @@ namespace OnvifProfileSUnitDriver
                         }
                         else
                         {
-                            responseMsg.ResponseParams.StatusCode = StatusCode.UNIT_COMMUNICATION_FAILURE;
+                            responseMsg.ResponseParams.StatusCode = StatusCode.CommunicationFailure;
                             yield break;
                         }
                         break;
-                    case CommandType.CLEAR_PRESET:
+                    case CommandType.OnUnitDeletePresetPosition:
                         presetNumber = 0;
                         if (sendCommandParams.Params.TryGetValue(ParameterType.PRESET_NUMBER, out presetNumberParameter) &&
                             presetNumberParameter.TryGetIntValue(out presetNumber))
@@ -381,11 +381,11 @@ namespace OnvifProfileSUnitDriver
                         }
                         else
                         {
-                            responseMsg.ResponseParams.StatusCode = StatusCode.UNIT_COMMUNICATION_FAILURE;
+                            responseMsg.ResponseParams.StatusCode = StatusCode.CommunicationFailure;
                             yield break;
                         }
                         break;
-                    case CommandType.GOTO_HOME:
+                    case CommandType.GoToHomePosition:
                         yield return m_ptzClientCcr.GotoHomePositionCcr(new GotoHomePosition()
                         {
                             ProfileToken = m_profile.token
@@ -396,7 +396,7 @@ namespace OnvifProfileSUnitDriver
                         break;
                     // Unsupported command types are refused without contacting the camera.
                     default:
-                        responseMsg.ResponseParams.StatusCode = StatusCode.UNIT_COMMUNICATION_FAILURE;
+                        responseMsg.ResponseParams.StatusCode = StatusCode.CommunicationFailure;
                         break;
                 }
 
@@ -409,17 +409,17 @@ namespace OnvifProfileSUnitDriver
                     if (SoapFaultHelper.IsSoapFaultOfExpectedType(responseMsg.Exception, "NoToken"))
                     {
                         sb.Append("No token found for the requested preset.\r\n");
-                        responseMsg.SetErrorInfo(StatusCode.ERROR_SETTING_UNIT_INFO, sb.ToString());
+                        responseMsg.SetErrorInfo(StatusCode.UnitError, sb.ToString());
                     }
                     else if (SoapFaultHelper.IsSoapFaultOfExpectedType(responseMsg.Exception, "MovingPTZ"))
                     {
                         sb.Append("Cannot execute command while PTZ unit is moving.\r\n");
-                        responseMsg.SetErrorInfo(StatusCode.ERROR_SETTING_UNIT_INFO, sb.ToString());
+                        responseMsg.SetErrorInfo(StatusCode.UnitError, sb.ToString());
                     }
                     else if (SoapFaultHelper.IsSoapFaultOfExpectedType(responseMsg.Exception, "NoHomePosition"))
                     {
                         sb.Append("No Home Position set.\r\n");
-                        responseMsg.SetErrorInfo(StatusCode.ERROR_SETTING_UNIT_INFO, sb.ToString());
+                        responseMsg.SetErrorInfo(StatusCode.UnitError, sb.ToString());
                     }
                     else if (SoapFaultHelper.IsSoapFaultOfExpectedType(responseMsg.Exception, "TooManyPresets"))
                     {
@@ -440,7 +440,7 @@ namespace OnvifProfileSUnitDriver
 
                             if (!responseMsg.IsOk())
                             {
-                                responseMsg.SetErrorInfo(StatusCode.ERROR_SETTING_UNIT_INFO, "Unable to set preset.");
+                                responseMsg.SetErrorInfo(StatusCode.UnitError, "Unable to set preset.");
                             }
                             else
                             {
@@ -453,7 +453,7 @@ namespace OnvifProfileSUnitDriver
                         }
                         else
                         {
-                            responseMsg.SetErrorInfo(StatusCode.ERROR_SETTING_UNIT_INFO, "Unable to set preset.");
+                            responseMsg.SetErrorInfo(StatusCode.UnitError, "Unable to set preset.");
                         }
                     }
                 }
@@ -462,7 +462,7 @@ namespace OnvifProfileSUnitDriver
             {
                 // Commands issued before a successful Initialize are refused with
                 // ERROR_CONNECTING.
-                responseMsg.ResponseParams.StatusCode = StatusCode.ERROR_CONNECTING;
+                responseMsg.ResponseParams.StatusCode = StatusCode.UnitConnectionFailure;
             }
 
             // Reset so the next command starts counting attempts from zero.
@@ -547,7 +547,7 @@ namespace OnvifProfileSUnitDriver
                 if (!responseMsg.IsOk() && responseMsg.Exception != null && SoapFaultHelper.IsSoapFaultOfExpectedType(responseMsg.Exception, "NoToken"))
                 {
                     DebugTrace.Error("OnvifProfileS", responseMsg.UnitGuid, responseMsg.Exception.Message,
-                        CommandType.GOTO_PRESET.ToString());
+                        CommandType.OnUnitGotoPresetPosition.ToString());
 
                     responseMsg.ResetToOkStatus();
                     m_lantedorPresets.RemoveSafe(presetNumber);
@@ -580,7 +580,7 @@ namespace OnvifProfileSUnitDriver
                         if (responseMsg.Exception != null)
                         {
                             DebugTrace.Error("OnvifProfileS", responseMsg.UnitGuid, responseMsg.Exception.Message,
-                                CommandType.CLEAR_PRESET.ToString());
+                                CommandType.OnUnitDeletePresetPosition.ToString());
                         }
                         
                         responseMsg.ResetToOkStatus();

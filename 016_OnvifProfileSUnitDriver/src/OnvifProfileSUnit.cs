@@ -111,7 +111,7 @@ namespace OnvifProfileSUnitDriver
 
             if (!responseMsg.IsOk() || m_deviceService == null || m_mediaService == null)
             {
-                responseMsg.SetErrorInfo(StatusCode.Device_Error, "Device service and Media service cannot be null");
+                responseMsg.SetErrorInfo(StatusCode.UnitError, "Device service and Media service cannot be null");
                 DebugTrace.Error(TRACE_ID, m_unitGuid, "GetCapabilities: Device service and Media service cannot be null.");
                 yield break;
             }
@@ -156,7 +156,7 @@ namespace OnvifProfileSUnitDriver
             {
                 // Remove the ptz entity
                 m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.RemoveAll(
-                    item => item.Type == EntityType.PTZ);
+                    item => item.Type == EntityType.PtzMotor);
                 responseMsg.ResetToOkStatus();
 
                 DebugTrace.Warning(TRACE_ID, m_unitGuid, "GetCapabilities: Unable to get ptz caps. Will not create a ptz for this unit.");
@@ -194,7 +194,7 @@ namespace OnvifProfileSUnitDriver
                 yield return new SafeIterativeTask(() => GetProfiles(responseMsg));
                 if (!responseMsg.IsOk())
                 {
-                    responseMsg.SetErrorInfo(StatusCode.Device_Error, "Unit did not return minimum data needed to create a video stream.");
+                    responseMsg.SetErrorInfo(StatusCode.UnitError, "Unit did not return minimum data needed to create a video stream.");
                     DebugTrace.Error(TRACE_ID, m_unitGuid, "GetVideoStreamSpecificCaps: Unit did not return minimum data needed to create a video stream.");
                     yield break;
                 }
@@ -495,7 +495,7 @@ namespace OnvifProfileSUnitDriver
                     // In the case the unit does not support rate control, we disable the rate control parameters
                     // they do not matter anyway
                     parameters.UpdateOrAdd(ParameterType.ConstantBitRate, false);
-                    parameters.UpdateOrAdd(ParameterType.VariableBitRate, false);
+                    parameters.UpdateOrAdd(ParameterType.VideoInput_Stream_VariableBitRate, false);
                     parameters.UpdateOrAdd(ParameterType.GopEnabled, false);
                 }
                 #endregion
@@ -508,12 +508,12 @@ namespace OnvifProfileSUnitDriver
                 // Camera quality is mapped linearly from its own min..max range onto 0..100. For
                 // example, a range of 1..10 with quality 5.5 gives 50.
                 int omnicastQuality = (int)MsgHelpers.ConvertDriverRangeToExtensionRangeValue(minQuality, maxQuality, 0, 100, profile.VideoEncoderConfiguration.Quality);
-                parameters.UpdateOrAdd(ParameterType.Quality, omnicastQuality);
+                parameters.UpdateOrAdd(ParameterType.VideoInput_Stream_Quality, omnicastQuality);
 
                 #endregion
 
                 #region Resolution Param
-                parameters.UpdateOrAdd(ParameterType.Resolution, string.Format("{0}x{1}", profile.VideoEncoderConfiguration.Resolution.Width, profile.VideoEncoderConfiguration.Resolution.Height));
+                parameters.UpdateOrAdd(ParameterType.VideoInput_Stream_Resolution, string.Format("{0}x{1}", profile.VideoEncoderConfiguration.Resolution.Width, profile.VideoEncoderConfiguration.Resolution.Height));
 
                 #endregion
 
@@ -612,7 +612,7 @@ namespace OnvifProfileSUnitDriver
 
             if (m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.AudioEncoder) == null)
             {
-                responseMsg.SetErrorInfo(StatusCode.Unit_FunctionNotSupported, "No default configuration for audio encoder in caps.");
+                responseMsg.SetErrorInfo(StatusCode.NotImplemented, "No default configuration for audio encoder in caps.");
                 DebugTrace.Warning(TRACE_ID, m_unitGuid, "GetAudioEncoderCaps: No default configuration for audio encoder in caps.");
                 yield break;
             }
@@ -656,7 +656,7 @@ namespace OnvifProfileSUnitDriver
 
             if (!toCreate.Any())
             {
-                responseMsg.SetErrorInfo(StatusCode.Unit_AudioNotSupported, "Audio not supported for device.");
+                responseMsg.SetErrorInfo(StatusCode.NotImplemented, "Audio not supported for device.");
                 DebugTrace.Warning(TRACE_ID, m_unitGuid, "GetAudioEncoderCaps: Audio not supported for device.");
                 yield break;
             }
@@ -665,7 +665,7 @@ namespace OnvifProfileSUnitDriver
             encodersCaps = BuildAudioEncodersCaps(toCreate);
             if (encodersCaps == null || encodersCaps.Count == 0)
             {
-                responseMsg.SetErrorInfo(StatusCode.Unit_FunctionNotSupported, "Unable to create audio encoder caps.");
+                responseMsg.SetErrorInfo(StatusCode.NotImplemented, "Unable to create audio encoder caps.");
                 DebugTrace.Warning(TRACE_ID, m_unitGuid, "GetAudioEncoderCaps: Unable to create audio encoder caps.");
                 yield break;
             }
@@ -706,9 +706,9 @@ namespace OnvifProfileSUnitDriver
                     OnvifMediaHelpers.RemoveAudioConnectionType(capabilities, "multicast_udp");
                 }
                 
-                audioEncoder.InternalCapabilities.UpdateOrAdd(ParameterType.ProfileToken, profile.token);
+                audioEncoder.InternalCapabilities.UpdateOrAdd(ParameterType.Internal_ONVIF_ProfileToken, profile.token);
                 audioEncoder.InternalCapabilities.UpdateOrAdd(ParameterType.ConfigurationToken, profile.AudioEncoderConfiguration.token);
-                audioEncoder.InternalCapabilities.UpdateOrAdd(ParameterType.SourceToken, profile.AudioSourceConfiguration.token);
+                audioEncoder.InternalCapabilities.UpdateOrAdd(ParameterType.Internal_ONVIF_AudioInput_SourceToken, profile.AudioSourceConfiguration.token);
 
                 if (profile.AudioEncoderConfiguration.Encoding == AudioEncoding.AAC)
                     capabilities.UpdateOrAdd(ParameterType.AudioCodec, "aac");
@@ -721,7 +721,7 @@ namespace OnvifProfileSUnitDriver
                     OnvifMediaHelpers.UnitToOmnicastSampleRate(profile.AudioEncoderConfiguration.Bitrate, OnvifMediaHelpers.GetRateMultiplicationFactor(profile.AudioEncoderConfiguration.Bitrate)));
 
                 //Sampling is in kHz, need to be converted in bits/sec (hz) to be conform with unit sampling
-                capabilities.UpdateOrAdd(ParameterType.SamplingRate,
+                capabilities.UpdateOrAdd(ParameterType.AudioInput_SamplingRate,
                     OnvifMediaHelpers.UnitToOmnicastSampleRate(profile.AudioEncoderConfiguration.SampleRate, OnvifMediaHelpers.GetRateMultiplicationFactor(profile.AudioEncoderConfiguration.SampleRate)));
 
                 encoderCapsList.Add(audioEncoder);
@@ -809,7 +809,7 @@ namespace OnvifProfileSUnitDriver
 
             if (reportCannotQueryNetworkSettings)
             {
-                responseMsg.SetErrorInfo(StatusCode.Unit_CantQueryNetworkSettings, "Unable to query network interface. Will not support network configuration.");
+                responseMsg.SetErrorInfo(StatusCode.UnitError, "Unable to query network interface. Will not support network configuration.");
                 DebugTrace.Warning(TRACE_ID, m_unitGuid, "GetNetworkSettingsCaps: Unable to query network interface. Will not support network configuration.");
             
                 // network settings will be disabled
@@ -883,8 +883,8 @@ namespace OnvifProfileSUnitDriver
             }
 
             m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.Manufacturer, manufacturer);
-            m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.ModelName, modelname);
-            m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.FirmwareVersion, firmware);
+            m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.Brand_ModelName, modelname);
+            m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.Unit_FirmwareVersion, firmware);
 
             DebugTrace.Info(TRACE_ID, m_unitGuid, "GetGeneralCaps: Exit.");
         }
@@ -901,7 +901,7 @@ namespace OnvifProfileSUnitDriver
         {
             DebugTrace.Info(TRACE_ID, m_unitGuid, "GetPtzCaps: Entry.");
 
-            EntityCapsConfiguration capConfiguration = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.PTZ);
+            EntityCapsConfiguration capConfiguration = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.PtzMotor);
             if (capConfiguration != null && capConfiguration.Capabilities != null && m_profilesDict != null && m_capabilities != null &&
                 m_capabilities.PTZ != null && !string.IsNullOrEmpty(m_capabilities.PTZ.XAddr))
             {
@@ -952,13 +952,13 @@ namespace OnvifProfileSUnitDriver
                 else
                 {
                     DebugTrace.Warning(TRACE_ID, m_unitGuid, "GetPtzCaps: Unable to find a profile that supports ptz.");
-                    responseMsg.SetErrorInfo(StatusCode.Device_Error, "Unable to find a profile that supports ptz.");
+                    responseMsg.SetErrorInfo(StatusCode.UnitError, "Unable to find a profile that supports ptz.");
                     yield break;
                 }
             }
             else
             {
-                responseMsg.SetErrorInfo(StatusCode.Unit_FunctionNotSupported, "No ptz capabilities.");
+                responseMsg.SetErrorInfo(StatusCode.NotImplemented, "No ptz capabilities.");
                 DebugTrace.Warning(TRACE_ID, m_unitGuid, "GetPtzCaps: No ptz capabilities.");
                 yield break;
             }
@@ -981,7 +981,7 @@ namespace OnvifProfileSUnitDriver
             EntityCaps entityCaps = m_Caps.Guid == setConfigParams.EntityGuid ? Caps : Caps.GetSubEntityCapsFromGuid(setConfigParams.EntityGuid);
             if (entityCaps == null)
             {
-                responseMsg.SetErrorInfo(StatusCode.Device_Error, "Entity capabilities are null");
+                responseMsg.SetErrorInfo(StatusCode.UnitError, "Entity capabilities are null");
                 DebugTrace.Error(TRACE_ID, m_unitGuid, "DoSetConfig: Entity capabilities are null");
             }
             else
@@ -1107,7 +1107,7 @@ namespace OnvifProfileSUnitDriver
                     if (!responseMsg.IsOk())
                     {
                         DebugTrace.Error(TRACE_ID, m_unitGuid, "SetConfig_NetworkSettings: Unable to set Network Default Gateway.");
-                        responseMsg.SetErrorInfo(StatusCode.Device_Error, "Unable to set Network Default Gateway.");
+                        responseMsg.SetErrorInfo(StatusCode.UnitError, "Unable to set Network Default Gateway.");
                         yield break;
                     }
                 }
@@ -1115,7 +1115,7 @@ namespace OnvifProfileSUnitDriver
             else
             {
                 DebugTrace.Error(TRACE_ID, m_unitGuid, "SetConfig_NetworkSettings: Unable to get current Network Default Gateway.");
-                responseMsg.SetErrorInfo(StatusCode.Device_Error, "Unable to get current Network Default Gateway.");
+                responseMsg.SetErrorInfo(StatusCode.UnitError, "Unable to get current Network Default Gateway.");
                 yield break;
             }
             
@@ -1137,7 +1137,7 @@ namespace OnvifProfileSUnitDriver
             if (entityCaps == null || entityCaps.Type != EntityType.VideoStream)
             {
                 DebugTrace.Warning(TRACE_ID, m_unitGuid, "SetConfig_VideoStream: Trying to set VideoStream configuration but unable to get entity caps.");
-                responseMsg.SetErrorInfo(StatusCode.Device_Error, "Trying to set VideoStream configuration but unable to get entity caps.");
+                responseMsg.SetErrorInfo(StatusCode.UnitError, "Trying to set VideoStream configuration but unable to get entity caps.");
                 yield break;
             }
 
@@ -1146,7 +1146,7 @@ namespace OnvifProfileSUnitDriver
             // The token is read with the indexer, not guarded by Contains, so a stream caps built
             // without a ProfileToken internal parameter throws here instead of returning an error
             // status.
-            string token = entityCaps.InternalParams[ParameterType.ProfileToken].Value;
+            string token = entityCaps.InternalParams[ParameterType.Internal_ONVIF_ProfileToken].Value;
 
             // Profiles are looked up by token in the dictionary filled during GetCapabilities; if
             // GetProfiles has not run since, or the camera has since dropped that profile, the
@@ -1213,13 +1213,13 @@ namespace OnvifProfileSUnitDriver
                 DebugTrace.Info(TRACE_ID, m_unitGuid, "SetConfig_VideoStream: Codec: " +
                     vec.Encoding +
                     " Profile: " +
-                    entityCaps.InternalParams[ParameterType.ProfileToken].Value +
+                    entityCaps.InternalParams[ParameterType.Internal_ONVIF_ProfileToken].Value +
                     " VEC: " + vec.token + ".");
                
             }
             else
             {
-                responseMsg.SetErrorInfo(StatusCode.Device_Error, "Video encoder configuration " + vecToken + " is null");
+                responseMsg.SetErrorInfo(StatusCode.UnitError, "Video encoder configuration " + vecToken + " is null");
                 DebugTrace.Error(TRACE_ID, m_unitGuid, "SetConfig_VideoStream: Video encoder configuration: " + vecToken + " is null");
 
                 yield break;
@@ -1247,14 +1247,14 @@ namespace OnvifProfileSUnitDriver
                     string.Format("Requesting Stream Uri for {0}: {1}.", videoStreamCaps.ParentCaps.Name, videoStreamCaps.Name));
                 
                 string profileToken = string.Empty;
-                if (videoStreamCaps.InternalParams.Contains(ParameterType.ProfileToken))
+                if (videoStreamCaps.InternalParams.Contains(ParameterType.Internal_ONVIF_ProfileToken))
                 {
-                    profileToken = videoStreamCaps.InternalParams[ParameterType.ProfileToken].Value;
+                    profileToken = videoStreamCaps.InternalParams[ParameterType.Internal_ONVIF_ProfileToken].Value;
                 }
                 else
                 {
                     DebugTrace.Error(TRACE_ID, m_unitGuid, "DoSendCommand_GetStreamUri: Profile token is missing in stream caps. Unable to send a GetStreamUri request.");
-                    responseMsg.SetErrorInfo(StatusCode.Device_Error, "Profile token is missing in stream caps. Unable to send a GetStreamUri request.");
+                    responseMsg.SetErrorInfo(StatusCode.UnitError, "Profile token is missing in stream caps. Unable to send a GetStreamUri request.");
                     yield break;
                 }
 
@@ -1314,7 +1314,7 @@ namespace OnvifProfileSUnitDriver
                             // Other types are not supported - fail the request
                         default:
                             DebugTrace.Error(TRACE_ID, m_unitGuid, "DoSendCommand_GetStreamUri: Omnicast is using an unsupported connection type.");
-                            responseMsg.SetErrorInfo(StatusCode.Device_Error, "Omnicast is using an unsupported connection type.");
+                            responseMsg.SetErrorInfo(StatusCode.UnitError, "Omnicast is using an unsupported connection type.");
                             yield break;
                     }
 
@@ -1364,14 +1364,14 @@ namespace OnvifProfileSUnitDriver
             if (respParams != null && !string.IsNullOrEmpty(getUriResponse.Value))
             {
                 respParams.Params.Add(getUriResponse);
-                respParams.StatusCode = StatusCode.Success;
+                respParams.StatusCode = StatusCode.OK;
 
                 DebugTrace.Info(TRACE_ID, m_unitGuid, "DoSendCommand_GetStreamUri: Exit.");
             }
             else
             {
                 DebugTrace.Error(TRACE_ID, m_unitGuid, "DoSendCommand_GetStreamUri: Stream uri obtained from unit is invalid.");
-                responseMsg.SetErrorInfo(StatusCode.Device_Error, "Stream uri obtained from unit is invalid.");
+                responseMsg.SetErrorInfo(StatusCode.UnitError, "Stream uri obtained from unit is invalid.");
             }
         }
 

@@ -48,7 +48,7 @@ namespace SanyoUnitDriver
             }
             catch (Exception ex)
             {
-                responseMsg.SetErrorInfo(StatusCode.ERROR_TECHNICAL, ex.Message);
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, ex.Message);
                 yield break;
             }
 
@@ -106,7 +106,7 @@ namespace SanyoUnitDriver
                 // Covers both a missing Set-Cookie header and an empty body.
                 if (string.IsNullOrEmpty(page))
                 {
-                    responseMsg.SetErrorInfo(StatusCode.ERROR_TECHNICAL,
+                    responseMsg.SetErrorInfo(StatusCode.UnknownError,
                         "ParseResultPage: Received an empty answer from the unit");
                     return;
                 }
@@ -233,7 +233,7 @@ namespace SanyoUnitDriver
             }
             else
             {
-                responseMsg.SetErrorInfo(StatusCode.ERROR_TECHNICAL,
+                responseMsg.SetErrorInfo(StatusCode.UnknownError,
                         "Couldn't retrieve MAC address from the unit.");
             }
         }

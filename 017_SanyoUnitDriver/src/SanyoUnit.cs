@@ -81,7 +81,7 @@ namespace SanyoUnitDriver
             EntityCaps streamCaps = Caps.GetSubEntityCapsFromGuid(sendCommandParams.EntityGuid);
             if (streamCaps == null)
             {
-                responseMsg.SetErrorInfo(StatusCode.ERROR_NOT_FOUND,
+                responseMsg.SetErrorInfo(StatusCode.EntityNotFound,
                     "The requested stream does not exist.");
                 yield break;
             }
@@ -99,7 +99,7 @@ namespace SanyoUnitDriver
                         // its own TryGetValue.
                         if (!sendCommandParams.Params.TryGetValue(UnitDriverCommon.ParameterType.StreamProtocol, out inputParam))
                         {
-                            responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.ERROR_BAD_PARAMETERS,
+                            responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.InvalidParameter,
                                 "No delivery protocol was found for the stream request.");
                             break;
                         }
@@ -107,7 +107,7 @@ namespace SanyoUnitDriver
                         // If the delivery protocol is not UDP unicast, send an error back
                         if (inputParam.Value != "unicast_udp")
                         {
-                            responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.ERROR_BAD_PARAMETERS,
+                            responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.InvalidParameter,
                                 "No implemented delivery protocol was found for the stream request.");
                             break;
                         }
@@ -115,7 +115,7 @@ namespace SanyoUnitDriver
                         // If the client did not specify a destination port, send an error back
                         if (!sendCommandParams.Params.TryGetValue(UnitDriverCommon.ParameterType.StreamDestPort, out inputParam))
                         {
-                            responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.ERROR_BAD_PARAMETERS,
+                            responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.InvalidParameter,
                                 "No port destination was found for the stream request.");
                             break;
                         }
@@ -125,7 +125,7 @@ namespace SanyoUnitDriver
                         // Only checks that the port parses; its range is not checked here.
                         if (!int.TryParse(inputParam.Value, out destinationPort))
                         {
-                            responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.ERROR_BAD_PARAMETERS,
+                            responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.InvalidParameter,
                                 "No port destination was found for the stream request.");
                             break;
                         }
@@ -162,14 +162,14 @@ namespace SanyoUnitDriver
                                 // Start the streaming
                                 if (!m_jpegStreamer.StartStreaming())
                                 {
-                                    responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.ERROR_TECHNICAL,
+                                    responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.UnknownError,
                                         "An error occurred while starting the stream.");
                                 }
                             }
                         }
                         else
                         {
-                            responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.ERROR_BAD_PARAMETERS,
+                            responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.InvalidParameter,
                                 "No HTTP stream URI provided.");
                         }
                     }

@@ -166,7 +166,7 @@ namespace GarvoNo
                 }
                 catch (Exception e)
                 {
-                    responseMsg.SetErrorInfo(StatusCode.ErrorUnknown, e.Message);
+                    responseMsg.SetErrorInfo(StatusCode.UnknownError, e.Message);
                 }
             }
             // Configuration.ModelName is still empty here when the connection or parsing failed.

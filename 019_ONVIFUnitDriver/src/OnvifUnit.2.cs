@@ -42,14 +42,14 @@ namespace ONVIFUnitDriver
 
             if (currentEntityCaps == null)
             {
-                responseMsg.SetErrorInfo(StatusCode.SETCONFIG_INVALID_PARAM_VAL, "Entity capabilities are null");
+                responseMsg.SetErrorInfo(StatusCode.InvalidConfig, "Entity capabilities are null");
                 DebugTrace.Error("ONVIF", m_unitGuid, "DoSetConfig: Entity capabilities are null");
                 yield break;
             }
 
             switch (currentEntityCaps.Type)
             {
-                case EntityType.VIDEO_STREAM:
+                case EntityType.VideoStream:
                     if (m_mediaClient != null)
                     {
                         // A missing media client skips video and audio changes silently, leaving
@@ -57,7 +57,7 @@ namespace ONVIFUnitDriver
                         yield return new SafeIterativeTask(() => m_mediaClient.SetConfig_VideoStream(responseMsg, setConfigParams, m_Caps));
                     }
                     break;
-                case EntityType.AUDIO:
+                case EntityType.AudioEncoder:
                     if (m_mediaClient != null)
                     {
                         yield return new SafeIterativeTask(() => m_mediaClient.SetConfig_AudioEncoder(responseMsg, setConfigParams, m_Caps));
@@ -70,16 +70,16 @@ namespace ONVIFUnitDriver
                         }
                     }
                     break;
-                case EntityType.OUTPUT_CONTACT_SENSOR:
+                case EntityType.OutputPin:
                     yield return new SafeIterativeTask(() => SetConfig_OutputPins(responseMsg, setConfigParams, currentEntityCaps));
                     break;
-                case EntityType.VIDEO_ENCODER:
+                case EntityType.VideoEncoder:
                     yield return new SafeIterativeTask(() => SetConfig_VideoEncoder(responseMsg, setConfigParams));
                     break;
-                case EntityType.UNIT:
+                case EntityType.Unit:
                     yield return new SafeIterativeTask(() => SetConfig_Unit(responseMsg, setConfigParams));
                     break;
-                case EntityType.PTZ_MOTOR:
+                case EntityType.PtzMotor:
                     yield return new SafeIterativeTask(() => SetConfig_PtzMotor(responseMsg, setConfigParams));
                     break;
             }
@@ -166,7 +166,7 @@ namespace ONVIFUnitDriver
                 if (!entityCaps.Params.ContainsKey(ParameterType.PIN_NAME))
                 {
                     DebugTrace.Error("ONVIF", "SetConfig_OutputPins :Unable to find the PIN name in the parameters list; output configuration failed");
-                    responseMsg.SetErrorInfo(StatusCode.SETCONFIG_INVALID_PARAM_VAL);
+                    responseMsg.SetErrorInfo(StatusCode.InvalidConfig);
                     yield break;
                 }
             }
@@ -213,14 +213,14 @@ namespace ONVIFUnitDriver
                 else
                 {
                     DebugTrace.Error("ONVIF", "SetConfig_OutputPins : All attempts to set the configuration of output pin " + pinName + " failed");
-                    responseMsg.SetErrorInfo(StatusCode.SETCONFIG_INVALID_PARAM_VAL);
+                    responseMsg.SetErrorInfo(StatusCode.InvalidConfig);
                     yield break;
                 }
             }
             else
             {
                 DebugTrace.Error("ONVIF", "SetConfig_OutputPins :Unable to find a service that can trigger output configuration, output configuration failed");
-                responseMsg.SetErrorInfo(StatusCode.SETCONFIG_INVALID_PARAM_VAL);
+                responseMsg.SetErrorInfo(StatusCode.InvalidConfig);
             }
         }
 
@@ -251,7 +251,7 @@ namespace ONVIFUnitDriver
             if (m_networkInterface == null || m_networkInterface.Info == null || m_networkInterface.Info.HwAddress == null || !m_networkInterface.Enabled)
             {
                 DebugTrace.Warning("ONVIF", "SetConfig_NetworkInterfaces : Error in input data, network interface ignored");
-                responseMsg.SetErrorInfo(StatusCode.SETCONFIG_INVALID_PARAM_VAL);
+                responseMsg.SetErrorInfo(StatusCode.InvalidConfig);
                 yield break;
             }
 
@@ -307,7 +307,7 @@ namespace ONVIFUnitDriver
                 }
                 catch
                 {
-                    responseMsg.SetErrorInfo(StatusCode.SETCONFIG_INVALID_PARAM_VAL);
+                    responseMsg.SetErrorInfo(StatusCode.InvalidConfig);
                     DebugTrace.Error("ONVIF", "SetConfig_NetworkInterfaces : SubnetMask not valid");
                     yield break;
                 }
@@ -383,7 +383,7 @@ namespace ONVIFUnitDriver
             if (!setConfigParams.Params.ContainsKey(ParameterType.DEFAULT_GATEWAY_ADDR))
             {
                 DebugTrace.Error("ONVIF", "SetConfig_NetworkSettings: DEFAULT_GATEWAY_ADDR parameter is missing.");
-                responseMsg.SetErrorInfo(StatusCode.SETCONFIG_INVALID_PARAM_VAL);
+                responseMsg.SetErrorInfo(StatusCode.InvalidConfig);
                 yield break;
             }
 
@@ -685,7 +685,7 @@ namespace ONVIFUnitDriver
                 else
                 {
                     DebugTrace.Error("ONVIF", m_unitGuid, "DoSendCommand_GetStreamUri: Profile token is missing in stream caps. Unable to send a GetStreamUri request.");
-                    responseMsg.SetErrorInfo(StatusCode.SETCONFIG_INVALID_PARAM_VAL, "Profile token is missing in stream caps. Unable to send a GetStreamUri request.");
+                    responseMsg.SetErrorInfo(StatusCode.InvalidConfig, "Profile token is missing in stream caps. Unable to send a GetStreamUri request.");
                     yield break;
                 }
 
@@ -736,7 +736,7 @@ namespace ONVIFUnitDriver
             else
             {
                 DebugTrace.Error("ONVIF", m_unitGuid, "DoSendCommand_GetStreamUri: Stream uri obtained from unit is invalid.");
-                responseMsg.SetErrorInfo(StatusCode.SETCONFIG_INVALID_PARAM_VAL, "Stream uri obtained from unit is invalid.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidConfig, "Stream uri obtained from unit is invalid.");
                 yield break;
             }
 
@@ -773,7 +773,7 @@ namespace ONVIFUnitDriver
             EntityCaps streamCaps = Caps.GetSubEntityCapsFromGuid(sendCommandParams.EntityGuid);
             // Playback commands may target a non-encoder entity that carries MAP_TO_ENTITY_GUID,
             // which redirects them to the encoder.
-            if (streamCaps == null || streamCaps.Type != EntityType.VIDEO_ENCODER)
+            if (streamCaps == null || streamCaps.Type != EntityType.VideoEncoder)
             {
                 ParamValuePair mapToEntityGuidParam;
                 if (sendCommandParams.Params.TryGetValue(ParameterType.MAP_TO_ENTITY_GUID, out mapToEntityGuidParam))
@@ -785,7 +785,7 @@ namespace ONVIFUnitDriver
             ParamValuePair vsTokenPair;
             // A command without a resolvable encoder and its video source token ends here with the
             // response left untouched.
-            if (streamCaps == null || streamCaps.Type != EntityType.VIDEO_ENCODER || !streamCaps.InternalParams.TryGetValue(ParameterType.VS_TOKEN, out vsTokenPair))
+            if (streamCaps == null || streamCaps.Type != EntityType.VideoEncoder || !streamCaps.InternalParams.TryGetValue(ParameterType.VS_TOKEN, out vsTokenPair))
             {
                 DebugTrace.Warning("ONVIF", m_unitGuid, "DoSendCommand_UnitPlayback: Missing elements to build the command.");
                 DebugTrace.Info("ONVIF", m_unitGuid, "DoSendCommand_UnitPlayback: Exit.");
@@ -804,7 +804,7 @@ namespace ONVIFUnitDriver
                     case CommandType.START_DEFAULT_PLAYBACK:
                         yield return new SafeIterativeTask(() => m_unitPlayback.Search(responseMsg, sendCommandParams, vsTokenPair.Value));
                         break;
-                    case CommandType.CANCEL_PLAYBACK:
+                    case CommandType.AbortSequence:
                         yield return new SafeIterativeTask(() => m_unitPlayback.CancelSearch(responseMsg, sendCommandParams));
                         break;
                     case CommandType.CONFiGURE_RECORDING:

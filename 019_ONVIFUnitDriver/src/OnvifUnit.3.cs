@@ -218,7 +218,7 @@ namespace ONVIFUnitDriver
             EntityCaps capsEvent = null;
             if (inputEventInfo.InputPin.IsToken)
             {
-                var entities = Caps.GetSubEntityCapsList(EntityType.EVENT);
+                var entities = Caps.GetSubEntityCapsList(EntityType.InputPin);
                 capsEvent =
                     entities.FirstOrDefault(
                                             ent =>
@@ -234,7 +234,7 @@ namespace ONVIFUnitDriver
             }
             else
             {
-                capsEvent = Caps.GetSubEntityCaps(EntityType.EVENT, inputEventInfo.InputPin.Index);
+                capsEvent = Caps.GetSubEntityCaps(EntityType.InputPin, inputEventInfo.InputPin.Index);
             }
 
             if (capsEvent != null)
@@ -242,7 +242,7 @@ namespace ONVIFUnitDriver
                 // Unknown states produce no event, not even one without a status. The switch below
                 // can therefore leave the status unset only for a state it does not name.
                 if (inputEventInfo.State == OnvifInternalInputPinEventInfo.InputPinState.Unkown) return;
-                var onEventIn = new OnEvent(EventType.DIGITALINPUT, capsEvent.Guid);
+                var onEventIn = new OnEvent(EventType.AlarmInputPinChanged, capsEvent.Guid);
                 switch (inputEventInfo.State)
                 {
                     case OnvifInternalInputPinEventInfo.InputPinState.Open:
@@ -275,7 +275,7 @@ namespace ONVIFUnitDriver
             if (motionEventInfo.VideoStream.IsToken)
             {
                 capsEvent =
-                    Caps.GetSubEntityCapsList(EntityType.VIDEOSOURCECONFIGURATION)
+                    Caps.GetSubEntityCapsList(EntityType.VideoEncoder)
                         .FirstOrDefault(ent =>
                         {
                             var paramValuePair = ent.InternalParams[ParameterType.VIDEOSOURCETOKEN_CUSTOM];
@@ -284,12 +284,12 @@ namespace ONVIFUnitDriver
             }
             else
             {
-                capsEvent = Caps.GetSubEntityCaps(EntityType.VIDEOSOURCECONFIGURATION, motionEventInfo.VideoStream.Index);
+                capsEvent = Caps.GetSubEntityCaps(EntityType.VideoEncoder, motionEventInfo.VideoStream.Index);
             }
 
             if (capsEvent != null)
             {
-                var onEventMotion = new OnEvent(EventType.MOTIONDETECTED, capsEvent.Guid);
+                var onEventMotion = new OnEvent(EventType.MotionDetected, capsEvent.Guid);
                 if (motionEventInfo.MotionOn)
                 {
                     onEventMotion.Params.UpdateOrAdd(ParameterType.EVENTMOTIONSTATE, "on");
@@ -320,7 +320,7 @@ namespace ONVIFUnitDriver
             if (signalLostEventInfo.VideoStream.IsToken)
             {
                 capsEvent =
-                    Caps.GetSubEntityCapsList(EntityType.VIDEOSOURCECONFIGURATION)
+                    Caps.GetSubEntityCapsList(EntityType.VideoEncoder)
                         .FirstOrDefault(ent =>
                         {
                             var paramValuePair = ent.InternalParams[ParameterType.VIDEOSOURCETOKEN_CUSTOM];
@@ -329,12 +329,12 @@ namespace ONVIFUnitDriver
             }
             else
             {
-                capsEvent = Caps.GetSubEntityCaps(EntityType.VIDEOSOURCECONFIGURATION, signalLostEventInfo.VideoStream.Index);
+                capsEvent = Caps.GetSubEntityCaps(EntityType.VideoEncoder, signalLostEventInfo.VideoStream.Index);
             }
 
             if (capsEvent != null)
             {
-                var onEventSig = new OnEvent(EventType.SIGNALLOST, capsEvent.Guid);
+                var onEventSig = new OnEvent(EventType.VideoEncoderSignalChanged, capsEvent.Guid);
                 if (signalLostEventInfo.SignalLostOn)
                     onEventSig.Params.UpdateOrAdd(ParameterType.EVENT_STATE_CUSTOM, "lost");
                 else
@@ -356,7 +356,7 @@ namespace ONVIFUnitDriver
             if (tamperingEventInfo.VideoStream.IsToken)
             {
                 capsEvent =
-                    Caps.GetSubEntityCapsList(EntityType.VIDEOSOURCECONFIGURATION)
+                    Caps.GetSubEntityCapsList(EntityType.VideoEncoder)
                         .FirstOrDefault(ent =>
                         {
                             var paramValuePair = ent.InternalParams[ParameterType.VIDEOSOURCETOKEN_CUSTOM];
@@ -365,12 +365,12 @@ namespace ONVIFUnitDriver
             }
             else
             {
-                capsEvent = Caps.GetSubEntityCaps(EntityType.VIDEOSOURCECONFIGURATION, tamperingEventInfo.VideoStream.Index);
+                capsEvent = Caps.GetSubEntityCaps(EntityType.VideoEncoder, tamperingEventInfo.VideoStream.Index);
             }
 
             if (capsEvent != null)
             {
-                var onEventTamp = new OnEvent(EventType.CAMERATAMPERING, capsEvent.Guid);
+                var onEventTamp = new OnEvent(EventType.CameraTampering, capsEvent.Guid);
                 if (!string.IsNullOrWhiteSpace(tamperingEventInfo.TamperingReason))
                 {
                     onEventTamp.Params.UpdateOrAdd(ParameterType.EVENTTAMPERINGREASON, tamperingEventInfo.TamperingReason);
@@ -391,7 +391,7 @@ namespace ONVIFUnitDriver
             if (objectRemovedEventInfo.VideoStream.IsToken)
             {
                 capsEvent =
-                    Caps.GetSubEntityCapsList(EntityType.VIDEOSOURCECONFIGURATION)
+                    Caps.GetSubEntityCapsList(EntityType.VideoEncoder)
                         .FirstOrDefault(ent =>
                         {
                             var paramValuePair = ent.InternalParams[ParameterType.VIDEOSOURCETOKEN_CUSTOM];
@@ -400,7 +400,7 @@ namespace ONVIFUnitDriver
             }
             else
             {
-                capsEvent = Caps.GetSubEntityCaps(EntityType.VIDEOSOURCECONFIGURATION, objectRemovedEventInfo.VideoStream.Index);
+                capsEvent = Caps.GetSubEntityCaps(EntityType.VideoEncoder, objectRemovedEventInfo.VideoStream.Index);
             }
 
             if (capsEvent != null)
@@ -422,7 +422,7 @@ namespace ONVIFUnitDriver
             if (objectLeftEventInfo.VideoStream.IsToken)
             {
                 capsEvent =
-                    Caps.GetSubEntityCapsList(EntityType.VIDEOSOURCECONFIGURATION)
+                    Caps.GetSubEntityCapsList(EntityType.VideoEncoder)
                         .FirstOrDefault(ent =>
                         {
                             var paramValuePair = ent.InternalParams[ParameterType.VIDEOSOURCETOKEN_CUSTOM];
@@ -431,7 +431,7 @@ namespace ONVIFUnitDriver
             }
             else
             {
-                capsEvent = Caps.GetSubEntityCaps(EntityType.VIDEOSOURCECONFIGURATION, objectLeftEventInfo.VideoStream.Index);
+                capsEvent = Caps.GetSubEntityCaps(EntityType.VideoEncoder, objectLeftEventInfo.VideoStream.Index);
             }
 
             if (capsEvent != null)
@@ -453,7 +453,7 @@ namespace ONVIFUnitDriver
             if (faceDetectionEventInfo.VideoStream.IsToken)
             {
                 capsEvent =
-                    Caps.GetSubEntityCapsList(EntityType.VIDEOSOURCECONFIGURATION)
+                    Caps.GetSubEntityCapsList(EntityType.VideoEncoder)
                         .FirstOrDefault(ent =>
                         {
                             var paramValuePair = ent.InternalParams[ParameterType.VIDEOSOURCETOKEN_CUSTOM];
@@ -462,12 +462,12 @@ namespace ONVIFUnitDriver
             }
             else
             {
-                capsEvent = Caps.GetSubEntityCaps(EntityType.VIDEOSOURCECONFIGURATION, faceDetectionEventInfo.VideoStream.Index);
+                capsEvent = Caps.GetSubEntityCaps(EntityType.VideoEncoder, faceDetectionEventInfo.VideoStream.Index);
             }
 
             if (capsEvent != null)
             {
-                var onEvent = new OnEvent(EventType.FACEDETECTION, capsEvent.Guid);
+                var onEvent = new OnEvent(EventType.FaceDetection, capsEvent.Guid);
                 m_driverCallbacks.SendBackEvent(m_unitGuid, onEvent);
             }
         }
@@ -485,7 +485,7 @@ namespace ONVIFUnitDriver
             if (audioAlarmEventInfo.AudioSource.IsToken)
             {
                 capsEvent =
-                    Caps.GetSubEntityCapsList(EntityType.AUDIOSOURCECONFIGURATION)
+                    Caps.GetSubEntityCapsList(EntityType.AudioEncoder)
                         .FirstOrDefault(ent =>
                         {
                             var paramValuePair = ent.InternalParams[ParameterType.AUDIOSOURCECONFIGURATIONTOKEN_CUSTOM];
@@ -494,12 +494,12 @@ namespace ONVIFUnitDriver
             }
             else
             {
-                capsEvent = Caps.GetSubEntityCaps(EntityType.AUDIOSOURCECONFIGURATION, audioAlarmEventInfo.AudioSource.Index);
+                capsEvent = Caps.GetSubEntityCaps(EntityType.AudioEncoder, audioAlarmEventInfo.AudioSource.Index);
             }
 
             if (capsEvent != null)
             {
-                var onEvent = new OnEvent(EventType.AUDIOALARM, capsEvent.Guid);
+                var onEvent = new OnEvent(EventType.AudioAlarm, capsEvent.Guid);
                 m_driverCallbacks.SendBackEvent(m_unitGuid, onEvent);
             }
         }
@@ -518,7 +518,7 @@ namespace ONVIFUnitDriver
             if (videoAnalyticsEventInfo.VideoSource.IsToken)
             {
                 capsEvent =
-                    Caps.GetSubEntityCapsList(EntityType.VIDEOSOURCECONFIGURATION)
+                    Caps.GetSubEntityCapsList(EntityType.VideoEncoder)
                         .FirstOrDefault(ent =>
                         {
                             var paramValuePair = ent.InternalParams[ParameterType.VIDEOSOURCETOKEN_CUSTOM];
@@ -527,7 +527,7 @@ namespace ONVIFUnitDriver
             }
             else
             {
-                capsEvent = Caps.GetSubEntityCaps(EntityType.VIDEOSOURCECONFIGURATION, videoAnalyticsEventInfo.VideoSource.Index);
+                capsEvent = Caps.GetSubEntityCaps(EntityType.VideoEncoder, videoAnalyticsEventInfo.VideoSource.Index);
             }
 
             if (capsEvent != null)
@@ -536,13 +536,13 @@ namespace ONVIFUnitDriver
                 switch (videoAnalyticsEventInfo.Type)
                 {
                     case VideoAnalyticsEventTypeEnum.LineCrossed:
-                        eventType = EventType.LINECROSSED;
+                        eventType = EventType.LineCrossing;
                         break;
                     case VideoAnalyticsEventTypeEnum.ObjectEntered:
-                        eventType = EventType.OBJECTENTERED;
+                        eventType = EventType.ObjectEntered;
                         break;
                     case VideoAnalyticsEventTypeEnum.ObjectExited:
-                        eventType = EventType.OBJECTEXITED;
+                        eventType = EventType.ObjectExited;
                         break;
                     case VideoAnalyticsEventTypeEnum.ObjectAppearDisappear:
                         eventType = EventType.OBJECTAPPEARDISAPPEAR;

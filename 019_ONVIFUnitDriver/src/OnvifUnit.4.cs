@@ -157,7 +157,7 @@ namespace ONVIFUnitDriver
             // advertised without its capabilities.
             if (!responseMsg.IsOk())
             {
-                m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.RemoveAll(item => item.Type == UnitDriverCommon.EntityType.RelayOutput);
+                m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.RemoveAll(item => item.Type == UnitDriverCommon.EntityType.OutputPin);
                 responseMsg.ResetToOkStatus();
                 DebugTrace.Warning(ONVIFDrv_C.claONVIF, m_unitGuid, "GetCapabilities: Unable to get IO caps. Will not create relay outputs for this unit.");
             }
@@ -196,7 +196,7 @@ namespace ONVIFUnitDriver
 
             if (!responseMsg.IsOk())
             {
-                m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.RemoveAll(item => item.Type == UnitDriverCommon.EntityType.Metadata);
+                m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.RemoveAll(item => item.Type == UnitDriverCommon.EntityType.MetadataStream);
                 responseMsg.ResetToOkStatus();
                 DebugTrace.Warning(ONVIFDrv_C.claONVIF, m_unitGuid, "GetCapabilities: Unable to get metadata stream caps. Will not create a metadata stream for this unit.");
             }
@@ -206,7 +206,7 @@ namespace ONVIFUnitDriver
 
             if (!responseMsg.IsOk())
             {
-                m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.RemoveAll(item => item.Type == UnitDriverCommon.EntityType.PTZ);
+                m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.RemoveAll(item => item.Type == UnitDriverCommon.EntityType.PtzMotor);
                 responseMsg.ResetToOkStatus();
                 DebugTrace.Warning(ONVIFDrv_C.claONVIF, m_unitGuid, "GetCapabilities: Unable to get ptz caps. Will not create a ptz for this unit.");
             }

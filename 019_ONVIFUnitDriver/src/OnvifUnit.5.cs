@@ -87,7 +87,7 @@ namespace ONVIFUnitDriver
                     // This status is set even though the change worked. It tells the caller the
                     // unit's address has moved and it must reconnect to the address sent in the
                     // event.
-                    responseMsg.SetErrorInfo(StatusCode.MessageOutOfSync,
+                    responseMsg.SetErrorInfo(StatusCode.UnitNeedsReconnection,
                             "SetConfig_NetworkSettings: Switched to DHCP, unit needs to reconnect.");
                 }
             }
@@ -159,7 +159,7 @@ namespace ONVIFUnitDriver
                     if (responseMsg.IsOk() == false)
                     {
                         DebugTrace.Error("ONVIF", m_unitGuid, "SetConfig_NetworkSettings: Unable to set Network Default Gateway.");
-                        responseMsg.SetErrorInfo(StatusCode.DataValidation, "Unable to set Network Default Gateway.");
+                        responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "Unable to set Network Default Gateway.");
                         yield break;
                     }
                 }
@@ -169,7 +169,7 @@ namespace ONVIFUnitDriver
             else
             {
                 DebugTrace.Error("ONVIF", m_unitGuid, "SetConfig_NetworkSettings: Unable to get current Network Default Gateway.");
-                responseMsg.SetErrorInfo(StatusCode.DataValidation, "Unable to get current Network Default Gateway.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "Unable to get current Network Default Gateway.");
                 yield break;
             }
 
@@ -196,7 +196,7 @@ namespace ONVIFUnitDriver
             if(!responseMsg.IsOk() && (responseMsg.Exception != null) )
             {
                 string exception = responseMsg.Exception.Message;
-                responseMsg.SetErrorInfo(StatusCode.Failed, "DoSendCommand_EncoderCommand Send Auxiliary encoder command:" + auxCommand.Value + " FAILURE.\r\n" + exception);
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, "DoSendCommand_EncoderCommand Send Auxiliary encoder command:" + auxCommand.Value + " FAILURE.\r\n" + exception);
             }
         }
 
@@ -236,7 +236,7 @@ namespace ONVIFUnitDriver
             DebugTrace.Info("ONVIF", m_unitGuid, string.Format("DoSendCommand_Ptz: Sending command of type: {0}.", sendCommandParams.CommandType));
             switch (sendCommandParams.CommandType)
             {
-                case CommandType.RequestConfig:
+                case CommandType.SpecificCommand:
                     ParamValuePair param;
                     Int32 value = 0;
                     // The specific command code picks the controller: focus, iris, zoom and
@@ -260,12 +260,12 @@ namespace ONVIFUnitDriver
                         }
                     }
                     break;
-                case CommandType.Stop:
+                case CommandType.OnUnitStopPTZ:
                 // The stop commands, including the general Stop, go only to lens control. When
                 // there is no lens controller for this source, nothing is sent.
-                case CommandType.FocusStop:
-                case CommandType.IrisStop:
-                case CommandType.ZoomStop:
+                case CommandType.StopFocus:
+                case CommandType.StopIris:
+                case CommandType.StopZoom:
                     if (lensControl != null)
                         yield return new SafeIterativeTask(() => lensControl.ExecuteLensControlCommand(responseMsg, sendCommandParams));
                     break;

@@ -374,17 +374,17 @@ namespace ONVIFUnitDriver
                 return;
             }
             int numberOfEnt;
-            if (numberOfInstances.TryGetValue(EntityType.OUTPUT_DEVICE, out numberOfEnt))
+            if (numberOfInstances.TryGetValue(EntityType.OutputPin, out numberOfEnt))
             {
-                EntityCapsConfiguration entityCapsConfig = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.OUTPUT_DEVICE);
+                EntityCapsConfiguration entityCapsConfig = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.OutputPin);
                 if (entityCapsConfig != null)
                 {
                     entityCapsConfig.NumberOfInstances = numberOfEnt;
                 }
             }
-            if (numberOfInstances.TryGetValue(EntityType.INPUT_DEVICE, out numberOfEnt))
+            if (numberOfInstances.TryGetValue(EntityType.InputPin, out numberOfEnt))
             {
-                EntityCapsConfiguration entityCapsConfig = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.INPUT_DEVICE);
+                EntityCapsConfiguration entityCapsConfig = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.InputPin);
                 if (entityCapsConfig != null)
                 {
                     entityCapsConfig.NumberOfInstances = numberOfEnt;
@@ -403,7 +403,7 @@ namespace ONVIFUnitDriver
                 return;
             }
 
-            EntityCapsConfiguration entityCapsConfig = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.SOURCE);
+            EntityCapsConfiguration entityCapsConfig = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.VideoEncoder);
             // Commands are joined with ';'. For example, ["a","b"] gives "a;b", so a command that
             // itself contains ';' would be split by readers. This assumes a SOURCE entity
             // configuration exists.
@@ -465,7 +465,7 @@ namespace ONVIFUnitDriver
         private IEnumerator<ITask> GetInputPinCaps(ResponseMsg responseMsg)
         {
             DebugTrace.Info("ONVIF", m_unitGuid, "GetInputCaps: Entry.");
-            EntityCapsConfiguration inputPinCapsConfiguration = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.INPUT_DEVICE);
+            EntityCapsConfiguration inputPinCapsConfiguration = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.InputPin);
 
             if (inputPinCapsConfiguration == null || inputPinCapsConfiguration.NumberOfInstances <= 0 || m_deviceIOService == null)
             {
@@ -492,7 +492,7 @@ namespace ONVIFUnitDriver
                 if (inputPinCapsConfiguration.NumberOfInstances > 1 && m_eventParser.SupportsInputPin && m_eventParser.InputEventsRequireToken)
                 {
                     DebugTrace.Error("ONVIF", m_unitGuid, "GetInputCaps: Cannot support input pins because tokens cannot be retrieved.");
-                    m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.RemoveAll(item => item.Type == EntityType.INPUT_DEVICE); // Remove input pins.
+                    m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.RemoveAll(item => item.Type == EntityType.InputPin); // Remove input pins.
                 }
                 else if (m_eventParser.SupportsInputPin && m_eventParser.InputEventsRequireToken)
                 {
@@ -508,7 +508,7 @@ namespace ONVIFUnitDriver
                 var inputPinCapsSet = OnvifDeviceIOHelpers.BuildDigitalInputsCaps(digitalInputs.Take(inputPinCapsConfiguration.NumberOfInstances));
                 // The placeholder input entities are replaced, not merged, by the ones built from
                 // the device response.
-                m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.RemoveAll(item => item.Type == EntityType.INPUT_DEVICE);
+                m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.RemoveAll(item => item.Type == EntityType.InputPin);
                 m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.AddRange(inputPinCapsSet);
             }
 
@@ -518,7 +518,7 @@ namespace ONVIFUnitDriver
         private IEnumerator<ITask> GetOutputPinCaps(ResponseMsg responseMsg)
         {
             DebugTrace.Info("ONVIF", m_unitGuid, "GetOutputCaps: Entry.");
-            EntityCapsConfiguration outputPinCapsConfiguration = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.OUTPUT_DEVICE);
+            EntityCapsConfiguration outputPinCapsConfiguration = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.OutputPin);
 
             if (outputPinCapsConfiguration == null || outputPinCapsConfiguration.NumberOfInstances <= 0 || m_deviceIOService == null)
             {
@@ -546,7 +546,7 @@ namespace ONVIFUnitDriver
             // As with inputs, the output list is truncated to the reported instance count and
             // replaces the existing output entities.
             var outputPinCapsSet = OnvifDeviceIOHelpers.BuildDigitalOutputsCaps(relayOutputs.Take(outputPinCapsConfiguration.NumberOfInstances));
-            m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.RemoveAll(item => item.Type == EntityType.OUTPUT_DEVICE);
+            m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.RemoveAll(item => item.Type == EntityType.OutputPin);
             m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.AddRange(outputPinCapsSet);
             DebugTrace.Info("ONVIF", m_unitGuid, "GetOutputCaps: Exit.");
         }
@@ -619,7 +619,7 @@ namespace ONVIFUnitDriver
             DebugTrace.Info("ONVIF", m_unitGuid, "GetImagingCaps: Entry.");
             if (m_imagingService != null)
             {
-                foreach (var videoEncoderConfig in m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.FindAll(item => item.Type == EntityType.SOURCE))
+                foreach (var videoEncoderConfig in m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.FindAll(item => item.Type == EntityType.VideoEncoder))
                 {
                     KeepCurrentSessionTransactionAlive(responseMsg);
 
@@ -720,7 +720,7 @@ namespace ONVIFUnitDriver
                 IOnvifPtz generalPtzClient = ptzServiceAvailability.Ptz;
 
                 // Now we're going to check that the number of video encoders == the number of tokens reported by the capabilities call. This must necessarily be true.
-                Trace.Assert(m_capsBuilder.Configuration.GetSubEntitiesCount(EntityType.SOURCE) == ptzServiceAvailability.PtzCapabilities.Tokens.Count);
+                Trace.Assert(m_capsBuilder.Configuration.GetSubEntitiesCount(EntityType.VideoEncoder) == ptzServiceAvailability.PtzCapabilities.Tokens.Count);
 
                 // The third parameter of PtzCapabilities (Tokens) is immaterial because ptzServiceAvailability is discarded immediately.
                 var ptzCapabilities = new PtzCapabilities((PtzCapabilities.PtzCapabilityBits)ptzServiceAvailability.PtzCapabilities.BinaryData, ptzServiceAvailability.PtzCapabilities.MaximumNumberOfPresets, 0);

@@ -166,7 +166,7 @@ namespace ONVIFUnitDriver
             if (m_eventParser == null ||
                 !m_eventParser.SupportsInputPin)
             {
-                var inputCaps = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.Input);
+                var inputCaps = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.InputPin);
                 if (inputCaps != null)
                 {
                     inputCaps.NumberOfInstances = 0;
@@ -174,7 +174,7 @@ namespace ONVIFUnitDriver
             }
             else if (m_eventParser.SupportedInputPinStateType == InputPinStateType.OpenClose)
             {
-                var inputCaps = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.Input);
+                var inputCaps = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.InputPin);
                 if (inputCaps != null)
                 {
                     // This uses Add rather than UpdateOrAdd, so running it a second time on the
@@ -185,7 +185,7 @@ namespace ONVIFUnitDriver
 
             foreach (EntityCapsConfiguration capsConfiguration in m_capsBuilder.Configuration.SubEntitiesCapsConfiguration)
             {
-                if (capsConfiguration.Type == EntityType.Video)
+                if (capsConfiguration.Type == EntityType.VideoEncoder)
                 {
                     // When there is no motion support, MotionDetected is forced to false, and the
                     // motion position id and state entries are removed so no stale motion
@@ -250,7 +250,7 @@ namespace ONVIFUnitDriver
             // parser or motion support.
             foreach (EntityCapsConfiguration capsConfiguration in m_capsBuilder.Configuration.SubEntitiesCapsConfiguration)
             {
-                if (capsConfiguration.Type == EntityType.Video)
+                if (capsConfiguration.Type == EntityType.VideoEncoder)
                 {
                     capsConfiguration.Capabilities.UpdateOrAdd(ParameterType.Video_IsMotionImager, true);
                 }
@@ -258,7 +258,7 @@ namespace ONVIFUnitDriver
 
             foreach (var capsConfiguration in m_capsBuilder.Configuration.SubEntitiesCapsConfiguration)
             {
-                if (capsConfiguration.Type == EntityType.Video)
+                if (capsConfiguration.Type == EntityType.VideoEncoder)
                 {
                     capsConfiguration.Capabilities.UpdateOrAdd(ParameterType.Video_IsMotionImager, true);
                 }

@@ -202,7 +202,7 @@ namespace ONVIFUnitDriver
                         );
                 }
                 else
-                    responseMsg.SetErrorInfo(StatusCode.GeneralError,
+                    responseMsg.SetErrorInfo(StatusCode.UnknownError,
                                              "No network interface returned from " + onvifConnectParams.IP);
             }
 

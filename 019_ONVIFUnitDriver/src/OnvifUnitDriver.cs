@@ -28,7 +28,7 @@ namespace ONVIFUnitDriver
         {
             // One result event is built per call; each sequence inside the search window adds
             // three parameters sharing one running index.
-            OnEvent onEvent = new OnEvent(EventType.PLAYBACK_RECORDING_QUERY_SERVICE_PLAYBACK_RECORDING_SEARCH_RESULT, searchSession.EntityGuid);
+            OnEvent onEvent = new OnEvent(EventType.SendSequenceData, searchSession.EntityGuid);
             onEvent.Params.UpdateOrAdd(ParameterType.GUID, searchSession.QueryContextId);
             // Sequences outside the session's start and end times are dropped and do not advance
             // RecordingNumber.
@@ -64,7 +64,7 @@ namespace ONVIFUnitDriver
           string customPlayRequest,
           bool fIsOk)
         {
-            OnEvent onEvent = new OnEvent(EventType.PLAYBACK_WORKER_SERVICE_PLAYBACK_TYPE_RTSPSTREAMING_RESULT, entityGuid);
+            OnEvent onEvent = new OnEvent(EventType.PlaybackStreamInfo, entityGuid);
             // The status flag is always sent; the stream URI, track and play request are added
             // only on success.
             onEvent.Params.UpdateOrAdd(ParameterType.SWITCH_0, fIsOk);
@@ -145,7 +145,7 @@ namespace ONVIFUnitDriver
                     }
                     else
                     {
-                        responseMsg.SetErrorInfo(StatusCode.INTERNAL_ERROR, "DHCP is disabled but cannot found a manual address.");
+                        responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "DHCP is disabled but cannot found a manual address.");
                         DebugTrace.Error("ONVIF", this.m_unitGuid, new string[1]
                         {
               "GetNetworkSettingsCaps: DHCP is disabled but cannot found a manual address."
@@ -154,7 +154,7 @@ namespace ONVIFUnitDriver
                 }
                 else
                 {
-                    responseMsg.SetErrorInfo(StatusCode.INTERNAL_ERROR, "No DHCP or manual address found.");
+                    responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "No DHCP or manual address found.");
                     DebugTrace.Error("ONVIF", this.m_unitGuid, new string[1]
                     {
             "GetNetworkSettingsCaps: No DHCP or manual address found."
@@ -163,7 +163,7 @@ namespace ONVIFUnitDriver
             }
             else
             {
-                responseMsg.SetErrorInfo(StatusCode.INTERNAL_ERROR, "No enabled network interface card with IPv4 configuration found.");
+                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "No enabled network interface card with IPv4 configuration found.");
                 DebugTrace.Error("ONVIF", this.m_unitGuid, new string[1]
                 {
           "GetNetworkSettingsCaps: No enabled network interface card with IPv4 configuration found."
@@ -192,7 +192,7 @@ namespace ONVIFUnitDriver
                 this.m_networkInterface = networkInterface;
                 if (!networkInterface.IPv6.Enabled)
                 {
-                    responseMsg.SetErrorInfo(StatusCode.INTERNAL_ERROR, "IPv6 network interface is disabled.");
+                    responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "IPv6 network interface is disabled.");
                     DebugTrace.Error("ONVIF", this.m_unitGuid, new string[1] { "GetNetworkSettingsCaps: IPv6 network interface is disabled." });
                 }
                 else
@@ -245,14 +245,14 @@ namespace ONVIFUnitDriver
                     }
                     else
                     {
-                        responseMsg.SetErrorInfo(StatusCode.INTERNAL_ERROR, "No DHCP or manual address found.");
+                        responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "No DHCP or manual address found.");
                         DebugTrace.Error("ONVIF", this.m_unitGuid, new string[1] { "GetNetworkSettingsCaps: No DHCP or manual address found." });
                     }
                 }
             }
             else
             {
-                responseMsg.SetErrorInfo(StatusCode.INTERNAL_ERROR, "No enabled network interface card with IPv6 configuration found.");
+                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "No enabled network interface card with IPv6 configuration found.");
                 DebugTrace.Error("ONVIF", this.m_unitGuid, new string[1] { "GetNetworkSettingsCaps: No enabled network interface card with IPv6 configuration found." });
             }
         }

@@ -19,7 +19,7 @@ namespace ONVIFUnitDriver
       IEnumerator<ITask> EntC213_UnitEnvironment_PtzCaps(ResponseMsg responseMsg)
       {
          DebugTrace.Info("ONVIF", m_unitGuid, "GetPtzCaps: Entry.");
-         EntityCapsConfiguration ptzEntityConf = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.Ptz);
+         EntityCapsConfiguration ptzEntityConf = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.PtzMotor);
          if (ptzEntityConf != null && ptzEntityConf.Capabilities != null && !String.IsNullOrEmpty(m_ptzServiceXAddr))
          {
             PTZConfiguration[] ptzConfigurations = null;

@@ -37,7 +37,7 @@ namespace SamsungUnitDriver
                 // An empty reply is reported as a timeout, not a parse error.
                 if (string.IsNullOrEmpty(page))
                 {
-                    responseMsg.SetErrorInfo(StatusCode.RequestTimedOut, "ParseResultPage: Received an empty answer from the unit");
+                    responseMsg.SetErrorInfo(StatusCode.RequestTimeout, "ParseResultPage: Received an empty answer from the unit");
                     return;
                 }
                 // Only a SamsungHttpResponseMsg can hold the parsed parameters; any other response

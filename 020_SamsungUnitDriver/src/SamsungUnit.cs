@@ -530,12 +530,12 @@ namespace SamsungUnitDriver
                     DebugTrace.Info(MODULE, this.m_unitGuid,
                         "SamsungUnit::GetHardwareMotionDetectionCaps: Parsing attributes.cgi/attributes file...");
                     attributesExplorer =
-                        SunapiXmlExplorer.Build(internalResponseMsg.Params.GetValue(SunapiMsgParam.PropertyFile));
+                        SunapiXmlExplorer.Build(internalResponseMsg.Params.GetValue(SunapiMsgParam.Attributes));
 
                     if (attributesExplorer == null)
                     {
                         responseMsg.SetErrorInfo(
-                            StatusCode.Error,
+                            StatusCode.UnknownError,
                             "Failed to parse attributes page.");
                         yield break;
                     }
@@ -557,11 +557,11 @@ namespace SamsungUnitDriver
                     DebugTrace.Info(MODULE, this.m_unitGuid,
                         "SamsungUnit::GetHardwareMotionDetectionCaps: Parsing attributes.cgi/eventsources file...");
                     cgiExplorer =
-                        SunapiXmlExplorer.Build(internalResponseMsg.Params.GetValue(SunapiMsgParam.PropertyFile));
+                        SunapiXmlExplorer.Build(internalResponseMsg.Params.GetValue(SunapiMsgParam.Attributes));
                     if (cgiExplorer == null)
                     {
                         responseMsg.SetErrorInfo(
-                            StatusCode.Error,
+                            StatusCode.UnknownError,
                             "Failed to parse attributes page.");
                         yield break;
                     }
@@ -696,7 +696,7 @@ namespace SamsungUnitDriver
                        SunapiMsgCgi.Option,
                        SunapiMsgSubmenu.DigitalImageStabilization,
                        SunapiMsgAction.View,
-                       new SunapiValuePairList { ParamValuePairBuilder<SunapiMsgParam, SunapiValuePair>.Build(SunapiMsgParam.ChannelIndex, "0") });
+                       new SunapiValuePairList { ParamValuePairBuilder<SunapiMsgParam, SunapiValuePair>.Build(SunapiMsgParam.Channel, "0") });
 
                 var disConfigStatus = new SunapiHttpResponseMsg();
                 yield return new SafeIterativeTask(() => this.m_sunapiPageRetriever.GetWebPage(
@@ -704,7 +704,7 @@ namespace SamsungUnitDriver
                         responseMsg,
                         disConfigStatus));
 
-                if (responseMsg.IsOk() && !disConfigStatus.Contains(SunapiMsgParam.Error))
+                if (responseMsg.IsOk() && !disConfigStatus.Contains(SunapiMsgParam.ErrorCode))
                 {
                     bool parsedValue = false;
 
@@ -824,7 +824,7 @@ namespace SamsungUnitDriver
                         SunapiMsgCgi.Media,
                         SunapiMsgSubmenu.WiseStream,
                         SunapiMsgAction.View,
-                        new SunapiValuePairList { ParamValuePairBuilder<SunapiMsgParam, SunapiValuePair>.Build(SunapiMsgParam.ChannelIndex, "0") });
+                        new SunapiValuePairList { ParamValuePairBuilder<SunapiMsgParam, SunapiValuePair>.Build(SunapiMsgParam.Channel, "0") });
 
                 var wiseStreamConfigStatus = new SunapiHttpResponseMsg();
                 yield return new SafeIterativeTask(() => this.m_sunapiPageRetriever.GetWebPage(
@@ -836,7 +836,7 @@ namespace SamsungUnitDriver
                 // and the parse below fails, leaving WiseStream unsupported.
                 SunapiValuePair pair = wiseStreamConfigStatus.Params.FirstOrDefault(e => e.Param == SunapiMsgParam.Mode);
 
-                if (responseMsg.IsOk() && !wiseStreamConfigStatus.Contains(SunapiMsgParam.Error))
+                if (responseMsg.IsOk() && !wiseStreamConfigStatus.Contains(SunapiMsgParam.ErrorCode))
                 {
                     if (Enum.TryParse(pair?.Value, out WiseStreamMode wiseStreamMode))
                     {
@@ -894,7 +894,7 @@ namespace SamsungUnitDriver
                     {
                         var stabControlParams = new SunapiValuePairList()
                     {
-                        ParamValuePairBuilder<SunapiMsgParam, SunapiValuePair>.Build(SunapiMsgParam.ChannelIndex, "0"),
+                        ParamValuePairBuilder<SunapiMsgParam, SunapiValuePair>.Build(SunapiMsgParam.Channel, "0"),
                         ParamValuePairBuilder<SunapiMsgParam, SunapiValuePair>.Build(
                             SunapiMsgParam.OptionStatus,
                             stabMode == ImageStabilizationMode.ON ? Boolean.TrueString : Boolean.FalseString),
@@ -1008,7 +1008,7 @@ namespace SamsungUnitDriver
                 {
                     DebugTrace.Warning(MODULE, m_unitGuid, "SamsungUnit::SetConfig_VideoEncoder: " +
                         "SunapiVideoEncoderSpecificXmlConfig deserialization failed");
-                    responseMsg.SetErrorInfo(StatusCode.Error, "SamsungUnit::SetConfig_VideoEncoder: " +
+                    responseMsg.SetErrorInfo(StatusCode.UnknownError, "SamsungUnit::SetConfig_VideoEncoder: " +
                         "SunapiVideoEncoderSpecificXmlConfig deserialization failed");
                     yield break;
                 }
@@ -1038,7 +1038,7 @@ namespace SamsungUnitDriver
                     {
                         var setWiseStreamParams = new SunapiValuePairList()
                             {
-                                    ParamValuePairBuilder<SunapiMsgParam, SunapiValuePair>.Build(SunapiMsgParam.ChannelIndex, "0"),
+                                    ParamValuePairBuilder<SunapiMsgParam, SunapiValuePair>.Build(SunapiMsgParam.Channel, "0"),
                                     ParamValuePairBuilder<SunapiMsgParam, SunapiValuePair>.Build(
                                                 SunapiMsgParam.Mode,
                                                 specificXmlConfig.WiseStreamMode.ToString()),
@@ -1058,11 +1058,11 @@ namespace SamsungUnitDriver
 
                         // On failure the cached mode is not updated, so the next request will
                         // retry.
-                        if (!responseMsg.IsOk() || wiseStreamConfigStatus.Contains(SunapiMsgParam.Error))
+                        if (!responseMsg.IsOk() || wiseStreamConfigStatus.Contains(SunapiMsgParam.ErrorCode))
                         {
                             DebugTrace.Warning(MODULE, m_unitGuid, "SamsungUnit::SetConfig_VideoEncoder: " +
                                 "Failed to set WiseStream mode.");
-                            responseMsg.SetErrorInfo(StatusCode.Error, "SamsungUnit::SetConfig_VideoEncoder: " +
+                            responseMsg.SetErrorInfo(StatusCode.UnknownError, "SamsungUnit::SetConfig_VideoEncoder: " +
                                 "Failed to set WiseStream mode.");
                             yield break;
                         }
@@ -1121,7 +1121,7 @@ namespace SamsungUnitDriver
 
                     // Any successful PTZSupport attribute page without an error marks the PTZ as
                     // SUNAPI-controlled. A failure is cleared and falls back to Type2.
-                    if (responseMsg.IsOk() && !internalResponseMsgPtzSupport.Contains(SunapiMsgParam.Error))
+                    if (responseMsg.IsOk() && !internalResponseMsgPtzSupport.Contains(SunapiMsgParam.ErrorCode))
                     {
                         ptzType.Reference = PTZ_Sunapi;
                     }

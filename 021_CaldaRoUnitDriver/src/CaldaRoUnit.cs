@@ -63,15 +63,15 @@ namespace CaldaRoUnitDriver
 
     public override IEnumerator<ITask> GetCapabilities(ResponseMsg responseMsg)
     {
-      m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.ModelName, m_sdkUnit.Capabilites.ModelName);
+      m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.Brand_ModelName, m_sdkUnit.Capabilites.ModelName);
 
-      EntityCapsConfiguration encoderCaps = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.Encoder);
+      EntityCapsConfiguration encoderCaps = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.VideoEncoder);
       // The counts are reset to 0 before counting, so a repeated call does not add to an earlier
       // total.
       encoderCaps.NumberOfInstancesSpecified = true;
       encoderCaps.NumberOfInstances = 0;
 
-      EntityCapsConfiguration ptzCaps = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.PtzDevice);
+      EntityCapsConfiguration ptzCaps = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.PtzMotor);
       ptzCaps.NumberOfInstancesSpecified = true;
       ptzCaps.NumberOfInstances = 0;
 
@@ -88,14 +88,14 @@ namespace CaldaRoUnitDriver
 
       // Caps are built only after the instance counts are final, because the builder creates one
       // sub-entity per counted instance.
-      Caps = CapsBuilder.BuildEntityCaps(UnitGuid, EntityCapsBuilder.GuidScheme.A, null);
+      Caps = CapsBuilder.BuildEntityCaps(UnitGuid, EntityCapsBuilder.GuidScheme.Ex, null);
       yield break;
     }
 
     public override IEnumerator<ITask> DoPostGetCapabilitiesSetup(ResponseMsg responseMsg)
     {
-      List<EntityCaps> encoderCapsList = Caps.GetSubEntityCapsList(EntityType.Encoder);
-      List<EntityCaps> ptzCapsList = Caps.GetSubEntityCapsList(EntityType.PtzDevice);
+      List<EntityCaps> encoderCapsList = Caps.GetSubEntityCapsList(EntityType.VideoEncoder);
+      List<EntityCaps> ptzCapsList = Caps.GetSubEntityCapsList(EntityType.PtzMotor);
       Port<EmptyValue> ptzCheckCompletionPort = new Port<EmptyValue>();
 
       for (int videoPortIndex = 0; videoPortIndex < encoderCapsList.Count; videoPortIndex++)
@@ -167,11 +167,11 @@ namespace CaldaRoUnitDriver
       // Ping reflects only the SDK's connection state; nothing is sent to the unit.
       if (m_sdkUnit.IsConnected)
       {
-        responseMsg.ResponseParams.StatusCode = StatusCode.Ok;
+        responseMsg.ResponseParams.StatusCode = StatusCode.OK;
       }
       else
       {
-        responseMsg.ResponseParams.StatusCode = StatusCode.ConnFailed;
+        responseMsg.ResponseParams.StatusCode = StatusCode.UnitConnectionFailure;
       }
       yield break;
     }
@@ -179,7 +179,7 @@ namespace CaldaRoUnitDriver
     public override IEnumerator<ITask> DoSendCommand_GetStreamUri(ResponseMsg responseMsg, Command sendCommandParams)
     {
       // Reports Ok without adding any URI parameters.
-      responseMsg.ResponseParams.StatusCode = StatusCode.Ok;
+      responseMsg.ResponseParams.StatusCode = StatusCode.OK;
       yield break;
     }
 
@@ -225,7 +225,7 @@ namespace CaldaRoUnitDriver
         responseMsg.ResetToOkStatus();
         // Any failure from the SDK is replaced by UnsupportedCommand that names the PTZ port. For
         // input 3 the message names port 8000 + 3 = 8003.
-        responseMsg.SetErrorInfo(StatusCode.UnsupportedCommand, "The PTZ port " + (8000 + inputId) + " is not configured on the unit");
+        responseMsg.SetErrorInfo(StatusCode.NotImplemented, "The PTZ port " + (8000 + inputId) + " is not configured on the unit");
       }
     }
 
@@ -274,7 +274,7 @@ namespace CaldaRoUnitDriver
 
       switch (sendCommandParams.CommandType)
       {
-        case CommandType.UnitPlaybackQueryIntervals:
+        case CommandType.QuerySequence:
         case CommandType.UnitPlaybackQueryJumps:
         {
           var sequences = new List<ISequence>();
@@ -283,8 +283,8 @@ namespace CaldaRoUnitDriver
           break;
         }
 
-        case CommandType.UnitPlaybackStart:
-        case CommandType.UnitPlaybackStop:
+        case CommandType.OnPlaybackStart:
+        case CommandType.OnPlaybackStop:
         {
           var playback = new PlaybackController(m_dispatcherQueue);
           playback.onDebugInfoEvent += OnDebugInfo;
@@ -331,7 +331,7 @@ namespace CaldaRoUnitDriver
 
         // The status is set to Ok inside the loop, so it becomes Ok only when at least one
         // sequence was returned.
-        onCommand.StatusCode = StatusCode.Ok;
+        onCommand.StatusCode = StatusCode.OK;
       }
     }
 

@@ -90,7 +90,7 @@ namespace CaldaRoUnitDriver
 
                 capsResponse.UnitCaps = unit.Caps;
 
-                capsResponse.StatusCode = StatusCode.ST_OK;
+                capsResponse.StatusCode = StatusCode.OK;
             }
             else
             {

@@ -73,7 +73,7 @@ namespace CanonUnitDriver
             {
                 if (String.IsNullOrEmpty(page))
                 {
-                    responseMsg.SetErrorInfo(StatusCode.UNIT_DRIVER_ERROR, "ParseResultPage: Received and empty answer form the unit");
+                    responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "ParseResultPage: Received and empty answer form the unit");
                     return;
                 }
 
@@ -84,14 +84,14 @@ namespace CanonUnitDriver
                 CanonHttpResponseMsg canonInternalResponseMsg = internalResponseMsg as CanonHttpResponseMsg;
                 if (canonInternalResponseMsg == null)
                 {
-                    responseMsg.SetErrorInfo(StatusCode.UNIT_DRIVER_ERROR, @"Response message could not be converted to CanonHttpResponseMsg.");
+                    responseMsg.SetErrorInfo(StatusCode.DriverInternalError, @"Response message could not be converted to CanonHttpResponseMsg.");
                     return;
                 }
 
                 CanonHttpRequestMsg canonRequestMsg = requestMsg as CanonHttpRequestMsg;
                 if (canonRequestMsg == null)
                 {
-                    responseMsg.SetErrorInfo(StatusCode.UNIT_DRIVER_ERROR, @"Request message could not be converted to CanonHttpRequestMsg.");
+                    responseMsg.SetErrorInfo(StatusCode.DriverInternalError, @"Request message could not be converted to CanonHttpRequestMsg.");
                     return;
                 }
 
@@ -113,7 +113,7 @@ namespace CanonUnitDriver
                     string[] pair = line.Split(new[] { '=' }, 2);
                     if (pair.Length < 2)
                     {
-                        responseMsg.SetErrorInfo(StatusCode.UNIT_DRIVER_ERROR, "Could not decode answer:" + line);
+                        responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "Could not decode answer:" + line);
                         return;
                     }
 
@@ -127,7 +127,7 @@ namespace CanonUnitDriver
                         case CANON_API_STATUS:
                             if (!int.TryParse(value, out statusCode))
                             {
-                                responseMsg.SetErrorInfo(StatusCode.INTERNAL_ERROR, @"In http response, status value could not be parsed.");
+                                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, @"In http response, status value could not be parsed.");
                                 return;
                             }
                             break;
@@ -136,11 +136,11 @@ namespace CanonUnitDriver
                             // message.
                             if (statusCode == CANON_API_STATUS_SERVERERROR)
                             {
-                                responseMsg.SetErrorInfo(StatusCode.INTERNAL_ERROR, @"Received a server error.");
+                                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, @"Received a server error.");
                             }
                             else
                             {
-                                responseMsg.SetErrorInfo(StatusCode.INTERNAL_ERROR, @"Received a server error, but status does not correspond.");
+                                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, @"Received a server error, but status does not correspond.");
                             }
                             break;
                         case CANON_API_SETTINGERROR:
@@ -151,16 +151,16 @@ namespace CanonUnitDriver
                                 // internal.
                                 if (value == CANON_API_SETTINGERROR_ILLEGALCOMBINATION)
                                 {
-                                    responseMsg.SetErrorInfo(StatusCode.PARAMETER_NOT_SUPPORTED, @"Request : [" + canonRequestMsg.ParamValueList.ToString() + "] cannot complete.");
+                                    responseMsg.SetErrorInfo(StatusCode.UnrecognizedParameter, @"Request : [" + canonRequestMsg.ParamValueList.ToString() + "] cannot complete.");
                                 }
                                 else
                                 {
-                                    responseMsg.SetErrorInfo(StatusCode.INTERNAL_ERROR, @"Received a setting error.");
+                                    responseMsg.SetErrorInfo(StatusCode.DriverInternalError, @"Received a setting error.");
                                 }
                             }
                             else
                             {
-                                responseMsg.SetErrorInfo(StatusCode.INTERNAL_ERROR, @"Received a setting error, but status does not correspond.");
+                                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, @"Received a setting error, but status does not correspond.");
                             }
                             break;
                         // A reboot value of "0", or anything other than "1", leaves the response
@@ -168,7 +168,7 @@ namespace CanonUnitDriver
                         case CANON_API_REBOOT:
                             if (value == CANON_API_REBOOT_REQUIRED)
                             {
-                                responseMsg.SetErrorInfo(StatusCode.UNIT_NEED_TO_BE_RESET, @"Unit needs to reboot.");
+                                responseMsg.SetErrorInfo(StatusCode.UnitNeedsReboot, @"Unit needs to reboot.");
                             }
                             break;
                         default:

@@ -67,11 +67,11 @@ namespace PelvoRia
                   yield break;
                }
 
-               responseMsg.SetErrorInfo(StatusCode.NETWORK_ERROR, "Pelvivo Server reports that the Unit: " + CameraState.MacAddress + " is offline");
+               responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, "Pelvivo Server reports that the Unit: " + CameraState.MacAddress + " is offline");
             }
             catch (Exception ex)
             {
-               responseMsg.SetErrorInfo(StatusCode.NETWORK_ERROR, ex.Message);
+               responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, ex.Message);
             }
          }
       }
@@ -105,7 +105,7 @@ namespace PelvoRia
 
             // Either the RTSP media type or an "h264" name selects the RTSP path; name matching
             // ignores case.
-            if (subEntityCaps.Type == EntityType.RTSPMedia || subEntityCaps.Name.ToLower().Contains("h264"))
+            if (subEntityCaps.Type == EntityType.VideoStream || subEntityCaps.Name.ToLower().Contains("h264"))
             {
                DebugTrace.Info("Pelvivo", m_unitGuid,
                   new[] { "DoSendCommand_GetStreamUri: Requested RTSP stream: " + subEntityCaps.Name + ". Supports RTSP: " + (CameraState.RtspCapable ? "yes" : "no") });

@@ -75,7 +75,7 @@ namespace PelvoRia
 
          if (camera == null)
          {
-            yield return new SafeIterativeTask(() => HandleConnectException(new ResponseMsgException(StatusCode.CAMERA_UNREACHABLE, "Unit is Offline"), responseMsg));
+            yield return new SafeIterativeTask(() => HandleConnectException(new ResponseMsgException(StatusCode.UnitConnectionFailure, "Unit is Offline"), responseMsg));
             yield break;
          }
 
@@ -92,7 +92,7 @@ namespace PelvoRia
 
          if (cameraState == null || cameraState.Online == false)
          {
-            yield return new SafeIterativeTask(() => HandleConnectException(new ResponseMsgException(StatusCode.CAMERA_UNREACHABLE, "Unit is Offline"), responseMsg));
+            yield return new SafeIterativeTask(() => HandleConnectException(new ResponseMsgException(StatusCode.UnitConnectionFailure, "Unit is Offline"), responseMsg));
             yield break;
          }
 

@@ -63,7 +63,7 @@ namespace JVCUnitDriver
             }
             catch (Exception exc)
             {
-                responseMsg.SetErrorInfo(StatusCode.eStatusCode_BadConnectionRequest, exc.Message);
+                responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, exc.Message);
                 yield break;
             }
 

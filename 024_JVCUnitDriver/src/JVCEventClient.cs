@@ -133,7 +133,7 @@ namespace JVCUnitDriver
                     {
                         int pinNumber = int.Parse(match.Groups[1].Value);
                         string pinStatus = match.Groups[2].Value;
-                        CreateAndSendEvent(pinNumber, pinStatus, EventType.Pin);
+                        CreateAndSendEvent(pinNumber, pinStatus, EventType.AlarmInputPinChanged);
                     }
                 }
 
@@ -144,7 +144,7 @@ namespace JVCUnitDriver
                     {
                         int motionNumber = int.Parse(match.Groups[1].Value);
                         string motionStatus = match.Groups[2].Value;
-                        CreateAndSendEvent(motionNumber, motionStatus, EventType.VideoMotionSensor);
+                        CreateAndSendEvent(motionNumber, motionStatus, EventType.MotionDetected);
                     }
                 }
             }
@@ -164,9 +164,9 @@ namespace JVCUnitDriver
             jvcEvent.EventType = eType;
             switch (eType)
             {
-                case EventType.Pin:
+                case EventType.AlarmInputPinChanged:
 
-                    EntityCaps entityCaps = m_JVCCaps.GetSubEntityCaps(EntityType.Pin, entityNumber);
+                    EntityCaps entityCaps = m_JVCCaps.GetSubEntityCaps(EntityType.InputPin, entityNumber);
 
                     jvcEvent.EntityGuid = entityCaps.Guid;
 
@@ -196,7 +196,7 @@ namespace JVCUnitDriver
                     }
                     break;
 
-                case EventType.VideoMotionSensor:
+                case EventType.MotionDetected:
 
                     EntityCaps motionEntityCaps = m_JVCCaps.GetSubEntityCaps(EntityType.VideoInput, entityNumber);
 

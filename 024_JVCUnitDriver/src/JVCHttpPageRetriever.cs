@@ -29,7 +29,7 @@ namespace JVCUnitDriver
             // no matching line stays Success.
             try
             {
-                responseMsg.ResponseParams.StatusCode = StatusCode.Success;
+                responseMsg.ResponseParams.StatusCode = StatusCode.OK;
 
 				// Matches "param=value&code message<BR>" (groups 1-4) or "param&code message<BR>"
 				// with no value (groups 5-7). The greedy (.+) groups each stop at the last '=',
@@ -78,7 +78,7 @@ namespace JVCUnitDriver
 								break;
 							case 451:
 							case 461:
-								responseMsg.ResponseParams.StatusCode = StatusCode.InvalidRequest;
+								responseMsg.ResponseParams.StatusCode = StatusCode.InvalidParameter;
 								break;
                             case 453:
                                 // Unlike the other codes, this also attaches a message telling the
@@ -86,7 +86,7 @@ namespace JVCUnitDriver
                                 responseMsg.SetErrorInfo(StatusCode.UnitBusy, "Unit reports \"Not Enough Bandwidth\" to change configuration parameter(s). Please try again.");
                                 break;
                             default:
-								responseMsg.ResponseParams.StatusCode = StatusCode.RequestRejected;
+								responseMsg.ResponseParams.StatusCode = StatusCode.UnitError;
 								break;
 						}
 					}

@@ -105,7 +105,7 @@ namespace JVCUnitDriver
             {
                 foreach (var entity in Caps.SubEntities)
                 {
-                    if (EntityType.Output == entity.Type)
+                    if (EntityType.OutputPin == entity.Type)
                     {
                         // Every output pin is reset to a duration of 0 when the unit is set up.
                         list.Add(PBuilder.Build(EJVCMsgParam.E_JVCMsg_param_peripheral_output_pin_pin_x_duration, 0, (int)entity.Number));
@@ -162,7 +162,7 @@ namespace JVCUnitDriver
                     case 1:
                         {
                             streamUriMsg.ParamValuePairList.Add(PBuilder.Build(EJVCMsgParam.E_JVCMsg_video_encode, "jpeg"));
-                            var framerate = sendCommandParams.Params.GetPairOfType(ParameterType.FrameRate);
+                            var framerate = sendCommandParams.Params.GetPairOfType(ParameterType.VideoInput_Stream_FrameRate);
                             if (null != framerate)
                             {
                                 streamUriMsg.ParamValuePairList.Add(PBuilder.Build(EJVCMsgParam.E_JVCMsg_video_framerate, framerate.Value));
@@ -183,11 +183,11 @@ namespace JVCUnitDriver
                 param.Value = streamUriMsg.Uri.ToString();
                 var onCommand = (OnCommand)responseMsg.ResponseParams;
                 onCommand.Params.Add(param);
-                onCommand.StatusCode = StatusCode.Ok;
+                onCommand.StatusCode = StatusCode.OK;
             }
             catch (Exception e)
             {
-                responseMsg.SetErrorInfo(StatusCode.GenericFailure, e.Message);
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, e.Message);
                 yield break;
             }
 
@@ -264,7 +264,7 @@ namespace JVCUnitDriver
             }
             catch (Exception e)
             {
-                responseMsg.SetErrorInfo(StatusCode.GenericFailure, e.Message);
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, e.Message);
                 yield break;
             }
 
@@ -290,7 +290,7 @@ namespace JVCUnitDriver
             }
             catch (Exception e)
             {
-                responseMsg.SetErrorInfo(StatusCode.GenericFailure, e.Message);
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, e.Message);
                 m_driverCallbacks.SendBackError(Caps.Guid, responseMsg.ResponseParams);
             }
         }
@@ -322,7 +322,7 @@ namespace JVCUnitDriver
                             case ParameterType.AudioSampleRate:
                                 continue;
 
-                            case ParameterType.Resolution:
+                            case ParameterType.VideoInput_Stream_Resolution:
                                 {
                                     string framesize = JVCMsgHelpers.OmnicastResolutionToJVCFramesize(p.Value);
                                     // Stream 1 is MJPEG and stream 2 is MPEG4. Both MJPEG fields
@@ -372,7 +372,7 @@ namespace JVCUnitDriver
                             case ParameterType.IoPinState:        // No corresponding protocol parameter
                                 continue;
 
-                            case ParameterType.FrameRate:
+                            case ParameterType.VideoInput_Stream_FrameRate:
                                 {
                                     // Stream 1's frame rate is not pushed to the unit.
                                     // GetStreamUri puts it into the stream address, so the stream
@@ -469,7 +469,7 @@ namespace JVCUnitDriver
                                                                     + ". Unit does not support MJPEG resolution " + JVCMsgHelpers.JVCFramesizeToOmnicastResolution(m_Omnicast_mjpeg_stream_framesize)
                                                                     + " when MPEG4 resolution is " + JVCMsgHelpers.JVCFramesizeToOmnicastResolution(m_mpeg4_stream_framesize)
                                                                     + ".";
-                                responseMsg.SetErrorInfo(StatusCode.PartialSuccess, framesize_influence_description);
+                                responseMsg.SetErrorInfo(StatusCode.Warning, framesize_influence_description);
                             }
                             break;
                         }
@@ -535,11 +535,11 @@ namespace JVCUnitDriver
                 // reported as GenericFailure.
                 if (msg.ParamValuePairList.Count <= 0)
                 {
-                    responseMsg.SetErrorInfo(StatusCode.Ok, e.Message);
+                    responseMsg.SetErrorInfo(StatusCode.OK, e.Message);
                 }
                 else
                 {
-                    responseMsg.SetErrorInfo(StatusCode.GenericFailure, e.Message);
+                    responseMsg.SetErrorInfo(StatusCode.UnknownError, e.Message);
                 }
                 yield break;
             }
@@ -562,7 +562,7 @@ namespace JVCUnitDriver
             }
             catch (Exception e)
             {
-                responseMsg.SetErrorInfo(StatusCode.GenericFailure, e.Message);
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, e.Message);
             }
         }
 

@@ -95,7 +95,7 @@ namespace WeltaTec
 
             if (!startArgs.IsSuccess())
             {
-                responseMessage.SetErrorInfo(StatusCode.Error, "Could not connect to the unit");
+                responseMessage.SetErrorInfo(StatusCode.UnknownError, "Could not connect to the unit");
                 yield break;
             }
 
@@ -113,7 +113,7 @@ namespace WeltaTec
                 });
             if (!receiveArgs.IsSuccess())
             {
-                responseMessage.SetErrorInfo(StatusCode.Error, "Could not receive connection data");
+                responseMessage.SetErrorInfo(StatusCode.UnknownError, "Could not receive connection data");
                 yield break;
             }
 
@@ -121,7 +121,7 @@ namespace WeltaTec
             WrapperConnectionMessage message = new WrapperConnectionMessage(receiveArgs.Buffer);
             if (message.ProtocolVersion != 1)
             {
-                responseMessage.SetErrorInfo(StatusCode.Error, "Invalid protocol from connection data");
+                responseMessage.SetErrorInfo(StatusCode.UnknownError, "Invalid protocol from connection data");
                 yield break;
             }
 

@@ -89,7 +89,7 @@ namespace WeltaTec
         public override IEnumerator<ITask> GetCapabilities(ResponseMsg responseMsg)
         {
             // Starts as success. The later steps only downgrade it by calling SetErrorInfo.
-            responseMsg.ResponseParams.StatusCode = StatusCode.Success;
+            responseMsg.ResponseParams.StatusCode = StatusCode.OK;
 
             string modelName = string.Empty;
             yield return new SafeIterativeTask(() =>
@@ -125,13 +125,13 @@ namespace WeltaTec
                 }
                 else
                 {
-                    responseMsg.SetErrorInfo(StatusCode.CameraError, "could not read ateme configuration file");
+                    responseMsg.SetErrorInfo(StatusCode.UnitError, "could not read ateme configuration file");
                 }
 
             }
             else
             {
-                responseMsg.SetErrorInfo(StatusCode.CameraError, "could not read ateme configuration file");
+                responseMsg.SetErrorInfo(StatusCode.UnitError, "could not read ateme configuration file");
             }
 
 
@@ -184,7 +184,7 @@ namespace WeltaTec
         {
             // Defaults to error. Success is set only after the board type query returns a
             // non-empty reply.
-            responseMsg.ResponseParams.StatusCode = StatusCode.CameraError;
+            responseMsg.ResponseParams.StatusCode = StatusCode.UnitError;
 
             string ping = string.Empty;
 
@@ -198,11 +198,11 @@ namespace WeltaTec
 
             if (string.IsNullOrEmpty(ping))
             {
-                responseMsg.SetErrorInfo(StatusCode.Timeout, "Could not ping Ateme unit");
+                responseMsg.SetErrorInfo(StatusCode.RequestTimeout, "Could not ping Ateme unit");
             }
             else
             {
-                responseMsg.ResponseParams.StatusCode = StatusCode.Success;
+                responseMsg.ResponseParams.StatusCode = StatusCode.OK;
             }
         }
 
@@ -235,7 +235,7 @@ namespace WeltaTec
                 }
             }
 
-            onCmd.StatusCode = StatusCode.Success;
+            onCmd.StatusCode = StatusCode.OK;
             yield break;
         }
 
@@ -260,7 +260,7 @@ namespace WeltaTec
                 });
             }
 
-            responseMsg.ResponseParams.StatusCode = StatusCode.Success;
+            responseMsg.ResponseParams.StatusCode = StatusCode.OK;
         }
 
         public override IEnumerator<ITask> DoSendCommand_SerialData(ResponseMsg responseMsg, Command sendCommandParams)
@@ -272,11 +272,11 @@ namespace WeltaTec
                     return m_VirtualSerialClients[sendCommandParams.EntityGuid].SendSerialData(sendCommandParams.hexData);
                 });
 
-                responseMsg.ResponseParams.StatusCode = StatusCode.Success;
+                responseMsg.ResponseParams.StatusCode = StatusCode.OK;
             }
             else
             {
-                responseMsg.ResponseParams.StatusCode = StatusCode.ParameterError;
+                responseMsg.ResponseParams.StatusCode = StatusCode.InvalidParameter;
             }
         }
 
@@ -292,7 +292,7 @@ namespace WeltaTec
             {
                 m_VirtualSerialClients[sendCommandParams.EntityGuid].Start();
             }
-            else if (entityCaps.Type == EntityType.MulticastStream)
+            else if (entityCaps.Type == EntityType.VideoStream)
             {
                 yield return new SafeIterativeTask(() =>
                 {
@@ -309,7 +309,7 @@ namespace WeltaTec
             {
                 m_VirtualSerialClients[sendCommandParams.EntityGuid].Stop();
             }
-            else if (entityCaps.Type == EntityType.MulticastStream)
+            else if (entityCaps.Type == EntityType.VideoStream)
             {
                 yield return new SafeIterativeTask(() =>
                 {
@@ -351,10 +351,10 @@ namespace WeltaTec
                 });
             });
 
-            var videoEncoders = m_Caps.GetSubEntityCapsList(EntityType.VideoEncoderConfigurationFactory);
+            var videoEncoders = m_Caps.GetSubEntityCapsList(EntityType.VideoEncoder);
             if (videoEncoders != null && videoEncoders.Count > 0)
             {
-                var video = videoEncoders[0].GetSubEntityCapsList(EntityType.MulticastStream);
+                var video = videoEncoders[0].GetSubEntityCapsList(EntityType.VideoStream);
                 if (video != null && video.Count > 0)
                 {
                     // Every input carries the same multicast stream set as the first encoder
@@ -392,7 +392,7 @@ namespace WeltaTec
                 });
             }
 
-            responseMsg.ResponseParams.StatusCode = StatusCode.Success;
+            responseMsg.ResponseParams.StatusCode = StatusCode.OK;
         }
     }
 }

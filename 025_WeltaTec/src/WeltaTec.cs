@@ -95,7 +95,7 @@ namespace WeltaTec
             }
             else
             {
-                responseMsg.SetErrorInfo(StatusCode.CameraError, "Could not get the MAC address from the ATEME unit");
+                responseMsg.SetErrorInfo(StatusCode.UnitError, "Could not get the MAC address from the ATEME unit");
             }
         }
 

@@ -119,7 +119,7 @@ namespace WeltaTec
                 yield return Arbiter.Choice(Arbiter.Receive(false, portAPMResponse, (j) => { }), Arbiter.Receive(false, portAPMFault,
                     delegate(Exception exception)
                     {
-                        responseMsg.SetErrorInfo(StatusCode.FAILURE, exception.Message);
+                        responseMsg.SetErrorInfo(StatusCode.UnknownError, exception.Message);
                     }));
 
                 tcpclt.Close();
@@ -127,7 +127,7 @@ namespace WeltaTec
             }
             else
             {
-                responseMsg.ResponseParams.StatusCode = StatusCode.FAILURE;
+                responseMsg.ResponseParams.StatusCode = StatusCode.UnknownError;
             }
         }
 

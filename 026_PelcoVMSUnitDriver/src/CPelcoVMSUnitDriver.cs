@@ -218,7 +218,7 @@ namespace PelcoVMSUnitDriver
             {
                 yield return new SafeIterativeTask(() => base.ProcessConnectResponse(unitGuid, pelcoConnectParams, responseMsg, unitGuid, "Pelco VMS", camera));
                 DebugTrace.Info(UnitDriverName, unitGuid, "Camera connected. Guid: ", unitGuid.ToString(), " Uuid: ", camera.Uuid, " Server: ", serviceUri.ToString());
-                responseParams.StatusCode = StatusCode.Ok;
+                responseParams.StatusCode = StatusCode.OK;
             }
             else if (camera == null)
             {
@@ -228,7 +228,7 @@ namespace PelcoVMSUnitDriver
             else
             {
                 DebugTrace.Error(UnitDriverName, unitGuid, "Camera connection failed. VideoOutput service is not present. Guid: ", unitGuid.ToString(), " Uuid: ", camera.Uuid, " Server: ", serviceUri.ToString());
-                responseMsg.SetErrorInfo(StatusCode.InternalError, String.Format("Pelco VMS Camera ({0}) is not valid.", camera.Uuid));
+                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, String.Format("Pelco VMS Camera ({0}) is not valid.", camera.Uuid));
             }
 
             // The exception path runs only when an exception was recorded. A plain not-found or
@@ -511,7 +511,7 @@ namespace PelcoVMSUnitDriver
                                         // The error is set here when the call returned nothing
                                         // without a fault, so the loop condition sees the failure
                                         // and stops.
-                                        responseMsg.SetErrorInfo(StatusCode.InternalError, "Get camera list (GetDevices) failed");
+                                        responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "Get camera list (GetDevices) failed");
                                     }
                                     // In a do-while, continue goes straight to the condition. With
                                     // responseMsg now failed, the loop exits there.
@@ -532,7 +532,7 @@ namespace PelcoVMSUnitDriver
                                         // no GUIDs aborts the refresh.
                                         if (!deviceXmlUris.Any() && !cameraGuids.Any())
                                         {
-                                            responseMsg.SetErrorInfo(StatusCode.InternalError, "Could not parse GetDevices response.");
+                                            responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "Could not parse GetDevices response.");
                                             yield break;
                                         }
                                     }
@@ -597,7 +597,7 @@ namespace PelcoVMSUnitDriver
                                     DebugTrace.Error(UnitDriverName, Guid.Empty, "Parse camera list failed: ", pelcoVMSServer.ConnectParams.ServiceUri, " Error: GetDevices response was not complete.");
                                     if (!deviceXmlUris.Any() && !cameraGuids.Any())
                                     {
-                                        responseMsg.SetErrorInfo(StatusCode.InternalError, "Could not parse GetDevices response.");
+                                        responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "Could not parse GetDevices response.");
                                         yield break;
                                     }
                                 }
@@ -701,13 +701,13 @@ namespace PelcoVMSUnitDriver
                                         // The error is recorded, but the loop goes on, and the
                                         // cameras read from the other files are still stored
                                         // below.
-                                        responseMsg.SetErrorInfo(StatusCode.InternalError, "Error reading Device.xml");
+                                        responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "Error reading Device.xml");
                                         DebugTrace.Error(UnitDriverName, Guid.Empty, "Get service list failed. DeviceXml: ", deviceXmlUri.ToString(), " Server: ", pelcoVMSServer.ConnectParams.ServiceUri, " Error: Could not parse Device.xml");
                                     }
                                 }
                                 catch (Exception ex)
                                 {
-                                    responseMsg.SetErrorInfo(StatusCode.InternalError, "Error reading device.xml");
+                                    responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "Error reading device.xml");
                                     DebugTrace.Error(UnitDriverName, Guid.Empty, "Get service list failed. DeviceXml: ", deviceXmlUri.ToString(), " Server: ", pelcoVMSServer.ConnectParams.ServiceUri, " Error: ", ex.Message);
                                 }
                             }
@@ -739,7 +739,7 @@ namespace PelcoVMSUnitDriver
             // before any request is sent.
             if (returnDelegate == null)
             {
-                responseMsg.SetErrorInfo(StatusCode.InternalError, "Login error: Return delegate was null");
+                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "Login error: Return delegate was null");
                 yield break;
             }
 

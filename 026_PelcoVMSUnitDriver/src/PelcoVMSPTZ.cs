@@ -77,18 +77,18 @@ namespace PelcoVMSUnitDriver
         static PelcoVMSPTZ()
         {
             m_ptzStartStopPairs = new Dictionary<CommandType, CommandType>();
-            m_ptzStartStopPairs[CommandType.PtzMoveStart] = CommandType.PtzMoveStop;
-            m_ptzStartStopPairs[CommandType.PtzZoomStart] = CommandType.PtzZoomStop;
-            m_ptzStartStopPairs[CommandType.PtzFocusStart] = CommandType.PtzFocusStop;
-            m_ptzStartStopPairs[CommandType.PtzIrisStart] = CommandType.PtzIrisStop;
+            m_ptzStartStopPairs[CommandType.StartPanTilt] = CommandType.StopPanTilt;
+            m_ptzStartStopPairs[CommandType.StartZoom] = CommandType.StopZoom;
+            m_ptzStartStopPairs[CommandType.StartFocus] = CommandType.StopFocus;
+            m_ptzStartStopPairs[CommandType.StartIris] = CommandType.StopIris;
 
-            m_ptzScriptCommandFormatPair[CommandType.PtzGoToPreset] = "PRESET{0}";
-            m_ptzScriptCommandFormatPair[CommandType.PtzDeletePreset] = "PRESET{0}";
-            m_ptzScriptCommandFormatPair[CommandType.PtzSetPreset] = "PRESET{0}";
-            m_ptzScriptCommandFormatPair[CommandType.PtzGoToPattern] = "PATTERN{0}";
-            m_ptzScriptCommandFormatPair[CommandType.PtzStopPattern] = "PATTERN{0}";
-            m_ptzScriptCommandFormatPair[CommandType.PtzAuxOff] = "AUXOFF{0}";
-            m_ptzScriptCommandFormatPair[CommandType.PtzAuxOn] = "AUXON{0}";
+            m_ptzScriptCommandFormatPair[CommandType.OnUnitGotoPresetPosition] = "PRESET{0}";
+            m_ptzScriptCommandFormatPair[CommandType.OnUnitDeletePresetPosition] = "PRESET{0}";
+            m_ptzScriptCommandFormatPair[CommandType.OnUnitSetPresetPosition] = "PRESET{0}";
+            m_ptzScriptCommandFormatPair[CommandType.OnUnitStartPTZPattern] = "PATTERN{0}";
+            m_ptzScriptCommandFormatPair[CommandType.OnUnitStopPTZPattern] = "PATTERN{0}";
+            m_ptzScriptCommandFormatPair[CommandType.ClearAux] = "AUXOFF{0}";
+            m_ptzScriptCommandFormatPair[CommandType.SetAux] = "AUXON{0}";
         }
 
         public PelcoVMSPTZ(PelcoVMSCamera camera, DispatcherQueue dispatcherQueue)
@@ -131,7 +131,7 @@ namespace PelcoVMSUnitDriver
         /// </summary>
         public IEnumerator<ITask> GetPtzCaps(ResponseMsg responseMsg, EntityCapsBuilder capsBuilder)
         {
-            EntityCapsConfiguration entityCapsConfig = capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.Ptz);
+            EntityCapsConfiguration entityCapsConfig = capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.PtzMotor);
             entityCapsConfig.NumberOfInstances = 1;
 
             bool hasService = m_camera.HasService(PelcoServiceType.PositioningControl);
@@ -230,12 +230,12 @@ namespace PelcoVMSUnitDriver
                     }
                 }
 
-                if (sendCommandParams.CommandType == CommandType.PtzGetCoordinate)
+                if (sendCommandParams.CommandType == CommandType.OnUnitGetCurrentPosition)
                 {
                     // A position request already waiting makes this one redundant. It returns
                     // without being queued, so its GetPositionCommand coordinates are not filled
                     // in.
-                    if (m_ptzThrottledCommands.Any((command) => command.CommandType == CommandType.PtzGetCoordinate))
+                    if (m_ptzThrottledCommands.Any((command) => command.CommandType == CommandType.OnUnitGetCurrentPosition))
                     {
                         yield break;
                     }
@@ -282,26 +282,26 @@ namespace PelcoVMSUnitDriver
 
                     switch (ptzCommand.CommandType)
                     {
-                        case CommandType.PtzMoveStart:
-                        case CommandType.PtzMoveStop:
+                        case CommandType.StartPanTilt:
+                        case CommandType.StopPanTilt:
                             yield return new SafeIterativeTask(() => PanTilt(responseMsg, ptzCommand));
                             break;
-                        case CommandType.PtzZoomStart:
-                        case CommandType.PtzZoomStop:
+                        case CommandType.StartZoom:
+                        case CommandType.StopZoom:
                             yield return new SafeIterativeTask(() => Zoom(responseMsg, ptzCommand));
                             break;
-                        case CommandType.PtzFocusStart:
-                        case CommandType.PtzFocusStop:
+                        case CommandType.StartFocus:
+                        case CommandType.StopFocus:
                             yield return new SafeIterativeTask(() => SetFocus(responseMsg, ptzCommand));
                             break;
-                        case CommandType.PtzIrisStart:
-                        case CommandType.PtzIrisStop:
+                        case CommandType.StartIris:
+                        case CommandType.StopIris:
                             yield return new SafeIterativeTask(() => SetIris(responseMsg, ptzCommand));
                             break;
-                        case CommandType.PtzGetCoordinate:
+                        case CommandType.OnUnitGetCurrentPosition:
                             yield return new SafeIterativeTask(() => GetPosition(responseMsg, ptzCommand));
                             break;
-                        case CommandType.PtzSetModeSpecific:
+                        case CommandType.SpecificCommand:
                             int specificCommandCode = 0;
                             ParamValuePair paramValuePair;
 
@@ -392,7 +392,7 @@ namespace PelcoVMSUnitDriver
 
                 int panSpeed = 0;
 
-                if (ptzCommand.Params.TryGetValue(ParameterType.PanSpeed, out ParamValuePair paramValuePair) &&
+                if (ptzCommand.Params.TryGetValue(ParameterType.PTZMotor_PanSpeed, out ParamValuePair paramValuePair) &&
                     paramValuePair.TryGetIntValue(out panSpeed) &&
                     m_ptzSpeedLimits != null &&
                     m_ptzSpeedLimits.xMinSpecified && m_ptzSpeedLimits.xMaxSpecified)
@@ -406,7 +406,7 @@ namespace PelcoVMSUnitDriver
 
                 int tiltSpeed = 0;
 
-                if (ptzCommand.Params.TryGetValue(ParameterType.TiltSpeed, out paramValuePair) &&
+                if (ptzCommand.Params.TryGetValue(ParameterType.PTZMotor_TiltSpeed, out paramValuePair) &&
                     paramValuePair.TryGetIntValue(out tiltSpeed) &&
                     m_ptzSpeedLimits != null &&
                     m_ptzSpeedLimits.yMinSpecified && m_ptzSpeedLimits.yMaxSpecified)
@@ -588,10 +588,10 @@ namespace PelcoVMSUnitDriver
                 {
                     switch (ptzCommand.CommandType)
                     {
-                        case CommandType.PtzGoToPreset:
-                        case CommandType.PtzGoToPattern:
-                        case CommandType.PtzAuxOn:
-                        case CommandType.PtzAuxOff:
+                        case CommandType.OnUnitGotoPresetPosition:
+                        case CommandType.OnUnitStartPTZPattern:
+                        case CommandType.SetAux:
+                        case CommandType.ClearAux:
                             yield return scriptControlClient.ExecuteScriptCcr(new ExecuteScriptRequest(scriptName)).Choice(
                                 result =>
                                 {
@@ -603,7 +603,7 @@ namespace PelcoVMSUnitDriver
                             );
 
                             break;
-                        case CommandType.PtzDeletePreset:
+                        case CommandType.OnUnitDeletePresetPosition:
                             yield return scriptControlClient.DeleteScriptCcr(new DeleteScriptRequest(scriptName)).Choice(
                                 result =>
                                 {
@@ -615,7 +615,7 @@ namespace PelcoVMSUnitDriver
                             );
 
                             break;
-                        case CommandType.PtzStopPattern:
+                        case CommandType.OnUnitStopPTZPattern:
                             yield return scriptControlClient.HaltScriptCcr(new HaltScriptRequest(scriptName, 0)).Choice(
                                 result =>
                                 {
@@ -627,7 +627,7 @@ namespace PelcoVMSUnitDriver
                             );
 
                             break;
-                        case CommandType.PtzSetPreset:
+                        case CommandType.OnUnitSetPresetPosition:
                             yield return scriptControlClient.EndScriptCcr(new EndScriptRequest(scriptName)).Choice(
                                 result =>
                                 {
@@ -646,7 +646,7 @@ namespace PelcoVMSUnitDriver
             {
                 // Unlike PtzSetModeSpecific, a missing number here is reported as a failure, and
                 // OnSendPtzCommand traces it.
-                responseMsg.SetErrorInfo(StatusCode.Failed, string.Format("Pelco VMS PTZ command number is not present for command {0}", ptzCommand.CommandType));
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, string.Format("Pelco VMS PTZ command number is not present for command {0}", ptzCommand.CommandType));
             }
         }
     }

@@ -39,14 +39,14 @@ namespace PelcoVMSUnitDriver
                             case HttpStatusCode.Unauthorized:
                                 {
                                     responseMsg.Exception = webException;
-                                    responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.CONNECTION_AUTHENTICATION_FAILED, webException.Message);
+                                    responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.Unauthorized, webException.Message);
                                     errorHandled = true;
                                     break;
                                 }
                             case HttpStatusCode.NotFound:
                                 {
                                     responseMsg.Exception = webException;
-                                    responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.INVALID_UNIT, webException.Message);
+                                    responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.UnrecognizedUnit, webException.Message);
                                     errorHandled = true;
                                     break;
                                 }
@@ -63,14 +63,14 @@ namespace PelcoVMSUnitDriver
                                 {
                                     // Check if we have connection problems
                                     responseMsg.Exception = webException;
-                                    responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.CONNECTION_LOST, webException.Message);
+                                    responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.CommunicationFailure, webException.Message);
                                     errorHandled = true;
                                     break;
                                 }
                             case WebExceptionStatus.Timeout:
                                 {
                                     responseMsg.Exception = webException;
-                                    responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.CONNECTION_LOST, webException.Message);
+                                    responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.CommunicationFailure, webException.Message);
                                     errorHandled = true;
                                     break;
                                 }
@@ -81,7 +81,7 @@ namespace PelcoVMSUnitDriver
                                     SoapFaultException soapFaultException = new SoapFaultException(
                                         GetSoapFaultFromExceptionResponseStream(webException), webException);
                                     responseMsg.Exception = soapFaultException;
-                                    responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.ERROR_SPECIFIC_UNIT, soapFaultException.ToString());
+                                    responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.UnitError, soapFaultException.ToString());
                                     errorHandled = true;
                                     break;
                                 }
@@ -94,7 +94,7 @@ namespace PelcoVMSUnitDriver
                     // CommunicationException is matched only when the current exception is not a
                     // WebException.
                     responseMsg.Exception = commException;
-                    responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.CONNECTION_LOST, commException.Message);
+                    responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.CommunicationFailure, commException.Message);
                     errorHandled = true;
                 }
                 else
@@ -110,7 +110,7 @@ namespace PelcoVMSUnitDriver
             if (responseMsg.Exception == null)
             {
                 responseMsg.Exception = exception;
-                responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.ERROR_SPECIFIC_UNIT, exception.Message);
+                responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.UnitError, exception.Message);
             }
         }
 

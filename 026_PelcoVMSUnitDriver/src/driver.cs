@@ -162,7 +162,7 @@ namespace PelcoVMSUnitDriver
                                 switch (codecMatch.Groups[1].Value.ToUpper())
                                 {
                                     case "MP4V-ES":
-                                        AddVideoStream(CodecType.MP4V);
+                                        AddVideoStream(CodecType.MPEG4);
                                         // continue moves to the next stream, so the static payload
                                         // check below runs only when no rtpmap encoding name was
                                         // found.
@@ -174,7 +174,7 @@ namespace PelcoVMSUnitDriver
                                         // An unrecognised codec marks the whole response as
                                         // unsupported, but the remaining streams are still
                                         // described.
-                                        responseMsg.SetErrorInfo(StatusCode.UNSUPPORTED,
+                                        responseMsg.SetErrorInfo(StatusCode.NotImplemented,
                                             "Codec Not found");
                                         continue;
                                 }
@@ -193,7 +193,7 @@ namespace PelcoVMSUnitDriver
                                 }
                                 else
                                 {
-                                    responseMsg.SetErrorInfo(StatusCode.UNSUPPORTED,
+                                    responseMsg.SetErrorInfo(StatusCode.NotImplemented,
                                         "Codec Not found");
                                 }
 
@@ -260,13 +260,13 @@ namespace PelcoVMSUnitDriver
         /// </summary>
         private void AddVideoStream(CodecType codecType)
         {
-            EntityCapsConfiguration videoStreams = CapsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.VideoStreams);
+            EntityCapsConfiguration videoStreams = CapsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.VideoEncoder);
             if (videoStreams != null)
             {
                 // find supported video codecs
                 IEnumerable<EntityCapsConfiguration> availableCodec =
                     videoStreams.SubEntitiesCapsConfiguration.Where(
-                        config => config.Type == EntityType.VideoEncoding);
+                        config => config.Type == EntityType.VideoStream);
 
                 // check if stream with such codec type already exist
                 foreach (var codec in availableCodec)
@@ -295,11 +295,11 @@ namespace PelcoVMSUnitDriver
 
             if (pingSucceeded)
             {
-                responseMsg.ResponseParams.StatusCode = StatusCode.SUCCESS;
+                responseMsg.ResponseParams.StatusCode = StatusCode.OK;
             }
             else
             {
-                responseMsg.SetErrorInfo(StatusCode.UNSUPPORTED, "The unit was not present in the Device Description File");
+                responseMsg.SetErrorInfo(StatusCode.NotImplemented, "The unit was not present in the Device Description File");
             }
         }
 
@@ -372,11 +372,11 @@ namespace PelcoVMSUnitDriver
                     DebugTrace.Info("PelcoVMS", UnitGuid, new string[] { "Get stream Uri: ", rtspUri.ToString() });
                     geturiresponse.Value = rtspUri.ToString();
                     onCommand.Params.Add(geturiresponse);
-                    onCommand.StatusCode = StatusCode.SUCCESS;
+                    onCommand.StatusCode = StatusCode.OK;
                 }
                 else
                 {
-                    onCommand.StatusCode = StatusCode.VALUE_OUT_OF_RANGE;
+                    onCommand.StatusCode = StatusCode.ValueOutOfRange;
                 }
             }
         }

@@ -25,7 +25,7 @@ namespace BaslerUnitDriver
             {
                 // Starts as success; a recognised error reply can downgrade it, and a later match
                 // may overwrite an earlier status.
-                responseMsg.ResponseParams.StatusCode = StatusCode.StatusNoError;
+                responseMsg.ResponseParams.StatusCode = StatusCode.OK;
 
                 // Search for the response in the text stream
                 string expression = "([A-Za-z]*)_(\\d+)*=(.*)";  // response format : Action_0=ok...
@@ -72,7 +72,7 @@ namespace BaslerUnitDriver
                             switch (id)
                             {
                                 case EBaslerMsgParam.E_BaslerMsg_stream_encoder_type:
-                                    responseMsg.ResponseParams.StatusCode = StatusCode.StatusNotSupported;
+                                    responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
                                     break;
                                 // Errors on these selectors are ignored.
                                 case EBaslerMsgParam.E_BaslerMsg_stream_selector:
@@ -82,7 +82,7 @@ namespace BaslerUnitDriver
                                     DebugTrace.Warning(requestMsg.ConnectParams.IPv4, responseMsg.UnitGuid, "Firmware not supported");
                                     break;
                                 case EBaslerMsgParam.E_BaslerMsg_serial_baud_rate:
-                                    responseMsg.ResponseParams.StatusCode = StatusCode.StatusValueOutOfRange;
+                                    responseMsg.ResponseParams.StatusCode = StatusCode.ValueOutOfRange;
                                     break;
                                 case EBaslerMsgParam.E_BaslerMsg_stream_quality:
                                 case EBaslerMsgParam.E_BaslerMsg_stream_bit_rate:
@@ -98,7 +98,7 @@ namespace BaslerUnitDriver
                                     }
                                     break;
                                 default:
-                                    responseMsg.ResponseParams.StatusCode = StatusCode.StatusNotSupported;
+                                    responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
                                     break;
                             }
                         }

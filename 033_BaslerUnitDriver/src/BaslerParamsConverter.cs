@@ -461,7 +461,7 @@ namespace BaslerUnitDriver
                             groupParam.Param = EBaslerMsgParam.E_BaslerMsg_iogroup_state;
                             // Output state is written only for relays; for other entity types the
                             // conversion is dropped.
-                            if (currentEntityCaps.Type != EntityType.Relay)
+                            if (currentEntityCaps.Type != EntityType.OutputPin)
                             {
                                 needsToBeAdded = false; //ignore call because it is a non-configurable input
                             }

@@ -157,7 +157,7 @@ namespace BaslerUnitDriver
         /// </summary>
         public override IEnumerator<ITask> DoPostGetCapabilitiesSetup(ResponseMsg responseMsg)
         {
-            if (responseMsg.ResponseParams.StatusCode != StatusCode.Ok) yield break;
+            if (responseMsg.ResponseParams.StatusCode != StatusCode.OK) yield break;
             foreach (var subentityCaps in Caps.GetSubEntityCapsList(EntityType.SerialPort))
             {
                 m_VirtualSerialClients[subentityCaps.Guid] = new VirtualSerialClient(m_driverCallbacks, Caps,
@@ -373,11 +373,11 @@ namespace BaslerUnitDriver
 
                 onCommand.Params.Add(new ParamValuePairResponse(UnitDriverCommon.ParameterType.StreamUri, request.Uri.ToString()));
 
-                onCommand.StatusCode = UnitDriverCommon.StatusCode.Ok;
+                onCommand.StatusCode = UnitDriverCommon.StatusCode.OK;
             }
             catch (Exception exception)
             {
-                responseMsg.SetErrorInfo(StatusCode.ServerInternalTimeout, exception.Message);
+                responseMsg.SetErrorInfo(StatusCode.RequestTimeout, exception.Message);
                 yield break;
             }
         }
@@ -413,7 +413,7 @@ namespace BaslerUnitDriver
         /// </summary>
         public override IEnumerator<ITask> DoSetConfig(ResponseMsg responseMsg, SetConfigParams setConfigParams)
         {
-            responseMsg.ResponseParams.StatusCode = StatusCode.Ok;
+            responseMsg.ResponseParams.StatusCode = StatusCode.OK;
             // The unit itself is addressed by its own Guid; anything else is looked up among
             // sub-entities. An unknown Guid returns Ok without doing anything.
             EntityCaps currentEntityCaps = (m_Caps.Guid == setConfigParams.EntityGuid)
@@ -425,7 +425,7 @@ namespace BaslerUnitDriver
             BaslerMsgValuePairList additionnalInformationList;
 
             var groupActionDict = new Dictionary<EBaslerGroupAction, Boolean>();
-            if (currentEntityCaps.Type == EntityType.Stream)
+            if (currentEntityCaps.Type == EntityType.VideoStream)
             {
                 currentEntityCaps.Params.GetPairOfType(ParameterType.StreamEnable).TryGetBoolValue(ref needModeCommit);
 
@@ -605,7 +605,7 @@ namespace BaslerUnitDriver
                                     // Only stream entities need the stream selector. This also
                                     // overrides a SelectStream flag set by a parameter.
                                     groupActionDict[EBaslerGroupAction.SelectStream] =
-                                        currentEntityCaps.Type == EntityType.Stream;
+                                        currentEntityCaps.Type == EntityType.VideoStream;
                                 }
 
                                 if (groupActionDict.ContainsKey(EBaslerGroupAction.NetworkCommit) &&
@@ -798,9 +798,9 @@ namespace BaslerUnitDriver
 
         IEnumerable<UnitDriverCommon.EntityCaps> GetStreamList()
         {
-            UnitDriverCommon.EntityCaps videoUnitCaps = Caps.GetSubEntityCaps(UnitDriverCommon.EntityType.VideoUnit, 1);
+            UnitDriverCommon.EntityCaps videoUnitCaps = Caps.GetSubEntityCaps(UnitDriverCommon.EntityType.VideoEncoder, 1);
             if (videoUnitCaps == null) return null;
-            return videoUnitCaps.GetSubEntityCapsList(UnitDriverCommon.EntityType.Stream);
+            return videoUnitCaps.GetSubEntityCapsList(UnitDriverCommon.EntityType.VideoStream);
         }
  
         /// <summary>
@@ -1028,12 +1028,12 @@ namespace BaslerUnitDriver
                 // the motion event.
                 if (Convert.ToInt32(eventString.QueryString.Get("Source_Motion")) != 0)
                 {
-                    var motionPin = Caps.GetSubEntityCaps(EntityType.VideoUnit, 1);
+                    var motionPin = Caps.GetSubEntityCaps(EntityType.VideoEncoder, 1);
                     if (motionPin != null)
                     {
                         var ev = new OnEvent
                         {
-                            EventType = EventType.MotionChanged,
+                            EventType = EventType.MotionDetected,
                             EntityGuid = motionPin.Guid
                         };
                         ev.Params.Add(new ParamValuePair(ParameterType.State, "On".ToLower()));
@@ -1107,7 +1107,7 @@ namespace BaslerUnitDriver
             // disabled.
             if (encoderTypeBaslerInternalResponseMsg.ValuePairList.Count == 0)
             {
-                responseMsg.SetErrorInfo(StatusCode.ServerInternalTimeout, "No stream detected");
+                responseMsg.SetErrorInfo(StatusCode.RequestTimeout, "No stream detected");
                 DebugTrace.Error("No stream detected", UnitGuid);
                 yield break;
             }
@@ -1313,7 +1313,7 @@ namespace BaslerUnitDriver
         {
             try
             {
-                if (responseMsg.ResponseParams.StatusCode == StatusCode.Ok)
+                if (responseMsg.ResponseParams.StatusCode == StatusCode.OK)
                 {
                     CommonGuidHelpers.GenerateGuidFromMacAddr(baslerResponseMsg.ValuePairList.Find(
                         EBaslerMsgParam.E_BaslerMsg_system_mac).Value);
@@ -1321,7 +1321,7 @@ namespace BaslerUnitDriver
             }
             catch (Exception exception)
             {
-                responseMsg.SetErrorInfo(StatusCode.ServerInternalTimeout, exception.Message);
+                responseMsg.SetErrorInfo(StatusCode.RequestTimeout, exception.Message);
             }
         }
 
@@ -1335,7 +1335,7 @@ namespace BaslerUnitDriver
             var mPin = Caps.GetSubEntityCaps(EntityType.InputPin, pinNumber);
             if (mPin != null)
             {
-                var ev = new OnEvent(EventType.InputChanged, mPin.Guid);
+                var ev = new OnEvent(EventType.AlarmInputPinChanged, mPin.Guid);
                 ParamValuePair hwTriggerPair = mPin.InternalParams[ParameterType.Direction];
                 ev.Params.Add(new ParamValuePair(ParameterType.InputState,
                     hwTriggerPair.Value == "normally_open" ? "close" : "open"));
@@ -1358,7 +1358,7 @@ namespace BaslerUnitDriver
             }
             catch (Exception exception)
             {
-                responseMsg.SetErrorInfo(StatusCode.ServerInternalTimeout, exception.Message);
+                responseMsg.SetErrorInfo(StatusCode.RequestTimeout, exception.Message);
                 yield break;
             }
 
@@ -1394,7 +1394,7 @@ namespace BaslerUnitDriver
         {
             if (IsHardwareMotionDetectionSupported())
             {
-                var streams = Caps.SubEntities.Where(c => c.Type == EntityType.VideoUnit);
+                var streams = Caps.SubEntities.Where(c => c.Type == EntityType.VideoEncoder);
 
                 foreach (var streamCaps in streams)
                 {
@@ -1407,7 +1407,7 @@ namespace BaslerUnitDriver
 
             if (!IsSoftwareMPEG4MotionDetectionSupported())
             {
-                var streams = Caps.SubEntities.Where(c => c.Type == EntityType.VideoUnit);
+                var streams = Caps.SubEntities.Where(c => c.Type == EntityType.VideoEncoder);
 
                 foreach (var streamCaps in streams)
                 {
@@ -1447,7 +1447,7 @@ namespace BaslerUnitDriver
         /// </summary>
         private void AddMulticastCaps()
         {
-            var streams = Caps.SubEntities.Where(c => c.Type == EntityType.VideoUnit);
+            var streams = Caps.SubEntities.Where(c => c.Type == EntityType.VideoEncoder);
 
             foreach (EntityCaps streamCaps in streams)
             {

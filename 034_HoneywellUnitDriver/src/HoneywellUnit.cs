@@ -58,7 +58,7 @@ namespace HoneywellUnitDriver
 
         basicCapabilities.Capabilities.UpdateOrAdd(ParameterType.ServerVersion, streamerCaps.DevfirmwareVer);
 
-        var videoSourceCaps = basicCapabilities.GetSubEntityCapsConfiguration(EntityType.VideoSource);
+        var videoSourceCaps = basicCapabilities.GetSubEntityCapsConfiguration(EntityType.VideoEncoder);
 
         LocalDeviceConfiguration deviceConfig = null;
 
@@ -169,7 +169,7 @@ namespace HoneywellUnitDriver
           Guid receivedDeviceGuid = CommonGuidHelpers.GenerateGuidFromMacAddr(150u, deviceSettings.MACAddress);
           if (UnitGuid == receivedDeviceGuid)
           {
-            responseMsg.ResponseParams.StatusCode = StatusCode.Ok;
+            responseMsg.ResponseParams.StatusCode = StatusCode.OK;
           }
           else
           {
@@ -178,7 +178,7 @@ namespace HoneywellUnitDriver
         }
         else
         {
-          responseMsg.SetErrorInfo(StatusCode.ConnectionRefused, "Could not retrieve mac address from device settings");
+          responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, "Could not retrieve mac address from device settings");
         }
       }
     }
@@ -217,10 +217,10 @@ namespace HoneywellUnitDriver
               var state = 0;
               // Motion events are raised on the first video source. An event is dropped if the
               // zone or state is not numeric, or if caps are not built yet.
-              var motionCaps = Caps.GetSubEntityCaps(EntityType.VideoSource, 1);
+              var motionCaps = Caps.GetSubEntityCaps(EntityType.VideoEncoder, 1);
               if (int.TryParse(zoneString, out zone) && int.TryParse(analyticEvent.description, out state) && motionCaps != null)
               {
-                var onEvent = new OnEvent(EventType.Motion, motionCaps.Guid);
+                var onEvent = new OnEvent(EventType.MotionDetected, motionCaps.Guid);
 
                 if (state == 1)
                 {
@@ -277,7 +277,7 @@ namespace HoneywellUnitDriver
         responseParams.Params.Add(uriParam);
       }
 
-      responseParams.StatusCode = StatusCode.Ok;
+      responseParams.StatusCode = StatusCode.OK;
       yield break;
     }
 
@@ -422,7 +422,7 @@ namespace HoneywellUnitDriver
         if (!responseMsg.IsOk())
         {
           DebugTrace.Error("Honeywell", UnitGuid, HoneywellHelpers.BuildErrorString(responseMsg, "Cannot set stream config."));
-          responseMsg.ResponseParams.StatusCode = StatusCode.BadRequest;
+          responseMsg.ResponseParams.StatusCode = StatusCode.InvalidParameter;
         }
       }
     }
@@ -459,7 +459,7 @@ namespace HoneywellUnitDriver
         if (!responseMsg.IsOk())
         {
           DebugTrace.Error("Honeywell", UnitGuid, HoneywellHelpers.BuildErrorString(responseMsg, "Cannot set motion detection config."));
-          responseMsg.ResponseParams.StatusCode = StatusCode.BadRequest; // Throw it as Bad Request like HTTP does and does not fail
+          responseMsg.ResponseParams.StatusCode = StatusCode.InvalidParameter; // Throw it as Bad Request like HTTP does and does not fail
         }
       }
       else

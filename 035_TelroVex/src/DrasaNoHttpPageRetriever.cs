@@ -41,7 +41,7 @@ namespace TelroVex
 				string result;
 				// Success is assumed until some line carries a failing code; a page with no
 				// matching lines stays successful.
-				responseMsg.ResponseParams.StatusCode = StatusCode.StatusCodeSuccess;
+				responseMsg.ResponseParams.StatusCode = StatusCode.OK;
 				
 				// Each reply line is either "name=value&code text<BR>" or "name&code text<BR>".
 				// The first alternative fills groups 1-4 and the second fills groups 5-7.
@@ -95,13 +95,13 @@ namespace TelroVex
 						case (int)ResultCode.UNABLE_TO_PROCESS:
 						case (int)ResultCode.NOT_ADMITTED:
 						{
-							responseMsg.ResponseParams.StatusCode = StatusCode.StatusCodeParameterOutOfRange;
+							responseMsg.ResponseParams.StatusCode = StatusCode.ValueOutOfRange;
 							
 							break;
 						}
 						default:
 						{
-							responseMsg.ResponseParams.StatusCode = StatusCode.StatusCodeInternalError;
+							responseMsg.ResponseParams.StatusCode = StatusCode.DriverInternalError;
 							break;
 						}
 					}

@@ -186,7 +186,7 @@ namespace TelroVex
             }
             catch (Exception ex)
             {
-                responseMsg.SetErrorInfo(StatusCode.E_MalformedDeviceResponse, ex.Message);
+                responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, ex.Message);
                 return false;
             }                
 
@@ -211,7 +211,7 @@ namespace TelroVex
             }
             catch (Exception ex)
             {
-                responseMsg.SetErrorInfo(StatusCode.E_MalformedDeviceResponse, ex.Message);
+                responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, ex.Message);
                 return false;
 
             }            
@@ -234,7 +234,7 @@ namespace TelroVex
                 AnalogVideoSettings mgAnalogVideoSettings = (AnalogVideoSettings)mangoResponseMsg.DeserializedObj;
                 foreach (Channel mgChannel in mgAnalogVideoSettings.Channel)
                 {
-                    EntityCaps channelCapabilities = Caps.GetSubEntityCaps(EntityType.VideoChannel, (int)mgChannel.OneBasedValue);
+                    EntityCaps channelCapabilities = Caps.GetSubEntityCaps(EntityType.VideoEncoder, (int)mgChannel.OneBasedValue);
 
                     if (channelCapabilities != null)
                     {
@@ -259,7 +259,7 @@ namespace TelroVex
                             // Every camera under the channel gets its codec from the internal
                             // parameter chosen above. A camera without that internal entry throws
                             // and fails the whole capability step.
-                            cameraCapabilities.Params.Add(new ParamValuePair(ParameterType.Codec, cameraCapabilities.InternalParams[analogValuesToGet].Value));
+                            cameraCapabilities.Params.Add(new ParamValuePair(ParameterType.VideoInput_Stream_Codec, cameraCapabilities.InternalParams[analogValuesToGet].Value));
                         }
                     }
                     else
@@ -276,7 +276,7 @@ namespace TelroVex
             }
             catch (Exception ex)
             {
-                responseMsg.SetErrorInfo(StatusCode.E_MalformedDeviceResponse, ex.Message);
+                responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, ex.Message);
                 return false;
             }
 
@@ -346,7 +346,7 @@ namespace TelroVex
             }
             catch (Exception ex)
             {
-                responseMsg.SetErrorInfo(StatusCode.E_MalformedDeviceResponse, ex.Message);
+                responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, ex.Message);
                 // The error is already on responseMsg, so nothing is written to the unit.
                 yield break; 
             }
@@ -419,7 +419,7 @@ namespace TelroVex
             }
             catch (Exception ex)
             {
-                responseMsg.SetErrorInfo(StatusCode.E_MalformedDeviceResponse, ex.Message);
+                responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, ex.Message);
             }
         }
 
@@ -429,7 +429,7 @@ namespace TelroVex
             ParamValuePairResponse streamPath = new ParamValuePairResponse();
             streamPath.ParamEnum = ParameterType.StreamPath;
 
-            string _Codec = Caps.GetSubEntityCapsFromGuid(sendCommandParams.EntityGuid).Params.GetPairOfType(ParameterType.Codec).Value;
+            string _Codec = Caps.GetSubEntityCapsFromGuid(sendCommandParams.EntityGuid).Params.GetPairOfType(ParameterType.VideoInput_Stream_Codec).Value;
             // Channel numbers in capabilities are one-based, and the device's cam parameter is
             // zero-based. Channel 1 becomes cam 0.
             uint _CamNumber = (uint)Caps.GetSubEntityCapsFromGuid(sendCommandParams.EntityGuid).ParentCaps.Number - 1;
@@ -506,12 +506,12 @@ namespace TelroVex
                 // and regular lists are complete.
                 streamPath.Value = mgRtspReqMsg.UriString;
                 ((OnCommand)responseMsg.ResponseParams).Params.Add(streamPath);
-                ((OnCommand)responseMsg.ResponseParams).StatusCode = UnitDriverCommon.StatusCode.E_Ok; //because Command.IsOk() 
+                ((OnCommand)responseMsg.ResponseParams).StatusCode = UnitDriverCommon.StatusCode.OK; //because Command.IsOk() 
                 yield break;
             }
             catch (Exception ex)
             {
-                responseMsg.SetErrorInfo(StatusCode.E_MalformedDeviceResponse, ex.Message);
+                responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, ex.Message);
                 yield break;
             }
         }
@@ -573,7 +573,7 @@ namespace TelroVex
         public override IEnumerator<ITask> DoSetConfig(ResponseMsg responseMsg, SetConfigParams setConfigParams)
         {
             // The response starts as OK. The sub-handlers overwrite it when a request fails.
-            responseMsg.ResponseParams.StatusCode = StatusCode.E_Ok; ;
+            responseMsg.ResponseParams.StatusCode = StatusCode.OK; ;
 
             bool configAlreadyHandled = false;
             //switch based on param type
@@ -885,7 +885,7 @@ namespace TelroVex
                 foreach (TTL_StatusTTL TTL_Input in mangoVideoEvent.INPUT_TTLS)
                 {
                     OnEvent onEvent = new OnEvent();
-                    onEvent.EventType = EventType.E_SerialDataRx;
+                    onEvent.EventType = EventType.AlarmInputPinChanged;
 
                     EntityCaps ttlCaps = Caps.GetSubEntityCaps(EntityType.InputPin, TTL_Input.OneBasedValue); 
                     onEvent.EntityGuid = ttlCaps.Guid;

@@ -36,7 +36,7 @@ namespace TelroVex
 			try
 			{
 				// Success is set first so that only an exception changes the status.
-				responseMsg.ResponseParams.StatusCode = StatusCode.SC_SUCCESS;
+				responseMsg.ResponseParams.StatusCode = StatusCode.OK;
 
 				DrasaNoXmlRequestMsgIFace drasaNoXmlRequestMsgIFace = requestMsg as DrasaNoXmlRequestMsgIFace;
 				DrasaNoXmlResponseMsg drasaNoXmlResponseMsg = internalResponseMsg as DrasaNoXmlResponseMsg;

@@ -16,7 +16,7 @@ namespace OfflineUnitDriver
         public OfflineUnitDriver() : base()
         {
             // The configuration file is expected next to the driver assembly.
-            string xmlConfigPath = GetSpecificDriverAssemblyPath() + "\\OfflineUnitConfiguration.xml";
+            string xmlConfigPath = System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), "OfflineUnitConfiguration.xml");
             LoadUnitsConfiguration(xmlConfigPath);
         }
 

@@ -105,7 +105,7 @@ namespace OnvifCommon
                                 // plain credential failure.
                                 if (exception.Message.Contains("Basic"))
                                 {
-                                    responseMsg.SetErrorInfo(StatusCode.NotAllowed, "Only supported scheme is Basic which is forbidden in onvif.");
+                                    responseMsg.SetErrorInfo(StatusCode.ForbiddenAuthScheme, "Only supported scheme is Basic which is forbidden in onvif.");
                                 }
                                 else
                                 {
@@ -208,7 +208,7 @@ namespace OnvifCommon
                 case AuthenticationMethod.WsUsernameToken:
                     return AuthenticationScheme.UsernameToken;
                 case AuthenticationMethod.Unknown:
-                    return AuthenticationScheme.None;
+                    return AuthenticationScheme.Anonymous;
                 case AuthenticationMethod.None:
                 case AuthenticationMethod.BasicAuthentication:
                 default:

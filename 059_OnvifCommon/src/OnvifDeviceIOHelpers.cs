@@ -25,13 +25,13 @@ namespace OnvifCommon
         public static IEnumerable<EntityCapsConfiguration> BuildRelayOutputsCaps(
             IEnumerable<RelayOutput> relayOutputsToCreate)
         {
-            return BuildGenericCaps(relayOutputsToCreate, EntityType.RelayOutput, "Output Pin {0}");
+            return BuildGenericCaps(relayOutputsToCreate, EntityType.OutputPin, "Output Pin {0}");
         }
 
         public static IEnumerable<EntityCapsConfiguration> BuildDigitalInputsCaps(
             IEnumerable<DigitalInput> digitalInputsToCreate)
         {
-            return BuildGenericCaps(digitalInputsToCreate, EntityType.DigitalInput, "Input Pin {0}");
+            return BuildGenericCaps(digitalInputsToCreate, EntityType.InputPin, "Input Pin {0}");
         }
 
         /// <summary>

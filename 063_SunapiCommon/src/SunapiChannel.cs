@@ -78,7 +78,7 @@ namespace SunapiCommon
         {
             DebugTrace.Info(this.m_unitInfo.DriverName, this.m_unitInfo.Guid, "SunapiChannel::DoSetConfig: Enter.");
             int profileNumber = 0;
-            if (caps.InternalParams.TryGetValue(ParameterType.ProfileNumber, out ParamValuePair profileNumberParam) &&
+            if (caps.InternalParams.TryGetValue(ParameterType.Internal_ProfileNumber, out ParamValuePair profileNumberParam) &&
                 profileNumberParam.TryGetIntValue(ref profileNumber))
             {
                 switch (caps.Type)
@@ -112,7 +112,7 @@ namespace SunapiCommon
             DebugTrace.Info(this.m_unitInfo.DriverName, this.m_unitInfo.Guid, "SunapiChannel::DoSendCommand_GetStreamUri: Enter.");
 
             int profileNumber = 0;
-            if (config.InternalParams.TryGetValue(ParameterType.ProfileNumber, out ParamValuePair paramNumber) &&
+            if (config.InternalParams.TryGetValue(ParameterType.Internal_ProfileNumber, out ParamValuePair paramNumber) &&
                 paramNumber.TryGetIntValue(ref profileNumber))
             {
                 // Rejects slot 0 and anything past the profile list, which GetCurrentProfiles must
@@ -151,7 +151,7 @@ namespace SunapiCommon
                     }
                     else
                     {
-                        onCommand.StatusCode = StatusCode.ErrorConfigurationInvalid;
+                        onCommand.StatusCode = StatusCode.InvalidConfig;
                     }
                 }
             }
@@ -184,7 +184,7 @@ namespace SunapiCommon
                     this.m_playback.QuerySequence(responseMsg, sendCommandParams);
                     break;
 
-                case CommandType.ExportSequence:
+                case CommandType.OnPlaybackClipExport:
                     this.m_playback.ExportSequence(responseMsg, sendCommandParams);
                     break;
 
@@ -196,15 +196,15 @@ namespace SunapiCommon
                     this.m_playback.InitializeReplay(responseMsg, sendCommandParams);
                     break;
 
-                case CommandType.StartReplay:
+                case CommandType.OnPlaybackStart:
                     yield return new SafeIterativeTask(() => this.m_playback.StartReplay(responseMsg, sendCommandParams, this.m_profiles));
                     break;
 
-                case CommandType.PauseReplay:
+                case CommandType.OnPlaybackPause:
                     this.m_playback.PauseReplay(responseMsg, sendCommandParams);
                     break;
 
-                case CommandType.StopReplay:
+                case CommandType.OnPlaybackStop:
                     this.m_playback.StopReplay(responseMsg, sendCommandParams);
                     break;
 
@@ -294,7 +294,7 @@ namespace SunapiCommon
 
             // Start the audio encoder configuration by copying the driver config for audio encoders.
             var config = new EntityCapsConfiguration(defaultConfig);
-            config.InternalCapabilities.UpdateOrAdd(ParameterType.ChannelNumber, this.ChannelNumber);
+            config.InternalCapabilities.UpdateOrAdd(ParameterType.Internal_ChannelNumber, this.ChannelNumber);
 
             SunapiHelpers.UpdateSupportedConnectionAndControllerTypes(supportElement, config, false, true, this.DeviceType);
 
@@ -374,7 +374,7 @@ namespace SunapiCommon
             int index = 0;
             // One instance is advertised only when a profile number was assigned. Otherwise the
             // default instance count is kept.
-            if (config.InternalCapabilities.TryGetValue(ParameterType.ProfileNumber, out ParamValuePair paramNumber) &&
+            if (config.InternalCapabilities.TryGetValue(ParameterType.Internal_ProfileNumber, out ParamValuePair paramNumber) &&
                 paramNumber.TryGetIntValue(ref index))
             {
                 config.NumberOfInstances = 1;
@@ -434,7 +434,7 @@ namespace SunapiCommon
 
             // Start the audio decoder configuration by copying the driver config for audio decoders.
             var config = new EntityCapsConfiguration(defaultConfig);
-            config.InternalCapabilities.UpdateOrAdd(ParameterType.ChannelNumber, this.ChannelNumber);
+            config.InternalCapabilities.UpdateOrAdd(ParameterType.Internal_ChannelNumber, this.ChannelNumber);
 
             SunapiHelpers.UpdateSupportedConnectionAndControllerTypes(supportElement, config, false, false, this.DeviceType);
 
@@ -486,7 +486,7 @@ namespace SunapiCommon
             yield return new SafeIterativeTask(() => this.MatchProfileToStream(responseMsg, config, CodecType.MJPEG, 1, true));
 
             int index = 0;
-            if (config.InternalCapabilities.TryGetValue(ParameterType.ProfileNumber, out ParamValuePair paramNumber) &&
+            if (config.InternalCapabilities.TryGetValue(ParameterType.Internal_ProfileNumber, out ParamValuePair paramNumber) &&
                 paramNumber.TryGetIntValue(ref index))
             {
                 config.NumberOfInstances = 1;
@@ -562,7 +562,7 @@ namespace SunapiCommon
             // Overlay editing is removed from the copied default so it is not advertised for this
             // encoder.
             videoEncoderConfig.InternalCapabilities.RemoveAll(ParameterType.SupportOverlayEditing);
-            videoEncoderConfig.InternalCapabilities.UpdateOrAdd(ParameterType.ChannelNumber, this.ChannelNumber);
+            videoEncoderConfig.InternalCapabilities.UpdateOrAdd(ParameterType.Internal_ChannelNumber, this.ChannelNumber);
 
             var mediaSupportElement = attributesExplorer.GetElement($"./group[@name='Media']/category[@name='Support']/channel[@number='{this.ChannelNumber}']");
             if (mediaSupportElement == null)
@@ -645,7 +645,7 @@ namespace SunapiCommon
             // as a string, so it must be stored in the same invariant format as ToString gives
             // here.
             var videoStreamCaps = m_unitInfo.CapsBuilder.Configuration.GetSubEntityCapsConfigurationList(EntityType.VideoEncoder).Where((c) =>
-                c.InternalCapabilities.TryGetValue(ParameterType.ChannelNumber, out var channelNumberParam) &&
+                c.InternalCapabilities.TryGetValue(ParameterType.Internal_ChannelNumber, out var channelNumberParam) &&
                 channelNumberParam.Value == this.ChannelNumber.ToString()).ToList();
 
             if (videoStreamCaps.Any())
@@ -658,8 +658,8 @@ namespace SunapiCommon
                     videoEncoderSpecificXmlCaps.Ptz = new SunapiPtzXmlCaps();
                     videoEncoderSpecificXmlConfig.Ptz = new SunapiPtzXmlConfig();
 
-                    var ptzEntities = m_unitInfo.CapsBuilder.Configuration.GetSubEntityCapsConfigurationList(EntityType.Ptz).Where((p) =>
-                        p.InternalCapabilities.TryGetValue(ParameterType.ChannelNumber, out var ptzChannelNumberParam) &&
+                    var ptzEntities = m_unitInfo.CapsBuilder.Configuration.GetSubEntityCapsConfigurationList(EntityType.PtzMotor).Where((p) =>
+                        p.InternalCapabilities.TryGetValue(ParameterType.Internal_ChannelNumber, out var ptzChannelNumberParam) &&
                         ptzChannelNumberParam.Value == this.ChannelNumber.ToString()).ToList();
 
                     if (ptzEntities.Count > 0)
@@ -1060,7 +1060,7 @@ namespace SunapiCommon
                 SunapiHelpers.UpdateSupportedBitrate(cgiExplorer, streamConfig, codec);
                 SunapiHelpers.UpdateSoftwareMotionSupport(streamConfig);
 
-                streamConfig.InternalCapabilities.UpdateOrAdd(ParameterType.ChannelNumber, this.ChannelNumber);
+                streamConfig.InternalCapabilities.UpdateOrAdd(ParameterType.Internal_ChannelNumber, this.ChannelNumber);
 
                 // The current codec only support one instance.
                 streamConfig.NumberOfInstances = 1;
@@ -1104,7 +1104,7 @@ namespace SunapiCommon
             // Profile already exists on unit
             if (existingProfile != null)
             {
-                streamConfig.InternalCapabilities.UpdateOrAdd(ParameterType.ProfileNumber, existingProfile.Number);
+                streamConfig.InternalCapabilities.UpdateOrAdd(ParameterType.Internal_ProfileNumber, existingProfile.Number);
             }
             // Profile doesn't exists. Needs to be created on unit
             else
@@ -1178,7 +1178,7 @@ namespace SunapiCommon
 
             // Whichever path set a profile number, it is recorded as used so that later list-full
             // recoveries never delete it.
-            if (streamConfig.InternalCapabilities.TryGetValue(ParameterType.ProfileNumber, out var channelNumberValue))
+            if (streamConfig.InternalCapabilities.TryGetValue(ParameterType.Internal_ProfileNumber, out var channelNumberValue))
             {
                 m_usedProfiles.Add(int.Parse(channelNumberValue.Value));
             }
@@ -1223,7 +1223,7 @@ namespace SunapiCommon
                         // Refresh this profile to have default parameters.
                         yield return new SafeIterativeTask(() => GetCurrentProfilesEx(responseMsg, createdProfile));
 
-                        streamConfig.InternalCapabilities.UpdateOrAdd(ParameterType.ProfileNumber, createdProfile);
+                        streamConfig.InternalCapabilities.UpdateOrAdd(ParameterType.Internal_ProfileNumber, createdProfile);
                     }
                     else
                     {
@@ -1443,7 +1443,7 @@ namespace SunapiCommon
         /// <returns></returns>
         private bool IsCorrectProfileInstance(EntityCapsConfiguration c)
         {
-            if (c.InternalCapabilities.TryGetValue(ParameterType.ChannelNumber, out ParamValuePair p))
+            if (c.InternalCapabilities.TryGetValue(ParameterType.Internal_ChannelNumber, out ParamValuePair p))
             {
                 return (p.Value == ChannelNumber.ToString());
             }
@@ -1464,7 +1464,7 @@ namespace SunapiCommon
         /// <returns></returns>
         private bool IsCorrectVideoSourceInstance(EntityCapsConfiguration p)
         {
-            if (p.InternalCapabilities.TryGetValue(ParameterType.ChannelNumber, out ParamValuePair paramSource))
+            if (p.InternalCapabilities.TryGetValue(ParameterType.Internal_ChannelNumber, out ParamValuePair paramSource))
             {
                 return (paramSource.Value == ChannelNumber.ToString());
             }

@@ -549,7 +549,7 @@ namespace SunapiCommon
             switch (lineParams[2])
             {
                 case "MotionDetection":
-                    onEvent = new OnEvent(EventType.Motion, cameraStreamNumber.Guid);
+                    onEvent = new OnEvent(EventType.MotionDetected, cameraStreamNumber.Guid);
                     // Motion is the only channel type that reports both edges; the other types
                     // below raise an event only on True.
                     onEvent.Params.UpdateOrAdd(ParameterType.MotionEventState, boolValue ? "on" : "off");
@@ -559,13 +559,13 @@ namespace SunapiCommon
                 case "FaceDetection":
                     if (boolValue)
                     {
-                        onEvent = new OnEvent(EventType.Face, cameraStreamNumber.Guid);
+                        onEvent = new OnEvent(EventType.FaceDetection, cameraStreamNumber.Guid);
                     }
                     break;
                 case "Tampering":
                     if (boolValue)
                     {
-                        onEvent = new OnEvent(EventType.Tamper, cameraStreamNumber.Guid);
+                        onEvent = new OnEvent(EventType.CameraTampering, cameraStreamNumber.Guid);
                     }
                     break;
                 case "VideoAnalytics":
@@ -579,10 +579,10 @@ namespace SunapiCommon
                                 onEvent = new OnEvent(EventType.LineCrossing, cameraStreamNumber.Guid);
                                 break;
                             case "Entering":
-                                onEvent = new OnEvent(EventType.FieldEnter, cameraStreamNumber.Guid);
+                                onEvent = new OnEvent(EventType.ObjectEntered, cameraStreamNumber.Guid);
                                 break;
                             case "Exiting":
-                                onEvent = new OnEvent(EventType.FieldExit, cameraStreamNumber.Guid);
+                                onEvent = new OnEvent(EventType.ObjectExited, cameraStreamNumber.Guid);
                                 break;
                             case "Appearing":
                                 onEvent = new OnEvent(EventType.FieldAppear, cameraStreamNumber.Guid);
@@ -612,7 +612,7 @@ namespace SunapiCommon
                 // Channel indexes from the unit start at 0 while audio input entities are looked
                 // up from 1; for example, "Channel.0" maps to Audioin 1.
                 parsedValue++;
-                cameraStreamNumber = EntityCaps.GetSubEntityCaps(EntityType.Audioin, parsedValue);
+                cameraStreamNumber = EntityCaps.GetSubEntityCaps(EntityType.AudioEncoder, parsedValue);
             }
 
             if (cameraStreamNumber == null)
@@ -627,7 +627,7 @@ namespace SunapiCommon
 
             if (boolValue)
             {
-                onEvent = new OnEvent(EventType.Sound, cameraStreamNumber.Guid);
+                onEvent = new OnEvent(EventType.AudioAlarm, cameraStreamNumber.Guid);
             }
         }
 
@@ -656,10 +656,10 @@ namespace SunapiCommon
                 return;
             }
 
-            var cameraStreamNumber = EntityCaps.GetSubEntityCaps(EntityType.AlarminMonitor, parsedValue);
+            var cameraStreamNumber = EntityCaps.GetSubEntityCaps(EntityType.InputPin, parsedValue);
             if (cameraStreamNumber != null)
             {
-                onEvent = new OnEvent(EventType.DigitalInput, cameraStreamNumber.Guid);
+                onEvent = new OnEvent(EventType.AlarmInputPinChanged, cameraStreamNumber.Guid);
                 onEvent.Params.UpdateOrAdd(ParameterType.DigitalIoMonitorLogic, boolValue ? "active" : "normal");
             }
         }

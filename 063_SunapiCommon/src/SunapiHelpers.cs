@@ -137,7 +137,7 @@ namespace SunapiCommon
                 string codec)
         {
             if (defaultEncoder == null) return null;
-            return defaultEncoder.GetSubEntityCapsConfigurationList(EntityType.Stream).Where(
+            return defaultEncoder.GetSubEntityCapsConfigurationList(EntityType.VideoStream).Where(
                 c =>
                 {
                     ParamValuePair pair;
@@ -501,7 +501,7 @@ namespace SunapiCommon
         public static bool GetPanSpeed(ParamValuePairContainer container, out int panSpeed)
         {
             panSpeed = 0;
-            return container != null && container.TryGetValue(ParameterType.PanSpeed, out ParamValuePair panPair) && panPair.TryGetIntValue(ref panSpeed);
+            return container != null && container.TryGetValue(ParameterType.PTZMotor_PanSpeed, out ParamValuePair panPair) && panPair.TryGetIntValue(ref panSpeed);
         }
 
         public static bool GetTilt(ParamValuePairContainer container, out double tilt)
@@ -513,7 +513,7 @@ namespace SunapiCommon
         public static bool GetTiltSpeed(ParamValuePairContainer container, out int tiltSpeed)
         {
             tiltSpeed = 0;
-            return container != null && container.TryGetValue(ParameterType.TiltSpeed, out ParamValuePair tiltPair) && tiltPair.TryGetIntValue(ref tiltSpeed);
+            return container != null && container.TryGetValue(ParameterType.PTZMotor_TiltSpeed, out ParamValuePair tiltPair) && tiltPair.TryGetIntValue(ref tiltSpeed);
         }
 
         public static bool GetZoom(ParamValuePairContainer container, out double zoom)

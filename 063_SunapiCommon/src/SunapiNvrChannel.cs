@@ -45,7 +45,7 @@ namespace SunapiCommon
             EntityCapsConfiguration videoEncoderConfig = new EntityCapsConfiguration(defaultVideoEncoderCaps)
                 {
                     Name = "Video encoder",
-                    Type = EntityType.VIDEO_ENCODER
+                    Type = EntityType.VideoEncoder
                 };
 
             // Remove the appended extra resolutions, the driver will flat those from sub entities.
@@ -461,7 +461,7 @@ namespace SunapiCommon
                     if (profilePair == null || !int.TryParse(profilePair.Value, NumberStyles.Integer, CultureInfo.InvariantCulture,
                             out m_networkProfileNumber))
                     {
-                        responseMsg.SetErrorInfo(StatusCode.DEVICE_ERROR,
+                        responseMsg.SetErrorInfo(StatusCode.UnitError,
                             "SunapiNvrChannel::RetrieveNetworkProfileNumber: profile number couldn't be retrieved.");
                     }
                 }

@@ -63,7 +63,7 @@ namespace SunapiCommon
             {
                 startTimestamp = pvp.Value;
             }
-            if (sendCommandParams.Params.TryGetValue(ParameterType.QueryContextId, out pvp))
+            if (sendCommandParams.Params.TryGetValue(ParameterType.UnitPlayback_Sequence_QueryContextId, out pvp))
             {
                 queryContextId = pvp.Value;
             }
@@ -73,9 +73,9 @@ namespace SunapiCommon
                 // An unparsable value makes TryParse set withResult to false, not keep true.
                 bool.TryParse(pvp.Value, out withResult);
             }
-            var assetUpdateNfy = new OnEvent(EventType.AssetUpdateNotice, sendCommandParams.EntityGuid);
+            var assetUpdateNfy = new OnEvent(EventType.SendSequenceData, sendCommandParams.EntityGuid);
             assetUpdateNfy.Params.Add( new ParamValuePair(ParameterType.StartTimestamp, startTimestamp));
-            assetUpdateNfy.Params.Add(new ParamValuePair(ParameterType.QueryContextId, queryContextId));
+            assetUpdateNfy.Params.Add(new ParamValuePair(ParameterType.UnitPlayback_Sequence_QueryContextId, queryContextId));
             assetUpdateNfy.Params.Add(new ParamValuePair(ParameterType.EndOfItems, true));       // No assets will be returned, just a notification
             m_callbacks.SendBackEvent(m_unitInfo.Guid, assetUpdateNfy);
             DebugTrace.Info(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPlayback::QueryEvent: Exit.");
@@ -102,13 +102,13 @@ namespace SunapiCommon
             {
                 startTimestamp = pvp.Value;
             }
-            if (sendCommandParams.Params.TryGetValue(ParameterType.QueryContextId, out pvp))
+            if (sendCommandParams.Params.TryGetValue(ParameterType.UnitPlayback_Sequence_QueryContextId, out pvp))
             {
                 queryContextId = pvp.Value;
             }
-            var assetUpdateNfy = new OnEvent(EventType.AssetUpdateNotice, sendCommandParams.EntityGuid);
+            var assetUpdateNfy = new OnEvent(EventType.SendSequenceData, sendCommandParams.EntityGuid);
             assetUpdateNfy.Params.Add(new ParamValuePair(ParameterType.StartTimestamp, startTimestamp));
-            assetUpdateNfy.Params.Add(new ParamValuePair(ParameterType.QueryContextId, queryContextId));
+            assetUpdateNfy.Params.Add(new ParamValuePair(ParameterType.UnitPlayback_Sequence_QueryContextId, queryContextId));
             assetUpdateNfy.Params.Add(new ParamValuePair(ParameterType.EndOfItems, true));
             m_callbacks.SendBackEvent(m_unitInfo.Guid, assetUpdateNfy);
             DebugTrace.Info(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPlayback::ExportSequence: Exit.");
@@ -149,7 +149,7 @@ namespace SunapiCommon
             if (!responseMsg.IsOk() || internalResponseMsg.Contains(SunapiMsgParam.ErrorCode))
             {
                 DebugTrace.Error(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPlayback::StartReplay: Could not request record profile.");
-                responseMsg.SetErrorInfo(StatusCode.ConnectionError, "Could not request record profile.");
+                responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, "Could not request record profile.");
                 yield break;
             }
             int recordProfileNumber = 0;
@@ -169,7 +169,7 @@ namespace SunapiCommon
             if (recordProfileNumber < 1 || recordProfileNumber >= profiles.Count)
             {
                 DebugTrace.Error(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPlayback::StartReplay: record profile number is out of bound..");
-                responseMsg.SetErrorInfo(StatusCode.ConnectionError, "Record profile not found.");
+                responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, "Record profile not found.");
                 yield break;
             }
 
@@ -193,7 +193,7 @@ namespace SunapiCommon
             else
             {
                 DebugTrace.Error(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPlayback::StartReplay: Could not obtain stream URI for playback stream.");
-                responseMsg.SetErrorInfo(StatusCode.ConnectionError, "Could not obtain stream URI for playback stream.");
+                responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, "Could not obtain stream URI for playback stream.");
             }
             DebugTrace.Info(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPlayback::StartReplay: Exit.");
         }
@@ -217,7 +217,7 @@ namespace SunapiCommon
             DebugTrace.Info(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPlayback::CancelQuery: Enter.");
             var queryContextId = string.Empty;
             ParamValuePair pvp;
-            if (sendCommandParams.Params.TryGetValue(ParameterType.QueryContextId, out pvp))
+            if (sendCommandParams.Params.TryGetValue(ParameterType.UnitPlayback_Sequence_QueryContextId, out pvp))
             {
                 queryContextId = pvp.Value;
             }
@@ -251,7 +251,7 @@ namespace SunapiCommon
             {
                 contextId = pvp.Value;
             }
-            if (sendCommandParams.Params.TryGetValue(ParameterType.QueryContextId, out pvp))
+            if (sendCommandParams.Params.TryGetValue(ParameterType.UnitPlayback_Sequence_QueryContextId, out pvp))
             {
                 queryContextId = pvp.Value;
             }
@@ -280,9 +280,9 @@ namespace SunapiCommon
             // always the one that can be cancelled.
             m_queries.AddOrUpdate(queryContextId, cts, (s, c) => cts);
 
-            var response = new OnEvent(EventType.AssetUpdateNotice, sendCommandParams.EntityGuid);
+            var response = new OnEvent(EventType.SendSequenceData, sendCommandParams.EntityGuid);
             response.Params.Add(new ParamValuePair(ParameterType.StartTimestamp, contextId));
-            response.Params.Add(new ParamValuePair(ParameterType.QueryContextId, queryContextId));
+            response.Params.Add(new ParamValuePair(ParameterType.UnitPlayback_Sequence_QueryContextId, queryContextId));
 
             // Build request parameters
             var requestParams = new SunapiValuePairList

@@ -156,7 +156,7 @@ namespace UnitDriverBase
         public virtual IEnumerator<ITask> DoSetConfig (ResponseMsg responseMsg, SetConfigParams setConfigParams)
         {
             // The base accepts any configuration and reports ok without applying anything.
-            responseMsg.ResponseParams.StatusCode = StatusCode.ok;
+            responseMsg.ResponseParams.StatusCode = StatusCode.OK;
             yield break;
         }
 
@@ -271,7 +271,7 @@ namespace UnitDriverBase
                 default:
                     // Any command type not listed above is answered as unsupported, with the type
                     // name in the message.
-                    responseMsg.SetErrorInfo(StatusCode.unsupported, string.Format("Unsupported Command of Type {0}", sendCommandParams.CommandType.ToString()));
+                    responseMsg.SetErrorInfo(StatusCode.NotImplemented, string.Format("Unsupported Command of Type {0}", sendCommandParams.CommandType.ToString()));
                     yield break;
             }
             // handler is never null here, because every case that does not assign it leaves
@@ -294,7 +294,7 @@ namespace UnitDriverBase
         {
             // This and the similar handlers below answer unsupported until a derived driver
             // overrides them.
-            responseMsg.ResponseParams.StatusCode = StatusCode.unsupported;
+            responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
             yield break;
         }
 
@@ -302,7 +302,7 @@ namespace UnitDriverBase
         /// <param name="sendCommandParams">The command parameters</param>
         public virtual IEnumerator<ITask> DoSendCommand_GetStreamUri(ResponseMsg responseMsg, Command sendCommandParams)
         {
-            responseMsg.ResponseParams.StatusCode = StatusCode.unsupported;
+            responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
             yield break;
         }
 
@@ -310,7 +310,7 @@ namespace UnitDriverBase
         /// <param name="sendCommandParams">The command parameters</param>
         public virtual IEnumerator<ITask> DoSendCommand_StartStream(ResponseMsg responseMsg, Command sendCommandParams)
         {
-            responseMsg.ResponseParams.StatusCode = StatusCode.unsupported;
+            responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
             yield break;
         }
 
@@ -318,7 +318,7 @@ namespace UnitDriverBase
         /// <param name="sendCommandParams">The command parameters</param>
         public virtual IEnumerator<ITask> DoSendCommand_StopStream(ResponseMsg responseMsg, Command sendCommandParams)
         {
-            responseMsg.ResponseParams.StatusCode = StatusCode.unsupported;
+            responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
             yield break;
         }
 
@@ -334,7 +334,7 @@ namespace UnitDriverBase
         /// <param name="sendCommandParams">The command parameters</param>
         public virtual IEnumerator<ITask> DoSendCommand_RebootUnit(ResponseMsg responseMsg, Command sendCommandParams)
         {
-            responseMsg.ResponseParams.StatusCode = StatusCode.unsupported;
+            responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
             yield break;
         }
 
@@ -342,7 +342,7 @@ namespace UnitDriverBase
         /// <param name="sendCommandParams">The command parameters</param>
         public virtual IEnumerator<ITask> DoSendCommand_Identify(ResponseMsg responseMsg, Command sendCommandParams)
         {
-            responseMsg.ResponseParams.StatusCode = StatusCode.unsupported;
+            responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
             yield break;
         }
 
@@ -350,7 +350,7 @@ namespace UnitDriverBase
         /// <param name="sendCommandParams">The command parameters</param>
         public virtual IEnumerator<ITask> DoSendCommand_SerialData(ResponseMsg responseMsg, Command sendCommandParams)
         {
-            responseMsg.ResponseParams.StatusCode = StatusCode.unsupported;
+            responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
             yield break;
         }
 
@@ -358,7 +358,7 @@ namespace UnitDriverBase
         /// <param name="sendCommandParams">The command parameters</param>
         public virtual IEnumerator<ITask> DoSendCommand_AudioData(ResponseMsg responseMsg, Command sendCommandParams)
         {
-            responseMsg.ResponseParams.StatusCode = StatusCode.unsupported;
+            responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
             yield break;
         }
 
@@ -366,7 +366,7 @@ namespace UnitDriverBase
         /// <param name="sendCommandParams">The command parameters</param>
         public virtual IEnumerator<ITask> DoSendCommand_Ptz(ResponseMsg responseMsg, Command sendCommandParams)
         {
-            responseMsg.ResponseParams.StatusCode = StatusCode.unsupported;
+            responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
             yield break;
         }
 
@@ -377,7 +377,7 @@ namespace UnitDriverBase
         /// <param name="sendCommandParams">The command parameters</param>
         public virtual IEnumerator<ITask> DoSendCommand_UnitPlayback(ResponseMsg responseMsg, Command sendCommandParams)
         {
-            responseMsg.ResponseParams.StatusCode = StatusCode.unsupported;
+            responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
             yield break;
         }
 
@@ -385,7 +385,7 @@ namespace UnitDriverBase
         /// <param name="sendCommandParams">The command parameters</param>
         public virtual IEnumerator<ITask> DoSendCommand_GetStreamBitmapHeader(ResponseMsg responseMsg, Command sendCommandParams)
         {
-            responseMsg.ResponseParams.StatusCode = StatusCode.unsupported;
+            responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
             yield break;
         }
 
@@ -401,8 +401,8 @@ namespace UnitDriverBase
                 yield break;
             }
 
-            FilterExtraEntities(EntityType.DEVICE_OUTPUT, ParameterType.OutputPinPollCount);
-            FilterExtraEntities(EntityType.DEVICE_INPUT, ParameterType.InputPinPollCount);
+            FilterExtraEntities(EntityType.OutputPin, ParameterType.OutputPinPollCount);
+            FilterExtraEntities(EntityType.InputPin, ParameterType.InputPinPollCount);
             FilterExtraEntities(EntityType.AudioFeed, ParameterType.AudioFeedCount);
             FilterExtraEntities(EntityType.AudioOutput, ParameterType.AudioOutputPortCount);
             FilterExtraEntities(EntityType.SerialPort, ParameterType.SerialPortCount);
@@ -463,7 +463,7 @@ namespace UnitDriverBase
         /// <param name="sendCommandParams">The command parameters</param>
         public virtual IEnumerator<ITask> DoSendCommand_EncoderCommand(ResponseMsg responseMsg, Command sendCommandParams)
         {
-            responseMsg.ResponseParams.StatusCode = StatusCode.unsupported;
+            responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
             yield break;
         }
 
@@ -471,7 +471,7 @@ namespace UnitDriverBase
         /// <param name="sendCommandParams">The command parameters</param>
         public virtual IEnumerator<ITask> DoSendCommand_GetInputPinInitialState(ResponseMsg responseMsg, Command sendCommandParams)
         {
-            responseMsg.ResponseParams.StatusCode = StatusCode.unsupported;
+            responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
             yield break;
         }
 
@@ -600,7 +600,7 @@ namespace UnitDriverBase
             ResponseMsg msg = new ResponseMsg(responseMsg);
             // The message sent through the callbacks carries inProgress for this transaction. The
             // handler's final status is still set on responseMsg.
-            msg.ResponseParams.StatusCode = StatusCode.inProgress;
+            msg.ResponseParams.StatusCode = StatusCode.KeepTransactionAlive;
 
             m_driverCallbacks.SendBackStatus(msg);
         }

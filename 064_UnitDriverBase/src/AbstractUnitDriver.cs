@@ -4,8 +4,6 @@ using System.Linq;
 using System.IO;
 using System.Reflection;
 using System.Threading;
-using Lantedor.Dfs.Net.Streaming;
-using Lantedor.Dfs;
 using Microsoft.Ccr.Core;
 
 using UnitDriverCommon;
@@ -410,7 +408,7 @@ namespace UnitDriverBase
             OnGetCapabilitiesParams onGetCapabilitiesParams = (OnGetCapabilitiesParams)responseMsg.ResponseParams;
             if (m_unitMap.TryGetValue(unitGuid, out unit) && unit != null)
             {
-                onGetCapabilitiesParams.StatusCode = StatusCode.NoError;
+                onGetCapabilitiesParams.StatusCode = StatusCode.OK;
                 // Caps are read only after GetCapabilities and FilterExtraEntities have finished
                 // updating them.
                 yield return new SafeIterativeTask(() => unit.GetCapabilities(responseMsg));
@@ -532,7 +530,7 @@ namespace UnitDriverBase
             bool refuseUnsecureConnection = connectParams.RefuseUnsecureAuth;
             if (refuseUnsecureConnection)
             {
-                responseMsg.SetErrorInfo(StatusCode.NotSecured, "Refusing to connect to this unit because the connection is not secure.");
+                responseMsg.SetErrorInfo(StatusCode.UnsecureConnectionRefused, "Refusing to connect to this unit because the connection is not secure.");
             }
             return refuseUnsecureConnection;
         }

@@ -38,7 +38,7 @@ namespace UnitDriverBase
                         case ParameterType.IPv4:
                             desc.IPv4 = pair.Value;
                             break;
-                        case ParameterType.ControlPort:
+                        case ParameterType.UnitSpecific_ControlPort:
                             {
                                 uint controlPort;
                                 if (uint.TryParse(pair.Value, out controlPort))
@@ -62,14 +62,14 @@ namespace UnitDriverBase
                         case ParameterType.UserPassword:
                             desc.Password = pair.Value;
                             break;
-                        case ParameterType.RefuseUnsecureAuth:
+                        case ParameterType.DiscoverySpecific_RefuseUnsecureAuth:
                             bool refuseUnsecureAuth;
                             if (bool.TryParse(pair.Value, out refuseUnsecureAuth))
                             {
                                 desc.RefuseUnsecureAuth = refuseUnsecureAuth;
                             }
                             break;
-                        case ParameterType.ServiceUri:
+                        case ParameterType.UnitSpecific_ServiceUri:
                             desc.ServiceUri = pair.Value;
                             // An invalid or relative ServiceUri makes the Uri constructor throw
                             // out of this method.

@@ -4,7 +4,6 @@ using System.Reflection;
 
 namespace UnitDriverBase
 {
-    using Parameters;
     using UnitDriversInterfaces;
     using UnitDriverCommon;
 

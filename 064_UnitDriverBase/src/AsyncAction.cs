@@ -52,7 +52,7 @@ namespace UnitDriverBase
             }
             else
             {
-                responseMsg.SetErrorInfo(StatusCode.General, "Async action failed.");
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, "Async action failed.");
                 responseMsg.Exception = ex;
             }
         }

@@ -1,4 +1,3 @@
-using Lantedor.Diagnostics;
 using System;
 using System.Net;
 using System.Net.Sockets;

@@ -313,7 +313,7 @@ namespace UnitDriverBase
         /// default scheme's maximum, get a guid that encodes the entity type, the codec and
         /// the entity number. All other entities use the default scheme.
         /// </summary>
-        public static Guid GenerateGuidFromTypePlus(Guid parentGuid, EntityType entityType, uint numDesc, CodecType codecType = CodecType.CodecVoid)
+        public static Guid GenerateGuidFromTypePlus(Guid parentGuid, EntityType entityType, uint numDesc, CodecType codecType = CodecType.Undefined)
         {
             // Types other than encoders and streams keep their default-scheme guid while the
             // number fits. Existing guids stay the same, and only numbers past the block size
@@ -375,25 +375,25 @@ namespace UnitDriverBase
             // Codecs not listed are stored as None (0).
             switch (codecType)
             {
-                case CodecType.Avc:
+                case CodecType.H264:
                     codecTypeGuid = CodecTypeGuidValue.H264;
                     break;
-                case CodecType.Jpeg2000:
+                case CodecType.JPEG2000:
                     codecTypeGuid = CodecTypeGuidValue.JPEG2000;
                     break;
-                case CodecType.Mjpeg:
+                case CodecType.MJPEG:
                     codecTypeGuid = CodecTypeGuidValue.MJPEG;
                     break;
-                case CodecType.Mpeg4:
+                case CodecType.MPEG4:
                     codecTypeGuid = CodecTypeGuidValue.MPEG4;
                     break;
-                case CodecType.CodecVoid:
+                case CodecType.Undefined:
                     codecTypeGuid = CodecTypeGuidValue.None;
                     break;
                 case CodecType.Wavelet:
                     codecTypeGuid = CodecTypeGuidValue.Wavelet;
                     break;
-                case CodecType.Mpeg2:
+                case CodecType.MPEG2:
                 case CodecType.Mpeg2Multiplex:
                     codecTypeGuid = CodecTypeGuidValue.MPEG2;
                     break;

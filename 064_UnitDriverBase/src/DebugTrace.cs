@@ -43,7 +43,7 @@ namespace UnitDriverBase
         /// <param name="debugInfo">An array of strings that will be concatenated together and posted to the listeners as a single string</param>
         public static void Info(string unitName, Guid unitGuid, params string[] debugInfo)
         {
-            NotifyListener(unitGuid, new ResponseParams(StatusCode.StatusInfo, MergeStrings(debugInfo)), unitName);
+            NotifyListener(unitGuid, new ResponseParams(StatusCode.Info, MergeStrings(debugInfo)), unitName);
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace UnitDriverBase
         /// <param name="debugInfo">An array of strings that will be concatenated together and posted to the listeners as a single string</param>
         public static void Warning(string unitName, Guid unitGuid, params string[] debugInfo)
         {
-            NotifyListener(unitGuid, new ResponseParams(StatusCode.StatusWarning, MergeStrings(debugInfo)), unitName);
+            NotifyListener(unitGuid, new ResponseParams(StatusCode.Warning, MergeStrings(debugInfo)), unitName);
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace UnitDriverBase
         /// <param name="debugInfo">An array of strings that will be concatenated together and posted to the listeners as a single string</param>
         public static void Error(string unitName,Guid unitGuid, params string[] debugInfo)
         {
-            NotifyListener(unitGuid, new ResponseParams(StatusCode.StatusError, MergeStrings(debugInfo)), unitName);
+            NotifyListener(unitGuid, new ResponseParams(StatusCode.UnknownError, MergeStrings(debugInfo)), unitName);
         }
 
         private static string MergeStrings(params string[] partialStrings)

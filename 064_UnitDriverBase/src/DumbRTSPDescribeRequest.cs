@@ -81,7 +81,7 @@ namespace UnitDriverBase
                 var stateData = state as Tuple<TcpClient, ResponseMsg>;
                 if (stateData != null)
                 {
-                    if (stateData.Item2 != null && stateData.Item2.ResponseParams.StatusCode == StatusCode.StatusOk) //Did not respond yet
+                    if (stateData.Item2 != null && stateData.Item2.ResponseParams.StatusCode == StatusCode.OK) //Did not respond yet
                     {
                         stateData.Item2.SetErrorInfo(StatusCode.StatusNotConnected, "The RTSP Describre request timeouted.");
                     }
@@ -133,7 +133,7 @@ namespace UnitDriverBase
             }
             else
             {
-                responseMsg.SetErrorInfo(StatusCode.StatusError, "DumbRTSPDescribeRequest : Could not retrieve the response content length.");
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, "DumbRTSPDescribeRequest : Could not retrieve the response content length.");
             }
         }
 
@@ -179,7 +179,7 @@ namespace UnitDriverBase
             }
             else
             {
-                responseMsg.SetErrorInfo(StatusCode.StatusError, "DumbRTSPDescribeRequest : Did not receive valid Describe response.");
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, "DumbRTSPDescribeRequest : Did not receive valid Describe response.");
             }
         }
 
@@ -191,7 +191,7 @@ namespace UnitDriverBase
         {
             if (!responseMsg.IsOk()) return;
 
-            var statusCode = StatusCode.StatusError;
+            var statusCode = StatusCode.UnknownError;
 
             var socketException = exception as SocketException;
 
@@ -206,7 +206,7 @@ namespace UnitDriverBase
                         statusCode = StatusCode.StatusNotConnected;
                         break;
                     default:
-                        statusCode = StatusCode.StatusError;
+                        statusCode = StatusCode.UnknownError;
                         break;
                 }
             }
@@ -216,7 +216,7 @@ namespace UnitDriverBase
 
         private void ProcessRTSPError(string responseHeader, ResponseMsg responseMsg)
         {
-            responseMsg.ResponseParams.StatusCode = StatusCode.StatusError;
+            responseMsg.ResponseParams.StatusCode = StatusCode.UnknownError;
             var receivedMessageError = new Regex("[0-9]{3} .*[^\r\n]");
             var receivedMessageErrorMatch = receivedMessageError.Match(responseHeader);
             if (receivedMessageErrorMatch.Success)

@@ -98,7 +98,13 @@ namespace UnitDriverBase
         {
             Default = 0,
             Ex = 1,
-            Plus = 2
+            Plus = 2,
+            // Names the drivers pass, added with the next numbers. BuildEntityCaps has no case
+            // for them, so they build guids with the Default scheme.
+            AlwaysNewGuid = 3,
+            DeviceEndpoint = 4,
+            DefinedByDriver = 5,
+            SingleEntityMode = 6
 
         }
 
@@ -174,8 +180,8 @@ namespace UnitDriverBase
                             var subEntityCas = RecursivelyBuildEntityCapFromConfiguration(subEntityConf, cas.Guid, false, counter.GetNextNumberForType(subEntityConf.Type), cas, guidScheme);
                             if (subEntityCas.Type == EntityType.VideoStream)
                             {
-                                var codecParam = subEntityCas.Params.GetPairOfType(ParameterType.Codec);
-                                var codecType = CodecType.CodecVoid;
+                                var codecParam = subEntityCas.Params.GetPairOfType(ParameterType.VideoInput_Stream_Codec);
+                                var codecType = CodecType.Undefined;
                                 if (codecParam != null)
                                 {
                                     codecType = XmlInterfaceHelpers.ConvertXmlCodecToCodecType(codecParam.Value);
@@ -183,7 +189,7 @@ namespace UnitDriverBase
                                     // takes the stream's order among streams with the same codec,
                                     // e.g. the second H264 stream gets 2.
                                     counter.GetNextNumberForCodec(codecType);
-                                    if (codecType != CodecType.CodecVoid)
+                                    if (codecType != CodecType.Undefined)
                                     {
                                         subEntityCas.Params.UpdateOrAdd(ParameterType.StreamCapabilities, counter.GetCurrentNumberForCodec(codecType));
                                     }

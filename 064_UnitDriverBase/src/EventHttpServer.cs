@@ -112,7 +112,7 @@ namespace UnitDriverBase
                     else
                     {
                         var rp = new ResponseParams();
-                        rp.StatusCode = StatusCode.StatusError;
+                        rp.StatusCode = StatusCode.UnknownError;
                         rp.StatusDetails = "No Guid was present in the get parameters.";
                         CallErrorHandlers(manufacturerKey,guid,rp);
 
@@ -124,7 +124,7 @@ namespace UnitDriverBase
                 if (httpListenerContext != null)
                 {
                     var rp = new ResponseParams();
-                    rp.StatusCode = StatusCode.StatusError;
+                    rp.StatusCode = StatusCode.UnknownError;
                     rp.StatusDetails = ex.Message;
                     CallErrorHandlers(manufacturerKey, guid, rp);
 
@@ -208,7 +208,7 @@ namespace UnitDriverBase
                 catch (HttpListenerException e)
                 {                    
                     ResponseParams rp = new ResponseParams();
-                    rp.StatusCode = StatusCode.StatusError;
+                    rp.StatusCode = StatusCode.UnknownError;
                     rp.StatusDetails = e.Message;
                     eventCallBackC.OnInternalError(Guid.Empty,rp);
                 }

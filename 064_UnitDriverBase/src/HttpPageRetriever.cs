@@ -162,7 +162,7 @@ namespace UnitDriverBase
                 // With PreAuthenticate on, later requests to the same URI send the Authorization
                 // header without waiting for a 401 challenge. It stays off when the scheme is
                 // None.
-                request.PreAuthenticate = (connectParams.AuthScheme != (UInt32)AuthenticationScheme.None);
+                request.PreAuthenticate = (connectParams.AuthScheme != (UInt32)AuthenticationScheme.Anonymous);
             }
             catch (Exception exception)
             {
@@ -394,16 +394,16 @@ namespace UnitDriverBase
                     case WebExceptionStatus.ConnectFailure:
                     case WebExceptionStatus.RequestCanceled:
                     case WebExceptionStatus.Timeout:
-                        statusCode = StatusCode.OperationTimedOut;
+                        statusCode = StatusCode.RequestTimeout;
                         break;
                     case WebExceptionStatus.ProtocolError:
                         // The HTTP code is found by searching the exception message text. A
                         // message containing "404" maps to NotInstalled, and one containing "401"
-                        // maps to AccessDenied.
+                        // maps to Unauthorized.
                         if (webException.Message.Contains("404"))
                             statusCode = StatusCode.NotInstalled;
                         else if (webException.Message.Contains("401"))
-                            statusCode = StatusCode.AccessDenied;
+                            statusCode = StatusCode.Unauthorized;
                         else
                             statusCode = StatusCode.DriverInternalError;
                         break;
@@ -434,7 +434,7 @@ namespace UnitDriverBase
             // Special case first:
             // If the request fails since the driver requires digest authentication,
             // then the error might be because the unit doesn't support digest authentication.
-            if (responseMsg.ResponseParams.StatusCode == StatusCode.AccessDenied &&
+            if (responseMsg.ResponseParams.StatusCode == StatusCode.Unauthorized &&
                 (refuseUnsecureAuth || authScheme == AuthenticationScheme.Digest))
             {
                 // We need the WebException to verify.
@@ -472,7 +472,7 @@ namespace UnitDriverBase
                 string finalAuthSchemes = httpRequest.Headers[HttpHeaderAuthorization];
                 if (!string.IsNullOrEmpty(finalAuthSchemes))
                 {
-                    var finalAuthScheme = AuthenticationScheme.None;
+                    var finalAuthScheme = AuthenticationScheme.Anonymous;
                     // Digest has a higher security level than Basic
                     if (finalAuthSchemes.Contains(AuthenticationSchemeDigest))
                     {

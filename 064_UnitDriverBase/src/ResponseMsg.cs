@@ -134,17 +134,17 @@ namespace UnitDriverBase
             // Clears Exception as well as the status, so a later authentication check does not act
             // on a stale WebException.
             Exception = null;
-            SetErrorInfo(StatusCode.Ok, string.Empty);
+            SetErrorInfo(StatusCode.OK, string.Empty);
         }
 
         /// <summary>
-        /// Returns whether this instance was successful or not (<see cref="StatusCode.Ok"/>)
+        /// Returns whether this instance was successful or not (<see cref="StatusCode.OK"/>)
         /// </summary>
         /// <returns><see langword="true"/>  if the operation was successful, <see langword="false"/> otherwise.</returns>
         public bool IsOk()
         {
             // Any status other than Ok, including UnsecureConnectionRefused, counts as failure.
-            return (ResponseParams.StatusCode == StatusCode.Ok);
+            return (ResponseParams.StatusCode == StatusCode.OK);
         }
         #endregion
 

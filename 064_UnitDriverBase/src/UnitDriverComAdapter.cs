@@ -104,7 +104,7 @@ namespace UnitDriverBase
                 DebugTrace.Error(m_driver.DriverName, Guid.Empty, errorMessage);
                 // The error goes into the response rather than being thrown, so the agent still
                 // gets its reply callback with the error inside.
-                responseMsg.SetErrorInfo(StatusCode.EUnitUnknownError, errorMessage);
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, errorMessage);
             }
 
             // clean up our causality...
@@ -284,7 +284,7 @@ namespace UnitDriverBase
             // reply holds only e.Message and no error trace is written.
             if (exceptionPort != null && exceptionPort.Test(out e) && e != null)
             {
-                responseMsg.SetErrorInfo(StatusCode.EUnitUnknownError, e.Message);
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, e.Message);
             }
 
             Validate(currentContextDescription, exceptionPort, responseMsg);

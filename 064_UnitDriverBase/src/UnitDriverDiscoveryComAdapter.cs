@@ -102,7 +102,7 @@ namespace UnitDriverBase
 							contextDescription, exception.ToString(), st.ToString());
 
 						// These can get thrown back to the client when there was a execption somewhere
-						responseMsg.SetErrorInfo(StatusCode.Error, errMsg);
+						responseMsg.SetErrorInfo(StatusCode.UnknownError, errMsg);
 					}
 				}
 			}
@@ -174,7 +174,7 @@ namespace UnitDriverBase
 		public void SetDiscoveryConfig(string entityGuid, string xmlParams)
 		{
 			// Nothing is returned to the caller. The outcome, including any exception caught in
-			// context, is reported through OnSetDiscoveryconfig.
+			// context, is reported through OnSetDiscoveryConfig.
 			Arbiter.ExecuteToCompletion(m_dispatcherQueue,
 				new SafeIterativeTask(
 				()=>
@@ -216,7 +216,7 @@ namespace UnitDriverBase
 				);
 		}
 
-		public event OnSetDiscoveryConfigDelegate OnSetDiscoveryconfig;
+		public event OnSetDiscoveryConfigDelegate OnSetDiscoveryConfig;
 		public event OnDiscoveryEventDelegate OnDiscoveryEvent;
 		public event OnSendDiscoveryCommandDelegate OnSendDiscoveryCommand;
 
@@ -226,9 +226,9 @@ namespace UnitDriverBase
 
 		public void CompleteSetDiscoveryConfig(ResponseMsg response)
 		{
-			if(OnSetDiscoveryconfig != null)
+			if(OnSetDiscoveryConfig != null)
 			{
-				OnSetDiscoveryconfig(response.UnitGuid.ToString("B"), XmlInterfaceHelpers.SerializeObject( response.ResponseParams));
+				OnSetDiscoveryConfig(response.UnitGuid.ToString("B"), XmlInterfaceHelpers.SerializeObject( response.ResponseParams));
 			}
 		}
 

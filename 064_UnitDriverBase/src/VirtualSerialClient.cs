@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Microsoft.Ccr.Core;
 using Cameras.Common.Parameters;
 using UnitDriverCommon;
-using Cameras.Common.Serial;
 using UnitDriverBase;
 
 namespace UnitDriverBase
@@ -185,7 +184,7 @@ namespace UnitDriverBase
 			{
 				ResponseMsg responseMsg = new ResponseMsg(m_EntityCaps.Guid, 0u);
 
-				responseMsg.SetErrorInfo(StatusCode.Error, "Exception occurred in AsyncTCPClient in function " + functionName + ": " + ex.Message);
+				responseMsg.SetErrorInfo(StatusCode.UnknownError, "Exception occurred in AsyncTCPClient in function " + functionName + ": " + ex.Message);
 				// Sent under the unit GUID, while the response itself carries the entity GUID.
 				// Failures are swallowed so that error reporting never throws back into the
 				// client.

@@ -11,7 +11,11 @@ namespace UnitDriverCommon
         Basic = 1,
         ThirdParty = 4,
         UsernameToken = 7,
-        Digest = 8
+        Digest = 8,
+        // Names the drivers use, added after the last member with the next numbers.
+        Negotiate = 9,
+        DigestAllowUndefinedQop = 10,
+        Unspecified = 11
     }
 
     /// <summary>
@@ -33,5 +37,6 @@ namespace UnitDriverCommon
         HEVC,
         MPEG2_Impath,
         MXPEG,
+        Mpeg2Multiplex,
     }
 }

@@ -6,7 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Lantedor.Threading.Tasks;
 
-namespace UnitDriverCommon
+namespace UnitDriverCommon.Tasks
 {
 	/// <summary>
 	/// HttpPageRetriever class. Used to get http pages from web servers.

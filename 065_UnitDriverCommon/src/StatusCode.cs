@@ -58,5 +58,56 @@ namespace UnitDriverCommon
 		
 		[System.Xml.Serialization.XmlEnumAttribute("Forbidden authentication scheme")]
 		ForbiddenAuthScheme,
+		
+		[System.Xml.Serialization.XmlEnumAttribute("Unit Model Not Supported")]
+		UnitModelNotSupported,
+		
+		[System.Xml.Serialization.XmlEnumAttribute("Unit Guid In Use")]
+		UnitGuidInUse,
+		
+		[System.Xml.Serialization.XmlEnumAttribute("Unit Connection Failure")]
+		UnitConnectionFailure,
+		
+		[System.Xml.Serialization.XmlEnumAttribute("Communication Failure")]
+		CommunicationFailure,
+		
+		[System.Xml.Serialization.XmlEnumAttribute("Driver Internal Error")]
+		DriverInternalError,
+		
+		[System.Xml.Serialization.XmlEnumAttribute("Not Installed")]
+		NotInstalled,
+		
+		[System.Xml.Serialization.XmlEnumAttribute("Unsecure Connection Refused")]
+		UnsecureConnectionRefused,
+		
+		[System.Xml.Serialization.XmlEnumAttribute("Path Not Found Or Access Denied")]
+		PathNotFoundOrAccessDenied,
+		
+		[System.Xml.Serialization.XmlEnumAttribute("Not Connected")]
+		StatusNotConnected,
+		
+		[System.Xml.Serialization.XmlEnumAttribute("Invalid Parameter")]
+		InvalidParameter,
+		
+		[System.Xml.Serialization.XmlEnumAttribute("Value Out Of Range")]
+		ValueOutOfRange,
+		
+		[System.Xml.Serialization.XmlEnumAttribute("Invalid Response From Unit")]
+		InvalidResponseFromUnit,
+		
+		[System.Xml.Serialization.XmlEnumAttribute("Unit Error")]
+		UnitError,
+		
+		[System.Xml.Serialization.XmlEnumAttribute("Unit Busy")]
+		UnitBusy,
+		
+		[System.Xml.Serialization.XmlEnumAttribute("Cannot Get PTZ Lock")]
+		CannotGetPTZLock,
+		
+		[System.Xml.Serialization.XmlEnumAttribute("Firmware Upgrade Error")]
+		FirmwareUpgradeError,
+		
+		[System.Xml.Serialization.XmlEnumAttribute("No Data Available")]
+		NoDataAvailable,
 	}
 }

@@ -31,7 +31,7 @@ namespace EvdeRix
 
             GetAudioEncoderCaps();
 
-            Caps = CapsBuilder.BuildEntityCaps(UnitGuid, EntityCapsBuilder.GuidScheme.Auto);
+            Caps = CapsBuilder.BuildEntityCaps(UnitGuid, EntityCapsBuilder.GuidScheme.Default);
 
             yield break;
         }
@@ -94,7 +94,7 @@ namespace EvdeRix
                     // GetStreamUri can ask for that profile.
                     newEncoderConfig.NumberOfInstances = 1;
 
-                    newEncoderConfig.InternalCapabilities.Add(new ParamValuePair(ParameterType.ProfileToken, profile.token));
+                    newEncoderConfig.InternalCapabilities.Add(new ParamValuePair(ParameterType.Internal_ONVIF_ProfileToken, profile.token));
 
                     newEncoders.Add(newEncoderConfig);
                 }
@@ -149,7 +149,7 @@ namespace EvdeRix
                     tempAudioEncoderConfig.Capabilities.Add(new ParamValuePair(ParameterType.AudioEncoderSampleRate, audioEncoderConfiguration.SampleRate));
                     tempAudioEncoderConfig.Capabilities.Add(new ParamValuePair(ParameterType.AudioEncoderSampleRateByCodecType, false));
 
-                    tempAudioEncoderConfig.InternalCapabilities.Add(new ParamValuePair(ParameterType.ProfileToken, profiletoken));
+                    tempAudioEncoderConfig.InternalCapabilities.Add(new ParamValuePair(ParameterType.Internal_ONVIF_ProfileToken, profiletoken));
                 }
             }
 
@@ -170,13 +170,13 @@ namespace EvdeRix
 
             if (pingSucceeded)
             {
-                responseMsg.ResponseParams.StatusCode = StatusCode.STS_OK;
+                responseMsg.ResponseParams.StatusCode = StatusCode.OK;
             }
             else
             {
                 // An offline or unknown camera is reported as an invalid-parameters error, not as
                 // a communication failure.
-                responseMsg.SetErrorInfo(StatusCode.STS_INVALID_PARAMS, "The unit was not online");
+                responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "The unit was not online");
             }
         }
 
@@ -194,14 +194,14 @@ namespace EvdeRix
                 DebugTrace.Info("Dallabex", m_unitGuid, $"DoSendCommand_GetStreamUri: Requesting Stream Uri for {cap.ParentCaps.Name}: {cap.Name}.");
                 string profileToken;
 
-                if (cap.InternalParams.Contains(ParameterType.ProfileToken))
+                if (cap.InternalParams.Contains(ParameterType.Internal_ONVIF_ProfileToken))
                 {
-                    profileToken = cap.InternalParams[ParameterType.ProfileToken].Value;
+                    profileToken = cap.InternalParams[ParameterType.Internal_ONVIF_ProfileToken].Value;
                 }
                 else
                 {
                     DebugTrace.Error("Dallabex", m_unitGuid, "DoSendCommand_GetStreamUri: Profile token is missing in stream caps. Unable to send a GetStreamUri request.");
-                    responseMsg.SetErrorInfo(StatusCode.STS_INVALID_PARAMS,
+                    responseMsg.SetErrorInfo(StatusCode.InvalidParameter,
                         "Profile token is missing in stream caps. Unable to send a GetStreamUri request.");
                     yield break;
                 }
@@ -258,7 +258,7 @@ namespace EvdeRix
                             break;
                         default:
                             DebugTrace.Error("Dallabex", m_unitGuid, "DoSendCommand_GetStreamUri: Omnicast is using an unsupported connection type.");
-                            responseMsg.SetErrorInfo(StatusCode.STS_INVALID_PARAMS,
+                            responseMsg.SetErrorInfo(StatusCode.InvalidParameter,
                                 "Omnicast is using an unsupported connection type.");
                             yield break;
                     }
@@ -318,7 +318,7 @@ namespace EvdeRix
             else
             {
                 DebugTrace.Error("Dallabex", m_unitGuid, "DoSendCommand_GetStreamUri: Stream uri obtained from unit is invalid.");
-                responseMsg.SetErrorInfo(StatusCode.STS_INVALID_PARAMS,
+                responseMsg.SetErrorInfo(StatusCode.InvalidParameter,
                     "Stream uri obtained from unit is invalid.");
                 yield break;
             }

@@ -131,7 +131,7 @@ namespace EvdeRix
             }
             else
             {
-                responseMsg.SetErrorInfo(StatusCode.NoConnectionToUnit, "Unit is not present on the server.");
+                responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, "Unit is not present on the server.");
             }
         }
 

@@ -129,7 +129,7 @@ namespace NordaDex.MediaClient
                 DebugTrace.Warning("Normetor", m_unitGuid,
                                    "NormetorMedia1Client::SetConfig_VideoStream: Trying to set VideoStream configuration but unable to get entity caps.");
 
-                responseMsg.SetErrorInfo(StatusCode.Failure, "Trying to set VideoStream configuration but unable to get entity caps.");
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, "Trying to set VideoStream configuration but unable to get entity caps.");
                 yield break;
             }
 
@@ -138,7 +138,7 @@ namespace NordaDex.MediaClient
 
             // Streams other than JPEG2000 use the standard ONVIF configuration.
             if (XmlInterfaceHelpers.ConvertXmlCodecToCodecType(videoStreamCaps.Params[ParameterType.VideoInputCodec].Value) !=
-                CodecType.Amplye_jpeg2000)
+                CodecType.JPEG2000)
             {
                 // The base implementation handles every non-JPEG2000 stream, so nothing below runs
                 // for them.
@@ -204,7 +204,7 @@ namespace NordaDex.MediaClient
                 || onSetConfigParams == null
                 || profile == null)
             {
-                responseMsg.SetErrorInfo(StatusCode.Failure, "Normetor Video encoder configuration " + vecToken + " is null");
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, "Normetor Video encoder configuration " + vecToken + " is null");
                 DebugTrace.Error("Normetor", m_unitGuid,
                                  "NormetorMedia1Client::SetConfig_VideoStream: Video encoder configuration: " + vecToken + " is null");
                 yield break;
@@ -613,7 +613,7 @@ namespace NordaDex.MediaClient
             // discovery stops here when they are null.
             if (m_normetorVideoEncoderConfigurationOptions == null)
             {
-                responseMsg.SetErrorInfo(StatusCode.Failure, "Normetor Video encoder configuration options is null.");
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, "Normetor Video encoder configuration options is null.");
                 DebugTrace.Error("Normetor", m_unitGuid, "NormetorMedia1Client::GetVideoEntities: " +
                                                         "Normetor Video encoder configuration options is null.");
                 yield break;
@@ -626,7 +626,7 @@ namespace NordaDex.MediaClient
 
             if (m_normetorVideoEncoderConfigList == null || m_normetorVideoEncoderConfigList.Count == 0)
             {
-                responseMsg.SetErrorInfo(StatusCode.Failure, "Normetor Unit did not return any video encoder configuration.");
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, "Normetor Unit did not return any video encoder configuration.");
                 DebugTrace.Error("Normetor", m_unitGuid,
                                  "NormetorMedia1Client::GetVideoEntities: Normetor Unit did not return any video encoder configuration.");
                 yield break;

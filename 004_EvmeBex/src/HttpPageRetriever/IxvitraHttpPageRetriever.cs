@@ -44,7 +44,7 @@ namespace EvmeBex.HttpPageRetriever
             }
             else
             {
-                responseMsg.SetErrorInfo(StatusCode.ErrorInternal, "Couldn't retrieve MAC address from the unit.");
+                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "Couldn't retrieve MAC address from the unit.");
                 yield break;
             }
         }
@@ -64,7 +64,7 @@ namespace EvmeBex.HttpPageRetriever
             {
                 if (String.IsNullOrEmpty(page))
                 {
-                    responseMsg.SetErrorInfo(StatusCode.ErrorInternal, "ParseResultPage: Received an empty answer from the unit");
+                    responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "ParseResultPage: Received an empty answer from the unit");
                     return;
                 }
 
@@ -82,7 +82,7 @@ namespace EvmeBex.HttpPageRetriever
                 var lines = page.Split(new[] { "\r\n", "\n\r", "\n", "\r" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault(s => s.ToLower().Contains(STR_MAC_ADDRESS) && s.Contains("\""));
                 if (lines == null)
                 {
-                    responseMsg.SetErrorInfo(StatusCode.ErrorInternal, "Failed to retrieve MAC address");
+                    responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "Failed to retrieve MAC address");
                     return;
                 }
 

@@ -82,10 +82,10 @@ namespace LanleZa.ZalsanixSdk
         static ZalsanixPTZ()
         {
             m_ptzStartStopPairs = new Dictionary<CommandType, CommandType>();
-            m_ptzStartStopPairs[CommandType.TurnRight] = CommandType.TurnLeft;
-            m_ptzStartStopPairs[CommandType.ZoomStart] = CommandType.ZoomStop;
-            m_ptzStartStopPairs[CommandType.FocusStart] = CommandType.FocusStop;
-            m_ptzStartStopPairs[CommandType.IrisStart] = CommandType.IrisStop;
+            m_ptzStartStopPairs[CommandType.StartPanTilt] = CommandType.StopPanTilt;
+            m_ptzStartStopPairs[CommandType.StartZoom] = CommandType.StopZoom;
+            m_ptzStartStopPairs[CommandType.StartFocus] = CommandType.StopFocus;
+            m_ptzStartStopPairs[CommandType.StartIris] = CommandType.StopIris;
         }
 
         public ZalsanixPTZ(int cameraNumber,
@@ -184,11 +184,11 @@ namespace LanleZa.ZalsanixSdk
                     }
                 }
 
-                if (sendCommandParams.CommandType == CommandType.GetPosition)
+                if (sendCommandParams.CommandType == CommandType.OnUnitGetCurrentPosition)
                 {
                     // A position request already waiting makes a new one redundant, so it is
                     // dropped.
-                    if (m_ptzThrottledCommands.Any(command => command.CommandType == CommandType.GetPosition))
+                    if (m_ptzThrottledCommands.Any(command => command.CommandType == CommandType.OnUnitGetCurrentPosition))
                     {
                         yield break;
                     }
@@ -225,37 +225,37 @@ namespace LanleZa.ZalsanixSdk
                         m_ptzThrottledCommands.RemoveAt(0);
                         switch (executePtzCommand.CommandType)
                         {
-                            case CommandType.TurnRight:
-                            case CommandType.TurnLeft:
+                            case CommandType.StartPanTilt:
+                            case CommandType.StopPanTilt:
                                 yield return new SafeIterativeTask(() => PanTilt(executePtzCommand));
                                 break;
-                            case CommandType.ZoomStop:
-                            case CommandType.ZoomStart:
+                            case CommandType.StopZoom:
+                            case CommandType.StartZoom:
                                 yield return new SafeIterativeTask(() => Zoom(executePtzCommand));
                                 break;
                             // Focus stop sends nothing to the camera. It only posts the success
                             // result the Choice below waits for.
-                            case CommandType.FocusStop:
+                            case CommandType.StopFocus:
                                 m_ptzPort.Post(EmptyValue.SharedInstance);
                                 break;
-                            case CommandType.FocusStart:
+                            case CommandType.StartFocus:
                                 yield return new SafeIterativeTask(() => SetFocus(executePtzCommand));
                                 break;
-                            case CommandType.IrisStop:
-                            case CommandType.IrisStart:
+                            case CommandType.StopIris:
+                            case CommandType.StartIris:
                                 yield return new SafeIterativeTask(() => SetIris(executePtzCommand));
                                 break;
-                            case CommandType.GetPosition:
+                            case CommandType.OnUnitGetCurrentPosition:
                                 yield return new SafeIterativeTask(() => GetPosition());
                                 break;
-                            case CommandType.PtzPreset:
-                            case CommandType.PtzCommand:
+                            case CommandType.OnUnitSetPresetPosition:
+                            case CommandType.OnUnitGotoPresetPosition:
                                 yield return new SafeIterativeTask(() => HandlePreset(executePtzCommand));
                                 break;
-                            case CommandType.AuxPreset:
+                            case CommandType.SetAux:
                                 yield return new SafeIterativeTask(() => SetAux(executePtzCommand));
                                 break;
-                            case CommandType.PtzSpecificCommand:
+                            case CommandType.SpecificCommand:
                                 ParamValuePair specificCommandCode = new ParamValuePair();
                                 int specificCommandNo = 0;
                                 if (executePtzCommand.Params.TryGetValue(ParameterType.Specific1, out specificCommandCode) &&
@@ -453,7 +453,7 @@ namespace LanleZa.ZalsanixSdk
                     m_presetData[1] = m_cameraNumber;
                     // PtzPreset sends flag 0 and PtzCommand sends flag 1. The preset number itself
                     // is passed through unchecked.
-                    if(ptzCommand.CommandType == CommandType.PtzPreset)
+                    if(ptzCommand.CommandType == CommandType.OnUnitSetPresetPosition)
                         m_presetData[2] = 0; // goto preset disable
                     else
                         m_presetData[2] = 1; // goto preset enable

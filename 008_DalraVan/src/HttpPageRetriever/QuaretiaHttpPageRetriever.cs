@@ -34,7 +34,7 @@ namespace DalraVan.HttpPageRetriever
                 // callers never see a response with an empty parameter list and no error.
                 if (string.IsNullOrEmpty(page))
                 {
-                    responseMsg.SetErrorInfo(StatusCode.CommandFailed, "ParseResultPage: Received an empty answer from the unit");
+                    responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "ParseResultPage: Received an empty answer from the unit");
                     return;
                 }
 

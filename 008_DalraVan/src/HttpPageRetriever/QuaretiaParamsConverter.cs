@@ -37,22 +37,22 @@ namespace DalraVan.HttpPageRetriever
             Add(ParameterType.Unknown, QuaretiaMsgParam.BitRateMax, "maxbitrate");
             Add(ParameterType.Brand, QuaretiaMsgParam.Brand, "brand");
             Add(ParameterType.Unknown, QuaretiaMsgParam.ClearPreset, "removedevicepreset");
-            Add(ParameterType.Codec, QuaretiaMsgParam.Codec, "codec");
+            Add(ParameterType.VideoInput_Stream_Codec, QuaretiaMsgParam.Codec, "codec");
             Add(ParameterType.Unknown, QuaretiaMsgParam.Control, "control");
             Add(ParameterType.Unknown, QuaretiaMsgParam.CPanTiltMove, "cpantiltmove");
             Add(ParameterType.Unknown, QuaretiaMsgParam.CZoomMove, "czoommove");
             Add(ParameterType.Unknown, QuaretiaMsgParam.Enable, "enable");
             Add(ParameterType.Unknown, QuaretiaMsgParam.Firmware, "firmware");
-            Add(ParameterType.FrameRate, QuaretiaMsgParam.FrameRate, "maxfps");
+            Add(ParameterType.VideoInput_Stream_FrameRate, QuaretiaMsgParam.FrameRate, "maxfps");
             Add(ParameterType.Unknown, QuaretiaMsgParam.GetPosition, "getcurposition");
-            Add(ParameterType.GopSize, QuaretiaMsgParam.GopSize, "pcount");
+            Add(ParameterType.VideoInput_Stream_GopSize, QuaretiaMsgParam.GopSize, "pcount");
             Add(ParameterType.Unknown, QuaretiaMsgParam.GotoPreset, "gotodevicepreset");
             Add(ParameterType.Unknown, QuaretiaMsgParam.Group, "group");
             Add(ParameterType.Unknown, QuaretiaMsgParam.H264Type, "h264type");
             Add(ParameterType.Unknown, QuaretiaMsgParam.IpAddress, "ipaddress");
             Add(ParameterType.Unknown, QuaretiaMsgParam.MacAddress, "mac");
             Add(ParameterType.Unknown, QuaretiaMsgParam.MemorizePattern, "startpattern");
-            Add(ParameterType.ModelName, QuaretiaMsgParam.ModelName, "modelname");
+            Add(ParameterType.Brand_ModelName, QuaretiaMsgParam.ModelName, "modelname");
             Add(ParameterType.Unknown, QuaretiaMsgParam.NbRtspChannels, "nbrofchannel");
             // These names are used for building requests. Parsing matches reply keys separately in
             // QuaretiaHttpPageRetriever, so a name here can differ from the key in a reply.
@@ -64,9 +64,9 @@ namespace DalraVan.HttpPageRetriever
             Add(ParameterType.Port, QuaretiaMsgParam.Port, "port");
             Add(ParameterType.Unknown, QuaretiaMsgParam.PtzCam, "ptzcam");
             Add(ParameterType.Unknown, QuaretiaMsgParam.PtzId, "ptzid");
-            Add(ParameterType.Quality, QuaretiaMsgParam.Quality, "qvalue");
+            Add(ParameterType.VideoInput_Stream_Quality, QuaretiaMsgParam.Quality, "qvalue");
             Add(ParameterType.Unknown, QuaretiaMsgParam.Query, "query");
-            Add(ParameterType.Resolution, QuaretiaMsgParam.Resolution, "resolution");
+            Add(ParameterType.VideoInput_Stream_Resolution, QuaretiaMsgParam.Resolution, "resolution");
             Add(ParameterType.Unknown, QuaretiaMsgParam.RunPattern, "callpattern");
             Add(ParameterType.Unknown, QuaretiaMsgParam.SetPreset, "storedevicepreset");
             Add(ParameterType.Unknown, QuaretiaMsgParam.StepMove, "stepmove");

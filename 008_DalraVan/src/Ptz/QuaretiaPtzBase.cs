@@ -130,7 +130,7 @@ namespace DalraVan.Ptz
 
             switch (sendCommandParams.CommandType)
             {
-                case CommandType.GoToAbsolutePosition:
+                case CommandType.OnUnitGotoAbsolutePosition:
                     {
                         if (!IsAbsolutePositionSupported)
                         {
@@ -206,7 +206,7 @@ namespace DalraVan.Ptz
                         break;
                     }
 
-                case CommandType.GoToPreset:
+                case CommandType.OnUnitGotoPresetPosition:
                     {
                         if (!IsPresetSupported)
                         {
@@ -218,7 +218,7 @@ namespace DalraVan.Ptz
                         break;
                     }
 
-                case CommandType.SetPreset:
+                case CommandType.OnUnitSetPresetPosition:
                     {
                         if (!IsPresetSupported)
                         {
@@ -230,7 +230,7 @@ namespace DalraVan.Ptz
                         break;
                     }
 
-                case CommandType.ClearPreset:
+                case CommandType.OnUnitDeletePresetPosition:
                     {
                         if (!IsPresetSupported)
                         {
@@ -350,13 +350,13 @@ namespace DalraVan.Ptz
                             PTZSpecificCommandCode specificCommandCode = (PTZSpecificCommandCode)intValue;
                             switch (specificCommandCode)
                             {
-                                case PTZSpecificCommandCode.SetFocusAuto:
-                                case PTZSpecificCommandCode.SetFocusManual:
+                                case PTZSpecificCommandCode.AutoFocusOn:
+                                case PTZSpecificCommandCode.AutoFocusOff:
                                     {
                                         if (!IsAutoFocusSupported)
                                         {
                                             // This only picks the name used in the warning.
-                                            String command = intValue == ((int)PTZSpecificCommandCode.SetFocusAuto) ? "SetFocusAuto" : "SetFocusManual";
+                                            String command = intValue == ((int)PTZSpecificCommandCode.AutoFocusOn) ? "SetFocusAuto" : "SetFocusManual";
                                             DebugTrace.Warning(UnitDriverID.Quaretia, m_unitGuid, String.Format("ExecutePtzCommand: Cannot execute SpecificCommand_{0} since it is not supported.", command));
                                             yield break;
                                         }
@@ -372,7 +372,7 @@ namespace DalraVan.Ptz
                         break;
                     }
 
-                case CommandType.StartPattern:
+                case CommandType.OnUnitStartPTZPattern:
                     {
                         if (!IsPatternSupported)
                         {
@@ -384,7 +384,7 @@ namespace DalraVan.Ptz
                         break;
                     }
 
-                case CommandType.StopPattern:
+                case CommandType.OnUnitStopPTZPattern:
                     {
                         // StopPattern and MemorizePattern share IsPatternSupported with
                         // StartPattern. There is no separate flag for each.
@@ -451,7 +451,7 @@ namespace DalraVan.Ptz
             if (!responseMsg.IsOk() || ((internalRespMsg.Contains(QuaretiaMsgParam.ErrorCode)) && (!internalRespMsg.ParamsList.GetValue(QuaretiaMsgParam.ErrorMsg).Equals("OK")) || !internalRespMsg.Contains(QuaretiaMsgParam.PtzId)))
             {
                 DebugTrace.Error(UnitDriverID.Quaretia, m_unitGuid, "Failed to retrieve PTZ id from unit.");
-                responseMsg.SetErrorInfo(StatusCode.CapabilityError, "Failed to retrieve PTZ id from unit.");
+                responseMsg.SetErrorInfo(StatusCode.UnitError, "Failed to retrieve PTZ id from unit.");
                 yield break;
             }
 

@@ -35,7 +35,7 @@ namespace DalraVan.Ptz
 
             ParamValuePair paramValuePair;
             // Speeds are parsed as integers, unlike positions, which are doubles.
-            return container.TryGetValue(ParameterType.PanSpeed, out paramValuePair) && paramValuePair.TryGetIntValue(out panSpeed);
+            return container.TryGetValue(ParameterType.PTZMotor_PanSpeed, out paramValuePair) && paramValuePair.TryGetIntValue(out panSpeed);
         }
 
         internal static bool TryGetTilt(ParamValuePairContainer container, out double tilt)
@@ -59,7 +59,7 @@ namespace DalraVan.Ptz
             }
 
             ParamValuePair paramValuePair;
-            return container.TryGetValue(ParameterType.TiltSpeed, out paramValuePair) && paramValuePair.TryGetIntValue(out tiltSpeed);
+            return container.TryGetValue(ParameterType.PTZMotor_TiltSpeed, out paramValuePair) && paramValuePair.TryGetIntValue(out tiltSpeed);
         }
 
         internal static bool TryGetZoom(ParamValuePairContainer container, out double zoom)
@@ -110,7 +110,7 @@ namespace DalraVan.Ptz
             }
 
             ParamValuePair paramValuePair;
-            return container.TryGetValue(ParameterType.ZoomSpeed, out paramValuePair) && paramValuePair.TryGetIntValue(out zoomSpeed);
+            return container.TryGetValue(ParameterType.PTZMotor_ZoomSpeed, out paramValuePair) && paramValuePair.TryGetIntValue(out zoomSpeed);
         }
         #endregion
     }

@@ -580,7 +580,7 @@ namespace DalraVan.Ptz
         {
             // Each tick builds its own OK response message, so a failed resend never reaches the
             // caller of the original iris command.
-            var responseMsg = new ResponseMsg(m_unitGuid, new ResponseParams(StatusCode.STAT_OK, "Status OK"));
+            var responseMsg = new ResponseMsg(m_unitGuid, new ResponseParams(StatusCode.OK, "Status OK"));
 
             // Move back to main thread.
             m_dispatcherQueue.Enqueue(new SafeIterativeTask(() => DoIrisMove(responseMsg, IrisDirection)));
@@ -610,10 +610,10 @@ namespace DalraVan.Ptz
                     // request, with -1.
                     switch ((PTZSpecificCommandCode)cmd)
                     {
-                        case PTZSpecificCommandCode.FocusIsAutoOn:
+                        case PTZSpecificCommandCode.AutoFocusOn:
                             driverFocus = 0;
                             break;
-                        case PTZSpecificCommandCode.FocusIsAutoOff:
+                        case PTZSpecificCommandCode.AutoFocusOff:
                             driverFocus = 1;
                             break;
                         default:

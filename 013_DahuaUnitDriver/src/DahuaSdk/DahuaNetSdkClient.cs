@@ -973,11 +973,11 @@ namespace DahuaUnitDriver.DahuaSdk
             EventType newType;
             switch (lCommand)
             {
-                case 0x2101: newType = EventType.MOTION_START; break;
-                case 0x2102: newType = EventType.MOTION_STOP; break;
-                case 0x2103: newType = EventType.SET_RESULT; break;
-                case 0x2104: newType = EventType.PIN_ACTIVE; break;
-                default: newType = EventType.UNKNOWN; break;
+                case 0x2101: newType = EventType.AlarmInputPinChanged; break;
+                case 0x2102: newType = EventType.MotionDetected; break;
+                case 0x2103: newType = EventType.VideoEncoderSignalChanged; break;
+                case 0x2104: newType = EventType.CameraTampering; break;
+                default: newType = EventType.Unknown; break;
             }
             return newType;
         }
@@ -1018,12 +1018,12 @@ namespace DahuaUnitDriver.DahuaSdk
 
             var type = ConvertEventType(lCommand);
 
-            if(type == EventType.PIN_ACTIVE)
+            if(type == EventType.CameraTampering)
             {
                 alarmData = DahuaHelpers.ConvertByteArray(pBuf, dwBufLen);
             }
 
-            if(type != EventType.UNKNOWN)
+            if(type != EventType.Unknown)
             {
                 EventTriggered?.Invoke(type, alarmData);
             }

@@ -24,59 +24,59 @@ namespace DahuaUnitDriver.DahuaSdk
         /// </summary>
         public void ExecuteCommand(Command command, EntityCaps ptz)
         {
-            if (ptz == null || ptz.Type != EntityType.PTZ)
+            if (ptz == null || ptz.Type != EntityType.PtzMotor)
                 return;
             // The SDK channel is zero-based, so the caller's zero-based number is passed on as is.
             var ptzNumber = (int)ptz.NumberZeroBased;
             switch (command.CommandType)
             {
-                case CommandType.START_PAN_TILT:
+                case CommandType.StartPanTilt:
                     StartPanTilt(command, ptzNumber);
                     break;
-                case CommandType.STOP_PAN_TILT:
+                case CommandType.StopPanTilt:
                     DahuaNetSdk.CLIENT_DHPTZControl(LoginId, ptzNumber, (uint)DahuaNetSdk.PTZ_ControlType.STOP,
                         0, 0, 0, true);
                     break;
-                case CommandType.START_ZOOM:
+                case CommandType.StartZoom:
                     StartZoom(command, ptzNumber);
                     break;
-                case CommandType.STOP_ZOOM:
+                case CommandType.StopZoom:
                     DahuaNetSdk.CLIENT_DHPTZControl(LoginId, ptzNumber, (uint)DahuaNetSdk.PTZ_ControlType.ZOOM_STOP,
                         0, 0, 0, true);
                     break;
-                case CommandType.START_FOCUS:
+                case CommandType.StartFocus:
                     StartFocus(command, ptzNumber);
                     break;
-                case CommandType.STOP_FOCUS:
+                case CommandType.StopFocus:
                     DahuaNetSdk.CLIENT_DHPTZControl(LoginId, ptzNumber, (uint)DahuaNetSdk.PTZ_ControlType.FOCUS_STOP,
                         0, 0, 0, true);
                     break;
-                case CommandType.START_IRIS:
+                case CommandType.StartIris:
                     StartIris(command, ptzNumber);
                     break;
-                case CommandType.STOP_IRIS:
+                case CommandType.StopIris:
                     DahuaNetSdk.CLIENT_DHPTZControl(LoginId, ptzNumber, (uint)DahuaNetSdk.PTZ_ControlType.IRISE_STOP,
                         0, 0, 0, true);
                     break;
                 // Movement to absolute preset position
-                case CommandType.GOTO_POSITION_PRESET:
-                case CommandType.SAVE_POSITION_PRESET:
+                case CommandType.OnUnitGotoPresetPosition:
+                case CommandType.OnUnitSetPresetPosition:
                 case CommandType.ACTIVATE_AUTONOMOUS_SCAN:
                 case CommandType.DEACTIVATE_AUTONOMOUS_SCAN:
                 case CommandType.START_AUTO_PAN_SCAN:
                 case CommandType.STOP_AUTO_PAN_SCAN:
                 case CommandType.START_AUTO_FLIP:
                 case CommandType.STOP_AUTO_FLIP:
-                case CommandType.START_AUTOMATIC_PATTERN:
+                case CommandType.OnUnitStartPTZPattern:
                     ExecuteNumberedCommand(command, ptzNumber);
                     break;
-                case CommandType.OPEN_MENU:
-                case CommandType.CLOSE_MENU:
-                case CommandType.MENU_UP:
-                case CommandType.MENU_DOWN:
-                case CommandType.MENU_LEFT:
-                case CommandType.MENU_RIGHT:
-                case CommandType.MENU_ENTER:
+                case CommandType.ShowPTZMenu:
+                case CommandType.HidePTZMenu:
+                case CommandType.MenuUp:
+                case CommandType.MenuDown:
+                case CommandType.MenuLeft:
+                case CommandType.MenuRight:
+                case CommandType.MenuEnter:
                     ExecuteMenuCommand(command, ptzNumber);
                     break;
                 // Unlike the other stop commands, this one passes false for the final flag.
@@ -234,7 +234,7 @@ namespace DahuaUnitDriver.DahuaSdk
                         controlType = (int)DahuaNetSdk.PTZ_ControlType.LIGHT_CONTROL_OFF;
                         zoomSpeed = intNumber;
                         break;
-                    case CommandType.START_AUTOMATIC_PATTERN:
+                    case CommandType.OnUnitStartPTZPattern:
                         controlType = (int)DahuaNetSdk.PTZ_ControlType.POINT_MOVE_ON;
                         zoomSpeed = intNumber;
                         break;
@@ -256,11 +256,11 @@ namespace DahuaUnitDriver.DahuaSdk
                         controlType = (int)DahuaNetSdk.PTZ_ControlType.CLEAR_ALL_RESET_LINE;
                         panTiltSpeed = intNumber;
                         break;
-                    case CommandType.SAVE_POSITION_PRESET:
+                    case CommandType.OnUnitSetPresetPosition:
                         controlType = (int) DahuaNetSdk.PTZ_ControlType.NEXT_TOUR;
                         panTiltSpeed = intNumber;
                         break;
-                    case CommandType.GOTO_POSITION_PRESET:
+                    case CommandType.OnUnitGotoPresetPosition:
                         controlType = (int)DahuaNetSdk.PTZ_ControlType.CLEAR_PIP;
                         panTiltSpeed = intNumber;
                         break;
@@ -279,25 +279,25 @@ namespace DahuaUnitDriver.DahuaSdk
             var controlType = default(DahuaNetSdk.EXTPTZ_ControlType);
             switch (command.CommandType)
             {
-                case CommandType.OPEN_MENU:
+                case CommandType.ShowPTZMenu:
                     controlType = DahuaNetSdk.EXTPTZ_ControlType.DH_EXTPTZ_OPENMENU;
                     break;
-                case CommandType.CLOSE_MENU:
+                case CommandType.HidePTZMenu:
                     controlType = DahuaNetSdk.EXTPTZ_ControlType.DH_EXTPTZ_CLOSEMENU;
                     break;
-                case CommandType.MENU_UP:
+                case CommandType.MenuUp:
                     controlType = DahuaNetSdk.EXTPTZ_ControlType.DH_EXTPTZ_MENUUP;
                     break;
-                case CommandType.MENU_DOWN:
+                case CommandType.MenuDown:
                     controlType = DahuaNetSdk.EXTPTZ_ControlType.DH_EXTPTZ_MENUDOWN;
                     break;
-                case CommandType.MENU_LEFT:
+                case CommandType.MenuLeft:
                     controlType = DahuaNetSdk.EXTPTZ_ControlType.DH_EXTPTZ_MENULEFT;
                     break;
-                case CommandType.MENU_RIGHT:
+                case CommandType.MenuRight:
                     controlType = DahuaNetSdk.EXTPTZ_ControlType.DH_EXTPTZ_MENURIGHT;
                     break;
-                case CommandType.MENU_ENTER:
+                case CommandType.MenuEnter:
                     controlType = DahuaNetSdk.EXTPTZ_ControlType.DH_EXTPTZ_MENUOK;
                     break;
             }

@@ -101,7 +101,7 @@ namespace CiscoUnitDriver.HttpPageRetriever
             {
                 // Success is set first; any exception below is routed to ProcessException, which
                 // reports the failure to the caller.
-                responseMsg.ResponseParams.StatusCode = StatusCode.Success;
+                responseMsg.ResponseParams.StatusCode = StatusCode.OK;
 
                 var cscResponseMsg = internalResponseMsg as CiscoHttpResponseMsg;
 

@@ -150,7 +150,7 @@ namespace GarvoNo.Sdk
 				Arbiter.Receive(false, connectedPort, emptyValue => {/* BeginConnect succeeded OR aggregation of result returns error otherwise */}),
 				Arbiter.Receive(false, failedPort, exception =>
 				{
-					responseMsg.SetErrorInfo(StatusCode.RECEIVE_COMMAND_FAILED, exception.Message);
+					responseMsg.SetErrorInfo(StatusCode.CommunicationFailure, exception.Message);
 					if (!skipError)
 						FireOnDebugError(exception.Message);
 				})
@@ -196,7 +196,7 @@ namespace GarvoNo.Sdk
 				numberOfBytes => bytesRead = numberOfBytes,
 				exception =>
 				{
-					responseMsg.SetErrorInfo(StatusCode.RECEIVE_COMMAND_FAILED, exception.Message);
+					responseMsg.SetErrorInfo(StatusCode.CommunicationFailure, exception.Message);
 					FireOnDebugError(exception.Message);
 				}
 			);
@@ -229,7 +229,7 @@ namespace GarvoNo.Sdk
 						numberOfBytes => bytesRead = numberOfBytes,
 						exception =>
 						{
-							responseMsg.SetErrorInfo(StatusCode.RECEIVE_COMMAND_FAILED, exception.Message);
+							responseMsg.SetErrorInfo(StatusCode.CommunicationFailure, exception.Message);
 							FireOnDebugError(exception.Message);
 						}
 					);
@@ -281,7 +281,7 @@ namespace GarvoNo.Sdk
 					emptyValue => { /* Write succeeded. Nothing to do. */},
 					exception => 
 					{
-						responseMsg.SetErrorInfo(StatusCode.RECEIVE_COMMAND_FAILED, exception.Message);
+						responseMsg.SetErrorInfo(StatusCode.CommunicationFailure, exception.Message);
 						FireOnDebugError(exception.Message);
 					}
 				);

@@ -61,7 +61,7 @@ namespace ONVIFUnitDriver.CapabilitiesHelpers
             {
                 // A null reply or a fault both end here with an error status, unlike the preferred
                 // retriever which only logs.
-                responseMsg.SetErrorInfo(StatusCode.WrongMethodExecution, "LegacyCapabilitiesRetriever::RetrieveCapabilities: There was a problem with GetCapabilities request.");
+                responseMsg.SetErrorInfo(StatusCode.UnitError, "LegacyCapabilitiesRetriever::RetrieveCapabilities: There was a problem with GetCapabilities request.");
                 DebugTrace.Error("ONVIF", m_unitGuid, "LegacyCapabilitiesRetriever::RetrieveCapabilities: There was a problem with GetCapabilities request.");
                 yield break;
             }
@@ -96,23 +96,23 @@ namespace ONVIFUnitDriver.CapabilitiesHelpers
             if (capabilities.Device != null && capabilities.Device.IO != null)
             {
                 int currentNumberOfInstances;
-                bool foundCapability = m_retrievedCapabilities.NumberOfInstances.TryGetValue(EntityType.Output, out currentNumberOfInstances);
+                bool foundCapability = m_retrievedCapabilities.NumberOfInstances.TryGetValue(EntityType.OutputPin, out currentNumberOfInstances);
                 if (capabilities.Device.IO.RelayOutputsSpecified)
                 {
                     // Count is only raised, never lowered; e.g. stored 4 outputs and reported 2
                     // keeps 4, reported 8 sets 8.
                     if ((foundCapability && currentNumberOfInstances < capabilities.Device.IO.RelayOutputs) || (!foundCapability))
                     {
-                        m_retrievedCapabilities.NumberOfInstances[EntityType.Output] = capabilities.Device.IO.RelayOutputs;
+                        m_retrievedCapabilities.NumberOfInstances[EntityType.OutputPin] = capabilities.Device.IO.RelayOutputs;
                     }
                 }
 
-                foundCapability = m_retrievedCapabilities.NumberOfInstances.TryGetValue(EntityType.Input, out currentNumberOfInstances);
+                foundCapability = m_retrievedCapabilities.NumberOfInstances.TryGetValue(EntityType.InputPin, out currentNumberOfInstances);
                 if (capabilities.Device.IO.InputConnectorsSpecified)
                 {
                     if ((foundCapability && currentNumberOfInstances < capabilities.Device.IO.InputConnectors) || (!foundCapability))
                     {
-                        m_retrievedCapabilities.NumberOfInstances[EntityType.Input] = capabilities.Device.IO.InputConnectors;
+                        m_retrievedCapabilities.NumberOfInstances[EntityType.InputPin] = capabilities.Device.IO.InputConnectors;
                     }
                 }
 

@@ -138,8 +138,8 @@ namespace ONVIFUnitDriver.CapabilitiesHelpers
                 {
                     // These counts overwrite any existing value; the legacy retriever only raises
                     // them, so running this one first keeps the larger count.
-                    m_retrievedCapabilities.NumberOfInstances[EntityType.Output] = capabilities.RelayOutputs;
-                    m_retrievedCapabilities.NumberOfInstances[EntityType.Input] = capabilities.DigitalInputs;
+                    m_retrievedCapabilities.NumberOfInstances[EntityType.OutputPin] = capabilities.RelayOutputs;
+                    m_retrievedCapabilities.NumberOfInstances[EntityType.InputPin] = capabilities.DigitalInputs;
                 }
             }
 

@@ -22,10 +22,10 @@ namespace ONVIFUnitDriver.Discovery
             {
                 switch (command.DiscoveryCommandType)
                 {
-                    case DiscoveryCommandType.Discover:
+                    case DiscoveryCommandType.StartDiscovery:
                         StartDiscovery(command);
                         break;
-                    case DiscoveryCommandType.StopDiscover:
+                    case DiscoveryCommandType.StopDiscovery:
                         StopDiscovery();
                         break;
                     default:
@@ -35,7 +35,7 @@ namespace ONVIFUnitDriver.Discovery
 
                 // Set after every handled command, so it replaces any status the base handler
                 // wrote.
-                responseMsg.ResponseParams.StatusCode = StatusCode.STATUS_OK;
+                responseMsg.ResponseParams.StatusCode = StatusCode.OK;
             }
         }
 

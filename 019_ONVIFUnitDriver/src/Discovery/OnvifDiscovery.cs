@@ -192,11 +192,11 @@ namespace ONVIFUnitDriver.Discovery
             {
                 switch (command.DiscoveryCommandType)
                 {
-                    case DiscoveryCommandType.DiscoveryStart:
+                    case DiscoveryCommandType.StartDiscovery:
                         StartDiscovery(command);
                         break;
 
-                    case DiscoveryCommandType.DiscoveryStop:
+                    case DiscoveryCommandType.StopDiscovery:
                         StopDiscovery();
                         break;
 
@@ -811,7 +811,7 @@ namespace ONVIFUnitDriver.Discovery
 
             if (currentNetworkInterface == null)
             {
-                responseMsg.ResponseParams.StatusCode = StatusCode.GENERIC_ERROR;
+                responseMsg.ResponseParams.StatusCode = StatusCode.UnknownError;
                 yield break;
             }
 

@@ -192,7 +192,7 @@ namespace ONVIFUnitDriver.Events
             }
             else
             {
-                responseMsg.SetErrorInfo(StatusCode.Error, "Event manager is in an incorrect state");
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, "Event manager is in an incorrect state");
             }
         }
 
@@ -459,7 +459,7 @@ namespace ONVIFUnitDriver.Events
             // Check if renewal failed
             if (client.State == ServiceClientMapping.ClientState.RenewFailed)
             {
-                m_eventHandler.OnInternalError(client.EntityGuid, new ResponseParams(StatusCode.Error, "Event connection failed on subscription renewal"));
+                m_eventHandler.OnInternalError(client.EntityGuid, new ResponseParams(StatusCode.UnknownError, "Event connection failed on subscription renewal"));
                 yield return new SafeIterativeTask(() => UnsubscribeClient(client, responseMsg));
                 yield return new SafeIterativeTask(() => SubscribeClient(client, responseMsg));
             }
@@ -526,17 +526,17 @@ namespace ONVIFUnitDriver.Events
                     }
                     else
                     {
-                        responseMsg.SetErrorInfo(StatusCode.Error, "No available EndPoint");
+                        responseMsg.SetErrorInfo(StatusCode.UnknownError, "No available EndPoint");
                     }
                 }
                 else
                 {
-                    responseMsg.SetErrorInfo(StatusCode.Error, "Values returned by the unit are not usable by the event manager");
+                    responseMsg.SetErrorInfo(StatusCode.UnknownError, "Values returned by the unit are not usable by the event manager");
                 }
             }
             else
             {
-                responseMsg.SetErrorInfo(StatusCode.Error, "Event Subscription call failed");
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, "Event Subscription call failed");
             }
         }
 

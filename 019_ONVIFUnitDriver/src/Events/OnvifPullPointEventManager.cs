@@ -211,7 +211,7 @@ namespace ONVIFUnitDriver.Events
                         m_pullPointClient = null;
                     }
                     DebugTrace.Info("ONVIF", m_unitGuid, "AddSubscription: Unable to access the SubscriptionReference URI.");
-                    responseMsg.SetErrorInfo(StatusCode.Invalid, "Unable to access the SubscriptionReference URI");
+                    responseMsg.SetErrorInfo(StatusCode.UnknownError, "Unable to access the SubscriptionReference URI");
                 }
             }
             DebugTrace.Info("ONVIF", m_unitGuid, "AddSubscription: Exit.");

@@ -50,20 +50,20 @@ namespace ONVIFUnitDriver.Imaging
         /// </summary>
         private static readonly List<ParameterType> HandledSetConfigParameters = new List<ParameterType>()
         {
-            ParameterType.Brightness,
-            ParameterType.Saturation,
-            ParameterType.Contrast,
-            ParameterType.Sharpness,
-            ParameterType.BacklightCompensationMode,
-            ParameterType.BacklightCompensationLevel,
+            ParameterType.VideoInput_Brightness,
+            ParameterType.VideoInput_Saturation,
+            ParameterType.VideoInput_Contrast,
+            ParameterType.VideoInput_Sharpness,
+            ParameterType.VideoInput_BacklightCompensationMode,
+            ParameterType.VideoInput_BacklightCompensationLevel,
             ParameterType.IRFilterMode,
-            ParameterType.WhiteBalanceMode,
+            ParameterType.VideoInput_WhiteBalanceMode,
             ParameterType.WhiteBalanceRedGain,
             ParameterType.WhiteBalanceBlueGain,
             ParameterType.WDRMode,
             ParameterType.WDRLevel,
             ParameterType.ImageStabilization,
-            ParameterType.ImageStabilizationLevel
+            ParameterType.VideoInput_ImageStabilizationLevel
         };
 
         /// <summary>
@@ -75,18 +75,18 @@ namespace ONVIFUnitDriver.Imaging
         {
             new List<ParameterType>()
             {
-                ParameterType.Brightness, 
-                ParameterType.Saturation, 
-                ParameterType.Contrast
+                ParameterType.VideoInput_Brightness, 
+                ParameterType.VideoInput_Saturation, 
+                ParameterType.VideoInput_Contrast
             },
             new List<ParameterType>()
             {
-                ParameterType.Sharpness
+                ParameterType.VideoInput_Sharpness
             },
             new List<ParameterType>()
             {
-                ParameterType.BacklightCompensationMode, 
-                ParameterType.BacklightCompensationLevel
+                ParameterType.VideoInput_BacklightCompensationMode, 
+                ParameterType.VideoInput_BacklightCompensationLevel
             },
             new List<ParameterType>()
             {
@@ -94,7 +94,7 @@ namespace ONVIFUnitDriver.Imaging
             },
             new List<ParameterType>()
             {
-                ParameterType.WhiteBalanceMode,
+                ParameterType.VideoInput_WhiteBalanceMode,
                 ParameterType.WhiteBalanceRedGain,
                 ParameterType.WhiteBalanceBlueGain
             },
@@ -106,7 +106,7 @@ namespace ONVIFUnitDriver.Imaging
             new List<ParameterType>()
             {
                 ParameterType.ImageStabilization, 
-                ParameterType.ImageStabilizationLevel
+                ParameterType.VideoInput_ImageStabilizationLevel
             }
         };
 
@@ -125,7 +125,7 @@ namespace ONVIFUnitDriver.Imaging
                 SoapFaultHelper.HandleServiceException(responseMsg, exception);
             });
 
-            ParamValuePair brightnessPair = parameters.GetPairOfType(ParameterType.Brightness);
+            ParamValuePair brightnessPair = parameters.GetPairOfType(ParameterType.VideoInput_Brightness);
             int brightness = 0;
             if (brightnessPair != null && brightnessPair.TryGetIntValue(ref brightness))
             {
@@ -133,7 +133,7 @@ namespace ONVIFUnitDriver.Imaging
                 if (driverVal != null)
                     currentSettings.Brightness = driverVal.Value;
             }
-            ParamValuePair contrastPair = parameters.GetPairOfType(ParameterType.Contrast);
+            ParamValuePair contrastPair = parameters.GetPairOfType(ParameterType.VideoInput_Contrast);
             int contrast = 0;
             if (contrastPair != null && contrastPair.TryGetIntValue(ref contrast))
             {
@@ -141,7 +141,7 @@ namespace ONVIFUnitDriver.Imaging
                 if (driverVal != null)
                     currentSettings.Contrast = driverVal.Value;
             }
-            ParamValuePair colorSaturationPair = parameters.GetPairOfType(ParameterType.Saturation);
+            ParamValuePair colorSaturationPair = parameters.GetPairOfType(ParameterType.VideoInput_Saturation);
             int colorSaturation = 0;
             if (colorSaturationPair != null && colorSaturationPair.TryGetIntValue(ref colorSaturation))
             {
@@ -149,7 +149,7 @@ namespace ONVIFUnitDriver.Imaging
                 if (driverVal != null)
                     currentSettings.ColorSaturation = driverVal.Value;
             }
-            ParamValuePair sharpnessPair = parameters.GetPairOfType(ParameterType.Sharpness);
+            ParamValuePair sharpnessPair = parameters.GetPairOfType(ParameterType.VideoInput_Sharpness);
             int sharpness = 0;
             if (sharpnessPair != null && sharpnessPair.TryGetIntValue(ref sharpness))
             {
@@ -157,7 +157,7 @@ namespace ONVIFUnitDriver.Imaging
                 if (driverVal != null)
                     currentSettings.Sharpness = driverVal.Value;
             }
-            ParamValuePair backlightCompensationModePair = parameters.GetPairOfType(ParameterType.BacklightCompensationMode);
+            ParamValuePair backlightCompensationModePair = parameters.GetPairOfType(ParameterType.VideoInput_BacklightCompensationMode);
             int backlightCompensationMode = 0;
             if (backlightCompensationModePair != null && backlightCompensationModePair.TryGetIntValue(ref backlightCompensationMode))
             {
@@ -174,7 +174,7 @@ namespace ONVIFUnitDriver.Imaging
                     // cleared, so no stale level goes out with the new mode.
                     if (mode == BacklightCompensationMode.ON)
                     {
-                        ParamValuePair blcLevelPair = parameters.GetPairOfType(ParameterType.BacklightCompensationLevel);
+                        ParamValuePair blcLevelPair = parameters.GetPairOfType(ParameterType.VideoInput_BacklightCompensationLevel);
                         int blcLevel = 0;
                         if (blcLevelPair != null && blcLevelPair.TryGetIntValue(ref blcLevel))
                         {
@@ -210,7 +210,7 @@ namespace ONVIFUnitDriver.Imaging
                     // A level goes out only with ON. AUTO and OFF clear LevelSpecified.
                     if (mode == ImageStabilizationMode.ON)
                     {
-                        ParamValuePair imgStabLevelPair = parameters.GetPairOfType(ParameterType.ImageStabilizationLevel);
+                        ParamValuePair imgStabLevelPair = parameters.GetPairOfType(ParameterType.VideoInput_ImageStabilizationLevel);
                         int imgStabLevel = 0;
                         if (imgStabLevelPair != null && imgStabLevelPair.TryGetIntValue(ref imgStabLevel))
                         {
@@ -241,7 +241,7 @@ namespace ONVIFUnitDriver.Imaging
                     currentSettings.IrCutFilter = mode.Value;
                 }
             }
-            ParamValuePair wbModePair = parameters.GetPairOfType(ParameterType.WhiteBalanceMode);
+            ParamValuePair wbModePair = parameters.GetPairOfType(ParameterType.VideoInput_WhiteBalanceMode);
             int wbMode = 0;
             if (wbModePair != null && wbModePair.TryGetIntValue(ref wbMode))
             {
@@ -343,13 +343,13 @@ namespace ONVIFUnitDriver.Imaging
         {
             if (m_imagingService == null)
             {
-                responseMessage.SetErrorInfo(StatusCode.FATAL_ERROR, "Imaging Service not initialized.");
+                responseMessage.SetErrorInfo(StatusCode.UnknownError, "Imaging Service not initialized.");
                 yield break;
             }
 
             if (videoEncoderConfig == null)
             {
-                responseMessage.SetErrorInfo(StatusCode.FATAL_ERROR, "No video encoder config for imaging control.");
+                responseMessage.SetErrorInfo(StatusCode.UnknownError, "No video encoder config for imaging control.");
                 yield break;
             }
 
@@ -375,7 +375,7 @@ namespace ONVIFUnitDriver.Imaging
             {
                 if (responseMessage.IsOk())
                 {
-                    responseMessage.SetErrorInfo(StatusCode.FATAL_ERROR, "Unable to get imaging options for video source " + m_videoSourceToken);
+                    responseMessage.SetErrorInfo(StatusCode.UnknownError, "Unable to get imaging options for video source " + m_videoSourceToken);
                 }
                 yield break;
             }
@@ -410,7 +410,7 @@ namespace ONVIFUnitDriver.Imaging
                             value |= ConvertBacklightCompensationMode(mode);
                         }
                         videoEncoderConfig.Capabilities.UpdateOrAdd(ParameterType.BacklightCompensationModeSupported, (int) value);
-                        videoEncoderConfig.Capabilities.UpdateOrAdd(ParameterType.BacklightCompensationLevelSupported, blcExtension);
+                        videoEncoderConfig.Capabilities.UpdateOrAdd(ParameterType.VideoInput_BacklightCompensationLevelSupported, blcExtension);
                     }
                 }
             }
@@ -487,8 +487,8 @@ namespace ONVIFUnitDriver.Imaging
                         {
                             value |= ConvertImageStabilizationMode(mode);
                         }
-                        videoEncoderConfig.Capabilities.UpdateOrAdd(ParameterType.ImageStabilizationSupported, (int) value);
-                        videoEncoderConfig.Capabilities.UpdateOrAdd(ParameterType.ImageStabilizationLevelSupported, imageStabExtension);
+                        videoEncoderConfig.Capabilities.UpdateOrAdd(ParameterType.VideoInput_ImageStabilizationSupported, (int) value);
+                        videoEncoderConfig.Capabilities.UpdateOrAdd(ParameterType.VideoInput_ImageStabilizationLevelSupported, imageStabExtension);
                     }
                 }
             }
@@ -516,24 +516,24 @@ namespace ONVIFUnitDriver.Imaging
                 {
                     // This failure uses PROTOCOL_SPECIFIC_ERROR, not the FATAL_ERROR used for
                     // missing options.
-                    responseMessage.SetErrorInfo(StatusCode.PROTOCOL_SPECIFIC_ERROR, "Unable to get imaging settings for video source " + m_videoSourceToken);
+                    responseMessage.SetErrorInfo(StatusCode.UnitError, "Unable to get imaging settings for video source " + m_videoSourceToken);
                 }
                 yield break;
             }
 
             if (imagingSettings.SharpnessSpecified)
             {
-                videoEncoderConfig.Capabilities.UpdateOrAdd(ParameterType.Sharpness, ConvertSharpnessToExtension(imagingSettings.Sharpness));
+                videoEncoderConfig.Capabilities.UpdateOrAdd(ParameterType.VideoInput_Sharpness, ConvertSharpnessToExtension(imagingSettings.Sharpness));
             }
 
             if (imagingSettings.BacklightCompensation != null)
             {
                 // The camera's value is scaled back with the cached option range. The
                 // enum-to-ImageryMode conversion gives NONE for any unmapped mode.
-                videoEncoderConfig.Capabilities.UpdateOrAdd(ParameterType.BacklightCompensationMode, (int) ConvertBacklightCompensationMode(imagingSettings.BacklightCompensation.Mode));
+                videoEncoderConfig.Capabilities.UpdateOrAdd(ParameterType.VideoInput_BacklightCompensationMode, (int) ConvertBacklightCompensationMode(imagingSettings.BacklightCompensation.Mode));
                 if (imagingSettings.BacklightCompensation.LevelSpecified)
                 {   
-                    videoEncoderConfig.Capabilities.UpdateOrAdd(ParameterType.BacklightCompensationLevel, ConvertBacklightCompensationLevelToExtension(imagingSettings.BacklightCompensation.Level));
+                    videoEncoderConfig.Capabilities.UpdateOrAdd(ParameterType.VideoInput_BacklightCompensationLevel, ConvertBacklightCompensationLevelToExtension(imagingSettings.BacklightCompensation.Level));
                 }
             }
             
@@ -542,7 +542,7 @@ namespace ONVIFUnitDriver.Imaging
                 videoEncoderConfig.Capabilities.UpdateOrAdd(ParameterType.ImageStabilization, (int) ConvertImageStabilizationMode(imagingSettings.Extension.ImageStabilization.Mode));
                 if (imagingSettings.Extension.ImageStabilization.LevelSpecified)
                 {
-                    videoEncoderConfig.Capabilities.UpdateOrAdd(ParameterType.ImageStabilizationLevel, ConvertImageStabilizationLevelToExtension(imagingSettings.Extension.ImageStabilization.Level));
+                    videoEncoderConfig.Capabilities.UpdateOrAdd(ParameterType.VideoInput_ImageStabilizationLevel, ConvertImageStabilizationLevelToExtension(imagingSettings.Extension.ImageStabilization.Level));
                 }
             }
             
@@ -553,7 +553,7 @@ namespace ONVIFUnitDriver.Imaging
 
             if (imagingSettings.WhiteBalance != null)
             {
-                videoEncoderConfig.Capabilities.UpdateOrAdd(ParameterType.WhiteBalanceMode, (int) ConvertWhiteBalanceMode(imagingSettings.WhiteBalance.Mode));
+                videoEncoderConfig.Capabilities.UpdateOrAdd(ParameterType.VideoInput_WhiteBalanceMode, (int) ConvertWhiteBalanceMode(imagingSettings.WhiteBalance.Mode));
                 if (imagingSettings.WhiteBalance.CbGainSpecified)
                 {
                     videoEncoderConfig.Capabilities.UpdateOrAdd(ParameterType.WhiteBalanceBlueGain, ConvertWhiteBalanceBlueGainToExtension(imagingSettings.WhiteBalance.CbGain));

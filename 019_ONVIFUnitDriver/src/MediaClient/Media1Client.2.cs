@@ -25,7 +25,7 @@ namespace ONVIFUnitDriver.MediaClient
         {
             DebugTrace.Info("ONVIF", m_unitGuid, "Media1Client::GetMetadataStreamCaps: Entry.");
 
-            EntityCapsConfiguration defaultMetadataConfig = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.Metadata);
+            EntityCapsConfiguration defaultMetadataConfig = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.MetadataStream);
 
             if (defaultMetadataConfig == null)
             {
@@ -253,7 +253,7 @@ namespace ONVIFUnitDriver.MediaClient
             }
 
             // remove existing metadata caps if any, and add current
-            m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.RemoveAll(item => item.Type == EntityType.Metadata);
+            m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.RemoveAll(item => item.Type == EntityType.MetadataStream);
             m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.AddRange(metadataCapsList);
 
             DebugTrace.Info("ONVIF", m_unitGuid, "Media1Client::GetMetadataStreamCaps: Exit.");
@@ -330,7 +330,7 @@ namespace ONVIFUnitDriver.MediaClient
                         else
                         {
                             //need to return an error
-                            responseMsg.SetErrorInfo(StatusCode.ErrorConfigurationFailed, "Maximum number of profiles reached and no profile can be deleted.");
+                            responseMsg.SetErrorInfo(StatusCode.UnitError, "Maximum number of profiles reached and no profile can be deleted.");
                         }
                     }
                     else if (SoapFaultHelper.IsSoapFaultOfExpectedType(responseMsg.Exception, "ProfileExists"))

@@ -73,7 +73,7 @@ namespace ONVIFUnitDriver.MediaClient
 
             if (m_videoEncoderConfigurationOptions == null)
             {
-                responseMsg.SetErrorInfo(StatusCode.RequestFailure, "Video encoder configuration options is null.");
+                responseMsg.SetErrorInfo(StatusCode.UnitError, "Video encoder configuration options is null.");
                 DebugTrace.Error("ONVIF", m_unitGuid, "Media1Client::GetVideoEntities: Video encoder configuration options is null.");
                 yield break;
             }
@@ -94,7 +94,7 @@ namespace ONVIFUnitDriver.MediaClient
             // configuration.
             if (m_videoEncoderConfigList == null || m_videoEncoderConfigList.Count == 0)
             {
-                responseMsg.SetErrorInfo(StatusCode.RequestFailure, "Unit did not return any video encoder configuration.");
+                responseMsg.SetErrorInfo(StatusCode.UnitError, "Unit did not return any video encoder configuration.");
                 DebugTrace.Error("ONVIF", m_unitGuid, "Media1Client::GetVideoEntities: Unit did not return any video encoder configuration.");
                 yield break;
             }
@@ -114,7 +114,7 @@ namespace ONVIFUnitDriver.MediaClient
             // Source configurations supply the source tokens used to group profiles into encoders.
             if (m_videoSourceConfigList == null || m_videoSourceConfigList.Count == 0)
             {
-                responseMsg.SetErrorInfo(StatusCode.RequestFailure, "Unit did not return any video source configuration");
+                responseMsg.SetErrorInfo(StatusCode.UnitError, "Unit did not return any video source configuration");
                 DebugTrace.Error("ONVIF", m_unitGuid, "Media1Client::GetVideoEntities: Unit did not return any video source configuration.");
                 yield break;
             }
@@ -133,7 +133,7 @@ namespace ONVIFUnitDriver.MediaClient
 
             if (m_videoSourceList == null || m_videoSourceList.Count == 0)
             {
-                responseMsg.SetErrorInfo(StatusCode.RequestFailure, "Unit did not return any video source");
+                responseMsg.SetErrorInfo(StatusCode.UnitError, "Unit did not return any video source");
                 DebugTrace.Error("ONVIF", m_unitGuid, "Media1Client::GetVideoEntities: Unit did not return any video source.");
                 yield break;
             }
@@ -404,7 +404,7 @@ namespace ONVIFUnitDriver.MediaClient
         {
             // The default encoder caps are looked up under the ONVIFVideoStream entity type. The
             // per-codec stream defaults are its sub-entities.
-            m_defaultVideoEncoderConfig = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.ONVIFVideoStream);
+            m_defaultVideoEncoderConfig = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.VideoEncoder);
 
             if (m_defaultVideoEncoderConfig != null)
             {
@@ -412,17 +412,17 @@ namespace ONVIFUnitDriver.MediaClient
                 // there are duplicates.
                 m_defaultH264VideoStreamConfig = m_defaultVideoEncoderConfig.SubEntitiesCapsConfiguration.FirstOrDefault(item => item != null &&
                     item.Capabilities.Contains(ParameterType.EntityTypeVideoStream) &&
-                    item.Capabilities.GetPairOfType(ParameterType.Codec).Value.ToLower() == "h264");
+                    item.Capabilities.GetPairOfType(ParameterType.VideoInput_Stream_Codec).Value.ToLower() == "h264");
 
                 m_defaultMpeg4VideoStreamConfig = m_defaultVideoEncoderConfig.SubEntitiesCapsConfiguration.FirstOrDefault(item => item != null &&
                     item.Capabilities.Contains(ParameterType.EntityTypeVideoStream) &&
-                    item.Capabilities.GetPairOfType(ParameterType.Codec).Value.ToLower() == "mpeg4");
+                    item.Capabilities.GetPairOfType(ParameterType.VideoInput_Stream_Codec).Value.ToLower() == "mpeg4");
 
                 // JPEG encoding is matched to the default stream caps whose codec is named
                 // "mjpeg".
                 m_defaultMjpegVideoStreamConfig = m_defaultVideoEncoderConfig.SubEntitiesCapsConfiguration.FirstOrDefault(item => item != null &&
                     item.Capabilities.Contains(ParameterType.EntityTypeVideoStream) &&
-                    item.Capabilities.GetPairOfType(ParameterType.Codec).Value.ToLower() == "mjpeg");
+                    item.Capabilities.GetPairOfType(ParameterType.VideoInput_Stream_Codec).Value.ToLower() == "mjpeg");
             }
             // True only when the encoder default exists and at least one codec default exists. A
             // false result makes BuildVideoEncodersCaps return no encoders.
@@ -457,7 +457,7 @@ namespace ONVIFUnitDriver.MediaClient
 
             // With no default audio input caps, an empty list is returned and no audio inputs are
             // described.
-            EntityCapsConfiguration encoderConfig = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.ONVIFAudioInput);
+            EntityCapsConfiguration encoderConfig = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.AudioEncoder);
 
             if (encoderConfig == null)
             {

@@ -62,7 +62,7 @@ namespace ONVIFUnitDriver.MediaClient
             if (!responseMsg.IsOk() || m_audioEncoderConfigurationOptions?.Options == null || !m_audioEncoderConfigurationOptions.Options.Any())
             {
                 DebugTrace.Warning("ONVIF", m_unitGuid, "Media1Client::GetAudioEncoderCaps: Unable to get generic AudioEncoderConfigurationOptions. Audio-in cannot be supported.");
-                responseMsg.SetErrorInfo(StatusCode.UnsupportedFeature, "Unable to get generic AudioEncoderConfigurationOptions. Audio-in cannot be supported.");
+                responseMsg.SetErrorInfo(StatusCode.NotImplemented, "Unable to get generic AudioEncoderConfigurationOptions. Audio-in cannot be supported.");
                 yield break;
             }
 
@@ -76,7 +76,7 @@ namespace ONVIFUnitDriver.MediaClient
             if (!responseMsg.IsOk() || m_audioSourceList == null || !m_audioSourceList.Any())
             {
                 DebugTrace.Warning("ONVIF", m_unitGuid, "Media1Client::GetAudioEncoderCaps: Unable to get AudioSources. Audio-in cannot be supported.");
-                responseMsg.SetErrorInfo(StatusCode.UnsupportedFeature, "Unable to get AudioSources. Audio-in cannot be supported.");
+                responseMsg.SetErrorInfo(StatusCode.NotImplemented, "Unable to get AudioSources. Audio-in cannot be supported.");
                 yield break;
             }
 
@@ -90,7 +90,7 @@ namespace ONVIFUnitDriver.MediaClient
             if (!responseMsg.IsOk() || m_audioSourceConfigList == null || !m_audioSourceConfigList.Any())
             {
                 DebugTrace.Warning("ONVIF", m_unitGuid, "Media1Client::GetAudioEncoderCaps: Unable to get AudioSourceConfigurations. Audio-in cannot be supported.");
-                responseMsg.SetErrorInfo(StatusCode.UnsupportedFeature, "Unable to get AudioSourceConfigurations. Audio-in cannot be supported.");
+                responseMsg.SetErrorInfo(StatusCode.NotImplemented, "Unable to get AudioSourceConfigurations. Audio-in cannot be supported.");
                 yield break;
             }
 
@@ -104,7 +104,7 @@ namespace ONVIFUnitDriver.MediaClient
             if (!responseMsg.IsOk() || m_audioEncoderConfigList == null || !m_audioEncoderConfigList.Any())
             {
                 DebugTrace.Warning("ONVIF", m_unitGuid, "Media1Client::GetAudioEncoderCaps: Unable to get AudioEncoderConfigurations. Audio-in cannot be supported.");
-                responseMsg.SetErrorInfo(StatusCode.UnsupportedFeature, "Unable to get AudioEncoderConfigurations. Audio-in cannot be supported.");
+                responseMsg.SetErrorInfo(StatusCode.NotImplemented, "Unable to get AudioEncoderConfigurations. Audio-in cannot be supported.");
                 yield break;
             }
 
@@ -216,7 +216,7 @@ namespace ONVIFUnitDriver.MediaClient
             // that does not parse leaves the existing port in place, but the address is still
             // written and modified is still set.
             if (setConfigParams.Params.Contains(ParameterType.MulticastAddressIP) &&
-                    setConfigParams.Params.Contains(ParameterType.MulticastPort))
+                    setConfigParams.Params.Contains(ParameterType.Network_MulticastPort))
             {
                 // The multicast block and its address may be absent on the device, so they are
                 // created here before fields are assigned.
@@ -233,7 +233,7 @@ namespace ONVIFUnitDriver.MediaClient
                 aec.Multicast.Address.IPv4Address = setConfigParams.Params.GetPairOfType(ParameterType.MulticastAddressIP).Value;
                 int port = 0;
 
-                if (setConfigParams.Params.GetPairOfType(ParameterType.MulticastPort).TryGetIntValue(ref port))
+                if (setConfigParams.Params.GetPairOfType(ParameterType.Network_MulticastPort).TryGetIntValue(ref port))
                 {
                     aec.Multicast.Port = port;
                 }
@@ -316,7 +316,7 @@ namespace ONVIFUnitDriver.MediaClient
                     OnvifCommon.OnvifMediaHelpers.RemoveAudioConnectionType(caps, "multicast_udp");
                 }
 
-                newCap.InternalCapabilities.UpdateOrAdd(ParameterType.ProfileToken, profile.token);
+                newCap.InternalCapabilities.UpdateOrAdd(ParameterType.Internal_ONVIF_ProfileToken, profile.token);
                 // Every profile passed in must carry an Extension that holds both an audio decoder
                 // and an audio output configuration. Otherwise this line throws.
                 newCap.InternalCapabilities.UpdateOrAdd(ParameterType.AudioDecoderConfigurationToken, profile.Extension.AudioDecoderConfiguration.token);
@@ -347,7 +347,7 @@ namespace ONVIFUnitDriver.MediaClient
             if (!responseMsg.IsOk() || m_audioDecoderConfigurationOptions == null)
             {
                 DebugTrace.Warning("ONVIF", m_unitGuid, "Media1Client::GetAudioEncoderCaps: Unable to get AudioDecoderConfigurationOptions. Audio-out cannot be supported.");
-                responseMsg.SetErrorInfo(StatusCode.UnsupportedFeature, "Unable to get AudioDecoderConfigurationOptions. Audio-out cannot be supported.");
+                responseMsg.SetErrorInfo(StatusCode.NotImplemented, "Unable to get AudioDecoderConfigurationOptions. Audio-out cannot be supported.");
                 yield break;
             }
 
@@ -361,7 +361,7 @@ namespace ONVIFUnitDriver.MediaClient
             if (!responseMsg.IsOk() || m_audioOutputList == null || !m_audioOutputList.Any())
             {
                 DebugTrace.Warning("ONVIF", m_unitGuid, "Media1Client::GetAudioEncoderCaps: Unable to get AudioOutputs. Audio-out cannot be supported.");
-                responseMsg.SetErrorInfo(StatusCode.UnsupportedFeature, "Unable to get AudioOutputs. Audio-out cannot be supported.");
+                responseMsg.SetErrorInfo(StatusCode.NotImplemented, "Unable to get AudioOutputs. Audio-out cannot be supported.");
                 yield break;
             }
 
@@ -375,7 +375,7 @@ namespace ONVIFUnitDriver.MediaClient
             if (!responseMsg.IsOk() || m_audioOutputConfigList == null || !m_audioOutputConfigList.Any())
             {
                 DebugTrace.Warning("ONVIF", m_unitGuid, "Media1Client::GetAudioEncoderCaps: Unable to get AudioOutputConfigurations. Audio-out cannot be supported.");
-                responseMsg.SetErrorInfo(StatusCode.UnsupportedFeature, "Unable to get AudioOutputConfigurations. Audio-out cannot be supported.");
+                responseMsg.SetErrorInfo(StatusCode.NotImplemented, "Unable to get AudioOutputConfigurations. Audio-out cannot be supported.");
                 yield break;
             }
 
@@ -389,7 +389,7 @@ namespace ONVIFUnitDriver.MediaClient
             if (!responseMsg.IsOk() || m_audioDecoderConfigList == null || !m_audioDecoderConfigList.Any())
             {
                 DebugTrace.Warning("ONVIF", m_unitGuid, "Media1Client::GetAudioEncoderCaps: Unable to get AudioDecoderConfigurations. Audio-out cannot be supported.");
-                responseMsg.SetErrorInfo(StatusCode.UnsupportedFeature, "Unable to get AudioDecoderConfigurations. Audio-out cannot be supported.");
+                responseMsg.SetErrorInfo(StatusCode.NotImplemented, "Unable to get AudioDecoderConfigurations. Audio-out cannot be supported.");
                 yield break;
             }
 
@@ -521,17 +521,17 @@ namespace ONVIFUnitDriver.MediaClient
             var unitQuality = (int)MsgHelpers.ConvertDriverRangeToExtensionRangeValue((float)minQuality, (float)maxQuality, 0f,
                     100f, (float)encoder.Quality);
 
-            caps.UpdateOrAdd(ParameterType.Quality, unitQuality);
+            caps.UpdateOrAdd(ParameterType.VideoInput_Stream_Quality, unitQuality);
 
             if (encoder.Resolution != null)
             {
-                caps.UpdateOrAdd(ParameterType.Resolution, VideoResolutionsHelpers.ConvertResolutionToParamValue(encoder.Resolution.Width, encoder.Resolution.Height));
+                caps.UpdateOrAdd(ParameterType.VideoInput_Stream_Resolution, VideoResolutionsHelpers.ConvertResolutionToParamValue(encoder.Resolution.Width, encoder.Resolution.Height));
             }
 
             if (encoder.RateControl != null)
             {
-                caps.UpdateOrAdd(ParameterType.FrameRate, encoder.RateControl.FrameRateLimit);
-                caps.UpdateOrAdd(ParameterType.MaxBitRate, encoder.RateControl.BitrateLimit);
+                caps.UpdateOrAdd(ParameterType.VideoInput_Stream_FrameRate, encoder.RateControl.FrameRateLimit);
+                caps.UpdateOrAdd(ParameterType.VideoInput_Stream_MaxBitRate, encoder.RateControl.BitrateLimit);
             }
 
             // GOV length is read from whichever codec block matches the encoding. Other encodings

@@ -85,14 +85,14 @@ namespace ONVIFUnitDriver.MediaClient
 
                 if (!responseMsg.IsOk())
                 {
-                    responseMsg.SetErrorInfo(StatusCode.XmlInvalid, "Unit did not return minimum data needed to create a video stream.");
+                    responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "Unit did not return minimum data needed to create a video stream.");
                     DebugTrace.Error("ONVIF", m_unitGuid, "Media1Client::GetVideoStreamSpecificCaps: Unit did not return minimum data needed to create a video stream.");
                     yield break;
                 }
 
                 if (!CanCreateStream())
                 {
-                    responseMsg.SetErrorInfo(StatusCode.XmlInvalid, "Unit does not support any codec, unable to create a video stream.");
+                    responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "Unit does not support any codec, unable to create a video stream.");
                     DebugTrace.Error("ONVIF", m_unitGuid, "Media1Client::GetVideoStreamSpecificCaps: Unit does not support any codec, unable to create a video stream.");
                     yield break;
                 }
@@ -102,7 +102,7 @@ namespace ONVIFUnitDriver.MediaClient
                 OnvifMediaHelpers.MapVideoSourcesToCompatibleConfigurations(m_videoSourceList, m_videoSourceConfigList, out videoSourceConfigList);
                 if (videoSourceConfigList == null || videoSourceConfigList.Count == 0)
                 {
-                    responseMsg.SetErrorInfo(StatusCode.XmlInvalid, "Should have at least one video source and one video source config.");
+                    responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "Should have at least one video source and one video source config.");
                     DebugTrace.Error("ONVIF", m_unitGuid, "Media1Client::GetVideoStreamSpecificCaps: Should have at least one video source and one video source config.");
                     yield break;
                 }
@@ -201,7 +201,7 @@ namespace ONVIFUnitDriver.MediaClient
                     // an error, since no other source of encoder caps is left.
                     if (!responseMsg.IsOk() || encodersCaps == null || encodersCaps.Count == 0)
                     {
-                        responseMsg.SetErrorInfo(StatusCode.XmlInvalid, "Unable to create encoder caps for existing profiles.");
+                        responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "Unable to create encoder caps for existing profiles.");
                         DebugTrace.Error("ONVIF", m_unitGuid, "Media1Client::GetVideoStreamSpecificCaps: Unable to create encoder caps for existing profiles.");
                         yield break;
                     }
@@ -251,7 +251,7 @@ namespace ONVIFUnitDriver.MediaClient
             if (aecEntity == null || aecEntity.Type != EntityType.AudioEncoder)
             {
                 DebugTrace.Error("ONVIF", m_unitGuid, "Media1Client::SetConfig_AudioEncoder: Trying to set Audio Encoder configuration but unable to get entity caps.");
-                responseMsg.SetErrorInfo(StatusCode.Internal, "Trying to set Audio Encoder configuration but unable to get entity caps.");
+                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "Trying to set Audio Encoder configuration but unable to get entity caps.");
                 yield break;
             }
 
@@ -350,7 +350,7 @@ namespace ONVIFUnitDriver.MediaClient
                         else
                         {
                             // No options means no basis for a retry, so this counts as an error.
-                            responseMsg.SetErrorInfo(StatusCode.Internal, string.Format("Unable to get audio encoder configuration options for audio encoder configuration {0}.", aec.token));
+                            responseMsg.SetErrorInfo(StatusCode.DriverInternalError, string.Format("Unable to get audio encoder configuration options for audio encoder configuration {0}.", aec.token));
                             DebugTrace.Error("ONVIF", m_unitGuid, "Media1Client::SetConfig_AudioEncoder: " + string.Format("Unable to get audio encoder configuration options for audio encoder configuration {0}.", aec.token));
                             yield break;
                         }
@@ -359,14 +359,14 @@ namespace ONVIFUnitDriver.MediaClient
             }
             else
             {
-                responseMsg.SetErrorInfo(StatusCode.Internal, "Audio encoder configuration " + tokenValue + " is null.");
+                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "Audio encoder configuration " + tokenValue + " is null.");
                 DebugTrace.Error("ONVIF", m_unitGuid, "Media1Client::SetConfig_AudioEncoder: " + "Audio encoder configuration " + tokenValue + " is null.");
                 yield break;
             }
 
             // Assumes the entity also carries ProfileToken; aec is non-null on every path that
             // reaches here.
-            DebugTrace.Info("ONVIF", m_unitGuid, "Media1Client::SetConfig_AudioEncoder: " + "Profile: " + aecEntity.InternalParams[ParameterType.ProfileToken].Value + " AEC: " + aec.token + ".");
+            DebugTrace.Info("ONVIF", m_unitGuid, "Media1Client::SetConfig_AudioEncoder: " + "Profile: " + aecEntity.InternalParams[ParameterType.Internal_ONVIF_ProfileToken].Value + " AEC: " + aec.token + ".");
 
             DebugTrace.Info("ONVIF", m_unitGuid, "Media1Client::SetConfig_AudioEncoder: Exit.");         
         }

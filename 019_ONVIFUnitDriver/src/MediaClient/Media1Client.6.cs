@@ -100,7 +100,7 @@ namespace ONVIFUnitDriver.MediaClient
                             if (responseMsg.IsOk() == false)
                             {
                                 DebugTrace.Error("ONVIF", m_unitGuid, "Media1Client::SetConfig_VideoStream: Unable to set video encoder configuration with specific video encoder configuration options.");
-                                responseMsg.SetErrorInfo(StatusCode.DeviceCommunicationFailure, "Unable to set video stream configurarion.");
+                                responseMsg.SetErrorInfo(StatusCode.CommunicationFailure, "Unable to set video stream configurarion.");
                                 yield break;
                             }
                         }
@@ -113,7 +113,7 @@ namespace ONVIFUnitDriver.MediaClient
                     }
                 }
                 DebugTrace.Info("ONVIF", m_unitGuid, "Media1Client::SetConfig_VideoStream: " +
-                    "Codec: " + vec.Encoding + " Profile: " + entityCaps.InternalParams[ParameterType.ProfileToken].Value + " VEC: " + vec.token + ".");
+                    "Codec: " + vec.Encoding + " Profile: " + entityCaps.InternalParams[ParameterType.Internal_ONVIF_ProfileToken].Value + " VEC: " + vec.token + ".");
             }
             else
             {
@@ -132,12 +132,12 @@ namespace ONVIFUnitDriver.MediaClient
         {
             EntityCaps entityCaps = caps.GetSubEntityCapsFromGuid(sendCommandParams.EntityGuid);
             if (entityCaps != null &&
-                (entityCaps.Type == EntityType.VideoStream || entityCaps.Type == EntityType.Profile) &&
-                entityCaps.InternalParams.Contains(ParameterType.ProfileToken))
+                (entityCaps.Type == EntityType.VideoStream || entityCaps.Type == EntityType.AudioEncoder) &&
+                entityCaps.InternalParams.Contains(ParameterType.Internal_ONVIF_ProfileToken))
             {
                 yield return m_mediaService.StartMulticastStreamingCcr(new StartMulticastStreaming()
                 {
-                    ProfileToken = entityCaps.InternalParams.GetPairOfType(ParameterType.ProfileToken).Value
+                    ProfileToken = entityCaps.InternalParams.GetPairOfType(ParameterType.Internal_ONVIF_ProfileToken).Value
                 })
                     .Choice(CcrServiceBase.EmptyHandler, exception =>
                     {
@@ -159,12 +159,12 @@ namespace ONVIFUnitDriver.MediaClient
         {
             EntityCaps entityCaps = caps.GetSubEntityCapsFromGuid(sendCommandParams.EntityGuid);
             if (entityCaps != null &&
-                (entityCaps.Type == EntityType.VideoStream || entityCaps.Type == EntityType.Profile) &&
-                entityCaps.InternalParams.Contains(ParameterType.ProfileToken))
+                (entityCaps.Type == EntityType.VideoStream || entityCaps.Type == EntityType.AudioEncoder) &&
+                entityCaps.InternalParams.Contains(ParameterType.Internal_ONVIF_ProfileToken))
             {
                 yield return m_mediaService.StopMulticastStreamingCcr(new StopMulticastStreaming()
                 {
-                    ProfileToken = entityCaps.InternalParams.GetPairOfType(ParameterType.ProfileToken).Value
+                    ProfileToken = entityCaps.InternalParams.GetPairOfType(ParameterType.Internal_ONVIF_ProfileToken).Value
                 })
                     .Choice(CcrServiceBase.EmptyHandler, exception =>
                     {

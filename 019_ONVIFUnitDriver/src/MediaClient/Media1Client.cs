@@ -184,9 +184,9 @@ namespace ONVIFUnitDriver.MediaClient
 
             // Caps can only be built when the unit already holds a default audio encoder entry.
             // Without one the device is never queried.
-            if (m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.Audio_Encoder) == null)
+            if (m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.AudioEncoder) == null)
             {
-                responseMsg.SetErrorInfo(StatusCode.OperationNotSupported, "No default configuration for audio encoder in caps.");
+                responseMsg.SetErrorInfo(StatusCode.NotImplemented, "No default configuration for audio encoder in caps.");
                 DebugTrace.Warning(Global.ModuleName, m_unitGuid,
                     "Media1Client::GetAudioEncoderCaps: No default configuration for audio encoder in caps.");
                 yield break;
@@ -278,7 +278,7 @@ namespace ONVIFUnitDriver.MediaClient
                         {
                             DebugTrace.Warning(Global.ModuleName, m_unitGuid,
                                 string.Format("Media1Client::GetAudioEncoderCaps: Unable to get AudioEncoderConfigurationOptions for AEC: {0}. Audio-in cannot be supported.", aec.token));
-                            responseMsg.SetErrorInfo(StatusCode.InvalidParams,
+                            responseMsg.SetErrorInfo(StatusCode.InvalidParameter,
                                 string.Format("Unable to get AudioEncoderConfigurationOptions for AEC: {0}. Audio-in cannot be supported.", aec.token));
                             yield break;
                         }
@@ -326,7 +326,7 @@ namespace ONVIFUnitDriver.MediaClient
 
                 if (encodersCaps == null || encodersCaps.Count == 0)
                 {
-                    responseMsg.SetErrorInfo(StatusCode.OperationNotSupported, "Unable to create audio encoder caps.");
+                    responseMsg.SetErrorInfo(StatusCode.NotImplemented, "Unable to create audio encoder caps.");
                     DebugTrace.Warning(Global.ModuleName, m_unitGuid,
                         "Media1Client::GetAudioEncoderCaps: Unable to create audio encoder caps.");
                     yield break;
@@ -341,7 +341,7 @@ namespace ONVIFUnitDriver.MediaClient
                 // calls never build up duplicates. This point is reached only with at least one
                 // new entry.
                 m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.RemoveAll(
-                    item => item.Type == EntityType.Audio_Encoder);
+                    item => item.Type == EntityType.AudioEncoder);
                 m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.AddRange(encodersCaps);
 
 
@@ -383,9 +383,9 @@ namespace ONVIFUnitDriver.MediaClient
         {
             DebugTrace.Info(Global.ModuleName, m_unitGuid, "Media1Client::GetAudioDecoderCaps: Entry.");
 
-            if (m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.Audio_Output) == null)
+            if (m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.AudioDecoder) == null)
             {
-                responseMsg.SetErrorInfo(StatusCode.OperationNotSupported, "No default configuration for audio encoder in caps.");
+                responseMsg.SetErrorInfo(StatusCode.NotImplemented, "No default configuration for audio encoder in caps.");
                 DebugTrace.Warning(Global.ModuleName, m_unitGuid,
                     "Media1Client::GetAudioDecoderCaps: No default configuration for audio encoder in caps.");
                 yield break;
@@ -444,7 +444,7 @@ namespace ONVIFUnitDriver.MediaClient
                 {
                     DebugTrace.Warning(Global.ModuleName, m_unitGuid,
                         "Media1Client::GetAudioDecoderCaps: Unable to create audio decoder caps.");
-                    responseMsg.SetErrorInfo(StatusCode.OperationNotSupported, "Unable to create audio decoder caps.");
+                    responseMsg.SetErrorInfo(StatusCode.NotImplemented, "Unable to create audio decoder caps.");
                     yield break;
                 }
 
@@ -455,7 +455,7 @@ namespace ONVIFUnitDriver.MediaClient
                 // Replaces rather than appends, so repeated calls leave one set of audio output
                 // entries.
                 m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.RemoveAll(
-                    item => item.Type == EntityType.Audio_Output);
+                    item => item.Type == EntityType.AudioDecoder);
                 m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.AddRange(decodersCaps);
 
 
@@ -496,7 +496,7 @@ namespace ONVIFUnitDriver.MediaClient
             if (caps == null)
             {
                 DebugTrace.Warning(Global.ModuleName, m_unitGuid, "Media1Client::SetConfig_AudioEncoder: Invalid params.");
-                responseMsg.SetErrorInfo(StatusCode.InvalidParams, "Video encoder caps is invalid.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "Video encoder caps is invalid.");
                 yield break;
             }
 
@@ -551,11 +551,11 @@ namespace ONVIFUnitDriver.MediaClient
             DebugTrace.Info(Global.ModuleName, m_unitGuid, "Media1Client::SetConfig_VideoStream: Entry.");
 
             // validate caps
-            if (caps == null || !(caps is VideoStreamCaps) || ((EntityCaps)caps).Type != EntityType.Video_Stream ||
+            if (caps == null || !(caps is VideoStreamCaps) || ((EntityCaps)caps).Type != EntityType.VideoStream ||
                 ((EntityCaps)caps).Configuration == null)
             {
                 DebugTrace.Warning(Global.ModuleName, m_unitGuid, "Media1Client::SetConfig_VideoStream: Invalid params.");
-                responseMsg.SetErrorInfo(StatusCode.InvalidParams, "Video encoder caps is invalid.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "Video encoder caps is invalid.");
                 yield break;
             }
 
@@ -566,7 +566,7 @@ namespace ONVIFUnitDriver.MediaClient
             if (!IsParamListCountValid(setConfigParams, MAX_PARAM_LIST_COUNT))
             {
                 responseMsg.SetErrorInfo(
-                    StatusCode.InvalidParams,
+                    StatusCode.InvalidParameter,
                     string.Format("Invalid params. Supports at most {0} param-value-pair.", MAX_PARAM_LIST_COUNT));
                 yield break;
             }
@@ -670,7 +670,7 @@ namespace ONVIFUnitDriver.MediaClient
                 // uri is never assigned.
                 default:
                     DebugTrace.Error(Global.ModuleName, m_unitGuid, "Media1Client::GetStreamUri: unsupported connection type.");
-                    responseMsg.SetErrorInfo(StatusCode.InvalidParams, "unsupported connection type");
+                    responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "unsupported connection type");
                     yield break;
             }
 
@@ -697,7 +697,7 @@ namespace ONVIFUnitDriver.MediaClient
         {
             // Only a video stream that carries a profile token can ask for a key frame. Any other
             // caps are a silent no-op.
-            if (streamCaps != null && streamCaps.Type == EntityType.Video_Stream &&
+            if (streamCaps != null && streamCaps.Type == EntityType.VideoStream &&
                 streamCaps.InternalParams.Contains(ParameterType.VideoStreamProfileToken))
             {
                 yield return Arbiter.Choice(
@@ -772,9 +772,9 @@ namespace ONVIFUnitDriver.MediaClient
                 {
                     // Update unit PTZ capabilities
                     m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.RemoveAll(
-                        item => item.Type == EntityType.PTZ);
+                        item => item.Type == EntityType.PtzMotor);
                     m_capsBuilder.Configuration.SubEntitiesStatus.RemoveAll(
-                        item => item.Type == EntityType.PTZ);
+                        item => item.Type == EntityType.PtzMotor);
                 }
             }
         }

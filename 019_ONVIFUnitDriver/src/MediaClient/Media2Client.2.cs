@@ -235,7 +235,7 @@ namespace ONVIFUnitDriver.MediaClient
                     break;
                 default:
                     DebugTrace.Error("ONVIF", m_unitGuid, "Media2Client::GetStreamUri: unsupported connection type.");
-                    responseMsg.SetErrorInfo(StatusCode.INTERNAL_ERROR, "unsupported connection type");
+                    responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "unsupported connection type");
                     yield break;
             }
 
@@ -310,7 +310,7 @@ namespace ONVIFUnitDriver.MediaClient
             if (currentEntityCaps?.Type != EntityType.AudioEncoder)
             {
                 DebugTrace.Error("ONVIF", m_unitGuid, "Media2Client::SetConfig_AudioEncoder: Trying to set Audio Encoder configuration but unable to get entity caps.");
-                responseMsg.SetErrorInfo(StatusCode.INTERNAL_ERROR, "Trying to set Audio Encoder configuration but unable to get entity caps.");
+                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "Trying to set Audio Encoder configuration but unable to get entity caps.");
                 yield break;
             }
 
@@ -354,19 +354,19 @@ namespace ONVIFUnitDriver.MediaClient
 
                     // Expects the entity to carry a profile token; the indexer throws if it does
                     // not.
-                    DebugTrace.Info("ONVIF", m_unitGuid, "Media2Client::SetConfig_AudioEncoder: Profile: " + ((GenericParamValuePair<ParameterType>)currentEntityCaps.InternalParams[ParameterType.ProfileToken]).Value + " AEC: " + aec.token + ".");
+                    DebugTrace.Info("ONVIF", m_unitGuid, "Media2Client::SetConfig_AudioEncoder: Profile: " + ((GenericParamValuePair<ParameterType>)currentEntityCaps.InternalParams[ParameterType.Internal_ONVIF_ProfileToken]).Value + " AEC: " + aec.token + ".");
                 }
                 else
                 {
                     DebugTrace.Error("ONVIF", m_unitGuid, "Media2Client::SetConfig_AudioEncoder: Audio encoder configuration " + aecToken + " is null.");
-                    responseMsg.SetErrorInfo(StatusCode.INTERNAL_ERROR, "Audio encoder configuration " + aecToken + " is null.");
+                    responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "Audio encoder configuration " + aecToken + " is null.");
                     yield break;
                 }
             }
             else
             {
                 DebugTrace.Error("ONVIF", m_unitGuid, "Media2Client::SetConfig_AudioEncoder: Unable to get Audio encoder configuration token.");
-                responseMsg.SetErrorInfo(StatusCode.INTERNAL_ERROR, "Unable to get Audio encoder configuration token.");
+                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "Unable to get Audio encoder configuration token.");
                 yield break;
             }
 
@@ -388,7 +388,7 @@ namespace ONVIFUnitDriver.MediaClient
             if (stream?.Type != EntityType.VideoStream)
             {
                 DebugTrace.Warning("ONVIF", m_unitGuid, "Media2Client::SetConfig_VideoStream: Trying to set VideoStream configuration but unable to get entity caps.");
-                responseMsg.SetErrorInfo(StatusCode.INTERNAL_ERROR, "Media2Client::SetConfig_VideoStream: Trying to set VideoStream configuration but unable to get entity caps.");
+                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "Media2Client::SetConfig_VideoStream: Trying to set VideoStream configuration but unable to get entity caps.");
                 yield break;
             }
 
@@ -445,7 +445,7 @@ namespace ONVIFUnitDriver.MediaClient
                             // The device fault is replaced by a single FAILED_PRECONDITION so
                             // callers see one uniform error for a rejected configuration.
                             responseMsg.ResetToOkStatus();
-                            responseMsg.SetErrorInfo(StatusCode.FAILED_PRECONDITION, "SetVideoEncoderConfiguration error");
+                            responseMsg.SetErrorInfo(StatusCode.UnitError, "SetVideoEncoderConfiguration error");
                         }
                         else
                         {
@@ -469,7 +469,7 @@ namespace ONVIFUnitDriver.MediaClient
                     else if (!updateSucceeded)
                     {
                         DebugTrace.Warning("ONVIF", m_unitGuid, "Media2Client::SetConfig_VideoStream: couldn't update the video settings, something may be wrong with the unit.");
-                        responseMsg.SetErrorInfo(StatusCode.FAILED_PRECONDITION, "Couldn't update the video settings, something may be wrong with the unit.");
+                        responseMsg.SetErrorInfo(StatusCode.UnitError, "Couldn't update the video settings, something may be wrong with the unit.");
                     }
                 }
                 else

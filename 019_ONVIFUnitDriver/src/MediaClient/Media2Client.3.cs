@@ -36,7 +36,7 @@ namespace ONVIFUnitDriver.MediaClient
             // Only a video stream with a non-null SourceId is handled. That value is sent as the
             // profile token. Any other input skips the request, and the method just logs entry and
             // exit.
-            if (streamCaps != null && streamCaps.Type == EntityType.Video && streamCaps.InternalParams.TryGetValue(ParameterType.SourceId, out sourceIdPvp) && sourceIdPvp?.Value != null)
+            if (streamCaps != null && streamCaps.Type == EntityType.VideoStream && streamCaps.InternalParams.TryGetValue(ParameterType.SourceId, out sourceIdPvp) && sourceIdPvp?.Value != null)
             {
                 yield return m_mediaClient.SetSynchronizationPointCcr(new SetSynchronizationPoint() { ProfileToken = sourceIdPvp.Value }).Choice(
                     delegate (global::OnvifServicesLatest.Media2.SetSynchronizationPointResponse result)
@@ -90,7 +90,7 @@ namespace ONVIFUnitDriver.MediaClient
         {
             DebugTrace.Info(DebugTrace.locOnvif, m_unitGuid, "Media2Client::GetMetadataStreamCaps: Entry.");
 
-            EntityCapsConfiguration defaultMetadataConfig = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.Metadata);
+            EntityCapsConfiguration defaultMetadataConfig = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.MetadataStream);
             // Returning here leaves the existing Metadata caps entries untouched, because the
             // RemoveAll below is never reached.
             if (defaultMetadataConfig == null)
@@ -305,7 +305,7 @@ namespace ONVIFUnitDriver.MediaClient
 
             // All Metadata entries are replaced, even when the list is empty. A source with no
             // usable profile therefore loses its metadata caps.
-            m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.RemoveAll(item => item.Type == EntityType.Metadata);
+            m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.RemoveAll(item => item.Type == EntityType.MetadataStream);
             m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.AddRange(metadataCapsList);
 
             DebugTrace.Info(DebugTrace.locOnvif, m_unitGuid, "Media2Client::GetMetadataStreamCaps: Exit.");
@@ -370,7 +370,7 @@ namespace ONVIFUnitDriver.MediaClient
                 DebugTrace.Warning(DebugTrace.locOnvif, m_unitGuid, "Media2Client::GetAudioOutputEntities: No default configuration for audio decoder in caps.");
                 // A missing decoder default is reported as OPERATION_IGNORED. The matching
                 // audio-in case reports OPERATION_NOT_SUPPORTED.
-                responseMsg.SetErrorInfo(StatusCode.OPERATION_IGNORED, "No default configuration for audio decoder in caps.");
+                responseMsg.SetErrorInfo(StatusCode.Warning, "No default configuration for audio decoder in caps.");
                 yield break;
             }
 
@@ -389,7 +389,7 @@ namespace ONVIFUnitDriver.MediaClient
             if (!responseMsg.IsOk() || audioOcoRef.Reference == null || !audioOcoRef.Reference.OutputTokensAvailable.Any())
             {
                 DebugTrace.Warning(DebugTrace.locOnvif, m_unitGuid, "Media2Client::GetAudioOutputEntities: Unable to get AudioOutputConfigurationOptions. Audio-out cannot be supported.");
-                responseMsg.SetErrorInfo(StatusCode.OPERATION_NOT_SUPPORTED, "Unable to get AudioOutputConfigurationOptions. Audio-out cannot be supported.");
+                responseMsg.SetErrorInfo(StatusCode.NotImplemented, "Unable to get AudioOutputConfigurationOptions. Audio-out cannot be supported.");
                 yield break;
             }
 
@@ -409,7 +409,7 @@ namespace ONVIFUnitDriver.MediaClient
             if (!responseMsg.IsOk() || audioOutputConfigurations == null || !audioOutputConfigurations.Any())
             {
                 DebugTrace.Warning(DebugTrace.locOnvif, m_unitGuid, "Media2Client::GetAudioOutputEntities: Unable to get AudioOutputConfigurations. Audio-out cannot be supported.");
-                responseMsg.SetErrorInfo(StatusCode.OPERATION_NOT_SUPPORTED, "Unable to get AudioOutputConfigurations. Audio-out cannot be supported.");
+                responseMsg.SetErrorInfo(StatusCode.NotImplemented, "Unable to get AudioOutputConfigurations. Audio-out cannot be supported.");
                 yield break;
             }
 
@@ -431,7 +431,7 @@ namespace ONVIFUnitDriver.MediaClient
             if (!responseMsg.IsOk() || mediaProfiles == null)
             {
                 DebugTrace.Warning(DebugTrace.locOnvif, m_unitGuid, "Media2Client::GetAudioOutputEntities: Unable to get profiles. Audio-out cannot be supported.");
-                responseMsg.SetErrorInfo(StatusCode.OPERATION_NOT_SUPPORTED, "Unable to get profiles. Audio-out cannot be supported.");
+                responseMsg.SetErrorInfo(StatusCode.NotImplemented, "Unable to get profiles. Audio-out cannot be supported.");
                 yield break;
             }
 
@@ -452,7 +452,7 @@ namespace ONVIFUnitDriver.MediaClient
             if (defaultAudioEncoderConfigRef.Reference == null)
             {
                 DebugTrace.Warning(DebugTrace.locOnvif, m_unitGuid, "Media2Client::GetAudioEntities: No default configuration for audio encoder in caps.");
-                responseMsg.SetErrorInfo(StatusCode.OPERATION_NOT_SUPPORTED, "No default configuration for audio encoder in caps.");
+                responseMsg.SetErrorInfo(StatusCode.NotImplemented, "No default configuration for audio encoder in caps.");
                 yield break;
             }
 
@@ -471,7 +471,7 @@ namespace ONVIFUnitDriver.MediaClient
             if (!responseMsg.IsOk() || audioScoRef.Reference == null || !audioScoRef.Reference.InputTokensAvailable.Any())
             {
                 DebugTrace.Warning(DebugTrace.locOnvif, m_unitGuid, "Media2Client::GetAudioEntities: Unable to get AudioSourceConfigurationOptions. Audio-in cannot be supported.");
-                responseMsg.SetErrorInfo(StatusCode.OPERATION_NOT_SUPPORTED, "Unable to get AudioSourceConfigurationOptions. Audio-in cannot be supported.");
+                responseMsg.SetErrorInfo(StatusCode.NotImplemented, "Unable to get AudioSourceConfigurationOptions. Audio-in cannot be supported.");
                 yield break;
             }
 
@@ -491,7 +491,7 @@ namespace ONVIFUnitDriver.MediaClient
             if (!responseMsg.IsOk() || audioSourceConfigurations == null || !audioSourceConfigurations.Any())
             {
                 DebugTrace.Warning(DebugTrace.locOnvif, m_unitGuid, "Media2Client::GetAudioEntities: Unable to get AudioSourceConfigurations. Audio-in cannot be supported.");
-                responseMsg.SetErrorInfo(StatusCode.OPERATION_NOT_SUPPORTED, "Unable to get AudioSourceConfigurations. Audio-in cannot be supported.");
+                responseMsg.SetErrorInfo(StatusCode.NotImplemented, "Unable to get AudioSourceConfigurations. Audio-in cannot be supported.");
                 yield break;
             }
 
@@ -513,7 +513,7 @@ namespace ONVIFUnitDriver.MediaClient
             if (!responseMsg.IsOk() || mediaProfiles == null)
             {
                 DebugTrace.Warning(DebugTrace.locOnvif, m_unitGuid, "Media2Client::GetAudioEntities: Unable to get profiles. Audio-in cannot be supported.");
-                responseMsg.SetErrorInfo(StatusCode.OPERATION_NOT_SUPPORTED, "Unable to get profiles. Audio-in cannot be supported.");
+                responseMsg.SetErrorInfo(StatusCode.NotImplemented, "Unable to get profiles. Audio-in cannot be supported.");
                 yield break;
             }
 

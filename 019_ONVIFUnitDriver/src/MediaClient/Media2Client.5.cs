@@ -123,7 +123,7 @@ namespace ONVIFUnitDriver.MediaClient
 
             ParamValuePair multicastAddress;
             ParamValuePair multicastPort;
-            if (setConfigParams.Params.TryGetValue(ParameterType.MulticastAddress, out multicastAddress) && setConfigParams.Params.TryGetValue(ParameterType.MulticastPort, out multicastPort))
+            if (setConfigParams.Params.TryGetValue(ParameterType.MulticastAddress, out multicastAddress) && setConfigParams.Params.TryGetValue(ParameterType.Network_MulticastPort, out multicastPort))
             {
                 if (aec.Multicast == null)
                 {
@@ -246,7 +246,7 @@ namespace ONVIFUnitDriver.MediaClient
                 }
                 else
                 {
-                    responseMsg.SetErrorInfo(StatusCode.InternalServerError, "Couldn't create stream since profile deletion failed.");
+                    responseMsg.SetErrorInfo(StatusCode.UnitError, "Couldn't create stream since profile deletion failed.");
                 }
             }
             DebugTrace.Info("ONVIF", m_unitGuid, "Media2Client::CreateStreamsOnUnitAndInitializeStreams: Exit.");
@@ -376,7 +376,7 @@ namespace ONVIFUnitDriver.MediaClient
                     else
                     {
                         DebugTrace.Error("ONVIF", m_unitGuid, "Media2Client::AddCompatibleVecToProfile: internal error couldn't initialize stream.");
-                        responseMsg.SetErrorInfo(StatusCode.InternalServerError, "couldn't initialize stream.");
+                        responseMsg.SetErrorInfo(StatusCode.UnitError, "couldn't initialize stream.");
                     }
                     sortedVecTokens.Remove(chosenVecToken);
                     yield break;

@@ -27,10 +27,10 @@ namespace ONVIFUnitDriver.MediaClient
             CodecConfig codecConfig = null;
             // A missing or undeserializable parameter ends the call before any device request is
             // made.
-            if (!changeParams.Params.TryGetValue(ParameterType.CodecConfiguration, out ParamValuePair paramValuePair) || CodecCapabilitiesHelper.DeserializeConfig(paramValuePair.Value, out codecConfig) != ErrorCode.NO_ERROR)
+            if (!changeParams.Params.TryGetValue(ParameterType.VideoInput_CodecConfiguration, out ParamValuePair paramValuePair) || CodecCapabilitiesHelper.DeserializeConfig(paramValuePair.Value, out codecConfig) != ErrorCode.NO_ERROR)
             {
                 DebugTrace.Error("ONVIF", m_unitGuid, "Media2Client::ChangeCodecs: this is not a valid codecConfiguration.");
-                responseMsg.SetErrorInfo(StatusCode.NONCRITICAL_PARAM, "Invalid codecConfiguration!");
+                responseMsg.SetErrorInfo(StatusCode.Warning, "Invalid codecConfiguration!");
                 yield break;
             }
             else
@@ -38,12 +38,12 @@ namespace ONVIFUnitDriver.MediaClient
                 // Only recording entities carry the video source token used to find the encoder
                 // whose codecs are changed.
                 if (caps == null ||
-                    caps.Type != EntityType.ENTITYTYPE_RECORDING ||
+                    caps.Type != EntityType.VideoEncoder ||
                     !caps.InternalParams.TryGetValue(ParameterType.InternalVideoSourceToken, out paramValuePair) ||
                     paramValuePair?.Value == null)
                 {
                     DebugTrace.Warning("ONVIF", m_unitGuid, "Media2Client::ChangeCodecs: unable to get VideoEncoder entity caps.");
-                    responseMsg.SetErrorInfo(StatusCode.GENERAL_ERROR, "Media2Client::ChangeCodecs: unable to get VideoEncoder entity caps.");
+                    responseMsg.SetErrorInfo(StatusCode.UnknownError, "Media2Client::ChangeCodecs: unable to get VideoEncoder entity caps.");
                     yield break;
                 }
 
@@ -51,17 +51,17 @@ namespace ONVIFUnitDriver.MediaClient
                 if (!videoEncoder.VerifyCodecConfiguration(codecConfig))
                 {
                     DebugTrace.Warning("ONVIF", m_unitGuid, "Media2Client::ChangeCodecs: this is not a valid codecConfiguration.");
-                    responseMsg.SetErrorInfo(StatusCode.NONCRITICAL_PARAM, "This codec configuration does not respect capabilities.");
+                    responseMsg.SetErrorInfo(StatusCode.Warning, "This codec configuration does not respect capabilities.");
                     // On rejection the caller's parameter is overwritten with the current
                     // configuration, so it never keeps an unsupported request.
                     if (CodecCapabilitiesHelper.SerializeConfig(videoEncoder.CodecConfiguration, out string currentConfigSerialized) == ErrorCode.NO_ERROR)
                     {
-                        changeParams.Params.UpdateOrAdd(ParameterType.CodecConfiguration, currentConfigSerialized);
+                        changeParams.Params.UpdateOrAdd(ParameterType.VideoInput_CodecConfiguration, currentConfigSerialized);
                     }
                     else
                     {
                         DebugTrace.Warning("ONVIF", m_unitGuid, "Media2Client::ChangeCodecs: Failed to serialize config.");
-                        responseMsg.SetErrorInfo(StatusCode.NONCRITICAL_PARAM, "This codec configuration is not valid.");
+                        responseMsg.SetErrorInfo(StatusCode.Warning, "This codec configuration is not valid.");
                     }
 
                     yield break;
@@ -124,7 +124,7 @@ namespace ONVIFUnitDriver.MediaClient
                             // a general error replace the fault, and the loop goes on with the
                             // next stream.
                             responseMsg.ResetToOkStatus();
-                            responseMsg.SetErrorInfo(StatusCode.GENERAL_ERROR, "SetVideoEncoderConfiguration error on codec change");
+                            responseMsg.SetErrorInfo(StatusCode.UnknownError, "SetVideoEncoderConfiguration error on codec change");
                         }
                         else
                         {
@@ -140,7 +140,7 @@ namespace ONVIFUnitDriver.MediaClient
                         // non-critical.
                         codecConfig[streamId] = OnvifObjectHelpers.ConvertEncodingToOurCodec(targetVideoConfiguration.Encoding);
                         DebugTrace.Warning("ONVIF", m_unitGuid, "Media2Client::ChangeCodecs: couldn't update the video settings, something may be wrong with the unit.");
-                        responseMsg.SetErrorInfo(StatusCode.NONCRITICAL_PARAM, "This codec configuration is not valid.");
+                        responseMsg.SetErrorInfo(StatusCode.Warning, "This codec configuration is not valid.");
                     }
                 }
 
@@ -151,12 +151,12 @@ namespace ONVIFUnitDriver.MediaClient
                 {
                     // The serialized result is written back into the caller's parameters, so the
                     // caller sees the codecs the unit really uses.
-                    changeParams.Params.UpdateOrAdd(ParameterType.CodecConfiguration, serializedConfig);
+                    changeParams.Params.UpdateOrAdd(ParameterType.VideoInput_CodecConfiguration, serializedConfig);
                 }
                 else
                 {
                     DebugTrace.Warning("ONVIF", m_unitGuid, "Media2Client::ChangeCodecs: Failed to serialize config.");
-                    responseMsg.SetErrorInfo(StatusCode.NONCRITICAL_PARAM, "This codec configuration is not valid.");
+                    responseMsg.SetErrorInfo(StatusCode.Warning, "This codec configuration is not valid.");
                 }
                 DebugTrace.Info("ONVIF", m_unitGuid, "Media2Client::ChangeCodecs: Exit.");
                 yield break;
@@ -174,8 +174,8 @@ namespace ONVIFUnitDriver.MediaClient
             var entityCaps = caps.GetSubEntityCapsFromGuid(sendCommandParams.EntityGuid);
             // Only unique or feed entities that hold a profile token can start multicast. Any
             // other entity returns without error and without calling the device.
-            if (entityCaps != null && (entityCaps.Type == EntityType.ENTITYTYPE_UNIQUE || entityCaps.Type == EntityType.ENTITYTYPE_FEED) &&
-                    entityCaps.InternalParams.TryGetValue(ParameterType.ProfileToken, out var paramValue)
+            if (entityCaps != null && (entityCaps.Type == EntityType.VideoStream || entityCaps.Type == EntityType.AudioEncoder) &&
+                    entityCaps.InternalParams.TryGetValue(ParameterType.Internal_ONVIF_ProfileToken, out var paramValue)
                         && paramValue?.Value != null)
             {
                 // The response carries no data. Success or failure is only visible through
@@ -203,8 +203,8 @@ namespace ONVIFUnitDriver.MediaClient
             var entityCaps = caps.GetSubEntityCapsFromGuid(sendCommandParams.EntityGuid);
             // Same entity filter as the start call. Entities that do not match are ignored
             // silently.
-            if (entityCaps != null && (entityCaps.Type == EntityType.ENTITYTYPE_UNIQUE || entityCaps.Type == EntityType.ENTITYTYPE_FEED) &&
-                    entityCaps.InternalParams.TryGetValue(ParameterType.ProfileToken, out var paramValue)
+            if (entityCaps != null && (entityCaps.Type == EntityType.VideoStream || entityCaps.Type == EntityType.AudioEncoder) &&
+                    entityCaps.InternalParams.TryGetValue(ParameterType.Internal_ONVIF_ProfileToken, out var paramValue)
                         && paramValue?.Value != null)
             {
                 yield return m_mediaClient.StopMulticastStreamingCcr(new StartStopMulticastStreaming { ProfileToken = paramValue.Value })
@@ -237,11 +237,11 @@ namespace ONVIFUnitDriver.MediaClient
 
             // The feed sub-entity configuration is used as the default for audio encoders. Without
             // it, audio discovery stops before any device call.
-            defaultAudioEncoderConfigRef.Reference = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.ENTITYTYPE_FEED);
+            defaultAudioEncoderConfigRef.Reference = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.AudioEncoder);
             if (defaultAudioEncoderConfigRef.Reference == null)
             {
                 DebugTrace.Warning("ONVIF", m_unitGuid, "Media2Client::GetAudioEntities: No default configuration for audio encoder in caps.");
-                responseMsg.SetErrorInfo(StatusCode.NONCRITICAL_PARAM, "No default configuration for audio encoder in caps.");
+                responseMsg.SetErrorInfo(StatusCode.Warning, "No default configuration for audio encoder in caps.");
                 yield break;
             }
 
@@ -255,7 +255,7 @@ namespace ONVIFUnitDriver.MediaClient
             if (!responseMsg.IsOk() || audioScoRef.Reference?.InputTokensAvailable?.Any() == false)
             {
                 DebugTrace.Warning("ONVIF", m_unitGuid, "Media2Client::GetAudioEntities: Unable to get AudioSourceConfigurationOptions. Audio-in cannot be supported.");
-                responseMsg.SetErrorInfo(StatusCode.GENERAL_ERROR, "Unable to get AudioSourceConfigurationOptions. Audio-in cannot be supported.");
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, "Unable to get AudioSourceConfigurationOptions. Audio-in cannot be supported.");
                 yield break;
             }
 
@@ -270,7 +270,7 @@ namespace ONVIFUnitDriver.MediaClient
             if (!responseMsg.IsOk() || audioSourceConfigs == null || !audioSourceConfigs.Any())
             {
                 DebugTrace.Warning("ONVIF", m_unitGuid, "Media2Client::GetAudioEntities: Unable to get AudioSourceConfigurations. Audio-in cannot be supported.");
-                responseMsg.SetErrorInfo(StatusCode.GENERAL_ERROR, "Unable to get AudioSourceConfigurations. Audio-in cannot be supported.");
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, "Unable to get AudioSourceConfigurations. Audio-in cannot be supported.");
                 yield break;
             }
             // Results are appended only after all checks pass, so a failure leaves audioSc
@@ -289,7 +289,7 @@ namespace ONVIFUnitDriver.MediaClient
             if (!responseMsg.IsOk() || mediaProfiles == null)
             {
                 DebugTrace.Warning("ONVIF", m_unitGuid, "Media2Client::GetAudioEntities: Unable to get profiles. Audio-in cannot be supported.");
-                responseMsg.SetErrorInfo(StatusCode.GENERAL_ERROR, "Unable to get profiles. Audio-in cannot be supported.");
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, "Unable to get profiles. Audio-in cannot be supported.");
                 yield break;
             }
             profiles.AddRange(mediaProfiles);

@@ -89,7 +89,7 @@ namespace ONVIFUnitDriver.MediaClient
                 {
                     DebugTrace.Error("ONVIF", m_unitGuid, "Media2Client::SetAudioEncoderConfigOrCap: " + string.Format("Unable to get audio encoder configuration options for audio encoder configuration {0}.", aec.token));
 
-                    responseMsg.SetErrorInfo(StatusCode.CommandParamsValidationError, string.Format("Unable to get audio encoder configuration options for audio encoder configuration {0}.", aec.token));
+                    responseMsg.SetErrorInfo(StatusCode.InvalidParameter, string.Format("Unable to get audio encoder configuration options for audio encoder configuration {0}.", aec.token));
                     yield break;
                 }
             }

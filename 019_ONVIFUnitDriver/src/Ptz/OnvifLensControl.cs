@@ -123,18 +123,18 @@ namespace ONVIFUnitDriver.Ptz
             {
                 switch (sendCommandParams.CommandType)
                 {
-                    case CommandType.CONTINUOUS_IRIS:  // iris step
-                    case CommandType.CONTINUOUS_IRIS_STOP:  // iris stop
+                    case CommandType.StartIris:  // iris step
+                    case CommandType.StopIris:  // iris stop
                         yield return new SafeIterativeTask(() => ExecuteImagingSettingsCommand(responseMsg, sendCommandParams));
                         break;
 
-                    case CommandType.CONTINUOUS_FOCUS:  // continuous focus
-                    case CommandType.CONTINUOUS_FOCUS_STOP:  // focus stop
+                    case CommandType.StartFocus:  // continuous focus
+                    case CommandType.StopFocus:  // focus stop
                         yield return new SafeIterativeTask(() => ExecuteFocusMoveCommand(responseMsg, sendCommandParams));
                         break;
 
                     // Special PTZ command used for auto-focus, iris or other lens options
-                    case CommandType.PTZ_SPECIFIC_CMD:
+                    case CommandType.SpecificCommand:
                     {
                         ParamValuePair pvPair;
                         var mode = 0;
@@ -172,7 +172,7 @@ namespace ONVIFUnitDriver.Ptz
             bool sendSetCommand = false;
             switch (sendCommandParams.CommandType)
             {
-                case CommandType.CONTINUOUS_IRIS:
+                case CommandType.StartIris:
                     if (m_imagingSettings != null && m_imagingSettings.Exposure != null && m_imagingSettings.Exposure.IrisSpecified)
                     {
                         var newRelativeIris = ComputeIrisPosition(m_imagingSettings.Exposure.Iris, sendCommandParams);
@@ -190,7 +190,7 @@ namespace ONVIFUnitDriver.Ptz
 
                     break;
 
-                case CommandType.PTZ_SPECIFIC_CMD:
+                case CommandType.SpecificCommand:
                     {
                         ParamValuePair pvPair;
                         var mode = 0;
@@ -198,21 +198,21 @@ namespace ONVIFUnitDriver.Ptz
                         {
                             switch ((PTZSpecificCommandCode)mode)
                             {
-                                case PTZSpecificCommandCode.IRIS_AUTO_ON:
-                                case PTZSpecificCommandCode.IRIS_AUTO_OFF:
+                                case PTZSpecificCommandCode.AutoIrisOn:
+                                case PTZSpecificCommandCode.AutoIrisOff:
                                     if (m_imagingSettings != null && m_imagingSettings.Exposure != null)
                                     {
-                                        m_imagingSettings.Exposure.Mode = mode == (int)PTZSpecificCommandCode.IRIS_AUTO_ON ? ExposureMode.AUTO : ExposureMode.MANUAL;
+                                        m_imagingSettings.Exposure.Mode = mode == (int)PTZSpecificCommandCode.AutoIrisOn ? ExposureMode.AUTO : ExposureMode.MANUAL;
                                         sendSetCommand = true;
                                     }
 
                                     break;
 
-                                case PTZSpecificCommandCode.AF_ON:
-                                case PTZSpecificCommandCode.AF_OFF:
+                                case PTZSpecificCommandCode.AutoFocusOn:
+                                case PTZSpecificCommandCode.AutoFocusOff:
                                     if (m_imagingSettings != null && m_imagingSettings.Focus != null)
                                     {
-                                        m_imagingSettings.Focus.AutoFocusMode = mode == (int)PTZSpecificCommandCode.AF_ON ? AutoFocusMode.AUTO : AutoFocusMode.MANUAL;
+                                        m_imagingSettings.Focus.AutoFocusMode = mode == (int)PTZSpecificCommandCode.AutoFocusOn ? AutoFocusMode.AUTO : AutoFocusMode.MANUAL;
                                         sendSetCommand = true;
                                     }
 
@@ -249,7 +249,7 @@ namespace ONVIFUnitDriver.Ptz
         {
             switch (sendCommandParams.CommandType)
             {
-                case CommandType.CONTINUOUS_FOCUS_STOP:
+                case CommandType.StopFocus:
                     if (IsFocusSupported())
                     {
                         yield return m_imagingClientCcr.StopCcr(new Stop
@@ -260,7 +260,7 @@ namespace ONVIFUnitDriver.Ptz
 
                     break;
 
-                case CommandType.CONTINUOUS_FOCUS:
+                case CommandType.StartFocus:
                 {
                     if (IsFocusSupported())
                     {
@@ -313,7 +313,7 @@ namespace ONVIFUnitDriver.Ptz
                         }
                         else
                         {
-                            responseMsg.SetErrorInfo(StatusCode.INTERNAL_ERROR, "Unable to set absolute focus.");
+                            responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "Unable to set absolute focus.");
                         }
                     }
                 }

@@ -264,7 +264,7 @@ namespace ONVIFUnitDriver.Ptz
             // request.
             if (!responseMsg.IsOk() || this.m_ptzConfiguration == null)
             {
-                responseMsg.SetErrorInfo(StatusCode.CANNOT_PERFORM, "Unable to get ptz Configuration.");
+                responseMsg.SetErrorInfo(StatusCode.UnitError, "Unable to get ptz Configuration.");
                 yield break;
             }
 
@@ -276,7 +276,7 @@ namespace ONVIFUnitDriver.Ptz
             // and the node-based properties then report 0 or false.
             if (!responseMsg.IsOk())
             {
-                responseMsg.SetErrorInfo(StatusCode.CANNOT_PERFORM, "Unable to get ptz Configuration.");
+                responseMsg.SetErrorInfo(StatusCode.UnitError, "Unable to get ptz Configuration.");
                 yield break;
             }
 
@@ -350,7 +350,7 @@ namespace ONVIFUnitDriver.Ptz
         {
             if (!this.m_ptzInitialized)
             {
-                responseMsg.ResponseParams.StatusCode = StatusCode.NOT_INITIALIZED;
+                responseMsg.ResponseParams.StatusCode = StatusCode.UnknownError;
                 // Clears any count left by an earlier SETPRESET_WITH_ID that never reached the
                 // reset at the end.
                 this.m_setPresetAttemptCount = 0;
@@ -361,7 +361,7 @@ namespace ONVIFUnitDriver.Ptz
 
             switch (sendCommandParams.CommandType)
             {
-                case CommandType.PAN_TILT:
+                case CommandType.StartPanTilt:
                 {
                     ParamValuePair panSpeed;
                     ParamValuePair tiltSpeed;
@@ -372,7 +372,7 @@ namespace ONVIFUnitDriver.Ptz
                         || !panSpeed.TryGetIntValue(ref this.m_nCurrentPanSpeed)
                         || !tiltSpeed.TryGetIntValue(ref this.m_nCurrentTiltSpeed))
                     {
-                        responseMsg.ResponseParams.StatusCode = StatusCode.NOT_SUPPORTED;
+                        responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
                         yield break;
                     }
 
@@ -383,7 +383,7 @@ namespace ONVIFUnitDriver.Ptz
 
                     if (speed == null)
                     {
-                        responseMsg.ResponseParams.StatusCode = StatusCode.NOT_SUPPORTED;
+                        responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
                         yield break;
                     }
 
@@ -393,7 +393,7 @@ namespace ONVIFUnitDriver.Ptz
                     break;
                 }
 
-                case CommandType.ZOOM:
+                case CommandType.StartZoom:
                 {
                     ParamValuePair zoomDirection;
                     ParamValuePair zoomSpeed;
@@ -402,7 +402,7 @@ namespace ONVIFUnitDriver.Ptz
                         || !sendCommandParams.Params.TryGetValue(ParameterType.ZOOM_SPEED, out zoomSpeed)
                         || !zoomSpeed.TryGetIntValue(ref this.m_nCurrentZoomSpeed))
                     {
-                        responseMsg.ResponseParams.StatusCode = StatusCode.NOT_SUPPORTED;
+                        responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
                         yield break;
                     }
 
@@ -418,7 +418,7 @@ namespace ONVIFUnitDriver.Ptz
 
                     if (speed == null)
                     {
-                        responseMsg.ResponseParams.StatusCode = StatusCode.NOT_SUPPORTED;
+                        responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
                         yield break;
                     }
 
@@ -428,7 +428,7 @@ namespace ONVIFUnitDriver.Ptz
                     break;
                 }
 
-                case CommandType.STOP_PTZ:
+                case CommandType.StopPanTilt:
                     this.m_nCurrentPanSpeed = 0;
                     this.m_nCurrentTiltSpeed = 0;
 
@@ -439,7 +439,7 @@ namespace ONVIFUnitDriver.Ptz
                         exceptionHandler);
                     break;
 
-                case CommandType.STOP_ZOOM:
+                case CommandType.StopZoom:
                     this.m_nCurrentZoomSpeed = 0;
 
                     yield return this.m_ptzClientCcr.StopCcr(new StopRequest(this.m_profileToken, false, true)).Choice(
@@ -447,7 +447,7 @@ namespace ONVIFUnitDriver.Ptz
                         exceptionHandler);
                     break;
 
-                case CommandType.SETPRESET_WITH_ID:
+                case CommandType.OnUnitSetPresetPosition:
                 {
                     // Counted before parsing, so the TooManyPresets retry below can tell the first
                     // attempt from the rerun.
@@ -458,7 +458,7 @@ namespace ONVIFUnitDriver.Ptz
 
                     if (!sendCommandParams.Params.TryGetValue(ParameterType.PRESET_ID, out presetId) || !presetId.TryGetIntValue(ref presetNumber))
                     {
-                        responseMsg.ResponseParams.StatusCode = StatusCode.NOT_SUPPORTED;
+                        responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
                         yield break;
                     }
 
@@ -466,14 +466,14 @@ namespace ONVIFUnitDriver.Ptz
                     break;
                 }
 
-                case CommandType.GOTO_PRESET:
+                case CommandType.OnUnitGotoPresetPosition:
                 {
                     int presetNumber = 0;
                     ParamValuePair presetId;
 
                     if (!sendCommandParams.Params.TryGetValue(ParameterType.PRESET_ID, out presetId) || !presetId.TryGetIntValue(ref presetNumber))
                     {
-                        responseMsg.ResponseParams.StatusCode = StatusCode.NOT_SUPPORTED;
+                        responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
                         yield break;
                     }
 
@@ -481,14 +481,14 @@ namespace ONVIFUnitDriver.Ptz
                     break;
                 }
 
-                case CommandType.CLEARPRESET_WITH_ID:
+                case CommandType.OnUnitDeletePresetPosition:
                 {
                     int presetNumber = 0;
                     ParamValuePair presetId;
 
                     if (!sendCommandParams.Params.TryGetValue(ParameterType.PRESET_ID, out presetId) || !presetId.TryGetIntValue(ref presetNumber))
                     {
-                        responseMsg.ResponseParams.StatusCode = StatusCode.NOT_SUPPORTED;
+                        responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
                         yield break;
                     }
 
@@ -496,7 +496,7 @@ namespace ONVIFUnitDriver.Ptz
                     break;
                 }
 
-                case CommandType.GOTO_HOME_POSITION:
+                case CommandType.GoToHomePosition:
                     yield return this.m_ptzClientCcr.GotoHomePositionCcr(new GotoHomePositionRequest(this.m_profileToken, null)).Choice(
                         CcrServiceBase.EmptyHandler<GotoHomePositionResponse>,
                         exceptionHandler);
@@ -505,7 +505,7 @@ namespace ONVIFUnitDriver.Ptz
                 // Any other command, including preset tours and auxiliary commands, reports
                 // NOT_SUPPORTED.
                 default:
-                    responseMsg.ResponseParams.StatusCode = StatusCode.NOT_SUPPORTED;
+                    responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
                     break;
             }
 
@@ -518,17 +518,17 @@ namespace ONVIFUnitDriver.Ptz
                 if (SoapFaultHelper.IsSoapFaultOfExpectedType(responseMsg.Exception, new[] { "NoToken" }))
                 {
                     errorMessage.Append("No token found for the requested preset.\r\n");
-                    responseMsg.SetErrorInfo(StatusCode.CANNOT_PERFORM, errorMessage.ToString());
+                    responseMsg.SetErrorInfo(StatusCode.UnitError, errorMessage.ToString());
                 }
                 else if (SoapFaultHelper.IsSoapFaultOfExpectedType(responseMsg.Exception, new[] { "MovingPTZ" }))
                 {
                     errorMessage.Append("Cannot execute command while PTZ unit is moving.\r\n");
-                    responseMsg.SetErrorInfo(StatusCode.CANNOT_PERFORM, errorMessage.ToString());
+                    responseMsg.SetErrorInfo(StatusCode.UnitError, errorMessage.ToString());
                 }
                 else if (SoapFaultHelper.IsSoapFaultOfExpectedType(responseMsg.Exception, new[] { "NoHomePosition" }))
                 {
                     errorMessage.Append("No Home Position set.\r\n");
-                    responseMsg.SetErrorInfo(StatusCode.CANNOT_PERFORM, errorMessage.ToString());
+                    responseMsg.SetErrorInfo(StatusCode.UnitError, errorMessage.ToString());
                 }
                 else if (SoapFaultHelper.IsSoapFaultOfExpectedType(responseMsg.Exception, new[] { "TooManyPresets" }))
                 {
@@ -557,12 +557,12 @@ namespace ONVIFUnitDriver.Ptz
                         }
                         else
                         {
-                            responseMsg.SetErrorInfo(StatusCode.CANNOT_PERFORM, "Unable to set preset.");
+                            responseMsg.SetErrorInfo(StatusCode.UnitError, "Unable to set preset.");
                         }
                     }
                     else
                     {
-                        responseMsg.SetErrorInfo(StatusCode.CANNOT_PERFORM, "Unable to set preset.");
+                        responseMsg.SetErrorInfo(StatusCode.UnitError, "Unable to set preset.");
                     }
                 }
             }

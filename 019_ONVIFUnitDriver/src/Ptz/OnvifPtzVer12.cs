@@ -125,7 +125,7 @@ namespace ONVIFUnitDriver.Ptz
             // A missing configuration is fatal: every later step reads or writes it.
             if ((responseMsg.IsOk() == false) || (m_ptzConfiguration == null))
             {
-                responseMsg.SetErrorInfo(StatusCode.FAILED, "Unable to get ptz Configuration.");
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, "Unable to get ptz Configuration.");
                 yield break;
             }
 
@@ -137,7 +137,7 @@ namespace ONVIFUnitDriver.Ptz
             // properties then report 0 or false.
             if (responseMsg.IsOk() == false)
             {
-                responseMsg.SetErrorInfo(StatusCode.FAILED, "Unable to get ptz Configuration.");
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, "Unable to get ptz Configuration.");
                 yield break;
             }
 
@@ -512,12 +512,12 @@ namespace ONVIFUnitDriver.Ptz
                 }
                 else
                 {
-                    responseMsg.SetErrorInfo(StatusCode.ERR_INVALID_REQUEST, "PTZ GetPosition not supported for this unit.\r\n");
+                    responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "PTZ GetPosition not supported for this unit.\r\n");
                 }
             }
             else
             {
-                responseMsg.SetErrorInfo(StatusCode.ERR_INVALID_REQUEST, "PTZ GetPosition was called before the ptz was initialized.\r\n");
+                responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "PTZ GetPosition was called before the ptz was initialized.\r\n");
             }
         }
 
@@ -532,14 +532,14 @@ namespace ONVIFUnitDriver.Ptz
                 // Every command except STOP_PRESET_TOUR first stops a running tour. A manual move,
                 // preset or home command therefore always ends touring, and DoStopPresetTour
                 // clears IsPresetTourRunning.
-                if (IsPresetTourRunning && sendCommandParams.CommandType != CommandType.STOP_PRESET_TOUR)
+                if (IsPresetTourRunning && sendCommandParams.CommandType != CommandType.OnUnitStopPTZPatrol)
                 {
                     yield return new SafeIterativeTask(() => DoStopPresetTour(responseMsg));
                 }
 
                 switch (sendCommandParams.CommandType)
                 {
-                    case CommandType.PAN_TILT_RELATIVE:
+                    case CommandType.StartPanTilt:
                         {
                             ParamValuePair panValue;
                             ParamValuePair tiltValue;
@@ -566,16 +566,16 @@ namespace ONVIFUnitDriver.Ptz
                                 }
                                 else
                                 {
-                                    responseMsg.ResponseParams.StatusCode = StatusCode.ERR_INVALID_REQUEST;
+                                    responseMsg.ResponseParams.StatusCode = StatusCode.InvalidParameter;
                                 }
                             }
                             else
                             {
-                                responseMsg.ResponseParams.StatusCode = StatusCode.ERR_INVALID_REQUEST;
+                                responseMsg.ResponseParams.StatusCode = StatusCode.InvalidParameter;
                             }
                         }
                         break;
-                    case CommandType.ZOOM_RELATIVE:
+                    case CommandType.StartZoom:
                         {
                             ParamValuePair direction;
                             ParamValuePair zoomSpeedValue;
@@ -606,16 +606,16 @@ namespace ONVIFUnitDriver.Ptz
                                 }
                                 else
                                 {
-                                    responseMsg.ResponseParams.StatusCode = StatusCode.ERR_INVALID_REQUEST;
+                                    responseMsg.ResponseParams.StatusCode = StatusCode.InvalidParameter;
                                 }
                             }
                             else
                             {
-                                responseMsg.ResponseParams.StatusCode = StatusCode.ERR_INVALID_REQUEST;
+                                responseMsg.ResponseParams.StatusCode = StatusCode.InvalidParameter;
                             }
                         }
                         break;
-                    case CommandType.STOP_PAN_TILT:
+                    case CommandType.StopPanTilt:
                         {
                             // Only the pan/tilt axis is stopped and its stored speeds cleared. A
                             // zoom in progress continues, and the next zoom command resends
@@ -627,7 +627,7 @@ namespace ONVIFUnitDriver.Ptz
                                             exception => SoapFaultHelper.HandleServiceException(responseMsg, exception));
                         }
                         break;
-                    case CommandType.STOP_ZOOM:
+                    case CommandType.StopZoom:
                         {
                             m_nCurrentZoomSpeed = 0;
                             yield return m_ptzClientCcr.StopCcr(new Stop { ProfileToken = m_profileToken, Zoom = true, ZoomSpecified = true }).Choice(
@@ -635,7 +635,7 @@ namespace ONVIFUnitDriver.Ptz
                                             exception => SoapFaultHelper.HandleServiceException(responseMsg, exception));
                         }
                         break;
-                    case CommandType.SET_PRESET:
+                    case CommandType.OnUnitSetPresetPosition:
                         {
                             m_setPresetAttemptCount++;
                             int presetNumber = 0;
@@ -648,11 +648,11 @@ namespace ONVIFUnitDriver.Ptz
                             }
                             else
                             {
-                                responseMsg.ResponseParams.StatusCode = StatusCode.ERR_INVALID_REQUEST;
+                                responseMsg.ResponseParams.StatusCode = StatusCode.InvalidParameter;
                             }
                         }
                         break;
-                    case CommandType.GOTO_PRESET:
+                    case CommandType.OnUnitGotoPresetPosition:
                         {
                             int presetNumber = 0;
                             ParamValuePair presetNumberValue;
@@ -664,11 +664,11 @@ namespace ONVIFUnitDriver.Ptz
                             }
                             else
                             {
-                                responseMsg.ResponseParams.StatusCode = StatusCode.ERR_INVALID_REQUEST;
+                                responseMsg.ResponseParams.StatusCode = StatusCode.InvalidParameter;
                             }
                         }
                         break;
-                    case CommandType.CLEAR_PRESET:
+                    case CommandType.OnUnitDeletePresetPosition:
                         {
                             int presetNumber = 0;
                             ParamValuePair presetNumberValue;
@@ -680,18 +680,18 @@ namespace ONVIFUnitDriver.Ptz
                             }
                             else
                             {
-                                responseMsg.ResponseParams.StatusCode = StatusCode.ERR_INVALID_REQUEST;
+                                responseMsg.ResponseParams.StatusCode = StatusCode.InvalidParameter;
                             }
                         }
                         break;
-                    case CommandType.GOTO_HOME:
+                    case CommandType.GoToHomePosition:
                         {
                             yield return m_ptzClientCcr.GotoHomePositionCcr(new GotoHomePosition { ProfileToken = m_profileToken }).Choice(
                                             CcrServiceBase.EmptyHandler<GotoHomePositionResponse>,
                                             exception => SoapFaultHelper.HandleServiceException(responseMsg, exception));
                         }
                         break;
-                    case CommandType.MOVE_TO_POSITION:
+                    case CommandType.OnUnitGotoAbsolutePosition:
                         {
                             ParamValuePair panValue;
                             int panNormalized = 0;
@@ -715,11 +715,11 @@ namespace ONVIFUnitDriver.Ptz
                             }
                             else
                             {
-                                responseMsg.ResponseParams.StatusCode = StatusCode.ERR_INVALID_REQUEST;
+                                responseMsg.ResponseParams.StatusCode = StatusCode.InvalidParameter;
                             }
                         }
                         break;
-                    case CommandType.MOVE_TO_OFFSET:
+                    case CommandType.GoToRelativePosition:
                         {
                             ParamValuePair panValue;
                             int panNormalized = 0;
@@ -743,11 +743,11 @@ namespace ONVIFUnitDriver.Ptz
                             }
                             else
                             {
-                                responseMsg.ResponseParams.StatusCode = StatusCode.ERR_INVALID_REQUEST;
+                                responseMsg.ResponseParams.StatusCode = StatusCode.InvalidParameter;
                             }
                         }
                         break;
-                    case CommandType.ABSOLUTE_MOVE:
+                    case CommandType.OnAbsoluteMove:
                         {
                             ParamValuePair newPositionValue;
                             if (sendCommandParams.Params.TryGetValue(ParameterType.PTZ_NEW_POSITION, out newPositionValue))
@@ -765,16 +765,16 @@ namespace ONVIFUnitDriver.Ptz
                                 }
                                 else
                                 {
-                                    responseMsg.ResponseParams.StatusCode = StatusCode.ERR_INVALID_REQUEST;
+                                    responseMsg.ResponseParams.StatusCode = StatusCode.InvalidParameter;
                                 }
                             }
                             else
                             {
-                                responseMsg.ResponseParams.StatusCode = StatusCode.ERR_INVALID_REQUEST;
+                                responseMsg.ResponseParams.StatusCode = StatusCode.InvalidParameter;
                             }
                         }
                         break;
-                    case CommandType.START_PRESET_TOUR:
+                    case CommandType.OnUnitStartPTZPatrol:
                         {
                             int selectedPresetTour = 0;
                             ParamValuePair presetTourNumberValue;
@@ -791,17 +791,17 @@ namespace ONVIFUnitDriver.Ptz
                             }
                             else
                             {
-                                responseMsg.ResponseParams.StatusCode = StatusCode.ERR_INVALID_REQUEST;
+                                responseMsg.ResponseParams.StatusCode = StatusCode.InvalidParameter;
                             }
                         }
                         break;
-                    case CommandType.STOP_PRESET_TOUR:
+                    case CommandType.OnUnitStopPTZPatrol:
                         {
                             yield return new SafeIterativeTask(() => DoStopPresetTour(responseMsg));
                         }
                         break;
                     default:
-                        responseMsg.ResponseParams.StatusCode = StatusCode.ERR_INVALID_REQUEST;
+                        responseMsg.ResponseParams.StatusCode = StatusCode.InvalidParameter;
                         break;
                 }
 
@@ -814,17 +814,17 @@ namespace ONVIFUnitDriver.Ptz
                     if (SoapFaultHelper.IsSoapFaultOfExpectedType(responseMsg.Exception, new[] { "NoToken" }))
                     {
                         error.Append("No token found for the requested preset.\r\n");
-                        responseMsg.SetErrorInfo(StatusCode.FAILED, error.ToString());
+                        responseMsg.SetErrorInfo(StatusCode.UnknownError, error.ToString());
                     }
                     else if (SoapFaultHelper.IsSoapFaultOfExpectedType(responseMsg.Exception, new[] { "MovingPTZ" }))
                     {
                         error.Append("Cannot execute command while PTZ unit is moving.\r\n");
-                        responseMsg.SetErrorInfo(StatusCode.FAILED, error.ToString());
+                        responseMsg.SetErrorInfo(StatusCode.UnknownError, error.ToString());
                     }
                     else if (SoapFaultHelper.IsSoapFaultOfExpectedType(responseMsg.Exception, new[] { "NoHomePosition" }))
                     {
                         error.Append("No Home Position set.\r\n");
-                        responseMsg.SetErrorInfo(StatusCode.FAILED, error.ToString());
+                        responseMsg.SetErrorInfo(StatusCode.UnknownError, error.ToString());
                     }
                     else if (SoapFaultHelper.IsSoapFaultOfExpectedType(responseMsg.Exception, new[] { "TooManyPresets" }))
                     {
@@ -852,24 +852,24 @@ namespace ONVIFUnitDriver.Ptz
                             }
                             else
                             {
-                                responseMsg.SetErrorInfo(StatusCode.FAILED, "Unable to set preset.");
+                                responseMsg.SetErrorInfo(StatusCode.UnknownError, "Unable to set preset.");
                             }
                         }
                         else
                         {
-                            responseMsg.SetErrorInfo(StatusCode.FAILED, "Unable to set preset.");
+                            responseMsg.SetErrorInfo(StatusCode.UnknownError, "Unable to set preset.");
                         }
                     }
                     else if (SoapFaultHelper.IsSoapFaultOfExpectedType(responseMsg.Exception, new[] { "InvalidPosition" }))
                     {
                         error.Append("Cannot execute command, position is invalid.\r\n");
-                        responseMsg.SetErrorInfo(StatusCode.FAILED, error.ToString());
+                        responseMsg.SetErrorInfo(StatusCode.UnknownError, error.ToString());
                     }
                 }
             }
             else
             {
-                responseMsg.ResponseParams.StatusCode = StatusCode.DEVICE_OPERATION_FAILED;
+                responseMsg.ResponseParams.StatusCode = StatusCode.UnitError;
             }
 
             // Reset after every command, including the nested re-run, so each new SET_PRESET
@@ -939,7 +939,7 @@ namespace ONVIFUnitDriver.Ptz
                     // dropped and the command reports success.
                     if (!responseMsg.IsOk() && responseMsg.Exception != null && SoapFaultHelper.IsSoapFaultOfExpectedType(responseMsg.Exception, new[] { "NoToken" }))
                     {
-                        DebugTrace.Error("ONVIF", responseMsg.UnitGuid, responseMsg.Exception.Message, CommandType.GOTO_PRESET.ToString());
+                        DebugTrace.Error("ONVIF", responseMsg.UnitGuid, responseMsg.Exception.Message, CommandType.OnUnitGotoPresetPosition.ToString());
                         responseMsg.ResetToOkStatus();
                         m_omnicastPresets.RemoveSafe(presetNumber);
                     }
@@ -967,7 +967,7 @@ namespace ONVIFUnitDriver.Ptz
 
                     if (responseMsg.Exception != null)
                     {
-                        DebugTrace.Error("ONVIF", responseMsg.UnitGuid, responseMsg.Exception.Message, CommandType.CLEAR_PRESET.ToString());
+                        DebugTrace.Error("ONVIF", responseMsg.UnitGuid, responseMsg.Exception.Message, CommandType.OnUnitDeletePresetPosition.ToString());
                     }
 
                     responseMsg.ResetToOkStatus();

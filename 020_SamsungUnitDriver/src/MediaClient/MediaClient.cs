@@ -266,7 +266,7 @@ namespace SamsungUnitDriver.MediaClient
             //Check and update VEC for event profiles
             if (responseMsg.IsOk() && !internalResponseMsg.Params.Contains(SunapiMsgParam.ReturnValue))
             {
-                var eventProfiles = internalResponseMsg.Params.FindAll(SunapiMsgParam.Event);
+                var eventProfiles = internalResponseMsg.Params.FindAll(SunapiMsgParam.EventProfile);
                 foreach (var eventProfile in eventProfiles)
                 {
                     yield return new SafeIterativeTask(() => FindAndRemoveVECFromEventProfile(responseMsg, eventProfile));

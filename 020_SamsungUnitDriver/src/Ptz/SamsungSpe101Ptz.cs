@@ -147,7 +147,7 @@ namespace SamsungUnitDriver.Ptz
             {
                 // Each menu direction is a move followed by an explicit PTZ stop. Without the stop
                 // the camera keeps moving rather than stepping once.
-                case CommandType.Up:
+                case CommandType.MenuUp:
                     yield return new SafeIterativeTask(() => DoMenuAction(responseMsg, SamsungMsgParam.Move, "up")); 
                     yield return new SafeIterativeTask(() => DoStopAction(responseMsg));
                     // Stamped only after the stop completes, so the next menu command's pacing
@@ -155,36 +155,36 @@ namespace SamsungUnitDriver.Ptz
                     // Enter never update this stamp.
                     m_lastMenuCommandEnded = DateTime.UtcNow;
                     break;
-                case CommandType.Down: 
+                case CommandType.MenuDown: 
                     yield return new SafeIterativeTask(() => DoMenuAction(responseMsg, SamsungMsgParam.Move, "down"));
                     yield return new SafeIterativeTask(() => DoStopAction(responseMsg));
                     m_lastMenuCommandEnded = DateTime.UtcNow;
                     break;
-                case CommandType.Right: 
+                case CommandType.MenuRight: 
                     yield return new SafeIterativeTask(() => DoMenuAction(responseMsg, SamsungMsgParam.Move, "right"));
                     yield return new SafeIterativeTask(() => DoStopAction(responseMsg));
                     m_lastMenuCommandEnded = DateTime.UtcNow;
                     break;
-                case CommandType.Left: 
+                case CommandType.MenuLeft: 
                     yield return new SafeIterativeTask(() => DoMenuAction(responseMsg, SamsungMsgParam.Move, "left"));
                     yield return new SafeIterativeTask(() => DoStopAction(responseMsg));
                     m_lastMenuCommandEnded = DateTime.UtcNow;
                     break;
                 case CommandType.Cancel: yield return new SafeIterativeTask(() => DoMenuAction(responseMsg, SamsungMsgParam.Menu, "cancel")); break;
-                case CommandType.On: yield return new SafeIterativeTask(() => DoMenuAction(responseMsg, SamsungMsgParam.Menu, "on")); break;
-                case CommandType.Enter: yield return new SafeIterativeTask(() => DoMenuAction(responseMsg, SamsungMsgParam.Menu, "enter")); break;
+                case CommandType.ShowPTZMenu: yield return new SafeIterativeTask(() => DoMenuAction(responseMsg, SamsungMsgParam.Menu, "on")); break;
+                case CommandType.MenuEnter: yield return new SafeIterativeTask(() => DoMenuAction(responseMsg, SamsungMsgParam.Menu, "enter")); break;
                 // Lens, focus, iris and long-term zoom commands are passed to the type-2 handler
                 // unchanged.
                 case CommandType.AutoFocus:
-                case CommandType.FocusStop:
+                case CommandType.StopFocus:
                 case CommandType.OneShotAutoFocus:
-                case CommandType.IrisStop:
+                case CommandType.StopIris:
                 case CommandType.AutoIris:
                 case CommandType.ManualIris:
                 case CommandType.ZoomLongtermPan:
                 case CommandType.ZoomLongtermTilt:
                 case CommandType.ZoomLongtermZoom:
-                case CommandType.ZoomStop:
+                case CommandType.StopZoom:
                     yield return new SafeIterativeTask(() => m_type2Ptz.ExecutePtzCommand(responseMsg, sendCommandParams));
                     break;
                 // Any running pattern is stopped first. Specific commands the type-2 handler
@@ -208,7 +208,7 @@ namespace SamsungUnitDriver.Ptz
 
                 // Unlike the case above, no pattern is stopped before these lens-control commands.
                 case CommandType.RelativeZoom:
-                case CommandType.StartPatrol:
+                case CommandType.OnUnitStartPTZPatrol:
                     if (m_unit.LensControl != null)
                         yield return new SafeIterativeTask(() => m_unit.LensControl.ExecuteLensControlCommand(responseMsg, sendCommandParams));
                     break;
@@ -216,7 +216,7 @@ namespace SamsungUnitDriver.Ptz
                 // Any running pattern is stopped before the ONVIF handler moves the camera.
                 case CommandType.Continous:
                 case CommandType.Shift:
-                case CommandType.EndPatrol:
+                case CommandType.OnUnitStopPTZPatrol:
                 case CommandType.ClearAllTour:
                 case CommandType.StartTour:
                 case CommandType.StartSwing:

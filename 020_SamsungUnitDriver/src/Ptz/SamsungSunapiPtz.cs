@@ -57,13 +57,13 @@ namespace SamsungUnitDriver.Ptz
             SunapiHttpResponseMsg internalResponseMsg = new SunapiHttpResponseMsg();
             yield return new SafeIterativeTask(() => m_pageRetriever.GetWebPage(requestMsg, responseMsg, internalResponseMsg));
 
-            if (!responseMsg.IsOk() || internalResponseMsg.Contains(SunapiMsgParam.Error))
+            if (!responseMsg.IsOk() || internalResponseMsg.Contains(SunapiMsgParam.ErrorCode))
             {
-                var errorMsg = internalResponseMsg.Params.GetValue(SunapiMsgParam.StatusError) ?? responseMsg.ResponseParams.StatusDetails;
+                var errorMsg = internalResponseMsg.Params.GetValue(SunapiMsgParam.ErrorDetails) ?? responseMsg.ResponseParams.StatusDetails;
                 DebugTrace.Info(m_unitInfo.DriverName, m_unitInfo.Guid, string.Format("SamsungSunapiPtz::GetPtzCaps_Imaging: Could not retrieve image cgi. {0}", errorMsg));
             }
 
-            var imageExplorer = SunapiXmlExplorer.Build(internalResponseMsg.Params.GetValue(SunapiMsgParam.StatusBody));
+            var imageExplorer = SunapiXmlExplorer.Build(internalResponseMsg.Params.GetValue(SunapiMsgParam.Attributes));
             if (imageExplorer == null)
             {
                 DebugTrace.Info(m_unitInfo.DriverName, m_unitInfo.Guid, "SamsungSunapiPtz::GetPtzCaps_Imaging: Couldn't parse image cgi page.");
@@ -74,13 +74,13 @@ namespace SamsungUnitDriver.Ptz
             internalResponseMsg = new SunapiHttpResponseMsg();
             yield return new SafeIterativeTask(() => m_pageRetriever.GetWebPage(requestMsg, responseMsg, internalResponseMsg));
 
-            if (!responseMsg.IsOk() || internalResponseMsg.Contains(SunapiMsgParam.Error))
+            if (!responseMsg.IsOk() || internalResponseMsg.Contains(SunapiMsgParam.ErrorCode))
             {
-                var errorMsg = internalResponseMsg.Params.GetValue(SunapiMsgParam.StatusError) ?? responseMsg.ResponseParams.StatusDetails;
+                var errorMsg = internalResponseMsg.Params.GetValue(SunapiMsgParam.ErrorDetails) ?? responseMsg.ResponseParams.StatusDetails;
                 DebugTrace.Error(m_unitInfo.DriverName, m_unitInfo.Guid, string.Format("SamsungSunapiPtz::GetPtzCaps_Imaging: Could not retrieve PTZSupport. {0}", errorMsg));
             }
 
-            var ptzSupportView = SunapiXmlExplorer.Build(internalResponseMsg.Params.GetValue(SunapiMsgParam.StatusBody));
+            var ptzSupportView = SunapiXmlExplorer.Build(internalResponseMsg.Params.GetValue(SunapiMsgParam.Attributes));
             // Focus and iris support need both the image page and the channel's PTZSupport entry.
             // If either is missing, both stay at their current values.
             if (ptzSupportView != null && imageExplorer != null)
@@ -103,13 +103,13 @@ namespace SamsungUnitDriver.Ptz
             internalResponseMsg = new SunapiHttpResponseMsg();
             yield return new SafeIterativeTask(() => m_pageRetriever.GetWebPage(requestMsg, responseMsg, internalResponseMsg));
 
-            if (!responseMsg.IsOk() || internalResponseMsg.Contains(SunapiMsgParam.Error))
+            if (!responseMsg.IsOk() || internalResponseMsg.Contains(SunapiMsgParam.ErrorCode))
             {
-                var errorMsg = internalResponseMsg.Params.GetValue(SunapiMsgParam.StatusError) ?? responseMsg.ResponseParams.StatusDetails;
+                var errorMsg = internalResponseMsg.Params.GetValue(SunapiMsgParam.ErrorDetails) ?? responseMsg.ResponseParams.StatusDetails;
                 DebugTrace.Info(m_unitInfo.DriverName, m_unitInfo.Guid, string.Format("SamsungSunapiPtz::GetPtzCaps_Imaging: Could not retrieve PTZSupport. {0}", errorMsg));
             }
 
-            var imageSupport = SunapiXmlExplorer.Build(internalResponseMsg.Params.GetValue(SunapiMsgParam.StatusBody));
+            var imageSupport = SunapiXmlExplorer.Build(internalResponseMsg.Params.GetValue(SunapiMsgParam.Attributes));
             if (imageSupport != null)
             {
                 bool isSimple;
@@ -141,14 +141,14 @@ namespace SamsungUnitDriver.Ptz
 
             yield return new SafeIterativeTask(() => m_pageRetriever.GetWebPage(requestMsg, responseMsg, internalResponseMsg));
 
-            if (!responseMsg.IsOk() || internalResponseMsg.Contains(SunapiMsgParam.Error))
+            if (!responseMsg.IsOk() || internalResponseMsg.Contains(SunapiMsgParam.ErrorCode))
             {
-                var errorMsg = internalResponseMsg.Params.GetValue(SunapiMsgParam.StatusError) ?? responseMsg.ResponseParams.StatusDetails;
+                var errorMsg = internalResponseMsg.Params.GetValue(SunapiMsgParam.ErrorDetails) ?? responseMsg.ResponseParams.StatusDetails;
                 DebugTrace.Error(m_unitInfo.DriverName, m_unitInfo.Guid, string.Format("Could not retrieve PTZSupport. {0}", errorMsg));
                 yield break;
             }
 
-            var ptzSupportView = SunapiXmlExplorer.Build(internalResponseMsg.Params.GetValue(SunapiMsgParam.StatusBody));
+            var ptzSupportView = SunapiXmlExplorer.Build(internalResponseMsg.Params.GetValue(SunapiMsgParam.Attributes));
             if (ptzSupportView == null)
             {
                 DebugTrace.Error(m_unitInfo.DriverName, m_unitInfo.Guid, "SamsungSunapiPtz::GetPtzCaps: ptzSupport is null.");
@@ -181,14 +181,14 @@ namespace SamsungUnitDriver.Ptz
             internalResponseMsg = new SunapiHttpResponseMsg();
             yield return new SafeIterativeTask(() => m_pageRetriever.GetWebPage(requestMsg, responseMsg, internalResponseMsg));
 
-            if (!responseMsg.IsOk() || internalResponseMsg.Contains(SunapiMsgParam.Error))
+            if (!responseMsg.IsOk() || internalResponseMsg.Contains(SunapiMsgParam.ErrorCode))
             {
-                var errorMsg = internalResponseMsg.Params.GetValue(SunapiMsgParam.StatusError) ?? responseMsg.ResponseParams.StatusDetails;
+                var errorMsg = internalResponseMsg.Params.GetValue(SunapiMsgParam.ErrorDetails) ?? responseMsg.ResponseParams.StatusDetails;
                 DebugTrace.Error(m_unitInfo.DriverName, m_unitInfo.Guid, string.Format("Could not retrieve PTZControl cgi. {0}", errorMsg));
                 yield break;
             }
 
-            var ptzcontrol = SunapiXmlExplorer.Build(internalResponseMsg.Params.GetValue(SunapiMsgParam.StatusBody));
+            var ptzcontrol = SunapiXmlExplorer.Build(internalResponseMsg.Params.GetValue(SunapiMsgParam.Attributes));
 
             // Continue with PTZ supports.
             int view_support_number, view_limit_number;
@@ -213,9 +213,9 @@ namespace SamsungUnitDriver.Ptz
             internalResponseMsg = new SunapiHttpResponseMsg();
             yield return new SafeIterativeTask(() => m_pageRetriever.GetWebPage(requestMsg, responseMsg, internalResponseMsg));
 
-            if (responseMsg.IsOk() && !internalResponseMsg.Contains(SunapiMsgParam.Error))
+            if (responseMsg.IsOk() && !internalResponseMsg.Contains(SunapiMsgParam.ErrorCode))
             {
-                var ptzConfig = SunapiXmlExplorer.Build(internalResponseMsg.Params.GetValue(SunapiMsgParam.StatusBody));
+                var ptzConfig = SunapiXmlExplorer.Build(internalResponseMsg.Params.GetValue(SunapiMsgParam.Attributes));
                 // The null-conditional covers a body that could not be parsed.
                 var autorunXmlExplorer = ptzConfig?.GetElement("./submenu[@name='autorun']");
                 if (autorunXmlExplorer != null)
@@ -225,7 +225,7 @@ namespace SamsungUnitDriver.Ptz
             }
             else
             {
-                var errorMsg = internalResponseMsg.Params.GetValue(SunapiMsgParam.StatusError) ?? responseMsg.ResponseParams.StatusDetails;
+                var errorMsg = internalResponseMsg.Params.GetValue(SunapiMsgParam.ErrorDetails) ?? responseMsg.ResponseParams.StatusDetails;
                 DebugTrace.Error(m_unitInfo.DriverName, m_unitInfo.Guid, string.Format("SamsungSunapiPtz::GetPtzCaps_PTZSupport: Could not retrieve PTZconfig cgi. {0}", errorMsg));
             }
 
@@ -268,14 +268,14 @@ namespace SamsungUnitDriver.Ptz
 
             yield return new SafeIterativeTask(() => m_pageRetriever.GetWebPage(requestMsg, responseMsg, internalResponseMsg));
 
-            if (!responseMsg.IsOk() || internalResponseMsg.Contains(SunapiMsgParam.Error))
+            if (!responseMsg.IsOk() || internalResponseMsg.Contains(SunapiMsgParam.ErrorCode))
             {
-                var errorMsg = internalResponseMsg.Params.GetValue(SunapiMsgParam.StatusError) ?? responseMsg.ResponseParams.StatusDetails;
+                var errorMsg = internalResponseMsg.Params.GetValue(SunapiMsgParam.ErrorDetails) ?? responseMsg.ResponseParams.StatusDetails;
                 DebugTrace.Error(m_unitInfo.DriverName, m_unitInfo.Guid, string.Format("Could not retrieve IO. {0}", errorMsg));
                 yield break;
             }
 
-            SunapiXmlExplorer ioSupport = SunapiXmlExplorer.Build(internalResponseMsg.Params.GetValue(SunapiMsgParam.StatusBody));
+            SunapiXmlExplorer ioSupport = SunapiXmlExplorer.Build(internalResponseMsg.Params.GetValue(SunapiMsgParam.Attributes));
             if (ioSupport == null)
             {
                 DebugTrace.Error(m_unitInfo.DriverName, m_unitInfo.Guid, "SamsungSunapiPtz::GetPtzCaps: ioSupport is null.");

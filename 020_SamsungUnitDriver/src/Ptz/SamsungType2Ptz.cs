@@ -96,8 +96,8 @@ namespace SamsungUnitDriver.Ptz
                 var ekos = (PTZSpecificCommandCode)ptzControlCode;
                 switch (ekos)
                 {
-                    case PTZSpecificCommandCode.SetFocusAuto:
-                    case PTZSpecificCommandCode.SetFocusManual:
+                    case PTZSpecificCommandCode.AutoFocusOn:
+                    case PTZSpecificCommandCode.AutoFocusOff:
                         return true;
 
                     default:
@@ -260,7 +260,7 @@ namespace SamsungUnitDriver.Ptz
 
             switch (sendCommandParams.CommandType)
             {
-                case CommandType.GoToAbsolutePosition:
+                case CommandType.OnUnitGotoAbsolutePosition:
                     if (!IsAbsolutePositionSupported)
                     {
                         DebugTrace.Warning("Hanwha/Samsung", m_unit.UnitGuid, "SamsungType2Ptz::ExecutePtzCommand: Cannot execute GoToAbsolutePosition since it is not supported.");
@@ -345,7 +345,7 @@ namespace SamsungUnitDriver.Ptz
 
                     break;
 
-                case CommandType.GoToPreset:
+                case CommandType.OnUnitGotoPresetPosition:
                     if (!IsPresetSupported)
                     {
                         DebugTrace.Warning("Hanwha/Samsung", m_unit.UnitGuid, "SamsungType2Ptz::ExecutePtzCommand: Cannot execute GoToPreset since it is not supported.");
@@ -356,7 +356,7 @@ namespace SamsungUnitDriver.Ptz
 
                     break;
 
-                case CommandType.SetPreset:
+                case CommandType.OnUnitSetPresetPosition:
                     if (!IsPresetSupported)
                     {
                         DebugTrace.Warning("Hanwha/Samsung", m_unit.UnitGuid, "SamsungType2Ptz::ExecutePtzCommand: Cannot execute SetPreset since it is not supported.");
@@ -367,7 +367,7 @@ namespace SamsungUnitDriver.Ptz
 
                     break;
 
-                case CommandType.ClearPreset:
+                case CommandType.OnUnitDeletePresetPosition:
                     if (!IsPresetSupported)
                     {
                         DebugTrace.Warning("Hanwha/Samsung", m_unit.UnitGuid, "SamsungType2Ptz::ExecutePtzCommand: Cannot execute ClearPreset since it is not supported.");
@@ -423,8 +423,8 @@ namespace SamsungUnitDriver.Ptz
 
                             break;
 
-                        case PTZSpecificCommandCode.SetFocusAuto:
-                        case PTZSpecificCommandCode.SetFocusManual:
+                        case PTZSpecificCommandCode.AutoFocusOn:
+                        case PTZSpecificCommandCode.AutoFocusOff:
                             if (!IsAutoFocusSupported)
                             {
                                 // 3 is taken as SetFocusAuto here, and any other value is logged
@@ -495,11 +495,11 @@ namespace SamsungUnitDriver.Ptz
                     break;
 
                 case CommandType.ClearPattern:
-                    responseMsg.SetErrorInfo(StatusCode.NotSupported, "ClearPattern is not supported for this unit.");
+                    responseMsg.SetErrorInfo(StatusCode.NotImplemented, "ClearPattern is not supported for this unit.");
 
                     break;
 
-                case CommandType.RunPattern:
+                case CommandType.OnUnitStartPTZPattern:
                     // If a pattern is being memorized, that recording is ended before another
                     // pattern is started.
                     if (IsTraceMemorizing)
@@ -509,11 +509,11 @@ namespace SamsungUnitDriver.Ptz
 
                     break;
 
-                case CommandType.StopPattern:
+                case CommandType.OnUnitStopPTZPattern:
                     yield return new SafeIterativeTask(() => DoStopPattern(responseMsg, sendCommandParams));
                     break;
 
-                case CommandType.StartPattern:
+                case CommandType.MemorizePattern:
                     yield return new SafeIterativeTask(() => DoMemorizePattern(responseMsg, sendCommandParams));
                     break;
 
@@ -724,11 +724,11 @@ namespace SamsungUnitDriver.Ptz
                 switch ((PTZSpecificCommandCode)ptzControlCode)
                 {
 
-                    case PTZSpecificCommandCode.SetFocusAuto:
+                    case PTZSpecificCommandCode.AutoFocusOn:
                         focusMode = FocusMode.Auto;
                         break;
 
-                    case PTZSpecificCommandCode.SetFocusManual:
+                    case PTZSpecificCommandCode.AutoFocusOff:
                         focusMode = FocusMode.Manual;
                         break;
                 }

@@ -104,7 +104,7 @@ namespace CanonUnitDriver.MediaClient
                 {
                     // An error already set by the base call is kept; only a response still
                     // reporting success is changed to Failed.
-                    responseMsg.SetErrorInfo(StatusCode.Failed, "Canon driver trying to set VideoStream configuration but unable to get entity caps.");
+                    responseMsg.SetErrorInfo(StatusCode.UnknownError, "Canon driver trying to set VideoStream configuration but unable to get entity caps.");
                 }
                 yield break; 
             }
@@ -117,7 +117,7 @@ namespace CanonUnitDriver.MediaClient
 
         private List<EntityCapsConfiguration> GetStreamList()
         {
-            var subEntityCaps = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.AvMedia);
+            var subEntityCaps = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.VideoEncoder);
             // Returns null when there is no AvMedia entity, and an empty list when it has no video
             // streams.
             return subEntityCaps == null ? null : subEntityCaps.SubEntitiesCapsConfiguration.Where(item => item.Type == EntityType.VideoStream).ToList();

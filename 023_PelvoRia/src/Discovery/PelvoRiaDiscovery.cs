@@ -91,7 +91,7 @@ namespace PelvoRia.Discovery
             {
                 switch (command.DiscoveryCommandType)
                 {
-                    case DiscoveryCommandType.Start:
+                    case DiscoveryCommandType.StartDiscovery:
                         {
                             Trace.WriteLine("PelvoRiaDiscovery: StartDiscovery");
                             // RunWorkerAsync throws InvalidOperationException if a search is still
@@ -99,7 +99,7 @@ namespace PelvoRia.Discovery
                             m_discoveryWorker.RunWorkerAsync(command.Params);
                             break;
                         }
-                    case DiscoveryCommandType.Stop:
+                    case DiscoveryCommandType.StopDiscovery:
                         {
                             Trace.WriteLine("PelvoRiaDiscovery: StopDiscovery");
                             // This only requests cancellation. The search stops at its next
@@ -110,7 +110,7 @@ namespace PelvoRia.Discovery
 
                     default:
                         {
-                            responseMsg.ResponseParams.StatusCode = StatusCode.NotSupported;
+                            responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
                             break;
                         }
                 }
@@ -226,14 +226,14 @@ namespace PelvoRia.Discovery
                     discoveryEvent.Params.Add(new ParamValuePair(ParameterType.UnitManufName, "Pelvivo"));
                     // The "B" format gives the braced form, e.g.
                     // {00000000-0000-0000-0000-000000000000}.
-                    discoveryEvent.Params.Add(new ParamValuePair(ParameterType.UnitGuid, unit.Guid.ToString("B")));
-                    discoveryEvent.Params.Add(new ParamValuePair(ParameterType.UnitName, unit.Name));
+                    discoveryEvent.Params.Add(new ParamValuePair(ParameterType.OnDiscovered_UnitGuid, unit.Guid.ToString("B")));
+                    discoveryEvent.Params.Add(new ParamValuePair(ParameterType.OnDiscovered_UnitName, unit.Name));
                     // The ports are sent as double, the numeric type these parameters carry.
-                    discoveryEvent.Params.Add(new ParamValuePair(ParameterType.UnitPort, (double)requestMsg.ConnectParams.ControlPort));
+                    discoveryEvent.Params.Add(new ParamValuePair(ParameterType.OnConnect_UnitPort, (double)requestMsg.ConnectParams.ControlPort));
                     discoveryEvent.Params.Add(new ParamValuePair(ParameterType.UnitAddress, uri.ToString()));
                     discoveryEvent.Params.Add(new ParamValuePair(ParameterType.UnitManufSpecific, true));
                     discoveryEvent.Params.Add(new ParamValuePair(ParameterType.ExtensionUnitType, ExtensionUnitClass.Media.ToString()));
-                    discoveryEvent.Params.Add(new ParamValuePair(ParameterType.ExtensionUnitSslStatus, requestMsg.ConnectParams.UseSSL ? ExtensionSslStatus.Required.ToString() : ExtensionSslStatus.None.ToString()));
+                    discoveryEvent.Params.Add(new ParamValuePair(ParameterType.ExtensionUnitSslStatus, requestMsg.ConnectParams.UseSSL ? ExtensionSslStatus.Required.ToString() : ExtensionSslStatus.NotSupported.ToString()));
                     discoveryEvent.Params.Add(new ParamValuePair(ParameterType.UnitSecurePort, (double)requestMsg.ConnectParams.SecureControlPort));
 
                     m_comAdapter.SendBackDiscoveryEvent(unit.Guid, discoveryEvent);
@@ -256,7 +256,7 @@ namespace PelvoRia.Discovery
             {
                 // Guid.Empty marks the end of the whole search rather than a unit. It is sent on
                 // success, on error and on cancellation inside the loop.
-                m_comAdapter.SendBackDiscoveryEvent(System.Guid.Empty, new OnDiscoveryEvent(DiscoveryEventType.DiscoveryComplete));
+                m_comAdapter.SendBackDiscoveryEvent(System.Guid.Empty, new OnDiscoveryEvent(DiscoveryEventType.DiscoveryCompleted));
             }
         }
     }

@@ -129,7 +129,7 @@ namespace PelcoVMSUnitDriver.Discovery
 
             switch (command.DiscoveryCommandType)
             {
-                case DiscoveryCommandType.Start:
+                case DiscoveryCommandType.StartDiscovery:
                     try
                     {
                         Trace.WriteLine("StartDiscovery");
@@ -143,9 +143,9 @@ namespace PelcoVMSUnitDriver.Discovery
                         // RunWorkerAsync may throw an exception if the background worker is already busy. This is treated the same case as a
                         // discovery event.
                     }
-                    responseMsg.ResponseParams.StatusCode = StatusCode.Success;
+                    responseMsg.ResponseParams.StatusCode = StatusCode.OK;
                     break;
-                case DiscoveryCommandType.Stop:
+                case DiscoveryCommandType.StopDiscovery:
                     try
                     {
                         Trace.WriteLine("StopDiscovery");
@@ -157,7 +157,7 @@ namespace PelcoVMSUnitDriver.Discovery
                     {
                         // it should never happen but CancelAsync may also throw an exception if the background worker has not finished constructing.
                     }
-                    responseMsg.ResponseParams.StatusCode = StatusCode.Success;
+                    responseMsg.ResponseParams.StatusCode = StatusCode.OK;
                     break;
                 case DiscoveryCommandType.Probe:
                     responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
@@ -172,7 +172,7 @@ namespace PelcoVMSUnitDriver.Discovery
 
         public override IEnumerator<ITask> SetDiscoveryConfig(Guid unitGuid, SetConfigParams setConfigParams, ResponseMsg responseMsg)
         {
-            responseMsg.ResponseParams.StatusCode = StatusCode.Success;
+            responseMsg.ResponseParams.StatusCode = StatusCode.OK;
             yield break;
         }
         #endregion
@@ -206,7 +206,7 @@ namespace PelcoVMSUnitDriver.Discovery
                 var argument = e.Argument as ParamValuePairContainer;
                 // ServiceUri has the form "uri" or "uri|logFilePath". Only the first part is
                 // parsed as the URI; a second part turns on file logging.
-                var arrayUri = argument.GetPairOfType( ParameterType.ServiceUri ).Value.Split('|');             
+                var arrayUri = argument.GetPairOfType( ParameterType.UnitSpecific_ServiceUri ).Value.Split('|');             
                 if(arrayUri.Count() > 1)
                 {
                     OpenFileStream(arrayUri[1]);
@@ -414,14 +414,14 @@ namespace PelcoVMSUnitDriver.Discovery
                 foreach (var device in allDevices)
                 {
                     OnDiscoveryEvent odeEvent = new OnDiscoveryEvent();
-                    odeEvent.DiscoveryEventType = DiscoveryEventType.DeviceFound;
-                    odeEvent.Params.Add(new ParamValuePair(ParameterType.DriverName, "Pelco VMS"));
+                    odeEvent.DiscoveryEventType = DiscoveryEventType.UnitDiscovered;
+                    odeEvent.Params.Add(new ParamValuePair(ParameterType.OnConnect_DriverName, "Pelco VMS"));
                     odeEvent.Params.Add(new ParamValuePair(ParameterType.UnitMaker, "Pelco"));
                     // The "B" format is a GUID in braces, for example
                     // {00000000-0000-0000-0000-000000000000} for Guid.Empty.
-                    odeEvent.Params.Add(new ParamValuePair(ParameterType.UnitGuid, device.Guid.ToString("B")));
+                    odeEvent.Params.Add(new ParamValuePair(ParameterType.OnDiscovered_UnitGuid, device.Guid.ToString("B")));
                     odeEvent.Params.Add(new ParamValuePair(ParameterType.UnitFriendlyName, device.Name));
-                    odeEvent.Params.Add(new ParamValuePair(ParameterType.UnitPort, serviceBaseUri.Port));
+                    odeEvent.Params.Add(new ParamValuePair(ParameterType.OnConnect_UnitPort, serviceBaseUri.Port));
                     // The first resolved address is used, falling back to the host name when none
                     // is returned. A lookup that throws ends the pass in the general catch, and
                     // cameras not yet reported are not sent.
@@ -429,16 +429,16 @@ namespace PelcoVMSUnitDriver.Discovery
                     odeEvent.Params.Add(new ParamValuePair(ParameterType.UnitAddress, ipAddress != null ? ipAddress.ToString() : serviceBaseUri.DnsSafeHost));
                     // The SSL option follows the URI scheme: https gives Enforced, anything else
                     // gives NotSupported.
-                    odeEvent.Params.Add( new ParamValuePair(ParameterType.UnitSslOption, loginfo.UseSSL ? ExtensionSslStatus.Enforced.ToString() : ExtensionSslStatus.NotSupported.ToString() ) );
+                    odeEvent.Params.Add( new ParamValuePair(ParameterType.UnitSslOption, loginfo.UseSSL ? ExtensionSslStatus.Required.ToString() : ExtensionSslStatus.NotSupported.ToString() ) );
                     odeEvent.Params.Add(new ParamValuePair(ParameterType.UnitCanBeProbed, true));
 
                     if(device.HasPTZ())                    
                     {
-                        odeEvent.Params.Add( new ParamValuePair( ParameterType.UnitClass, ExtensionUnitClass.PTZCamera.ToString() ) );                              
+                        odeEvent.Params.Add( new ParamValuePair( ParameterType.OnDiscovered_UnitClass, ExtensionUnitClass.PTZCamera.ToString() ) );                              
                     }
                     else
                     {
-                        odeEvent.Params.Add( new ParamValuePair( ParameterType.UnitClass, ExtensionUnitClass.VideoSource.ToString() ) );
+                        odeEvent.Params.Add( new ParamValuePair( ParameterType.OnDiscovered_UnitClass, ExtensionUnitClass.VideoSource.ToString() ) );
                     }
 
                     // post the discovered device to the clients (typically the Driver Harvester application)

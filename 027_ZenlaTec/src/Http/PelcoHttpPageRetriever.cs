@@ -67,7 +67,7 @@ namespace ZenlaTec.Http
                 // case.
                 if (string.IsNullOrEmpty(page))
                 {
-                    responseMsg.SetErrorInfo(StatusCode.ERROR, "ParseResultPage: Received and empty answer from the unit");
+                    responseMsg.SetErrorInfo(StatusCode.UnknownError, "ParseResultPage: Received and empty answer from the unit");
                     return;
                 }
 

@@ -44,12 +44,12 @@ namespace OnSSIService
                         {
                             case HttpStatusCode.Unauthorized:
                                 responseMsg.Exception = webEx;
-                                responseMsg.SetErrorInfo(StatusCode.NotAuthorized, webEx.Message);
+                                responseMsg.SetErrorInfo(StatusCode.Unauthorized, webEx.Message);
                                 exceptionFound = true;
                                 break;
                             case HttpStatusCode.NotFound:
                                 responseMsg.Exception = webEx;
-                                responseMsg.SetErrorInfo(StatusCode.NotFound, webEx.Message);
+                                responseMsg.SetErrorInfo(StatusCode.EntityNotFound, webEx.Message);
                                 exceptionFound = true;
                                 break;
                         }
@@ -65,7 +65,7 @@ namespace OnSSIService
                             // it is reported as ConnectionError rather than as a fault.
                             case WebExceptionStatus.Timeout:
                                 responseMsg.Exception = webEx;
-                                responseMsg.SetErrorInfo(StatusCode.ConnectionError, webEx.Message);
+                                responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, webEx.Message);
                                 exceptionFound = true;
                                 break;
                             // The web exception may mean the server returned a soap fault;
@@ -77,7 +77,7 @@ namespace OnSSIService
                                 SoapFaultException sfe = new SoapFaultException(GetSoapFaultFromExceptionResponseStream(webEx), webEx);
 
                                 responseMsg.Exception = sfe;
-                                responseMsg.SetErrorInfo(StatusCode.SoapFaultError, sfe.ToString());
+                                responseMsg.SetErrorInfo(StatusCode.UnitError, sfe.ToString());
                                 exceptionFound = true;
                                 break;
                         }
@@ -88,7 +88,7 @@ namespace OnSSIService
                     // WCF's FaultException derives from CommunicationException, so a WCF fault
                     // also ends up here as ConnectionError.
                     responseMsg.Exception = commEx;
-                    responseMsg.SetErrorInfo(StatusCode.ConnectionError, commEx.Message);
+                    responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, commEx.Message);
                     exceptionFound = true;
                 }
                 else
@@ -105,7 +105,7 @@ namespace OnSSIService
             if (responseMsg.Exception == null)
             {
                 responseMsg.Exception = exception;
-                responseMsg.SetErrorInfo(StatusCode.SoapFaultError, exception.Message);
+                responseMsg.SetErrorInfo(StatusCode.UnitError, exception.Message);
             }
         }
 

@@ -119,7 +119,7 @@ namespace OnSSIUnitDriver
             if (camera != null)
             {
                 yield return new SafeIterativeTask(() => ProcessConnectResponse(unitGuid, connectParams, responseMsg, unitGuid, UnitDriverName, camera));
-                responseParams.StatusCode = StatusCode.StatusOk;
+                responseParams.StatusCode = StatusCode.OK;
             }
             else
             {
@@ -192,7 +192,7 @@ namespace OnSSIUnitDriver
 
             // An earlier failure in the same response message, such as a failed login, skips the
             // lookup.
-            if (responseMsg.ResponseParams.StatusCode == StatusCode.StatusOk && m_onSSIServers.ContainsKey(serviceUri))
+            if (responseMsg.ResponseParams.StatusCode == StatusCode.OK && m_onSSIServers.ContainsKey(serviceUri))
             {
                 var server = m_onSSIServers[serviceUri];
 
@@ -229,7 +229,7 @@ namespace OnSSIUnitDriver
 
                 yield return ocularisServer.Client.Login(responseMsg, connectParams);
 
-                if (responseMsg.ResponseParams.StatusCode == StatusCode.StatusOk)
+                if (responseMsg.ResponseParams.StatusCode == StatusCode.OK)
                 {
                     // Only a successful login is stored; on failure the server object and its
                     // client are dropped.
@@ -264,7 +264,7 @@ namespace OnSSIUnitDriver
                 
                 yield return ocularisServer.Client.GetChannelList(responseMsg, channels => cameras = OnSSIHelpers.GetOnSSICameras(channels, ocularisServer.ConnectParams));
 
-                if (responseMsg.ResponseParams.StatusCode == StatusCode.StatusOk)
+                if (responseMsg.ResponseParams.StatusCode == StatusCode.OK)
                 {
                     DebugTrace.Warning(UnitDriverName, Guid.Empty, "GetChannels Succeeded - ", ocularisServer.ConnectParams.ArchiverIPv4, ":",
                         ocularisServer.ConnectParams.ControlPort.ToString(), " - List size: ", cameras.Count.ToString(), " - SessionID: ", (ocularisServer.Client != null) ? ocularisServer.Client.SessionToken : "");
@@ -335,7 +335,7 @@ namespace OnSSIUnitDriver
                 }
             }
 
-            if (responseMsg.ResponseParams.StatusCode != StatusCode.StatusOk)
+            if (responseMsg.ResponseParams.StatusCode != StatusCode.OK)
             {
                 DebugTrace.Error(UnitDriverName, Guid.Empty, "!!!!Heartbeat Failed - ", ocularisServer.ConnectParams.ArchiverIPv4, ":",
                     ocularisServer.ConnectParams.ControlPort.ToString(), " - SessionID: ", (ocularisServer.Client != null) ? ocularisServer.Client.SessionToken : "", " - Reason: ", responseMsg.Exception != null ? responseMsg.Exception.Message : responseMsg.ResponseParams.StatusDetails);
@@ -358,14 +358,14 @@ namespace OnSSIUnitDriver
                     GetOnSSICamera(responseMsg, camera.ConnectParams, camera.Guid, returnedCamera => cam = returnedCamera));
             }
 
-            if (cam == null || responseMsg.ResponseParams.StatusCode != StatusCode.StatusOk)
+            if (cam == null || responseMsg.ResponseParams.StatusCode != StatusCode.OK)
             {
                 DebugTrace.Error(UnitDriverName, Guid.Empty, "!!!!Ping failed - ", camera.ConnectParams.ArchiverIPv4, ":",
                     camera.ConnectParams.ControlPort.ToString(), " - SessionID: ", camera.SessionToken, " - Reason");
             }
 
             // True only when the camera is still listed and every step kept the OK status.
-            returnDelegate.Invoke(cam != null && responseMsg.ResponseParams.StatusCode == StatusCode.StatusOk);
+            returnDelegate.Invoke(cam != null && responseMsg.ResponseParams.StatusCode == StatusCode.OK);
         }
     }
 }

@@ -80,13 +80,13 @@ namespace OnSSIUnitDriver
 
             if (pingSucceeded)
             {
-                responseMsg.ResponseParams.StatusCode = StatusCode.StatusOk;
+                responseMsg.ResponseParams.StatusCode = StatusCode.OK;
             }
             else
             {
                 // A missing camera and a failed channel refresh both end up here, since the driver
                 // reports only one boolean.
-                responseMsg.SetErrorInfo(StatusCode.DeviceNotFound, "The unit was not present in the Device Description File");
+                responseMsg.SetErrorInfo(StatusCode.UnrecognizedUnit, "The unit was not present in the Device Description File");
             }
         }
 
@@ -97,7 +97,7 @@ namespace OnSSIUnitDriver
             var entityCaps = Caps.GetSubEntityCapsFromGuid(sendCommandParams.EntityGuid);
             var onCommand = (OnCommand)responseMsg.ResponseParams;
 
-            if (entityCaps != null && entityCaps.Type == EntityType.CAMERA)
+            if (entityCaps != null && entityCaps.Type == EntityType.Camera)
             {
                 var geturiresponse = new ParamValuePairResponse();
                 geturiresponse.ParamEnum = ParameterType.STREAM_URI;
@@ -120,7 +120,7 @@ namespace OnSSIUnitDriver
                 {
                     geturiresponse.Value = response.VideoUrl;
                     onCommand.Params.Add(geturiresponse);
-                    onCommand.StatusCode = StatusCode.StatusOk;
+                    onCommand.StatusCode = StatusCode.OK;
 
                     // Remembered so that stop-stream unsubscribes only after a successful
                     // subscribe.
@@ -130,7 +130,7 @@ namespace OnSSIUnitDriver
                 }
                 else
                 {
-                    onCommand.StatusCode = StatusCode.DeviceNotFound;
+                    onCommand.StatusCode = StatusCode.UnrecognizedUnit;
                     // The reason prefers the transport exception, then the server's own response
                     // text, then the status details.
                     DebugTrace.Error(COnSSIUnitDriver.UnitDriverName, UnitGuid, "!!!!Subscribe Failed - ", m_connectParams.ArchiverIPv4, ":", m_connectParams.ControlPort.ToString(), " - ChannelName: ", Camera.ChannelName, " - SessionID: ", (Client != null) ? Client.SessionToken : "", " - Reason: ", (responseMsg.Exception != null) ? responseMsg.Exception.Message : ((response != null) ? response.Response : responseMsg.ResponseParams.StatusDetails));
@@ -138,7 +138,7 @@ namespace OnSSIUnitDriver
             }
             else
             {
-                onCommand.StatusCode = StatusCode.InvalidEntityGuid;
+                onCommand.StatusCode = StatusCode.EntityNotFound;
             }
         }
 
@@ -157,7 +157,7 @@ namespace OnSSIUnitDriver
             {
                 var entityCaps = Caps.GetSubEntityCapsFromGuid(sendCommandParams.EntityGuid);
 
-                if (entityCaps != null && entityCaps.Type == EntityType.CAMERA)
+                if (entityCaps != null && entityCaps.Type == EntityType.Camera)
                 {
                     var request = new ChannelRequest
                     {

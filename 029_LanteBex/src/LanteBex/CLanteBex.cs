@@ -162,7 +162,7 @@ namespace LanteBex
            // With Guid.Empty the driver only logs on to the server and connects no camera.
            if (responseParams.StatusCode == StatusCode.OK && Guid.Empty != unitGuid)
            {
-               UpgradeAuthSchemeIfNeeded(AuthenticationScheme.Windows | AuthenticationScheme.Negotiate, connectParams, responseMsg);
+               UpgradeAuthSchemeIfNeeded(AuthenticationScheme.Negotiate | AuthenticationScheme.Negotiate, connectParams, responseMsg);
                // The list may not be fetched if the last fetch was under 5 s ago. A guid not yet
                // cached then fails the lookup below and is reported as not found.
                yield return new SafeIterativeTask(delegate() { return RefreshCameraInfo(responseMsg, unitGuid); });
@@ -200,7 +200,7 @@ namespace LanteBex
                                           unitGuid.ToString(),
                                           " Resource ID: ",
                                           cam.ResourceID);
-                       responseMsg.SetErrorInfo(StatusCode.ConnectionError, "Nextiva determined that the unit is offline.");
+                       responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, "Nextiva determined that the unit is offline.");
                    }
 
                }
@@ -234,7 +234,7 @@ namespace LanteBex
            // base handler unchanged.
            if ((null != nextivaWSFaultException) && nextivaWSFaultException.Detail.FaultType == NextivaWS.NextivaWSFaultType.AuthenticationFailed)
            {
-               ex = new UnitDriverBase.ResponseMsgException(UnitDriverCommon.StatusCode.NotAuthorized, nextivaWSFaultException.Reason.ToString());
+               ex = new UnitDriverBase.ResponseMsgException(UnitDriverCommon.StatusCode.Unauthorized, nextivaWSFaultException.Reason.ToString());
            }
            yield return new SafeIterativeTask(delegate() { return base.HandleConnectException(ex, responseMsg); });
            // If all the units from the server were disconnected, we can log off from the server
@@ -372,13 +372,13 @@ namespace LanteBex
                     syravexUnit.Camera = basicInfo;
                     if (!string.IsNullOrEmpty(basicInfo.Name))
                     {
-                        unitCapsConfig.Capabilities.UpdateOrAdd(ParameterType.UnitName, basicInfo.Name);
+                        unitCapsConfig.Capabilities.UpdateOrAdd(ParameterType.OnDiscovered_UnitName, basicInfo.Name);
                     }
                     if (basicInfo.IsPtz)
                     {
                         // PTZ is set to one instance only when the camera reports it; otherwise
                         // the configured count is kept.
-                        unitCapsConfig.GetSubEntityCapsConfiguration(EntityType.PTZ).NumberOfInstances = 1;
+                        unitCapsConfig.GetSubEntityCapsConfiguration(EntityType.PtzMotor).NumberOfInstances = 1;
                     }
                     unitCapsConfig.Capabilities.UpdateOrAdd(ParameterType.RetrieveH264DurationInsteadOfSequenceIDForStartEnd, true);
 

@@ -120,7 +120,7 @@ namespace LanteBex
         /// </summary>
         public IEnumerator<ITask> GetPtzCaps(ResponseMsg responseMsg, EntityCapsBuilder capsBuilder)
         {
-            EntityCapsConfiguration capConfiguration = capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.PTZ);
+            EntityCapsConfiguration capConfiguration = capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.PtzMotor);
             PtzCapabilities ptzCapabilities = PtzCapabilities.None;
 
             // If the callback does not run, the flags stay None. Every feature below then reports
@@ -239,12 +239,12 @@ namespace LanteBex
 
             switch (sendCommandParams.CommandType)
             {
-                case CommandType.StartContinuousPan:
+                case CommandType.StartPanTilt:
                     // RightLeft becomes the pan speed and PanSpeed becomes the tilt speed. All
                     // four lookups must succeed; otherwise nothing is sent and the stored speeds
                     // keep their old values.
                     if (sendCommandParams.Params.TryGetValue(ParameterType.RightLeft, out ParamValuePair paramLeftRight)
-                        && sendCommandParams.Params.TryGetValue(ParameterType.PanSpeed, out ParamValuePair paramSpeed)
+                        && sendCommandParams.Params.TryGetValue(ParameterType.PTZMotor_PanSpeed, out ParamValuePair paramSpeed)
                         && paramLeftRight.TryGetIntValue(ref speed)
                         && paramSpeed.TryGetIntValue(ref value))
                     {
@@ -257,7 +257,7 @@ namespace LanteBex
                     }
                     break;
 
-                case CommandType.StartContinuousPanStop:
+                case CommandType.StopPanTilt:
                     // Only a change from a nonzero speed arms the timer's trailing stops. Stopping
                     // an axis that is already at zero sends this one zero and nothing more.
                     m_ptzRepeatableCommand.CurrentPanSpeed = 0;
@@ -265,9 +265,9 @@ namespace LanteBex
                     yield return m_client.PtzControlCcr(responseMsg, this.m_camera, m_ptzRepeatableCommand.CurrentPanSpeed, m_ptzRepeatableCommand.CurrentTiltSpeed, null);
                     break;
 
-                case CommandType.StartContinuousZoom:
+                case CommandType.StartZoom:
                     if (sendCommandParams.Params.TryGetValue(ParameterType.ZoomMode, out ParamValuePair paramZoomMode) &&
-                        sendCommandParams.Params.TryGetValue(ParameterType.ZoomSpeed, out ParamValuePair paramZoomSpeed) &&
+                        sendCommandParams.Params.TryGetValue(ParameterType.PTZMotor_ZoomSpeed, out ParamValuePair paramZoomSpeed) &&
                         paramZoomSpeed.TryGetIntValue(ref speed))
                     {
                         m_ptzRepeatableCommand.CurrentZoomSpeed = speed;
@@ -282,17 +282,17 @@ namespace LanteBex
                     }
                     break;
 
-                case CommandType.StartContinuousZoomStop:
+                case CommandType.StopZoom:
                     m_ptzRepeatableCommand.CurrentZoomSpeed = 0;
                     yield return m_client.PtzControlCcr(responseMsg, this.m_camera, null, null, m_ptzRepeatableCommand.CurrentZoomSpeed);
                     break;
 
-                case CommandType.GotoHomePosition:
+                case CommandType.GoToHomePosition:
                     yield return m_client.PtzMoveToHomePosition(responseMsg, this.m_camera);
                     break;
 
 
-                case CommandType.StartContinuousIris:
+                case CommandType.StartIris:
                     if (sendCommandParams.Params.TryGetValue(ParameterType.IrisMode, out ParamValuePair paramIrisMode))
                     {
                         // Iris and focus always use the fixed speed of 100, with only the sign
@@ -309,11 +309,11 @@ namespace LanteBex
                     }
                     break;
 
-                case CommandType.StartContinuousIrisStop:
+                case CommandType.StopIris:
                     yield return m_client.PtzIris(responseMsg, this.m_camera, 0);
                     break;
 
-                case CommandType.StartContinuousFocus:
+                case CommandType.StartFocus:
                     if (sendCommandParams.Params.TryGetValue(ParameterType.FocusMode, out ParamValuePair paramFocusMode))
                     {
                         int focusValue = DefaultFocusSpeed;
@@ -327,15 +327,15 @@ namespace LanteBex
                     }
                     break;
 
-                case CommandType.StartContinuousFocusStop:
+                case CommandType.StopFocus:
                     yield return m_client.PtzFocus(responseMsg, this.m_camera, 0);
                     break;
 
-                case CommandType.Left:
-                case CommandType.Right:
-                case CommandType.Up:
-                case CommandType.Down:
-                case CommandType.PTZSelect:
+                case CommandType.MenuLeft:
+                case CommandType.MenuRight:
+                case CommandType.MenuUp:
+                case CommandType.MenuDown:
+                case CommandType.MenuEnter:
                 case CommandType.ShowPTZMenu:
                 case CommandType.HidePTZMenu:
                     PtzMenuCommand ptzMenuCommand = ConvertCommandTypetoPtzMenuCommand(sendCommandParams.CommandType);
@@ -348,7 +348,7 @@ namespace LanteBex
 
                 // speed holds the preset number here, and the preset, aux and specific-command
                 // cases below reuse it the same way.
-                case CommandType.GotoPresetNumber:
+                case CommandType.OnUnitGotoPresetPosition:
                     if (sendCommandParams.Params.TryGetValue(ParameterType.PresetNumber, out ParamValuePair paramPresetNumber) && paramPresetNumber.TryGetIntValue(ref speed))
                     {
                         PtzPresetInfo ptzPretInfo = new PtzPresetInfo();
@@ -358,14 +358,14 @@ namespace LanteBex
                     }
                     break;
 
-                case CommandType.SetAndSavePreset:
+                case CommandType.OnUnitSetPresetPosition:
                     if (sendCommandParams.Params.TryGetValue(ParameterType.PresetNumber, out ParamValuePair paramPresetToSet) && paramPresetToSet.TryGetIntValue(ref speed))
                     {
                         yield return m_client.PtzCreateAndSavePresetInfo(responseMsg, this.m_camera, speed.ToString(), speed, null);
                     }
                     break;
 
-                case CommandType.DeletePreset:
+                case CommandType.OnUnitDeletePresetPosition:
                     if (sendCommandParams.Params.TryGetValue(ParameterType.PresetNumber, out ParamValuePair paramPresetToRemove) && paramPresetToRemove.TryGetIntValue(ref speed))
                     {
                         PtzPresetInfo ptzPresetToRemove = new PtzPresetInfo();
@@ -376,25 +376,25 @@ namespace LanteBex
                     break;
 
                 // The aux port number is read from PresetNumber.
-                case CommandType.EnableAuxSignal:
+                case CommandType.SetAux:
                     if (sendCommandParams.Params.TryGetValue(ParameterType.PresetNumber, out ParamValuePair paramAuxPortOn) && paramAuxPortOn.TryGetIntValue(ref speed))
                     {
                         yield return m_client.PtzSetAuxiliary(responseMsg, this.m_camera, speed);
                     }
                     break;
 
-                case CommandType.DisableAuxSignal:
+                case CommandType.ClearAux:
                     if (sendCommandParams.Params.TryGetValue(ParameterType.PresetNumber, out ParamValuePair paramAuxPortOff) && paramAuxPortOff.TryGetIntValue(ref speed))
                     {
                         yield return m_client.PtzClearAuxiliary(responseMsg, this.m_camera, speed);
                     }
                     break;
 
-                case CommandType.RunPattern:
+                case CommandType.OnUnitStartPTZPattern:
                     yield return CallPtzPresetCommand(this.m_client.PtzRunPattern, responseMsg, sendCommandParams.Params);
                     break;
 
-                case CommandType.StartRecordingPattern:
+                case CommandType.MemorizePattern:
                     yield return CallPtzPresetCommand(this.m_client.PtzStartRecordingPattern, responseMsg, sendCommandParams.Params);
                     break;
 
@@ -402,7 +402,7 @@ namespace LanteBex
                     yield return CallPtzPresetCommand(this.m_client.PtzStopRecordingPattern, responseMsg, sendCommandParams.Params);
                     break;
 
-                case CommandType.RemovePattern:
+                case CommandType.ClearPattern:
                     yield return CallPtzPresetCommand(this.m_client.PtzDeletePattern, responseMsg, sendCommandParams.Params);
                     break;
 
@@ -552,19 +552,19 @@ namespace LanteBex
 
             switch (commandType)
             {
-                case CommandType.Left:
+                case CommandType.MenuLeft:
                     ptzMenuCommand = PtzMenuCommand.Left;
                     break;
-                case CommandType.Right:
+                case CommandType.MenuRight:
                     ptzMenuCommand = PtzMenuCommand.Right;
                     break;
-                case CommandType.Up:
+                case CommandType.MenuUp:
                     ptzMenuCommand = PtzMenuCommand.Up;
                     break;
-                case CommandType.Down:
+                case CommandType.MenuDown:
                     ptzMenuCommand = PtzMenuCommand.Down;
                     break;
-                case CommandType.PTZSelect:
+                case CommandType.MenuEnter:
                     ptzMenuCommand = PtzMenuCommand.Enter;
                     break;
                 case CommandType.ShowPTZMenu:

@@ -60,7 +60,7 @@ namespace LanteBex
 		/// </summary>
 		private void EnableVideoEncoder(CodecType codecType)
 		{
-			EntityCapsConfiguration isVideoEnabled = base.CapsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.Video);
+			EntityCapsConfiguration isVideoEnabled = base.CapsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.VideoInput);
 			if (isVideoEnabled != null)
 			{
 				foreach (EntityCapsConfiguration entitySubConfig in isVideoEnabled.SubEntitiesCapsConfiguration.Where<EntityCapsConfiguration>((EntityCapsConfiguration config) => config.Type == EntityType.VideoEncoder))
@@ -132,7 +132,7 @@ namespace LanteBex
 							if (str == "MP4V-ES")
 							{
 								debugSB.Append("Mpeg4");
-								this.EnableVideoEncoder(CodecType.Mpeg4);
+								this.EnableVideoEncoder(CodecType.MPEG4);
 							}
 							else if (str == "H264")
 							{
@@ -141,7 +141,7 @@ namespace LanteBex
 							}
 							else
 							{
-								responseMsg.SetErrorInfo(StatusCode.NotFound, "Codec Not found");
+								responseMsg.SetErrorInfo(StatusCode.EntityNotFound, "Codec Not found");
 							}
 						}
 					}
@@ -152,7 +152,7 @@ namespace LanteBex
 			if (!responseMsg.IsOk())
 			{
 				DebugTrace.Error("SyravexNextiva", this.UnitGuid, new string[] { "There was an error while detecting the codec type. Name: ", this.Camera.Name, " Guid: ", this.UnitGuid.ToString(), " ResourceId: ", this.Camera.ResourceID });
-				responseMsg.SetErrorInfo(StatusCode.NotFound, "There was an error while detecting the codec type.");
+				responseMsg.SetErrorInfo(StatusCode.EntityNotFound, "There was an error while detecting the codec type.");
 			}
 			else
 			{
@@ -209,7 +209,7 @@ namespace LanteBex
 			{
 				StringBuilder debugSB = new StringBuilder("Ping Failed.");
 				debugSB.Append(" Guid: ").Append(this.UnitGuid).Append(" ResourceId: ").Append(this.Camera.ResourceID).Append(" Name: ").Append(this.Camera.Name);
-				responseMsg.SetErrorInfo(StatusCode.NotFound, "Nextiva determined that the unit is offline.");
+				responseMsg.SetErrorInfo(StatusCode.EntityNotFound, "Nextiva determined that the unit is offline.");
 				if (status != null)
 				{
 					debugSB.Append(" Error: Nextiva determined that the unit is offline.");
@@ -229,7 +229,7 @@ namespace LanteBex
 				DebugTrace.Info("SyravexNextiva", this.UnitGuid, new string[] { "Ping Succeeded. Guid: ", this.UnitGuid.ToString(), " ResourceId: ", this.Camera.ResourceID, " Name: ", this.Camera.Name, " SiteId: ", this.Camera.SiteResourceID });
 				// The signal state is updated only from an online status.
 				this.m_videoSignalState.UpdateVideoSignalStatus(status.VideoSignalState, new VideoSignalState.SendSignalEventDelegate(this.SendSignalEvent));
-				responseMsg.ResponseParams.StatusCode = StatusCode.StatusOk;
+				responseMsg.ResponseParams.StatusCode = StatusCode.OK;
 			}
 		}
 
@@ -237,7 +237,7 @@ namespace LanteBex
 		{
 			// The event is raised on the first Video sub-entity. "present" and "lost" are the only
 			// state strings sent.
-			OnEvent onEvent = new OnEvent(EventType.SignalState, base.Caps.GetSubEntityCaps(EntityType.Video, 1).Guid);
+			OnEvent onEvent = new OnEvent(EventType.VideoEncoderSignalChanged, base.Caps.GetSubEntityCaps(EntityType.VideoInput, 1).Guid);
 			if (isPresent)
 			{
 				onEvent.Params.UpdateOrAdd(ParameterType.StateString, "present");

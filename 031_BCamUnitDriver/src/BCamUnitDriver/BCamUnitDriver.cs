@@ -102,7 +102,7 @@ namespace BCamUnitDriver
             if (string.IsNullOrEmpty(connectParams.UserName))
             {
                 DebugTrace.Error(UnitDriverName, unitGuid, "Bcam username is empty, cannot add unit");
-                responseMsg.SetErrorInfo(StatusCode.Failure, "Bcam username is empty");
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, "Bcam username is empty");
                 yield break;
             }
 
@@ -111,7 +111,7 @@ namespace BCamUnitDriver
             if ( !EnsureServicesStarted(connectParams.ArchiverIPv4))
             {
                 DebugTrace.Error(UnitDriverName, unitGuid, "Bcam services cannot be launch, cannot add unit");
-                responseMsg.SetErrorInfo(StatusCode.Failure, "Bcam services cannot be launch");
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, "Bcam services cannot be launch");
                 // Closes whichever host did open. The started flag stays false, so a later Connect
                 // tries again.
                 CloseServices();

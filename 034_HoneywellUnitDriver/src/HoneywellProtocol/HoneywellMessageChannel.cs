@@ -454,7 +454,7 @@ namespace HoneywellUnitDriver.HoneywellProtocol
                 // full response text is kept in the error details.
                 if (message.IndexOf("200 OK", StringComparison.InvariantCultureIgnoreCase) < 0)
                 {
-                    responseMsg.SetErrorInfo(StatusCode.Failed, String.Format(" Bad response: {0}", message));
+                    responseMsg.SetErrorInfo(StatusCode.UnknownError, String.Format(" Bad response: {0}", message));
                 }
             }
 
@@ -518,7 +518,7 @@ namespace HoneywellUnitDriver.HoneywellProtocol
             // cause.
             if (responseMsg.IsOk())
             {
-                var statusCode = StatusCode.Failed;
+                var statusCode = StatusCode.UnknownError;
 
                 var exceptionSocket = exception as SocketException;
 
@@ -532,11 +532,11 @@ namespace HoneywellUnitDriver.HoneywellProtocol
                         (exceptionSocket.SocketErrorCode == SocketError.HostUnreachable)
                         )
                     {
-                        statusCode = StatusCode.CommunicationError;
+                        statusCode = StatusCode.CommunicationFailure;
                     }
                     else
                     {
-                        statusCode = StatusCode.Failed;
+                        statusCode = StatusCode.UnknownError;
                     }
                 }
 

@@ -241,7 +241,7 @@ namespace ONVIFCommunicationLayer.Discovery
 				// reported once.
 				var serviceFoundEvent = new OnDiscoveryEvent
 				{
-					DiscoveryEventType = DiscoveryEventType.UnitFound
+					DiscoveryEventType = DiscoveryEventType.UnitDiscovered
 				};
 
 				Collection<Uri> scopes = e.EndpointDiscoveryMetadata.Scopes;

@@ -69,7 +69,7 @@ namespace SunapiCommon.Http
                 // An empty or null body is reported as SourceNotValid and nothing is parsed.
                 if(string.IsNullOrEmpty(page))
                 {
-                    responseMsg.SetErrorInfo(StatusCode.SourceNotValid, "ParseResultPage: Received an empty answer from the unit");
+                    responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "ParseResultPage: Received an empty answer from the unit");
                     return;
                 }
 
@@ -498,7 +498,7 @@ namespace SunapiCommon.Http
             }
 
             // Answers to actions other than Get are not parsed.
-            if (requestMsg.Action == SunapiMsgAction.Get)
+            if (requestMsg.Action == SunapiMsgAction.View)
             {
                 var lines = page.Split(LINE_SEPARATOR_ARRAY, StringSplitOptions.RemoveEmptyEntries);
                 // Split lines into key value pairs (removing empty lines)
@@ -563,7 +563,7 @@ namespace SunapiCommon.Http
                 return;
             }
 
-            if (requestMsg.Action == SunapiMsgAction.Get)
+            if (requestMsg.Action == SunapiMsgAction.View)
             {
                 string[] lines = page.Split(LINE_SEPARATOR_ARRAY, StringSplitOptions.RemoveEmptyEntries);
                 var lineParameters = lines.Select(line => line.Split(new[] { '=' }, StringSplitOptions.RemoveEmptyEntries))
@@ -619,7 +619,7 @@ namespace SunapiCommon.Http
                 return;
             }
 
-            if (requestMsg.Action == SunapiMsgAction.Get)
+            if (requestMsg.Action == SunapiMsgAction.View)
             {
                 string[] lines = page.Split(LINE_SEPARATOR_ARRAY, StringSplitOptions.RemoveEmptyEntries);
                 var lineParameters = lines.Select(line => line.Split(new[] { '=' }, StringSplitOptions.RemoveEmptyEntries))
@@ -668,7 +668,7 @@ namespace SunapiCommon.Http
                 return;
             }
 
-            if (requestMsg.Action == SunapiMsgAction.Get)
+            if (requestMsg.Action == SunapiMsgAction.View)
             {
                 var lines = page.Split(LINE_SEPARATOR_ARRAY, StringSplitOptions.RemoveEmptyEntries);
                 var lineParameters = lines.Select(line => line.Split(new[] { '=' }, StringSplitOptions.RemoveEmptyEntries))

@@ -23,7 +23,12 @@ namespace SunapiCommon.Http
         Recording = 11,
         Sdk = 12,
         Media = 13,
-        Io = 14
+        Io = 14,
+        // Names the drivers use, added with the next numbers. SunapiCgiRequestMsg.RequestPath
+        // has no path for them yet.
+        ImageEnhancements = 15,
+        Option = 16,
+        LocalOutputCgi = 17
     }
 
     // Based on Action
@@ -42,6 +47,8 @@ namespace SunapiCommon.Http
         Memorize = 7,
         Monitor = 8,
         MonitorDiff = 9,
+        UpdateRequest = 10,
+        ViewParam = 11,
     }
 
 
@@ -169,7 +176,14 @@ namespace SunapiCommon.Http
         /// </summary>
         Recording_StartTime = 104,
         Recording_EndTime = 105,
-        Recording_Type = 106
+        Recording_Type = 106,
+        // Names the drivers use, added with the next numbers. Each still needs its entry in
+        // SunapiParamsMap.Init.
+        SystemSerialNumber = 107,
+        View = 108,
+        OptionStatus = 109,
+        LocalOutput = 110,
+        LocalOutputSensor = 111
     }
 
     /// <summary>
@@ -204,6 +218,9 @@ namespace SunapiCommon.Http
         Timeline = 23,
         Power = 24,
         AutoRun = 25,
-        WiseStream = 26
+        WiseStream = 26,
+        DigitalImageStabilization = 27,
+        LocalOutput = 28,
+        VideoEncoderProfile = 29
     }
 }

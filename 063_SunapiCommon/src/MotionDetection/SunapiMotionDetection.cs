@@ -61,7 +61,7 @@ namespace SunapiCommon.MotionDetection
             if (attributesExplorer == null || cgiExplorer == null) yield break;
 
             // Check if hardware motion detection is set to not be supported in the xml. If it is, then we don't need to even try to query for caps limits from the unit.
-            if (m_unitInfo.CapsBuilder.Configuration.GetSubEntityCapsConfigurationList(EntityType.VideoSource)
+            if (m_unitInfo.CapsBuilder.Configuration.GetSubEntityCapsConfigurationList(EntityType.VideoEncoder)
                 .Where(c =>
                 {
                     bool motionCapability = false;
@@ -142,8 +142,8 @@ namespace SunapiCommon.MotionDetection
 
             // Negative capability list:
             // Find all video configurations of the channel in the caps builder to set the supportedParameters capability on.
-            var videoStreamConfigurations = m_unitInfo.CapsBuilder.Configuration.GetSubEntityCapsConfigurationList(EntityType.VideoSource)
-                .Where(c => c.InternalCapabilities.TryGetValue(ParameterType.ChannelNumber, out var pair) && pair.Value == m_channelNumber.ToString()).ToList();
+            var videoStreamConfigurations = m_unitInfo.CapsBuilder.Configuration.GetSubEntityCapsConfigurationList(EntityType.VideoEncoder)
+                .Where(c => c.InternalCapabilities.TryGetValue(ParameterType.Internal_ChannelNumber, out var pair) && pair.Value == m_channelNumber.ToString()).ToList();
 
             if (videoStreamConfigurations.Count == 0)
             {
@@ -441,11 +441,11 @@ namespace SunapiCommon.MotionDetection
             else
             {
                 // Get the highest resolution of the channel in the driver's caps.
-                var channelConfiguration = m_unitInfo.CapsBuilder.Configuration.GetSubEntityCapsConfigurationList(EntityType.VideoSource)
+                var channelConfiguration = m_unitInfo.CapsBuilder.Configuration.GetSubEntityCapsConfigurationList(EntityType.VideoEncoder)
                     .FirstOrDefault(c =>
                     {
                         int channelNumber = 0;
-                        return c.InternalCapabilities.TryGetValue(ParameterType.ChannelNumber, out var p) && p.TryGetIntValue(ref channelNumber) && channelNumber == m_channelNumber;
+                        return c.InternalCapabilities.TryGetValue(ParameterType.Internal_ChannelNumber, out var p) && p.TryGetIntValue(ref channelNumber) && channelNumber == m_channelNumber;
                     });
 
                 if (channelConfiguration != null)
@@ -638,7 +638,7 @@ namespace SunapiCommon.MotionDetection
             else if (internalResponseMsg.Contains(SunapiMsgParam.ErrorCode))
             {
                 DebugTrace.Error(m_unitInfo.DriverName, m_unitInfo.Guid, $"SunapiMotionDetection:SendMotionRoiCoordinates: Failed to apply motion zone ({newMotionConfig.Num}) position on the unit.");
-                responseMsg.SetErrorInfo(StatusCode.UnexpectedError, "SunapiMotionDetection:SendMotionRoiCoordinates: Failed to apply motion config.");
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, "SunapiMotionDetection:SendMotionRoiCoordinates: Failed to apply motion config.");
             }
         }
 

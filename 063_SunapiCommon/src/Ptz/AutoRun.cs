@@ -338,14 +338,14 @@ namespace SunapiCommon.Ptz {
             if (!IsAutoRunSupported)
             {
                 DebugTrace.Warning(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPtz::DoEnableAutoRun: Cannot execute EnableAutoRun since it is not supported.");
-                responseMsg.SetErrorInfo(StatusCode.E_NOT_SUPPORTED, "SunapiPtz::DoEnableAutoRun: Cannot execute EnableAutoRun since it is not supported.");
+                responseMsg.SetErrorInfo(StatusCode.NotImplemented, "SunapiPtz::DoEnableAutoRun: Cannot execute EnableAutoRun since it is not supported.");
                 yield break;
             }
 
             if (AutoRunConfig == null)
             {
                 DebugTrace.Warning(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPtz::DoEnableAutoRun: Cannot execute EnableAutoRun since AutoRunConfig is missing.");
-                responseMsg.SetErrorInfo(StatusCode.E_NOT_SUPPORTED, "SunapiPtz::DoEnableAutoRun: Cannot execute EnableAutoRun since AutoRunConfig is missing.");
+                responseMsg.SetErrorInfo(StatusCode.NotImplemented, "SunapiPtz::DoEnableAutoRun: Cannot execute EnableAutoRun since AutoRunConfig is missing.");
                 yield break;
             }
             
@@ -389,7 +389,7 @@ namespace SunapiCommon.Ptz {
             if (!IsAutoRunSupported)
             {
                 DebugTrace.Warning(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPtz::DoDisableAutoRun: Cannot execute DisableAutoRun since it is not supported.");
-                responseMsg.SetErrorInfo(StatusCode.E_NOT_SUPPORTED, "SunapiPtz::DoDisableAutoRun: Cannot execute DisableAutoRun since it is not supported.");
+                responseMsg.SetErrorInfo(StatusCode.NotImplemented, "SunapiPtz::DoDisableAutoRun: Cannot execute DisableAutoRun since it is not supported.");
                 yield break;
             }
 

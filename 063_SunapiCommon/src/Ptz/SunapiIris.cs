@@ -280,7 +280,7 @@ namespace SunapiCommon.Ptz
 
             switch (ptzSpecificCommand)
             {
-                case PTZSpecificCommandCode.SetAutoIris:
+                case PTZSpecificCommandCode.AutoIrisOn:
                 {
                     if (IsAutoIrisSupported)
                     {
@@ -292,7 +292,7 @@ namespace SunapiCommon.Ptz
 
                     break;
                 }
-                case PTZSpecificCommandCode.SetManualIris:
+                case PTZSpecificCommandCode.AutoIrisOff:
                 {
                     if (IsManualIrisSupported)
                     {

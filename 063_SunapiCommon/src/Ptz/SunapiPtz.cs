@@ -219,7 +219,7 @@ namespace SunapiCommon.Ptz
 
                 if (attributes == null)
                 {
-                    responseMsg.SetErrorInfo(StatusCode.CannotParseData, "Failed to parse attributes page.");
+                    responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "Failed to parse attributes page.");
                     yield break;
                 }
                 DebugTrace.Info("Sunapi PTZ", m_unitInfo.Guid, "Sunapi Ptz GetPtzCaps:: Parsing attributes.cgi/attributes file completed.");
@@ -238,7 +238,7 @@ namespace SunapiCommon.Ptz
 
                 if (ptzControlCgi == null)
                 {
-                    responseMsg.SetErrorInfo(StatusCode.CannotParseData, "Failed to parse attributes page.");
+                    responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "Failed to parse attributes page.");
                     yield break;
                 }
                 DebugTrace.Info("Sunapi PTZ", m_unitInfo.Guid, "Sunapi Ptz GetPtzCaps:: Parsing attributes.cgi/ptzcontrol file completed.");
@@ -255,7 +255,7 @@ namespace SunapiCommon.Ptz
 
                 if (imageCgi == null)
                 {
-                    responseMsg.SetErrorInfo(StatusCode.CannotParseData, "Failed to parse attributes page.");
+                    responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "Failed to parse attributes page.");
                     yield break;
                 }
                 
@@ -275,7 +275,7 @@ namespace SunapiCommon.Ptz
 
                 if (ptzConfigCgi == null)
                 {
-                    responseMsg.SetErrorInfo(StatusCode.CannotParseData, "Failed to parse attributes page.");
+                    responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "Failed to parse attributes page.");
                     yield break;
                 }
                 
@@ -843,7 +843,7 @@ namespace SunapiCommon.Ptz
                         yield return new SafeIterativeTask(() => DoZoomStop(responseMsg));
                     }
                     break;
-                case CommandType.GoToAbsolutePosition:
+                case CommandType.OnUnitGotoAbsolutePosition:
                     {
                         if (!IsAbsolutePositionSupported)
                         {
@@ -897,7 +897,7 @@ namespace SunapiCommon.Ptz
                         yield return new SafeIterativeTask(() => DoPanTiltStop(responseMsg));
                     }
                     break;
-                case CommandType.GoToPreset:
+                case CommandType.OnUnitGotoPresetPosition:
                     {
                         if (!IsPresetSupported)
                         {
@@ -915,7 +915,7 @@ namespace SunapiCommon.Ptz
                         yield return new SafeIterativeTask(() => DoPreset(responseMsg, sendCommandParams, SunapiMsgCgi.PtzControl, SunapiMsgAction.Control));
                     }
                     break;
-                case CommandType.SetPreset:
+                case CommandType.OnUnitSetPresetPosition:
                     {
                         if (!IsPresetSupported)
                         {
@@ -931,7 +931,7 @@ namespace SunapiCommon.Ptz
                         yield return new SafeIterativeTask(() => DoPreset(responseMsg, sendCommandParams, SunapiMsgCgi.PtzConfig, SunapiMsgAction.Add));
                     }
                     break;
-                case CommandType.ClearPreset:
+                case CommandType.OnUnitDeletePresetPosition:
                     {
                         if (!IsPresetSupported)
                         {
@@ -949,10 +949,10 @@ namespace SunapiCommon.Ptz
                     break;
                 // Not gated by IsAuxSupported. DoAuxCommand's range check decides, and with
                 // MaxNbAux 0 it rejects every number.
-                case CommandType.InstalationAuxOn:
+                case CommandType.SetAux:
                     yield return new SafeIterativeTask(() => DoAuxCommand(responseMsg, sendCommandParams, true));
                     break;
-                case CommandType.InstalationAuxOff:
+                case CommandType.ClearAux:
                     yield return new SafeIterativeTask(() => DoAuxCommand(responseMsg, sendCommandParams, false));
                     break;
                 case CommandType.SpecificCommand:
@@ -993,8 +993,8 @@ namespace SunapiCommon.Ptz
                                         yield return new SafeIterativeTask(() => DoAutoFocus(responseMsg, sendCommandParams));
                                     }
                                     break;
-                                case PTZSpecificCommandCode.ManualIrisOn:
-                                case PTZSpecificCommandCode.ManualIrisOff:
+                                case PTZSpecificCommandCode.AutoIrisOff:
+                                case PTZSpecificCommandCode.AutoIrisOn:
                                     // Gated here only by IsSpecificCommandsSupported. SunapiIris
                                     // decides whether the mode can be applied.
                                     yield return new SafeIterativeTask(() => m_iris.SetIrisMode(responseMsg, specificCommand));
@@ -1009,7 +1009,7 @@ namespace SunapiCommon.Ptz
                         }
                     }
                     break;
-                case CommandType.FocusInIris:
+                case CommandType.StartFocus:
                     {
                         if (!IsFocusSupported)
                         {
@@ -1019,7 +1019,7 @@ namespace SunapiCommon.Ptz
                         yield return new SafeIterativeTask(() => DoFocusMove(responseMsg, sendCommandParams));
                     }
                     break;
-                case CommandType.FocusInStop:
+                case CommandType.StopFocus:
                     {
                         if (!IsFocusSupported)
                         {
@@ -1053,10 +1053,10 @@ namespace SunapiCommon.Ptz
                 // end of this method.
                 case CommandType.ClearPattern:
                     {
-                        responseMsg.SetErrorInfo(StatusCode.NotSupported, "ClearPattern is not supported for this unit.");
+                        responseMsg.SetErrorInfo(StatusCode.NotImplemented, "ClearPattern is not supported for this unit.");
                     }
                     break;
-                case CommandType.StartPattern:
+                case CommandType.OnUnitStartPTZPattern:
                     {
                         if (IsTraceMemorizing == true)
                         {
@@ -1068,12 +1068,12 @@ namespace SunapiCommon.Ptz
                     break;
                 // Ends pattern recording only. When nothing is being recorded,
                 // DoStopMemorizePattern sets an error, which is then traced and cleared.
-                case CommandType.StopPattern:
+                case CommandType.OnUnitStopPTZPattern:
                     yield return new SafeIterativeTask(() => DoStopMemorizePattern(responseMsg));
                     break;
                 // Starts recording the given pattern number through DoMemorizePattern, after
                 // ending any recording already in progress.
-                case CommandType.ClearPatternData:
+                case CommandType.MemorizePattern:
                     {
                         if (IsTraceMemorizing == true)
                         {
@@ -1087,7 +1087,7 @@ namespace SunapiCommon.Ptz
                 case CommandType.GoToHomePosition:
                     yield return new SafeIterativeTask(() => DoGoToHomePositionCommand(responseMsg));
                     break;
-                case CommandType.StartPresetTour:
+                case CommandType.OnUnitStartPTZPatrol:
                     {
                         if (IsTraceMemorizing == true)
                         {
@@ -1099,7 +1099,7 @@ namespace SunapiCommon.Ptz
                     break;
                 // Runs even when tours are unsupported. See DoStopPresetTourCommand for what it
                 // sends then.
-                case CommandType.StopPresetTour:
+                case CommandType.OnUnitStopPTZPatrol:
                     {
                         yield return new SafeIterativeTask(() => DoStopPresetTourCommand(responseMsg));
                     }
@@ -1148,7 +1148,7 @@ namespace SunapiCommon.Ptz
             if (!responseMsg.IsOk() || internalResponseMsg.Contains(SunapiMsgParam.ErrorCode))
             {
                 DebugTrace.Warning(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPtz::DoGetPosition: Error in response.");
-                responseMsg.SetErrorInfo(StatusCode.CannotParseData, "SunapiPtz::DoGetPosition: Error in response.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "SunapiPtz::DoGetPosition: Error in response.");
                 yield break;
             }
             double pan;
@@ -1157,7 +1157,7 @@ namespace SunapiCommon.Ptz
             if (!GetPanTiltZoom(internalResponseMsg, out pan, out tilt, out zoom))
             {
                 DebugTrace.Warning(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPtz::DoGetPosition: Error in response.");
-                responseMsg.SetErrorInfo(StatusCode.CannotParseData, "SunapiPtz::DoGetPosition: Error in response.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "SunapiPtz::DoGetPosition: Error in response.");
                 yield break;
             }
             coordinatesXml.LegacyPanValue = pan;
@@ -1210,7 +1210,7 @@ namespace SunapiCommon.Ptz
             else
             {
                  DebugTrace.Warning(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPtz::DoAbsoluteMove: Couldn't retrieve pan tilt zoom.");
-                 responseMsg.SetErrorInfo(StatusCode.CannotParseData, "SunapiPtz::DoAbsoluteMove: Couldn't retrieve pan tilt zoom.");
+                 responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "SunapiPtz::DoAbsoluteMove: Couldn't retrieve pan tilt zoom.");
             }
         }
         /// <summary>
@@ -1250,7 +1250,7 @@ namespace SunapiCommon.Ptz
             else
             {
                  DebugTrace.Warning(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPtz::DoRelativeMove: Couldn't retrieve pan tilt zoom.");
-                 responseMsg.SetErrorInfo(StatusCode.CannotParseData, "SunapiPtz::DoRelativeMove: Couldn't retrieve pan tilt zoom.");
+                 responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "SunapiPtz::DoRelativeMove: Couldn't retrieve pan tilt zoom.");
             }
         }
 
@@ -1295,7 +1295,7 @@ namespace SunapiCommon.Ptz
             else
             {
                 DebugTrace.Warning(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPtz::DoPanTiltMove: Couldn't retrieve pan tilt speed.");
-                responseMsg.SetErrorInfo(StatusCode.CannotParseData, "SunapiPtz::DoPanTiltMove: Couldn't retrieve pan tilt speed.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "SunapiPtz::DoPanTiltMove: Couldn't retrieve pan tilt speed.");
             }
         }
         /// <summary>
@@ -1334,12 +1334,12 @@ namespace SunapiCommon.Ptz
             int speed = 0;
             ParamValuePair directionParam;
             ParamValuePair speedParam;
-            if (!sendCommandParams.Params.TryGetValue(ParameterType.ZoomDirection, out directionParam) ||
-                !sendCommandParams.Params.TryGetValue(ParameterType.Speed, out speedParam) ||
+            if (!sendCommandParams.Params.TryGetValue(ParameterType.PTZMotor_ZoomDirection, out directionParam) ||
+                !sendCommandParams.Params.TryGetValue(ParameterType.SerialPort_Speed, out speedParam) ||
                 !speedParam.TryGetIntValue(ref speed))
             {
                 DebugTrace.Warning(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPtz::DoZoomMove: Couldn't retrieve zoom direction and speed.");
-                responseMsg.SetErrorInfo(StatusCode.CannotParseData, "SunapiPtz::DoZoomMove: Couldn't retrieve zoom direction and speed.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "SunapiPtz::DoZoomMove: Couldn't retrieve zoom direction and speed.");
                 yield break;
             }
             // Exact, case-sensitive match, so only "wide" reverses direction. A speed of 40 with
@@ -1386,7 +1386,7 @@ namespace SunapiCommon.Ptz
                 !presetParam.TryGetIntValue(ref preset))
             {
                 DebugTrace.Warning(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPtz::DoPreset: Couldn't retrieve preset number.");
-                responseMsg.SetErrorInfo(StatusCode.CannotParseData, "SunapiPtz::DoPreset: Couldn't retrieve preset number.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "SunapiPtz::DoPreset: Couldn't retrieve preset number.");
                 yield break;
             }
 
@@ -1395,7 +1395,7 @@ namespace SunapiCommon.Ptz
             if (preset < PresetBase || preset >= PresetBase + MaxNbPresets)
             {
                 DebugTrace.Error(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPtz::DoPreset: Preset number invalid.");
-                responseMsg.SetErrorInfo(StatusCode.CannotParseData, "SunapiPtz::DoPreset: Preset number invalid.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "SunapiPtz::DoPreset: Preset number invalid.");
                 yield break;
             }
 
@@ -1424,7 +1424,7 @@ namespace SunapiCommon.Ptz
             if (param == null || param.TryGetIntValue(ref aux) == false)
             {
                 DebugTrace.Warning(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPtz::DoAuxCommand: Couldn't extract aux number.");
-                responseMsg.SetErrorInfo(StatusCode.CannotParseData, "SunapiPtz::DoAuxCommand: Couldn't extract aux number.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "SunapiPtz::DoAuxCommand: Couldn't extract aux number.");
                 yield break;
             }
 
@@ -1433,7 +1433,7 @@ namespace SunapiCommon.Ptz
             if (aux < AuxBase || aux >= AuxBase + MaxNbAux)
             {
                 DebugTrace.Error(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPtz::DoAuxCommand: Aux number invalid.");
-                responseMsg.SetErrorInfo(StatusCode.CannotParseData, "SunapiPtz::DoAuxCommand: Aux number invalid.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "SunapiPtz::DoAuxCommand: Aux number invalid.");
                 yield break;
             }
 
@@ -1487,7 +1487,7 @@ namespace SunapiCommon.Ptz
                 }
             }
             DebugTrace.Warning(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPtz::DoAutoFocus: Couldn't extract focus mode.");
-            responseMsg.SetErrorInfo(StatusCode.CannotParseData, "SunapiPtz::DoAutoFocus: Couldn't extract focus mode.");
+            responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "SunapiPtz::DoAutoFocus: Couldn't extract focus mode.");
             yield break;
         }
 
@@ -1495,10 +1495,10 @@ namespace SunapiCommon.Ptz
         {
 
             ParamValuePair param;
-            if (!sendCommandParams.Params.TryGetValue(ParameterType.FocusDirection, out param))
+            if (!sendCommandParams.Params.TryGetValue(ParameterType.PTZMotor_FocusDirection, out param))
             {
                 DebugTrace.Warning(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPtz::DoFocusMove: Couldn't extract focus direction.");
-                responseMsg.SetErrorInfo(StatusCode.CannotParseData, "SunapiPtz::DoFocusMove: Couldn't extract focus direction.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "SunapiPtz::DoFocusMove: Couldn't extract focus direction.");
                 yield break;
             }
 
@@ -1547,7 +1547,7 @@ namespace SunapiCommon.Ptz
             if (param == null || param.TryGetIntValue(ref pattern) == false)
             {
                 DebugTrace.Warning(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPtz::DoMemorizePattern: Cannot execute StartPattern since it is not supported.");
-                responseMsg.SetErrorInfo(StatusCode.CannotParseData, "SunapiPtz::DoMemorizePattern: Cannot execute StartPattern since it is not supported.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "SunapiPtz::DoMemorizePattern: Cannot execute StartPattern since it is not supported.");
                 yield break;
             }
 
@@ -1555,7 +1555,7 @@ namespace SunapiCommon.Ptz
             if (pattern < PatternBase || pattern >= PatternBase + MaxNbPattern)
             {
                 DebugTrace.Error(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPtz::DoMemorizePattern: pattern number invalid.");
-                responseMsg.SetErrorInfo(StatusCode.CannotParseData, "SunapiPtz::DoMemorizePattern: pattern number invalid.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "SunapiPtz::DoMemorizePattern: pattern number invalid.");
                 yield break;
             }
             var paramList = new SunapiValuePairList
@@ -1580,7 +1580,7 @@ namespace SunapiCommon.Ptz
             if (IsTraceMemorizing == false)
             {
                 DebugTrace.Error(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPtz::DoStopMemorizePattern: No pattern memorizing.");
-                responseMsg.SetErrorInfo(StatusCode.CannotParseData, "SunapiPtz::DoStopMemorizePattern: No pattern memorizing.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "SunapiPtz::DoStopMemorizePattern: No pattern memorizing.");
                 yield break;
             }
 
@@ -1612,14 +1612,14 @@ namespace SunapiCommon.Ptz
             if (param == null || param.TryGetIntValue(ref pattern) == false)
             {
                 DebugTrace.Warning(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPtz::DoStartPattern: Couldn't retrieve pattern number.");
-                responseMsg.SetErrorInfo(StatusCode.CannotParseData, "SunapiPtz::DoStartPattern: Couldn't retrieve pattern number.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "SunapiPtz::DoStartPattern: Couldn't retrieve pattern number.");
                 yield break;
             }
 
             if (pattern < PatternBase || pattern >= PatternBase + MaxNbPattern)
             {
                 DebugTrace.Error(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPtz::DoStartPattern: pattern number invalid.");
-                responseMsg.SetErrorInfo(StatusCode.CannotParseData, "SunapiPtz::DoStartPattern: pattern number invalid.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "SunapiPtz::DoStartPattern: pattern number invalid.");
                 yield break;
             }
 
@@ -1679,7 +1679,7 @@ namespace SunapiCommon.Ptz
             if (param == null || param.TryGetIntValue(ref group) == false)
             {
                 DebugTrace.Warning(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPtz::DoStartPresetTour: Couldn't retrieve preset tour number.");
-                responseMsg.SetErrorInfo(StatusCode.CannotParseData, "SunapiPtz::DoStartPresetTour: Couldn't retrieve preset tour number.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "SunapiPtz::DoStartPresetTour: Couldn't retrieve preset tour number.");
                 yield break;
             }
 
@@ -1687,7 +1687,7 @@ namespace SunapiCommon.Ptz
             if (group < PresetTourMin || group > PresetTourMax)
             {
                 DebugTrace.Error(m_unitInfo.DriverName, m_unitInfo.Guid, "SunapiPtz::DoStartPresetTour: preset tour number invalid.");
-                responseMsg.SetErrorInfo(StatusCode.CannotParseData, "SunapiPtz::DoStartPresetTour: preset tour number invalid.");
+                responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, "SunapiPtz::DoStartPresetTour: preset tour number invalid.");
                 yield break;
             }
 

@@ -97,18 +97,18 @@ namespace GarvoNo.Sdk.Ptz {
 
         private void InitializeHandlers() {
             m_ptzCommandHandlers = new Dictionary<UnitDriverCommon.CommandType, PtzCommandHandler>();
-            m_ptzCommandHandlers.Add(UnitDriverCommon.CommandType.start_pan_tilt, new PtzCommandHandler(StartPanTilt));
-            m_ptzCommandHandlers.Add(UnitDriverCommon.CommandType.stop_pan_tilt,  new PtzCommandHandler(StopPanTilt));
-            m_ptzCommandHandlers.Add(UnitDriverCommon.CommandType.start_zoom,     new PtzCommandHandler(StartZoom));
-            m_ptzCommandHandlers.Add(UnitDriverCommon.CommandType.stop_zoom,      new PtzCommandHandler(StopZoom));
+            m_ptzCommandHandlers.Add(UnitDriverCommon.CommandType.StartPanTilt, new PtzCommandHandler(StartPanTilt));
+            m_ptzCommandHandlers.Add(UnitDriverCommon.CommandType.StopPanTilt,  new PtzCommandHandler(StopPanTilt));
+            m_ptzCommandHandlers.Add(UnitDriverCommon.CommandType.StartZoom,     new PtzCommandHandler(StartZoom));
+            m_ptzCommandHandlers.Add(UnitDriverCommon.CommandType.StopZoom,      new PtzCommandHandler(StopZoom));
 
-            m_ptzCommandHandlers.Add(UnitDriverCommon.CommandType.start_iris,     new PtzCommandHandler(StartIris));
-            m_ptzCommandHandlers.Add(UnitDriverCommon.CommandType.stop_iris,      new PtzCommandHandler(StopIris));
-            m_ptzCommandHandlers.Add(UnitDriverCommon.CommandType.start_focus,    new PtzCommandHandler(StartFocus));
-            m_ptzCommandHandlers.Add(UnitDriverCommon.CommandType.stop_focus,     new PtzCommandHandler(StopFocus));
-            m_ptzCommandHandlers.Add(UnitDriverCommon.CommandType.home,           new PtzCommandHandler(Home));
-            m_ptzCommandHandlers.Add(UnitDriverCommon.CommandType.goto_preset,    new PtzCommandHandler(GotoPreset));
-            m_ptzCommandHandlers.Add(UnitDriverCommon.CommandType.save_preset,    new PtzCommandHandler(SetPreset));
+            m_ptzCommandHandlers.Add(UnitDriverCommon.CommandType.StartIris,     new PtzCommandHandler(StartIris));
+            m_ptzCommandHandlers.Add(UnitDriverCommon.CommandType.StopIris,      new PtzCommandHandler(StopIris));
+            m_ptzCommandHandlers.Add(UnitDriverCommon.CommandType.StartFocus,    new PtzCommandHandler(StartFocus));
+            m_ptzCommandHandlers.Add(UnitDriverCommon.CommandType.StopFocus,     new PtzCommandHandler(StopFocus));
+            m_ptzCommandHandlers.Add(UnitDriverCommon.CommandType.GoToHomePosition,           new PtzCommandHandler(Home));
+            m_ptzCommandHandlers.Add(UnitDriverCommon.CommandType.OnUnitGotoPresetPosition,    new PtzCommandHandler(GotoPreset));
+            m_ptzCommandHandlers.Add(UnitDriverCommon.CommandType.OnUnitSetPresetPosition,    new PtzCommandHandler(SetPreset));
         }
 
         private IEnumerator<ITask> SetPreset(UnitDriverCommon.ParamValuePairContainer ptzParams, UnitDriverBase.ResponseMsg responseMsg) {

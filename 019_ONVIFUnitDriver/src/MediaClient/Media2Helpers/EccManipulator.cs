@@ -77,7 +77,7 @@ namespace ONVIFUnitDriver.MediaClient.Media2Helpers
 
                 // Throws KeyNotFoundException if the configuration token was never registered
                 // through InitializeStream.
-                stream.InternalCapabilities.UpdateOrAdd(ParameterType.ProfileToken, encoder.ProfileTokens[configuration.token]);
+                stream.InternalCapabilities.UpdateOrAdd(ParameterType.Internal_ONVIF_ProfileToken, encoder.ProfileTokens[configuration.token]);
                 stream.InternalCapabilities.UpdateOrAdd(ParameterType.VideoEncoderToken, configuration.token);
                 stream.InternalCapabilities.UpdateOrAdd(ParameterType.VideoSourceToken, encoder.SourceToken);
             }
@@ -137,8 +137,8 @@ namespace ONVIFUnitDriver.MediaClient.Media2Helpers
             // Rescales the device quality into 0..100. For example, 3 within a device range of
             // 1..5 maps to 50.
             int q = (int)MsgHelpers.ConvertDriverRangeToExtensionRangeValue(minQuality, maxQuality, 0, 100, configuration.Quality);
-            stream.Capabilities.UpdateOrAdd(ParameterType.Quality, q);
-            stream.Capabilities.UpdateOrAdd(ParameterType.Resolution, VideoResolutionsHelpers.ConvertResolutionToParamValue(configuration.Resolution.Width, configuration.Resolution.Height));
+            stream.Capabilities.UpdateOrAdd(ParameterType.VideoInput_Stream_Quality, q);
+            stream.Capabilities.UpdateOrAdd(ParameterType.VideoInput_Stream_Resolution, VideoResolutionsHelpers.ConvertResolutionToParamValue(configuration.Resolution.Width, configuration.Resolution.Height));
 
             if (configuration.RateControl != null)
             {
@@ -190,7 +190,7 @@ namespace ONVIFUnitDriver.MediaClient.Media2Helpers
                 if (minQuality <= maxQuality)
                 {
                     int q = (int)MsgHelpers.ConvertDriverRangeToExtensionRangeValue(minQuality, maxQuality, 0, 100, pickedQuality);
-                    stream.Capabilities.UpdateOrAdd(ParameterType.Quality, q);
+                    stream.Capabilities.UpdateOrAdd(ParameterType.VideoInput_Stream_Quality, q);
                 }
             }
 
@@ -198,7 +198,7 @@ namespace ONVIFUnitDriver.MediaClient.Media2Helpers
             
             if (picker.PickResolution(new Tuple<int, int>(configuration.Resolution.Width, configuration.Resolution.Height), ref pickedRes))
             {
-                stream.Capabilities.UpdateOrAdd(ParameterType.Resolution, VideoResolutionsHelpers.ConvertResolutionToParamValue(pickedRes.Item1, pickedRes.Item2));
+                stream.Capabilities.UpdateOrAdd(ParameterType.VideoInput_Stream_Resolution, VideoResolutionsHelpers.ConvertResolutionToParamValue(pickedRes.Item1, pickedRes.Item2));
             }
 
             // Frame rate and bitrate are only picked when the current configuration has rate

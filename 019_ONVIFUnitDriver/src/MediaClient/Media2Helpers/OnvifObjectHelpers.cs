@@ -458,8 +458,8 @@ namespace ONVIFUnitDriver.MediaClient.Media2Helpers
             if (current.RateControl != null)
             {//possible rate options
                 float framerate;
-                if ( setConfigParams.Params.Contains(ParameterType.FrameRate) &&
-                    float.TryParse(setConfigParams.Params.GetPairOfType(ParameterType.FrameRate).Value, out framerate) )
+                if ( setConfigParams.Params.Contains(ParameterType.VideoInput_Stream_FrameRate) &&
+                    float.TryParse(setConfigParams.Params.GetPairOfType(ParameterType.VideoInput_Stream_FrameRate).Value, out framerate) )
                 {
                     updated.RateControl.FrameRateLimit = framerate;
 
@@ -484,7 +484,7 @@ namespace ONVIFUnitDriver.MediaClient.Media2Helpers
                 }
             }
             //possible multicast options
-            if (setConfigParams.Params.Contains(ParameterType.MulticastIPv4Address) && setConfigParams.Params.Contains(ParameterType.MulticastPort))
+            if (setConfigParams.Params.Contains(ParameterType.MulticastIPv4Address) && setConfigParams.Params.Contains(ParameterType.Network_MulticastPort))
             {
                 // Defaults are created only when the current multicast block is not valid and the
                 // stream asks for initialisation. Otherwise the empty containers below take the
@@ -511,7 +511,7 @@ namespace ONVIFUnitDriver.MediaClient.Media2Helpers
                 int multicastPort;
                 // If the port text does not parse, the port the configuration already held is
                 // kept.
-                updated.Multicast.Port = int.TryParse(setConfigParams.Params.GetPairOfType(ParameterType.MulticastPort).Value, out multicastPort)
+                updated.Multicast.Port = int.TryParse(setConfigParams.Params.GetPairOfType(ParameterType.Network_MulticastPort).Value, out multicastPort)
                     ? multicastPort
                     : updated.Multicast.Port;
                 int defaultTTL = 10;

@@ -56,7 +56,7 @@ namespace OnSSIUnitDriver.Communication
                                 // Any reply other than "Ok", compared ignoring case, marks the
                                 // ResponseMsg as an error, but the token below is still stored.
                                 if (String.Compare(args.Result.Response, "Ok", StringComparison.InvariantCultureIgnoreCase) != 0)
-                                    responseMsg.SetErrorInfo(StatusCode.Error, String.Format("OnSSI: Response was: {0}", args.Result.Response));
+                                    responseMsg.SetErrorInfo(StatusCode.UnknownError, String.Format("OnSSI: Response was: {0}", args.Result.Response));
                             }
                             // A missing result clears the token to an empty string, so later calls
                             // send an empty token rather than a stale one.
@@ -70,7 +70,7 @@ namespace OnSSIUnitDriver.Communication
                 // exception.
                 if (client != null)
                     client.Abort();
-                responseMsg.SetErrorInfo(StatusCode.Error, e.Message);
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, e.Message);
                 responseMsg.Exception = e;
             }
 
@@ -99,7 +99,7 @@ namespace OnSSIUnitDriver.Communication
             {
                 if (client != null)
                     client.Abort();
-                responseMsg.SetErrorInfo(StatusCode.Error, e.Message);
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, e.Message);
                 responseMsg.Exception = e;
             }
 
@@ -125,7 +125,7 @@ namespace OnSSIUnitDriver.Communication
                                 if (args.Result != null)
                                 {
                                     if (String.Compare(args.Result.Response, "Ok", StringComparison.InvariantCultureIgnoreCase) != 0)
-                                        responseMsg.SetErrorInfo(StatusCode.Error, String.Format("OnSSI: Response was: {0}", args.Result.Response));
+                                        responseMsg.SetErrorInfo(StatusCode.UnknownError, String.Format("OnSSI: Response was: {0}", args.Result.Response));
                                 }
                                 // The callback receives null when the service returned no result,
                                 // so it must handle a null list.
@@ -138,7 +138,7 @@ namespace OnSSIUnitDriver.Communication
             {
                 if (client != null)
                     client.Abort();
-                responseMsg.SetErrorInfo(StatusCode.Error, e.Message);
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, e.Message);
                 responseMsg.Exception = e;
             }
 
@@ -164,7 +164,7 @@ namespace OnSSIUnitDriver.Communication
                                 if (args.Result != null)
                                 {
                                     if (String.Compare(args.Result.Response, "Ok", StringComparison.InvariantCultureIgnoreCase) != 0)
-                                        responseMsg.SetErrorInfo(StatusCode.Error, String.Format("OnSSI: Response was: {0}", args.Result.Response));
+                                        responseMsg.SetErrorInfo(StatusCode.UnknownError, String.Format("OnSSI: Response was: {0}", args.Result.Response));
                                 }
                                 // May pass null when no result arrived.
                                 returnResponseDelegate(args.Result);
@@ -176,7 +176,7 @@ namespace OnSSIUnitDriver.Communication
             {
                 if (client != null)
                     client.Abort();
-                responseMsg.SetErrorInfo(StatusCode.Error, e.Message);
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, e.Message);
                 responseMsg.Exception = e;
             }
 
@@ -202,7 +202,7 @@ namespace OnSSIUnitDriver.Communication
             {
                 if (client != null)
                     client.Abort();
-                responseMsg.SetErrorInfo(StatusCode.Error, e.Message);
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, e.Message);
                 responseMsg.Exception = e;
             }
 
@@ -231,7 +231,7 @@ namespace OnSSIUnitDriver.Communication
             {
                 if (client != null)
                     client.Abort();
-                responseMsg.SetErrorInfo(StatusCode.Error, e.Message);
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, e.Message);
                 responseMsg.Exception = e;
             }
 

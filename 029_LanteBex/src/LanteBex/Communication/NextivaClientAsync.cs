@@ -59,7 +59,7 @@ namespace LanteBex.Communication
           if( connectParams.ServiceUri != m_nextivaServiceUri )
           {
             DebugTrace.Warning( "SyravexNextiva", System.Guid.Empty, "Only one Nextiva server is supported at a time. Current server: ", m_nextivaServiceUri, " added server: ", connectParams.ServiceUri );
-            responseMsg.SetErrorInfo( StatusCode.UnsupportedOperation, "Cannot add cameras from different Nextiva Systems within an Archiver" );
+            responseMsg.SetErrorInfo( StatusCode.NotImplemented, "Cannot add cameras from different Nextiva Systems within an Archiver" );
             yield break;
           }
         }
@@ -76,7 +76,7 @@ namespace LanteBex.Communication
         // in InitClient, so InitClient must run first.
         if( ( null == m_nextivaServiceBinding ) && !LoadConfigurationHelper.LoadBinding( bindingsPath, driverConfig, m_nextivaServiceUri, out m_nextivaServiceBinding ) )
         {
-          responseMsg.SetErrorInfo( StatusCode.InvalidBinding, "Could not load Nextiva service binding" );
+          responseMsg.SetErrorInfo( StatusCode.DriverInternalError, "Could not load Nextiva service binding" );
           yield break;
         }
       }
@@ -165,7 +165,7 @@ namespace LanteBex.Communication
           // The fault is built the same way the service reports a bad logon, so callers can handle
           // both cases alike.
           responseMsg.Exception = new FaultException<NextivaWSFault>( authfailFault, reason );
-          responseMsg.ResponseParams.StatusCode = StatusCode.AuthenticationFailure;
+          responseMsg.ResponseParams.StatusCode = StatusCode.Unauthorized;
           responseMsg.ResponseParams.StatusDetails = responseMsg.Exception.Message;
           DebugTrace.Error( "SyravexNextiva", System.Guid.Empty, "Login failed. Invalid username or password. Server: ", NextivaServiceUri );
         }

@@ -123,7 +123,7 @@ namespace LanteBex.Discovery
             {
                 switch (command.DiscoveryCommandType)
                 {
-                    case DiscoveryCommandType.Start:
+                    case DiscoveryCommandType.StartDiscovery:
                         {
                             try
                             {
@@ -139,7 +139,7 @@ namespace LanteBex.Discovery
                             responseMsg.ResponseParams.StatusCode = UnitDriverCommon.StatusCode.OK;
                             break;
                         }
-                    case DiscoveryCommandType.Stop:
+                    case DiscoveryCommandType.StopDiscovery:
                         {
                             try
                             {
@@ -155,12 +155,12 @@ namespace LanteBex.Discovery
                         }
                     case DiscoveryCommandType.UserInput:
                         {
-                            responseMsg.ResponseParams.StatusCode = StatusCode.InvalidParameters;
+                            responseMsg.ResponseParams.StatusCode = StatusCode.InvalidParameter;
                             break;
                         }
                     case DiscoveryCommandType.DoDiscoverySync:
                         {
-                            responseMsg.ResponseParams.StatusCode = StatusCode.InvalidParameters;
+                            responseMsg.ResponseParams.StatusCode = StatusCode.InvalidParameter;
                             break;
                         }
                     // Unknown command types and a null command leave the status unchanged.
@@ -225,7 +225,7 @@ namespace LanteBex.Discovery
                 }
 
                 string login = parameters.GetPairOfType(ParameterType.LoginName).Value;
-                string password = parameters.GetPairOfType(ParameterType.Password).Value;
+                string password = parameters.GetPairOfType(ParameterType.DiscoverySpecific_Password).Value;
 
                 // Cancellation is checked between each blocking step. The thrown exception is
                 // caught below and sets e.Cancel.
@@ -258,11 +258,11 @@ namespace LanteBex.Discovery
                     Guid guid = SyravexNextivaHelpers.GenerateGuidFromUnitInfo(cam, 18);
                     OnDiscoveryEvent discEvt = new OnDiscoveryEvent();
 
-                    discEvt.DiscoveryEventType = DiscoveryEventType.UnitFound;
+                    discEvt.DiscoveryEventType = DiscoveryEventType.UnitDiscovered;
 
-                    discEvt.Params.Add(new ParamValuePair(ParameterType.DriverName, "Nextiva"));
-                    discEvt.Params.Add(new ParamValuePair(ParameterType.UnitGuid, guid.ToString("B")));
-                    discEvt.Params.Add(new ParamValuePair(ParameterType.UnitName, cam.Name));
+                    discEvt.Params.Add(new ParamValuePair(ParameterType.OnConnect_DriverName, "Nextiva"));
+                    discEvt.Params.Add(new ParamValuePair(ParameterType.OnDiscovered_UnitGuid, guid.ToString("B")));
+                    discEvt.Params.Add(new ParamValuePair(ParameterType.OnDiscovered_UnitName, cam.Name));
                     // Every camera is reported with the server's address and port, so units are
                     // told apart only by UnitGuid.
                     discEvt.Params.Add(new ParamValuePair(ParameterType.IPPort, serverPort.ToString()));
@@ -270,11 +270,11 @@ namespace LanteBex.Discovery
                     discEvt.Params.Add(new ParamValuePair(ParameterType.OnlineCapability, true));
                     if (false != (cam.IsPtz))
                     {
-                        discEvt.Params.Add(new ParamValuePair(ParameterType.UnitClass, UnitDriverCommon.ExtensionUnitClass.PTZ.ToString()));
+                        discEvt.Params.Add(new ParamValuePair(ParameterType.OnDiscovered_UnitClass, UnitDriverCommon.ExtensionUnitClass.PTZCamera.ToString()));
                     }
                     else
                     {
-                        discEvt.Params.Add(new ParamValuePair(ParameterType.UnitClass, UnitDriverCommon.ExtensionUnitClass.STANDARD.ToString()));
+                        discEvt.Params.Add(new ParamValuePair(ParameterType.OnDiscovered_UnitClass, UnitDriverCommon.ExtensionUnitClass.VideoSource.ToString()));
                     }
                     m_comAdapter.SendBackDiscoveryEvent(guid, discEvt);
 
@@ -320,7 +320,7 @@ namespace LanteBex.Discovery
                     nextivaClient.Dispose();
                 }
                 m_comAdapter.SendBackDiscoveryEvent(Guid.Empty,
-                    new OnDiscoveryEvent(DiscoveryEventType.DiscoveryComplete));
+                    new OnDiscoveryEvent(DiscoveryEventType.DiscoveryCompleted));
             }
         }
 

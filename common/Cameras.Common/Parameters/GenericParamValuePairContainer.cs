@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Cameras.Common.Parameters
+{
+    /// <summary>
+    /// The list of pairs a message or a capability carries. A parameter may stand more than once
+    /// with different numbers; the look-ups by parameter alone take its first pair.
+    /// </summary>
+    [Serializable]
+    public abstract class GenericParamValuePairContainer<TParamValuePair, TParameterTypeEnum> : List<TParamValuePair>
+        where TParamValuePair : GenericParamValuePair<TParameterTypeEnum>
+        where TParameterTypeEnum : struct, IConvertible, IComparable
+    {
+        protected abstract TParamValuePair CreateNewPair(TParameterTypeEnum type, string value);
+
+        public TParamValuePair this[TParameterTypeEnum type]
+        {
+            get { return GetPairOfType(type); }
+        }
+
+        public TParamValuePair GetPairOfType(TParameterTypeEnum type)
+        {
+            return this.FirstOrDefault(pair => pair.ParamEnum.Equals(type));
+        }
+
+        public bool ContainsKey(TParameterTypeEnum type)
+        {
+            return GetPairOfType(type) != null;
+        }
+
+        public bool Contains(TParameterTypeEnum type)
+        {
+            return ContainsKey(type);
+        }
+
+        public bool TryGetValue(TParameterTypeEnum type, out TParamValuePair pair)
+        {
+            pair = GetPairOfType(type);
+            return pair != null;
+        }
+
+        public bool ContainsSameEnumAndNumber(TParamValuePair other)
+        {
+            return this.Any(pair => pair.ParamEnum.Equals(other.ParamEnum) && pair.NumSpecified == other.NumSpecified && (!pair.NumSpecified || pair.Num == other.Num));
+        }
+
+        /// <summary>
+        /// Adds a copy of each of the source's pairs, so that later changes to either list do not
+        /// reach the other.
+        /// </summary>
+        public void DeepCopyFrom(IEnumerable<TParamValuePair> source)
+        {
+            foreach (var pair in source)
+            {
+                Add((TParamValuePair)pair.Clone());
+            }
+        }
+
+        /// <summary>
+        /// Sets the value of the parameter's first pair, or adds a pair when there is none.
+        /// </summary>
+        public TParamValuePair UpdateOrAdd(TParameterTypeEnum type, object value)
+        {
+            var text = GenericParamValuePair<TParameterTypeEnum>.ToText(value);
+            var pair = GetPairOfType(type);
+            if (pair == null)
+            {
+                pair = CreateNewPair(type, text);
+                Add(pair);
+            }
+            else
+            {
+                pair.Value = text;
+            }
+            return pair;
+        }
+    }
+}
