@@ -5,8 +5,6 @@ using System.Text;
 using UnitDriversInterfaces;
 using Microsoft.Ccr.Core;
 using UnitDriverCommon;
-using Cameras.Common.Helpers;
-using Cameras.Common.Exceptions;
 using Cameras.Common;
 using UnitDriverBase;
 using Cameras.Common.Parameters;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Microsoft.Ccr.Core;
 
 using UnitDriverBase; 
-using UnitDriverBase.Network;
 using UnitDriverCommon;
 using UnitDriverBase.CCR;
 

@@ -75,8 +75,8 @@ namespace BoschDivar700UnitDriver
                         if (sendCommandParams.Params.TryGetValue(ParameterType.CamMvHorizontalSpeed, out horizontalSpeedParam) &&
                             sendCommandParams.Params.TryGetValue(ParameterType.CamMvVerticalSpeed, out verticalSpeedParam))
                         {
-                            if (horizontalSpeedParam.TryGetIntValue(out mvHorizontalSpeed) &&
-                                verticalSpeedParam.TryGetIntValue(out mvVerticalSpeed))
+                            if (horizontalSpeedParam.TryGetIntValue(ref mvHorizontalSpeed) &&
+                                verticalSpeedParam.TryGetIntValue(ref mvVerticalSpeed))
                             {
                                 // A speed of zero counts as the positive direction, so 0 sets
                                 // TurnRight or TurnUp with a speed of "0".
@@ -115,7 +115,7 @@ namespace BoschDivar700UnitDriver
                         ParamValuePair irisSpeedParam;
                         if (sendCommandParams.Params.TryGetValue(ParameterType.PTZMotor_IrisDirection, out irisDirectionParam) &&
                             sendCommandParams.Params.TryGetValue(ParameterType.CamIrisSpeed, out irisSpeedParam) &&
-                            irisSpeedParam.TryGetIntValue(out mvHorizontalSpeed))
+                            irisSpeedParam.TryGetIntValue(ref mvHorizontalSpeed))
                         {
                             // Any value other than "wide" counts as the other direction.
                             if(irisDirectionParam.Value == "wide")
@@ -182,7 +182,7 @@ namespace BoschDivar700UnitDriver
                         // The same action message shape serves both recall and save. Only the
                         // command text differs.
                         if (sendCommandParams.Params.TryGetValue(ParameterType.PresetNumber, out presetNumberParam) &&
-                            presetNumberParam.TryGetIntValue(out mvHorizontalSpeed))
+                            presetNumberParam.TryGetIntValue(ref mvHorizontalSpeed))
                         {
                             actionMsg = CreateActionMsg(cameraNumber, mvHorizontalSpeed);
                             actionNumberType = EBoschDivar700MsgParam.ParamPresetNumber;
@@ -200,7 +200,7 @@ namespace BoschDivar700UnitDriver
                         ParamValuePair auxCommandName;
                         // The aux output number is read from the PresetNumber parameter.
                         if (sendCommandParams.Params.TryGetValue(ParameterType.PresetNumber, out auxCommandName) &&
-                            auxCommandName.TryGetIntValue(out mvHorizontalSpeed))
+                            auxCommandName.TryGetIntValue(ref mvHorizontalSpeed))
                         {
                             actionMsg = CreateActionMsg(cameraNumber, mvHorizontalSpeed);
                             actionNumberType = EBoschDivar700MsgParam.ParamAuxCommand;

@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.IO;
 
-using UnitDriverBase.DataConversionTypeLibrary;
 
 using Division.GalbeTro;
 using UnitDriverBase;

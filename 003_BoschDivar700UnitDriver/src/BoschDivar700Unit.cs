@@ -263,7 +263,7 @@ namespace BoschDivar700UnitDriver
                         if (sendCommandParams.Params.TryGetValue(ParameterType.CameraViewPort, out port))
                         {
 
-                            m_liveDepacketizer.Attach(camera, new Forwarder(m_connectParams.ArchiverIPv4, Int32.Parse(port.Value), ConnectionType.UDP));
+                            m_liveDepacketizer.Attach(camera, new Forwarder(m_connectParams.ArchiverIPv4, Int32.Parse(port.Value), ConnectionType.Udp));
                         }
                         else
                         {
@@ -276,7 +276,7 @@ namespace BoschDivar700UnitDriver
                             sendCommandParams.Params.TryGetValue(ParameterType.CameraViewIP, out ipAddress) &&
                             sendCommandParams.Params.TryGetValue(ParameterType.CameraViewClientPort, out clientPort))
                         {
-                            m_liveDepacketizer.Attach(camera, new Forwarder(ipAddress.Value, Int32.Parse(port.Value), ConnectionType.UDP, clientPort.Value));
+                            m_liveDepacketizer.Attach(camera, new Forwarder(ipAddress.Value, Int32.Parse(port.Value), ConnectionType.Udp, clientPort.Value));
                         }
                         else
                         {
@@ -440,7 +440,7 @@ namespace BoschDivar700UnitDriver
                         // parse, playback direction defaults to backward.
                         if (speed != null)
                         {
-                            speed.TryGetBoolValue(out forward);
+                            speed.TryGetBoolValue(ref forward);
                         }
 
                         sendCommandParams.Params.TryGetValue(ParameterType.GetStart, out ParamValuePair getStart);

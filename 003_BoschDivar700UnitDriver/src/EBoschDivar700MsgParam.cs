@@ -1,5 +1,4 @@
 using UnitDriverBase;
-using UnitDriverBase.DataConversionTypeLibrary;
 using Cameras.Common;
 
 namespace BoschDivar700UnitDriver

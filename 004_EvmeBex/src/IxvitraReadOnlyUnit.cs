@@ -227,7 +227,7 @@ namespace EvmeBex
 
             // Check the UnitSpecific parameters for dynamic encoders.
             if (setConfigParams.Params.TryGetValue(UnitDriverCommon.ParameterType.UnitSpecific_DynamicEncodersActivated, out param) &&
-                param != null && param.TryGetIntValue(out value) && value >= 0)
+                param != null && param.TryGetIntValue(ref value) && value >= 0)
             {
                 // The service will never set this parameter.  It will always get the value of this parameter on connect
                 DebugTrace.Info("Ixvitra cam", UnitGuid,

@@ -142,7 +142,7 @@ namespace LanleZa
                     {
                         ParamValuePair portDestination;
                         if (sendCommandParams.Params.TryGetValue(ParameterType.PortDestination, out portDestination))
-                            streamForwarder = new Forwarder(m_connectParams.ArchiverIPv4, int.Parse(portDestination.Value), ConnectionType.IPv4);
+                            streamForwarder = new Forwarder(m_connectParams.ArchiverIPv4, int.Parse(portDestination.Value), ConnectionType.Udp);
                         else
                             responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "Zalsanix: No port destination was found for the stream request.");
                     }

@@ -348,7 +348,7 @@ namespace SunapiUnitDriver
                 // The integer profile token holds the channel number, which is also the index into
                 // m_channels.
                 if (audioEntity.InternalParams.TryGetValue(ParameterType.CurrentProfileTokenInt, out ParamValuePair p)
-                    && p.TryGetIntValue(out channelNb))
+                    && p.TryGetIntValue(ref channelNb))
                 {
                     yield return new SafeIterativeTask(
                         () => m_channels[channelNb].DoSetConfig(responseMsg, setConfigParams, audioEntity));
@@ -422,8 +422,9 @@ namespace SunapiUnitDriver
                 yield break;
             }
 
+            int channelNumber = 0;
             if (config.InternalParams.TryGetValue(ParameterType.CurrentProfileTokenInt, out ParamValuePair p)
-                && p.TryGetIntValue(out int channelNumber))
+                && p.TryGetIntValue(ref channelNumber))
             {
                 yield return new SafeIterativeTask(
                     () => m_channels[channelNumber].DoSendCommand_GetStreamUri(responseMsg, sendCommandParams, config)
@@ -509,8 +510,9 @@ namespace SunapiUnitDriver
                 "SunapiUnit::DoSendCommand_Ptz: Enter.");
 
             EntityCaps config = Caps.GetSubEntityCapsFromGuid(sendCommandParams.EntityGuid);
+            int channelNumber = 0;
             if (config != null && config.InternalParams.TryGetValue(ParameterType.CurrentProfileTokenInt, out ParamValuePair p)
-                && p.TryGetIntValue(out int channelNumber))
+                && p.TryGetIntValue(ref channelNumber))
             {
                 DebugTrace.Info(
                     UnitDriverName,
@@ -539,8 +541,9 @@ namespace SunapiUnitDriver
                 "SunapiUnit::DoSendCommand_GetPosition: Enter.");
 
             EntityCaps config = Caps.GetSubEntityCapsFromGuid(sendCommandParams.EntityGuid);
+            int channelNumber = 0;
             if (config != null && config.InternalParams.TryGetValue(ParameterType.CurrentProfileTokenInt, out ParamValuePair p)
-                && p.TryGetIntValue(out int channelNumber))
+                && p.TryGetIntValue(ref channelNumber))
             {
                 DebugTrace.Info(
                     UnitDriverName,
@@ -676,8 +679,9 @@ namespace SunapiUnitDriver
                     case EntityType.AudioEncoder:
                     case EntityType.AudioDecoder:
                     case EntityType.AudioOutput:
+                        int channelNumber = 0;
                         if (caps.InternalParams.TryGetValue(ParameterType.CurrentProfileTokenInt, out ParamValuePair p)
-                            && p.TryGetIntValue(out int channelNumber))
+                            && p.TryGetIntValue(ref channelNumber))
                         {
                             yield return new SafeIterativeTask(
                                 () => m_channels[channelNumber].DoSetConfig(responseMsg, setConfigParams, caps));

@@ -170,7 +170,7 @@ namespace JalroTo
                             // The forwarder occupies slot 0 and sends unicast to the archiver on
                             // the requested port. The port value must parse as an int or the
                             // command throws.
-                            m_videoDepacketizers[streamIndex].Attach(0, new Forwarder(m_connectParams.ArchiverIPv4, int.Parse(paramPort.Value), ConnectionType.Unicast));
+                            m_videoDepacketizers[streamIndex].Attach(0, new Forwarder(m_connectParams.ArchiverIPv4, int.Parse(paramPort.Value), ConnectionType.Udp));
                         }
                     }
                 }

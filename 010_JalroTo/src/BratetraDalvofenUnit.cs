@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
-using Cameras.Common.Utilities;
 using Microsoft.Ccr.Core;
 using UnitDriverBase;
 using UnitDriverCommon;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Cameras.Common.Parameters;
-using Cameras.Common.Signal;
-using Cameras.Common.Utilities;
 using Microsoft.Ccr.Core;
 using JalroTo.Messages;
 using UnitDriverBase;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using UnitDriverBase;
-using UnitDriverBase.Communication;
 using UnitDriverCommon;
 
 namespace SeldeTix
@@ -393,7 +392,7 @@ namespace SeldeTix
                 if (streamEnabledPvp != null)
                 {
                     bool tmpBool = false;
-                    streamEnabledPvp.TryGetBoolValue(out tmpBool);
+                    streamEnabledPvp.TryGetBoolValue(ref tmpBool);
 
                     if (!tmpBool)
                     {
@@ -408,7 +407,7 @@ namespace SeldeTix
                 {
                     case ParameterType.MotionDetectionEnabled:
                         bool tmp = false;
-                        p.TryGetBoolValue(out tmp);
+                        p.TryGetBoolValue(ref tmp);
                         // One flag drives both zone 0 and global motion detection. If the value
                         // does not parse, it is taken as false.
                         motionConfig.AddValueParam(EvderelMsgParam.MotionZoneEnabled, tmp, 0);
@@ -716,15 +715,15 @@ namespace SeldeTix
             ParamValuePair temp;
             if (container.TryGetValue(ParameterType.PtzPan, out temp))
             {
-                temp.TryGetDoubleValue(out pan);
+                temp.TryGetDoubleValue(ref pan);
             }
             if (container.TryGetValue(ParameterType.PtzTilt, out temp))
             {
-                temp.TryGetDoubleValue(out tilt);
+                temp.TryGetDoubleValue(ref tilt);
             }
             if (container.TryGetValue(ParameterType.PtzZoom, out temp))
             {
-                temp.TryGetDoubleValue(out zoom);
+                temp.TryGetDoubleValue(ref zoom);
             }
         }
 
@@ -817,12 +816,12 @@ namespace SeldeTix
 
             if (sendCommandParams.Params.TryGetValue(ParameterType.PTZMotor_PanSpeed, out temp))
             {
-                temp.TryGetIntValue(out panSpeed);
+                temp.TryGetIntValue(ref panSpeed);
             }
 
             if (sendCommandParams.Params.TryGetValue(ParameterType.PTZMotor_TiltSpeed, out temp))
             {
-                temp.TryGetIntValue(out tiltSpeed);
+                temp.TryGetIntValue(ref tiltSpeed);
             }
 
             panSpeed = PtzSpeedLimit(panSpeed);
@@ -848,7 +847,7 @@ namespace SeldeTix
             // missing or the speed is not an integer.
             if (!sendCommandParams.Params.TryGetValue(ParameterType.PTZMotor_ZoomDirection, out zoomDirection) ||
                 !sendCommandParams.Params.TryGetValue(ParameterType.PTZMotor_ZoomSpeed, out zoomSpeedPvp) ||
-                !zoomSpeedPvp.TryGetIntValue(out zoomSpeed))
+                !zoomSpeedPvp.TryGetIntValue(ref zoomSpeed))
             {
                 DebugTrace.Warning("Evderel", UnitGuid, "Evderel::DoZoomMove: Couldn't retrieve zoom direction and speed.");
                 yield break;
@@ -878,7 +877,7 @@ namespace SeldeTix
 
             // Without a valid integer preset number, no request is sent and only a warning is
             // traced.
-            if (!sendCommandParams.Params.TryGetValue(ParameterType.PtzPresetNumber, out presetNumber) || !presetNumber.TryGetIntValue(out presetNum))
+            if (!sendCommandParams.Params.TryGetValue(ParameterType.PtzPresetNumber, out presetNumber) || !presetNumber.TryGetIntValue(ref presetNum))
             {
                 DebugTrace.Warning("Evderel", UnitGuid, "EvderelUnit::DoPreset: Couldn't retrieve preset number.");
                 yield break;
@@ -901,8 +900,8 @@ namespace SeldeTix
                 yield break;
             }
 
-            int command;
-            if (pvp.TryGetIntValue(out command))
+            int command = 0;
+            if (pvp.TryGetIntValue(ref command))
             {
                 string value;
                 switch ((PTZSpecificCommandCode)command)

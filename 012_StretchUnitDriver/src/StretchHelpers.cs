@@ -1,9 +1,7 @@
 using System;
 using System.Text;
-using PacketForwarderNative;
 using System.Security.Cryptography;
 using System.Runtime.InteropServices;
-using static UnitDriverBase.UnitDetails.UnitID;
 
 namespace StretchUnitDriver
 {

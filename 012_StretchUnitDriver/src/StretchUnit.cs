@@ -331,7 +331,7 @@ namespace StretchUnitDriver
                 {
                     if (sendCommandParams.Params.TryGetValue(ParameterType.NetworkPortDestination, out ParamValuePair paramPort))
                     {
-                        forwarder = new Forwarder(m_connectParams.ArchiverIPv4, int.Parse(paramPort.Value), PacketForwarder.ConnectionType.UDP, null);
+                        forwarder = new Forwarder(m_connectParams.ArchiverIPv4, int.Parse(paramPort.Value), PacketForwarder.ConnectionType.Udp, null);
                     }
                     else
                     {

@@ -3,17 +3,8 @@ using System.Collections.Concurrent;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using UnitDriverBase;
-using UnitDriverBase.UnitDetails;
-using UnitDriverBase.Drivers.Ultrasound.DataSets;
 using UnitDriverCommon;
 using UnitDriversInterfaces;
-using UnitDriverCommon.SDKWrappers;
-using VatsDataOrSettingsContracts;
-using UnitDriverCommon.DataSets;
-using Internal = StretchSDKWrapper.Internal;
-using static UnitDriverBase.UnitDetails.UnitID;
-using ReturnCode = UnitDriversInterfaces.ReturnCode;
-using UnitDriverBase.Drivers.Ultrasound;
 
 namespace StretchUnitDriver
 {

@@ -1382,7 +1382,7 @@ namespace OnvifProfileSUnitDriver
             // With the newer authentication method, the ping is a time query that also refreshes
             // TimeDiff. It succeeds without checking the interfaces.
             if (m_connectParams != null && m_connectParams is OnvifConnectParams &&
-                (m_connectParams as OnvifConnectParams).AuthMethod == AuthenticationMethod.Onvif_1_5)
+                (m_connectParams as OnvifConnectParams).AuthMethod == AuthenticationMethod.UsernameToken)
             {
                 // Temporary approach :
                 // 1.5 security may not work with existing DeviceClients, so create a new one specifically for this call

@@ -505,7 +505,7 @@ namespace ONVIFUnitDriver
             // With WS-UsernameToken authentication, the device clock is read through a separate
             // device client. The measured offset is stored in TimeDiff, where authentication can
             // account for clock skew.
-            if (onvifConnectParams != null && m_connectParams is OnvifConnectParams && (m_connectParams as OnvifConnectParams).AuthMethod == AuthenticationMethod.WS_UserNameToken)
+            if (onvifConnectParams != null && m_connectParams is OnvifConnectParams && (m_connectParams as OnvifConnectParams).AuthMethod == AuthenticationMethod.UsernameToken)
             {
                 var anonymousOnvifConnectParams = new OnvifConnectParams(m_connectParams);
 

@@ -6,8 +6,6 @@ using ONVIFUnitDriver.Ptz;
 using ONVIFUnitDriver.RuleEngines;
 using OnvifCommon;
 using Cameras.Common;
-using Cameras.Common.Exceptions;
-using Cameras.Common.Log;
 using Cameras.Common.Parameters;
 using Microsoft.Ccr.Core;
 using OnvifCommunicationLayer;

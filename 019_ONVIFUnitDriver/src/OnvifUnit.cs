@@ -35,7 +35,6 @@ using ONVIFUnitDriver.MediaClient;
 using ONVIFUnitDriver.Ptz;
 
 using UnitDriverBase;
-using UnitDriverBase.Configuration;
 
 using UnitDriverCommon;
 

@@ -230,7 +230,7 @@ namespace ONVIFUnitDriver
                     UserName = firmwareUpgradeParams.UserName,
                     Password = firmwareUpgradeParams.Password,
                     RefuseUnsecureAuth = firmwareUpgradeParams.RefuseBasicAuthentication,
-                    AuthMethod = AuthenticationMethod.Digest
+                    AuthMethod = AuthenticationMethod.HttpDigest
                 };
                 
                 string serviceAddress = OnvifCommonHelpers.BuildDeviceServiceAddress(connectParams);
@@ -257,7 +257,7 @@ namespace ONVIFUnitDriver
                 if (!responseMsg.IsOk())
                 {
                     responseMsg.ResetToOkStatus();
-                    connectParams.AuthMethod = AuthenticationMethod.WSSecurityHttpAccept;
+                    connectParams.AuthMethod = AuthenticationMethod.UsernameToken;
 
                     using (DeviceClientCcr deviceClient = new DeviceClientCcr(m_dispatcherQueue, connectParams, serviceAddress, false))
                     {

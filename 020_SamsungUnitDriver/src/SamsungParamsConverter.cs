@@ -3,7 +3,6 @@ using System.Diagnostics;
 using UnitDriverBase;
 using UnitDriverCommon;
 using Cameras.Common;
-using Cameras.Common.Readable_ExtensionMethods;
 
 namespace SamsungUnitDriver
 {

@@ -9,8 +9,6 @@ namespace SamsungUnitDriver
     using OnvifServicesLatest;
     using Cameras.Common.Driver.Sunapi;
     using Cameras.Common.Drivers.Sunapi.Video;
-    using Cameras.Common.Drivers.SunapiProfile;
-    using Cameras.Common.Extensions;
     using SamsungUnitDriver.MediaClient;
     using SamsungUnitDriver.Ptz;
     using SunapiCommon;

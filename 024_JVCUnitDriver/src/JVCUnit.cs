@@ -117,7 +117,7 @@ namespace JVCUnitDriver
                 // Identify is only turned off when the unit reports it as a readable boolean that
                 // is true.
                 bool id = false;
-                if ((identify != null) && identify.TryGetBoolValue(out id))
+                if ((identify != null) && identify.TryGetBoolValue(ref id))
                 {
                     if (id)
                     {

@@ -9,7 +9,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using UnitDriverBase;
-using UnitDriverBase.BulkImport;
 using UnitDriverCommon;
 using UnitDriversInterfaces;
 

@@ -699,7 +699,7 @@ namespace TelroVex
                             // An out argument is always assigned by the call, so the initial true
                             // does not serve as a default.
                             bool useDHCP = true;
-                            paramValuePair.TryGetBoolValue(out useDHCP);
+                            paramValuePair.TryGetBoolValue(ref useDHCP);
                             networkSettings.UseDHCP.@checked = useDHCP;
                             break;
                         }
@@ -816,7 +816,7 @@ namespace TelroVex
                             int brightness = 0;
                             // Values that are not integers are skipped, and the unit keeps its
                             // current setting.
-                            if (paramValuePair.TryGetIntValue(out brightness))
+                            if (paramValuePair.TryGetIntValue(ref brightness))
                             {
                                 analogVideoSettings.Channel[(int)CamNumber].Brightness.value = DrasaNoMsgHelpers.ConvertAnalogVideoSetting(brightness);
                             }
@@ -825,7 +825,7 @@ namespace TelroVex
                     case ParameterType.E_VideoChannelContrast:
                         {
                             int contrast = 0;
-                            if (paramValuePair.TryGetIntValue(out contrast))
+                            if (paramValuePair.TryGetIntValue(ref contrast))
                             {
                                 analogVideoSettings.Channel[(int)CamNumber].Contrast.value = DrasaNoMsgHelpers.ConvertAnalogVideoSetting(contrast);
                             }
@@ -834,7 +834,7 @@ namespace TelroVex
                     case ParameterType.E_VideoChannelHue:
                         {
                             int hueInt = 0;
-                            if (paramValuePair.TryGetIntValue(out hueInt))
+                            if (paramValuePair.TryGetIntValue(ref hueInt))
                             {
                                 // The value is mapped from the 0..100 range onto the device's
                                 // -50..50 range, so 0 maps to -50 and 100 to 50.
@@ -848,7 +848,7 @@ namespace TelroVex
                     case ParameterType.E_VideoChannelSaturation:
                         {
                             int saturation = 0;
-                            if (paramValuePair.TryGetIntValue(out saturation))
+                            if (paramValuePair.TryGetIntValue(ref saturation))
                             {
                                     analogVideoSettings.Channel[(int)CamNumber].Color.value = DrasaNoMsgHelpers.ConvertAnalogVideoSetting(saturation);
                             }

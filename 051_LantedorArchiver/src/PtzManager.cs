@@ -119,9 +119,9 @@ namespace Lantedor.Archiver
 
                 // Insert in the authorization
                 PtzManagementCommandStatus status = m_ptzAuthorization.ValidatePtzCommand( completePtzCommand );
-                // Only ExecuteCommand queues the command; every other status is logged at debug
+                // Only Ok queues the command; every other status is logged at debug
                 // level and the command is dropped.
-                if ( status == PtzManagementCommandStatus.ExecuteCommand )
+                if ( status == PtzManagementCommandStatus.Ok )
                 {
                     // Execute it.
                     this.WorkerThread.Push(

@@ -775,7 +775,7 @@ namespace Lantedor.VideoSurveillance.PtzManagement
 
                             ImpactedEntityId = ptzCommand.CameraId,
                             ImpactedEntityName = ProxyBuffer.GetCameraName(ptzCommand.CameraId),
-                            ImpactedEntityType = EntityType.Video,
+                            ImpactedEntityType = EntityType.Camera,
                             ImpactedEntityVersion = string.Empty,
 
                             Machine = info.MachineName,
@@ -808,7 +808,7 @@ namespace Lantedor.VideoSurveillance.PtzManagement
 
                             ImpactedEntityId = ptzCommand.CameraId,
                             ImpactedEntityName = ProxyBuffer.GetCameraName(ptzCommand.CameraId),
-                            ImpactedEntityType = EntityType.Video,
+                            ImpactedEntityType = EntityType.Camera,
                             ImpactedEntityVersion = string.Empty,
 
                             Machine = info.MachineName,
@@ -839,7 +839,7 @@ namespace Lantedor.VideoSurveillance.PtzManagement
 
                             ImpactedEntityId = ptzCommand.CameraId,
                             ImpactedEntityName = ProxyBuffer.GetCameraName(ptzCommand.CameraId),
-                            ImpactedEntityType = EntityType.Video,
+                            ImpactedEntityType = EntityType.Camera,
                             ImpactedEntityVersion = string.Empty,
 
                             Machine = info.MachineName,
@@ -881,7 +881,7 @@ namespace Lantedor.VideoSurveillance.PtzManagement
 
                 ImpactedEntityId = ptzCommand.CameraId,
                 ImpactedEntityName = ProxyBuffer.GetCameraName(ptzCommand.CameraId),
-                ImpactedEntityType = EntityType.Video,
+                ImpactedEntityType = EntityType.Camera,
                 ImpactedEntityVersion = string.Empty,
 
                 Machine = info.MachineName,

@@ -62,7 +62,7 @@ namespace OnvifCommon
             bool credentialsValid = !(string.IsNullOrEmpty(connectParams.UserName) || string.IsNullOrEmpty(connectParams.Password));
             if (credentialsValid)
             {
-                connectParams.AuthMethod = AuthenticationMethod.DigestAuthentication;
+                connectParams.AuthMethod = AuthenticationMethod.HttpDigest;
             }
 
             bool unauthorized = false;
@@ -93,7 +93,7 @@ namespace OnvifCommon
                     // Clears the first attempt's error so the result reflects only the
                     // username-token retry.
                     responseMsg.ResetToOkStatus();
-                    connectParams.AuthMethod = AuthenticationMethod.WsUsernameToken;
+                    connectParams.AuthMethod = AuthenticationMethod.UsernameToken;
                     using (DeviceClientCcr deviceServiceWithWSSecurity = new DeviceClientCcr(dispatcherQueue, connectParams, serviceAddress, false))
                     {
                         yield return deviceServiceWithWSSecurity.GetNetworkInterfacesCcr(new GetNetworkInterfaces()).Choice(
@@ -203,14 +203,14 @@ namespace OnvifCommon
         {
             switch (method)
             {
-                case AuthenticationMethod.DigestAuthentication:
+                case AuthenticationMethod.HttpDigest:
                     return AuthenticationScheme.DigestAllowUndefinedQop;
-                case AuthenticationMethod.WsUsernameToken:
+                case AuthenticationMethod.UsernameToken:
                     return AuthenticationScheme.UsernameToken;
                 case AuthenticationMethod.Unknown:
                     return AuthenticationScheme.Anonymous;
                 case AuthenticationMethod.None:
-                case AuthenticationMethod.BasicAuthentication:
+                case AuthenticationMethod.HttpBasic:
                 default:
                     return AuthenticationScheme.Unspecified;
             }

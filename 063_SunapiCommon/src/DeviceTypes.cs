@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Cameras.Common.Enum;
 
 namespace SunapiCommon
 {

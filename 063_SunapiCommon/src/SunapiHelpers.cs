@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Cameras.Common.Parameters;
-using Cameras.Common.Ptz;
 using SunapiCommon.Http;
 using SunapiCommon.Ptz;
 using UnitDriverBase;

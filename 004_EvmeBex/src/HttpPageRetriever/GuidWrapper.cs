@@ -9,7 +9,6 @@ using Cameras.Common.Parameters;
 
 using UnitDriverCommon;
 using UnitDriverBase;
-using UnitDriverBase.HttpPageRetriever;
 
 namespace EvmeBex.HttpPageRetriever
 {

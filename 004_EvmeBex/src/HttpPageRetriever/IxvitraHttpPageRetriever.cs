@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Ccr.Core;
 using UnitDriverBase;
-using UnitDriverBase.Extensions;
 using UnitDriverCommon;
 
 namespace EvmeBex.HttpPageRetriever

@@ -1,5 +1,4 @@
 using UnitDriverBase;
-using UnitDriverBase.Extensions;
 
 namespace EvmeBex.HttpPageRetriever
 {

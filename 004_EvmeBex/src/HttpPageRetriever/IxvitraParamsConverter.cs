@@ -1,6 +1,5 @@
 using System;
 using UnitDriverBase;
-using UnitDriverBase.Messages;
 using UnitDriverCommon;
 
 namespace EvmeBex.HttpPageRetriever

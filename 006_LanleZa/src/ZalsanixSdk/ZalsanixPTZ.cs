@@ -5,9 +5,7 @@ using System.Runtime.InteropServices;
 using UnitDriverBase;
 using UnitDriverCommon;
 using Microsoft.Ccr.Core;
-using UnitDriverBase.Requests;
 using System.Collections;
-using UnitDriverBase.ProtocolUtilities;
 using System.Windows.Threading;
 using Cameras.Common.Parameters;
 

@@ -22,7 +22,7 @@ namespace DalraVan.Ptz
             ParamValuePair paramValuePair;
             // Short-circuit: the value is only parsed when the key exists, so a missing key and a
             // bad value both give false with pan left at 0.
-            return container.TryGetValue(ParameterType.Pan, out paramValuePair) && paramValuePair.TryGetDoubleValue(out pan);
+            return container.TryGetValue(ParameterType.Pan, out paramValuePair) && paramValuePair.TryGetDoubleValue(ref pan);
         }
 
         internal static bool TryGetPanSpeed(ParamValuePairContainer container, out int panSpeed)
@@ -35,7 +35,7 @@ namespace DalraVan.Ptz
 
             ParamValuePair paramValuePair;
             // Speeds are parsed as integers, unlike positions, which are doubles.
-            return container.TryGetValue(ParameterType.PTZMotor_PanSpeed, out paramValuePair) && paramValuePair.TryGetIntValue(out panSpeed);
+            return container.TryGetValue(ParameterType.PTZMotor_PanSpeed, out paramValuePair) && paramValuePair.TryGetIntValue(ref panSpeed);
         }
 
         internal static bool TryGetTilt(ParamValuePairContainer container, out double tilt)
@@ -47,7 +47,7 @@ namespace DalraVan.Ptz
             }
 
             ParamValuePair paramValuePair;
-            return container.TryGetValue(ParameterType.Tilt, out paramValuePair) && paramValuePair.TryGetDoubleValue(out tilt);
+            return container.TryGetValue(ParameterType.Tilt, out paramValuePair) && paramValuePair.TryGetDoubleValue(ref tilt);
         }
 
         internal static bool TryGetTiltSpeed(ParamValuePairContainer container, out int tiltSpeed)
@@ -59,7 +59,7 @@ namespace DalraVan.Ptz
             }
 
             ParamValuePair paramValuePair;
-            return container.TryGetValue(ParameterType.PTZMotor_TiltSpeed, out paramValuePair) && paramValuePair.TryGetIntValue(out tiltSpeed);
+            return container.TryGetValue(ParameterType.PTZMotor_TiltSpeed, out paramValuePair) && paramValuePair.TryGetIntValue(ref tiltSpeed);
         }
 
         internal static bool TryGetZoom(ParamValuePairContainer container, out double zoom)
@@ -71,7 +71,7 @@ namespace DalraVan.Ptz
             }
 
             ParamValuePair paramValuePair;
-            return container.TryGetValue(ParameterType.Zoom, out paramValuePair) && paramValuePair.TryGetDoubleValue(out zoom);
+            return container.TryGetValue(ParameterType.Zoom, out paramValuePair) && paramValuePair.TryGetDoubleValue(ref zoom);
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace DalraVan.Ptz
             }
 
             ParamValuePair paramValuePair;
-            return container.TryGetValue(ParameterType.PTZMotor_ZoomSpeed, out paramValuePair) && paramValuePair.TryGetIntValue(out zoomSpeed);
+            return container.TryGetValue(ParameterType.PTZMotor_ZoomSpeed, out paramValuePair) && paramValuePair.TryGetIntValue(ref zoomSpeed);
         }
         #endregion
     }

@@ -14,8 +14,6 @@ using OnvifMedia = OnvifServicesLatest.Media;
 using OnvifServicesLatest;
 using UnitDriverBase;
 using UnitDriverBase.Helpers;
-using UnitDriverBase.AsyncMessagingObjects;
-using UnitDriverBase.CommReqHandlers;
 using UnitDriverCommon;
 
 namespace ONVIFUnitDriver.MediaClient

@@ -13,7 +13,6 @@ using ONVIFCommunicationLayer.ConfigurationProvider.ONVIF;
 using OnvifProfileG;
 using OnvifServicesLatest.Media;
 using OnvifServicesLatest.Device;
-using Cameras.Common.Parameters.ONVIF;
 using Cameras.Common.Parameters;
 
 namespace ONVIFUnitDriver.MediaClient

@@ -5,7 +5,6 @@ namespace ONVIFUnitDriver.MediaClient
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Cameras.Common.RecordingRules;
     using Microsoft.Ccr.Core;
     using ONVIFCommunicationLayer;
     using ONVIFCommunicationLayer.Media;

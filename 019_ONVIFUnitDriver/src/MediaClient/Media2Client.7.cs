@@ -27,7 +27,7 @@ namespace ONVIFUnitDriver.MediaClient
             CodecConfig codecConfig = null;
             // A missing or undeserializable parameter ends the call before any device request is
             // made.
-            if (!changeParams.Params.TryGetValue(ParameterType.VideoInput_CodecConfiguration, out ParamValuePair paramValuePair) || CodecCapabilitiesHelper.DeserializeConfig(paramValuePair.Value, out codecConfig) != ErrorCode.NO_ERROR)
+            if (!changeParams.Params.TryGetValue(ParameterType.VideoInput_CodecConfiguration, out ParamValuePair paramValuePair) || CodecCapabilitiesHelper.DeserializeConfig(paramValuePair.Value, out codecConfig) != ErrorCode.NoError)
             {
                 DebugTrace.Error("ONVIF", m_unitGuid, "Media2Client::ChangeCodecs: this is not a valid codecConfiguration.");
                 responseMsg.SetErrorInfo(StatusCode.Warning, "Invalid codecConfiguration!");
@@ -54,7 +54,7 @@ namespace ONVIFUnitDriver.MediaClient
                     responseMsg.SetErrorInfo(StatusCode.Warning, "This codec configuration does not respect capabilities.");
                     // On rejection the caller's parameter is overwritten with the current
                     // configuration, so it never keeps an unsupported request.
-                    if (CodecCapabilitiesHelper.SerializeConfig(videoEncoder.CodecConfiguration, out string currentConfigSerialized) == ErrorCode.NO_ERROR)
+                    if (CodecCapabilitiesHelper.SerializeConfig(videoEncoder.CodecConfiguration, out string currentConfigSerialized) == ErrorCode.NoError)
                     {
                         changeParams.Params.UpdateOrAdd(ParameterType.VideoInput_CodecConfiguration, currentConfigSerialized);
                     }
@@ -147,7 +147,7 @@ namespace ONVIFUnitDriver.MediaClient
                 // The merged result, holding the requested codecs for applied streams and the
                 // device codecs for failed ones, becomes the encoder's current configuration.
                 videoEncoder.CodecConfiguration = codecConfig;
-                if (CodecCapabilitiesHelper.SerializeConfig(videoEncoder.CodecConfiguration, out string serializedConfig) == ErrorCode.NO_ERROR)
+                if (CodecCapabilitiesHelper.SerializeConfig(videoEncoder.CodecConfiguration, out string serializedConfig) == ErrorCode.NoError)
                 {
                     // The serialized result is written back into the caller's parameters, so the
                     // caller sees the codecs the unit really uses.

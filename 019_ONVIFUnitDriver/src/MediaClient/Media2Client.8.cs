@@ -1,8 +1,6 @@
 using Cameras.Common;
 using Cameras.Common.Driver.Common;
-using Cameras.Common.Exceptions;
 using Cameras.Common.Parameters;
-using Cameras.Common.Utilities;
 using Microsoft.Ccr.Core;
 using ONVIFCommonCode.DevConfig.Parameters;
 

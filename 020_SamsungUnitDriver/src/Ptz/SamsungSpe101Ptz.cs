@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Cameras.Common;
 using Microsoft.Ccr.Core;
 using ONVIFUnitDriver.Ptz;
-using Cameras.Common.Driver;
 using Cameras.Common.Driver.Sunapi;
 using SunapiCommon;
 using UnitDriverBase;

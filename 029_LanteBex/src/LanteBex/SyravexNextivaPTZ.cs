@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Ccr.Core;
 using Cameras.Common;
-using Cameras.Common.DriverCommon;
-using Cameras.Common.FriendlyNameFilters;
 using Cameras.Common.Parameters;
 using UnitDriverBase;
 using UnitDriverCommon;

@@ -12,7 +12,6 @@ namespace ONVIFCommunicationLayer.Device
 {
     public partial class DeviceClientCcr : IDisposable
     {
-        private DispatcherQueue DispatcherQueue { get; set; }
 
         
 

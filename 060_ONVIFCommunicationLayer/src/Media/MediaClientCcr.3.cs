@@ -7,7 +7,6 @@ using UnitDriverBase;
 
 using onvifService = OnvifServicesLatest;
 using onvifMedia = OnvifServicesLatest.Media;
-using UnitDriverCommon.Ptz.Logging;
 using ONVIFCommunicationLayer.Events;
 
 namespace ONVIFCommunicationLayer.Media
@@ -19,7 +18,6 @@ namespace ONVIFCommunicationLayer.Media
         /// handed to the retry helper for later attempts. It must be set before any Ccr method is
         /// called, because Arbiter.Activate needs a queue to run the task.
         /// </summary>
-        private DispatcherQueue DispatcherQueue { get; set; }
 
         public PortSet<onvifService.VideoAnalyticsConfiguration[], Exception>
          GetVideoAnalyticsConfigurationsCcr(onvifMedia.GetVideoAnalyticsConfigurations request)

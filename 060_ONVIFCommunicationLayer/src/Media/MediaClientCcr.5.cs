@@ -12,7 +12,6 @@ namespace ONVIFCommunicationLayer.Media
         /// Every public call schedules its work on this queue, so it must be set before the first
         /// call. Both the initial activation and the retry helper receive this same queue.
         /// </summary>
-        private DispatcherQueue DispatcherQueue { get; set; }
 
         /// <summary>
         /// Returns at once with an empty port. The response or an exception is posted later from

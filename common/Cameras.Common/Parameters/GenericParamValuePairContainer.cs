@@ -76,5 +76,46 @@ namespace Cameras.Common.Parameters
             }
             return pair;
         }
+    
+
+        /// <summary>
+        /// The value of the parameter's first pair, or null when there is none.
+        /// </summary>
+        public string GetValue(TParameterTypeEnum type)
+        {
+            var pair = GetPairOfType(type);
+            return pair == null ? null : pair.Value;
+        }
+
+        /// <summary>
+        /// A value that holds a comma-separated list ("h264,mpeg4"), split into its items; false and null when
+        /// the parameter is not there.
+        /// </summary>
+        public bool TryGetValueList(TParameterTypeEnum type, out List<string> values)
+        {
+            var pair = GetPairOfType(type);
+            values = pair == null || pair.Value == null ? null : pair.Value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(item => item.Trim()).ToList();
+            return values != null;
+        }
+
+        /// <summary>
+        /// True when the parameter is there, reads as a bool and passes the check.
+        /// </summary>
+        public bool CheckParameter(TParameterTypeEnum type, Func<bool, bool> check)
+        {
+            var pair = GetPairOfType(type);
+            var value = false;
+            return pair != null && pair.TryGetBoolValue(ref value) && check(value);
+        }
+
+        /// <summary>
+        /// True when the parameter is there, reads as an integer and passes the check.
+        /// </summary>
+        public bool CheckParameter(TParameterTypeEnum type, Func<int, bool> check)
+        {
+            var pair = GetPairOfType(type);
+            var value = 0;
+            return pair != null && pair.TryGetIntValue(ref value) && check(value);
+        }
     }
 }

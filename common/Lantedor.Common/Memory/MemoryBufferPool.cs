@@ -10,11 +10,22 @@ namespace Lantedor.Memory
     {
         byte[] Data { get; }
         int DataOffset { get; }
+        /// <summary>
+        /// The bytes in use, from DataOffset on.
+        /// </summary>
         int DataSize { get; set; }
+        /// <summary>
+        /// The room from DataOffset to the end of Data, which a read may fill.
+        /// </summary>
+        int AllocatedSize { get; }
+        /// <summary>
+        /// The time of the frame the bytes belong to, set by whoever fills the buffer.
+        /// </summary>
+        DateTime FrameTime { get; set; }
         void Release();
     }
 
-    public interface IBufferPool
+    public interface IBufferPool : IDisposable
     {
         /// <summary>
         /// A buffer of at least size bytes, its DataSize set to size; owner names the user.
@@ -25,7 +36,7 @@ namespace Lantedor.Memory
     /// <summary>
     /// Keeps released arrays and lends them again to requests they are large enough for.
     /// </summary>
-    public class MemoryBufferPool : IBufferPool, IDisposable
+    public class MemoryBufferPool : IBufferPool
     {
         private readonly ConcurrentBag<byte[]> m_free = new ConcurrentBag<byte[]>();
         private volatile bool m_disposed;
@@ -42,6 +53,7 @@ namespace Lantedor.Memory
             byte[] data;
             if (!m_free.TryTake(out data) || data.Length < size)
             {
+                // A kept array too small for this request is dropped; the new one replaces it.
                 data = new byte[size];
             }
             return new PooledBuffer(this, data, size);
@@ -76,9 +88,12 @@ namespace Lantedor.Memory
             public byte[] Data { get; private set; }
             public int DataOffset { get { return 0; } }
             public int DataSize { get; set; }
+            public int AllocatedSize { get { return Data.Length - DataOffset; } }
+            public DateTime FrameTime { get; set; }
 
             public void Release()
             {
+                // Only the first Release returns the array, so a double release cannot lend it twice.
                 var pool = System.Threading.Interlocked.Exchange(ref m_pool, null);
                 if (pool != null)
                 {

@@ -1,0 +1,76 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using System.Globalization;
+using System.Reflection;
+
+namespace Lantedor.Configuration
+{
+    /// <summary>Marks a class read as a configuration section; DefaultName names it inside its group.</summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ConfigurationClassAttribute : Attribute
+    {
+        public string DefaultName { get; set; }
+    }
+
+    /// <summary>Marks a setting of a configuration class and gives the value used when none is configured.</summary>
+    [AttributeUsage(AttributeTargets.Property)]
+    public sealed class ConfigurationPropertyAttribute : Attribute
+    {
+        public object DefaultValue { get; set; }
+    }
+
+    /// <summary>
+    /// Builds configuration sections: each [ConfigurationProperty] takes its default, then the
+    /// application setting named "group/section/Property" when the config file has one.
+    /// </summary>
+    public static class GlobalConfigurationManager
+    {
+        public static T GetConfigurationSection<T>(string groupName) where T : new()
+        {
+            var section = new T();
+            var classAttribute = typeof(T).GetCustomAttribute<ConfigurationClassAttribute>();
+            var sectionName = classAttribute != null && classAttribute.DefaultName != null ? classAttribute.DefaultName : typeof(T).Name;
+            foreach (var property in typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                var propertyAttribute = property.GetCustomAttribute<ConfigurationPropertyAttribute>();
+                if (propertyAttribute == null || !property.CanWrite)
+                    continue;
+                object value = propertyAttribute.DefaultValue;
+                var configured = ReadAppSetting(groupName + "/" + sectionName + "/" + property.Name);
+                if (configured != null)
+                    value = configured;
+                if (value == null)
+                    continue;
+                var targetType = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+                if (!targetType.IsInstanceOfType(value))
+                    value = value is string text
+                        ? TypeDescriptor.GetConverter(targetType).ConvertFromInvariantString(text)
+                        : Convert.ChangeType(value, targetType, CultureInfo.InvariantCulture);
+                property.SetValue(section, value);
+            }
+            return section;
+        }
+
+        /// <summary>The value of an appSettings entry of the application's config file, or null.</summary>
+        private static string ReadAppSetting(string key)
+        {
+            try
+            {
+                var file = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+                if (string.IsNullOrEmpty(file) || !File.Exists(file))
+                    return null;
+                var entry = XDocument.Load(file).Descendants("appSettings").Elements("add")
+                    .FirstOrDefault(e => (string)e.Attribute("key") == key);
+                return entry == null ? null : (string)entry.Attribute("value");
+            }
+            catch (Exception)
+            {
+                // An unreadable config file leaves every setting at its default.
+                return null;
+            }
+        }
+    }
+}

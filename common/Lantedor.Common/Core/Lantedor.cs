@@ -1,0 +1,47 @@
+using System;
+
+namespace Lantedor
+{
+    /// <summary>Argument checks that throw the standard argument exceptions.</summary>
+    public static class Guard
+    {
+        public static void ArgumentNotNull(object argument, string argumentName)
+        {
+            if (argument == null)
+                throw new ArgumentNullException(argumentName);
+        }
+
+        public static void NotEmptyGuid(Guid argument, string argumentName)
+        {
+            if (argument == Guid.Empty)
+                throw new ArgumentException("The Guid must not be empty.", argumentName);
+        }
+    }
+
+    /// <summary>Event data carrying one value.</summary>
+    public class EventArgs<T> : EventArgs
+    {
+        public EventArgs(T data)
+        {
+            Data = data;
+        }
+
+        public T Data { get; private set; }
+    }
+
+    /// <summary>Raising of events with the null check done once, on a copy of the delegate.</summary>
+    public static class EventHandlerExtentions
+    {
+        public static void Raise(this EventHandler handler, object sender, EventArgs e)
+        {
+            if (handler != null)
+                handler(sender, e);
+        }
+
+        public static void Raise<T>(this EventHandler<T> handler, object sender, T e)
+        {
+            if (handler != null)
+                handler(sender, e);
+        }
+    }
+}

@@ -1,0 +1,253 @@
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.Threading;
+
+namespace Lantedor.Diagnostics.Logging
+{
+    /// <summary>Severity of a trace, from the most verbose to the most severe.</summary>
+    public enum LogLevel
+    {
+        Debug = 0,
+        Performance = 1,
+        Information = 2,
+        Warning = 3,
+        Error = 4,
+    }
+
+    /// <summary>
+    /// One trace message: a composite format with its arguments, and an optional detailed message
+    /// (a stack, a dump) written under it.
+    /// </summary>
+    public class TraceEntry
+    {
+        public TraceEntry(string format, params object[] args)
+        {
+            Format = format ?? string.Empty;
+            Args = args ?? new object[0];
+        }
+
+        public string Format { get; private set; }
+        public object[] Args { get; private set; }
+        public string DetailedMessage { get; set; }
+
+        public TraceEntry SetDetailedMessage(string detailedMessage)
+        {
+            DetailedMessage = detailedMessage;
+            return this;
+        }
+
+        public TraceEntry SetDetailedMessage(string format, params object[] args)
+        {
+            DetailedMessage = args == null || args.Length == 0 ? format : string.Format(CultureInfo.InvariantCulture, format, args);
+            return this;
+        }
+
+        public string Message
+        {
+            get { return Args.Length == 0 ? Format : string.Format(CultureInfo.InvariantCulture, Format, Args); }
+        }
+
+        public override string ToString()
+        {
+            return DetailedMessage == null ? Message : Message + Environment.NewLine + DetailedMessage;
+        }
+    }
+
+    /// <summary>
+    /// A logger's output at one level. A logger hands one out only while that level is enabled,
+    /// so <c>logger.Debug?.Trace(...)</c> costs nothing when it is off.
+    /// </summary>
+    public sealed class LogChannel
+    {
+        private readonly Logger m_logger;
+
+        internal LogChannel(Logger logger, LogLevel level)
+        {
+            m_logger = logger;
+            Level = level;
+        }
+
+        public LogLevel Level { get; private set; }
+
+        public void Trace(string format, params object[] args) { m_logger.Write(Level, null, new TraceEntry(format, args)); }
+        public void Trace(Exception exception, string format, params object[] args) { m_logger.Write(Level, exception, new TraceEntry(format, args)); }
+        public void Trace(TraceEntry entry) { m_logger.Write(Level, null, entry); }
+        public void Trace(Exception exception, TraceEntry entry) { m_logger.Write(Level, exception, entry); }
+    }
+
+    public interface ILogger : IDisposable
+    {
+        string Name { get; }
+
+        bool IsDebugEnabled { get; }
+        bool IsPerformanceEnabled { get; }
+
+        /// <summary>Null while the level is disabled.</summary>
+        LogChannel Debug { get; }
+        LogChannel Performance { get; }
+        LogChannel Info { get; }
+        LogChannel Warning { get; }
+        LogChannel Error { get; }
+
+        void TraceDebug(string format, params object[] args);
+        void TraceDebug(TraceEntry entry);
+        void TracePerformance(string format, params object[] args);
+        void TracePerformance(TraceEntry entry);
+        void TraceInformation(string format, params object[] args);
+        void TraceWarning(string format, params object[] args);
+        void TraceWarning(Exception exception, string format, params object[] args);
+        void TraceWarning(TraceEntry entry);
+        void TraceError(string format, params object[] args);
+        void TraceError(Exception exception, string format, params object[] args);
+
+        /// <summary>Traces an error naming the failed condition when it is false.</summary>
+        void Assert(bool condition, string message);
+    }
+
+    /// <summary>A logger made for one object: its name is the owner's plus an instance number.</summary>
+    public interface IInstanceLogger : ILogger
+    {
+        object Owner { get; }
+    }
+
+    internal class Logger : IInstanceLogger
+    {
+        private bool m_disposed;
+
+        internal Logger(string name, object owner)
+        {
+            Name = name;
+            Owner = owner;
+        }
+
+        public string Name { get; private set; }
+        public object Owner { get; private set; }
+
+        private bool IsEnabled(LogLevel level)
+        {
+            return !m_disposed && level >= GlobalLogManager.MinimumLevel;
+        }
+
+        private LogChannel Channel(LogLevel level)
+        {
+            return IsEnabled(level) ? new LogChannel(this, level) : null;
+        }
+
+        public bool IsDebugEnabled { get { return IsEnabled(LogLevel.Debug); } }
+        public bool IsPerformanceEnabled { get { return IsEnabled(LogLevel.Performance); } }
+        public LogChannel Debug { get { return Channel(LogLevel.Debug); } }
+        public LogChannel Performance { get { return Channel(LogLevel.Performance); } }
+        public LogChannel Info { get { return Channel(LogLevel.Information); } }
+        public LogChannel Warning { get { return Channel(LogLevel.Warning); } }
+        public LogChannel Error { get { return Channel(LogLevel.Error); } }
+
+        public void TraceDebug(string format, params object[] args) { Write(LogLevel.Debug, null, new TraceEntry(format, args)); }
+        public void TraceDebug(TraceEntry entry) { Write(LogLevel.Debug, null, entry); }
+        public void TracePerformance(string format, params object[] args) { Write(LogLevel.Performance, null, new TraceEntry(format, args)); }
+        public void TracePerformance(TraceEntry entry) { Write(LogLevel.Performance, null, entry); }
+        public void TraceInformation(string format, params object[] args) { Write(LogLevel.Information, null, new TraceEntry(format, args)); }
+        public void TraceWarning(string format, params object[] args) { Write(LogLevel.Warning, null, new TraceEntry(format, args)); }
+        public void TraceWarning(Exception exception, string format, params object[] args) { Write(LogLevel.Warning, exception, new TraceEntry(format, args)); }
+        public void TraceWarning(TraceEntry entry) { Write(LogLevel.Warning, null, entry); }
+        public void TraceError(string format, params object[] args) { Write(LogLevel.Error, null, new TraceEntry(format, args)); }
+        public void TraceError(Exception exception, string format, params object[] args) { Write(LogLevel.Error, exception, new TraceEntry(format, args)); }
+
+        public void Assert(bool condition, string message)
+        {
+            if (!condition)
+                Write(LogLevel.Error, null, new TraceEntry("Assertion failed: {0}", message));
+        }
+
+        internal void Write(LogLevel level, Exception exception, TraceEntry entry)
+        {
+            if (!IsEnabled(level))
+                return;
+            string text;
+            try
+            {
+                text = entry.ToString();
+            }
+            catch (FormatException)
+            {
+                // A message whose arguments do not fit its format is written as it stands.
+                text = entry.Format;
+            }
+            if (exception != null)
+                text += Environment.NewLine + exception;
+            GlobalLogManager.Write(level, Name, text);
+        }
+
+        public void Dispose()
+        {
+            m_disposed = true;
+        }
+    }
+
+    /// <summary>
+    /// Hands out loggers and writes what they trace to System.Diagnostics.Trace, with the time,
+    /// level and logger name, for every level at or above <see cref="MinimumLevel"/>.
+    /// </summary>
+    public static class GlobalLogManager
+    {
+        private static int s_instanceCount;
+
+        static GlobalLogManager()
+        {
+            MinimumLevel = LogLevel.Information;
+        }
+
+        public static LogLevel MinimumLevel { get; set; }
+
+        public static ILogger GetClassLogger(Type type)
+        {
+            return new Logger(type.FullName, null);
+        }
+
+        /// <summary>A logger named after the owner's type (or the given name) and numbered.</summary>
+        public static IInstanceLogger CreateInstanceLogger(object owner, string name = null)
+        {
+            var baseName = name ?? (owner == null ? "Instance" : owner.GetType().Name);
+            return new Logger(baseName + "#" + Interlocked.Increment(ref s_instanceCount), owner);
+        }
+
+        internal static void Write(LogLevel level, string loggerName, string text)
+        {
+            System.Diagnostics.Trace.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0:yyyy-MM-dd HH:mm:ss.fff} {1,-11} [{2}] {3}",
+                DateTime.Now, level, loggerName, text));
+        }
+    }
+
+    /// <summary>Base of classes that log through their own instance logger.</summary>
+    public abstract class Loggable : IDisposable
+    {
+        private readonly string m_name;
+        private IInstanceLogger m_logger;
+        private bool m_disposed;
+
+        protected Loggable(string name = null)
+        {
+            m_name = name;
+        }
+
+        protected IInstanceLogger Logger
+        {
+            get { return m_logger ?? (m_logger = GlobalLogManager.CreateInstanceLogger(this, m_name)); }
+        }
+
+        /// <summary>Runs <see cref="OnDispose"/> once, then closes the logger.</summary>
+        public void Dispose()
+        {
+            if (m_disposed)
+                return;
+            m_disposed = true;
+            OnDispose();
+            if (m_logger != null)
+                m_logger.Dispose();
+        }
+
+        protected virtual void OnDispose()
+        {
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using System;
+using System.Collections.Generic;
+using Lantedor.Synergis.Common.Enumerations;
+
+namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
+{
+    /// <summary>A request for entities to load into the proxy's cache.</summary>
+    public abstract class EntityQuery
+    {
+    }
+
+    /// <summary>Entities asked by id, each with its type and the data groups to load.</summary>
+    public class EntityGuidQuery : EntityQuery
+    {
+        private readonly List<Entry> m_entries = new List<Entry>();
+
+        public IList<Entry> Entries { get { return m_entries; } }
+
+        /// <summary>Adds an entity; asking again for one already listed widens its data groups.</summary>
+        public void AddQuery(Guid entityGuid, EntityType entityType, ValidFlags flags)
+        {
+            var existing = m_entries.Find(e => e.EntityGuid == entityGuid);
+            if (existing != null)
+                existing.Flags |= flags;
+            else
+                m_entries.Add(new Entry { EntityGuid = entityGuid, EntityType = entityType, Flags = flags });
+        }
+
+        public class Entry
+        {
+            public Guid EntityGuid { get; set; }
+            public EntityType EntityType { get; set; }
+            public ValidFlags Flags { get; set; }
+        }
+    }
+}

@@ -1,0 +1,184 @@
+using System;
+using System.Collections.Generic;
+
+namespace Lantedor.Synergis.Common.Enumerations
+{
+    /// <summary>Kinds of Directory entities.</summary>
+    public enum EntityType
+    {
+        None = 0,
+        System,
+        User,
+        UserGroup,
+        Camera,
+        VideoEncoderDevice,
+        Application,
+        Role,
+        Server,
+    }
+
+    /// <summary>
+    /// Groups of an entity's data that the Directory loads and reports as changed; a query asks
+    /// for the groups it needs, an invalidation names the groups that changed.
+    /// </summary>
+    [Flags]
+    public enum ValidFlags : long
+    {
+        None = 0,
+        ValidMandatory = 1 << 0,
+        ValidUser = 1 << 1,
+        ValidUserWrite = 1 << 2,
+        ValidCamera = 1 << 3,
+        ValidPtz = 1 << 4,
+        ValidCameraLock = 1 << 5,
+        ValidCameraPtzIdle = 1 << 6,
+        ValidVideoEncoderGUID = 1 << 7,
+        ValidOutOfBounds = 1 << 8,
+    }
+
+    /// <summary>Kinds of client or server applications connected to the Directory.</summary>
+    public enum ApplicationType
+    {
+        Undefined = 0,
+    }
+
+    /// <summary>User activities that the audit trail can record, each switched on or off in the system configuration.</summary>
+    public enum ActivityType
+    {
+        None = 0,
+        PtzCommand,
+    }
+
+    /// <summary>Event types of the platform; NoEvent marks a trail entry that no event produced.</summary>
+    public enum EventType
+    {
+        NoEvent = 0,
+    }
+
+    /// <summary>Lock held on a PTZ camera. Unlocked is the default: a camera nobody holds.</summary>
+    public enum PtzLockState
+    {
+        /// <summary>Nobody holds the camera.</summary>
+        Unlocked = 0,
+        /// <summary>Explicit lock set by a user: only the holder, or a user taking the lock with higher priority, moves it.</summary>
+        Locked,
+        /// <summary>Implicit hold of the last user who moved the camera, kept while commands keep coming.</summary>
+        Keepalive,
+        /// <summary>Implicit hold running out on its timer.</summary>
+        Timer,
+        /// <summary>No lock information loaded yet.</summary>
+        Inactive,
+    }
+
+    /// <summary>What a PTZ camera does after its idle delay without commands. NoAction is the default.</summary>
+    public enum PtzIdleActionType
+    {
+        NoAction = 0,
+        FollowSafetyPosition,
+        GuardTour,
+        Pattern,
+    }
+
+    /// <summary>Answer of the PTZ arbitration to one command.</summary>
+    public enum PtzManagementCommandStatus
+    {
+        /// <summary>The command is allowed and is to be executed.</summary>
+        Ok = 0,
+        LockedByOtherUser,
+        LowerPriorityThanOtherUser,
+        Unauthorized,
+        CameraNotFound,
+        UserNotFound,
+        /// <summary>The Directory is offline and the camera or user is not loaded yet.</summary>
+        DataPending,
+        InternalError,
+    }
+
+    /// <summary>Marks the PTZ commands that move the camera, the ones that start a PTZ activity.</summary>
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class PtzActivityAttribute : Attribute
+    {
+    }
+
+    /// <summary>PTZ commands a user sends to a camera.</summary>
+    public enum PtzCommandType
+    {
+        InvalidCommand = 0,
+        Stop,
+        [PtzActivity] ZoomIn,
+        [PtzActivity] ZoomOut,
+        [PtzActivity] ZoomPosition,
+        [PtzActivity] Zoom1To1,
+        [PtzActivity] GotoPreset,
+        [PtzActivity] Home,
+        RunPattern,
+        GuardTourStop,
+        Back,
+        Login,
+        SendUserMessage,
+        WakeAuxAction,
+        AskPosition,
+        GetAllPtzDeviceConfig,
+        SetExplicitLock,
+        ClearExplicitLock,
+    }
+
+    /// <summary>
+    /// A privilege of the security model, known by its Guid. It converts to that Guid, which is
+    /// how privileges are asked of the Directory.
+    /// </summary>
+    public struct Privilege : IEquatable<Privilege>
+    {
+        /// <summary>Moving a PTZ camera.</summary>
+        public static readonly Privilege PtzControl = new Privilege(new Guid("7f5b2c3e-2b1f-4d8e-9a61-0c4d1e8f2a01"));
+        /// <summary>Setting or clearing an explicit PTZ lock.</summary>
+        public static readonly Privilege PtzLock = new Privilege(new Guid("7f5b2c3e-2b1f-4d8e-9a61-0c4d1e8f2a02"));
+        /// <summary>Using the PTZ auxiliaries, menus and user messages.</summary>
+        public static readonly Privilege PtzAuxiliaries = new Privilege(new Guid("7f5b2c3e-2b1f-4d8e-9a61-0c4d1e8f2a03"));
+
+        public Privilege(Guid id) : this()
+        {
+            Id = id;
+        }
+
+        public Guid Id { get; private set; }
+
+        public static implicit operator Guid(Privilege privilege)
+        {
+            return privilege.Id;
+        }
+
+        public bool Equals(Privilege other) { return Id == other.Id; }
+        public override bool Equals(object obj) { return obj is Privilege && Equals((Privilege)obj); }
+        public override int GetHashCode() { return Id.GetHashCode(); }
+        public override string ToString() { return Id.ToString(); }
+    }
+
+    public static class PtzCommandTypeExtensions
+    {
+        /// <summary>
+        /// The privilege a user needs on the camera to send the command; null for commands that
+        /// only read (position, configuration) or do nothing.
+        /// </summary>
+        public static Privilege? GetAssociatedPrivilege(this PtzCommandType command)
+        {
+            switch (command)
+            {
+                case PtzCommandType.InvalidCommand:
+                case PtzCommandType.AskPosition:
+                case PtzCommandType.GetAllPtzDeviceConfig:
+                    return null;
+                case PtzCommandType.SetExplicitLock:
+                case PtzCommandType.ClearExplicitLock:
+                    return Privilege.PtzLock;
+                case PtzCommandType.Login:
+                case PtzCommandType.SendUserMessage:
+                case PtzCommandType.WakeAuxAction:
+                case PtzCommandType.Back:
+                    return Privilege.PtzAuxiliaries;
+                default:
+                    return Privilege.PtzControl;
+            }
+        }
+    }
+}

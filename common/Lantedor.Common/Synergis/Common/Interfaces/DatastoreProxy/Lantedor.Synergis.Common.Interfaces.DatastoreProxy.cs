@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using Lantedor.Sentinel.Common.DataSet.EntityQuery;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Workflows;
+using Lantedor.Synergis.Routables;
+
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
+{
+    /// <summary>A client connection to the Directory: its entity cache, its event bus and its security checks.</summary>
+    public interface IDatastoreProxy
+    {
+        event EventHandler LoggedOn;
+        event EventHandler LoggedOff;
+
+        bool IsLoggedOn { get; }
+        IEntityManager EntityManager { get; }
+        IEventManager EventManager { get; }
+        ISecurityManager SecurityManager { get; }
+    }
+
+    /// <summary>The proxy's cache of Directory entities.</summary>
+    public interface IEntityManager : IWorkItemQueuer
+    {
+        event EventHandler<EntityRemovedEventArgs> EntityRemoved;
+        event EventHandler<EntityInvalidatedEventArgs> EntityInvalidated;
+
+        IBOSystemConfiguration SystemConfiguration { get; }
+
+        /// <summary>The cached entity, or null.</summary>
+        T GetEntity<T>(Guid entityId) where T : class, IBOEntity;
+
+        /// <summary>The entity with the given data groups loaded, queried when missing; null when it does not exist.</summary>
+        T GetEntity<T>(Guid entityId, EntityType type, ValidFlags flags) where T : class, IBOEntity;
+
+        List<Guid> GetEntityList(EntityType type);
+
+        void ExecuteEntityQuery(EntityQuery query);
+        IAsyncResult BeginEntityQuery(EntityQuery query, AsyncCallback callback, object state);
+        void EndEntityQuery(IAsyncResult asyncResult);
+
+        /// <summary>Writes the pending entity edits to the Directory, logging instead of throwing on a conflict.</summary>
+        void SafeUpdateDS();
+    }
+
+    public interface IEventManager
+    {
+        DescriptionHelper BuildDescriptionHelper(List<Parameter> parameters, int template);
+        void SendRoutable(Routable routable);
+        void SendAction(Lantedor.Synergis.Routables.Actions.Action action);
+    }
+
+    public interface ISecurityManager
+    {
+        bool IsPrivilegeGranted(Guid privilege, Guid privilegedEntityId, Guid entityId);
+    }
+}
+
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Workflows
+{
+    /// <summary>Runs work on the entity manager's update queue, where entity edits are made.</summary>
+    public interface IWorkItemQueuer
+    {
+        void QueueUpdateWorkItem(Action workItem);
+        void QueueAndWaitUpdateWorkItem(Action workItem);
+    }
+}
+
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
+{
+    /// <summary>One entity named by a change notification, with the data groups that changed.</summary>
+    public class EntityUpdate
+    {
+        public EntityUpdate(Guid entityGuid, EntityType entityType, ValidFlags validFlag)
+        {
+            EntityGuid = entityGuid;
+            EntityType = entityType;
+            ValidFlag = validFlag;
+        }
+
+        public Guid EntityGuid { get; private set; }
+        public EntityType EntityType { get; private set; }
+        public ValidFlags ValidFlag { get; private set; }
+    }
+
+    public class EntityRemovedEventArgs : System.EventArgs
+    {
+        public EntityRemovedEventArgs(IEnumerable<EntityUpdate> updates)
+        {
+            Updates = new List<EntityUpdate>(updates);
+        }
+
+        public IList<EntityUpdate> Updates { get; private set; }
+    }
+
+    public class EntityInvalidatedEventArgs : System.EventArgs
+    {
+        public EntityInvalidatedEventArgs(IEnumerable<EntityUpdate> updates, bool isLocalUpdate)
+        {
+            Updates = new List<EntityUpdate>(updates);
+            IsLocalUpdate = isLocalUpdate;
+        }
+
+        public IList<EntityUpdate> Updates { get; private set; }
+
+        /// <summary>True when the change was written by this process.</summary>
+        public bool IsLocalUpdate { get; private set; }
+    }
+}
+
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
+{
+    using Lantedor.Synergis.Common.Interfaces.User;
+
+    /// <summary>A Directory entity as the proxy caches it; edits go between BeginEdit and EndEdit.</summary>
+    public interface IBOEntity
+    {
+        Guid EntityGuid { get; }
+        string Name { get; }
+        void BeginEdit();
+        void EndEdit();
+        /// <summary>Adds every ancestor of the entity (areas, folders) to the list.</summary>
+        void GetAllHierarchicalParents(ref List<Guid> parents);
+    }
+
+    public interface IBOCamera : IBOEntity
+    {
+        PtzLockState LockState { get; set; }
+        Guid LockingUserId { get; set; }
+        Guid LockingUserAppId { get; set; }
+        DateTime PtzLockStateTimeUp { get; set; }
+        /// <summary>Seconds.</summary>
+        long PtzLockDelay { get; }
+        /// <summary>Seconds.</summary>
+        long PtzIdleDelay { get; }
+        PtzIdleActionType PtzIdleAction { get; }
+        int PtzIdleActionNumber { get; }
+        Guid VideoEncoderDevice { get; }
+    }
+
+    public interface IBOUser : IBOEntity
+    {
+        /// <summary>The user's PTZ priority; lower is stronger.</summary>
+        byte SecurityLevel { get; }
+        bool IsAdministrator { get; }
+        /// <summary>The user's PTZ priorities per entity, inherited ones included.</summary>
+        IEnumerable<IPtzPriority> PtzPrioritiesRecursive { get; }
+    }
+
+    public interface IBOVideoEncoderDevice : IBOEntity
+    {
+        Guid CameraId { get; }
+    }
+
+    public interface IBOApplication : IBOEntity
+    {
+        ApplicationType AppType { get; }
+        string ApplicationVersion { get; }
+        string MachineName { get; }
+    }
+
+    public interface IBOSystemConfiguration : IBOEntity
+    {
+        bool IsEnabledAuditLog(ActivityType activity);
+    }
+}

@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Xml.Linq;
+
+namespace Lantedor.Synergis.Common.Interfaces
+{
+    /// <summary>One value put into a description template; KeepFormat leaves the value's own text untranslated.</summary>
+    public class Parameter
+    {
+        public Parameter(object value, bool keepFormat)
+        {
+            Value = value;
+            KeepFormat = keepFormat;
+        }
+
+        public object Value { get; private set; }
+        public bool KeepFormat { get; private set; }
+    }
+
+    /// <summary>A description made of a resource template number and its parameters, carried as XML and rendered by the reader in its own language.</summary>
+    public class DescriptionHelper
+    {
+        public DescriptionHelper(int template, IEnumerable<Parameter> parameters)
+        {
+            Template = template;
+            Parameters = new List<Parameter>(parameters ?? new Parameter[0]);
+        }
+
+        public int Template { get; private set; }
+        public IList<Parameter> Parameters { get; private set; }
+
+        public string Serialize()
+        {
+            var root = new XElement("Description", new XAttribute("Template", Template));
+            foreach (var parameter in Parameters)
+            {
+                root.Add(new XElement("Parameter",
+                    new XAttribute("KeepFormat", parameter.KeepFormat),
+                    Convert.ToString(parameter.Value, CultureInfo.InvariantCulture)));
+            }
+            return root.ToString(SaveOptions.DisableFormatting);
+        }
+    }
+}
+
+namespace Lantedor.Synergis.Common.Interfaces.User
+{
+    /// <summary>A user's PTZ priority on one entity (a camera or an area above it); lower is stronger.</summary>
+    public interface IPtzPriority
+    {
+        Guid Task { get; }
+        int Priority { get; }
+    }
+}

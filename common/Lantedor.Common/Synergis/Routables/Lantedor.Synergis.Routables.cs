@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using Lantedor.Synergis.Common.Enumerations;
+
+namespace Lantedor.Synergis.Routables
+{
+    public enum RoutableType
+    {
+        Event,
+        Action,
+    }
+
+    /// <summary>A message routed through the Directory's event bus: an event that happened or an action to carry out.</summary>
+    public abstract class Routable
+    {
+        public abstract RoutableType RoutableType { get; }
+    }
+}
+
+namespace Lantedor.Synergis.Routables.Events
+{
+    /// <summary>Something that happened on an entity, at a time (UTC).</summary>
+    public abstract class Event : Routable
+    {
+        public override RoutableType RoutableType { get { return RoutableType.Event; } }
+
+        public Guid SourceEntity { get; set; }
+        public DateTime Timestamp { get; set; }
+
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "{0} on {1} at {2:o}", GetType().Name, SourceEntity, Timestamp);
+        }
+    }
+
+    /// <summary>A PTZ event caused by a user of an application.</summary>
+    public abstract class PtzUserEvent : Event
+    {
+        public Guid UserId { get; set; }
+        public string UserName { get; set; }
+        public Guid ApplicationId { get; set; }
+
+        public override string ToString()
+        {
+            return base.ToString() + string.Format(CultureInfo.InvariantCulture, " by {0} ({1}) from {2}", UserName, UserId, ApplicationId);
+        }
+    }
+
+    /// <summary>A user started moving the camera.</summary>
+    public class PtzActivatedEvent : PtzUserEvent { }
+
+    /// <summary>A user set or cleared an explicit lock on the camera.</summary>
+    public class PtzLockedEvent : PtzUserEvent { }
+
+    /// <summary>The camera has been idle for its idle delay.</summary>
+    public class PtzStoppedEvent : Event { }
+
+    /// <summary>A user zoomed the camera in.</summary>
+    public class ZoomByUserEvent : PtzUserEvent { }
+
+    /// <summary>The zoom hold of the camera ran out.</summary>
+    public class ZoomByUserStoppedEvent : PtzUserEvent { }
+}
+
+namespace Lantedor.Synergis.Routables.Actions
+{
+    /// <summary>A request routed to the entity named as its recipient.</summary>
+    public abstract class Action : Routable
+    {
+        public override RoutableType RoutableType { get { return RoutableType.Action; } }
+
+        public Guid Recipient { get; set; }
+    }
+
+    /// <summary>A PTZ command of a user, on a camera, from an application.</summary>
+    public interface IPtzCommand
+    {
+        Guid CameraId { get; }
+        Guid UserId { get; }
+        Guid UserAppId { get; }
+        PtzCommandType CommandType { get; }
+        int Parameter1 { get; }
+        int Parameter2 { get; }
+        string Parameter3 { get; }
+    }
+
+    /// <summary>Base of the PTZ actions the system sends by itself: addressed to the recipient, from no user.</summary>
+    public abstract class PtzAction : Action, IPtzCommand
+    {
+        public Guid CameraId { get { return Recipient; } }
+        public Guid UserId { get { return Guid.Empty; } }
+        public Guid UserAppId { get { return Guid.Empty; } }
+        public abstract PtzCommandType CommandType { get; }
+        public abstract int Parameter1 { get; }
+        public int Parameter2 { get { return 0; } }
+        public string Parameter3 { get { return null; } }
+    }
+
+    /// <summary>Moves the recipient to a preset.</summary>
+    public class GoToPresetAction : PtzAction
+    {
+        public int PresetId { get; set; }
+        public override PtzCommandType CommandType { get { return PtzCommandType.GotoPreset; } }
+        public override int Parameter1 { get { return PresetId; } }
+    }
+
+    /// <summary>Runs a pattern on the recipient.</summary>
+    public class RunPatternAction : PtzAction
+    {
+        public int PatternId { get; set; }
+        public override PtzCommandType CommandType { get { return PtzCommandType.RunPattern; } }
+        public override int Parameter1 { get { return PatternId; } }
+    }
+
+    /// <summary>Adds entries to the Directory's activity trail.</summary>
+    public class InsertActivityTrailsAction : Action
+    {
+        public InsertActivityTrailsAction()
+        {
+            InsertList = new List<Lantedor.Synergis.Routables.Actions.AuditTrail.ActivityTrailInfo.ActivityTrailInfo>();
+        }
+
+        public List<Lantedor.Synergis.Routables.Actions.AuditTrail.ActivityTrailInfo.ActivityTrailInfo> InsertList { get; private set; }
+    }
+}
+
+namespace Lantedor.Synergis.Routables.Actions.AuditTrail.ActivityTrailInfo
+{
+    /// <summary>One activity trail entry: who did what, to which entity, from which machine and application.</summary>
+    public class ActivityTrailInfo
+    {
+        public string InitiatorEntityName { get; set; }
+        public Guid InitiatorEntityId { get; set; }
+        public EntityType InitiatorEntityType { get; set; }
+        public string InitiatorEntityVersion { get; set; }
+        public ActivityType Activity { get; set; }
+        public EventType Event { get; set; }
+        public string Description { get; set; }
+        public Guid ImpactedEntityId { get; set; }
+        public string ImpactedEntityName { get; set; }
+        public EntityType ImpactedEntityType { get; set; }
+        public string ImpactedEntityVersion { get; set; }
+        public string Machine { get; set; }
+        public ApplicationType ApplicationType { get; set; }
+        public string ApplicationVersion { get; set; }
+    }
+}

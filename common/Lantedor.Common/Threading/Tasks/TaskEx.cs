@@ -1,0 +1,23 @@
+using System;
+using System.Threading.Tasks;
+
+namespace Lantedor.Threading.Tasks
+{
+    public static class TaskEx
+    {
+        /// <summary>A task already completed successfully.</summary>
+        public static readonly Task CompletedTask = Task.FromResult(true);
+
+        /// <summary>
+        /// Lets the task run on without waiting for it; a fault is observed (so it is never
+        /// rethrown as an unobserved exception) and traced.
+        /// </summary>
+        public static void FireAndForget(this Task task)
+        {
+            if (task == null)
+                return;
+            task.ContinueWith(t => System.Diagnostics.Trace.TraceWarning("Fire-and-forget task failed: {0}", t.Exception),
+                TaskContinuationOptions.OnlyOnFaulted | TaskContinuationOptions.ExecuteSynchronously);
+        }
+    }
+}
