@@ -106,11 +106,11 @@ namespace EvmeBex
         public override IEnumerator<ITask> GetCapabilities(ResponseMsg responseMsg)
         {
             // Simply remove addressing info that shouldn't be in this configuration.
-            ParamValuePair badEntry = m_capsBuilder.Configuration.Capabilities.Find(p => p.Param == ParameterType.UrlVideo.ToString());
+            ParamValuePair badEntry = m_capsBuilder.Configuration.Capabilities.Find(p => p.ParamEnum == ParameterType.UrlVideo);
             if (badEntry != null)
                 m_capsBuilder.Configuration.Capabilities.Remove(badEntry);
 
-            badEntry = m_capsBuilder.Configuration.Capabilities.Find(p => p.Param == ParameterType.Encodings.ToString());
+            badEntry = m_capsBuilder.Configuration.Capabilities.Find(p => p.ParamEnum == ParameterType.Encodings);
             if (badEntry != null)
                 m_capsBuilder.Configuration.Capabilities.Remove(badEntry);
 
@@ -142,7 +142,7 @@ namespace EvmeBex
 
         public EvmeBex()
         {
-            LoadUnitsConfiguration(GetSpecificDriverAssemblyPath() + "\\IxvitraUnitConfiguration.xml");
+            LoadUnitsConfiguration(System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), "IxvitraUnitConfiguration.xml"));
             m_httpPageRetriever = new IxvitraHttpPageRetriever();
         }
 

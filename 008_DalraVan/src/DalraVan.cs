@@ -15,7 +15,7 @@ namespace DalraVan
         public DalraVan()
         {
             // The unit configuration file is expected beside the driver assembly.
-            LoadUnitsConfiguration(GetSpecificDriverAssemblyPath() + "\\QuaretiaUnitConfiguration.xml");
+            LoadUnitsConfiguration(System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), "QuaretiaUnitConfiguration.xml"));
         }
 
         protected override String GetSpecificDriverAssemblyPath()

@@ -124,7 +124,7 @@ namespace JalroTo
             // Cleared here and set by OnReceiveMxIpMessage when the MAC reply matches the known
             // address, or supplies a first one.
             m_pingSuccess = false;
-            yield return new SafeIterativeTask(()=> m_mxIpManager.SendMxIpGetMessage(m_connectParams, (uint)BratetraDalvofenMessageHelper.MsgGroup.MacAddress, (uint)BratetraDalvofenMessageHelper.MsgVar.MacAddress, this));
+            yield return new SafeIterativeTask(()=> m_mxIpManager.SendMxIpGetMessage(m_connectParams, (byte)BratetraDalvofenMessageHelper.MsgGroup.MacAddress, (byte)BratetraDalvofenMessageHelper.MsgVar.MacAddress, this));
             if(m_pingSuccess)
             {
                 m_pingRetryCounter = 0;
@@ -244,15 +244,15 @@ namespace JalroTo
                         // The value is stored locally before the set is sent. The unit's reply in
                         // OnReceiveMxIpMessage may overwrite it.
                         m_serialConfig.Baudrate = int.Parse(param.Value);
-                        yield return new SafeIterativeTask(()=> m_mxIpManager.SendMxIpSetMessage(m_connectParams, (uint)BratetraDalvofenMessageHelper.MsgGroup.Uart, (uint)BratetraDalvofenMessageHelper.MsgVar.UartBitRate, m_serialConfig.Baudrate, this));
+                        yield return new SafeIterativeTask(()=> m_mxIpManager.SendMxIpSetMessage(m_connectParams, (byte)BratetraDalvofenMessageHelper.MsgGroup.Uart, (byte)BratetraDalvofenMessageHelper.MsgVar.UartBitRate, m_serialConfig.Baudrate, this));
                         break;
                     case ParameterType.SerialPort_DataBits:
                         m_serialConfig.DataBits = int.Parse(param.Value);
-                        yield return new SafeIterativeTask(()=> m_mxIpManager.SendMxIpSetMessage(m_connectParams, (uint)BratetraDalvofenMessageHelper.MsgGroup.Uart, (uint)BratetraDalvofenMessageHelper.MsgVar.UartWordLength, m_serialConfig.DataBits, this));
+                        yield return new SafeIterativeTask(()=> m_mxIpManager.SendMxIpSetMessage(m_connectParams, (byte)BratetraDalvofenMessageHelper.MsgGroup.Uart, (byte)BratetraDalvofenMessageHelper.MsgVar.UartWordLength, m_serialConfig.DataBits, this));
                         break;
                     case ParameterType.SerialPort_StopBits:
                         m_serialConfig.StopBits = int.Parse(param.Value);
-                        yield return new SafeIterativeTask(() => m_mxIpManager.SendMxIpSetMessage(m_connectParams, (uint)BratetraDalvofenMessageHelper.MsgGroup.Uart, (uint)BratetraDalvofenMessageHelper.MsgVar.UartStopBit, m_serialConfig.StopBits, this));
+                        yield return new SafeIterativeTask(() => m_mxIpManager.SendMxIpSetMessage(m_connectParams, (byte)BratetraDalvofenMessageHelper.MsgGroup.Uart, (byte)BratetraDalvofenMessageHelper.MsgVar.UartStopBit, m_serialConfig.StopBits, this));
                         break;
                 }
             }
@@ -271,7 +271,7 @@ namespace JalroTo
             }
 
             // Get caps
-            yield return new SafeIterativeTask(() => m_mxIpManager.SendMxIpGetMessage(m_connectParams, (uint)BratetraDalvofenMessageHelper.MsgGroup.MacAddress, (uint)BratetraDalvofenMessageHelper.MsgVar.MacAddress, this));
+            yield return new SafeIterativeTask(() => m_mxIpManager.SendMxIpGetMessage(m_connectParams, (byte)BratetraDalvofenMessageHelper.MsgGroup.MacAddress, (byte)BratetraDalvofenMessageHelper.MsgVar.MacAddress, this));
 
             //Setup transmitters
             var videoTransmitterConfig = m_capsBuilder?.Configuration?.GetSubEntityCapsConfiguration(EntityType.VideoEncoder);

@@ -24,7 +24,7 @@ namespace SeldeTix
             string assemblyPath = GetSpecificDriverAssemblyPath();
             // The configuration file must sit beside the driver assembly; the constructor loads it
             // before any unit is created.
-            LoadUnitsConfiguration(assemblyPath + "\\Sentry360UnitConfiguration.xml");
+            LoadUnitsConfiguration(System.IO.Path.Combine(assemblyPath, "Sentry360UnitConfiguration.xml"));
         }
 
         protected override string GetSpecificDriverAssemblyPath()

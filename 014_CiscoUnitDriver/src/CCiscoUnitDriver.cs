@@ -21,7 +21,7 @@ namespace CiscoUnitDriver
         public CCiscoUnitDriver()
         {
             // The unit configuration file must sit beside the driver assembly.
-            LoadUnitsConfiguration(GetSpecificDriverAssemblyPath() + "\\CiscoUnitConfiguration.xml");
+            LoadUnitsConfiguration(System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), "CiscoUnitConfiguration.xml"));
             m_retriever = new CiscoHttpPageRetriever();
         }
 

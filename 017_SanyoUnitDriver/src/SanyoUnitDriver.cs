@@ -32,7 +32,7 @@ namespace SanyoUnitDriver
         {
             // The unit configuration file is looked up in the folder given by
             // GetSpecificDriverAssemblyPath.
-            LoadUnitsConfiguration(GetSpecificDriverAssemblyPath() + "\\SanyoUnitConfiguration.xml");
+            LoadUnitsConfiguration(System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), "SanyoUnitConfiguration.xml"));
 
             m_httpPageRetriever = new SanyoHttpPageRetriever();
             // This changes a process-wide framework setting, so every HttpWebRequest in the host

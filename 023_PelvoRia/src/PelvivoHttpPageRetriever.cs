@@ -79,6 +79,12 @@ namespace PelvoRia
          {
             ProcessException(e, responseMsg);
          }
+         finally
+         {
+            // Closing the response frees its connection for the next request to the server.
+            if (wr != null)
+               wr.Close();
+         }
       }
 
       public override IEnumerator<ITask> GetWebPage(RequestMsg requestMsg, ResponseMsg responseMsg,

@@ -22,7 +22,7 @@ namespace PelvoRia
       public PelvoRia()
       {
          // The configuration file is loaded from the driver assembly's own folder.
-         LoadUnitsConfiguration(GetSpecificDriverAssemblyPath() + "\\" + "PelvivoUnitConfiguration.xml");
+         LoadUnitsConfiguration(System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), "PelvivoUnitConfiguration.xml"));
       }
 
       protected override string GetSpecificDriverAssemblyPath()

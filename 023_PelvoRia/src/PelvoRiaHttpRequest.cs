@@ -34,7 +34,7 @@ namespace PelvoRia
       /// <param name="cameraPort">Port to use to talk to camera</param>
       public PelvivoHttpRequestMsg(ConnectParams connectParams,
                                   PelvivoMsgAction requestAction,
-                                  PelvivoMsgValuePairList paramValueList,
+                                  PelvivoMsgValuePairList paramValueList = null,
                                   int? cameraPort = null)
       {
          // A null list is replaced with an empty one, so callers can always Add parameters after

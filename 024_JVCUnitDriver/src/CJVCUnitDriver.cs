@@ -16,7 +16,7 @@ namespace JVCUnitDriver
         {
             // The unit configuration file is looked up in the folder of this driver's own
             // assembly.
-            LoadUnitsConfiguration(GetSpecificDriverAssemblyPath() + "\\JVCUnitConfiguration.xml");
+            LoadUnitsConfiguration(System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), "JVCUnitConfiguration.xml"));
 
             m_retriever = new JVCHttpPageRetriever();
         }

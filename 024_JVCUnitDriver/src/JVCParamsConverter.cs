@@ -45,10 +45,10 @@ namespace JVCUnitDriver
             Add(ParameterType.RRConnectStatusNetworkDestinationAddress, EJVCMsgParam.E_JVCMsg_param_network_destination_x_status, "network.destination({0}).status");
 
             // Video
-            Add(ParameterType.RRMJPEGSendFrameRate, EJVCMsgParam.E_JVCMsg_param_encode_x_framerate, "encode({0}).framerate", ConvertFrameRate);
+            Add(ParameterType.VideoInput_Stream_FrameRate, EJVCMsgParam.E_JVCMsg_param_encode_x_framerate, "encode({0}).framerate", ConvertFrameRate);
             Add(ParameterType.Bitrate, EJVCMsgParam.E_JVCMsg_param_encode_x_bitrate, "encode({0}).bitrate", ConvertBitRate);
-            Add(ParameterType.RRMJPEGResolution, EJVCMsgParam.E_JVCMsg_param_encode_x_framesize, "encode({0}).framesize");
-            Add(ParameterType.RRMJPEGQuality, EJVCMsgParam.E_JVCMsg_param_encode_x_quality, "encode({0}).quality");
+            Add(ParameterType.VideoInput_Stream_Resolution, EJVCMsgParam.E_JVCMsg_param_encode_x_framesize, "encode({0}).framesize");
+            Add(ParameterType.CompressionLevel, EJVCMsgParam.E_JVCMsg_param_encode_x_quality, "encode({0}).quality");
             Add(ParameterType.KeyFrameInterval, EJVCMsgParam.E_JVCMsg_param_encode_x_iframeinterval, "encode({0}).iframeinterval", ConvertKeyFrameInterval);
             Add(ParameterType.BitRateControlMethod, EJVCMsgParam.E_JVCMsg_param_encode_x_cbr_mode , "encode({0}).cbr_mode");            
 

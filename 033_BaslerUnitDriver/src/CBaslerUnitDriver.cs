@@ -21,7 +21,7 @@ namespace BaslerUnitDriver
         {
             // The unit configuration file is expected next to the driver assembly, so moving the
             // assembly means moving the file with it.
-            LoadUnitsConfiguration(GetSpecificDriverAssemblyPath() + "\\BaslerUnitConfiguration.xml");
+            LoadUnitsConfiguration(System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), "BaslerUnitConfiguration.xml"));
         }
 
         #region AbstractUnitDriver implementation
@@ -119,11 +119,11 @@ namespace BaslerUnitDriver
                     // ProcessConnectResponse above.
                     BaslerUnit unit = (BaslerUnit) GetUnit(responseGuid);
                     var model = internalResponseMsg.ValuePairList.Find(EBaslerMsgParam.E_BaslerMsg_system_model).Value;
-                    // Any model string without "BIP-" (case-insensitive) is treated as BIB series,
+                    // Any model string without "BIP-" (case-insensitive) is treated as BIP2,
                     // including unexpected ones.
                     unit.UnitModel =  model.ToUpper().Contains("BIP-")
-                        ? BaslerUnit.ModelType.BIP_Series
-                        : BaslerUnit.ModelType.BIB_Series;
+                        ? BaslerUnit.ModelType.BIP
+                        : BaslerUnit.ModelType.BIP2;
                     
                     unit.Caps.Params.GetPairOfType(ParameterType.ProductName).Value = model;
                 }

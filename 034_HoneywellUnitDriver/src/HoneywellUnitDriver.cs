@@ -9,7 +9,6 @@ using System.Reflection;
 using System.Linq;
 using System.Runtime.InteropServices;
 using UnitDriversInterfaces;
-using Lantedor.Extenserver;
 using Lantedor.Memory;
 using Cameras.Common;
 
@@ -30,7 +29,7 @@ namespace HoneywellUnitDriver
             string assemblyPath = GetSpecificDriverAssemblyPath();
             // The unit configuration file is expected beside this driver's assembly; the
             // constructor loads it before any unit is created.
-            LoadUnitsConfiguration(assemblyPath + @"\HoneywellUnitConfiguration.xml");
+            LoadUnitsConfiguration(System.IO.Path.Combine(assemblyPath, "HoneywellUnitConfiguration.xml"));
         }
 
         protected override String GetSpecificDriverAssemblyPath()

@@ -25,8 +25,8 @@ namespace TelroVex
       {
          // Both configuration files are read from the folder of the calling assembly, so they must
          // be deployed beside the driver.
-         LoadDriverConfiguration(GetSpecificDriverAssemblyPath() + @"\Generic01DriverConfiguration.xml", out m_driverConfig);
-         LoadUnitsConfiguration(GetSpecificDriverAssemblyPath() + @"\Generic01UnitConfiguration.xml");
+         LoadDriverConfiguration(System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), "Generic01DriverConfiguration.xml"), out m_driverConfig);
+         LoadUnitsConfiguration(System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), "Generic01UnitConfiguration.xml"));
       }
 
       protected override string GetSpecificDriverAssemblyPath()

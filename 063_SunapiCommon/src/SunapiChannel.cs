@@ -1156,8 +1156,8 @@ namespace SunapiCommon
                         yield return new SafeIterativeTask(() => CreateNewProfileOnUnit(responseMsg, streamConfig, codec, profileName, errorCode));
 
                         // After a successful delete, a second failure aborts before the profile
-                        // number is recorded as used.
-                        if (errorCode.ErrorCode != SunapiErrorCode.Ok)
+                        // number is recorded as used. A success leaves the Unknown set above.
+                        if (errorCode.ErrorCode != SunapiErrorCode.Unknown)
                         {
                             DebugTrace.Warning(this.m_unitInfo.DriverName, this.m_unitInfo.Guid,
                                 $"SunapiChannel::MatchProfileToStream: Failed to create profile {profileName} for a second time in a row. Aborting this stream.");
@@ -1170,7 +1170,7 @@ namespace SunapiCommon
                         yield break;
                     }
                 }
-                else if (errorCode.ErrorCode != SunapiErrorCode.Ok)
+                else if (errorCode.ErrorCode != SunapiErrorCode.Unknown)
                 {
                     DebugTrace.Info(this.m_unitInfo.DriverName, this.m_unitInfo.Guid, "SunapiChannel::MatchProfileToStream: Error occurred: " + errorCode.ErrorCode);
                 }

@@ -107,11 +107,16 @@ namespace SunapiCommon
             return !(p1 == p2);
         }
 
-        public void Update(ParamValuePairContainer parameters)
+        /// <summary>
+        /// False when none of the profile's parameters was given.
+        /// </summary>
+        public bool Update(ParamValuePairContainer parameters)
         {
             ParamValuePair pvp;
+            bool specified = false;
             if (parameters.TryGetValue(ParameterType.VideoCodecProfileCbrBitrate, out pvp))
             {
+                specified = true;
                 int bitrate = 0;
                 if (pvp.TryGetIntValue(ref bitrate))
                 {
@@ -122,6 +127,7 @@ namespace SunapiCommon
             // This is checked after CBR, so when both bitrates arrive, the VBR value and mode win.
             if (parameters.TryGetValue(ParameterType.VideoCodecProfileVbrBitrate, out pvp))
             {
+                specified = true;
                 int bitrate = 0;
                 if (pvp.TryGetIntValue(ref bitrate))
                 {
@@ -131,6 +137,7 @@ namespace SunapiCommon
             }
             if (parameters.TryGetValue(ParameterType.VideoCodecProfilePFrameRate, out pvp))
             {
+                specified = true;
                 int frameRate = 0;
                 if (pvp.TryGetIntValue(ref frameRate))
                 {
@@ -139,6 +146,7 @@ namespace SunapiCommon
             }
             if (parameters.TryGetValue(ParameterType.VideoCodecProfileGovLength, out pvp))
             {
+                specified = true;
                 int govLength = 0;
                 if (pvp.TryGetIntValue(ref govLength))
                 {
@@ -148,10 +156,12 @@ namespace SunapiCommon
             // Address and resolution are stored as given, without validation.
             if (parameters.TryGetValue(ParameterType.VideoCodecProfileCastAddress, out pvp))
             {
+                specified = true;
                 MulticastAddress = pvp.Value;
             }
             if (parameters.TryGetValue(ParameterType.VideoCodecProfileCastPort, out pvp))
             {
+                specified = true;
                 int port = 0;
                 if (pvp.TryGetIntValue(ref port))
                 {
@@ -167,8 +177,10 @@ namespace SunapiCommon
             }
             if (parameters.TryGetValue(ParameterType.VideoCodecProfileResolution, out pvp))
             {
+                specified = true;
                 Resolution = pvp.Value;
             }
+            return specified;
         }
     }
 }

@@ -52,6 +52,14 @@ namespace UnitDriverBase
         #region Properties
 
         /// <summary>
+        /// The name a unit's debug traces go under: the model name it was connected with.
+        /// </summary>
+        protected string UnitType
+        {
+            get { return m_connectParams != null ? m_connectParams.ModelName : GetType().Name; }
+        }
+
+        /// <summary>
         /// The unique identifier of this unit.
         /// </summary>
         public Guid UnitGuid
@@ -262,6 +270,8 @@ namespace UnitDriverBase
                 case CommandType.OnOutputTrigger: handler = DoSendCommand_EncoderCommand; break;
                 case CommandType.OnInputPinPoll: handler = DoSendCommand_GetInputPinInitialState; break;
 
+                // The generic PTZ commands (continuous moves, relative moves, specific codes) go to the PTZ handler too.
+                case CommandType.StartPanTilt: case CommandType.StopPanTilt: case CommandType.StartZoom: case CommandType.StopZoom: case CommandType.StartFocus: case CommandType.StopFocus: case CommandType.StartIris: case CommandType.StopIris: case CommandType.GoToRelativePosition: case CommandType.GoToHomePosition: case CommandType.SpecificCommand: case CommandType.SetAux: case CommandType.ClearAux: case CommandType.MemorizePattern: case CommandType.ClearPattern: handler = DoSendCommand_Ptz; break;
                 case CommandType.OnAbsoluteMove: handler = DoSendCommand_Ptz; break;
                 case CommandType.OnUnitZoomTo: handler = DoSendCommand_Ptz; break;
                 case CommandType.OnUnitPanTo: handler = DoSendCommand_Ptz; break;

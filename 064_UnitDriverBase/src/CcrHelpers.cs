@@ -7,6 +7,7 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using Microsoft.Ccr.Core;
+using Microsoft.Ccr.Core.Arbiters;
 
 namespace UnitDriverBase
 {
@@ -228,6 +229,85 @@ namespace UnitDriverBase
         }
 
         /// <summary>
+        /// A receiver (for an interleave's exclusive group) that starts <paramref name="func"/> with
+        /// <paramref name="request"/> once and forwards the outcome of the port it returns to
+        /// <paramref name="resultPort"/>.
+        /// </summary>
+        public static ReceiverTask CreateFuncTask<TRequest, TResponse>(Func<TRequest, PortSet<TResponse, Exception>> func,
+            TRequest request, PortSet<TResponse, Exception> resultPort)
+        {
+            var start = new Port<EmptyValue>();
+            start.Post(EmptyValue.SharedInstance);
+            return Arbiter.ReceiveWithIterator(false, start, _ => Forward(func(request), resultPort));
+        }
+
+        /// <summary>
+        /// As the other overload, for an iterator that posts its own outcome on the port it is given.
+        /// </summary>
+        public static ReceiverTask CreateFuncTask<TRequest, TResponse>(Func<TRequest, PortSet<TResponse, Exception>, IEnumerator<ITask>> iterator,
+            TRequest request, PortSet<TResponse, Exception> resultPort)
+        {
+            var start = new Port<EmptyValue>();
+            start.Post(EmptyValue.SharedInstance);
+            return Arbiter.ReceiveWithIterator(false, start, _ => iterator(request, resultPort));
+        }
+
+        private static IEnumerator<ITask> Forward<T>(PortSet<T, Exception> from, PortSet<T, Exception> to)
+        {
+            yield return from.Choice(response => to.Post(response), exception => to.Post(exception));
+        }
+
+        /// <summary>
+        /// A receiver that sees a response arrive on <paramref name="resultPort"/> and puts it back,
+        /// so the port's own reader still gets it.
+        /// </summary>
+        public static ReceiverTask GetPortSetReceiver<T>(PortSet<T, Exception> resultPort)
+        {
+            Port<T> responses = resultPort;
+            return Arbiter.Receive(false, responses, response => resultPort.Post(response));
+        }
+
+        /// <summary>
+        /// Closes a WCF channel (any System.ServiceModel.ICommunicationObject; this assembly does
+        /// not reference WCF, so it is reached by reflection) after a call; aborts it when it
+        /// faulted or closing fails. Anything else is disposed. Never throws.
+        /// </summary>
+        public static void SafeClose(object channel)
+        {
+            if (channel == null)
+                return;
+            var communication = channel.GetType().GetInterface("System.ServiceModel.ICommunicationObject");
+            if (communication == null)
+            {
+                try { (channel as IDisposable)?.Dispose(); } catch (Exception) { }
+                return;
+            }
+            try
+            {
+                if (communication.GetProperty("State").GetValue(channel, null).ToString() == "Faulted")
+                    communication.GetMethod("Abort").Invoke(channel, null);
+                else
+                    communication.GetMethod("Close", Type.EmptyTypes).Invoke(channel, null);
+            }
+            catch (Exception)
+            {
+                try { communication.GetMethod("Abort").Invoke(channel, null); } catch (Exception) { }
+            }
+        }
+
+        /// <summary>Ends a call's channel: aborted after a failure, else closed as by <see cref="SafeClose"/>.</summary>
+        public static void CloseChannel(object channel, bool failed)
+        {
+            if (!failed)
+            {
+                SafeClose(channel);
+                return;
+            }
+            var communication = channel?.GetType().GetInterface("System.ServiceModel.ICommunicationObject");
+            try { communication?.GetMethod("Abort").Invoke(channel, null); } catch (Exception) { }
+        }
+
+        /// <summary>
         /// Run the given task on the queue and wait until it finishes or the cancellation token is signaled
         /// </summary>
         public static bool CcrSyncTask(DispatcherQueue queue, ITask task, CancellationToken cancellationToken, int timeOut = -1)
@@ -252,5 +332,19 @@ namespace UnitDriverBase
 
             return donePort.WaitOne(timeOut);
         }
+    }
+}
+
+namespace UnitDriverBase
+{
+    /// <summary>
+    /// A driver-side failure that is not the device's own fault message (an unexpected reply type,
+    /// a broken invariant), posted on a result port's Exception side.
+    /// </summary>
+    [Serializable]
+    public class UnitDriverException : Exception
+    {
+        public UnitDriverException(string message) : base(message) { }
+        public UnitDriverException(string message, Exception innerException) : base(message, innerException) { }
     }
 }

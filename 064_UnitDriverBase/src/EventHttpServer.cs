@@ -39,7 +39,7 @@ namespace UnitDriverBase
         {
             //We can't stop the server when all callers are done, otherwise .net will join with this thread when we try to start it again and it won't work.
             //We need the callback assembly, not the common base assembly since the assembly that references the driver might not know about the its callbacks
-            if (!LoadConfiguration(Path.GetDirectoryName(Assembly.GetCallingAssembly().Location) + "\\EventHttpServerConfiguration.xml"))
+            if (!LoadConfiguration(Path.Combine(Path.GetDirectoryName(Assembly.GetCallingAssembly().Location), "EventHttpServerConfiguration.xml")))
             {
                 //Use default port
                 m_serverConfig = new EventHttpServerConfiguration();

@@ -17,9 +17,17 @@ namespace UnitDriverBase
             set { m_connectParams = value; }
         }
 
-        protected string Schema
+        public virtual string Schema
         {
             get { return m_connectParams != null && m_connectParams.UseSSL ? Uri.UriSchemeHttps : Uri.UriSchemeHttp; }
+        }
+
+        /// <summary>
+        /// The unit's control port for the scheme in use (SecureControlPort with SSL).
+        /// </summary>
+        public virtual int Port
+        {
+            get { return m_connectParams == null ? -1 : (int)(m_connectParams.UseSSL ? m_connectParams.SecureControlPort : m_connectParams.ControlPort); }
         }
 
         public abstract Uri Uri { get; }

@@ -12,7 +12,15 @@ namespace UnitDriverBase
     /// </summary>
     public class ThreadSafeDictionary<TKey, TValue> : IThreadSafeDictionary<TKey, TValue>
     {
-        private readonly Dictionary<TKey, TValue> m_dict = new Dictionary<TKey, TValue>();
+        private readonly Dictionary<TKey, TValue> m_dict;
+
+        public ThreadSafeDictionary() : this(null) { }
+
+        /// <summary>Keys compared by <paramref name="comparer"/> (the default comparer when null).</summary>
+        public ThreadSafeDictionary(IEqualityComparer<TKey> comparer)
+        {
+            m_dict = new Dictionary<TKey, TValue>(comparer);
+        }
         private readonly ReaderWriterLockSlim m_dictionaryLock = Locks.GetLockInstance(LockRecursionPolicy.NoRecursion);
 
         public TValue this[TKey key]

@@ -1769,5 +1769,13 @@ namespace UnitDriverCommon
 		ZoomMode = 1614, // 0x0000064e
 		ZoomPosition = 1615, // 0x0000064f
 		kSERIAL_PORT = 1616, // 0x00000650
+		// Named by 017 (Sanyo) for a StartStream's delivery protocol and UDP destination port.
+		StreamProtocol = 1617, // 0x00000651
+		StreamDestPort = 1618, // 0x00000652
+		// Named by 011 (SeldeTix): the motion detection level it converts, and the ROI position list it reads.
+		MotionDetectionLevel = 1619, // 0x00000653
+		MotionDetectionRoiPosition = 1620, // 0x00000654
+		// Named by 004 (EvmeBex): the number of video programs a read-only unit can forward at once.
+		MaximumActiveEncoders = 1621, // 0x00000655
 	}
 }

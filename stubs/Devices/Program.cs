@@ -1,4 +1,4 @@
-// Stand-in devices: not the vendors' firmware, only what the drivers' jobs need on 127.0.0.1.
+// Stand-in host for the devices the drivers talk to: starts the named device on 127.0.0.1.
 using System;
 using System.Linq;
 using System.Net;
@@ -6,38 +6,37 @@ using System.Threading;
 
 namespace Devices
 {
-    /// <summary>
-    /// A device stand-in, started on an address and the ports its driver uses.
-    /// </summary>
-    public interface IDevice : IDisposable
-    {
-        void Start(IPAddress address, int[] ports);
-    }
-
-    /// <summary>
-    /// Devices NAME PORT...: starts the stand-in whose class is NAME on 127.0.0.1 until Ctrl+C or
-    /// the process is stopped.
-    /// </summary>
     public static class Program
     {
+        /// <summary>Devices NAME PORT... : NAME is a device class of this program (any case; "onvif" is OnvifDevice).</summary>
         public static int Main(string[] args)
         {
-            var type = args.Length == 0 ? null : typeof(Program).Assembly.GetTypes()
-                .FirstOrDefault(t => typeof(IDevice).IsAssignableFrom(t) && !t.IsAbstract && string.Equals(t.Name, args[0], StringComparison.OrdinalIgnoreCase));
-            if (type == null)
+            var devices = typeof(Program).Assembly.GetTypes()
+                .Where(t => typeof(IDevice).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface && t.GetConstructor(Type.EmptyTypes) != null)
+                .OrderBy(t => t.Name).ToList();
+            if (args.Length < 2)
             {
-                Console.Error.WriteLine("usage: Devices NAME PORT...   NAME one of: " + string.Join(", ",
-                    typeof(Program).Assembly.GetTypes().Where(t => typeof(IDevice).IsAssignableFrom(t) && !t.IsAbstract).Select(t => t.Name)));
+                Console.Error.WriteLine("usage: Devices <device> <port>...");
+                Console.Error.WriteLine("devices: " + string.Join(", ", devices.Select(t => t.Name)));
                 return 2;
             }
-            using (var device = (IDevice)Activator.CreateInstance(type))
+            var name = args[0].Equals("onvif", StringComparison.OrdinalIgnoreCase) ? nameof(OnvifDevice) : args[0];
+            var type = devices.FirstOrDefault(t => t.Name.Equals(name, StringComparison.OrdinalIgnoreCase));
+            if (type == null)
             {
-                device.Start(IPAddress.Loopback, args.Skip(1).Select(int.Parse).ToArray());
-                Console.WriteLine("{0} listening on 127.0.0.1:{1}", type.Name, string.Join(",", args.Skip(1)));
-                var stop = new ManualResetEventSlim();
-                Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
-                stop.Wait();
+                Console.Error.WriteLine("unknown device " + args[0] + "; devices: " + string.Join(", ", devices.Select(t => t.Name)));
+                return 2;
             }
+            var ports = args.Skip(1).Select(int.Parse).ToArray();
+            var device = (IDevice)Activator.CreateInstance(type);
+            device.Start(IPAddress.Loopback, ports);
+            Console.WriteLine(type.Name + " on 127.0.0.1:" + string.Join(",", ports));
+
+            var stop = new ManualResetEvent(false);
+            Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
+            // Runs until Ctrl-C or until the process is stopped (so that it can run in the background).
+            stop.WaitOne();
+            device.Dispose();
             return 0;
         }
     }

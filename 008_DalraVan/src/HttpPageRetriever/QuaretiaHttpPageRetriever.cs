@@ -25,6 +25,15 @@ namespace DalraVan.HttpPageRetriever
             yield return new SafeIterativeTask(() => GetWebPage(requestMsg, responseMsg, internalResponseMsg, false));
         }
 
+        /// <summary>
+        /// The base's abstract parser (its GetWebPage without a reply object): parsed with no
+        /// internal response, so only an empty page is reported.
+        /// </summary>
+        protected override void ParseResultPage(RequestMsg requestMsg, string page, ResponseMsg responseMsg)
+        {
+            ParseResultPage(requestMsg, page, responseMsg, null);
+        }
+
         protected override void ParseResultPage(
             RequestMsg requestMsg, string page, ResponseMsg responseMsg, HttpResponseMsg internalResponseMsg)
         {

@@ -14,6 +14,8 @@ namespace DalraVan.Ptz
     {
         #region Members
 
+        private const string TRACE_AREA = UnitDriverID.Quaretia;
+
         private int CurrentPattern { get; set; }
         private float MaxZoomFactor { get; set; }
         private string IrisDirection { get; set; }

@@ -79,6 +79,15 @@ namespace CiscoUnitDriver.HttpPageRetriever
         }
         
 
+        /// <summary>
+        /// The base's abstract page parser (its GetWebPage without a reply object): no headers and
+        /// no internal response, so only the success status is set.
+        /// </summary>
+        protected override void ParseResultPage(RequestMsg requestMsg, string page, ResponseMsg responseMsg)
+        {
+            this.ParseResultPage(requestMsg, new WebHeaderCollection(), page, responseMsg, null);
+        }
+
         protected void ParseResultPage(
             RequestMsg requestMsg, 
             WebHeaderCollection header, 

@@ -111,11 +111,11 @@ namespace PelvoRia.Discovery
                     default:
                         {
                             responseMsg.ResponseParams.StatusCode = StatusCode.NotImplemented;
-                            break;
+                            yield break;
                         }
                 }
-                // This runs after the switch for every non-null command. A null command leaves the
-                // status code untouched.
+                // This runs after the switch for Start and Stop. A null command leaves the status
+                // code untouched.
                 responseMsg.ResponseParams.StatusCode = StatusCode.OK;
             }
 

@@ -6,7 +6,6 @@ using Lantedor.Sentinel.Common.DataSet.EntityQuery;
 using Lantedor.Sentinel.Common.XmlBusinessObjects;
 using Lantedor.Sentinel.Common.XmlBusinessObjects.ExternalSystem;
 using Lantedor.Sentinel.Resources;
-using Lantedor.Sentinel.Windows.Utils;
 using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;

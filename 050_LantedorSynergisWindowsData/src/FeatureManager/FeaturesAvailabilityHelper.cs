@@ -1,7 +1,6 @@
 namespace Lantedor.Synergis.Windows.Data.FeatureManager
 {
     using Lantedor.Epsilon.Common.Interfaces.Workspace;
-    using Lantedor.Platform.Common.Core;
     using Lantedor.Sentinel.Common.Config;
     using Lantedor.Sentinel.Common.Interfaces.License;
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
@@ -1209,6 +1208,7 @@ namespace Lantedor.Synergis.Windows.Data.FeatureManager
             (License.AutoVuFeaturesEnabled && License.iNumAutoVuParkingZones != 0);
         }
 
+        private bool IsAvailable(Guid guid) { return IsAvailable(guid.ToString()); }
         private bool IsAvailable(string guid)
         {
             // A feature absent from the feature manager counts as available.

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Enumerations;
-using Lantedor.Synergis.Windows.Data.Pages;
-using Lantedor.Synergis.Windows.Data.TaskGroups;
 using Lantedor.Workspace.Pages;
 
 namespace Lantedor.Synergis.Windows.Data.Tasks

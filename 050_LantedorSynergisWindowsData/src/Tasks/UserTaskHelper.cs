@@ -8,7 +8,6 @@ using Lantedor.Synergis.Common.Interfaces;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.Services;
-using Lantedor.Synergis.Windows.Data.Tasks.Cctv;
 using Lantedor.Workspace;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using IWorkspace = Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;

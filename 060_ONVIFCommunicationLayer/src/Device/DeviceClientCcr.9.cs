@@ -18,7 +18,7 @@ namespace ONVIFCommunicationLayer.Device
         /// receiving on resultPort. The other methods in this file follow the same pattern and
         /// differ only in the operation and the type they unwrap.
         /// </summary>
-        public IEnumerator<ITask> SetRelayOutputStateResponse(SetRelayOutputStateRequest request, PortSet<SetRelayOutputStateResponse, Exception> resultPort)
+        public IEnumerator<ITask> SetRelayOutputStateCcrInternal(SetRelayOutputStateRequest request, PortSet<SetRelayOutputStateResponse, Exception> resultPort)
         {
             bool failed = false;
             // Each call creates its own channel through CreateChannel, so requests in flight do
@@ -46,7 +46,7 @@ namespace ONVIFCommunicationLayer.Device
         /// Same pattern as SetRelayOutputStateResponse. The payload is unwrapped from
         /// SendAuxiliaryCommandResponse1 into its inner SendAuxiliaryCommandResponse.
         /// </summary>
-        public IEnumerator<ITask> SendAuxiliaryCommandResponse(SendAuxiliaryCommandRequest request, PortSet<SendAuxiliaryCommandResponse, Exception> resultPort)
+        public IEnumerator<ITask> SendAuxiliaryCommandCcrInternal(SendAuxiliaryCommandRequest request, PortSet<SendAuxiliaryCommandResponse, Exception> resultPort)
         {
             bool failed = false;
             DeviceChannel serviceChannel = CreateChannel();
@@ -67,7 +67,7 @@ namespace ONVIFCommunicationLayer.Device
         /// payload field is GetCACertificatesResponse1. The port therefore carries the bare
         /// Certificate array rather than a response object.
         /// </summary>
-        public IEnumerator<ITask> GetCACertificatesResponse(GetCACertificatesRequest request, PortSet<Certificate[], Exception> resultPort)
+        public IEnumerator<ITask> GetCACertificatesCcrInternal(GetCACertificatesRequest request, PortSet<Certificate[], Exception> resultPort)
         {
             bool failed = false;
             DeviceChannel serviceChannel = CreateChannel();
@@ -87,7 +87,7 @@ namespace ONVIFCommunicationLayer.Device
         /// The request carries the certificate and key to the device. The port receives only the
         /// inner response object, or null when the wrapper is null.
         /// </summary>
-        public IEnumerator<ITask> LoadCertificateWithPrivateKeyResponse(LoadCertificateWithPrivateKeyRequest request, PortSet<LoadCertificateWithPrivateKeyResponse, Exception> resultPort)
+        public IEnumerator<ITask> LoadCertificateWithPrivateKeyCcrInternal(LoadCertificateWithPrivateKeyRequest request, PortSet<LoadCertificateWithPrivateKeyResponse, Exception> resultPort)
         {
             bool failed = false;
             DeviceChannel serviceChannel = CreateChannel();
@@ -103,7 +103,7 @@ namespace ONVIFCommunicationLayer.Device
                     failed = true;
                 });
         }
-        public IEnumerator<ITask> GetCertificateInformationResponse(GetCertificateInformationRequest request, PortSet<GetCertificateInformationResponse, Exception> resultPort)
+        public IEnumerator<ITask> GetCertificateInformationCcrInternal(GetCertificateInformationRequest request, PortSet<GetCertificateInformationResponse, Exception> resultPort)
         {
             bool failed = false;
             DeviceChannel serviceChannel = CreateChannel();
@@ -123,7 +123,7 @@ namespace ONVIFCommunicationLayer.Device
         /// The port receives the inner LoadCACertificatesResponse unwrapped from the generated
         /// wrapper that has suffix 1.
         /// </summary>
-        public IEnumerator<ITask> LoadCACertificatesResponse(LoadCACertificatesRequest request, PortSet<LoadCACertificatesResponse, Exception> resultPort)
+        public IEnumerator<ITask> LoadCACertificatesCcrInternal(LoadCACertificatesRequest request, PortSet<LoadCACertificatesResponse, Exception> resultPort)
         {
             bool failed = false;
             DeviceChannel serviceChannel = CreateChannel();
@@ -143,7 +143,7 @@ namespace ONVIFCommunicationLayer.Device
         /// This posts the inner CreateDot1XConfigurationResponse on success. Faults raised by the
         /// service arrive on the Exception side of the port.
         /// </summary>
-        public IEnumerator<ITask> CreateDot1XConfigurationResponse(CreateDot1XConfigurationRequest request, PortSet<CreateDot1XConfigurationResponse, Exception> resultPort)
+        public IEnumerator<ITask> CreateDot1XConfigurationCcrInternal(CreateDot1XConfigurationRequest request, PortSet<CreateDot1XConfigurationResponse, Exception> resultPort)
         {
             bool failed = false;
             DeviceChannel serviceChannel = CreateChannel();
@@ -159,7 +159,7 @@ namespace ONVIFCommunicationLayer.Device
                     failed = true;
                 });
         }
-        public IEnumerator<ITask> SetDot1XConfigurationResponse(SetDot1XConfigurationRequest request, PortSet<SetDot1XConfigurationResponse, Exception> resultPort)
+        public IEnumerator<ITask> SetDot1XConfigurationCcrInternal(SetDot1XConfigurationRequest request, PortSet<SetDot1XConfigurationResponse, Exception> resultPort)
         {
             bool failed = false;
             DeviceChannel serviceChannel = CreateChannel();
@@ -175,7 +175,7 @@ namespace ONVIFCommunicationLayer.Device
                     failed = true;
                 });
         }
-        public IEnumerator<ITask> GetDot1XConfigurationResponse(GetDot1XConfigurationRequest request, PortSet<GetDot1XConfigurationResponse, Exception> resultPort)
+        public IEnumerator<ITask> GetDot1XConfigurationCcrInternal(GetDot1XConfigurationRequest request, PortSet<GetDot1XConfigurationResponse, Exception> resultPort)
         {
             bool failed = false;
             DeviceChannel serviceChannel = CreateChannel();
@@ -195,7 +195,7 @@ namespace ONVIFCommunicationLayer.Device
         /// As with the certificate list, the wrapper type has no suffix and the array sits in the
         /// field with suffix 1. Consumers receive a Dot1XConfiguration array, which may be null.
         /// </summary>
-        public IEnumerator<ITask> GetDot1XConfigurationsResponse(GetDot1XConfigurationsRequest request, PortSet<Dot1XConfiguration[], Exception> resultPort)
+        public IEnumerator<ITask> GetDot1XConfigurationsCcrInternal(GetDot1XConfigurationsRequest request, PortSet<Dot1XConfiguration[], Exception> resultPort)
         {
             bool failed = false;
             DeviceChannel serviceChannel = CreateChannel();
@@ -215,7 +215,7 @@ namespace ONVIFCommunicationLayer.Device
         /// This unwraps DeleteDot1XConfigurationResponse from the wrapper with suffix 1. A null
         /// wrapper still counts as success and posts null.
         /// </summary>
-        public IEnumerator<ITask> DeleteDot1XConfigurationResponse(DeleteDot1XConfigurationRequest request, PortSet<DeleteDot1XConfigurationResponse, Exception> resultPort)
+        public IEnumerator<ITask> DeleteDot1XConfigurationCcrInternal(DeleteDot1XConfigurationRequest request, PortSet<DeleteDot1XConfigurationResponse, Exception> resultPort)
         {
             bool failed = false;
             DeviceChannel serviceChannel = CreateChannel();
@@ -231,7 +231,7 @@ namespace ONVIFCommunicationLayer.Device
                     failed = true;
                 });
         }
-        public IEnumerator<ITask> GetDot11CapabilitiesResponse(GetDot11CapabilitiesRequest request, PortSet<GetDot11CapabilitiesResponse, Exception> resultPort)
+        public IEnumerator<ITask> GetDot11CapabilitiesCcrInternal(GetDot11CapabilitiesRequest request, PortSet<GetDot11CapabilitiesResponse, Exception> resultPort)
         {
             bool failed = false;
             DeviceChannel serviceChannel = CreateChannel();
@@ -247,7 +247,7 @@ namespace ONVIFCommunicationLayer.Device
                     failed = true;
                 });
         }
-        public IEnumerator<ITask> GetDot11StatusResponse(GetDot11StatusRequest request, PortSet<GetDot11StatusResponse, Exception> resultPort)
+        public IEnumerator<ITask> GetDot11StatusCcrInternal(GetDot11StatusRequest request, PortSet<GetDot11StatusResponse, Exception> resultPort)
         {
             bool failed = false;
             DeviceChannel serviceChannel = CreateChannel();
@@ -268,7 +268,7 @@ namespace ONVIFCommunicationLayer.Device
         /// with suffix 1. A null wrapper is posted as a null array, not an empty one, so receivers
         /// must check for null.
         /// </summary>
-        public IEnumerator<ITask> ScanAvailableDot11NetworksResponse(ScanAvailableDot11NetworksRequest request, PortSet<Dot11AvailableNetworks[], Exception> resultPort)
+        public IEnumerator<ITask> ScanAvailableDot11NetworksCcrInternal(ScanAvailableDot11NetworksRequest request, PortSet<Dot11AvailableNetworks[], Exception> resultPort)
         {
             bool failed = false;
             DeviceChannel serviceChannel = CreateChannel();
@@ -305,5 +305,25 @@ namespace ONVIFCommunicationLayer.Device
                     failed = true;
                 });
         }
-    }
+            /// <summary>
+        /// Same pattern as SetRelayOutputStateCcrInternal: the relay's settings, unwrapped from
+        /// SetRelayOutputSettingsResponse1.
+        /// </summary>
+        public IEnumerator<ITask> SetRelayOutputSettingsCcrInternal(SetRelayOutputSettingsRequest request, PortSet<SetRelayOutputSettingsResponse, Exception> resultPort)
+        {
+            bool failed = false;
+            DeviceChannel serviceChannel = CreateChannel();
+
+            yield return Arbiter.Choice(
+                FromAsync<SetRelayOutputSettingsResponse1>(
+                    (callback) => serviceChannel.BeginSetRelayOutputSettings(request, callback, null),
+                    serviceChannel.EndSetRelayOutputSettings),
+                (result) => resultPort.Post(result == null ? null : result.SetRelayOutputSettingsResponse),
+                (failureException) =>
+                {
+                    resultPort.Post(failureException);
+                    failed = true;
+                });
+        }
+}
 }

@@ -24,7 +24,7 @@ namespace ONVIFCommunicationLayer.Media
             Arbiter.Activate(
                 DispatcherQueue,
                 new SafeIterativeTask(() => CcrHelpers.InvokeWithRetry( new AddPTZConfigurationRequest( request ), resultPort,
-                    this.AddPTZConfigurationCcrInternal, DispatcherQueue))
+                    this.AddPTZConfigurationIterator, DispatcherQueue))
             );
             // Every request method below follows this pattern: wrap the message in its Request
             // type, hand it to InvokeWithRetry with the matching internal method, and return the
@@ -42,7 +42,7 @@ namespace ONVIFCommunicationLayer.Media
             Arbiter.Activate(
                 DispatcherQueue,
                 new SafeIterativeTask(() => CcrHelpers.InvokeWithRetry( new RemovePTZConfigurationRequest( request ), resultPort,
-                    this.RemovePTZConfigurationCcrInternal, DispatcherQueue))
+                    this.RemovePTZConfigurationIterator, DispatcherQueue))
             );
             return resultPort;
         }
@@ -53,7 +53,7 @@ namespace ONVIFCommunicationLayer.Media
             Arbiter.Activate(
                 DispatcherQueue,
                 new SafeIterativeTask(() => CcrHelpers.InvokeWithRetry( new AddVideoAnalyticsConfigurationRequest( request ), resultPort,
-                    this.AddVideoAnalyticsConfigurationCcrInternal, DispatcherQueue))
+                    this.AddVideoAnalyticsConfigurationIterator, DispatcherQueue))
             );
             return resultPort;
         }
@@ -64,7 +64,7 @@ namespace ONVIFCommunicationLayer.Media
             Arbiter.Activate(
                 DispatcherQueue,
                 new SafeIterativeTask(() => CcrHelpers.InvokeWithRetry( new RemoveVideoAnalyticsConfigurationRequest( request ), resultPort,
-                    this.RemoveVideoAnalyticsConfigurationCcrInternal, DispatcherQueue))
+                    this.RemoveVideoAnalyticsConfigurationIterator, DispatcherQueue))
             );
             return resultPort;
         }
@@ -75,7 +75,7 @@ namespace ONVIFCommunicationLayer.Media
             Arbiter.Activate(
                 DispatcherQueue,
                 new SafeIterativeTask(() => CcrHelpers.InvokeWithRetry( new AddMetadataConfigurationRequest( request ), resultPort,
-                    this.AddMetadataConfigurationCcrInternal, DispatcherQueue))
+                    this.AddMetadataConfigurationIterator, DispatcherQueue))
             );
             return resultPort;
         }
@@ -86,7 +86,7 @@ namespace ONVIFCommunicationLayer.Media
             Arbiter.Activate(
                 DispatcherQueue,
                 new SafeIterativeTask(() => CcrHelpers.InvokeWithRetry( new RemoveMetadataConfigurationRequest( request ), resultPort,
-                    this.RemoveMetadataConfigurationCcrInternal, DispatcherQueue))
+                    this.RemoveMetadataConfigurationIterator, DispatcherQueue))
             );
             return resultPort;
         }
@@ -97,7 +97,7 @@ namespace ONVIFCommunicationLayer.Media
             Arbiter.Activate(
                 DispatcherQueue,
                 new SafeIterativeTask(() => CcrHelpers.InvokeWithRetry( new AddAudioOutputConfigurationRequest( request ), resultPort,
-                    this.AddAudioOutputConfigurationCcrInternal, DispatcherQueue))
+                    this.AddAudioOutputConfigurationIterator, DispatcherQueue))
             );
             return resultPort;
         }
@@ -108,7 +108,7 @@ namespace ONVIFCommunicationLayer.Media
             Arbiter.Activate(
                 DispatcherQueue,
                 new SafeIterativeTask(() => CcrHelpers.InvokeWithRetry( new RemoveAudioOutputConfigurationRequest( request ), resultPort,
-                    this.RemoveAudioOutputConfigurationCcrInternal, DispatcherQueue))
+                    this.RemoveAudioOutputConfigurationIterator, DispatcherQueue))
             );
             return resultPort;
         }
@@ -119,7 +119,7 @@ namespace ONVIFCommunicationLayer.Media
             Arbiter.Activate(
                 DispatcherQueue,
                 new SafeIterativeTask(() => CcrHelpers.InvokeWithRetry( new AddAudioDecoderConfigurationRequest( request ), resultPort,
-                    this.AddAudioDecoderConfigurationCcrInternal, DispatcherQueue))
+                    this.AddAudioDecoderConfigurationIterator, DispatcherQueue))
             );
             return resultPort;
         }
@@ -130,7 +130,7 @@ namespace ONVIFCommunicationLayer.Media
             Arbiter.Activate(
                 DispatcherQueue,
                 new SafeIterativeTask(() => CcrHelpers.InvokeWithRetry( new RemoveAudioDecoderConfigurationRequest( request ), resultPort,
-                    this.RemoveAudioDecoderConfigurationCcrInternal, DispatcherQueue))
+                    this.RemoveAudioDecoderConfigurationIterator, DispatcherQueue))
             );
             return resultPort;
         }
@@ -145,7 +145,7 @@ namespace ONVIFCommunicationLayer.Media
             Arbiter.Activate(
                 DispatcherQueue,
                 new SafeIterativeTask(() => CcrHelpers.InvokeWithRetry( new DeleteProfileRequest( request ), resultPort,
-                    this.DeleteProfileCcrInternal, DispatcherQueue))
+                    this.DeleteProfile, DispatcherQueue))
             );
             return resultPort;
         }
@@ -157,13 +157,13 @@ namespace ONVIFCommunicationLayer.Media
         public PortSet<VideoSourceConfiguration[], Exception> GetVideoSourceConfigurationsCcr( GetVideoSourceConfigurations request)
         {
             // The port carries VideoSourceConfiguration[], which must match what
-            // GetVideoSourceConfigurationsCcrInternal posts; if one changes, the other has to
+            // GetVideoSourceConfigurations posts; if one changes, the other has to
             // change with it.
             var resultPort = new PortSet<VideoSourceConfiguration[], Exception>();
             Arbiter.Activate(
                 DispatcherQueue,
                 new SafeIterativeTask(() => CcrHelpers.InvokeWithRetry( new GetVideoSourceConfigurationsRequest( request ), resultPort,
-                    this.GetVideoSourceConfigurationsCcrInternal, DispatcherQueue))
+                    this.GetVideoSourceConfigurations, DispatcherQueue))
             );
             return resultPort;
         }
@@ -178,7 +178,7 @@ namespace ONVIFCommunicationLayer.Media
             Arbiter.Activate(
                 DispatcherQueue,
                 new SafeIterativeTask(() => CcrHelpers.InvokeWithRetry( new GetVideoEncoderConfigurationsRequest( request ), resultPort,
-                    this.GetVideoEncoderConfigurationsCcrInternal, DispatcherQueue))
+                    this.GetVideoEncoderConfigurations, DispatcherQueue))
             );
             return resultPort;
         }
@@ -193,7 +193,7 @@ namespace ONVIFCommunicationLayer.Media
             Arbiter.Activate(
                 DispatcherQueue,
                 new SafeIterativeTask(() => CcrHelpers.InvokeWithRetry( new GetAudioSourceConfigurationsRequest( request ), resultPort,
-                    this.GetAudioSourceConfigurationsCcrInternal, DispatcherQueue))
+                    this.GetAudioSourceConfigurations, DispatcherQueue))
             );
             return resultPort;
         }
@@ -208,7 +208,7 @@ namespace ONVIFCommunicationLayer.Media
             Arbiter.Activate(
                 DispatcherQueue,
                 new SafeIterativeTask(() => CcrHelpers.InvokeWithRetry( new GetAudioEncoderConfigurationsRequest( request ), resultPort,
-                    this.GetAudioEncoderConfigurationsCcrInternal, DispatcherQueue))
+                    this.GetAudioEncoderConfigurations, DispatcherQueue))
             );
             return resultPort;
         }

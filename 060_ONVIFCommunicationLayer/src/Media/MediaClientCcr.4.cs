@@ -28,7 +28,7 @@ namespace ONVIFCommunicationLayer.Media
            
                CcrHelpers.InvokeWithRetry(new GetCompatibleAudioSourceConfigurationsRequest(request),
                 resultPort,
-                GetCompatibleAudioSourceConfigurationsCcrInternal,
+                CCRGetCompatibleAudioSourceConfigurations,
                 DispatcherQueue)
                )
            );
@@ -53,7 +53,7 @@ namespace ONVIFCommunicationLayer.Media
            
                CcrHelpers.InvokeWithRetry(new GetCompatibleVideoAnalyticsConfigurationsRequest(request),
                 resultPort,
-                GetCompatibleVideoAnalyticsConfigurationsCcrInternal,
+                CCRGetCompatibleVideoAnalyticsConfigurations,
                 DispatcherQueue)
                )
            );
@@ -75,7 +75,7 @@ namespace ONVIFCommunicationLayer.Media
            
                CcrHelpers.InvokeWithRetry(new GetCompatibleMetadataConfigurationsRequest(request),
                 resultPort,
-                GetCompatibleMetadataConfigurationsCcrInternal,
+                CCRGetCompatibleMetadataConfigurations,
                 DispatcherQueue)
                )
            );
@@ -96,7 +96,7 @@ namespace ONVIFCommunicationLayer.Media
            
                CcrHelpers.InvokeWithRetry(new GetCompatibleAudioOutputConfigurationsRequest(request),
                 resultPort,
-                GetCompatibleAudioOutputConfigurationsCcrInternal,
+                CCRGetCompatibleAudioOutputConfigurations,
                 DispatcherQueue)
                )
            );
@@ -117,7 +117,7 @@ namespace ONVIFCommunicationLayer.Media
            
                CcrHelpers.InvokeWithRetry(new GetCompatibleAudioDecoderConfigurationsRequest(request),
                 resultPort,
-                GetCompatibleAudioDecoderConfigurationsCcrInternal,
+                CCRGetCompatibleAudioDecoderConfigurations,
                 DispatcherQueue)
                )
            );
@@ -140,7 +140,7 @@ namespace ONVIFCommunicationLayer.Media
            
                CcrHelpers.InvokeWithRetry(new SetVideoSourceConfigurationRequest(request),
                 resultPort,
-                SetVideoSourceConfigurationCcrInternal,
+                CCRSetVideoSourceConfiguration,
                 DispatcherQueue)
                )
            );
@@ -162,7 +162,7 @@ namespace ONVIFCommunicationLayer.Media
            
                CcrHelpers.InvokeWithRetry(new SetVideoEncoderConfigurationRequest(request),
                 resultPort,
-                SetVideoEncoderConfigurationCcrInternal,
+                CCRSetVideoEncoderConfiguration,
                 DispatcherQueue)
                )
            );
@@ -183,7 +183,7 @@ namespace ONVIFCommunicationLayer.Media
            
                CcrHelpers.InvokeWithRetry(new SetAudioSourceConfigurationRequest(request),
                 resultPort,
-                SetAudioSourceConfigurationCcrInternal,
+                DoingSetAudioSourceConfiguration,
                 DispatcherQueue)
                )
            );
@@ -204,7 +204,7 @@ namespace ONVIFCommunicationLayer.Media
            
                CcrHelpers.InvokeWithRetry(new SetAudioEncoderConfigurationRequest(request),
                 resultPort,
-                SetAudioEncoderConfigurationCcrInternal,
+                DoingSetAudioEncoderConfiguration,
                 DispatcherQueue)
                )
            );
@@ -225,7 +225,7 @@ namespace ONVIFCommunicationLayer.Media
            
                CcrHelpers.InvokeWithRetry(new SetVideoAnalyticsConfigurationRequest(request),
                 resultPort,
-                SetVideoAnalyticsConfigurationCcrInternal,
+                DoingSetVideoAnalyticsConfiguration,
                 DispatcherQueue)
                )
            );
@@ -246,7 +246,7 @@ namespace ONVIFCommunicationLayer.Media
            
                CcrHelpers.InvokeWithRetry(new SetMetadataConfigurationRequest(request),
                 resultPort,
-                SetMetadataConfigurationCcrInternal,
+                DoingSetMetadataConfiguration,
                 DispatcherQueue)
                )
            );
@@ -267,7 +267,7 @@ namespace ONVIFCommunicationLayer.Media
            
                CcrHelpers.InvokeWithRetry(new SetAudioOutputConfigurationRequest(request),
                 resultPort,
-                SetAudioOutputConfigurationCcrInternal,
+                DoingSetAudioOutputConfiguration,
                 DispatcherQueue)
                )
            );
@@ -288,7 +288,7 @@ namespace ONVIFCommunicationLayer.Media
            
                CcrHelpers.InvokeWithRetry(new SetAudioDecoderConfigurationRequest(request),
                 resultPort,
-                SetAudioDecoderConfigurationCcrInternal,
+                DoingSetAudioDecoderConfiguration,
                 DispatcherQueue)
                )
            );
@@ -310,7 +310,7 @@ namespace ONVIFCommunicationLayer.Media
            
                CcrHelpers.InvokeWithRetry(new GetVideoSourceConfigurationOptionsRequest(request),
                 resultPort,
-                GetVideoSourceConfigurationOptionsCcrInternal,
+                DoingGetVideoSourceConfigurationOptions,
                 DispatcherQueue)
                )
            );
@@ -332,7 +332,7 @@ namespace ONVIFCommunicationLayer.Media
            
                CcrHelpers.InvokeWithRetry(new GetVideoEncoderConfigurationOptionsRequest(request),
                 resultPort,
-                GetVideoEncoderConfigurationOptionsCcrInternal,
+                DoingGetVideoEncoderConfigurationOptions,
                 DispatcherQueue)
                )
            );

@@ -265,7 +265,7 @@ namespace ONVIFCommunicationLayer.Media
             var resultPort = new PortSet<AddAudioEncoderConfigurationResponse, Exception>();
             Arbiter.Activate(DispatcherQueue, new SafeIterativeTask(() =>
             {
-                return UnitDriverBase.CcrHelpers.InvokeWithRetry(new AddAudioEncoderConfigurationRequest(request), resultPort, AddAudioEncoderConfigurationCcrInternal, DispatcherQueue);
+                return UnitDriverBase.CcrHelpers.InvokeWithRetry(new AddAudioEncoderConfigurationRequest(request), resultPort, AddAudioEncoderConfigurationIterator, DispatcherQueue);
             }));
             return resultPort;
         }
@@ -279,7 +279,7 @@ namespace ONVIFCommunicationLayer.Media
             var resultPort = new PortSet<RemoveAudioEncoderConfigurationResponse, Exception>();
             Arbiter.Activate(DispatcherQueue, new SafeIterativeTask(() =>
             {
-                return UnitDriverBase.CcrHelpers.InvokeWithRetry(new RemoveAudioEncoderConfigurationRequest(request), resultPort, RemoveAudioEncoderConfigurationCcrInternal, DispatcherQueue);
+                return UnitDriverBase.CcrHelpers.InvokeWithRetry(new RemoveAudioEncoderConfigurationRequest(request), resultPort, RemoveAudioEncoderConfigurationIterator, DispatcherQueue);
             }));
             return resultPort;
         }
@@ -296,7 +296,7 @@ namespace ONVIFCommunicationLayer.Media
             var resultPort = new PortSet<AddAudioSourceConfigurationResponse, Exception>();
             Arbiter.Activate(DispatcherQueue, new SafeIterativeTask(() =>
             {
-                return UnitDriverBase.CcrHelpers.InvokeWithRetry(new AddAudioSourceConfigurationRequest(request), resultPort, AddAudioSourceConfigurationCcrInternal, DispatcherQueue);
+                return UnitDriverBase.CcrHelpers.InvokeWithRetry(new AddAudioSourceConfigurationRequest(request), resultPort, AddAudioSourceConfigurationIterator, DispatcherQueue);
             }));
             return resultPort;
         }
@@ -310,7 +310,7 @@ namespace ONVIFCommunicationLayer.Media
             var resultPort = new PortSet<RemoveAudioSourceConfigurationResponse, Exception>();
             Arbiter.Activate(DispatcherQueue, new SafeIterativeTask(() =>
             {
-                return UnitDriverBase.CcrHelpers.InvokeWithRetry(new RemoveAudioSourceConfigurationRequest(request), resultPort, RemoveAudioSourceConfigurationCcrInternal, DispatcherQueue);
+                return UnitDriverBase.CcrHelpers.InvokeWithRetry(new RemoveAudioSourceConfigurationRequest(request), resultPort, RemoveAudioSourceConfigurationIterator, DispatcherQueue);
             }));
             return resultPort;
         }

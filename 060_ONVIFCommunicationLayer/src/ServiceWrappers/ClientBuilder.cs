@@ -40,6 +40,14 @@ namespace ONVIFCommunicationLayer.ServiceWrappers
                 useWSAddressing ? MessageVersion.Soap12WSAddressing10 : MessageVersion.Soap12, method);
 
             var factory = new ChannelFactory<T>(binding, new EndpointAddress(serviceAddress));
+            ApplyCredentials(factory, connectParams, customHeaderElements);
+            return factory;
+        }
+
+        /// <summary>Gives a factory the connect parameters' credentials and the ONVIF behaviour.</summary>
+        public static void ApplyCredentials<T>(ChannelFactory<T> factory, OnvifConnectParams connectParams, ICustomHeaderElements customHeaderElements)
+        {
+            var method = connectParams != null ? connectParams.AuthMethod : AuthenticationMethod.None;
             if (connectParams != null)
             {
                 if (method == AuthenticationMethod.HttpDigest)
@@ -53,7 +61,6 @@ namespace ONVIFCommunicationLayer.ServiceWrappers
                     factory.Credentials.ClientCertificate.Certificate = connectParams.ClientCertificate;
             }
             factory.Endpoint.Behaviors.Add(new OnvifEndpointBehavior(connectParams, customHeaderElements));
-            return factory;
         }
 
         /// <summary>The binding of one ONVIF endpoint.</summary>

@@ -62,6 +62,15 @@ namespace SunapiCommon.Http
             });
         }
 
+        /// <summary>
+        /// The base's abstract parser (GetWebPage without a reply object): parsed into a throw-away
+        /// reply, so only the status (empty page, "NG" answer) reaches responseMsg.
+        /// </summary>
+        protected override void ParseResultPage(RequestMsg requestMsg, string page, ResponseMsg responseMsg)
+        {
+            ParseResultPage(requestMsg, page, responseMsg, new SunapiHttpResponseMsg());
+        }
+
         protected override void ParseResultPage(RequestMsg requestMsg, string page, ResponseMsg responseMsg, HttpResponseMsg internalResponseMsg)
         {
             try

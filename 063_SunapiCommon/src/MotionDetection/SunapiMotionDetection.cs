@@ -396,7 +396,7 @@ namespace SunapiCommon.MotionDetection
                             Array array = Enum.GetValues(typeof(SensitivityType));
                             // Rounding keeps the index within 0..Length-1 for inputs from 0 to
                             // 100.
-                            int index = Convert.ToInt32(Math.Round(MsgHelpers.ConvertExtensionRangeToDriverRangeValue(0, 100, 0, array.Length - 1, sense)));
+                            int index = Convert.ToInt32(Math.Round(MsgHelpers.ConvertExtensionRangeToDriverRangeValue(0.0, 100, 0, array.Length - 1, sense)));
                             config.Sensitivity = (SensitivityType)array.GetValue(index);
                         }
                         break;

@@ -24,6 +24,16 @@ namespace UnitDriverBase.DataReceivers
         {
         }
 
+        /// <summary>
+        /// A snapshot request carries the session cookie its SimpleHttpRequestMsg holds (JPEGPoller
+        /// is given one by cookie-login cameras such as 017's).
+        /// </summary>
+        public override IEnumerator<ITask> GetWebPage(RequestMsg requestMsg, ResponseMsg responseMsg, HttpResponseMsg internalResponseMsg)
+        {
+            var request = CreateRequest(requestMsg.Uri, requestMsg.ConnectParams, responseMsg, true, (requestMsg as SimpleHttpRequestMsg)?.Cookie);
+            yield return new SafeIterativeTask(() => GetWebPage(requestMsg, responseMsg, internalResponseMsg, request));
+        }
+
         protected override IEnumerator<ITask> GetWebPage(RequestMsg requestMsg, ResponseMsg responseMsg, HttpResponseMsg internalResponseMsg, HttpWebRequest myRequest)
         {
             if (myRequest == null)

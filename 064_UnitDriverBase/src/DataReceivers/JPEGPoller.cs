@@ -69,7 +69,6 @@ namespace UnitDriverBase.DataReceivers
         private IEnumerator<ITask> FetchJPEG()
         {
             var sw = new Stopwatch();
-            var timer = new CcrMultimediaTimer();
             while (m_isRunning)
             {
                 // Fresh messages each pass keep a failed fetch from reusing the previous frame's
@@ -95,11 +94,12 @@ namespace UnitDriverBase.DataReceivers
                 var waitTime = m_pollingInterval - (int)sw.ElapsedMilliseconds;
                 if (waitTime > 0)
                 {
-                    yield return timer.WaitTimer(waitTime);
+                    // The dispatcher's own timer: 064's CcrMultimediaTimer rests on winmm/ntdll,
+                    // which Mono does not have (its type initializer throws, and its finalizer
+                    // then brings the process down).
+                    yield return CcrHelpers.CcrWait(waitTime, m_dispatcherQueue);
                 }
             }
-            // Reached only after the loop ends, so the timer lives exactly as long as the polling.
-            timer.Dispose();
         }
 
         public bool SetConfig(ParamValuePairContainer paramValuePairContainer)

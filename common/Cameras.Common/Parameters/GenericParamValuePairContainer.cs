@@ -117,5 +117,13 @@ namespace Cameras.Common.Parameters
             var value = 0;
             return pair != null && pair.TryGetIntValue(ref value) && check(value);
         }
+
+        /// <summary>
+        /// Removes every pair of the given parameters; returns how many went.
+        /// </summary>
+        public int RemoveAll(params TParameterTypeEnum[] types)
+        {
+            return RemoveAll(pair => types.Contains(pair.ParamEnum));
+        }
     }
 }

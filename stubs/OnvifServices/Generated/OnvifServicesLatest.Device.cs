@@ -95,15 +95,6 @@ namespace OnvifServicesLatest.Device
 
         DeleteUsersResponse EndDeleteUsers(System.IAsyncResult result);
 
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/EndGetPkcs10", ReplyAction="*")]
-        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        EndGetPkcs10Response EndGetPkcs10(EndGetPkcs10Request request);
-
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/device/wsdl/EndGetPkcs10", ReplyAction="*")]
-        System.IAsyncResult BeginEndGetPkcs10(EndGetPkcs10Request request, System.AsyncCallback callback, object asyncState);
-
-        EndGetPkcs10Response EndEndGetPkcs10(System.IAsyncResult result);
-
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/GetAccessPolicy", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
         GetAccessPolicyResponse GetAccessPolicy(GetAccessPolicyRequest request);
@@ -310,15 +301,6 @@ namespace OnvifServicesLatest.Device
         System.IAsyncResult BeginGetNetworkProtocols(GetNetworkProtocolsRequest request, System.AsyncCallback callback, object asyncState);
 
         GetNetworkProtocolsResponse EndGetNetworkProtocols(System.IAsyncResult result);
-
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/GetPkcs10", ReplyAction="*")]
-        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetPkcs10Response GetPkcs10(GetPkcs10Request request);
-
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/device/wsdl/GetPkcs10", ReplyAction="*")]
-        System.IAsyncResult BeginGetPkcs10(GetPkcs10Request request, System.AsyncCallback callback, object asyncState);
-
-        GetPkcs10Response EndGetPkcs10(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/GetPkcs10Request", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
@@ -832,9 +814,12 @@ namespace OnvifServicesLatest.Device
         public CreateUsersResponse CreateUsers(CreateUsersRequest request) { return base.Channel.CreateUsers(request); }
         public System.IAsyncResult BeginCreateUsers(CreateUsersRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginCreateUsers(request, callback, asyncState); }
         public CreateUsersResponse EndCreateUsers(System.IAsyncResult result) { return base.Channel.EndCreateUsers(result); }
-        public DeleteCertificatesResponse DeleteCertificates(DeleteCertificatesRequest request) { return base.Channel.DeleteCertificates(request); }
-        public System.IAsyncResult BeginDeleteCertificates(DeleteCertificatesRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginDeleteCertificates(request, callback, asyncState); }
-        public DeleteCertificatesResponse EndDeleteCertificates(System.IAsyncResult result) { return base.Channel.EndDeleteCertificates(result); }
+        DeleteCertificatesResponse Device.DeleteCertificates(DeleteCertificatesRequest request) { return base.Channel.DeleteCertificates(request); }
+        System.IAsyncResult Device.BeginDeleteCertificates(DeleteCertificatesRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginDeleteCertificates(request, callback, asyncState); }
+        DeleteCertificatesResponse Device.EndDeleteCertificates(System.IAsyncResult result) { return base.Channel.EndDeleteCertificates(result); }
+        public DeleteCertificatesResponse DeleteCertificates(string[] CertificateID) { return ((Device)this).DeleteCertificates(new DeleteCertificatesRequest(CertificateID)); }
+        public System.IAsyncResult BeginDeleteCertificates(string[] CertificateID, System.AsyncCallback callback, object asyncState) { return ((Device)this).BeginDeleteCertificates(new DeleteCertificatesRequest(CertificateID), callback, asyncState); }
+        public DeleteCertificatesResponse EndDeleteCertificates(System.IAsyncResult result) { return ((Device)this).EndDeleteCertificates(result); }
         public DeleteDot1XConfigurationResponse1 DeleteDot1XConfiguration(DeleteDot1XConfigurationRequest request) { return base.Channel.DeleteDot1XConfiguration(request); }
         public System.IAsyncResult BeginDeleteDot1XConfiguration(DeleteDot1XConfigurationRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginDeleteDot1XConfiguration(request, callback, asyncState); }
         public DeleteDot1XConfigurationResponse1 EndDeleteDot1XConfiguration(System.IAsyncResult result) { return base.Channel.EndDeleteDot1XConfiguration(result); }
@@ -844,9 +829,6 @@ namespace OnvifServicesLatest.Device
         public DeleteUsersResponse DeleteUsers(DeleteUsersRequest request) { return base.Channel.DeleteUsers(request); }
         public System.IAsyncResult BeginDeleteUsers(DeleteUsersRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginDeleteUsers(request, callback, asyncState); }
         public DeleteUsersResponse EndDeleteUsers(System.IAsyncResult result) { return base.Channel.EndDeleteUsers(result); }
-        public EndGetPkcs10Response EndGetPkcs10(EndGetPkcs10Request request) { return base.Channel.EndGetPkcs10(request); }
-        public System.IAsyncResult BeginEndGetPkcs10(EndGetPkcs10Request request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginEndGetPkcs10(request, callback, asyncState); }
-        public EndGetPkcs10Response EndEndGetPkcs10(System.IAsyncResult result) { return base.Channel.EndEndGetPkcs10(result); }
         public GetAccessPolicyResponse GetAccessPolicy(GetAccessPolicyRequest request) { return base.Channel.GetAccessPolicy(request); }
         public System.IAsyncResult BeginGetAccessPolicy(GetAccessPolicyRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetAccessPolicy(request, callback, asyncState); }
         public GetAccessPolicyResponse EndGetAccessPolicy(System.IAsyncResult result) { return base.Channel.EndGetAccessPolicy(result); }
@@ -859,15 +841,24 @@ namespace OnvifServicesLatest.Device
         public GetCertificateInformationResponse1 GetCertificateInformation(GetCertificateInformationRequest request) { return base.Channel.GetCertificateInformation(request); }
         public System.IAsyncResult BeginGetCertificateInformation(GetCertificateInformationRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetCertificateInformation(request, callback, asyncState); }
         public GetCertificateInformationResponse1 EndGetCertificateInformation(System.IAsyncResult result) { return base.Channel.EndGetCertificateInformation(result); }
-        public GetCertificatesResponse GetCertificates(GetCertificatesRequest request) { return base.Channel.GetCertificates(request); }
-        public System.IAsyncResult BeginGetCertificates(GetCertificatesRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetCertificates(request, callback, asyncState); }
-        public GetCertificatesResponse EndGetCertificates(System.IAsyncResult result) { return base.Channel.EndGetCertificates(result); }
-        public GetCertificatesStatusResponse GetCertificatesStatus(GetCertificatesStatusRequest request) { return base.Channel.GetCertificatesStatus(request); }
-        public System.IAsyncResult BeginGetCertificatesStatus(GetCertificatesStatusRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetCertificatesStatus(request, callback, asyncState); }
-        public GetCertificatesStatusResponse EndGetCertificatesStatus(System.IAsyncResult result) { return base.Channel.EndGetCertificatesStatus(result); }
-        public GetClientCertificateModeResponse GetClientCertificateMode(GetClientCertificateModeRequest request) { return base.Channel.GetClientCertificateMode(request); }
-        public System.IAsyncResult BeginGetClientCertificateMode(GetClientCertificateModeRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetClientCertificateMode(request, callback, asyncState); }
-        public GetClientCertificateModeResponse EndGetClientCertificateMode(System.IAsyncResult result) { return base.Channel.EndGetClientCertificateMode(result); }
+        GetCertificatesResponse Device.GetCertificates(GetCertificatesRequest request) { return base.Channel.GetCertificates(request); }
+        System.IAsyncResult Device.BeginGetCertificates(GetCertificatesRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetCertificates(request, callback, asyncState); }
+        GetCertificatesResponse Device.EndGetCertificates(System.IAsyncResult result) { return base.Channel.EndGetCertificates(result); }
+        public Certificate[] GetCertificates(GetCertificates Certificate) { return ((Device)this).GetCertificates(new GetCertificatesRequest(Certificate)).NvtCertificate; }
+        public System.IAsyncResult BeginGetCertificates(GetCertificates Certificate, System.AsyncCallback callback, object asyncState) { return ((Device)this).BeginGetCertificates(new GetCertificatesRequest(Certificate), callback, asyncState); }
+        public Certificate[] EndGetCertificates(System.IAsyncResult result) { return ((Device)this).EndGetCertificates(result).NvtCertificate; }
+        GetCertificatesStatusResponse Device.GetCertificatesStatus(GetCertificatesStatusRequest request) { return base.Channel.GetCertificatesStatus(request); }
+        System.IAsyncResult Device.BeginGetCertificatesStatus(GetCertificatesStatusRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetCertificatesStatus(request, callback, asyncState); }
+        GetCertificatesStatusResponse Device.EndGetCertificatesStatus(System.IAsyncResult result) { return base.Channel.EndGetCertificatesStatus(result); }
+        public CertificateStatus[] GetCertificatesStatus() { return ((Device)this).GetCertificatesStatus(new GetCertificatesStatusRequest()).CertificateStatus; }
+        public System.IAsyncResult BeginGetCertificatesStatus(System.AsyncCallback callback, object asyncState) { return ((Device)this).BeginGetCertificatesStatus(new GetCertificatesStatusRequest(), callback, asyncState); }
+        public CertificateStatus[] EndGetCertificatesStatus(System.IAsyncResult result) { return ((Device)this).EndGetCertificatesStatus(result).CertificateStatus; }
+        GetClientCertificateModeResponse Device.GetClientCertificateMode(GetClientCertificateModeRequest request) { return base.Channel.GetClientCertificateMode(request); }
+        System.IAsyncResult Device.BeginGetClientCertificateMode(GetClientCertificateModeRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetClientCertificateMode(request, callback, asyncState); }
+        GetClientCertificateModeResponse Device.EndGetClientCertificateMode(System.IAsyncResult result) { return base.Channel.EndGetClientCertificateMode(result); }
+        public GetClientCertificateModeResponse GetClientCertificateMode() { return ((Device)this).GetClientCertificateMode(new GetClientCertificateModeRequest()); }
+        public System.IAsyncResult BeginGetClientCertificateMode(System.AsyncCallback callback, object asyncState) { return ((Device)this).BeginGetClientCertificateMode(new GetClientCertificateModeRequest(), callback, asyncState); }
+        public GetClientCertificateModeResponse EndGetClientCertificateMode(System.IAsyncResult result) { return ((Device)this).EndGetClientCertificateMode(result); }
         public GetDNSResponse GetDNS(GetDNSRequest request) { return base.Channel.GetDNS(request); }
         public System.IAsyncResult BeginGetDNS(GetDNSRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetDNS(request, callback, asyncState); }
         public GetDNSResponse EndGetDNS(System.IAsyncResult result) { return base.Channel.EndGetDNS(result); }
@@ -916,15 +907,18 @@ namespace OnvifServicesLatest.Device
         public GetNetworkProtocolsResponse GetNetworkProtocols(GetNetworkProtocolsRequest request) { return base.Channel.GetNetworkProtocols(request); }
         public System.IAsyncResult BeginGetNetworkProtocols(GetNetworkProtocolsRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetNetworkProtocols(request, callback, asyncState); }
         public GetNetworkProtocolsResponse EndGetNetworkProtocols(System.IAsyncResult result) { return base.Channel.EndGetNetworkProtocols(result); }
-        public GetPkcs10Response GetPkcs10(GetPkcs10Request request) { return base.Channel.GetPkcs10(request); }
-        public System.IAsyncResult BeginGetPkcs10(GetPkcs10Request request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetPkcs10(request, callback, asyncState); }
-        public GetPkcs10Response EndGetPkcs10(System.IAsyncResult result) { return base.Channel.EndGetPkcs10(result); }
-        public GetPkcs10RequestResponse GetPkcs10Request(GetPkcs10RequestRequest request) { return base.Channel.GetPkcs10Request(request); }
-        public System.IAsyncResult BeginGetPkcs10Request(GetPkcs10RequestRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetPkcs10Request(request, callback, asyncState); }
-        public GetPkcs10RequestResponse EndGetPkcs10Request(System.IAsyncResult result) { return base.Channel.EndGetPkcs10Request(result); }
-        public GetRelayOutputsResponse GetRelayOutputs(GetRelayOutputsRequest request) { return base.Channel.GetRelayOutputs(request); }
-        public System.IAsyncResult BeginGetRelayOutputs(GetRelayOutputsRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetRelayOutputs(request, callback, asyncState); }
-        public GetRelayOutputsResponse EndGetRelayOutputs(System.IAsyncResult result) { return base.Channel.EndGetRelayOutputs(result); }
+        GetPkcs10RequestResponse Device.GetPkcs10Request(GetPkcs10RequestRequest request) { return base.Channel.GetPkcs10Request(request); }
+        System.IAsyncResult Device.BeginGetPkcs10Request(GetPkcs10RequestRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetPkcs10Request(request, callback, asyncState); }
+        GetPkcs10RequestResponse Device.EndGetPkcs10Request(System.IAsyncResult result) { return base.Channel.EndGetPkcs10Request(result); }
+        public GetPkcs10RequestResponse GetPkcs10Request(string CertificateID, string Subject, BinaryData Attributes) { return ((Device)this).GetPkcs10Request(new GetPkcs10RequestRequest(CertificateID, Subject, Attributes)); }
+        public System.IAsyncResult BeginGetPkcs10Request(string CertificateID, string Subject, BinaryData Attributes, System.AsyncCallback callback, object asyncState) { return ((Device)this).BeginGetPkcs10Request(new GetPkcs10RequestRequest(CertificateID, Subject, Attributes), callback, asyncState); }
+        public GetPkcs10RequestResponse EndGetPkcs10Request(System.IAsyncResult result) { return ((Device)this).EndGetPkcs10Request(result); }
+        GetRelayOutputsResponse Device.GetRelayOutputs(GetRelayOutputsRequest request) { return base.Channel.GetRelayOutputs(request); }
+        System.IAsyncResult Device.BeginGetRelayOutputs(GetRelayOutputsRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetRelayOutputs(request, callback, asyncState); }
+        GetRelayOutputsResponse Device.EndGetRelayOutputs(System.IAsyncResult result) { return base.Channel.EndGetRelayOutputs(result); }
+        public RelayOutput[] GetRelayOutputs() { return ((Device)this).GetRelayOutputs(new GetRelayOutputsRequest()).RelayOutputs; }
+        public System.IAsyncResult BeginGetRelayOutputs(System.AsyncCallback callback, object asyncState) { return ((Device)this).BeginGetRelayOutputs(new GetRelayOutputsRequest(), callback, asyncState); }
+        public RelayOutput[] EndGetRelayOutputs(System.IAsyncResult result) { return ((Device)this).EndGetRelayOutputs(result).RelayOutputs; }
         public GetRemoteDiscoveryModeResponse GetRemoteDiscoveryMode(GetRemoteDiscoveryModeRequest request) { return base.Channel.GetRemoteDiscoveryMode(request); }
         public System.IAsyncResult BeginGetRemoteDiscoveryMode(GetRemoteDiscoveryModeRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetRemoteDiscoveryMode(request, callback, asyncState); }
         public GetRemoteDiscoveryModeResponse EndGetRemoteDiscoveryMode(System.IAsyncResult result) { return base.Channel.EndGetRemoteDiscoveryMode(result); }
@@ -976,9 +970,12 @@ namespace OnvifServicesLatest.Device
         public LoadCertificateWithPrivateKeyResponse1 LoadCertificateWithPrivateKey(LoadCertificateWithPrivateKeyRequest request) { return base.Channel.LoadCertificateWithPrivateKey(request); }
         public System.IAsyncResult BeginLoadCertificateWithPrivateKey(LoadCertificateWithPrivateKeyRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginLoadCertificateWithPrivateKey(request, callback, asyncState); }
         public LoadCertificateWithPrivateKeyResponse1 EndLoadCertificateWithPrivateKey(System.IAsyncResult result) { return base.Channel.EndLoadCertificateWithPrivateKey(result); }
-        public LoadCertificatesResponse LoadCertificates(LoadCertificatesRequest request) { return base.Channel.LoadCertificates(request); }
-        public System.IAsyncResult BeginLoadCertificates(LoadCertificatesRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginLoadCertificates(request, callback, asyncState); }
-        public LoadCertificatesResponse EndLoadCertificates(System.IAsyncResult result) { return base.Channel.EndLoadCertificates(result); }
+        LoadCertificatesResponse Device.LoadCertificates(LoadCertificatesRequest request) { return base.Channel.LoadCertificates(request); }
+        System.IAsyncResult Device.BeginLoadCertificates(LoadCertificatesRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginLoadCertificates(request, callback, asyncState); }
+        LoadCertificatesResponse Device.EndLoadCertificates(System.IAsyncResult result) { return base.Channel.EndLoadCertificates(result); }
+        public LoadCertificatesResponse LoadCertificates(Certificate[] NVTCertificate) { return ((Device)this).LoadCertificates(new LoadCertificatesRequest(NVTCertificate)); }
+        public System.IAsyncResult BeginLoadCertificates(Certificate[] NVTCertificate, System.AsyncCallback callback, object asyncState) { return ((Device)this).BeginLoadCertificates(new LoadCertificatesRequest(NVTCertificate), callback, asyncState); }
+        public LoadCertificatesResponse EndLoadCertificates(System.IAsyncResult result) { return ((Device)this).EndLoadCertificates(result); }
         public RemoveIPAddressFilterResponse RemoveIPAddressFilter(RemoveIPAddressFilterRequest request) { return base.Channel.RemoveIPAddressFilter(request); }
         public System.IAsyncResult BeginRemoveIPAddressFilter(RemoveIPAddressFilterRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginRemoveIPAddressFilter(request, callback, asyncState); }
         public RemoveIPAddressFilterResponse EndRemoveIPAddressFilter(System.IAsyncResult result) { return base.Channel.EndRemoveIPAddressFilter(result); }
@@ -997,12 +994,18 @@ namespace OnvifServicesLatest.Device
         public SetAccessPolicyResponse SetAccessPolicy(SetAccessPolicyRequest request) { return base.Channel.SetAccessPolicy(request); }
         public System.IAsyncResult BeginSetAccessPolicy(SetAccessPolicyRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetAccessPolicy(request, callback, asyncState); }
         public SetAccessPolicyResponse EndSetAccessPolicy(System.IAsyncResult result) { return base.Channel.EndSetAccessPolicy(result); }
-        public SetCertificatesStatusResponse SetCertificatesStatus(SetCertificatesStatusRequest request) { return base.Channel.SetCertificatesStatus(request); }
-        public System.IAsyncResult BeginSetCertificatesStatus(SetCertificatesStatusRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetCertificatesStatus(request, callback, asyncState); }
-        public SetCertificatesStatusResponse EndSetCertificatesStatus(System.IAsyncResult result) { return base.Channel.EndSetCertificatesStatus(result); }
-        public SetClientCertificateModeResponse SetClientCertificateMode(SetClientCertificateModeRequest request) { return base.Channel.SetClientCertificateMode(request); }
-        public System.IAsyncResult BeginSetClientCertificateMode(SetClientCertificateModeRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetClientCertificateMode(request, callback, asyncState); }
-        public SetClientCertificateModeResponse EndSetClientCertificateMode(System.IAsyncResult result) { return base.Channel.EndSetClientCertificateMode(result); }
+        SetCertificatesStatusResponse Device.SetCertificatesStatus(SetCertificatesStatusRequest request) { return base.Channel.SetCertificatesStatus(request); }
+        System.IAsyncResult Device.BeginSetCertificatesStatus(SetCertificatesStatusRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetCertificatesStatus(request, callback, asyncState); }
+        SetCertificatesStatusResponse Device.EndSetCertificatesStatus(System.IAsyncResult result) { return base.Channel.EndSetCertificatesStatus(result); }
+        public SetCertificatesStatusResponse SetCertificatesStatus(CertificateStatus[] CertificateStatus) { return ((Device)this).SetCertificatesStatus(new SetCertificatesStatusRequest(CertificateStatus)); }
+        public System.IAsyncResult BeginSetCertificatesStatus(CertificateStatus[] CertificateStatus, System.AsyncCallback callback, object asyncState) { return ((Device)this).BeginSetCertificatesStatus(new SetCertificatesStatusRequest(CertificateStatus), callback, asyncState); }
+        public SetCertificatesStatusResponse EndSetCertificatesStatus(System.IAsyncResult result) { return ((Device)this).EndSetCertificatesStatus(result); }
+        SetClientCertificateModeResponse Device.SetClientCertificateMode(SetClientCertificateModeRequest request) { return base.Channel.SetClientCertificateMode(request); }
+        System.IAsyncResult Device.BeginSetClientCertificateMode(SetClientCertificateModeRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetClientCertificateMode(request, callback, asyncState); }
+        SetClientCertificateModeResponse Device.EndSetClientCertificateMode(System.IAsyncResult result) { return base.Channel.EndSetClientCertificateMode(result); }
+        public SetClientCertificateModeResponse SetClientCertificateMode(bool Enabled) { return ((Device)this).SetClientCertificateMode(new SetClientCertificateModeRequest(Enabled)); }
+        public System.IAsyncResult BeginSetClientCertificateMode(bool Enabled, System.AsyncCallback callback, object asyncState) { return ((Device)this).BeginSetClientCertificateMode(new SetClientCertificateModeRequest(Enabled), callback, asyncState); }
+        public SetClientCertificateModeResponse EndSetClientCertificateMode(System.IAsyncResult result) { return ((Device)this).EndSetClientCertificateMode(result); }
         public SetDNSResponse SetDNS(SetDNSRequest request) { return base.Channel.SetDNS(request); }
         public System.IAsyncResult BeginSetDNS(SetDNSRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetDNS(request, callback, asyncState); }
         public SetDNSResponse EndSetDNS(System.IAsyncResult result) { return base.Channel.EndSetDNS(result); }
@@ -1183,7 +1186,7 @@ namespace OnvifServicesLatest.Device
         public CreateDot1XConfigurationResponse CreateDot1XConfigurationResponse;
 
         public CreateDot1XConfigurationResponse1() { }
-        public CreateDot1XConfigurationResponse1(CreateDot1XConfigurationResponse CreateDot1XConfigurationResponse) { this.CreateDot1XConfigurationResponse = CreateDot1XConfigurationResponse; }
+        public CreateDot1XConfigurationResponse1(CreateDot1XConfigurationResponse value) { this.CreateDot1XConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1217,7 +1220,7 @@ namespace OnvifServicesLatest.Device
         public CreateStorageConfigurationResponse CreateStorageConfigurationResponse;
 
         public CreateStorageConfigurationResponse1() { }
-        public CreateStorageConfigurationResponse1(CreateStorageConfigurationResponse CreateStorageConfigurationResponse) { this.CreateStorageConfigurationResponse = CreateStorageConfigurationResponse; }
+        public CreateStorageConfigurationResponse1(CreateStorageConfigurationResponse value) { this.CreateStorageConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1227,14 +1230,14 @@ namespace OnvifServicesLatest.Device
     {
     }
 
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="CreateUsers", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class CreateUsersRequest
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="CreateUsers", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public CreateUsers CreateUsers;
-
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="User", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("User")]
+        public User[] User;
         public CreateUsersRequest() { }
-        public CreateUsersRequest(CreateUsers CreateUsers) { this.CreateUsers = CreateUsers; }
+        public CreateUsersRequest(User[] User) { this.User = User; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="CreateUsersResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
@@ -1250,14 +1253,14 @@ namespace OnvifServicesLatest.Device
     {
     }
 
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="DeleteCertificates", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class DeleteCertificatesRequest
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="DeleteCertificates", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public DeleteCertificates DeleteCertificates;
-
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="CertificateID", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("CertificateID")]
+        public string[] CertificateID;
         public DeleteCertificatesRequest() { }
-        public DeleteCertificatesRequest(DeleteCertificates DeleteCertificates) { this.DeleteCertificates = DeleteCertificates; }
+        public DeleteCertificatesRequest(string[] CertificateID) { this.CertificateID = CertificateID; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="DeleteCertificatesResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
@@ -1273,14 +1276,14 @@ namespace OnvifServicesLatest.Device
     {
     }
 
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="DeleteDot1XConfiguration", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class DeleteDot1XConfigurationRequest
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="DeleteDot1XConfiguration", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public DeleteDot1XConfiguration DeleteDot1XConfiguration;
-
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="Dot1XConfigurationToken", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("Dot1XConfigurationToken")]
+        public string[] Dot1XConfigurationToken;
         public DeleteDot1XConfigurationRequest() { }
-        public DeleteDot1XConfigurationRequest(DeleteDot1XConfiguration DeleteDot1XConfiguration) { this.DeleteDot1XConfiguration = DeleteDot1XConfiguration; }
+        public DeleteDot1XConfigurationRequest(string[] Dot1XConfigurationToken) { this.Dot1XConfigurationToken = Dot1XConfigurationToken; }
     }
 
     [System.SerializableAttribute()]
@@ -1297,7 +1300,7 @@ namespace OnvifServicesLatest.Device
         public DeleteDot1XConfigurationResponse DeleteDot1XConfigurationResponse;
 
         public DeleteDot1XConfigurationResponse1() { }
-        public DeleteDot1XConfigurationResponse1(DeleteDot1XConfigurationResponse DeleteDot1XConfigurationResponse) { this.DeleteDot1XConfigurationResponse = DeleteDot1XConfigurationResponse; }
+        public DeleteDot1XConfigurationResponse1(DeleteDot1XConfigurationResponse value) { this.DeleteDot1XConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1331,7 +1334,7 @@ namespace OnvifServicesLatest.Device
         public DeleteStorageConfigurationResponse DeleteStorageConfigurationResponse;
 
         public DeleteStorageConfigurationResponse1() { }
-        public DeleteStorageConfigurationResponse1(DeleteStorageConfigurationResponse DeleteStorageConfigurationResponse) { this.DeleteStorageConfigurationResponse = DeleteStorageConfigurationResponse; }
+        public DeleteStorageConfigurationResponse1(DeleteStorageConfigurationResponse value) { this.DeleteStorageConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1341,43 +1344,20 @@ namespace OnvifServicesLatest.Device
     {
     }
 
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="DeleteUsers", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class DeleteUsersRequest
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="DeleteUsers", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public DeleteUsers DeleteUsers;
-
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="Username", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("Username")]
+        public string[] Username;
         public DeleteUsersRequest() { }
-        public DeleteUsersRequest(DeleteUsers DeleteUsers) { this.DeleteUsers = DeleteUsers; }
+        public DeleteUsersRequest(string[] Username) { this.Username = Username; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="DeleteUsersResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class DeleteUsersResponse
     {
         public DeleteUsersResponse() { }
-    }
-
-    [System.SerializableAttribute()]
-    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/device/wsdl")]
-    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
-    public partial class EndGetPkcs10
-    {
-    }
-
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
-    public partial class EndGetPkcs10Request
-    {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="EndGetPkcs10", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public EndGetPkcs10 EndGetPkcs10;
-
-        public EndGetPkcs10Request() { }
-        public EndGetPkcs10Request(EndGetPkcs10 EndGetPkcs10) { this.EndGetPkcs10 = EndGetPkcs10; }
-    }
-
-    [System.ServiceModel.MessageContractAttribute(WrapperName="EndGetPkcs10Response", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
-    public partial class EndGetPkcs10Response
-    {
-        public EndGetPkcs10Response() { }
     }
 
     [System.SerializableAttribute()]
@@ -1434,18 +1414,16 @@ namespace OnvifServicesLatest.Device
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class GetCapabilities
     {
-        [System.Xml.Serialization.XmlElementAttribute("Category", Order=0)]
-        public CapabilityCategory[] Category { get; set; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="GetCapabilities", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class GetCapabilitiesRequest
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetCapabilities", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public GetCapabilities GetCapabilities;
-
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="Category", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("Category")]
+        public CapabilityCategory[] Category;
         public GetCapabilitiesRequest() { }
-        public GetCapabilitiesRequest(GetCapabilities GetCapabilities) { this.GetCapabilities = GetCapabilities; }
+        public GetCapabilitiesRequest(CapabilityCategory[] Category) { this.Category = Category; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetCapabilitiesResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
@@ -1487,7 +1465,7 @@ namespace OnvifServicesLatest.Device
         public GetCertificateInformationResponse GetCertificateInformationResponse;
 
         public GetCertificateInformationResponse1() { }
-        public GetCertificateInformationResponse1(GetCertificateInformationResponse GetCertificateInformationResponse) { this.GetCertificateInformationResponse = GetCertificateInformationResponse; }
+        public GetCertificateInformationResponse1(GetCertificateInformationResponse value) { this.GetCertificateInformationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1501,10 +1479,9 @@ namespace OnvifServicesLatest.Device
     public partial class GetCertificatesRequest
     {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetCertificates", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public GetCertificates GetCertificates;
-
+        public GetCertificates Certificate;
         public GetCertificatesRequest() { }
-        public GetCertificatesRequest(GetCertificates GetCertificates) { this.GetCertificates = GetCertificates; }
+        public GetCertificatesRequest(GetCertificates Certificate) { this.Certificate = Certificate; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetCertificatesResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
@@ -1512,7 +1489,7 @@ namespace OnvifServicesLatest.Device
     {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="NvtCertificate", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
         [System.Xml.Serialization.XmlElementAttribute("NvtCertificate")]
-        public Certificate[] GetCertificatesResponse1;
+        public Certificate[] NvtCertificate;
         public GetCertificatesResponse() { }
     }
 
@@ -1527,10 +1504,9 @@ namespace OnvifServicesLatest.Device
     public partial class GetCertificatesStatusRequest
     {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetCertificatesStatus", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public GetCertificatesStatus GetCertificatesStatus;
-
+        public GetCertificatesStatus Request;
         public GetCertificatesStatusRequest() { }
-        public GetCertificatesStatusRequest(GetCertificatesStatus GetCertificatesStatus) { this.GetCertificatesStatus = GetCertificatesStatus; }
+        public GetCertificatesStatusRequest(GetCertificatesStatus Request) { this.Request = Request; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetCertificatesStatusResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
@@ -1538,7 +1514,7 @@ namespace OnvifServicesLatest.Device
     {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="CertificateStatus", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
         [System.Xml.Serialization.XmlElementAttribute("CertificateStatus")]
-        public CertificateStatus[] GetCertificatesStatusResponse1;
+        public CertificateStatus[] CertificateStatus;
         public GetCertificatesStatusResponse() { }
     }
 
@@ -1553,15 +1529,16 @@ namespace OnvifServicesLatest.Device
     public partial class GetClientCertificateModeRequest
     {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetClientCertificateMode", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public GetClientCertificateMode GetClientCertificateMode;
-
+        public GetClientCertificateMode Request;
         public GetClientCertificateModeRequest() { }
-        public GetClientCertificateModeRequest(GetClientCertificateMode GetClientCertificateMode) { this.GetClientCertificateMode = GetClientCertificateMode; }
+        public GetClientCertificateModeRequest(GetClientCertificateMode Request) { this.Request = Request; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetClientCertificateModeResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class GetClientCertificateModeResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="Enabled", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        public bool Enabled;
         public GetClientCertificateModeResponse() { }
     }
 
@@ -1581,6 +1558,17 @@ namespace OnvifServicesLatest.Device
         public GetDNSRequest() { }
         public GetDNSRequest(GetDNS GetDNS) { this.GetDNS = GetDNS; }
     }
+
+    public partial class GetDNSCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    {
+        private readonly object[] results;
+
+        public GetDNSCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState) { this.results = results; }
+
+        public GetDNSResponse Result { get { base.RaiseExceptionIfNecessary(); return (GetDNSResponse)this.results[0]; } }
+    }
+
+    public delegate void GetDNSCompletedEventHandler(object sender, GetDNSCompletedEventArgs e);
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetDNSResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class GetDNSResponse
@@ -1612,7 +1600,7 @@ namespace OnvifServicesLatest.Device
     {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="DPAddress", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
         [System.Xml.Serialization.XmlElementAttribute("DPAddress")]
-        public NetworkHost[] GetDPAddressesResponse1;
+        public NetworkHost[] DPAddress;
         public GetDPAddressesResponse() { }
     }
 
@@ -1669,6 +1657,8 @@ namespace OnvifServicesLatest.Device
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetDiscoveryModeResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class GetDiscoveryModeResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="DiscoveryMode", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        public DiscoveryMode DiscoveryMode;
         public GetDiscoveryModeResponse() { }
     }
 
@@ -1703,7 +1693,7 @@ namespace OnvifServicesLatest.Device
         public GetDot11CapabilitiesResponse GetDot11CapabilitiesResponse;
 
         public GetDot11CapabilitiesResponse1() { }
-        public GetDot11CapabilitiesResponse1(GetDot11CapabilitiesResponse GetDot11CapabilitiesResponse) { this.GetDot11CapabilitiesResponse = GetDot11CapabilitiesResponse; }
+        public GetDot11CapabilitiesResponse1(GetDot11CapabilitiesResponse value) { this.GetDot11CapabilitiesResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1737,7 +1727,7 @@ namespace OnvifServicesLatest.Device
         public GetDot11StatusResponse GetDot11StatusResponse;
 
         public GetDot11StatusResponse1() { }
-        public GetDot11StatusResponse1(GetDot11StatusResponse GetDot11StatusResponse) { this.GetDot11StatusResponse = GetDot11StatusResponse; }
+        public GetDot11StatusResponse1(GetDot11StatusResponse value) { this.GetDot11StatusResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1771,7 +1761,7 @@ namespace OnvifServicesLatest.Device
         public GetDot1XConfigurationResponse GetDot1XConfigurationResponse;
 
         public GetDot1XConfigurationResponse1() { }
-        public GetDot1XConfigurationResponse1(GetDot1XConfigurationResponse GetDot1XConfigurationResponse) { this.GetDot1XConfigurationResponse = GetDot1XConfigurationResponse; }
+        public GetDot1XConfigurationResponse1(GetDot1XConfigurationResponse value) { this.GetDot1XConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1817,6 +1807,17 @@ namespace OnvifServicesLatest.Device
         public GetDynamicDNSRequest(GetDynamicDNS GetDynamicDNS) { this.GetDynamicDNS = GetDynamicDNS; }
     }
 
+    public partial class GetDynamicDNSCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    {
+        private readonly object[] results;
+
+        public GetDynamicDNSCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState) { this.results = results; }
+
+        public GetDynamicDNSResponse Result { get { base.RaiseExceptionIfNecessary(); return (GetDynamicDNSResponse)this.results[0]; } }
+    }
+
+    public delegate void GetDynamicDNSCompletedEventHandler(object sender, GetDynamicDNSCompletedEventArgs e);
+
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetDynamicDNSResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class GetDynamicDNSResponse
     {
@@ -1845,6 +1846,8 @@ namespace OnvifServicesLatest.Device
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetEndpointReferenceResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class GetEndpointReferenceResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="GUID", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        public string GUID;
         public GetEndpointReferenceResponse() { }
     }
 
@@ -1915,6 +1918,17 @@ namespace OnvifServicesLatest.Device
         public GetNTPRequest(GetNTP GetNTP) { this.GetNTP = GetNTP; }
     }
 
+    public partial class GetNTPCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    {
+        private readonly object[] results;
+
+        public GetNTPCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState) { this.results = results; }
+
+        public GetNTPResponse Result { get { base.RaiseExceptionIfNecessary(); return (GetNTPResponse)this.results[0]; } }
+    }
+
+    public delegate void GetNTPCompletedEventHandler(object sender, GetNTPCompletedEventArgs e);
+
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetNTPResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class GetNTPResponse
     {
@@ -1940,6 +1954,17 @@ namespace OnvifServicesLatest.Device
         public GetNetworkDefaultGatewayRequest(GetNetworkDefaultGateway GetNetworkDefaultGateway) { this.GetNetworkDefaultGateway = GetNetworkDefaultGateway; }
     }
 
+    public partial class GetNetworkDefaultGatewayCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    {
+        private readonly object[] results;
+
+        public GetNetworkDefaultGatewayCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState) { this.results = results; }
+
+        public GetNetworkDefaultGatewayResponse Result { get { base.RaiseExceptionIfNecessary(); return (GetNetworkDefaultGatewayResponse)this.results[0]; } }
+    }
+
+    public delegate void GetNetworkDefaultGatewayCompletedEventHandler(object sender, GetNetworkDefaultGatewayCompletedEventArgs e);
+
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetNetworkDefaultGatewayResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class GetNetworkDefaultGatewayResponse
     {
@@ -1964,6 +1989,17 @@ namespace OnvifServicesLatest.Device
         public GetNetworkInterfacesRequest() { }
         public GetNetworkInterfacesRequest(GetNetworkInterfaces GetNetworkInterfaces) { this.GetNetworkInterfaces = GetNetworkInterfaces; }
     }
+
+    public partial class GetNetworkInterfacesCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    {
+        private readonly object[] results;
+
+        public GetNetworkInterfacesCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState) { this.results = results; }
+
+        public OnvifServicesLatest.NetworkInterface[] Result { get { base.RaiseExceptionIfNecessary(); return (OnvifServicesLatest.NetworkInterface[])this.results[0]; } }
+    }
+
+    public delegate void GetNetworkInterfacesCompletedEventHandler(object sender, GetNetworkInterfacesCompletedEventArgs e);
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetNetworkInterfacesResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class GetNetworkInterfacesResponse
@@ -1991,6 +2027,17 @@ namespace OnvifServicesLatest.Device
         public GetNetworkProtocolsRequest(GetNetworkProtocols GetNetworkProtocols) { this.GetNetworkProtocols = GetNetworkProtocols; }
     }
 
+    public partial class GetNetworkProtocolsCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    {
+        private readonly object[] results;
+
+        public GetNetworkProtocolsCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState) { this.results = results; }
+
+        public OnvifServicesLatest.NetworkProtocol[] Result { get { base.RaiseExceptionIfNecessary(); return (OnvifServicesLatest.NetworkProtocol[])this.results[0]; } }
+    }
+
+    public delegate void GetNetworkProtocolsCompletedEventHandler(object sender, GetNetworkProtocolsCompletedEventArgs e);
+
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetNetworkProtocolsResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class GetNetworkProtocolsResponse
     {
@@ -2003,39 +2050,34 @@ namespace OnvifServicesLatest.Device
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/device/wsdl")]
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
-    public partial class GetPkcs10
-    {
-    }
-
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
     public partial class GetPkcs10Request
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetPkcs10", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public GetPkcs10 GetPkcs10;
-
-        public GetPkcs10Request() { }
-        public GetPkcs10Request(GetPkcs10 GetPkcs10) { this.GetPkcs10 = GetPkcs10; }
+        [System.Xml.Serialization.XmlElementAttribute("CertificateID", Order=0)]
+        public string CertificateID { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Subject", Order=1)]
+        public string Subject { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Attributes", Order=2)]
+        public BinaryData Attributes { get; set; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetPkcs10Response", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
-    public partial class GetPkcs10Response
-    {
-        public GetPkcs10Response() { }
-    }
-
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="GetPkcs10Request", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class GetPkcs10RequestRequest
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetPkcs10Request", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public GetPkcs10Request GetPkcs10Request;
-
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="CertificateID", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        public string CertificateID;
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="Subject", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=1)]
+        public string Subject;
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="Attributes", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=2)]
+        public BinaryData Attributes;
         public GetPkcs10RequestRequest() { }
-        public GetPkcs10RequestRequest(GetPkcs10Request GetPkcs10Request) { this.GetPkcs10Request = GetPkcs10Request; }
+        public GetPkcs10RequestRequest(string CertificateID, string Subject, BinaryData Attributes) { this.CertificateID = CertificateID; this.Subject = Subject; this.Attributes = Attributes; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetPkcs10RequestResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class GetPkcs10RequestResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="Pkcs10Request", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        public BinaryData Pkcs10Request;
         public GetPkcs10RequestResponse() { }
     }
 
@@ -2050,10 +2092,9 @@ namespace OnvifServicesLatest.Device
     public partial class GetRelayOutputsRequest
     {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetRelayOutputs", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public GetRelayOutputs GetRelayOutputs;
-
+        public GetRelayOutputs Request;
         public GetRelayOutputsRequest() { }
-        public GetRelayOutputsRequest(GetRelayOutputs GetRelayOutputs) { this.GetRelayOutputs = GetRelayOutputs; }
+        public GetRelayOutputsRequest(GetRelayOutputs Request) { this.Request = Request; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetRelayOutputsResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
@@ -2061,7 +2102,7 @@ namespace OnvifServicesLatest.Device
     {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="RelayOutputs", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
         [System.Xml.Serialization.XmlElementAttribute("RelayOutputs")]
-        public RelayOutput[] GetRelayOutputsResponse1;
+        public RelayOutput[] RelayOutputs;
         public GetRelayOutputsResponse() { }
     }
 
@@ -2085,6 +2126,8 @@ namespace OnvifServicesLatest.Device
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetRemoteDiscoveryModeResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class GetRemoteDiscoveryModeResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="RemoteDiscoveryMode", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        public DiscoveryMode RemoteDiscoveryMode;
         public GetRemoteDiscoveryModeResponse() { }
     }
 
@@ -2108,6 +2151,8 @@ namespace OnvifServicesLatest.Device
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetRemoteUserResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class GetRemoteUserResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="RemoteUser", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        public RemoteUser RemoteUser;
         public GetRemoteUserResponse() { }
     }
 
@@ -2221,7 +2266,7 @@ namespace OnvifServicesLatest.Device
         public GetStorageConfigurationResponse GetStorageConfigurationResponse;
 
         public GetStorageConfigurationResponse1() { }
-        public GetStorageConfigurationResponse1(GetStorageConfigurationResponse GetStorageConfigurationResponse) { this.GetStorageConfigurationResponse = GetStorageConfigurationResponse; }
+        public GetStorageConfigurationResponse1(GetStorageConfigurationResponse value) { this.GetStorageConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2241,21 +2286,15 @@ namespace OnvifServicesLatest.Device
         public GetStorageConfigurationsRequest(GetStorageConfigurations GetStorageConfigurations) { this.GetStorageConfigurations = GetStorageConfigurations; }
     }
 
-    [System.SerializableAttribute()]
-    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/device/wsdl")]
-    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
-    public partial class GetStorageConfigurationsResponse
-    {
-    }
-
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
     public partial class GetStorageConfigurationsResponse1
     {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetStorageConfigurationsResponse", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public GetStorageConfigurationsResponse GetStorageConfigurationsResponse;
+        [System.Xml.Serialization.XmlArrayItemAttribute("StorageConfigurations", IsNullable=false)]
+        public StorageConfiguration[] GetStorageConfigurationsResponse;
 
         public GetStorageConfigurationsResponse1() { }
-        public GetStorageConfigurationsResponse1(GetStorageConfigurationsResponse GetStorageConfigurationsResponse) { this.GetStorageConfigurationsResponse = GetStorageConfigurationsResponse; }
+        public GetStorageConfigurationsResponse1(StorageConfiguration[] value) { this.GetStorageConfigurationsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2386,7 +2425,7 @@ namespace OnvifServicesLatest.Device
         public GetSystemUrisResponse GetSystemUrisResponse;
 
         public GetSystemUrisResponse1() { }
-        public GetSystemUrisResponse1(GetSystemUrisResponse GetSystemUrisResponse) { this.GetSystemUrisResponse = GetSystemUrisResponse; }
+        public GetSystemUrisResponse1(GetSystemUrisResponse value) { this.GetSystemUrisResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2411,7 +2450,7 @@ namespace OnvifServicesLatest.Device
     {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="User", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
         [System.Xml.Serialization.XmlElementAttribute("User")]
-        public User[] GetUsersResponse1;
+        public User[] User;
         public GetUsersResponse() { }
     }
 
@@ -2435,6 +2474,8 @@ namespace OnvifServicesLatest.Device
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetWsdlUrlResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class GetWsdlUrlResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="WsdlUrl", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        public string WsdlUrl;
         public GetWsdlUrlResponse() { }
     }
 
@@ -2455,6 +2496,17 @@ namespace OnvifServicesLatest.Device
         public GetZeroConfigurationRequest(GetZeroConfiguration GetZeroConfiguration) { this.GetZeroConfiguration = GetZeroConfiguration; }
     }
 
+    public partial class GetZeroConfigurationCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    {
+        private readonly object[] results;
+
+        public GetZeroConfigurationCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState) { this.results = results; }
+
+        public GetZeroConfigurationResponse Result { get { base.RaiseExceptionIfNecessary(); return (GetZeroConfigurationResponse)this.results[0]; } }
+    }
+
+    public delegate void GetZeroConfigurationCompletedEventHandler(object sender, GetZeroConfigurationCompletedEventArgs e);
+
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetZeroConfigurationResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class GetZeroConfigurationResponse
     {
@@ -2470,14 +2522,14 @@ namespace OnvifServicesLatest.Device
     {
     }
 
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="LoadCACertificates", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class LoadCACertificatesRequest
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="LoadCACertificates", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public LoadCACertificates LoadCACertificates;
-
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="CACertificate", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("CACertificate")]
+        public Certificate[] CACertificate;
         public LoadCACertificatesRequest() { }
-        public LoadCACertificatesRequest(LoadCACertificates LoadCACertificates) { this.LoadCACertificates = LoadCACertificates; }
+        public LoadCACertificatesRequest(Certificate[] CACertificate) { this.CACertificate = CACertificate; }
     }
 
     [System.SerializableAttribute()]
@@ -2494,7 +2546,7 @@ namespace OnvifServicesLatest.Device
         public LoadCACertificatesResponse LoadCACertificatesResponse;
 
         public LoadCACertificatesResponse1() { }
-        public LoadCACertificatesResponse1(LoadCACertificatesResponse LoadCACertificatesResponse) { this.LoadCACertificatesResponse = LoadCACertificatesResponse; }
+        public LoadCACertificatesResponse1(LoadCACertificatesResponse value) { this.LoadCACertificatesResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2504,14 +2556,14 @@ namespace OnvifServicesLatest.Device
     {
     }
 
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="LoadCertificateWithPrivateKey", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class LoadCertificateWithPrivateKeyRequest
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="LoadCertificateWithPrivateKey", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public LoadCertificateWithPrivateKey LoadCertificateWithPrivateKey;
-
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="CertificateWithPrivateKey", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("CertificateWithPrivateKey")]
+        public CertificateWithPrivateKey[] CertificateWithPrivateKey;
         public LoadCertificateWithPrivateKeyRequest() { }
-        public LoadCertificateWithPrivateKeyRequest(LoadCertificateWithPrivateKey LoadCertificateWithPrivateKey) { this.LoadCertificateWithPrivateKey = LoadCertificateWithPrivateKey; }
+        public LoadCertificateWithPrivateKeyRequest(CertificateWithPrivateKey[] CertificateWithPrivateKey) { this.CertificateWithPrivateKey = CertificateWithPrivateKey; }
     }
 
     [System.SerializableAttribute()]
@@ -2528,7 +2580,7 @@ namespace OnvifServicesLatest.Device
         public LoadCertificateWithPrivateKeyResponse LoadCertificateWithPrivateKeyResponse;
 
         public LoadCertificateWithPrivateKeyResponse1() { }
-        public LoadCertificateWithPrivateKeyResponse1(LoadCertificateWithPrivateKeyResponse LoadCertificateWithPrivateKeyResponse) { this.LoadCertificateWithPrivateKeyResponse = LoadCertificateWithPrivateKeyResponse; }
+        public LoadCertificateWithPrivateKeyResponse1(LoadCertificateWithPrivateKeyResponse value) { this.LoadCertificateWithPrivateKeyResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2538,14 +2590,14 @@ namespace OnvifServicesLatest.Device
     {
     }
 
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="LoadCertificates", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class LoadCertificatesRequest
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="LoadCertificates", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public LoadCertificates LoadCertificates;
-
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="NVTCertificate", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("NVTCertificate")]
+        public Certificate[] NVTCertificate;
         public LoadCertificatesRequest() { }
-        public LoadCertificatesRequest(LoadCertificates LoadCertificates) { this.LoadCertificates = LoadCertificates; }
+        public LoadCertificatesRequest(Certificate[] NVTCertificate) { this.NVTCertificate = NVTCertificate; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="LoadCertificatesResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
@@ -2683,7 +2735,7 @@ namespace OnvifServicesLatest.Device
         public SendAuxiliaryCommandResponse SendAuxiliaryCommandResponse;
 
         public SendAuxiliaryCommandResponse1() { }
-        public SendAuxiliaryCommandResponse1(SendAuxiliaryCommandResponse SendAuxiliaryCommandResponse) { this.SendAuxiliaryCommandResponse = SendAuxiliaryCommandResponse; }
+        public SendAuxiliaryCommandResponse1(SendAuxiliaryCommandResponse value) { this.SendAuxiliaryCommandResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2716,14 +2768,14 @@ namespace OnvifServicesLatest.Device
     {
     }
 
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="SetCertificatesStatus", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class SetCertificatesStatusRequest
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="SetCertificatesStatus", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public SetCertificatesStatus SetCertificatesStatus;
-
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="CertificateStatus", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("CertificateStatus")]
+        public CertificateStatus[] CertificateStatus;
         public SetCertificatesStatusRequest() { }
-        public SetCertificatesStatusRequest(SetCertificatesStatus SetCertificatesStatus) { this.SetCertificatesStatus = SetCertificatesStatus; }
+        public SetCertificatesStatusRequest(CertificateStatus[] CertificateStatus) { this.CertificateStatus = CertificateStatus; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="SetCertificatesStatusResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
@@ -2737,16 +2789,17 @@ namespace OnvifServicesLatest.Device
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class SetClientCertificateMode
     {
+        [System.Xml.Serialization.XmlElementAttribute("Enabled", Order=0)]
+        public bool Enabled { get; set; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="SetClientCertificateMode", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class SetClientCertificateModeRequest
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="SetClientCertificateMode", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public SetClientCertificateMode SetClientCertificateMode;
-
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="Enabled", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        public bool Enabled;
         public SetClientCertificateModeRequest() { }
-        public SetClientCertificateModeRequest(SetClientCertificateMode SetClientCertificateMode) { this.SetClientCertificateMode = SetClientCertificateMode; }
+        public SetClientCertificateModeRequest(bool Enabled) { this.Enabled = Enabled; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="SetClientCertificateModeResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
@@ -2760,6 +2813,12 @@ namespace OnvifServicesLatest.Device
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class SetDNS
     {
+        [System.Xml.Serialization.XmlElementAttribute("FromDHCP", Order=0)]
+        public bool FromDHCP { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("SearchDomain", Order=1)]
+        public string[] SearchDomain { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("DNSManual", Order=2)]
+        public IPAddress[] DNSManual { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -2771,6 +2830,17 @@ namespace OnvifServicesLatest.Device
         public SetDNSRequest() { }
         public SetDNSRequest(SetDNS SetDNS) { this.SetDNS = SetDNS; }
     }
+
+    public partial class SetDNSCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    {
+        private readonly object[] results;
+
+        public SetDNSCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState) { this.results = results; }
+
+        public SetDNSResponse Result { get { base.RaiseExceptionIfNecessary(); return (SetDNSResponse)this.results[0]; } }
+    }
+
+    public delegate void SetDNSCompletedEventHandler(object sender, SetDNSCompletedEventArgs e);
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="SetDNSResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class SetDNSResponse
@@ -2785,14 +2855,14 @@ namespace OnvifServicesLatest.Device
     {
     }
 
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="SetDPAddresses", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class SetDPAddressesRequest
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="SetDPAddresses", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public SetDPAddresses SetDPAddresses;
-
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="DPAddress", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("DPAddress")]
+        public NetworkHost[] DPAddress;
         public SetDPAddressesRequest() { }
-        public SetDPAddressesRequest(SetDPAddresses SetDPAddresses) { this.SetDPAddresses = SetDPAddresses; }
+        public SetDPAddressesRequest(NetworkHost[] DPAddress) { this.DPAddress = DPAddress; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="SetDPAddressesResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
@@ -2806,6 +2876,8 @@ namespace OnvifServicesLatest.Device
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class SetDiscoveryMode
     {
+        [System.Xml.Serialization.XmlElementAttribute("DiscoveryMode", Order=0)]
+        public DiscoveryMode DiscoveryMode { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -2855,7 +2927,7 @@ namespace OnvifServicesLatest.Device
         public SetDot1XConfigurationResponse SetDot1XConfigurationResponse;
 
         public SetDot1XConfigurationResponse1() { }
-        public SetDot1XConfigurationResponse1(SetDot1XConfigurationResponse SetDot1XConfigurationResponse) { this.SetDot1XConfigurationResponse = SetDot1XConfigurationResponse; }
+        public SetDot1XConfigurationResponse1(SetDot1XConfigurationResponse value) { this.SetDot1XConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2863,6 +2935,12 @@ namespace OnvifServicesLatest.Device
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class SetDynamicDNS
     {
+        [System.Xml.Serialization.XmlElementAttribute("Type", Order=0)]
+        public string Type { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Name", Order=1)]
+        public string Name { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("TTL", Order=2)]
+        public string TTL { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -2875,6 +2953,17 @@ namespace OnvifServicesLatest.Device
         public SetDynamicDNSRequest(SetDynamicDNS SetDynamicDNS) { this.SetDynamicDNS = SetDynamicDNS; }
     }
 
+    public partial class SetDynamicDNSCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    {
+        private readonly object[] results;
+
+        public SetDynamicDNSCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState) { this.results = results; }
+
+        public SetDynamicDNSResponse Result { get { base.RaiseExceptionIfNecessary(); return (SetDynamicDNSResponse)this.results[0]; } }
+    }
+
+    public delegate void SetDynamicDNSCompletedEventHandler(object sender, SetDynamicDNSCompletedEventArgs e);
+
     [System.ServiceModel.MessageContractAttribute(WrapperName="SetDynamicDNSResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class SetDynamicDNSResponse
     {
@@ -2886,6 +2975,8 @@ namespace OnvifServicesLatest.Device
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class SetHostname
     {
+        [System.Xml.Serialization.XmlElementAttribute("Name", Order=0)]
+        public string Name { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -2898,6 +2989,17 @@ namespace OnvifServicesLatest.Device
         public SetHostnameRequest(SetHostname SetHostname) { this.SetHostname = SetHostname; }
     }
 
+    public partial class SetHostnameCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    {
+        private readonly object[] results;
+
+        public SetHostnameCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState) { this.results = results; }
+
+        public SetHostnameResponse Result { get { base.RaiseExceptionIfNecessary(); return (SetHostnameResponse)this.results[0]; } }
+    }
+
+    public delegate void SetHostnameCompletedEventHandler(object sender, SetHostnameCompletedEventArgs e);
+
     [System.ServiceModel.MessageContractAttribute(WrapperName="SetHostnameResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class SetHostnameResponse
     {
@@ -2909,6 +3011,8 @@ namespace OnvifServicesLatest.Device
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class SetHostnameFromDHCP
     {
+        [System.Xml.Serialization.XmlElementAttribute("FromDHCP", Order=0)]
+        public bool FromDHCP { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -2921,9 +3025,22 @@ namespace OnvifServicesLatest.Device
         public SetHostnameFromDHCPRequest(SetHostnameFromDHCP SetHostnameFromDHCP) { this.SetHostnameFromDHCP = SetHostnameFromDHCP; }
     }
 
+    public partial class SetHostnameFromDHCPCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    {
+        private readonly object[] results;
+
+        public SetHostnameFromDHCPCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState) { this.results = results; }
+
+        public SetHostnameFromDHCPResponse Result { get { base.RaiseExceptionIfNecessary(); return (SetHostnameFromDHCPResponse)this.results[0]; } }
+    }
+
+    public delegate void SetHostnameFromDHCPCompletedEventHandler(object sender, SetHostnameFromDHCPCompletedEventArgs e);
+
     [System.ServiceModel.MessageContractAttribute(WrapperName="SetHostnameFromDHCPResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class SetHostnameFromDHCPResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="RebootNeeded", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        public bool RebootNeeded;
         public SetHostnameFromDHCPResponse() { }
     }
 
@@ -2955,6 +3072,10 @@ namespace OnvifServicesLatest.Device
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class SetNTP
     {
+        [System.Xml.Serialization.XmlElementAttribute("FromDHCP", Order=0)]
+        public bool FromDHCP { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("NTPManual", Order=1)]
+        public NetworkHost[] NTPManual { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -2967,6 +3088,17 @@ namespace OnvifServicesLatest.Device
         public SetNTPRequest(SetNTP SetNTP) { this.SetNTP = SetNTP; }
     }
 
+    public partial class SetNTPCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    {
+        private readonly object[] results;
+
+        public SetNTPCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState) { this.results = results; }
+
+        public SetNTPResponse Result { get { base.RaiseExceptionIfNecessary(); return (SetNTPResponse)this.results[0]; } }
+    }
+
+    public delegate void SetNTPCompletedEventHandler(object sender, SetNTPCompletedEventArgs e);
+
     [System.ServiceModel.MessageContractAttribute(WrapperName="SetNTPResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class SetNTPResponse
     {
@@ -2978,6 +3110,10 @@ namespace OnvifServicesLatest.Device
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class SetNetworkDefaultGateway
     {
+        [System.Xml.Serialization.XmlElementAttribute("IPv4Address", Order=0)]
+        public string[] IPv4Address { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("IPv6Address", Order=1)]
+        public string[] IPv6Address { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -2990,6 +3126,17 @@ namespace OnvifServicesLatest.Device
         public SetNetworkDefaultGatewayRequest(SetNetworkDefaultGateway SetNetworkDefaultGateway) { this.SetNetworkDefaultGateway = SetNetworkDefaultGateway; }
     }
 
+    public partial class SetNetworkDefaultGatewayCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    {
+        private readonly object[] results;
+
+        public SetNetworkDefaultGatewayCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState) { this.results = results; }
+
+        public SetNetworkDefaultGatewayResponse Result { get { base.RaiseExceptionIfNecessary(); return (SetNetworkDefaultGatewayResponse)this.results[0]; } }
+    }
+
+    public delegate void SetNetworkDefaultGatewayCompletedEventHandler(object sender, SetNetworkDefaultGatewayCompletedEventArgs e);
+
     [System.ServiceModel.MessageContractAttribute(WrapperName="SetNetworkDefaultGatewayResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class SetNetworkDefaultGatewayResponse
     {
@@ -3001,6 +3148,10 @@ namespace OnvifServicesLatest.Device
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class SetNetworkInterfaces
     {
+        [System.Xml.Serialization.XmlElementAttribute("InterfaceToken", Order=0)]
+        public string InterfaceToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("NetworkInterface", Order=1)]
+        public NetworkInterfaceSetConfiguration NetworkInterface { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -3012,6 +3163,17 @@ namespace OnvifServicesLatest.Device
         public SetNetworkInterfacesRequest() { }
         public SetNetworkInterfacesRequest(SetNetworkInterfaces SetNetworkInterfaces) { this.SetNetworkInterfaces = SetNetworkInterfaces; }
     }
+
+    public partial class SetNetworkInterfacesCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    {
+        private readonly object[] results;
+
+        public SetNetworkInterfacesCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState) { this.results = results; }
+
+        public SetNetworkInterfacesResponse Result { get { base.RaiseExceptionIfNecessary(); return (SetNetworkInterfacesResponse)this.results[0]; } }
+    }
+
+    public delegate void SetNetworkInterfacesCompletedEventHandler(object sender, SetNetworkInterfacesCompletedEventArgs e);
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="SetNetworkInterfacesResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class SetNetworkInterfacesResponse
@@ -3028,15 +3190,26 @@ namespace OnvifServicesLatest.Device
     {
     }
 
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="SetNetworkProtocols", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class SetNetworkProtocolsRequest
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="SetNetworkProtocols", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public SetNetworkProtocols SetNetworkProtocols;
-
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="NetworkProtocols", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("NetworkProtocols")]
+        public NetworkProtocol[] NetworkProtocols;
         public SetNetworkProtocolsRequest() { }
-        public SetNetworkProtocolsRequest(SetNetworkProtocols SetNetworkProtocols) { this.SetNetworkProtocols = SetNetworkProtocols; }
+        public SetNetworkProtocolsRequest(NetworkProtocol[] NetworkProtocols) { this.NetworkProtocols = NetworkProtocols; }
     }
+
+    public partial class SetNetworkProtocolsCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    {
+        private readonly object[] results;
+
+        public SetNetworkProtocolsCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState) { this.results = results; }
+
+        public SetNetworkProtocolsResponse Result { get { base.RaiseExceptionIfNecessary(); return (SetNetworkProtocolsResponse)this.results[0]; } }
+    }
+
+    public delegate void SetNetworkProtocolsCompletedEventHandler(object sender, SetNetworkProtocolsCompletedEventArgs e);
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="SetNetworkProtocolsResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class SetNetworkProtocolsResponse
@@ -3079,7 +3252,7 @@ namespace OnvifServicesLatest.Device
         public SetRelayOutputSettingsResponse SetRelayOutputSettingsResponse;
 
         public SetRelayOutputSettingsResponse1() { }
-        public SetRelayOutputSettingsResponse1(SetRelayOutputSettingsResponse SetRelayOutputSettingsResponse) { this.SetRelayOutputSettingsResponse = SetRelayOutputSettingsResponse; }
+        public SetRelayOutputSettingsResponse1(SetRelayOutputSettingsResponse value) { this.SetRelayOutputSettingsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -3117,7 +3290,7 @@ namespace OnvifServicesLatest.Device
         public SetRelayOutputStateResponse SetRelayOutputStateResponse;
 
         public SetRelayOutputStateResponse1() { }
-        public SetRelayOutputStateResponse1(SetRelayOutputStateResponse SetRelayOutputStateResponse) { this.SetRelayOutputStateResponse = SetRelayOutputStateResponse; }
+        public SetRelayOutputStateResponse1(SetRelayOutputStateResponse value) { this.SetRelayOutputStateResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -3125,6 +3298,8 @@ namespace OnvifServicesLatest.Device
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class SetRemoteDiscoveryMode
     {
+        [System.Xml.Serialization.XmlElementAttribute("RemoteDiscoveryMode", Order=0)]
+        public DiscoveryMode RemoteDiscoveryMode { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -3148,6 +3323,8 @@ namespace OnvifServicesLatest.Device
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class SetRemoteUser
     {
+        [System.Xml.Serialization.XmlElementAttribute("RemoteUser", Order=0)]
+        public RemoteUser RemoteUser { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -3220,7 +3397,7 @@ namespace OnvifServicesLatest.Device
         public SetStorageConfigurationResponse SetStorageConfigurationResponse;
 
         public SetStorageConfigurationResponse1() { }
-        public SetStorageConfigurationResponse1(SetStorageConfigurationResponse SetStorageConfigurationResponse) { this.SetStorageConfigurationResponse = SetStorageConfigurationResponse; }
+        public SetStorageConfigurationResponse1(SetStorageConfigurationResponse value) { this.SetStorageConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -3284,14 +3461,14 @@ namespace OnvifServicesLatest.Device
     {
     }
 
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="SetUser", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class SetUserRequest
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="SetUser", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public SetUser SetUser;
-
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="User", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("User")]
+        public User[] User;
         public SetUserRequest() { }
-        public SetUserRequest(SetUser SetUser) { this.SetUser = SetUser; }
+        public SetUserRequest(User[] User) { this.User = User; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="SetUserResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
@@ -3305,6 +3482,10 @@ namespace OnvifServicesLatest.Device
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class SetZeroConfiguration
     {
+        [System.Xml.Serialization.XmlElementAttribute("InterfaceToken", Order=0)]
+        public string InterfaceToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Enabled", Order=1)]
+        public bool Enabled { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -3316,6 +3497,17 @@ namespace OnvifServicesLatest.Device
         public SetZeroConfigurationRequest() { }
         public SetZeroConfigurationRequest(SetZeroConfiguration SetZeroConfiguration) { this.SetZeroConfiguration = SetZeroConfiguration; }
     }
+
+    public partial class SetZeroConfigurationCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    {
+        private readonly object[] results;
+
+        public SetZeroConfigurationCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState) { this.results = results; }
+
+        public SetZeroConfigurationResponse Result { get { base.RaiseExceptionIfNecessary(); return (SetZeroConfigurationResponse)this.results[0]; } }
+    }
+
+    public delegate void SetZeroConfigurationCompletedEventHandler(object sender, SetZeroConfigurationCompletedEventArgs e);
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="SetZeroConfigurationResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class SetZeroConfigurationResponse
@@ -3354,7 +3546,7 @@ namespace OnvifServicesLatest.Device
         public StartFirmwareUpgradeResponse StartFirmwareUpgradeResponse;
 
         public StartFirmwareUpgradeResponse1() { }
-        public StartFirmwareUpgradeResponse1(StartFirmwareUpgradeResponse StartFirmwareUpgradeResponse) { this.StartFirmwareUpgradeResponse = StartFirmwareUpgradeResponse; }
+        public StartFirmwareUpgradeResponse1(StartFirmwareUpgradeResponse value) { this.StartFirmwareUpgradeResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -3388,7 +3580,7 @@ namespace OnvifServicesLatest.Device
         public StartSystemRestoreResponse StartSystemRestoreResponse;
 
         public StartSystemRestoreResponse1() { }
-        public StartSystemRestoreResponse1(StartSystemRestoreResponse StartSystemRestoreResponse) { this.StartSystemRestoreResponse = StartSystemRestoreResponse; }
+        public StartSystemRestoreResponse1(StartSystemRestoreResponse value) { this.StartSystemRestoreResponse = value; }
     }
 
     [System.SerializableAttribute()]

@@ -7,57 +7,57 @@ namespace OnvifServicesLatest.DeviceIO
     {
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetAudioOutputConfiguration", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetAudioOutputConfigurationResponse GetAudioOutputConfiguration(GetAudioOutputConfigurationRequest request);
+        GetAudioOutputConfigurationResponse1 GetAudioOutputConfiguration(GetAudioOutputConfigurationRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetAudioOutputConfiguration", ReplyAction="*")]
         System.IAsyncResult BeginGetAudioOutputConfiguration(GetAudioOutputConfigurationRequest request, System.AsyncCallback callback, object asyncState);
 
-        GetAudioOutputConfigurationResponse EndGetAudioOutputConfiguration(System.IAsyncResult result);
+        GetAudioOutputConfigurationResponse1 EndGetAudioOutputConfiguration(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetAudioOutputConfigurationOptions", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetAudioOutputConfigurationOptionsResponse GetAudioOutputConfigurationOptions(GetAudioOutputConfigurationOptionsRequest request);
+        GetAudioOutputConfigurationOptionsResponse1 GetAudioOutputConfigurationOptions(GetAudioOutputConfigurationOptionsRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetAudioOutputConfigurationOptions", ReplyAction="*")]
         System.IAsyncResult BeginGetAudioOutputConfigurationOptions(GetAudioOutputConfigurationOptionsRequest request, System.AsyncCallback callback, object asyncState);
 
-        GetAudioOutputConfigurationOptionsResponse EndGetAudioOutputConfigurationOptions(System.IAsyncResult result);
+        GetAudioOutputConfigurationOptionsResponse1 EndGetAudioOutputConfigurationOptions(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetAudioOutputs", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetAudioOutputsResponse GetAudioOutputs(GetAudioOutputsRequest request);
+        OnvifServicesLatest.Media.GetAudioOutputsResponse GetAudioOutputs(OnvifServicesLatest.Media.GetAudioOutputsRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetAudioOutputs", ReplyAction="*")]
-        System.IAsyncResult BeginGetAudioOutputs(GetAudioOutputsRequest request, System.AsyncCallback callback, object asyncState);
+        System.IAsyncResult BeginGetAudioOutputs(OnvifServicesLatest.Media.GetAudioOutputsRequest request, System.AsyncCallback callback, object asyncState);
 
-        GetAudioOutputsResponse EndGetAudioOutputs(System.IAsyncResult result);
+        OnvifServicesLatest.Media.GetAudioOutputsResponse EndGetAudioOutputs(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetAudioSourceConfiguration", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetAudioSourceConfigurationResponse GetAudioSourceConfiguration(GetAudioSourceConfigurationRequest request);
+        GetAudioSourceConfigurationResponse1 GetAudioSourceConfiguration(GetAudioSourceConfigurationRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetAudioSourceConfiguration", ReplyAction="*")]
         System.IAsyncResult BeginGetAudioSourceConfiguration(GetAudioSourceConfigurationRequest request, System.AsyncCallback callback, object asyncState);
 
-        GetAudioSourceConfigurationResponse EndGetAudioSourceConfiguration(System.IAsyncResult result);
+        GetAudioSourceConfigurationResponse1 EndGetAudioSourceConfiguration(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetAudioSourceConfigurationOptions", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetAudioSourceConfigurationOptionsResponse GetAudioSourceConfigurationOptions(GetAudioSourceConfigurationOptionsRequest request);
+        GetAudioSourceConfigurationOptionsResponse1 GetAudioSourceConfigurationOptions(GetAudioSourceConfigurationOptionsRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetAudioSourceConfigurationOptions", ReplyAction="*")]
         System.IAsyncResult BeginGetAudioSourceConfigurationOptions(GetAudioSourceConfigurationOptionsRequest request, System.AsyncCallback callback, object asyncState);
 
-        GetAudioSourceConfigurationOptionsResponse EndGetAudioSourceConfigurationOptions(System.IAsyncResult result);
+        GetAudioSourceConfigurationOptionsResponse1 EndGetAudioSourceConfigurationOptions(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetAudioSources", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetAudioSourcesResponse GetAudioSources(GetAudioSourcesRequest request);
+        OnvifServicesLatest.Media.GetAudioSourcesResponse GetAudioSources(OnvifServicesLatest.Media.GetAudioSourcesRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetAudioSources", ReplyAction="*")]
-        System.IAsyncResult BeginGetAudioSources(GetAudioSourcesRequest request, System.AsyncCallback callback, object asyncState);
+        System.IAsyncResult BeginGetAudioSources(OnvifServicesLatest.Media.GetAudioSourcesRequest request, System.AsyncCallback callback, object asyncState);
 
-        GetAudioSourcesResponse EndGetAudioSources(System.IAsyncResult result);
+        OnvifServicesLatest.Media.GetAudioSourcesResponse EndGetAudioSources(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetDigitalInputs", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
@@ -79,30 +79,30 @@ namespace OnvifServicesLatest.DeviceIO
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetRelayOutputs", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetRelayOutputsResponse GetRelayOutputs(GetRelayOutputsRequest1 request);
+        GetRelayOutputsResponse1 GetRelayOutputs(GetRelayOutputsRequest1 request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetRelayOutputs", ReplyAction="*")]
         System.IAsyncResult BeginGetRelayOutputs(GetRelayOutputsRequest1 request, System.AsyncCallback callback, object asyncState);
 
-        GetRelayOutputsResponse EndGetRelayOutputs(System.IAsyncResult result);
+        GetRelayOutputsResponse1 EndGetRelayOutputs(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetSerialPortConfiguration", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetSerialPortConfigurationResponse GetSerialPortConfiguration(GetSerialPortConfigurationRequest request);
+        GetSerialPortConfigurationResponse1 GetSerialPortConfiguration(GetSerialPortConfigurationRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetSerialPortConfiguration", ReplyAction="*")]
         System.IAsyncResult BeginGetSerialPortConfiguration(GetSerialPortConfigurationRequest request, System.AsyncCallback callback, object asyncState);
 
-        GetSerialPortConfigurationResponse EndGetSerialPortConfiguration(System.IAsyncResult result);
+        GetSerialPortConfigurationResponse1 EndGetSerialPortConfiguration(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetSerialPortConfigurationOptions", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetSerialPortConfigurationOptionsResponse GetSerialPortConfigurationOptions(GetSerialPortConfigurationOptionsRequest request);
+        GetSerialPortConfigurationOptionsResponse1 GetSerialPortConfigurationOptions(GetSerialPortConfigurationOptionsRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetSerialPortConfigurationOptions", ReplyAction="*")]
         System.IAsyncResult BeginGetSerialPortConfigurationOptions(GetSerialPortConfigurationOptionsRequest request, System.AsyncCallback callback, object asyncState);
 
-        GetSerialPortConfigurationOptionsResponse EndGetSerialPortConfigurationOptions(System.IAsyncResult result);
+        GetSerialPortConfigurationOptionsResponse1 EndGetSerialPortConfigurationOptions(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetSerialPorts", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
@@ -115,21 +115,21 @@ namespace OnvifServicesLatest.DeviceIO
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetVideoOutputConfiguration", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetVideoOutputConfigurationResponse GetVideoOutputConfiguration(GetVideoOutputConfigurationRequest request);
+        GetVideoOutputConfigurationResponse1 GetVideoOutputConfiguration(GetVideoOutputConfigurationRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetVideoOutputConfiguration", ReplyAction="*")]
         System.IAsyncResult BeginGetVideoOutputConfiguration(GetVideoOutputConfigurationRequest request, System.AsyncCallback callback, object asyncState);
 
-        GetVideoOutputConfigurationResponse EndGetVideoOutputConfiguration(System.IAsyncResult result);
+        GetVideoOutputConfigurationResponse1 EndGetVideoOutputConfiguration(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetVideoOutputConfigurationOptions", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetVideoOutputConfigurationOptionsResponse GetVideoOutputConfigurationOptions(GetVideoOutputConfigurationOptionsRequest request);
+        GetVideoOutputConfigurationOptionsResponse1 GetVideoOutputConfigurationOptions(GetVideoOutputConfigurationOptionsRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetVideoOutputConfigurationOptions", ReplyAction="*")]
         System.IAsyncResult BeginGetVideoOutputConfigurationOptions(GetVideoOutputConfigurationOptionsRequest request, System.AsyncCallback callback, object asyncState);
 
-        GetVideoOutputConfigurationOptionsResponse EndGetVideoOutputConfigurationOptions(System.IAsyncResult result);
+        GetVideoOutputConfigurationOptionsResponse1 EndGetVideoOutputConfigurationOptions(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetVideoOutputs", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
@@ -142,84 +142,84 @@ namespace OnvifServicesLatest.DeviceIO
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetVideoSourceConfiguration", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetVideoSourceConfigurationResponse GetVideoSourceConfiguration(GetVideoSourceConfigurationRequest request);
+        GetVideoSourceConfigurationResponse1 GetVideoSourceConfiguration(GetVideoSourceConfigurationRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetVideoSourceConfiguration", ReplyAction="*")]
         System.IAsyncResult BeginGetVideoSourceConfiguration(GetVideoSourceConfigurationRequest request, System.AsyncCallback callback, object asyncState);
 
-        GetVideoSourceConfigurationResponse EndGetVideoSourceConfiguration(System.IAsyncResult result);
+        GetVideoSourceConfigurationResponse1 EndGetVideoSourceConfiguration(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetVideoSourceConfigurationOptions", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetVideoSourceConfigurationOptionsResponse GetVideoSourceConfigurationOptions(GetVideoSourceConfigurationOptionsRequest request);
+        GetVideoSourceConfigurationOptionsResponse1 GetVideoSourceConfigurationOptions(GetVideoSourceConfigurationOptionsRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetVideoSourceConfigurationOptions", ReplyAction="*")]
         System.IAsyncResult BeginGetVideoSourceConfigurationOptions(GetVideoSourceConfigurationOptionsRequest request, System.AsyncCallback callback, object asyncState);
 
-        GetVideoSourceConfigurationOptionsResponse EndGetVideoSourceConfigurationOptions(System.IAsyncResult result);
+        GetVideoSourceConfigurationOptionsResponse1 EndGetVideoSourceConfigurationOptions(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetVideoSources", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetVideoSourcesResponse GetVideoSources(GetVideoSourcesRequest request);
+        OnvifServicesLatest.Media.GetVideoSourcesResponse GetVideoSources(OnvifServicesLatest.Media.GetVideoSourcesRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/deviceIO/wsdl/GetVideoSources", ReplyAction="*")]
-        System.IAsyncResult BeginGetVideoSources(GetVideoSourcesRequest request, System.AsyncCallback callback, object asyncState);
+        System.IAsyncResult BeginGetVideoSources(OnvifServicesLatest.Media.GetVideoSourcesRequest request, System.AsyncCallback callback, object asyncState);
 
-        GetVideoSourcesResponse EndGetVideoSources(System.IAsyncResult result);
+        OnvifServicesLatest.Media.GetVideoSourcesResponse EndGetVideoSources(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/deviceIO/wsdl/SendReceiveSerialCommand", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        SendReceiveSerialCommandResponse SendReceiveSerialCommand(SendReceiveSerialCommandRequest request);
+        SendReceiveSerialCommandResponse1 SendReceiveSerialCommand(SendReceiveSerialCommandRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/deviceIO/wsdl/SendReceiveSerialCommand", ReplyAction="*")]
         System.IAsyncResult BeginSendReceiveSerialCommand(SendReceiveSerialCommandRequest request, System.AsyncCallback callback, object asyncState);
 
-        SendReceiveSerialCommandResponse EndSendReceiveSerialCommand(System.IAsyncResult result);
+        SendReceiveSerialCommandResponse1 EndSendReceiveSerialCommand(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/deviceIO/wsdl/SetAudioOutputConfiguration", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        SetAudioOutputConfigurationResponse SetAudioOutputConfiguration(SetAudioOutputConfigurationRequest request);
+        SetAudioOutputConfigurationResponse1 SetAudioOutputConfiguration(SetAudioOutputConfigurationRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/deviceIO/wsdl/SetAudioOutputConfiguration", ReplyAction="*")]
         System.IAsyncResult BeginSetAudioOutputConfiguration(SetAudioOutputConfigurationRequest request, System.AsyncCallback callback, object asyncState);
 
-        SetAudioOutputConfigurationResponse EndSetAudioOutputConfiguration(System.IAsyncResult result);
+        SetAudioOutputConfigurationResponse1 EndSetAudioOutputConfiguration(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/deviceIO/wsdl/SetAudioSourceConfiguration", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        SetAudioSourceConfigurationResponse SetAudioSourceConfiguration(SetAudioSourceConfigurationRequest request);
+        SetAudioSourceConfigurationResponse1 SetAudioSourceConfiguration(SetAudioSourceConfigurationRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/deviceIO/wsdl/SetAudioSourceConfiguration", ReplyAction="*")]
         System.IAsyncResult BeginSetAudioSourceConfiguration(SetAudioSourceConfigurationRequest request, System.AsyncCallback callback, object asyncState);
 
-        SetAudioSourceConfigurationResponse EndSetAudioSourceConfiguration(System.IAsyncResult result);
+        SetAudioSourceConfigurationResponse1 EndSetAudioSourceConfiguration(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/deviceIO/wsdl/SetSerialPortConfiguration", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        SetSerialPortConfigurationResponse SetSerialPortConfiguration(SetSerialPortConfigurationRequest request);
+        SetSerialPortConfigurationResponse1 SetSerialPortConfiguration(SetSerialPortConfigurationRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/deviceIO/wsdl/SetSerialPortConfiguration", ReplyAction="*")]
         System.IAsyncResult BeginSetSerialPortConfiguration(SetSerialPortConfigurationRequest request, System.AsyncCallback callback, object asyncState);
 
-        SetSerialPortConfigurationResponse EndSetSerialPortConfiguration(System.IAsyncResult result);
+        SetSerialPortConfigurationResponse1 EndSetSerialPortConfiguration(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/deviceIO/wsdl/SetVideoOutputConfiguration", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        SetVideoOutputConfigurationResponse SetVideoOutputConfiguration(SetVideoOutputConfigurationRequest request);
+        SetVideoOutputConfigurationResponse1 SetVideoOutputConfiguration(SetVideoOutputConfigurationRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/deviceIO/wsdl/SetVideoOutputConfiguration", ReplyAction="*")]
         System.IAsyncResult BeginSetVideoOutputConfiguration(SetVideoOutputConfigurationRequest request, System.AsyncCallback callback, object asyncState);
 
-        SetVideoOutputConfigurationResponse EndSetVideoOutputConfiguration(System.IAsyncResult result);
+        SetVideoOutputConfigurationResponse1 EndSetVideoOutputConfiguration(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/deviceIO/wsdl/SetVideoSourceConfiguration", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        SetVideoSourceConfigurationResponse SetVideoSourceConfiguration(SetVideoSourceConfigurationRequest request);
+        SetVideoSourceConfigurationResponse1 SetVideoSourceConfiguration(SetVideoSourceConfigurationRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/deviceIO/wsdl/SetVideoSourceConfiguration", ReplyAction="*")]
         System.IAsyncResult BeginSetVideoSourceConfiguration(SetVideoSourceConfigurationRequest request, System.AsyncCallback callback, object asyncState);
 
-        SetVideoSourceConfigurationResponse EndSetVideoSourceConfiguration(System.IAsyncResult result);
+        SetVideoSourceConfigurationResponse1 EndSetVideoSourceConfiguration(System.IAsyncResult result);
 
     }
 
@@ -229,78 +229,78 @@ namespace OnvifServicesLatest.DeviceIO
     {
         public DeviceIOPortClient() { }
         public DeviceIOPortClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : base(binding, remoteAddress) { }
-        public GetAudioOutputConfigurationResponse GetAudioOutputConfiguration(GetAudioOutputConfigurationRequest request) { return base.Channel.GetAudioOutputConfiguration(request); }
+        public GetAudioOutputConfigurationResponse1 GetAudioOutputConfiguration(GetAudioOutputConfigurationRequest request) { return base.Channel.GetAudioOutputConfiguration(request); }
         public System.IAsyncResult BeginGetAudioOutputConfiguration(GetAudioOutputConfigurationRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetAudioOutputConfiguration(request, callback, asyncState); }
-        public GetAudioOutputConfigurationResponse EndGetAudioOutputConfiguration(System.IAsyncResult result) { return base.Channel.EndGetAudioOutputConfiguration(result); }
-        public GetAudioOutputConfigurationOptionsResponse GetAudioOutputConfigurationOptions(GetAudioOutputConfigurationOptionsRequest request) { return base.Channel.GetAudioOutputConfigurationOptions(request); }
+        public GetAudioOutputConfigurationResponse1 EndGetAudioOutputConfiguration(System.IAsyncResult result) { return base.Channel.EndGetAudioOutputConfiguration(result); }
+        public GetAudioOutputConfigurationOptionsResponse1 GetAudioOutputConfigurationOptions(GetAudioOutputConfigurationOptionsRequest request) { return base.Channel.GetAudioOutputConfigurationOptions(request); }
         public System.IAsyncResult BeginGetAudioOutputConfigurationOptions(GetAudioOutputConfigurationOptionsRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetAudioOutputConfigurationOptions(request, callback, asyncState); }
-        public GetAudioOutputConfigurationOptionsResponse EndGetAudioOutputConfigurationOptions(System.IAsyncResult result) { return base.Channel.EndGetAudioOutputConfigurationOptions(result); }
-        public GetAudioOutputsResponse GetAudioOutputs(GetAudioOutputsRequest request) { return base.Channel.GetAudioOutputs(request); }
-        public System.IAsyncResult BeginGetAudioOutputs(GetAudioOutputsRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetAudioOutputs(request, callback, asyncState); }
-        public GetAudioOutputsResponse EndGetAudioOutputs(System.IAsyncResult result) { return base.Channel.EndGetAudioOutputs(result); }
-        public GetAudioSourceConfigurationResponse GetAudioSourceConfiguration(GetAudioSourceConfigurationRequest request) { return base.Channel.GetAudioSourceConfiguration(request); }
+        public GetAudioOutputConfigurationOptionsResponse1 EndGetAudioOutputConfigurationOptions(System.IAsyncResult result) { return base.Channel.EndGetAudioOutputConfigurationOptions(result); }
+        public OnvifServicesLatest.Media.GetAudioOutputsResponse GetAudioOutputs(OnvifServicesLatest.Media.GetAudioOutputsRequest request) { return base.Channel.GetAudioOutputs(request); }
+        public System.IAsyncResult BeginGetAudioOutputs(OnvifServicesLatest.Media.GetAudioOutputsRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetAudioOutputs(request, callback, asyncState); }
+        public OnvifServicesLatest.Media.GetAudioOutputsResponse EndGetAudioOutputs(System.IAsyncResult result) { return base.Channel.EndGetAudioOutputs(result); }
+        public GetAudioSourceConfigurationResponse1 GetAudioSourceConfiguration(GetAudioSourceConfigurationRequest request) { return base.Channel.GetAudioSourceConfiguration(request); }
         public System.IAsyncResult BeginGetAudioSourceConfiguration(GetAudioSourceConfigurationRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetAudioSourceConfiguration(request, callback, asyncState); }
-        public GetAudioSourceConfigurationResponse EndGetAudioSourceConfiguration(System.IAsyncResult result) { return base.Channel.EndGetAudioSourceConfiguration(result); }
-        public GetAudioSourceConfigurationOptionsResponse GetAudioSourceConfigurationOptions(GetAudioSourceConfigurationOptionsRequest request) { return base.Channel.GetAudioSourceConfigurationOptions(request); }
+        public GetAudioSourceConfigurationResponse1 EndGetAudioSourceConfiguration(System.IAsyncResult result) { return base.Channel.EndGetAudioSourceConfiguration(result); }
+        public GetAudioSourceConfigurationOptionsResponse1 GetAudioSourceConfigurationOptions(GetAudioSourceConfigurationOptionsRequest request) { return base.Channel.GetAudioSourceConfigurationOptions(request); }
         public System.IAsyncResult BeginGetAudioSourceConfigurationOptions(GetAudioSourceConfigurationOptionsRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetAudioSourceConfigurationOptions(request, callback, asyncState); }
-        public GetAudioSourceConfigurationOptionsResponse EndGetAudioSourceConfigurationOptions(System.IAsyncResult result) { return base.Channel.EndGetAudioSourceConfigurationOptions(result); }
-        public GetAudioSourcesResponse GetAudioSources(GetAudioSourcesRequest request) { return base.Channel.GetAudioSources(request); }
-        public System.IAsyncResult BeginGetAudioSources(GetAudioSourcesRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetAudioSources(request, callback, asyncState); }
-        public GetAudioSourcesResponse EndGetAudioSources(System.IAsyncResult result) { return base.Channel.EndGetAudioSources(result); }
+        public GetAudioSourceConfigurationOptionsResponse1 EndGetAudioSourceConfigurationOptions(System.IAsyncResult result) { return base.Channel.EndGetAudioSourceConfigurationOptions(result); }
+        public OnvifServicesLatest.Media.GetAudioSourcesResponse GetAudioSources(OnvifServicesLatest.Media.GetAudioSourcesRequest request) { return base.Channel.GetAudioSources(request); }
+        public System.IAsyncResult BeginGetAudioSources(OnvifServicesLatest.Media.GetAudioSourcesRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetAudioSources(request, callback, asyncState); }
+        public OnvifServicesLatest.Media.GetAudioSourcesResponse EndGetAudioSources(System.IAsyncResult result) { return base.Channel.EndGetAudioSources(result); }
         public GetDigitalInputsResponse GetDigitalInputs(GetDigitalInputsRequest request) { return base.Channel.GetDigitalInputs(request); }
         public System.IAsyncResult BeginGetDigitalInputs(GetDigitalInputsRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetDigitalInputs(request, callback, asyncState); }
         public GetDigitalInputsResponse EndGetDigitalInputs(System.IAsyncResult result) { return base.Channel.EndGetDigitalInputs(result); }
         public GetRelayOutputOptionsResponse GetRelayOutputOptions(GetRelayOutputOptionsRequest request) { return base.Channel.GetRelayOutputOptions(request); }
         public System.IAsyncResult BeginGetRelayOutputOptions(GetRelayOutputOptionsRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetRelayOutputOptions(request, callback, asyncState); }
         public GetRelayOutputOptionsResponse EndGetRelayOutputOptions(System.IAsyncResult result) { return base.Channel.EndGetRelayOutputOptions(result); }
-        public GetRelayOutputsResponse GetRelayOutputs(GetRelayOutputsRequest1 request) { return base.Channel.GetRelayOutputs(request); }
+        public GetRelayOutputsResponse1 GetRelayOutputs(GetRelayOutputsRequest1 request) { return base.Channel.GetRelayOutputs(request); }
         public System.IAsyncResult BeginGetRelayOutputs(GetRelayOutputsRequest1 request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetRelayOutputs(request, callback, asyncState); }
-        public GetRelayOutputsResponse EndGetRelayOutputs(System.IAsyncResult result) { return base.Channel.EndGetRelayOutputs(result); }
-        public GetSerialPortConfigurationResponse GetSerialPortConfiguration(GetSerialPortConfigurationRequest request) { return base.Channel.GetSerialPortConfiguration(request); }
+        public GetRelayOutputsResponse1 EndGetRelayOutputs(System.IAsyncResult result) { return base.Channel.EndGetRelayOutputs(result); }
+        public GetSerialPortConfigurationResponse1 GetSerialPortConfiguration(GetSerialPortConfigurationRequest request) { return base.Channel.GetSerialPortConfiguration(request); }
         public System.IAsyncResult BeginGetSerialPortConfiguration(GetSerialPortConfigurationRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetSerialPortConfiguration(request, callback, asyncState); }
-        public GetSerialPortConfigurationResponse EndGetSerialPortConfiguration(System.IAsyncResult result) { return base.Channel.EndGetSerialPortConfiguration(result); }
-        public GetSerialPortConfigurationOptionsResponse GetSerialPortConfigurationOptions(GetSerialPortConfigurationOptionsRequest request) { return base.Channel.GetSerialPortConfigurationOptions(request); }
+        public GetSerialPortConfigurationResponse1 EndGetSerialPortConfiguration(System.IAsyncResult result) { return base.Channel.EndGetSerialPortConfiguration(result); }
+        public GetSerialPortConfigurationOptionsResponse1 GetSerialPortConfigurationOptions(GetSerialPortConfigurationOptionsRequest request) { return base.Channel.GetSerialPortConfigurationOptions(request); }
         public System.IAsyncResult BeginGetSerialPortConfigurationOptions(GetSerialPortConfigurationOptionsRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetSerialPortConfigurationOptions(request, callback, asyncState); }
-        public GetSerialPortConfigurationOptionsResponse EndGetSerialPortConfigurationOptions(System.IAsyncResult result) { return base.Channel.EndGetSerialPortConfigurationOptions(result); }
+        public GetSerialPortConfigurationOptionsResponse1 EndGetSerialPortConfigurationOptions(System.IAsyncResult result) { return base.Channel.EndGetSerialPortConfigurationOptions(result); }
         public GetSerialPortsResponse GetSerialPorts(GetSerialPortsRequest request) { return base.Channel.GetSerialPorts(request); }
         public System.IAsyncResult BeginGetSerialPorts(GetSerialPortsRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetSerialPorts(request, callback, asyncState); }
         public GetSerialPortsResponse EndGetSerialPorts(System.IAsyncResult result) { return base.Channel.EndGetSerialPorts(result); }
-        public GetVideoOutputConfigurationResponse GetVideoOutputConfiguration(GetVideoOutputConfigurationRequest request) { return base.Channel.GetVideoOutputConfiguration(request); }
+        public GetVideoOutputConfigurationResponse1 GetVideoOutputConfiguration(GetVideoOutputConfigurationRequest request) { return base.Channel.GetVideoOutputConfiguration(request); }
         public System.IAsyncResult BeginGetVideoOutputConfiguration(GetVideoOutputConfigurationRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetVideoOutputConfiguration(request, callback, asyncState); }
-        public GetVideoOutputConfigurationResponse EndGetVideoOutputConfiguration(System.IAsyncResult result) { return base.Channel.EndGetVideoOutputConfiguration(result); }
-        public GetVideoOutputConfigurationOptionsResponse GetVideoOutputConfigurationOptions(GetVideoOutputConfigurationOptionsRequest request) { return base.Channel.GetVideoOutputConfigurationOptions(request); }
+        public GetVideoOutputConfigurationResponse1 EndGetVideoOutputConfiguration(System.IAsyncResult result) { return base.Channel.EndGetVideoOutputConfiguration(result); }
+        public GetVideoOutputConfigurationOptionsResponse1 GetVideoOutputConfigurationOptions(GetVideoOutputConfigurationOptionsRequest request) { return base.Channel.GetVideoOutputConfigurationOptions(request); }
         public System.IAsyncResult BeginGetVideoOutputConfigurationOptions(GetVideoOutputConfigurationOptionsRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetVideoOutputConfigurationOptions(request, callback, asyncState); }
-        public GetVideoOutputConfigurationOptionsResponse EndGetVideoOutputConfigurationOptions(System.IAsyncResult result) { return base.Channel.EndGetVideoOutputConfigurationOptions(result); }
+        public GetVideoOutputConfigurationOptionsResponse1 EndGetVideoOutputConfigurationOptions(System.IAsyncResult result) { return base.Channel.EndGetVideoOutputConfigurationOptions(result); }
         public GetVideoOutputsResponse GetVideoOutputs(GetVideoOutputsRequest request) { return base.Channel.GetVideoOutputs(request); }
         public System.IAsyncResult BeginGetVideoOutputs(GetVideoOutputsRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetVideoOutputs(request, callback, asyncState); }
         public GetVideoOutputsResponse EndGetVideoOutputs(System.IAsyncResult result) { return base.Channel.EndGetVideoOutputs(result); }
-        public GetVideoSourceConfigurationResponse GetVideoSourceConfiguration(GetVideoSourceConfigurationRequest request) { return base.Channel.GetVideoSourceConfiguration(request); }
+        public GetVideoSourceConfigurationResponse1 GetVideoSourceConfiguration(GetVideoSourceConfigurationRequest request) { return base.Channel.GetVideoSourceConfiguration(request); }
         public System.IAsyncResult BeginGetVideoSourceConfiguration(GetVideoSourceConfigurationRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetVideoSourceConfiguration(request, callback, asyncState); }
-        public GetVideoSourceConfigurationResponse EndGetVideoSourceConfiguration(System.IAsyncResult result) { return base.Channel.EndGetVideoSourceConfiguration(result); }
-        public GetVideoSourceConfigurationOptionsResponse GetVideoSourceConfigurationOptions(GetVideoSourceConfigurationOptionsRequest request) { return base.Channel.GetVideoSourceConfigurationOptions(request); }
+        public GetVideoSourceConfigurationResponse1 EndGetVideoSourceConfiguration(System.IAsyncResult result) { return base.Channel.EndGetVideoSourceConfiguration(result); }
+        public GetVideoSourceConfigurationOptionsResponse1 GetVideoSourceConfigurationOptions(GetVideoSourceConfigurationOptionsRequest request) { return base.Channel.GetVideoSourceConfigurationOptions(request); }
         public System.IAsyncResult BeginGetVideoSourceConfigurationOptions(GetVideoSourceConfigurationOptionsRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetVideoSourceConfigurationOptions(request, callback, asyncState); }
-        public GetVideoSourceConfigurationOptionsResponse EndGetVideoSourceConfigurationOptions(System.IAsyncResult result) { return base.Channel.EndGetVideoSourceConfigurationOptions(result); }
-        public GetVideoSourcesResponse GetVideoSources(GetVideoSourcesRequest request) { return base.Channel.GetVideoSources(request); }
-        public System.IAsyncResult BeginGetVideoSources(GetVideoSourcesRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetVideoSources(request, callback, asyncState); }
-        public GetVideoSourcesResponse EndGetVideoSources(System.IAsyncResult result) { return base.Channel.EndGetVideoSources(result); }
-        public SendReceiveSerialCommandResponse SendReceiveSerialCommand(SendReceiveSerialCommandRequest request) { return base.Channel.SendReceiveSerialCommand(request); }
+        public GetVideoSourceConfigurationOptionsResponse1 EndGetVideoSourceConfigurationOptions(System.IAsyncResult result) { return base.Channel.EndGetVideoSourceConfigurationOptions(result); }
+        public OnvifServicesLatest.Media.GetVideoSourcesResponse GetVideoSources(OnvifServicesLatest.Media.GetVideoSourcesRequest request) { return base.Channel.GetVideoSources(request); }
+        public System.IAsyncResult BeginGetVideoSources(OnvifServicesLatest.Media.GetVideoSourcesRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetVideoSources(request, callback, asyncState); }
+        public OnvifServicesLatest.Media.GetVideoSourcesResponse EndGetVideoSources(System.IAsyncResult result) { return base.Channel.EndGetVideoSources(result); }
+        public SendReceiveSerialCommandResponse1 SendReceiveSerialCommand(SendReceiveSerialCommandRequest request) { return base.Channel.SendReceiveSerialCommand(request); }
         public System.IAsyncResult BeginSendReceiveSerialCommand(SendReceiveSerialCommandRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSendReceiveSerialCommand(request, callback, asyncState); }
-        public SendReceiveSerialCommandResponse EndSendReceiveSerialCommand(System.IAsyncResult result) { return base.Channel.EndSendReceiveSerialCommand(result); }
-        public SetAudioOutputConfigurationResponse SetAudioOutputConfiguration(SetAudioOutputConfigurationRequest request) { return base.Channel.SetAudioOutputConfiguration(request); }
+        public SendReceiveSerialCommandResponse1 EndSendReceiveSerialCommand(System.IAsyncResult result) { return base.Channel.EndSendReceiveSerialCommand(result); }
+        public SetAudioOutputConfigurationResponse1 SetAudioOutputConfiguration(SetAudioOutputConfigurationRequest request) { return base.Channel.SetAudioOutputConfiguration(request); }
         public System.IAsyncResult BeginSetAudioOutputConfiguration(SetAudioOutputConfigurationRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetAudioOutputConfiguration(request, callback, asyncState); }
-        public SetAudioOutputConfigurationResponse EndSetAudioOutputConfiguration(System.IAsyncResult result) { return base.Channel.EndSetAudioOutputConfiguration(result); }
-        public SetAudioSourceConfigurationResponse SetAudioSourceConfiguration(SetAudioSourceConfigurationRequest request) { return base.Channel.SetAudioSourceConfiguration(request); }
+        public SetAudioOutputConfigurationResponse1 EndSetAudioOutputConfiguration(System.IAsyncResult result) { return base.Channel.EndSetAudioOutputConfiguration(result); }
+        public SetAudioSourceConfigurationResponse1 SetAudioSourceConfiguration(SetAudioSourceConfigurationRequest request) { return base.Channel.SetAudioSourceConfiguration(request); }
         public System.IAsyncResult BeginSetAudioSourceConfiguration(SetAudioSourceConfigurationRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetAudioSourceConfiguration(request, callback, asyncState); }
-        public SetAudioSourceConfigurationResponse EndSetAudioSourceConfiguration(System.IAsyncResult result) { return base.Channel.EndSetAudioSourceConfiguration(result); }
-        public SetSerialPortConfigurationResponse SetSerialPortConfiguration(SetSerialPortConfigurationRequest request) { return base.Channel.SetSerialPortConfiguration(request); }
+        public SetAudioSourceConfigurationResponse1 EndSetAudioSourceConfiguration(System.IAsyncResult result) { return base.Channel.EndSetAudioSourceConfiguration(result); }
+        public SetSerialPortConfigurationResponse1 SetSerialPortConfiguration(SetSerialPortConfigurationRequest request) { return base.Channel.SetSerialPortConfiguration(request); }
         public System.IAsyncResult BeginSetSerialPortConfiguration(SetSerialPortConfigurationRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetSerialPortConfiguration(request, callback, asyncState); }
-        public SetSerialPortConfigurationResponse EndSetSerialPortConfiguration(System.IAsyncResult result) { return base.Channel.EndSetSerialPortConfiguration(result); }
-        public SetVideoOutputConfigurationResponse SetVideoOutputConfiguration(SetVideoOutputConfigurationRequest request) { return base.Channel.SetVideoOutputConfiguration(request); }
+        public SetSerialPortConfigurationResponse1 EndSetSerialPortConfiguration(System.IAsyncResult result) { return base.Channel.EndSetSerialPortConfiguration(result); }
+        public SetVideoOutputConfigurationResponse1 SetVideoOutputConfiguration(SetVideoOutputConfigurationRequest request) { return base.Channel.SetVideoOutputConfiguration(request); }
         public System.IAsyncResult BeginSetVideoOutputConfiguration(SetVideoOutputConfigurationRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetVideoOutputConfiguration(request, callback, asyncState); }
-        public SetVideoOutputConfigurationResponse EndSetVideoOutputConfiguration(System.IAsyncResult result) { return base.Channel.EndSetVideoOutputConfiguration(result); }
-        public SetVideoSourceConfigurationResponse SetVideoSourceConfiguration(SetVideoSourceConfigurationRequest request) { return base.Channel.SetVideoSourceConfiguration(request); }
+        public SetVideoOutputConfigurationResponse1 EndSetVideoOutputConfiguration(System.IAsyncResult result) { return base.Channel.EndSetVideoOutputConfiguration(result); }
+        public SetVideoSourceConfigurationResponse1 SetVideoSourceConfiguration(SetVideoSourceConfigurationRequest request) { return base.Channel.SetVideoSourceConfiguration(request); }
         public System.IAsyncResult BeginSetVideoSourceConfiguration(SetVideoSourceConfigurationRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetVideoSourceConfiguration(request, callback, asyncState); }
-        public SetVideoSourceConfigurationResponse EndSetVideoSourceConfiguration(System.IAsyncResult result) { return base.Channel.EndSetVideoSourceConfiguration(result); }
+        public SetVideoSourceConfigurationResponse1 EndSetVideoSourceConfiguration(System.IAsyncResult result) { return base.Channel.EndSetVideoSourceConfiguration(result); }
     }
 
     [System.SerializableAttribute()]
@@ -320,10 +320,21 @@ namespace OnvifServicesLatest.DeviceIO
         public GetAudioOutputConfigurationRequest(GetAudioOutputConfiguration GetAudioOutputConfiguration) { this.GetAudioOutputConfiguration = GetAudioOutputConfiguration; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetAudioOutputConfigurationResponse", WrapperNamespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/deviceIO/wsdl")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsNullable=false)]
     public partial class GetAudioOutputConfigurationResponse
     {
-        public GetAudioOutputConfigurationResponse() { }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class GetAudioOutputConfigurationResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetAudioOutputConfigurationResponse", Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", Order=0)]
+        public GetAudioOutputConfigurationResponse GetAudioOutputConfigurationResponse;
+
+        public GetAudioOutputConfigurationResponse1() { }
+        public GetAudioOutputConfigurationResponse1(GetAudioOutputConfigurationResponse value) { this.GetAudioOutputConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -343,10 +354,21 @@ namespace OnvifServicesLatest.DeviceIO
         public GetAudioOutputConfigurationOptionsRequest(GetAudioOutputConfigurationOptions GetAudioOutputConfigurationOptions) { this.GetAudioOutputConfigurationOptions = GetAudioOutputConfigurationOptions; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetAudioOutputConfigurationOptionsResponse", WrapperNamespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/deviceIO/wsdl")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsNullable=false)]
     public partial class GetAudioOutputConfigurationOptionsResponse
     {
-        public GetAudioOutputConfigurationOptionsResponse() { }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class GetAudioOutputConfigurationOptionsResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetAudioOutputConfigurationOptionsResponse", Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", Order=0)]
+        public GetAudioOutputConfigurationOptionsResponse GetAudioOutputConfigurationOptionsResponse;
+
+        public GetAudioOutputConfigurationOptionsResponse1() { }
+        public GetAudioOutputConfigurationOptionsResponse1(GetAudioOutputConfigurationOptionsResponse value) { this.GetAudioOutputConfigurationOptionsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -354,25 +376,6 @@ namespace OnvifServicesLatest.DeviceIO
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsNullable=false)]
     public partial class GetAudioOutputs
     {
-    }
-
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
-    public partial class GetAudioOutputsRequest
-    {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetAudioOutputs", Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", Order=0)]
-        public GetAudioOutputs GetAudioOutputs;
-
-        public GetAudioOutputsRequest() { }
-        public GetAudioOutputsRequest(GetAudioOutputs GetAudioOutputs) { this.GetAudioOutputs = GetAudioOutputs; }
-    }
-
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetAudioOutputsResponse", WrapperNamespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsWrapped=true)]
-    public partial class GetAudioOutputsResponse
-    {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="Token", Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", Order=0)]
-        [System.Xml.Serialization.XmlElementAttribute("Token")]
-        public string[] GetAudioOutputsResponse1;
-        public GetAudioOutputsResponse() { }
     }
 
     [System.SerializableAttribute()]
@@ -392,10 +395,21 @@ namespace OnvifServicesLatest.DeviceIO
         public GetAudioSourceConfigurationRequest(GetAudioSourceConfiguration GetAudioSourceConfiguration) { this.GetAudioSourceConfiguration = GetAudioSourceConfiguration; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetAudioSourceConfigurationResponse", WrapperNamespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/deviceIO/wsdl")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsNullable=false)]
     public partial class GetAudioSourceConfigurationResponse
     {
-        public GetAudioSourceConfigurationResponse() { }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class GetAudioSourceConfigurationResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetAudioSourceConfigurationResponse", Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", Order=0)]
+        public GetAudioSourceConfigurationResponse GetAudioSourceConfigurationResponse;
+
+        public GetAudioSourceConfigurationResponse1() { }
+        public GetAudioSourceConfigurationResponse1(GetAudioSourceConfigurationResponse value) { this.GetAudioSourceConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -415,10 +429,21 @@ namespace OnvifServicesLatest.DeviceIO
         public GetAudioSourceConfigurationOptionsRequest(GetAudioSourceConfigurationOptions GetAudioSourceConfigurationOptions) { this.GetAudioSourceConfigurationOptions = GetAudioSourceConfigurationOptions; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetAudioSourceConfigurationOptionsResponse", WrapperNamespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/deviceIO/wsdl")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsNullable=false)]
     public partial class GetAudioSourceConfigurationOptionsResponse
     {
-        public GetAudioSourceConfigurationOptionsResponse() { }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class GetAudioSourceConfigurationOptionsResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetAudioSourceConfigurationOptionsResponse", Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", Order=0)]
+        public GetAudioSourceConfigurationOptionsResponse GetAudioSourceConfigurationOptionsResponse;
+
+        public GetAudioSourceConfigurationOptionsResponse1() { }
+        public GetAudioSourceConfigurationOptionsResponse1(GetAudioSourceConfigurationOptionsResponse value) { this.GetAudioSourceConfigurationOptionsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -426,25 +451,6 @@ namespace OnvifServicesLatest.DeviceIO
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsNullable=false)]
     public partial class GetAudioSources
     {
-    }
-
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
-    public partial class GetAudioSourcesRequest
-    {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetAudioSources", Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", Order=0)]
-        public GetAudioSources GetAudioSources;
-
-        public GetAudioSourcesRequest() { }
-        public GetAudioSourcesRequest(GetAudioSources GetAudioSources) { this.GetAudioSources = GetAudioSources; }
-    }
-
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetAudioSourcesResponse", WrapperNamespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsWrapped=true)]
-    public partial class GetAudioSourcesResponse
-    {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="Token", Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", Order=0)]
-        [System.Xml.Serialization.XmlElementAttribute("Token")]
-        public string[] GetAudioSourcesResponse1;
-        public GetAudioSourcesResponse() { }
     }
 
     [System.SerializableAttribute()]
@@ -509,13 +515,15 @@ namespace OnvifServicesLatest.DeviceIO
         public GetRelayOutputsRequest1(OnvifServicesLatest.Device.GetRelayOutputs GetRelayOutputs) { this.GetRelayOutputs = GetRelayOutputs; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetRelayOutputsResponse", WrapperNamespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsWrapped=true)]
-    public partial class GetRelayOutputsResponse
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class GetRelayOutputsResponse1
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="RelayOutputs", Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", Order=0)]
-        [System.Xml.Serialization.XmlElementAttribute("RelayOutputs")]
-        public RelayOutput[] RelayOutputs;
-        public GetRelayOutputsResponse() { }
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetRelayOutputsResponse", Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlArrayItemAttribute("RelayOutputs", IsNullable=false)]
+        public RelayOutput[] GetRelayOutputsResponse;
+
+        public GetRelayOutputsResponse1() { }
+        public GetRelayOutputsResponse1(RelayOutput[] value) { this.GetRelayOutputsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -535,10 +543,21 @@ namespace OnvifServicesLatest.DeviceIO
         public GetSerialPortConfigurationRequest(GetSerialPortConfiguration GetSerialPortConfiguration) { this.GetSerialPortConfiguration = GetSerialPortConfiguration; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetSerialPortConfigurationResponse", WrapperNamespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/deviceIO/wsdl")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsNullable=false)]
     public partial class GetSerialPortConfigurationResponse
     {
-        public GetSerialPortConfigurationResponse() { }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class GetSerialPortConfigurationResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetSerialPortConfigurationResponse", Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", Order=0)]
+        public GetSerialPortConfigurationResponse GetSerialPortConfigurationResponse;
+
+        public GetSerialPortConfigurationResponse1() { }
+        public GetSerialPortConfigurationResponse1(GetSerialPortConfigurationResponse value) { this.GetSerialPortConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -558,10 +577,21 @@ namespace OnvifServicesLatest.DeviceIO
         public GetSerialPortConfigurationOptionsRequest(GetSerialPortConfigurationOptions GetSerialPortConfigurationOptions) { this.GetSerialPortConfigurationOptions = GetSerialPortConfigurationOptions; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetSerialPortConfigurationOptionsResponse", WrapperNamespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/deviceIO/wsdl")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsNullable=false)]
     public partial class GetSerialPortConfigurationOptionsResponse
     {
-        public GetSerialPortConfigurationOptionsResponse() { }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class GetSerialPortConfigurationOptionsResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetSerialPortConfigurationOptionsResponse", Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", Order=0)]
+        public GetSerialPortConfigurationOptionsResponse GetSerialPortConfigurationOptionsResponse;
+
+        public GetSerialPortConfigurationOptionsResponse1() { }
+        public GetSerialPortConfigurationOptionsResponse1(GetSerialPortConfigurationOptionsResponse value) { this.GetSerialPortConfigurationOptionsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -607,10 +637,21 @@ namespace OnvifServicesLatest.DeviceIO
         public GetVideoOutputConfigurationRequest(GetVideoOutputConfiguration GetVideoOutputConfiguration) { this.GetVideoOutputConfiguration = GetVideoOutputConfiguration; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetVideoOutputConfigurationResponse", WrapperNamespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/deviceIO/wsdl")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsNullable=false)]
     public partial class GetVideoOutputConfigurationResponse
     {
-        public GetVideoOutputConfigurationResponse() { }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class GetVideoOutputConfigurationResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetVideoOutputConfigurationResponse", Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", Order=0)]
+        public GetVideoOutputConfigurationResponse GetVideoOutputConfigurationResponse;
+
+        public GetVideoOutputConfigurationResponse1() { }
+        public GetVideoOutputConfigurationResponse1(GetVideoOutputConfigurationResponse value) { this.GetVideoOutputConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -630,10 +671,21 @@ namespace OnvifServicesLatest.DeviceIO
         public GetVideoOutputConfigurationOptionsRequest(GetVideoOutputConfigurationOptions GetVideoOutputConfigurationOptions) { this.GetVideoOutputConfigurationOptions = GetVideoOutputConfigurationOptions; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetVideoOutputConfigurationOptionsResponse", WrapperNamespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/deviceIO/wsdl")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsNullable=false)]
     public partial class GetVideoOutputConfigurationOptionsResponse
     {
-        public GetVideoOutputConfigurationOptionsResponse() { }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class GetVideoOutputConfigurationOptionsResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetVideoOutputConfigurationOptionsResponse", Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", Order=0)]
+        public GetVideoOutputConfigurationOptionsResponse GetVideoOutputConfigurationOptionsResponse;
+
+        public GetVideoOutputConfigurationOptionsResponse1() { }
+        public GetVideoOutputConfigurationOptionsResponse1(GetVideoOutputConfigurationOptionsResponse value) { this.GetVideoOutputConfigurationOptionsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -679,10 +731,21 @@ namespace OnvifServicesLatest.DeviceIO
         public GetVideoSourceConfigurationRequest(GetVideoSourceConfiguration GetVideoSourceConfiguration) { this.GetVideoSourceConfiguration = GetVideoSourceConfiguration; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetVideoSourceConfigurationResponse", WrapperNamespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/deviceIO/wsdl")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsNullable=false)]
     public partial class GetVideoSourceConfigurationResponse
     {
-        public GetVideoSourceConfigurationResponse() { }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class GetVideoSourceConfigurationResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetVideoSourceConfigurationResponse", Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", Order=0)]
+        public GetVideoSourceConfigurationResponse GetVideoSourceConfigurationResponse;
+
+        public GetVideoSourceConfigurationResponse1() { }
+        public GetVideoSourceConfigurationResponse1(GetVideoSourceConfigurationResponse value) { this.GetVideoSourceConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -702,10 +765,21 @@ namespace OnvifServicesLatest.DeviceIO
         public GetVideoSourceConfigurationOptionsRequest(GetVideoSourceConfigurationOptions GetVideoSourceConfigurationOptions) { this.GetVideoSourceConfigurationOptions = GetVideoSourceConfigurationOptions; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetVideoSourceConfigurationOptionsResponse", WrapperNamespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/deviceIO/wsdl")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsNullable=false)]
     public partial class GetVideoSourceConfigurationOptionsResponse
     {
-        public GetVideoSourceConfigurationOptionsResponse() { }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class GetVideoSourceConfigurationOptionsResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetVideoSourceConfigurationOptionsResponse", Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", Order=0)]
+        public GetVideoSourceConfigurationOptionsResponse GetVideoSourceConfigurationOptionsResponse;
+
+        public GetVideoSourceConfigurationOptionsResponse1() { }
+        public GetVideoSourceConfigurationOptionsResponse1(GetVideoSourceConfigurationOptionsResponse value) { this.GetVideoSourceConfigurationOptionsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -713,25 +787,6 @@ namespace OnvifServicesLatest.DeviceIO
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsNullable=false)]
     public partial class GetVideoSources
     {
-    }
-
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
-    public partial class GetVideoSourcesRequest
-    {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetVideoSources", Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", Order=0)]
-        public GetVideoSources GetVideoSources;
-
-        public GetVideoSourcesRequest() { }
-        public GetVideoSourcesRequest(GetVideoSources GetVideoSources) { this.GetVideoSources = GetVideoSources; }
-    }
-
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetVideoSourcesResponse", WrapperNamespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsWrapped=true)]
-    public partial class GetVideoSourcesResponse
-    {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="Token", Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", Order=0)]
-        [System.Xml.Serialization.XmlElementAttribute("Token")]
-        public string[] GetVideoSourcesResponse1;
-        public GetVideoSourcesResponse() { }
     }
 
     [System.SerializableAttribute()]
@@ -751,10 +806,21 @@ namespace OnvifServicesLatest.DeviceIO
         public SendReceiveSerialCommandRequest(SendReceiveSerialCommand SendReceiveSerialCommand) { this.SendReceiveSerialCommand = SendReceiveSerialCommand; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="SendReceiveSerialCommandResponse", WrapperNamespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/deviceIO/wsdl")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsNullable=false)]
     public partial class SendReceiveSerialCommandResponse
     {
-        public SendReceiveSerialCommandResponse() { }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class SendReceiveSerialCommandResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="SendReceiveSerialCommandResponse", Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", Order=0)]
+        public SendReceiveSerialCommandResponse SendReceiveSerialCommandResponse;
+
+        public SendReceiveSerialCommandResponse1() { }
+        public SendReceiveSerialCommandResponse1(SendReceiveSerialCommandResponse value) { this.SendReceiveSerialCommandResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -774,10 +840,21 @@ namespace OnvifServicesLatest.DeviceIO
         public SetAudioOutputConfigurationRequest(SetAudioOutputConfiguration SetAudioOutputConfiguration) { this.SetAudioOutputConfiguration = SetAudioOutputConfiguration; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="SetAudioOutputConfigurationResponse", WrapperNamespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/deviceIO/wsdl")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsNullable=false)]
     public partial class SetAudioOutputConfigurationResponse
     {
-        public SetAudioOutputConfigurationResponse() { }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class SetAudioOutputConfigurationResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="SetAudioOutputConfigurationResponse", Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", Order=0)]
+        public SetAudioOutputConfigurationResponse SetAudioOutputConfigurationResponse;
+
+        public SetAudioOutputConfigurationResponse1() { }
+        public SetAudioOutputConfigurationResponse1(SetAudioOutputConfigurationResponse value) { this.SetAudioOutputConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -797,10 +874,21 @@ namespace OnvifServicesLatest.DeviceIO
         public SetAudioSourceConfigurationRequest(SetAudioSourceConfiguration SetAudioSourceConfiguration) { this.SetAudioSourceConfiguration = SetAudioSourceConfiguration; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="SetAudioSourceConfigurationResponse", WrapperNamespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/deviceIO/wsdl")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsNullable=false)]
     public partial class SetAudioSourceConfigurationResponse
     {
-        public SetAudioSourceConfigurationResponse() { }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class SetAudioSourceConfigurationResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="SetAudioSourceConfigurationResponse", Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", Order=0)]
+        public SetAudioSourceConfigurationResponse SetAudioSourceConfigurationResponse;
+
+        public SetAudioSourceConfigurationResponse1() { }
+        public SetAudioSourceConfigurationResponse1(SetAudioSourceConfigurationResponse value) { this.SetAudioSourceConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -820,10 +908,21 @@ namespace OnvifServicesLatest.DeviceIO
         public SetSerialPortConfigurationRequest(SetSerialPortConfiguration SetSerialPortConfiguration) { this.SetSerialPortConfiguration = SetSerialPortConfiguration; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="SetSerialPortConfigurationResponse", WrapperNamespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/deviceIO/wsdl")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsNullable=false)]
     public partial class SetSerialPortConfigurationResponse
     {
-        public SetSerialPortConfigurationResponse() { }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class SetSerialPortConfigurationResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="SetSerialPortConfigurationResponse", Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", Order=0)]
+        public SetSerialPortConfigurationResponse SetSerialPortConfigurationResponse;
+
+        public SetSerialPortConfigurationResponse1() { }
+        public SetSerialPortConfigurationResponse1(SetSerialPortConfigurationResponse value) { this.SetSerialPortConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -843,10 +942,21 @@ namespace OnvifServicesLatest.DeviceIO
         public SetVideoOutputConfigurationRequest(SetVideoOutputConfiguration SetVideoOutputConfiguration) { this.SetVideoOutputConfiguration = SetVideoOutputConfiguration; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="SetVideoOutputConfigurationResponse", WrapperNamespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/deviceIO/wsdl")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsNullable=false)]
     public partial class SetVideoOutputConfigurationResponse
     {
-        public SetVideoOutputConfigurationResponse() { }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class SetVideoOutputConfigurationResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="SetVideoOutputConfigurationResponse", Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", Order=0)]
+        public SetVideoOutputConfigurationResponse SetVideoOutputConfigurationResponse;
+
+        public SetVideoOutputConfigurationResponse1() { }
+        public SetVideoOutputConfigurationResponse1(SetVideoOutputConfigurationResponse value) { this.SetVideoOutputConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -866,10 +976,21 @@ namespace OnvifServicesLatest.DeviceIO
         public SetVideoSourceConfigurationRequest(SetVideoSourceConfiguration SetVideoSourceConfiguration) { this.SetVideoSourceConfiguration = SetVideoSourceConfiguration; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="SetVideoSourceConfigurationResponse", WrapperNamespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/deviceIO/wsdl")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsNullable=false)]
     public partial class SetVideoSourceConfigurationResponse
     {
-        public SetVideoSourceConfigurationResponse() { }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class SetVideoSourceConfigurationResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="SetVideoSourceConfigurationResponse", Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", Order=0)]
+        public SetVideoSourceConfigurationResponse SetVideoSourceConfigurationResponse;
+
+        public SetVideoSourceConfigurationResponse1() { }
+        public SetVideoSourceConfigurationResponse1(SetVideoSourceConfigurationResponse value) { this.SetVideoSourceConfigurationResponse = value; }
     }
 
 }

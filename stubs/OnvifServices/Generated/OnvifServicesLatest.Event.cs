@@ -3,28 +3,28 @@
 namespace OnvifServicesLatest.Event
 {
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://docs.oasis-open.org/wsn/b-2", ConfigurationName="OnvifServicesLatest.Event.CreatePullPoint")]
-    public interface CreatePullPointPort
+    public interface ICreatePullPoint
     {
         [System.ServiceModel.OperationContractAttribute(Action="http://docs.oasis-open.org/wsn/bw-2/CreatePullPoint/CreatePullPoint", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        CreatePullPointResponse CreatePullPoint(CreatePullPointRequest request);
+        CreatePullPointResponse1 CreatePullPoint(CreatePullPointRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://docs.oasis-open.org/wsn/bw-2/CreatePullPoint/CreatePullPoint", ReplyAction="*")]
         System.IAsyncResult BeginCreatePullPoint(CreatePullPointRequest request, System.AsyncCallback callback, object asyncState);
 
-        CreatePullPointResponse EndCreatePullPoint(System.IAsyncResult result);
+        CreatePullPointResponse1 EndCreatePullPoint(System.IAsyncResult result);
 
     }
 
-    public interface CreatePullPointChannel : CreatePullPointPort, System.ServiceModel.IClientChannel { }
+    public interface CreatePullPointChannel : ICreatePullPoint, System.ServiceModel.IClientChannel { }
 
-    public partial class CreatePullPointClient : System.ServiceModel.ClientBase<CreatePullPointPort>, CreatePullPointPort
+    public partial class CreatePullPointClient : System.ServiceModel.ClientBase<ICreatePullPoint>, ICreatePullPoint
     {
         public CreatePullPointClient() { }
         public CreatePullPointClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : base(binding, remoteAddress) { }
-        public CreatePullPointResponse CreatePullPoint(CreatePullPointRequest request) { return base.Channel.CreatePullPoint(request); }
+        public CreatePullPointResponse1 CreatePullPoint(CreatePullPointRequest request) { return base.Channel.CreatePullPoint(request); }
         public System.IAsyncResult BeginCreatePullPoint(CreatePullPointRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginCreatePullPoint(request, callback, asyncState); }
-        public CreatePullPointResponse EndCreatePullPoint(System.IAsyncResult result) { return base.Channel.EndCreatePullPoint(result); }
+        public CreatePullPointResponse1 EndCreatePullPoint(System.IAsyncResult result) { return base.Channel.EndCreatePullPoint(result); }
     }
 
     [System.SerializableAttribute()]
@@ -44,10 +44,21 @@ namespace OnvifServicesLatest.Event
         public CreatePullPointRequest(CreatePullPoint CreatePullPoint) { this.CreatePullPoint = CreatePullPoint; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="CreatePullPointResponse", WrapperNamespace="http://docs.oasis-open.org/wsn/b-2", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://docs.oasis-open.org/wsn/b-2")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://docs.oasis-open.org/wsn/b-2", IsNullable=false)]
     public partial class CreatePullPointResponse
     {
-        public CreatePullPointResponse() { }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class CreatePullPointResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="CreatePullPointResponse", Namespace="http://docs.oasis-open.org/wsn/b-2", Order=0)]
+        public CreatePullPointResponse CreatePullPointResponse;
+
+        public CreatePullPointResponse1() { }
+        public CreatePullPointResponse1(CreatePullPointResponse value) { this.CreatePullPointResponse = value; }
     }
 
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://www.onvif.org/ver10/events/wsdl", ConfigurationName="OnvifServicesLatest.Event.EventPortType")]
@@ -130,7 +141,7 @@ namespace OnvifServicesLatest.Event
         public CreatePullPointSubscriptionResponse CreatePullPointSubscriptionResponse;
 
         public CreatePullPointSubscriptionResponse1() { }
-        public CreatePullPointSubscriptionResponse1(CreatePullPointSubscriptionResponse CreatePullPointSubscriptionResponse) { this.CreatePullPointSubscriptionResponse = CreatePullPointSubscriptionResponse; }
+        public CreatePullPointSubscriptionResponse1(CreatePullPointSubscriptionResponse value) { this.CreatePullPointSubscriptionResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -164,7 +175,7 @@ namespace OnvifServicesLatest.Event
         public GetEventPropertiesResponse GetEventPropertiesResponse;
 
         public GetEventPropertiesResponse1() { }
-        public GetEventPropertiesResponse1(GetEventPropertiesResponse GetEventPropertiesResponse) { this.GetEventPropertiesResponse = GetEventPropertiesResponse; }
+        public GetEventPropertiesResponse1(GetEventPropertiesResponse value) { this.GetEventPropertiesResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -198,7 +209,7 @@ namespace OnvifServicesLatest.Event
         public GetServiceCapabilitiesResponse GetServiceCapabilitiesResponse;
 
         public GetServiceCapabilitiesResponse1() { }
-        public GetServiceCapabilitiesResponse1(GetServiceCapabilitiesResponse GetServiceCapabilitiesResponse) { this.GetServiceCapabilitiesResponse = GetServiceCapabilitiesResponse; }
+        public GetServiceCapabilitiesResponse1(GetServiceCapabilitiesResponse value) { this.GetServiceCapabilitiesResponse = value; }
     }
 
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://docs.oasis-open.org/wsn/b-2", ConfigurationName="OnvifServicesLatest.Event.NotificationConsumer")]
@@ -248,21 +259,21 @@ namespace OnvifServicesLatest.Event
     {
         [System.ServiceModel.OperationContractAttribute(Action="http://docs.oasis-open.org/wsn/bw-2/NotificationProducer/GetCurrentMessage", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetCurrentMessageResponse GetCurrentMessage(GetCurrentMessageRequest request);
+        GetCurrentMessageResponse1 GetCurrentMessage(GetCurrentMessageRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://docs.oasis-open.org/wsn/bw-2/NotificationProducer/GetCurrentMessage", ReplyAction="*")]
         System.IAsyncResult BeginGetCurrentMessage(GetCurrentMessageRequest request, System.AsyncCallback callback, object asyncState);
 
-        GetCurrentMessageResponse EndGetCurrentMessage(System.IAsyncResult result);
+        GetCurrentMessageResponse1 EndGetCurrentMessage(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://docs.oasis-open.org/wsn/bw-2/NotificationProducer/Subscribe", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        SubscribeResponse Subscribe(SubscribeRequest request);
+        SubscribeResponse1 Subscribe(SubscribeRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://docs.oasis-open.org/wsn/bw-2/NotificationProducer/Subscribe", ReplyAction="*")]
         System.IAsyncResult BeginSubscribe(SubscribeRequest request, System.AsyncCallback callback, object asyncState);
 
-        SubscribeResponse EndSubscribe(System.IAsyncResult result);
+        SubscribeResponse1 EndSubscribe(System.IAsyncResult result);
 
     }
 
@@ -272,12 +283,12 @@ namespace OnvifServicesLatest.Event
     {
         public NotificationProducerClient() { }
         public NotificationProducerClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : base(binding, remoteAddress) { }
-        public GetCurrentMessageResponse GetCurrentMessage(GetCurrentMessageRequest request) { return base.Channel.GetCurrentMessage(request); }
+        public GetCurrentMessageResponse1 GetCurrentMessage(GetCurrentMessageRequest request) { return base.Channel.GetCurrentMessage(request); }
         public System.IAsyncResult BeginGetCurrentMessage(GetCurrentMessageRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetCurrentMessage(request, callback, asyncState); }
-        public GetCurrentMessageResponse EndGetCurrentMessage(System.IAsyncResult result) { return base.Channel.EndGetCurrentMessage(result); }
-        public SubscribeResponse Subscribe(SubscribeRequest request) { return base.Channel.Subscribe(request); }
+        public GetCurrentMessageResponse1 EndGetCurrentMessage(System.IAsyncResult result) { return base.Channel.EndGetCurrentMessage(result); }
+        public SubscribeResponse1 Subscribe(SubscribeRequest request) { return base.Channel.Subscribe(request); }
         public System.IAsyncResult BeginSubscribe(SubscribeRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSubscribe(request, callback, asyncState); }
-        public SubscribeResponse EndSubscribe(System.IAsyncResult result) { return base.Channel.EndSubscribe(result); }
+        public SubscribeResponse1 EndSubscribe(System.IAsyncResult result) { return base.Channel.EndSubscribe(result); }
     }
 
     [System.SerializableAttribute()]
@@ -297,10 +308,21 @@ namespace OnvifServicesLatest.Event
         public GetCurrentMessageRequest(GetCurrentMessage GetCurrentMessage) { this.GetCurrentMessage = GetCurrentMessage; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetCurrentMessageResponse", WrapperNamespace="http://docs.oasis-open.org/wsn/b-2", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://docs.oasis-open.org/wsn/b-2")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://docs.oasis-open.org/wsn/b-2", IsNullable=false)]
     public partial class GetCurrentMessageResponse
     {
-        public GetCurrentMessageResponse() { }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class GetCurrentMessageResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetCurrentMessageResponse", Namespace="http://docs.oasis-open.org/wsn/b-2", Order=0)]
+        public GetCurrentMessageResponse GetCurrentMessageResponse;
+
+        public GetCurrentMessageResponse1() { }
+        public GetCurrentMessageResponse1(GetCurrentMessageResponse value) { this.GetCurrentMessageResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -320,10 +342,21 @@ namespace OnvifServicesLatest.Event
         public SubscribeRequest(Subscribe Subscribe) { this.Subscribe = Subscribe; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="SubscribeResponse", WrapperNamespace="http://docs.oasis-open.org/wsn/b-2", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://docs.oasis-open.org/wsn/b-2")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://docs.oasis-open.org/wsn/b-2", IsNullable=false)]
     public partial class SubscribeResponse
     {
-        public SubscribeResponse() { }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class SubscribeResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="SubscribeResponse", Namespace="http://docs.oasis-open.org/wsn/b-2", Order=0)]
+        public SubscribeResponse SubscribeResponse;
+
+        public SubscribeResponse1() { }
+        public SubscribeResponse1(SubscribeResponse value) { this.SubscribeResponse = value; }
     }
 
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://docs.oasis-open.org/wsn/b-2", ConfigurationName="OnvifServicesLatest.Event.PausableSubscriptionManager")]
@@ -418,7 +451,7 @@ namespace OnvifServicesLatest.Event
         public PauseSubscriptionResponse PauseSubscriptionResponse;
 
         public PauseSubscriptionResponse1() { }
-        public PauseSubscriptionResponse1(PauseSubscriptionResponse PauseSubscriptionResponse) { this.PauseSubscriptionResponse = PauseSubscriptionResponse; }
+        public PauseSubscriptionResponse1(PauseSubscriptionResponse value) { this.PauseSubscriptionResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -452,7 +485,7 @@ namespace OnvifServicesLatest.Event
         public RenewResponse RenewResponse;
 
         public RenewResponse1() { }
-        public RenewResponse1(RenewResponse RenewResponse) { this.RenewResponse = RenewResponse; }
+        public RenewResponse1(RenewResponse value) { this.RenewResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -486,7 +519,7 @@ namespace OnvifServicesLatest.Event
         public ResumeSubscriptionResponse ResumeSubscriptionResponse;
 
         public ResumeSubscriptionResponse1() { }
-        public ResumeSubscriptionResponse1(ResumeSubscriptionResponse ResumeSubscriptionResponse) { this.ResumeSubscriptionResponse = ResumeSubscriptionResponse; }
+        public ResumeSubscriptionResponse1(ResumeSubscriptionResponse value) { this.ResumeSubscriptionResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -520,7 +553,7 @@ namespace OnvifServicesLatest.Event
         public UnsubscribeResponse UnsubscribeResponse;
 
         public UnsubscribeResponse1() { }
-        public UnsubscribeResponse1(UnsubscribeResponse UnsubscribeResponse) { this.UnsubscribeResponse = UnsubscribeResponse; }
+        public UnsubscribeResponse1(UnsubscribeResponse value) { this.UnsubscribeResponse = value; }
     }
 
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://docs.oasis-open.org/wsn/b-2", ConfigurationName="OnvifServicesLatest.Event.PullPoint")]
@@ -528,21 +561,21 @@ namespace OnvifServicesLatest.Event
     {
         [System.ServiceModel.OperationContractAttribute(Action="http://docs.oasis-open.org/wsn/bw-2/PullPoint/DestroyPullPoint", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        DestroyPullPointResponse DestroyPullPoint(DestroyPullPointRequest request);
+        DestroyPullPointResponse1 DestroyPullPoint(DestroyPullPointRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://docs.oasis-open.org/wsn/bw-2/PullPoint/DestroyPullPoint", ReplyAction="*")]
         System.IAsyncResult BeginDestroyPullPoint(DestroyPullPointRequest request, System.AsyncCallback callback, object asyncState);
 
-        DestroyPullPointResponse EndDestroyPullPoint(System.IAsyncResult result);
+        DestroyPullPointResponse1 EndDestroyPullPoint(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://docs.oasis-open.org/wsn/bw-2/PullPoint/GetMessages", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetMessagesResponse GetMessages(GetMessagesRequest request);
+        GetMessagesResponse1 GetMessages(GetMessagesRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://docs.oasis-open.org/wsn/bw-2/PullPoint/GetMessages", ReplyAction="*")]
         System.IAsyncResult BeginGetMessages(GetMessagesRequest request, System.AsyncCallback callback, object asyncState);
 
-        GetMessagesResponse EndGetMessages(System.IAsyncResult result);
+        GetMessagesResponse1 EndGetMessages(System.IAsyncResult result);
 
     }
 
@@ -552,12 +585,12 @@ namespace OnvifServicesLatest.Event
     {
         public PullPointClient() { }
         public PullPointClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : base(binding, remoteAddress) { }
-        public DestroyPullPointResponse DestroyPullPoint(DestroyPullPointRequest request) { return base.Channel.DestroyPullPoint(request); }
+        public DestroyPullPointResponse1 DestroyPullPoint(DestroyPullPointRequest request) { return base.Channel.DestroyPullPoint(request); }
         public System.IAsyncResult BeginDestroyPullPoint(DestroyPullPointRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginDestroyPullPoint(request, callback, asyncState); }
-        public DestroyPullPointResponse EndDestroyPullPoint(System.IAsyncResult result) { return base.Channel.EndDestroyPullPoint(result); }
-        public GetMessagesResponse GetMessages(GetMessagesRequest request) { return base.Channel.GetMessages(request); }
+        public DestroyPullPointResponse1 EndDestroyPullPoint(System.IAsyncResult result) { return base.Channel.EndDestroyPullPoint(result); }
+        public GetMessagesResponse1 GetMessages(GetMessagesRequest request) { return base.Channel.GetMessages(request); }
         public System.IAsyncResult BeginGetMessages(GetMessagesRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetMessages(request, callback, asyncState); }
-        public GetMessagesResponse EndGetMessages(System.IAsyncResult result) { return base.Channel.EndGetMessages(result); }
+        public GetMessagesResponse1 EndGetMessages(System.IAsyncResult result) { return base.Channel.EndGetMessages(result); }
     }
 
     [System.SerializableAttribute()]
@@ -577,10 +610,21 @@ namespace OnvifServicesLatest.Event
         public DestroyPullPointRequest(DestroyPullPoint DestroyPullPoint) { this.DestroyPullPoint = DestroyPullPoint; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="DestroyPullPointResponse", WrapperNamespace="http://docs.oasis-open.org/wsn/b-2", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://docs.oasis-open.org/wsn/b-2")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://docs.oasis-open.org/wsn/b-2", IsNullable=false)]
     public partial class DestroyPullPointResponse
     {
-        public DestroyPullPointResponse() { }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class DestroyPullPointResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="DestroyPullPointResponse", Namespace="http://docs.oasis-open.org/wsn/b-2", Order=0)]
+        public DestroyPullPointResponse DestroyPullPointResponse;
+
+        public DestroyPullPointResponse1() { }
+        public DestroyPullPointResponse1(DestroyPullPointResponse value) { this.DestroyPullPointResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -600,10 +644,21 @@ namespace OnvifServicesLatest.Event
         public GetMessagesRequest(GetMessages GetMessages) { this.GetMessages = GetMessages; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetMessagesResponse", WrapperNamespace="http://docs.oasis-open.org/wsn/b-2", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://docs.oasis-open.org/wsn/b-2")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://docs.oasis-open.org/wsn/b-2", IsNullable=false)]
     public partial class GetMessagesResponse
     {
-        public GetMessagesResponse() { }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class GetMessagesResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetMessagesResponse", Namespace="http://docs.oasis-open.org/wsn/b-2", Order=0)]
+        public GetMessagesResponse GetMessagesResponse;
+
+        public GetMessagesResponse1() { }
+        public GetMessagesResponse1(GetMessagesResponse value) { this.GetMessagesResponse = value; }
     }
 
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://www.onvif.org/ver10/events/wsdl", ConfigurationName="OnvifServicesLatest.Event.PullPointSubscription")]
@@ -674,7 +729,7 @@ namespace OnvifServicesLatest.Event
         public PullMessagesResponse PullMessagesResponse;
 
         public PullMessagesResponse1() { }
-        public PullMessagesResponse1(PullMessagesResponse PullMessagesResponse) { this.PullMessagesResponse = PullMessagesResponse; }
+        public PullMessagesResponse1(PullMessagesResponse value) { this.PullMessagesResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -708,7 +763,7 @@ namespace OnvifServicesLatest.Event
         public SetSynchronizationPointResponse SetSynchronizationPointResponse;
 
         public SetSynchronizationPointResponse1() { }
-        public SetSynchronizationPointResponse1(SetSynchronizationPointResponse SetSynchronizationPointResponse) { this.SetSynchronizationPointResponse = SetSynchronizationPointResponse; }
+        public SetSynchronizationPointResponse1(SetSynchronizationPointResponse value) { this.SetSynchronizationPointResponse = value; }
     }
 
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://docs.oasis-open.org/wsn/b-2", ConfigurationName="OnvifServicesLatest.Event.SubscriptionManager")]

@@ -142,7 +142,7 @@ namespace OnvifServicesLatest.Imaging
         public GetImagingSettingsResponse GetImagingSettingsResponse;
 
         public GetImagingSettingsResponse1() { }
-        public GetImagingSettingsResponse1(GetImagingSettingsResponse GetImagingSettingsResponse) { this.GetImagingSettingsResponse = GetImagingSettingsResponse; }
+        public GetImagingSettingsResponse1(GetImagingSettingsResponse value) { this.GetImagingSettingsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -176,7 +176,7 @@ namespace OnvifServicesLatest.Imaging
         public GetMoveOptionsResponse GetMoveOptionsResponse;
 
         public GetMoveOptionsResponse1() { }
-        public GetMoveOptionsResponse1(GetMoveOptionsResponse GetMoveOptionsResponse) { this.GetMoveOptionsResponse = GetMoveOptionsResponse; }
+        public GetMoveOptionsResponse1(GetMoveOptionsResponse value) { this.GetMoveOptionsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -210,7 +210,7 @@ namespace OnvifServicesLatest.Imaging
         public GetOptionsResponse GetOptionsResponse;
 
         public GetOptionsResponse1() { }
-        public GetOptionsResponse1(GetOptionsResponse GetOptionsResponse) { this.GetOptionsResponse = GetOptionsResponse; }
+        public GetOptionsResponse1(GetOptionsResponse value) { this.GetOptionsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -244,7 +244,7 @@ namespace OnvifServicesLatest.Imaging
         public GetServiceCapabilitiesResponse GetServiceCapabilitiesResponse;
 
         public GetServiceCapabilitiesResponse1() { }
-        public GetServiceCapabilitiesResponse1(GetServiceCapabilitiesResponse GetServiceCapabilitiesResponse) { this.GetServiceCapabilitiesResponse = GetServiceCapabilitiesResponse; }
+        public GetServiceCapabilitiesResponse1(GetServiceCapabilitiesResponse value) { this.GetServiceCapabilitiesResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -278,7 +278,7 @@ namespace OnvifServicesLatest.Imaging
         public GetStatusResponse GetStatusResponse;
 
         public GetStatusResponse1() { }
-        public GetStatusResponse1(GetStatusResponse GetStatusResponse) { this.GetStatusResponse = GetStatusResponse; }
+        public GetStatusResponse1(GetStatusResponse value) { this.GetStatusResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -312,7 +312,7 @@ namespace OnvifServicesLatest.Imaging
         public MoveResponse MoveResponse;
 
         public MoveResponse1() { }
-        public MoveResponse1(MoveResponse MoveResponse) { this.MoveResponse = MoveResponse; }
+        public MoveResponse1(MoveResponse value) { this.MoveResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -346,7 +346,7 @@ namespace OnvifServicesLatest.Imaging
         public SetImagingSettingsResponse SetImagingSettingsResponse;
 
         public SetImagingSettingsResponse1() { }
-        public SetImagingSettingsResponse1(SetImagingSettingsResponse SetImagingSettingsResponse) { this.SetImagingSettingsResponse = SetImagingSettingsResponse; }
+        public SetImagingSettingsResponse1(SetImagingSettingsResponse value) { this.SetImagingSettingsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -380,7 +380,7 @@ namespace OnvifServicesLatest.Imaging
         public StopResponse StopResponse;
 
         public StopResponse1() { }
-        public StopResponse1(StopResponse StopResponse) { this.StopResponse = StopResponse; }
+        public StopResponse1(StopResponse value) { this.StopResponse = value; }
     }
 
 }

@@ -115,12 +115,12 @@ namespace OnvifServicesLatest.Media
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/media/wsdl/DeleteProfile", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        DeleteProfileResponse DeleteProfile(DeleteProfileRequest request);
+        DeleteProfileResponse1 DeleteProfile(DeleteProfileRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/media/wsdl/DeleteProfile", ReplyAction="*")]
         System.IAsyncResult BeginDeleteProfile(DeleteProfileRequest request, System.AsyncCallback callback, object asyncState);
 
-        DeleteProfileResponse EndDeleteProfile(System.IAsyncResult result);
+        DeleteProfileResponse1 EndDeleteProfile(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/media/wsdl/GetAudioDecoderConfiguration", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
@@ -151,12 +151,12 @@ namespace OnvifServicesLatest.Media
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/media/wsdl/GetAudioEncoderConfiguration", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetAudioEncoderConfigurationResponse GetAudioEncoderConfiguration(GetAudioEncoderConfigurationRequest request);
+        GetAudioEncoderConfigurationResponse1 GetAudioEncoderConfiguration(GetAudioEncoderConfigurationRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/media/wsdl/GetAudioEncoderConfiguration", ReplyAction="*")]
         System.IAsyncResult BeginGetAudioEncoderConfiguration(GetAudioEncoderConfigurationRequest request, System.AsyncCallback callback, object asyncState);
 
-        GetAudioEncoderConfigurationResponse EndGetAudioEncoderConfiguration(System.IAsyncResult result);
+        GetAudioEncoderConfigurationResponse1 EndGetAudioEncoderConfiguration(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/media/wsdl/GetAudioEncoderConfigurationOptions", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
@@ -214,12 +214,12 @@ namespace OnvifServicesLatest.Media
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/media/wsdl/GetAudioSourceConfiguration", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetAudioSourceConfigurationResponse GetAudioSourceConfiguration(GetAudioSourceConfigurationRequest request);
+        GetAudioSourceConfigurationResponse1 GetAudioSourceConfiguration(GetAudioSourceConfigurationRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/media/wsdl/GetAudioSourceConfiguration", ReplyAction="*")]
         System.IAsyncResult BeginGetAudioSourceConfiguration(GetAudioSourceConfigurationRequest request, System.AsyncCallback callback, object asyncState);
 
-        GetAudioSourceConfigurationResponse EndGetAudioSourceConfiguration(System.IAsyncResult result);
+        GetAudioSourceConfigurationResponse1 EndGetAudioSourceConfiguration(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/media/wsdl/GetAudioSourceConfigurationOptions", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
@@ -448,12 +448,12 @@ namespace OnvifServicesLatest.Media
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/media/wsdl/GetVideoEncoderConfiguration", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetVideoEncoderConfigurationResponse GetVideoEncoderConfiguration(GetVideoEncoderConfigurationRequest request);
+        GetVideoEncoderConfigurationResponse1 GetVideoEncoderConfiguration(GetVideoEncoderConfigurationRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/media/wsdl/GetVideoEncoderConfiguration", ReplyAction="*")]
         System.IAsyncResult BeginGetVideoEncoderConfiguration(GetVideoEncoderConfigurationRequest request, System.AsyncCallback callback, object asyncState);
 
-        GetVideoEncoderConfigurationResponse EndGetVideoEncoderConfiguration(System.IAsyncResult result);
+        GetVideoEncoderConfigurationResponse1 EndGetVideoEncoderConfiguration(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/media/wsdl/GetVideoEncoderConfigurationOptions", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
@@ -475,12 +475,12 @@ namespace OnvifServicesLatest.Media
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/media/wsdl/GetVideoSourceConfiguration", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetVideoSourceConfigurationResponse GetVideoSourceConfiguration(GetVideoSourceConfigurationRequest request);
+        GetVideoSourceConfigurationResponse1 GetVideoSourceConfiguration(GetVideoSourceConfigurationRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/media/wsdl/GetVideoSourceConfiguration", ReplyAction="*")]
         System.IAsyncResult BeginGetVideoSourceConfiguration(GetVideoSourceConfigurationRequest request, System.AsyncCallback callback, object asyncState);
 
-        GetVideoSourceConfigurationResponse EndGetVideoSourceConfiguration(System.IAsyncResult result);
+        GetVideoSourceConfigurationResponse1 EndGetVideoSourceConfiguration(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/media/wsdl/GetVideoSourceConfigurationOptions", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
@@ -760,9 +760,9 @@ namespace OnvifServicesLatest.Media
         public DeleteOSDResponse1 DeleteOSD(DeleteOSDRequest request) { return base.Channel.DeleteOSD(request); }
         public System.IAsyncResult BeginDeleteOSD(DeleteOSDRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginDeleteOSD(request, callback, asyncState); }
         public DeleteOSDResponse1 EndDeleteOSD(System.IAsyncResult result) { return base.Channel.EndDeleteOSD(result); }
-        public DeleteProfileResponse DeleteProfile(DeleteProfileRequest request) { return base.Channel.DeleteProfile(request); }
+        public DeleteProfileResponse1 DeleteProfile(DeleteProfileRequest request) { return base.Channel.DeleteProfile(request); }
         public System.IAsyncResult BeginDeleteProfile(DeleteProfileRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginDeleteProfile(request, callback, asyncState); }
-        public DeleteProfileResponse EndDeleteProfile(System.IAsyncResult result) { return base.Channel.EndDeleteProfile(result); }
+        public DeleteProfileResponse1 EndDeleteProfile(System.IAsyncResult result) { return base.Channel.EndDeleteProfile(result); }
         public GetAudioDecoderConfigurationResponse1 GetAudioDecoderConfiguration(GetAudioDecoderConfigurationRequest request) { return base.Channel.GetAudioDecoderConfiguration(request); }
         public System.IAsyncResult BeginGetAudioDecoderConfiguration(GetAudioDecoderConfigurationRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetAudioDecoderConfiguration(request, callback, asyncState); }
         public GetAudioDecoderConfigurationResponse1 EndGetAudioDecoderConfiguration(System.IAsyncResult result) { return base.Channel.EndGetAudioDecoderConfiguration(result); }
@@ -772,9 +772,9 @@ namespace OnvifServicesLatest.Media
         public GetAudioDecoderConfigurationsResponse GetAudioDecoderConfigurations(GetAudioDecoderConfigurationsRequest request) { return base.Channel.GetAudioDecoderConfigurations(request); }
         public System.IAsyncResult BeginGetAudioDecoderConfigurations(GetAudioDecoderConfigurationsRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetAudioDecoderConfigurations(request, callback, asyncState); }
         public GetAudioDecoderConfigurationsResponse EndGetAudioDecoderConfigurations(System.IAsyncResult result) { return base.Channel.EndGetAudioDecoderConfigurations(result); }
-        public GetAudioEncoderConfigurationResponse GetAudioEncoderConfiguration(GetAudioEncoderConfigurationRequest request) { return base.Channel.GetAudioEncoderConfiguration(request); }
+        public GetAudioEncoderConfigurationResponse1 GetAudioEncoderConfiguration(GetAudioEncoderConfigurationRequest request) { return base.Channel.GetAudioEncoderConfiguration(request); }
         public System.IAsyncResult BeginGetAudioEncoderConfiguration(GetAudioEncoderConfigurationRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetAudioEncoderConfiguration(request, callback, asyncState); }
-        public GetAudioEncoderConfigurationResponse EndGetAudioEncoderConfiguration(System.IAsyncResult result) { return base.Channel.EndGetAudioEncoderConfiguration(result); }
+        public GetAudioEncoderConfigurationResponse1 EndGetAudioEncoderConfiguration(System.IAsyncResult result) { return base.Channel.EndGetAudioEncoderConfiguration(result); }
         public GetAudioEncoderConfigurationOptionsResponse1 GetAudioEncoderConfigurationOptions(GetAudioEncoderConfigurationOptionsRequest request) { return base.Channel.GetAudioEncoderConfigurationOptions(request); }
         public System.IAsyncResult BeginGetAudioEncoderConfigurationOptions(GetAudioEncoderConfigurationOptionsRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetAudioEncoderConfigurationOptions(request, callback, asyncState); }
         public GetAudioEncoderConfigurationOptionsResponse1 EndGetAudioEncoderConfigurationOptions(System.IAsyncResult result) { return base.Channel.EndGetAudioEncoderConfigurationOptions(result); }
@@ -793,9 +793,9 @@ namespace OnvifServicesLatest.Media
         public GetAudioOutputsResponse GetAudioOutputs(GetAudioOutputsRequest request) { return base.Channel.GetAudioOutputs(request); }
         public System.IAsyncResult BeginGetAudioOutputs(GetAudioOutputsRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetAudioOutputs(request, callback, asyncState); }
         public GetAudioOutputsResponse EndGetAudioOutputs(System.IAsyncResult result) { return base.Channel.EndGetAudioOutputs(result); }
-        public GetAudioSourceConfigurationResponse GetAudioSourceConfiguration(GetAudioSourceConfigurationRequest request) { return base.Channel.GetAudioSourceConfiguration(request); }
+        public GetAudioSourceConfigurationResponse1 GetAudioSourceConfiguration(GetAudioSourceConfigurationRequest request) { return base.Channel.GetAudioSourceConfiguration(request); }
         public System.IAsyncResult BeginGetAudioSourceConfiguration(GetAudioSourceConfigurationRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetAudioSourceConfiguration(request, callback, asyncState); }
-        public GetAudioSourceConfigurationResponse EndGetAudioSourceConfiguration(System.IAsyncResult result) { return base.Channel.EndGetAudioSourceConfiguration(result); }
+        public GetAudioSourceConfigurationResponse1 EndGetAudioSourceConfiguration(System.IAsyncResult result) { return base.Channel.EndGetAudioSourceConfiguration(result); }
         public GetAudioSourceConfigurationOptionsResponse1 GetAudioSourceConfigurationOptions(GetAudioSourceConfigurationOptionsRequest request) { return base.Channel.GetAudioSourceConfigurationOptions(request); }
         public System.IAsyncResult BeginGetAudioSourceConfigurationOptions(GetAudioSourceConfigurationOptionsRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetAudioSourceConfigurationOptions(request, callback, asyncState); }
         public GetAudioSourceConfigurationOptionsResponse1 EndGetAudioSourceConfigurationOptions(System.IAsyncResult result) { return base.Channel.EndGetAudioSourceConfigurationOptions(result); }
@@ -871,18 +871,18 @@ namespace OnvifServicesLatest.Media
         public GetVideoAnalyticsConfigurationsResponse GetVideoAnalyticsConfigurations(GetVideoAnalyticsConfigurationsRequest request) { return base.Channel.GetVideoAnalyticsConfigurations(request); }
         public System.IAsyncResult BeginGetVideoAnalyticsConfigurations(GetVideoAnalyticsConfigurationsRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetVideoAnalyticsConfigurations(request, callback, asyncState); }
         public GetVideoAnalyticsConfigurationsResponse EndGetVideoAnalyticsConfigurations(System.IAsyncResult result) { return base.Channel.EndGetVideoAnalyticsConfigurations(result); }
-        public GetVideoEncoderConfigurationResponse GetVideoEncoderConfiguration(GetVideoEncoderConfigurationRequest request) { return base.Channel.GetVideoEncoderConfiguration(request); }
+        public GetVideoEncoderConfigurationResponse1 GetVideoEncoderConfiguration(GetVideoEncoderConfigurationRequest request) { return base.Channel.GetVideoEncoderConfiguration(request); }
         public System.IAsyncResult BeginGetVideoEncoderConfiguration(GetVideoEncoderConfigurationRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetVideoEncoderConfiguration(request, callback, asyncState); }
-        public GetVideoEncoderConfigurationResponse EndGetVideoEncoderConfiguration(System.IAsyncResult result) { return base.Channel.EndGetVideoEncoderConfiguration(result); }
+        public GetVideoEncoderConfigurationResponse1 EndGetVideoEncoderConfiguration(System.IAsyncResult result) { return base.Channel.EndGetVideoEncoderConfiguration(result); }
         public GetVideoEncoderConfigurationOptionsResponse1 GetVideoEncoderConfigurationOptions(GetVideoEncoderConfigurationOptionsRequest request) { return base.Channel.GetVideoEncoderConfigurationOptions(request); }
         public System.IAsyncResult BeginGetVideoEncoderConfigurationOptions(GetVideoEncoderConfigurationOptionsRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetVideoEncoderConfigurationOptions(request, callback, asyncState); }
         public GetVideoEncoderConfigurationOptionsResponse1 EndGetVideoEncoderConfigurationOptions(System.IAsyncResult result) { return base.Channel.EndGetVideoEncoderConfigurationOptions(result); }
         public GetVideoEncoderConfigurationsResponse GetVideoEncoderConfigurations(GetVideoEncoderConfigurationsRequest request) { return base.Channel.GetVideoEncoderConfigurations(request); }
         public System.IAsyncResult BeginGetVideoEncoderConfigurations(GetVideoEncoderConfigurationsRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetVideoEncoderConfigurations(request, callback, asyncState); }
         public GetVideoEncoderConfigurationsResponse EndGetVideoEncoderConfigurations(System.IAsyncResult result) { return base.Channel.EndGetVideoEncoderConfigurations(result); }
-        public GetVideoSourceConfigurationResponse GetVideoSourceConfiguration(GetVideoSourceConfigurationRequest request) { return base.Channel.GetVideoSourceConfiguration(request); }
+        public GetVideoSourceConfigurationResponse1 GetVideoSourceConfiguration(GetVideoSourceConfigurationRequest request) { return base.Channel.GetVideoSourceConfiguration(request); }
         public System.IAsyncResult BeginGetVideoSourceConfiguration(GetVideoSourceConfigurationRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetVideoSourceConfiguration(request, callback, asyncState); }
-        public GetVideoSourceConfigurationResponse EndGetVideoSourceConfiguration(System.IAsyncResult result) { return base.Channel.EndGetVideoSourceConfiguration(result); }
+        public GetVideoSourceConfigurationResponse1 EndGetVideoSourceConfiguration(System.IAsyncResult result) { return base.Channel.EndGetVideoSourceConfiguration(result); }
         public GetVideoSourceConfigurationOptionsResponse1 GetVideoSourceConfigurationOptions(GetVideoSourceConfigurationOptionsRequest request) { return base.Channel.GetVideoSourceConfigurationOptions(request); }
         public System.IAsyncResult BeginGetVideoSourceConfigurationOptions(GetVideoSourceConfigurationOptionsRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetVideoSourceConfigurationOptions(request, callback, asyncState); }
         public GetVideoSourceConfigurationOptionsResponse1 EndGetVideoSourceConfigurationOptions(System.IAsyncResult result) { return base.Channel.EndGetVideoSourceConfigurationOptions(result); }
@@ -994,7 +994,7 @@ namespace OnvifServicesLatest.Media
         public AddAudioDecoderConfigurationResponse AddAudioDecoderConfigurationResponse;
 
         public AddAudioDecoderConfigurationResponse1() { }
-        public AddAudioDecoderConfigurationResponse1(AddAudioDecoderConfigurationResponse AddAudioDecoderConfigurationResponse) { this.AddAudioDecoderConfigurationResponse = AddAudioDecoderConfigurationResponse; }
+        public AddAudioDecoderConfigurationResponse1(AddAudioDecoderConfigurationResponse value) { this.AddAudioDecoderConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1028,7 +1028,7 @@ namespace OnvifServicesLatest.Media
         public AddAudioEncoderConfigurationResponse AddAudioEncoderConfigurationResponse;
 
         public AddAudioEncoderConfigurationResponse1() { }
-        public AddAudioEncoderConfigurationResponse1(AddAudioEncoderConfigurationResponse AddAudioEncoderConfigurationResponse) { this.AddAudioEncoderConfigurationResponse = AddAudioEncoderConfigurationResponse; }
+        public AddAudioEncoderConfigurationResponse1(AddAudioEncoderConfigurationResponse value) { this.AddAudioEncoderConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1062,7 +1062,7 @@ namespace OnvifServicesLatest.Media
         public AddAudioOutputConfigurationResponse AddAudioOutputConfigurationResponse;
 
         public AddAudioOutputConfigurationResponse1() { }
-        public AddAudioOutputConfigurationResponse1(AddAudioOutputConfigurationResponse AddAudioOutputConfigurationResponse) { this.AddAudioOutputConfigurationResponse = AddAudioOutputConfigurationResponse; }
+        public AddAudioOutputConfigurationResponse1(AddAudioOutputConfigurationResponse value) { this.AddAudioOutputConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1096,7 +1096,7 @@ namespace OnvifServicesLatest.Media
         public AddAudioSourceConfigurationResponse AddAudioSourceConfigurationResponse;
 
         public AddAudioSourceConfigurationResponse1() { }
-        public AddAudioSourceConfigurationResponse1(AddAudioSourceConfigurationResponse AddAudioSourceConfigurationResponse) { this.AddAudioSourceConfigurationResponse = AddAudioSourceConfigurationResponse; }
+        public AddAudioSourceConfigurationResponse1(AddAudioSourceConfigurationResponse value) { this.AddAudioSourceConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1130,7 +1130,7 @@ namespace OnvifServicesLatest.Media
         public AddMetadataConfigurationResponse AddMetadataConfigurationResponse;
 
         public AddMetadataConfigurationResponse1() { }
-        public AddMetadataConfigurationResponse1(AddMetadataConfigurationResponse AddMetadataConfigurationResponse) { this.AddMetadataConfigurationResponse = AddMetadataConfigurationResponse; }
+        public AddMetadataConfigurationResponse1(AddMetadataConfigurationResponse value) { this.AddMetadataConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1164,7 +1164,7 @@ namespace OnvifServicesLatest.Media
         public AddPTZConfigurationResponse AddPTZConfigurationResponse;
 
         public AddPTZConfigurationResponse1() { }
-        public AddPTZConfigurationResponse1(AddPTZConfigurationResponse AddPTZConfigurationResponse) { this.AddPTZConfigurationResponse = AddPTZConfigurationResponse; }
+        public AddPTZConfigurationResponse1(AddPTZConfigurationResponse value) { this.AddPTZConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1198,7 +1198,7 @@ namespace OnvifServicesLatest.Media
         public AddVideoAnalyticsConfigurationResponse AddVideoAnalyticsConfigurationResponse;
 
         public AddVideoAnalyticsConfigurationResponse1() { }
-        public AddVideoAnalyticsConfigurationResponse1(AddVideoAnalyticsConfigurationResponse AddVideoAnalyticsConfigurationResponse) { this.AddVideoAnalyticsConfigurationResponse = AddVideoAnalyticsConfigurationResponse; }
+        public AddVideoAnalyticsConfigurationResponse1(AddVideoAnalyticsConfigurationResponse value) { this.AddVideoAnalyticsConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1286,7 +1286,7 @@ namespace OnvifServicesLatest.Media
         public CreateOSDResponse CreateOSDResponse;
 
         public CreateOSDResponse1() { }
-        public CreateOSDResponse1(CreateOSDResponse CreateOSDResponse) { this.CreateOSDResponse = CreateOSDResponse; }
+        public CreateOSDResponse1(CreateOSDResponse value) { this.CreateOSDResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1349,7 +1349,7 @@ namespace OnvifServicesLatest.Media
         public DeleteOSDResponse DeleteOSDResponse;
 
         public DeleteOSDResponse1() { }
-        public DeleteOSDResponse1(DeleteOSDResponse DeleteOSDResponse) { this.DeleteOSDResponse = DeleteOSDResponse; }
+        public DeleteOSDResponse1(DeleteOSDResponse value) { this.DeleteOSDResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1371,10 +1371,21 @@ namespace OnvifServicesLatest.Media
         public DeleteProfileRequest(DeleteProfile DeleteProfile) { this.DeleteProfile = DeleteProfile; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="DeleteProfileResponse", WrapperNamespace="http://www.onvif.org/ver10/media/wsdl", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/media/wsdl")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/media/wsdl", IsNullable=false)]
     public partial class DeleteProfileResponse
     {
-        public DeleteProfileResponse() { }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class DeleteProfileResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="DeleteProfileResponse", Namespace="http://www.onvif.org/ver10/media/wsdl", Order=0)]
+        public DeleteProfileResponse DeleteProfileResponse;
+
+        public DeleteProfileResponse1() { }
+        public DeleteProfileResponse1(DeleteProfileResponse value) { this.DeleteProfileResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1410,7 +1421,7 @@ namespace OnvifServicesLatest.Media
         public GetAudioDecoderConfigurationResponse GetAudioDecoderConfigurationResponse;
 
         public GetAudioDecoderConfigurationResponse1() { }
-        public GetAudioDecoderConfigurationResponse1(GetAudioDecoderConfigurationResponse GetAudioDecoderConfigurationResponse) { this.GetAudioDecoderConfigurationResponse = GetAudioDecoderConfigurationResponse; }
+        public GetAudioDecoderConfigurationResponse1(GetAudioDecoderConfigurationResponse value) { this.GetAudioDecoderConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1444,7 +1455,7 @@ namespace OnvifServicesLatest.Media
         public GetAudioDecoderConfigurationOptionsResponse GetAudioDecoderConfigurationOptionsResponse;
 
         public GetAudioDecoderConfigurationOptionsResponse1() { }
-        public GetAudioDecoderConfigurationOptionsResponse1(GetAudioDecoderConfigurationOptionsResponse GetAudioDecoderConfigurationOptionsResponse) { this.GetAudioDecoderConfigurationOptionsResponse = GetAudioDecoderConfigurationOptionsResponse; }
+        public GetAudioDecoderConfigurationOptionsResponse1(GetAudioDecoderConfigurationOptionsResponse value) { this.GetAudioDecoderConfigurationOptionsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1490,12 +1501,23 @@ namespace OnvifServicesLatest.Media
         public GetAudioEncoderConfigurationRequest(GetAudioEncoderConfiguration GetAudioEncoderConfiguration) { this.GetAudioEncoderConfiguration = GetAudioEncoderConfiguration; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetAudioEncoderConfigurationResponse", WrapperNamespace="http://www.onvif.org/ver10/media/wsdl", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/media/wsdl")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/media/wsdl", IsNullable=false)]
     public partial class GetAudioEncoderConfigurationResponse
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="Configuration", Namespace="http://www.onvif.org/ver10/media/wsdl", Order=0)]
-        public AudioEncoderConfiguration Configuration;
-        public GetAudioEncoderConfigurationResponse() { }
+        [System.Xml.Serialization.XmlElementAttribute("Configuration", Order=0)]
+        public AudioEncoderConfiguration Configuration { get; set; }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class GetAudioEncoderConfigurationResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetAudioEncoderConfigurationResponse", Namespace="http://www.onvif.org/ver10/media/wsdl", Order=0)]
+        public GetAudioEncoderConfigurationResponse GetAudioEncoderConfigurationResponse;
+
+        public GetAudioEncoderConfigurationResponse1() { }
+        public GetAudioEncoderConfigurationResponse1(GetAudioEncoderConfigurationResponse value) { this.GetAudioEncoderConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1529,7 +1551,7 @@ namespace OnvifServicesLatest.Media
         public GetAudioEncoderConfigurationOptionsResponse GetAudioEncoderConfigurationOptionsResponse;
 
         public GetAudioEncoderConfigurationOptionsResponse1() { }
-        public GetAudioEncoderConfigurationOptionsResponse1(GetAudioEncoderConfigurationOptionsResponse GetAudioEncoderConfigurationOptionsResponse) { this.GetAudioEncoderConfigurationOptionsResponse = GetAudioEncoderConfigurationOptionsResponse; }
+        public GetAudioEncoderConfigurationOptionsResponse1(GetAudioEncoderConfigurationOptionsResponse value) { this.GetAudioEncoderConfigurationOptionsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1591,7 +1613,7 @@ namespace OnvifServicesLatest.Media
         public GetAudioOutputConfigurationResponse GetAudioOutputConfigurationResponse;
 
         public GetAudioOutputConfigurationResponse1() { }
-        public GetAudioOutputConfigurationResponse1(GetAudioOutputConfigurationResponse GetAudioOutputConfigurationResponse) { this.GetAudioOutputConfigurationResponse = GetAudioOutputConfigurationResponse; }
+        public GetAudioOutputConfigurationResponse1(GetAudioOutputConfigurationResponse value) { this.GetAudioOutputConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1625,7 +1647,7 @@ namespace OnvifServicesLatest.Media
         public GetAudioOutputConfigurationOptionsResponse GetAudioOutputConfigurationOptionsResponse;
 
         public GetAudioOutputConfigurationOptionsResponse1() { }
-        public GetAudioOutputConfigurationOptionsResponse1(GetAudioOutputConfigurationOptionsResponse GetAudioOutputConfigurationOptionsResponse) { this.GetAudioOutputConfigurationOptionsResponse = GetAudioOutputConfigurationOptionsResponse; }
+        public GetAudioOutputConfigurationOptionsResponse1(GetAudioOutputConfigurationOptionsResponse value) { this.GetAudioOutputConfigurationOptionsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1676,7 +1698,7 @@ namespace OnvifServicesLatest.Media
     {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="AudioOutputs", Namespace="http://www.onvif.org/ver10/media/wsdl", Order=0)]
         [System.Xml.Serialization.XmlElementAttribute("AudioOutputs")]
-        public AudioOutput[] AudioOutputs;
+        public AudioOutput[] GetAudioOutputsResponse1;
         public GetAudioOutputsResponse() { }
     }
 
@@ -1697,12 +1719,23 @@ namespace OnvifServicesLatest.Media
         public GetAudioSourceConfigurationRequest(GetAudioSourceConfiguration GetAudioSourceConfiguration) { this.GetAudioSourceConfiguration = GetAudioSourceConfiguration; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetAudioSourceConfigurationResponse", WrapperNamespace="http://www.onvif.org/ver10/media/wsdl", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/media/wsdl")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/media/wsdl", IsNullable=false)]
     public partial class GetAudioSourceConfigurationResponse
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="Configuration", Namespace="http://www.onvif.org/ver10/media/wsdl", Order=0)]
-        public AudioSourceConfiguration Configuration;
-        public GetAudioSourceConfigurationResponse() { }
+        [System.Xml.Serialization.XmlElementAttribute("Configuration", Order=0)]
+        public AudioSourceConfiguration Configuration { get; set; }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class GetAudioSourceConfigurationResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetAudioSourceConfigurationResponse", Namespace="http://www.onvif.org/ver10/media/wsdl", Order=0)]
+        public GetAudioSourceConfigurationResponse GetAudioSourceConfigurationResponse;
+
+        public GetAudioSourceConfigurationResponse1() { }
+        public GetAudioSourceConfigurationResponse1(GetAudioSourceConfigurationResponse value) { this.GetAudioSourceConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1736,7 +1769,7 @@ namespace OnvifServicesLatest.Media
         public GetAudioSourceConfigurationOptionsResponse GetAudioSourceConfigurationOptionsResponse;
 
         public GetAudioSourceConfigurationOptionsResponse1() { }
-        public GetAudioSourceConfigurationOptionsResponse1(GetAudioSourceConfigurationOptionsResponse GetAudioSourceConfigurationOptionsResponse) { this.GetAudioSourceConfigurationOptionsResponse = GetAudioSourceConfigurationOptionsResponse; }
+        public GetAudioSourceConfigurationOptionsResponse1(GetAudioSourceConfigurationOptionsResponse value) { this.GetAudioSourceConfigurationOptionsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1787,7 +1820,7 @@ namespace OnvifServicesLatest.Media
     {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="AudioSources", Namespace="http://www.onvif.org/ver10/media/wsdl", Order=0)]
         [System.Xml.Serialization.XmlElementAttribute("AudioSources")]
-        public AudioSource[] AudioSources;
+        public AudioSource[] GetAudioSourcesResponse1;
         public GetAudioSourcesResponse() { }
     }
 
@@ -2030,7 +2063,7 @@ namespace OnvifServicesLatest.Media
         public GetGuaranteedNumberOfVideoEncoderInstancesResponse GetGuaranteedNumberOfVideoEncoderInstancesResponse;
 
         public GetGuaranteedNumberOfVideoEncoderInstancesResponse1() { }
-        public GetGuaranteedNumberOfVideoEncoderInstancesResponse1(GetGuaranteedNumberOfVideoEncoderInstancesResponse GetGuaranteedNumberOfVideoEncoderInstancesResponse) { this.GetGuaranteedNumberOfVideoEncoderInstancesResponse = GetGuaranteedNumberOfVideoEncoderInstancesResponse; }
+        public GetGuaranteedNumberOfVideoEncoderInstancesResponse1(GetGuaranteedNumberOfVideoEncoderInstancesResponse value) { this.GetGuaranteedNumberOfVideoEncoderInstancesResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2066,7 +2099,7 @@ namespace OnvifServicesLatest.Media
         public GetMetadataConfigurationResponse GetMetadataConfigurationResponse;
 
         public GetMetadataConfigurationResponse1() { }
-        public GetMetadataConfigurationResponse1(GetMetadataConfigurationResponse GetMetadataConfigurationResponse) { this.GetMetadataConfigurationResponse = GetMetadataConfigurationResponse; }
+        public GetMetadataConfigurationResponse1(GetMetadataConfigurationResponse value) { this.GetMetadataConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2100,7 +2133,7 @@ namespace OnvifServicesLatest.Media
         public GetMetadataConfigurationOptionsResponse GetMetadataConfigurationOptionsResponse;
 
         public GetMetadataConfigurationOptionsResponse1() { }
-        public GetMetadataConfigurationOptionsResponse1(GetMetadataConfigurationOptionsResponse GetMetadataConfigurationOptionsResponse) { this.GetMetadataConfigurationOptionsResponse = GetMetadataConfigurationOptionsResponse; }
+        public GetMetadataConfigurationOptionsResponse1(GetMetadataConfigurationOptionsResponse value) { this.GetMetadataConfigurationOptionsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2160,7 +2193,7 @@ namespace OnvifServicesLatest.Media
         public GetOSDResponse GetOSDResponse;
 
         public GetOSDResponse1() { }
-        public GetOSDResponse1(GetOSDResponse GetOSDResponse) { this.GetOSDResponse = GetOSDResponse; }
+        public GetOSDResponse1(GetOSDResponse value) { this.GetOSDResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2194,7 +2227,7 @@ namespace OnvifServicesLatest.Media
         public GetOSDOptionsResponse GetOSDOptionsResponse;
 
         public GetOSDOptionsResponse1() { }
-        public GetOSDOptionsResponse1(GetOSDOptionsResponse GetOSDOptionsResponse) { this.GetOSDOptionsResponse = GetOSDOptionsResponse; }
+        public GetOSDOptionsResponse1(GetOSDOptionsResponse value) { this.GetOSDOptionsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2336,7 +2369,7 @@ namespace OnvifServicesLatest.Media
         public GetSnapshotUriResponse GetSnapshotUriResponse;
 
         public GetSnapshotUriResponse1() { }
-        public GetSnapshotUriResponse1(GetSnapshotUriResponse GetSnapshotUriResponse) { this.GetSnapshotUriResponse = GetSnapshotUriResponse; }
+        public GetSnapshotUriResponse1(GetSnapshotUriResponse value) { this.GetSnapshotUriResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2376,7 +2409,7 @@ namespace OnvifServicesLatest.Media
         public GetStreamUriResponse GetStreamUriResponse;
 
         public GetStreamUriResponse1() { }
-        public GetStreamUriResponse1(GetStreamUriResponse GetStreamUriResponse) { this.GetStreamUriResponse = GetStreamUriResponse; }
+        public GetStreamUriResponse1(GetStreamUriResponse value) { this.GetStreamUriResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2412,7 +2445,7 @@ namespace OnvifServicesLatest.Media
         public GetVideoAnalyticsConfigurationResponse GetVideoAnalyticsConfigurationResponse;
 
         public GetVideoAnalyticsConfigurationResponse1() { }
-        public GetVideoAnalyticsConfigurationResponse1(GetVideoAnalyticsConfigurationResponse GetVideoAnalyticsConfigurationResponse) { this.GetVideoAnalyticsConfigurationResponse = GetVideoAnalyticsConfigurationResponse; }
+        public GetVideoAnalyticsConfigurationResponse1(GetVideoAnalyticsConfigurationResponse value) { this.GetVideoAnalyticsConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2460,12 +2493,23 @@ namespace OnvifServicesLatest.Media
         public GetVideoEncoderConfigurationRequest(GetVideoEncoderConfiguration GetVideoEncoderConfiguration) { this.GetVideoEncoderConfiguration = GetVideoEncoderConfiguration; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetVideoEncoderConfigurationResponse", WrapperNamespace="http://www.onvif.org/ver10/media/wsdl", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/media/wsdl")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/media/wsdl", IsNullable=false)]
     public partial class GetVideoEncoderConfigurationResponse
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="Configuration", Namespace="http://www.onvif.org/ver10/media/wsdl", Order=0)]
-        public VideoEncoderConfiguration Configuration;
-        public GetVideoEncoderConfigurationResponse() { }
+        [System.Xml.Serialization.XmlElementAttribute("Configuration", Order=0)]
+        public VideoEncoderConfiguration Configuration { get; set; }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class GetVideoEncoderConfigurationResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetVideoEncoderConfigurationResponse", Namespace="http://www.onvif.org/ver10/media/wsdl", Order=0)]
+        public GetVideoEncoderConfigurationResponse GetVideoEncoderConfigurationResponse;
+
+        public GetVideoEncoderConfigurationResponse1() { }
+        public GetVideoEncoderConfigurationResponse1(GetVideoEncoderConfigurationResponse value) { this.GetVideoEncoderConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2505,7 +2549,7 @@ namespace OnvifServicesLatest.Media
         public GetVideoEncoderConfigurationOptionsResponse GetVideoEncoderConfigurationOptionsResponse;
 
         public GetVideoEncoderConfigurationOptionsResponse1() { }
-        public GetVideoEncoderConfigurationOptionsResponse1(GetVideoEncoderConfigurationOptionsResponse GetVideoEncoderConfigurationOptionsResponse) { this.GetVideoEncoderConfigurationOptionsResponse = GetVideoEncoderConfigurationOptionsResponse; }
+        public GetVideoEncoderConfigurationOptionsResponse1(GetVideoEncoderConfigurationOptionsResponse value) { this.GetVideoEncoderConfigurationOptionsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2553,12 +2597,23 @@ namespace OnvifServicesLatest.Media
         public GetVideoSourceConfigurationRequest(GetVideoSourceConfiguration GetVideoSourceConfiguration) { this.GetVideoSourceConfiguration = GetVideoSourceConfiguration; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetVideoSourceConfigurationResponse", WrapperNamespace="http://www.onvif.org/ver10/media/wsdl", IsWrapped=true)]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/media/wsdl")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/media/wsdl", IsNullable=false)]
     public partial class GetVideoSourceConfigurationResponse
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="Configuration", Namespace="http://www.onvif.org/ver10/media/wsdl", Order=0)]
-        public VideoSourceConfiguration Configuration;
-        public GetVideoSourceConfigurationResponse() { }
+        [System.Xml.Serialization.XmlElementAttribute("Configuration", Order=0)]
+        public VideoSourceConfiguration Configuration { get; set; }
+    }
+
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class GetVideoSourceConfigurationResponse1
+    {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetVideoSourceConfigurationResponse", Namespace="http://www.onvif.org/ver10/media/wsdl", Order=0)]
+        public GetVideoSourceConfigurationResponse GetVideoSourceConfigurationResponse;
+
+        public GetVideoSourceConfigurationResponse1() { }
+        public GetVideoSourceConfigurationResponse1(GetVideoSourceConfigurationResponse value) { this.GetVideoSourceConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2594,7 +2649,7 @@ namespace OnvifServicesLatest.Media
         public GetVideoSourceConfigurationOptionsResponse GetVideoSourceConfigurationOptionsResponse;
 
         public GetVideoSourceConfigurationOptionsResponse1() { }
-        public GetVideoSourceConfigurationOptionsResponse1(GetVideoSourceConfigurationOptionsResponse GetVideoSourceConfigurationOptionsResponse) { this.GetVideoSourceConfigurationOptionsResponse = GetVideoSourceConfigurationOptionsResponse; }
+        public GetVideoSourceConfigurationOptionsResponse1(GetVideoSourceConfigurationOptionsResponse value) { this.GetVideoSourceConfigurationOptionsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2671,7 +2726,7 @@ namespace OnvifServicesLatest.Media
     {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="VideoSources", Namespace="http://www.onvif.org/ver10/media/wsdl", Order=0)]
         [System.Xml.Serialization.XmlElementAttribute("VideoSources")]
-        public VideoSource[] VideoSources;
+        public VideoSource[] GetVideoSourcesResponse1;
         public GetVideoSourcesResponse() { }
     }
 
@@ -2706,7 +2761,7 @@ namespace OnvifServicesLatest.Media
         public RemoveAudioDecoderConfigurationResponse RemoveAudioDecoderConfigurationResponse;
 
         public RemoveAudioDecoderConfigurationResponse1() { }
-        public RemoveAudioDecoderConfigurationResponse1(RemoveAudioDecoderConfigurationResponse RemoveAudioDecoderConfigurationResponse) { this.RemoveAudioDecoderConfigurationResponse = RemoveAudioDecoderConfigurationResponse; }
+        public RemoveAudioDecoderConfigurationResponse1(RemoveAudioDecoderConfigurationResponse value) { this.RemoveAudioDecoderConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2740,7 +2795,7 @@ namespace OnvifServicesLatest.Media
         public RemoveAudioEncoderConfigurationResponse RemoveAudioEncoderConfigurationResponse;
 
         public RemoveAudioEncoderConfigurationResponse1() { }
-        public RemoveAudioEncoderConfigurationResponse1(RemoveAudioEncoderConfigurationResponse RemoveAudioEncoderConfigurationResponse) { this.RemoveAudioEncoderConfigurationResponse = RemoveAudioEncoderConfigurationResponse; }
+        public RemoveAudioEncoderConfigurationResponse1(RemoveAudioEncoderConfigurationResponse value) { this.RemoveAudioEncoderConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2774,7 +2829,7 @@ namespace OnvifServicesLatest.Media
         public RemoveAudioOutputConfigurationResponse RemoveAudioOutputConfigurationResponse;
 
         public RemoveAudioOutputConfigurationResponse1() { }
-        public RemoveAudioOutputConfigurationResponse1(RemoveAudioOutputConfigurationResponse RemoveAudioOutputConfigurationResponse) { this.RemoveAudioOutputConfigurationResponse = RemoveAudioOutputConfigurationResponse; }
+        public RemoveAudioOutputConfigurationResponse1(RemoveAudioOutputConfigurationResponse value) { this.RemoveAudioOutputConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2808,7 +2863,7 @@ namespace OnvifServicesLatest.Media
         public RemoveAudioSourceConfigurationResponse RemoveAudioSourceConfigurationResponse;
 
         public RemoveAudioSourceConfigurationResponse1() { }
-        public RemoveAudioSourceConfigurationResponse1(RemoveAudioSourceConfigurationResponse RemoveAudioSourceConfigurationResponse) { this.RemoveAudioSourceConfigurationResponse = RemoveAudioSourceConfigurationResponse; }
+        public RemoveAudioSourceConfigurationResponse1(RemoveAudioSourceConfigurationResponse value) { this.RemoveAudioSourceConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2842,7 +2897,7 @@ namespace OnvifServicesLatest.Media
         public RemoveMetadataConfigurationResponse RemoveMetadataConfigurationResponse;
 
         public RemoveMetadataConfigurationResponse1() { }
-        public RemoveMetadataConfigurationResponse1(RemoveMetadataConfigurationResponse RemoveMetadataConfigurationResponse) { this.RemoveMetadataConfigurationResponse = RemoveMetadataConfigurationResponse; }
+        public RemoveMetadataConfigurationResponse1(RemoveMetadataConfigurationResponse value) { this.RemoveMetadataConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2876,7 +2931,7 @@ namespace OnvifServicesLatest.Media
         public RemovePTZConfigurationResponse RemovePTZConfigurationResponse;
 
         public RemovePTZConfigurationResponse1() { }
-        public RemovePTZConfigurationResponse1(RemovePTZConfigurationResponse RemovePTZConfigurationResponse) { this.RemovePTZConfigurationResponse = RemovePTZConfigurationResponse; }
+        public RemovePTZConfigurationResponse1(RemovePTZConfigurationResponse value) { this.RemovePTZConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2910,7 +2965,7 @@ namespace OnvifServicesLatest.Media
         public RemoveVideoAnalyticsConfigurationResponse RemoveVideoAnalyticsConfigurationResponse;
 
         public RemoveVideoAnalyticsConfigurationResponse1() { }
-        public RemoveVideoAnalyticsConfigurationResponse1(RemoveVideoAnalyticsConfigurationResponse RemoveVideoAnalyticsConfigurationResponse) { this.RemoveVideoAnalyticsConfigurationResponse = RemoveVideoAnalyticsConfigurationResponse; }
+        public RemoveVideoAnalyticsConfigurationResponse1(RemoveVideoAnalyticsConfigurationResponse value) { this.RemoveVideoAnalyticsConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -2994,7 +3049,7 @@ namespace OnvifServicesLatest.Media
         public SetAudioDecoderConfigurationResponse SetAudioDecoderConfigurationResponse;
 
         public SetAudioDecoderConfigurationResponse1() { }
-        public SetAudioDecoderConfigurationResponse1(SetAudioDecoderConfigurationResponse SetAudioDecoderConfigurationResponse) { this.SetAudioDecoderConfigurationResponse = SetAudioDecoderConfigurationResponse; }
+        public SetAudioDecoderConfigurationResponse1(SetAudioDecoderConfigurationResponse value) { this.SetAudioDecoderConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -3028,7 +3083,7 @@ namespace OnvifServicesLatest.Media
         public SetAudioEncoderConfigurationResponse SetAudioEncoderConfigurationResponse;
 
         public SetAudioEncoderConfigurationResponse1() { }
-        public SetAudioEncoderConfigurationResponse1(SetAudioEncoderConfigurationResponse SetAudioEncoderConfigurationResponse) { this.SetAudioEncoderConfigurationResponse = SetAudioEncoderConfigurationResponse; }
+        public SetAudioEncoderConfigurationResponse1(SetAudioEncoderConfigurationResponse value) { this.SetAudioEncoderConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -3062,7 +3117,7 @@ namespace OnvifServicesLatest.Media
         public SetAudioOutputConfigurationResponse SetAudioOutputConfigurationResponse;
 
         public SetAudioOutputConfigurationResponse1() { }
-        public SetAudioOutputConfigurationResponse1(SetAudioOutputConfigurationResponse SetAudioOutputConfigurationResponse) { this.SetAudioOutputConfigurationResponse = SetAudioOutputConfigurationResponse; }
+        public SetAudioOutputConfigurationResponse1(SetAudioOutputConfigurationResponse value) { this.SetAudioOutputConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -3096,7 +3151,7 @@ namespace OnvifServicesLatest.Media
         public SetAudioSourceConfigurationResponse SetAudioSourceConfigurationResponse;
 
         public SetAudioSourceConfigurationResponse1() { }
-        public SetAudioSourceConfigurationResponse1(SetAudioSourceConfigurationResponse SetAudioSourceConfigurationResponse) { this.SetAudioSourceConfigurationResponse = SetAudioSourceConfigurationResponse; }
+        public SetAudioSourceConfigurationResponse1(SetAudioSourceConfigurationResponse value) { this.SetAudioSourceConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -3130,7 +3185,7 @@ namespace OnvifServicesLatest.Media
         public SetMetadataConfigurationResponse SetMetadataConfigurationResponse;
 
         public SetMetadataConfigurationResponse1() { }
-        public SetMetadataConfigurationResponse1(SetMetadataConfigurationResponse SetMetadataConfigurationResponse) { this.SetMetadataConfigurationResponse = SetMetadataConfigurationResponse; }
+        public SetMetadataConfigurationResponse1(SetMetadataConfigurationResponse value) { this.SetMetadataConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -3164,7 +3219,7 @@ namespace OnvifServicesLatest.Media
         public SetOSDResponse SetOSDResponse;
 
         public SetOSDResponse1() { }
-        public SetOSDResponse1(SetOSDResponse SetOSDResponse) { this.SetOSDResponse = SetOSDResponse; }
+        public SetOSDResponse1(SetOSDResponse value) { this.SetOSDResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -3198,7 +3253,7 @@ namespace OnvifServicesLatest.Media
         public SetSynchronizationPointResponse SetSynchronizationPointResponse;
 
         public SetSynchronizationPointResponse1() { }
-        public SetSynchronizationPointResponse1(SetSynchronizationPointResponse SetSynchronizationPointResponse) { this.SetSynchronizationPointResponse = SetSynchronizationPointResponse; }
+        public SetSynchronizationPointResponse1(SetSynchronizationPointResponse value) { this.SetSynchronizationPointResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -3232,7 +3287,7 @@ namespace OnvifServicesLatest.Media
         public SetVideoAnalyticsConfigurationResponse SetVideoAnalyticsConfigurationResponse;
 
         public SetVideoAnalyticsConfigurationResponse1() { }
-        public SetVideoAnalyticsConfigurationResponse1(SetVideoAnalyticsConfigurationResponse SetVideoAnalyticsConfigurationResponse) { this.SetVideoAnalyticsConfigurationResponse = SetVideoAnalyticsConfigurationResponse; }
+        public SetVideoAnalyticsConfigurationResponse1(SetVideoAnalyticsConfigurationResponse value) { this.SetVideoAnalyticsConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -3270,7 +3325,7 @@ namespace OnvifServicesLatest.Media
         public SetVideoEncoderConfigurationResponse SetVideoEncoderConfigurationResponse;
 
         public SetVideoEncoderConfigurationResponse1() { }
-        public SetVideoEncoderConfigurationResponse1(SetVideoEncoderConfigurationResponse SetVideoEncoderConfigurationResponse) { this.SetVideoEncoderConfigurationResponse = SetVideoEncoderConfigurationResponse; }
+        public SetVideoEncoderConfigurationResponse1(SetVideoEncoderConfigurationResponse value) { this.SetVideoEncoderConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -3304,7 +3359,7 @@ namespace OnvifServicesLatest.Media
         public SetVideoSourceConfigurationResponse SetVideoSourceConfigurationResponse;
 
         public SetVideoSourceConfigurationResponse1() { }
-        public SetVideoSourceConfigurationResponse1(SetVideoSourceConfigurationResponse SetVideoSourceConfigurationResponse) { this.SetVideoSourceConfigurationResponse = SetVideoSourceConfigurationResponse; }
+        public SetVideoSourceConfigurationResponse1(SetVideoSourceConfigurationResponse value) { this.SetVideoSourceConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -3338,7 +3393,7 @@ namespace OnvifServicesLatest.Media
         public SetVideoSourceModeResponse SetVideoSourceModeResponse;
 
         public SetVideoSourceModeResponse1() { }
-        public SetVideoSourceModeResponse1(SetVideoSourceModeResponse SetVideoSourceModeResponse) { this.SetVideoSourceModeResponse = SetVideoSourceModeResponse; }
+        public SetVideoSourceModeResponse1(SetVideoSourceModeResponse value) { this.SetVideoSourceModeResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -3372,7 +3427,7 @@ namespace OnvifServicesLatest.Media
         public StartMulticastStreamingResponse StartMulticastStreamingResponse;
 
         public StartMulticastStreamingResponse1() { }
-        public StartMulticastStreamingResponse1(StartMulticastStreamingResponse StartMulticastStreamingResponse) { this.StartMulticastStreamingResponse = StartMulticastStreamingResponse; }
+        public StartMulticastStreamingResponse1(StartMulticastStreamingResponse value) { this.StartMulticastStreamingResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -3406,7 +3461,7 @@ namespace OnvifServicesLatest.Media
         public StopMulticastStreamingResponse StopMulticastStreamingResponse;
 
         public StopMulticastStreamingResponse1() { }
-        public StopMulticastStreamingResponse1(StopMulticastStreamingResponse StopMulticastStreamingResponse) { this.StopMulticastStreamingResponse = StopMulticastStreamingResponse; }
+        public StopMulticastStreamingResponse1(StopMulticastStreamingResponse value) { this.StopMulticastStreamingResponse = value; }
     }
 
     [System.SerializableAttribute()]

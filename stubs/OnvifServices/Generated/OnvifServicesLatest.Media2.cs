@@ -34,12 +34,12 @@ namespace OnvifServicesLatest.Media2
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver20/media/wsdl/DeleteOSD", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        DeleteOSDResponse DeleteOSD(DeleteOSDRequest request);
+        SetVideoSourceConfigurationResponse DeleteOSD(DeleteOSDRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver20/media/wsdl/DeleteOSD", ReplyAction="*")]
         System.IAsyncResult BeginDeleteOSD(DeleteOSDRequest request, System.AsyncCallback callback, object asyncState);
 
-        DeleteOSDResponse EndDeleteOSD(System.IAsyncResult result);
+        SetVideoSourceConfigurationResponse EndDeleteOSD(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver20/media/wsdl/DeleteProfile", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
@@ -268,57 +268,57 @@ namespace OnvifServicesLatest.Media2
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver20/media/wsdl/SetAudioDecoderConfiguration", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        SetAudioDecoderConfigurationResponse SetAudioDecoderConfiguration(SetAudioDecoderConfigurationRequest request);
+        SetVideoSourceConfigurationResponse SetAudioDecoderConfiguration(SetAudioDecoderConfigurationRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver20/media/wsdl/SetAudioDecoderConfiguration", ReplyAction="*")]
         System.IAsyncResult BeginSetAudioDecoderConfiguration(SetAudioDecoderConfigurationRequest request, System.AsyncCallback callback, object asyncState);
 
-        SetAudioDecoderConfigurationResponse EndSetAudioDecoderConfiguration(System.IAsyncResult result);
+        SetVideoSourceConfigurationResponse EndSetAudioDecoderConfiguration(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver20/media/wsdl/SetAudioEncoderConfiguration", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        SetAudioEncoderConfigurationResponse SetAudioEncoderConfiguration(SetAudioEncoderConfigurationRequest request);
+        SetVideoSourceConfigurationResponse SetAudioEncoderConfiguration(SetAudioEncoderConfigurationRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver20/media/wsdl/SetAudioEncoderConfiguration", ReplyAction="*")]
         System.IAsyncResult BeginSetAudioEncoderConfiguration(SetAudioEncoderConfigurationRequest request, System.AsyncCallback callback, object asyncState);
 
-        SetAudioEncoderConfigurationResponse EndSetAudioEncoderConfiguration(System.IAsyncResult result);
+        SetVideoSourceConfigurationResponse EndSetAudioEncoderConfiguration(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver20/media/wsdl/SetAudioOutputConfiguration", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        SetAudioOutputConfigurationResponse SetAudioOutputConfiguration(SetAudioOutputConfigurationRequest request);
+        SetVideoSourceConfigurationResponse SetAudioOutputConfiguration(SetAudioOutputConfigurationRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver20/media/wsdl/SetAudioOutputConfiguration", ReplyAction="*")]
         System.IAsyncResult BeginSetAudioOutputConfiguration(SetAudioOutputConfigurationRequest request, System.AsyncCallback callback, object asyncState);
 
-        SetAudioOutputConfigurationResponse EndSetAudioOutputConfiguration(System.IAsyncResult result);
+        SetVideoSourceConfigurationResponse EndSetAudioOutputConfiguration(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver20/media/wsdl/SetAudioSourceConfiguration", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        SetAudioSourceConfigurationResponse SetAudioSourceConfiguration(SetAudioSourceConfigurationRequest request);
+        SetVideoSourceConfigurationResponse SetAudioSourceConfiguration(SetAudioSourceConfigurationRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver20/media/wsdl/SetAudioSourceConfiguration", ReplyAction="*")]
         System.IAsyncResult BeginSetAudioSourceConfiguration(SetAudioSourceConfigurationRequest request, System.AsyncCallback callback, object asyncState);
 
-        SetAudioSourceConfigurationResponse EndSetAudioSourceConfiguration(System.IAsyncResult result);
+        SetVideoSourceConfigurationResponse EndSetAudioSourceConfiguration(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver20/media/wsdl/SetMetadataConfiguration", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        SetMetadataConfigurationResponse SetMetadataConfiguration(SetMetadataConfigurationRequest request);
+        SetVideoSourceConfigurationResponse SetMetadataConfiguration(SetMetadataConfigurationRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver20/media/wsdl/SetMetadataConfiguration", ReplyAction="*")]
         System.IAsyncResult BeginSetMetadataConfiguration(SetMetadataConfigurationRequest request, System.AsyncCallback callback, object asyncState);
 
-        SetMetadataConfigurationResponse EndSetMetadataConfiguration(System.IAsyncResult result);
+        SetVideoSourceConfigurationResponse EndSetMetadataConfiguration(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver20/media/wsdl/SetOSD", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        SetOSDResponse SetOSD(SetOSDRequest request);
+        SetVideoSourceConfigurationResponse SetOSD(SetOSDRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver20/media/wsdl/SetOSD", ReplyAction="*")]
         System.IAsyncResult BeginSetOSD(SetOSDRequest request, System.AsyncCallback callback, object asyncState);
 
-        SetOSDResponse EndSetOSD(System.IAsyncResult result);
+        SetVideoSourceConfigurationResponse EndSetOSD(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver20/media/wsdl/SetSynchronizationPoint", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
@@ -331,12 +331,12 @@ namespace OnvifServicesLatest.Media2
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver20/media/wsdl/SetVideoEncoderConfiguration", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        SetVideoEncoderConfigurationResponse SetVideoEncoderConfiguration(SetVideoEncoderConfigurationRequest request);
+        SetVideoSourceConfigurationResponse SetVideoEncoderConfiguration(SetVideoEncoderConfigurationRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver20/media/wsdl/SetVideoEncoderConfiguration", ReplyAction="*")]
         System.IAsyncResult BeginSetVideoEncoderConfiguration(SetVideoEncoderConfigurationRequest request, System.AsyncCallback callback, object asyncState);
 
-        SetVideoEncoderConfigurationResponse EndSetVideoEncoderConfiguration(System.IAsyncResult result);
+        SetVideoSourceConfigurationResponse EndSetVideoEncoderConfiguration(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver20/media/wsdl/SetVideoSourceConfiguration", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
@@ -367,12 +367,12 @@ namespace OnvifServicesLatest.Media2
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver20/media/wsdl/StopMulticastStreaming", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        StopMulticastStreamingResponse StopMulticastStreaming(StopMulticastStreamingRequest request);
+        StartMulticastStreamingResponse StopMulticastStreaming(StopMulticastStreamingRequest request);
 
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver20/media/wsdl/StopMulticastStreaming", ReplyAction="*")]
         System.IAsyncResult BeginStopMulticastStreaming(StopMulticastStreamingRequest request, System.AsyncCallback callback, object asyncState);
 
-        StopMulticastStreamingResponse EndStopMulticastStreaming(System.IAsyncResult result);
+        StartMulticastStreamingResponse EndStopMulticastStreaming(System.IAsyncResult result);
 
     }
 
@@ -391,9 +391,9 @@ namespace OnvifServicesLatest.Media2
         public CreateProfileResponse1 CreateProfile(CreateProfileRequest request) { return base.Channel.CreateProfile(request); }
         public System.IAsyncResult BeginCreateProfile(CreateProfileRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginCreateProfile(request, callback, asyncState); }
         public CreateProfileResponse1 EndCreateProfile(System.IAsyncResult result) { return base.Channel.EndCreateProfile(result); }
-        public DeleteOSDResponse DeleteOSD(DeleteOSDRequest request) { return base.Channel.DeleteOSD(request); }
+        public SetVideoSourceConfigurationResponse DeleteOSD(DeleteOSDRequest request) { return base.Channel.DeleteOSD(request); }
         public System.IAsyncResult BeginDeleteOSD(DeleteOSDRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginDeleteOSD(request, callback, asyncState); }
-        public DeleteOSDResponse EndDeleteOSD(System.IAsyncResult result) { return base.Channel.EndDeleteOSD(result); }
+        public SetVideoSourceConfigurationResponse EndDeleteOSD(System.IAsyncResult result) { return base.Channel.EndDeleteOSD(result); }
         public DeleteProfileResponse1 DeleteProfile(DeleteProfileRequest request) { return base.Channel.DeleteProfile(request); }
         public System.IAsyncResult BeginDeleteProfile(DeleteProfileRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginDeleteProfile(request, callback, asyncState); }
         public DeleteProfileResponse1 EndDeleteProfile(System.IAsyncResult result) { return base.Channel.EndDeleteProfile(result); }
@@ -469,30 +469,30 @@ namespace OnvifServicesLatest.Media2
         public RemoveConfigurationResponse1 RemoveConfiguration(RemoveConfigurationRequest request) { return base.Channel.RemoveConfiguration(request); }
         public System.IAsyncResult BeginRemoveConfiguration(RemoveConfigurationRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginRemoveConfiguration(request, callback, asyncState); }
         public RemoveConfigurationResponse1 EndRemoveConfiguration(System.IAsyncResult result) { return base.Channel.EndRemoveConfiguration(result); }
-        public SetAudioDecoderConfigurationResponse SetAudioDecoderConfiguration(SetAudioDecoderConfigurationRequest request) { return base.Channel.SetAudioDecoderConfiguration(request); }
+        public SetVideoSourceConfigurationResponse SetAudioDecoderConfiguration(SetAudioDecoderConfigurationRequest request) { return base.Channel.SetAudioDecoderConfiguration(request); }
         public System.IAsyncResult BeginSetAudioDecoderConfiguration(SetAudioDecoderConfigurationRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetAudioDecoderConfiguration(request, callback, asyncState); }
-        public SetAudioDecoderConfigurationResponse EndSetAudioDecoderConfiguration(System.IAsyncResult result) { return base.Channel.EndSetAudioDecoderConfiguration(result); }
-        public SetAudioEncoderConfigurationResponse SetAudioEncoderConfiguration(SetAudioEncoderConfigurationRequest request) { return base.Channel.SetAudioEncoderConfiguration(request); }
+        public SetVideoSourceConfigurationResponse EndSetAudioDecoderConfiguration(System.IAsyncResult result) { return base.Channel.EndSetAudioDecoderConfiguration(result); }
+        public SetVideoSourceConfigurationResponse SetAudioEncoderConfiguration(SetAudioEncoderConfigurationRequest request) { return base.Channel.SetAudioEncoderConfiguration(request); }
         public System.IAsyncResult BeginSetAudioEncoderConfiguration(SetAudioEncoderConfigurationRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetAudioEncoderConfiguration(request, callback, asyncState); }
-        public SetAudioEncoderConfigurationResponse EndSetAudioEncoderConfiguration(System.IAsyncResult result) { return base.Channel.EndSetAudioEncoderConfiguration(result); }
-        public SetAudioOutputConfigurationResponse SetAudioOutputConfiguration(SetAudioOutputConfigurationRequest request) { return base.Channel.SetAudioOutputConfiguration(request); }
+        public SetVideoSourceConfigurationResponse EndSetAudioEncoderConfiguration(System.IAsyncResult result) { return base.Channel.EndSetAudioEncoderConfiguration(result); }
+        public SetVideoSourceConfigurationResponse SetAudioOutputConfiguration(SetAudioOutputConfigurationRequest request) { return base.Channel.SetAudioOutputConfiguration(request); }
         public System.IAsyncResult BeginSetAudioOutputConfiguration(SetAudioOutputConfigurationRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetAudioOutputConfiguration(request, callback, asyncState); }
-        public SetAudioOutputConfigurationResponse EndSetAudioOutputConfiguration(System.IAsyncResult result) { return base.Channel.EndSetAudioOutputConfiguration(result); }
-        public SetAudioSourceConfigurationResponse SetAudioSourceConfiguration(SetAudioSourceConfigurationRequest request) { return base.Channel.SetAudioSourceConfiguration(request); }
+        public SetVideoSourceConfigurationResponse EndSetAudioOutputConfiguration(System.IAsyncResult result) { return base.Channel.EndSetAudioOutputConfiguration(result); }
+        public SetVideoSourceConfigurationResponse SetAudioSourceConfiguration(SetAudioSourceConfigurationRequest request) { return base.Channel.SetAudioSourceConfiguration(request); }
         public System.IAsyncResult BeginSetAudioSourceConfiguration(SetAudioSourceConfigurationRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetAudioSourceConfiguration(request, callback, asyncState); }
-        public SetAudioSourceConfigurationResponse EndSetAudioSourceConfiguration(System.IAsyncResult result) { return base.Channel.EndSetAudioSourceConfiguration(result); }
-        public SetMetadataConfigurationResponse SetMetadataConfiguration(SetMetadataConfigurationRequest request) { return base.Channel.SetMetadataConfiguration(request); }
+        public SetVideoSourceConfigurationResponse EndSetAudioSourceConfiguration(System.IAsyncResult result) { return base.Channel.EndSetAudioSourceConfiguration(result); }
+        public SetVideoSourceConfigurationResponse SetMetadataConfiguration(SetMetadataConfigurationRequest request) { return base.Channel.SetMetadataConfiguration(request); }
         public System.IAsyncResult BeginSetMetadataConfiguration(SetMetadataConfigurationRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetMetadataConfiguration(request, callback, asyncState); }
-        public SetMetadataConfigurationResponse EndSetMetadataConfiguration(System.IAsyncResult result) { return base.Channel.EndSetMetadataConfiguration(result); }
-        public SetOSDResponse SetOSD(SetOSDRequest request) { return base.Channel.SetOSD(request); }
+        public SetVideoSourceConfigurationResponse EndSetMetadataConfiguration(System.IAsyncResult result) { return base.Channel.EndSetMetadataConfiguration(result); }
+        public SetVideoSourceConfigurationResponse SetOSD(SetOSDRequest request) { return base.Channel.SetOSD(request); }
         public System.IAsyncResult BeginSetOSD(SetOSDRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetOSD(request, callback, asyncState); }
-        public SetOSDResponse EndSetOSD(System.IAsyncResult result) { return base.Channel.EndSetOSD(result); }
+        public SetVideoSourceConfigurationResponse EndSetOSD(System.IAsyncResult result) { return base.Channel.EndSetOSD(result); }
         public SetSynchronizationPointResponse1 SetSynchronizationPoint(SetSynchronizationPointRequest request) { return base.Channel.SetSynchronizationPoint(request); }
         public System.IAsyncResult BeginSetSynchronizationPoint(SetSynchronizationPointRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetSynchronizationPoint(request, callback, asyncState); }
         public SetSynchronizationPointResponse1 EndSetSynchronizationPoint(System.IAsyncResult result) { return base.Channel.EndSetSynchronizationPoint(result); }
-        public SetVideoEncoderConfigurationResponse SetVideoEncoderConfiguration(SetVideoEncoderConfigurationRequest request) { return base.Channel.SetVideoEncoderConfiguration(request); }
+        public SetVideoSourceConfigurationResponse SetVideoEncoderConfiguration(SetVideoEncoderConfigurationRequest request) { return base.Channel.SetVideoEncoderConfiguration(request); }
         public System.IAsyncResult BeginSetVideoEncoderConfiguration(SetVideoEncoderConfigurationRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetVideoEncoderConfiguration(request, callback, asyncState); }
-        public SetVideoEncoderConfigurationResponse EndSetVideoEncoderConfiguration(System.IAsyncResult result) { return base.Channel.EndSetVideoEncoderConfiguration(result); }
+        public SetVideoSourceConfigurationResponse EndSetVideoEncoderConfiguration(System.IAsyncResult result) { return base.Channel.EndSetVideoEncoderConfiguration(result); }
         public SetVideoSourceConfigurationResponse SetVideoSourceConfiguration(SetVideoSourceConfigurationRequest request) { return base.Channel.SetVideoSourceConfiguration(request); }
         public System.IAsyncResult BeginSetVideoSourceConfiguration(SetVideoSourceConfigurationRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetVideoSourceConfiguration(request, callback, asyncState); }
         public SetVideoSourceConfigurationResponse EndSetVideoSourceConfiguration(System.IAsyncResult result) { return base.Channel.EndSetVideoSourceConfiguration(result); }
@@ -502,9 +502,9 @@ namespace OnvifServicesLatest.Media2
         public StartMulticastStreamingResponse StartMulticastStreaming(StartMulticastStreamingRequest request) { return base.Channel.StartMulticastStreaming(request); }
         public System.IAsyncResult BeginStartMulticastStreaming(StartMulticastStreamingRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginStartMulticastStreaming(request, callback, asyncState); }
         public StartMulticastStreamingResponse EndStartMulticastStreaming(System.IAsyncResult result) { return base.Channel.EndStartMulticastStreaming(result); }
-        public StopMulticastStreamingResponse StopMulticastStreaming(StopMulticastStreamingRequest request) { return base.Channel.StopMulticastStreaming(request); }
+        public StartMulticastStreamingResponse StopMulticastStreaming(StopMulticastStreamingRequest request) { return base.Channel.StopMulticastStreaming(request); }
         public System.IAsyncResult BeginStopMulticastStreaming(StopMulticastStreamingRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginStopMulticastStreaming(request, callback, asyncState); }
-        public StopMulticastStreamingResponse EndStopMulticastStreaming(System.IAsyncResult result) { return base.Channel.EndStopMulticastStreaming(result); }
+        public StartMulticastStreamingResponse EndStopMulticastStreaming(System.IAsyncResult result) { return base.Channel.EndStopMulticastStreaming(result); }
     }
 
     [System.SerializableAttribute()]
@@ -538,7 +538,7 @@ namespace OnvifServicesLatest.Media2
         public AddConfigurationResponse AddConfigurationResponse;
 
         public AddConfigurationResponse1() { }
-        public AddConfigurationResponse1(AddConfigurationResponse AddConfigurationResponse) { this.AddConfigurationResponse = AddConfigurationResponse; }
+        public AddConfigurationResponse1(AddConfigurationResponse value) { this.AddConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -572,7 +572,7 @@ namespace OnvifServicesLatest.Media2
         public CreateOSDResponse CreateOSDResponse;
 
         public CreateOSDResponse1() { }
-        public CreateOSDResponse1(CreateOSDResponse CreateOSDResponse) { this.CreateOSDResponse = CreateOSDResponse; }
+        public CreateOSDResponse1(CreateOSDResponse value) { this.CreateOSDResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -606,7 +606,7 @@ namespace OnvifServicesLatest.Media2
         public CreateProfileResponse CreateProfileResponse;
 
         public CreateProfileResponse1() { }
-        public CreateProfileResponse1(CreateProfileResponse CreateProfileResponse) { this.CreateProfileResponse = CreateProfileResponse; }
+        public CreateProfileResponse1(CreateProfileResponse value) { this.CreateProfileResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -626,10 +626,14 @@ namespace OnvifServicesLatest.Media2
         public DeleteOSDRequest(DeleteOSD DeleteOSD) { this.DeleteOSD = DeleteOSD; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="DeleteOSDResponse", WrapperNamespace="http://www.onvif.org/ver20/media/wsdl", IsWrapped=true)]
-    public partial class DeleteOSDResponse
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class SetVideoSourceConfigurationResponse
     {
-        public DeleteOSDResponse() { }
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="SetVideoSourceConfigurationResponse", Namespace="http://www.onvif.org/ver20/media/wsdl", Order=0)]
+        public SetConfigurationResponse SetConfigurationResponse;
+
+        public SetVideoSourceConfigurationResponse() { }
+        public SetVideoSourceConfigurationResponse(SetConfigurationResponse value) { this.SetConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -663,7 +667,7 @@ namespace OnvifServicesLatest.Media2
         public DeleteProfileResponse DeleteProfileResponse;
 
         public DeleteProfileResponse1() { }
-        public DeleteProfileResponse1(DeleteProfileResponse DeleteProfileResponse) { this.DeleteProfileResponse = DeleteProfileResponse; }
+        public DeleteProfileResponse1(DeleteProfileResponse value) { this.DeleteProfileResponse = value; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -785,7 +789,7 @@ namespace OnvifServicesLatest.Media2
         public GetAudioOutputConfigurationOptionsResponse GetAudioOutputConfigurationOptionsResponse;
 
         public GetAudioOutputConfigurationOptionsResponse1() { }
-        public GetAudioOutputConfigurationOptionsResponse1(GetAudioOutputConfigurationOptionsResponse GetAudioOutputConfigurationOptionsResponse) { this.GetAudioOutputConfigurationOptionsResponse = GetAudioOutputConfigurationOptionsResponse; }
+        public GetAudioOutputConfigurationOptionsResponse1(GetAudioOutputConfigurationOptionsResponse value) { this.GetAudioOutputConfigurationOptionsResponse = value; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -831,7 +835,7 @@ namespace OnvifServicesLatest.Media2
         public GetAudioSourceConfigurationOptionsResponse GetAudioSourceConfigurationOptionsResponse;
 
         public GetAudioSourceConfigurationOptionsResponse1() { }
-        public GetAudioSourceConfigurationOptionsResponse1(GetAudioSourceConfigurationOptionsResponse GetAudioSourceConfigurationOptionsResponse) { this.GetAudioSourceConfigurationOptionsResponse = GetAudioSourceConfigurationOptionsResponse; }
+        public GetAudioSourceConfigurationOptionsResponse1(GetAudioSourceConfigurationOptionsResponse value) { this.GetAudioSourceConfigurationOptionsResponse = value; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -877,7 +881,7 @@ namespace OnvifServicesLatest.Media2
         public GetMetadataConfigurationOptionsResponse GetMetadataConfigurationOptionsResponse;
 
         public GetMetadataConfigurationOptionsResponse1() { }
-        public GetMetadataConfigurationOptionsResponse1(GetMetadataConfigurationOptionsResponse GetMetadataConfigurationOptionsResponse) { this.GetMetadataConfigurationOptionsResponse = GetMetadataConfigurationOptionsResponse; }
+        public GetMetadataConfigurationOptionsResponse1(GetMetadataConfigurationOptionsResponse value) { this.GetMetadataConfigurationOptionsResponse = value; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -930,7 +934,7 @@ namespace OnvifServicesLatest.Media2
         public GetOSDOptionsResponse GetOSDOptionsResponse;
 
         public GetOSDOptionsResponse1() { }
-        public GetOSDOptionsResponse1(GetOSDOptionsResponse GetOSDOptionsResponse) { this.GetOSDOptionsResponse = GetOSDOptionsResponse; }
+        public GetOSDOptionsResponse1(GetOSDOptionsResponse value) { this.GetOSDOptionsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1003,10 +1007,14 @@ namespace OnvifServicesLatest.Media2
         public GetServiceCapabilitiesRequest(GetServiceCapabilities GetServiceCapabilities) { this.GetServiceCapabilities = GetServiceCapabilities; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetServiceCapabilitiesResponse", WrapperNamespace="http://www.onvif.org/ver20/media/wsdl", IsWrapped=true)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
     public partial class GetServiceCapabilitiesResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetServiceCapabilitiesResponse", Namespace="http://www.onvif.org/ver20/media/wsdl", Order=0)]
+        public GetServiceCapabilitiesResponse2 GetServiceCapabilitiesResponse2;
+
         public GetServiceCapabilitiesResponse() { }
+        public GetServiceCapabilitiesResponse(GetServiceCapabilitiesResponse2 value) { this.GetServiceCapabilitiesResponse2 = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1040,7 +1048,7 @@ namespace OnvifServicesLatest.Media2
         public GetSnapshotUriResponse GetSnapshotUriResponse;
 
         public GetSnapshotUriResponse1() { }
-        public GetSnapshotUriResponse1(GetSnapshotUriResponse GetSnapshotUriResponse) { this.GetSnapshotUriResponse = GetSnapshotUriResponse; }
+        public GetSnapshotUriResponse1(GetSnapshotUriResponse value) { this.GetSnapshotUriResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1080,7 +1088,7 @@ namespace OnvifServicesLatest.Media2
         public GetStreamUriResponse GetStreamUriResponse;
 
         public GetStreamUriResponse1() { }
-        public GetStreamUriResponse1(GetStreamUriResponse GetStreamUriResponse) { this.GetStreamUriResponse = GetStreamUriResponse; }
+        public GetStreamUriResponse1(GetStreamUriResponse value) { this.GetStreamUriResponse = value; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -1152,7 +1160,7 @@ namespace OnvifServicesLatest.Media2
         public GetVideoEncoderInstancesResponse GetVideoEncoderInstancesResponse;
 
         public GetVideoEncoderInstancesResponse1() { }
-        public GetVideoEncoderInstancesResponse1(GetVideoEncoderInstancesResponse GetVideoEncoderInstancesResponse) { this.GetVideoEncoderInstancesResponse = GetVideoEncoderInstancesResponse; }
+        public GetVideoEncoderInstancesResponse1(GetVideoEncoderInstancesResponse value) { this.GetVideoEncoderInstancesResponse = value; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -1179,7 +1187,7 @@ namespace OnvifServicesLatest.Media2
         public GetVideoSourceConfigurationOptionsResponse GetVideoSourceConfigurationOptionsResponse;
 
         public GetVideoSourceConfigurationOptionsResponse1() { }
-        public GetVideoSourceConfigurationOptionsResponse1(GetVideoSourceConfigurationOptionsResponse GetVideoSourceConfigurationOptionsResponse) { this.GetVideoSourceConfigurationOptionsResponse = GetVideoSourceConfigurationOptionsResponse; }
+        public GetVideoSourceConfigurationOptionsResponse1(GetVideoSourceConfigurationOptionsResponse value) { this.GetVideoSourceConfigurationOptionsResponse = value; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -1258,7 +1266,7 @@ namespace OnvifServicesLatest.Media2
         public RemoveConfigurationResponse RemoveConfigurationResponse;
 
         public RemoveConfigurationResponse1() { }
-        public RemoveConfigurationResponse1(RemoveConfigurationResponse RemoveConfigurationResponse) { this.RemoveConfigurationResponse = RemoveConfigurationResponse; }
+        public RemoveConfigurationResponse1(RemoveConfigurationResponse value) { this.RemoveConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1278,12 +1286,6 @@ namespace OnvifServicesLatest.Media2
         public SetAudioDecoderConfigurationRequest(SetAudioDecoderConfiguration SetAudioDecoderConfiguration) { this.SetAudioDecoderConfiguration = SetAudioDecoderConfiguration; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="SetAudioDecoderConfigurationResponse", WrapperNamespace="http://www.onvif.org/ver20/media/wsdl", IsWrapped=true)]
-    public partial class SetAudioDecoderConfigurationResponse
-    {
-        public SetAudioDecoderConfigurationResponse() { }
-    }
-
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver20/media/wsdl")]
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/media/wsdl", IsNullable=false)]
@@ -1299,12 +1301,6 @@ namespace OnvifServicesLatest.Media2
 
         public SetAudioEncoderConfigurationRequest() { }
         public SetAudioEncoderConfigurationRequest(SetAudioEncoderConfiguration SetAudioEncoderConfiguration) { this.SetAudioEncoderConfiguration = SetAudioEncoderConfiguration; }
-    }
-
-    [System.ServiceModel.MessageContractAttribute(WrapperName="SetAudioEncoderConfigurationResponse", WrapperNamespace="http://www.onvif.org/ver20/media/wsdl", IsWrapped=true)]
-    public partial class SetAudioEncoderConfigurationResponse
-    {
-        public SetAudioEncoderConfigurationResponse() { }
     }
 
     [System.SerializableAttribute()]
@@ -1324,12 +1320,6 @@ namespace OnvifServicesLatest.Media2
         public SetAudioOutputConfigurationRequest(SetAudioOutputConfiguration SetAudioOutputConfiguration) { this.SetAudioOutputConfiguration = SetAudioOutputConfiguration; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="SetAudioOutputConfigurationResponse", WrapperNamespace="http://www.onvif.org/ver20/media/wsdl", IsWrapped=true)]
-    public partial class SetAudioOutputConfigurationResponse
-    {
-        public SetAudioOutputConfigurationResponse() { }
-    }
-
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver20/media/wsdl")]
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/media/wsdl", IsNullable=false)]
@@ -1345,12 +1335,6 @@ namespace OnvifServicesLatest.Media2
 
         public SetAudioSourceConfigurationRequest() { }
         public SetAudioSourceConfigurationRequest(SetAudioSourceConfiguration SetAudioSourceConfiguration) { this.SetAudioSourceConfiguration = SetAudioSourceConfiguration; }
-    }
-
-    [System.ServiceModel.MessageContractAttribute(WrapperName="SetAudioSourceConfigurationResponse", WrapperNamespace="http://www.onvif.org/ver20/media/wsdl", IsWrapped=true)]
-    public partial class SetAudioSourceConfigurationResponse
-    {
-        public SetAudioSourceConfigurationResponse() { }
     }
 
     [System.SerializableAttribute()]
@@ -1370,12 +1354,6 @@ namespace OnvifServicesLatest.Media2
         public SetMetadataConfigurationRequest(SetMetadataConfiguration SetMetadataConfiguration) { this.SetMetadataConfiguration = SetMetadataConfiguration; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="SetMetadataConfigurationResponse", WrapperNamespace="http://www.onvif.org/ver20/media/wsdl", IsWrapped=true)]
-    public partial class SetMetadataConfigurationResponse
-    {
-        public SetMetadataConfigurationResponse() { }
-    }
-
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver20/media/wsdl")]
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/media/wsdl", IsNullable=false)]
@@ -1391,12 +1369,6 @@ namespace OnvifServicesLatest.Media2
 
         public SetOSDRequest() { }
         public SetOSDRequest(SetOSD SetOSD) { this.SetOSD = SetOSD; }
-    }
-
-    [System.ServiceModel.MessageContractAttribute(WrapperName="SetOSDResponse", WrapperNamespace="http://www.onvif.org/ver20/media/wsdl", IsWrapped=true)]
-    public partial class SetOSDResponse
-    {
-        public SetOSDResponse() { }
     }
 
     [System.SerializableAttribute()]
@@ -1430,7 +1402,7 @@ namespace OnvifServicesLatest.Media2
         public SetSynchronizationPointResponse SetSynchronizationPointResponse;
 
         public SetSynchronizationPointResponse1() { }
-        public SetSynchronizationPointResponse1(SetSynchronizationPointResponse SetSynchronizationPointResponse) { this.SetSynchronizationPointResponse = SetSynchronizationPointResponse; }
+        public SetSynchronizationPointResponse1(SetSynchronizationPointResponse value) { this.SetSynchronizationPointResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -1450,12 +1422,6 @@ namespace OnvifServicesLatest.Media2
         public SetVideoEncoderConfigurationRequest(SetVideoEncoderConfiguration SetVideoEncoderConfiguration) { this.SetVideoEncoderConfiguration = SetVideoEncoderConfiguration; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="SetVideoEncoderConfigurationResponse", WrapperNamespace="http://www.onvif.org/ver20/media/wsdl", IsWrapped=true)]
-    public partial class SetVideoEncoderConfigurationResponse
-    {
-        public SetVideoEncoderConfigurationResponse() { }
-    }
-
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver20/media/wsdl")]
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/media/wsdl", IsNullable=false)]
@@ -1471,12 +1437,6 @@ namespace OnvifServicesLatest.Media2
 
         public SetVideoSourceConfigurationRequest() { }
         public SetVideoSourceConfigurationRequest(SetVideoSourceConfiguration SetVideoSourceConfiguration) { this.SetVideoSourceConfiguration = SetVideoSourceConfiguration; }
-    }
-
-    [System.ServiceModel.MessageContractAttribute(WrapperName="SetVideoSourceConfigurationResponse", WrapperNamespace="http://www.onvif.org/ver20/media/wsdl", IsWrapped=true)]
-    public partial class SetVideoSourceConfigurationResponse
-    {
-        public SetVideoSourceConfigurationResponse() { }
     }
 
     [System.SerializableAttribute()]
@@ -1510,7 +1470,7 @@ namespace OnvifServicesLatest.Media2
         public SetVideoSourceModeResponse SetVideoSourceModeResponse;
 
         public SetVideoSourceModeResponse1() { }
-        public SetVideoSourceModeResponse1(SetVideoSourceModeResponse SetVideoSourceModeResponse) { this.SetVideoSourceModeResponse = SetVideoSourceModeResponse; }
+        public SetVideoSourceModeResponse1(SetVideoSourceModeResponse value) { this.SetVideoSourceModeResponse = value; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -1523,10 +1483,14 @@ namespace OnvifServicesLatest.Media2
         public StartMulticastStreamingRequest(StartStopMulticastStreaming StartMulticastStreaming) { this.StartMulticastStreaming = StartMulticastStreaming; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(WrapperName="StartMulticastStreamingResponse", WrapperNamespace="http://www.onvif.org/ver20/media/wsdl", IsWrapped=true)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
     public partial class StartMulticastStreamingResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="StartMulticastStreamingResponse", Namespace="http://www.onvif.org/ver20/media/wsdl", Order=0)]
+        public StartStopMulticastStreamingResponse StartStopMulticastStreamingResponse;
+
         public StartMulticastStreamingResponse() { }
+        public StartMulticastStreamingResponse(StartStopMulticastStreamingResponse value) { this.StartStopMulticastStreamingResponse = value; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -1537,12 +1501,6 @@ namespace OnvifServicesLatest.Media2
 
         public StopMulticastStreamingRequest() { }
         public StopMulticastStreamingRequest(StartStopMulticastStreaming StopMulticastStreaming) { this.StopMulticastStreaming = StopMulticastStreaming; }
-    }
-
-    [System.ServiceModel.MessageContractAttribute(WrapperName="StopMulticastStreamingResponse", WrapperNamespace="http://www.onvif.org/ver20/media/wsdl", IsWrapped=true)]
-    public partial class StopMulticastStreamingResponse
-    {
-        public StopMulticastStreamingResponse() { }
     }
 
     [System.SerializableAttribute()]

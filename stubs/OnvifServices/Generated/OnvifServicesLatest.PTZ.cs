@@ -344,6 +344,12 @@ namespace OnvifServicesLatest.PTZ
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class AbsoluteMove
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Position", Order=1)]
+        public PTZVector Position { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Speed", Order=2)]
+        public PTZSpeed Speed { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -367,6 +373,12 @@ namespace OnvifServicesLatest.PTZ
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class ContinuousMove
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Velocity", Order=1)]
+        public PTZSpeed Velocity { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Timeout", Order=2)]
+        public string Timeout { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -405,6 +417,8 @@ namespace OnvifServicesLatest.PTZ
     [System.ServiceModel.MessageContractAttribute(WrapperName="CreatePresetTourResponse", WrapperNamespace="http://www.onvif.org/ver20/ptz/wsdl", IsWrapped=true)]
     public partial class CreatePresetTourResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="PresetTourToken", Namespace="http://www.onvif.org/ver20/ptz/wsdl", Order=0)]
+        public string PresetTourToken;
         public CreatePresetTourResponse() { }
     }
 
@@ -413,6 +427,8 @@ namespace OnvifServicesLatest.PTZ
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class GetCompatibleConfigurations
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -428,6 +444,9 @@ namespace OnvifServicesLatest.PTZ
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetCompatibleConfigurationsResponse", WrapperNamespace="http://www.onvif.org/ver20/ptz/wsdl", IsWrapped=true)]
     public partial class GetCompatibleConfigurationsResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="PTZConfiguration", Namespace="http://www.onvif.org/ver20/ptz/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("PTZConfiguration")]
+        public PTZConfiguration[] PTZConfiguration;
         public GetCompatibleConfigurationsResponse() { }
     }
 
@@ -436,10 +455,8 @@ namespace OnvifServicesLatest.PTZ
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class GetConfiguration
     {
-        [System.Xml.Serialization.XmlElementAttribute("ConfigurationToken", Order=0)]
-        public string ConfigurationToken { get; set; }
-        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=1)]
-        public string ProfileToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("PTZConfigurationToken", Order=0)]
+        public string PTZConfigurationToken { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -455,6 +472,8 @@ namespace OnvifServicesLatest.PTZ
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetConfigurationResponse", WrapperNamespace="http://www.onvif.org/ver20/ptz/wsdl", IsWrapped=true)]
     public partial class GetConfigurationResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="PTZConfiguration", Namespace="http://www.onvif.org/ver20/ptz/wsdl", Order=0)]
+        public PTZConfiguration PTZConfiguration;
         public GetConfigurationResponse() { }
     }
 
@@ -463,6 +482,8 @@ namespace OnvifServicesLatest.PTZ
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class GetConfigurationOptions
     {
+        [System.Xml.Serialization.XmlElementAttribute("ConfigurationToken", Order=0)]
+        public string ConfigurationToken { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -478,6 +499,8 @@ namespace OnvifServicesLatest.PTZ
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetConfigurationOptionsResponse", WrapperNamespace="http://www.onvif.org/ver20/ptz/wsdl", IsWrapped=true)]
     public partial class GetConfigurationOptionsResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="PTZConfigurationOptions", Namespace="http://www.onvif.org/ver20/ptz/wsdl", Order=0)]
+        public PTZConfigurationOptions PTZConfigurationOptions;
         public GetConfigurationOptionsResponse() { }
     }
 
@@ -501,6 +524,9 @@ namespace OnvifServicesLatest.PTZ
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetConfigurationsResponse", WrapperNamespace="http://www.onvif.org/ver20/ptz/wsdl", IsWrapped=true)]
     public partial class GetConfigurationsResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="PTZConfiguration", Namespace="http://www.onvif.org/ver20/ptz/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("PTZConfiguration")]
+        public PTZConfiguration[] PTZConfiguration;
         public GetConfigurationsResponse() { }
     }
 
@@ -509,6 +535,8 @@ namespace OnvifServicesLatest.PTZ
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class GetNode
     {
+        [System.Xml.Serialization.XmlElementAttribute("NodeToken", Order=0)]
+        public string NodeToken { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -524,6 +552,8 @@ namespace OnvifServicesLatest.PTZ
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetNodeResponse", WrapperNamespace="http://www.onvif.org/ver20/ptz/wsdl", IsWrapped=true)]
     public partial class GetNodeResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="PTZNode", Namespace="http://www.onvif.org/ver20/ptz/wsdl", Order=0)]
+        public PTZNode PTZNode;
         public GetNodeResponse() { }
     }
 
@@ -547,6 +577,9 @@ namespace OnvifServicesLatest.PTZ
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetNodesResponse", WrapperNamespace="http://www.onvif.org/ver20/ptz/wsdl", IsWrapped=true)]
     public partial class GetNodesResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="PTZNode", Namespace="http://www.onvif.org/ver20/ptz/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("PTZNode")]
+        public PTZNode[] PTZNode;
         public GetNodesResponse() { }
     }
 
@@ -570,6 +603,8 @@ namespace OnvifServicesLatest.PTZ
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetPresetTourResponse", WrapperNamespace="http://www.onvif.org/ver20/ptz/wsdl", IsWrapped=true)]
     public partial class GetPresetTourResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="PresetTour", Namespace="http://www.onvif.org/ver20/ptz/wsdl", Order=0)]
+        public PresetTour PresetTour;
         public GetPresetTourResponse() { }
     }
 
@@ -601,6 +636,8 @@ namespace OnvifServicesLatest.PTZ
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class GetPresetTours
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -616,6 +653,9 @@ namespace OnvifServicesLatest.PTZ
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetPresetToursResponse", WrapperNamespace="http://www.onvif.org/ver20/ptz/wsdl", IsWrapped=true)]
     public partial class GetPresetToursResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="PresetTour", Namespace="http://www.onvif.org/ver20/ptz/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("PresetTour")]
+        public PresetTour[] PresetTour;
         public GetPresetToursResponse() { }
     }
 
@@ -624,6 +664,8 @@ namespace OnvifServicesLatest.PTZ
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class GetPresets
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -639,6 +681,9 @@ namespace OnvifServicesLatest.PTZ
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetPresetsResponse", WrapperNamespace="http://www.onvif.org/ver20/ptz/wsdl", IsWrapped=true)]
     public partial class GetPresetsResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="Preset", Namespace="http://www.onvif.org/ver20/ptz/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("Preset")]
+        public PTZPreset[] Preset;
         public GetPresetsResponse() { }
     }
 
@@ -670,6 +715,8 @@ namespace OnvifServicesLatest.PTZ
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class GetStatus
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -685,6 +732,8 @@ namespace OnvifServicesLatest.PTZ
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetStatusResponse", WrapperNamespace="http://www.onvif.org/ver20/ptz/wsdl", IsWrapped=true)]
     public partial class GetStatusResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="PTZStatus", Namespace="http://www.onvif.org/ver20/ptz/wsdl", Order=0)]
+        public PTZStatus PTZStatus;
         public GetStatusResponse() { }
     }
 
@@ -693,6 +742,10 @@ namespace OnvifServicesLatest.PTZ
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class GotoHomePosition
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Speed", Order=1)]
+        public PTZSpeed Speed { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -716,6 +769,12 @@ namespace OnvifServicesLatest.PTZ
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class GotoPreset
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("PresetToken", Order=1)]
+        public string PresetToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Speed", Order=2)]
+        public PTZSpeed Speed { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -785,6 +844,12 @@ namespace OnvifServicesLatest.PTZ
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class RelativeMove
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Translation", Order=1)]
+        public PTZVector Translation { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Speed", Order=2)]
+        public PTZSpeed Speed { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -808,6 +873,10 @@ namespace OnvifServicesLatest.PTZ
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class RemovePreset
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("PresetToken", Order=1)]
+        public string PresetToken { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -854,6 +923,10 @@ namespace OnvifServicesLatest.PTZ
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class SendAuxiliaryCommand
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("AuxiliaryData", Order=1)]
+        public string AuxiliaryData { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -869,6 +942,8 @@ namespace OnvifServicesLatest.PTZ
     [System.ServiceModel.MessageContractAttribute(WrapperName="SendAuxiliaryCommandResponse", WrapperNamespace="http://www.onvif.org/ver20/ptz/wsdl", IsWrapped=true)]
     public partial class SendAuxiliaryCommandResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="AuxiliaryResponse", Namespace="http://www.onvif.org/ver20/ptz/wsdl", Order=0)]
+        public string AuxiliaryResponse;
         public SendAuxiliaryCommandResponse() { }
     }
 
@@ -877,6 +952,10 @@ namespace OnvifServicesLatest.PTZ
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class SetConfiguration
     {
+        [System.Xml.Serialization.XmlElementAttribute("PTZConfiguration", Order=0)]
+        public PTZConfiguration PTZConfiguration { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("ForcePersistence", Order=1)]
+        public bool ForcePersistence { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -900,6 +979,8 @@ namespace OnvifServicesLatest.PTZ
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class SetHomePosition
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -923,6 +1004,12 @@ namespace OnvifServicesLatest.PTZ
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class SetPreset
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("PresetName", Order=1)]
+        public string PresetName { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("PresetToken", Order=2)]
+        public string PresetToken { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -938,6 +1025,8 @@ namespace OnvifServicesLatest.PTZ
     [System.ServiceModel.MessageContractAttribute(WrapperName="SetPresetResponse", WrapperNamespace="http://www.onvif.org/ver20/ptz/wsdl", IsWrapped=true)]
     public partial class SetPresetResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="PresetToken", Namespace="http://www.onvif.org/ver20/ptz/wsdl", Order=0)]
+        public string PresetToken;
         public SetPresetResponse() { }
     }
 
@@ -946,6 +1035,16 @@ namespace OnvifServicesLatest.PTZ
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class Stop
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("PanTilt", Order=1)]
+        public bool PanTilt { get; set; }
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool PanTiltSpecified { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Zoom", Order=2)]
+        public bool Zoom { get; set; }
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool ZoomSpecified { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]

@@ -298,7 +298,7 @@ namespace OnvifServicesLatest.Recording
         public CreateRecordingResponse CreateRecordingResponse;
 
         public CreateRecordingResponse1() { }
-        public CreateRecordingResponse1(CreateRecordingResponse CreateRecordingResponse) { this.CreateRecordingResponse = CreateRecordingResponse; }
+        public CreateRecordingResponse1(CreateRecordingResponse value) { this.CreateRecordingResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -332,7 +332,7 @@ namespace OnvifServicesLatest.Recording
         public CreateRecordingJobResponse CreateRecordingJobResponse;
 
         public CreateRecordingJobResponse1() { }
-        public CreateRecordingJobResponse1(CreateRecordingJobResponse CreateRecordingJobResponse) { this.CreateRecordingJobResponse = CreateRecordingJobResponse; }
+        public CreateRecordingJobResponse1(CreateRecordingJobResponse value) { this.CreateRecordingJobResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -366,7 +366,7 @@ namespace OnvifServicesLatest.Recording
         public CreateTrackResponse CreateTrackResponse;
 
         public CreateTrackResponse1() { }
-        public CreateTrackResponse1(CreateTrackResponse CreateTrackResponse) { this.CreateTrackResponse = CreateTrackResponse; }
+        public CreateTrackResponse1(CreateTrackResponse value) { this.CreateTrackResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -400,7 +400,7 @@ namespace OnvifServicesLatest.Recording
         public DeleteRecordingResponse DeleteRecordingResponse;
 
         public DeleteRecordingResponse1() { }
-        public DeleteRecordingResponse1(DeleteRecordingResponse DeleteRecordingResponse) { this.DeleteRecordingResponse = DeleteRecordingResponse; }
+        public DeleteRecordingResponse1(DeleteRecordingResponse value) { this.DeleteRecordingResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -434,7 +434,7 @@ namespace OnvifServicesLatest.Recording
         public DeleteRecordingJobResponse DeleteRecordingJobResponse;
 
         public DeleteRecordingJobResponse1() { }
-        public DeleteRecordingJobResponse1(DeleteRecordingJobResponse DeleteRecordingJobResponse) { this.DeleteRecordingJobResponse = DeleteRecordingJobResponse; }
+        public DeleteRecordingJobResponse1(DeleteRecordingJobResponse value) { this.DeleteRecordingJobResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -468,7 +468,7 @@ namespace OnvifServicesLatest.Recording
         public DeleteTrackResponse DeleteTrackResponse;
 
         public DeleteTrackResponse1() { }
-        public DeleteTrackResponse1(DeleteTrackResponse DeleteTrackResponse) { this.DeleteTrackResponse = DeleteTrackResponse; }
+        public DeleteTrackResponse1(DeleteTrackResponse value) { this.DeleteTrackResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -502,7 +502,7 @@ namespace OnvifServicesLatest.Recording
         public ExportRecordedDataResponse ExportRecordedDataResponse;
 
         public ExportRecordedDataResponse1() { }
-        public ExportRecordedDataResponse1(ExportRecordedDataResponse ExportRecordedDataResponse) { this.ExportRecordedDataResponse = ExportRecordedDataResponse; }
+        public ExportRecordedDataResponse1(ExportRecordedDataResponse value) { this.ExportRecordedDataResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -536,7 +536,7 @@ namespace OnvifServicesLatest.Recording
         public GetExportRecordedDataStateResponse GetExportRecordedDataStateResponse;
 
         public GetExportRecordedDataStateResponse1() { }
-        public GetExportRecordedDataStateResponse1(GetExportRecordedDataStateResponse GetExportRecordedDataStateResponse) { this.GetExportRecordedDataStateResponse = GetExportRecordedDataStateResponse; }
+        public GetExportRecordedDataStateResponse1(GetExportRecordedDataStateResponse value) { this.GetExportRecordedDataStateResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -570,7 +570,7 @@ namespace OnvifServicesLatest.Recording
         public GetRecordingConfigurationResponse GetRecordingConfigurationResponse;
 
         public GetRecordingConfigurationResponse1() { }
-        public GetRecordingConfigurationResponse1(GetRecordingConfigurationResponse GetRecordingConfigurationResponse) { this.GetRecordingConfigurationResponse = GetRecordingConfigurationResponse; }
+        public GetRecordingConfigurationResponse1(GetRecordingConfigurationResponse value) { this.GetRecordingConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -604,7 +604,7 @@ namespace OnvifServicesLatest.Recording
         public GetRecordingJobConfigurationResponse GetRecordingJobConfigurationResponse;
 
         public GetRecordingJobConfigurationResponse1() { }
-        public GetRecordingJobConfigurationResponse1(GetRecordingJobConfigurationResponse GetRecordingJobConfigurationResponse) { this.GetRecordingJobConfigurationResponse = GetRecordingJobConfigurationResponse; }
+        public GetRecordingJobConfigurationResponse1(GetRecordingJobConfigurationResponse value) { this.GetRecordingJobConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -638,7 +638,7 @@ namespace OnvifServicesLatest.Recording
         public GetRecordingJobStateResponse GetRecordingJobStateResponse;
 
         public GetRecordingJobStateResponse1() { }
-        public GetRecordingJobStateResponse1(GetRecordingJobStateResponse GetRecordingJobStateResponse) { this.GetRecordingJobStateResponse = GetRecordingJobStateResponse; }
+        public GetRecordingJobStateResponse1(GetRecordingJobStateResponse value) { this.GetRecordingJobStateResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -698,7 +698,7 @@ namespace OnvifServicesLatest.Recording
         public GetRecordingOptionsResponse GetRecordingOptionsResponse;
 
         public GetRecordingOptionsResponse1() { }
-        public GetRecordingOptionsResponse1(GetRecordingOptionsResponse GetRecordingOptionsResponse) { this.GetRecordingOptionsResponse = GetRecordingOptionsResponse; }
+        public GetRecordingOptionsResponse1(GetRecordingOptionsResponse value) { this.GetRecordingOptionsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -758,7 +758,7 @@ namespace OnvifServicesLatest.Recording
         public GetServiceCapabilitiesResponse GetServiceCapabilitiesResponse;
 
         public GetServiceCapabilitiesResponse1() { }
-        public GetServiceCapabilitiesResponse1(GetServiceCapabilitiesResponse GetServiceCapabilitiesResponse) { this.GetServiceCapabilitiesResponse = GetServiceCapabilitiesResponse; }
+        public GetServiceCapabilitiesResponse1(GetServiceCapabilitiesResponse value) { this.GetServiceCapabilitiesResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -792,7 +792,7 @@ namespace OnvifServicesLatest.Recording
         public GetTrackConfigurationResponse GetTrackConfigurationResponse;
 
         public GetTrackConfigurationResponse1() { }
-        public GetTrackConfigurationResponse1(GetTrackConfigurationResponse GetTrackConfigurationResponse) { this.GetTrackConfigurationResponse = GetTrackConfigurationResponse; }
+        public GetTrackConfigurationResponse1(GetTrackConfigurationResponse value) { this.GetTrackConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -826,7 +826,7 @@ namespace OnvifServicesLatest.Recording
         public SetRecordingConfigurationResponse SetRecordingConfigurationResponse;
 
         public SetRecordingConfigurationResponse1() { }
-        public SetRecordingConfigurationResponse1(SetRecordingConfigurationResponse SetRecordingConfigurationResponse) { this.SetRecordingConfigurationResponse = SetRecordingConfigurationResponse; }
+        public SetRecordingConfigurationResponse1(SetRecordingConfigurationResponse value) { this.SetRecordingConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -860,7 +860,7 @@ namespace OnvifServicesLatest.Recording
         public SetRecordingJobConfigurationResponse SetRecordingJobConfigurationResponse;
 
         public SetRecordingJobConfigurationResponse1() { }
-        public SetRecordingJobConfigurationResponse1(SetRecordingJobConfigurationResponse SetRecordingJobConfigurationResponse) { this.SetRecordingJobConfigurationResponse = SetRecordingJobConfigurationResponse; }
+        public SetRecordingJobConfigurationResponse1(SetRecordingJobConfigurationResponse value) { this.SetRecordingJobConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -894,7 +894,7 @@ namespace OnvifServicesLatest.Recording
         public SetRecordingJobModeResponse SetRecordingJobModeResponse;
 
         public SetRecordingJobModeResponse1() { }
-        public SetRecordingJobModeResponse1(SetRecordingJobModeResponse SetRecordingJobModeResponse) { this.SetRecordingJobModeResponse = SetRecordingJobModeResponse; }
+        public SetRecordingJobModeResponse1(SetRecordingJobModeResponse value) { this.SetRecordingJobModeResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -928,7 +928,7 @@ namespace OnvifServicesLatest.Recording
         public SetTrackConfigurationResponse SetTrackConfigurationResponse;
 
         public SetTrackConfigurationResponse1() { }
-        public SetTrackConfigurationResponse1(SetTrackConfigurationResponse SetTrackConfigurationResponse) { this.SetTrackConfigurationResponse = SetTrackConfigurationResponse; }
+        public SetTrackConfigurationResponse1(SetTrackConfigurationResponse value) { this.SetTrackConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -962,7 +962,7 @@ namespace OnvifServicesLatest.Recording
         public StopExportRecordedDataResponse StopExportRecordedDataResponse;
 
         public StopExportRecordedDataResponse1() { }
-        public StopExportRecordedDataResponse1(StopExportRecordedDataResponse StopExportRecordedDataResponse) { this.StopExportRecordedDataResponse = StopExportRecordedDataResponse; }
+        public StopExportRecordedDataResponse1(StopExportRecordedDataResponse value) { this.StopExportRecordedDataResponse = value; }
     }
 
     [System.SerializableAttribute()]

@@ -94,7 +94,7 @@ namespace OnvifServicesLatest.Replay
         public GetReplayConfigurationResponse GetReplayConfigurationResponse;
 
         public GetReplayConfigurationResponse1() { }
-        public GetReplayConfigurationResponse1(GetReplayConfigurationResponse GetReplayConfigurationResponse) { this.GetReplayConfigurationResponse = GetReplayConfigurationResponse; }
+        public GetReplayConfigurationResponse1(GetReplayConfigurationResponse value) { this.GetReplayConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -128,7 +128,7 @@ namespace OnvifServicesLatest.Replay
         public GetReplayUriResponse GetReplayUriResponse;
 
         public GetReplayUriResponse1() { }
-        public GetReplayUriResponse1(GetReplayUriResponse GetReplayUriResponse) { this.GetReplayUriResponse = GetReplayUriResponse; }
+        public GetReplayUriResponse1(GetReplayUriResponse value) { this.GetReplayUriResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -162,7 +162,7 @@ namespace OnvifServicesLatest.Replay
         public GetServiceCapabilitiesResponse GetServiceCapabilitiesResponse;
 
         public GetServiceCapabilitiesResponse1() { }
-        public GetServiceCapabilitiesResponse1(GetServiceCapabilitiesResponse GetServiceCapabilitiesResponse) { this.GetServiceCapabilitiesResponse = GetServiceCapabilitiesResponse; }
+        public GetServiceCapabilitiesResponse1(GetServiceCapabilitiesResponse value) { this.GetServiceCapabilitiesResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -196,7 +196,7 @@ namespace OnvifServicesLatest.Replay
         public SetReplayConfigurationResponse SetReplayConfigurationResponse;
 
         public SetReplayConfigurationResponse1() { }
-        public SetReplayConfigurationResponse1(SetReplayConfigurationResponse SetReplayConfigurationResponse) { this.SetReplayConfigurationResponse = SetReplayConfigurationResponse; }
+        public SetReplayConfigurationResponse1(SetReplayConfigurationResponse value) { this.SetReplayConfigurationResponse = value; }
     }
 
 }

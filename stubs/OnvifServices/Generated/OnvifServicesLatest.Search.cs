@@ -214,7 +214,7 @@ namespace OnvifServicesLatest.Search
         public EndSearchResponse EndSearchResponse;
 
         public EndSearchResponse1() { }
-        public EndSearchResponse1(EndSearchResponse EndSearchResponse) { this.EndSearchResponse = EndSearchResponse; }
+        public EndSearchResponse1(EndSearchResponse value) { this.EndSearchResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -248,7 +248,7 @@ namespace OnvifServicesLatest.Search
         public FindEventsResponse FindEventsResponse;
 
         public FindEventsResponse1() { }
-        public FindEventsResponse1(FindEventsResponse FindEventsResponse) { this.FindEventsResponse = FindEventsResponse; }
+        public FindEventsResponse1(FindEventsResponse value) { this.FindEventsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -282,7 +282,7 @@ namespace OnvifServicesLatest.Search
         public FindMetadataResponse FindMetadataResponse;
 
         public FindMetadataResponse1() { }
-        public FindMetadataResponse1(FindMetadataResponse FindMetadataResponse) { this.FindMetadataResponse = FindMetadataResponse; }
+        public FindMetadataResponse1(FindMetadataResponse value) { this.FindMetadataResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -316,7 +316,7 @@ namespace OnvifServicesLatest.Search
         public FindPTZPositionResponse FindPTZPositionResponse;
 
         public FindPTZPositionResponse1() { }
-        public FindPTZPositionResponse1(FindPTZPositionResponse FindPTZPositionResponse) { this.FindPTZPositionResponse = FindPTZPositionResponse; }
+        public FindPTZPositionResponse1(FindPTZPositionResponse value) { this.FindPTZPositionResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -350,7 +350,7 @@ namespace OnvifServicesLatest.Search
         public FindRecordingsResponse FindRecordingsResponse;
 
         public FindRecordingsResponse1() { }
-        public FindRecordingsResponse1(FindRecordingsResponse FindRecordingsResponse) { this.FindRecordingsResponse = FindRecordingsResponse; }
+        public FindRecordingsResponse1(FindRecordingsResponse value) { this.FindRecordingsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -384,7 +384,7 @@ namespace OnvifServicesLatest.Search
         public GetEventSearchResultsResponse GetEventSearchResultsResponse;
 
         public GetEventSearchResultsResponse1() { }
-        public GetEventSearchResultsResponse1(GetEventSearchResultsResponse GetEventSearchResultsResponse) { this.GetEventSearchResultsResponse = GetEventSearchResultsResponse; }
+        public GetEventSearchResultsResponse1(GetEventSearchResultsResponse value) { this.GetEventSearchResultsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -444,7 +444,7 @@ namespace OnvifServicesLatest.Search
         public GetMetadataSearchResultsResponse GetMetadataSearchResultsResponse;
 
         public GetMetadataSearchResultsResponse1() { }
-        public GetMetadataSearchResultsResponse1(GetMetadataSearchResultsResponse GetMetadataSearchResultsResponse) { this.GetMetadataSearchResultsResponse = GetMetadataSearchResultsResponse; }
+        public GetMetadataSearchResultsResponse1(GetMetadataSearchResultsResponse value) { this.GetMetadataSearchResultsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -478,7 +478,7 @@ namespace OnvifServicesLatest.Search
         public GetPTZPositionSearchResultsResponse GetPTZPositionSearchResultsResponse;
 
         public GetPTZPositionSearchResultsResponse1() { }
-        public GetPTZPositionSearchResultsResponse1(GetPTZPositionSearchResultsResponse GetPTZPositionSearchResultsResponse) { this.GetPTZPositionSearchResultsResponse = GetPTZPositionSearchResultsResponse; }
+        public GetPTZPositionSearchResultsResponse1(GetPTZPositionSearchResultsResponse value) { this.GetPTZPositionSearchResultsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -512,7 +512,7 @@ namespace OnvifServicesLatest.Search
         public GetRecordingInformationResponse GetRecordingInformationResponse;
 
         public GetRecordingInformationResponse1() { }
-        public GetRecordingInformationResponse1(GetRecordingInformationResponse GetRecordingInformationResponse) { this.GetRecordingInformationResponse = GetRecordingInformationResponse; }
+        public GetRecordingInformationResponse1(GetRecordingInformationResponse value) { this.GetRecordingInformationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -546,7 +546,7 @@ namespace OnvifServicesLatest.Search
         public GetRecordingSearchResultsResponse GetRecordingSearchResultsResponse;
 
         public GetRecordingSearchResultsResponse1() { }
-        public GetRecordingSearchResultsResponse1(GetRecordingSearchResultsResponse GetRecordingSearchResultsResponse) { this.GetRecordingSearchResultsResponse = GetRecordingSearchResultsResponse; }
+        public GetRecordingSearchResultsResponse1(GetRecordingSearchResultsResponse value) { this.GetRecordingSearchResultsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -580,7 +580,7 @@ namespace OnvifServicesLatest.Search
         public GetRecordingSummaryResponse GetRecordingSummaryResponse;
 
         public GetRecordingSummaryResponse1() { }
-        public GetRecordingSummaryResponse1(GetRecordingSummaryResponse GetRecordingSummaryResponse) { this.GetRecordingSummaryResponse = GetRecordingSummaryResponse; }
+        public GetRecordingSummaryResponse1(GetRecordingSummaryResponse value) { this.GetRecordingSummaryResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -614,7 +614,7 @@ namespace OnvifServicesLatest.Search
         public GetSearchStateResponse GetSearchStateResponse;
 
         public GetSearchStateResponse1() { }
-        public GetSearchStateResponse1(GetSearchStateResponse GetSearchStateResponse) { this.GetSearchStateResponse = GetSearchStateResponse; }
+        public GetSearchStateResponse1(GetSearchStateResponse value) { this.GetSearchStateResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -648,7 +648,7 @@ namespace OnvifServicesLatest.Search
         public GetServiceCapabilitiesResponse GetServiceCapabilitiesResponse;
 
         public GetServiceCapabilitiesResponse1() { }
-        public GetServiceCapabilitiesResponse1(GetServiceCapabilitiesResponse GetServiceCapabilitiesResponse) { this.GetServiceCapabilitiesResponse = GetServiceCapabilitiesResponse; }
+        public GetServiceCapabilitiesResponse1(GetServiceCapabilitiesResponse value) { this.GetServiceCapabilitiesResponse = value; }
     }
 
 }

@@ -3,7 +3,7 @@
 namespace OnvifServicesSoap.OnvifServiceReferencesSoap
 {
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://docs.oasis-open.org/wsn/b-2", ConfigurationName="OnvifServicesSoap.OnvifServiceReferencesSoap.CreatePullPoint")]
-    public interface CreatePullPointPort
+    public interface ICreatePullPoint
     {
         [System.ServiceModel.OperationContractAttribute(Action="http://docs.oasis-open.org/wsn/bw-2/CreatePullPoint/CreatePullPoint", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
@@ -16,9 +16,9 @@ namespace OnvifServicesSoap.OnvifServiceReferencesSoap
 
     }
 
-    public interface CreatePullPointChannel : CreatePullPointPort, System.ServiceModel.IClientChannel { }
+    public interface CreatePullPointChannel : ICreatePullPoint, System.ServiceModel.IClientChannel { }
 
-    public partial class CreatePullPointClient : System.ServiceModel.ClientBase<CreatePullPointPort>, CreatePullPointPort
+    public partial class CreatePullPointClient : System.ServiceModel.ClientBase<ICreatePullPoint>, ICreatePullPoint
     {
         public CreatePullPointClient() { }
         public CreatePullPointClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : base(binding, remoteAddress) { }
@@ -58,7 +58,7 @@ namespace OnvifServicesSoap.OnvifServiceReferencesSoap
         public CreatePullPointResponse CreatePullPointResponse;
 
         public CreatePullPointResponse1() { }
-        public CreatePullPointResponse1(CreatePullPointResponse CreatePullPointResponse) { this.CreatePullPointResponse = CreatePullPointResponse; }
+        public CreatePullPointResponse1(CreatePullPointResponse value) { this.CreatePullPointResponse = value; }
     }
 
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://docs.oasis-open.org/wsn/b-2", ConfigurationName="OnvifServicesSoap.OnvifServiceReferencesSoap.NotificationConsumer")]
@@ -171,7 +171,7 @@ namespace OnvifServicesSoap.OnvifServiceReferencesSoap
         public GetCurrentMessageResponse GetCurrentMessageResponse;
 
         public GetCurrentMessageResponse1() { }
-        public GetCurrentMessageResponse1(GetCurrentMessageResponse GetCurrentMessageResponse) { this.GetCurrentMessageResponse = GetCurrentMessageResponse; }
+        public GetCurrentMessageResponse1(GetCurrentMessageResponse value) { this.GetCurrentMessageResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -205,7 +205,7 @@ namespace OnvifServicesSoap.OnvifServiceReferencesSoap
         public SubscribeResponse SubscribeResponse;
 
         public SubscribeResponse1() { }
-        public SubscribeResponse1(SubscribeResponse SubscribeResponse) { this.SubscribeResponse = SubscribeResponse; }
+        public SubscribeResponse1(SubscribeResponse value) { this.SubscribeResponse = value; }
     }
 
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://docs.oasis-open.org/wsn/b-2", ConfigurationName="OnvifServicesSoap.OnvifServiceReferencesSoap.PausableSubscriptionManager")]
@@ -300,7 +300,7 @@ namespace OnvifServicesSoap.OnvifServiceReferencesSoap
         public PauseSubscriptionResponse PauseSubscriptionResponse;
 
         public PauseSubscriptionResponse1() { }
-        public PauseSubscriptionResponse1(PauseSubscriptionResponse PauseSubscriptionResponse) { this.PauseSubscriptionResponse = PauseSubscriptionResponse; }
+        public PauseSubscriptionResponse1(PauseSubscriptionResponse value) { this.PauseSubscriptionResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -334,7 +334,7 @@ namespace OnvifServicesSoap.OnvifServiceReferencesSoap
         public RenewResponse RenewResponse;
 
         public RenewResponse1() { }
-        public RenewResponse1(RenewResponse RenewResponse) { this.RenewResponse = RenewResponse; }
+        public RenewResponse1(RenewResponse value) { this.RenewResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -368,7 +368,7 @@ namespace OnvifServicesSoap.OnvifServiceReferencesSoap
         public ResumeSubscriptionResponse ResumeSubscriptionResponse;
 
         public ResumeSubscriptionResponse1() { }
-        public ResumeSubscriptionResponse1(ResumeSubscriptionResponse ResumeSubscriptionResponse) { this.ResumeSubscriptionResponse = ResumeSubscriptionResponse; }
+        public ResumeSubscriptionResponse1(ResumeSubscriptionResponse value) { this.ResumeSubscriptionResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -402,7 +402,7 @@ namespace OnvifServicesSoap.OnvifServiceReferencesSoap
         public UnsubscribeResponse UnsubscribeResponse;
 
         public UnsubscribeResponse1() { }
-        public UnsubscribeResponse1(UnsubscribeResponse UnsubscribeResponse) { this.UnsubscribeResponse = UnsubscribeResponse; }
+        public UnsubscribeResponse1(UnsubscribeResponse value) { this.UnsubscribeResponse = value; }
     }
 
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://docs.oasis-open.org/wsn/b-2", ConfigurationName="OnvifServicesSoap.OnvifServiceReferencesSoap.PullPoint")]
@@ -485,7 +485,7 @@ namespace OnvifServicesSoap.OnvifServiceReferencesSoap
         public DestroyPullPointResponse DestroyPullPointResponse;
 
         public DestroyPullPointResponse1() { }
-        public DestroyPullPointResponse1(DestroyPullPointResponse DestroyPullPointResponse) { this.DestroyPullPointResponse = DestroyPullPointResponse; }
+        public DestroyPullPointResponse1(DestroyPullPointResponse value) { this.DestroyPullPointResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -519,7 +519,7 @@ namespace OnvifServicesSoap.OnvifServiceReferencesSoap
         public GetMessagesResponse GetMessagesResponse;
 
         public GetMessagesResponse1() { }
-        public GetMessagesResponse1(GetMessagesResponse GetMessagesResponse) { this.GetMessagesResponse = GetMessagesResponse; }
+        public GetMessagesResponse1(GetMessagesResponse value) { this.GetMessagesResponse = value; }
     }
 
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://docs.oasis-open.org/wsn/b-2", ConfigurationName="OnvifServicesSoap.OnvifServiceReferencesSoap.SubscriptionManager")]

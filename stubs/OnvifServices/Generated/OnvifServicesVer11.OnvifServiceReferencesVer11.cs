@@ -3,7 +3,7 @@
 namespace OnvifServicesVer11.OnvifServiceReferencesVer11
 {
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://docs.oasis-open.org/wsn/b-2", ConfigurationName="OnvifServicesVer11.OnvifServiceReferencesVer11.CreatePullPoint")]
-    public interface CreatePullPointPort
+    public interface ICreatePullPoint
     {
         [System.ServiceModel.OperationContractAttribute(Action="http://docs.oasis-open.org/wsn/bw-2/CreatePullPoint/CreatePullPoint", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
@@ -16,9 +16,9 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
 
     }
 
-    public interface CreatePullPointChannel : CreatePullPointPort, System.ServiceModel.IClientChannel { }
+    public interface CreatePullPointChannel : ICreatePullPoint, System.ServiceModel.IClientChannel { }
 
-    public partial class CreatePullPointClient : System.ServiceModel.ClientBase<CreatePullPointPort>, CreatePullPointPort
+    public partial class CreatePullPointClient : System.ServiceModel.ClientBase<ICreatePullPoint>, ICreatePullPoint
     {
         public CreatePullPointClient() { }
         public CreatePullPointClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : base(binding, remoteAddress) { }
@@ -58,7 +58,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public CreatePullPointResponse CreatePullPointResponse;
 
         public CreatePullPointResponse1() { }
-        public CreatePullPointResponse1(CreatePullPointResponse CreatePullPointResponse) { this.CreatePullPointResponse = CreatePullPointResponse; }
+        public CreatePullPointResponse1(CreatePullPointResponse value) { this.CreatePullPointResponse = value; }
     }
 
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", ConfigurationName="OnvifServicesVer11.OnvifServiceReferencesVer11.Device")]
@@ -1049,14 +1049,14 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     {
     }
 
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="CreateUsers", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class CreateUsersRequest
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="CreateUsers", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public CreateUsers CreateUsers;
-
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="User", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("User")]
+        public User[] User;
         public CreateUsersRequest() { }
-        public CreateUsersRequest(CreateUsers CreateUsers) { this.CreateUsers = CreateUsers; }
+        public CreateUsersRequest(User[] User) { this.User = User; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="CreateUsersResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
@@ -1072,14 +1072,14 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     {
     }
 
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="DeleteCertificates", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class DeleteCertificatesRequest
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="DeleteCertificates", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public DeleteCertificates DeleteCertificates;
-
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="CertificateID", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("CertificateID")]
+        public string[] CertificateID;
         public DeleteCertificatesRequest() { }
-        public DeleteCertificatesRequest(DeleteCertificates DeleteCertificates) { this.DeleteCertificates = DeleteCertificates; }
+        public DeleteCertificatesRequest(string[] CertificateID) { this.CertificateID = CertificateID; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="DeleteCertificatesResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
@@ -1118,14 +1118,14 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     {
     }
 
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="DeleteUsers", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class DeleteUsersRequest
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="DeleteUsers", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public DeleteUsers DeleteUsers;
-
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="Username", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("Username")]
+        public string[] Username;
         public DeleteUsersRequest() { }
-        public DeleteUsersRequest(DeleteUsers DeleteUsers) { this.DeleteUsers = DeleteUsers; }
+        public DeleteUsersRequest(string[] Username) { this.Username = Username; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="DeleteUsersResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
@@ -1185,18 +1185,16 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class GetCapabilities
     {
-        [System.Xml.Serialization.XmlElementAttribute("Category", Order=0)]
-        public CapabilityCategory[] Category { get; set; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="GetCapabilities", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class GetCapabilitiesRequest
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetCapabilities", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public GetCapabilities GetCapabilities;
-
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="Category", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("Category")]
+        public CapabilityCategory[] Category;
         public GetCapabilitiesRequest() { }
-        public GetCapabilitiesRequest(GetCapabilities GetCapabilities) { this.GetCapabilities = GetCapabilities; }
+        public GetCapabilitiesRequest(CapabilityCategory[] Category) { this.Category = Category; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetCapabilitiesResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
@@ -1218,10 +1216,9 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     public partial class GetCertificatesRequest
     {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetCertificates", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public GetCertificates GetCertificates;
-
+        public GetCertificates Certificate;
         public GetCertificatesRequest() { }
-        public GetCertificatesRequest(GetCertificates GetCertificates) { this.GetCertificates = GetCertificates; }
+        public GetCertificatesRequest(GetCertificates Certificate) { this.Certificate = Certificate; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetCertificatesResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
@@ -1229,7 +1226,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="NvtCertificate", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
         [System.Xml.Serialization.XmlElementAttribute("NvtCertificate")]
-        public Certificate[] GetCertificatesResponse1;
+        public Certificate[] NvtCertificate;
         public GetCertificatesResponse() { }
     }
 
@@ -1267,10 +1264,9 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     public partial class GetCertificatesStatusRequest
     {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetCertificatesStatus", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public GetCertificatesStatus GetCertificatesStatus;
-
+        public GetCertificatesStatus Request;
         public GetCertificatesStatusRequest() { }
-        public GetCertificatesStatusRequest(GetCertificatesStatus GetCertificatesStatus) { this.GetCertificatesStatus = GetCertificatesStatus; }
+        public GetCertificatesStatusRequest(GetCertificatesStatus Request) { this.Request = Request; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetCertificatesStatusResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
@@ -1278,7 +1274,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="CertificateStatus", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
         [System.Xml.Serialization.XmlElementAttribute("CertificateStatus")]
-        public CertificateStatus[] GetCertificatesStatusResponse1;
+        public CertificateStatus[] CertificateStatus;
         public GetCertificatesStatusResponse() { }
     }
 
@@ -1316,15 +1312,16 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     public partial class GetClientCertificateModeRequest
     {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetClientCertificateMode", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public GetClientCertificateMode GetClientCertificateMode;
-
+        public GetClientCertificateMode Request;
         public GetClientCertificateModeRequest() { }
-        public GetClientCertificateModeRequest(GetClientCertificateMode GetClientCertificateMode) { this.GetClientCertificateMode = GetClientCertificateMode; }
+        public GetClientCertificateModeRequest(GetClientCertificateMode Request) { this.Request = Request; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetClientCertificateModeResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class GetClientCertificateModeResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="Enabled", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        public bool Enabled;
         public GetClientCertificateModeResponse() { }
     }
 
@@ -1398,7 +1395,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="DPAddress", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
         [System.Xml.Serialization.XmlElementAttribute("DPAddress")]
-        public NetworkHost[] GetDPAddressesResponse1;
+        public NetworkHost[] DPAddress;
         public GetDPAddressesResponse() { }
     }
 
@@ -1455,6 +1452,8 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetDiscoveryModeResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class GetDiscoveryModeResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="DiscoveryMode", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        public DiscoveryMode DiscoveryMode;
         public GetDiscoveryModeResponse() { }
     }
 
@@ -1640,21 +1639,32 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class GetPkcs10Request
     {
+        [System.Xml.Serialization.XmlElementAttribute("CertificateID", Order=0)]
+        public string CertificateID { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Subject", Order=1)]
+        public string Subject { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Attributes", Order=2)]
+        public BinaryData Attributes { get; set; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="GetPkcs10Request", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class GetPkcs10RequestRequest
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetPkcs10Request", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public GetPkcs10Request GetPkcs10Request;
-
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="CertificateID", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        public string CertificateID;
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="Subject", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=1)]
+        public string Subject;
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="Attributes", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=2)]
+        public BinaryData Attributes;
         public GetPkcs10RequestRequest() { }
-        public GetPkcs10RequestRequest(GetPkcs10Request GetPkcs10Request) { this.GetPkcs10Request = GetPkcs10Request; }
+        public GetPkcs10RequestRequest(string CertificateID, string Subject, BinaryData Attributes) { this.CertificateID = CertificateID; this.Subject = Subject; this.Attributes = Attributes; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetPkcs10RequestResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class GetPkcs10RequestResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="Pkcs10Request", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        public BinaryData Pkcs10Request;
         public GetPkcs10RequestResponse() { }
     }
 
@@ -1692,10 +1702,9 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     public partial class GetRelayOutputsRequest
     {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetRelayOutputs", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public GetRelayOutputs GetRelayOutputs;
-
+        public GetRelayOutputs Request;
         public GetRelayOutputsRequest() { }
-        public GetRelayOutputsRequest(GetRelayOutputs GetRelayOutputs) { this.GetRelayOutputs = GetRelayOutputs; }
+        public GetRelayOutputsRequest(GetRelayOutputs Request) { this.Request = Request; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetRelayOutputsResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
@@ -1703,7 +1712,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="RelayOutputs", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
         [System.Xml.Serialization.XmlElementAttribute("RelayOutputs")]
-        public RelayOutput[] GetRelayOutputsResponse1;
+        public RelayOutput[] RelayOutputs;
         public GetRelayOutputsResponse() { }
     }
 
@@ -1727,6 +1736,8 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetRemoteDiscoveryModeResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class GetRemoteDiscoveryModeResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="RemoteDiscoveryMode", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        public DiscoveryMode RemoteDiscoveryMode;
         public GetRemoteDiscoveryModeResponse() { }
     }
 
@@ -1875,7 +1886,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="User", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
         [System.Xml.Serialization.XmlElementAttribute("User")]
-        public User[] GetUsersResponse1;
+        public User[] User;
         public GetUsersResponse() { }
     }
 
@@ -1899,6 +1910,8 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetWsdlUrlResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class GetWsdlUrlResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="WsdlUrl", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        public string WsdlUrl;
         public GetWsdlUrlResponse() { }
     }
 
@@ -1934,14 +1947,14 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     {
     }
 
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="LoadCertificates", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class LoadCertificatesRequest
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="LoadCertificates", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public LoadCertificates LoadCertificates;
-
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="NVTCertificate", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("NVTCertificate")]
+        public Certificate[] NVTCertificate;
         public LoadCertificatesRequest() { }
-        public LoadCertificatesRequest(LoadCertificates LoadCertificates) { this.LoadCertificates = LoadCertificates; }
+        public LoadCertificatesRequest(Certificate[] NVTCertificate) { this.NVTCertificate = NVTCertificate; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="LoadCertificatesResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
@@ -2121,14 +2134,14 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     {
     }
 
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="SetCertificatesStatus", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class SetCertificatesStatusRequest
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="SetCertificatesStatus", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public SetCertificatesStatus SetCertificatesStatus;
-
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="CertificateStatus", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("CertificateStatus")]
+        public CertificateStatus[] CertificateStatus;
         public SetCertificatesStatusRequest() { }
-        public SetCertificatesStatusRequest(SetCertificatesStatus SetCertificatesStatus) { this.SetCertificatesStatus = SetCertificatesStatus; }
+        public SetCertificatesStatusRequest(CertificateStatus[] CertificateStatus) { this.CertificateStatus = CertificateStatus; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="SetCertificatesStatusResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
@@ -2165,16 +2178,17 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class SetClientCertificateMode
     {
+        [System.Xml.Serialization.XmlElementAttribute("Enabled", Order=0)]
+        public bool Enabled { get; set; }
     }
 
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="SetClientCertificateMode", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class SetClientCertificateModeRequest
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="SetClientCertificateMode", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public SetClientCertificateMode SetClientCertificateMode;
-
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="Enabled", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        public bool Enabled;
         public SetClientCertificateModeRequest() { }
-        public SetClientCertificateModeRequest(SetClientCertificateMode SetClientCertificateMode) { this.SetClientCertificateMode = SetClientCertificateMode; }
+        public SetClientCertificateModeRequest(bool Enabled) { this.Enabled = Enabled; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="SetClientCertificateModeResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
@@ -2211,6 +2225,12 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class SetDNS
     {
+        [System.Xml.Serialization.XmlElementAttribute("FromDHCP", Order=0)]
+        public bool FromDHCP { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("SearchDomain", Order=1)]
+        public string[] SearchDomain { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("DNSManual", Order=2)]
+        public IPAddress[] DNSManual { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -2236,14 +2256,14 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     {
     }
 
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="SetDPAddresses", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class SetDPAddressesRequest
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="SetDPAddresses", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public SetDPAddresses SetDPAddresses;
-
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="DPAddress", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("DPAddress")]
+        public NetworkHost[] DPAddress;
         public SetDPAddressesRequest() { }
-        public SetDPAddressesRequest(SetDPAddresses SetDPAddresses) { this.SetDPAddresses = SetDPAddresses; }
+        public SetDPAddressesRequest(NetworkHost[] DPAddress) { this.DPAddress = DPAddress; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="SetDPAddressesResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
@@ -2257,6 +2277,8 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class SetDiscoveryMode
     {
+        [System.Xml.Serialization.XmlElementAttribute("DiscoveryMode", Order=0)]
+        public DiscoveryMode DiscoveryMode { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -2280,6 +2302,12 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class SetDynamicDNS
     {
+        [System.Xml.Serialization.XmlElementAttribute("Type", Order=0)]
+        public string Type { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Name", Order=1)]
+        public string Name { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("TTL", Order=2)]
+        public string TTL { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -2303,6 +2331,8 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class SetHostname
     {
+        [System.Xml.Serialization.XmlElementAttribute("Name", Order=0)]
+        public string Name { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -2372,6 +2402,10 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class SetNTP
     {
+        [System.Xml.Serialization.XmlElementAttribute("FromDHCP", Order=0)]
+        public bool FromDHCP { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("NTPManual", Order=1)]
+        public NetworkHost[] NTPManual { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -2395,6 +2429,10 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class SetNetworkDefaultGateway
     {
+        [System.Xml.Serialization.XmlElementAttribute("IPv4Address", Order=0)]
+        public string[] IPv4Address { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("IPv6Address", Order=1)]
+        public string[] IPv6Address { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -2418,6 +2456,10 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class SetNetworkInterfaces
     {
+        [System.Xml.Serialization.XmlElementAttribute("InterfaceToken", Order=0)]
+        public string InterfaceToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("NetworkInterface", Order=1)]
+        public NetworkInterfaceSetConfiguration NetworkInterface { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -2445,14 +2487,14 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     {
     }
 
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="SetNetworkProtocols", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class SetNetworkProtocolsRequest
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="SetNetworkProtocols", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public SetNetworkProtocols SetNetworkProtocols;
-
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="NetworkProtocols", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("NetworkProtocols")]
+        public NetworkProtocol[] NetworkProtocols;
         public SetNetworkProtocolsRequest() { }
-        public SetNetworkProtocolsRequest(SetNetworkProtocols SetNetworkProtocols) { this.SetNetworkProtocols = SetNetworkProtocols; }
+        public SetNetworkProtocolsRequest(NetworkProtocol[] NetworkProtocols) { this.NetworkProtocols = NetworkProtocols; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="SetNetworkProtocolsResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
@@ -2520,6 +2562,8 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class SetRemoteDiscoveryMode
     {
+        [System.Xml.Serialization.XmlElementAttribute("RemoteDiscoveryMode", Order=0)]
+        public DiscoveryMode RemoteDiscoveryMode { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -2622,14 +2666,14 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     {
     }
 
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="SetUser", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
     public partial class SetUserRequest
     {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="SetUser", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public SetUser SetUser;
-
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="User", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("User")]
+        public User[] User;
         public SetUserRequest() { }
-        public SetUserRequest(SetUser SetUser) { this.SetUser = SetUser; }
+        public SetUserRequest(User[] User) { this.User = User; }
     }
 
     [System.ServiceModel.MessageContractAttribute(WrapperName="SetUserResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
@@ -2643,6 +2687,10 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class SetZeroConfiguration
     {
+        [System.Xml.Serialization.XmlElementAttribute("InterfaceToken", Order=0)]
+        public string InterfaceToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Enabled", Order=1)]
+        public bool Enabled { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -3721,7 +3769,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public GetAudioEncoderConfigurationResponse GetAudioEncoderConfigurationResponse;
 
         public GetAudioEncoderConfigurationResponse1() { }
-        public GetAudioEncoderConfigurationResponse1(GetAudioEncoderConfigurationResponse GetAudioEncoderConfigurationResponse) { this.GetAudioEncoderConfigurationResponse = GetAudioEncoderConfigurationResponse; }
+        public GetAudioEncoderConfigurationResponse1(GetAudioEncoderConfigurationResponse value) { this.GetAudioEncoderConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -3806,7 +3854,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public GetAudioSourceConfigurationResponse GetAudioSourceConfigurationResponse;
 
         public GetAudioSourceConfigurationResponse1() { }
-        public GetAudioSourceConfigurationResponse1(GetAudioSourceConfigurationResponse GetAudioSourceConfigurationResponse) { this.GetAudioSourceConfigurationResponse = GetAudioSourceConfigurationResponse; }
+        public GetAudioSourceConfigurationResponse1(GetAudioSourceConfigurationResponse value) { this.GetAudioSourceConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -3880,7 +3928,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="AudioSources", Namespace="http://www.onvif.org/ver10/media/wsdl", Order=0)]
         [System.Xml.Serialization.XmlElementAttribute("AudioSources")]
-        public AudioSource[] AudioSources;
+        public AudioSource[] GetAudioSourcesResponse1;
         public GetAudioSourcesResponse() { }
     }
 
@@ -3917,7 +3965,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public GetCompatibleAudioEncoderConfigurationsResponse GetCompatibleAudioEncoderConfigurationsResponse;
 
         public GetCompatibleAudioEncoderConfigurationsResponse1() { }
-        public GetCompatibleAudioEncoderConfigurationsResponse1(GetCompatibleAudioEncoderConfigurationsResponse GetCompatibleAudioEncoderConfigurationsResponse) { this.GetCompatibleAudioEncoderConfigurationsResponse = GetCompatibleAudioEncoderConfigurationsResponse; }
+        public GetCompatibleAudioEncoderConfigurationsResponse1(GetCompatibleAudioEncoderConfigurationsResponse value) { this.GetCompatibleAudioEncoderConfigurationsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -3953,7 +4001,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public GetCompatibleAudioSourceConfigurationsResponse GetCompatibleAudioSourceConfigurationsResponse;
 
         public GetCompatibleAudioSourceConfigurationsResponse1() { }
-        public GetCompatibleAudioSourceConfigurationsResponse1(GetCompatibleAudioSourceConfigurationsResponse GetCompatibleAudioSourceConfigurationsResponse) { this.GetCompatibleAudioSourceConfigurationsResponse = GetCompatibleAudioSourceConfigurationsResponse; }
+        public GetCompatibleAudioSourceConfigurationsResponse1(GetCompatibleAudioSourceConfigurationsResponse value) { this.GetCompatibleAudioSourceConfigurationsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -3989,7 +4037,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public GetCompatibleMetadataConfigurationsResponse GetCompatibleMetadataConfigurationsResponse;
 
         public GetCompatibleMetadataConfigurationsResponse1() { }
-        public GetCompatibleMetadataConfigurationsResponse1(GetCompatibleMetadataConfigurationsResponse GetCompatibleMetadataConfigurationsResponse) { this.GetCompatibleMetadataConfigurationsResponse = GetCompatibleMetadataConfigurationsResponse; }
+        public GetCompatibleMetadataConfigurationsResponse1(GetCompatibleMetadataConfigurationsResponse value) { this.GetCompatibleMetadataConfigurationsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -4025,7 +4073,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public GetCompatibleVideoAnalyticsConfigurationsResponse GetCompatibleVideoAnalyticsConfigurationsResponse;
 
         public GetCompatibleVideoAnalyticsConfigurationsResponse1() { }
-        public GetCompatibleVideoAnalyticsConfigurationsResponse1(GetCompatibleVideoAnalyticsConfigurationsResponse GetCompatibleVideoAnalyticsConfigurationsResponse) { this.GetCompatibleVideoAnalyticsConfigurationsResponse = GetCompatibleVideoAnalyticsConfigurationsResponse; }
+        public GetCompatibleVideoAnalyticsConfigurationsResponse1(GetCompatibleVideoAnalyticsConfigurationsResponse value) { this.GetCompatibleVideoAnalyticsConfigurationsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -4061,7 +4109,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public GetCompatibleVideoEncoderConfigurationsResponse GetCompatibleVideoEncoderConfigurationsResponse;
 
         public GetCompatibleVideoEncoderConfigurationsResponse1() { }
-        public GetCompatibleVideoEncoderConfigurationsResponse1(GetCompatibleVideoEncoderConfigurationsResponse GetCompatibleVideoEncoderConfigurationsResponse) { this.GetCompatibleVideoEncoderConfigurationsResponse = GetCompatibleVideoEncoderConfigurationsResponse; }
+        public GetCompatibleVideoEncoderConfigurationsResponse1(GetCompatibleVideoEncoderConfigurationsResponse value) { this.GetCompatibleVideoEncoderConfigurationsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -4097,7 +4145,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public GetCompatibleVideoSourceConfigurationsResponse GetCompatibleVideoSourceConfigurationsResponse;
 
         public GetCompatibleVideoSourceConfigurationsResponse1() { }
-        public GetCompatibleVideoSourceConfigurationsResponse1(GetCompatibleVideoSourceConfigurationsResponse GetCompatibleVideoSourceConfigurationsResponse) { this.GetCompatibleVideoSourceConfigurationsResponse = GetCompatibleVideoSourceConfigurationsResponse; }
+        public GetCompatibleVideoSourceConfigurationsResponse1(GetCompatibleVideoSourceConfigurationsResponse value) { this.GetCompatibleVideoSourceConfigurationsResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -4156,7 +4204,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public GetMetadataConfigurationResponse GetMetadataConfigurationResponse;
 
         public GetMetadataConfigurationResponse1() { }
-        public GetMetadataConfigurationResponse1(GetMetadataConfigurationResponse GetMetadataConfigurationResponse) { this.GetMetadataConfigurationResponse = GetMetadataConfigurationResponse; }
+        public GetMetadataConfigurationResponse1(GetMetadataConfigurationResponse value) { this.GetMetadataConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -4350,7 +4398,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public GetVideoAnalyticsConfigurationResponse GetVideoAnalyticsConfigurationResponse;
 
         public GetVideoAnalyticsConfigurationResponse1() { }
-        public GetVideoAnalyticsConfigurationResponse1(GetVideoAnalyticsConfigurationResponse GetVideoAnalyticsConfigurationResponse) { this.GetVideoAnalyticsConfigurationResponse = GetVideoAnalyticsConfigurationResponse; }
+        public GetVideoAnalyticsConfigurationResponse1(GetVideoAnalyticsConfigurationResponse value) { this.GetVideoAnalyticsConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -4412,7 +4460,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public GetVideoEncoderConfigurationResponse GetVideoEncoderConfigurationResponse;
 
         public GetVideoEncoderConfigurationResponse1() { }
-        public GetVideoEncoderConfigurationResponse1(GetVideoEncoderConfigurationResponse GetVideoEncoderConfigurationResponse) { this.GetVideoEncoderConfigurationResponse = GetVideoEncoderConfigurationResponse; }
+        public GetVideoEncoderConfigurationResponse1(GetVideoEncoderConfigurationResponse value) { this.GetVideoEncoderConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -4503,7 +4551,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public GetVideoSourceConfigurationResponse GetVideoSourceConfigurationResponse;
 
         public GetVideoSourceConfigurationResponse1() { }
-        public GetVideoSourceConfigurationResponse1(GetVideoSourceConfigurationResponse GetVideoSourceConfigurationResponse) { this.GetVideoSourceConfigurationResponse = GetVideoSourceConfigurationResponse; }
+        public GetVideoSourceConfigurationResponse1(GetVideoSourceConfigurationResponse value) { this.GetVideoSourceConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -4579,7 +4627,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="VideoSources", Namespace="http://www.onvif.org/ver10/media/wsdl", Order=0)]
         [System.Xml.Serialization.XmlElementAttribute("VideoSources")]
-        public VideoSource[] VideoSources;
+        public VideoSource[] GetVideoSourcesResponse1;
         public GetVideoSourcesResponse() { }
     }
 
@@ -4921,7 +4969,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public SetVideoSourceConfigurationResponse SetVideoSourceConfigurationResponse;
 
         public SetVideoSourceConfigurationResponse1() { }
-        public SetVideoSourceConfigurationResponse1(SetVideoSourceConfigurationResponse SetVideoSourceConfigurationResponse) { this.SetVideoSourceConfigurationResponse = SetVideoSourceConfigurationResponse; }
+        public SetVideoSourceConfigurationResponse1(SetVideoSourceConfigurationResponse value) { this.SetVideoSourceConfigurationResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -5080,7 +5128,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public GetCurrentMessageResponse GetCurrentMessageResponse;
 
         public GetCurrentMessageResponse1() { }
-        public GetCurrentMessageResponse1(GetCurrentMessageResponse GetCurrentMessageResponse) { this.GetCurrentMessageResponse = GetCurrentMessageResponse; }
+        public GetCurrentMessageResponse1(GetCurrentMessageResponse value) { this.GetCurrentMessageResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -5114,7 +5162,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public SubscribeResponse SubscribeResponse;
 
         public SubscribeResponse1() { }
-        public SubscribeResponse1(SubscribeResponse SubscribeResponse) { this.SubscribeResponse = SubscribeResponse; }
+        public SubscribeResponse1(SubscribeResponse value) { this.SubscribeResponse = value; }
     }
 
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", ConfigurationName="OnvifServicesVer11.OnvifServiceReferencesVer11.PTZ")]
@@ -5351,6 +5399,12 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class AbsoluteMove
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Position", Order=1)]
+        public PTZVector Position { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Speed", Order=2)]
+        public PTZSpeed Speed { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -5374,6 +5428,12 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class ContinuousMove
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Velocity", Order=1)]
+        public PTZSpeed Velocity { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Timeout", Order=2)]
+        public string Timeout { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -5397,10 +5457,8 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class GetConfiguration
     {
-        [System.Xml.Serialization.XmlElementAttribute("ConfigurationToken", Order=0)]
-        public string ConfigurationToken { get; set; }
-        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=1)]
-        public string ProfileToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("PTZConfigurationToken", Order=0)]
+        public string PTZConfigurationToken { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -5416,6 +5474,8 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetConfigurationResponse", WrapperNamespace="http://www.onvif.org/ver20/ptz/wsdl", IsWrapped=true)]
     public partial class GetConfigurationResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="PTZConfiguration", Namespace="http://www.onvif.org/ver20/ptz/wsdl", Order=0)]
+        public PTZConfiguration PTZConfiguration;
         public GetConfigurationResponse() { }
     }
 
@@ -5424,6 +5484,8 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class GetConfigurationOptions
     {
+        [System.Xml.Serialization.XmlElementAttribute("ConfigurationToken", Order=0)]
+        public string ConfigurationToken { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -5439,6 +5501,8 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetConfigurationOptionsResponse", WrapperNamespace="http://www.onvif.org/ver20/ptz/wsdl", IsWrapped=true)]
     public partial class GetConfigurationOptionsResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="PTZConfigurationOptions", Namespace="http://www.onvif.org/ver20/ptz/wsdl", Order=0)]
+        public PTZConfigurationOptions PTZConfigurationOptions;
         public GetConfigurationOptionsResponse() { }
     }
 
@@ -5462,6 +5526,9 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetConfigurationsResponse", WrapperNamespace="http://www.onvif.org/ver20/ptz/wsdl", IsWrapped=true)]
     public partial class GetConfigurationsResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="PTZConfiguration", Namespace="http://www.onvif.org/ver20/ptz/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("PTZConfiguration")]
+        public PTZConfiguration[] PTZConfiguration;
         public GetConfigurationsResponse() { }
     }
 
@@ -5470,6 +5537,8 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class GetNode
     {
+        [System.Xml.Serialization.XmlElementAttribute("NodeToken", Order=0)]
+        public string NodeToken { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -5485,6 +5554,8 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetNodeResponse", WrapperNamespace="http://www.onvif.org/ver20/ptz/wsdl", IsWrapped=true)]
     public partial class GetNodeResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="PTZNode", Namespace="http://www.onvif.org/ver20/ptz/wsdl", Order=0)]
+        public PTZNode PTZNode;
         public GetNodeResponse() { }
     }
 
@@ -5508,6 +5579,9 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetNodesResponse", WrapperNamespace="http://www.onvif.org/ver20/ptz/wsdl", IsWrapped=true)]
     public partial class GetNodesResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="PTZNode", Namespace="http://www.onvif.org/ver20/ptz/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("PTZNode")]
+        public PTZNode[] PTZNode;
         public GetNodesResponse() { }
     }
 
@@ -5516,6 +5590,8 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class GetPresets
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -5531,6 +5607,9 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetPresetsResponse", WrapperNamespace="http://www.onvif.org/ver20/ptz/wsdl", IsWrapped=true)]
     public partial class GetPresetsResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="Preset", Namespace="http://www.onvif.org/ver20/ptz/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("Preset")]
+        public PTZPreset[] Preset;
         public GetPresetsResponse() { }
     }
 
@@ -5539,6 +5618,8 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class GetStatus
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -5554,6 +5635,8 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.ServiceModel.MessageContractAttribute(WrapperName="GetStatusResponse", WrapperNamespace="http://www.onvif.org/ver20/ptz/wsdl", IsWrapped=true)]
     public partial class GetStatusResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="PTZStatus", Namespace="http://www.onvif.org/ver20/ptz/wsdl", Order=0)]
+        public PTZStatus PTZStatus;
         public GetStatusResponse() { }
     }
 
@@ -5562,6 +5645,10 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class GotoHomePosition
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Speed", Order=1)]
+        public PTZSpeed Speed { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -5585,6 +5672,12 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class GotoPreset
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("PresetToken", Order=1)]
+        public string PresetToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Speed", Order=2)]
+        public PTZSpeed Speed { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -5608,6 +5701,12 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class RelativeMove
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Translation", Order=1)]
+        public PTZVector Translation { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Speed", Order=2)]
+        public PTZSpeed Speed { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -5631,6 +5730,10 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class RemovePreset
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("PresetToken", Order=1)]
+        public string PresetToken { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -5654,6 +5757,10 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class SendAuxiliaryCommand
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("AuxiliaryData", Order=1)]
+        public string AuxiliaryData { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -5669,6 +5776,8 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.ServiceModel.MessageContractAttribute(WrapperName="SendAuxiliaryCommandResponse", WrapperNamespace="http://www.onvif.org/ver20/ptz/wsdl", IsWrapped=true)]
     public partial class SendAuxiliaryCommandResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="AuxiliaryResponse", Namespace="http://www.onvif.org/ver20/ptz/wsdl", Order=0)]
+        public string AuxiliaryResponse;
         public SendAuxiliaryCommandResponse() { }
     }
 
@@ -5677,6 +5786,10 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class SetConfiguration
     {
+        [System.Xml.Serialization.XmlElementAttribute("PTZConfiguration", Order=0)]
+        public PTZConfiguration PTZConfiguration { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("ForcePersistence", Order=1)]
+        public bool ForcePersistence { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -5700,6 +5813,8 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class SetHomePosition
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -5723,6 +5838,12 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class SetPreset
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("PresetName", Order=1)]
+        public string PresetName { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("PresetToken", Order=2)]
+        public string PresetToken { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -5738,6 +5859,8 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.ServiceModel.MessageContractAttribute(WrapperName="SetPresetResponse", WrapperNamespace="http://www.onvif.org/ver20/ptz/wsdl", IsWrapped=true)]
     public partial class SetPresetResponse
     {
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="PresetToken", Namespace="http://www.onvif.org/ver20/ptz/wsdl", Order=0)]
+        public string PresetToken;
         public SetPresetResponse() { }
     }
 
@@ -5746,6 +5869,16 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", IsNullable=false)]
     public partial class Stop
     {
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken", Order=0)]
+        public string ProfileToken { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("PanTilt", Order=1)]
+        public bool PanTilt { get; set; }
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool PanTiltSpecified { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Zoom", Order=2)]
+        public bool Zoom { get; set; }
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool ZoomSpecified { get; set; }
     }
 
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
@@ -5856,7 +5989,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public PauseSubscriptionResponse PauseSubscriptionResponse;
 
         public PauseSubscriptionResponse1() { }
-        public PauseSubscriptionResponse1(PauseSubscriptionResponse PauseSubscriptionResponse) { this.PauseSubscriptionResponse = PauseSubscriptionResponse; }
+        public PauseSubscriptionResponse1(PauseSubscriptionResponse value) { this.PauseSubscriptionResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -5890,7 +6023,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public RenewResponse RenewResponse;
 
         public RenewResponse1() { }
-        public RenewResponse1(RenewResponse RenewResponse) { this.RenewResponse = RenewResponse; }
+        public RenewResponse1(RenewResponse value) { this.RenewResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -5924,7 +6057,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public ResumeSubscriptionResponse ResumeSubscriptionResponse;
 
         public ResumeSubscriptionResponse1() { }
-        public ResumeSubscriptionResponse1(ResumeSubscriptionResponse ResumeSubscriptionResponse) { this.ResumeSubscriptionResponse = ResumeSubscriptionResponse; }
+        public ResumeSubscriptionResponse1(ResumeSubscriptionResponse value) { this.ResumeSubscriptionResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -5958,7 +6091,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public UnsubscribeResponse UnsubscribeResponse;
 
         public UnsubscribeResponse1() { }
-        public UnsubscribeResponse1(UnsubscribeResponse UnsubscribeResponse) { this.UnsubscribeResponse = UnsubscribeResponse; }
+        public UnsubscribeResponse1(UnsubscribeResponse value) { this.UnsubscribeResponse = value; }
     }
 
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://docs.oasis-open.org/wsn/b-2", ConfigurationName="OnvifServicesVer11.OnvifServiceReferencesVer11.PullPoint")]
@@ -6041,7 +6174,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public DestroyPullPointResponse DestroyPullPointResponse;
 
         public DestroyPullPointResponse1() { }
-        public DestroyPullPointResponse1(DestroyPullPointResponse DestroyPullPointResponse) { this.DestroyPullPointResponse = DestroyPullPointResponse; }
+        public DestroyPullPointResponse1(DestroyPullPointResponse value) { this.DestroyPullPointResponse = value; }
     }
 
     [System.SerializableAttribute()]
@@ -6075,7 +6208,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public GetMessagesResponse GetMessagesResponse;
 
         public GetMessagesResponse1() { }
-        public GetMessagesResponse1(GetMessagesResponse GetMessagesResponse) { this.GetMessagesResponse = GetMessagesResponse; }
+        public GetMessagesResponse1(GetMessagesResponse value) { this.GetMessagesResponse = value; }
     }
 
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://www.onvif.org/ver10/events/wsdl", ConfigurationName="OnvifServicesVer11.OnvifServiceReferencesVer11.PullPointSubscription")]
@@ -6155,7 +6288,7 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public SetSynchronizationPointResponse SetSynchronizationPointResponse;
 
         public SetSynchronizationPointResponse1() { }
-        public SetSynchronizationPointResponse1(SetSynchronizationPointResponse SetSynchronizationPointResponse) { this.SetSynchronizationPointResponse = SetSynchronizationPointResponse; }
+        public SetSynchronizationPointResponse1(SetSynchronizationPointResponse value) { this.SetSynchronizationPointResponse = value; }
     }
 
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://docs.oasis-open.org/wsn/b-2", ConfigurationName="OnvifServicesVer11.OnvifServiceReferencesVer11.SubscriptionManager")]

@@ -33,7 +33,7 @@ for line in open(os.path.join(HERE, 'types.txt')):
     if '=' in name:             # a class renamed off a System type it would hide (DateTime1 = tt:DateTime)
         name, xmlnames[name.split('=')[0]] = name.split('=')
     if len(head) > 1 and head[1].startswith('@'): tns[name] = head[1][1:]
-    types[name] = [m.split(':', 1) for m in body.split()]
+    types[name] = [m.split(':', 1) if ':' in m else [m] for m in body.split()]
 
 def esc(n): return '@' + n if n in ('fixed', 'event', 'params', 'object', 'string', 'base', 'operator', 'checked') else n
 
@@ -109,8 +109,8 @@ for key in sorted(ops):
     msgns = CONTRACTS[contract][1]
     short = CONTRACTS[contract][0]
     L = files[ns]
-    opnames = sorted(o for o in ops[key] if VERBS.match(o))
-    port = contract + 'Port' if contract in opnames else contract
+    opnames = sorted(o for o in ops[key] if VERBS.match(o) and not ops[key][o].get('drop'))
+    port = 'I' + contract if contract in opnames else contract
     L.append('    [System.ServiceModel.ServiceContractAttribute(Namespace="%s", ConfigurationName="%s.%s")]' % (msgns, ns, contract))
     L.append('    public interface %s' % port); L.append('    {')
     for o in opnames:
@@ -140,6 +140,23 @@ for key in sorted(ops):
           '        public %sClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : base(binding, remoteAddress) { }' % contract]
     for o in opnames:
         req, body, resp, inner = names(o, ops[key][o])
+        conv = ops[key][o].get('client')
+        if conv is not None and conv is not True:
+            pnames, _, rname = conv.partition('|')
+            pnames = [p for p in pnames.split(',') if p]
+            qmem = {x[0].split('=')[0]: x[1].rstrip('?') for x in (lookup(short, req) or []) if len(x) == 2}
+            rmem = {m.split('=')[0]: t.rstrip('?') for m, t in (lookup(short, resp) or [])}
+            ptypes = ['%s %s' % (qmem[p], p) for p in pnames]
+            rtype = rmem[rname] if rname else resp
+            args = ', '.join(pnames)
+            ret = ('.' + rname) if rname else ''
+            L += ['        %s %s.%s(%s request) { return base.Channel.%s(request); }' % (resp, port, o, req, o),
+                  '        System.IAsyncResult %s.Begin%s(%s request, System.AsyncCallback callback, object asyncState) { return base.Channel.Begin%s(request, callback, asyncState); }' % (port, o, req, o),
+                  '        %s %s.End%s(System.IAsyncResult result) { return base.Channel.End%s(result); }' % (resp, port, o, o),
+                  '        public %s %s(%s) { return ((%s)this).%s(new %s(%s))%s; }' % (rtype, o, ', '.join(ptypes), port, o, req, args, ret),
+                  '        public System.IAsyncResult Begin%s(%s) { return ((%s)this).Begin%s(new %s(%s), callback, asyncState); }' % (o, ', '.join(ptypes + ['System.AsyncCallback callback', 'object asyncState']), port, o, req, args),
+                  '        public %s End%s(System.IAsyncResult result) { return ((%s)this).End%s(result)%s; }' % (rtype, o, port, o, ret)]
+            continue
         if ops[key][o].get('oneway'):
             L += ['        public void %s(%s request) { base.Channel.%s(request); }' % (o, req, o),
                   '        public System.IAsyncResult Begin%s(%s request, System.AsyncCallback callback, object asyncState) { return base.Channel.Begin%s(request, callback, asyncState); }' % (o, req, o),
@@ -160,6 +177,19 @@ for key in sorted(ops):
                   '    [System.Xml.Serialization.XmlRootAttribute(Namespace="%s", IsNullable=false)]' % msgns] + \
                  data_class(body, lookup(short, body) or [], msgns, None)[2:] + ['']
         wrapped = lookup(short, req)
+        if '.' in req:
+            declared[ns].add(req)   # another service's message (DeviceIO answers Media's GetVideoSources)
+        if '.' in resp:
+            declared[ns].add(resp)
+        if req not in declared[ns] and wrapped and wrapped[0] == ['unwrapped']:
+            # the body element itself, kept under another member name
+            declared[ns].add(req)
+            L += ['    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]',
+                  '    public partial class %s' % req, '    {']
+            for i, (m, t) in enumerate(wrapped[1:]): L += member_code(None, m, t, i, body=True, msgns=msgns)
+            L += ['        public %s() { }' % req,
+                  '        public %s(%s) { %s }' % (req, ', '.join('%s %s' % (t.rstrip('?'), m.split('=')[0]) for m, t in wrapped[1:]),
+                                                ' '.join('this.%s = %s;' % (m.split('=')[0], m.split('=')[0]) for m, t in wrapped[1:])), '    }', '']
         if req not in declared[ns] and wrapped is not None:
             # the request element holds only what its members carry: a wrapped message
             declared[ns].add(req)
@@ -177,9 +207,19 @@ for key in sorted(ops):
                   '        public %s %s;' % (body, o), '',
                   '        public %s() { }' % req,
                   '        public %s(%s %s) { this.%s = %s; }' % (req, body, o, o, o), '    }', '']
+        if f.get('event') and f.get('event') is not True:
+            # svcutil's event-based async surface: XxxCompletedEventArgs and its handler
+            rt = f['event']
+            L += ['    public partial class %sCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs' % o, '    {',
+                  '        private readonly object[] results;', '',
+                  '        public %sCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState) { this.results = results; }' % o, '',
+                  '        public %s Result { get { base.RaiseExceptionIfNecessary(); return (%s)this.results[0]; } }' % (rt, rt), '    }', '',
+                  '    public delegate void %sCompletedEventHandler(object sender, %sCompletedEventArgs e);' % (o, o), '']
         if f.get('oneway'): pass
         elif f.get('r1'):
-            if inner not in declared[ns]:
+            if inner.endswith('[]'):
+                declared[ns].add(inner)   # the response element is a list: the message carries the array
+            if inner not in declared[ns] and inner not in types:
                 declared[ns].add(inner)
                 L += ['    [System.SerializableAttribute()]',
                       '    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="%s")]' % msgns,
@@ -191,10 +231,11 @@ for key in sorted(ops):
                 declared[ns].add(resp)
                 L += ['    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]',
                       '    public partial class %s' % resp, '    {',
-                      '        [System.ServiceModel.MessageBodyMemberAttribute(Name="%sResponse", Namespace="%s", Order=0)]' % (o, msgns),
-                      '        public %s %sResponse;' % (inner, o), '',
+                      '        [System.ServiceModel.MessageBodyMemberAttribute(Name="%s", Namespace="%s", Order=0)]' % (f.get('element', o + 'Response'), msgns)] + \
+                     (['        [System.Xml.Serialization.XmlArrayItemAttribute("%s", IsNullable=false)]' % f.get('item', 'Item')] if inner.endswith('[]') else []) + [
+                      '        public %s %s;' % (inner, f.get('member', o + 'Response')), '',
                       '        public %s() { }' % resp,
-                      '        public %s(%s %sResponse) { this.%sResponse = %sResponse; }' % (resp, inner, o, o, o), '    }', '']
+                      '        public %s(%s value) { this.%s = value; }' % (resp, inner, f.get('member', o + 'Response')), '    }', '']
         elif resp not in declared[ns]:
             declared[ns].add(resp)
             mem = lookup(short, resp) or []

@@ -66,6 +66,7 @@ def scan_text(f, t):
       e = d.setdefault(o, {})
       if re.search(r'(?<![\w.])' + o + r'Response1\b|[A-Z]\w*\.' + o + r'Response1\b', t): e['r1'] = True
       if re.search(r'(?<![\w.])[a-z_]\w*\.' + o + r'Response1\b', t): e['ra'] = True
+      if re.search(r'(?<![\w.])(?:result|response1?|r)\??\.' + o + r'Response\b(?!1)', t): e['r1'] = True
     # a wrapper that takes a body type named otherwise (Media2: GetConfiguration), or message
     # names that svcutil numbered because another service has an operation of that name
     for m in re.finditer(r'Ccr\s*\(\s*(?:[\w]+\.)*(\w+)\s+request\s*\)(?:(?!Ccr\s*\().){0,900}?new\s+(?:\w+\.)*(\w+?)Request(\d?)\s*\(\s*request\s*\)', t, re.S):

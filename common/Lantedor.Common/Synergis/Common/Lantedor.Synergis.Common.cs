@@ -3,7 +3,7 @@ using System;
 namespace Lantedor.Synergis.Common
 {
     /// <summary>Well-known entity ids of the platform.</summary>
-    public static class Guids
+    public static partial class Guids
     {
         /// <summary>The service account the platform's own roles and agents act as.</summary>
         public static readonly Guid Service = new Guid("00000000-0000-0000-0000-000000000003");

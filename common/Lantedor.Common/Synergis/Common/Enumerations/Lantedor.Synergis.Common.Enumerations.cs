@@ -15,6 +15,73 @@ namespace Lantedor.Synergis.Common.Enumerations
         Application,
         Role,
         Server,
+        AccessMonitorReport,
+        AccessPoint,
+        AccessZone,
+        ActionReport,
+        ActiveVisitorsReport,
+        ActivityReport,
+        AggregationReport,
+        AlarmReport,
+        ArchiverRole,
+        Area,
+        CardTemplate,
+        Cardholder,
+        CardholderGroup,
+        CreateReportTask,
+        Credential,
+        CustomEntity,
+        CustomReport,
+        DefaultZone,
+        Device,
+        Directory,
+        Dispatcher,
+        Door,
+        DoorGroup,
+        DynamicAction,
+        Elevator,
+        ElevatorGroup,
+        Entity,
+        Entrance,
+        Floor,
+        HardwareAuditReport,
+        Hotlist,
+        IO,
+        Image,
+        Intercom,
+        Intrusion,
+        IntrusionPanel,
+        IntrusionPanelArea,
+        IntrusionPanelZone,
+        IntrusionZone,
+        Iso,
+        LocationReport,
+        LprUnit,
+        Macro,
+        Network,
+        Null,
+        ParkingZone,
+        Partition,
+        Peer,
+        Plan,
+        PresenceReport,
+        Program,
+        Remote,
+        Schedule,
+        ScheduleGroup,
+        ScheduleTemplate,
+        Site,
+        Stopstack,
+        SystemConfiguration,
+        Task,
+        Threshold,
+        ThresholdRule,
+        Trace,
+        Video,
+        VisitReport,
+        VisitationReportTask,
+        Web,
+        Zone,
     }
 
     /// <summary>
@@ -34,12 +101,16 @@ namespace Lantedor.Synergis.Common.Enumerations
         ValidCameraPtzIdle = 1 << 6,
         ValidVideoEncoderGUID = 1 << 7,
         ValidOutOfBounds = 1 << 8,
+        NetworkValidScheduledLinks = 1 << 9,
+        HardwareValidScheduledLinks = 1 << 10,
     }
 
     /// <summary>Kinds of client or server applications connected to the Directory.</summary>
     public enum ApplicationType
     {
         Undefined = 0,
+        SecurityCenter,
+        Visitor,
     }
 
     /// <summary>User activities that the audit trail can record, each switched on or off in the system configuration.</summary>
@@ -127,7 +198,7 @@ namespace Lantedor.Synergis.Common.Enumerations
     /// A privilege of the security model, known by its Guid. It converts to that Guid, which is
     /// how privileges are asked of the Directory.
     /// </summary>
-    public struct Privilege : IEquatable<Privilege>
+    public partial struct Privilege : IEquatable<Privilege>
     {
         /// <summary>Moving a PTZ camera.</summary>
         public static readonly Privilege PtzControl = new Privilege(new Guid("7f5b2c3e-2b1f-4d8e-9a61-0c4d1e8f2a01"));

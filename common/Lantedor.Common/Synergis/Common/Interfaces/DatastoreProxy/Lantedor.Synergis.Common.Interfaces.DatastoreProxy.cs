@@ -10,10 +10,10 @@ using Lantedor.Synergis.Routables;
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
 {
     /// <summary>A client connection to the Directory: its entity cache, its event bus and its security checks.</summary>
-    public interface IDatastoreProxy
+    public partial interface IDatastoreProxy
     {
         event EventHandler LoggedOn;
-        event EventHandler LoggedOff;
+        event EventHandler<LoggedOffEventArgs> LoggedOff;
 
         bool IsLoggedOn { get; }
         IEntityManager EntityManager { get; }
@@ -22,7 +22,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
     }
 
     /// <summary>The proxy's cache of Directory entities.</summary>
-    public interface IEntityManager : IWorkItemQueuer
+    public partial interface IEntityManager : IWorkItemQueuer
     {
         event EventHandler<EntityRemovedEventArgs> EntityRemoved;
         event EventHandler<EntityInvalidatedEventArgs> EntityInvalidated;
@@ -37,12 +37,12 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
 
         List<Guid> GetEntityList(EntityType type);
 
-        void ExecuteEntityQuery(EntityQuery query);
+        EntityQueryResult ExecuteEntityQuery(EntityQuery query);
         IAsyncResult BeginEntityQuery(EntityQuery query, AsyncCallback callback, object state);
         void EndEntityQuery(IAsyncResult asyncResult);
 
         /// <summary>Writes the pending entity edits to the Directory, logging instead of throwing on a conflict.</summary>
-        void SafeUpdateDS();
+        bool SafeUpdateDS();
     }
 
     public interface IEventManager
@@ -52,7 +52,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         void SendAction(Lantedor.Synergis.Routables.Actions.Action action);
     }
 
-    public interface ISecurityManager
+    public partial interface ISecurityManager
     {
         bool IsPrivilegeGranted(Guid privilege, Guid privilegedEntityId, Guid entityId);
     }
@@ -115,7 +115,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     using Lantedor.Synergis.Common.Interfaces.User;
 
     /// <summary>A Directory entity as the proxy caches it; edits go between BeginEdit and EndEdit.</summary>
-    public interface IBOEntity
+    public partial interface IBOEntity
     {
         Guid EntityGuid { get; }
         string Name { get; }
@@ -125,7 +125,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         void GetAllHierarchicalParents(ref List<Guid> parents);
     }
 
-    public interface IBOCamera : IBOEntity
+    public partial interface IBOCamera : IBOEntity
     {
         PtzLockState LockState { get; set; }
         Guid LockingUserId { get; set; }
@@ -140,7 +140,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         Guid VideoEncoderDevice { get; }
     }
 
-    public interface IBOUser : IBOEntity
+    public partial interface IBOUser : IBOEntity
     {
         /// <summary>The user's PTZ priority; lower is stronger.</summary>
         byte SecurityLevel { get; }
@@ -161,7 +161,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         string MachineName { get; }
     }
 
-    public interface IBOSystemConfiguration : IBOEntity
+    public partial interface IBOSystemConfiguration : IBOEntity
     {
         bool IsEnabledAuditLog(ActivityType activity);
     }

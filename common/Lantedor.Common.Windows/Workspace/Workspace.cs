@@ -1,0 +1,220 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Media;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
+
+namespace Lantedor.Workspace
+{
+    /// <summary>The client application's workspace as every extension sees it.</summary>
+    public interface IWorkspace
+    {
+        /// <summary>True once the host has loaded its modules and services.</summary>
+        bool IsInitialized { get; }
+        /// <summary>True while logged on to a Directory.</summary>
+        bool IsConnected { get; }
+        IServiceRegistry Services { get; }
+    }
+
+    /// <summary>The workspace's services, found by their interface.</summary>
+    public interface IServiceRegistry
+    {
+        /// <summary>The service implementing T, or null when none is registered.</summary>
+        T Get<T>() where T : class;
+    }
+
+    /// <summary>Something the workspace initializes with itself once it is loaded.</summary>
+    public interface IWorkspaceExtension
+    {
+        void Initialize(IWorkspace workspace);
+    }
+
+    /// <summary>The WPF application of a workspace (Security Desk, Config Tool); Parameters holds its parsed command line.</summary>
+    public class WorkspaceApplication : Application
+    {
+        public object Parameters { get; set; }
+    }
+}
+
+namespace Lantedor.Epsilon.Common.Interfaces.Workspace
+{
+    /// <summary>The workspace with its Directory connection, user privileges and monitors.</summary>
+    public interface IWorkspace : Lantedor.Workspace.IWorkspace
+    {
+        IDatastoreProxy Proxy { get; }
+        ApplicationType ApplicationType { get; }
+        IPrivileges Privileges { get; }
+        IMonitor ActiveMonitor { get; }
+        /// <summary>Raised when the connection to the Directory ends.</summary>
+        event EventHandler<LoggedOffEventArgs> Disconnected;
+    }
+
+    /// <summary>The logged-on user's privileges.</summary>
+    public interface IPrivileges
+    {
+        bool HasPrivilege(Guid privilege);
+    }
+
+    /// <summary>One monitor of the workspace and its window.</summary>
+    public interface IMonitor
+    {
+        Window Window { get; }
+    }
+}
+
+namespace Lantedor.Epsilon.Common.Interfaces.Tasks
+{
+    /// <summary>A sub-task of a task (a tab of a configuration task), known by its global id.</summary>
+    public interface ISubTaskExtension
+    {
+        Guid GlobalId { get; }
+    }
+}
+
+namespace Lantedor.Synergis.Common.Interfaces.Services
+{
+    /// <summary>Creates and runs task pages.</summary>
+    public interface IPageService
+    {
+        bool CanExecuteTask(Guid taskType);
+        object CreateTask(Guid taskType, Guid parent, string name);
+        object CreateTask(Guid taskType, Guid parent, string name, Lantedor.Epsilon.Common.Interfaces.Tasks.ISubTaskExtension subTask);
+    }
+
+    /// <summary>The home page: its groups of saved tasks.</summary>
+    public interface IHomeService
+    {
+        List<Lantedor.Synergis.Common.Interfaces.IUserTask> PrivateTaskGroup { get; }
+        List<Lantedor.Synergis.Common.Interfaces.IUserTask> PublicTaskGroup { get; }
+    }
+}
+
+namespace Lantedor.Synergis.Common.Interfaces.Tasks
+{
+    /// <summary>Describes a task type that a module registers.</summary>
+    public interface ITaskDescriptor
+    {
+        Guid Identifier { get; }
+        string Category { get; }
+        int Order { get; }
+        string Name { get; }
+        string Description { get; }
+        ImageSource Thumbnail { get; }
+        Lantedor.Platform.Interfaces.Home.TechnologyType Technology { get; }
+        IList<string> SupportedEntityNames { get; }
+        IList<string> SupportedRoleNames { get; }
+        /// <summary>Null for tasks that are not configuration pages.</summary>
+        IConfigurationPageDescriptor ConfigurationPageAttribute { get; }
+    }
+
+    public interface IConfigurationPageDescriptor
+    {
+        IEnumerable<Guid> GetAvailableSubTasks();
+        IEnumerable<Enum> SupportedCustomItems { get; }
+    }
+}
+
+namespace Lantedor.Platform.Interfaces.Home
+{
+    public enum TechnologyType
+    {
+        Automatic = 0,
+        Video,
+        AccessControl,
+        Lpr,
+        Intrusion,
+    }
+
+    /// <summary>An item shown on the home page and in its search.</summary>
+    public interface IHomeItem
+    {
+        List<string> Fields { get; }
+        string HomeGroup { get; set; }
+        string HomeHierarchy { get; }
+        ImageSource HomeIcon { get; }
+        Guid HomeId { get; }
+        List<IHomeSubItem> HomeSubItems { get; }
+        TechnologyType HomeTechnology { get; }
+        bool IsFavorite { get; set; }
+        bool IsValid { get; }
+        int SearchRelevance { get; set; }
+        bool Execute();
+        bool Execute(IHomeSubItem subItem);
+    }
+
+    public interface IHomeSubItem
+    {
+        Guid Id { get; }
+        string Name { get; }
+    }
+}
+
+namespace Lantedor.Workspace.Pages
+{
+    using Lantedor.Epsilon.Common.Interfaces.Tasks;
+    using Lantedor.Platform.Interfaces.Home;
+
+    /// <summary>A sub-task of a task type, by its global id.</summary>
+    public class SubTaskExtension : ISubTaskExtension
+    {
+        public SubTaskExtension(Guid globalId) { GlobalId = globalId; }
+        public Guid GlobalId { get; private set; }
+    }
+
+    /// <summary>A task type that the home page lists and the user starts.</summary>
+    public abstract class TaskExtension : IWorkspaceExtension
+    {
+        public Guid Id { get; protected set; }
+        public string Category { get; protected set; }
+        public int Priority { get; protected set; }
+        public string Name { get; protected set; }
+        public string Description { get; protected set; }
+        public ImageSource Icon { get; protected set; }
+        public TechnologyType Technology { get; protected set; }
+        public IList<string> SupportedEntityNames { get; protected set; }
+        public IList<string> SupportedRoleNames { get; protected set; }
+        /// <summary>Hidden tasks are not listed; a task is visible unless the host hides it.</summary>
+        public bool IsVisible { get; set; } = true;
+        public IWorkspace Workspace { get; private set; }
+
+        public abstract bool CanExecute { get; }
+        public abstract string DefaultTaskName { get; }
+        public abstract bool IsValid { get; }
+        public abstract IList<SubTaskExtension> SubTaskExtensions { get; }
+        public abstract IList<string> SupportedCustomItemNames { get; }
+        public abstract List<Guid> TaskTypes { get; }
+
+        public virtual void Initialize(IWorkspace workspace)
+        {
+            Workspace = workspace;
+        }
+
+        public abstract bool Execute(string name);
+        public abstract bool Execute(string name, ISubTaskExtension subTask);
+    }
+}
+
+namespace Lantedor.Platform.Windows.Data
+{
+    public enum ApplicationMode
+    {
+        Legacy = 0,
+        SecurityCenterCompact,
+    }
+
+    public class ApplicationModeInfo
+    {
+        public ApplicationModeInfo(ApplicationMode mode) { Mode = mode; }
+        public ApplicationMode Mode { get; private set; }
+    }
+
+    /// <summary>The running platform application and the mode it was started in; null until the host sets it.</summary>
+    public class PlatformApplication
+    {
+        public PlatformApplication(ApplicationMode mode) { Mode = new ApplicationModeInfo(mode); }
+        public static PlatformApplication Current { get; set; }
+        public ApplicationModeInfo Mode { get; private set; }
+    }
+}

@@ -1,0 +1,310 @@
+using System;
+using System.Collections.Generic;
+using Lantedor.Sentinel.Common.DataSet.EntityQuery;
+using Lantedor.Sentinel.Common.Interfaces.License;
+using Lantedor.Synergis.Common.Config.Enumerations;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
+using Lantedor.Sentinel.Common.Interfaces.CustomFields;
+using Lantedor.Synergis.Common.XmlBusinessObjects.SystemConfig;
+
+// Members of the directory interfaces that the client libraries (049, 050) call.
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
+{
+    public partial interface IDatastoreProxy
+    {
+        /// <summary>Raised when a logon has been accepted, before the LoggedOn handlers run.</summary>
+        event EventHandler<LoggedOnEventArgs> BeforeLoggedOn;
+        /// <summary>The logged-on user's id.</summary>
+        Guid CurrentUserGuid { get; }
+        ApplicationType ApplicationType { get; }
+        /// <summary>True when the user may not see entity names (audit and activity trails are then hidden).</summary>
+        bool ObfuscateEntityNames { get; }
+        ILogin Login { get; }
+    }
+
+    /// <summary>The Directory the proxy logged on to and with what credentials.</summary>
+    public interface ILogin
+    {
+        string ActualDirectoryEndpoint { get; }
+        int DirectoryPort { get; }
+        IUserCredentials UserCredentials { get; }
+    }
+
+    public interface IUserCredentials
+    {
+        /// <summary>The user name, or null for credentials that carry none (e.g. Windows credentials).</summary>
+        string TryGetUsername();
+    }
+
+    public partial interface IEntityManager
+    {
+        /// <summary>True when the Directory holds an entity with this id.</summary>
+        bool EntityExist(Guid entityGuid);
+        /// <summary>Deletes the entity from the Directory; false when it could not be removed.</summary>
+        bool RemoveEntity(Guid entityGuid);
+        /// <summary>Creates a new entity of the type, to be written by the next update.</summary>
+        T CreateEntity<T>(EntityType type) where T : class, IBOEntity;
+        IBOUser CurrentUser { get; }
+    }
+
+    public partial interface ISecurityManager
+    {
+        /// <summary>True when the logged-on user holds the access level on the entity.</summary>
+        bool AreAccessLevelsOnLoggedOnUserSufficient(EntityAccessLevel level, Guid entityGuid);
+    }
+}
+
+namespace Lantedor.Synergis.Common.Enumerations
+{
+    /// <summary>Access a user holds on an entity through its partitions.</summary>
+    [Flags]
+    public enum EntityAccessLevel
+    {
+        None = 0,
+        View = 1,
+        Modify = 2,
+        Add = 4,
+        Delete = 8,
+    }
+}
+
+namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
+{
+    /// <summary>Entities asked by type.</summary>
+    public class EntityTypeQuery : EntityQuery
+    {
+        private readonly List<EntityTypeQueryData> m_data = new List<EntityTypeQueryData>();
+        public List<EntityTypeQueryData> QueryTypeData { get { return m_data; } }
+    }
+
+    public class EntityTypeQueryData
+    {
+        public EntityTypeQueryData(EntityType entityType) { EntityType = entityType; }
+        public EntityType EntityType { get; private set; }
+    }
+
+    /// <summary>The ids an entity query found.</summary>
+    public class EntityQueryResult
+    {
+        public EntityQueryResult(IEnumerable<Guid> results) { Results = new List<Guid>(results ?? new Guid[0]); }
+        public List<Guid> Results { get; private set; }
+    }
+}
+
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
+{
+    public class LoggedOnEventArgs : System.EventArgs
+    {
+    }
+
+    public class LoggedOffEventArgs : System.EventArgs
+    {
+    }
+}
+
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
+{
+    public partial interface IBOEntity
+    {
+        EntityType Type { get; }
+        /// <summary>True for an entity shared from another system (federation); it takes no new children.</summary>
+        bool Shared { get; }
+        /// <summary>True for an entity kept by a synchronizer role.</summary>
+        bool Synchronised { get; }
+        /// <summary>The partitions the entity is a member of.</summary>
+        ICollection<Guid> Partitions { get; }
+        ICollection<Guid> HierarchicalChildren { get; }
+        bool AddChild(Guid child);
+        bool RemoveChild(Guid child);
+        void AddHierarchicalChildren(Guid child);
+        void RemoveHierarchicalChildren(Guid child);
+    }
+
+    public interface IBOPartition : IBOEntity
+    {
+    }
+
+    public partial interface IBOUser
+    {
+        /// <summary>The user's saved layouts (UserLayouts XML), private tasks included.</summary>
+        string XmlLayouts { get; set; }
+        Guid LastSelectedPartition { get; set; }
+    }
+
+    public partial interface IBOSystemConfiguration
+    {
+        /// <summary>The licence of the system; null when it cannot be read.</summary>
+        TLicenseInfo License { get; }
+        List<SystemConfigData> GetSystemConfigElements(SystemConfigurationType type);
+        void AddOrUpdateSystemConfigElement(SystemConfigurationType type, Guid elementId, Guid ownerId, string data, int version);
+        ICustomField GetCustomField(Guid customFieldGuid);
+    }
+
+    public interface IBOUserTask : IBOEntity, Lantedor.Synergis.Common.Interfaces.IUserTask
+    {
+        new string Name { get; set; }
+    }
+
+    public interface IEntityOwners
+    {
+        Guid MasterRole { get; }
+    }
+
+    public interface IBOArea : IBOEntity
+    {
+        /// <summary>True for the root area of a federated Directory.</summary>
+        bool IsFederatedDirectory { get; }
+        IEntityOwners Owners { get; }
+    }
+
+    public interface IBORole : IBOEntity
+    {
+        Guid RoleType { get; }
+        string SpecificXml { get; }
+    }
+}
+
+namespace Lantedor.Synergis.Common.Interfaces
+{
+    /// <summary>A saved task: a page of a task type with its context, public (an entity) or private (in the user's layouts).</summary>
+    public interface IUserTask
+    {
+        Guid Guid { get; }
+        string Name { get; set; }
+        Guid TaskType { get; set; }
+        Guid TaskSubType { get; set; }
+        string Context { get; set; }
+    }
+}
+
+namespace Lantedor.Sentinel.Common.Interfaces.CustomFields
+{
+    public enum CustomFieldType
+    {
+        Text = 0,
+        Numeric,
+        Decimal,
+        Date,
+        DateTime,
+        Boolean,
+        Image,
+        EntityReference,
+    }
+
+    /// <summary>A custom field defined on the system configuration.</summary>
+    public interface ICustomField
+    {
+        Guid Guid { get; }
+        string Name { get; }
+        CustomFieldType ValueType { get; }
+    }
+}
+
+namespace Lantedor.Synergis.Common.Config.Enumerations
+{
+    /// <summary>Kinds of XML elements stored in the system configuration.</summary>
+    public enum SystemConfigurationType
+    {
+        None = 0,
+        ActiveDirectoryExtension,
+        FeaturesAvailability,
+    }
+}
+
+namespace Lantedor.Synergis.Common.Enumerations
+{
+    /// <summary>Who sees a saved task: nobody (unknown task), its owner only, or everyone with access to its partition.</summary>
+    public enum UserTaskScope
+    {
+        None = 0,
+        Personal,
+        Public,
+    }
+}
+
+namespace Lantedor.Synergis.Common.Interfaces.Datastore
+{
+    using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+
+    public interface IBOAccessPoint : IBOEntity
+    {
+        void AddCamera(Guid camera);
+        void RemoveCamera(Guid camera);
+    }
+
+    public interface IBODoor : IBOEntity
+    {
+        void FetchDoorSides(out IBOAccessPoint entrance, out IBOAccessPoint exit);
+    }
+
+    public interface IBOServer : IBOEntity
+    {
+    }
+
+    public interface IBONetwork : IBOEntity
+    {
+        ICollection<Guid> Servers { get; }
+        void AddSubNetwork(Guid network);
+        void RemoveSubNetwork(Guid network);
+        void AddServer(Guid server);
+        void RemoveServer(Guid server);
+    }
+
+    public interface IBOIntrusionArea : IBOEntity
+    {
+        List<Guid> Cameras { get; set; }
+    }
+
+    public interface IBOLprUnit : IBOEntity
+    {
+        List<Guid> Devices { get; }
+    }
+
+    public interface IBODevice : IBOEntity
+    {
+    }
+
+    public interface IBOParkingZone : IBOEntity
+    {
+        void AddCamera(Guid camera);
+        void RemoveCamera(Guid camera);
+    }
+
+    /// <summary>What child types a custom entity type accepts.</summary>
+    public interface ICustomEntityTypeDescriptor
+    {
+        ICollection<EntityType> ChildEntityTypesSupported { get; }
+        ICollection<Guid> ChildCustomEntityTypesSupported { get; }
+    }
+
+    public interface IBOCustomEntity : IBOEntity
+    {
+        Guid CustomEntityType { get; }
+        /// <summary>Null when the custom entity type is not known on this system.</summary>
+        ICustomEntityTypeDescriptor TypeDescriptor { get; }
+    }
+
+}
+
+namespace Lantedor.Synergis.Common.Enumerations
+{
+    /// <summary>Names an enum value by the number of its translated string.</summary>
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class EnumerationAttribute : Attribute
+    {
+        public EnumerationAttribute(int resourceId) { ResourceId = resourceId; }
+        public int ResourceId { get; private set; }
+    }
+
+    public static class EnumerationAttributeExtensions
+    {
+        /// <summary>The [Enumeration] attribute of the enum value's field, or null.</summary>
+        public static EnumerationAttribute GetEnumerationAttribute(this Enum value)
+        {
+            var field = value.GetType().GetField(value.ToString());
+            return field == null ? null : (EnumerationAttribute)Attribute.GetCustomAttribute(field, typeof(EnumerationAttribute));
+        }
+    }
+}

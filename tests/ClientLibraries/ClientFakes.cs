@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using Lantedor.Epsilon.Common.Interfaces.Workspace;
+using Lantedor.Sentinel.Common.DataSet.EntityQuery;
+using Lantedor.Sentinel.Common.Interfaces.CustomFields;
+using Lantedor.Sentinel.Common.Interfaces.License;
+using Lantedor.Synergis.Common.Config.Enumerations;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces;
+using Lantedor.Synergis.Common.Interfaces.Datastore;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
+using Lantedor.Synergis.Common.XmlBusinessObjects.SystemConfig;
+using Lantedor.Workspace;
+
+namespace Tests.ClientLibraries
+{
+    // Test-side stand-ins of the client host: a workspace and a Directory proxy holding a few entities in memory.
+
+    class FakeEntity : IBOEntity
+    {
+        public FakeEntity(EntityType type, Guid? id = null) { Type = type; EntityGuid = id ?? Guid.NewGuid(); }
+        public Guid EntityGuid { get; }
+        public string Name { get; set; }
+        public EntityType Type { get; }
+        public bool Shared { get; set; }
+        public bool Synchronised { get; set; }
+        public List<Guid> Ancestors = new List<Guid>();
+        public ICollection<Guid> Partitions { get; } = new List<Guid>();
+        public ICollection<Guid> HierarchicalChildren { get; } = new List<Guid>();
+        public List<Guid> Children = new List<Guid>();
+        public void BeginEdit() { }
+        public void EndEdit() { }
+        public void GetAllHierarchicalParents(ref List<Guid> parents) { parents.AddRange(Ancestors); }
+        public bool AddChild(Guid child) { if (Children.Contains(child)) return false; Children.Add(child); return true; }
+        public bool RemoveChild(Guid child) { return Children.Remove(child); }
+        public void AddHierarchicalChildren(Guid child) { HierarchicalChildren.Add(child); }
+        public void RemoveHierarchicalChildren(Guid child) { HierarchicalChildren.Remove(child); }
+    }
+
+    class FakeArea : FakeEntity, IBOArea
+    {
+        public FakeArea() : base(EntityType.Area) { }
+        public bool IsFederatedDirectory => false;
+        public IEntityOwners Owners => null;
+    }
+
+    class FakePartition : FakeEntity, IBOPartition { public FakePartition(Guid? id = null) : base(EntityType.Partition, id) { } }
+    class FakeCamera : FakeEntity, IBOCamera
+    {
+        public FakeCamera() : base(EntityType.Camera) { }
+        public PtzLockState LockState { get; set; }
+        public Guid LockingUserId { get; set; }
+        public Guid LockingUserAppId { get; set; }
+        public DateTime PtzLockStateTimeUp { get; set; }
+        public long PtzLockDelay => 0;
+        public long PtzIdleDelay => 0;
+        public PtzIdleActionType PtzIdleAction => PtzIdleActionType.NoAction;
+        public int PtzIdleActionNumber => 0;
+        public Guid VideoEncoderDevice => Guid.Empty;
+    }
+
+    class FakeAccessPoint : FakeEntity, IBOAccessPoint
+    {
+        public FakeAccessPoint() : base(EntityType.AccessPoint) { }
+        public List<Guid> Cameras = new List<Guid>();
+        public void AddCamera(Guid camera) { Cameras.Add(camera); }
+        public void RemoveCamera(Guid camera) { Cameras.Remove(camera); }
+    }
+
+    class FakeDoor : FakeEntity, IBODoor
+    {
+        public FakeDoor() : base(EntityType.Door) { }
+        public FakeAccessPoint Entrance = new FakeAccessPoint(), Exit = new FakeAccessPoint();
+        public void FetchDoorSides(out IBOAccessPoint entrance, out IBOAccessPoint exit) { entrance = Entrance; exit = Exit; }
+    }
+
+    class FakeUser : FakeEntity, IBOUser
+    {
+        public FakeUser() : base(EntityType.User) { }
+        public byte SecurityLevel => 0;
+        public bool IsAdministrator => false;
+        public IEnumerable<Lantedor.Synergis.Common.Interfaces.User.IPtzPriority> PtzPrioritiesRecursive => new Lantedor.Synergis.Common.Interfaces.User.IPtzPriority[0];
+        public string XmlLayouts { get; set; }
+        public Guid LastSelectedPartition { get; set; }
+    }
+
+    class FakeSystemConfiguration : FakeEntity, IBOSystemConfiguration
+    {
+        public FakeSystemConfiguration() : base(EntityType.SystemConfiguration) { }
+        public TLicenseInfo License { get; set; }
+        public bool IsEnabledAuditLog(ActivityType activity) => false;
+        public List<SystemConfigData> GetSystemConfigElements(SystemConfigurationType type) => new List<SystemConfigData>();
+        public void AddOrUpdateSystemConfigElement(SystemConfigurationType type, Guid elementId, Guid ownerId, string data, int version) { }
+        public ICustomField GetCustomField(Guid customFieldGuid) => null;
+    }
+
+    class FakeProxy : IDatastoreProxy, IEntityManager, ISecurityManager
+    {
+        public readonly Dictionary<Guid, IBOEntity> Entities = new Dictionary<Guid, IBOEntity>();
+        public readonly FakeUser User = new FakeUser();
+        public readonly FakeSystemConfiguration Configuration = new FakeSystemConfiguration();
+        public bool LoggedOnValue = true;
+        public HashSet<Guid> NoAccess = new HashSet<Guid>();
+
+        public FakeProxy() { Add(User); }
+        public T Add<T>(T entity) where T : IBOEntity { Entities[entity.EntityGuid] = entity; return entity; }
+
+        public event EventHandler LoggedOn { add { } remove { } }
+        public event EventHandler<LoggedOffEventArgs> LoggedOff { add { } remove { } }
+        public event EventHandler<LoggedOnEventArgs> BeforeLoggedOn { add { } remove { } }
+        public bool IsLoggedOn => LoggedOnValue;
+        public IEntityManager EntityManager => this;
+        public IEventManager EventManager => null;
+        public ISecurityManager SecurityManager => this;
+        public Guid CurrentUserGuid => User.EntityGuid;
+        public ApplicationType ApplicationType => ApplicationType.Undefined;
+        public bool ObfuscateEntityNames => false;
+        public ILogin Login => null;
+
+        public event EventHandler<EntityRemovedEventArgs> EntityRemoved { add { } remove { } }
+        public event EventHandler<EntityInvalidatedEventArgs> EntityInvalidated { add { } remove { } }
+        public IBOSystemConfiguration SystemConfiguration => Configuration;
+        public IBOUser CurrentUser => User;
+        public T GetEntity<T>(Guid entityId) where T : class, IBOEntity => Entities.TryGetValue(entityId, out var e) ? e as T : null;
+        public T GetEntity<T>(Guid entityId, EntityType type, ValidFlags flags) where T : class, IBOEntity => GetEntity<T>(entityId);
+        public List<Guid> GetEntityList(EntityType type) => new List<Guid>();
+        public EntityQueryResult ExecuteEntityQuery(EntityQuery query) => new EntityQueryResult(null);
+        public IAsyncResult BeginEntityQuery(EntityQuery query, AsyncCallback callback, object state) => throw new NotSupportedException();
+        public void EndEntityQuery(IAsyncResult asyncResult) { }
+        public int Updates;
+        public bool SafeUpdateDS() { Updates++; return true; }
+        public bool EntityExist(Guid entityGuid) => Entities.ContainsKey(entityGuid);
+        public bool RemoveEntity(Guid entityGuid) => Entities.Remove(entityGuid);
+        public T CreateEntity<T>(EntityType type) where T : class, IBOEntity => null;
+        public void QueueUpdateWorkItem(Action workItem) => workItem();
+        public void QueueAndWaitUpdateWorkItem(Action workItem) => workItem();
+
+        public bool IsPrivilegeGranted(Guid privilege, Guid privilegedEntityId, Guid entityId) => true;
+        public bool AreAccessLevelsOnLoggedOnUserSufficient(EntityAccessLevel level, Guid entityGuid) => !NoAccess.Contains(entityGuid);
+    }
+
+    class FakeWorkspace : Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace, IPrivileges, IServiceRegistry
+    {
+        public FakeWorkspace(FakeProxy proxy) { Proxy = proxy; }
+        public IDatastoreProxy Proxy { get; }
+        public bool IsInitialized => true;
+        public bool IsConnected => Proxy.IsLoggedOn;
+        public IServiceRegistry Services => this;
+        public ApplicationType ApplicationType => ApplicationType.Undefined;
+        public IPrivileges Privileges => this;
+        public IMonitor ActiveMonitor => null;
+        public event EventHandler<LoggedOffEventArgs> Disconnected;
+        public void Disconnect() => Disconnected?.Invoke(this, new LoggedOffEventArgs());
+        public HashSet<Guid> Denied = new HashSet<Guid>();
+        public bool HasPrivilege(Guid privilege) => !Denied.Contains(privilege);
+        public T Get<T>() where T : class => null;
+    }
+}
