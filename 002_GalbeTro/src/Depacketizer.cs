@@ -33,14 +33,14 @@ namespace GalbeTro
             m_forwarders = new Forwarder[camNum];
 
             int buildersSize;
-            if ((uint) camNum <= 1073741823u)
-                buildersSize = camNum << 2;
+            if ((uint) camNum <= (uint) (int.MaxValue / sizeof(TIxdalinDivarH264ToRTP*)))
+                buildersSize = camNum * sizeof(TIxdalinDivarH264ToRTP*);
             else
                 buildersSize = -1;
 
-            // Multiplies by 4 only when camNum is at most 0x3FFFFFFF, so the shift cannot
-            // overflow; larger or negative counts pass -1, which becomes 0xFFFFFFFF when cast to
-            // uint. For example, camNum 16 asks for 64 bytes.
+            // One pointer per camera (4 bytes in a 32-bit process, 8 in a 64-bit one), only when
+            // the product cannot overflow; larger or negative counts pass -1, which becomes
+            // 0xFFFFFFFF when cast to uint. For example, camNum 16 asks for 128 bytes in 64 bits.
             m_rtpBuilders = (TIxdalinDivarH264ToRTP**) Module1.apx((uint) buildersSize);
             for (int t = 0; t < camNum; t++)
             {

@@ -4,7 +4,7 @@ namespace BoschDivar700UnitDriver
     /// Carries one client call's inputs and its single string result, such as a model name or MAC
     /// address.
     /// </summary>
-    class BoschDivar700ClientMsg
+    partial class BoschDivar700ClientMsg
     {
         string[] m_parameters;
         string m_result;

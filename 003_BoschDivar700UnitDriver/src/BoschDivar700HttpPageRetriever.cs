@@ -57,7 +57,7 @@ namespace BoschDivar700UnitDriver
                 // NOT_IMPLEMENTED.
                 if (response != null)
                 {
-                    Dictionary<string, List<object>> paramValuePair = BoschDivar700MsgHelpers.ParseResponseParameters(page);
+                    BoschDivar700MsgParamValuePairList paramValuePair = BoschDivar700MsgHelpers.ParseResponseParameters(page);
                     response.ParamValuePairList = paramValuePair;
                 }
                 else

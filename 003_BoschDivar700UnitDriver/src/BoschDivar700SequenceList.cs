@@ -3,7 +3,7 @@ using System.Threading;
 using System.IO;
 
 
-using Division.GalbeTro;
+using GalbeTro;
 using UnitDriverBase;
 
 namespace BoschDivar700UnitDriver

@@ -356,7 +356,7 @@ namespace BoschDivar700UnitDriver
             foreach (ParamValuePair p in setConfigParams.Params)
             {
                 ParameterType pt = p.ParamEnum;
-                if (pt == ParameterType.IPS || pt == ParameterType.VideoInput_Stream_Resolution)
+                if (pt == ParameterType.DvrCameraFrameRate || pt == ParameterType.DvrCameraResolution)
                 {
                     ConvertAndAddToList(p, list, currentEntityCaps);
                 }
@@ -540,9 +540,7 @@ namespace BoschDivar700UnitDriver
                     break;
             }
 
-            // The status is reset to OK after every branch, so errors recorded above do not reach
-            // the caller through responseMsg.
-            responseMsg.ResetToOkStatus();
+            // The status each branch recorded goes back to the caller through responseMsg.
         }
 
         public override IEnumerator<ITask> Stop()

@@ -37,7 +37,7 @@ namespace BoschDivar700UnitDriver
         {
             // The unit configuration XML must sit beside the driver assembly, since its path is
             // built from the assembly location.
-            LoadUnitsConfiguration(string.Format("{0}{1}", GetSpecificDriverAssemblyPath(), "\\BoschDivar700UnitConfiguration.xml"));
+            LoadUnitsConfiguration(System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), "BoschDivar700UnitConfiguration.xml"));
         }
 
         /// <summary>

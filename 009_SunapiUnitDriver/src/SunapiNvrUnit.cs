@@ -66,7 +66,7 @@ namespace SunapiUnitDriver
 
             // Pin numbers are one-based; index 0 is a placeholder entry, so valid pins run from 1
             // to Count - 1.
-            if (caps.InternalParams.TryGetValue(ParameterType.OutputPinItemNumber, out pair) 
+            if (caps.InternalParams.TryGetValue(ParameterType.PinNumber, out pair) 
                 && int.TryParse(pair.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out pinNumber)
                 && pinNumber > 0
                 && pinNumber < this.m_outputIdleStatesInSecurityCenter.Count())
@@ -82,7 +82,7 @@ namespace SunapiUnitDriver
                     }
                     else if (pair.Value == "normally_closed")
                     {
-                        this.m_outputIdleStatesInSecurityCenter[pinNumber] = AlarmOutputIdleState.NormallyClosed;
+                        this.m_outputIdleStatesInSecurityCenter[pinNumber] = AlarmOutputIdleState.NormallyClose;
                         yield break;
                     }
 
@@ -148,7 +148,7 @@ namespace SunapiUnitDriver
                 // Any value other than "NormallyOpen" is treated as NormallyClosed.
                 foreach (var pinState in pinStates)
                     this.m_outputIdleStatesInNvr.Add(pinState == "NormallyOpen" ? 
-                        AlarmOutputIdleState.NormallyOpen : AlarmOutputIdleState.NormallyClosed);
+                        AlarmOutputIdleState.NormallyOpen : AlarmOutputIdleState.NormallyClose);
                 // The host side starts with every pin NormallyOpen and the same length as the NVR
                 // list, so the two can be indexed in step.
                 this.m_outputIdleStatesInSecurityCenter.

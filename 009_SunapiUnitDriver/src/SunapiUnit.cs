@@ -345,15 +345,15 @@ namespace SunapiUnitDriver
                 // Sets Volume and Mute, which are available at the Audio Output level (not Decoder)
                 int channelNb = 0;
                 setConfigParams.EntityGuid = audioEntity.Guid;
-                // The integer profile token holds the channel number, which is also the index into
-                // m_channels.
-                if (audioEntity.InternalParams.TryGetValue(ParameterType.CurrentProfileTokenInt, out ParamValuePair p)
+                // The internal channel number (set by the channel on its entities) is also the
+                // index into m_channels.
+                if (audioEntity.InternalParams.TryGetValue(ParameterType.Internal_ChannelNumber, out ParamValuePair p)
                     && p.TryGetIntValue(ref channelNb))
                 {
                     yield return new SafeIterativeTask(
                         () => m_channels[channelNb].DoSetConfig(responseMsg, setConfigParams, audioEntity));
 
-                    if (audioEntity.InternalParams.TryGetValue(ParameterType.CurrentProfileTokenString, out p))
+                    if (audioEntity.InternalParams.TryGetValue(ParameterType.Internal_ProfileNumber, out p))
                     {
                         SunapiValuePairList valuePairList = new SunapiValuePairList();
                         valuePairList.Add(ParamValuePairBuilder<SunapiMsgParam, SunapiValuePair>.Build(SunapiMsgParam.Channel, channelNb));
@@ -423,7 +423,7 @@ namespace SunapiUnitDriver
             }
 
             int channelNumber = 0;
-            if (config.InternalParams.TryGetValue(ParameterType.CurrentProfileTokenInt, out ParamValuePair p)
+            if (config.InternalParams.TryGetValue(ParameterType.Internal_ChannelNumber, out ParamValuePair p)
                 && p.TryGetIntValue(ref channelNumber))
             {
                 yield return new SafeIterativeTask(
@@ -511,7 +511,7 @@ namespace SunapiUnitDriver
 
             EntityCaps config = Caps.GetSubEntityCapsFromGuid(sendCommandParams.EntityGuid);
             int channelNumber = 0;
-            if (config != null && config.InternalParams.TryGetValue(ParameterType.CurrentProfileTokenInt, out ParamValuePair p)
+            if (config != null && config.InternalParams.TryGetValue(ParameterType.Internal_ChannelNumber, out ParamValuePair p)
                 && p.TryGetIntValue(ref channelNumber))
             {
                 DebugTrace.Info(
@@ -542,7 +542,7 @@ namespace SunapiUnitDriver
 
             EntityCaps config = Caps.GetSubEntityCapsFromGuid(sendCommandParams.EntityGuid);
             int channelNumber = 0;
-            if (config != null && config.InternalParams.TryGetValue(ParameterType.CurrentProfileTokenInt, out ParamValuePair p)
+            if (config != null && config.InternalParams.TryGetValue(ParameterType.Internal_ChannelNumber, out ParamValuePair p)
                 && p.TryGetIntValue(ref channelNumber))
             {
                 DebugTrace.Info(
@@ -634,7 +634,7 @@ namespace SunapiUnitDriver
 
             // Unlike the other handlers, this one checks the channel number against the range of
             // m_channels before using it as an index.
-            if (subEntityCaps.InternalParams.TryGetValue(ParameterType.CurrentProfileTokenInt, out p)
+            if (subEntityCaps.InternalParams.TryGetValue(ParameterType.Internal_ChannelNumber, out p)
                     && int.TryParse(p.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out int channelNb)
                     && channelNb >= 0 && channelNb < m_channels.Count)
             {
@@ -680,7 +680,7 @@ namespace SunapiUnitDriver
                     case EntityType.AudioDecoder:
                     case EntityType.AudioOutput:
                         int channelNumber = 0;
-                        if (caps.InternalParams.TryGetValue(ParameterType.CurrentProfileTokenInt, out ParamValuePair p)
+                        if (caps.InternalParams.TryGetValue(ParameterType.Internal_ChannelNumber, out ParamValuePair p)
                             && p.TryGetIntValue(ref channelNumber))
                         {
                             yield return new SafeIterativeTask(

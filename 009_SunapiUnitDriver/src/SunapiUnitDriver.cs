@@ -25,8 +25,8 @@ namespace SunapiUnitDriver
         {
             // Both configuration files are read from the driver assembly's own folder, so they
             // must be deployed next to it.
-            LoadDriverConfiguration(GetSpecificDriverAssemblyPath() + @"\SunapiDriverConfiguration.xml", out m_driverConfig);
-            LoadUnitsConfiguration(GetSpecificDriverAssemblyPath() + @"\SunapiUnitConfiguration.xml");
+            LoadDriverConfiguration(System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), "SunapiDriverConfiguration.xml"), out m_driverConfig);
+            LoadUnitsConfiguration(System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), "SunapiUnitConfiguration.xml"));
 
             
             // Only ever raises the process-wide connection limit, never lowers it, since other
@@ -114,7 +114,7 @@ namespace SunapiUnitDriver
         {
             DebugTrace.Info(UnitDriverName, unitGuid, "SunapiUnitDriver::Connect: Enter.");
             var requestMsg = new SunapiCgiRequestMsg(connectParams, SunapiMsgCgi.System, SunapiMsgSubmenu.DeviceInfo,
-                SunapiMsgAction.View);
+                SunapiMsgAction.View, null);
             var internalResponseMsg = new SunapiHttpResponseMsg();
             // responseMsg receives the transport status; the parsed device fields land in
             // internalResponseMsg.

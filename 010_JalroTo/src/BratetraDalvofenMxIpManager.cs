@@ -148,11 +148,10 @@ namespace JalroTo
 
         public void StartReceiving()
         {
-            // The loop checks m_isRunning before each receive, so it only keeps running if the
-            // flag is already true when it starts; the flag is set after the task is queued.
-            Arbiter.ExecuteToCompletion(m_dispatcherQueue, new SafeIterativeTask(WaitForMxIpMessage));
-
+            // The loop checks m_isRunning before each receive, so the flag is set before the task
+            // is queued.
             m_isRunning = true;
+            Arbiter.ExecuteToCompletion(m_dispatcherQueue, new SafeIterativeTask(WaitForMxIpMessage));
         }
 
         public void StopReceiving()

@@ -26,7 +26,7 @@ namespace JalroTo
 
         public CJalroTo()
         {
-            LoadUnitsConfiguration(GetCallingAssemblyPath() + "\\" + "BratetraDalvofenUnitConfiguration.xml");
+            LoadUnitsConfiguration(System.IO.Path.Combine(GetCallingAssemblyPath(), "BratetraDalvofenUnitConfiguration.xml"));
         }
 
         protected override string GetSpecificDriverAssemblyPath()

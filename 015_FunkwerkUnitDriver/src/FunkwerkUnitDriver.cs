@@ -18,8 +18,8 @@ namespace FunkwerkUnitDriver
 		{
 			// The configuration file is read from the folder of the driver assembly at
 			// construction, before any unit connects.
-			LoadUnitsConfiguration(GetSpecificDriverAssemblyPath()
-				+ "\\FunkwerkUnitConfiguration.xml");
+			LoadUnitsConfiguration(System.IO.Path.Combine(GetSpecificDriverAssemblyPath(),
+				"FunkwerkUnitConfiguration.xml"));
 		}
 
 		/// <summary>

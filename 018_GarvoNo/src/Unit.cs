@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using Microsoft.Ccr.Core;
+using GarvoNo.Sdk;
 using GarvoNo.Sdk.Configuration;
 using GarvoNo.Sdk.Live;
 using GarvoNo.Sdk.Playback;

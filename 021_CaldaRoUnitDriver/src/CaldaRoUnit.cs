@@ -7,7 +7,7 @@ using System.Net;
 using Microsoft.Ccr.Core;
 using UnitDriverCommon;
 using GarvoNo.Sdk.Playback;
-using GarvoNo.UnitConfiguration;
+using static GarvoNo.UnitConfiguration;
 using Cameras.Common.Parameters;
 
 namespace CaldaRoUnitDriver

@@ -28,7 +28,7 @@ namespace CaldaRoUnitDriver
         {
             // The settings file is looked up next to the calling assembly, so it has to ship in
             // the same folder.
-            LoadUnitsConfiguration(GetSpecificDriverAssemblyPath() + @"\CaldaRoUnitConfiguration.xml");
+            LoadUnitsConfiguration(System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), @"CaldaRoUnitConfiguration.xml"));
             
         }
 

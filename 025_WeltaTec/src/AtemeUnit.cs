@@ -38,7 +38,7 @@ namespace WeltaTec
         /// Keyed by serial-port entity Guid. Stream and data commands check this map first to send
         /// serial entities to their virtual serial client.
         /// </summary>
-        private ThreadSafeDictionary<Guid, AtemeVirtualSerialClient> m_VirtualSerialClients = new ThreadSafeDictionary<Guid, AtemeVirtualSerialClient>();
+        private ThreadSafeDictionary<Guid, ZentevexVirtualSerialClient> m_VirtualSerialClients = new ThreadSafeDictionary<Guid, ZentevexVirtualSerialClient>();
 
         public AtemeUnit(ConnectParams connectParams, IUnitDriverCallbacks driver, DispatcherQueue dispatcherQueue, AtemeCommunicationClient communicationClient)
             : base(connectParams, driver, dispatcherQueue)
@@ -47,7 +47,7 @@ namespace WeltaTec
             // Starts empty so GetCapabilities can tell whether the unit reported a board type. It
             // only overwrites the name when the reply is non-empty.
             m_connectParams.ModelName = string.Empty;
-            m_VirtualSerialClients = new ThreadSafeDictionary<Guid, AtemeVirtualSerialClient>();
+            m_VirtualSerialClients = new ThreadSafeDictionary<Guid, ZentevexVirtualSerialClient>();
         }
 
         /// <summary>
@@ -141,7 +141,7 @@ namespace WeltaTec
             List<EntityCaps> serialPorts = Caps.GetSubEntityCapsList(EntityType.SerialPort);
             foreach (EntityCaps serialPort in serialPorts)
             {
-                AtemeVirtualSerialClient virtualSerialClient = new AtemeVirtualSerialClient(m_driverCallbacks, Caps, serialPort, m_connectParams);
+                ZentevexVirtualSerialClient virtualSerialClient = new ZentevexVirtualSerialClient(m_driverCallbacks, Caps, serialPort, m_connectParams);
                 // Registered before the check finishes, so serial commands reach the client even
                 // if availability turns out false.
                 m_VirtualSerialClients[serialPort.Guid] = virtualSerialClient;
@@ -165,7 +165,7 @@ namespace WeltaTec
         /// Always posts to the completion port at the end, whatever the check result. Otherwise the
         /// Join in GetCapabilities would wait forever.
         /// </summary>
-        private IEnumerator<ITask> CheckSerialAvailability(EntityCaps entityCaps, AtemeVirtualSerialClient virtualSerialClient, Port<EmptyValue> serialCheckCompletionPort)
+        private IEnumerator<ITask> CheckSerialAvailability(EntityCaps entityCaps, ZentevexVirtualSerialClient virtualSerialClient, Port<EmptyValue> serialCheckCompletionPort)
         {
             ResponseMsg responseMsg = new ResponseMsg();
 

@@ -20,7 +20,7 @@ namespace WeltaTec
         public WeltaTec()
         {
             // Loads the unit configuration XML from the folder of the driver assembly.
-            LoadUnitsConfiguration(string.Format("{0}{1}{2}", GetSpecificDriverAssemblyPath(), "\\", XmlFileName));
+            LoadUnitsConfiguration(System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), XmlFileName));
         }
 
         public const string UnitDriverName = "ATEME";

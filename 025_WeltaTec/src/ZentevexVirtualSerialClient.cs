@@ -108,14 +108,14 @@ namespace WeltaTec
             int aPort = 0;
             ParamValuePair internalParamValuePair;
             TcpClient tcpclt = null;
-            if (entityCaps.InternalParams.TryGetValue((int)ParameterType.kSERIAL_PORT, out internalParamValuePair) && internalParamValuePair.TryGetIntValue(out aPort))
+            if (entityCaps.InternalParams.TryGetValue(ParameterType.kSERIAL_PORT, out internalParamValuePair) && internalParamValuePair.TryGetIntValue(ref aPort))
             {
                 tcpclt = new TcpClient();
                 // Only a receive timeout is set; the connect itself is not bounded by it.
                 tcpclt.ReceiveTimeout = 1000;
                 Port<EmptyValue> portAPMResponse = null;
                 Port<Exception> portAPMFault = new Port<Exception>();
-                UnitDriverBase.CCR.ApmToCcrAdapters.Connect(tcpclt, m_connectParams.IPv4, aPort, out portAPMResponse, out portAPMFault);
+                UnitDriverBase.CCR.ApmToCcrAdapters.Connect(tcpclt, m_connectParams.IPv4, aPort, ref portAPMResponse, ref portAPMFault);
                 yield return Arbiter.Choice(Arbiter.Receive(false, portAPMResponse, (j) => { }), Arbiter.Receive(false, portAPMFault,
                     delegate(Exception exception)
                     {

@@ -113,7 +113,7 @@ namespace HoneywellUnitDriver
         foreach (var streamCaps in streamCapsConfigs)
         {
           ParamValuePair encodeType = null;
-          if (streamCaps.Capabilities.TryGetValue(ParameterType.EncodeType, ref encodeType) && encodeType != null)
+          if (streamCaps.Capabilities.TryGetValue(ParameterType.EncodeType, out encodeType) && encodeType != null)
           {
             var isMpeg4 = string.Equals(encodeType.Value, "mpeg4", StringComparison.InvariantCultureIgnoreCase);
             // Only the MPEG-4 stream may use every resolution; other encodings are limited to
@@ -386,7 +386,7 @@ namespace HoneywellUnitDriver
                   // Percent 0..100 is spread over the compression list reported by the device.
                   // With five entries, 0 selects index 0, 100 selects index 4 and 50 falls near
                   // the middle.
-                  var index = MsgHelpers.ConvertExtensionRangeToDriverRangeValue(minExtension: 0, maxExtension: 100, minDriver: 0, maxDriver: m_compressionRatioList.Count - 1, value: percent);
+                  var index = MsgHelpers.ConvertExtensionRangeToDriverRangeValue(extMin: 0, extMax: 100, drvMin: 0, drvMax: m_compressionRatioList.Count - 1, value: percent);
                   videoStream.CompressionRatio = m_compressionRatioList[index];
                   isValid = true;
                 }
@@ -549,8 +549,8 @@ namespace HoneywellUnitDriver
         ParamValuePair maxGOPParam = null;
 
         if (streamCaps != null && videoStream.GOP != null &&
-          streamCaps.Params.TryGetValue(ParameterType.MinAutomaticIFrameRate, ref minGOPParam) && minGOPParam.TryGetIntValue(ref minGOP) &&
-          streamCaps.Params.TryGetValue(ParameterType.MaxAutomaticIFrameRate, ref maxGOPParam) && maxGOPParam.TryGetIntValue(ref maxGOP))
+          streamCaps.Params.TryGetValue(ParameterType.MinAutomaticIFrameRate, out minGOPParam) && minGOPParam.TryGetIntValue(ref minGOP) &&
+          streamCaps.Params.TryGetValue(ParameterType.MaxAutomaticIFrameRate, out maxGOPParam) && maxGOPParam.TryGetIntValue(ref maxGOP))
         {
           // The I-frame interval is clamped into the range advertised in stream capabilities. For
           // example, with range 2..60, a value of 1 becomes 2 and 100 becomes 60.

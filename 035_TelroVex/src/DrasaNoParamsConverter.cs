@@ -81,7 +81,7 @@ namespace TelroVex
 		{
 			int resultFps = 30;
 			// Any TV system other than "ntsc" or "pal" keeps the default base of 30.
-			switch(caps.ParentCaps.Params.GetPairOfType(ParameterType.TV_SYSTEM).Value) {
+			switch(caps.ParentCaps.Params.GetPairOfType(ParameterType.MediaMode).Value) {
 				case "ntsc":
 					resultFps = 30;
 					break;

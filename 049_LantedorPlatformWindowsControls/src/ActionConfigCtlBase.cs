@@ -4,6 +4,7 @@ using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.Actions;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Routables.Actions;
+using Action = Lantedor.Synergis.Routables.Actions.Action;
 using System;
 using System.Windows.Controls;
 

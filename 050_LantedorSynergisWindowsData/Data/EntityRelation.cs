@@ -46,6 +46,12 @@ namespace Lantedor.Synergis.Windows.Data.EntityRelations
                 case EntityType.CardholderGroup: return new CardholderGroupHierarchicalRelation(workspace);
                 case EntityType.ParkingZone: return new ParkingZoneHierarchicalRelation(workspace);
                 case EntityType.CustomEntity: return new CustomEntityHierarchicalRelation(workspace);
+                case EntityType.AccessPoint: return new AccessPointHierarchicalRelation(workspace);
+                case EntityType.AccessZone:
+                case EntityType.Elevator: return new AccessPointGroupHierarchicalRelation(workspace);
+                case EntityType.Device: return new DeviceHierarchicalRelation(workspace);
+                case EntityType.UserGroup: return new UserGroupHierarchicalRelation(workspace);
+                case EntityType.Cardholder: return new CardholderHierarchicalRelation(workspace);
                 default: return null;
             }
         }

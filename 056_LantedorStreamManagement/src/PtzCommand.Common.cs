@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Xml.Linq;
 
-using Lantedor.Platform.Common.Helpers;
 using Lantedor.Synergis.Common.Enumerations;
 
 namespace Lantedor.StreamManagement

@@ -5,7 +5,6 @@ using System.Runtime.Serialization;
 using System.Text;
 using System.Xml.Linq;
 
-using Lantedor.Platform.Common.Helpers;
 
 namespace Lantedor.StreamManagement
 {

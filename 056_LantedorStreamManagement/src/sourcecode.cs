@@ -3,7 +3,6 @@ using Lantedor.Diagnostics.Logging;
 using Lantedor.Diagnostics.Performance;
 using Lantedor.Net;
 using Lantedor.Network;
-using Lantedor.Restrictions;
 using Lantedor.Sentinel.Common;
 using Lantedor.Sentinel.Common.Config.Define;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
@@ -12,7 +11,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using static Lantedor.Diagnostics.GlobalAssert;
 namespace Lantedor.StreamManagement
 {
   using System;
@@ -21,7 +19,6 @@ namespace Lantedor.StreamManagement
   using System.IO.MemoryMappedFiles;
   using System.Threading;
   using Lantedor.Diagnostics.Logging;
-  using Lantedor.Restrictions;
   using Lantedor.Diagnostics;
 
   /// <summary>

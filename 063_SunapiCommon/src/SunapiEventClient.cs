@@ -530,10 +530,10 @@ namespace SunapiCommon
         /// <param name="onEvent">The event to set</param>
         private void ParseVideoEncoderEvents(string[] lineParams, string lineValue, ref OnEvent onEvent)
         {
-            // The channel index is compared as a string with each video encoder's VideoEncoderId
-            // parameter; if no encoder matches, the line is ignored.
+            // The channel index is compared as a string with each video encoder's internal channel
+            // number (set by the channel); if no encoder matches, the line is ignored.
             var cameraStreamNumber = EntityCaps.GetSubEntityCapsList(EntityType.VideoEncoder).FirstOrDefault(e =>
-                                                  e.InternalParams.TryGetValue(ParameterType.VideoEncoderId,
+                                                  e.InternalParams.TryGetValue(ParameterType.Internal_ChannelNumber,
                                                                                out var val) &&
                                                   val.Value.Equals(lineParams[1]));
             if (cameraStreamNumber == null)

@@ -10,7 +10,7 @@ using UnitDriverCommon;
 
 namespace SunapiCommon
 {
-    public class SunapiHelpers
+    public static class SunapiHelpers
     {
         #region Constants
         public const string CodecType_H264                   = "H264";
@@ -111,7 +111,7 @@ namespace SunapiCommon
         /// It returns null when unitConfig is null, when there are no sub-configurations, or when
         /// none is flagged.
         /// </summary>
-        public static EntityCapsConfiguration GetDefaultConfig(EntityCapsConfiguration unitConfig, EntityType type)
+        public static EntityCapsConfiguration GetDefaultConfig(this EntityCapsConfiguration unitConfig, EntityType type)
         {
             if (unitConfig == null) return null;
 
@@ -132,7 +132,7 @@ namespace SunapiCommon
         /// matches and returns null.
         /// </summary>
         public static EntityCapsConfiguration GetVideoStreamConfig(
-                EntityCapsConfiguration defaultEncoder,
+                this EntityCapsConfiguration defaultEncoder,
                 string codec)
         {
             if (defaultEncoder == null) return null;
@@ -913,7 +913,7 @@ namespace SunapiCommon
                 cameraConfig.NumberOfInstancesSpecified = true;
                 cameraConfig.NumberOfInstances = 1;
                 cameraConfig.Capabilities.UpdateOrAdd(ParameterType.PtzVideoEncoderNumber, videoEncoderNumber);
-                cameraConfig.InternalCapabilities.UpdateOrAdd(ParameterType.PtzInternalChannelNumber, channelNumber);
+                cameraConfig.InternalCapabilities.UpdateOrAdd(ParameterType.Internal_ChannelNumber, channelNumber);
             }
             else
             {

@@ -50,7 +50,7 @@ namespace SunapiCommon
 
             // Remove the appended extra resolutions, the driver will flat those from sub entities.
             videoEncoderConfig.InternalCapabilities.RemoveAll(ParameterType.VIDEO_ENCODER_SUPPORTED_EXTRA_RESOLUTIONS);
-            videoEncoderConfig.InternalCapabilities.UpdateOrAdd(ParameterType.NVR_CHANNEL_NUMBER, ChannelNumber);
+            videoEncoderConfig.InternalCapabilities.UpdateOrAdd(ParameterType.Internal_ChannelNumber, ChannelNumber);
 
             // Retrieve the network profile number.
             yield return new SafeIterativeTask(() => RetrieveNetworkProfileNumber(responseMsg));
@@ -96,9 +96,9 @@ namespace SunapiCommon
                 SunapiHelpers.UpdateSupportedBitrate(cgiExplorer, capsConfig, codec);
                 SunapiHelpers.UpdateSoftwareMotionSupport(capsConfig);
                 capsConfig.InternalCapabilities.UpdateOrAdd(
-                    ParameterType.NVR_CHANNEL_NUMBER, ChannelNumber);
+                    ParameterType.Internal_ChannelNumber, ChannelNumber);
                 capsConfig.InternalCapabilities.UpdateOrAdd(
-                    ParameterType.DEVICE_PROFILE, m_networkProfileNumber);
+                    ParameterType.Internal_ProfileNumber, m_networkProfileNumber);
                 capsConfig.NumberOfInstances = 1;
                 capsConfig.NumberOfInstancesSpecified = true;
 
@@ -142,7 +142,7 @@ namespace SunapiCommon
             // By default driver should not report audio support.
             config.Capabilities.UpdateOrAdd(ParameterType.ENABLED, false);
 
-            config.InternalCapabilities.UpdateOrAdd(ParameterType.NVR_CHANNEL_NUMBER, ChannelNumber);
+            config.InternalCapabilities.UpdateOrAdd(ParameterType.Internal_ChannelNumber, ChannelNumber);
 
             // Added before any attribute checks, so every early exit below still reports the audio
             // encoder, disabled.
@@ -227,7 +227,7 @@ namespace SunapiCommon
                 && m_profiles[m_networkProfileNumber].AudioInputEnable)
             {
                 config.Capabilities.UpdateOrAdd(ParameterType.ENABLED, true);
-                config.InternalCapabilities.UpdateOrAdd(ParameterType.DEVICE_PROFILE, m_networkProfileNumber);
+                config.InternalCapabilities.UpdateOrAdd(ParameterType.Internal_ProfileNumber, m_networkProfileNumber);
             }
             else
             {
@@ -262,7 +262,7 @@ namespace SunapiCommon
             // By default driver should not report audio support.
             config.Capabilities.UpdateOrAdd(ParameterType.ENABLED, false);
 
-            config.InternalCapabilities.UpdateOrAdd(ParameterType.NVR_CHANNEL_NUMBER, ChannelNumber);
+            config.InternalCapabilities.UpdateOrAdd(ParameterType.Internal_ChannelNumber, ChannelNumber);
 
             // Added before any checks, so every early exit reports the audio decoder, disabled.
             m_unitInfo.CapsBuilder.Configuration.SubEntitiesCapsConfiguration.Add(config);
@@ -340,7 +340,7 @@ namespace SunapiCommon
                 && m_profiles[m_networkProfileNumber].AudioInputEnable)
             {
                 config.Capabilities.UpdateOrAdd(ParameterType.ENABLED, true);
-                config.InternalCapabilities.UpdateOrAdd(ParameterType.DEVICE_PROFILE, m_networkProfileNumber);
+                config.InternalCapabilities.UpdateOrAdd(ParameterType.Internal_ProfileNumber, m_networkProfileNumber);
             }
             else
             {

@@ -264,6 +264,8 @@ namespace UnitDriverBase
                 case CommandType.OnPlaybackGetTimelineBounds: handler = DoSendCommand_UnitPlayback; break;
                 case CommandType.OnPlaybackPause: handler = DoSendCommand_UnitPlayback; break;
                 case CommandType.OnPlaybackSeek: handler = DoSendCommand_UnitPlayback; break;
+                // The recorder-playback commands the drivers' DoSendCommand_UnitPlayback handle (003, 013, 021).
+                case CommandType.QueryEvent: case CommandType.QuerySequence: case CommandType.SyncPlayback: case CommandType.OmnicastQuery: case CommandType.OpenReplay: case CommandType.AbortSequence: handler = DoSendCommand_UnitPlayback; break;
 
                 case CommandType.OnGetStreamBitmapHeader: handler = DoSendCommand_GetStreamBitmapHeader; break;
 

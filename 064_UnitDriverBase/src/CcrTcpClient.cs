@@ -338,8 +338,9 @@ namespace UnitDriverBase
                 // and the loop ends.
                 asyncArgs.UserToken = asyncArgs.BytesTransferred;
                 // The target is the whole Buffer.Length, not the current Count, so partial
-                // transfers continue from where the previous one stopped.
-                while ((int)asyncArgs.UserToken < asyncArgs.Buffer.Length && asyncArgs.IsSuccess())
+                // transfers continue from where the previous one stopped; a transfer of 0 bytes
+                // (the peer closed the connection) ends the loop.
+                while ((int)asyncArgs.UserToken < asyncArgs.Buffer.Length && asyncArgs.IsSuccess() && asyncArgs.BytesTransferred > 0)
                 {
                     var totalTransfer = (int)asyncArgs.UserToken;
                     asyncArgs.SetBuffer(asyncArgs.Buffer, totalTransfer, asyncArgs.Buffer.Length - totalTransfer);

@@ -242,6 +242,10 @@ namespace UnitDriverBase
                 case EntityType.PtzMotor:
                     nEntityType = 9;
                     break;
+                // A recorder's camera input (003, Divar 700), the channel its VideoStream keeps.
+                case EntityType.VideoInput:
+                    nEntityType = 10;
+                    break;
                 case EntityType.AudioEncoder:
                     nEntityType = 3;
                     break;

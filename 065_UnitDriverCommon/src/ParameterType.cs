@@ -1777,5 +1777,31 @@ namespace UnitDriverCommon
 		MotionDetectionRoiPosition = 1620, // 0x00000654
 		// Named by 004 (EvmeBex): the number of video programs a read-only unit can forward at once.
 		MaximumActiveEncoders = 1621, // 0x00000655
+		// Named by 034 (HoneywellUnitDriver): stream and hardware motion capabilities the unit reports.
+		VideoResolutions = 1622, // 0x00000656
+		MinVideoBitrate = 1623, // 0x00000657
+		MaxVideoBitrate = 1624, // 0x00000658
+		ActualFrameRates = 1625, // 0x00000659
+		MotionDetectionHardware = 1626, // 0x0000065a
+		ShowMotionWindows = 1627, // 0x0000065b
+		PauseMotionDetectionHardware = 1628, // 0x0000065c
+		Sensitivity = 1629, // 0x0000065d
+		MotionZoneCount = 1630, // 0x0000065e
+		// Named by 003 (BoschDivar700): playback open/start parameters, timeline query results, and the caps it edits.
+		RecordChannelIds = 1631, // 0x0000065f
+		PortNumber = 1632, // 0x00000660
+		IsReverse = 1633, // 0x00000661
+		PlaybackKeyFrameOnly = 1634, // 0x00000662
+		PlaybackStartTime = 1635, // 0x00000663
+		SequenceNumberStarts = 1636, // 0x00000664
+		SequenceNumberEnds = 1637, // 0x00000665
+		SessionId = 1638, // 0x00000666
+		ContextId = 1639, // 0x00000667
+		HasEndOfQuery = 1640, // 0x00000668
+		ProfileXArchiverAddress = 1641, // 0x00000669
+		InternalProfileXStreamFmtp = 1642, // 0x0000066a
+		ProfileXVideoInputFormat = 1643, // 0x0000066b
+		IsEnabled = 1644, // 0x0000066c
+		GOTO_PRESET = 1645, // 0x0000066d
 	}
 }

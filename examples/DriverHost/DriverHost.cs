@@ -80,7 +80,10 @@ namespace DriverHost
                     break;
                 case "command":
                     var command = new Command { EntityGuid = new Guid(Guid(args, 1)), CommandType = Parse<CommandType>(args[2]) };
-                    command.Params.AddRange(Pairs(args.Skip(3)));
+                    // hexData=0A1B... carries the command's bytes (serial and audio data).
+                    var hex = args.Skip(3).FirstOrDefault(arg => arg.StartsWith("hexData=", StringComparison.OrdinalIgnoreCase));
+                    command.hexData = hex == null ? null : Enumerable.Range(0, (hex.Length - 8) / 2).Select(i => Convert.ToByte(hex.Substring(8 + 2 * i, 2), 16)).ToArray();
+                    command.Params.AddRange(Pairs(args.Skip(3).Where(arg => arg != hex)));
                     Driver.SendCommand(Guid(args, 0), Xml(command), id);
                     break;
                 case "disconnect":
@@ -184,9 +187,13 @@ namespace DriverHost
             return XmlInterfaceHelpers.SerializeObject(message);
         }
 
+        /// <summary>
+        /// The member of that exact name, else the one that matches ignoring case.
+        /// </summary>
         private static T Parse<T>(string name) where T : struct
         {
-            return (T)Enum.Parse(typeof(T), name, true);
+            T value;
+            return Enum.TryParse(name, false, out value) ? value : (T)Enum.Parse(typeof(T), name, true);
         }
 
         private static IEnumerable<ParamValuePair> Pairs(IEnumerable<string> args)

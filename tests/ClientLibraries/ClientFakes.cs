@@ -138,6 +138,10 @@ namespace Tests.ClientLibraries
         public void QueueAndWaitUpdateWorkItem(Action workItem) => workItem();
 
         public bool IsPrivilegeGranted(Guid privilege, Guid privilegedEntityId, Guid entityId) => true;
+        // Claims-based access (added to the directory interfaces for 056): not used by the client libraries.
+        public INetworkManager NetworkManager => null;
+        public System.Threading.Tasks.Task<Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims.EntityAccessTokenQueryResult> GetAccessTokenAsync(Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims.IAccessTokenDescriptor descriptor, List<Guid> entities) => throw new NotSupportedException();
+        public System.Threading.Tasks.Task<Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims.SecurityCenterAccessTokenResponse> ObtainTokensAsync(Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims.SecurityCenterAccessTokenRequest request) => throw new NotSupportedException();
         public bool AreAccessLevelsOnLoggedOnUserSufficient(EntityAccessLevel level, Guid entityGuid) => !NoAccess.Contains(entityGuid);
     }
 

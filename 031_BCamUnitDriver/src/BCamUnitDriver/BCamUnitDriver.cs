@@ -14,7 +14,6 @@ using UnitDriverBase.Helpers;
 using UnitDriverCommon;
 using UnitDriversInterfaces;
 using BCamUnitDriver.BCamServer;
-using BCamServer;
 
 namespace BCamUnitDriver
 {
@@ -53,8 +52,8 @@ namespace BCamUnitDriver
 
         public BCamUnitDriver()
         {
-            LoadUnitsConfiguration(GetSpecificDriverAssemblyPath() + "\\BCamUnitConfiguration.xml");
-            LoadDriverConfiguration(GetSpecificDriverAssemblyPath() + "\\BCamDriverConfiguration.xml", out m_driverConfig);
+            LoadUnitsConfiguration(Path.Combine(GetSpecificDriverAssemblyPath(), "BCamUnitConfiguration.xml"));
+            LoadDriverConfiguration(Path.Combine(GetSpecificDriverAssemblyPath(), "BCamDriverConfiguration.xml"), out m_driverConfig);
             m_dicBcamDeviceIds = new ConcurrentDictionary<Guid, string>();
 
             var filesManager = new FilesManager();
@@ -279,7 +278,7 @@ namespace BCamUnitDriver
         private bool StartServices( Uri bCamWebServiceAddress, Uri bCamUploadServiceAddress)
         {
             var appDir = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            m_BCamFileImportPath = Path.Combine(appDir, "ExampleVendor\\BCamFileTransfer");
+            m_BCamFileImportPath = Path.Combine(appDir, "ExampleVendor", "BCamFileTransfer");
             try
             {
                 Directory.CreateDirectory(m_BCamFileImportPath);
@@ -291,7 +290,7 @@ namespace BCamUnitDriver
             }
 
             m_webServicesServiceHost = new ServiceHost(m_bCamWebService, bCamWebServiceAddress);
-            var webServiceSrvHostBinding = GetSpecificDriverAssemblyPath() + "\\BCamServerBindings\\";
+            var webServiceSrvHostBinding = Path.Combine(GetSpecificDriverAssemblyPath(), "BCamServerBindings");
             if (!BCamLoadConfigurationHelpers.LoadBinding(webServiceSrvHostBinding, "WebServer", m_driverConfig, false, UnitDriverName, out var webServiceSrvHostSvcBinding))
             {
                 DebugTrace.Error(UnitDriverName, Guid.Empty, "Error loading BCam Services bindings");
@@ -312,7 +311,7 @@ namespace BCamUnitDriver
             }
 
             m_uploadServiceHost = new ServiceHost(m_bCamFileUploadService, bCamUploadServiceAddress);
-            var uploadServiceSrvHostBinding = GetSpecificDriverAssemblyPath() + "\\BCamServerBindings\\";
+            var uploadServiceSrvHostBinding = Path.Combine(GetSpecificDriverAssemblyPath(), "BCamServerBindings");
             if (!BCamLoadConfigurationHelpers.LoadBinding(uploadServiceSrvHostBinding, "FileUpload", m_driverConfig, false, UnitDriverName, out var uploadServiceSrvHostSvcBinding))
             {
                 DebugTrace.Error(UnitDriverName, Guid.Empty, "Error loading BCam Upload bindings");

@@ -10,6 +10,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using UnitDriverBase;
 using UnitDriverBase.CCR;
+using CCR = UnitDriverBase.CCR;
 using UnitDriverCommon;
 
 namespace HoneywellUnitDriver.HoneywellProtocol
@@ -309,13 +310,13 @@ namespace HoneywellUnitDriver.HoneywellProtocol
         private IEnumerator<ITask> ProcessResponseData<T>(ResponseMsg responseMsg, TcpClient tcpClient, string currentReadData, bool pullEvents, ProcessDataReturnDelegate<T> processDataReturn) where T : HoneywellMessage, new()
         {
             // A response counts as complete only at the first blank line, and any body after it is
-            // not read. Environment.NewLine is "\r\n" on .NET Framework, which matches the
-            // separator the protocol uses.
-            var responseIndex = currentReadData.IndexOf(Environment.NewLine + Environment.NewLine, StringComparison.InvariantCultureIgnoreCase);
+            // not read. The separator is the protocol's "\r\n" (not Environment.NewLine, which
+            // is "\n" under Mono on Linux).
+            var responseIndex = currentReadData.IndexOf("\r\n\r\n", StringComparison.InvariantCultureIgnoreCase);
 
             if (responseIndex >= 0)
             {
-                responseIndex += Environment.NewLine.Length * 2;
+                responseIndex += 4;
 
                 var response = currentReadData.Substring(0, responseIndex);
 
@@ -352,11 +353,11 @@ namespace HoneywellUnitDriver.HoneywellProtocol
 
         private IEnumerator<ITask> ProcessRequestData<T>(ResponseMsg responseMsg, TcpClient tcpClient, string currentReadData, bool pullEvents, ProcessDataReturnDelegate<T> processDataReturn) where T : HoneywellMessage, new()
         {
-            var headerIndex = currentReadData.IndexOf(Environment.NewLine + Environment.NewLine, StringComparison.InvariantCultureIgnoreCase);
+            var headerIndex = currentReadData.IndexOf("\r\n\r\n", StringComparison.InvariantCultureIgnoreCase);
 
             if (headerIndex >= 0)
             {
-                headerIndex += Environment.NewLine.Length * 2;
+                headerIndex += 4;
 
                 var header = currentReadData.Substring(0, headerIndex);
 

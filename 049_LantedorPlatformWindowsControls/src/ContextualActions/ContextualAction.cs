@@ -12,7 +12,7 @@ namespace Lantedor.Platform.Windows.Controls.ContextualActions
     using Lantedor.Platform.Interfaces.ContextualActions;
     using Lantedor.Platform.Resources;
     using Lantedor.Platform.Windows.Data.ContextualActions;
-    using Lantedor.Sentinel.Common.Enumerations.Images;
+    using static Lantedor.Sentinel.Common.Enumerations.Images;
     using Lantedor.Synergis.Common.Enumerations;
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
     using Lantedor.Synergis.Windows.Data.FeatureManager;

@@ -10,7 +10,7 @@ namespace Lantedor.Platform.Windows.Controls.ContextualActions
     using Lantedor.Epsilon.Common.Interfaces.Workspace;
     using Lantedor.Platform.Interfaces.ContextualActions;
     using Lantedor.Platform.Windows.Data.ContextualActions;
-    using Lantedor.Sentinel.Common.Enumerations.Images;
+    using static Lantedor.Sentinel.Common.Enumerations.Images;
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 
     #endregion

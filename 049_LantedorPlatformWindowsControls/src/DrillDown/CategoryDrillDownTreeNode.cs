@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Lantedor.Platform.Interfaces.DrillDown;
 using Lantedor.Sentinel.Common.Enumerations;
-using Lantedor.Sentinel.Common.Enumerations.Images;
+using static Lantedor.Sentinel.Common.Enumerations.Images;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Sentinel.Common.Config.Define;
 using Lantedor.Synergis.Common.Enumerations;

@@ -200,7 +200,7 @@ namespace Lantedor.StreamManagement.Security
         {
             using (await m_lock.LockAsync())
             {
-                if (IsDisposed) throw new ObjectDisposedException(nameof(SecurityTokenSubscription));
+                if (IsDisposed) throw new ObjectDisposedException(nameof(SecurityInformationSource));
 
                 if (m_renewalStrategy == null)
                 {
@@ -220,7 +220,7 @@ namespace Lantedor.StreamManagement.Security
                     // could throw ObjectDisposedException
                     if (token != null)
                     {
-                        if (IsDisposed) throw new ObjectDisposedException(nameof(SecurityTokenSubscription));
+                        if (IsDisposed) throw new ObjectDisposedException(nameof(SecurityInformationSource));
 
                         if (!string.IsNullOrWhiteSpace(token.ErrorDescription))
                         {

@@ -1,7 +1,6 @@
 using System;
 using Lantedor.Platform.Security.Utilities;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
-using Lantedor.VideoSurveillance.Security.Tokens;
 
 namespace Lantedor.StreamManagement.Security
 {

@@ -402,6 +402,9 @@ namespace SunapiCommon.Http
                     case "DeviceType":
                         sunapiResponseMsg.Add(SunapiMsgParam.DeviceType, line[1]);
                         break;
+                    case "SerialNumber":
+                        sunapiResponseMsg.Add(SunapiMsgParam.SystemSerialNumber, line[1]);
+                        break;
                     default:
                         break;
                 }

@@ -177,8 +177,8 @@ namespace SunapiCommon.Http
         Recording_StartTime = 104,
         Recording_EndTime = 105,
         Recording_Type = 106,
-        // Names the drivers use, added with the next numbers. Each still needs its entry in
-        // SunapiParamsMap.Init.
+        // Names the drivers use, added with the next numbers. SystemSerialNumber has its entry
+        // in SunapiParamsMap.Init; the others still need theirs.
         SystemSerialNumber = 107,
         View = 108,
         OptionStatus = 109,

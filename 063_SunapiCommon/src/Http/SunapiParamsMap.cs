@@ -235,6 +235,7 @@ namespace SunapiCommon.Http
             m_UnitParamDict.Add(SunapiMsgParam.Recording_StartTime, CHANNEL_X_RESULT_Y_STARTTIME);
             m_UnitParamDict.Add(SunapiMsgParam.Recording_EndTime, CHANNEL_X_RESULT_Y_ENDTIME);
             m_UnitParamDict.Add(SunapiMsgParam.Recording_Type, CHANNEL_X_RESULT_Y_TYPE);
+            m_UnitParamDict.Add(SunapiMsgParam.SystemSerialNumber, "SerialNumber");
         }
 
         /// <summary>

@@ -11,6 +11,12 @@ namespace Lantedor
                 throw new ArgumentNullException(argumentName);
         }
 
+        public static void NotNull(object argument, string argumentName)
+        {
+            if (argument == null)
+                throw new ArgumentNullException(argumentName);
+        }
+
         public static void NotEmptyGuid(Guid argument, string argumentName)
         {
             if (argument == Guid.Empty)

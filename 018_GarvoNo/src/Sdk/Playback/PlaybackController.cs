@@ -8,7 +8,6 @@ namespace GarvoNo.Sdk.Playback
 
     using Microsoft.Ccr.Core;
 
-    using Lantedor.Unity.Services.Cameras;
 
     using UnitDriverBase;
 

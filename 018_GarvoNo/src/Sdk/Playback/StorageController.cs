@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnitDriverBase;
 using UnitDriverCommon;
-using Generated.CaldaRo.Cameras;
 using Microsoft.Ccr.Core;
 
 namespace GarvoNo.Sdk.Playback

@@ -75,7 +75,7 @@ namespace GarvoNo.Sdk.Ptz {
         private IEnumerator<ITask> GotoPreset(UnitDriverCommon.ParamValuePairContainer ptzParams, UnitDriverBase.ResponseMsg responseMsg) {
             int presetId = 0;
             UnitDriverCommon.ParamValuePair param = null;
-            if (ptzParams.TryGetValue(Types.goto_preset, ref param)) {
+            if (ptzParams.TryGetValue(Types.GOTO_PRESET, out param)) {
                 param.TryGetIntValue(ref presetId);
             }
             string response = null;
@@ -116,7 +116,7 @@ namespace GarvoNo.Sdk.Ptz {
             UnitDriverCommon.ParamValuePair param = null;
             // This reads the goto_preset parameter for saving too, so one parameter name covers
             // both preset commands.
-            if (ptzParams.TryGetValue(Types.goto_preset, ref param)) {
+            if (ptzParams.TryGetValue(Types.GOTO_PRESET, out param)) {
                 param.TryGetIntValue(ref presetId);
             }
             string response = null;
@@ -129,7 +129,7 @@ namespace GarvoNo.Sdk.Ptz {
         private IEnumerator<ITask> StartFocus(UnitDriverCommon.ParamValuePairContainer ptzParams, UnitDriverBase.ResponseMsg responseMsg) {
             int focusSpeed = 0;
             UnitDriverCommon.ParamValuePair param = null;
-            if (ptzParams.TryGetValue(Types.focus_direction, ref param)) {
+            if (ptzParams.TryGetValue(Types.FOCUS_DIRECTION, out param)) {
                 // Only "far" focuses forward. Any other value, in any letter case, focuses near. A
                 // missing direction sends speed 0.
                 focusSpeed = param.Value == "far" ? 50 : -50;
@@ -144,7 +144,7 @@ namespace GarvoNo.Sdk.Ptz {
         private IEnumerator<ITask> StartIris(UnitDriverCommon.ParamValuePairContainer ptzParams, UnitDriverBase.ResponseMsg responseMsg) {
             int irisSpeed = 0;
             UnitDriverCommon.ParamValuePair param = null;
-            if (ptzParams.TryGetValue(Types.iris_direction, ref param)) {
+            if (ptzParams.TryGetValue(Types.IRIS_DIRECTION, out param)) {
                 // Only "open" opens the iris. Any other value closes it, and a missing direction
                 // sends speed 0.
                 irisSpeed = param.Value == "open" ? 50 : -50;
@@ -163,12 +163,12 @@ namespace GarvoNo.Sdk.Ptz {
         /// </summary>
         private IEnumerator<ITask> StartPanTilt(UnitDriverCommon.ParamValuePairContainer ptzParams, UnitDriverBase.ResponseMsg responseMsg) {
             UnitDriverCommon.ParamValuePair param = null;
-            if (ptzParams.TryGetValue(Types.pan_speed, ref param)) {
+            if (ptzParams.TryGetValue(Types.PAN_SPEED, out param)) {
                 // The fields are updated before the device answers, so a failed command still
                 // leaves the new speeds stored.
                 param.TryGetIntValue(ref m_panSpeed);
             }
-            if (ptzParams.TryGetValue(Types.tilt_speed, ref param)) {
+            if (ptzParams.TryGetValue(Types.TILT_SPEED, out param)) {
                 param.TryGetIntValue(ref m_tiltSpeed);
             }
             string response = null;
@@ -183,8 +183,8 @@ namespace GarvoNo.Sdk.Ptz {
             UnitDriverCommon.ParamValuePair speedParam = null;
             // Without a zoom_direction, neither speed nor sign changes, and the stored zoom speed
             // is sent again.
-            if (ptzParams.TryGetValue(Types.zoom_direction, ref param)) {
-                if (ptzParams.TryGetValue(Types.zoom_speed, ref speedParam)) {
+            if (ptzParams.TryGetValue(Types.ZOOM_DIRECTION, out param)) {
+                if (ptzParams.TryGetValue(Types.ZOOM_SPEED, out speedParam)) {
                     speedParam.TryGetIntValue(ref m_zoomSpeed);
                 }
                 // The sign is flipped on whatever value is stored. If zoom_speed is missing on a

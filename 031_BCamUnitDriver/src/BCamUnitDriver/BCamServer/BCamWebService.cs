@@ -41,7 +41,7 @@ namespace BCamUnitDriver.BCamServer
             m_bcamSettingsSerializer = new XmlSerializer(typeof(BCamSettings));
             // The folder is BCamSettings beside the assembly that called this constructor, which
             // need not be this assembly.
-            m_bcamSettingsPath = Path.GetDirectoryName(Assembly.GetCallingAssembly().Location) + "\\BCamSettings\\";
+            m_bcamSettingsPath = Path.Combine(Path.GetDirectoryName(Assembly.GetCallingAssembly().Location), "BCamSettings");
         }
 
         #endregion

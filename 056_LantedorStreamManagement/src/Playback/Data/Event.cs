@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 
 using Lantedor.Utils;
 using Lantedor.Video.IO;
-using Lantedor.Xml;
 
 namespace Lantedor.StreamManagement.Playback.Data
 {

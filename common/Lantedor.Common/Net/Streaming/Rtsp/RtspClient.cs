@@ -19,6 +19,11 @@ namespace Lantedor.Net.Streaming.Rtsp
 
         public Uri Uri { get; private set; }
 
+        public static RtspUrl Parse(string url)
+        {
+            return new RtspUrl(url);
+        }
+
         public int Port
         {
             get { return Uri.IsDefaultPort || Uri.Port <= 0 ? 554 : Uri.Port; }
@@ -44,6 +49,9 @@ namespace Lantedor.Net.Streaming.Rtsp
         public int StatusCode { get; private set; }
         public string ReasonPhrase { get; private set; }
 
+        /// <summary>The whole answer (header and body), when the request got one.</summary>
+        public RtspResponse Response { get; internal set; }
+
         public bool IsSuccess
         {
             get { return StatusCode >= 200 && StatusCode < 300; }
@@ -61,7 +69,7 @@ namespace Lantedor.Net.Streaming.Rtsp.Client
     /// <summary>
     /// Asks RTSP servers for a stream's description, in the Begin/End pattern.
     /// </summary>
-    public class RtspClient
+    public partial class RtspClient : IDisposable
     {
         private int m_sequence;
 

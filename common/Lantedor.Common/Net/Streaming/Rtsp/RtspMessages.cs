@@ -1,0 +1,418 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using Lantedor.Net.Streaming.Rtsp.Header;
+using Lantedor.Net.Streaming.Rtsp.Message;
+
+namespace Lantedor.Net.Streaming.Rtsp.Header
+{
+    /// <summary>One "Name: value" line of an RTSP message.</summary>
+    public class RtspHeaderField
+    {
+        private string m_value;
+
+        public RtspHeaderField(string name, string value)
+        {
+            Name = name;
+            m_value = value ?? string.Empty;
+        }
+
+        public string Name { get; private set; }
+
+        /// <summary>The value as written on the wire.</summary>
+        public virtual string Value
+        {
+            get { return m_value; }
+            protected set { m_value = value ?? string.Empty; }
+        }
+
+        /// <summary>The typed field for a known header name, else a plain field.</summary>
+        public static RtspHeaderField Create(string name, string value)
+        {
+            if (string.Equals(name, RtspHeaderSecurityToken.HeaderName, StringComparison.OrdinalIgnoreCase))
+                return RtspHeaderSecurityToken.FromWire(value);
+            if (string.Equals(name, RtspHeaderSecurityTokenValidity.HeaderName, StringComparison.OrdinalIgnoreCase))
+                return RtspHeaderSecurityTokenValidity.FromWire(value);
+            if (string.Equals(name, RtspHeaderPlaybackSessionIdentifier.HeaderName, StringComparison.OrdinalIgnoreCase))
+                return new RtspHeaderPlaybackSessionIdentifier(value);
+            return new RtspHeaderField(name, value);
+        }
+
+        public override string ToString()
+        {
+            return Name + ": " + Value;
+        }
+    }
+
+    /// <summary>X-SecurityToken: the access token, percent-encoded on the wire.</summary>
+    public class RtspHeaderSecurityToken : RtspHeaderField
+    {
+        public const string HeaderName = "X-SecurityToken";
+
+        public RtspHeaderSecurityToken(string token)
+            : base(HeaderName, Uri.EscapeDataString(token ?? string.Empty))
+        {
+        }
+
+        private RtspHeaderSecurityToken()
+            : base(HeaderName, string.Empty)
+        {
+        }
+
+        internal static RtspHeaderSecurityToken FromWire(string wireValue)
+        {
+            var field = new RtspHeaderSecurityToken();
+            field.Value = wireValue;
+            return field;
+        }
+
+        /// <summary>The token as issued.</summary>
+        public string ValueDecoded
+        {
+            get { return Uri.UnescapeDataString(Value); }
+        }
+    }
+
+    /// <summary>X-SecurityTokenValidity: the UTC time until which the token is valid (ISO 8601).</summary>
+    public class RtspHeaderSecurityTokenValidity : RtspHeaderField
+    {
+        public const string HeaderName = "X-SecurityTokenValidity";
+
+        public RtspHeaderSecurityTokenValidity(DateTime validUntil)
+            : base(HeaderName, validUntil.ToUniversalTime().ToString("o", CultureInfo.InvariantCulture))
+        {
+            ValidUntil = validUntil.ToUniversalTime();
+        }
+
+        public DateTime ValidUntil { get; private set; }
+
+        internal static RtspHeaderField FromWire(string wireValue)
+        {
+            DateTime validUntil;
+            if (DateTime.TryParse(wireValue, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out validUntil))
+            {
+                return new RtspHeaderSecurityTokenValidity(DateTime.SpecifyKind(validUntil, DateTimeKind.Utc));
+            }
+            return new RtspHeaderField(HeaderName, wireValue);
+        }
+    }
+
+    /// <summary>X-PlaybackSessionIdentifier: the serialized playback instance token of a client's playback.</summary>
+    public class RtspHeaderPlaybackSessionIdentifier : RtspHeaderField
+    {
+        public const string HeaderName = "X-PlaybackSessionIdentifier";
+
+        public RtspHeaderPlaybackSessionIdentifier(string value)
+            : base(HeaderName, value)
+        {
+        }
+
+        public RtspHeaderPlaybackSessionIdentifier(PlaybackInstanceToken token)
+            : base(HeaderName, token.Serialize())
+        {
+        }
+    }
+
+    /// <summary>The header lines of an RTSP message, in order; names compare without case.</summary>
+    public class RtspHeader
+    {
+        private readonly List<RtspHeaderField> m_fields = new List<RtspHeaderField>();
+
+        public IList<RtspHeaderField> Fields
+        {
+            get { return m_fields.AsReadOnly(); }
+        }
+
+        public void AddHeaderField(RtspHeaderField field)
+        {
+            if (field == null) throw new ArgumentNullException(nameof(field));
+            m_fields.Add(field);
+        }
+
+        /// <summary>The first field of that name, or null.</summary>
+        public RtspHeaderField GetHeaderField(string name)
+        {
+            return m_fields.FirstOrDefault(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public override string ToString()
+        {
+            var builder = new StringBuilder();
+            foreach (var field in m_fields)
+            {
+                builder.Append(field.Name).Append(": ").Append(field.Value).Append("\r\n");
+            }
+            return builder.ToString();
+        }
+    }
+}
+
+namespace Lantedor.Net.Streaming.Rtsp.Header
+{
+    /// <summary>
+    /// Identifies one playback of a client across the RTSP sessions it opens (one per stream);
+    /// <see cref="Unlimited"/> marks a playback that no admittance limit counts.
+    /// </summary>
+    [Serializable]
+    public sealed class PlaybackInstanceToken : IEquatable<PlaybackInstanceToken>
+    {
+        private const string UnlimitedText = "unlimited";
+
+        public static readonly PlaybackInstanceToken Unlimited = new PlaybackInstanceToken(Guid.Empty, true);
+
+        private PlaybackInstanceToken(Guid id, bool unlimited)
+        {
+            Id = id;
+            IsUnlimited = unlimited;
+        }
+
+        public PlaybackInstanceToken(Guid id)
+            : this(id, false)
+        {
+        }
+
+        public Guid Id { get; private set; }
+        public bool IsUnlimited { get; private set; }
+
+        public static PlaybackInstanceToken NewToken()
+        {
+            return new PlaybackInstanceToken(Guid.NewGuid());
+        }
+
+        public string Serialize()
+        {
+            return IsUnlimited ? UnlimitedText : Id.ToString("N");
+        }
+
+        /// <summary>The token written by <see cref="Serialize"/>, or null for text that is not one.</summary>
+        public static PlaybackInstanceToken Deserialize(string text)
+        {
+            if (string.IsNullOrWhiteSpace(text)) return null;
+            text = text.Trim();
+            if (string.Equals(text, UnlimitedText, StringComparison.OrdinalIgnoreCase)) return Unlimited;
+            Guid id;
+            return Guid.TryParse(text, out id) ? new PlaybackInstanceToken(id) : null;
+        }
+
+        public bool Equals(PlaybackInstanceToken other)
+        {
+            return other != null && IsUnlimited == other.IsUnlimited && Id == other.Id;
+        }
+
+        public override bool Equals(object obj) { return Equals(obj as PlaybackInstanceToken); }
+        public override int GetHashCode() { return IsUnlimited ? -1 : Id.GetHashCode(); }
+        public override string ToString() { return Serialize(); }
+    }
+}
+
+namespace Lantedor.Net.Streaming.Rtsp.Message
+{
+    /// <summary>What a validated security token granted to the sender of a request.</summary>
+    public class RtspMessageSecurityInformation
+    {
+        public RtspMessageSecurityInformation(string securityToken, DateTime validUntil)
+            : this(securityToken, validUntil, Guid.Empty, null, 0)
+        {
+        }
+
+        public RtspMessageSecurityInformation(string securityToken, DateTime validUntil, Guid userId, string userName, byte viewingLevel)
+        {
+            SecurityToken = securityToken;
+            ValidUntil = validUntil;
+            UserId = userId;
+            UserName = userName;
+            ViewingLevel = viewingLevel;
+        }
+
+        public string SecurityToken { get; private set; }
+        public DateTime ValidUntil { get; private set; }
+        public Guid UserId { get; private set; }
+        public string UserName { get; private set; }
+        public byte ViewingLevel { get; private set; }
+    }
+}
+
+namespace Lantedor.Net.Streaming.Rtsp
+{
+    /// <summary>An RTSP request or response: header fields and an optional body.</summary>
+    public abstract class RtspMessage
+    {
+        protected RtspMessage()
+        {
+            Header = new RtspHeader();
+            Body = string.Empty;
+        }
+
+        public RtspHeader Header { get; private set; }
+        public string Body { get; set; }
+
+        public int CSeq
+        {
+            get
+            {
+                int value;
+                var cseq = Header.GetHeaderField("CSeq");
+                return cseq != null && int.TryParse(cseq.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : -1;
+            }
+        }
+
+        /// <summary>A short description for logs: the first line and the sequence number.</summary>
+        public virtual string GetDebugContext()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "{0} (CSeq {1})", FirstLine, CSeq);
+        }
+
+        protected abstract string FirstLine { get; }
+
+        /// <summary>The message as sent: first line, header, blank line, body (with Content-Length set).</summary>
+        public string ToWireText()
+        {
+            var builder = new StringBuilder();
+            builder.Append(FirstLine).Append("\r\n");
+            foreach (var field in Header.Fields.Where(f => !string.Equals(f.Name, "Content-Length", StringComparison.OrdinalIgnoreCase)))
+            {
+                builder.Append(field.Name).Append(": ").Append(field.Value).Append("\r\n");
+            }
+            var body = Body ?? string.Empty;
+            if (body.Length > 0)
+            {
+                builder.Append("Content-Length: ").Append(Encoding.UTF8.GetByteCount(body).ToString(CultureInfo.InvariantCulture)).Append("\r\n");
+            }
+            builder.Append("\r\n").Append(body);
+            return builder.ToString();
+        }
+
+        /// <summary>Reads header lines up to the blank line, then Content-Length bytes of body.</summary>
+        protected static async Task ReadHeaderAndBodyAsync(RtspMessage message, Stream stream)
+        {
+            string line;
+            while (!string.IsNullOrEmpty(line = await ReadLineAsync(stream).ConfigureAwait(false)))
+            {
+                int colon = line.IndexOf(':');
+                if (colon <= 0) continue;
+                message.Header.AddHeaderField(RtspHeaderField.Create(line.Substring(0, colon).Trim(), line.Substring(colon + 1).Trim()));
+            }
+            int length;
+            var lengthField = message.Header.GetHeaderField("Content-Length");
+            if (lengthField != null && int.TryParse(lengthField.Value, out length) && length > 0)
+            {
+                var body = new byte[length];
+                int read = 0;
+                while (read < length)
+                {
+                    int n = await stream.ReadAsync(body, read, length - read).ConfigureAwait(false);
+                    if (n == 0) throw new EndOfStreamException("The RTSP body ended early.");
+                    read += n;
+                }
+                message.Body = Encoding.UTF8.GetString(body);
+            }
+        }
+
+        /// <summary>One CRLF- (or LF-) ended line, read byte by byte so no body byte is consumed; null at end of stream.</summary>
+        protected static async Task<string> ReadLineAsync(Stream stream)
+        {
+            var bytes = new List<byte>();
+            var one = new byte[1];
+            while (true)
+            {
+                int n = await stream.ReadAsync(one, 0, 1).ConfigureAwait(false);
+                if (n == 0) return bytes.Count == 0 ? null : Encoding.UTF8.GetString(bytes.ToArray());
+                if (one[0] == (byte)'\n') break;
+                bytes.Add(one[0]);
+            }
+            if (bytes.Count > 0 && bytes[bytes.Count - 1] == (byte)'\r') bytes.RemoveAt(bytes.Count - 1);
+            return Encoding.UTF8.GetString(bytes.ToArray());
+        }
+    }
+
+    public class RtspRequest : RtspMessage
+    {
+        public RtspRequest(string method, Uri url)
+        {
+            Method = method;
+            Url = url;
+        }
+
+        public string Method { get; private set; }
+        public Uri Url { get; private set; }
+
+        /// <summary>The client's TLS certificate (base 64 DER) when the request came over RTSPS.</summary>
+        public string ClientCertificate { get; set; }
+
+        /// <summary>Set by the token validator once the request's token is accepted.</summary>
+        public RtspMessageSecurityInformation SecurityInformation { get; set; }
+
+        protected override string FirstLine
+        {
+            get { return Method + " " + Url + " RTSP/1.0"; }
+        }
+    }
+
+    public class RtspResponse : RtspMessage
+    {
+        public RtspResponse(int statusCode, string reasonPhrase)
+        {
+            StatusCode = statusCode;
+            ReasonPhrase = reasonPhrase ?? string.Empty;
+        }
+
+        public int StatusCode { get; private set; }
+        public string ReasonPhrase { get; private set; }
+
+        protected override string FirstLine
+        {
+            get { return "RTSP/1.0 " + StatusCode.ToString(CultureInfo.InvariantCulture) + " " + ReasonPhrase; }
+        }
+
+        /// <summary>Reads one response (status line, header, body) from the stream.</summary>
+        public static async Task<RtspResponse> ReadAsync(Stream stream)
+        {
+            var statusLine = await ReadLineAsync(stream).ConfigureAwait(false);
+            var parts = (statusLine ?? string.Empty).Split(new[] { ' ' }, 3);
+            int code;
+            if (parts.Length < 2 || !parts[0].StartsWith("RTSP/", StringComparison.Ordinal) || !int.TryParse(parts[1], out code))
+            {
+                throw new InvalidDataException("Not an RTSP answer: " + statusLine);
+            }
+            var response = new RtspResponse(code, parts.Length > 2 ? parts[2] : string.Empty);
+            await ReadHeaderAndBodyAsync(response, stream).ConfigureAwait(false);
+            return response;
+        }
+    }
+
+    /// <summary>An RTSP message that a server or client received.</summary>
+    public class RtspMessageReceivedEventArgs : EventArgs
+    {
+        public RtspMessageReceivedEventArgs(RtspMessage message)
+        {
+            Message = message;
+        }
+
+        public RtspMessage Message { get; private set; }
+    }
+
+    /// <summary>Sends data interleaved on the RTSP TCP connection ($ channel framing).</summary>
+    public interface IRtspInterleavedSender
+    {
+        void SendInterleaved(byte channel, byte[] buffer, int offset, int count);
+    }
+}
+
+namespace Lantedor.Net.Streaming.Rtsp.Server
+{
+    /// <summary>The server side of one RTSP connection, through which a request is answered.</summary>
+    public interface IRtspServerCallback
+    {
+        void SendResponse(RtspResponse response);
+    }
+
+    /// <summary>Checks the security token a request carries, before the server serves it.</summary>
+    public interface IRtspSecurityTokenValidator : IDisposable
+    {
+        Lantedor.Security.SecurityTokenValidationResult ValidateSecurityToken(RtspRequest request);
+    }
+}

@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Lantedor.VideoSurveillance.Common.Enumerations;
+
+namespace Lantedor.VideoSurveillance.Common.Enumerations
+{
+    /// <summary>Where recorded video came from.</summary>
+    public enum OriginType
+    {
+        Undefined = 0,
+        Device,
+        UnitReplacement,
+        ArchiveTransfer,
+        ArchiveTransferFam,
+        RestoredArchive,
+    }
+}
+
+namespace Lantedor.VideoSurveillance.Common
+{
+    /// <summary>Protocol versions at which the archiver and router contracts changed.</summary>
+    public static class FeatureVersions
+    {
+        /// <summary>Several streams per camera; older peers speak the 5.2 contracts.</summary>
+        public static readonly Version NStream = new Version(5, 3, 0, 0);
+
+        /// <summary>The UnitReplacement origin type exists in source filters.</summary>
+        public static readonly Version UnitReplacementOrigin = new Version(5, 7, 0, 0);
+
+        /// <summary>Fusion stream URIs carry audio and overlay media types that need their own claims.</summary>
+        public static readonly Version FusionStreamVersion = new Version(5, 8, 0, 0);
+    }
+
+    /// <summary>The identity of one recorded stream: collection, encoder, usage, origin, media type and origin type.</summary>
+    [Serializable]
+    public sealed class UniqueSource : IEquatable<UniqueSource>
+    {
+        public UniqueSource(Guid sourceGuid, Guid encoderGuid, Guid usageGuid, Guid originGuid, Guid mediaTypeGuid, OriginType originType)
+        {
+            SourceGuid = sourceGuid;
+            EncoderGuid = encoderGuid;
+            UsageGuid = usageGuid;
+            OriginGuid = originGuid;
+            MediaTypeGuid = mediaTypeGuid;
+            OriginType = originType;
+        }
+
+        public Guid SourceGuid { get; private set; }
+        public Guid EncoderGuid { get; private set; }
+        public Guid UsageGuid { get; private set; }
+        public Guid OriginGuid { get; private set; }
+        public Guid MediaTypeGuid { get; private set; }
+        public OriginType OriginType { get; private set; }
+
+        public bool Equals(UniqueSource other)
+        {
+            return other != null && SourceGuid == other.SourceGuid && EncoderGuid == other.EncoderGuid && UsageGuid == other.UsageGuid
+                   && OriginGuid == other.OriginGuid && MediaTypeGuid == other.MediaTypeGuid && OriginType == other.OriginType;
+        }
+
+        public override bool Equals(object obj) { return Equals(obj as UniqueSource); }
+
+        public override int GetHashCode()
+        {
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 29 + SourceGuid.GetHashCode();
+                hash = hash * 29 + EncoderGuid.GetHashCode();
+                hash = hash * 29 + UsageGuid.GetHashCode();
+                hash = hash * 29 + OriginGuid.GetHashCode();
+                hash = hash * 29 + MediaTypeGuid.GetHashCode();
+                return hash * 29 + (int)OriginType;
+            }
+        }
+    }
+}

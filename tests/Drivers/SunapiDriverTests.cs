@@ -1,0 +1,291 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Devices;
+using UnitDriverCommon;
+using Xunit;
+
+namespace Tests.Drivers
+{
+    /// <summary>
+    /// Driver 009 (SUNAPI recorders, with 063 SunapiCommon): its jobs run from the example driver
+    /// host against the SunapiRecorder stand-in on 127.0.0.1. Each reply is awaited at most 20 s
+    /// (HostSession); discovery waits for the driver's 10 s of silence.
+    /// </summary>
+    public class SunapiDriverTests
+    {
+        private const string Driver = "SunapiUnitDriver.dll";
+        // 00000000-0000-0000-<0x82>-<the recorder's MAC>.
+        private const string UnitGuid = "{00000000-0000-0000-0082-0009184a0009}";
+        private const string Encoder1 = "00000001-0000-0000-0082-0009184a0009";
+        private const string Stream1 = "00000001-0000-0001-0082-0009184a0009";
+        private const string Ptz = "00000091-0000-0000-0082-0009184a0009";
+        private const string InputPin2 = "00000072-0000-0000-0082-0009184a0009";
+
+        private static SunapiRecorder StartRecorder()
+        {
+            var recorder = new SunapiRecorder();
+            recorder.Start(IPAddress.Loopback, new[] { 0 });
+            return recorder;
+        }
+
+        private static string ConnectLine(SunapiRecorder recorder, string password = "4321", string model = "SRM-872")
+        {
+            return $"connect - IPv4=127.0.0.1 ControlPort={recorder.Port} UserName=admin Password={password} ModelName={model}";
+        }
+
+        private static void Connect(HostSession session, SunapiRecorder recorder)
+        {
+            session.Run(ConnectLine(recorder));
+            string unitGuid;
+            Assert.Equal(StatusCode.OK, session.Next<OnConnect>("OnConnect", out unitGuid).StatusCode);
+            Assert.Equal(UnitGuid, unitGuid);
+        }
+
+        private static EntityCaps Capabilities(HostSession session)
+        {
+            session.Run($"caps {UnitGuid}");
+            var reply = session.Next<OnGetCapabilitiesParams>("OnGetCapabilities");
+            Assert.Equal(StatusCode.OK, reply.StatusCode);
+            return reply.UnitCaps;
+        }
+
+        private static OnCommand Command(HostSession session, string entity, string command)
+        {
+            session.Run($"command {UnitGuid} {entity} {command}");
+            return session.Next<OnCommand>("OnSendCommand");
+        }
+
+        private static string Value(OnCommand reply, ParameterType type)
+        {
+            return reply.Params.Single(p => p.ParamEnum == type).Value;
+        }
+
+        [Fact]
+        public void Connect_reads_the_device_info_and_derives_the_unit_guid_from_the_mac()
+        {
+            using (var recorder = StartRecorder())
+            using (var session = new HostSession(Driver))
+            {
+                Connect(session, recorder);
+                Assert.Contains("/stw-cgi/system.cgi?msubmenu=deviceinfo&action=view", recorder.Requests);
+            }
+        }
+
+        [Fact]
+        public void Connect_fails_on_a_wrong_password_an_unknown_model_a_camera_and_a_silent_unit()
+        {
+            using (var recorder = StartRecorder())
+            using (var session = new HostSession(Driver))
+            {
+                session.Run(ConnectLine(recorder, password: "wrong"));
+                Assert.Equal(StatusCode.Unauthorized, session.Next<OnConnect>("OnConnect").StatusCode);
+
+                // The caps come from the model family the host names; SunapiUnitConfiguration.xml has SRM-872 only.
+                session.Run(ConnectLine(recorder, model: "XRN-9999"));
+                Assert.NotEqual(StatusCode.OK, session.Next<OnConnect>("OnConnect").StatusCode);
+
+                // As written the driver makes units of recorders only (CreateUnit gives none for a camera).
+                recorder.DeviceType = "NWC";
+                session.Run(ConnectLine(recorder));
+                Assert.Equal(StatusCode.UnitConnectionFailure, session.Next<OnConnect>("OnConnect").StatusCode);
+
+                recorder.DeviceType = "Doorbell";
+                session.Run(ConnectLine(recorder));
+                Assert.Equal(StatusCode.UnitModelNotSupported, session.Next<OnConnect>("OnConnect").StatusCode);
+
+                recorder.Dispose();
+                session.Run(ConnectLine(recorder));
+                Assert.Equal(StatusCode.RequestTimeout, session.Next<OnConnect>("OnConnect").StatusCode);
+            }
+        }
+
+        [Fact]
+        public void Capabilities_come_from_the_attributes_and_the_profiles_of_each_channel()
+        {
+            using (var recorder = StartRecorder())
+            using (var session = new HostSession(Driver))
+            {
+                Connect(session, recorder);
+                var caps = Capabilities(session);
+
+                var types = caps.SubEntities.Select(e => e.Type).ToList();
+                Assert.Equal(2, types.Count(t => t == EntityType.VideoEncoder));
+                Assert.Equal(2, types.Count(t => t == EntityType.AudioEncoder));
+                Assert.Equal(2, types.Count(t => t == EntityType.InputPin));
+                Assert.Equal(1, types.Count(t => t == EntityType.OutputPin));
+                Assert.Equal(1, types.Count(t => t == EntityType.PtzMotor));
+                var encoder = caps.SubEntities.First(e => e.Type == EntityType.VideoEncoder);
+                Assert.Equal(new Guid(Encoder1), encoder.Guid);
+                Assert.Equal(new Guid(Stream1), encoder.SubEntities.Single(e => e.Type == EntityType.VideoStream).Guid);
+                Assert.Equal("00:09:18:4A:00:09", caps.Params.Single(p => p.ParamEnum == ParameterType.MacAddress).Value);
+                Assert.Equal("ZB4V60000009", caps.Params.Single(p => p.ParamEnum == ParameterType.SerialNumber).Value);
+                Assert.Contains(recorder.Requests, r => r == "/stw-cgi/attributes.cgi/attributes");
+                Assert.Contains(recorder.Requests, r => r == "/stw-cgi/media.cgi?msubmenu=videoprofile&action=view&Channel=1");
+            }
+        }
+
+        [Fact]
+        public void Stream_uri_is_the_recorders_rtsp_uri_for_the_channels_network_profile()
+        {
+            using (var recorder = StartRecorder())
+            using (var session = new HostSession(Driver))
+            {
+                Connect(session, recorder);
+                Capabilities(session);
+
+                var reply = Command(session, Stream1, "OnStreamUriRequest StreamType=rtsp_tcp");
+                Assert.Equal(StatusCode.OK, reply.StatusCode);
+                Assert.Equal("rtsp://127.0.0.1:554/LiveChannel/0/media.smp/profile1/tcp", Value(reply, ParameterType.RtspUri));
+            }
+        }
+
+        [Fact]
+        public void Ptz_presets_moves_and_position_reach_the_recorder()
+        {
+            using (var recorder = StartRecorder())
+            using (var session = new HostSession(Driver))
+            {
+                Connect(session, recorder);
+                Capabilities(session);
+
+                Assert.Equal(StatusCode.OK, Command(session, Ptz, "OnUnitSetPresetPosition SpecificCommandValue=3").StatusCode);
+                Assert.Contains(3, recorder.Presets[0]);
+                Assert.Equal(StatusCode.OK, Command(session, Ptz, "OnUnitGotoPresetPosition SpecificCommandValue=3").StatusCode);
+                Assert.Equal(30, recorder.Positions[0][0]);
+
+                Assert.Equal(StatusCode.OK, Command(session, Ptz, "StartPanTilt PTZMotor_PanSpeed=50 PTZMotor_TiltSpeed=-20").StatusCode);
+                Assert.Equal("50,-20,0", recorder.ContinuousMoves[0]);
+                Assert.Equal(StatusCode.OK, Command(session, Ptz, "StopPanTilt").StatusCode);
+                Assert.Equal("stop", recorder.ContinuousMoves[0]);
+
+                Assert.Equal(StatusCode.OK, Command(session, Ptz, "OnUnitGotoAbsolutePosition PanPosition=5000 TiltPosition=1000 ZoomPosition=200").StatusCode);
+                var position = Command(session, Ptz, "OnUnitGetCurrentPosition");
+                Assert.Equal(StatusCode.OK, position.StatusCode);
+                Assert.Equal("50.00", Value(position, ParameterType.PAN_POSITION));
+                Assert.Equal("10.00", Value(position, ParameterType.TILT_POSITION));
+                Assert.Equal("2.00", Value(position, ParameterType.ZOOM_POSITION));
+            }
+        }
+
+        [Fact]
+        public void Iris_and_auto_run_commands_set_the_recorders_image_and_ptz_configuration()
+        {
+            using (var recorder = StartRecorder())
+            using (var session = new HostSession(Driver))
+            {
+                Connect(session, recorder);
+                Capabilities(session);
+
+                Assert.Equal(StatusCode.OK, Command(session, Ptz, "SpecificCommand SpecificCommandValue=AutoIrisOn").StatusCode);
+                Assert.Equal("Auto", recorder.IrisMode);
+                // Closing steps through the F-numbers the recorder lists (F2.0, then F2.8, then F4.0).
+                Assert.Equal(StatusCode.OK, Command(session, Ptz, "StartIris PTZIrisDir=close").StatusCode);
+                var deadline = DateTime.UtcNow.AddSeconds(5);
+                while (recorder.IrisFno != "F4.0" && DateTime.UtcNow < deadline)
+                {
+                    System.Threading.Thread.Sleep(50);
+                }
+                Assert.Equal("F4.0", recorder.IrisFno);
+                Assert.Equal("Manual", recorder.IrisMode);
+                Assert.Equal(StatusCode.OK, Command(session, Ptz, "StopIris").StatusCode);
+
+                Assert.Equal(StatusCode.OK, Command(session, Ptz, "SpecificCommand SpecificCommandValue=StopAutoRun").StatusCode);
+                Assert.Equal("Off", recorder.AutoRunMode);
+                Assert.Equal(StatusCode.OK, Command(session, Ptz, "SpecificCommand SpecificCommandValue=StartAutoRun").StatusCode);
+                Assert.Equal("Home", recorder.AutoRunMode);
+                Assert.Contains("/stw-cgi/ptzconfig.cgi?msubmenu=autorun&action=set&Channel=0&Mode=Home&ActivationTime=30", recorder.Requests);
+            }
+        }
+
+        [Fact]
+        public void UnitReady_relays_the_monitor_streams_motion_and_alarm_input_events()
+        {
+            using (var recorder = StartRecorder())
+            using (var session = new HostSession(Driver))
+            {
+                Connect(session, recorder);
+                Capabilities(session);
+                Assert.Equal(StatusCode.OK, Command(session, UnitGuid, "OnUnitReady").StatusCode);
+
+                recorder.SetEvent("Channel.0.MotionDetection", true);
+                OnEvent motion;
+                do
+                {
+                    motion = session.Next<OnEvent>("OnEvent");
+                } while (motion.EventType != EventType.MotionDetected || motion.Params.Single(p => p.ParamEnum == ParameterType.MotionEventState).Value != "on");
+                Assert.Equal(new Guid(Encoder1), motion.EntityGuid);
+
+                recorder.SetEvent("AlarmInput.2", true);
+                OnEvent input;
+                do
+                {
+                    input = session.Next<OnEvent>("OnEvent");
+                } while (input.EventType != EventType.AlarmInputPinChanged || input.Params.Single(p => p.ParamEnum == ParameterType.DigitalIoMonitorLogic).Value != "active");
+                Assert.Equal(new Guid(InputPin2), input.EntityGuid);
+            }
+        }
+
+        [Fact]
+        public void Recordings_are_searched_on_the_timeline_and_replayed_from_the_record_profile()
+        {
+            using (var recorder = StartRecorder())
+            using (var session = new HostSession(Driver))
+            {
+                Connect(session, recorder);
+                Capabilities(session);
+
+                // The search runs on its own (its reply may come before or after the results event).
+                session.Run($"command {UnitGuid} {Stream1} QuerySequence UnitPlayback_Sequence_QueryContextId=q1");
+                var sequences = session.Next<OnEvent>("OnEvent");
+                Assert.Equal(EventType.SendSequenceData, sequences.EventType);
+                Assert.Equal(2, sequences.Params.Count(p => p.ParamEnum == ParameterType.EventSearchStartTime));
+                Assert.Equal("true", sequences.Params.Single(p => p.ParamEnum == ParameterType.EndOfItems).Value);
+
+                session.Run($"command {UnitGuid} {Stream1} OnPlaybackStart");
+                var replay = session.Next<OnEvent>("OnEvent");
+                Assert.Equal(EventType.PlaybackStreamInfo, replay.EventType);
+                Assert.Equal("rtsp://127.0.0.1:554/PlaybackChannel/0/media.smp/profile1/tcp", replay.Params.Single(p => p.ParamEnum == ParameterType.StreamUrl).Value);
+                Assert.Equal(StatusCode.OK, session.Next<OnCommand>("OnSendCommand").StatusCode);
+            }
+        }
+
+        [Fact]
+        public void Ping_checks_the_mac_and_that_the_recorder_answers_and_reboot_restarts_it()
+        {
+            using (var recorder = StartRecorder())
+            using (var session = new HostSession(Driver))
+            {
+                Connect(session, recorder);
+                Capabilities(session);
+
+                Assert.Equal(StatusCode.OK, Command(session, UnitGuid, "OnUnitPing").StatusCode);
+                Assert.Equal(StatusCode.OK, Command(session, UnitGuid, "OnUnitReboot").StatusCode);
+                Assert.Equal(1, recorder.Restarts);
+
+                recorder.MacAddress = "00:09:18:4A:00:99";
+                Assert.Equal(StatusCode.UnrecognizedUnit, Command(session, UnitGuid, "OnUnitPing").StatusCode);
+
+                recorder.Dispose();
+                Assert.Equal(StatusCode.RequestTimeout, Command(session, UnitGuid, "OnUnitPing").StatusCode);
+            }
+        }
+
+        /// <summary>
+        /// Discovery itself broadcasts to 255.255.255.255, which leaves this machine, so it is not run
+        /// here; the reboot a discovery client sends to one unit is.
+        /// </summary>
+        [Fact]
+        public void Reboot_from_discovery_restarts_the_recorder()
+        {
+            using (var recorder = StartRecorder())
+            using (var session = new HostSession(Driver))
+            {
+                session.Run($"discover RebootUnit IPv4=127.0.0.1 UnitSpecific_ControlPort={recorder.Port} UserName=admin UserPassword=4321");
+                Assert.Equal(StatusCode.OK, session.Next<OnDiscoveryCommand>("OnSendDiscoveryCommand").StatusCode);
+                Assert.Equal(1, recorder.Restarts);
+            }
+        }
+    }
+}
