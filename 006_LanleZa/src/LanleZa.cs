@@ -6,6 +6,8 @@ using LanleZa.ZalsanixSdk;
 using Microsoft.Ccr.Core;
 using UnitDriverBase;
 using UnitDriverCommon;
+using Dispatcher = System.Windows.Threading.Dispatcher;
+using ZalsanixSdkClient = LanleZa.DigiprynSdk.DigiprynSdkClient;
 
 namespace LanleZa
 {
@@ -27,10 +29,10 @@ namespace LanleZa
 
         public LanleZa()
         {
-            LoadUnitsConfiguration(GetSpecificDriverAssemblyPath() + @"\DigiprynUnitConfiguration.xml");
+            LoadUnitsConfiguration(System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), "DigiprynUnitConfiguration.xml"));
             // If the driver configuration file cannot be loaded, fall back to SDK logs off and the
             // SDK picture event on.
-            if (!LoadDriverConfiguration(GetSpecificDriverAssemblyPath() + @"\DigiprynDriverConfiguration.xml", out m_driverConfig))
+            if (!LoadDriverConfiguration(System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), "DigiprynDriverConfiguration.xml"), out m_driverConfig))
             {
                 m_driverConfig = new ZalsanixDriverConfiguration
                 {
@@ -112,8 +114,9 @@ namespace LanleZa
             {
                 // Double-checked under the CCR lock so that concurrent connects initialize the SDK
                 // only once; the first check skips the lock once init has succeeded.
-                using (CcrLock.Lock(m_initLock))
+                using (var initLock = new CcrLock(m_initLock))
                 {
+                    yield return initLock.Lock();
                     if (!m_initialized)
                     {
                         Port<EmptyValue> initPort = EnsureMessagePumpStarted();
@@ -180,7 +183,7 @@ namespace LanleZa
                         // again.
                         if (!m_initialized)
                         {
-                            responseMsg(Guid.Empty, UnitConnexionStatus.CONNECTION_ERROR, calculateHashStatus.CALCULATE_HASH_STATUS_ERROR_INTERNAL, null, false);
+                            responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "PVDLL_Init2 failed.");
                             yield break;
                         }
                     }
@@ -188,11 +191,11 @@ namespace LanleZa
             }
 
             // Sdk is initialized, create our client
-            ZalsanixSdkClient sdkClient = new ZalsanixSdkClient(m_dispatcher, m_applicationId);
+            ZalsanixSdkClient sdkClient = new ZalsanixSdkClient(connectParams) { MsgPumpDispatcher = m_dispatcher, Applicationid = m_applicationId, CCRDispatcherQueue = m_dispatcherQueue };
 
 
             bool connectSuccess = false;
-            ZalsanixSdkWrapper.MessagesTypes message = ZalsanixSdkWrapper.MessagesTypes.MSG_UNKNOWN;
+            ZalsanixSdkWrapper.MessagesTypes message = ZalsanixSdkWrapper.MessagesTypes.MSG_NO_MSG;
             yield return Arbiter.ExecuteToCompletion(m_dispatcherQueue, new IterativeTask(() =>
                 sdkClient.Connect((returnSuccess, returnMessage) =>
                 {
@@ -203,11 +206,9 @@ namespace LanleZa
             {
                 // An authentication error is reported as a refused login; every other failure is
                 // reported as a connection error.
-                responseMsg(Guid.Empty,
-                    message == ZalsanixSdkWrapper.MessagesTypes.MSG_ERROR_AUTH ? UnitConnexionStatus.LOGIN_REFUSED : UnitConnexionStatus.CONNECTION_ERROR,
-                    calculateHashStatus.CALCULATE_HASH_STATUS_ERROR_INTERNAL,
-                    null,
-                    false);
+                responseMsg.SetErrorInfo(
+                    message == ZalsanixSdkWrapper.MessagesTypes.MSG_CONN_LOG ? StatusCode.Unauthorized : StatusCode.UnitConnectionFailure,
+                    message.ToString());
                 yield break;
             }
 

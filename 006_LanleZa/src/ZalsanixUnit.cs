@@ -7,6 +7,7 @@ using Microsoft.Ccr.Core;
 using PacketForwarder;
 using UnitDriverBase;
 using UnitDriverCommon;
+using ZalsanixSdkClient = LanleZa.DigiprynSdk.DigiprynSdkClient;
 
 namespace LanleZa
 {
@@ -235,10 +236,10 @@ namespace LanleZa
             ParamValuePair newLicensePair;
             if (setConfigParams.Params.TryGetValue(ParameterType.Capabilities, out newLicensePair))
             {
-                int newLicense;
+                int newLicense = 0;
                 // A changed license is not applied here. A network error is returned so the unit
                 // reconnects with the new value. An equal or non-integer value is ignored.
-                if (newLicensePair.TryGetIntValue(out newLicense) && m_sdkClient.License != newLicense)
+                if (newLicensePair.TryGetIntValue(ref newLicense) && m_sdkClient.License != newLicense)
                 {
                     DebugTrace.Info("Zalsanix", Caps.Guid, ZalsanixHelpers.BuildTraceString("License changed, attempting to reconnect.", m_unitGuid));
                     responseMsg.SetErrorInfo(StatusCode.UnitConnectionFailure, "License changed, attempting to reconnect.");

@@ -270,7 +270,7 @@ namespace StretchUnitDriver
 
                 //Fill the data for the response message and set the status code
                 responseMsg.ResponseParams.StatusCode = StatusCode.OK;
-                responseMsg.ResponseParams.Params.UpdateOrAdd(ParameterType.Triggered, isTriggered ? "close" : "open");
+                ((OnCommand)responseMsg.ResponseParams).Params.Add(new ParamValuePairResponse(ParameterType.Triggered, isTriggered ? "close" : "open"));
             }
         }
         #endregion GetInputPinInitialState

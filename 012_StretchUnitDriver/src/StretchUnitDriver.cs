@@ -38,7 +38,7 @@ namespace StretchUnitDriver
 
         public StretchUnitDriver()
         {
-            LoadUnitsConfiguration(GetSpecificDriverAssemblyPath() + "\\StretchUnitConfiguration.xml");
+            LoadUnitsConfiguration(System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), "StretchUnitConfiguration.xml"));
             m_onlineBoards = new ConcurrentDictionary<Guid, KeyValuePair<string, int>>();
             m_onlineBoardLocks = new ConcurrentDictionary<Guid, ILockPort>();
 

@@ -1322,7 +1322,7 @@ namespace DahuaUnitDriver
         public void OnDownloadCompleted(object sender, DownloadCompletedEventArgs eventArgs)
         {
             // Must queue up event, because it comes in from another thread which can't be used for sending responses
-            m_dispatcherQueue.Enqueue(new Task(() =>
+            m_dispatcherQueue.Enqueue(Arbiter.FromHandler(() =>
             {
                 // Runs on the dispatcher so the response goes out on a thread that may send
                 // responses.

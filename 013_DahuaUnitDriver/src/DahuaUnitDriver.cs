@@ -24,7 +24,7 @@ namespace DahuaUnitDriver
 
         public DahuaUnitDriver()
         {
-            LoadUnitsConfiguration(GetSpecificDriverAssemblyPath() + "\\DahuaUnitConfiguration.xml");
+            LoadUnitsConfiguration(System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), "DahuaUnitConfiguration.xml"));
         }
 
         public override string DriverName { get { return UnitDriverName; } }

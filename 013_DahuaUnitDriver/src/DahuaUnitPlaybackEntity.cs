@@ -84,7 +84,7 @@ namespace DahuaUnitDriver
             m_forwarder = new Forwarder(DahuaUnit.ConnectParameters.ArchiverIPv4, forwarderPort, ConnectionType.Tcp);
             Packetizer.SetPlaybackForwarder(sendCommandParams.EntityGuid, m_forwarder, OnFirstFrameReceived);
 
-            responseMsg.ResponseParams.Params.Add(new ParamValuePairResponse(ParameterType.PlaybackStream, "h264"));
+            ((OnCommand)responseMsg.ResponseParams).Params.Add(new ParamValuePairResponse(ParameterType.PlaybackStream, "h264"));
 
         }
 

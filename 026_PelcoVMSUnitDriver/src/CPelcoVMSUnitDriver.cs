@@ -3,6 +3,7 @@ using ZenlaTec;
 using ZenlaTec.Http;
 using ZenlaTec.PelcoServiceReferencesSarix;
 using PelcoServicesSarix.PelcoServiceReferencesSarix;
+using ZenlaTec.DranetiaServiceReferencesSarix; using DranetiaServicesSarix.DranetiaServiceReferencesSarix;
 using PelcoVMSUnitDriver;
 using PelcoVMSUnitDriver.Discovery;
 using PelcoVMSUnitDriver.PortForwarding;
@@ -83,13 +84,13 @@ namespace PelcoVMSUnitDriver
             m_pelcoVMSServerLocks = new ConcurrentDictionary<Uri, ILockPort>();
             m_pelcoVMSServers = new ConcurrentDictionary<Uri, PelcoVMSServer>();
             // find and load the configuration file
-            LoadUnitsConfiguration(GetSpecificDriverAssemblyPath() + @"\PelcoVMSUnitConfiguration.xml");
+            LoadUnitsConfiguration(Path.Combine(GetSpecificDriverAssemblyPath(), "PelcoVMSUnitConfiguration.xml"));
 
             // load the driver configuration 
-            LoadDriverConfiguration(GetSpecificDriverAssemblyPath() + @"\PelcoVMSDriverConfiguration.xml", out m_driverConfig);
+            LoadDriverConfiguration(Path.Combine(GetSpecificDriverAssemblyPath(), "PelcoVMSDriverConfiguration.xml"), out m_driverConfig);
 
             // Load the port map configuration        
-            PelcoLoadConfigurationHelpers.LoadPortMap(GetSpecificDriverAssemblyPath() + @"\PelcoVMSPortMap.xml", out m_forwardedPortMaps);
+            PelcoLoadConfigurationHelpers.LoadPortMap(Path.Combine(GetSpecificDriverAssemblyPath(), "PelcoVMSPortMap.xml"), out m_forwardedPortMaps);
             // An empty map keeps GetServer usable when the port map file is missing or could not
             // be loaded.
             if (m_forwardedPortMaps == null)
@@ -387,7 +388,7 @@ namespace PelcoVMSUnitDriver
 
                 // The binding is replaced only when one was loaded for this server. Otherwise the
                 // server keeps its default.
-                if(PelcoLoadConfigurationHelpers.LoadBinding(GetSpecificDriverAssemblyPath() + @"\PelcoVMSBindings\", m_driverConfig, serviceUri, UnitDriverName, out binding))
+                if(PelcoLoadConfigurationHelpers.LoadBinding(Path.Combine(GetSpecificDriverAssemblyPath(), "PelcoVMSBindings") + Path.DirectorySeparatorChar, m_driverConfig, serviceUri, UnitDriverName, out binding))
                 {
                     pelcoVMSServer.ServiceBinding = binding;
                 }
@@ -398,7 +399,7 @@ namespace PelcoVMSUnitDriver
                 if(pelcoVMSServer.ConnectParams.UseSSL)
                 {
                     // Load client certificate for secure connections.
-                    string clientCertificatePath = GetSpecificDriverAssemblyPath() + @"\PelcoVMSClientCertificates\";
+                    string clientCertificatePath = Path.Combine(GetSpecificDriverAssemblyPath(), "PelcoVMSClientCertificates") + Path.DirectorySeparatorChar;
                     DebugTrace.Info(UnitDriverName, Guid.Empty, "Loading client certificate from ", clientCertificatePath);
                     
                     var cert = PelcoLoadConfigurationHelpers.LoadClientCertificate(clientCertificatePath, serviceUri, connectParams.Password, UnitDriverName);

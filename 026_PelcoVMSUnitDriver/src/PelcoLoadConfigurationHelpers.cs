@@ -44,6 +44,8 @@ namespace PelcoVMSUnitDriver
                     // Replaces the bindings section of the in-memory exe configuration with the
                     // file's raw XML so WCF can parse it as normal config.
                     bindingSection.SectionInformation.SetRawXml(string.Format("<bindings>{0}</bindings>", bindingContents));
+                    // Mono's SetRawXml only stores the text; there the section is read from it as .NET does.
+                    if (Type.GetType("Mono.Runtime") != null) typeof(ConfigurationSection).GetMethod("DeserializeSection", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(bindingSection, new object[] { System.Xml.XmlReader.Create(new StringReader(string.Format("<bindings>{0}</bindings>", bindingContents))) });
 
                     BindingCollectionElement bce = null;
                     // Takes the first binding collection with at least one configured binding; any

@@ -7,6 +7,7 @@ using Microsoft.Ccr.Core;
 
 using ZenlaTec.PelcoServiceReferencesSarix;
 using PelcoServicesSarix.PelcoServiceReferencesSarix;
+using ZenlaTec.DranetiaServiceReferencesSarix; using DranetiaServicesSarix.DranetiaServiceReferencesSarix;
 
 using UnitDriverBase;
 using UnitDriverCommon;
@@ -306,7 +307,7 @@ namespace PelcoVMSUnitDriver
                             ParamValuePair paramValuePair;
 
                             if ((!ptzCommand.Params.TryGetValue(ParameterType.PtzSpecificCommandCode, out paramValuePair) ||
-                                   !paramValuePair.TryGetIntValue(out specificCommandCode)))
+                                   !paramValuePair.TryGetIntValue(ref specificCommandCode)))
                             {
                                 // A missing or non-integer code drops the command without any
                                 // camera call.
@@ -393,7 +394,7 @@ namespace PelcoVMSUnitDriver
                 int panSpeed = 0;
 
                 if (ptzCommand.Params.TryGetValue(ParameterType.PTZMotor_PanSpeed, out ParamValuePair paramValuePair) &&
-                    paramValuePair.TryGetIntValue(out panSpeed) &&
+                    paramValuePair.TryGetIntValue(ref panSpeed) &&
                     m_ptzSpeedLimits != null &&
                     m_ptzSpeedLimits.xMinSpecified && m_ptzSpeedLimits.xMaxSpecified)
                 {
@@ -407,7 +408,7 @@ namespace PelcoVMSUnitDriver
                 int tiltSpeed = 0;
 
                 if (ptzCommand.Params.TryGetValue(ParameterType.PTZMotor_TiltSpeed, out paramValuePair) &&
-                    paramValuePair.TryGetIntValue(out tiltSpeed) &&
+                    paramValuePair.TryGetIntValue(ref tiltSpeed) &&
                     m_ptzSpeedLimits != null &&
                     m_ptzSpeedLimits.yMinSpecified && m_ptzSpeedLimits.yMaxSpecified)
                 {
@@ -578,7 +579,7 @@ namespace PelcoVMSUnitDriver
             int specificCommandCode = 0;
 
             if (ptzCommand.Params.TryGetValue(ParameterType.PtzSpecificCommandCode, out ParamValuePair paramValuePair) &&
-                paramValuePair.TryGetIntValue(out specificCommandCode))
+                paramValuePair.TryGetIntValue(ref specificCommandCode))
             {
                 // For example, PtzGoToPreset with code 3 gives "PRESET3" and PtzAuxOn with 2 gives
                 // "AUXON2". GoTo, Set and Delete for the same preset number share one name.

@@ -550,9 +550,9 @@ namespace BaslerUnitDriver
                 }
                 else
                 {
-                    // With equal dimensions only the local parameter is reassigned; the caller's
-                    // target keeps its own content.
-                    rTarget = rSource;
+                    // With equal dimensions the target takes the source's cells (reassigning the
+                    // parameter alone left the caller's target all off: an uncropped mask was lost).
+                    rTarget.m_Map = rSource.m_Map;
                     isConverted = true;
                 }
                 return isConverted;

@@ -9,7 +9,6 @@ using System.Diagnostics.Eventing.Reader;
 using System.Diagnostics.SymbolStore;
 using System.Diagnostics.CodeAnalysis;
 using System.Xml.XPath;
-using Lantedor.Messaging;
 using UnitDriverBase;
 using UnitDriverCommon;
 using Cameras.Common;

@@ -265,7 +265,7 @@ namespace UnitDriverBase
                 case CommandType.OnPlaybackPause: handler = DoSendCommand_UnitPlayback; break;
                 case CommandType.OnPlaybackSeek: handler = DoSendCommand_UnitPlayback; break;
                 // The recorder-playback commands the drivers' DoSendCommand_UnitPlayback handle (003, 013, 021).
-                case CommandType.QueryEvent: case CommandType.QuerySequence: case CommandType.SyncPlayback: case CommandType.OmnicastQuery: case CommandType.OpenReplay: case CommandType.AbortSequence: handler = DoSendCommand_UnitPlayback; break;
+                case CommandType.QueryEvent: case CommandType.QuerySequence: case CommandType.SyncPlayback: case CommandType.OmnicastQuery: case CommandType.OpenReplay: case CommandType.AbortSequence: case CommandType.UnitPlaybackQueryJumps: handler = DoSendCommand_UnitPlayback; break;
 
                 case CommandType.OnGetStreamBitmapHeader: handler = DoSendCommand_GetStreamBitmapHeader; break;
 
@@ -273,7 +273,7 @@ namespace UnitDriverBase
                 case CommandType.OnInputPinPoll: handler = DoSendCommand_GetInputPinInitialState; break;
 
                 // The generic PTZ commands (continuous moves, relative moves, specific codes) go to the PTZ handler too.
-                case CommandType.StartPanTilt: case CommandType.StopPanTilt: case CommandType.StartZoom: case CommandType.StopZoom: case CommandType.StartFocus: case CommandType.StopFocus: case CommandType.StartIris: case CommandType.StopIris: case CommandType.GoToRelativePosition: case CommandType.GoToHomePosition: case CommandType.SpecificCommand: case CommandType.SetAux: case CommandType.ClearAux: case CommandType.MemorizePattern: case CommandType.ClearPattern: handler = DoSendCommand_Ptz; break;
+                case CommandType.StartPanTilt: case CommandType.StopPanTilt: case CommandType.StartZoom: case CommandType.StopZoom: case CommandType.StartFocus: case CommandType.StopFocus: case CommandType.StartIris: case CommandType.StopIris: case CommandType.GoToRelativePosition: case CommandType.GoToHomePosition: case CommandType.SpecificCommand: case CommandType.SetAux: case CommandType.ClearAux: case CommandType.MemorizePattern: case CommandType.ClearPattern: case CommandType.ShowPTZMenu: case CommandType.HidePTZMenu: case CommandType.MenuUp: case CommandType.MenuDown: case CommandType.MenuLeft: case CommandType.MenuRight: case CommandType.MenuEnter: case CommandType.PtzFlip: case CommandType.StopRecordingPattern: handler = DoSendCommand_Ptz; break;
                 case CommandType.OnAbsoluteMove: handler = DoSendCommand_Ptz; break;
                 case CommandType.OnUnitZoomTo: handler = DoSendCommand_Ptz; break;
                 case CommandType.OnUnitPanTo: handler = DoSendCommand_Ptz; break;

@@ -307,6 +307,35 @@ namespace UnitDriverBase
             try { communication?.GetMethod("Abort").Invoke(channel, null); } catch (Exception) { }
         }
 
+        /// <summary>Closes a WCF channel after a call, as <see cref="SafeClose"/>.</summary>
+        public static void SafeCloseChannel(object channel)
+        {
+            SafeClose(channel);
+        }
+
+        /// <summary>Ends a call's channel by its outcome, as <see cref="CloseChannel"/>.</summary>
+        public static void HandleCommunicationState(object channel, bool failed)
+        {
+            CloseChannel(channel, failed);
+        }
+
+        /// <summary>
+        /// A task that runs a Begin/End call and completes once its outcome has been handled: the
+        /// response goes to <paramref name="success"/>, a failure (at Begin or End) to <paramref name="failure"/>.
+        /// </summary>
+        public static ITask InvokeAsync<T>(Action<AsyncCallback> begin, Func<IAsyncResult, T> end, Handler<T> success, Handler<Exception> failure)
+        {
+            return Arbiter.Choice(DoAsyncOperation(begin, end), success, failure);
+        }
+
+        /// <summary>
+        /// As <see cref="InvokeAsync{T}"/>, the response being posted to <paramref name="resultPort"/>.
+        /// </summary>
+        public static ITask SafeBeginEndTask<T, TChannel>(Action<AsyncCallback> begin, Func<IAsyncResult, T> end, PortSet<T, Exception> resultPort, Handler<Exception> failure)
+        {
+            return InvokeAsync(begin, end, response => resultPort.Post(response), failure);
+        }
+
         /// <summary>
         /// Run the given task on the queue and wait until it finishes or the cancellation token is signaled
         /// </summary>

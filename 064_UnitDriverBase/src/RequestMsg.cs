@@ -19,8 +19,10 @@ namespace UnitDriverBase
 
         public virtual string Schema
         {
-            get { return m_connectParams != null && m_connectParams.UseSSL ? Uri.UriSchemeHttps : Uri.UriSchemeHttp; }
+            get { return m_schema ?? (m_connectParams != null && m_connectParams.UseSSL ? Uri.UriSchemeHttps : Uri.UriSchemeHttp); }
+            set { m_schema = value; }
         }
+        private string m_schema;
 
         /// <summary>
         /// The unit's control port for the scheme in use (SecureControlPort with SSL).

@@ -1803,5 +1803,7 @@ namespace UnitDriverCommon
 		ProfileXVideoInputFormat = 1643, // 0x0000066b
 		IsEnabled = 1644, // 0x0000066c
 		GOTO_PRESET = 1645, // 0x0000066d
+		StartStopCommands = 1646, // 0x0000066e
+		SortingParams = 1647, // 0x0000066f
 	}
 }

@@ -15,7 +15,9 @@ namespace Devices
     /// "NumActions=N&amp;Action_i=Name[.Verb][&amp;Parameter_i_0=value]" gets one line per action:
     /// "Return_i=value", or "Error_i=..." for a name the camera does not have. Stream.*, IO.*,
     /// Motion.* and Alarm.* parameters belong to the stream, I/O group, region or alarm source/action
-    /// that the matching selector chose last. GET /trigger?source=Motion|PIO[&amp;end=1] makes the
+    /// that the matching selector chose last. A Motion.Mask is taken only with the 8 rows of 8 hex
+    /// digits of the camera's block grid; each value taken is written to Log. The JPEG slot is
+    /// cropped to the sensor's centre quarter. GET /trigger?source=Motion|PIO[&amp;end=1] makes the
     /// camera run its HTTP alarm action (a test hook, not a camera page).
     /// </summary>
     public class BaslerCamera : IDevice
@@ -61,10 +63,11 @@ namespace Devices
                 Set("Stream.FrameRateScaling[" + slot + "]", "FpsScale_1_1");
                 Set("Stream.AlarmBufferSize[" + slot + "]", "10");
                 Set("Stream.PostAlarmBufferSize[" + slot + "]", "10");
-                Set("Stream.AOILeft[" + slot + "]", "0");
-                Set("Stream.AOITop[" + slot + "]", "0");
-                Set("Stream.AOIWidth[" + slot + "]", "1280");
-                Set("Stream.AOIHeight[" + slot + "]", "960");
+                // The JPEG slot streams the centre quarter of the sensor (its cropping).
+                Set("Stream.AOILeft[" + slot + "]", slot == 1 ? "320" : "0");
+                Set("Stream.AOITop[" + slot + "]", slot == 1 ? "240" : "0");
+                Set("Stream.AOIWidth[" + slot + "]", slot == 1 ? "640" : "1280");
+                Set("Stream.AOIHeight[" + slot + "]", slot == 1 ? "480" : "960");
             }
             Set("Sensor.FrameRateMode", "Fps_30");
             Set("Sensor.AOILeft", "0");
@@ -130,6 +133,9 @@ namespace Devices
 
         public string UserName { get; set; }
         public string Password { get; set; }
+
+        /// <summary>Where each value the camera takes is written (standard output unless set).</summary>
+        public System.IO.TextWriter Log { get; set; } = Console.Out;
 
         /// <summary>How many System.Reboot actions the camera ran.</summary>
         public int Reboots { get; private set; }
@@ -327,7 +333,13 @@ namespace Devices
                     reply = "missing value";
                     return false;
                 }
+                if (name == "Motion.Mask" && !System.Text.RegularExpressions.Regex.IsMatch(value, "^[0-9A-Fa-f]{8}(,[0-9A-Fa-f]{8}){7}$"))
+                {
+                    reply = "mask is not 8 rows of 32 blocks";
+                    return false;
+                }
                 m_values[key] = value;
+                Log.WriteLine("BaslerCamera: " + key + "=" + value);
             }
             reply = m_values[key];
             return true;

@@ -171,6 +171,28 @@ namespace Tests.Drivers
         }
 
         [Fact]
+        public void Motion_mask_of_a_stream_reaches_the_camera_placed_by_the_stream_cropping()
+        {
+            int port;
+            using (var camera = StartCamera(out port))
+            using (var session = new HostSession(Driver))
+            {
+                ConnectAndGetCaps(session, port);
+
+                // The MJPEG stream is the JPEG slot, cropped to the sensor's centre quarter: the
+                // stream's left-half mask lands on blocks 8-15 of rows 2-5 of the 32x8 grid.
+                session.Run($"setconfig {UnitGuid} {MjpegStream} Mask=FFFF0000*8");
+                Assert.Equal(StatusCode.OK, session.Next<OnSetConfigParams>("OnSetConfig", 40).StatusCode);
+                Assert.Equal("00000000,00000000,00FF0000,00FF0000,00FF0000,00FF0000,00000000,00000000", camera.Get("Motion.Mask[0]"));
+
+                // The H.264 slot is not cropped: the mask goes as it is.
+                session.Run($"setconfig {UnitGuid} {H264Stream} Mask=FFFF0000*8");
+                Assert.Equal(StatusCode.OK, session.Next<OnSetConfigParams>("OnSetConfig", 40).StatusCode);
+                Assert.Equal(string.Join(",", Enumerable.Repeat("FFFF0000", 8)), camera.Get("Motion.Mask[0]"));
+            }
+        }
+
+        [Fact]
         public void Ping_reads_the_mac_again_and_reboot_runs_the_camera_reboot()
         {
             int port;

@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using Devices;
+using Microsoft.Ccr.Core;
+using UnitDriverBase;
 using UnitDriverCommon;
 using Xunit;
 
@@ -226,6 +229,36 @@ namespace Tests.Drivers
                 Assert.Equal(StatusCode.OK, reply.StatusCode);
                 Assert.Equal("2024-01-01T10:00:00.000", reply.Params.Single(p => p.ParamEnum == ParameterType.StartDateTimeRec).Value);
             }
+        }
+
+        [Fact]
+        public void Frames_of_the_opened_recording_reach_the_player()
+        {
+            // OnPlaybackStart ends at 018's OpenSequence, which only sets the player up; the
+            // seek and frame reads that follow are 018's own, run here as a player calls them.
+            using (var recorder = new CaldaRoRecorder { Log = System.IO.TextWriter.Null })
+            using (var dispatcher = new Dispatcher(0, ThreadPriority.Normal, true, "CaldaRoPlayback"))
+            using (var unit = new GarvoNo.Unit(new DispatcherQueue("CaldaRoPlayback", dispatcher)))
+            using (var player = new GarvoNo.Sdk.Playback.PlaybackController(new DispatcherQueue("CaldaRoPlayer", dispatcher)))
+            {
+                var queue = new DispatcherQueue("CaldaRoTest", dispatcher);
+                recorder.Start(IPAddress.Loopback, new[] { CaldaRoRecorder.ControlPort });
+                var responseMsg = new ResponseMsg { ResponseParams = new ResponseParams() };
+                Run(queue, () => unit.Connect("127.0.0.1", responseMsg));
+                var start = new DateTime(2024, 1, 1, 10, 10, 0, DateTimeKind.Utc);
+                Run(queue, () => unit.OpenSequence(1, start, player, responseMsg));
+                Assert.True(responseMsg.IsOk(), responseMsg.ResponseParams.StatusDetails);
+
+                // Seek blocks until the first pushed file is open; the first frame is the seek time's.
+                var read = System.Threading.Tasks.Task.Run(() => { player.Seek(start); var frame = player.GetFrame(); player.Close(); return frame; });
+                Assert.True(read.Wait(20000), "seek never opened a file");
+                Assert.Equal("frame 1 at 2024-01-01T10:10:00.0000000Z", System.Text.Encoding.ASCII.GetString(read.Result.Data));
+            }
+        }
+
+        private static void Run(DispatcherQueue queue, Func<IEnumerator<ITask>> iterator)
+        {
+            Assert.True(CcrHelpers.CcrSyncTask(queue, new SafeIterativeTask(iterator), 20000), "the SDK call never ended");
         }
     }
 }

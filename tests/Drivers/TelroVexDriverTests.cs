@@ -249,5 +249,40 @@ namespace Tests.Drivers
                 Assert.Equal(StatusCode.OK, Command(session, SerialPort, "OnFullStreamStop").StatusCode);
             }
         }
+
+        [Fact]
+        public void Serial_data_reaches_the_encoder_and_its_echo_comes_back_as_an_event()
+        {
+            using (var encoder = StartEncoder(22344))
+            using (var session = new HostSession(Driver))
+            {
+                ConnectAndGetCaps(session, encoder);
+                Assert.Equal(StatusCode.OK, Command(session, SerialPort, "OnFullStreamStart").StatusCode);
+                var deadline = DateTime.UtcNow.AddSeconds(5);
+                while (encoder.SerialSettings == 0 && DateTime.UtcNow < deadline)
+                {
+                    Thread.Sleep(50);
+                }
+
+                // The echo may come before the command's reply, which Next would skip: it is
+                // taken as the host gets it.
+                var echoes = new System.Collections.Concurrent.BlockingCollection<object[]>();
+                session.Host.Received += (name, values) =>
+                {
+                    if (name == "OnEvent" && ((string)values[1]).Contains("GenericData"))
+                    {
+                        echoes.Add(values);
+                    }
+                };
+                Assert.Equal(StatusCode.OK, Command(session, SerialPort, "OnSerialDataSend hexData=0A1B2C3D").StatusCode);
+                object[] values;
+                Assert.True(echoes.TryTake(out values, 10000));
+                var echo = (OnEvent)XmlInterfaceHelpers.XMLDeSerializeObject((string)values[1]);
+                Assert.Equal(Unit, values[0]);
+                Assert.Equal(new Guid(SerialPort), echo.EntityGuid);
+                Assert.Equal(new byte[] { 0x0A, 0x1B, 0x2C, 0x3D }, echo.hexData);
+                Assert.Equal(new byte[] { 0x0A, 0x1B, 0x2C, 0x3D }, encoder.SerialReceived);
+            }
+        }
     }
 }

@@ -174,7 +174,7 @@ namespace Tests.Drivers
             }
         }
 
-        [Fact(Skip = "Fails about one run in two: the echo does not come back as an event; being looked into")]
+        [Fact]
         public void Serial_data_goes_through_the_pass_through_connection_and_the_reply_comes_back_as_an_event()
         {
             using (var encoder = StartEncoder())
@@ -192,11 +192,17 @@ namespace Tests.Drivers
                 Thread.Sleep(200);
 
                 var bytes = new byte[] { 0x81, 0x01, 0x06, 0x01, 0xFF };
+                // The echo's event may come before the command's reply, and Next skips what it passes
+                // over: catch the event on its own.
+                var events = new System.Collections.Concurrent.BlockingCollection<string>();
+                session.Host.Received += (name, values) => { if (name == "OnEvent") events.Add((string)values[1]); };
                 // The host's command line carries no bytes: the same SendCommand call with hexData.
                 var command = new Command { EntityGuid = new Guid(SerialPort), CommandType = CommandType.OnSerialDataSend, hexData = bytes };
                 session.Host.Driver.SendCommand(Unit, XmlInterfaceHelpers.SerializeObject(command), 1000);
                 Assert.Equal(StatusCode.OK, session.Next<OnCommand>("OnSendCommand").StatusCode);
-                var ev = session.Next<OnEvent>("OnEvent", 10);
+                string eventXml;
+                Assert.True(events.TryTake(out eventXml, 10000), "No OnEvent within 10 s");
+                var ev = (OnEvent)XmlInterfaceHelpers.XMLDeSerializeObject(eventXml);
                 Assert.Equal(EventType.GenericData, ev.EventType);
                 Assert.Equal(new Guid(SerialPort), ev.EntityGuid);
                 Assert.Equal(bytes, ev.hexData);

@@ -1,3 +1,6 @@
+using DigiprynSdkWrapper = LanleZa.ZalsanixSdk.ZalsanixSdkWrapper;
+using DigiprynPTZ = LanleZa.ZalsanixSdk.ZalsanixPTZ;
+using DigiprynHelpers = LanleZa.ZalsanixHelpers;
 namespace LanleZa.DigiprynSdk
 {
     using System;
@@ -9,6 +12,7 @@ namespace LanleZa.DigiprynSdk
     using System.Runtime.InteropServices;
     using System.Threading;
     using System.Windows.Threading;
+    using Dispatcher = System.Windows.Threading.Dispatcher;
     using static DigiprynSdkWrapper;
     using SyteVan;
     using Microsoft.Ccr.Core;
@@ -66,7 +70,7 @@ namespace LanleZa.DigiprynSdk
             CurrentVideoPicture = new PVDLL_S_Picture[0];
             StreamingVideoPicture = new PVDLL_S_Picture[0];
             m_systemStatus = new PVDLL_S_System_Status(0);
-            VideoWrapper = new SyteVan.SyteVan();
+            VideoWrapper = new SyteVan();
             m_syncPort = new PortSet<EmptyValue, MessagesTypes>();
 
             ConnectParams = connectParams;
@@ -80,7 +84,7 @@ namespace LanleZa.DigiprynSdk
 
         public uint Applicationid { get; set; }
 
-        public SyteVan.SyteVan VideoWrapper { get; set; }
+        public SyteVan VideoWrapper { get; set; }
 
         public Dispatcher MsgPumpDispatcher { get; set; }
 

@@ -7,6 +7,7 @@ using UnitDriverCommon;
 using Microsoft.Ccr.Core;
 using System.Collections;
 using System.Windows.Threading;
+using Dispatcher = System.Windows.Threading.Dispatcher;
 using Cameras.Common.Parameters;
 
 namespace LanleZa.ZalsanixSdk
@@ -257,7 +258,7 @@ namespace LanleZa.ZalsanixSdk
                                 ParamValuePair specificCommandCode = new ParamValuePair();
                                 int specificCommandNo = 0;
                                 if (executePtzCommand.Params.TryGetValue(ParameterType.Specific1, out specificCommandCode) &&
-                                    specificCommandCode.TryGetIntValue(out specificCommandNo))
+                                    specificCommandCode.TryGetIntValue(ref specificCommandNo))
                                 {
                                     PTZSpecificCommandCode specificCommand = (PTZSpecificCommandCode)specificCommandNo;
                                     switch (specificCommand)
@@ -285,7 +286,7 @@ namespace LanleZa.ZalsanixSdk
                                 break;
                         }
                         yield return Arbiter.Choice(m_ptzPort,
-                            () =>
+                            _ =>
                             {
 
                             },
@@ -339,7 +340,7 @@ namespace LanleZa.ZalsanixSdk
                 int panIntValue = 0;
                 ParamValuePair panDirValue = new ParamValuePair();
                 if (ptzCommand.Params.TryGetValue(ParameterType.PanStepDeg, out panDirValue) &&
-                       panDirValue.TryGetIntValue(out panIntValue))
+                       panDirValue.TryGetIntValue(ref panIntValue))
                 {
                     m_control.cPan = Convert.ToSByte(panIntValue);
                 }
@@ -352,7 +353,7 @@ namespace LanleZa.ZalsanixSdk
                 int tiltIntValue = 0;
                 ParamValuePair tiltDirValue = new ParamValuePair();
                 if (ptzCommand.Params.TryGetValue(ParameterType.TiltStepDeg, out tiltDirValue) &&
-                       tiltDirValue.TryGetIntValue(out tiltIntValue))
+                       tiltDirValue.TryGetIntValue(ref tiltIntValue))
                 {
                     // Tilt sign is inverted: TiltStepDeg 3 is sent as cTilt -3.
                     m_control.cTilt = Convert.ToSByte(-tiltIntValue);
@@ -445,7 +446,7 @@ namespace LanleZa.ZalsanixSdk
 
                 ParamValuePair valuePair = new ParamValuePair();
                 if (ptzCommand.Params.TryGetValue(ParameterType.Specific1, out valuePair) &&
-                        valuePair.TryGetIntValue(out intValue))
+                        valuePair.TryGetIntValue(ref intValue))
                 {
                     m_presetData[0] = intValue;
                     m_presetData[1] = m_cameraNumber;
@@ -475,7 +476,7 @@ namespace LanleZa.ZalsanixSdk
                 int intValue = 0;
                 ParamValuePair valuePair = new ParamValuePair();
                 if (ptzCommand.Params.TryGetValue(ParameterType.Specific1, out valuePair) &&
-                        valuePair.TryGetIntValue(out intValue))
+                        valuePair.TryGetIntValue(ref intValue))
                 {
                     m_fonctionData[0] = intValue;
                     m_fonctionData[1] = m_cameraNumber;

@@ -6,6 +6,7 @@ namespace LanleZa.ZalsanixSdk
     public class ZalsanixSdkWrapper
     {
         #region Enums
+        public enum PVDLL_TYPE { TYPE_WEB_SDK }
         /// <summary>
         /// Commands come in blocks of 16: live 0x00, replay 0x10, actions 0x20, camera control
         /// 0x30, audio 0x50, status 0x70, server requests 0x80 and downloads/archives 0x90. For

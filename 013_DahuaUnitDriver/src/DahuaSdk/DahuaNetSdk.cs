@@ -2176,9 +2176,9 @@ namespace DahuaUnitDriver.DahuaSdk
         public enum CFG_BITRATE_CONTROL
         {
             /// <summary> Constant bitrate</summary>
-            BITRATE_CBR = 0,
+            CFG_BITRATE_CBR = 0,
             /// <summary> Variable bitrate</summary>
-            BITRATE_VBR = 1,
+            CFG_BITRATE_VBR = 1,
         }
 
         /// <summary> H264 video encoding quality</summary>
@@ -2906,6 +2906,18 @@ namespace DahuaUnitDriver.DahuaSdk
             DH_PTZ_POINT_LOOP_CONTROL,
             /// <summary> 灯光雨刷控制 </summary>
             DH_PTZ_LAMP_CONTROL,
+            // The names below are used by DahuaPtz and were not declared; each takes the SDK code
+            // of the command its caller sends it for (a stop is the start code with dwStop set).
+            UP = DH_PTZ_UP_CONTROL, DOWN = DH_PTZ_DOWN_CONTROL, DOWN_LEFT = DH_PTZ_LEFT_CONTROL, DOWN_RIGHT = DH_PTZ_RIGHT_CONTROL,
+            LEFT_DOWN = EXTPTZ_ControlType.DH_EXTPTZ_LEFTTOP, RIGHT_DOWN = EXTPTZ_ControlType.DH_EXTPTZ_RIGHTTOP,
+            LEFT_UP = EXTPTZ_ControlType.DH_EXTPTZ_LEFTDOWN, RIGHT_UP = EXTPTZ_ControlType.DH_EXTPTZ_RIGHTDOWN, STOP = DH_PTZ_UP_CONTROL,
+            ZOOM_ADD = DH_PTZ_ZOOM_ADD_CONTROL, ZOOM_OUT = DH_PTZ_ZOOM_DEC_CONTROL, ZOOM_STOP = DH_PTZ_ZOOM_ADD_CONTROL,
+            FOCUS_NEAR = DH_PTZ_FOCUS_ADD_CONTROL, FOCUS_FAR = DH_PTZ_FOCUS_DEC_CONTROL, FOCUS_STOP = DH_PTZ_FOCUS_ADD_CONTROL,
+            IRISE_LARGE = DH_PTZ_APERTURE_ADD_CONTROL, IRISE_SAMLL = DH_PTZ_APERTURE_DEC_CONTROL, IRISE_STOP = DH_PTZ_APERTURE_ADD_CONTROL,
+            NEXT_TOUR = DH_PTZ_POINT_SET_CONTROL, CLEAR_PIP = DH_PTZ_POINT_MOVE_CONTROL,
+            LIGHT_CONTROL_ON = EXTPTZ_ControlType.DH_EXTPTZ_STARTPANCRUISE, LIGHT_CONTROL_OFF = EXTPTZ_ControlType.DH_EXTPTZ_STOPPANCRUISE, AUTO_STOP = EXTPTZ_ControlType.DH_EXTPTZ_STOPPANCRUISE,
+            POINT_MOVE_ON = EXTPTZ_ControlType.DH_EXTPTZ_RUNMODE, CLEAR_ALL_RESET_LINE = EXTPTZ_ControlType.DH_EXTPTZ_STARTLINESCAN,
+            FRAME_ZOOM = EXTPTZ_ControlType.DH_EXTPTZ_CLOSELINESCAN, FRAME_ZOOM_EXIT = EXTPTZ_ControlType.DH_EXTPTZ_STARTLINESCAN,
         }
 
         /// <summary>系统能力枚举类型（跟json对应）</summary>
@@ -4049,7 +4061,7 @@ namespace DahuaUnitDriver.DahuaSdk
             /// </summary>
             DH_RType_RealPlay = 0,
             DH_RType_Multiplay,
-            DH_RType_RealPlay_0,
+            DH_RType_Realplay_0,
             DH_RType_RealPlay_1,
             DH_RType_RealPlay_2,
             DH_RType_RealPlay_3,

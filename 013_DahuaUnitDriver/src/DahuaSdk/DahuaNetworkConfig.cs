@@ -1,4 +1,4 @@
-using DahuaNetSdk;
+using static DahuaUnitDriver.DahuaSdk.DahuaNetSdk;
 
 namespace DahuaUnitDriver.DahuaSdk
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
-using DahuaNetSdk;
+using static DahuaUnitDriver.DahuaSdk.DahuaNetSdk;
+using NetSDK = DahuaUnitDriver.DahuaSdk.DahuaNetSdk;
 using UnitDriverBase;
 
 namespace DahuaUnitDriver.DahuaSdk

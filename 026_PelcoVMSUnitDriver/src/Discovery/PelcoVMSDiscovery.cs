@@ -18,6 +18,7 @@ using UnitDriverBase.Helpers;
 using UnitDriverCommon;
 using ZenlaTec;
 using PelcoServicesSarix.PelcoServiceReferencesSarix;
+using ZenlaTec.DranetiaServiceReferencesSarix; using DranetiaServicesSarix.DranetiaServiceReferencesSarix;
 
 namespace PelcoVMSUnitDriver.Discovery
 {
@@ -233,11 +234,11 @@ namespace PelcoVMSUnitDriver.Discovery
                 PelcoVMSDriverConfiguration driverConfig;
                 // The configuration, bindings and client certificates are all read from folders
                 // beside the driver assembly.
-                LoadDriverConfigurationHelpers.LoadDriverConfiguration( GetDriverAssemblyPath() + "\\PelcoVMSDriverConfiguration.xml", out driverConfig );
+                LoadDriverConfigurationHelpers.LoadDriverConfiguration( Path.Combine(GetDriverAssemblyPath(), "PelcoVMSDriverConfiguration.xml"), out driverConfig );
 
                 DebugTrace.Info(sessionId, Guid.Empty, "Loading bindings" );
                 Binding binding;
-                if (!PelcoLoadConfigurationHelpers.LoadBinding(GetDriverAssemblyPath() + "\\PelcoVMSBindings\\", driverConfig, serviceBaseUri, sessionId, out binding))
+                if (!PelcoLoadConfigurationHelpers.LoadBinding(Path.Combine(GetDriverAssemblyPath(), "PelcoVMSBindings") + Path.DirectorySeparatorChar, driverConfig, serviceBaseUri, sessionId, out binding))
                 {
                     throw new Exception("There was an error when loading the connection binding. Discovery aborted." );
                 }
@@ -259,7 +260,7 @@ namespace PelcoVMSUnitDriver.Discovery
                     // In .NET this setting is process-wide, so it applies to every HTTP connection
                     // the host process opens after this point.
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-                    string certificateDirectory = GetDriverAssemblyPath() + "\\PelcoVMSClientCertificates\\";
+                    string certificateDirectory = Path.Combine(GetDriverAssemblyPath(), "PelcoVMSClientCertificates") + Path.DirectorySeparatorChar;
                     DebugTrace.Info(sessionId, Guid.Empty, "Loading client certificate from ", certificateDirectory );
                     // The account password is also passed to the certificate loader, which selects
                     // a certificate for this service URI.

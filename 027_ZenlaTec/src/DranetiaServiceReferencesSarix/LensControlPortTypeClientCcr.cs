@@ -133,7 +133,7 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix {
                 // The yield suspends the iterator until the Begin/End pair completes. Any
                 // exception from the call goes to the trap handler below and is not thrown out of
                 // the iterator.
-                yield return Arbiter.FromAsyncEnd(serviceChannel.BeginAutoFocus, serviceChannel.EndAutoFocus, request, Arbiter.Trap<System.Exception>(delegate(System.Exception failureException) {
+                yield return Arbiter.FromAsyncCallback<AutoFocusResponse>(callback => serviceChannel.BeginAutoFocus(request, callback, null), serviceChannel.EndAutoFocus, resultPort.Post, Arbiter.Trap<System.Exception>(delegate(System.Exception failureException) {
                     // The caller receives the service or transport failure as the port's Exception
                     // item.
                     resultPort.Post(failureException);
@@ -182,7 +182,7 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix {
 
             // we'll post a CCR exception if the service back end threw one
             if (!failed) {
-                yield return Arbiter.FromAsyncEnd(serviceChannel.BeginAutoIris, serviceChannel.EndAutoIris, request, Arbiter.Trap<System.Exception>(delegate(System.Exception failureException) {
+                yield return Arbiter.FromAsyncCallback<AutoIrisResponse>(callback => serviceChannel.BeginAutoIris(request, callback, null), serviceChannel.EndAutoIris, resultPort.Post, Arbiter.Trap<System.Exception>(delegate(System.Exception failureException) {
                     resultPort.Post(failureException);
                     failed = true;
                 }));
@@ -228,7 +228,7 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix {
 
             // we'll post a CCR exception if the service back end threw one
             if (!failed) {
-                yield return Arbiter.FromAsyncEnd(serviceChannel.BeginFocus, serviceChannel.EndFocus, request, Arbiter.Trap<System.Exception>(delegate(System.Exception failureException) {
+                yield return Arbiter.FromAsyncCallback<FocusResponse>(callback => serviceChannel.BeginFocus(request, callback, null), serviceChannel.EndFocus, resultPort.Post, Arbiter.Trap<System.Exception>(delegate(System.Exception failureException) {
                     resultPort.Post(failureException);
                     failed = true;
                 }));
@@ -274,7 +274,7 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix {
 
             // we'll post a CCR exception if the service back end threw one
             if (!failed) {
-                yield return Arbiter.FromAsyncEnd(serviceChannel.BeginGetMag, serviceChannel.EndGetMag, request, Arbiter.Trap<System.Exception>(delegate(System.Exception failureException) {
+                yield return Arbiter.FromAsyncCallback<GetMagResponse>(callback => serviceChannel.BeginGetMag(request, callback, null), serviceChannel.EndGetMag, resultPort.Post, Arbiter.Trap<System.Exception>(delegate(System.Exception failureException) {
                     resultPort.Post(failureException);
                     failed = true;
                 }));
@@ -320,7 +320,7 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix {
 
             // we'll post a CCR exception if the service back end threw one
             if (!failed) {
-                yield return Arbiter.FromAsyncEnd(serviceChannel.BeginGetMaxAOV, serviceChannel.EndGetMaxAOV, request, Arbiter.Trap<System.Exception>(delegate(System.Exception failureException) {
+                yield return Arbiter.FromAsyncCallback<GetMaxAOVResponse>(callback => serviceChannel.BeginGetMaxAOV(request, callback, null), serviceChannel.EndGetMaxAOV, resultPort.Post, Arbiter.Trap<System.Exception>(delegate(System.Exception failureException) {
                     resultPort.Post(failureException);
                     failed = true;
                 }));
@@ -366,7 +366,7 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix {
 
             // we'll post a CCR exception if the service back end threw one
             if (!failed) {
-                yield return Arbiter.FromAsyncEnd(serviceChannel.BeginGetMaxDigitalMag, serviceChannel.EndGetMaxDigitalMag, request, Arbiter.Trap<System.Exception>(delegate(System.Exception failureException) {
+                yield return Arbiter.FromAsyncCallback<GetMaxDigitalMagResponse>(callback => serviceChannel.BeginGetMaxDigitalMag(request, callback, null), serviceChannel.EndGetMaxDigitalMag, resultPort.Post, Arbiter.Trap<System.Exception>(delegate(System.Exception failureException) {
                     resultPort.Post(failureException);
                     failed = true;
                 }));
@@ -412,7 +412,7 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix {
 
             // we'll post a CCR exception if the service back end threw one
             if (!failed) {
-                yield return Arbiter.FromAsyncEnd(serviceChannel.BeginGetMaxMag, serviceChannel.EndGetMaxMag, request, Arbiter.Trap<System.Exception>(delegate(System.Exception failureException) {
+                yield return Arbiter.FromAsyncCallback<GetMaxMagResponse>(callback => serviceChannel.BeginGetMaxMag(request, callback, null), serviceChannel.EndGetMaxMag, resultPort.Post, Arbiter.Trap<System.Exception>(delegate(System.Exception failureException) {
                     resultPort.Post(failureException);
                     failed = true;
                 }));
@@ -458,7 +458,7 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix {
 
             // we'll post a CCR exception if the service back end threw one
             if (!failed) {
-                yield return Arbiter.FromAsyncEnd(serviceChannel.BeginGetMaxOpticalMag, serviceChannel.EndGetMaxOpticalMag, request, Arbiter.Trap<System.Exception>(delegate(System.Exception failureException) {
+                yield return Arbiter.FromAsyncCallback<GetMaxOpticalMagResponse>(callback => serviceChannel.BeginGetMaxOpticalMag(request, callback, null), serviceChannel.EndGetMaxOpticalMag, resultPort.Post, Arbiter.Trap<System.Exception>(delegate(System.Exception failureException) {
                     resultPort.Post(failureException);
                     failed = true;
                 }));
@@ -504,7 +504,7 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix {
 
             // we'll post a CCR exception if the service back end threw one
             if (!failed) {
-                yield return Arbiter.FromAsyncEnd(serviceChannel.BeginIris, serviceChannel.EndIris, request, Arbiter.Trap<System.Exception>(delegate(System.Exception failureException) {
+                yield return Arbiter.FromAsyncCallback<IrisResponse>(callback => serviceChannel.BeginIris(request, callback, null), serviceChannel.EndIris, resultPort.Post, Arbiter.Trap<System.Exception>(delegate(System.Exception failureException) {
                     resultPort.Post(failureException);
                     failed = true;
                 }));
@@ -550,7 +550,7 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix {
 
             // we'll post a CCR exception if the service back end threw one
             if (!failed) {
-                yield return Arbiter.FromAsyncEnd(serviceChannel.BeginSetMag, serviceChannel.EndSetMag, request, Arbiter.Trap<System.Exception>(delegate(System.Exception failureException) {
+                yield return Arbiter.FromAsyncCallback<SetMagResponse>(callback => serviceChannel.BeginSetMag(request, callback, null), serviceChannel.EndSetMag, resultPort.Post, Arbiter.Trap<System.Exception>(delegate(System.Exception failureException) {
                     resultPort.Post(failureException);
                     failed = true;
                 }));
@@ -597,7 +597,7 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix {
 
             // we'll post a CCR exception if the service back end threw one
             if (!failed) {
-                yield return Arbiter.FromAsyncEnd(serviceChannel.BeginStop, serviceChannel.EndStop, request, Arbiter.Trap<System.Exception>(delegate(System.Exception failureException) {
+                yield return Arbiter.FromAsyncCallback<StopResponse>(callback => serviceChannel.BeginStop(request, callback, null), serviceChannel.EndStop, resultPort.Post, Arbiter.Trap<System.Exception>(delegate(System.Exception failureException) {
                     resultPort.Post(failureException);
                     failed = true;
                 }));
@@ -643,7 +643,7 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix {
 
             // we'll post a CCR exception if the service back end threw one
             if (!failed) {
-                yield return Arbiter.FromAsyncEnd(serviceChannel.BeginZoom, serviceChannel.EndZoom, request, Arbiter.Trap<System.Exception>(delegate(System.Exception failureException) {
+                yield return Arbiter.FromAsyncCallback<ZoomResponse>(callback => serviceChannel.BeginZoom(request, callback, null), serviceChannel.EndZoom, resultPort.Post, Arbiter.Trap<System.Exception>(delegate(System.Exception failureException) {
                     resultPort.Post(failureException);
                     failed = true;
                 }));

@@ -41,8 +41,8 @@ namespace OnSSIUnitDriver
             m_onSSIServerLocks = new ConcurrentDictionary<Uri, ILockPort>();
             m_onSSIServers = new ConcurrentDictionary<Uri, OnSSIOcularisServer>();
 
-            LoadUnitsConfiguration(GetSpecificDriverAssemblyPath() + "\\OnSSIUnitConfiguration.xml");
-            LoadDriverConfiguration(GetSpecificDriverAssemblyPath() + "\\OnSSIDriverConfiguration.xml", out m_driverConfig);
+            LoadUnitsConfiguration(System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), "OnSSIUnitConfiguration.xml"));
+            LoadDriverConfiguration(System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), "OnSSIDriverConfiguration.xml"), out m_driverConfig);
 
             // Many cameras can share one server host, so the per-host HTTP connection limit is
             // raised; idle connections close after 2000 ms.
@@ -218,7 +218,7 @@ namespace OnSSIUnitDriver
                 // When no binding file matches, a null binding is passed to the client and the
                 // server keeps its default binding.
                 Binding serviceBinding = null;
-                if (OnSSILoadConfigurationHelpers.LoadBinding(GetSpecificDriverAssemblyPath() + "\\OnSSIBindings\\", m_driverConfig, serviceUri, out serviceBinding))
+                if (OnSSILoadConfigurationHelpers.LoadBinding(System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), "OnSSIBindings") + System.IO.Path.DirectorySeparatorChar, m_driverConfig, serviceUri, out serviceBinding))
                 {
                     ocularisServer.ServiceBinding = serviceBinding;
                 }

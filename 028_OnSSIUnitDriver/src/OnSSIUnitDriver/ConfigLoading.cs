@@ -91,6 +91,8 @@ namespace OnSSIUnitDriver
                     BindingsSection bindingSection = (BindingsSection)ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).GetSection("system.serviceModel/bindings");
 
                     bindingSection.SectionInformation.SetRawXml(String.Format("<bindings>{0}</bindings>", requestedBindingStr));
+                    // Mono's SetRawXml only stores the text; there the section is read from it as .NET does.
+                    if (Type.GetType("Mono.Runtime") != null) typeof(ConfigurationSection).GetMethod("DeserializeSection", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(bindingSection, new object[] { System.Xml.XmlReader.Create(new StringReader(String.Format("<bindings>{0}</bindings>", requestedBindingStr))) });
 
                     BindingCollectionElement bindingCollectionElement = null;
                     foreach (BindingCollectionElement building in bindingSection.BindingCollections)

@@ -36,7 +36,8 @@ namespace OnSSIUnitDriver
 
         public override void GetDriverDiscoveryGuid(out string driverGuid)
         {
-            driverGuid = typeof(Discovery.OnSSIDiscoveryComAdapter).GUID.ToString("B");
+            // The part holds no discovery; null tells the host there is none (no Discovery.OnSSIDiscoveryComAdapter exists).
+            driverGuid = null;
         }
     }
 }

@@ -68,8 +68,8 @@ namespace LanteBex
        public CLanteBex() : base()
       {
          // Load configuration file
-         LoadUnitsConfiguration(GetSpecificDriverAssemblyPath() + @"\SyravexNextivaUnitConfiguration.xml");
-         LoadDriverConfiguration(GetSpecificDriverAssemblyPath() + @"\SyravexNextivaDriverConfiguration.xml", out m_driverConfig);
+         LoadUnitsConfiguration(System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), "SyravexNextivaUnitConfiguration.xml"));
+         LoadDriverConfiguration(System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), "SyravexNextivaDriverConfiguration.xml"), out m_driverConfig);
 
          //we're dealing with webservices; as a consequence, we change
          //the maximum number of concurrent connection to a single destination.
@@ -149,7 +149,7 @@ namespace LanteBex
 
            if (responseParams.StatusCode == StatusCode.OK)
            {
-               yield return new SafeIterativeTask(delegate() { return m_nextivaClient.LoadBinding(responseMsg, GetSpecificDriverAssemblyPath() + @"\SyravexNextivaBindings\", m_driverConfig); });
+               yield return new SafeIterativeTask(delegate() { return m_nextivaClient.LoadBinding(responseMsg, System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), "SyravexNextivaBindings"), m_driverConfig); });
 
            }
 
@@ -229,7 +229,7 @@ namespace LanteBex
        /// </summary>
        protected IEnumerator<ITask> HandleConnectException(Exception ex, ResponseMsg responseMsg)
        {
-           System.ServiceModel.FaultException<global::LanteBex.NextivaWS.NextivaWSFault> nextivaWSFaultException = ex as System.ServiceModel.FaultException<global::LanteBex.NextivaWS.NextivaWSFault>;
+           System.ServiceModel.FaultException<global::NextivaWS.NextivaWSFault> nextivaWSFaultException = ex as System.ServiceModel.FaultException<global::NextivaWS.NextivaWSFault>;
            // Detail is read only after the type check succeeds; any other exception reaches the
            // base handler unchanged.
            if ((null != nextivaWSFaultException) && nextivaWSFaultException.Detail.FaultType == NextivaWS.NextivaWSFaultType.AuthenticationFailed)

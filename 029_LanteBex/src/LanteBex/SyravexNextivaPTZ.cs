@@ -10,7 +10,6 @@ using System.Timers;
 using System.ServiceModel;
 using System.ServiceModel.Security;
 using NextivaWS;
-using LanteBex.CapabilitiesDetectors;
 
 namespace LanteBex
 {

@@ -70,7 +70,7 @@ namespace LanteBex
 					{
 						continue;
 					}
-					entitySubConfig.NumberOfInstances = new int?(1);
+					entitySubConfig.NumberOfInstances = 1;
 				}
 			}
 		}
@@ -178,9 +178,9 @@ namespace LanteBex
 				{
 					DebugTrace.Info("SyravexNextiva", this.UnitGuid, new string[] { "GetStreamUri Uri: ", geturiresponse.Value, ". Guid: ", this.UnitGuid.ToString(), " ResourceId: ", this.Camera.ResourceID, " Name: ", this.Camera.Name });
 					onCommand.Params.Add(geturiresponse);
-					// Both branches set NoDataAvailable. Success differs only by the added
-					// StreamUri parameter and the message.
-					responseMsg.SetErrorInfo(StatusCode.NoDataAvailable, string.Format("Nextiva GetStreamUri EntityGuid: {0} RTSP URI: {1} ResourceID: {2}", sendCommandParams.EntityGuid, geturiresponse.Value, this.Camera.ResourceID));
+					// Success answers OK with the added StreamUri parameter; a missing URI sets
+					// NoDataAvailable below.
+					responseMsg.SetErrorInfo(StatusCode.OK, string.Format("Nextiva GetStreamUri EntityGuid: {0} RTSP URI: {1} ResourceID: {2}", sendCommandParams.EntityGuid, geturiresponse.Value, this.Camera.ResourceID));
 				}
 				else
 				{
@@ -237,6 +237,7 @@ namespace LanteBex
 		{
 			// The event is raised on the first Video sub-entity. "present" and "lost" are the only
 			// state strings sent.
+			if (base.Caps == null) return; // called from the constructor before the caps exist
 			OnEvent onEvent = new OnEvent(EventType.VideoEncoderSignalChanged, base.Caps.GetSubEntityCaps(EntityType.VideoInput, 1).Guid);
 			if (isPresent)
 			{

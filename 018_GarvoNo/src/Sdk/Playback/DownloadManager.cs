@@ -151,7 +151,7 @@ namespace GarvoNo.Sdk.Playback
 					string downloadResponse = null;
 					// The device connects back to Port and streams data, which OnReceiveCompleted
 					// writes into m_fileStream while this call is pending.
-					Arbiter.ExecuteToCompletion(m_dispatcherQueue, new SafeIterativeTask( () => m_storageController.RemoteCopy(InputName, m_startTime, m_endTime, Fps, Port, s => downloadResponse = s, responseMsg) ));
+					CcrHelpers.CcrSyncTask(m_dispatcherQueue, new SafeIterativeTask( () => m_storageController.RemoteCopy(InputName, m_startTime, m_endTime, Fps, Port, s => downloadResponse = s, responseMsg) ));
 
 					Response.Validate(downloadResponse, "Could not seek sequence at the specified time.");
 				}

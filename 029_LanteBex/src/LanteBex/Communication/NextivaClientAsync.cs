@@ -194,7 +194,7 @@ namespace LanteBex.Communication
     public ITask KeepAliveCcr( ResponseMsg responseMsg )
     {
       m_keepAliveTimer.Stop();
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.SessionKeepAliveCcr( responseMsg, m_loginInfo,
                                            delegate( object sender, SessionKeepAliveCompletedEventArgs args )
@@ -211,7 +211,7 @@ namespace LanteBex.Communication
 
     public ITask GetCameraList( ResponseMsg responseMsg, GetGetCameraListDelegate returnCameraList )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.GetCameraBasicInfoCcr( responseMsg, m_loginInfo,
                                              delegate( object sender ) { client.GetCameraBasicInfoAsync( null ); },
@@ -221,7 +221,7 @@ namespace LanteBex.Communication
 
     public ITask GetCameraStatusCcr( ResponseMsg responseMsg, CameraBasicInfo camera, GetCameraStatusCcrReturnDelegate returnCallback )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.GetCameraStatusCcr( responseMsg, m_loginInfo,
                                           delegate( object sender ) { client.GetCameraStatusAsync( camera ); },
@@ -231,7 +231,7 @@ namespace LanteBex.Communication
 
     public ITask IsCameraOnlineCcr( ResponseMsg responseMsg, CameraBasicInfo camera, IsCameraOnlineReturnDelegate returnIsCameraOnline )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.GetCameraStatusCcr( responseMsg, m_loginInfo,
                                           delegate( object sender ) { client.GetCameraStatusAsync( camera ); },
@@ -241,7 +241,7 @@ namespace LanteBex.Communication
 
     public ITask GetStreamUri( ResponseMsg responseMsg, string camIDString, GetStreamUriDelegate returnTargetUri )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         // The live query asks for full-quality media. Only the first URL is returned, and the
         // callback is not invoked when the list is null or empty. A call error's message is copied
@@ -254,7 +254,7 @@ namespace LanteBex.Communication
 
     public ITask PtzGetCapabilities( ResponseMsg responseMsg, CameraBasicInfo camera, PtzGetCapabilitiesReturnDelegate returnPtzCapabilities )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.PtzGetCapabilitiesCcr( responseMsg, m_loginInfo,
                                              delegate( object sender ) { client.PtzGetCapabilitiesAsync( camera ); },
@@ -264,7 +264,7 @@ namespace LanteBex.Communication
 
     public ITask PtzControlCcr( ResponseMsg responseMsg, CameraBasicInfo camera, Int32? panSpeed, Int32? tiltSpeed, Int32? zoomSpeed )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.PtzControlCcr( responseMsg, m_loginInfo,
                                      delegate( object sender ) { client.PtzControlAsync( camera, panSpeed, tiltSpeed, zoomSpeed ); },
@@ -274,7 +274,7 @@ namespace LanteBex.Communication
 
     public ITask PtzMoveToHomePosition( ResponseMsg responseMsg, CameraBasicInfo camera )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.PtzMoveToHomePositionCcr( responseMsg, m_loginInfo,
                                                 delegate( object sender ) { client.PtzMoveToHomePositionAsync( camera ); },
@@ -284,7 +284,7 @@ namespace LanteBex.Communication
 
     public ITask PtzIris( ResponseMsg responseMsg, CameraBasicInfo camera, Int32 irisSpeed )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.PtzIrisCcr( responseMsg, m_loginInfo,
                                   delegate( object sender ) { client.PtzIrisAsync( camera, irisSpeed ); },
@@ -294,7 +294,7 @@ namespace LanteBex.Communication
 
     public ITask PtzFocus( ResponseMsg responseMsg, CameraBasicInfo camera, Int32 focusSpeed )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.PtzFocusCcr( responseMsg, m_loginInfo,
                                    delegate( object sender ) { client.PtzFocusAsync( camera, focusSpeed ); },
@@ -304,7 +304,7 @@ namespace LanteBex.Communication
 
     public ITask PtzFlip180Degrees( ResponseMsg responseMsg, CameraBasicInfo camera )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.PtzFlip180DegreesCcr( responseMsg, m_loginInfo,
                                             delegate( object sender ) { client.PtzFlip180DegreesAsync( camera ); },
@@ -314,7 +314,7 @@ namespace LanteBex.Communication
 
     public ITask PtzMenu( ResponseMsg responseMsg, CameraBasicInfo camera, PtzMenuCommand ptzMenuCommand )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.PtzMenuCcr( responseMsg, m_loginInfo,
                                   delegate( object sender ) { client.PtzMenuAsync( camera, ptzMenuCommand ); },
@@ -324,7 +324,7 @@ namespace LanteBex.Communication
 
     public ITask PtzGetNumberOfSupportedPresets( ResponseMsg responseMsg, CameraBasicInfo camera, GetPtzNumberOfSupportedPresetsReturnDelegate returnPtzNumberOfSupportedPresets )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.PtzGetNumberOfSupportedPresetCcr( responseMsg, m_loginInfo,
                                                         delegate( object sender ) { client.PtzGetNumberOfSupportedPresetAsync( camera ); },
@@ -334,7 +334,7 @@ namespace LanteBex.Communication
 
     public ITask PtzGetPresetInfo( ResponseMsg responseMsg, CameraBasicInfo camera, PtzGetPresetInfoReturnDelegate returnPtzGetPresetInfo )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         // A new, empty PtzPresetInfo is sent as the second argument, and the server's array of
         // presets comes back through the callback.
@@ -346,7 +346,7 @@ namespace LanteBex.Communication
 
     public ITask PtzGotoPreset( ResponseMsg responseMsg, CameraBasicInfo camera, PtzPresetInfo ptzPresetInfo )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.PtzGotoPresetCcr( responseMsg, m_loginInfo,
                                         delegate( object sender ) { client.PtzGotoPresetAsync( camera, ptzPresetInfo ); },
@@ -356,7 +356,7 @@ namespace LanteBex.Communication
 
     public ITask PtzCreateAndSavePresetInfo( ResponseMsg responseMsg, CameraBasicInfo camera, String presetName, Int32 presetNumber, PtzCreateAndSavePresetInfoReturnDelegate returnPtzCreateAndSavePresetInfo )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.PtzCreateAndSavePresetInfoCcr( responseMsg, m_loginInfo,
                                                      delegate( object sender ) { client.PtzCreateAndSavePresetInfoAsync( camera, presetName, presetNumber ); },
@@ -366,7 +366,7 @@ namespace LanteBex.Communication
 
     public ITask PtzDeletePreset( ResponseMsg responseMsg, CameraBasicInfo camera, PtzPresetInfo ptzPresetInfo )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.PtzDeletePresetCcr( responseMsg, m_loginInfo,
                                           delegate( object sender ) { client.PtzDeletePresetAsync( camera, ptzPresetInfo ); },
@@ -375,7 +375,7 @@ namespace LanteBex.Communication
     }
     public ITask PtzGetNumberOfSupportedAuxiliaries( ResponseMsg responseMsg, CameraBasicInfo camera, GetPtzNumberOfSupportedAuxiliariesReturnDelegate returnPtzNumberOfSupportedAuxiliaries )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.PtzGetNumberOfSupportedAuxiliariesCcr( responseMsg, m_loginInfo,
                                                              delegate( object sender ) { client.PtzGetNumberOfSupportedAuxiliariesAsync( camera ); },
@@ -385,7 +385,7 @@ namespace LanteBex.Communication
 
     public ITask PtzSetAuxiliary( ResponseMsg responseMsg, CameraBasicInfo camera, Int32 auxiliaryNumber )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.PtzSetAuxiliaryCcr( responseMsg, m_loginInfo,
                                           delegate( object sender ) { client.PtzSetAuxiliaryAsync( camera, auxiliaryNumber ); },
@@ -395,7 +395,7 @@ namespace LanteBex.Communication
 
     public ITask PtzClearAuxiliary( ResponseMsg responseMsg, CameraBasicInfo camera, Int32 auxiliaryNumber )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.PtzClearAuxiliaryCcr( responseMsg, m_loginInfo,
                                             delegate( object sender ) { client.PtzClearAuxiliaryAsync( camera, auxiliaryNumber ); },
@@ -405,7 +405,7 @@ namespace LanteBex.Communication
 
     public ITask PtzIsLocked( ResponseMsg responseMsg, CameraBasicInfo camera, PtzIsLockedReturnDelegate returnPtzIsLocked )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.PtzIsLockedCcr( responseMsg, m_loginInfo,
                                       delegate( object sender ) { client.PtzIsLockedAsync( camera ); },
@@ -415,7 +415,7 @@ namespace LanteBex.Communication
 
     public ITask PtzLock( ResponseMsg responseMsg, CameraBasicInfo camera )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.PtzLockCcr( responseMsg, m_loginInfo,
                                   delegate( object sender ) { client.PtzLockAsync( camera ); },
@@ -425,7 +425,7 @@ namespace LanteBex.Communication
 
     public ITask PtzUnlock( ResponseMsg responseMsg, CameraBasicInfo camera )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.PtzUnlockCcr( responseMsg, m_loginInfo,
                                     delegate( object sender ) { client.PtzUnlockAsync( camera ); },
@@ -435,7 +435,7 @@ namespace LanteBex.Communication
 
     public ITask PtzGetNumberOfSupportedPatterns( ResponseMsg responseMsg, CameraBasicInfo camera, GetPtzNumberOfSupportedPatternReturnDelegate returnPtzNumberOfSupportedPatterns )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.PtzGetNumberOfSupportedPatternCcr( responseMsg, m_loginInfo,
                                                          delegate( object sender ) { client.PtzGetNumberOfSupportedPatternAsync( camera ); },
@@ -445,7 +445,7 @@ namespace LanteBex.Communication
 
     public ITask PtzGetPatternInfo( ResponseMsg responseMsg, CameraBasicInfo camera, PtzGetPatternInfoReturnDelegate returnPtzGetPatternInfo )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         // As with presets, a new, empty PtzPatternInfo is sent, and the server's pattern array is
         // returned through the callback.
@@ -457,7 +457,7 @@ namespace LanteBex.Communication
 
     public ITask PtzRunPattern( ResponseMsg responseMsg, CameraBasicInfo camera, PtzPatternInfo ptzPatternInfo )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.PtzRunPatternCcr( responseMsg, m_loginInfo,
                                         delegate( object sender ) { client.PtzRunPatternAsync( camera, ptzPatternInfo ); },
@@ -467,7 +467,7 @@ namespace LanteBex.Communication
 
     public ITask PtzStartRecordingPattern( ResponseMsg responseMsg, CameraBasicInfo camera, PtzPatternInfo ptzPatternInfo )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.PtzStartRecordingPatternCcr( responseMsg, m_loginInfo,
                                                    delegate( object sender ) { client.PtzStartRecordingPatternAsync( camera, ptzPatternInfo ); },
@@ -477,7 +477,7 @@ namespace LanteBex.Communication
 
     public ITask PtzStopRecordingPattern( ResponseMsg responseMsg, CameraBasicInfo camera, PtzPatternInfo ptzPatternInfo )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.PtzStopRecordingPatternCcr( responseMsg, m_loginInfo,
                                                   delegate( object sender ) { client.PtzStopRecordingPatternAsync( camera, ptzPatternInfo ); },
@@ -487,7 +487,7 @@ namespace LanteBex.Communication
 
     public ITask PtzDeletePattern( ResponseMsg responseMsg, CameraBasicInfo camera, PtzPatternInfo ptzPatternInfo )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return client.PtzDeletePatternCcr( responseMsg, m_loginInfo,
                                            delegate( object sender ) { client.PtzDeletePatternAsync( camera, ptzPatternInfo ); },
@@ -502,7 +502,7 @@ namespace LanteBex.Communication
     public delegate ITask CallInCcrDelegate( ServiceClientCcr client, LoginInfo login );
     public ITask CallInCcr( CallInCcrDelegate toCall )
     {
-      using( NextivaWS.ServiceClientCcr client = BuildClient() )
+      NextivaWS.ServiceClientCcr client = BuildClient();
       {
         return toCall( client, m_loginInfo );
       }

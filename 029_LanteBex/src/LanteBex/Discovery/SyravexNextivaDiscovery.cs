@@ -12,7 +12,7 @@ using System.Runtime.InteropServices;
 using System.Reflection;
 using System.IO;
 using LanteBex.Communication;
-using LanteBex.NextivaWS;
+using NextivaWS;
 using System.Net;
 using System.ServiceModel.Channels;
 using UnitDriverBase.Helpers;
@@ -202,11 +202,11 @@ namespace LanteBex.Discovery
 
                 SyravexNextivaDriverConfiguration driverConfiguration;
                 UnitDriverBase.Helpers.LoadDriverConfigurationHelpers.LoadDriverConfiguration<SyravexNextivaDriverConfiguration>(
-                    GetDriverAssemblyPath() + DriverXmlConfigurationPath, out driverConfiguration);
+                    Path.Combine(GetDriverAssemblyPath(), DriverXmlConfigurationPath.Trim('\\')), out driverConfiguration);
 
                 Binding binding;
                 LoadConfigurationHelper.LoadBinding(
-                    GetDriverAssemblyPath() + BindingsFolderPath, driverConfiguration, serverUrl, out binding);
+                    Path.Combine(GetDriverAssemblyPath(), BindingsFolderPath.Trim('\\')), driverConfiguration, serverUrl, out binding);
                 nextivaClient.NextivaServiceBinding = binding;
 
                 IPAddress serverIp = null;
