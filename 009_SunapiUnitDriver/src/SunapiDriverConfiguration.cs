@@ -19,6 +19,7 @@ namespace SunapiUnitDriver
         private const int DefaultInterval = 1500;
         private const int DefaultGraceDelay = 3;
         private const int DefaultConnectionLimit = 10;
+        private const string DefaultDiscoveryScanAddress = "255.255.255.255";
 
         [XmlElement(Form = System.Xml.Schema.XmlSchemaForm.Unqualified)]
         [DefaultValue(DefaultInterval)]
@@ -31,6 +32,11 @@ namespace SunapiUnitDriver
         [DefaultValue(DefaultConnectionLimit)]
         public int SystemNetServicePointManagerDefaultConnectionLimit { get; set; }
 
+        /// <summary>Where discovery sends its scan request: the limited broadcast unless set.</summary>
+        [XmlElement(Form = System.Xml.Schema.XmlSchemaForm.Unqualified)]
+        [DefaultValue(DefaultDiscoveryScanAddress)]
+        public string DiscoveryScanAddress { get; set; }
+
         /// <summary>
         /// Assign defaults here because DefaultValue only affects serialization and does not set
         /// the property.
@@ -40,6 +46,7 @@ namespace SunapiUnitDriver
             EventManagerInterval = DefaultInterval;
             EventManagerGraceDelay = DefaultGraceDelay;
             SystemNetServicePointManagerDefaultConnectionLimit = DefaultConnectionLimit;
+            DiscoveryScanAddress = DefaultDiscoveryScanAddress;
         }
     }
 }

@@ -131,6 +131,9 @@ namespace SunapiUnitDriver
         private readonly System.Timers.Timer m_discoveryCompletedTimer;
         private bool m_disposed;
 
+        /// <summary>The scan request's destination (SunapiDriverConfiguration's DiscoveryScanAddress).</summary>
+        public string ScanAddress { get; set; }
+
         public void Dispose()
         {
             Dispose(true);
@@ -156,6 +159,8 @@ namespace SunapiUnitDriver
             m_discoveryCompletedTimer.Elapsed += OnTimerElapsed;
             m_discoveryCompletedTimer.Interval = DiscoveryTimeout;
             m_listening = false;
+            LoadDriverConfigurationHelpers.LoadDriverConfiguration(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(GetType().Assembly.Location), "SunapiDriverConfiguration.xml"), out SunapiDriverConfiguration config);
+            ScanAddress = config.DiscoveryScanAddress;
         }
 
         public void StartDiscovery()
@@ -181,7 +186,7 @@ namespace SunapiUnitDriver
                 // Send request
                 UdpClient udpSender = new UdpClient();
                 byte[] request = GetRequest();
-                IPEndPoint endPoint = new IPEndPoint(IPAddress.Broadcast, DiscoveryPort);
+                IPEndPoint endPoint = new IPEndPoint(IPAddress.Parse(ScanAddress), DiscoveryPort);
                 udpSender.Send(request, request.Length, endPoint);
                 udpSender.Close();
             }

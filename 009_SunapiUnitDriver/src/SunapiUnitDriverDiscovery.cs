@@ -55,6 +55,8 @@ namespace SunapiUnitDriver
 
         public override void SetDiscoverySpecificConfig(SetConfigParams configParams)
         {
+            // DeviceDiscoverIpAddress, when given, replaces the scan address read from the file.
+            m_binaryDiscoveryClient.ScanAddress = configParams?.Params.GetValue(ParameterType.DeviceDiscoverIpAddress) ?? m_binaryDiscoveryClient.ScanAddress;
         }
 
         public override void GetDiscoveryCaps(out OnDiscoveryGetCaps caps)

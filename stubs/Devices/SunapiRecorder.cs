@@ -24,7 +24,7 @@ namespace Devices
     /// recording.cgi timeline (the recordings it holds); eventstatus.cgi monitor (a kept-open stream
     /// of its event states, sent at once, on each change and every Periodicity seconds). Unknown
     /// requests get the four-line "NG" error page. On UDP it answers the discovery request sent to
-    /// port 7603 (the limited broadcast) with a scan response to port 7613 of its own address.
+    /// port 7603 of its address with a scan response to port 7613 of that address.
     /// </summary>
     public sealed class SunapiRecorder : IDevice
     {
@@ -127,12 +127,12 @@ namespace Devices
         // ---------- UDP discovery ----------
 
         /// <summary>
-        /// The driver sends its request to the limited broadcast address: on loopback the responder
-        /// binds that address (it then gets broadcasts only), else the address given.
+        /// The driver sends its request to the address its configuration names: the responder binds
+        /// the address given.
         /// </summary>
         private void StartDiscovery(IPAddress address)
         {
-            foreach (var bindAddress in IPAddress.IsLoopback(address) ? new[] { IPAddress.Broadcast, address } : new[] { address })
+            foreach (var bindAddress in new[] { address })
             {
                 try
                 {

@@ -146,9 +146,10 @@ namespace Tests.Drivers
                 Assert.Equal(StatusCode.OK, Command(session, unit, encoder2, "OnFullStreamStop").StatusCode);
                 Thread.Sleep(300);
                 archiver.Client.ReceiveTimeout = 100;
+                var drainUntil = DateTime.UtcNow.AddSeconds(2);
                 try
                 {
-                    while (true)
+                    while (DateTime.UtcNow < drainUntil)
                     {
                         archiver.Receive(ref any);
                     }

@@ -273,8 +273,35 @@ namespace Tests.Drivers
         }
 
         /// <summary>
-        /// Discovery itself broadcasts to 255.255.255.255, which leaves this machine, so it is not run
-        /// here; the reboot a discovery client sends to one unit is.
+        /// Discovery's scan goes to 127.0.0.1 (DeviceDiscoverIpAddress through SetDiscoverySpecificConfig,
+        /// so the shipped file keeps its broadcast default); the recorder answers, then 10 s of silence
+        /// complete it.
+        /// </summary>
+        [Fact]
+        public void Discovery_at_the_configured_address_finds_the_recorder()
+        {
+            using (var recorder = StartRecorder())
+            using (var session = new HostSession(Driver))
+            {
+                Assert.True(recorder.DiscoveryListening);
+                var config = new SetConfigParams();
+                config.Params.Add(new ParamValuePair(ParameterType.DeviceDiscoverIpAddress, "127.0.0.1"));
+                session.Host.Discovery.SetDiscoverySpecificConfig(XmlInterfaceHelpers.SerializeObject(config));
+                session.Run("discover StartDiscovery");
+                Assert.Equal(StatusCode.OK, session.Next<OnDiscoveryCommand>("OnSendDiscoveryCommand").StatusCode);
+                string unitGuid;
+                var found = session.Next<OnDiscoveryEvent>("OnDiscoveryEvent", out unitGuid);
+                Assert.Equal(DiscoveryEventType.UnitDiscovered, found.DiscoveryEventType);
+                Assert.Equal(UnitGuid, unitGuid);
+                Assert.Equal("127.0.0.1", found.Params.GetValue(ParameterType.DiscoveryParamIpAddressV4));
+                Assert.Equal(recorder.Port.ToString(), found.Params.GetValue(ParameterType.DiscoveryParamHttpPort));
+                Assert.Equal(DiscoveryEventType.DiscoveryCompleted, session.Next<OnDiscoveryEvent>("OnDiscoveryEvent", out unitGuid).DiscoveryEventType);
+                Assert.Equal(Guid.Empty.ToString("B"), unitGuid);
+            }
+        }
+
+        /// <summary>
+        /// The reboot a discovery client sends to one unit.
         /// </summary>
         [Fact]
         public void Reboot_from_discovery_restarts_the_recorder()
