@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Reflection;
-using OnvifUnitDriver;
 using UnitDriverBase;
 using UnitDriversInterfaces;
 

@@ -1,8 +1,4 @@
 using Cameras.Common;
-using Onvif;
-using Onvif.Common;
-using Onvif.Media.Device;
-using ONVIFUnitDriver.Communication;
 using ONVIFUnitDriver.Discovery;
 using UnitDriverBase;
 using UnitDriversInterfaces;

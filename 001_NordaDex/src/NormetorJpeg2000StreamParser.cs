@@ -1,5 +1,6 @@
 using System;
 using UnitDriverBase.DataReceivers;
+using UnitDriverBase;
 using UnitDriverCommon;
 using System.Net;
 

@@ -9,7 +9,6 @@ using Cameras.Common;
 using UnitDriverBase;
 using Cameras.Common.Parameters;
 using OnvifServicesLatest;
-using OnvifCommunicationLayer;
 using OnvifCommon;
 using System.IO;
 using System.Net.NetworkInformation;

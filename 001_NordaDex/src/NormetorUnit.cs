@@ -326,7 +326,7 @@ namespace NordaDex
                         OnvifLensControl lensControl = new OnvifLensControl(m_imagingService, ptzProfile.VideoSourceConfiguration.SourceToken);
                         m_lensControl[ptzProfile.VideoSourceConfiguration.SourceToken] = lensControl;
 
-                        yield return new SafeIterativeTask(() => lensControl.Initialize(responseMsg));
+                        yield return new SafeIterativeTask(() => lensControl.CapabilitiesInitialization(responseMsg));
 
                         if (responseMsg.IsOk())
                         {
@@ -486,7 +486,7 @@ namespace NordaDex
                     yield break;
                 }
 
-                var profileTokenPair = encoder.InternalParams.GetPairOfType(ParameterType.Internal_ONVIF_ProfileToken);
+                var profileTokenPair = encoder.InternalParams.GetPairOfType(ParameterType.Internal_ProfileToken);
                 // A stream with no profile token is keyed by the empty string, so only one such
                 // stream can run at a time.
                 var profileToken = profileTokenPair != null && !string.IsNullOrEmpty(profileTokenPair.Value) ? profileTokenPair.Value : string.Empty;
@@ -540,7 +540,7 @@ namespace NordaDex
             {
                 requestHandled = true;
 
-                var profileTokenPair = encoder.InternalParams.GetPairOfType(ParameterType.Internal_ONVIF_ProfileToken);
+                var profileTokenPair = encoder.InternalParams.GetPairOfType(ParameterType.Internal_ProfileToken);
                 var profileToken = profileTokenPair != null && !string.IsNullOrEmpty(profileTokenPair.Value) ? profileTokenPair.Value : string.Empty;
                 // A stop for an unknown token only logs a warning. The response stays Ok and the
                 // base implementation is not called.

@@ -192,7 +192,7 @@ namespace LanleZa
 
             // Sdk is initialized, create our client
             ZalsanixSdkClient sdkClient = new ZalsanixSdkClient(connectParams) { MsgPumpDispatcher = m_dispatcher, Applicationid = m_applicationId, CCRDispatcherQueue = m_dispatcherQueue };
-
+            yield return Arbiter.ExecuteToCompletion(m_dispatcherQueue, new IterativeTask(sdkClient.Start));
 
             bool connectSuccess = false;
             ZalsanixSdkWrapper.MessagesTypes message = ZalsanixSdkWrapper.MessagesTypes.MSG_NO_MSG;

@@ -22,8 +22,8 @@ namespace OnvifProfileSUnitDriver {
         public OnvifProfileSUnitDriver() {
             // Loading the driver configuration must come before the checks below, which read
             // DriverConfig; if the file is missing or unreadable, defaults are used instead.
-            LoadDriverConfiguration(GetSpecificDriverAssemblyPath() + @"\OnvifProfileSUnitDriverConfiguration.xml");
-            base.LoadUnitsConfiguration(GetSpecificDriverAssemblyPath() + @"\OnvifProfileSUnitConfiguration.xml");
+            LoadDriverConfiguration(Path.Combine(GetSpecificDriverAssemblyPath(), "OnvifProfileSUnitDriverConfiguration.xml"));
+            base.LoadUnitsConfiguration(Path.Combine(GetSpecificDriverAssemblyPath(), "OnvifProfileSUnitConfiguration.xml"));
             // The process-wide connection limit is only ever raised here, so a configured value
             // below the current default leaves it unchanged; the cast assumes the configured value
             // fits in an int.
@@ -40,7 +40,7 @@ namespace OnvifProfileSUnitDriver {
             // A zero or negative send timeout leaves the client builder's existing timeout in
             // place.
             if (DriverConfig.WCFSendTimeout > 0) {
-                ClientBuilder.OnvifWCFSendTimeout = DriverConfig.WCFSendTimeout;
+                ClientBuilder.OnvifWCFSendTimeout = TimeSpan.FromSeconds(DriverConfig.WCFSendTimeout);
             }
         }
 
@@ -121,7 +121,7 @@ namespace OnvifProfileSUnitDriver {
                 else {
                     // A successful connection that reports no network interfaces is treated as a
                     // failure, because no identity can be derived.
-                    responseMsg.SetErrorInfo(ErrorCode.FailedToConnectToCamera, "No network interface returned from " + onvifConnectParams.IPv4);
+                    responseMsg.SetErrorInfo(ErrorCode.UnitConnectionFailure, "No network interface returned from " + onvifConnectParams.IPv4);
                 }
             }
             DebugTrace.Info(this.DriverName, unitGuid, "Connect: Exit.");

@@ -240,8 +240,8 @@ namespace OnvifProfileSUnitDriver
                         // speed fields.
                         if (sendCommandParams.Params.TryGetValue(ParameterType.PAN_TILT_COMMAND, out var panParameter) &&
                             sendCommandParams.Params.TryGetValue(ParameterType.PAN_TILT_TRAVELTIME, out var tiltParameter) &&
-                            panParameter.TryGetIntValue(out m_nCurrentPanSpeed) &&
-                            tiltParameter.TryGetIntValue(out m_nCurrentTiltSpeed))
+                            panParameter.TryGetIntValue(ref m_nCurrentPanSpeed) &&
+                            tiltParameter.TryGetIntValue(ref m_nCurrentTiltSpeed))
                         {
                             // Speeds are kept in fields because a continuous move carries every
                             // supported axis. A pan/tilt change resends the last zoom speed and a
@@ -278,7 +278,7 @@ namespace OnvifProfileSUnitDriver
                         // direction.
                         if (sendCommandParams.Params.TryGetValue(ParameterType.ZOOM_COMMAND, out var zoomParameter) &&
                             sendCommandParams.Params.TryGetValue(ParameterType.ZOOM_TRAVELTIME, out var zoomTimeParameter) &&
-                            zoomTimeParameter.TryGetIntValue(out m_nCurrentZoomSpeed))
+                            zoomTimeParameter.TryGetIntValue(ref m_nCurrentZoomSpeed))
                         {
                             // "wide" zooms out, so the speed is negated; any other value keeps it
                             // as given. Example: 40 with "wide" becomes -40.
@@ -348,7 +348,7 @@ namespace OnvifProfileSUnitDriver
 
                         int presetNumber = 0;
                         if (sendCommandParams.Params.TryGetValue(ParameterType.PRESET_NUMBER, out var presetNumberParameter) &&
-                            presetNumberParameter.TryGetIntValue(out presetNumber))
+                            presetNumberParameter.TryGetIntValue(ref presetNumber))
                         {
                             yield return new SafeIterativeTask(() => SetPreset(responseMsg, presetNumber));
                         }
@@ -362,7 +362,7 @@ namespace OnvifProfileSUnitDriver
                     case CommandType.OnUnitGotoPresetPosition:
                         presetNumber = 0;
                         if (sendCommandParams.Params.TryGetValue(ParameterType.PRESET_NUMBER, out presetNumberParameter) &&
-                            presetNumberParameter.TryGetIntValue(out presetNumber))
+                            presetNumberParameter.TryGetIntValue(ref presetNumber))
                         {
                             yield return new SafeIterativeTask(() => GotoPreset(responseMsg, presetNumber));
                         }
@@ -375,7 +375,7 @@ namespace OnvifProfileSUnitDriver
                     case CommandType.OnUnitDeletePresetPosition:
                         presetNumber = 0;
                         if (sendCommandParams.Params.TryGetValue(ParameterType.PRESET_NUMBER, out presetNumberParameter) &&
-                            presetNumberParameter.TryGetIntValue(out presetNumber))
+                            presetNumberParameter.TryGetIntValue(ref presetNumber))
                         {
                             yield return new SafeIterativeTask(() => ClearPreset(responseMsg, presetNumber));
                         }

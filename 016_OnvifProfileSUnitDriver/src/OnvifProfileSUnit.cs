@@ -13,6 +13,7 @@ using OnvifServicesLatest.Device;
 using OnvifServicesLatest.Media;
 using UnitDriverBase;
 using UnitDriverCommon;
+using Capabilities = OnvifServicesLatest.Capabilities;
 
 namespace OnvifProfileSUnitDriver
 {
@@ -86,7 +87,7 @@ namespace OnvifProfileSUnitDriver
             if (m_deviceService != null)
             {
                 Capabilities capabilities = null;
-                yield return m_deviceService.GetCapabilitiesCcr(CapabilityCategory.All).Choice(
+                yield return m_deviceService.GetCapabilitiesCcr(new[] { CapabilityCategory.All }).Choice(
                     result =>
                     {
                         capabilities = result != null ? result.Capabilities : null;

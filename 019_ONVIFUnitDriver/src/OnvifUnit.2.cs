@@ -112,7 +112,7 @@ namespace ONVIFUnitDriver
                         // call.
                         if (!handledNetworkSettings)
                         {
-                            yield return new SafeIterativeTask(() => SetConfig_NetworkSettings(responseMsg, setConfigParams));
+                            yield return new SafeIterativeTask(() => DoSetConfig_NetworkSettings(responseMsg, setConfigParams));
                             if (responseMsg.IsOk())
                             {
                                 handledNetworkSettings = true;
@@ -122,7 +122,7 @@ namespace ONVIFUnitDriver
                     case ParameterType.DEFAULT_GATEWAY_ADDR:
                         // The gateway is set by a separate device call, and it runs once per
                         // DEFAULT_GATEWAY_ADDR entry.
-                        yield return new SafeIterativeTask(() => SetConfig_NetworkDefaultGatewaySettings(responseMsg, setConfigParams));
+                        yield return new SafeIterativeTask(() => DoSetConfig_NetworkGatewaySettings(responseMsg, setConfigParams));
                         break;
                 }
             }
@@ -136,19 +136,13 @@ namespace ONVIFUnitDriver
         /// <returns>Enumerator to handle Asynchronous calls during processing</returns>
         protected virtual IEnumerator<ITask> SetConfig_VideoEncoder(ResponseMsg responseMsg, SetConfigParams setConfigParams)
         {
-            yield return new SafeIterativeTask(() => m_mediaClient.SetConfig_VideoStream(responseMsg, setConfigParams, Caps));
-            if (!responseMsg.IsOk())
-            {
-                yield break;
-            }
-
-            yield return new SafeIterativeTask(() => SetConfig_VideoAttributes(responseMsg, setConfigParams));
-            if (!responseMsg.IsOk())
-            {
-                yield break;
-            }
+            // An encoder's settings are its imaging attributes and its codec (the media client's
+            // SetConfig_VideoStream takes stream entities only).
+            yield return new SafeIterativeTask(() => SetConfig_VideoImagingAndAttributes(responseMsg, setConfigParams));
         }
 
+        // Left out of the build: SetConfig_OutputPins is built once, from OnvifUnitDriver.2.cs (DeviceClientCcr.SetRelayOutputStateCcr); this copy calls a playback member that does not exist.
+#if REPEAT_BUILT_ELSEWHERE
         /// <summary>
         /// Used to set configuration Unit Output Pin Name
         /// </summary>
@@ -223,7 +217,10 @@ namespace ONVIFUnitDriver
                 responseMsg.SetErrorInfo(StatusCode.InvalidConfig);
             }
         }
+#endif
 
+        // Left out of the build: repeated, in a generation whose helpers exist nowhere, by DoSetConfig_NetworkSettings (OnvifUnit.5.cs), which is built.
+#if REPEAT_BUILT_ELSEWHERE
         /// <summary>
         /// Used to set configuration on unit network settings parameters: IP_ADDR, SUBNET_MASK, DNS1_ADDR, DNS2_ADDR, auto_dns 
         /// </summary>
@@ -369,7 +366,10 @@ namespace ONVIFUnitDriver
 
             DebugTrace.Info("ONVIF", m_unitGuid, "SetConfig_NetworkSettings: Exit.");
         }
+#endif
 
+        // Left out of the build: repeated by DoSetConfig_NetworkGatewaySettings (OnvifUnit.5.cs), which is built.
+#if REPEAT_BUILT_ELSEWHERE
         /// <summary>
         /// Used to set configuration on Unit Default Gateway Attributes
         /// </summary>
@@ -405,6 +405,7 @@ namespace ONVIFUnitDriver
 
             DebugTrace.Info("ONVIF", m_unitGuid, "SetConfig_NetworkDefaultGatewaySettings: Exit.");
         }
+#endif
 
         /// <summary>
         /// Used internally to set configuration Video Encoder Attributes (brightness, contrast and saturation)
@@ -418,7 +419,7 @@ namespace ONVIFUnitDriver
             
             EntityCaps currentEntityCaps = Caps.GetSubEntityCapsFromGuid(setConfigParams.EntityGuid);
             ParamValuePair vsToken;
-            if (currentEntityCaps.InternalParams.TryGetValue(ParameterType.VS_TOKEN, out vsToken))
+            if (currentEntityCaps.InternalParams.TryGetValue(ParameterType.VideoSourceToken, out vsToken))
             {
                 OnvifImagingControl imagingControl;
                 m_imagingControls.TryGetValue(vsToken.Value, out imagingControl);
@@ -678,9 +679,9 @@ namespace ONVIFUnitDriver
                 DebugTrace.Info("ONVIF", m_unitGuid, "DoSendCommand_GetStreamUri: Requesting Stream Uri for " + streamCaps.ParentCaps.Name + ": " + streamCaps.Name + ".");
 
                 string profileToken = string.Empty;
-                if (streamCaps.InternalParams.Contains(ParameterType.PROFILE_TOKEN))
+                if (streamCaps.InternalParams.Contains(ParameterType.Internal_ONVIF_ProfileToken))
                 {
-                    profileToken = streamCaps.InternalParams[ParameterType.PROFILE_TOKEN].Value;
+                    profileToken = streamCaps.InternalParams[ParameterType.Internal_ONVIF_ProfileToken].Value;
                 }
                 else
                 {
@@ -785,7 +786,7 @@ namespace ONVIFUnitDriver
             ParamValuePair vsTokenPair;
             // A command without a resolvable encoder and its video source token ends here with the
             // response left untouched.
-            if (streamCaps == null || streamCaps.Type != EntityType.VideoEncoder || !streamCaps.InternalParams.TryGetValue(ParameterType.VS_TOKEN, out vsTokenPair))
+            if (streamCaps == null || streamCaps.Type != EntityType.VideoEncoder || !streamCaps.InternalParams.TryGetValue(ParameterType.VideoSourceToken, out vsTokenPair))
             {
                 DebugTrace.Warning("ONVIF", m_unitGuid, "DoSendCommand_UnitPlayback: Missing elements to build the command.");
                 DebugTrace.Info("ONVIF", m_unitGuid, "DoSendCommand_UnitPlayback: Exit.");
@@ -838,6 +839,8 @@ namespace ONVIFUnitDriver
             DebugTrace.Info("ONVIF", m_unitGuid, "DoSendCommand_UnitPlayback: Exit.");
         }
 
+        // Left out of the build: DoSendCommand_EncoderCommand is built once, from OnvifUnit.5.cs, whose callee (SendAuxiliaryCommandCcr) exists.
+#if REPEAT_BUILT_ELSEWHERE
         /// <summary>
         /// Handles unit specific encoder commands
         /// </summary>
@@ -852,5 +855,6 @@ namespace ONVIFUnitDriver
 
             DebugTrace.Info("ONVIF", m_unitGuid, "DoSendCommand_EncoderCommand: Exit.");
         }
+#endif
     }
 }

@@ -3,27 +3,16 @@ using System.Collections.Generic;
 using System.Linq;
 using ONVIFUnitDriver.Events;
 using ONVIFUnitDriver.Ptz;
-using ONVIFUnitDriver.RuleEngines;
 using OnvifCommon;
 using Cameras.Common;
 using Cameras.Common.Parameters;
 using Microsoft.Ccr.Core;
-using OnvifCommunicationLayer;
-using OnvifCommunicationLayer.Device;
-using OnvifCommunicationLayer.Discovery;
-using OnvifCommunicationLayer.Imaging;
-using OnvifCommunicationLayer.PullPointSubscription;
-using OnvifCommunicationLayer.PullPointSubscription.Operations.PullMessages;
-using OnvifCommunicationLayer.PullPointSubscription.Operations.Renew;
-using OnvifCommunicationLayer.Services;
-using OnvifCommunicationLayer.TopicSet;
-using OnvifCommunicationLayer.VideoAnalytics;
 using OnvifServicesLatest;
 using OnvifServicesSoap;
 using ONVIFProfileG.Playback;
 using UnitDriverBase;
 using UnitDriverCommon;
-using UnitDriverInterfaces;
+using UnitDriversInterfaces;
 
 namespace ONVIFUnitDriver
 {

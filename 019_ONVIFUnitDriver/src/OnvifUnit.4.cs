@@ -10,16 +10,13 @@ using System.Collections.Generic;
 using UnitDriverBase;
 using ONVIFUnitDriver;
 using UnitDriverCommon;
-using OnvifServices_Device;
 using ONVIFUnitDriver.MediaClient;
 using ONVIFUnitDriver.Ptz;
 using OnvifServicesLatest;
 
 using ONVIFProfileG.Playback;
-using ONVIFProfileG.Recording.Cloud;
 
 // utils
-using OnvifUnitUtilities;
 
 using System.ServiceModel;
 using System.ServiceModel.Channels;
@@ -28,15 +25,14 @@ using System.ServiceModel.Description;
 using Cameras.Common.Parameters;
 
 using System.ServiceModel.Security.Tokens;
-using ONVIFUnitDriver.DeviceClient.Wrappers;
-using OnvifProfileG.ResourceAccessControl;
 using System.Runtime.CompilerServices;
-using ONVIFProfileG.DeviceProvisioning;
 
 namespace ONVIFUnitDriver
 {
 	public partial class OnvifUnit: AbstractUnit, ONVIFProfileG.Playback.IProfileGCallbacks
 	{
+		// Left out of the build: a repeat of GetCapabilities (OnvifUnit.cs), whose steps this generation names exist nowhere.
+#if REPEAT_BUILT_ELSEWHERE
 		private IEnumerator<CcrCoreServices.ITask> GetCapabilitiesIterator( ResponseMsg responseMsg )
 		{
 			DebugTrace.Info( ONVIFDrv_C.claONVIF, m_unitGuid, "ONVIFUnit::GetCapabilities: Entry." );
@@ -255,6 +251,7 @@ namespace ONVIFUnitDriver
             DebugTrace.Info( ONVIFDrv_C.claONVIF, m_unitGuid, "GetCapabilities: Exit." );
 			yield break;
 		}
+#endif
 
         /// <summary>
         /// Playback stays advertised only when the configuration enables it and both the search and
@@ -285,6 +282,8 @@ namespace ONVIFUnitDriver
             yield break;
         }
 
+        // Left out of the build, with GetCapabilitiesIterator: PTZ set-up of that generation (GetPtzCaps in OnvifUnit.cs is built).
+#if REPEAT_BUILT_ELSEWHERE
         public void UnregisterPtzClient()
         {
             // Only the first PTZ entry is checked. Its client is unregistered only when it is the
@@ -295,7 +294,10 @@ namespace ONVIFUnitDriver
                 httpClientPtz.UnregisterOnNewSessionCollectionManagesClients();
             }
         }
+#endif
 
+        // Left out of the build, with GetCapabilitiesIterator: PTZ set-up of that generation (GetPtzCaps in OnvifUnit.cs is built).
+#if REPEAT_BUILT_ELSEWHERE
         public IEnumerator<CcrCoreServices.ITask> AddAndInitializePTZConfigs(ResponseMsg responseMsg)
         {
             OnvifServicesLatest.PTZConfiguration[] ptzConfigurations = null;
@@ -406,5 +408,6 @@ namespace ONVIFUnitDriver
 
             yield break;
         }
+#endif
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Ccr.Core;
+using static Microsoft.Ccr.Core.CcrServiceBase;
 using ONVIFCommunicationLayer;
 using ONVIFCommunicationLayer.ServiceWrappers;
 using ONVIFProfileG.Playback;
@@ -96,7 +97,7 @@ namespace ONVIFUnitDriver
             #region Hostname
             string hostname;
             // A missing or empty hostname leaves the hostname on the unit unchanged.
-            if( setConfigParams.Params.TryGetValue(ParameterType.Network_Hostname, out hostname) && string.IsNullOrEmpty(hostname) == false)
+            if( string.IsNullOrEmpty(hostname = setConfigParams.Params.GetValue(ParameterType.Network_Hostname)) == false)
             {
 
                 yield return m_deviceService.SetHostnameCcr(new SetHostname { Name = hostname })
@@ -181,7 +182,7 @@ namespace ONVIFUnitDriver
         /// <summary>
         /// Sends an auxiliary encoder command
         /// </summary>
-        IEnumerator<ITask> DoSendCommand_EncoderCommand(ResponseMsg responseMsg, UnitDriverCommon.Command sendCommandParams)
+        public override IEnumerator<ITask> DoSendCommand_EncoderCommand(ResponseMsg responseMsg, UnitDriverCommon.Command sendCommandParams)
         {
             DebugTrace.Info("ONVIF", m_unitGuid, "DoSendCommand_EncoderCommand: Entry.");
             ParamValuePair auxCommand;
@@ -203,7 +204,7 @@ namespace ONVIFUnitDriver
         /// <summary>
         /// Handle PTZ and lens control commands
         /// </summary>
-        IEnumerator<ITask> DoSendCommand_Ptz(ResponseMsg responseMsg, UnitDriverCommon.Command sendCommandParams)
+        public override IEnumerator<ITask> DoSendCommand_Ptz(ResponseMsg responseMsg, UnitDriverCommon.Command sendCommandParams)
         {
             DebugTrace.Info("ONVIF", m_unitGuid, "DoSendCommand_Ptz: Entry.");
 
@@ -213,7 +214,7 @@ namespace ONVIFUnitDriver
             ParamValuePair pair;
             // Lens and PTZ controllers are keyed by video source token. Without the token no
             // controller can be chosen, so the command is dropped with nothing but a log entry.
-            if ((entityCaps == null) || (entityCaps.InternalParams == null) || !entityCaps.InternalParams.TryGetValue(ParameterType.XTr_VideoSourceToken, out pair))
+            if ((entityCaps == null) || (entityCaps.InternalParams == null) || !entityCaps.InternalParams.TryGetValue(ParameterType.VideoSourcesToken, out pair))
             {
                 DebugTrace.Error("ONVIF", m_unitGuid, string.Format("DoSendCommand_Ptz: Failed to retrieve Video Source token for this entity: {0}.", sendCommandParams.EntityGuid));
                 yield break;

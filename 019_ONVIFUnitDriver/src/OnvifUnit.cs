@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Net;
+using IPAddress = System.Net.IPAddress;
 using System.ServiceModel;
 
 using Cameras.Common;
@@ -15,7 +16,6 @@ using OnvifCommon;
 using ONVIFCommunicationLayer;
 using ONVIFCommunicationLayer.Device;
 using ONVIFCommunicationLayer.DeviceIO;
-using ONVIFCommunicationLayer.Events;
 using ONVIFCommunicationLayer.Imaging;
 using ONVIFCommunicationLayer.Replay;
 using ONVIFCommunicationLayer.Search;
@@ -24,7 +24,6 @@ using ONVIFProfileG.Playback;
 using OnvifServicesLatest;
 using OnvifServicesLatest.Device;
 using OnvifServicesLatest.DeviceIO;
-using OnvifServicesLatest.Events;
 using OnvifServicesLatest.Imaging;
 using OnvifServicesLatest.Media;
 
@@ -222,11 +221,18 @@ namespace ONVIFUnitDriver
                 m_capsBuilder.Configuration.UpdateNegativeSupportCheck(ParameterType.OSD_SUPPORTED, mediaCapabilities);
             }
             
+            // The video encoders come from the media profiles (a step of the GetCapabilitiesIterator
+            // piece, which is left out of the build), before the steps that read them.
+            yield return new SafeIterativeTask(() => m_mediaClient.GetVideoStreamSpecificCaps(responseMsg));
+
             yield return new SafeIterativeTask(() => GetEventCaps(responseMsg));
             yield return new SafeIterativeTask(() => GetImagingCaps(responseMsg));
             yield return new SafeIterativeTask(() => GetPtzCaps(responseMsg));
-            yield return new SafeIterativeTask(() => GetPlaybackCaps(responseMsg));
+            yield return new SafeIterativeTask(() => GetPlaybackCaps());
             yield return new SafeIterativeTask(() => GetDriverSpecificCaps(responseMsg));
+
+            // Built once every step has run, as the GetCapabilitiesIterator piece ends.
+            m_Caps = m_capsBuilder.BuildEntityCaps(m_unitGuid, EntityCapsBuilder.GuidScheme.DeviceEndpoint, m_connectParams);
         }
 
         /// <summary>
@@ -623,7 +629,7 @@ namespace ONVIFUnitDriver
                     KeepCurrentSessionTransactionAlive(responseMsg);
 
                     // Imaging and PTZ need the token of the autopan entity, not the0 camera's video source.
-                    string vsToken = videoEncoderConfig.InternalCapabilities.GetPairOfType(ParameterType.ONVIF_VIDEO_SOURCE_TOKEN).Value;
+                    string vsToken = videoEncoderConfig.InternalCapabilities.GetPairOfType(ParameterType.VideoSourceToken).Value;
                     m_imagingControls[vsToken] = new OnvifImagingControl(vsToken, m_imagingService, this);
                     ResponseMsg imagingResponse = new ResponseMsg();
                     yield return new SafeIterativeTask(() => m_imagingControls[vsToken].GetCapabilities(videoEncoderConfig, imagingResponse));
@@ -640,6 +646,8 @@ namespace ONVIFUnitDriver
             DebugTrace.Info("ONVIF", m_unitGuid, "GetImagingCaps: Exit.");
         }
 
+        // Left out of the build: GetPlaybackCaps is built once, from OnvifUnit.4.cs, whose callees (032's OnvifUnitPlayback constructor) exist.
+#if REPEAT_BUILT_ELSEWHERE
         private IEnumerator<ITask> GetPlaybackCaps(ResponseMsg responseMsg)
         {
             DebugTrace.Info("ONVIF", m_unitGuid, "GetPlaybackCaps: Entry.");
@@ -669,12 +677,15 @@ namespace ONVIFUnitDriver
             }
             DebugTrace.Info("ONVIF", m_unitGuid, "GetPlaybackCaps: Exit.");
         }
+#endif
 
         protected virtual IEnumerator<ITask> GetHardwareMotionDetectionCaps(ResponseMsg responseMsg)
         {
             yield break;
         }
 
+        // Left out of the build: GetPtzCaps is built once, from OnvifUnitPtz.cs (there named EntC213_UnitEnvironment_PtzCaps), whose callees (OnvifPtzVer12, OnvifLensControl) exist; this copy's PTZ service creator exists nowhere.
+#if REPEAT_BUILT_ELSEWHERE
         protected virtual IEnumerator<ITask> GetPtzCaps(ResponseMsg responseMsg)
         {
             DebugTrace.Info("ONVIF", m_unitGuid, "GetPtzCaps: Entry.");
@@ -755,9 +766,12 @@ namespace ONVIFUnitDriver
             }
             DebugTrace.Info("ONVIF", m_unitGuid, "GetPtzCaps: Exit.");
         }
+#endif
 
         #region Events
 
+        // Left out of the build: GetEventCaps is built once, from OnvifUnitDriver.2.cs, whose callees exist.
+#if REPEAT_BUILT_ELSEWHERE
         private IEnumerator<ITask> GetEventCaps(ResponseMsg responseMsg)
         {
             DebugTrace.Info("ONVIF", m_unitGuid, "GetEventCaps: Entry.");
@@ -824,6 +838,7 @@ namespace ONVIFUnitDriver
             yield return new SafeIterativeTask(() => m_eventParser.FinalizeCapabilities(responseMsg, eventServiceAvailability.NotificationSupport));
             DebugTrace.Info("ONVIF", m_unitGuid, "GetEventCaps: Exit.");
         }
+#endif
 
         #endregion
 

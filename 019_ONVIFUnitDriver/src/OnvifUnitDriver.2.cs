@@ -8,29 +8,20 @@ using ONVIFCommunicationLayer.Device;
 using ONVIFCommunicationLayer.Event;
 using ONVIFCommunicationLayer.Imaging;
 using ONVIFCommunicationLayer.Media;
-using ONVIFCommunicationLayer.Ptz;
 using ONVIFCommunicationLayer.ServiceWrappers;
 using ONVIFProfileG.Playback;
-using ONVIFUnitDriver.HelperClasses;
 using ONVIFUnitDriver.Imaging;
-using ONVIFUnitDriver.MessageQueues.Requests;
-using ONVIFUnitDriver.MessageQueues.Storages;
-using ONVIFUnitDriver.Properties;
 using ONVIFUnitDriver.Ptz;
-using ONVIFUnitDriverInterfaces.Specialized;
 using OnvifCommon;
 using OnvifServices11 = OnvifServicesVer11;
 using OnvifServicesLatest;
-using OnvifUnitDriver;
 using UnitDriverBase;
 using UnitDriverCommon;
 using UnitDriversInterfaces;
-using VideoAnalytics.Configuration;
 using Event = OnvifServicesLatest.Event;
-using DateTimeHelpers = ONVIFCommunicationLayer.DateTimeHelpers;
+using SetRelayOutputState = OnvifServicesLatest.Device.SetRelayOutputState;
 using ONVIFUnitDriver.Events;
 using System.Linq;
-using UnitDriversInterfaces.Specialized;
 
 namespace ONVIFUnitDriver
 {
@@ -326,6 +317,8 @@ namespace ONVIFUnitDriver
             DebugTrace.Info("ONVIF", m_unitGuid, "SetConfig_OutputPins: Exit.");
         }
 
+        // Left out of the build: repeats SetConfig_NetworkSettings (OnvifUnit.2.cs) in another generation's types; nothing calls it.
+#if REPEAT_BUILT_ELSEWHERE
         /// <summary>
         /// Builds a single SetNetworkInterfaces request from the requested address settings,
         /// gateway and HTTP port, compared against the camera defaults kept for this unit. Fields
@@ -692,5 +685,6 @@ namespace ONVIFUnitDriver
                 m_connectionCheckTimer.Change(Timeout.Infinite, Timeout.Infinite);
             }
         }
+#endif
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using IPAddress = System.Net.IPAddress;
 using System.Xml;
 
 using Microsoft.Ccr.Core;
@@ -52,13 +53,13 @@ namespace ONVIFUnitDriver
         {
             // The event port is set to the default only when the configuration file fails to load.
             // A file that loads without a port keeps whatever value it parsed.
-            if (!LoadDriverConfiguration(GetSpecificDriverAssemblyPath() + @"\ONVIFDriverConfiguration.xml",
+            if (!LoadDriverConfiguration(Path.Combine(GetSpecificDriverAssemblyPath(), "ONVIFDriverConfiguration.xml"),
                                          out m_driverConfig))
             {
                 m_driverConfig.EventServerPort = ListeningHttpPort;
             }
 
-            LoadUnitsConfiguration(GetSpecificDriverAssemblyPath() + @"\ONVIFUnitConfiguration.xml");
+            LoadUnitsConfiguration(Path.Combine(GetSpecificDriverAssemblyPath(), "ONVIFUnitConfiguration.xml"));
 
             // These process-wide settings are only loosened toward the configured values. The
             // connection limit is only ever raised and the idle time only ever lowered, so another
@@ -71,7 +72,7 @@ namespace ONVIFUnitDriver
 
             // A value of zero or less leaves the communication layer's own send timeout unchanged.
             if (m_driverConfig.WCFSendTimeout > 0)
-                ONVIFCommunicationLayer.ServiceWrappers.ClientBuilder.OnvifWCFSendTimeout = m_driverConfig.WCFSendTimeout;
+                ONVIFCommunicationLayer.ServiceWrappers.ClientBuilder.OnvifWCFSendTimeout = TimeSpan.FromSeconds(m_driverConfig.WCFSendTimeout);
 
             // Minutes are converted to milliseconds, so 5 gives 300000. Values of 0 or 1 leave the
             // base default in place.
@@ -389,9 +390,10 @@ namespace ONVIFUnitDriver
                 {
                     if (!m_eventManagerInitialized)
                     {
-                        // An empty host name resolves to the local machine. Cameras are told to
+                        // The local machine's name, resolved as the network names it (Mono's
+                        // GetHostEntry(string.Empty) gives an empty HostName). Cameras are told to
                         // send notifications to this machine's name.
-                        var localHostName = Dns.GetHostEntry(string.Empty).HostName;
+                        var localHostName = Dns.GetHostEntry(Dns.GetHostName()).HostName;
                         Uri notificationListenerAddress = OnvifEventHelper.CreateEventUri(localHostName,
                                                                                           m_driverConfig.EventServerPort);
                         

@@ -3,7 +3,7 @@ using Microsoft.Ccr.Core;
 using ONVIFCommunicationLayer.Device;
 using ONVIFCommunicationLayer.ServiceWrappers;
 using ONVIFProfileG.Playback;
-using ONVIFProfileG.Playback.Track;
+using TrackKey = ONVIFProfileG.Playback.Track.TrackKey;
 using ONVIFUnitDriver.CapabilitiesHelpers;
 using OnvifCommon;
 using OnvifServicesLatest;
@@ -13,6 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using IPAddress = System.Net.IPAddress;
 using UnitDriverBase;
 using UnitDriverCommon;
 

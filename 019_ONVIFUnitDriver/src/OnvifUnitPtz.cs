@@ -4,6 +4,7 @@ using System.Linq;
 using Microsoft.Ccr.Core;
 using ONVIFCommunicationLayer;
 using ONVIFCommunicationLayer.PTZ;
+using ONVIFCommunicationLayer.ServiceWrappers;
 using ONVIFUnitDriver.Ptz;
 using OnvifServicesLatest;
 using PtzService = OnvifServicesLatest.PTZ;
@@ -16,7 +17,7 @@ namespace ONVIFUnitDriver
    public partial class OnvifUnit
    {
       // PTZ
-      IEnumerator<ITask> EntC213_UnitEnvironment_PtzCaps(ResponseMsg responseMsg)
+      protected virtual IEnumerator<ITask> GetPtzCaps(ResponseMsg responseMsg)
       {
          DebugTrace.Info("ONVIF", m_unitGuid, "GetPtzCaps: Entry.");
          EntityCapsConfiguration ptzEntityConf = m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.PtzMotor);
@@ -31,7 +32,7 @@ namespace ONVIFUnitDriver
             ptzClient = new PTZClientCcr(m_dispatcherQueue, m_connectParams as OnvifConnectParams, m_ptzServiceXAddr, false);
             yield return PortSetExtensions.Choice(ptzClient.GetConfigurationsCcr(new PtzService.GetConfigurations()),
                delegate(PTZConfiguration[] res) { ptzConfigurations = res; },
-               e => responseMsg.HandleError(e)
+               e => SoapFaultHelper.HandleServiceException(responseMsg, e)
                );
 
             // A failed call, a null result and an empty array all end in the same "not working"
@@ -44,7 +45,7 @@ namespace ONVIFUnitDriver
             if (!responseMsg.IsOk() || ptzConfigurationsTokens == null || !ptzConfigurationsTokens.Any())
             {
                DebugTrace.Warning("ONVIF", m_unitGuid, "GetPtzCaps: PTZ service client is not working.");
-               responseMsg.SetErrorInfo(GeneralStatusCode.EntityInternalError, "PTZ service client is not working.");
+               responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "PTZ service client is not working.");
                // The client is only disposed on this early exit; on later paths it stays owned by
                // the OnvifPtzVer12 objects created below.
                ptzClient.Dispose();
@@ -71,10 +72,10 @@ namespace ONVIFUnitDriver
                // Incremented before any skip below, so instance numbers can have gaps when a
                // source is skipped after this point.
                ptzInstanceId++;
-               var vsToken1 = ptzConfiguration.InternalCapabilities.GetPairOfType(ParameterType.VideoSourcesToken).Value;
+               var vsToken1 = ptzConfiguration.InternalCapabilities.GetPairOfType(ParameterType.VideoSourceToken).Value;
                // Assumes each video source entry has at least one sub-entity carrying a
-               // MediaProfileToken; First() and the indexer throw otherwise.
-               var profToken1 = ptzConfiguration.SubEntitiesCapsConfiguration.First().InternalCapabilities[ParameterType.MediaProfileToken].Value;
+               // profile token (Internal_ONVIF_ProfileToken); First() and the indexer throw otherwise.
+               var profToken1 = ptzConfiguration.SubEntitiesCapsConfiguration.First().InternalCapabilities[ParameterType.Internal_ONVIF_ProfileToken].Value;
                string ptzConfToken1 = null;
                // Each video source starts from an OK status so a failure on an earlier source does
                // not block this one.
@@ -85,7 +86,7 @@ namespace ONVIFUnitDriver
                   var op1 = ptzClient.GetCompatibleConfigurationsCcr(new PtzService.GetCompatibleConfigurations { ProfileToken = profToken1 });
                   yield return PortSetExtensions.Choice(op1,
                      delegate(PTZConfiguration[] res) { compatiblePtzConfigurations = res; },
-                     e => responseMsg.HandleError(e)
+                     e => SoapFaultHelper.HandleServiceException(responseMsg, e)
                      );
                   if (responseMsg.IsOk() && compatiblePtzConfigurations != null && compatiblePtzConfigurations.Length > 0)
                   {
@@ -106,7 +107,7 @@ namespace ONVIFUnitDriver
                   ReferenceWrapper<string> ptzConfTokenReference = new ReferenceWrapper<string>(ptzConfToken1);
                   // The token is passed by reference because adding the configuration to the
                   // profile may choose or replace it; with vsPtzSupport off it starts as null.
-                  startInitPtzTask = new SafeIterativeTask(() => AddPtzConfigurationToProfile_Iterator(responseMsg, profToken1, ptzConfTokenReference));
+                  startInitPtzTask = new SafeIterativeTask(() => m_mediaClient.AddPtzConfiguration(responseMsg, ptzConfTokenReference, vsToken1, ptzConfigurationsTokens, profToken1));
                   yield return startInitPtzTask;
                   ptzConfToken1 = ptzConfTokenReference.Reference;
                }
@@ -134,7 +135,7 @@ namespace ONVIFUnitDriver
                responseMsg.ResetToOkStatus();
                // The lambda reads m_ptz on execution, so the entry must be stored before this task
                // runs.
-               startInitPtzTask = new SafeIterativeTask(() => PtzInitialization_Iterator(responseMsg, m_ptz[vsToken1]));
+               startInitPtzTask = new SafeIterativeTask(() => m_ptz[vsToken1].Initialize(responseMsg));
                yield return startInitPtzTask;
                if (!responseMsg.IsOk())
                {
@@ -197,7 +198,7 @@ namespace ONVIFUnitDriver
                }
                // Preset discovery failure is not fatal: preset and absolute movement caps are
                // switched off and the status is reset so the scan goes on.
-               startInitPtzTask = new SafeIterativeTask(() => PresetsCaps_Iterator(responseMsg, ptz));
+               startInitPtzTask = new SafeIterativeTask(() => ptz.InitializePresets(responseMsg));
                yield return startInitPtzTask;
                if (!responseMsg.IsOk())
                {
@@ -301,7 +302,7 @@ namespace ONVIFUnitDriver
          {
             // Reached when the template has no PTZ caps or the device exposes no PTZ service
             // address.
-            responseMsg.SetErrorInfo(GeneralStatusCode.ConfigInternalError, "No ptz capabilities.");
+            responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "No ptz capabilities.");
             DebugTrace.Warning("ONVIF", m_unitGuid, "GetPtzCaps: No ptz capabilities.");
             yield break;
          }

@@ -9,13 +9,13 @@ namespace SamsungUnitDriver
     using OnvifServicesLatest;
     using Cameras.Common.Driver.Sunapi;
     using Cameras.Common.Drivers.Sunapi.Video;
-    using SamsungUnitDriver.MediaClient;
-    using SamsungUnitDriver.Ptz;
+    using global::SamsungUnitDriver.MediaClient;
+    using global::SamsungUnitDriver.Ptz;
     using SunapiCommon;
     using SunapiCommon.Http;
     using SunapiCommon.MotionDetection;
     using SunapiCommon.Ptz;
-    using SunapiCommon.SamsungXMLHelpers;
+    using SunapiCommon; // SunapiXmlExplorer, the SUNAPI XML helper, is in SunapiCommon
     using UnitDriverBase;
     using Microsoft.Ccr.Core;
     using UnitDriverCommon;
@@ -24,6 +24,7 @@ namespace SamsungUnitDriver
     using System.Linq;
     using OnvifServicesLatest.Media2;
     using System.Globalization;
+    using ImageryMode = Cameras.Common.Drivers.Sunapi.Video.ImageryMode; // the SUNAPI modes (Off/On/Auto), not 019's ONVIF mask
 
     /// <summary>
     /// Contains samsung specific ONVIF/SUNAPI unit type configuration and implementation.
@@ -386,9 +387,9 @@ namespace SamsungUnitDriver
             m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.Features, "Hanwha/Samsung");
 
             var caps = string.Empty;
-            if (m_capsBuilder.Configuration.Capabilities.Contains(ParameterType.Model))
+            if (m_capsBuilder.Configuration.Capabilities.Contains(ParameterType.CAM_MODEL))
             {
-                caps = m_capsBuilder.Configuration.Capabilities[ParameterType.Model].Value;
+                caps = m_capsBuilder.Configuration.Capabilities[ParameterType.CAM_MODEL].Value;
             }
 
             // Mod Check: SNF or PNF or no pattern match (PNM etc)
@@ -832,7 +833,7 @@ namespace SamsungUnitDriver
 
                 // This reads the mode before checking the status; when it is missing, pair is null
                 // and the parse below fails, leaving WiseStream unsupported.
-                SunapiValuePair pair = wiseStreamConfigStatus.Params.FirstOrDefault(e => e.Param == SunapiMsgParam.Mode);
+                SunapiValuePair pair = wiseStreamConfigStatus.Params.FirstOrDefault(e => e.Param == SunapiMsgParam.WiseStreamMode);
 
                 if (responseMsg.IsOk() && !wiseStreamConfigStatus.Contains(SunapiMsgParam.ErrorCode))
                 {
@@ -1097,7 +1098,7 @@ namespace SamsungUnitDriver
             }
             else
             {
-                ParamValuePair model = this.CapsBuilder.Configuration.Capabilities.GetPairOfType(ParameterType.Model);
+                ParamValuePair model = this.CapsBuilder.Configuration.Capabilities.GetPairOfType(ParameterType.CAM_MODEL);
                 // Only a model string equal to "SPE-101", ignoring case, selects the SPE-101 PTZ.
                 // This line throws if the Model pair is missing.
                 if (!string.IsNullOrEmpty(model.Value) &&

@@ -14,7 +14,7 @@ namespace SamsungUnitDriver
         {
             // When no path is given, the configuration file is looked up next to the driver
             // assembly.
-            xmlPath = xmlPath ?? GetSpecificDriverAssemblyPath() + "\\SamsungUnitConfiguration.xml";
+            xmlPath = xmlPath ?? System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), "SamsungUnitConfiguration.xml");
             // Capabilities already loaded by the base constructor are cleared so that only entries
             // from this file are used.
             this.m_UnitCapabilitiesConfiguration.Clear();

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 using System.Xml.Serialization;
 using Cameras.Common;
 using Microsoft.Ccr.Core;
-using SUnapiCommon;
+using SunapiCommon;
 using UnitDriverBase;
 using UnitDriverCommon;
 

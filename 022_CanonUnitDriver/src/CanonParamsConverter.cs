@@ -20,16 +20,16 @@ namespace CanonUnitDriver
             Add(ParameterType.PARAM_UNKNOWN, CanonMsgParam.Unknown, @"", null);
             // The unit string takes the stream number as its format item, e.g. stream 1 becomes
             // "dh00-1".
-            Add(ParameterType.PARAM_VIDEO_STREAM_UseConstantBitRate, CanonMsgParam.UseConstantBitRate, @"dh00-{0}", ConvertBitRateModeToUnit, ConvertBitRateModeToExt);
+            Add(ParameterType.EncoderVariableBitRate, CanonMsgParam.UseConstantBitRate, @"dh00-{0}", ConvertBitRateModeToUnit, ConvertBitRateModeToExt);
         }
         #endregion
 
         private CanonMsgParamValuePair ConvertBitRateModeToUnit(ParamValuePair extPair, EntityCaps caps, CanonMsgValuePairList valuePairList)
         {
             bool useConstantBitRate;
-            // Only a value that parses as true gives constant bit rate; a null, unparsable or
-            // false value gives "1", variable.
-            string unitValue = bool.TryParse(extPair.Value, out useConstantBitRate) && useConstantBitRate ? @"0" : @"1"; // 0 = constantBitRate, 1 = variableBitRate
+            // The pair is the stream's EncoderVariableBitRate: only a value that parses as true
+            // gives "0", variable; a null, unparsable or false value gives "1", constant.
+            string unitValue = bool.TryParse(extPair.Value, out useConstantBitRate) && useConstantBitRate ? @"0" : @"1"; // 0 = variableBitRate, 1 = constantBitRate (as CanonUnit.GetBitRateConfig reads it)
 
             return CanonParamValuePairBuilder.Build(CanonMsgParam.UseConstantBitRate, unitValue, extPair.Num);
         }
@@ -37,8 +37,8 @@ namespace CanonUnitDriver
         private ParamValuePair ConvertBitRateModeToExt(CanonMsgParamValuePair sourcePair, EntityCaps caps)
         {
             // Any unit value other than "0" reads back as false.
-            string extValue = sourcePair.Value == @"0" ? bool.TrueString : bool.FalseString; // 0 = constantBitRate, 1 = variableBitRate
-            return new ParamValuePair(ParameterType.PARAM_VIDEO_STREAM_UseConstantBitRate, extValue);
+            string extValue = sourcePair.Value == @"0" ? bool.TrueString : bool.FalseString; // 0 = variableBitRate, 1 = constantBitRate
+            return new ParamValuePair(ParameterType.EncoderVariableBitRate, extValue);
         }
     }    // CanonParamsConverter
 }

@@ -8,12 +8,12 @@ using UnitDriverBase;
 using UnitDriverCommon;
 using Cameras.Common.Parameters;
 
-using MessageNamespace = UnitDriverBase.MessageNamespace;
+using MessageNamespace = UnitDriverCommon;
 using ONVIFCommunicationLayer;
 using ONVIFUnitDriver;
 using ONVIFUnitDriver.CapabilitiesHelpers;
 using OnvifServicesLatest.Media;
-using UnitDriverCommon.Parameters;
+using Cameras.Common.Parameters; // the parameter container types live in Cameras.Common.Parameters
 
 namespace CanonUnitDriver
 {
@@ -115,7 +115,7 @@ namespace CanonUnitDriver
 						bool varBitRateVal = false;
 						parameter.TryGetBoolValue(ref varBitRateVal);
 
-						if (!currentEntityCaps.Params.CheckParameter(ParameterType.CodecName, (string codec) => string.Compare("h264", codec, true) == 0))
+						if (!currentEntityCaps.Params.CheckParameter(ParameterType.VideoInput_Stream_Codec, (string codec) => string.Compare("h264", codec, true) == 0))
 						{
 							DebugTrace.Info("ONVIF", m_unitGuid,
 								"SetConfig_VideoStream[Canon]: Ignoring VBR config because the stream is not h264.");
@@ -166,7 +166,7 @@ namespace CanonUnitDriver
 				if (streamCaps.Guid == item.Guid)
 					break;
 
-				if (item.Params.CheckParameter(ParameterType.CodecName, (string codec) => string.Compare("h264", codec, true) == 0))
+				if (item.Params.CheckParameter(ParameterType.VideoInput_Stream_Codec, (string codec) => string.Compare("h264", codec, true) == 0))
 				{
 					h264Count++;
 				}

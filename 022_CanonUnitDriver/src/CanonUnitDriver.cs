@@ -1,6 +1,6 @@
 using UnitDriverBase;
 using UnitDriverCommon;
-using MessageNamespace = UnitDriverBase.MessageNamespace;
+using MessageNamespace = UnitDriverCommon;
 using ONVIFUnitDriver;
 
 namespace CanonUnitDriver

@@ -164,7 +164,7 @@ namespace OnvifCommon
             {
                 return false;
             }
-            return pair.TryGetIntValue(out value);
+            return pair.TryGetIntValue(ref value);
         }
 
         /// <summary>
@@ -178,7 +178,7 @@ namespace OnvifCommon
             {
                 return false;
             }
-            return pair.TryGetBoolValue(out value);
+            return pair.TryGetBoolValue(ref value);
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace OnvifCommon
             {
                 return false;
             }
-            return pair.TryGetDoubleValue(out value);
+            return pair.TryGetDoubleValue(ref value);
         }
 
         /// <summary>

@@ -66,8 +66,8 @@ namespace OnvifCommon
             // A DHCP parameter that is missing or not a bool leaves DHCP unspecified, so the
             // device keeps its current mode.
             var dhcpPair = setConfigParams.Params.GetPairOfType(ParameterType.Dhcp);
-            bool dhcpEnableFlag;
-            if (dhcpPair != null && dhcpPair.TryGetBoolValue(out dhcpEnableFlag))
+            bool dhcpEnableFlag = false;
+            if (dhcpPair != null && dhcpPair.TryGetBoolValue(ref dhcpEnableFlag))
             {
                 networkSetConfigParams.IPv4.DHCP = dhcpEnableFlag;
                 networkSetConfigParams.IPv4.DHCPSpecified = true;
@@ -119,8 +119,8 @@ namespace OnvifCommon
             networkSetConfigParams.IPv6 = new IPv6NetworkInterfaceSetConfiguration() { Enabled = true, EnabledSpecified = true };
 
             var dhcpPair = setConfigParams.Params.GetPairOfType(ParameterType.Dhcp);
-            bool dhcpEnableFlag;
-            if (dhcpPair != null && dhcpPair.TryGetBoolValue(out dhcpEnableFlag))
+            bool dhcpEnableFlag = false;
+            if (dhcpPair != null && dhcpPair.TryGetBoolValue(ref dhcpEnableFlag))
             {
                 // True maps to Auto and false to Off.
                 networkSetConfigParams.IPv6.DHCP = dhcpEnableFlag ? IPv6DHCPConfiguration.Auto : IPv6DHCPConfiguration.Off;

@@ -22,16 +22,16 @@ namespace OnvifCommon
             }
         }
 
-        public static IEnumerable<EntityCapsConfiguration> BuildRelayOutputsCaps(
+        public static IEnumerable<EntityCapsConfiguration> BuildDigitalOutputsCaps(
             IEnumerable<RelayOutput> relayOutputsToCreate)
         {
-            return BuildGenericCaps(relayOutputsToCreate, EntityType.OutputPin, "Output Pin {0}");
+            return BuildGenericCaps(relayOutputsToCreate, UnitDriverCommon.EntityType.OutputPin, "Output Pin {0}");
         }
 
         public static IEnumerable<EntityCapsConfiguration> BuildDigitalInputsCaps(
             IEnumerable<DigitalInput> digitalInputsToCreate)
         {
-            return BuildGenericCaps(digitalInputsToCreate, EntityType.InputPin, "Input Pin {0}");
+            return BuildGenericCaps(digitalInputsToCreate, UnitDriverCommon.EntityType.InputPin, "Input Pin {0}");
         }
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace OnvifCommon
 
                 // Each entry keeps its pin's device token, which stays with the entry however it
                 // is later renamed or reordered.
-                cap.InternalCapabilities.UpdateOrAdd(OnvifToken, entity.token);
+                cap.InternalCapabilities.UpdateOrAdd(Internal_ONVIF_EntityToken, entity.token);
                 caps.Add(cap);
             }
 

@@ -397,12 +397,12 @@ namespace OnvifCommon
 
             //Internal Caps 
             string profiles = ExtractAndConvertCodecProfilesToList(codec, veco);
-            streamCaps.InternalCapabilities.UpdateOrAdd(OnvifMediaParameterType.VideoCodecProfiles, profiles);
+            streamCaps.InternalCapabilities.UpdateOrAdd(ParameterType.Internal_VideoInput_Stream_Codec_SupportedProfiles, profiles);
 
             if (veco.QualityRange != null)
             {
-                streamCaps.InternalCapabilities.UpdateOrAdd(OnvifMediaParameterType.VidQualityLow, veco.QualityRange.Min); //lower value means lower quality
-                streamCaps.InternalCapabilities.UpdateOrAdd(OnvifMediaParameterType.VidQualityHigh, veco.QualityRange.Max); //higher value means greater quality
+                streamCaps.InternalCapabilities.UpdateOrAdd(ParameterType.MinQuality, veco.QualityRange.Min); //lower value means lower quality
+                streamCaps.InternalCapabilities.UpdateOrAdd(ParameterType.MaxQuality, veco.QualityRange.Max); //higher value means greater quality
 
                 // Quality is reported as supported only when the device range is not a single
                 // value.
@@ -495,7 +495,7 @@ namespace OnvifCommon
             bool isLimitSupported = true;
             // A missing flag counts as supported. When the flag is false, any old min and max
             // bitrate limits are removed so no stale range stays.
-            limitSupported?.TryGetBoolValue(out isLimitSupported);
+            limitSupported?.TryGetBoolValue(ref isLimitSupported);
             if (isLimitSupported)
             {
                 if (bitRate != null)
@@ -518,9 +518,9 @@ namespace OnvifCommon
             caps.UpdateOrAdd(ParameterType.VideoInputOriginalResolution, $"{profile.VideoEncoderConfiguration.Resolution.Width}x{profile.VideoEncoderConfiguration.Resolution.Height}");
 
             //Internal params needed by the driver in SetConfig
-            streamCaps.InternalCapabilities.UpdateOrAdd(OnvifMediaParameterType.MediaProfileToken, profile.token);
-            streamCaps.InternalCapabilities.UpdateOrAdd(OnvifMediaParameterType.VideoEncoderToken, profile.VideoEncoderConfiguration.token);
-            streamCaps.InternalCapabilities.UpdateOrAdd(OnvifMediaParameterType.VideoSourceConfigToken, profile.VideoSourceConfiguration.token);
+            streamCaps.InternalCapabilities.UpdateOrAdd(ParameterType.Internal_ONVIF_ProfileToken, profile.token);
+            streamCaps.InternalCapabilities.UpdateOrAdd(ParameterType.VideoEncoderToken, profile.VideoEncoderConfiguration.token);
+            streamCaps.InternalCapabilities.UpdateOrAdd(ParameterType.Internal_VideoSourceConfigToken, profile.VideoSourceConfiguration.token);
 
             return streamCaps;
         }
@@ -602,8 +602,8 @@ namespace OnvifCommon
             ParamValuePair minGopPair, maxGopPair;
             // The GOP is clamped only when both the min and max values are present and parse as
             // integers; otherwise the value passes through unchanged.
-            if (currentEntityCaps.Params.TryGetValue(ParameterType.VideoInputMinGopSize, out minGopPair) && minGopPair.TryGetIntValue(out minGovLength) &&
-                currentEntityCaps.Params.TryGetValue(ParameterType.VideoInputMaxGopSize, out maxGopPair) && maxGopPair.TryGetIntValue(out maxGovLength))
+            if (currentEntityCaps.Params.TryGetValue(ParameterType.VideoInputMinGopSize, out minGopPair) && minGopPair.TryGetIntValue(ref minGovLength) &&
+                currentEntityCaps.Params.TryGetValue(ParameterType.VideoInputMaxGopSize, out maxGopPair) && maxGopPair.TryGetIntValue(ref maxGovLength))
             {
                 govLenght = MsgHelpers.CapValueToRange(govLenght, minGovLength, maxGovLength);
             }
@@ -615,9 +615,9 @@ namespace OnvifCommon
         {
             int minQuality = 0; // lowest quality, highest compression
             ParamValuePair pair;
-            if (internalParams.TryGetValue(OnvifMediaParameterType.VidQualityLow, out pair))
+            if (internalParams.TryGetValue(ParameterType.MinQuality, out pair))
             {
-                pair.TryGetIntValue(out minQuality);
+                pair.TryGetIntValue(ref minQuality);
             }
             return minQuality;
         }
@@ -626,9 +626,9 @@ namespace OnvifCommon
         {
             int maxQuality = 100; // highest quality, lowest compression
             ParamValuePair pair;
-            if (internalParams.TryGetValue(OnvifMediaParameterType.VidQualityHigh, out pair))
+            if (internalParams.TryGetValue(ParameterType.MaxQuality, out pair))
             {
-                pair.TryGetIntValue(out maxQuality);
+                pair.TryGetIntValue(ref maxQuality);
             }
             return maxQuality;
         }
@@ -650,7 +650,7 @@ namespace OnvifCommon
 
             if (setConfigParams.Params.Contains(ParameterType.VideoInputQuality))
             {
-                if (setConfigParams.Params.GetPairOfType(ParameterType.VideoInputQuality).TryGetIntValue(out quality))
+                if (setConfigParams.Params.GetPairOfType(ParameterType.VideoInputQuality).TryGetIntValue(ref quality))
                 {
                     // The user's 0 to 100 value is mapped onto the device range read from
                     // VidQualityLow and VidQualityHigh. Those fall back to 0 and 100 when they are
@@ -681,9 +681,8 @@ namespace OnvifCommon
 
             if (setConfigParams.Params.Contains(ParameterType.VideoInputGopSize))
             {
-                // If the requested value is not an int, TryGetIntValue still overwrites gopMax, so
-                // the current value is not kept.
-                if (setConfigParams.Params.GetPairOfType(ParameterType.VideoInputGopSize).TryGetIntValue(out gopMax))
+                // A requested value that is not an int leaves gopMax at the current value.
+                if (setConfigParams.Params.GetPairOfType(ParameterType.VideoInputGopSize).TryGetIntValue(ref gopMax))
                 {
                     gopMax = CapGopSizeAccordingToRangeFromCaps(currentEntityCaps, gopMax);
                 }
@@ -692,9 +691,9 @@ namespace OnvifCommon
             string profilesList = string.Empty;
             if (requestedVideoCodec != VideoEncoding.JPEG)
             {
-                if (currentEntityCaps.InternalParams.Contains(OnvifMediaParameterType.VideoCodecProfiles))
+                if (currentEntityCaps.InternalParams.Contains(ParameterType.Internal_VideoInput_Stream_Codec_SupportedProfiles))
                 {
-                    profilesList = currentEntityCaps.InternalParams.GetPairOfType(OnvifMediaParameterType.VideoCodecProfiles).Value;
+                    profilesList = currentEntityCaps.InternalParams.GetPairOfType(ParameterType.Internal_VideoInput_Stream_Codec_SupportedProfiles).Value;
                 }
             }
 
@@ -763,7 +762,7 @@ namespace OnvifCommon
                 int fpsLimit = 0;
                 if (setConfigParams.Params.Contains(ParameterType.VideoInputFpsLimit))
                 {
-                    if (setConfigParams.Params.GetPairOfType(ParameterType.VideoInputFpsLimit).TryGetIntValue(out fpsLimit))
+                    if (setConfigParams.Params.GetPairOfType(ParameterType.VideoInputFpsLimit).TryGetIntValue(ref fpsLimit))
                     {
                         if (rateControl.FrameRateLimit != fpsLimit)
                         {
@@ -776,7 +775,7 @@ namespace OnvifCommon
                 int bitRateLimit = 0;
                 if (setConfigParams.Params.Contains(ParameterType.VideoInputBitRateLimit))
                 {
-                    if (setConfigParams.Params.GetPairOfType(ParameterType.VideoInputBitRateLimit).TryGetIntValue(out bitRateLimit))
+                    if (setConfigParams.Params.GetPairOfType(ParameterType.VideoInputBitRateLimit).TryGetIntValue(ref bitRateLimit))
                     {
                         if (rateControl.BitrateLimit != bitRateLimit)
                         {
@@ -810,7 +809,7 @@ namespace OnvifCommon
             //Multicast config
             if (!IsMulticastValid(vec.Multicast))
             {
-                if (currentEntityCaps.InternalParams.CheckParameter(OnvifMediaParameterType.IsMulticastSupported, (bool param) => param))
+                if (currentEntityCaps.InternalParams.CheckParameter(ParameterType.MultiCastSupported, (bool param) => param))
                 {
                     // Camera supports multicast, but the profile doesn't have a valid multicast configuration
                     // We'll create one since it won't be initialized (we don't do this in GetConfig)
@@ -833,7 +832,7 @@ namespace OnvifCommon
                 vec.Multicast.Address.IPv4Address = setConfigParams.Params.GetPairOfType(ParameterType.VideoInputMulticastIpAddress).Value;
 
                 int multicastPort = 0;
-                if (setConfigParams.Params.GetPairOfType(ParameterType.VideoInputMulticastPort).TryGetIntValue(out multicastPort))
+                if (setConfigParams.Params.GetPairOfType(ParameterType.VideoInputMulticastPort).TryGetIntValue(ref multicastPort))
                 {
                     vec.Multicast.Port = multicastPort;
                 }
@@ -841,7 +840,7 @@ namespace OnvifCommon
                 // The lambda stores the caps value in defaultTTL as it tests it, so a positive
                 // configured TTL is used. Otherwise an existing positive TTL is kept and only a
                 // TTL at or below zero becomes 128.
-                if (currentEntityCaps.InternalParams.CheckParameter(OnvifMediaParameterType.DefaultMulticastTtl, (int param) => (defaultTTL = param) > 0))
+                if (currentEntityCaps.InternalParams.CheckParameter(ParameterType.DefaultMulticastTTL, (int param) => (defaultTTL = param) > 0))
                 {
                     vec.Multicast.TTL = defaultTTL;
                 }
@@ -1468,11 +1467,11 @@ namespace OnvifCommon
             Profile profile;
             // The indexers expect all three tokens in the internal caps. The stream is valid only
             // if the profile still points to the same source and encoder configurations.
-            return profilesDict.TryGetValue(stream.InternalCapabilities[OnvifMediaParameterType.MediaProfileToken].Value, out profile) &&
+            return profilesDict.TryGetValue(stream.InternalCapabilities[ParameterType.Internal_ONVIF_ProfileToken].Value, out profile) &&
                    profile.VideoSourceConfiguration != null &&
-                   profile.VideoSourceConfiguration.token == stream.InternalCapabilities[OnvifMediaParameterType.VideoSourceConfigToken].Value &&
+                   profile.VideoSourceConfiguration.token == stream.InternalCapabilities[ParameterType.Internal_VideoSourceConfigToken].Value &&
                    profile.VideoEncoderConfiguration != null &&
-                   profile.VideoEncoderConfiguration.token == stream.InternalCapabilities[OnvifMediaParameterType.VideoEncoderToken].Value;
+                   profile.VideoEncoderConfiguration.token == stream.InternalCapabilities[ParameterType.VideoEncoderToken].Value;
         }
 
         public static EntityCapsConfiguration BuildMetadataCaps(string profileToken, EntityCapsConfiguration defaultMetadataConfig, int encoderNum)
@@ -1481,7 +1480,7 @@ namespace OnvifCommon
             {
                 Name = $"ONVIF Metadata stream {encoderNum}"
             };
-            metadataCaps.InternalCapabilities.UpdateOrAdd(OnvifMediaParameterType.MediaProfileToken, profileToken);
+            metadataCaps.InternalCapabilities.UpdateOrAdd(ParameterType.Internal_ONVIF_ProfileToken, profileToken);
             metadataCaps.Capabilities.UpdateOrAdd(ParameterType.MetaDataStreamPublicOffset, encoderNum);
 
             return metadataCaps;

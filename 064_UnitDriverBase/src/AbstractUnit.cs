@@ -266,6 +266,8 @@ namespace UnitDriverBase
                 case CommandType.OnPlaybackSeek: handler = DoSendCommand_UnitPlayback; break;
                 // The recorder-playback commands the drivers' DoSendCommand_UnitPlayback handle (003, 013, 021).
                 case CommandType.QueryEvent: case CommandType.QuerySequence: case CommandType.SyncPlayback: case CommandType.OmnicastQuery: case CommandType.OpenReplay: case CommandType.AbortSequence: case CommandType.UnitPlaybackQueryJumps: handler = DoSendCommand_UnitPlayback; break;
+                // The recording search and replay commands of 019's Profile G playback.
+                case CommandType.START_STATIC_PLAYBACK: case CommandType.START_TIMELINE_PLAYBACK: case CommandType.START_EVENTLINE_PLAYBACK: case CommandType.START_DEFAULT_PLAYBACK: case CommandType.CONFiGURE_RECORDING: case CommandType.GET_RECORDING_STATUS: case CommandType.START_RECORDING: case CommandType.STOP_RECORDING: handler = DoSendCommand_UnitPlayback; break;
 
                 case CommandType.OnGetStreamBitmapHeader: handler = DoSendCommand_GetStreamBitmapHeader; break;
 

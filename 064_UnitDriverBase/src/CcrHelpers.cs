@@ -307,6 +307,45 @@ namespace UnitDriverBase
             try { communication?.GetMethod("Abort").Invoke(channel, null); } catch (Exception) { }
         }
 
+        /// <summary>Closes a call's channel (as <see cref="SafeClose"/>) on the dispatcher queue, after the call's own work.</summary>
+        public static void CloseChannel(object channel, DispatcherQueue dispatcherQueue)
+        {
+            Arbiter.Activate(dispatcherQueue, Arbiter.FromHandler(() => SafeClose(channel)));
+        }
+
+        /// <summary>A client that can bring the credentials of its connection to a service address up to date.</summary>
+        public interface ICredentialsUpdate
+        {
+            void UpdateCredentials(string serviceUri);
+        }
+
+        /// <summary>Before a call: lets <paramref name="client"/> renew its credentials for the address when they changed.</summary>
+        public static void UpdateCredentialsToUriIfRequired(string serviceUri, object client)
+        {
+            (client as ICredentialsUpdate)?.UpdateCredentials(serviceUri);
+        }
+
+        /// <summary>
+        /// The port a call's outcome is read from before it is handed on: the result port itself,
+        /// so an outcome posted by a callback that runs before the reader is attached is kept.
+        /// </summary>
+        public static PortSet<T, Exception> CreateOperationResultProxy<T>(PortSet<T, Exception> resultPort)
+        {
+            return resultPort;
+        }
+
+        /// <summary>
+        /// Posts a reply that carries nothing (null) as an exception and says so; any other reply
+        /// is left for the caller to post.
+        /// </summary>
+        public static bool HandleOperationResultMessage<T>(PortSet<T, Exception> resultPort, T response)
+        {
+            if (response != null)
+                return false;
+            resultPort.Post(new InvalidOperationException("The reply of " + typeof(T).Name + " carried nothing."));
+            return true;
+        }
+
         /// <summary>Closes a WCF channel after a call, as <see cref="SafeClose"/>.</summary>
         public static void SafeCloseChannel(object channel)
         {

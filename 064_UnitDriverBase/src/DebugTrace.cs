@@ -9,6 +9,7 @@ namespace UnitDriverBase
     public static class DebugTrace
     {
         private static readonly Dictionary<string, DebugTraceListener> dict_;
+        public const string locOnvif = "ONVIF";
         static DebugTrace()
         {
             dict_ = new Dictionary<string, DebugTraceListener>();

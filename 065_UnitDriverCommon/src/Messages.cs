@@ -194,6 +194,7 @@ namespace UnitDriverCommon
         private System.Guid entityGuidField;
 
         private ParamValuePairContainer paramsField = new ParamValuePairContainer();
+        [System.Xml.Serialization.XmlIgnoreAttribute()] public System.Collections.Generic.Dictionary<System.Guid, EntityCapsConfiguration> CapsToAllocate { get; } = new System.Collections.Generic.Dictionary<System.Guid, EntityCapsConfiguration>();
         [System.Xml.Serialization.XmlElementAttribute(Form = System.Xml.Schema.XmlSchemaForm.Unqualified)]
         public System.Guid EntityGuid
         {

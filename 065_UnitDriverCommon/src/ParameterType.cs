@@ -1805,5 +1805,7 @@ namespace UnitDriverCommon
 		GOTO_PRESET = 1645, // 0x0000066d
 		StartStopCommands = 1646, // 0x0000066e
 		SortingParams = 1647, // 0x0000066f
+		PtzGetCompatibleConfigurationsSupported = 1648, // 0x00000670
+		PlaybackBackend = 1649, // 0x00000671
 	}
 }

@@ -8,6 +8,8 @@ using ONVIFCommunicationLayer.Media;
 using ONVIFCommunicationLayer.ServiceWrappers;
 using UnitDriverBase;
 using UnitDriverCommon;
+// The device service's Capabilities, not the media service's of the same name.
+using Capabilities = OnvifServicesLatest.Capabilities;
 
 namespace EvdeRix
 {

@@ -32,7 +32,7 @@ namespace EvdeRix
 
         public EvdeRix()
         {
-            LoadUnitsConfiguration(GetSpecificDriverAssemblyPath() + "\\DallabexUnitConfiguration.xml");
+            LoadUnitsConfiguration(System.IO.Path.Combine(GetSpecificDriverAssemblyPath(), "DallabexUnitConfiguration.xml"));
 
             m_dallabexServerLocks = new ConcurrentDictionary<Uri, ILockPort>();
             m_dallabexServers = new ConcurrentDictionary<Uri, DallabexServer>();
@@ -178,8 +178,7 @@ namespace EvdeRix
                 if (capabilities != null)
                 {
                     var mediaClient =
-                        new MediaClientCcr(m_dispatcherQueue, onvifConnectParams, capabilities.Media.XAddr,
-                            validateServerCertificate: true);
+                        new MediaClientCcr(m_dispatcherQueue, onvifConnectParams, capabilities.Media.XAddr);
 
                     var server = new DallabexServer(connectParams, mediaClient, capabilities, GetDriverGuidDisambiguator());
                     var serviceUri = new Uri(DallabexHelpers.GenerateServiceUriString(connectParams));

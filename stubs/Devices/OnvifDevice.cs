@@ -1,5 +1,5 @@
-// Stand-in for an ONVIF camera (Profile S with PTZ and pull-point events): answers, over SOAP 1.2
-// on 127.0.0.1, the Device, Media, PTZ and Events operations the drivers' jobs send, from a small
+// Stand-in for an ONVIF camera (Profile S with PTZ, imaging and pull-point or pushed events): answers,
+// over SOAP 1.2 on 127.0.0.1, the Device, Media, PTZ, Imaging and Events operations the drivers' jobs send, from a small
 // state of its own. WS-UsernameToken is checked when credentials are set.
 using System;
 using System.Collections.Generic;
@@ -18,7 +18,7 @@ namespace Devices
     /// Devices OnvifDevice PORT (or: Devices onvif PORT): the device service at /onvif/device_service,
     /// media, PTZ and events beside it. Credentials, when set, are checked as a WS-UsernameToken.
     /// </summary>
-    public sealed class OnvifDevice : IDevice
+    public sealed partial class OnvifDevice : IDevice
     {
         public static readonly XNamespace S = "http://www.w3.org/2003/05/soap-envelope";
         public static readonly XNamespace Tds = "http://www.onvif.org/ver10/device/wsdl";
@@ -51,14 +51,42 @@ namespace Devices
         public readonly Dictionary<string, PtzPosition> Presets = new Dictionary<string, PtzPosition>();
         public PtzPosition Position = new PtzPosition();
         public bool Moving;
+        // Imaging service (image settings, focus and iris): served, and listed by GetCapabilities and
+        // GetServices, once Imaging is set. Focus moves continuously in -1..1, iris ranges -10..0.
+        public static readonly XNamespace Timg = "http://www.onvif.org/ver20/imaging/wsdl";
+        public bool Imaging;
+        public float Brightness = 50, Iris = -5;
+        public string ExposureMode = "AUTO", FocusMode = "AUTO";
+        public bool FocusMoving;
+        // The topics GetEventProperties lists (children of its TopicSet).
+        public readonly List<XElement> Topics = new List<XElement>();
         private readonly Dictionary<string, Subscription> m_subscriptions = new Dictionary<string, Subscription>();
         private int m_nextId = 1;
+
+        // Network settings the device takes (SetNetworkInterfaces, SetNetworkDefaultGateway; a null
+        // Gateway refuses GetNetworkDefaultGateway); and, when
+        // ProfilePtzSpaces is set, the profiles' PTZ configurations name the node's velocity spaces.
+        public string ManualAddress = "127.0.0.1", Gateway = "127.0.0.254";
+        public int PrefixLength = 8;
+        public bool? Dhcp;
+        public bool ProfilePtzSpaces;
+        // A vendor camera built on this one (NormetorCamera) answers media operations first (null: this
+        // one answers) and adds its own parts to the profiles listed.
+        public Func<string, XElement, XElement> VendorMediaOperation;
+        public Action<Profile, XElement> VendorProfile;
+        // A vendor camera built on this one answers its own (non-SOAP) HTTP pages on the same port:
+        // it returns true for a request it answered.
+        public Func<HttpListenerContext, bool> VendorHttp;
 
         public sealed class Profile
         {
             public string Token, Name, EncoderToken = "enc0", Encoding = "H264";
             public int Width = 1920, Height = 1080, FrameRate = 30, Bitrate = 4096;
             public bool Fixed;
+            // A server's profiles name the camera (video source) they belong to; LastUpdate, when
+            // set, goes out as a vendor "Lastupdate" element in the source configuration's extension.
+            public string SourceToken = "vsrc0";
+            public int? LastUpdate;
         }
 
         public sealed class PtzPosition
@@ -69,6 +97,7 @@ namespace Devices
         private sealed class Subscription
         {
             public DateTime Termination;
+            public string Consumer;   // a notification producer's subscriber, sent Notify by NotifyConsumers
             public readonly Queue<XElement> Messages = new Queue<XElement>();
         }
 
@@ -127,6 +156,8 @@ namespace Devices
 
         private void Answer(HttpListenerContext context)
         {
+            if (VendorHttp != null && VendorHttp(context))
+                return;
             int status = 200;
             XElement body;
             try
@@ -180,10 +211,16 @@ namespace Devices
         {
             var ns = request.Name.Namespace;
             var op = request.Name.LocalName;
+            if (ns == Tds && op == "GetServices" && (Recordings || ServiceCapabilities)) return ProfileGServices(DeviceOperation(op, request), request);
+            if (ns == Tds && op == "SystemReboot") Reboots++;
             if (ns == Tds) return DeviceOperation(op, request);
-            if (ns == Trt) return MediaOperation(op, request);
+            if (ns == Trt && op == "GetServiceCapabilities" && ServiceCapabilities) return new XElement(Trt + "GetServiceCapabilitiesResponse", MediaServiceCapabilities());
+            if (ns == Trt && (op == "StartMulticastStreaming" || op == "StopMulticastStreaming")) return Multicast(op, request);
+            if (ns == Trt) return VendorMediaOperation?.Invoke(op, request) ?? MediaOperation(op, request);
             if (ns == Tptz) return PtzOperation(op, request);
             if (ns == Tev || ns == Wsnt) return EventOperation(op, request, path);
+            if (ns == Timg && Imaging) return ImagingOperation(op, request);
+            if ((ns == Tse || ns == Trp) && Recordings) return RecordingOperation(op, request);
             throw new OnvifFault("Receiver", "ter:ActionNotSupported", null, "Unknown operation " + request.Name);
         }
 
@@ -204,6 +241,7 @@ namespace Devices
                         new XElement(Tt + "Events", new XElement(Tt + "XAddr", BaseAddress + "onvif/event_service"),
                             new XElement(Tt + "WSSubscriptionPolicySupport", "false"), new XElement(Tt + "WSPullPointSupport", "true"),
                             new XElement(Tt + "WSPausableSubscriptionManagerInterfaceSupport", "false")),
+                        Imaging ? new XElement(Tt + "Imaging", new XElement(Tt + "XAddr", BaseAddress + "onvif/imaging_service")) : null,
                         new XElement(Tt + "Media", new XElement(Tt + "XAddr", BaseAddress + "onvif/media_service"),
                             new XElement(Tt + "StreamingCapabilities", new XElement(Tt + "RTPMulticast", "false"),
                                 new XElement(Tt + "RTP_TCP", "true"), new XElement(Tt + "RTP_RTSP_TCP", "true"))),
@@ -211,7 +249,8 @@ namespace Devices
                 case "GetServices":
                     return new XElement(Tds + "GetServicesResponse",
                         Service(Tds.NamespaceName, "onvif/device_service", 2, 40), Service(Trt.NamespaceName, "onvif/media_service", 2, 40),
-                        Service(Tptz.NamespaceName, "onvif/ptz_service", 2, 40), Service(Tev.NamespaceName, "onvif/event_service", 2, 40));
+                        Service(Tptz.NamespaceName, "onvif/ptz_service", 2, 40), Service(Tev.NamespaceName, "onvif/event_service", 2, 40),
+                        Imaging ? Service(Timg.NamespaceName, "onvif/imaging_service", 2, 40) : null);
                 case "GetSystemDateAndTime":
                     var now = DateTime.UtcNow + ClockOffset;
                     return new XElement(Tds + "GetSystemDateAndTimeResponse", new XElement(Tds + "SystemDateAndTime",
@@ -258,6 +297,20 @@ namespace Devices
                     Relays[relay] = (string)request.Element(Tds + "LogicalState") == "active";
                     RaiseEventLocked("tns1:Device/Trigger/Relay", "RelayToken", relay, "LogicalState", Relays[relay] ? "active" : "inactive");
                     return new XElement(Tds + "SetRelayOutputStateResponse");
+                case "GetNetworkDefaultGateway":
+                    if (Gateway == null)
+                        throw new OnvifFault("Receiver", "ter:ActionNotSupported", null, "No default gateway query.");
+                    return new XElement(Tds + "GetNetworkDefaultGatewayResponse", new XElement(Tds + "NetworkGateway", new XElement(Tt + "IPv4Address", Gateway)));
+                case "SetNetworkDefaultGateway":
+                    Gateway = (string)request.Element(Tds + "IPv4Address") ?? Gateway;
+                    return new XElement(Tds + "SetNetworkDefaultGatewayResponse");
+                case "SetNetworkInterfaces":
+                    var ipv4 = request.Element(Tds + "NetworkInterface")?.Element(Tt + "IPv4");
+                    var manual = ipv4?.Element(Tt + "Manual");
+                    ManualAddress = (string)manual?.Element(Tt + "Address") ?? ManualAddress;
+                    PrefixLength = (int?)manual?.Element(Tt + "PrefixLength") ?? PrefixLength;
+                    Dhcp = (bool?)ipv4?.Element(Tt + "DHCP") ?? Dhcp;
+                    return new XElement(Tds + "SetNetworkInterfacesResponse", new XElement(Tds + "RebootNeeded", "false"));
                 case "SystemReboot":
                     return new XElement(Tds + "SystemRebootResponse", new XElement(Tds + "Message", "Rebooting"));
                 default:
@@ -308,8 +361,24 @@ namespace Devices
                 case "GetVideoSources":
                     return new XElement(Trt + "GetVideoSourcesResponse", new XElement(Trt + "VideoSources", new XAttribute("token", "vsrc0"),
                         new XElement(Tt + "Framerate", 30), new XElement(Tt + "Resolution", new XElement(Tt + "Width", 1920), new XElement(Tt + "Height", 1080))));
+                case "GetVideoSourceConfigurations":
+                    return new XElement(Trt + "GetVideoSourceConfigurationsResponse", new XElement(Trt + "Configurations", new XAttribute("token", "vsc0"),
+                        new XElement(Tt + "Name", "VideoSource"), new XElement(Tt + "UseCount", Profiles.Count), new XElement(Tt + "SourceToken", "vsrc0"),
+                        new XElement(Tt + "Bounds", new XAttribute("x", 0), new XAttribute("y", 0), new XAttribute("width", 1920), new XAttribute("height", 1080))));
                 case "GetVideoEncoderConfigurations":
                     return new XElement(Trt + "GetVideoEncoderConfigurationsResponse", Profiles.Select(p => EncoderXml(Trt + "Configurations", p)));
+                case "GetGuaranteedNumberOfVideoEncoderInstances":
+                    return new XElement(Trt + "GetGuaranteedNumberOfVideoEncoderInstancesResponse", new XElement(Trt + "TotalNumber", 2),
+                        new XElement(Trt + "JPEG", 2), new XElement(Trt + "H264", 2), new XElement(Trt + "MPEG4", 0));
+                case "GetVideoEncoderConfigurationOptions":
+                    // Quality 1..10; H264 at 1920x1080 or 640x360, GOP 1..60, 1..30 fps.
+                    Func<string, int, int, XElement> range = (n, min, max) => new XElement(Tt + n, new XElement(Tt + "Min", min), new XElement(Tt + "Max", max));
+                    return new XElement(Trt + "GetVideoEncoderConfigurationOptionsResponse", new XElement(Trt + "Options", range("QualityRange", 1, 10),
+                        new XElement(Tt + "H264",
+                            new XElement(Tt + "ResolutionsAvailable", new XElement(Tt + "Width", 1920), new XElement(Tt + "Height", 1080)),
+                            new XElement(Tt + "ResolutionsAvailable", new XElement(Tt + "Width", 640), new XElement(Tt + "Height", 360)),
+                            range("GovLengthRange", 1, 60), range("FrameRateRange", 1, 30), range("EncodingIntervalRange", 1, 1),
+                            new XElement(Tt + "H264ProfilesSupported", "Main"))));
                 case "GetVideoEncoderConfiguration":
                     var encoderToken = (string)request.Element(Trt + "ConfigurationToken");
                     var owner = Profiles.FirstOrDefault(p => p.EncoderToken == encoderToken);
@@ -349,17 +418,22 @@ namespace Devices
 
         private XElement ProfileXml(XName name, Profile p)
         {
-            return new XElement(name, new XAttribute("token", p.Token), new XAttribute("fixed", p.Fixed ? "true" : "false"),
+            var xml = new XElement(name, new XAttribute("token", p.Token), new XAttribute("fixed", p.Fixed ? "true" : "false"),
                 new XElement(Tt + "Name", p.Name),
                 new XElement(Tt + "VideoSourceConfiguration", new XAttribute("token", "vsc0"), new XElement(Tt + "Name", "VideoSource"),
-                    new XElement(Tt + "UseCount", Profiles.Count), new XElement(Tt + "SourceToken", "vsrc0"),
-                    new XElement(Tt + "Bounds", new XAttribute("x", 0), new XAttribute("y", 0), new XAttribute("width", 1920), new XAttribute("height", 1080))),
+                    new XElement(Tt + "UseCount", Profiles.Count), new XElement(Tt + "SourceToken", p.SourceToken),
+                    new XElement(Tt + "Bounds", new XAttribute("x", 0), new XAttribute("y", 0), new XAttribute("width", 1920), new XAttribute("height", 1080)),
+                    p.LastUpdate == null ? null : new XElement(Tt + "Extension", new XElement(Tt + "Extension", new XElement(XName.Get("Lastupdate", "urn:standin:vendor"), p.LastUpdate)))),
                 EncoderXml(Tt + "VideoEncoderConfiguration", p),
                 new XElement(Tt + "PTZConfiguration", new XAttribute("token", "ptz0"), new XElement(Tt + "Name", "PTZ"),
-                    new XElement(Tt + "UseCount", Profiles.Count), new XElement(Tt + "NodeToken", "node0")));
+                    new XElement(Tt + "UseCount", Profiles.Count), new XElement(Tt + "NodeToken", "node0"),
+                    ProfilePtzSpaces ? new XElement(Tt + "DefaultContinuousPanTiltVelocitySpace", PanTiltVelocitySpace) : null,
+                    ProfilePtzSpaces ? new XElement(Tt + "DefaultContinuousZoomVelocitySpace", ZoomVelocitySpace) : null));
+            VendorProfile?.Invoke(p, xml);
+            return xml;
         }
 
-        private static XElement EncoderXml(XName name, Profile p)
+        internal static XElement EncoderXml(XName name, Profile p)
         {
             return new XElement(name, new XAttribute("token", p.EncoderToken), new XElement(Tt + "Name", p.Name + "Encoder"),
                 new XElement(Tt + "UseCount", 1), new XElement(Tt + "Encoding", p.Encoding),
@@ -385,6 +459,24 @@ namespace Devices
                 case "GetConfigurations":
                     return new XElement(Tptz + "GetConfigurationsResponse", new XElement(Tptz + "PTZConfiguration", new XAttribute("token", "ptz0"),
                         new XElement(Tt + "Name", "PTZ"), new XElement(Tt + "UseCount", Profiles.Count), new XElement(Tt + "NodeToken", "node0")));
+                case "GetConfiguration":
+                    return new XElement(Tptz + "GetConfigurationResponse", new XElement(Tptz + "PTZConfiguration", new XAttribute("token", "ptz0"),
+                        new XElement(Tt + "Name", "PTZ"), new XElement(Tt + "UseCount", Profiles.Count), new XElement(Tt + "NodeToken", "node0"),
+                        new XElement(Tt + "DefaultContinuousPanTiltVelocitySpace", PanTiltVelocitySpace),
+                        new XElement(Tt + "DefaultContinuousZoomVelocitySpace", ZoomVelocitySpace)));
+                case "SetConfiguration":
+                    return new XElement(Tptz + "SetConfigurationResponse");
+                case "GetNode":
+                    // One node with generic velocity spaces (-1..1) for continuous moves.
+                    return new XElement(Tptz + "GetNodeResponse", new XElement(Tptz + "PTZNode", new XAttribute("token", "node0"),
+                        new XElement(Tt + "Name", "PTZ"), new XElement(Tt + "SupportedPTZSpaces",
+                            new XElement(Tt + "ContinuousPanTiltVelocitySpace", new XElement(Tt + "URI", PanTiltVelocitySpace), Range("XRange"), Range("YRange")),
+                            new XElement(Tt + "ContinuousZoomVelocitySpace", new XElement(Tt + "URI", ZoomVelocitySpace), Range("XRange"))),
+                        new XElement(Tt + "MaximumNumberOfPresets", 16), new XElement(Tt + "HomeSupported", "true")));
+                case "GetPresetTours":
+                    // One preset tour, idle.
+                    return new XElement(Tptz + "GetPresetToursResponse", new XElement(Tptz + "PresetTour", new XAttribute("token", "tour0"),
+                        new XElement(Tt + "Name", "Tour"), new XElement(Tt + "Status", new XElement(Tt + "State", "Idle")), new XElement(Tt + "AutoStart", "false")));
                 case "GetStatus":
                     return new XElement(Tptz + "GetStatusResponse", new XElement(Tptz + "PTZStatus",
                         new XElement(Tt + "Position", new XElement(Tt + "PanTilt", new XAttribute("x", F(Position.Pan)), new XAttribute("y", F(Position.Tilt))),
@@ -432,6 +524,14 @@ namespace Devices
             }
         }
 
+        private const string PanTiltVelocitySpace = "http://www.onvif.org/ver10/tptz/PanTiltSpaces/VelocityGenericSpace";
+        private const string ZoomVelocitySpace = "http://www.onvif.org/ver10/tptz/ZoomSpaces/VelocityGenericSpace";
+
+        private static XElement Range(string name)
+        {
+            return new XElement(Tt + name, new XElement(Tt + "Min", -1), new XElement(Tt + "Max", 1));
+        }
+
         private static PtzPosition Read(XElement vector, PtzPosition from, bool relative)
         {
             var to = relative ? new PtzPosition { Pan = from.Pan, Tilt = from.Tilt, Zoom = from.Zoom } : new PtzPosition();
@@ -456,7 +556,7 @@ namespace Devices
                     return new XElement(Tev + "GetEventPropertiesResponse",
                         new XElement(Tev + "TopicNamespaceLocation", "http://www.onvif.org/onvif/ver10/topics/topicns.xml"),
                         new XElement(Wsnt + "FixedTopicSet", "true"),
-                        new XElement(Tev + "TopicSet"));
+                        new XElement(XName.Get("TopicSet", "http://docs.oasis-open.org/wsn/t-1"), Topics));
                 case "CreatePullPointSubscription":
                     var id = "sub" + m_nextId++;
                     var subscription = new Subscription { Termination = DateTime.UtcNow + ClockOffset + TimeSpan.FromMinutes(1) };
@@ -485,8 +585,75 @@ namespace Devices
                     return new XElement(Wsnt + "UnsubscribeResponse");
                 case "SetSynchronizationPoint":
                     return new XElement(Tev + "SetSynchronizationPointResponse");
+                case "Subscribe":
+                    // A notification producer's subscription: renewed and ended as a pull point's is.
+                    var subscribed = "sub" + m_nextId++;
+                    m_subscriptions[subscribed] = new Subscription { Termination = DateTime.UtcNow + ClockOffset + TimeSpan.FromMinutes(1),
+                        Consumer = (string)request.Element(Wsnt + "ConsumerReference")?.Element(Wsa + "Address") };
+                    return new XElement(Wsnt + "SubscribeResponse",
+                        new XElement(Wsnt + "SubscriptionReference", new XElement(Wsa + "Address", BaseAddress + "onvif/subscription/" + subscribed)),
+                        new XElement(Wsnt + "CurrentTime", XmlTime(DateTime.UtcNow + ClockOffset)),
+                        new XElement(Wsnt + "TerminationTime", XmlTime(m_subscriptions[subscribed].Termination)));
                 default:
                     throw new OnvifFault("Receiver", "ter:ActionNotSupported", null, "Event operation " + op + " is not supported.");
+            }
+        }
+
+        /// <summary>Sends a Notify with the event to each notification producer subscriber (push events).</summary>
+        public void NotifyConsumers(string topic, string sourceName, string sourceValue, string dataName, string dataValue)
+        {
+            List<KeyValuePair<string, Subscription>> pushed;
+            lock (m_lock)
+                pushed = m_subscriptions.Where(s => s.Value.Consumer != null).ToList();
+            foreach (var s in pushed)
+            {
+                var message = Notification(topic, sourceName, sourceValue, dataName, dataValue);
+                message.AddFirst(new XElement(Wsnt + "SubscriptionReference", new XElement(Wsa + "Address", BaseAddress + "onvif/subscription/" + s.Key)));
+                var envelope = new XElement(S + "Envelope", new XAttribute(XNamespace.Xmlns + "s", S), new XAttribute(XNamespace.Xmlns + "wsa", Wsa),
+                    new XElement(S + "Header", new XElement(Wsa + "Action", "http://docs.oasis-open.org/wsn/bw-2/NotificationConsumer/Notify"),
+                        new XElement(Wsa + "To", s.Value.Consumer)),
+                    new XElement(S + "Body", new XElement(Wsnt + "Notify", message)));
+                using (var client = new System.Net.WebClient())
+                {
+                    client.Headers[HttpRequestHeader.ContentType] = "application/soap+xml; charset=utf-8";
+                    client.UploadString(s.Value.Consumer, envelope.ToString(SaveOptions.DisableFormatting));
+                }
+            }
+        }
+
+        // ---- Imaging service
+        private XElement ImagingOperation(string op, XElement request)
+        {
+            switch (op)
+            {
+                case "GetOptions":
+                    return new XElement(Timg + "GetOptionsResponse", new XElement(Timg + "ImagingOptions",
+                        new XElement(Tt + "Brightness", new XElement(Tt + "Min", 0), new XElement(Tt + "Max", 100)),
+                        new XElement(Tt + "Exposure", new XElement(Tt + "Mode", "AUTO"), new XElement(Tt + "Mode", "MANUAL"),
+                            new XElement(Tt + "Iris", new XElement(Tt + "Min", -10), new XElement(Tt + "Max", 0))),
+                        new XElement(Tt + "Focus", new XElement(Tt + "AutoFocusModes", "AUTO"), new XElement(Tt + "AutoFocusModes", "MANUAL"))));
+                case "GetMoveOptions":
+                    return new XElement(Timg + "GetMoveOptionsResponse", new XElement(Timg + "MoveOptions",
+                        new XElement(Tt + "Continuous", new XElement(Tt + "Speed", new XElement(Tt + "Min", -1), new XElement(Tt + "Max", 1)))));
+                case "GetImagingSettings":
+                    return new XElement(Timg + "GetImagingSettingsResponse", new XElement(Timg + "ImagingSettings",
+                        new XElement(Tt + "Brightness", F(Brightness)), new XElement(Tt + "Focus", new XElement(Tt + "AutoFocusMode", FocusMode)),
+                        new XElement(Tt + "Exposure", new XElement(Tt + "Mode", ExposureMode), new XElement(Tt + "Iris", F(Iris)))));
+                case "SetImagingSettings":
+                    var settings = request.Element(Timg + "ImagingSettings");
+                    Brightness = (float?)settings.Element(Tt + "Brightness") ?? Brightness;
+                    FocusMode = (string)settings.Element(Tt + "Focus")?.Element(Tt + "AutoFocusMode") ?? FocusMode;
+                    ExposureMode = (string)settings.Element(Tt + "Exposure")?.Element(Tt + "Mode") ?? ExposureMode;
+                    Iris = (float?)settings.Element(Tt + "Exposure")?.Element(Tt + "Iris") ?? Iris;
+                    return new XElement(Timg + "SetImagingSettingsResponse");
+                case "Move":
+                    FocusMoving = request.Element(Timg + "Focus")?.Element(Tt + "Continuous") != null;
+                    return new XElement(Timg + "MoveResponse");
+                case "Stop":
+                    FocusMoving = false;
+                    return new XElement(Timg + "StopResponse");
+                default:
+                    throw new OnvifFault("Receiver", "ter:ActionNotSupported", null, "Imaging operation " + op + " is not supported.");
             }
         }
 

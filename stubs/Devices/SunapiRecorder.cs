@@ -292,7 +292,7 @@ namespace Devices
             }
         }
 
-        private bool Authorized(string authorization)
+        internal bool Authorized(string authorization)
         {
             if (authorization == null || !authorization.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
             {
@@ -340,7 +340,7 @@ namespace Devices
             return "NG\r\nError Code: " + code + "\r\n\r\nError Details: " + details + "\r\n";
         }
 
-        private string Answer(string path, Dictionary<string, string> query, out string contentType)
+        internal string Answer(string path, Dictionary<string, string> query, out string contentType)
         {
             contentType = "text/plain";
             var submenu = Get(query, "msubmenu");

@@ -42,6 +42,19 @@ namespace Microsoft.Ccr.Core
             return Choice<T, Exception>(resultPort, handler, exceptionHandler);
         }
 
+        /// <summary>
+        /// The result-or-exception form for a port of untyped outcomes: the next message runs
+        /// <paramref name="exceptionHandler"/> when it is an exception, else <paramref name="handler"/>.
+        /// </summary>
+        public static Choice Choice<T>(Port<object> outcome, Handler<T> handler, Handler<Exception> exceptionHandler)
+        {
+            return new Choice(new ActionReceiver<object>(false, outcome, message =>
+            {
+                if (message is Exception exception) exceptionHandler(exception);
+                else handler((T)message);
+            }));
+        }
+
         /// <summary>Only the first receiver to get a message runs; the others are removed.</summary>
         public static Choice Choice(params ReceiverTask[] receivers)
         {

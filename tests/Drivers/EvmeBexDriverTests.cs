@@ -105,7 +105,7 @@ namespace Tests.Drivers
             }
         }
 
-        [Fact(Skip = "Hangs now and then in a full run (its receive loop waits for frame ends that may not come); being looked into")]
+        [Fact]
         public void ReadOnly_unit_forwards_the_program_of_its_encoder_to_the_archiver_until_StopStream()
         {
             int udpPort = FreeUdpPort();
@@ -131,8 +131,15 @@ namespace Tests.Drivers
 
                 var any = new IPEndPoint(IPAddress.Any, 0);
                 var frames = new List<byte[]>();
-                while (frames.Count < 2)
+                var framesUntil = DateTime.UtcNow.AddSeconds(10);
+                while (frames.Count < 2 && DateTime.UtcNow < framesUntil)
                 {
+                    // Mono's blocking UDP receive does not always honour its timeout: read only what has arrived.
+                    if (archiver.Available == 0)
+                    {
+                        Thread.Sleep(10);
+                        continue;
+                    }
                     var packet = archiver.Receive(ref any);
                     Assert.Equal(96, packet[1] & 0x7F);
                     if ((packet[1] & 0x80) != 0)
@@ -140,25 +147,18 @@ namespace Tests.Drivers
                         frames.Add(packet);
                     }
                 }
+                Assert.Equal(2, frames.Count);
                 // The IDR slice of each access unit carries the number of the program it came from.
                 Assert.All(frames, f => Assert.Equal(new byte[] { 0x65, 0x88, 2 }, f.Skip(12).Take(3).ToArray()));
 
                 Assert.Equal(StatusCode.OK, Command(session, unit, encoder2, "OnFullStreamStop").StatusCode);
                 Thread.Sleep(300);
-                archiver.Client.ReceiveTimeout = 100;
-                var drainUntil = DateTime.UtcNow.AddSeconds(2);
-                try
+                while (archiver.Available > 0)
                 {
-                    while (DateTime.UtcNow < drainUntil)
-                    {
-                        archiver.Receive(ref any);
-                    }
+                    archiver.Receive(ref any);
                 }
-                catch (SocketException)
-                {
-                }
-                archiver.Client.ReceiveTimeout = 1000;
-                Assert.Throws<SocketException>(() => archiver.Receive(ref any));
+                Thread.Sleep(1000);
+                Assert.Equal(0, archiver.Available);
             }
         }
 

@@ -11,6 +11,7 @@ using ONVIFCommunicationLayer;
 using ONVIFCommunicationLayer.ServiceWrappers;
 using ONVIFDriverHelpers;
 using NormetorMedia = NordaDex.NormetorMedia;
+using Capabilities = OnvifServicesLatest.Media.Capabilities;
 
 namespace NordaDex.MediaClient
 {
@@ -121,7 +122,7 @@ namespace NordaDex.MediaClient
             responseMsg.ResetToOkStatus();
 
             OnSetConfigParams onSetConfigParams = responseMsg.ResponseParams as OnSetConfigParams;
-            EntityCapsConfiguration videoStreamCaps = caps.GetSubEntityCapsFromGuid(setConfigParams.EntityGuid);
+            EntityCaps videoStreamCaps = caps.GetSubEntityCapsFromGuid(setConfigParams.EntityGuid);
             // Fails fast when the GUID does not resolve to a VideoStream entity. The token lookups
             // below depend on its internal params.
             if (videoStreamCaps == null || videoStreamCaps.Type != EntityType.VideoStream)
@@ -680,7 +681,7 @@ namespace NordaDex.MediaClient
                 {
                     VideoSourceConfiguration videoSourceConfiguration = profile.VideoSourceConfiguration;
                     encoderCaps.SubEntitiesCapsConfiguration = entitiesStreamCaps;
-                    encoderCaps.InternalCapabilities.UpdateOrAdd(ParameterType.Internal_VideoInputToken, videoSourceConfiguration.SourceToken);
+                    encoderCaps.InternalCapabilities.UpdateOrAdd(ParameterType.VideoSourceToken, videoSourceConfiguration.SourceToken);
                     encoderCapsList.Add(encoderCaps);
                 }
                 else

@@ -1,3 +1,4 @@
+using OnvifServicesLatest.Media; // the standard media messages the vendor contract shares
 namespace NordaDex.NormetorMedia {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://www.onvif.org/ver10/media/wsdl", ConfigurationName="Media")]

@@ -1,4 +1,5 @@
 namespace NordaDex.NormetorVideoAnalytics {
+    using NordaDex = global::NordaDex; // the namespace, which the driver class NordaDex.NordaDex would hide here
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://www.normetor.com/video_analytics/wsdl", ConfigurationName="NormetorVideoAnalytics")]
     public interface NormetorVideoAnalytics {

@@ -4,6 +4,7 @@ using Microsoft.Ccr.Core;
 using ONVIFCommunicationLayer.Device;
 using ONVIFCommunicationLayer.ServiceWrappers;
 using OnvifCommon;
+using OnvifServicesLatest;
 using OnvifServicesLatest.Device;
 using OnvifServicesLatest.DeviceIO;
 using OnvifServicesLatest.Media2;
@@ -69,7 +70,7 @@ namespace ONVIFUnitDriver.CapabilitiesHelpers
             DebugTrace.Info("ONVIF", m_unitGuid, "PreferredCapabilitiesRetriever::RetrieveCapabilities: Exit.");
         }
 
-        private void ProcessGetServices(Service[] services)
+        internal void ProcessGetServices(Service[] services)
         {
             // ToDictionary throws on a duplicate namespace; that exception is caught by the caller
             // and leaves XAddresses and media data unset.
@@ -81,7 +82,7 @@ namespace ONVIFUnitDriver.CapabilitiesHelpers
             if (supportedServices.ContainsKey("http://www.onvif.org/ver10/media/wsdl"))
             {
                 OnvifServicesLatest.Media.Capabilities capabilities;
-                OnvifCommonHelpers.RetrieveObject(supportedServices["http://www.onvif.org/ver10/media/wsdl"].Capabilities.OuterXml, out capabilities);
+                OnvifCommonHelpers.RetrieveObject(supportedServices["http://www.onvif.org/ver10/media/wsdl"].Capabilities.Any.OuterXml, out capabilities);
                 if (capabilities != null)
                 {
                     m_retrievedCapabilities.SupportedMediaServices["http://www.onvif.org/ver10/media/wsdl"] = capabilities;
@@ -93,10 +94,10 @@ namespace ONVIFUnitDriver.CapabilitiesHelpers
                 Capabilities2 capabilities;
                 // First parse uses the type's default namespace; if that yields null, it retries
                 // with the Media2 namespace given explicitly.
-                OnvifCommonHelpers.RetrieveObject(service.Capabilities.OuterXml, out capabilities);
+                OnvifCommonHelpers.RetrieveObject(service.Capabilities.Any.OuterXml, out capabilities);
                 if (capabilities == null)
                 {
-                    OnvifCommonHelpers.RetrieveObject(service.Capabilities.OuterXml, out capabilities, "http://www.onvif.org/ver20/media/wsdl");
+                    OnvifCommonHelpers.RetrieveObject(service.Capabilities.Any.OuterXml, out capabilities, "http://www.onvif.org/ver20/media/wsdl");
                 }
                 if (capabilities != null)
                 {
@@ -106,7 +107,7 @@ namespace ONVIFUnitDriver.CapabilitiesHelpers
             if (supportedServices.ContainsKey("http://www.onvif.org/ver10/device/wsdl"))
             {
                 DeviceServiceCapabilities capabilities;
-                OnvifCommonHelpers.RetrieveObject(supportedServices["http://www.onvif.org/ver10/device/wsdl"].Capabilities.OuterXml, out capabilities);
+                OnvifCommonHelpers.RetrieveObject(supportedServices["http://www.onvif.org/ver10/device/wsdl"].Capabilities.Any.OuterXml, out capabilities);
                 if (capabilities != null)
                 {
                     if (capabilities.Misc != null)
@@ -133,7 +134,7 @@ namespace ONVIFUnitDriver.CapabilitiesHelpers
             if (supportedServices.ContainsKey("http://www.onvif.org/ver10/deviceIO/wsdl"))
             {
                 Capabilities1 capabilities;
-                OnvifCommonHelpers.RetrieveObject(supportedServices["http://www.onvif.org/ver10/deviceIO/wsdl"].Capabilities.OuterXml, out capabilities);
+                OnvifCommonHelpers.RetrieveObject(supportedServices["http://www.onvif.org/ver10/deviceIO/wsdl"].Capabilities.Any.OuterXml, out capabilities);
                 if (capabilities != null)
                 {
                     // These counts overwrite any existing value; the legacy retriever only raises
@@ -147,13 +148,13 @@ namespace ONVIFUnitDriver.CapabilitiesHelpers
             if (supportedServices.ContainsKey("http://www.onvif.org/ver20/ptz/wsdl"))
             {
                 OnvifServicesLatest.PTZ.Capabilities capabilities;
-                OnvifCommonHelpers.RetrieveObject(supportedServices["http://www.onvif.org/ver20/ptz/wsdl"].Capabilities.OuterXml, out capabilities);
+                OnvifCommonHelpers.RetrieveObject(supportedServices["http://www.onvif.org/ver20/ptz/wsdl"].Capabilities.Any.OuterXml, out capabilities);
                 if (capabilities != null)
                 {
                     // Added only when the flag is both specified and true.
                     if (capabilities.GetCompatibleConfigurationsSpecified && capabilities.GetCompatibleConfigurations)
                     {
-                        m_retrievedCapabilities.InternalCapabilities.UpdateOrAdd(InternalParameterType.PtzGetCompatibleConfigurationsSupported, true);
+                        m_retrievedCapabilities.InternalCapabilities.UpdateOrAdd(ParameterType.PtzGetCompatibleConfigurationsSupported, true);
                     }
                 }
             }

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Net;
+using IPAddress = System.Net.IPAddress;
+using Capabilities = OnvifServicesLatest.Capabilities;
 using System.Reflection;
 using System.Timers;
 using System.IO;
@@ -133,11 +135,11 @@ namespace ONVIFUnitDriver.Discovery
         {
             base.Init(comAdapter, dispatcherQueue);
 
-            // The configuration file name starts with a backslash because it is appended to a
-            // directory path that has no trailing separator.
+            // The configuration file name starts with a backslash; it is joined to the directory
+            // path without it, so the path also holds where the separator is '/'.
             OnvifDiscoveryConfiguration onvifDiscoveryConfiguration;
             // Read Discovery configuration
-            LoadDriverConfigurationHelpers.LoadDriverConfiguration(GetCallingAssemblyPath() + DiscoveryConfigurationFile, out onvifDiscoveryConfiguration);
+            LoadDriverConfigurationHelpers.LoadDriverConfiguration(Path.Combine(GetCallingAssemblyPath(), DiscoveryConfigurationFile.TrimStart('\\')), out onvifDiscoveryConfiguration);
             DiscoveryConfiguration = onvifDiscoveryConfiguration;
         }
 
@@ -576,9 +578,9 @@ namespace ONVIFUnitDriver.Discovery
 
             Capabilities capabilities = null;
             bool isFirmwareUpgradeSupported = false;
-            using (var port = new DeviceClientCcr(m_dispatcherQueue, connectParams))
+            using (var port = new DeviceClientCcr(m_dispatcherQueue, connectParams, OnvifCommonHelpers.BuildDeviceServiceAddress(connectParams)))
             {
-                yield return new SafeTask(port.GetDeviceInformation(), delegate (GetDeviceInformationResponse result)
+                yield return Arbiter.Choice(port.GetDeviceInformationCcr(new GetDeviceInformation()), delegate (GetDeviceInformationResponse result)
                 {
                     if (result != null)
                     {
@@ -587,17 +589,17 @@ namespace ONVIFUnitDriver.Discovery
                     }
                 }, delegate (Exception exception) { SoapFaultHelper.HandleServiceException(responseMsg, exception); });
 
-                yield return new SafeTask(port.GetCapabilities(NetworkCtl.XmlNamespace_Onvif_Device_Wsdl), delegate (GetCapabilitiesResponse result)
+                yield return Arbiter.Choice(port.GetCapabilitiesCcr(new[] { CapabilityCategory.All }), delegate (GetCapabilitiesResponse result)
                 {
                     capabilities = result?.Capabilities;
                 }, delegate (Exception exception) { SoapFaultHelper.HandleServiceException(responseMsg, exception); });
 
                 Service[] services = null;
-                yield return new SafeTask(port.GetServices(false),
+                yield return Arbiter.Choice(port.GetServicesCcr(new GetServices { IncludeCapability = false }),
                     delegate (Service[] result)
                     {
                         services = result;
-                    });
+                    }, CcrServiceBase.EmptyHandler);
 
                 if (services != null)
                 {
@@ -616,7 +618,7 @@ namespace ONVIFUnitDriver.Discovery
 
             // Any media capabilities are taken as a first sign of audio; the encoder options below
             // decide.
-            if (capabilities?.Media?.Capabilities != null)
+            if (capabilities?.Media?.XAddr != null)
             {
                 isAudioSupportedByUnit = true;
             }
@@ -626,11 +628,11 @@ namespace ONVIFUnitDriver.Discovery
             List<AudioEncoderConfiguration> audioEncoderConfigurations = null;
             if (isAudioSupportedByUnit)
             {
-                using (var mediaClientCcr = new MediaClientCcr(m_dispatcherQueue, connectParams))
+                using (var mediaClientCcr = new MediaClientCcr(m_dispatcherQueue, connectParams, capabilities.Media.XAddr))
                 {
                     var audioResponseMsg = new ResponseMsg(Guid.Empty, responseMsg.ResponseParams);
 
-                    yield return new SafeTask(mediaClientCcr.GetAudioEncoderConfigurationOptions(), delegate (GetAudioEncoderConfigurationOptionsResponse result)
+                    yield return Arbiter.Choice(mediaClientCcr.GetAudioEncoderConfigurationOptionsCcr(new GetAudioEncoderConfigurationOptions()), delegate (GetAudioEncoderConfigurationOptionsResponse result)
                     {
                         audioEncoderConfigurationOptions = result?.Options;
                     },
@@ -652,7 +654,7 @@ namespace ONVIFUnitDriver.Discovery
                     // the audio input or alternatively the video input shall be reported as audio source.
                     if (isAudioSupportedByUnit)
                     {
-                        yield return new SafeTask(mediaClientCcr.GetAudioSources(), delegate(AudioSource[] result)
+                        yield return Arbiter.Choice(mediaClientCcr.GetAudioSourcesCcr(new GetAudioSources()), delegate(AudioSource[] result)
                         {
                             audioSources = result != null ? result.ToList() : null;
                         },
@@ -661,7 +663,7 @@ namespace ONVIFUnitDriver.Discovery
                             SoapFaultHelper.HandleServiceException(audioResponseMsg, exception);
                         });
 
-                        yield return new SafeTask(mediaClientCcr.GetAudioSourceConfigurations(), delegate(AudioSourceConfiguration[] result)
+                        yield return Arbiter.Choice(mediaClientCcr.GetAudioSourceConfigurationsCcr(new GetAudioSourceConfigurations()), delegate(AudioSourceConfiguration[] result)
                         {
                             audioSourceConfigurations = result != null ? result.ToList() : null;
                         },
@@ -670,7 +672,7 @@ namespace ONVIFUnitDriver.Discovery
                             SoapFaultHelper.HandleServiceException(audioResponseMsg, exception);
                         });
 
-                        yield return new SafeTask(mediaClientCcr.GetAudioEncoderConfigurations(), delegate(AudioEncoderConfiguration[] result)
+                        yield return Arbiter.Choice(mediaClientCcr.GetAudioEncoderConfigurationsCcr(new GetAudioEncoderConfigurations()), delegate(AudioEncoderConfiguration[] result)
                         {
                             audioEncoderConfigurations = result != null ? result.ToList() : null;
                         },
@@ -711,7 +713,7 @@ namespace ONVIFUnitDriver.Discovery
 
             XmlAttribute httpFirmwareUpgradeAttribute = null;
             // Go thru all the system capabilities and look for HttpFirmwareUpgrade attribute
-            foreach (XmlNode node in service.Capabilities.ChildNodes)
+            foreach (XmlNode node in service.Capabilities.Any.ChildNodes)
             {
                 // Only the first System element carrying HttpFirmwareUpgrade is used.
                 if (node.LocalName.Equals("System") && node.Attributes != null)
@@ -765,10 +767,10 @@ namespace ONVIFUnitDriver.Discovery
 
             if (!responseMsg.IsOk()) yield break;
 
-            using (var deviceClientCcr = new DeviceClientCcr(m_dispatcherQueue, connectParams))
+            using (var deviceClientCcr = new DeviceClientCcr(m_dispatcherQueue, connectParams, OnvifCommonHelpers.BuildDeviceServiceAddress(connectParams)))
             {
                 // A reboot returns no data, so only a failure is recorded on responseMsg.
-                yield return new SafeTask(deviceClientCcr.SystemReboot(), delegate (SystemRebootResponse result)
+                yield return Arbiter.Choice(deviceClientCcr.SystemRebootCcr(new SystemReboot()), delegate (SystemRebootResponse result)
                 {
                 },
                 delegate (Exception exception)
@@ -815,10 +817,10 @@ namespace ONVIFUnitDriver.Discovery
                 yield break;
             }
 
-            using (var deviceClientCcr = new DeviceClientCcr(m_dispatcherQueue, connectParams))
+            using (var deviceClientCcr = new DeviceClientCcr(m_dispatcherQueue, connectParams, OnvifCommonHelpers.BuildDeviceServiceAddress(connectParams)))
             {
                 NetworkGateway gateway = null;
-                yield return new SafeTask(deviceClientCcr.GetNetworkDefaultGateway(), delegate (GetNetworkDefaultGatewayResponse result)
+                yield return Arbiter.Choice(deviceClientCcr.GetNetworkDefaultGatewayCcr(new GetNetworkDefaultGateway()), delegate (GetNetworkDefaultGatewayResponse result)
                 {
                     gateway = result?.NetworkGateway;
                 },
@@ -833,12 +835,12 @@ namespace ONVIFUnitDriver.Discovery
                 var manualIpParameter = new ParamValuePair(ParameterType.DeviceIPAddress, true);
                 // The initial pair only supplies the key to look up; TryGetValue overwrites it
                 // with the command's own pair.
-                if (command.Params.TryGetValue(manualIpParameter.Key, out manualIpParameter))
+                if (command.Params.TryGetValue(manualIpParameter.ParamEnum, out manualIpParameter))
                 {
                     if (!string.IsNullOrEmpty(manualIpParameter.Value))
                     {
-                        currentNetworkInterface.IPv4.Config.Items = new PrefixedIPv4Address[1];
-                        currentNetworkInterface.IPv4.Config.Items[0] = new PrefixedIPv4Address()
+                        currentNetworkInterface.IPv4.Config.Manual = new PrefixedIPv4Address[1];
+                        currentNetworkInterface.IPv4.Config.Manual[0] = new PrefixedIPv4Address()
                         {
                             Address = manualIpParameter.Value,
                             PrefixLength = 8
@@ -847,7 +849,7 @@ namespace ONVIFUnitDriver.Discovery
                 }
 
                 bool rebootNeeded = false;
-                yield return new SafeTask(deviceClientCcr.SetNetworkInterfaces(true, currentNetworkInterface), delegate (SetNetworkInterfacesResponse result)
+                yield return Arbiter.Choice(deviceClientCcr.SetNetworkInterfacesCcr(new SetNetworkInterfaces { InterfaceToken = currentNetworkInterface.token, NetworkInterface = new NetworkInterfaceSetConfiguration { IPv4 = new IPv4NetworkInterfaceSetConfiguration { DHCP = currentNetworkInterface.IPv4.Config.DHCP, DHCPSpecified = true, Manual = currentNetworkInterface.IPv4.Config.Manual } } }), delegate (SetNetworkInterfacesResponse result)
                 {
                     rebootNeeded = result != null && result.RebootNeeded;
                 },

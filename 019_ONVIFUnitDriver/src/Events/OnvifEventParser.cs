@@ -368,7 +368,7 @@ namespace ONVIFUnitDriver.Events
                         if (parser != null &&  parser.CanProcessEvents)
                         {
                             eventInfo = topicParser.Value.Parse(unitMessage);
-                            if(eventInfo.InfoType != OnvifInternalEvent.OnvifInternalEventType.Invalid)
+                            if(eventInfo.InfoType != OnvifInternalEvent.EventType.Invalid)
                             {
                                 break;
                             }

@@ -17,6 +17,14 @@ namespace ONVIFUnitDriver.MediaClient
     /// </summary>
     public interface IMediaClient : IDisposable
     {
+        MediaApiVersion ApiVersion { get; }
+
+        /// <summary>Whether the media service reports streaming (RTP/RTSP) capabilities.</summary>
+        bool StreamingSupported { get; }
+
+        /// <summary>Adds what the media service reports to mediaCapabilities; a failed request adds nothing.</summary>
+        IEnumerator<ITask> GetServiceCapabilities(RetrievedMediaCapabilities mediaCapabilities);
+
         IEnumerator<ITask> GetAudioEncoderCaps(ResponseMsg responseMsg);
         IEnumerator<ITask> GetAudioDecoderCaps(ResponseMsg responseMsg);
         IEnumerator<ITask> SetConfig_AudioEncoder(ResponseMsg responseMsg, SetConfigParams setConfigParams, EntityCaps caps);

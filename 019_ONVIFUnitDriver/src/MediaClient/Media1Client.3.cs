@@ -8,7 +8,6 @@ namespace ONVIFUnitDriver.MediaClient
     using OnvifCommon;
     using ONVIFCommunicationLayer.Common;
     using ONVIFCommunicationLayer.Media;
-    using ONVIFCommunicationLayer.MediaGlobal;
     using ONVIFCommunicationLayer.ServiceWrappers;
     using UnitDriverBase;
     using UnitDriversInterfaces;
@@ -272,7 +271,7 @@ namespace ONVIFUnitDriver.MediaClient
                     videoEncoder.SubEntitiesCapsConfiguration = streamCapsList;
                     // The source token is kept as an internal capability so later requests can map
                     // this encoder back to its device video source.
-                    videoEncoder.InternalCapabilities.UpdateOrAdd(ParameterType.OnvifVideoSourceToken, sourceConfig.SourceToken);
+                    videoEncoder.InternalCapabilities.UpdateOrAdd(ParameterType.VideoSourceToken, sourceConfig.SourceToken);
                     encoderCapsList.Add(videoEncoder);
                 }
                 else

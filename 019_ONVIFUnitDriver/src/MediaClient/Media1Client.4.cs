@@ -5,8 +5,6 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using Microsoft.Ccr.Core;
 using Cameras.Common.Parameters;
-using CommonLib.Messaging;
-using PtzCommon;
 using ONVIFCommunicationLayer;
 using ONVIFCommunicationLayer.ServiceWrappers;
 using OnvifCommon;
@@ -116,7 +114,7 @@ namespace ONVIFUnitDriver.MediaClient
         /// </summary>
         private IEnumerator<ITask> UpdateUnitInitialAudioConfig(ResponseMsg responseMsg, List<EntityCapsConfiguration> encodersCaps)
         {
-            var entityType = EntityType.AudioEncoder;
+            var entityType = EntityType.AudioEncoder.ToString();
 
             foreach (var encoderCaps in encodersCaps)
             {
@@ -134,17 +132,15 @@ namespace ONVIFUnitDriver.MediaClient
                 // no requested values. Only its multicast default and capping steps can take
                 // effect.
                 var setConfigParams = new SetConfigParams();
-                setConfigParams.Type = entityType;
-                setConfigParams.Name = encoderCaps.Name;
 
-                if (!BuildAudioEncoderConfiguration(encoderCaps, setConfigParams, ref audioEncoderConfiguration))
+                if (!BuildAudioEncoderConfiguration(new EntityCapsBuilder(encoderCaps).BuildEntityCaps(m_unitGuid), setConfigParams, ref audioEncoderConfiguration))
                     continue;
 
                 yield return m_mediaService
                         .SetAudioEncoderConfigurationCcr(new OnvifMedia.SetAudioEncoderConfiguration(audioEncoderConfiguration))
                         .Choice(
                                 _ => DebugTrace.Info("ONVIF", m_unitGuid, "Media1Client::UpdateUnitInitialAudioConfig: UpdateUnitInitialAudioConfig succeeded for {0} {1}",
-                                    entityType, setConfigParams.Name),
+                                    entityType, encoderCaps.Name),
                                 exception => SoapFaultHelper.HandleServiceException(responseMsg, exception));
             }
 
@@ -154,7 +150,7 @@ namespace ONVIFUnitDriver.MediaClient
             {
                 DebugTrace.Warning("ONVIF", m_unitGuid,
                         "Media1Client::UpdateUnitInitialAudioConfig: Failed to update initial audio confiuration for {0}. Error code: {1}",
-                        entityType, responseMsg.StatusInfo.Code);
+                        entityType, responseMsg.ResponseParams.StatusCode.ToString());
             }
         }
 
@@ -401,7 +397,7 @@ namespace ONVIFUnitDriver.MediaClient
         /// </summary>
         private IEnumerator<ITask> UpdateUnitInitialAudioOutputConfig(ResponseMsg responseMsg, List<EntityCapsConfiguration> decodersCaps)
         {
-            var entityType = EntityType.AudioDecoder;
+            var entityType = EntityType.AudioDecoder.ToString();
 
             foreach (var decoderCaps in decodersCaps)
             {
@@ -484,7 +480,7 @@ namespace ONVIFUnitDriver.MediaClient
             {
                 DebugTrace.Warning("ONVIF", m_unitGuid,
                         "Media1Client::UpdateUnitInitialAudioOutputConfig: Failed to update initial audio confiuration for {0}. Error code: {1}",
-                        entityType, responseMsg.StatusInfo.Code);
+                        entityType, responseMsg.ResponseParams.StatusCode.ToString());
             }
         }
 

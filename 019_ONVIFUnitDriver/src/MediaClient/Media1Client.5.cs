@@ -9,8 +9,6 @@ using UnitDriverBase;
 using UnitDriverCommon;
 using OnvifCommon;
 using OnvifServicesLatest;
-using ONVIFCommunicationLayer.ConfigurationProvider.ONVIF;
-using OnvifProfileG;
 using OnvifServicesLatest.Media;
 using OnvifServicesLatest.Device;
 using Cameras.Common.Parameters;
@@ -61,7 +59,7 @@ namespace ONVIFUnitDriver.MediaClient
         /// unit's existing profiles when none can be built, then optionally deletes unused
         /// profiles.
         /// </summary>
-        public IEnumerator<ITask> GetVideoStreamSpecificCaps(ResponseMsg responseMsg)
+        public IEnumerator<ITask> IterativeGetVideoStreamSpecificCaps(ResponseMsg responseMsg)
         {
             List<Profile> profileList;
             List<VideoSourceConfiguration> videoSourceConfigList;

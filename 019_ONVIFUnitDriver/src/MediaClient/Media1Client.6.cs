@@ -5,7 +5,7 @@ using ONVIFCommunicationLayer.ServiceWrappers;
 using OnvifCommon;
 using OnvifServicesLatest;
 using OnvifServicesLatest.Device;
-using OnvifServicesLatest.Events;
+using OnvifServicesLatest.Event;
 using OnvifServicesLatest.Media;
 using System;
 using System.Collections.Generic;
@@ -22,7 +22,7 @@ namespace ONVIFUnitDriver.MediaClient
         /// <summary>
         /// Set configuration by VideoStream
         /// </summary>
-        public IEnumerator<ITask> SetConfig_VideoStream(EntityCaps caps, SetConfigParams setConfigParams, ResponseMsg responseMsg)
+        public virtual IEnumerator<ITask> SetConfig_VideoStream(ResponseMsg responseMsg, SetConfigParams setConfigParams, EntityCaps caps)
         {
             DebugTrace.Info("ONVIF", m_unitGuid, "Media1Client::SetConfig_VideoStream: Entry.");
             responseMsg.ResetToOkStatus();
@@ -128,7 +128,7 @@ namespace ONVIFUnitDriver.MediaClient
         /// Starts multicast for a VideoStream or Profile entity that carries a profile token; any
         /// other entity is ignored and responseMsg is left as it was.
         /// </summary>
-        public IEnumerator<ITask> SendCommand(EntityCaps caps, Command sendCommandParams, ResponseMsg responseMsg)
+        public IEnumerator<ITask> StartMulticastStreaming(ResponseMsg responseMsg, Command sendCommandParams, EntityCaps caps)
         {
             EntityCaps entityCaps = caps.GetSubEntityCapsFromGuid(sendCommandParams.EntityGuid);
             if (entityCaps != null &&
@@ -155,7 +155,7 @@ namespace ONVIFUnitDriver.MediaClient
         /// Mirror of SendCommand: stops multicast for the same kinds of entity and ignores all
         /// others.
         /// </summary>
-        public IEnumerator<ITask> StopSendingCommand(EntityCaps caps, Command sendCommandParams, ResponseMsg responseMsg)
+        public IEnumerator<ITask> StopMulticastStreaming(ResponseMsg responseMsg, Command sendCommandParams, EntityCaps caps)
         {
             EntityCaps entityCaps = caps.GetSubEntityCapsFromGuid(sendCommandParams.EntityGuid);
             if (entityCaps != null &&
@@ -209,7 +209,7 @@ namespace ONVIFUnitDriver.MediaClient
         /// <summary>
         /// Add a configuration to an specific profile
         /// </summary>
-        public IEnumerator<ITask> AddUsedConfigurationToProfile(ReferenceWrapper<string> chosenPtzConfToken, string mediaProfToken, string vsToken, List<string> ptzConfigurationsTokens, ResponseMsg responseMsg)
+        public IEnumerator<ITask> AddPtzConfiguration(ResponseMsg responseMsg, ReferenceWrapper<string> chosenPtzConfToken, string vsToken, List<string> ptzConfigurationsTokens, string mediaProfToken)
         {
             //First ptz with a vs of the camera conf
             if (string.IsNullOrEmpty(chosenPtzConfToken.Reference))

@@ -5,20 +5,14 @@
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;
-using CoreCommon;
 using Microsoft.Ccr.Core;
 using ONVIFCommunicationLayer;
-using ONVIFCommunicationLayer.MediaServices;
 using ONVIFCommunicationLayer.ServiceWrappers;
-using ONVIFUnitDriver.Profiles;
-using OnvifServices.Analytics.ActiveMotionDetector;
 using OnvifServicesLatest;
 using OnvifServicesLatest.Event;
 using OnvifServicesLatest.Media;
-using OnvifServicesLatest.Media.Capabilities;
 using UnitDriverBase;
 using UnitDriverCommon;
-using UnitDriverCommonOnvif;
 #endregion
 
 #endregion

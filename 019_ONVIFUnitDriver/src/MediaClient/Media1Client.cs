@@ -499,7 +499,7 @@ namespace ONVIFUnitDriver.MediaClient
                 yield break;
             }
 
-            yield return new SafeIterativeTask(() => IterativeSetConfig_AudioEncoder(responseMsg, caps, setConfigParams));
+            yield return new SafeIterativeTask(() => SetConfig_AudioEncoder(setConfigParams, responseMsg, caps));
 
             DebugTrace.Info(Global.ModuleName, m_unitGuid, "Media1Client::SetConfig_AudioEncoder: Exit.");
         }
@@ -542,6 +542,10 @@ namespace ONVIFUnitDriver.MediaClient
         ///     6. Multicast: endpoint address, port, ttl, auto-start.
         /// </summary>
         /// <returns></returns>
+        // Left out of the build: SetConfig_VideoStream and Start/StopMulticastStreaming are built once, from
+        // Media1Client.6.cs (there SendCommand/StopSendingCommand, which act per stream entity); these copies
+        // check a VideoStreamCaps type and use a simple-configuration profile token that this code never has.
+#if REPEAT_BUILT_ELSEWHERE
         public virtual IEnumerator<ITask> SetConfig_VideoStream(
             ResponseMsg responseMsg,
             SetConfigParams setConfigParams,
@@ -611,6 +615,7 @@ namespace ONVIFUnitDriver.MediaClient
                  exception => SoapFaultHelper.HandleServiceException(responseMsg, exception));
 
         }
+#endif
 
         public IEnumerator<ITask> GetStreamUri(
             ResponseMsg responseMsg, string profileToken, string connectionType, ReferenceWrapper<string> uri)
@@ -717,6 +722,9 @@ namespace ONVIFUnitDriver.MediaClient
             }
         }
 
+        // Left out of the build: AddPtzConfiguration is built once, from Media1Client.6.cs (there
+        // AddUsedConfigurationToProfile); this copy uses a profile token format and a status list this code never has.
+#if REPEAT_BUILT_ELSEWHERE
         /// <summary>
         /// Picks the PTZ configuration for the channel profile derived from vsToken and returns it
         /// through chosenPtzConfToken. The device is queried only when no token is chosen yet.
@@ -777,6 +785,7 @@ namespace ONVIFUnitDriver.MediaClient
                 }
             }
         }
+#endif
 
         #endregion
     }

@@ -151,7 +151,7 @@ namespace ONVIFUnitDriver.MediaClient
             if (aProfileRef.Reference == null)
             {
                 aProfileRef.Reference = profiles.FirstOrDefault(
-                p => m_videoState.GetAllEncoders().Any(e => e.ProfileToken == p.token) == false
+                p => m_videoState.GetAllEncoders().Any(e => e.ProfileTokens.Values.Contains(p.token)) == false
                     && p.fixedSpecified
                     && p.@fixed
                     && (p.Configurations == null
@@ -283,7 +283,7 @@ namespace ONVIFUnitDriver.MediaClient
             if (!responseMsg.IsOk() || string.IsNullOrEmpty(createResponse?.Token))
             {
                 aProfileRef.Reference = profiles.FirstOrDefault(
-                    p => m_videoState.GetAllEncoders().Any(e => e.ProfileToken == p.token) == false && p.fixedSpecified == true && p.@fixed == true
+                    p => m_videoState.GetAllEncoders().Any(e => e.ProfileTokens.Values.Contains(p.token)) == false && p.fixedSpecified == true && p.@fixed == true
                     && (p.Configurations?.AudioEncoder == null || m_initializedAudioEncoders?.ContainsKey(p.Configurations.AudioEncoder.token) != true)
                     ); //fixed profiles only
 

@@ -11,8 +11,6 @@ using Microsoft.Ccr.Core;
 using Cameras.Common;
 using ONVIFCommunicationLayer.Media;
 using ONVIFCommunicationLayer.ServiceWrappers;
-using ONVIFCommunicationLayer.ServiceWrappers.Exceptions;
-using ONVIFUnitDriver.Common;
 using ONVIFUnitDriver.MediaClient.Media2Helpers;
 using ONVIFCommunicationLayer.Media2;
 
@@ -163,14 +161,16 @@ namespace ONVIFUnitDriver.MediaClient
         private IEnumerator<ITask> SetAudioEncoderConfigOrCap(AudioEncoder2Configuration aec, ResponseMsg responseMsg)
         {
             DebugTrace.Info(ONVIFTraceLabels.INIT, m_unitGuid, "Media2Client::SetAudioEncoderConfigOrCap: Entry.");
-            yield return m_mediaClient.SetAudioEncoderConfigurationCcr(new SetAudioEncoder { Configuration = aec })
+            yield return m_mediaClient.SetAudioEncoderConfigurationCcr(new SetAudioEncoderConfiguration { Configuration = aec })
                 .Choice(
-                    result => responseMsg.SetOkStatus(),
+                    result => responseMsg.ResetToOkStatus(),
                     exception => SoapFaultHelper.HandleServiceException(responseMsg, exception));
 
             DebugTrace.Info(ONVIFTraceLabels.INIT, m_unitGuid, "Media2Client::SetAudioEncoderConfigOrCap: Exit.");
             yield break;
         }
+        // Left out of the build: ActivateEncoders is built once, from Media2Client.8.cs, the one GetVideoStreamSpecificCaps needs (it builds the video encoder caps).
+#if REPEAT_BUILT_ELSEWHERE
         private IEnumerator<ITask> ActivateEncoders(ResponseMsg responseMsg)
         {
             DebugTrace.Info(ONVIFTraceLabels.ONVIF, m_unitGuid, "Media2Client::ActivateEncoders: Setting Audio Encoder Token to be USED(activated).");
@@ -185,6 +185,7 @@ namespace ONVIFUnitDriver.MediaClient
             DebugTrace.Info(ONVIFTraceLabels.INIT, m_unitGuid, "Media2Client::ActivateEncoders: Exit.");
             yield break;
         }
+#endif
 
         private IEnumerator<ITask> CreateStreamOnUnitAndInitializeStream(ResponseMsg responseMsg, Encoder encoder, List<string> sortedVecTokens, Dictionary<string, VideoEncoder2Configuration> indexedVecs, Dictionary<string, VideoEncoder2ConfigurationOptions[]> indexedVecos)
         {

@@ -89,9 +89,9 @@ namespace ONVIFUnitDriver.MediaClient
                     {
                         // StreamProfileTokens is indexed directly, so every stream with an encoder
                         // configuration token is expected to also have a profile token.
-                        yield return m_mediaClient.GetVideoEncoderConfigurationOptionsCcr(new GetConfigurationOptions() { ConfigurationToken = targetConfigToken, ProfileToken = videoEncoder.StreamProfileTokens[streamId] })
+                        yield return m_mediaClient.GetVideoEncoderConfigurationOptionsCcr(new GetConfiguration() { ConfigurationToken = targetConfigToken, ProfileToken = videoEncoder.ProfileTokens[targetConfigToken] })
                             .Choice(
-                                result => streamOptions.Add(result.Options),
+                                result => streamOptions.AddRange(result),
                                 exception => SoapFaultHelper.HandleServiceException(responseMsg, exception));
                     }
                     // SafeIterativeTask runs the nested iterator to completion before the update,

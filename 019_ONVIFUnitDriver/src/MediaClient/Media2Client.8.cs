@@ -2,22 +2,17 @@ using Cameras.Common;
 using Cameras.Common.Driver.Common;
 using Cameras.Common.Parameters;
 using Microsoft.Ccr.Core;
-using ONVIFCommonCode.DevConfig.Parameters;
 
 namespace ONVIFUnitDriver.MediaClient
 {
     using System.Collections.Generic;
     using System.Linq;
 
-    using ONVIFCommunicationLayer.ClientWrappers.OnvifMessages.MessageHelpers;
-    using ONVIFCommunicationLayer.ClientWrappers.OnvifMessages.MessageHelpers.Features;
-    using ONVIFCommunicationLayer.ClientWrappers.OnvifMessages.MessageHelpers.OnvifServices;
     using ONVIFCommunicationLayer.ServiceWrappers;
 
     using OnvifServicesLatest;
     using OnvifServicesLatest.Media2;
 
-    using UnitCommonObjects.Stream;
 
     using UnitDriverBase;
     using UnitDriverCommon;
@@ -25,7 +20,6 @@ namespace ONVIFUnitDriver.MediaClient
     using ONVIFUnitDriver.MediaClient.Media2Helpers;
 
     using VideoSourceConfiguration = OnvifServicesLatest.VideoSourceConfiguration;
-    using XMLConvertHelpers = ONVIFCommunicationLayer.ClientWrappers.OnvifMessages.MessageHelpers.XMLConvertHelpers;
 
     /// <summary>
     /// A client for making speicifc Onvif messages to Media2 service.
@@ -115,7 +109,7 @@ namespace ONVIFUnitDriver.MediaClient
                 yield break;
             }
             // Remove all video encoders in cap builder.
-            m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.RemoveAll(e => (EntityType)e.Capabilities.GetPairOfType(ParameterType.EntityType).Value == EntityType.VideoEncoder);
+            m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.RemoveAll(e => e.Type == EntityType.VideoEncoder);
             #endregion
 
             foreach (Encoder encoder in m_videoState.GetAllEncoders())
@@ -158,7 +152,7 @@ namespace ONVIFUnitDriver.MediaClient
                 if (numStreams > 0)
                 {
                     DebugTrace.Info("ONVIF", m_unitGuid, string.Format("Media2Client::ActivateEncoders: new encoder {0} activated.", newEcc.Name));
-                    newEcc.InternalCapabilities.UpdateOrAdd(ParameterInternalType.VideoSourceToken, encoder.SourceToken);
+                    newEcc.InternalCapabilities.UpdateOrAdd(ParameterType.VideoSourceToken, encoder.SourceToken);
                     string serializedCaps;
                     // Each codec serialization that fails leaves its capability unset and does not
                     // stop the encoder from being added.

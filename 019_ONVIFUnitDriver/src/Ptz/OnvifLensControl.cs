@@ -36,7 +36,7 @@ namespace ONVIFUnitDriver.Ptz
 
         /// <summary> Configures lens control functionality on this camera. </summary>
         /// <param name="responseMsg"> Receives the error of a failed request. </param>
-        public IEnumerator<ITask> Initialize(ResponseMsg responseMsg)
+        public IEnumerator<ITask> CapabilitiesInitialization(ResponseMsg responseMsg)
         {
             // Without a client or video source token, lens control stays uninitialized.
             if (m_imagingClientCcr != null && !string.IsNullOrEmpty(m_videoSourceToken))

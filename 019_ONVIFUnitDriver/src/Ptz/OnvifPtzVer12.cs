@@ -1,6 +1,5 @@
 using Cameras.Common.Parameters;
 using Microsoft.Ccr.Core;
-using ONVIFCommunicationLayer.ExternalMemoryWrappers;
 using ONVIFCommunicationLayer.PTZ;
 using ONVIFCommunicationLayer.ServiceWrappers;
 using OnvifServicesLatest;

@@ -142,10 +142,10 @@ namespace SamsungUnitDriver.MediaClient
                 yield break;
             }
 
-            using (var mediaClient = new Media.OnvifMediaServices())
+            using (var mediaClient = new Media.OnvifMediaServices(m_mediaService))
             {
-                mediaClient.InitializationParams = m_connectParams;
-                mediaClient.Timeout = m_defaultWcfOperationTimeout;
+                mediaClient.InitializationParams = m_mediaService.ConnectParams;
+                mediaClient.Timeout = ClientBuilder.OnvifWCFSendTimeout;
 
                 OnvifServicesLatest.Profile[] profiles = null;
                 Handler<Exception> onException = exception =>
@@ -197,9 +197,9 @@ namespace SamsungUnitDriver.MediaClient
                     if (vec == null || (vec.Resolution.Height * vec.Resolution.Width > selectedConfResult.Height * selectedConfResult.Width))
                     {
                         vec = v;
-                        DebugTrace.Verbose(
+                        DebugTrace.Info(
                             "Hanwha/Samsung", m_unitGuid,
-                            $"SamsungMedia1Client::ReduceVideoEncoderConfigurationInAudioProfiles: Candidate VEC: {vec.name}, {vec.Resolution.Width}x{vec.Resolution.Height}, profile count {m_videoEncoderConfigList.Count}");
+                            $"SamsungMedia1Client::ReduceVideoEncoderConfigurationInAudioProfiles: Candidate VEC: {vec.Name}, {vec.Resolution.Width}x{vec.Resolution.Height}, profile count {m_videoEncoderConfigList.Count}");
                     }
                 }
 

@@ -659,7 +659,7 @@ namespace SamsungUnitDriver.Ptz
             double dZoom;
             // If pan, tilt or zoom is missing, no request is sent and responseMsg is left
             // unchanged.
-            if (sendCommandParams.Params.GetPanTiltZoom(out dPan, out dTilt, out dZoom))
+            if (SunapiHelpers.GetPanTiltZoom(sendCommandParams.Params, out dPan, out dTilt, out dZoom))
             {
                 //Limitation on Pan, Tilt, Zoom value for Type 2
                 dPan = SunapiCommon.SunapiHelpers.AdaptSphericalValueToRange((float)dPan, PanMin, PanMax);
@@ -681,7 +681,7 @@ namespace SamsungUnitDriver.Ptz
             // Relative moves are turned into absolute ones: the current position is read, the
             // offset is added, and the result is clamped. For example, pan 350 + 20 gives 370
             // before AdaptSphericalValueToRange.
-            if (sendCommandParams.Params.GetPanTiltZoom(out relPan, out relTilt, out relZoom))
+            if (SunapiHelpers.GetPanTiltZoom(sendCommandParams.Params, out relPan, out relTilt, out relZoom))
             {
                 //Getting Position
                 var internalResponseMsg = new SamsungHttpResponseMsg();
@@ -864,7 +864,7 @@ namespace SamsungUnitDriver.Ptz
 
             var pan = 0;
             var tilt = 0;
-            if (!sendCommandParams.Params.GetPanSpeed(out pan) || !sendCommandParams.Params.GetTiltSpeed(out tilt)) yield break;
+            if (!SunapiHelpers.GetPanSpeed(sendCommandParams.Params, out pan) || !SunapiHelpers.GetTiltSpeed(sendCommandParams.Params, out tilt)) yield break;
             var paramsList = new SamsungValuePairList();
             // Speeds of -1, 0 and 1 are left out of the request, so that axis gets no value. A
             // request with neither axis set still carries Duration and is still stored for the

@@ -44,7 +44,7 @@ namespace CanonUnitDriver.MediaClient
         }
 
         public CanonMedia1Client(Guid unitGuid, EntityCapsBuilder capsBuilder, DispatcherQueue dispatcherQueue,
-            OnvifConnectParams connectParams, string XAddr, Media.Capabilities mediaCapabilities, KeepCurrentSessionTransactionAliveDelegate keepCurrentSessionTransactionAlive,
+            OnvifConnectParams connectParams, string XAddr, OnvifServicesLatest.Media.Capabilities mediaCapabilities, KeepCurrentSessionTransactionAliveDelegate keepCurrentSessionTransactionAlive,
             ApplyBitRateControlConfig applyBitRateControlConfig, GetBitRateControlConfig getBitRateControlConfig)
             : base(unitGuid, capsBuilder, dispatcherQueue, connectParams, XAddr, mediaCapabilities, keepCurrentSessionTransactionAlive)
         {
@@ -70,7 +70,7 @@ namespace CanonUnitDriver.MediaClient
                     ParamValuePair paramValuePair;
                     // The comparison ignores case, so "H264" and "h264" both match; any other
                     // encoding name is skipped.
-                    if (streamCaps.Capabilities.TryGetValue(ParameterType.Stream_Encoding, out paramValuePair) &&
+                    if (streamCaps.Capabilities.TryGetValue(ParameterType.VideoInput_Stream_Codec, out paramValuePair) &&
                         paramValuePair.Value.ToLower() == "h264")
                     {//Support for bit rate configuation is determined at the camera level, not the stream level.
                         streamCaps.Capabilities.UpdateOrAdd(ParameterType.Stream_UseConstantBitRate, true);

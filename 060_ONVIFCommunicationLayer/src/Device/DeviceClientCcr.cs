@@ -32,7 +32,7 @@ namespace ONVIFCommunicationLayer.Device
         /// <summary>
         /// CCR dispatcher queue
         /// </summary>
-        private DispatcherQueue DispatcherQueue { get; set; }
+        public DispatcherQueue DispatcherQueue { get; private set; }
 
         /// <summary>
         /// WCF channel factory

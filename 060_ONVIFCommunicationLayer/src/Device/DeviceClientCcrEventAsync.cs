@@ -49,7 +49,10 @@ namespace ONVIFCommunicationLayer.Device
                 catch (Exception e)
                 {
                     error = e;
-                    channel.Abort();
+                    // Closed, not aborted, after a fault reply (aborted only when it cannot close):
+                    // under Mono an abort also aborts the factory's shared transport, and every
+                    // later call of this client would fail.
+                    CcrServiceHelpers.CloseServiceChannel(channel);
                 }
                 raise(handler, response, error);
             }, null, -1, true);

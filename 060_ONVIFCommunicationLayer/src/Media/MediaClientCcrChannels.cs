@@ -45,11 +45,13 @@ namespace ONVIFCommunicationLayer.Media
         /// <summary>A channel of its own for one call (.11).</summary>
         private MediaChannel GetMediaChannel() { return MediaChannelFactory.CreateChannel(); }
 
-        /// <summary>Ends a call's channel after a failure.</summary>
+        /// <summary>
+        /// Ends a call's channel after a failure: closed, as after a success (under Mono, aborting a
+        /// channel that has not faulted aborts the factory's shared transport too).
+        /// </summary>
         private static void AbortChannel(IChannel channel)
         {
-            if (channel != null)
-                channel.Abort();
+            CleanUpChannel(channel);
         }
 
         /// <summary>Closes a call's channel after success (aborts it when closing fails).</summary>
@@ -139,7 +141,7 @@ namespace ONVIFCommunicationLayer.Media
                     m_idle.Push(channel);
             }
 
-            public void RelinquishFailedServiceChannel(MediaChannel channel) { channel.Abort(); }
+            public void RelinquishFailedServiceChannel(MediaChannel channel) { CleanUpChannel(channel); }
         }
 
         /// <summary>One channel shared by the calls of a client, made again once it faulted or closed.</summary>

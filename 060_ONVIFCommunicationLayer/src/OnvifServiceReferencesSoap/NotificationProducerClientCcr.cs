@@ -92,7 +92,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesSoap
             // already set when it is read below.
             yield return Arbiter.Choice(
                 //Begin call
-                Arbiter.FromIAsyncResult(callback => ((NotificationProducer)serviceChannel).BeginSubscribe(request, callback, null), SubscribeResponse1.Create),
+                Arbiter.FromIAsyncResult(callback => ((NotificationProducer)serviceChannel).BeginSubscribe(request, callback, null), asyncResult => ((NotificationProducer)serviceChannel).EndSubscribe(asyncResult)),
                 //Success
                 delegate(SubscribeResponse1 response)
                 {
@@ -132,7 +132,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesSoap
 
             yield return Arbiter.Choice(
                 //Begin call
-                Arbiter.FromIAsyncResult(callback => ((NotificationProducer)serviceChannel).BeginGetCurrentMessage(request, callback, null), GetCurrentMessageResponse1.Create),
+                Arbiter.FromIAsyncResult(callback => ((NotificationProducer)serviceChannel).BeginGetCurrentMessage(request, callback, null), asyncResult => ((NotificationProducer)serviceChannel).EndGetCurrentMessage(asyncResult)),
                 //Success
                 delegate(GetCurrentMessageResponse1 response)
                 {

@@ -90,7 +90,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesSoap
             // below reflects the outcome.
             yield return Arbiter.Choice(
                 //Begin call
-                Arbiter.FromIAsyncResult(callback => ((PullPoint)serviceChannel).BeginGetMessages(request, callback, null), GetMessagesResponse1.Create),
+                Arbiter.FromIAsyncResult(callback => ((PullPoint)serviceChannel).BeginGetMessages(request, callback, null), asyncResult => ((PullPoint)serviceChannel).EndGetMessages(asyncResult)),
                 //Success
                 delegate(GetMessagesResponse1 response)
                 {
@@ -134,7 +134,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesSoap
 
             yield return Arbiter.Choice(
                 //Begin call
-                Arbiter.FromIAsyncResult(callback => ((PullPoint)serviceChannel).BeginDestroyPullPoint(request, callback, null), DestroyPullPointResponse1.Create),
+                Arbiter.FromIAsyncResult(callback => ((PullPoint)serviceChannel).BeginDestroyPullPoint(request, callback, null), asyncResult => ((PullPoint)serviceChannel).EndDestroyPullPoint(asyncResult)),
                 //Success
                 delegate(DestroyPullPointResponse1 response)
                 {
@@ -270,7 +270,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesSoap
 
             yield return Arbiter.Choice(
                 //Begin call
-                Arbiter.FromIAsyncResult(callback => ((ICreatePullPoint)serviceChannel).BeginCreatePullPoint(request, callback, null), CreatePullPointResponse1.Create),
+                Arbiter.FromIAsyncResult(callback => ((ICreatePullPoint)serviceChannel).BeginCreatePullPoint(request, callback, null), asyncResult => ((ICreatePullPoint)serviceChannel).EndCreatePullPoint(asyncResult)),
                 //Success
                 delegate(CreatePullPointResponse1 response)
                 {

@@ -9,6 +9,9 @@ using ONVIFCommunicationLayer.ServiceWrappers;
 
 namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
 {
+    // The proxy's contract, not the namespace ONVIFCommunicationLayer.PTZ of the Latest client.
+    using PTZ = OnvifServicesVer11.OnvifServiceReferencesVer11.PTZ;
+
     /// <summary>
     /// Asynchronous PTZ client built on CCR ports. Every public ...Ccr method follows one shape: it
     /// creates a PortSet for the response or an Exception, schedules the matching ...CcrInternal

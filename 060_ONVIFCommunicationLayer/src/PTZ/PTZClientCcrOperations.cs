@@ -311,12 +311,15 @@ namespace ONVIFCommunicationLayer.PTZ
             EndCall(serviceChannel, failed);
         }
 
+        /// <summary>
+        /// Closes the call's channel after a failure too (CloseServiceChannel aborts it only when it
+        /// faulted or cannot close): under Mono, aborting a channel aborts the factory's shared
+        /// transport, and every later call of this client would fail (e.g. the RemovePreset that
+        /// follows a TooManyPresets fault).
+        /// </summary>
         private static void EndCall(PTZChannel serviceChannel, bool failed)
         {
-            if (failed)
-                serviceChannel.Abort();
-            else
-                CcrServiceHelpers.CloseServiceChannel(serviceChannel);
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
         }
     }
 }

@@ -52,7 +52,8 @@ namespace ONVIFCommunicationLayer.ServiceWrappers
             {
                 if (method == AuthenticationMethod.HttpDigest)
                     factory.Credentials.HttpDigest.ClientCredential = new NetworkCredential(connectParams.UserName, connectParams.Password);
-                else if (method == AuthenticationMethod.HttpBasic)
+                // Mono's HTTP channel takes the Digest user from UserName, as it does the Basic one.
+                if (method == AuthenticationMethod.HttpBasic || method == AuthenticationMethod.HttpDigest)
                 {
                     factory.Credentials.UserName.UserName = connectParams.UserName;
                     factory.Credentials.UserName.Password = connectParams.Password;

@@ -119,6 +119,15 @@ namespace Cameras.Common.Parameters
         }
 
         /// <summary>
+        /// True when the parameter is there with a value that passes the check.
+        /// </summary>
+        public bool CheckParameter(TParameterTypeEnum type, Func<string, bool> check)
+        {
+            var pair = GetPairOfType(type);
+            return pair != null && pair.Value != null && check(pair.Value);
+        }
+
+        /// <summary>
         /// Removes every pair of the given parameters; returns how many went.
         /// </summary>
         public int RemoveAll(params TParameterTypeEnum[] types)

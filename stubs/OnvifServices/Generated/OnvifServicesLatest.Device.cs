@@ -3633,6 +3633,20 @@ namespace OnvifServicesLatest.Device
 
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl")]
+    public partial class Service
+    {
+        [System.Xml.Serialization.XmlElementAttribute("Namespace", Order=0)]
+        public string Namespace { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("XAddr", Order=1)]
+        public string XAddr { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Capabilities", Order=2)]
+        public ServiceCapabilities Capabilities { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Version", Order=3)]
+        public OnvifVersion Version { get; set; }
+    }
+
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl")]
     public partial class StorageConfiguration
     {
         [System.Xml.Serialization.XmlElementAttribute("Data", Order=0)]

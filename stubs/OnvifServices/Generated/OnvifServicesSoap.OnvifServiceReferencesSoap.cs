@@ -832,7 +832,7 @@ namespace OnvifServicesSoap.OnvifServiceReferencesSoap
     public partial class FocusConfiguration20
     {
         [System.Xml.Serialization.XmlElementAttribute("AutoFocusMode", Order=0)]
-        public string AutoFocusMode { get; set; }
+        public AutoFocusMode AutoFocusMode { get; set; }
         [System.Xml.Serialization.XmlElementAttribute("DefaultSpeed", Order=1)]
         public float DefaultSpeed { get; set; }
         [System.Xml.Serialization.XmlIgnoreAttribute()]
@@ -1244,7 +1244,7 @@ namespace OnvifServicesSoap.OnvifServiceReferencesSoap
     public partial class PTZPresetTourStatus
     {
         [System.Xml.Serialization.XmlElementAttribute("State", Order=0)]
-        public string State { get; set; }
+        public PTZPresetTourState State { get; set; }
     }
 
     [System.SerializableAttribute()]
@@ -1386,11 +1386,11 @@ namespace OnvifServicesSoap.OnvifServiceReferencesSoap
         [System.Xml.Serialization.XmlElementAttribute("BitrateRange", Order=3)]
         public IntRange BitrateRange { get; set; }
         [System.Xml.Serialization.XmlAttributeAttribute("GovLengthRange")]
-        public string GovLengthRange { get; set; }
+        public int[] GovLengthRange { get; set; }
         [System.Xml.Serialization.XmlAttributeAttribute("FrameRatesSupported")]
-        public string FrameRatesSupported { get; set; }
+        public float[] FrameRatesSupported { get; set; }
         [System.Xml.Serialization.XmlAttributeAttribute("ProfilesSupported")]
-        public string ProfilesSupported { get; set; }
+        public string[] ProfilesSupported { get; set; }
     }
 
     [System.SerializableAttribute()]
@@ -1817,8 +1817,12 @@ namespace OnvifServicesSoap.OnvifServiceReferencesSoap
         public bool Enabled { get; set; }
         [System.Xml.Serialization.XmlElementAttribute("Info", Order=1)]
         public NetworkInterfaceInfo Info { get; set; }
-        [System.Xml.Serialization.XmlElementAttribute("IPv4", Order=2)]
+        [System.Xml.Serialization.XmlElementAttribute("Link", Order=2)]
+        public NetworkInterfaceLink Link { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("IPv4", Order=3)]
         public IPv4NetworkInterface IPv4 { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("IPv6", Order=4)]
+        public IPv6NetworkInterface IPv6 { get; set; }
         [System.Xml.Serialization.XmlAttributeAttribute("token")]
         public string token { get; set; }
     }
@@ -1877,12 +1881,100 @@ namespace OnvifServicesSoap.OnvifServiceReferencesSoap
         public bool Enabled { get; set; }
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool EnabledSpecified { get; set; }
-        [System.Xml.Serialization.XmlElementAttribute("MTU", Order=1)]
+        [System.Xml.Serialization.XmlElementAttribute("Link", Order=1)]
+        public NetworkInterfaceConnectionSetting Link { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("MTU", Order=2)]
         public int MTU { get; set; }
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool MTUSpecified { get; set; }
-        [System.Xml.Serialization.XmlElementAttribute("IPv4", Order=2)]
+        [System.Xml.Serialization.XmlElementAttribute("IPv4", Order=3)]
         public IPv4NetworkInterfaceSetConfiguration IPv4 { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("IPv6", Order=4)]
+        public IPv6NetworkInterfaceSetConfiguration IPv6 { get; set; }
+    }
+
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
+    public partial class NetworkInterfaceLink
+    {
+        [System.Xml.Serialization.XmlElementAttribute("AdminSettings", Order=0)]
+        public NetworkInterfaceConnectionSetting AdminSettings { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("OperSettings", Order=1)]
+        public NetworkInterfaceConnectionSetting OperSettings { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("InterfaceType", Order=2)]
+        public int InterfaceType { get; set; }
+    }
+
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
+    public partial class NetworkInterfaceConnectionSetting
+    {
+        [System.Xml.Serialization.XmlElementAttribute("AutoNegotiation", Order=0)]
+        public bool AutoNegotiation { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Speed", Order=1)]
+        public int Speed { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Duplex", Order=2)]
+        public Duplex Duplex { get; set; }
+    }
+
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
+    public partial class IPv6NetworkInterface
+    {
+        [System.Xml.Serialization.XmlElementAttribute("Enabled", Order=0)]
+        public bool Enabled { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Config", Order=1)]
+        public IPv6Configuration Config { get; set; }
+    }
+
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
+    public partial class IPv6Configuration
+    {
+        [System.Xml.Serialization.XmlElementAttribute("AcceptRouterAdvert", Order=0)]
+        public bool AcceptRouterAdvert { get; set; }
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool AcceptRouterAdvertSpecified { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("DHCP", Order=1)]
+        public IPv6DHCPConfiguration DHCP { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Manual", Order=2)]
+        public PrefixedIPv6Address[] Manual { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("LinkLocal", Order=3)]
+        public PrefixedIPv6Address[] LinkLocal { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("FromDHCP", Order=4)]
+        public PrefixedIPv6Address[] FromDHCP { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("FromRA", Order=5)]
+        public PrefixedIPv6Address[] FromRA { get; set; }
+    }
+
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
+    public partial class IPv6NetworkInterfaceSetConfiguration
+    {
+        [System.Xml.Serialization.XmlElementAttribute("Enabled", Order=0)]
+        public bool Enabled { get; set; }
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool EnabledSpecified { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("AcceptRouterAdvert", Order=1)]
+        public bool AcceptRouterAdvert { get; set; }
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool AcceptRouterAdvertSpecified { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("Manual", Order=2)]
+        public PrefixedIPv6Address[] Manual { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("DHCP", Order=3)]
+        public IPv6DHCPConfiguration DHCP { get; set; }
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool DHCPSpecified { get; set; }
+    }
+
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
+    public partial class PrefixedIPv6Address
+    {
+        [System.Xml.Serialization.XmlElementAttribute("Address", Order=0)]
+        public string Address { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("PrefixLength", Order=1)]
+        public int PrefixLength { get; set; }
     }
 
     [System.SerializableAttribute()]
@@ -2083,8 +2175,6 @@ namespace OnvifServicesSoap.OnvifServiceReferencesSoap
     {
         [System.Xml.Serialization.XmlElementAttribute("Properties", Order=0)]
         public RelayOutputSettings Properties { get; set; }
-        [System.Xml.Serialization.XmlAttributeAttribute("token")]
-        public string token { get; set; }
     }
 
     [System.SerializableAttribute()]
@@ -2103,8 +2193,6 @@ namespace OnvifServicesSoap.OnvifServiceReferencesSoap
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
     public partial class DigitalInput
     {
-        [System.Xml.Serialization.XmlAttributeAttribute("token")]
-        public string token { get; set; }
         [System.Xml.Serialization.XmlAttributeAttribute("IdleState")]
         public string IdleState { get; set; }
     }
@@ -2423,20 +2511,6 @@ namespace OnvifServicesSoap.OnvifServiceReferencesSoap
 
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
-    public partial class Service
-    {
-        [System.Xml.Serialization.XmlElementAttribute("Namespace", Order=0)]
-        public string Namespace { get; set; }
-        [System.Xml.Serialization.XmlElementAttribute("XAddr", Order=1)]
-        public string XAddr { get; set; }
-        [System.Xml.Serialization.XmlElementAttribute("Capabilities", Order=2)]
-        public ServiceCapabilities Capabilities { get; set; }
-        [System.Xml.Serialization.XmlElementAttribute("Version", Order=3)]
-        public OnvifVersion Version { get; set; }
-    }
-
-    [System.SerializableAttribute()]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
     public partial class ServiceCapabilities
     {
         [System.Xml.Serialization.XmlAnyElementAttribute(Order=0)]
@@ -2743,6 +2817,30 @@ namespace OnvifServicesSoap.OnvifServiceReferencesSoap
 
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
+    public enum Duplex
+    {
+        [System.Xml.Serialization.XmlEnumAttribute("Full")]
+        Full,
+        [System.Xml.Serialization.XmlEnumAttribute("Half")]
+        Half,
+    }
+
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
+    public enum IPv6DHCPConfiguration
+    {
+        [System.Xml.Serialization.XmlEnumAttribute("Auto")]
+        Auto,
+        [System.Xml.Serialization.XmlEnumAttribute("Stateful")]
+        Stateful,
+        [System.Xml.Serialization.XmlEnumAttribute("Stateless")]
+        Stateless,
+        [System.Xml.Serialization.XmlEnumAttribute("Off")]
+        Off,
+    }
+
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
     public enum NetworkProtocolType
     {
         [System.Xml.Serialization.XmlEnumAttribute("HTTP")]
@@ -2795,6 +2893,30 @@ namespace OnvifServicesSoap.OnvifServiceReferencesSoap
         OFF,
         [System.Xml.Serialization.XmlEnumAttribute("AUTO")]
         AUTO,
+    }
+
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
+    public enum AutoFocusMode
+    {
+        [System.Xml.Serialization.XmlEnumAttribute("AUTO")]
+        AUTO,
+        [System.Xml.Serialization.XmlEnumAttribute("MANUAL")]
+        MANUAL,
+    }
+
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
+    public enum PTZPresetTourState
+    {
+        [System.Xml.Serialization.XmlEnumAttribute("Idle")]
+        Idle,
+        [System.Xml.Serialization.XmlEnumAttribute("Touring")]
+        Touring,
+        [System.Xml.Serialization.XmlEnumAttribute("Paused")]
+        Paused,
+        [System.Xml.Serialization.XmlEnumAttribute("Extended")]
+        Extended,
     }
 
 }

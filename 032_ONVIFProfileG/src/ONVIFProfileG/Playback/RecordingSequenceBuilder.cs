@@ -114,7 +114,7 @@ namespace ONVIFProfileG.Playback
                 {
                     using (XmlWriter xmlWriter = XmlWriter.Create(stream))
                     {
-                        findEventResult.Event.Message.WriteTo(xmlWriter);
+                        findEventResult.Event.Message.Any.WriteTo(xmlWriter);
                     }
                     stream.Position = 0;
                     message = (Message)m_messageSerializer.Deserialize(stream);
