@@ -8,6 +8,7 @@ namespace NordaDex
 {
     /// <summary>
     /// The COM-visible entry point through which the host finds this driver and its discovery.
+    /// The part holds no Info class: its COM GUID and driver id are ours (made up, not the vendor's).
     /// </summary>
     [ComVisible(true)]
     [Guid("6f0b7d52-3c1e-4a8f-9d27-5b4e1c0a7e31")]
