@@ -695,13 +695,13 @@ namespace NordaDex
             //a matching VideoStream.
             EntityCaps videoEncoderEnt = null;
             // Motion events that name no video stream token are dropped. Otherwise the event goes
-            // to the first encoder whose PTZ source token matches.
+            // to the first encoder whose video source token matches.
             if (motionEventInfo.VideoStream.IsToken)
             {
                 videoEncoderEnt = Caps.GetSubEntityCapsList(EntityType.VideoEncoder)
                                         .FirstOrDefault(ent =>
                                         {
-                                            var param = ent.InternalParams[ParameterType.PtzSourceToken];
+                                            var param = ent.InternalParams[ParameterType.VideoSourceToken];
                                             return param != null &&
                                                 param.Value == motionEventInfo.VideoStream.Token;
                                         });

@@ -58,7 +58,7 @@ namespace ONVIFUnitDriver
                 ParamValuePair token;
                 // The PTZ controls are keyed by the entity's video source token. Without that
                 // token the command cannot be routed.
-                if (entity == null || entity.InternalParams == null || !entity.InternalParams.TryGetValue(ParameterType.VIDEOSOURCETOKEN_CUSTOM, out token))
+                if (entity == null || entity.InternalParams == null || !entity.InternalParams.TryGetValue(ParameterType.VideoSourceToken, out token))
                 {
                     DebugTrace.Error("ONVIF", m_unitGuid, string.Format("DoSendCommand_GetPosition: Failed to retrieve Video Source token for this entity: {0}.",
                                                                     sendCommandParams.EntityGuid));
@@ -250,7 +250,7 @@ namespace ONVIFUnitDriver
         }
 
         /// <summary>
-        /// The video stream is matched by token against VIDEOSOURCETOKEN_CUSTOM, or else by index.
+        /// The video stream is matched by token against VideoSourceToken, or else by index.
         /// This sends both "on" and "off" transitions, unlike the analytics handlers.
         /// </summary>
         protected virtual void ProcessMotionEvent(OnvifInternalMotionEventInfo motionEventInfo)
@@ -265,7 +265,7 @@ namespace ONVIFUnitDriver
                     Caps.GetSubEntityCapsList(EntityType.VideoEncoder)
                         .FirstOrDefault(ent =>
                         {
-                            var paramValuePair = ent.InternalParams[ParameterType.VIDEOSOURCETOKEN_CUSTOM];
+                            var paramValuePair = ent.InternalParams[ParameterType.VideoSourceToken];
                             return paramValuePair != null && paramValuePair.Value == motionEventInfo.VideoStream.Token;
                         });
             }
@@ -310,7 +310,7 @@ namespace ONVIFUnitDriver
                     Caps.GetSubEntityCapsList(EntityType.VideoEncoder)
                         .FirstOrDefault(ent =>
                         {
-                            var paramValuePair = ent.InternalParams[ParameterType.VIDEOSOURCETOKEN_CUSTOM];
+                            var paramValuePair = ent.InternalParams[ParameterType.VideoSourceToken];
                             return paramValuePair != null && paramValuePair.Value == signalLostEventInfo.VideoStream.Token;
                         });
             }
@@ -346,7 +346,7 @@ namespace ONVIFUnitDriver
                     Caps.GetSubEntityCapsList(EntityType.VideoEncoder)
                         .FirstOrDefault(ent =>
                         {
-                            var paramValuePair = ent.InternalParams[ParameterType.VIDEOSOURCETOKEN_CUSTOM];
+                            var paramValuePair = ent.InternalParams[ParameterType.VideoSourceToken];
                             return paramValuePair != null && paramValuePair.Value == tamperingEventInfo.VideoStream.Token;
                         });
             }
@@ -381,7 +381,7 @@ namespace ONVIFUnitDriver
                     Caps.GetSubEntityCapsList(EntityType.VideoEncoder)
                         .FirstOrDefault(ent =>
                         {
-                            var paramValuePair = ent.InternalParams[ParameterType.VIDEOSOURCETOKEN_CUSTOM];
+                            var paramValuePair = ent.InternalParams[ParameterType.VideoSourceToken];
                             return paramValuePair != null && paramValuePair.Value == objectRemovedEventInfo.VideoStream.Token;
                         });
             }
@@ -412,7 +412,7 @@ namespace ONVIFUnitDriver
                     Caps.GetSubEntityCapsList(EntityType.VideoEncoder)
                         .FirstOrDefault(ent =>
                         {
-                            var paramValuePair = ent.InternalParams[ParameterType.VIDEOSOURCETOKEN_CUSTOM];
+                            var paramValuePair = ent.InternalParams[ParameterType.VideoSourceToken];
                             return paramValuePair != null && paramValuePair.Value == objectLeftEventInfo.VideoStream.Token;
                         });
             }
@@ -443,7 +443,7 @@ namespace ONVIFUnitDriver
                     Caps.GetSubEntityCapsList(EntityType.VideoEncoder)
                         .FirstOrDefault(ent =>
                         {
-                            var paramValuePair = ent.InternalParams[ParameterType.VIDEOSOURCETOKEN_CUSTOM];
+                            var paramValuePair = ent.InternalParams[ParameterType.VideoSourceToken];
                             return paramValuePair != null && paramValuePair.Value == faceDetectionEventInfo.VideoStream.Token;
                         });
             }
@@ -508,7 +508,7 @@ namespace ONVIFUnitDriver
                     Caps.GetSubEntityCapsList(EntityType.VideoEncoder)
                         .FirstOrDefault(ent =>
                         {
-                            var paramValuePair = ent.InternalParams[ParameterType.VIDEOSOURCETOKEN_CUSTOM];
+                            var paramValuePair = ent.InternalParams[ParameterType.VideoSourceToken];
                             return paramValuePair != null && paramValuePair.Value == videoAnalyticsEventInfo.VideoSource.Token;
                         });
             }

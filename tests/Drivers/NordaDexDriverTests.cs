@@ -69,6 +69,26 @@ namespace Tests.Drivers
         }
 
         [Fact]
+        public void Motion_of_a_video_source_reaches_the_host_on_the_encoder_of_that_source()
+        {
+            m_camera.Onvif.Topics.Add(OnvifPtzEventTests.MotionAlarmTopic());
+            Assert.Equal(StatusCode.OK, Connect().StatusCode);
+            m_session.Run($"caps {Unit}");
+            var encoders = m_session.Next<OnGetCapabilitiesParams>("OnGetCapabilities", 60).UnitCaps.SubEntities
+                .Where(e => e.Type == EntityType.VideoEncoder).ToList();
+            Assert.Equal(StatusCode.OK, Command(encoders[0], "OnUnitReady").StatusCode);
+            m_camera.Onvif.RaiseEvent("tns1:VideoSource/MotionAlarm", "Source", "vsrc0", "State", "true");
+            OnEvent motion;
+            do
+            {
+                motion = m_session.Next<OnEvent>("OnEvent", 30);
+            }
+            while (motion.EventType != EventType.MotionDetected);
+            Assert.Contains(encoders, e => e.Guid == motion.EntityGuid);
+            Assert.Equal("on", motion.Params.GetPairOfType(ParameterType.MotionOn).Value);
+        }
+
+        [Fact]
         public void Caps_list_the_jpeg2000_stream_with_the_vendor_encoder_options()
         {
             var stream = J2kStream();

@@ -23,13 +23,19 @@ namespace Tests.Drivers
         private static OnvifDevice StartDevice(int port)
         {
             var device = new OnvifDevice { Imaging = true, ServiceCapabilities = true };
-            var tt = OnvifDevice.Tt;
-            device.Topics.Add(new XElement(XName.Get("VideoSource", "http://www.onvif.org/ver10/topics"),
-                new XElement("MotionAlarm", new XElement(tt + "MessageDescription", new XAttribute("IsProperty", "true"),
-                    new XElement(tt + "Source", new XElement(tt + "SimpleItemDescription", new XAttribute("Name", "Source"), new XAttribute("Type", "tt:ReferenceToken"))),
-                    new XElement(tt + "Data", new XElement(tt + "SimpleItemDescription", new XAttribute("Name", "State"), new XAttribute("Type", "xs:boolean")))))));
+            device.Topics.Add(MotionAlarmTopic());
             device.Start(IPAddress.Loopback, new[] { port });
             return device;
+        }
+
+        /// <summary>The VideoSource/MotionAlarm topic as a camera lists it in its event properties.</summary>
+        internal static XElement MotionAlarmTopic()
+        {
+            var tt = OnvifDevice.Tt;
+            return new XElement(XName.Get("VideoSource", "http://www.onvif.org/ver10/topics"),
+                new XElement("MotionAlarm", new XElement(tt + "MessageDescription", new XAttribute("IsProperty", "true"),
+                    new XElement(tt + "Source", new XElement(tt + "SimpleItemDescription", new XAttribute("Name", "Source"), new XAttribute("Type", "tt:ReferenceToken"))),
+                    new XElement(tt + "Data", new XElement(tt + "SimpleItemDescription", new XAttribute("Name", "State"), new XAttribute("Type", "xs:boolean"))))));
         }
 
         /// <summary>Connects and reads the caps; returns the unit's caps.</summary>
