@@ -394,11 +394,11 @@ namespace ONVIFUnitDriver
                         // GetHostEntry(string.Empty) gives an empty HostName). Cameras are told to
                         // send notifications to this machine's name.
                         var localHostName = Dns.GetHostEntry(Dns.GetHostName()).HostName;
-                        Uri notificationListenerAddress = OnvifEventHelper.CreateEventUri(localHostName,
+                        Uri notificationListenerAddress = OnvifEventHelpers.CreateEventUri(localHostName,
                                                                                           m_driverConfig.EventServerPort);
                         
                         // The consumer filter uses the archiver's address on the same event port.
-                        Uri consumerFilterAddress = OnvifEventHelper.CreateEventUri(archiverAddress,
+                        Uri consumerFilterAddress = OnvifEventHelpers.CreateEventUri(archiverAddress,
                                                                                     m_driverConfig.EventServerPort);
 
                         m_eventManagerInitialized =

@@ -471,14 +471,14 @@ namespace ONVIFUnitDriver.Events
         private IEnumerator<ITask> SubscribeClient(ServiceClientMapping client, ResponseMsg responseMsg)
         {
             SubscribeResponse subscribeResponse = null;
-            Subscribe subscribeRequest = OnvifEventHelper.CreateSubscribeRequest(m_addressingUri);
+            Subscribe subscribeRequest = OnvifEventHelpers.CreateSubscribeRequest(m_addressingUri);
 
             // Set the subscribe time
             DateTime requestedTimeout = DateTime.UtcNow + m_timeExtension;
             // The expiry is tracked locally but sent in unit time, for example local 12:02:00 with
             // TimeDiff -3 s sends 12:01:57.
             DateTime unitTime = requestedTimeout + (client.ConnectParams as OnvifConnectParams).TimeDiff;
-            subscribeRequest.InitialTerminationTime = OnvifEventHelper.ConvertToString(unitTime);
+            subscribeRequest.InitialTerminationTime = OnvifEventHelpers.ConvertToString(unitTime);
 
             // Do the subscription to the Notification Producer
             yield return client.NotificationProducerClient.SubscribeCcr(new SubscribeRequest(subscribeRequest))
@@ -497,7 +497,7 @@ namespace ONVIFUnitDriver.Events
             {
                 if (subscribeResponse != null && subscribeResponse.SubscriptionReference != null)
                 {
-                    Uri subscriptionReferenceUri = OnvifEventHelper.ConvertEndpointReferenceTypeToUri(subscribeResponse.SubscriptionReference);
+                    Uri subscriptionReferenceUri = OnvifEventHelpers.ConvertEndpointReferenceTypeToUri(subscribeResponse.SubscriptionReference);
                     if (subscriptionReferenceUri != null && subscribeResponse.SubscriptionReference.Address != null)
                     {
                         // Enter to map

@@ -8,7 +8,7 @@ using OnvifServiceReferencesSoap = OnvifServicesSoap.OnvifServiceReferencesSoap;
 
 namespace ONVIFUnitDriver.Events
 {
-    public static class OnvifEventHelpers
+    public static partial class OnvifEventHelpers
     {
         /// <summary>
         /// The <see cref="NotificationMessageHolderType"/> returned from the camera

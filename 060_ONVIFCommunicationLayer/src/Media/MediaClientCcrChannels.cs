@@ -54,22 +54,10 @@ namespace ONVIFCommunicationLayer.Media
             CleanUpChannel(channel);
         }
 
-        /// <summary>Closes a call's channel after success (aborts it when closing fails).</summary>
+        /// <summary>Closes a call's channel after success (aborts it when it faulted or closing fails).</summary>
         private static void CleanUpChannel(IChannel channel)
         {
-            if (channel == null)
-                return;
-            try
-            {
-                if (channel.State == CommunicationState.Faulted)
-                    channel.Abort();
-                else
-                    channel.Close();
-            }
-            catch (Exception)
-            {
-                channel.Abort();
-            }
+            CcrServiceHelpers.CloseServiceChannel(channel);
         }
 
         /// <summary>A call that timed out leaves the shared channel in doubt: it is made again.</summary>

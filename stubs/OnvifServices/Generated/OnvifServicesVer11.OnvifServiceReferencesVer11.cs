@@ -73,15 +73,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
 
         AddIPAddressFilterResponse EndAddIPAddressFilter(System.IAsyncResult result);
 
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/AddIPAddressFilterCcr", ReplyAction="*")]
-        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        AddIPAddressFilterCcrResponse AddIPAddressFilterCcr(AddIPAddressFilterCcrRequest request);
-
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/device/wsdl/AddIPAddressFilterCcr", ReplyAction="*")]
-        System.IAsyncResult BeginAddIPAddressFilterCcr(AddIPAddressFilterCcrRequest request, System.AsyncCallback callback, object asyncState);
-
-        AddIPAddressFilterCcrResponse EndAddIPAddressFilterCcr(System.IAsyncResult result);
-
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/AddScopes", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
         AddScopesResponse AddScopes(AddScopesRequest request);
@@ -118,15 +109,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
 
         DeleteCertificatesResponse EndDeleteCertificates(System.IAsyncResult result);
 
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/DeleteCertificatesCcr", ReplyAction="*")]
-        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        DeleteCertificatesCcrResponse DeleteCertificatesCcr(DeleteCertificatesCcrRequest request);
-
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/device/wsdl/DeleteCertificatesCcr", ReplyAction="*")]
-        System.IAsyncResult BeginDeleteCertificatesCcr(DeleteCertificatesCcrRequest request, System.AsyncCallback callback, object asyncState);
-
-        DeleteCertificatesCcrResponse EndDeleteCertificatesCcr(System.IAsyncResult result);
-
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/DeleteUsers", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
         DeleteUsersResponse DeleteUsers(DeleteUsersRequest request);
@@ -144,15 +126,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         System.IAsyncResult BeginGetAccessPolicy(GetAccessPolicyRequest request, System.AsyncCallback callback, object asyncState);
 
         GetAccessPolicyResponse EndGetAccessPolicy(System.IAsyncResult result);
-
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/GetAccessPolicyCcr", ReplyAction="*")]
-        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetAccessPolicyCcrResponse GetAccessPolicyCcr(GetAccessPolicyCcrRequest request);
-
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/device/wsdl/GetAccessPolicyCcr", ReplyAction="*")]
-        System.IAsyncResult BeginGetAccessPolicyCcr(GetAccessPolicyCcrRequest request, System.AsyncCallback callback, object asyncState);
-
-        GetAccessPolicyCcrResponse EndGetAccessPolicyCcr(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/GetCapabilities", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
@@ -172,15 +145,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
 
         GetCertificatesResponse EndGetCertificates(System.IAsyncResult result);
 
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/GetCertificatesCcr", ReplyAction="*")]
-        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetCertificatesCcrResponse GetCertificatesCcr(GetCertificatesCcrRequest request);
-
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/device/wsdl/GetCertificatesCcr", ReplyAction="*")]
-        System.IAsyncResult BeginGetCertificatesCcr(GetCertificatesCcrRequest request, System.AsyncCallback callback, object asyncState);
-
-        GetCertificatesCcrResponse EndGetCertificatesCcr(System.IAsyncResult result);
-
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/GetCertificatesStatus", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
         GetCertificatesStatusResponse GetCertificatesStatus(GetCertificatesStatusRequest request);
@@ -190,15 +154,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
 
         GetCertificatesStatusResponse EndGetCertificatesStatus(System.IAsyncResult result);
 
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/GetCertificatesStatusCcr", ReplyAction="*")]
-        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetCertificatesStatusCcrResponse GetCertificatesStatusCcr(GetCertificatesStatusCcrRequest request);
-
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/device/wsdl/GetCertificatesStatusCcr", ReplyAction="*")]
-        System.IAsyncResult BeginGetCertificatesStatusCcr(GetCertificatesStatusCcrRequest request, System.AsyncCallback callback, object asyncState);
-
-        GetCertificatesStatusCcrResponse EndGetCertificatesStatusCcr(System.IAsyncResult result);
-
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/GetClientCertificateMode", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
         GetClientCertificateModeResponse GetClientCertificateMode(GetClientCertificateModeRequest request);
@@ -207,15 +162,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         System.IAsyncResult BeginGetClientCertificateMode(GetClientCertificateModeRequest request, System.AsyncCallback callback, object asyncState);
 
         GetClientCertificateModeResponse EndGetClientCertificateMode(System.IAsyncResult result);
-
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/GetClientCertificateModeCcr", ReplyAction="*")]
-        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetClientCertificateModeCcrResponse GetClientCertificateModeCcr(GetClientCertificateModeCcrRequest request);
-
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/device/wsdl/GetClientCertificateModeCcr", ReplyAction="*")]
-        System.IAsyncResult BeginGetClientCertificateModeCcr(GetClientCertificateModeCcrRequest request, System.AsyncCallback callback, object asyncState);
-
-        GetClientCertificateModeCcrResponse EndGetClientCertificateModeCcr(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/GetDNS", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
@@ -325,15 +271,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
 
         GetPkcs10RequestResponse EndGetPkcs10Request(System.IAsyncResult result);
 
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/GetPkcs10RequestCcr", ReplyAction="*")]
-        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        GetPkcs10RequestCcrResponse GetPkcs10RequestCcr(GetPkcs10RequestCcrRequest request);
-
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/device/wsdl/GetPkcs10RequestCcr", ReplyAction="*")]
-        System.IAsyncResult BeginGetPkcs10RequestCcr(GetPkcs10RequestCcrRequest request, System.AsyncCallback callback, object asyncState);
-
-        GetPkcs10RequestCcrResponse EndGetPkcs10RequestCcr(System.IAsyncResult result);
-
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/GetRelayOutputs", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
         GetRelayOutputsResponse GetRelayOutputs(GetRelayOutputsRequest request);
@@ -433,15 +370,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
 
         LoadCertificatesResponse EndLoadCertificates(System.IAsyncResult result);
 
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/LoadCertificatesCcr", ReplyAction="*")]
-        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        LoadCertificatesCcrResponse LoadCertificatesCcr(LoadCertificatesCcrRequest request);
-
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/device/wsdl/LoadCertificatesCcr", ReplyAction="*")]
-        System.IAsyncResult BeginLoadCertificatesCcr(LoadCertificatesCcrRequest request, System.AsyncCallback callback, object asyncState);
-
-        LoadCertificatesCcrResponse EndLoadCertificatesCcr(System.IAsyncResult result);
-
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/RemoveIPAddressFilter", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
         RemoveIPAddressFilterResponse RemoveIPAddressFilter(RemoveIPAddressFilterRequest request);
@@ -450,15 +378,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         System.IAsyncResult BeginRemoveIPAddressFilter(RemoveIPAddressFilterRequest request, System.AsyncCallback callback, object asyncState);
 
         RemoveIPAddressFilterResponse EndRemoveIPAddressFilter(System.IAsyncResult result);
-
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/RemoveIPAddressFilterCcr", ReplyAction="*")]
-        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        RemoveIPAddressFilterCcrResponse RemoveIPAddressFilterCcr(RemoveIPAddressFilterCcrRequest request);
-
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/device/wsdl/RemoveIPAddressFilterCcr", ReplyAction="*")]
-        System.IAsyncResult BeginRemoveIPAddressFilterCcr(RemoveIPAddressFilterCcrRequest request, System.AsyncCallback callback, object asyncState);
-
-        RemoveIPAddressFilterCcrResponse EndRemoveIPAddressFilterCcr(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/RemoveScopes", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
@@ -487,15 +406,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
 
         SetAccessPolicyResponse EndSetAccessPolicy(System.IAsyncResult result);
 
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/SetAccessPolicyCcr", ReplyAction="*")]
-        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        SetAccessPolicyCcrResponse SetAccessPolicyCcr(SetAccessPolicyCcrRequest request);
-
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/device/wsdl/SetAccessPolicyCcr", ReplyAction="*")]
-        System.IAsyncResult BeginSetAccessPolicyCcr(SetAccessPolicyCcrRequest request, System.AsyncCallback callback, object asyncState);
-
-        SetAccessPolicyCcrResponse EndSetAccessPolicyCcr(System.IAsyncResult result);
-
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/SetCertificatesStatus", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
         SetCertificatesStatusResponse SetCertificatesStatus(SetCertificatesStatusRequest request);
@@ -505,15 +415,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
 
         SetCertificatesStatusResponse EndSetCertificatesStatus(System.IAsyncResult result);
 
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/SetCertificatesStatusCcr", ReplyAction="*")]
-        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        SetCertificatesStatusCcrResponse SetCertificatesStatusCcr(SetCertificatesStatusCcrRequest request);
-
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/device/wsdl/SetCertificatesStatusCcr", ReplyAction="*")]
-        System.IAsyncResult BeginSetCertificatesStatusCcr(SetCertificatesStatusCcrRequest request, System.AsyncCallback callback, object asyncState);
-
-        SetCertificatesStatusCcrResponse EndSetCertificatesStatusCcr(System.IAsyncResult result);
-
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/SetClientCertificateMode", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
         SetClientCertificateModeResponse SetClientCertificateMode(SetClientCertificateModeRequest request);
@@ -522,15 +423,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         System.IAsyncResult BeginSetClientCertificateMode(SetClientCertificateModeRequest request, System.AsyncCallback callback, object asyncState);
 
         SetClientCertificateModeResponse EndSetClientCertificateMode(System.IAsyncResult result);
-
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/SetClientCertificateModeCcr", ReplyAction="*")]
-        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        SetClientCertificateModeCcrResponse SetClientCertificateModeCcr(SetClientCertificateModeCcrRequest request);
-
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/device/wsdl/SetClientCertificateModeCcr", ReplyAction="*")]
-        System.IAsyncResult BeginSetClientCertificateModeCcr(SetClientCertificateModeCcrRequest request, System.AsyncCallback callback, object asyncState);
-
-        SetClientCertificateModeCcrResponse EndSetClientCertificateModeCcr(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/SetDNS", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
@@ -585,15 +477,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         System.IAsyncResult BeginSetIPAddressFilter(SetIPAddressFilterRequest request, System.AsyncCallback callback, object asyncState);
 
         SetIPAddressFilterResponse EndSetIPAddressFilter(System.IAsyncResult result);
-
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/SetIPAddressFilterCcr", ReplyAction="*")]
-        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
-        SetIPAddressFilterCcrResponse SetIPAddressFilterCcr(SetIPAddressFilterCcrRequest request);
-
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.onvif.org/ver10/device/wsdl/SetIPAddressFilterCcr", ReplyAction="*")]
-        System.IAsyncResult BeginSetIPAddressFilterCcr(SetIPAddressFilterCcrRequest request, System.AsyncCallback callback, object asyncState);
-
-        SetIPAddressFilterCcrResponse EndSetIPAddressFilterCcr(System.IAsyncResult result);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/SetNTP", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
@@ -732,9 +615,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public AddIPAddressFilterResponse AddIPAddressFilter(AddIPAddressFilterRequest request) { return base.Channel.AddIPAddressFilter(request); }
         public System.IAsyncResult BeginAddIPAddressFilter(AddIPAddressFilterRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginAddIPAddressFilter(request, callback, asyncState); }
         public AddIPAddressFilterResponse EndAddIPAddressFilter(System.IAsyncResult result) { return base.Channel.EndAddIPAddressFilter(result); }
-        public AddIPAddressFilterCcrResponse AddIPAddressFilterCcr(AddIPAddressFilterCcrRequest request) { return base.Channel.AddIPAddressFilterCcr(request); }
-        public System.IAsyncResult BeginAddIPAddressFilterCcr(AddIPAddressFilterCcrRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginAddIPAddressFilterCcr(request, callback, asyncState); }
-        public AddIPAddressFilterCcrResponse EndAddIPAddressFilterCcr(System.IAsyncResult result) { return base.Channel.EndAddIPAddressFilterCcr(result); }
         public AddScopesResponse AddScopes(AddScopesRequest request) { return base.Channel.AddScopes(request); }
         public System.IAsyncResult BeginAddScopes(AddScopesRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginAddScopes(request, callback, asyncState); }
         public AddScopesResponse EndAddScopes(System.IAsyncResult result) { return base.Channel.EndAddScopes(result); }
@@ -747,39 +627,24 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public DeleteCertificatesResponse DeleteCertificates(DeleteCertificatesRequest request) { return base.Channel.DeleteCertificates(request); }
         public System.IAsyncResult BeginDeleteCertificates(DeleteCertificatesRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginDeleteCertificates(request, callback, asyncState); }
         public DeleteCertificatesResponse EndDeleteCertificates(System.IAsyncResult result) { return base.Channel.EndDeleteCertificates(result); }
-        public DeleteCertificatesCcrResponse DeleteCertificatesCcr(DeleteCertificatesCcrRequest request) { return base.Channel.DeleteCertificatesCcr(request); }
-        public System.IAsyncResult BeginDeleteCertificatesCcr(DeleteCertificatesCcrRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginDeleteCertificatesCcr(request, callback, asyncState); }
-        public DeleteCertificatesCcrResponse EndDeleteCertificatesCcr(System.IAsyncResult result) { return base.Channel.EndDeleteCertificatesCcr(result); }
         public DeleteUsersResponse DeleteUsers(DeleteUsersRequest request) { return base.Channel.DeleteUsers(request); }
         public System.IAsyncResult BeginDeleteUsers(DeleteUsersRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginDeleteUsers(request, callback, asyncState); }
         public DeleteUsersResponse EndDeleteUsers(System.IAsyncResult result) { return base.Channel.EndDeleteUsers(result); }
         public GetAccessPolicyResponse GetAccessPolicy(GetAccessPolicyRequest request) { return base.Channel.GetAccessPolicy(request); }
         public System.IAsyncResult BeginGetAccessPolicy(GetAccessPolicyRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetAccessPolicy(request, callback, asyncState); }
         public GetAccessPolicyResponse EndGetAccessPolicy(System.IAsyncResult result) { return base.Channel.EndGetAccessPolicy(result); }
-        public GetAccessPolicyCcrResponse GetAccessPolicyCcr(GetAccessPolicyCcrRequest request) { return base.Channel.GetAccessPolicyCcr(request); }
-        public System.IAsyncResult BeginGetAccessPolicyCcr(GetAccessPolicyCcrRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetAccessPolicyCcr(request, callback, asyncState); }
-        public GetAccessPolicyCcrResponse EndGetAccessPolicyCcr(System.IAsyncResult result) { return base.Channel.EndGetAccessPolicyCcr(result); }
         public GetCapabilitiesResponse GetCapabilities(GetCapabilitiesRequest request) { return base.Channel.GetCapabilities(request); }
         public System.IAsyncResult BeginGetCapabilities(GetCapabilitiesRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetCapabilities(request, callback, asyncState); }
         public GetCapabilitiesResponse EndGetCapabilities(System.IAsyncResult result) { return base.Channel.EndGetCapabilities(result); }
         public GetCertificatesResponse GetCertificates(GetCertificatesRequest request) { return base.Channel.GetCertificates(request); }
         public System.IAsyncResult BeginGetCertificates(GetCertificatesRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetCertificates(request, callback, asyncState); }
         public GetCertificatesResponse EndGetCertificates(System.IAsyncResult result) { return base.Channel.EndGetCertificates(result); }
-        public GetCertificatesCcrResponse GetCertificatesCcr(GetCertificatesCcrRequest request) { return base.Channel.GetCertificatesCcr(request); }
-        public System.IAsyncResult BeginGetCertificatesCcr(GetCertificatesCcrRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetCertificatesCcr(request, callback, asyncState); }
-        public GetCertificatesCcrResponse EndGetCertificatesCcr(System.IAsyncResult result) { return base.Channel.EndGetCertificatesCcr(result); }
         public GetCertificatesStatusResponse GetCertificatesStatus(GetCertificatesStatusRequest request) { return base.Channel.GetCertificatesStatus(request); }
         public System.IAsyncResult BeginGetCertificatesStatus(GetCertificatesStatusRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetCertificatesStatus(request, callback, asyncState); }
         public GetCertificatesStatusResponse EndGetCertificatesStatus(System.IAsyncResult result) { return base.Channel.EndGetCertificatesStatus(result); }
-        public GetCertificatesStatusCcrResponse GetCertificatesStatusCcr(GetCertificatesStatusCcrRequest request) { return base.Channel.GetCertificatesStatusCcr(request); }
-        public System.IAsyncResult BeginGetCertificatesStatusCcr(GetCertificatesStatusCcrRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetCertificatesStatusCcr(request, callback, asyncState); }
-        public GetCertificatesStatusCcrResponse EndGetCertificatesStatusCcr(System.IAsyncResult result) { return base.Channel.EndGetCertificatesStatusCcr(result); }
         public GetClientCertificateModeResponse GetClientCertificateMode(GetClientCertificateModeRequest request) { return base.Channel.GetClientCertificateMode(request); }
         public System.IAsyncResult BeginGetClientCertificateMode(GetClientCertificateModeRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetClientCertificateMode(request, callback, asyncState); }
         public GetClientCertificateModeResponse EndGetClientCertificateMode(System.IAsyncResult result) { return base.Channel.EndGetClientCertificateMode(result); }
-        public GetClientCertificateModeCcrResponse GetClientCertificateModeCcr(GetClientCertificateModeCcrRequest request) { return base.Channel.GetClientCertificateModeCcr(request); }
-        public System.IAsyncResult BeginGetClientCertificateModeCcr(GetClientCertificateModeCcrRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetClientCertificateModeCcr(request, callback, asyncState); }
-        public GetClientCertificateModeCcrResponse EndGetClientCertificateModeCcr(System.IAsyncResult result) { return base.Channel.EndGetClientCertificateModeCcr(result); }
         public GetDNSResponse GetDNS(GetDNSRequest request) { return base.Channel.GetDNS(request); }
         public System.IAsyncResult BeginGetDNS(GetDNSRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetDNS(request, callback, asyncState); }
         public GetDNSResponse EndGetDNS(System.IAsyncResult result) { return base.Channel.EndGetDNS(result); }
@@ -816,9 +681,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public GetPkcs10RequestResponse GetPkcs10Request(GetPkcs10RequestRequest request) { return base.Channel.GetPkcs10Request(request); }
         public System.IAsyncResult BeginGetPkcs10Request(GetPkcs10RequestRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetPkcs10Request(request, callback, asyncState); }
         public GetPkcs10RequestResponse EndGetPkcs10Request(System.IAsyncResult result) { return base.Channel.EndGetPkcs10Request(result); }
-        public GetPkcs10RequestCcrResponse GetPkcs10RequestCcr(GetPkcs10RequestCcrRequest request) { return base.Channel.GetPkcs10RequestCcr(request); }
-        public System.IAsyncResult BeginGetPkcs10RequestCcr(GetPkcs10RequestCcrRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetPkcs10RequestCcr(request, callback, asyncState); }
-        public GetPkcs10RequestCcrResponse EndGetPkcs10RequestCcr(System.IAsyncResult result) { return base.Channel.EndGetPkcs10RequestCcr(result); }
         public GetRelayOutputsResponse GetRelayOutputs(GetRelayOutputsRequest request) { return base.Channel.GetRelayOutputs(request); }
         public System.IAsyncResult BeginGetRelayOutputs(GetRelayOutputsRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginGetRelayOutputs(request, callback, asyncState); }
         public GetRelayOutputsResponse EndGetRelayOutputs(System.IAsyncResult result) { return base.Channel.EndGetRelayOutputs(result); }
@@ -852,15 +714,9 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public LoadCertificatesResponse LoadCertificates(LoadCertificatesRequest request) { return base.Channel.LoadCertificates(request); }
         public System.IAsyncResult BeginLoadCertificates(LoadCertificatesRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginLoadCertificates(request, callback, asyncState); }
         public LoadCertificatesResponse EndLoadCertificates(System.IAsyncResult result) { return base.Channel.EndLoadCertificates(result); }
-        public LoadCertificatesCcrResponse LoadCertificatesCcr(LoadCertificatesCcrRequest request) { return base.Channel.LoadCertificatesCcr(request); }
-        public System.IAsyncResult BeginLoadCertificatesCcr(LoadCertificatesCcrRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginLoadCertificatesCcr(request, callback, asyncState); }
-        public LoadCertificatesCcrResponse EndLoadCertificatesCcr(System.IAsyncResult result) { return base.Channel.EndLoadCertificatesCcr(result); }
         public RemoveIPAddressFilterResponse RemoveIPAddressFilter(RemoveIPAddressFilterRequest request) { return base.Channel.RemoveIPAddressFilter(request); }
         public System.IAsyncResult BeginRemoveIPAddressFilter(RemoveIPAddressFilterRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginRemoveIPAddressFilter(request, callback, asyncState); }
         public RemoveIPAddressFilterResponse EndRemoveIPAddressFilter(System.IAsyncResult result) { return base.Channel.EndRemoveIPAddressFilter(result); }
-        public RemoveIPAddressFilterCcrResponse RemoveIPAddressFilterCcr(RemoveIPAddressFilterCcrRequest request) { return base.Channel.RemoveIPAddressFilterCcr(request); }
-        public System.IAsyncResult BeginRemoveIPAddressFilterCcr(RemoveIPAddressFilterCcrRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginRemoveIPAddressFilterCcr(request, callback, asyncState); }
-        public RemoveIPAddressFilterCcrResponse EndRemoveIPAddressFilterCcr(System.IAsyncResult result) { return base.Channel.EndRemoveIPAddressFilterCcr(result); }
         public RemoveScopesResponse RemoveScopes(RemoveScopesRequest request) { return base.Channel.RemoveScopes(request); }
         public System.IAsyncResult BeginRemoveScopes(RemoveScopesRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginRemoveScopes(request, callback, asyncState); }
         public RemoveScopesResponse EndRemoveScopes(System.IAsyncResult result) { return base.Channel.EndRemoveScopes(result); }
@@ -870,21 +726,12 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public SetAccessPolicyResponse SetAccessPolicy(SetAccessPolicyRequest request) { return base.Channel.SetAccessPolicy(request); }
         public System.IAsyncResult BeginSetAccessPolicy(SetAccessPolicyRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetAccessPolicy(request, callback, asyncState); }
         public SetAccessPolicyResponse EndSetAccessPolicy(System.IAsyncResult result) { return base.Channel.EndSetAccessPolicy(result); }
-        public SetAccessPolicyCcrResponse SetAccessPolicyCcr(SetAccessPolicyCcrRequest request) { return base.Channel.SetAccessPolicyCcr(request); }
-        public System.IAsyncResult BeginSetAccessPolicyCcr(SetAccessPolicyCcrRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetAccessPolicyCcr(request, callback, asyncState); }
-        public SetAccessPolicyCcrResponse EndSetAccessPolicyCcr(System.IAsyncResult result) { return base.Channel.EndSetAccessPolicyCcr(result); }
         public SetCertificatesStatusResponse SetCertificatesStatus(SetCertificatesStatusRequest request) { return base.Channel.SetCertificatesStatus(request); }
         public System.IAsyncResult BeginSetCertificatesStatus(SetCertificatesStatusRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetCertificatesStatus(request, callback, asyncState); }
         public SetCertificatesStatusResponse EndSetCertificatesStatus(System.IAsyncResult result) { return base.Channel.EndSetCertificatesStatus(result); }
-        public SetCertificatesStatusCcrResponse SetCertificatesStatusCcr(SetCertificatesStatusCcrRequest request) { return base.Channel.SetCertificatesStatusCcr(request); }
-        public System.IAsyncResult BeginSetCertificatesStatusCcr(SetCertificatesStatusCcrRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetCertificatesStatusCcr(request, callback, asyncState); }
-        public SetCertificatesStatusCcrResponse EndSetCertificatesStatusCcr(System.IAsyncResult result) { return base.Channel.EndSetCertificatesStatusCcr(result); }
         public SetClientCertificateModeResponse SetClientCertificateMode(SetClientCertificateModeRequest request) { return base.Channel.SetClientCertificateMode(request); }
         public System.IAsyncResult BeginSetClientCertificateMode(SetClientCertificateModeRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetClientCertificateMode(request, callback, asyncState); }
         public SetClientCertificateModeResponse EndSetClientCertificateMode(System.IAsyncResult result) { return base.Channel.EndSetClientCertificateMode(result); }
-        public SetClientCertificateModeCcrResponse SetClientCertificateModeCcr(SetClientCertificateModeCcrRequest request) { return base.Channel.SetClientCertificateModeCcr(request); }
-        public System.IAsyncResult BeginSetClientCertificateModeCcr(SetClientCertificateModeCcrRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetClientCertificateModeCcr(request, callback, asyncState); }
-        public SetClientCertificateModeCcrResponse EndSetClientCertificateModeCcr(System.IAsyncResult result) { return base.Channel.EndSetClientCertificateModeCcr(result); }
         public SetDNSResponse SetDNS(SetDNSRequest request) { return base.Channel.SetDNS(request); }
         public System.IAsyncResult BeginSetDNS(SetDNSRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetDNS(request, callback, asyncState); }
         public SetDNSResponse EndSetDNS(System.IAsyncResult result) { return base.Channel.EndSetDNS(result); }
@@ -903,9 +750,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         public SetIPAddressFilterResponse SetIPAddressFilter(SetIPAddressFilterRequest request) { return base.Channel.SetIPAddressFilter(request); }
         public System.IAsyncResult BeginSetIPAddressFilter(SetIPAddressFilterRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetIPAddressFilter(request, callback, asyncState); }
         public SetIPAddressFilterResponse EndSetIPAddressFilter(System.IAsyncResult result) { return base.Channel.EndSetIPAddressFilter(result); }
-        public SetIPAddressFilterCcrResponse SetIPAddressFilterCcr(SetIPAddressFilterCcrRequest request) { return base.Channel.SetIPAddressFilterCcr(request); }
-        public System.IAsyncResult BeginSetIPAddressFilterCcr(SetIPAddressFilterCcrRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetIPAddressFilterCcr(request, callback, asyncState); }
-        public SetIPAddressFilterCcrResponse EndSetIPAddressFilterCcr(System.IAsyncResult result) { return base.Channel.EndSetIPAddressFilterCcr(result); }
         public SetNTPResponse SetNTP(SetNTPRequest request) { return base.Channel.SetNTP(request); }
         public System.IAsyncResult BeginSetNTP(SetNTPRequest request, System.AsyncCallback callback, object asyncState) { return base.Channel.BeginSetNTP(request, callback, asyncState); }
         public SetNTPResponse EndSetNTP(System.IAsyncResult result) { return base.Channel.EndSetNTP(result); }
@@ -971,29 +815,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     public partial class AddIPAddressFilterResponse
     {
         public AddIPAddressFilterResponse() { }
-    }
-
-    [System.SerializableAttribute()]
-    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/device/wsdl")]
-    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
-    public partial class AddIPAddressFilterCcr
-    {
-    }
-
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
-    public partial class AddIPAddressFilterCcrRequest
-    {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="AddIPAddressFilterCcr", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public AddIPAddressFilterCcr AddIPAddressFilterCcr;
-
-        public AddIPAddressFilterCcrRequest() { }
-        public AddIPAddressFilterCcrRequest(AddIPAddressFilterCcr AddIPAddressFilterCcr) { this.AddIPAddressFilterCcr = AddIPAddressFilterCcr; }
-    }
-
-    [System.ServiceModel.MessageContractAttribute(WrapperName="AddIPAddressFilterCcrResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
-    public partial class AddIPAddressFilterCcrResponse
-    {
-        public AddIPAddressFilterCcrResponse() { }
     }
 
     [System.SerializableAttribute()]
@@ -1091,29 +912,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/device/wsdl")]
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
-    public partial class DeleteCertificatesCcr
-    {
-    }
-
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
-    public partial class DeleteCertificatesCcrRequest
-    {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="DeleteCertificatesCcr", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public DeleteCertificatesCcr DeleteCertificatesCcr;
-
-        public DeleteCertificatesCcrRequest() { }
-        public DeleteCertificatesCcrRequest(DeleteCertificatesCcr DeleteCertificatesCcr) { this.DeleteCertificatesCcr = DeleteCertificatesCcr; }
-    }
-
-    [System.ServiceModel.MessageContractAttribute(WrapperName="DeleteCertificatesCcrResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
-    public partial class DeleteCertificatesCcrResponse
-    {
-        public DeleteCertificatesCcrResponse() { }
-    }
-
-    [System.SerializableAttribute()]
-    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/device/wsdl")]
-    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class DeleteUsers
     {
     }
@@ -1155,29 +953,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     public partial class GetAccessPolicyResponse
     {
         public GetAccessPolicyResponse() { }
-    }
-
-    [System.SerializableAttribute()]
-    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/device/wsdl")]
-    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
-    public partial class GetAccessPolicyCcr
-    {
-    }
-
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
-    public partial class GetAccessPolicyCcrRequest
-    {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetAccessPolicyCcr", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public GetAccessPolicyCcr GetAccessPolicyCcr;
-
-        public GetAccessPolicyCcrRequest() { }
-        public GetAccessPolicyCcrRequest(GetAccessPolicyCcr GetAccessPolicyCcr) { this.GetAccessPolicyCcr = GetAccessPolicyCcr; }
-    }
-
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetAccessPolicyCcrResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
-    public partial class GetAccessPolicyCcrResponse
-    {
-        public GetAccessPolicyCcrResponse() { }
     }
 
     [System.SerializableAttribute()]
@@ -1233,29 +1008,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/device/wsdl")]
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
-    public partial class GetCertificatesCcr
-    {
-    }
-
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
-    public partial class GetCertificatesCcrRequest
-    {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetCertificatesCcr", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public GetCertificatesCcr GetCertificatesCcr;
-
-        public GetCertificatesCcrRequest() { }
-        public GetCertificatesCcrRequest(GetCertificatesCcr GetCertificatesCcr) { this.GetCertificatesCcr = GetCertificatesCcr; }
-    }
-
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetCertificatesCcrResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
-    public partial class GetCertificatesCcrResponse
-    {
-        public GetCertificatesCcrResponse() { }
-    }
-
-    [System.SerializableAttribute()]
-    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/device/wsdl")]
-    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class GetCertificatesStatus
     {
     }
@@ -1281,29 +1033,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/device/wsdl")]
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
-    public partial class GetCertificatesStatusCcr
-    {
-    }
-
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
-    public partial class GetCertificatesStatusCcrRequest
-    {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetCertificatesStatusCcr", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public GetCertificatesStatusCcr GetCertificatesStatusCcr;
-
-        public GetCertificatesStatusCcrRequest() { }
-        public GetCertificatesStatusCcrRequest(GetCertificatesStatusCcr GetCertificatesStatusCcr) { this.GetCertificatesStatusCcr = GetCertificatesStatusCcr; }
-    }
-
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetCertificatesStatusCcrResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
-    public partial class GetCertificatesStatusCcrResponse
-    {
-        public GetCertificatesStatusCcrResponse() { }
-    }
-
-    [System.SerializableAttribute()]
-    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/device/wsdl")]
-    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class GetClientCertificateMode
     {
     }
@@ -1323,29 +1052,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
         [System.ServiceModel.MessageBodyMemberAttribute(Name="Enabled", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
         public bool Enabled;
         public GetClientCertificateModeResponse() { }
-    }
-
-    [System.SerializableAttribute()]
-    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/device/wsdl")]
-    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
-    public partial class GetClientCertificateModeCcr
-    {
-    }
-
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
-    public partial class GetClientCertificateModeCcrRequest
-    {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetClientCertificateModeCcr", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public GetClientCertificateModeCcr GetClientCertificateModeCcr;
-
-        public GetClientCertificateModeCcrRequest() { }
-        public GetClientCertificateModeCcrRequest(GetClientCertificateModeCcr GetClientCertificateModeCcr) { this.GetClientCertificateModeCcr = GetClientCertificateModeCcr; }
-    }
-
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetClientCertificateModeCcrResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
-    public partial class GetClientCertificateModeCcrResponse
-    {
-        public GetClientCertificateModeCcrResponse() { }
     }
 
     [System.SerializableAttribute()]
@@ -1671,29 +1377,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/device/wsdl")]
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
-    public partial class GetPkcs10RequestCcr
-    {
-    }
-
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
-    public partial class GetPkcs10RequestCcrRequest
-    {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetPkcs10RequestCcr", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public GetPkcs10RequestCcr GetPkcs10RequestCcr;
-
-        public GetPkcs10RequestCcrRequest() { }
-        public GetPkcs10RequestCcrRequest(GetPkcs10RequestCcr GetPkcs10RequestCcr) { this.GetPkcs10RequestCcr = GetPkcs10RequestCcr; }
-    }
-
-    [System.ServiceModel.MessageContractAttribute(WrapperName="GetPkcs10RequestCcrResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
-    public partial class GetPkcs10RequestCcrResponse
-    {
-        public GetPkcs10RequestCcrResponse() { }
-    }
-
-    [System.SerializableAttribute()]
-    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/device/wsdl")]
-    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class GetRelayOutputs
     {
     }
@@ -1966,29 +1649,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/device/wsdl")]
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
-    public partial class LoadCertificatesCcr
-    {
-    }
-
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
-    public partial class LoadCertificatesCcrRequest
-    {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="LoadCertificatesCcr", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public LoadCertificatesCcr LoadCertificatesCcr;
-
-        public LoadCertificatesCcrRequest() { }
-        public LoadCertificatesCcrRequest(LoadCertificatesCcr LoadCertificatesCcr) { this.LoadCertificatesCcr = LoadCertificatesCcr; }
-    }
-
-    [System.ServiceModel.MessageContractAttribute(WrapperName="LoadCertificatesCcrResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
-    public partial class LoadCertificatesCcrResponse
-    {
-        public LoadCertificatesCcrResponse() { }
-    }
-
-    [System.SerializableAttribute()]
-    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/device/wsdl")]
-    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class RemoveIPAddressFilter
     {
     }
@@ -2007,29 +1667,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     public partial class RemoveIPAddressFilterResponse
     {
         public RemoveIPAddressFilterResponse() { }
-    }
-
-    [System.SerializableAttribute()]
-    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/device/wsdl")]
-    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
-    public partial class RemoveIPAddressFilterCcr
-    {
-    }
-
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
-    public partial class RemoveIPAddressFilterCcrRequest
-    {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="RemoveIPAddressFilterCcr", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public RemoveIPAddressFilterCcr RemoveIPAddressFilterCcr;
-
-        public RemoveIPAddressFilterCcrRequest() { }
-        public RemoveIPAddressFilterCcrRequest(RemoveIPAddressFilterCcr RemoveIPAddressFilterCcr) { this.RemoveIPAddressFilterCcr = RemoveIPAddressFilterCcr; }
-    }
-
-    [System.ServiceModel.MessageContractAttribute(WrapperName="RemoveIPAddressFilterCcrResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
-    public partial class RemoveIPAddressFilterCcrResponse
-    {
-        public RemoveIPAddressFilterCcrResponse() { }
     }
 
     [System.SerializableAttribute()]
@@ -2107,29 +1744,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/device/wsdl")]
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
-    public partial class SetAccessPolicyCcr
-    {
-    }
-
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
-    public partial class SetAccessPolicyCcrRequest
-    {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="SetAccessPolicyCcr", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public SetAccessPolicyCcr SetAccessPolicyCcr;
-
-        public SetAccessPolicyCcrRequest() { }
-        public SetAccessPolicyCcrRequest(SetAccessPolicyCcr SetAccessPolicyCcr) { this.SetAccessPolicyCcr = SetAccessPolicyCcr; }
-    }
-
-    [System.ServiceModel.MessageContractAttribute(WrapperName="SetAccessPolicyCcrResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
-    public partial class SetAccessPolicyCcrResponse
-    {
-        public SetAccessPolicyCcrResponse() { }
-    }
-
-    [System.SerializableAttribute()]
-    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/device/wsdl")]
-    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
     public partial class SetCertificatesStatus
     {
     }
@@ -2148,29 +1762,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     public partial class SetCertificatesStatusResponse
     {
         public SetCertificatesStatusResponse() { }
-    }
-
-    [System.SerializableAttribute()]
-    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/device/wsdl")]
-    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
-    public partial class SetCertificatesStatusCcr
-    {
-    }
-
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
-    public partial class SetCertificatesStatusCcrRequest
-    {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="SetCertificatesStatusCcr", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public SetCertificatesStatusCcr SetCertificatesStatusCcr;
-
-        public SetCertificatesStatusCcrRequest() { }
-        public SetCertificatesStatusCcrRequest(SetCertificatesStatusCcr SetCertificatesStatusCcr) { this.SetCertificatesStatusCcr = SetCertificatesStatusCcr; }
-    }
-
-    [System.ServiceModel.MessageContractAttribute(WrapperName="SetCertificatesStatusCcrResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
-    public partial class SetCertificatesStatusCcrResponse
-    {
-        public SetCertificatesStatusCcrResponse() { }
     }
 
     [System.SerializableAttribute()]
@@ -2195,29 +1786,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     public partial class SetClientCertificateModeResponse
     {
         public SetClientCertificateModeResponse() { }
-    }
-
-    [System.SerializableAttribute()]
-    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/device/wsdl")]
-    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
-    public partial class SetClientCertificateModeCcr
-    {
-    }
-
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
-    public partial class SetClientCertificateModeCcrRequest
-    {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="SetClientCertificateModeCcr", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public SetClientCertificateModeCcr SetClientCertificateModeCcr;
-
-        public SetClientCertificateModeCcrRequest() { }
-        public SetClientCertificateModeCcrRequest(SetClientCertificateModeCcr SetClientCertificateModeCcr) { this.SetClientCertificateModeCcr = SetClientCertificateModeCcr; }
-    }
-
-    [System.ServiceModel.MessageContractAttribute(WrapperName="SetClientCertificateModeCcrResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
-    public partial class SetClientCertificateModeCcrResponse
-    {
-        public SetClientCertificateModeCcrResponse() { }
     }
 
     [System.SerializableAttribute()]
@@ -2372,29 +1940,6 @@ namespace OnvifServicesVer11.OnvifServiceReferencesVer11
     public partial class SetIPAddressFilterResponse
     {
         public SetIPAddressFilterResponse() { }
-    }
-
-    [System.SerializableAttribute()]
-    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.onvif.org/ver10/device/wsdl")]
-    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.onvif.org/ver10/device/wsdl", IsNullable=false)]
-    public partial class SetIPAddressFilterCcr
-    {
-    }
-
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
-    public partial class SetIPAddressFilterCcrRequest
-    {
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="SetIPAddressFilterCcr", Namespace="http://www.onvif.org/ver10/device/wsdl", Order=0)]
-        public SetIPAddressFilterCcr SetIPAddressFilterCcr;
-
-        public SetIPAddressFilterCcrRequest() { }
-        public SetIPAddressFilterCcrRequest(SetIPAddressFilterCcr SetIPAddressFilterCcr) { this.SetIPAddressFilterCcr = SetIPAddressFilterCcr; }
-    }
-
-    [System.ServiceModel.MessageContractAttribute(WrapperName="SetIPAddressFilterCcrResponse", WrapperNamespace="http://www.onvif.org/ver10/device/wsdl", IsWrapped=true)]
-    public partial class SetIPAddressFilterCcrResponse
-    {
-        public SetIPAddressFilterCcrResponse() { }
     }
 
     [System.SerializableAttribute()]

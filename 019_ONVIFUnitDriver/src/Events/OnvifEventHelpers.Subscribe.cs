@@ -1,14 +1,14 @@
 using System;
 using System.Net;
 using System.Xml;
-using OnvifServicesSoap.OnvifServiceReferencesSoap;
+using OnvifServiceReferencesSoap = OnvifServicesSoap.OnvifServiceReferencesSoap;
 
 namespace ONVIFUnitDriver.Events
 {
     /// <summary>
     /// Helpers of the base-notification (push) path, on the OASIS WS-BaseNotification types.
     /// </summary>
-    public static class OnvifEventHelper
+    public static partial class OnvifEventHelpers
     {
         /// <summary>
         /// The address the camera is told to send its notifications to. An empty host (Mono's
@@ -19,9 +19,15 @@ namespace ONVIFUnitDriver.Events
             return new UriBuilder(Uri.UriSchemeHttp, string.IsNullOrEmpty(host) ? Dns.GetHostName() : host, port, "/").Uri;
         }
 
-        public static Subscribe CreateSubscribeRequest(Uri consumerUri)
+        public static OnvifServiceReferencesSoap.Subscribe CreateSubscribeRequest(Uri consumerUri)
         {
-            return new Subscribe { ConsumerReference = new EndpointReferenceType { Address = new AttributedURIType { Value = consumerUri.ToString() } } };
+            return new OnvifServiceReferencesSoap.Subscribe
+            {
+                ConsumerReference = new OnvifServiceReferencesSoap.EndpointReferenceType
+                {
+                    Address = new OnvifServiceReferencesSoap.AttributedURIType { Value = consumerUri.ToString() }
+                }
+            };
         }
 
         public static string ConvertToString(DateTime time)
@@ -29,12 +35,9 @@ namespace ONVIFUnitDriver.Events
             return XmlConvert.ToString(time, XmlDateTimeSerializationMode.Utc);
         }
 
-        public static Uri ConvertEndpointReferenceTypeToUri(EndpointReferenceType endpointReferenceType)
+        public static Uri ConvertEndpointReferenceTypeToUri(OnvifServiceReferencesSoap.EndpointReferenceType oasisEndpoint)
         {
-            if (endpointReferenceType == null || endpointReferenceType.Address == null || endpointReferenceType.Address.Value == null)
-                return null;
-            var uri = new Uri(endpointReferenceType.Address.Value);
-            return uri.IsWellFormedOriginalString() && uri.Scheme == Uri.UriSchemeHttp ? uri : null;
+            return ConvertEndpointReferenceTypeToUri(ConvertEndpointReferenceType(oasisEndpoint));
         }
     }
 }
