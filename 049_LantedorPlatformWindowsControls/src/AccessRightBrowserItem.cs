@@ -1,7 +1,7 @@
 using Lantedor.Sentinel;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Enumerations;
-using static Lantedor.Synergis.Common.Guids;
+using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Windows.Forms;
 using System;

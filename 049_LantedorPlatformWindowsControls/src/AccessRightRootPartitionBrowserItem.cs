@@ -5,7 +5,7 @@ using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Sentinel;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Enumerations;
-using static Lantedor.Synergis.Common.Guids;
+using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using LantedorDataSet = Lantedor.Sentinel.Common.DataSet;
 

@@ -5,7 +5,7 @@ using Lantedor.Concurrency;
 using Lantedor.Sentinel.Common.Config.Define;
 using Lantedor.Synergis.Common.Config;
 using Lantedor.Synergis.Common.Enumerations;
-using static Lantedor.Synergis.Common.Guids;
+using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Sentinel.Common;
 

@@ -60,6 +60,18 @@ namespace Lantedor.Synergis.Windows.Data.EntityRelations
 
         public abstract bool RemoveChild(IBOEntity parent, IBOEntity child, IBOEntity newParent, IBOPartition specificPartition, IBOPartition newSpecificPartition);
 
+        /// <summary>Links the child under the parent, in no specific partition.</summary>
+        public bool AddChild(IBOEntity parent, IBOEntity child)
+        {
+            return AddChild(parent, child, null);
+        }
+
+        /// <summary>Unlinks the child from the parent, with no new parent and no specific partition.</summary>
+        public bool RemoveChild(IBOEntity parent, IBOEntity child)
+        {
+            return RemoveChild(parent, child, null, null, null);
+        }
+
         /// <summary>
         /// A child may go under the parent when both exist, the parent is neither shared nor kept by a
         /// synchronizer, the child's type is one the parent takes, the child is not the parent itself nor

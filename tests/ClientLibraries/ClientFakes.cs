@@ -29,7 +29,16 @@ namespace Tests.ClientLibraries
         public List<Guid> Ancestors = new List<Guid>();
         public ICollection<Guid> Partitions { get; } = new List<Guid>();
         public ICollection<Guid> HierarchicalChildren { get; } = new List<Guid>();
-        public List<Guid> Children = new List<Guid>();
+        public List<Guid> Children { get; } = new List<Guid>();
+        public List<Guid> Parents { get; } = new List<Guid>();
+        public List<Guid> HierarchicalParents { get; } = new List<Guid>();
+        public string Description { get; set; }
+        public DateTime CreationTime => DateTime.MinValue;
+        public bool Deleted => false;
+        public virtual IEntityOwners Owners => null;
+        public void GetAllParents(ref List<Guid> parents) { parents.AddRange(Parents); }
+        public object GetCustomFieldValue(Guid customFieldGuid) => null;
+        public void SetCustomFieldValue(Guid customFieldGuid, object value) { }
         public void BeginEdit() { }
         public void EndEdit() { }
         public void GetAllHierarchicalParents(ref List<Guid> parents) { parents.AddRange(Ancestors); }
@@ -43,10 +52,21 @@ namespace Tests.ClientLibraries
     {
         public FakeArea() : base(EntityType.Area) { }
         public bool IsFederatedDirectory => false;
-        public IEntityOwners Owners => null;
     }
 
-    class FakePartition : FakeEntity, IBOPartition { public FakePartition(Guid? id = null) : base(EntityType.Partition, id) { } }
+    class FakePartition : FakeEntity, IBOPartition
+    {
+        public FakePartition(Guid? id = null) : base(EntityType.Partition, id) { }
+        public List<Guid> ChildPartitions { get; } = new List<Guid>();
+        public bool HiddenFromUI => false;
+        public bool IsPartitionAdministrator(Guid privilegedEntity, bool includeInherited, bool includeUserGroups) => false;
+        public bool IsPartitionAdministrator(Guid privilegedEntity, bool includeInherited, bool includeUserGroups, ref List<Guid> accessAncestors, out bool selfInAncestors) { selfInAncestors = false; return false; }
+        public PartitionAccessInfo GetPartitionInfoForUser(Guid privilegedEntity) => null;
+        public void AddUserAccess(Guid privilegedEntity, bool isAdministrator) { }
+        public void RemoveUserAccess(Guid privilegedEntity) { }
+        public bool IsAccessibleFrom(Guid privilegedEntity) => true;
+        public Lantedor.Sentinel.Common.Interfaces.Privileges.PrivilegeInfo UserHasEntityPrivilege(Guid user, Guid privilege) => default(Lantedor.Sentinel.Common.Interfaces.Privileges.PrivilegeInfo);
+    }
     class FakeCamera : FakeEntity, IBOCamera
     {
         public FakeCamera() : base(EntityType.Camera) { }
@@ -67,6 +87,7 @@ namespace Tests.ClientLibraries
         public List<Guid> Cameras = new List<Guid>();
         public void AddCamera(Guid camera) { Cameras.Add(camera); }
         public void RemoveCamera(Guid camera) { Cameras.Remove(camera); }
+        public Guid GetParentAPG() => Guid.Empty;
     }
 
     class FakeDoor : FakeEntity, IBODoor
@@ -84,6 +105,9 @@ namespace Tests.ClientLibraries
         public IEnumerable<Lantedor.Synergis.Common.Interfaces.User.IPtzPriority> PtzPrioritiesRecursive => new Lantedor.Synergis.Common.Interfaces.User.IPtzPriority[0];
         public string XmlLayouts { get; set; }
         public Guid LastSelectedPartition { get; set; }
+        public bool IsMemberOfGroup(Guid userGroup, bool recursive) => false;
+        public bool IsPartitionAdmin() => false;
+        public bool HasAccess(Guid entityGuid) => true;
     }
 
     class FakeSystemConfiguration : FakeEntity, IBOSystemConfiguration
@@ -94,6 +118,12 @@ namespace Tests.ClientLibraries
         public List<SystemConfigData> GetSystemConfigElements(SystemConfigurationType type) => new List<SystemConfigData>();
         public void AddOrUpdateSystemConfigElement(SystemConfigurationType type, Guid elementId, Guid ownerId, string data, int version) { }
         public ICustomField GetCustomField(Guid customFieldGuid) => null;
+        public List<Guid> RootPartitions { get; } = new List<Guid>();
+        public Guid DefaultNetwork => Guid.Empty;
+        public IList<ICustomField> CustomFields { get; } = new List<ICustomField>();
+        public ICustomEvent GetCustomEvent(int eventType) => null;
+        public int GetLicenseItemUsage(TLicenseInfo.LicenseItem item) => -1;
+        public int GetLicenseItemMaxUsage(TLicenseInfo.LicenseItem item) => -1;
     }
 
     class FakeProxy : IDatastoreProxy, IEntityManager, ISecurityManager
@@ -107,7 +137,7 @@ namespace Tests.ClientLibraries
         public FakeProxy() { Add(User); }
         public T Add<T>(T entity) where T : IBOEntity { Entities[entity.EntityGuid] = entity; return entity; }
 
-        public event EventHandler LoggedOn { add { } remove { } }
+        public event EventHandler<LoggedOnEventArgs> LoggedOn { add { } remove { } }
         public event EventHandler<LoggedOffEventArgs> LoggedOff { add { } remove { } }
         public event EventHandler<LoggedOnEventArgs> BeforeLoggedOn { add { } remove { } }
         public bool IsLoggedOn => LoggedOnValue;
@@ -126,11 +156,24 @@ namespace Tests.ClientLibraries
         public T GetEntity<T>(Guid entityId) where T : class, IBOEntity => Entities.TryGetValue(entityId, out var e) ? e as T : null;
         public T GetEntity<T>(Guid entityId, EntityType type, ValidFlags flags) where T : class, IBOEntity => GetEntity<T>(entityId);
         public List<Guid> GetEntityList(EntityType type) => new List<Guid>();
-        public EntityQueryResult ExecuteEntityQuery(EntityQuery query) => new EntityQueryResult(null);
+        public WFEntityQueryResult ExecuteEntityQuery(EntityQuery query) => throw new NotSupportedException();
         public IAsyncResult BeginEntityQuery(EntityQuery query, AsyncCallback callback, object state) => throw new NotSupportedException();
-        public void EndEntityQuery(IAsyncResult asyncResult) { }
+        public WFEntityQueryResult EndEntityQuery(IAsyncResult asyncResult) => throw new NotSupportedException();
+        public event EventHandler<EntityQueryCompletedEventArgs> EntityQueryCompleted { add { } remove { } }
+        public int BeginEntityQuery(EntityQuery query) => throw new NotSupportedException();
+        public void EntityQuery(EntityQuery query) => throw new NotSupportedException();
         public int Updates;
         public bool SafeUpdateDS() { Updates++; return true; }
+        public bool UpdateDS() => SafeUpdateDS();
+        public bool UpdateDS(out Lantedor.Synergis.Common.SystemError error) { error = null; return SafeUpdateDS(); }
+        public bool HasChanges => false;
+        public void Rollback() { }
+        public bool IsAdministrator => User.IsAdministrator;
+        public Lantedor.Directory.Proxy.IVisitorManager VisitorManager => null;
+        public bool IsEntityTypeDisplayed(EntityType entityType) => true;
+        public bool IsActionDisplayed(ActionType actionType) => true;
+        public bool AreAccessLevelsOnLoggedOnUserSufficient(ActionType actionType) => true;
+        public bool AreAccessLevelsOnLoggedOnUserSufficient(Guid recipient, ActionType actionType) => true;
         public bool EntityExist(Guid entityGuid) => Entities.ContainsKey(entityGuid);
         public bool RemoveEntity(Guid entityGuid) => Entities.Remove(entityGuid);
         public T CreateEntity<T>(EntityType type) where T : class, IBOEntity => null;
@@ -160,5 +203,13 @@ namespace Tests.ClientLibraries
         public HashSet<Guid> Denied = new HashSet<Guid>();
         public bool HasPrivilege(Guid privilege) => !Denied.Contains(privilege);
         public T Get<T>() where T : class => null;
+        public bool HasPrivilege(Guid entityGuid, Privilege privilege) => true;
+        public bool HasPrivilege(Guid entityGuid, EntityAccessLevel accessLevel) => true;
+        public bool HasPrivilege(ActionType actionType) => true;
+        public void GetAccessLevelOnEntityType(EntityAccessLevel accessLevel, EntityType entityType, out Guid privilege) { privilege = Guid.Empty; }
+        public void GetPartitionsWithPrivilege(Guid privilege, out ICollection<Guid> partitions) { partitions = new List<Guid>(); }
+        public Lantedor.Workspace.Commands.ICommandManager CommandManager => null;
+        public Lantedor.Workspace.Options.IWorkspaceOptions Options => null;
+        public event EventHandler<InitializedEventArgs> Initialized { add { } remove { } }
     }
 }

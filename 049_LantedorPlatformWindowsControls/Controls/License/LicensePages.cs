@@ -118,6 +118,25 @@ namespace Lantedor.Platform.Windows.Controls.License
     }
 
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
+    public partial class LicenseMobile : OptionsLicensePage
+    {
+        public LicenseMobile()
+        {
+            Presenter = new LicenseMobilePresenter();
+            InitializeComponent();
+        }
+    }
+
+    /// <summary>
+    /// The certificates page of the licence view. The licence the Directory reports (TLicenseInfo) lists
+    /// no certificates here, so the page has nothing of its own to fill; the view never gives it a workspace.
+    /// </summary>
+    [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
+    public class LicenseCertificates : UserControl
+    {
+    }
+
+    [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
     public partial class LicensePlanManagerPage : OptionsLicensePage
     {
         public LicensePlanManagerPage()

@@ -38,6 +38,7 @@ using Lantedor.Workspace.Commands;
 using Lantedor.Workspace.Options;
 using Lantedor.Epsilon.Common.Interfaces.Commands;
 using Lantedor.Epsilon.Common.Interfaces.Tasks;
+using Define = Lantedor.Sentinel.Common.Config.Define;
 
 namespace Lantedor.Platform.Windows.Controls.Configurations
 {

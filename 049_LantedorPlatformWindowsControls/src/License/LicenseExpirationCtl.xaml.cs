@@ -10,7 +10,7 @@ using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.License;
-using Lantedor.Synergis.Configuration;
+using Lantedor.Synergis.Configuration.ApplicationSettings;
 using Lantedor.Synergis.Configuration.Sections;
 using Lantedor.Synergis.Routables.Events;
 using Lantedor.Windows.Controls;

@@ -24,7 +24,7 @@ namespace Lantedor.Sentinel.Resources
         }
 
         /// <summary>The image, or null when there is none or the resource assembly does not hold it.</summary>
-        public static ImageSource GetImageSource(Enum image)
+        public static BitmapImage GetImageSource(Enum image)
         {
             string uri = GetImageUriString(image);
             if (uri == null)

@@ -92,19 +92,33 @@ namespace Lantedor.Windows.Controls
             if (header == null || header.Column == null) return;
             string property = SortPropertyOf(header.Column);
             if (string.IsNullOrEmpty(property)) return;
-            Sort(property);
+            var sortable = header.Column as SortableGridViewColumn;
+            Sort(property, sortable != null && sortable.UseNaturalSorting);
         }
 
         /// <summary>Sorts by the property; the same property twice in a row reverses the order.</summary>
         public void Sort(string property)
+        {
+            Sort(property, false);
+        }
+
+        /// <summary>Sorts by the property, texts naturally (their numbers compared as numbers) when asked.</summary>
+        public void Sort(string property, bool naturalSorting)
         {
             m_sortDirection = property == m_sortProperty && m_sortDirection == ListSortDirection.Ascending
                 ? ListSortDirection.Descending : ListSortDirection.Ascending;
             m_sortProperty = property;
             ICollectionView view = CollectionViewSource.GetDefaultView(ItemsSource ?? Items);
             if (view == null) return;
+            var listView = view as ListCollectionView;
+            if (naturalSorting && listView != null)
+            {
+                listView.CustomSort = new NaturalPropertyComparer(property, m_sortDirection);
+                return;
+            }
             using (view.DeferRefresh())
             {
+                if (listView != null) listView.CustomSort = null;
                 view.SortDescriptions.Clear();
                 view.SortDescriptions.Add(new SortDescription(property, m_sortDirection));
             }
@@ -112,9 +126,77 @@ namespace Lantedor.Windows.Controls
 
         private static string SortPropertyOf(GridViewColumn column)
         {
+            var sortable = column as SortableGridViewColumn;
+            if (sortable != null && !string.IsNullOrEmpty(sortable.SortPropertyName)) return sortable.SortPropertyName;
             var binding = column.DisplayMemberBinding as Binding;
             if (binding != null && binding.Path != null) return binding.Path.Path;
             return column.Header as string;
+        }
+    }
+    /// <summary>Orders items by a property, texts with their digit runs compared as numbers (file2 before file10).</summary>
+    internal sealed class NaturalPropertyComparer : IComparer
+    {
+        private readonly string m_property;
+        private readonly int m_sign;
+
+        public NaturalPropertyComparer(string property, ListSortDirection direction)
+        {
+            m_property = property;
+            m_sign = direction == ListSortDirection.Ascending ? 1 : -1;
+        }
+
+        public int Compare(object x, object y)
+        {
+            return m_sign * CompareValues(ValueOf(x), ValueOf(y));
+        }
+
+        private object ValueOf(object item)
+        {
+            if (item == null) return null;
+            PropertyDescriptor descriptor = TypeDescriptor.GetProperties(item)[m_property];
+            object value = descriptor != null ? descriptor.GetValue(item) : null;
+            return value is DBNull ? null : value;
+        }
+
+        private static int CompareValues(object a, object b)
+        {
+            if (a == null) return b == null ? 0 : -1;
+            if (b == null) return 1;
+            string sa = a as string, sb = b as string;
+            if (sa == null || sb == null)
+            {
+                var comparable = a as IComparable;
+                if (comparable != null && a.GetType() == b.GetType()) return comparable.CompareTo(b);
+                sa = Convert.ToString(a);
+                sb = Convert.ToString(b);
+            }
+            return CompareNatural(sa, sb);
+        }
+
+        private static int CompareNatural(string a, string b)
+        {
+            int i = 0, j = 0;
+            while (i < a.Length && j < b.Length)
+            {
+                if (char.IsDigit(a[i]) && char.IsDigit(b[j]))
+                {
+                    int si = i, sj = j;
+                    while (i < a.Length && char.IsDigit(a[i])) i++;
+                    while (j < b.Length && char.IsDigit(b[j])) j++;
+                    string na = a.Substring(si, i - si).TrimStart('0'), nb = b.Substring(sj, j - sj).TrimStart('0');
+                    if (na.Length != nb.Length) return na.Length.CompareTo(nb.Length);
+                    int c = string.CompareOrdinal(na, nb);
+                    if (c != 0) return c;
+                }
+                else
+                {
+                    int c = string.Compare(a[i].ToString(), b[j].ToString(), StringComparison.CurrentCultureIgnoreCase);
+                    if (c != 0) return c;
+                    i++;
+                    j++;
+                }
+            }
+            return (a.Length - i).CompareTo(b.Length - j);
         }
     }
 }

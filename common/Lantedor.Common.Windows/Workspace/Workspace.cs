@@ -13,9 +13,15 @@ namespace Lantedor.Workspace
     {
         /// <summary>True once the host has loaded its modules and services.</summary>
         bool IsInitialized { get; }
+        /// <summary>Raised once the host has loaded its modules and services (when IsInitialized turns true).</summary>
+        event EventHandler<InitializedEventArgs> Initialized;
         /// <summary>True while logged on to a Directory.</summary>
         bool IsConnected { get; }
         IServiceRegistry Services { get; }
+        /// <summary>The workspace's commands, by id.</summary>
+        Lantedor.Workspace.Commands.ICommandManager CommandManager { get; }
+        /// <summary>The workspace's options, by extension name.</summary>
+        global::Lantedor.Workspace.Options.IWorkspaceOptions Options { get; }
     }
 
     /// <summary>The workspace's services, found by their interface.</summary>
@@ -52,15 +58,19 @@ namespace Lantedor.Epsilon.Common.Interfaces.Workspace
     }
 
     /// <summary>The logged-on user's privileges.</summary>
-    public interface IPrivileges
+    public partial interface IPrivileges
     {
         bool HasPrivilege(Guid privilege);
+        /// <summary>True when the logged-on user holds the privilege on the entity.</summary>
+        bool HasPrivilege(Guid entityGuid, Privilege privilege);
     }
 
     /// <summary>One monitor of the workspace and its window.</summary>
     public interface IMonitor
     {
         Window Window { get; }
+        /// <summary>Gets or sets whether the monitor's layout (its tasks and their state) changed since it was saved.</summary>
+        bool IsDirty { get; set; }
     }
 }
 
@@ -70,6 +80,8 @@ namespace Lantedor.Epsilon.Common.Interfaces.Tasks
     public interface ISubTaskExtension
     {
         Guid GlobalId { get; }
+        /// <summary>Gets what the sub-task stands for in its page (a SubTask or an EntityType value), or null.</summary>
+        object Tag { get; }
     }
 }
 
@@ -161,6 +173,8 @@ namespace Lantedor.Workspace.Pages
     {
         public SubTaskExtension(Guid globalId) { GlobalId = globalId; }
         public Guid GlobalId { get; private set; }
+        /// <summary>Gets or sets what the sub-task stands for in its page (a SubTask or an EntityType value).</summary>
+        public object Tag { get; set; }
     }
 
     /// <summary>A task type that the home page lists and the user starts.</summary>

@@ -203,11 +203,26 @@ namespace Lantedor.Concurrency
 
         public ICallFlowAsyncResult BeginExecute(IEnumerator<IContinuation> flow)
         {
-            var run = new CallflowRun(flow, null);
+            return BeginExecute(flow, null, null);
+        }
+
+        /// <summary>Queues the flow; the callback is called once it has ended.</summary>
+        public ICallFlowAsyncResult BeginExecute(IEnumerator<IContinuation> flow, AsyncCallback callback, object state)
+        {
+            var run = new CallflowRun(flow, callback == null ? (Action<ICallFlowAsyncResult>)null : result => callback(result));
             lock (m_lock)
                 m_queue.Enqueue(new KeyValuePair<CallflowRun, DateTime>(run, DateTime.UtcNow));
             StartNext();
             return run;
+        }
+
+        /// <summary>Waits for a flow queued here to end; returns its result or throws the exception that ended it.</summary>
+        public object EndExecute(IAsyncResult asyncResult)
+        {
+            var run = asyncResult as ICallFlowAsyncResult;
+            if (run == null)
+                throw new ArgumentException("The result was not returned by BeginExecute.", "asyncResult");
+            return run.EndExecute();
         }
 
         private void StartNext()

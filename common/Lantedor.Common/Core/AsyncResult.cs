@@ -58,6 +58,23 @@ namespace Lantedor
         }
     }
 
+    /// <summary>
+    /// An operation result in the Begin/End pattern that carries no value: completed once, with
+    /// null on success or with the error.
+    /// </summary>
+    public class AsyncResult : AsyncResult<object>
+    {
+        public AsyncResult()
+            : base(null, null)
+        {
+        }
+
+        public AsyncResult(AsyncCallback callback, object state)
+            : base(callback, state)
+        {
+        }
+    }
+
     public static class ReaderWriterLockSlimExtensions
     {
         /// <summary>Takes the read lock until the returned object is disposed.</summary>

@@ -16,6 +16,9 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
 
         public IList<Entry> Entries { get { return m_entries; } }
 
+        /// <summary>The entities asked for (the same list as Entries).</summary>
+        public IList<Entry> QueryData { get { return m_entries; } }
+
         /// <summary>Adds an entity; asking again for one already listed widens its data groups.</summary>
         public void AddQuery(Guid entityGuid, EntityType entityType, ValidFlags flags)
         {

@@ -63,11 +63,11 @@ namespace Lantedor.Platform.Windows.Controls.Search.Dialogs
                 // Add the value set to the current Field list 
                 if (value!=null)
                 {
-                    foreach (Field field in value)
+                    foreach (Field @field in value)
                     {
                         // Clones are edited, so changes reach the caller only through the Fields
                         // getter, not the original field objects.
-                        m_colFields.Add((IField)field.Clone());
+                        m_colFields.Add((IField)@field.Clone());
                     }
                     
                 }

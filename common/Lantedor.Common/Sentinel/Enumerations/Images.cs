@@ -6,6 +6,13 @@ namespace Lantedor.Sentinel.Common.Enumerations
 {
     public static class Images
     {
+        /// <summary>The vector shapes that are drawn in the foreground colour (ShapeProvider) instead of a picture; None: no shape.</summary>
+        public enum Shape
+        {
+            None = 0,
+            Application,
+        }
+
         public enum SmallImage
         {
             None = 0,
@@ -329,6 +336,23 @@ namespace Lantedor.Sentinel.Common.Enumerations
             reader,
             usbHardware,
             usbReader,
+
+            // Named by the resource providers' image enums (Lantedor.Platform.Resources.Provider), which the
+            // licence pages cast to SmallImage.
+            Archiver,
+            CctvKeyboard,
+            Claim,
+            DigitalVideoRecorder,
+            EdgeAnalytic,
+            EdgeRecording,
+            ForensicSearch,
+            KiwiVision,
+            MobileServer,
+            Phone,
+            PrivacyFilter,
+            SpeakerItem,
+            ThinClient,
+            WebClient,
         }
 
         public enum LargeImage

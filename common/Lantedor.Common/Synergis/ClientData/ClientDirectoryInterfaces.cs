@@ -67,6 +67,9 @@ namespace Lantedor.Synergis.Common.Enumerations
         Modify = 2,
         Add = 4,
         Delete = 8,
+        Administration = 16,
+        /// <summary>Operating the entity (configuring it, moving it between partitions).</summary>
+        Operate = 32,
     }
 }
 
@@ -115,6 +118,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         bool Synchronised { get; }
         /// <summary>The partitions the entity is a member of.</summary>
         ICollection<Guid> Partitions { get; }
+        /// <summary>True once the entity has been deleted from the Directory.</summary>
+        bool Deleted { get; }
         ICollection<Guid> HierarchicalChildren { get; }
         bool AddChild(Guid child);
         bool RemoveChild(Guid child);
@@ -122,7 +127,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         void RemoveHierarchicalChildren(Guid child);
     }
 
-    public interface IBOPartition : IBOEntity
+    public partial interface IBOPartition : IBOEntity
     {
     }
 
@@ -137,6 +142,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     {
         /// <summary>The licence of the system; null when it cannot be read.</summary>
         TLicenseInfo License { get; }
+        /// <summary>The top-level partitions of the system.</summary>
+        List<Guid> RootPartitions { get; }
         List<SystemConfigData> GetSystemConfigElements(SystemConfigurationType type);
         void AddOrUpdateSystemConfigElement(SystemConfigurationType type, Guid elementId, Guid ownerId, string data, int version);
         ICustomField GetCustomField(Guid customFieldGuid);
@@ -150,6 +157,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     public interface IEntityOwners
     {
         Guid MasterRole { get; }
+        /// <summary>The external system type of the master role (what kind of role owns the entity).</summary>
+        ExternalSystemType MasterRoleType { get; }
     }
 
     public interface IBOArea : IBOEntity
@@ -163,6 +172,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     {
         Guid RoleType { get; }
         string SpecificXml { get; }
+        /// <summary>True when the user administers the partition the role belongs to.</summary>
+        bool UserIsPartitionAdmin(Guid userGuid);
     }
 }
 
@@ -191,14 +202,26 @@ namespace Lantedor.Sentinel.Common.Interfaces.CustomFields
         Boolean,
         Image,
         EntityReference,
+        /// <summary>The name the search results use for an image field.</summary>
+        PictureImage = Image,
     }
 
+}
+
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
+{
+    // In this namespace because every first-commit user of ICustomField (049's search provider and
+    // add-entity wizard, 050's search results, 039, 040) imports it, and the wizard imports no other.
     /// <summary>A custom field defined on the system configuration.</summary>
     public interface ICustomField
     {
         Guid Guid { get; }
         string Name { get; }
         CustomFieldType ValueType { get; }
+        /// <summary>The entity type the field is defined on.</summary>
+        EntityType EntityType { get; }
+        /// <summary>True when reports and search results may show the field.</summary>
+        bool ShowInReports { get; }
     }
 }
 
@@ -224,15 +247,22 @@ namespace Lantedor.Synergis.Common.Enumerations
     }
 }
 
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
+{
+    // In this namespace, which 049's search provider, 040's reports and 050's relations all import.
+    public interface IBOAccessPoint : IBOEntity
+    {
+        /// <summary>The access point group (door, elevator, area) the access point belongs to.</summary>
+        Guid GetParentAPG();
+        void AddCamera(Guid camera);
+        void RemoveCamera(Guid camera);
+    }
+}
+
 namespace Lantedor.Synergis.Common.Interfaces.Datastore
 {
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 
-    public interface IBOAccessPoint : IBOEntity
-    {
-        void AddCamera(Guid camera);
-        void RemoveCamera(Guid camera);
-    }
 
     public interface IBODoor : IBOEntity
     {
@@ -296,6 +326,10 @@ namespace Lantedor.Synergis.Common.Enumerations
     {
         public EnumerationAttribute(int resourceId) { ResourceId = resourceId; }
         public int ResourceId { get; private set; }
+        /// <summary>The large image of the value (its icon in navigation bars), or None.</summary>
+        public Lantedor.Sentinel.Common.Enumerations.Images.LargeImage LargeImage { get; set; }
+        /// <summary>The small image of the value (its icon in lists and trees), or None.</summary>
+        public Lantedor.Sentinel.Common.Enumerations.Images.SmallImage SmallImage { get; set; }
     }
 
     public static class EnumerationAttributeExtensions

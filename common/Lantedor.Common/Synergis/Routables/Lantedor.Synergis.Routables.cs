@@ -28,6 +28,19 @@ namespace Lantedor.Synergis.Routables.Events
         public Guid SourceEntity { get; set; }
         public DateTime Timestamp { get; set; }
 
+        /// <summary>The type of the event.</summary>
+        public EventType Type { get; set; }
+
+        /// <summary>The number of the translated name of the event type, 0 when it has none.</summary>
+        public int EventName
+        {
+            get
+            {
+                var attribute = Type.GetEnumerationAttribute();
+                return attribute == null ? 0 : attribute.ResourceId;
+            }
+        }
+
         public override string ToString()
         {
             return string.Format(CultureInfo.InvariantCulture, "{0} on {1} at {2:o}", GetType().Name, SourceEntity, Timestamp);
@@ -71,6 +84,52 @@ namespace Lantedor.Synergis.Routables.Actions
         public override RoutableType RoutableType { get { return RoutableType.Action; } }
 
         public Guid Recipient { get; set; }
+
+        /// <summary>The kind of action; set by ActionBuilder, Unknown otherwise.</summary>
+        public ActionType ActionType { get; internal set; }
+
+        /// <summary>The number of the translated name of the action type, 0 when it has none.</summary>
+        public int ActionName
+        {
+            get
+            {
+                var attribute = ActionType.GetEnumerationAttribute();
+                return attribute == null ? 0 : attribute.ResourceId;
+            }
+        }
+
+        /// <summary>The event that triggered the action (an event-to-action), or null for an action sent by itself.</summary>
+        public Lantedor.Synergis.Routables.Events.Event SourceEvent { get; set; }
+
+        /// <summary>The small image of the action type, or the generic action image when the type has none.</summary>
+        public Lantedor.Sentinel.Common.Enumerations.Images.SmallImage Icon
+        {
+            get
+            {
+                var attribute = ActionType.GetEnumerationAttribute();
+                return attribute != null && attribute.SmallImage != Lantedor.Sentinel.Common.Enumerations.Images.SmallImage.None
+                    ? attribute.SmallImage
+                    : Lantedor.Sentinel.Common.Enumerations.Images.SmallImage.Action;
+            }
+        }
+
+        /// <summary>True for actions whose recipient may be a wildcard (the source of the triggering event).</summary>
+        public virtual bool IsWildcardSupported
+        {
+            get { return false; }
+        }
+
+        /// <summary>Every entity the action is sent to: the recipient when one is set.</summary>
+        public virtual IEnumerable<Guid> AllRecipients
+        {
+            get
+            {
+                if (Recipient != Guid.Empty)
+                {
+                    yield return Recipient;
+                }
+            }
+        }
     }
 
     /// <summary>A PTZ command of a user, on a camera, from an application.</summary>

@@ -103,6 +103,34 @@ namespace Lantedor.Synergis.Common.Enumerations
         ValidOutOfBounds = 1 << 8,
         NetworkValidScheduledLinks = 1 << 9,
         HardwareValidScheduledLinks = 1 << 10,
+        /// <summary>Name, type and parent: what a search result or a summary shows.</summary>
+        Entity = 1 << 11,
+        ParentGuid = 1 << 12,
+        RunningState = 1 << 13,
+        ValidCustomFields = 1 << 14,
+        ValidExternalSystem = 1 << 15,
+        ValidOwners = 1 << 16,
+        ValidPartitions = 1 << 17,
+        /// <summary>The data every entity has (type, name, creation time).</summary>
+        System = 1 << 18,
+        /// <summary>The system's licence (on the system configuration).</summary>
+        License = 1L << 19,
+        /// <summary>The entity's attributes (name, description, flags), as a browser item shows them.</summary>
+        Attributes = 1L << 20,
+        /// <summary>The data the entity's own configuration page reads.</summary>
+        MyValid = 1L << 21,
+        /// <summary>The entity's scope: its partitions and the entities it holds.</summary>
+        MyScope = 1L << 22,
+        /// <summary>The data the workspace keeps on every entity it shows.</summary>
+        WorkspaceValid = 1L << 23,
+        /// <summary>A partition's description and rights: what the access-right views check admin status with.</summary>
+        EE_RB_DescRib = 1L << 24,
+        /// <summary>The running states of an application or role.</summary>
+        RunningStates = RunningState,
+        /// <summary>The entity's parents.</summary>
+        Parents = ParentGuid,
+        /// <summary>Every data group.</summary>
+        FullValid = ~0L,
     }
 
     /// <summary>Kinds of client or server applications connected to the Directory.</summary>
@@ -111,6 +139,14 @@ namespace Lantedor.Synergis.Common.Enumerations
         Undefined = 0,
         SecurityCenter,
         Visitor,
+        /// <summary>The Sentinel workspace (Config Tool), which hosts the configuration pages.</summary>
+        SentinelWorkspace,
+        /// <summary>The Config Tool, which is the Sentinel workspace.</summary>
+        ConfigTool = SentinelWorkspace,
+        /// <summary>The Security Desk, the monitoring application.</summary>
+        SecurityDesk,
+        /// <summary>The server admin application, which looks the system's SMA up online.</summary>
+        ServerAdmin,
     }
 
     /// <summary>User activities that the audit trail can record, each switched on or off in the system configuration.</summary>
@@ -124,6 +160,10 @@ namespace Lantedor.Synergis.Common.Enumerations
     public enum EventType
     {
         NoEvent = 0,
+        ThreatLevelSet,
+        ThreatLevelCleared,
+        /// <summary>An event type this client does not know; never offered in event filters.</summary>
+        UnknownEvent,
     }
 
     /// <summary>Lock held on a PTZ camera. Unlocked is the default: a camera nobody holds.</summary>

@@ -12,7 +12,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
     /// <summary>A client connection to the Directory: its entity cache, its event bus and its security checks.</summary>
     public partial interface IDatastoreProxy
     {
-        event EventHandler LoggedOn;
+        event EventHandler<LoggedOnEventArgs> LoggedOn;
         event EventHandler<LoggedOffEventArgs> LoggedOff;
 
         bool IsLoggedOn { get; }
@@ -37,9 +37,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
 
         List<Guid> GetEntityList(EntityType type);
 
-        EntityQueryResult ExecuteEntityQuery(EntityQuery query);
+        WFEntityQueryResult ExecuteEntityQuery(EntityQuery query);
         IAsyncResult BeginEntityQuery(EntityQuery query, AsyncCallback callback, object state);
-        void EndEntityQuery(IAsyncResult asyncResult);
+        WFEntityQueryResult EndEntityQuery(IAsyncResult asyncResult);
 
         /// <summary>Writes the pending entity edits to the Directory, logging instead of throwing on a conflict.</summary>
         bool SafeUpdateDS();
@@ -71,18 +71,12 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Workflows
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
 {
     /// <summary>One entity named by a change notification, with the data groups that changed.</summary>
-    public class EntityUpdate
+    public class EntityUpdate : Lantedor.Synergis.Routables.Events.EventUpdateData
     {
         public EntityUpdate(Guid entityGuid, EntityType entityType, ValidFlags validFlag)
+            : base(entityGuid, entityType, validFlag)
         {
-            EntityGuid = entityGuid;
-            EntityType = entityType;
-            ValidFlag = validFlag;
         }
-
-        public Guid EntityGuid { get; private set; }
-        public EntityType EntityType { get; private set; }
-        public ValidFlags ValidFlag { get; private set; }
     }
 
     public class EntityRemovedEventArgs : System.EventArgs
@@ -118,7 +112,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     public partial interface IBOEntity
     {
         Guid EntityGuid { get; }
-        string Name { get; }
+        string Name { get; set; }
         void BeginEdit();
         void EndEdit();
         /// <summary>Adds every ancestor of the entity (areas, folders) to the list.</summary>
@@ -159,6 +153,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         ApplicationType AppType { get; }
         string ApplicationVersion { get; }
         string MachineName { get; }
+        /// <summary>The user logged on in the application, or Guid.Empty.</summary>
+        Guid LoggedUser { get; }
     }
 
     public partial interface IBOSystemConfiguration : IBOEntity

@@ -1,0 +1,41 @@
+using System;
+using System.Windows;
+using Lantedor.Epsilon.Common.Interfaces.Workspace;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+
+namespace Lantedor.Platform.Windows.Controls
+{
+    /// <summary>
+    /// A dialog window working on a workspace: Initialize gives it the workspace (and its proxy) before
+    /// it is shown; Dispose releases what the dialog holds.
+    /// </summary>
+    public class WorkspaceWindow : Window, IDisposable
+    {
+        protected IWorkspace Workspace { get; private set; }
+
+        protected IDatastoreProxy Proxy
+        {
+            get { return Workspace != null ? Workspace.Proxy : null; }
+        }
+
+        public void Initialize(IWorkspace workspace)
+        {
+            Guard.ArgumentNotNull(workspace, "workspace");
+            Workspace = workspace;
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                Workspace = null;
+            }
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+using System.ComponentModel;
+using Lantedor.Sentinel.Common.Interfaces.CustomFields;
+using Lantedor.Sentinel.Common.XmlBusinessObjects.CustomField;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+
+namespace Lantedor.Platform.Windows.Controls.TypedFields.TypedFieldItems
+{
+    /// <summary>The value of one custom field as an editor holds it; subclasses edit one value type each.</summary>
+    public abstract class TypedFieldItemValueBase : INotifyPropertyChanged
+    {
+        private object m_value;
+
+        protected TypedFieldItemValueBase(ICustomField customField)
+        {
+            Guard.ArgumentNotNull(customField, "customField");
+            CustomFieldGuid = customField.Guid;
+            CustomFieldType = customField.ValueType;
+            Name = customField.Name;
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public Guid CustomFieldGuid { get; private set; }
+
+        public CustomFieldType CustomFieldType { get; private set; }
+
+        public string Name { get; private set; }
+
+        /// <summary>The value entered; null when the field is left empty.</summary>
+        public object Value
+        {
+            get { return m_value; }
+            set
+            {
+                if (!Equals(m_value, value))
+                {
+                    m_value = value;
+                    OnPropertyChanged("Value");
+                    OnPropertyChanged("ValueAsText");
+                }
+            }
+        }
+
+        /// <summary>The value as shown in a summary; empty when there is none.</summary>
+        public virtual string ValueAsText
+        {
+            get { return m_value == null ? string.Empty : m_value.ToString(); }
+        }
+
+        /// <summary>The value keyed by its custom field, as it is stored on the entity.</summary>
+        public XmlCustomField.ColumnKeyPair ToColumnKeyPair()
+        {
+            return new XmlCustomField.ColumnKeyPair(CustomFieldGuid, CustomFieldType, Value);
+        }
+
+        protected void OnPropertyChanged(string propertyName)
+        {
+            var handler = PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
+
+    /// <summary>A field item that keeps data taken from the entity besides its value (e.g. a picture's id).</summary>
+    public interface ICustomFieldCachedData
+    {
+        /// <summary>Refreshes the kept data from the entity before the value is written to it.</summary>
+        void UpdateExtraData(IBOEntity entity);
+    }
+}

@@ -1,0 +1,19 @@
+using System.Windows.Controls;
+using Lantedor.Windows.Controls.Wizards;
+
+namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
+{
+    /// <summary>A page of a wizard, shown as one step of the wizard's step tree.</summary>
+    public class WizardPageBase : UserControl
+    {
+        protected WizardPageBase(WizardStateMachine stateMachine, string title)
+        {
+            StateMachine = stateMachine;
+            Step = new WizardStep(title);
+        }
+
+        public WizardStateMachine StateMachine { get; private set; }
+
+        public IWizardStep Step { get; private set; }
+    }
+}

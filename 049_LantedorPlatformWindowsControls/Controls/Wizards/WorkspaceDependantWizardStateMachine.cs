@@ -1,0 +1,24 @@
+using Lantedor.Epsilon.Common.Interfaces.Workspace;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+using Lantedor.Windows.Controls.Wizards;
+
+namespace Lantedor.Platform.Windows.Controls.Wizards
+{
+    /// <summary>A wizard that works on a workspace and creates its entities through the workspace's proxy.</summary>
+    public abstract class WorkspaceDependantWizardStateMachine : WizardStateMachine
+    {
+        protected WorkspaceDependantWizardStateMachine(IWorkspace workspace)
+        {
+            Guard.ArgumentNotNull(workspace, "workspace");
+            Workspace = workspace;
+        }
+
+        public IWorkspace Workspace { get; private set; }
+
+        /// <summary>The workspace's proxy, null once the workspace has none.</summary>
+        public IDatastoreProxy Proxy
+        {
+            get { return Workspace.Proxy; }
+        }
+    }
+}

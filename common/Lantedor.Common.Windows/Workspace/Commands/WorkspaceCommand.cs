@@ -1,0 +1,122 @@
+// The workspace's commands, written from their callers in 049 (contextual actions, task menus, configuration pages).
+using System;
+using System.Windows.Media;
+
+namespace Lantedor.Workspace.Commands
+{
+    /// <summary>Where a command is handled: by the workspace itself or by the current content of the target.</summary>
+    public enum CommandScope
+    {
+        /// <summary>The workspace, or the content group a tile shows, handles the command.</summary>
+        Workspace = 0,
+        /// <summary>The current content of the target handles the command.</summary>
+        Current,
+    }
+
+    /// <summary>A command of the workspace, known by its id, that menus, toolbars and contextual actions run.</summary>
+    public interface IWorkspaceCommand
+    {
+        /// <summary>Gets the unique identifier of the command.</summary>
+        Guid Id { get; }
+
+        /// <summary>Gets the display name of the command.</summary>
+        string Name { get; }
+
+        /// <summary>Gets the command icon, or null.</summary>
+        ImageSource Icon { get; }
+
+        /// <summary>Gets who handles the command.</summary>
+        CommandScope Scope { get; }
+
+        /// <summary>Asks the command's handlers whether it can run; the answer is left in <paramref name="args"/>.</summary>
+        void Evaluate(EvaluateCommandEventArgs args);
+
+        /// <summary>Runs the command through its handlers; a handler that ran it sets Handled.</summary>
+        void Execute(ExecuteCommandEventArgs args);
+    }
+
+    /// <summary>The workspace's commands, by id.</summary>
+    public interface ICommandManager
+    {
+        /// <summary>Gets the command with the given id, or null when the workspace has none.</summary>
+        IWorkspaceCommand this[Guid commandId] { get; }
+
+        /// <summary>Runs the command with the given id.</summary>
+        /// <param name="commandId">The command id.</param>
+        /// <param name="parameter">The command parameter, or null.</param>
+        void ExecuteCommand(Guid commandId, object parameter = null);
+
+        /// <summary>Tells whoever shows the command that its state must be evaluated again.</summary>
+        /// <param name="commandId">The command id.</param>
+        /// <param name="parameter">The parameter the command is evaluated for, or null for any.</param>
+        void InvalidateCommand(Guid commandId, object parameter = null);
+
+        /// <summary>Raised by InvalidateCommand.</summary>
+        event EventHandler<CommandInvalidatedEventArgs> CommandInvalidated;
+    }
+
+    /// <summary>Data of the ICommandManager.CommandInvalidated event.</summary>
+    public class CommandInvalidatedEventArgs : EventArgs
+    {
+        public CommandInvalidatedEventArgs(Guid commandId, object parameter)
+        {
+            CommandId = commandId;
+            Parameter = parameter;
+        }
+
+        /// <summary>Gets the id of the command to evaluate again.</summary>
+        public Guid CommandId { get; private set; }
+
+        /// <summary>Gets the parameter the command is evaluated for, or null for any.</summary>
+        public object Parameter { get; private set; }
+    }
+
+    /// <summary>Asks whether a command can run; a handler that answers sets Handled.</summary>
+    public class EvaluateCommandEventArgs : EventArgs
+    {
+        /// <summary>Creates the arguments of an evaluation.</summary>
+        /// <param name="parameter">The command parameter (a selection, a contextual action context), or null.</param>
+        public EvaluateCommandEventArgs(object parameter)
+        {
+            Parameter = parameter;
+        }
+
+        /// <summary>Gets the command parameter.</summary>
+        public object Parameter { get; private set; }
+
+        /// <summary>Gets or sets whether the command can run; false until a handler says otherwise.</summary>
+        public bool CanExecute { get; set; }
+
+        /// <summary>Gets or sets whether a handler has answered.</summary>
+        public bool Handled { get; set; }
+    }
+
+    /// <summary>Runs a command; the handler that ran it sets Handled.</summary>
+    public class ExecuteCommandEventArgs : EventArgs
+    {
+        /// <summary>Creates the arguments of a run.</summary>
+        /// <param name="parameter">The command parameter (a selection, a content), or null.</param>
+        public ExecuteCommandEventArgs(object parameter)
+            : this(parameter, null)
+        {
+        }
+
+        /// <summary>Creates the arguments of a run.</summary>
+        /// <param name="parameter">The command parameter, or null.</param>
+        /// <param name="context">What the command runs for (a contextual action context, an element), or null.</param>
+        public ExecuteCommandEventArgs(object parameter, object context)
+        {
+            Parameter = parameter;
+            Context = context;
+        }
+
+        /// <summary>Gets the command parameter.</summary>
+        public object Parameter { get; private set; }
+
+        /// <summary>Gets what the command runs for.</summary>
+        public object Context { get; private set; }
+
+        /// <summary>Gets or sets whether a handler has run the command.</summary>
+        public bool Handled { get; set; }
+    }
+}

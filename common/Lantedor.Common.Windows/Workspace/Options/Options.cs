@@ -1,0 +1,22 @@
+// The workspace's options, written from their callers in 049 (ConfigurationPage, LicenseExpirationCtl).
+namespace Lantedor.Workspace.Options
+{
+    /// <summary>A set of named values (the settings of one options page).</summary>
+    public interface IDependencyPropertyContainer
+    {
+        /// <summary>Gets or sets the value of the named setting; null when the container has no such setting.</summary>
+        object this[string name] { get; set; }
+    }
+
+    /// <summary>The settings a module adds to the workspace's options, known by a name ("Diagnostic", "UserInteraction", ...).</summary>
+    public interface IOptionsExtension : IDependencyPropertyContainer
+    {
+    }
+
+    /// <summary>The workspace's options: its extensions, by name.</summary>
+    public interface IWorkspaceOptions
+    {
+        /// <summary>Gets the extension with the given name, or null when no module registered it.</summary>
+        IOptionsExtension this[string name] { get; }
+    }
+}

@@ -1,0 +1,22 @@
+// Members of the workspace privileges that 049's contextual actions, action selection and add-entity wizard call.
+using System;
+using System.Collections.Generic;
+using Lantedor.Synergis.Common.Enumerations;
+
+namespace Lantedor.Epsilon.Common.Interfaces.Workspace
+{
+    public partial interface IPrivileges
+    {
+        /// <summary>Indicates whether the logged-on user holds the access level on the entity.</summary>
+        bool HasPrivilege(Guid entityGuid, EntityAccessLevel accessLevel);
+
+        /// <summary>Indicates whether the logged-on user may run actions of the type.</summary>
+        bool HasPrivilege(ActionType actionType);
+
+        /// <summary>Gives the privilege that grants the access level on entities of the type.</summary>
+        void GetAccessLevelOnEntityType(EntityAccessLevel accessLevel, EntityType entityType, out Guid privilege);
+
+        /// <summary>Gives the partitions on which the logged-on user holds the privilege.</summary>
+        void GetPartitionsWithPrivilege(Guid privilege, out ICollection<Guid> partitions);
+    }
+}

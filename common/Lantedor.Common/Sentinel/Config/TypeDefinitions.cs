@@ -1,0 +1,68 @@
+// Written from their callers in 049 (entity search and the entity type filter).
+using Lantedor.Synergis.Common.Enumerations;
+
+namespace Lantedor.Sentinel.Common.Config.Define
+{
+    /// <summary>How the client treats an entity type.</summary>
+    public class EntityTypeDefinition
+    {
+        public EntityTypeDefinition(EntityType type, bool isDisplayed, bool supportsRunning, int nameResourceId, int pluralNameUpperCaseResourceId)
+        {
+            Type = type;
+            IsDisplayed = isDisplayed;
+            SupportsRunning = supportsRunning;
+            NameResourceID = nameResourceId;
+            PluralNameUpperCaseResourceID = pluralNameUpperCaseResourceId;
+        }
+
+        public EntityType Type { get; private set; }
+
+        /// <summary>The number of the translated name of the type ("camera").</summary>
+        public int NameResourceID { get; private set; }
+
+        /// <summary>The number of the translated plural title of the type ("Cameras").</summary>
+        public int PluralNameUpperCaseResourceID { get; private set; }
+
+        /// <summary>False for the types the user never sees listed (internal and placeholder types).</summary>
+        public bool IsDisplayed { get; private set; }
+
+        /// <summary>True for the types that report a running state (online, offline, warning).</summary>
+        public bool SupportsRunning { get; private set; }
+    }
+
+    /// <summary>How the client names a kind of access point.</summary>
+    public class AccessPointTypeDefinition
+    {
+        public AccessPointTypeDefinition(AccessPointType type, int nameResourceId)
+        {
+            Type = type;
+            NameResourceID = nameResourceId;
+        }
+
+        public AccessPointType Type { get; private set; }
+
+        /// <summary>The number of the translated name.</summary>
+        public int NameResourceID { get; private set; }
+    }
+}
+
+namespace Lantedor.Synergis.Routables.Events
+{
+    using Lantedor.Synergis.Common.Config;
+
+    /// <summary>Describes events by their type.</summary>
+    public static class EventBuilder
+    {
+        /// <summary>The number of the translated name of the event type (its [Enumeration] text); 0 when it has none.</summary>
+        public static int GetName(EventTypeData eventTypeData)
+        {
+            if (eventTypeData == null)
+            {
+                return 0;
+            }
+
+            EnumerationAttribute attribute = eventTypeData.EventType.GetEnumerationAttribute();
+            return attribute != null ? attribute.ResourceId : 0;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+// Written from its callers in 049 (the search presenter reads the logged-on user's search preferences).
+using Lantedor.Synergis.Common;
+
+namespace Lantedor.Sentinel.DSProxy.BO
+{
+    /// <summary>The directory proxy's business object of a user: the part the client reads from the user's own settings.</summary>
+    public abstract class TBOUser
+    {
+        private readonly SearchParameters m_searchOptions = new SearchParameters();
+
+        /// <summary>The user's search preferences (match mode and page size).</summary>
+        public virtual SearchParameters SearchOptions
+        {
+            get { return m_searchOptions; }
+        }
+    }
+}

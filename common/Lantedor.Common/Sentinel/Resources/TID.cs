@@ -1,0 +1,47 @@
+// The resource numbers of the translated strings, written from their callers in 049 (TLanguage.GetString(TID.X.Y)).
+namespace Lantedor.Sentinel.Resources
+{
+    /// <summary>
+    /// Resource numbers of the platform's translated strings, grouped as the parts name them. TLanguage.GetString
+    /// turns a number into its text.
+    /// </summary>
+    public static class TID
+    {
+        /// <summary>
+        /// Strings shared by every module (edit commands).
+        /// </summary>
+        public static class Common
+        {
+            public const int Copy = 1001;
+            public const int Cut = 1002;
+            public const int Paste = 1003;
+            public const int Delete = 1004;
+        }
+
+        /// <summary>
+        /// Strings of the surface editor and its designer tools.
+        /// </summary>
+        public static class SurfaceEditor
+        {
+            public const int Select = 2001;
+            public const int Rectangle = 2002;
+            public const int Ellipse = 2003;
+            public const int Line = 2004;
+
+            /// <summary>
+            /// Strings of the z-order commands.
+            /// </summary>
+            public static class Reorder
+            {
+                /// <summary>
+                /// The z-order entries of the surface editor's context menu.
+                /// </summary>
+                public static class ContextMenu
+                {
+                    public const int BringToFront = 2101;
+                    public const int SendToBack = 2102;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Lantedor.Synergis.Common.Enumerations
+{
+    /// <summary>Kinds of actions the platform routes to entities; Unknown marks no action chosen.</summary>
+    public enum ActionType
+    {
+        Unknown = 0,
+        DisplayEntityInSecurityDesk,
+        PlaybackInSecurityDesk,
+        SetReaderMode,
+        SetThreatLevel,
+    }
+}

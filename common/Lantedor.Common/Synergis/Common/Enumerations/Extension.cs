@@ -1,0 +1,24 @@
+// Written from its callers in 049 (browser items, drill-down categories, entity type filter).
+using System;
+using Lantedor.Sentinel.Common.Enumerations;
+
+namespace Lantedor.Synergis.Common.Enumerations
+{
+    /// <summary>
+    /// Images of the platform's entity types.
+    /// </summary>
+    public static class Extension
+    {
+        /// <summary>
+        /// The small image of an entity type: the catalogue image named like the type, or
+        /// <see cref="Images.SmallImage.None"/> when there is none.
+        /// </summary>
+        public static Images.SmallImage GetSmallImage(this EntityType type)
+        {
+            Images.SmallImage image;
+            return Enum.TryParse(type.ToString(), false, out image) && Enum.IsDefined(typeof(Images.SmallImage), image)
+                ? image
+                : Images.SmallImage.None;
+        }
+    }
+}

@@ -1,0 +1,42 @@
+// Written from their callers in 049 (entity search and report filters).
+namespace Lantedor.Synergis.Common.Enumerations
+{
+    /// <summary>Kinds of access points (an AccessPoint entity's sub type in entity queries).</summary>
+    public enum AccessPointType : byte
+    {
+        Unknown = 0,
+        Door,
+        Elevator,
+        Floor,
+        Reader,
+        CardReader,
+        BioReader,
+        Rex,
+        DoorRelease,
+        DoorLock,
+        DoorSensor,
+        EntryDetectionSensor,
+        Buzzer,
+        PullStation,
+        Input,
+    }
+
+    /// <summary>Kinds of archiver roles (an ArchiverRole entity's sub type in entity queries).</summary>
+    public enum ArchiverType : byte
+    {
+        None = 0,
+        /// <summary>The platform's own archiver.</summary>
+        Lantedor,
+        Auxiliary,
+    }
+
+    /// <summary>Kinds of units.</summary>
+    public enum UnitType
+    {
+        None = 0,
+        AccessControlUnit,
+        VideoUnit,
+        IntrusionDetectionPanel,
+        ManualEnrollmentControl,
+    }
+}

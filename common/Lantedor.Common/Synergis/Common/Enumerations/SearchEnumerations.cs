@@ -1,0 +1,61 @@
+// Written from their callers in 049 (entity search, report filters, configuration pages).
+using System;
+
+namespace Lantedor.Synergis.Common.Enumerations
+{
+    /// <summary>How a searched text is matched against entity names and descriptions.</summary>
+    public enum StringSearchMode
+    {
+        BeginsWith = 0,
+        Contains,
+        Exact,
+    }
+
+    /// <summary>The kind of system a role brings its entities from; a role's sub type in entity queries.</summary>
+    public enum ExternalSystemType : byte
+    {
+        None = 0,
+        AccessManager,
+        ActiveDirectory,
+        Archiver,
+        AuxiliaryArchiver,
+        HealthMonitoring,
+        IncidentManagement,
+        IntrusionDetectionSystem,
+        LicensePlateManagement,
+        MapManagement,
+        OmnicastFederation,
+        Plugin,
+        SecurityCenterFederation,
+        SharingManager,
+        StreamManagement,
+        WebSdk,
+        ZoneManager,
+    }
+
+    /// <summary>Kinds of devices of a unit.</summary>
+    public enum DeviceType
+    {
+        None = 0,
+        Input,
+        Output,
+        Reader,
+        Sensor,
+        VideoEncoder,
+        AudioEncoder,
+        AudioDecoder,
+        IntrusionInput,
+        IntrusionOutput,
+    }
+
+    /// <summary>Running states of an entity that an entity query can require on or off.</summary>
+    [Flags]
+    public enum States
+    {
+        None = 0,
+        Online = 1 << 0,
+        Offline = 1 << 1,
+        Warning = 1 << 2,
+        Deleted = 1 << 3,
+    }
+}

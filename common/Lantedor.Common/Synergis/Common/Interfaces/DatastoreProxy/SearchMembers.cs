@@ -1,0 +1,194 @@
+// Members of the directory interfaces that 049's entity search and report filters call, written from those callers.
+using System;
+using System.Collections.Generic;
+using Lantedor.Directory.Proxy;
+using Lantedor.Sentinel.Common.DataSet.EntityQuery;
+using Lantedor.Sentinel.Common.Interfaces.CustomFields;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
+
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
+{
+    public partial interface IDatastoreProxy
+    {
+        /// <summary>The visitors known to the Directory; null when the system has no visitor management.</summary>
+        IVisitorManager VisitorManager { get; }
+    }
+
+    public partial interface IEntityManager
+    {
+        /// <summary>Raised for every query started by <see cref="BeginEntityQuery(Lantedor.Sentinel.Common.DataSet.EntityQuery.EntityQuery)"/>, with the id it returned.</summary>
+        event EventHandler<EntityQueryCompletedEventArgs> EntityQueryCompleted;
+
+        /// <summary>Starts the query and returns its id; the ids found come by <see cref="EntityQueryCompleted"/>.</summary>
+        int BeginEntityQuery(Lantedor.Sentinel.Common.DataSet.EntityQuery.EntityQuery query);
+
+        /// <summary>Runs the query and waits for it, so that the entities it asks for are in the cache.</summary>
+        void EntityQuery(Lantedor.Sentinel.Common.DataSet.EntityQuery.EntityQuery query);
+    }
+
+    public partial interface ISecurityManager
+    {
+        /// <summary>True when the logged-on user may see entities of this type.</summary>
+        bool IsEntityTypeDisplayed(EntityType entityType);
+    }
+}
+
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
+{
+    public partial interface IBOEntity
+    {
+        string Description { get; set; }
+
+        DateTime CreationTime { get; }
+
+        /// <summary>The roles that own the entity.</summary>
+        IEntityOwners Owners { get; }
+
+        /// <summary>The entity's value of the custom field, or null when it has none.</summary>
+        object GetCustomFieldValue(Guid customFieldGuid);
+
+        /// <summary>Sets the entity's value of the custom field (null clears it), written by the next update.</summary>
+        void SetCustomFieldValue(Guid customFieldGuid, object value);
+    }
+
+    public partial interface IBOUser
+    {
+        /// <summary>True when the user may read the entity (it is in one of the user's partitions).</summary>
+        bool HasAccess(Guid entityGuid);
+    }
+
+    public partial interface IBOSystemConfiguration
+    {
+        /// <summary>The custom fields defined on the system.</summary>
+        IList<ICustomField> CustomFields { get; }
+
+        /// <summary>The custom event with this (negative) event type, or null.</summary>
+        ICustomEvent GetCustomEvent(int eventType);
+    }
+
+    /// <summary>An event type defined by the users of a system; custom event types are negative.</summary>
+    public interface ICustomEvent
+    {
+        int EventType { get; }
+
+        string EventName { get; }
+    }
+}
+
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
+{
+    /// <summary>The ids found by an entity query started with BeginEntityQuery.</summary>
+    public class EntityQueryCompletedEventArgs : System.EventArgs
+    {
+        public EntityQueryCompletedEventArgs(int uniqueId, IEnumerable<Guid> result)
+        {
+            UniqueId = uniqueId;
+            Result = new List<Guid>(result ?? new Guid[0]);
+        }
+
+        /// <summary>The id BeginEntityQuery returned for the query.</summary>
+        public int UniqueId { get; private set; }
+
+        public List<Guid> Result { get; private set; }
+    }
+
+    /// <summary>Raised with the query of a search before it is sent, so that it can still be changed.</summary>
+    public class BeforeQueryLaunchedEventArgs : System.EventArgs
+    {
+        public BeforeQueryLaunchedEventArgs(EntityPageQuery query)
+        {
+            Query = query;
+        }
+
+        public EntityPageQuery Query { get; private set; }
+    }
+}
+
+namespace Lantedor.Directory.Proxy
+{
+    /// <summary>A visitor as the Directory knows it.</summary>
+    public interface IVisitorInfo
+    {
+        Guid Guid { get; }
+
+        string Name { get; }
+    }
+
+    /// <summary>The visitors of the system.</summary>
+    public interface IVisitorManager
+    {
+        /// <summary>The visitor, or null.</summary>
+        IVisitorInfo GetVisitor(Guid visitorGuid);
+    }
+}
+
+namespace Lantedor.Directory.Proxy.Helpers
+{
+    using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+
+    /// <summary>Loads many entities in one query before they are read one by one.</summary>
+    public static class PrefetchHelper
+    {
+        /// <summary>Loads the data groups of the entities that are not known yet or lack them; the types are found by the Directory.</summary>
+        public static void PrefetchEntitiesStandard(IDatastoreProxy proxy, IEnumerable<Guid> entities, ValidFlags flags)
+        {
+            if (proxy == null || entities == null)
+            {
+                return;
+            }
+
+            var query = new EntityGuidQuery();
+            foreach (Guid entity in entities)
+            {
+                query.AddQuery(entity, EntityType.None, flags);
+            }
+
+            if (query.Entries.Count > 0)
+            {
+                proxy.EntityManager.ExecuteEntityQuery(query);
+            }
+        }
+    }
+}
+
+namespace Lantedor.Synergis.Common
+{
+    public static partial class Guids
+    {
+        /// <summary>True for the ids the platform reserves for its own default entities.</summary>
+        public static bool IsDefaultSystemGuid(Guid guid)
+        {
+            return GuidExtensions.IsDefaultSystemGuid(guid);
+        }
+    }
+
+    /// <summary>A user's search preferences: how names are matched and how many entities a page shows.</summary>
+    public class SearchParameters
+    {
+        public const int DefaultPageSize = 100;
+
+        public SearchParameters()
+        {
+            SearchMode = StringSearchMode.Contains;
+            PageSize = DefaultPageSize;
+        }
+
+        public StringSearchMode SearchMode { get; set; }
+
+        public int PageSize { get; set; }
+    }
+}
+
+namespace Lantedor.Synergis.Common.Interfaces.Datastore
+{
+    using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+
+    /// <summary>A person who holds credentials.</summary>
+    public interface IBOCardholder : IBOEntity
+    {
+        /// <summary>The cardholder's picture as stored (an encoded image), or null.</summary>
+        byte[] Picture { get; }
+    }
+}

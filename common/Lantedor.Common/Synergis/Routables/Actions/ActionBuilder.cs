@@ -1,0 +1,24 @@
+using Lantedor.Synergis.Common.Enumerations;
+
+namespace Lantedor.Synergis.Routables.Actions
+{
+    /// <summary>Builds the default action of an action type, before its settings are configured.</summary>
+    public static class ActionBuilder
+    {
+        /// <summary>A new action of the type with no recipient; null for Unknown.</summary>
+        public static Action Build(ActionType actionType)
+        {
+            if (actionType == ActionType.Unknown)
+            {
+                return null;
+            }
+
+            return new ConfigurableAction { ActionType = actionType };
+        }
+
+        /// <summary>An action known only by its type, its settings still to be made.</summary>
+        private sealed class ConfigurableAction : Action
+        {
+        }
+    }
+}
