@@ -1,6 +1,7 @@
 // Written from its callers in 049 (ConfigurationPage builds its navigation bar from these items).
 using System;
 using System.Collections.Generic;
+using Lantedor.Common.Controls.Converters;
 using Lantedor.Sentinel.Common.Enumerations;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Config;
@@ -103,15 +104,11 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
         /// <summary>Names the item after the value's [Enumeration] text and image, else after the value itself.</summary>
         private void ApplyText(Enum value)
         {
+            Header = EnumToTextConverter.ConvertEnumToText(value);
             EnumerationAttribute attribute = value.GetEnumerationAttribute();
             if (attribute != null)
             {
-                Header = TLanguage.GetString(attribute.ResourceId);
                 Image = ImageProvider.GetImageSource(attribute.LargeImage);
-            }
-            else
-            {
-                Header = value.ToString();
             }
         }
     }

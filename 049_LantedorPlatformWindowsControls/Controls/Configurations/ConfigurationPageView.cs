@@ -1,5 +1,4 @@
 // The views of the configuration pages, written from their caller in 049 (ConfigurationPage.CreateView and Dispose).
-using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -11,7 +10,7 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
     /// The view of a configuration page: an optional top pane naming the page above the tab page that shows
     /// the page's displayed entity.
     /// </summary>
-    public abstract class ConfigurationPageViewBase : UserControl, IDisposable
+    public abstract class ConfigurationPageViewBase : UserControl
     {
         public static readonly DependencyProperty ShowTopPaneProperty =
             DependencyProperty.Register("ShowTopPane", typeof(bool), typeof(ConfigurationPageViewBase), new PropertyMetadata(true, OnPropertyShowTopPaneChanged));
@@ -39,25 +38,12 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
             set { SetValue(ShowTopPaneProperty, value); }
         }
 
-        /// <summary>Gets the workspace the view was initialized with.</summary>
-        public IWorkspace Workspace { get; private set; }
-
-        /// <summary>Gets the page the view shows.</summary>
-        public ConfigurationPage Page { get; private set; }
-
         /// <summary>Binds the view to the page: the top pane shows the page's name, the host its current tab page.</summary>
         public void Initialize(IWorkspace workspace, ConfigurationPage page)
         {
-            Workspace = workspace;
-            Page = page;
             m_topPane.SetBinding(ContentControl.ContentProperty, new Binding("Name") { Source = page, Mode = BindingMode.OneWay });
             m_tabPageHost.SetBinding(ContentControl.ContentProperty, new Binding(ConfigurationPage.CurrentTabPageProperty.Name) { Source = page, Mode = BindingMode.OneWay });
             UpdateTopPane();
-        }
-
-        public void Dispose()
-        {
-            Dispose(true);
         }
 
         /// <summary>Unbinds the view from its page.</summary>
@@ -69,8 +55,6 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
                 BindingOperations.ClearAllBindings(m_tabPageHost);
                 m_topPane.Content = null;
                 m_tabPageHost.Content = null;
-                Page = null;
-                Workspace = null;
             }
         }
 

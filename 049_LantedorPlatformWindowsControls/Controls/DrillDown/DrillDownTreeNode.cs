@@ -84,12 +84,6 @@ namespace Lantedor.Platform.Windows.Controls.DrillDown
             base.OnSelected(e);
         }
 
-        /// <inheritdoc />
-        public override string ToString()
-        {
-            return Text ?? string.Empty;
-        }
-
         private static void OnHeaderPartChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var node = (DrillDownTreeNode)d;

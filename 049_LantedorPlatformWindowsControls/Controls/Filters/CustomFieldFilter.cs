@@ -27,25 +27,6 @@ namespace Lantedor.Platform.Windows.Controls.Filters
         {
             get { return m_filterValues; }
         }
-
-        public override CriteriaSummary GetSummary(IDatastoreProxy proxy)
-        {
-            if (m_filterValues.Count == 0)
-            {
-                return base.GetSummary(proxy);
-            }
-
-            var summary = new CriteriaSummary();
-            foreach (CustomFieldFilterValue filterValue in m_filterValues)
-            {
-                ICustomField customField = proxy != null && proxy.EntityManager != null && proxy.EntityManager.SystemConfiguration != null
-                    ? proxy.EntityManager.SystemConfiguration.GetCustomField(filterValue.CustomField)
-                    : null;
-                summary.Add(customField != null ? customField.Name : null, Convert.ToString(filterValue.Value));
-            }
-
-            return summary;
-        }
     }
 
     /// <summary>

@@ -13,10 +13,6 @@ namespace Lantedor.Platform.Windows.Controls.Filters
     [XmlRoot]
     public class DateTimeCriteria : Criteria
     {
-        public DateTimeCriteria()
-        {
-        }
-
         public DateTimeCriteria(DateTime start, DateTime end, bool isDateOnly)
         {
             Start = start;
@@ -54,12 +50,6 @@ namespace Lantedor.Platform.Windows.Controls.Filters
             }
 
             return new DataRange<DateTime>(ToUniversal(start), ToUniversal(end));
-        }
-
-        public override CriteriaSummary GetSummary(IDatastoreProxy proxy)
-        {
-            string format = IsDateOnly ? "d" : "g";
-            return new CriteriaSummary(Start.ToString(format) + " - " + End.ToString(format));
         }
 
         private static DateTime ToUniversal(DateTime value)

@@ -47,11 +47,6 @@ namespace Lantedor.Platform.Windows.Controls.Filters
         /// <summary>False to hide the advanced search (a search dialog opened from a search dialog has none).</summary>
         public bool IsAdvancedSearchAvailable { get; set; }
 
-        public override bool IsStretchable
-        {
-            get { return true; }
-        }
-
         public override void Initialize(IWorkspace workspace)
         {
             base.Initialize(workspace);

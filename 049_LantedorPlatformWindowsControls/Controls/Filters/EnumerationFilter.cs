@@ -33,18 +33,6 @@ namespace Lantedor.Platform.Windows.Controls.Filters
             Content = m_listBox;
         }
 
-        /// <summary>The enumeration offered.</summary>
-        public Type EnumerationType
-        {
-            get { return m_enumType; }
-        }
-
-        /// <summary>The values offered.</summary>
-        public IList<EnumerationItem> Items
-        {
-            get { return m_items; }
-        }
-
         /// <summary>False to let only one value be checked at a time.</summary>
         public bool EnableMultiSelection
         {
@@ -63,11 +51,6 @@ namespace Lantedor.Platform.Windows.Controls.Filters
                     }
                 }
             }
-        }
-
-        public override bool IsStretchable
-        {
-            get { return true; }
         }
 
         /// <summary>

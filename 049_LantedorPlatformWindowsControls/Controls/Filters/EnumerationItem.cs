@@ -13,11 +13,6 @@ namespace Lantedor.Platform.Windows.Controls.Filters
     {
         private bool m_isSelected;
 
-        public EnumerationItem(string name, object value)
-            : this(name, value, null, null, 0)
-        {
-        }
-
         /// <param name="name">The text shown.</param>
         /// <param name="value">The enum value.</param>
         /// <param name="parentType">For a sub type (an access point type), the value it is a sub type of; else null.</param>

@@ -34,9 +34,6 @@ namespace Lantedor.Platform.Windows.Controls.Filters
         private bool m_isInitializingValue;
         private bool m_isDisposed;
 
-        /// <summary>Raised when the value changes (not while the filter is being set up).</summary>
-        public event EventHandler ValueChanged;
-
         /// <summary>Raised when the user asks, from the filter, to run the report or search.</summary>
         public event EventHandler LaunchReport;
 
@@ -185,22 +182,15 @@ namespace Lantedor.Platform.Windows.Controls.Filters
         {
             if (disposing)
             {
-                ValueChanged = null;
                 LaunchReport = null;
             }
         }
 
-        /// <summary>Brings the warnings, state and summary up to date and raises <see cref="ValueChanged"/>.</summary>
+        /// <summary>Brings the warnings and state up to date.</summary>
         protected virtual void OnValueChanged()
         {
             UpdateWarnings();
             ValidateState();
-
-            EventHandler handler = ValueChanged;
-            if (handler != null)
-            {
-                handler(this, EventArgs.Empty);
-            }
         }
 
         /// <summary>Raises <see cref="LaunchReport"/>.</summary>

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Xml.Serialization;
 using Lantedor.Synergis.Common.Enumerations;
-using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Windows.Data.Criterias;
 
 namespace Lantedor.Platform.Windows.Controls.Filters
@@ -13,11 +12,6 @@ namespace Lantedor.Platform.Windows.Controls.Filters
     [XmlRoot]
     public class StringCriteria : Criteria
     {
-        public StringCriteria()
-        {
-            Value = string.Empty;
-        }
-
         public StringCriteria(string value, StringSearchMode searchMode)
         {
             Value = value ?? string.Empty;
@@ -29,11 +23,6 @@ namespace Lantedor.Platform.Windows.Controls.Filters
 
         [XmlAttribute]
         public StringSearchMode SearchMode { get; set; }
-
-        public override CriteriaSummary GetSummary(IDatastoreProxy proxy)
-        {
-            return string.IsNullOrEmpty(Value) ? base.GetSummary(proxy) : new CriteriaSummary(Value);
-        }
 
         public override string ToString()
         {
@@ -60,17 +49,6 @@ namespace Lantedor.Platform.Windows.Controls.Filters
         {
             get { return m_textBox.Text; }
             set { m_textBox.Text = value ?? string.Empty; }
-        }
-
-        /// <summary>How the text is matched.</summary>
-        public StringSearchMode SearchMode
-        {
-            get { return m_searchMode; }
-            set
-            {
-                m_searchMode = value;
-                RefreshValue();
-            }
         }
 
         public override void Reset()

@@ -25,12 +25,6 @@ namespace Lantedor.Platform.Windows.Controls.License
 
         private LicenseView m_view;
 
-        /// <summary>The view this presenter serves; set before the view loads its XAML.</summary>
-        public LicenseView View
-        {
-            get { return m_view; }
-        }
-
         /// <summary>Attaches the view; its pages are filled each time it is loaded.</summary>
         public void InitializeView(LicenseView view)
         {

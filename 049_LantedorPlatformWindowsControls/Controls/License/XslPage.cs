@@ -13,24 +13,11 @@ namespace Lantedor.Platform.Windows.Controls.License
     {
         public XslPage(string content, string view)
         {
-            Content = content ?? string.Empty;
-            View = view ?? string.Empty;
-            Html = Transform(Content, View);
+            Html = Transform(content, view);
         }
-
-        /// <summary>The XML content.</summary>
-        public string Content { get; private set; }
-
-        /// <summary>The XSL stylesheet that renders the content.</summary>
-        public string View { get; private set; }
 
         /// <summary>The rendered page; empty when there is no content or no view.</summary>
         public string Html { get; private set; }
-
-        public override string ToString()
-        {
-            return Html;
-        }
 
         private static string Transform(string content, string view)
         {

@@ -63,12 +63,6 @@ namespace Lantedor.Platform.Windows.Controls
                 new PropertyMetadata(false, OnIsExpandedPropertyChanged));
 
         /// <summary>
-        /// Identifies the <see cref="IsSelected"/> dependency property.
-        /// </summary>
-        public static readonly DependencyProperty IsSelectedProperty =
-            DependencyProperty.Register("IsSelected", typeof(bool), typeof(BrowserItem), new PropertyMetadata(false));
-
-        /// <summary>
         /// Identifies the <see cref="IsHighlighted"/> dependency property.
         /// </summary>
         public static readonly DependencyProperty IsHighlightedProperty =
@@ -240,11 +234,6 @@ namespace Lantedor.Platform.Windows.Controls
         }
 
         /// <summary>
-        /// Gets a value indicating whether the children have been loaded.
-        /// </summary>
-        public bool IsLoaded => m_isLoaded;
-
-        /// <summary>
         /// Gets or sets the text displayed for the item.
         /// </summary>
         public string Text
@@ -296,15 +285,6 @@ namespace Lantedor.Platform.Windows.Controls
         {
             get => (bool)GetValue(IsExpandedProperty);
             set => SetValue(IsExpandedProperty, value);
-        }
-
-        /// <summary>
-        /// Gets or sets a value indicating whether the item is selected.
-        /// </summary>
-        public bool IsSelected
-        {
-            get => (bool)GetValue(IsSelectedProperty);
-            set => SetValue(IsSelectedProperty, value);
         }
 
         /// <summary>
@@ -535,12 +515,6 @@ namespace Lantedor.Platform.Windows.Controls
                     }));
                 });
             }
-        }
-
-        /// <inheritdoc />
-        public override string ToString()
-        {
-            return Text ?? string.Empty;
         }
 
         private static void OnIsCheckedPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

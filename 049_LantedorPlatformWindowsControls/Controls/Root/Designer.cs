@@ -1,7 +1,5 @@
-using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
-using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Platform.Windows.Controls.Tools;
 
 namespace Lantedor.Platform.Windows.Controls
@@ -23,20 +21,10 @@ namespace Lantedor.Platform.Windows.Controls
         public static readonly DependencyProperty SelectedToolProperty = DependencyProperty.Register("SelectedTool", typeof(DesignerTool), typeof(Designer),
             new PropertyMetadata(null, OnSelectedToolPropertyChanged));
 
-        private readonly ObservableCollection<DesignerTool> m_tools = new ObservableCollection<DesignerTool>();
-
         /// <summary>
         /// The template part that presents the designed surface; null while the template has none.
         /// </summary>
         private ContentControl m_surfaceEditorPart;
-
-        /// <summary>
-        /// Makes the theme style keyed to this type apply instead of the ContentControl style.
-        /// </summary>
-        static Designer()
-        {
-            DefaultStyleKeyProperty.OverrideMetadata(typeof(Designer), new FrameworkPropertyMetadata(typeof(Designer)));
-        }
 
         /// <summary>
         /// Gets or sets the content shown in the designer's browser area (a pinned entity browser); null for none.
@@ -57,43 +45,12 @@ namespace Lantedor.Platform.Windows.Controls
         }
 
         /// <summary>
-        /// Gets the tools of the designer.
-        /// </summary>
-        public ObservableCollection<DesignerTool> Tools
-        {
-            get { return m_tools; }
-        }
-
-        /// <summary>
         /// Gets the content control that hosts the designed surface: the template's PART_SurfaceEditor, or the
         /// designer itself while no template supplies one. Its Content is the designer's content.
         /// </summary>
         public ContentControl SurfaceEditor
         {
             get { return m_surfaceEditorPart ?? this; }
-        }
-
-        /// <summary>
-        /// Gets the workspace; null until Initialize is called.
-        /// </summary>
-        protected IWorkspace Workspace { get; private set; }
-
-        /// <summary>
-        /// Initializes the designer and each of its tools.
-        /// </summary>
-        /// <param name="workspace">The Security Center workspace.</param>
-        public void Initialize(IWorkspace workspace)
-        {
-            Workspace = workspace;
-            foreach (var tool in m_tools)
-            {
-                tool.Initialize(workspace, this);
-
-                // A tool selected before the designer knew it (IsSelected set in XAML) becomes the selected tool.
-                var radioTool = tool as RadioButtonTool;
-                if (radioTool != null && radioTool.IsSelected && SelectedTool == null)
-                    SelectedTool = radioTool;
-            }
         }
 
         /// <inheritdoc />

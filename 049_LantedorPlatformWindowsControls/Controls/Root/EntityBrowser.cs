@@ -139,11 +139,6 @@ namespace Lantedor.Platform.Windows.Controls
         #region Properties
 
         /// <summary>
-        /// Gets the presenter of the browser.
-        /// </summary>
-        public EntityBrowserPresenter Presenter => m_presenter;
-
-        /// <summary>
         /// Gets the view that builds the items.
         /// </summary>
         public EntityBrowserView Provider => m_presenter.Provider;
@@ -330,7 +325,6 @@ namespace Lantedor.Platform.Windows.Controls
         private static void OnAreOfflineEntitiesShownChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var browser = (EntityBrowser)d;
-            browser.m_presenter.AreOfflineEntitiesShown = (bool)e.NewValue;
             browser.Refresh();
         }
 
@@ -359,16 +353,6 @@ namespace Lantedor.Platform.Windows.Controls
                 {
                     m_listBox.SelectedItems.Remove(item);
                 }
-            }
-
-            foreach (BrowserItem item in e.RemovedItems.OfType<BrowserItem>())
-            {
-                item.IsSelected = false;
-            }
-
-            foreach (BrowserItem item in m_listBox.SelectedItems.OfType<BrowserItem>())
-            {
-                item.IsSelected = true;
             }
 
             SelectionChanged?.Invoke(this, e);

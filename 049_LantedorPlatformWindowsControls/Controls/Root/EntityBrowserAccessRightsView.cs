@@ -27,20 +27,14 @@ namespace Lantedor.Platform.Windows.Controls
         private readonly Dictionary<Guid, bool> m_partitionsDefinedByUnavailableAncestors = new Dictionary<Guid, bool>();
         private readonly HashSet<Guid> m_partiallyCheckedPartitions = new HashSet<Guid>();
         private readonly object m_lock = new object();
-        private IBOPrivilegedEntity m_privilegedEntity;
 
         /// <inheritdoc />
         public override IEntityTypeCollection DefaultEntityTypes => m_entityTypes;
 
         /// <summary>
-        /// Gets or sets the user or user group whose access is shown; the current user when none
-        /// is set.
+        /// Gets the user whose access is shown: the current user.
         /// </summary>
-        public IBOPrivilegedEntity PrivilegedEntity
-        {
-            get => m_privilegedEntity ?? Proxy.EntityManager.CurrentUser;
-            set => m_privilegedEntity = value;
-        }
+        public IBOPrivilegedEntity PrivilegedEntity => Proxy.EntityManager.CurrentUser;
 
         /// <summary>
         /// Gets the access, by partition, of the partitions whose access is given through an
@@ -252,12 +246,6 @@ namespace Lantedor.Platform.Windows.Controls
             }
 
             return rootItems;
-        }
-
-        /// <inheritdoc />
-        protected override List<Guid> GetParents(IBOEntity entity)
-        {
-            return new List<Guid>(entity.Parents);
         }
 
         private bool HasAccessBelow(IBOPartition partition, Guid privilegedEntityId, HashSet<Guid> visited)

@@ -124,11 +124,6 @@ namespace Lantedor.Platform.Windows.Controls
         /// </summary>
         public EntityBrowserSorting Sorting { get; set; }
 
-        /// <summary>
-        /// Gets or sets a value indicating whether offline entities are shown.
-        /// </summary>
-        public bool AreOfflineEntitiesShown { get; set; } = true;
-
         #endregion
 
         #region Methods

@@ -20,7 +20,6 @@ namespace Lantedor.Platform.Windows.Controls
     /// </summary>
     public abstract class EntityBrowserView : DispatcherObject
     {
-        private IEntityTypeCollection m_entityTypes;
         private EntityBrowserFilter m_filter;
 
         /// <summary>
@@ -44,18 +43,12 @@ namespace Lantedor.Platform.Windows.Controls
         public virtual IEntityTypeCollection DefaultEntityTypes => new EntityTypeCollection(new EntityType[0]);
 
         /// <summary>
-        /// Gets or sets the entity types browsed: the browser's types, or the defaults when it has
-        /// none.
+        /// Gets the entity types browsed: the browser's types, or the defaults when it has none.
         /// </summary>
         public IEntityTypeCollection EntityTypes
         {
             get
             {
-                if (m_entityTypes != null)
-                {
-                    return m_entityTypes;
-                }
-
                 if (Presenter != null && Presenter.EntityTypes != null && Presenter.EntityTypes.Count > 0)
                 {
                     return Presenter.EntityTypes;
@@ -63,7 +56,6 @@ namespace Lantedor.Platform.Windows.Controls
 
                 return DefaultEntityTypes;
             }
-            set => m_entityTypes = value;
         }
 
         /// <summary>

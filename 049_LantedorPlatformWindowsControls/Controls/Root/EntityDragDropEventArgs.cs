@@ -43,11 +43,6 @@ namespace Lantedor.Platform.Windows.Controls
         public DragDropKeyStates KeyStates => m_dragEventArgs?.KeyStates ?? DragDropKeyStates.None;
 
         /// <summary>
-        /// Gets the dragged data.
-        /// </summary>
-        public IDataObject Data => m_dragEventArgs?.Data;
-
-        /// <summary>
         /// Gets or sets the effects allowed on the destination.
         /// </summary>
         public DragDropEffects Effects { get; set; }

@@ -65,41 +65,6 @@ namespace Lantedor.Platform.Windows.Controls
         }
 
         /// <summary>
-        /// Fetches the next page and adds its items.
-        /// </summary>
-        public IEnumerator<IContinuation> ShowMoreAsync()
-        {
-            if (!CanShowMore)
-            {
-                yield break;
-            }
-
-            CurrentPage++;
-            CallFlowContinuation page = Callflow.CreateContinuation(QueryCurrentPageAsync(), true);
-            yield return page;
-            page.EndContinuation();
-
-            yield return DispatcherContinuation.Switch(Dispatcher);
-
-            var childIds = page.Result as List<Guid> ?? new List<Guid>();
-            foreach (Guid childId in childIds)
-            {
-                if (TryGetChild(childId, out BrowserItem _))
-                {
-                    continue;
-                }
-
-                IBOEntity entity = Proxy.EntityManager.GetEntity<IBOEntity>(childId);
-                if (entity != null && Presenter.Provider != null && Presenter.Provider.CanInsertEntity(entity))
-                {
-                    AddChild(Presenter.Provider.CreateBrowserItem(entity));
-                }
-            }
-
-            yield return new CallFlowReturn(childIds);
-        }
-
-        /// <summary>
         /// Fetches the page <see cref="CurrentPage"/> and returns the ids it holds; sets
         /// <see cref="CanShowMore"/>. The base item has no paged source and returns the entity's
         /// children at once.

@@ -69,11 +69,6 @@ namespace Lantedor.Platform.Windows.Controls.Taskbar
             set { SetValue(ParameterProperty, value); }
         }
 
-        /// <summary>
-        /// Gets the workspace whose commands the item runs.
-        /// </summary>
-        public Lantedor.Workspace.IWorkspace Workspace { get; private set; }
-
         #endregion
 
         #region Operations
@@ -85,7 +80,6 @@ namespace Lantedor.Platform.Windows.Controls.Taskbar
         public void Initialize(Lantedor.Workspace.IWorkspace workspace)
         {
             DetachCommandManager();
-            Workspace = workspace;
             m_commandManager = workspace != null ? workspace.CommandManager : null;
             if (m_commandManager != null)
             {
@@ -101,7 +95,6 @@ namespace Lantedor.Platform.Windows.Controls.Taskbar
         public void Dispose()
         {
             DetachCommandManager();
-            Workspace = null;
         }
 
         /// <summary>

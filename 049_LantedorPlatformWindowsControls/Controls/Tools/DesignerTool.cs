@@ -57,11 +57,6 @@ namespace Lantedor.Platform.Windows.Controls.Tools
         protected Designer Designer { get; private set; }
 
         /// <summary>
-        /// The workspace; null until Initialize(workspace, designer) is called.
-        /// </summary>
-        protected IWorkspace Workspace { get; private set; }
-
-        /// <summary>
         /// Initializes this tool. This is called when the designer is initialized.
         /// User overriding this method should call this version.
         /// </summary>
@@ -76,19 +71,8 @@ namespace Lantedor.Platform.Windows.Controls.Tools
         /// <param name="designer">The designer using this tool.</param>
         public void Initialize(IWorkspace workspace, Designer designer)
         {
-            // The values are stored before the virtual Initialize runs, so overrides can use them.
-            Workspace = workspace;
+            // The designer is stored before the virtual Initialize runs, so overrides can use it.
             Designer = designer;
-            Initialize();
-        }
-
-        /// <summary>
-        /// Initializes this tool for a surface editor.
-        /// </summary>
-        /// <param name="surfaceEditor">The surface editor the tool works on.</param>
-        public void Initialize(Lantedor.Windows.Controls.SurfaceEditor.SurfaceEditor surfaceEditor)
-        {
-            SurfaceEditor = surfaceEditor;
             Initialize();
         }
     }

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using System.Text;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Enumerations;
 
@@ -54,22 +53,7 @@ namespace Lantedor.Synergis.Windows.Data.Actions
                 return TLanguage.GetString(attribute.ResourceId);
             }
 
-            string name = actionType.ToString();
-            var text = new StringBuilder(name.Length + 8);
-            for (int i = 0; i < name.Length; i++)
-            {
-                if (i > 0 && char.IsUpper(name[i]))
-                {
-                    text.Append(' ');
-                    text.Append(char.ToLowerInvariant(name[i]));
-                }
-                else
-                {
-                    text.Append(name[i]);
-                }
-            }
-
-            return text.ToString();
+            return TLanguage.GetString(actionType.ToString());
         }
     }
 }

@@ -17,11 +17,7 @@ namespace Lantedor.Synergis.Windows.Data.Criterias
     /// </summary>
     public abstract class Criteria
     {
-        /// <summary>The name of the field the criteria was initialized from, or null.</summary>
-        [XmlAttribute]
-        public string FieldName { get; set; }
-
-        /// <summary>The title of that field, or null.</summary>
+        /// <summary>The title of the field the criteria was initialized from, or null.</summary>
         [XmlIgnore]
         public string FieldTitle { get; private set; }
 
@@ -39,7 +35,6 @@ namespace Lantedor.Synergis.Windows.Data.Criterias
         /// <param name="fields">The fields of the report, which give the field's title</param>
         public virtual void InitializeFromFields(IDatastoreProxy proxy, string fieldName, object value, FieldsCollection fields)
         {
-            FieldName = fieldName;
             IField field = fields != null ? fields[fieldName] : null;
             FieldTitle = field != null ? field.Title : fieldName;
             ValueText = value == null || value is DBNull ? null : Convert.ToString(value, CultureInfo.CurrentCulture);
@@ -59,7 +54,7 @@ namespace Lantedor.Synergis.Windows.Data.Criterias
     }
 
     /// <summary>The lines that describe a criteria: each an optional label and a text.</summary>
-    public class CriteriaSummary : IEnumerable<KeyValuePair<string, string>>
+    public class CriteriaSummary
     {
         private readonly List<KeyValuePair<string, string>> m_lines = new List<KeyValuePair<string, string>>();
 
@@ -73,25 +68,10 @@ namespace Lantedor.Synergis.Windows.Data.Criterias
             Add(null, text);
         }
 
-        public int Count
-        {
-            get { return m_lines.Count; }
-        }
-
         /// <summary>Adds a line; a null label shows the text alone.</summary>
         public void Add(string label, string text)
         {
             m_lines.Add(new KeyValuePair<string, string>(label, text ?? string.Empty));
-        }
-
-        public IEnumerator<KeyValuePair<string, string>> GetEnumerator()
-        {
-            return m_lines.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
 
         /// <summary>The lines, one a line, as "label: text" or "text".</summary>

@@ -2,13 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.IO;
-using System.Linq;
-using System.Reflection;
 using System.Runtime.Serialization;
-using System.Text;
 using System.Windows;
-using System.Xml;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Workspace.Commands;
 
@@ -30,9 +25,8 @@ namespace Lantedor.Synergis.Windows.Data.Layouts
     }
 
     /// <summary>
-    /// A page of the workspace: it is initialized with the workspace, builds its view once, handles the
-    /// workspace commands it registered while it is the target of commands, and saves its state in the
-    /// monitor's layout.
+    /// A page of the workspace: it is initialized with the workspace, builds its view once, and handles the
+    /// workspace commands it registered while it is the target of commands; its saved state is the subclasses' hook.
     /// </summary>
     public abstract class PageLayoutBase : DependencyObject, Lantedor.Workspace.IWorkspaceExtension, ICommandThunk, IDisposable
     {
@@ -114,43 +108,6 @@ namespace Lantedor.Synergis.Windows.Data.Layouts
         public bool CanClose()
         {
             return !OnClosing();
-        }
-
-        /// <summary>The page's state as XML, for the monitor's layout; null when the page is not serializable.</summary>
-        public string Serialize()
-        {
-            if (!IsSerializable)
-            {
-                return null;
-            }
-            PageLayoutBaseSerializationData data = CreateSerializationData();
-            FillSerializationData(data);
-            var serializer = new DataContractSerializer(data.GetType(), GetSerializationDataTypes());
-            var text = new StringBuilder();
-            using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true }))
-            {
-                serializer.WriteObject(writer, data);
-            }
-            return text.ToString();
-        }
-
-        /// <summary>Restores the page's state from the XML Serialize gave; an empty string restores nothing.</summary>
-        public void Deserialize(string xml)
-        {
-            if (string.IsNullOrEmpty(xml))
-            {
-                return;
-            }
-            var serializer = new DataContractSerializer(typeof(PageLayoutBaseSerializationData), GetSerializationDataTypes());
-            var settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
-            using (XmlReader reader = XmlReader.Create(new StringReader(xml), settings))
-            {
-                var data = serializer.ReadObject(reader) as PageLayoutBaseSerializationData;
-                if (data != null)
-                {
-                    ApplySerializationData(data);
-                }
-            }
         }
 
         /// <summary>Answers whether the command can run when the page registered a handler for it.</summary>
@@ -250,40 +207,6 @@ namespace Lantedor.Synergis.Windows.Data.Layouts
         protected virtual string OnNameCoerceValue(string proposedName)
         {
             return proposedName;
-        }
-
-        /// <summary>The serialization data of the most derived page class that declares a nested one, else the base data.</summary>
-        private PageLayoutBaseSerializationData CreateSerializationData()
-        {
-            foreach (Type type in GetNestedSerializationDataTypes())
-            {
-                ConstructorInfo constructor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-                if (constructor != null && !type.IsAbstract)
-                {
-                    return (PageLayoutBaseSerializationData)constructor.Invoke(null);
-                }
-            }
-            return new PageLayoutBaseSerializationData();
-        }
-
-        /// <summary>The serialization data classes nested in the page's classes, most derived first.</summary>
-        private IEnumerable<Type> GetNestedSerializationDataTypes()
-        {
-            for (Type type = GetType(); type != null && type != typeof(PageLayoutBase); type = type.BaseType)
-            {
-                foreach (Type nested in type.GetNestedTypes(BindingFlags.Public | BindingFlags.NonPublic))
-                {
-                    if (typeof(PageLayoutBaseSerializationData).IsAssignableFrom(nested))
-                    {
-                        yield return nested;
-                    }
-                }
-            }
-        }
-
-        private Type[] GetSerializationDataTypes()
-        {
-            return GetNestedSerializationDataTypes().ToArray();
         }
 
         private static object OnPropertyNameCoerceValue(DependencyObject d, object baseValue)

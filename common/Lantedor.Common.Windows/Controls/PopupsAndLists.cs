@@ -96,13 +96,10 @@ namespace Lantedor.Windows.Controls
             Sort(property, sortable != null && sortable.UseNaturalSorting);
         }
 
-        /// <summary>Sorts by the property; the same property twice in a row reverses the order.</summary>
-        public void Sort(string property)
-        {
-            Sort(property, false);
-        }
-
-        /// <summary>Sorts by the property, texts naturally (their numbers compared as numbers) when asked.</summary>
+        /// <summary>
+        /// Sorts by the property, texts naturally (their numbers compared as numbers) when asked; the same property
+        /// twice in a row reverses the order.
+        /// </summary>
         public void Sort(string property, bool naturalSorting)
         {
             m_sortDirection = property == m_sortProperty && m_sortDirection == ListSortDirection.Ascending

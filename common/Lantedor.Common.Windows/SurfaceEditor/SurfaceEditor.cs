@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows;
@@ -50,7 +49,6 @@ namespace Lantedor.Windows.Controls.SurfaceEditor
             // A background makes the empty parts of the surface take the mouse.
             Background = Brushes.Transparent;
             ClipToBounds = true;
-            Focusable = true;
 
             AddTools(new RectangleSurfaceEditorTool(this), new LineSurfaceEditorTool(this));
         }
@@ -73,14 +71,6 @@ namespace Lantedor.Windows.Controls.SurfaceEditor
         /// Gets or sets the type of element a drag on the surface creates; null for selecting and moving elements.
         /// </summary>
         public Type CreateElementType { get; set; }
-
-        /// <summary>
-        /// Gets the selected elements, in the order they were selected.
-        /// </summary>
-        public ReadOnlyCollection<UIElement> SelectedItems
-        {
-            get { return m_selectedItems.AsReadOnly(); }
-        }
 
         /// <summary>
         /// Adds tools to the editor. A tool is found again with <see cref="GetTool"/>.
@@ -258,7 +248,6 @@ namespace Lantedor.Windows.Controls.SurfaceEditor
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
         {
             base.OnMouseLeftButtonDown(e);
-            Focus();
             var position = e.GetPosition(this);
 
             if (CreateElementType != null && m_activeTool != null)
@@ -336,17 +325,6 @@ namespace Lantedor.Windows.Controls.SurfaceEditor
         {
             base.OnLostMouseCapture(e);
             EndDrag(e.GetPosition(this));
-        }
-
-        /// <inheritdoc />
-        protected override void OnKeyDown(KeyEventArgs e)
-        {
-            base.OnKeyDown(e);
-            if (e.Key == Key.Delete && m_selectedItems.Count > 0)
-            {
-                DeleteSelectedItem();
-                e.Handled = true;
-            }
         }
 
         /// <inheritdoc />

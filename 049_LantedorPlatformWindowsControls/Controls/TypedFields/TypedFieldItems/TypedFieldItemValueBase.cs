@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using Lantedor.Sentinel.Common.Interfaces.CustomFields;
 using Lantedor.Sentinel.Common.XmlBusinessObjects.CustomField;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
@@ -7,7 +6,7 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 namespace Lantedor.Platform.Windows.Controls.TypedFields.TypedFieldItems
 {
     /// <summary>The value of one custom field as an editor holds it; subclasses edit one value type each.</summary>
-    public abstract class TypedFieldItemValueBase : INotifyPropertyChanged
+    public abstract class TypedFieldItemValueBase
     {
         private object m_value;
 
@@ -18,8 +17,6 @@ namespace Lantedor.Platform.Windows.Controls.TypedFields.TypedFieldItems
             CustomFieldType = customField.ValueType;
             Name = customField.Name;
         }
-
-        public event PropertyChangedEventHandler PropertyChanged;
 
         public Guid CustomFieldGuid { get; private set; }
 
@@ -33,12 +30,7 @@ namespace Lantedor.Platform.Windows.Controls.TypedFields.TypedFieldItems
             get { return m_value; }
             set
             {
-                if (!Equals(m_value, value))
-                {
-                    m_value = value;
-                    OnPropertyChanged("Value");
-                    OnPropertyChanged("ValueAsText");
-                }
+                m_value = value;
             }
         }
 
@@ -52,15 +44,6 @@ namespace Lantedor.Platform.Windows.Controls.TypedFields.TypedFieldItems
         public XmlCustomField.ColumnKeyPair ToColumnKeyPair()
         {
             return new XmlCustomField.ColumnKeyPair(CustomFieldGuid, CustomFieldType, Value);
-        }
-
-        protected void OnPropertyChanged(string propertyName)
-        {
-            var handler = PropertyChanged;
-            if (handler != null)
-            {
-                handler(this, new PropertyChangedEventArgs(propertyName));
-            }
         }
     }
 

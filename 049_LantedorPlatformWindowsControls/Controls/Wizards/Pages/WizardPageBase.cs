@@ -8,11 +8,8 @@ namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
     {
         protected WizardPageBase(WizardStateMachine stateMachine, string title)
         {
-            StateMachine = stateMachine;
             Step = new WizardStep(title);
         }
-
-        public WizardStateMachine StateMachine { get; private set; }
 
         public IWizardStep Step { get; private set; }
     }

@@ -18,11 +18,6 @@ namespace Lantedor.Windows.Controls.Wizards
         }
 
         public string Title { get; private set; }
-
-        public override string ToString()
-        {
-            return Title;
-        }
     }
 
     /// <summary>The dialog that runs a wizard and lists its steps.</summary>

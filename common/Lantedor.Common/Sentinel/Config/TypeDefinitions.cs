@@ -6,16 +6,12 @@ namespace Lantedor.Sentinel.Common.Config.Define
     /// <summary>How the client treats an entity type.</summary>
     public class EntityTypeDefinition
     {
-        public EntityTypeDefinition(EntityType type, bool isDisplayed, bool supportsRunning, int nameResourceId, int pluralNameUpperCaseResourceId)
+        public EntityTypeDefinition(bool isDisplayed, int nameResourceId, int pluralNameUpperCaseResourceId)
         {
-            Type = type;
             IsDisplayed = isDisplayed;
-            SupportsRunning = supportsRunning;
             NameResourceID = nameResourceId;
             PluralNameUpperCaseResourceID = pluralNameUpperCaseResourceId;
         }
-
-        public EntityType Type { get; private set; }
 
         /// <summary>The number of the translated name of the type ("camera").</summary>
         public int NameResourceID { get; private set; }
@@ -25,21 +21,15 @@ namespace Lantedor.Sentinel.Common.Config.Define
 
         /// <summary>False for the types the user never sees listed (internal and placeholder types).</summary>
         public bool IsDisplayed { get; private set; }
-
-        /// <summary>True for the types that report a running state (online, offline, warning).</summary>
-        public bool SupportsRunning { get; private set; }
     }
 
     /// <summary>How the client names a kind of access point.</summary>
     public class AccessPointTypeDefinition
     {
-        public AccessPointTypeDefinition(AccessPointType type, int nameResourceId)
+        public AccessPointTypeDefinition(int nameResourceId)
         {
-            Type = type;
             NameResourceID = nameResourceId;
         }
-
-        public AccessPointType Type { get; private set; }
 
         /// <summary>The number of the translated name.</summary>
         public int NameResourceID { get; private set; }

@@ -11,15 +11,5 @@ namespace Lantedor.Sentinel.DSProxy
             : base(message)
         {
         }
-
-        public DirectoryProxyException(string message, Exception innerException)
-            : base(message, innerException)
-        {
-        }
-
-        protected DirectoryProxyException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
-            : base(info, context)
-        {
-        }
     }
 }

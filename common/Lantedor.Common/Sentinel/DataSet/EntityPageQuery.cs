@@ -104,29 +104,14 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
         public StringSearchMode SearchMode { get; set; }
     }
 
-    /// <summary>The states an entity must have on and those it must have off.</summary>
+    /// <summary>The states an entity must have off.</summary>
     public class StateFilter
     {
-        public States MustBeOn { get; private set; }
-
         public States MustBeOff { get; private set; }
-
-        public void StateMustBeOn(States state)
-        {
-            MustBeOn |= state;
-            MustBeOff &= ~state;
-        }
 
         public void StateMustBeOff(States state)
         {
             MustBeOff |= state;
-            MustBeOn &= ~state;
-        }
-
-        /// <summary>True when an entity with these states passes the filter.</summary>
-        public bool Accepts(States states)
-        {
-            return (states & MustBeOn) == MustBeOn && (states & MustBeOff) == 0;
         }
     }
 }

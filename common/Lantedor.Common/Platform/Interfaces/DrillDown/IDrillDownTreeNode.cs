@@ -7,14 +7,5 @@ namespace Lantedor.Platform.Interfaces.DrillDown
     /// </summary>
     public interface IDrillDownTreeNode
     {
-        /// <summary>
-        /// Gets the text of the node.
-        /// </summary>
-        string Text { get; }
-
-        /// <summary>
-        /// Gets a value indicating whether the node leads to something the user can go to.
-        /// </summary>
-        bool CanNavigateTo { get; }
     }
 }

@@ -9,12 +9,6 @@ namespace Lantedor.Synergis.Common.Enumerations
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Field, AllowMultiple = false, Inherited = true)]
     public sealed class AccessReservedToAdminAttribute : Attribute
     {
-        /// <summary>Reserved to full administrators.</summary>
-        public AccessReservedToAdminAttribute()
-            : this(false)
-        {
-        }
-
         /// <summary>Reserved to administrators, and to partition administrators when <paramref name="accessAllowedToPartitionAdmin"/> is true.</summary>
         public AccessReservedToAdminAttribute(bool accessAllowedToPartitionAdmin)
         {

@@ -27,16 +27,11 @@ namespace Lantedor.Synergis.Common.Enumerations
         None = 0,
         /// <summary>The platform's own archiver.</summary>
         Lantedor,
-        Auxiliary,
     }
 
     /// <summary>Kinds of units.</summary>
     public enum UnitType
     {
         None = 0,
-        AccessControlUnit,
-        VideoUnit,
-        IntrusionDetectionPanel,
-        ManualEnrollmentControl,
     }
 }

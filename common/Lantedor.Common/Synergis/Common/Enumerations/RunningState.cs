@@ -8,6 +8,5 @@ namespace Lantedor.Synergis.Common.Enumerations
     {
         NotRunning = 0,
         Running,
-        Warning,
     }
 }

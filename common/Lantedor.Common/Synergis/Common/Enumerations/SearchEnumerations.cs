@@ -37,15 +37,6 @@ namespace Lantedor.Synergis.Common.Enumerations
     public enum DeviceType
     {
         None = 0,
-        Input,
-        Output,
-        Reader,
-        Sensor,
-        VideoEncoder,
-        AudioEncoder,
-        AudioDecoder,
-        IntrusionInput,
-        IntrusionOutput,
     }
 
     /// <summary>Running states of an entity that an entity query can require on or off.</summary>
@@ -53,9 +44,7 @@ namespace Lantedor.Synergis.Common.Enumerations
     public enum States
     {
         None = 0,
-        Online = 1 << 0,
         Offline = 1 << 1,
-        Warning = 1 << 2,
         Deleted = 1 << 3,
     }
 }

@@ -20,12 +20,6 @@ namespace Lantedor.Platform.Windows.Data.ContextualActions
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = true)]
     public sealed class ContextualActionAttribute : Attribute
     {
-        /// <summary>An action outside any group.</summary>
-        public ContextualActionAttribute(int priority)
-            : this(priority, null)
-        {
-        }
-
         /// <summary>An action of the group whose id is given (a Guid string), or outside any group when null or empty.</summary>
         public ContextualActionAttribute(int priority, string group)
         {

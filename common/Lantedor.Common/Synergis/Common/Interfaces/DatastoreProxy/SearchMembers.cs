@@ -71,8 +71,6 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     /// <summary>An event type defined by the users of a system; custom event types are negative.</summary>
     public interface ICustomEvent
     {
-        int EventType { get; }
-
         string EventName { get; }
     }
 }
@@ -111,8 +109,6 @@ namespace Lantedor.Directory.Proxy
     /// <summary>A visitor as the Directory knows it.</summary>
     public interface IVisitorInfo
     {
-        Guid Guid { get; }
-
         string Name { get; }
     }
 

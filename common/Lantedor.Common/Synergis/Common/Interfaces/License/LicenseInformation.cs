@@ -34,13 +34,10 @@ namespace Lantedor.Synergis.Common.Interfaces.License
     /// <summary>The software maintenance agreement of a system as the Directory reports it.</summary>
     public class SmaInformation
     {
-        public SmaInformation(string number, DateTime? endDate)
+        public SmaInformation(DateTime? endDate)
         {
-            Number = number;
             EndDate = endDate;
         }
-
-        public string Number { get; private set; }
 
         /// <summary>The end of the agreement, or null when the Directory gives none.</summary>
         public DateTime? EndDate { get; private set; }

@@ -4,12 +4,11 @@ using System.Collections.Generic;
 using Lantedor.Synergis.Common.Config;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
-using Lantedor.Synergis.Common.Interfaces.Tasks;
 
 namespace Lantedor.Synergis.Common.Interfaces.Pages
 {
     /// <summary>
-    /// Describes a configuration page: the entity types and role types it configures and the sub-tasks of its
+    /// Describes a configuration page: the entity types and role types it configures, which make the items of its
     /// navigation bar. A page class carries one such attribute (a subclass fills the lists in its constructor).
     /// </summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = true)]
@@ -18,8 +17,6 @@ namespace Lantedor.Synergis.Common.Interfaces.Pages
         private readonly EntityTypeCollection m_supportedEntityTypes = new EntityTypeCollection();
 
         private readonly List<ExternalSystemType> m_supportedRoleTypes = new List<ExternalSystemType>();
-
-        private readonly List<SubTask> m_subTasks = new List<SubTask>();
 
         /// <summary>Gets the entity types the page configures.</summary>
         public EntityTypeCollection SupportedEntityTypes
@@ -33,27 +30,13 @@ namespace Lantedor.Synergis.Common.Interfaces.Pages
             get { return m_supportedRoleTypes; }
         }
 
-        /// <summary>Gets the sub-tasks of the page's navigation bar, in order.</summary>
-        public IList<SubTask> SubTasks
-        {
-            get { return m_subTasks; }
-        }
-
         /// <summary>
-        /// The items of the page's navigation bar: its sub-tasks when it has any; otherwise one EntityType per
-        /// supported entity type, with EntityType.Role added when the page configures roles.
+        /// The items of the page's navigation bar: one EntityType per supported entity type, with EntityType.Role
+        /// added when the page configures roles.
         /// </summary>
         public IList<object> GetAvailableSubTasks()
         {
             var items = new List<object>();
-            if (m_subTasks.Count > 0)
-            {
-                foreach (SubTask subTask in m_subTasks)
-                {
-                    items.Add(subTask);
-                }
-                return items;
-            }
             foreach (EntityType entityType in m_supportedEntityTypes)
             {
                 if (!items.Contains(entityType))

@@ -15,10 +15,5 @@ namespace Lantedor.Synergis.Common.Interfaces.Reporting
         public T Start { get; private set; }
 
         public T End { get; private set; }
-
-        public bool Contains(T value)
-        {
-            return value.CompareTo(Start) >= 0 && value.CompareTo(End) <= 0;
-        }
     }
 }
