@@ -1,0 +1,22 @@
+namespace Lantedor.ServiceModel
+{
+    /// <summary>A service domain reached by its address; its services are reached by id.</summary>
+    public class ServiceDomainProxy
+    {
+        private readonly ServicePortal m_portal;
+
+        internal ServiceDomainProxy(ServicePortal portal, string serviceDomainUri)
+        {
+            m_portal = portal;
+            ServiceDomainUri = serviceDomainUri;
+        }
+
+        /// <summary>The domain's address, ending with '/'.</summary>
+        public string ServiceDomainUri { get; private set; }
+
+        public T CreateServiceProxy<T>(string serviceId) where T : class
+        {
+            return m_portal.CreateServiceProxy<T>(ServiceDomainUri + serviceId);
+        }
+    }
+}

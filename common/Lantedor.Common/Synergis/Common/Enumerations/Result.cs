@@ -1,0 +1,12 @@
+namespace Lantedor.Synergis.Common.Enumerations
+{
+    /// <summary>The outcome a diagnostic item reports.</summary>
+    public enum Result
+    {
+        Success,
+        Successful,
+        Warning,
+        Failure,
+        Error
+    }
+}
