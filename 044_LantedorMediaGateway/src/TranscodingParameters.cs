@@ -4,6 +4,7 @@ using Lantedor.Media.Gateway.Controllers;
 using Lantedor.Media.Gateway.Controllers.Api;
 using Lantedor.Utils;
 using Lantedor.VideoSurveillance.Common;
+using Lantedor.Media.Gateway.Utility;
 
 namespace Lantedor.Media.Gateway
 {

@@ -1,15 +1,23 @@
+using System;
 using System.Threading.Tasks;
 
 namespace Lantedor.Media.Gateway.Role
 {
     /// <summary>
     /// Handle detection of web role IP address for host name resolution.
+    /// Detects addresses changes on the server's machine.
     /// </summary>
-    public interface IWebRoleEndPointsDetector
+    public interface IWebRoleEndPointsDetector : IDisposable
     {
+        /// <summary>
+        /// An event that gets raised when our adapter's local address change 
+        /// </summary>
+        event EventHandler<AddressChangeEventArgs> AddressChangeDetected;
+
         /// <summary>
         /// Gets all addresses allowed to communicate.
         /// </summary>
+        /// <returns>The allowed endpoints. IsChange will always be flalse.</returns>
         Task<AddressChangeEventArgs> GetAllowedAddressesAsync();
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using Lantedor.Media.Gateway.Utility;
 
 namespace Lantedor.Media.Gateway.Source
 {

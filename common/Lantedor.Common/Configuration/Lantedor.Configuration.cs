@@ -20,6 +20,9 @@ namespace Lantedor.Configuration
     public sealed class ConfigurationPropertyAttribute : Attribute
     {
         public object DefaultValue { get; set; }
+
+        /// <summary>The setting's name in the file, when it is not the property's.</summary>
+        public string Name { get; set; }
     }
 
     /// <summary>
@@ -28,6 +31,17 @@ namespace Lantedor.Configuration
     /// </summary>
     public static class GlobalConfigurationManager
     {
+        /// <summary>The sections of the process, each read once by its group name.</summary>
+        public static SectionSource Instance { get; } = new SectionSource();
+
+        public sealed class SectionSource
+        {
+            public SectionContainer<T> GetSectionContainer<T>(string groupName) where T : new()
+            {
+                return new SectionContainer<T>(GetConfigurationSection<T>(groupName));
+            }
+        }
+
         public static T GetConfigurationSection<T>(string groupName) where T : new()
         {
             var section = new T();
@@ -39,7 +53,7 @@ namespace Lantedor.Configuration
                 if (propertyAttribute == null || !property.CanWrite)
                     continue;
                 object value = propertyAttribute.DefaultValue;
-                var configured = ReadAppSetting(groupName + "/" + sectionName + "/" + property.Name);
+                var configured = ReadAppSetting(groupName + "/" + sectionName + "/" + (propertyAttribute.Name ?? property.Name));
                 if (configured != null)
                     value = configured;
                 if (value == null)

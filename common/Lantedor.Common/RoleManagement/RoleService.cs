@@ -69,7 +69,7 @@ namespace Lantedor.RoleManagement
             OnDisposeAsync().GetAwaiter().GetResult();
         }
 
-        protected virtual Task OnDisposeAsync()
+        protected override Task OnDisposeAsync()
         {
             return Task.FromResult(true);
         }

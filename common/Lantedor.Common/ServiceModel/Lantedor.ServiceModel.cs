@@ -225,8 +225,15 @@ namespace Lantedor.ServiceModel.Publishing
             GC.SuppressFinalize(this);
         }
 
+        /// <summary>By default, waits for <see cref="OnDisposeAsync"/>.</summary>
         protected virtual void OnDispose()
         {
+            OnDisposeAsync().GetAwaiter().GetResult();
+        }
+
+        protected virtual System.Threading.Tasks.Task OnDisposeAsync()
+        {
+            return System.Threading.Tasks.Task.FromResult(true);
         }
     }
 }

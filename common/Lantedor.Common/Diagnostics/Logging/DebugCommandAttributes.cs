@@ -18,5 +18,15 @@ namespace Lantedor.Diagnostics.Logging
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = false)]
     public sealed class DebugMethodAttribute : Attribute
     {
+        /// <summary>The name the console shows for the method.</summary>
+        public string DisplayName { get; set; }
+
+        public string Description { get; set; }
+
+        /// <summary>Left out of the console's list (still callable by name).</summary>
+        public bool IsHidden { get; set; }
+
+        /// <summary>Offered only to a console with elevated rights.</summary>
+        public bool IsSecured { get; set; }
     }
 }
