@@ -39,6 +39,10 @@ namespace Lantedor.Net.Streaming.Rtsp.Header
                 return RtspHeaderSecurityTokenValidity.FromWire(value);
             if (string.Equals(name, RtspHeaderPlaybackSessionIdentifier.HeaderName, StringComparison.OrdinalIgnoreCase))
                 return new RtspHeaderPlaybackSessionIdentifier(value);
+            if (string.Equals(name, RtspHeaderTransport.HeaderName, StringComparison.OrdinalIgnoreCase))
+                return RtspHeaderTransport.Parse(value);
+            if (string.Equals(name, RtspHeaderAuthorization.HeaderName, StringComparison.OrdinalIgnoreCase))
+                return new RtspHeaderAuthorization(value);
             return new RtspHeaderField(name, value);
         }
 
@@ -131,6 +135,27 @@ namespace Lantedor.Net.Streaming.Rtsp.Header
         {
             if (field == null) throw new ArgumentNullException(nameof(field));
             m_fields.Add(field);
+        }
+
+        /// <summary>The CSeq field's number, or -1 when it is missing or not a number.</summary>
+        public int CSeq
+        {
+            get
+            {
+                int value;
+                var cseq = GetHeaderField("CSeq");
+                return cseq != null && int.TryParse(cseq.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : -1;
+            }
+        }
+
+        /// <summary>The session id of the Session field (without its timeout), or null.</summary>
+        public string Session
+        {
+            get
+            {
+                var session = GetHeaderField("Session");
+                return session == null ? null : session.Value.Split(';')[0].Trim();
+            }
         }
 
         /// <summary>The first field of that name, or null.</summary>
@@ -252,12 +277,7 @@ namespace Lantedor.Net.Streaming.Rtsp
 
         public int CSeq
         {
-            get
-            {
-                int value;
-                var cseq = Header.GetHeaderField("CSeq");
-                return cseq != null && int.TryParse(cseq.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : -1;
-            }
+            get { return Header.CSeq; }
         }
 
         /// <summary>A short description for logs: the first line and the sequence number.</summary>
@@ -266,7 +286,14 @@ namespace Lantedor.Net.Streaming.Rtsp
             return string.Format(CultureInfo.InvariantCulture, "{0} (CSeq {1})", FirstLine, CSeq);
         }
 
-        protected abstract string FirstLine { get; }
+        public abstract string FirstLine { get; }
+
+        /// <summary>Sets the body and its Content-Type.</summary>
+        public void SetBody(string contentType, string body)
+        {
+            Header.AddHeaderField(new RtspHeaderField("Content-Type", contentType));
+            Body = body ?? string.Empty;
+        }
 
         /// <summary>The message as sent: first line, header, blank line, body (with Content-Length set).</summary>
         public string ToWireText()
@@ -301,14 +328,19 @@ namespace Lantedor.Net.Streaming.Rtsp
             if (lengthField != null && int.TryParse(lengthField.Value, out length) && length > 0)
             {
                 var body = new byte[length];
-                int read = 0;
-                while (read < length)
-                {
-                    int n = await stream.ReadAsync(body, read, length - read).ConfigureAwait(false);
-                    if (n == 0) throw new EndOfStreamException("The RTSP body ended early.");
-                    read += n;
-                }
+                await ReadFullyAsync(stream, body).ConfigureAwait(false);
                 message.Body = Encoding.UTF8.GetString(body);
+            }
+        }
+
+        protected static async Task ReadFullyAsync(Stream stream, byte[] buffer)
+        {
+            int read = 0;
+            while (read < buffer.Length)
+            {
+                int n = await stream.ReadAsync(buffer, read, buffer.Length - read).ConfigureAwait(false);
+                if (n == 0) throw new EndOfStreamException("The RTSP message ended early.");
+                read += n;
             }
         }
 
@@ -346,7 +378,44 @@ namespace Lantedor.Net.Streaming.Rtsp
         /// <summary>Set by the token validator once the request's token is accepted.</summary>
         public RtspMessageSecurityInformation SecurityInformation { get; set; }
 
-        protected override string FirstLine
+        /// <summary>The end point of the client that sent the request.</summary>
+        public System.Net.IPEndPoint ReceivedFrom { get; set; }
+
+        /// <summary>Reads one request (request line, header, body) from the stream; null at its end.</summary>
+        public static async Task<RtspRequest> ReadAsync(Stream stream)
+        {
+            string requestLine;
+            var first = new byte[1];
+            do
+            {
+                if (await stream.ReadAsync(first, 0, 1).ConfigureAwait(false) == 0) return null;
+                requestLine = string.Empty;
+                if (first[0] == (byte)'$')
+                {
+                    // Data the client interleaves on the connection (its RTCP reports): "$", channel, length, data.
+                    var frameHeader = new byte[3];
+                    await ReadFullyAsync(stream, frameHeader).ConfigureAwait(false);
+                    await ReadFullyAsync(stream, new byte[(frameHeader[1] << 8) | frameHeader[2]]).ConfigureAwait(false);
+                }
+                else if (first[0] != (byte)'\r' && first[0] != (byte)'\n')
+                {
+                    requestLine = (char)first[0] + (await ReadLineAsync(stream).ConfigureAwait(false) ?? string.Empty);
+                }
+            }
+            while (requestLine.Length == 0);
+            var parts = requestLine.Split(' ');
+            if (parts.Length != 3 || !parts[2].StartsWith("RTSP/", StringComparison.Ordinal))
+            {
+                throw new InvalidDataException("Not an RTSP request: " + requestLine);
+            }
+            var request = parts[0] == RtspMethodTypes.Setup
+                ? new Lantedor.Net.Streaming.Rtsp.Requests.RtspSetupRequest(new Uri(parts[1], UriKind.RelativeOrAbsolute))
+                : new RtspRequest(parts[0], new Uri(parts[1], UriKind.RelativeOrAbsolute));
+            await ReadHeaderAndBodyAsync(request, stream).ConfigureAwait(false);
+            return request;
+        }
+
+        public override string FirstLine
         {
             get { return Method + " " + Url + " RTSP/1.0"; }
         }
@@ -360,10 +429,32 @@ namespace Lantedor.Net.Streaming.Rtsp
             ReasonPhrase = reasonPhrase ?? string.Empty;
         }
 
+        /// <summary>A 200 OK response.</summary>
+        public RtspResponse()
+            : this(RtspResponseStatusCodes.OK)
+        {
+        }
+
+        public RtspResponse(RtspResponseStatusCodes status)
+        {
+            Status = status;
+        }
+
         public int StatusCode { get; private set; }
         public string ReasonPhrase { get; private set; }
 
-        protected override string FirstLine
+        /// <summary>The status as the server names it; setting it sets the code and its reason phrase.</summary>
+        public RtspResponseStatusCodes Status
+        {
+            get { return (RtspResponseStatusCodes)StatusCode; }
+            set
+            {
+                StatusCode = (int)value;
+                ReasonPhrase = RtspResponseStatusCodesExtensions.GetReasonPhrase(value);
+            }
+        }
+
+        public override string FirstLine
         {
             get { return "RTSP/1.0 " + StatusCode.ToString(CultureInfo.InvariantCulture) + " " + ReasonPhrase; }
         }
@@ -392,7 +483,16 @@ namespace Lantedor.Net.Streaming.Rtsp
             Message = message;
         }
 
+        public RtspMessageReceivedEventArgs(RtspMessage message, Lantedor.Net.Streaming.Rtsp.Server.RtspServerConnection connection)
+            : this(message)
+        {
+            Connection = connection;
+        }
+
         public RtspMessage Message { get; private set; }
+
+        /// <summary>The server connection the message came on; null for a message built by its caller.</summary>
+        public Lantedor.Net.Streaming.Rtsp.Server.RtspServerConnection Connection { get; private set; }
     }
 
     /// <summary>Sends data interleaved on the RTSP TCP connection ($ channel framing).</summary>
@@ -407,7 +507,20 @@ namespace Lantedor.Net.Streaming.Rtsp.Server
     /// <summary>The server side of one RTSP connection, through which a request is answered.</summary>
     public interface IRtspServerCallback
     {
-        void SendResponse(RtspResponse response);
+        /// <summary>Answers the request: the response takes its CSeq (and Session) from the request.</summary>
+        void SendResponse(RtspMessageReceivedEventArgs request, RtspResponse response);
+
+        void SendResponse(RtspMessageReceivedEventArgs request, RtspResponseStatusCodes status);
+
+        IAsyncResult BeginSendResponse(RtspMessageReceivedEventArgs request, RtspResponse response, AsyncCallback callback, object state);
+
+        void EndSendResponse(RtspMessageReceivedEventArgs request, IAsyncResult asyncResult);
+
+        /// <summary>Sends data interleaved on the connection, on the channel.</summary>
+        void SendData(int channel, byte[] buffer, int offset, int count);
+
+        /// <summary>Closes the connection the request came on.</summary>
+        void DropConnection(RtspMessageReceivedEventArgs request);
     }
 
     /// <summary>Checks the security token a request carries, before the server serves it.</summary>

@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace Lantedor.Net.Streaming.Sdp
+{
+    /// <summary>
+    /// The "a=" lines of a session or media description, by name (without case), in their order.
+    /// A property attribute ("a=recvonly") has a null value; a name given twice keeps its first value.
+    /// </summary>
+    public class SdpAttributes : Dictionary<string, string>
+    {
+        public SdpAttributes()
+            : base(StringComparer.OrdinalIgnoreCase)
+        {
+        }
+
+        public SdpAttributes(SdpAttributes other)
+            : base(other, StringComparer.OrdinalIgnoreCase)
+        {
+        }
+
+        /// <summary>Reads the text after "a=": "name:value" (the platform writes "name: value") or "name".</summary>
+        internal void AddLine(string text)
+        {
+            int colon = text.IndexOf(':');
+            var name = (colon < 0 ? text : text.Substring(0, colon)).Trim();
+            if (!ContainsKey(name))
+                Add(name, colon < 0 ? null : text.Substring(colon + 1).Trim());
+        }
+
+        internal void Write(StringBuilder text)
+        {
+            foreach (var attribute in this)
+            {
+                text.Append("a=").Append(attribute.Key);
+                if (attribute.Value != null) text.Append(':').Append(attribute.Value);
+                text.Append("\r\n");
+            }
+        }
+    }
+}
