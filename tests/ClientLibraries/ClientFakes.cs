@@ -149,6 +149,7 @@ namespace Tests.ClientLibraries
         public bool ObfuscateEntityNames => false;
         public ILogin Login => null;
 
+        public event EventHandler<EntityAddedEventArgs> EntityAdded { add { } remove { } }
         public event EventHandler<EntityRemovedEventArgs> EntityRemoved { add { } remove { } }
         public event EventHandler<EntityInvalidatedEventArgs> EntityInvalidated { add { } remove { } }
         public IBOSystemConfiguration SystemConfiguration => Configuration;

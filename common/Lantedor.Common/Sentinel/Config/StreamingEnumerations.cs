@@ -63,6 +63,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         Live,
         Playback,
         Ptz,
+        /// <summary>Sent to one receiver.</summary>
+        Unicast,
     }
 }
 

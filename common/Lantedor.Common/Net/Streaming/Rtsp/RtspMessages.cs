@@ -289,7 +289,7 @@ namespace Lantedor.Net.Streaming.Rtsp
         public abstract string FirstLine { get; }
 
         /// <summary>Sets the body and its Content-Type.</summary>
-        public void SetBody(string contentType, string body)
+        public virtual void SetBody(string contentType, string body)
         {
             Header.AddHeaderField(new RtspHeaderField("Content-Type", contentType));
             Body = body ?? string.Empty;

@@ -24,6 +24,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
     /// <summary>The proxy's cache of Directory entities.</summary>
     public partial interface IEntityManager : IWorkItemQueuer
     {
+        event EventHandler<EntityAddedEventArgs> EntityAdded;
         event EventHandler<EntityRemovedEventArgs> EntityRemoved;
         event EventHandler<EntityInvalidatedEventArgs> EntityInvalidated;
 
@@ -71,7 +72,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Workflows
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
 {
     /// <summary>One entity named by a change notification, with the data groups that changed.</summary>
-    public class EntityUpdate : Lantedor.Synergis.Routables.Events.EventUpdateData
+    public class EntityUpdate : Lantedor.Synergis.Routables.Events.EventInsertData
     {
         public EntityUpdate(Guid entityGuid, EntityType entityType, ValidFlags validFlag)
             : base(entityGuid, entityType, validFlag)
@@ -87,6 +88,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
         }
 
         public IList<EntityUpdate> Updates { get; private set; }
+
+        /// <summary>True when the entities were removed by this process.</summary>
+        public bool IsLocalUpdate { get; set; }
     }
 
     public class EntityInvalidatedEventArgs : System.EventArgs

@@ -1,0 +1,148 @@
+// Part of the media engine stand-in (see MediaPlayerProxy.cs): the player's configuration.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.NetworkInformation;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+using Lantedor.VideoSurveillance.Common;
+using Lantedor.VideoSurveillance.Common.Enumerations;
+
+namespace Lantedor.Media
+{
+    /// <summary>Settings every player of the process shares.</summary>
+    public static class GlobalMediaConfiguration
+    {
+        public static TimeSpan AntijitterBufferLength { get; set; } = TimeSpan.FromMilliseconds(300);
+        public static Lantedor.Synergis.Common.Interfaces.Reporting.DataRange<int> UnicastPortAllocations { get; set; }
+        public static string CacheRootLocation { get; set; } = Path.Combine(Path.GetTempPath(), "MediaCache");
+        public static bool ClearCacheAtStartup { get; set; }
+        public static bool DisplayOverlaysAtDiscovery { get; set; } = true;
+        /// <summary>Megabytes.</summary>
+        public static long MaximumCacheSize { get; set; }
+    }
+
+    public sealed class PlaybackCacheConfiguration
+    {
+        public static PlaybackCacheConfiguration Default { get; } = new PlaybackCacheConfiguration();
+
+        public int CleanupIntervalInSeconds { get; set; } = 30;
+    }
+
+    /// <summary>Who uses a media component: the server's retransmission (RTP as received) or the SDK server (transcoded frames).</summary>
+    public enum MediaComponentUsage
+    {
+        AvSecurityCenter,
+        VideoSdkServer,
+    }
+
+    public enum NetworkTransport
+    {
+        UdpUnicast,
+        UdpMulticast,
+        Tcp,
+    }
+
+    /// <summary>What the player does with the frames it receives.</summary>
+    public abstract class PipelineConfiguration
+    {
+    }
+
+    /// <summary>Frames are handed on as RTP packets, as received.</summary>
+    public class DecodingPipelineConfiguration : PipelineConfiguration
+    {
+        public bool IsLiveRetransmission { get; set; }
+    }
+
+    /// <summary>Frames are handed on encoded as the parameters say.</summary>
+    public class TranscodingPipelineConfiguration : PipelineConfiguration
+    {
+        public TranscodingPipelineConfiguration(EncodingParameters encodingParameters)
+        {
+            EncodingParameters = encodingParameters;
+        }
+
+        public EncodingParameters EncodingParameters { get; }
+        public bool DropIncompleteFrames { get; set; }
+        public int EncodedFrameCapacity { get; set; }
+    }
+
+    /// <summary>An encoding the client takes, with the largest resolution it wants (null: as received).</summary>
+    public class SupportedEncoding
+    {
+        public SupportedEncoding(EncodingType encodingType, Resolution? maximumResolution)
+        {
+            EncodingType = encodingType;
+            MaximumResolution = maximumResolution;
+        }
+
+        public EncodingType EncodingType { get; }
+        public Resolution? MaximumResolution { get; }
+
+        public override string ToString() => EncodingType + (MaximumResolution.HasValue ? "@" + MaximumResolution.Value : string.Empty);
+    }
+
+    public class EncodingParameters
+    {
+        public EncodingParameters(SupportedEncoding[] supportedEncodings)
+        {
+            SupportedEncodings = supportedEncodings;
+        }
+
+        public SupportedEncoding[] SupportedEncodings { get; }
+        public TimeSpan MinimumFrameUpdateRate { get; set; }
+        public bool UseIntelMediaSdk { get; set; }
+
+        public override string ToString() => string.Join(", ", (object[])SupportedEncodings) + " every " + MinimumFrameUpdateRate;
+    }
+
+    public class PlaybackSourceSelection
+    {
+        public Guid SourceId { get; set; }
+    }
+
+    /// <summary>Plays a recorded file instead of the camera's streams.</summary>
+    public class G64FileFilter
+    {
+        public G64FileFilter(Lantedor.VideoSurveillance.Interfaces.Video.VideoFile file)
+        {
+            File = file;
+        }
+
+        public Lantedor.VideoSurveillance.Interfaces.Video.VideoFile File { get; }
+    }
+
+    public class MediaPlayerConfiguration
+    {
+        public MediaPlayerConfiguration(PipelineConfiguration pipelineConfiguration, Guid cameraId, IDatastoreProxy proxy)
+        {
+            PipelineConfiguration = pipelineConfiguration;
+            CameraId = cameraId;
+            Proxy = proxy;
+        }
+
+        public PipelineConfiguration PipelineConfiguration { get; }
+        public Guid CameraId { get; }
+        public IDatastoreProxy Proxy { get; }
+        public bool AllowSharedPlayback { get; set; }
+        public bool IsSmoothReversePlaybackEnabled { get; set; }
+        public NetworkTransport NetworkTransport { get; set; }
+        public PhysicalAddress NetworkAdapterBinding { get; set; }
+        public List<PlaybackSourceSelection> PlaybackVideoSources { get; set; }
+        public StreamUsage StreamUsage { get; set; }
+        public MediaComponentUsage Usage { get; set; }
+        public object SpecificRenderingEngineFactory { get; set; }
+        public TimeSpan ArchiveViewingLimitation { get; set; }
+        public TimeSpan StreamStatisticsRefreshInterval { get; set; }
+        public CameraStreams Streams { get; } = new CameraStreams();
+        public Dictionary<string, object> AdditionalParameters { get; } = new Dictionary<string, object>();
+        public G64FileFilter FileFilter { get; set; }
+    }
+
+    /// <summary>The media engine could not be set up, or was used before it was.</summary>
+    public class MediaComponentInitializationException : Exception
+    {
+        public MediaComponentInitializationException(string message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,165 @@
+// Part of the media engine stand-in (see MediaPlayerProxy.cs): the player's states and events.
+using System;
+using Lantedor.Memory;
+using Lantedor.VideoSurveillance.Common.Definitions;
+
+namespace Lantedor.Media.Events
+{
+    public enum PlayerState
+    {
+        Stopped = 0,
+        Initializing,
+        Buffering,
+        Playing,
+        Paused,
+        EndReached,
+        BeginReached,
+        NoVideo,
+        InsufficientPrivilege,
+        MissingCertificate,
+        EncryptionFailed,
+        UnhandledError,
+    }
+
+    public static class PlayerStateExtensions
+    {
+        /// <summary>True for the states in which no frame will come; with <paramref name="includeErrors"/>, the error states too.</summary>
+        public static bool IsPlaybackImpossible(this PlayerState state, bool includeErrors)
+        {
+            switch (state)
+            {
+                case PlayerState.NoVideo:
+                case PlayerState.InsufficientPrivilege:
+                    return true;
+                case PlayerState.MissingCertificate:
+                case PlayerState.EncryptionFailed:
+                case PlayerState.UnhandledError:
+                    return includeErrors;
+                default:
+                    return false;
+            }
+        }
+    }
+
+    public enum ErrorCode
+    {
+        NoError = 0,
+        StreamNotFound,
+        ConnectionFailed,
+        UnsupportedEncoding,
+    }
+
+    /// <summary>Why the player failed: a code and, when the player has one, a text of its own.</summary>
+    public class ErrorDetails
+    {
+        public ErrorDetails(ErrorCode code, string details)
+        {
+            Code = code;
+            Details = details;
+        }
+
+        public ErrorCode Code { get; }
+
+        public string Details { get; }
+
+        public override string ToString() => Code + (Details == null ? string.Empty : ": " + Details);
+    }
+
+    public enum StreamingConnectionStatus
+    {
+        Disconnected = 0,
+        Connecting,
+        Connected,
+        Blocked,
+    }
+
+    public enum FrameKind
+    {
+        Unknown = 0,
+        I,
+        P,
+        B,
+        T,
+        Audio,
+        Metadata,
+    }
+
+    public class FrameReceivedEventArgs : EventArgs
+    {
+        public FrameReceivedEventArgs(IReferencableData data, FrameKind frameKind, DateTime frameTime)
+        {
+            Data = data;
+            FrameKind = frameKind;
+            FrameTime = frameTime;
+        }
+
+        /// <summary>The frame as the player's pipeline gives it (RTP packets or an encoded frame).</summary>
+        public IReferencableData Data { get; }
+        public FrameKind FrameKind { get; }
+        public DateTime FrameTime { get; }
+    }
+
+    public class SdpChangeEventArgs : EventArgs
+    {
+        public SdpChangeEventArgs(Lantedor.Net.Streaming.Sdp.SessionDescriptor sessionDescriptor)
+        {
+            SessionDescriptor = sessionDescriptor;
+        }
+
+        public Lantedor.Net.Streaming.Sdp.SessionDescriptor SessionDescriptor { get; }
+    }
+
+    public class PlayerStateChangedEventArgs : EventArgs
+    {
+        public PlayerStateChangedEventArgs(PlayerState previous, PlayerState state)
+        {
+            Previous = previous;
+            State = state;
+        }
+
+        public PlayerState Previous { get; }
+        public PlayerState State { get; }
+    }
+
+    public class StreamingConnectionStatusChangeEventArgs : EventArgs
+    {
+        public StreamingConnectionStatusChangeEventArgs(StreamingConnectionStatus status)
+        {
+            Status = status;
+        }
+
+        public StreamingConnectionStatus Status { get; }
+    }
+
+    public class PlaySpeedChangeEventArgs : EventArgs
+    {
+        public PlaySpeedChangeEventArgs(PlaySpeed speed)
+        {
+            Speed = speed;
+        }
+
+        public PlaySpeed Speed { get; }
+    }
+
+    public class BufferingProgressChangedEventArgs : EventArgs
+    {
+        public BufferingProgressChangedEventArgs(int percentage)
+        {
+            BufferingProgressPercentage = percentage;
+        }
+
+        public int BufferingProgressPercentage { get; }
+    }
+
+    public class PlaybackSequenceListRetrievedEventArgs : EventArgs
+    {
+        public PlaybackSequenceListRetrievedEventArgs(System.Collections.Generic.IList<Lantedor.IDateTimeRange> allowedSequences, bool isCancelled)
+        {
+            AllowedSequences = allowedSequences;
+            IsCancelled = isCancelled;
+        }
+
+        public System.Collections.Generic.IList<Lantedor.IDateTimeRange> AllowedSequences { get; }
+        public bool IsCancelled { get; }
+    }
+}
