@@ -1,0 +1,284 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Lantedor.Directory.StandIn;
+using Lantedor.RoleManagement;
+using Lantedor.Sentinel.Common.Interfaces.ReportQuery;
+using Lantedor.ServiceModel;
+using Lantedor.ServiceModel.Publishing;
+using Lantedor.ServiceModel.ServiceInterfaces;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+using Lantedor.Synergis.Routables;
+using Lantedor.Synergis.Routables.Actions.Diagnostic;
+
+namespace ServerHost
+{
+    /// <summary>
+    /// Does the platform's server process's part: serves the servers of the Directory file on one
+    /// service portal, finds the role class of an assembly by its [RoleServiceProperty], publishes
+    /// it in its service domain, connects it to the Directory stand-in and calls OnRoleLoaded; then
+    /// runs typed commands. Services (agents) run in this process and are reached by their URI.
+    /// Every reply, event and health message goes to the output writer.
+    /// </summary>
+    public class ServerHost : IDisposable
+    {
+        private readonly TextWriter m_output;
+        private readonly List<Assembly> m_assemblies = new List<Assembly>();
+        private readonly List<DirectoryProxy> m_connections = new List<DirectoryProxy>();
+        private readonly PtzArbitration m_ptz;
+
+        public ServerHost(string roleAssemblyPath, string directoryPath, TextWriter output)
+        {
+            m_output = output;
+            Directory = DirectoryServer.Load(directoryPath);
+            Directory.RoutableSent += (sender, e) => Print("Routable", Describe(e.Routable), "from " + (e.Sender == null ? "the Directory" : e.Sender.LoggedOnServer.ToString("B")));
+            Directory.ReportQueryRouted += OnReportQueryRouted;
+            Portal = new ServicePortal();
+            var servers = Directory.FindAll(EntityType.Server);
+            if (servers.Count == 0)
+                throw new InvalidDataException("The Directory file lists no server.");
+            foreach (var server in servers)
+                Portal.AddHost(server.EntityGuid);
+            Host = Portal.AddHost(servers[0].EntityGuid);
+            Print("Server", servers[0].Name, Host.HostUri);
+            Proxy = Connect();
+            Proxy.EntityInvalidated += (sender, e) => Print("EntityInvalidated", string.Join(", ", e.Updates.Select(u => u.EntityType + " " + u.EntityGuid.ToString("B") + " " + u.ValidFlag)));
+            Proxy.EntityRemoved += (sender, e) => Print("EntityRemoved", string.Join(", ", e.Updates.Select(u => u.EntityType + " " + u.EntityGuid.ToString("B"))));
+            Domain = Host.GetOrCreateServiceDomain(new ServiceDomainCreationInfo(AssemblySet.DefaultId, "ServerHost", LoadingStrategyType.Dynamic, null));
+            m_assemblies.Add(typeof(Routable).Assembly);
+            m_ptz = new PtzArbitration(this);
+            if (roleAssemblyPath != null)
+            {
+                var assembly = Assembly.LoadFrom(Path.GetFullPath(roleAssemblyPath));
+                m_assemblies.Insert(0, assembly);
+                LoadRole(assembly);
+            }
+        }
+
+        public DirectoryServer Directory { get; private set; }
+        public ServicePortal Portal { get; private set; }
+        public ServiceHost Host { get; private set; }
+
+        /// <summary>The host's own Directory connection.</summary>
+        public DirectoryProxy Proxy { get; private set; }
+
+        /// <summary>The domain of the services the host creates itself.</summary>
+        public ServiceDomain Domain { get; private set; }
+
+        public RoleService Role { get; private set; }
+
+        /// <summary>Raised with the name and the values of every line printed.</summary>
+        public event Action<string, object[]> Received;
+
+        /// <summary>A Directory connection logged on for this server, as every role and service of the process gets.</summary>
+        public DirectoryProxy Connect()
+        {
+            var proxy = Directory.Connect(ApplicationType.Undefined);
+            proxy.LogonAsServer(Host.ServerGuid);
+            lock (m_connections)
+                m_connections.Add(proxy);
+            return proxy;
+        }
+
+        private void LoadRole(Assembly assembly)
+        {
+            var roleType = assembly.GetTypes().FirstOrDefault(t => typeof(RoleService).IsAssignableFrom(t) && !t.IsAbstract && t.GetCustomAttribute<RoleServicePropertyAttribute>() != null);
+            if (roleType == null)
+            {
+                Print("Role", "(none in " + assembly.GetName().Name + ")");
+                return;
+            }
+            var serviceProperty = roleType.GetCustomAttribute<RoleServicePropertyAttribute>();
+            var roleProperty = roleType.GetCustomAttribute<RolePropertyAttribute>();
+            string type;
+            var entity = Directory.FindAll(EntityType.Role).FirstOrDefault(r => roleProperty == null || (r.Attributes.TryGetValue("Type", out type) && new Guid(type) == roleProperty.RoleType));
+            if (entity == null)
+                throw new InvalidDataException("The Directory file holds no role of type " + (roleProperty == null ? roleType.Name : roleProperty.RoleType.ToString("B")) + ".");
+            var domain = Host.GetOrCreateServiceDomain(new ServiceDomainCreationInfo(AssemblySet.DefaultId, serviceProperty.Name, serviceProperty.LoadingStrategy, serviceProperty.ProcessName));
+            var serviceId = entity.EntityGuid.ToString();
+            domain.CreateServiceIfNotExist(roleType, serviceId);
+            Role = domain.GetService<RoleService>(serviceId);
+            Role.HealthChanged += (sender, e) => Print("Health", e.Context, e.Item == null ? "(cleared)" : e.Item.ToString());
+            Print("Role", roleType.FullName, entity.Name, Role.ServiceUri);
+            Role.LoadRole(entity.EntityGuid, Connect());
+        }
+
+        /// <summary>
+        /// One command line: a verb and its words ("double quotes" keep spaces in one word).
+        /// Returns false on 'quit'.
+        /// </summary>
+        public bool Execute(string line)
+        {
+            var words = Regex.Matches(line, "(?:[^\\s\"]+|\"[^\"]*\")+").Cast<Match>().Select(m => m.Value.Replace("\"", string.Empty)).ToArray();
+            if (words.Length == 0 || words[0].StartsWith("#"))
+                return true;
+            var verb = words[0].ToLowerInvariant();
+            var args = words.Skip(1).ToArray();
+            try
+            {
+                switch (verb)
+                {
+                    case "commands":
+                        foreach (var target in CommandTargets())
+                            foreach (var method in UserCommands.Of(target.GetType()))
+                                Print("Command", method.Name, string.Join(" ", method.GetParameters().Select(p => p.ParameterType.Name + " " + p.Name)));
+                        break;
+                    case "service":
+                        CreateService(args[0], args[1]);
+                        break;
+                    case "action":
+                        var routable = (Routable)Build(args[0], typeof(Routable), args.Skip(1));
+                        Proxy.SendRoutable(routable);
+                        break;
+                    case "query":
+                        var query = (IReportQuery)Build(args[0], typeof(IReportQuery), args.Skip(1));
+                        Print("Query", Directory.RouteReportQuery(Role == null ? Guid.Empty : Role.RoleEntityGuid, Proxy.LoggedOnServer, query), Describe(query));
+                        break;
+                    case "diagnose":
+                        Diagnose(args);
+                        break;
+                    case "ptzagent":
+                    case "ptz":
+                        m_ptz.Execute(verb, args);
+                        break;
+                    case "wait":
+                        Thread.Sleep(TimeSpan.FromSeconds(double.Parse(args[0], CultureInfo.InvariantCulture)));
+                        break;
+                    case "quit":
+                        return false;
+                    default:
+                        var command = UserCommands.Find(CommandTargets(), verb);
+                        if (command == null)
+                        {
+                            Print("Unknown command", line);
+                            break;
+                        }
+                        var result = UserCommands.Call(command.Item1, command.Item2, args, ResolveEntity);
+                        Print(command.Item2.Name, result == null ? "(done)" : result);
+                        break;
+                }
+            }
+            catch (Exception ex) when (!(ex is OutOfMemoryException))
+            {
+                Print("Error", verb, ex.GetType().Name + ": " + ex.Message);
+            }
+            return true;
+        }
+
+        /// <summary>The role, then the services of every domain, whose [UserCommand] methods can be typed.</summary>
+        private IEnumerable<object> CommandTargets()
+        {
+            var targets = new List<object>();
+            if (Role != null) targets.Add(Role);
+            foreach (var domain in Host.ServiceDomains)
+                targets.AddRange(domain.Services.Select(s => domain.GetService<object>(s.ServiceId)).Where(s => s != null && s != Role));
+            return targets;
+        }
+
+        /// <summary>An entity of the Directory file by name, for the Guid arguments typed.</summary>
+        public Guid? ResolveEntity(string name)
+        {
+            var entity = Directory.FindByName(name);
+            return entity == null ? (Guid?)null : entity.EntityGuid;
+        }
+
+        /// <summary>
+        /// Creates a service of a loaded type in the host's domain, once per id, giving its
+        /// constructor the Directory connection and the portal where it asks for them.
+        /// </summary>
+        private void CreateService(string typeName, string serviceId)
+        {
+            var type = FindType(typeName, typeof(LantedorService));
+            var constructor = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .Where(c => c.GetParameters().All(p => p.ParameterType == typeof(IDatastoreProxy) || p.ParameterType == typeof(ServicePortal)))
+                .OrderByDescending(c => c.GetParameters().Length).FirstOrDefault();
+            if (constructor == null)
+                throw new MissingMethodException(type.Name + " has no constructor the host can call.");
+            var arguments = constructor.GetParameters().Select(p => p.ParameterType == typeof(ServicePortal) ? (object)Portal : Connect()).ToArray();
+            var created = Domain.CreateServiceIfNotExist(type, serviceId, arguments);
+            Print("Service", serviceId, Domain.Uri + serviceId, created ? "created" : "already there");
+        }
+
+        private void Diagnose(string[] args)
+        {
+            if (Role == null)
+                throw new InvalidOperationException("No role is loaded.");
+            var completion = new RequestCompletion<DiagnosticResponse>();
+            if (args.Length > 0)
+                Role.Diagnose((Guid)UserCommands.Convert(args[0], typeof(Guid), ResolveEntity), completion);
+            else
+                Role.Diagnose(completion);
+            var response = completion.Wait(TimeSpan.FromSeconds(30));
+            foreach (var item in response.LogItems)
+                Print("Diagnostic", item.ToString());
+            Print("Diagnose", response.LogItems.Count + " item(s)");
+        }
+
+        private void OnReportQueryRouted(object sender, ReportQueryRoutedEventArgs e)
+        {
+            if (Role != null && e.Role == Role.RoleEntityGuid)
+                Role.ProcessQuery(e.UniqueId, e.QuerySource, e.Query);
+        }
+
+        /// <summary>An object of a loaded type deriving from the base, its properties set from Name=Value words.</summary>
+        private object Build(string typeName, Type baseType, IEnumerable<string> pairs)
+        {
+            var instance = Activator.CreateInstance(FindType(typeName, baseType));
+            foreach (var pair in pairs.Select(p => p.Split(new[] { '=' }, 2)))
+            {
+                var property = instance.GetType().GetProperty(pair[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.IgnoreCase);
+                if (property == null || !property.CanWrite)
+                    throw new ArgumentException(instance.GetType().Name + " has no property " + pair[0] + ".");
+                property.SetValue(instance, UserCommands.Convert(pair.Length > 1 ? pair[1] : string.Empty, property.PropertyType, ResolveEntity));
+            }
+            return instance;
+        }
+
+        private Type FindType(string name, Type baseType)
+        {
+            var type = m_assemblies.SelectMany(a => a.GetTypes())
+                .FirstOrDefault(t => baseType.IsAssignableFrom(t) && !t.IsAbstract && (t.FullName == name || t.Name == name));
+            if (type == null)
+                throw new TypeLoadException("No " + baseType.Name + " type is named " + name + ".");
+            return type;
+        }
+
+        /// <summary>A routable or query as its type name and its public values.</summary>
+        public static string Describe(object value)
+        {
+            var properties = value.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public)
+                .Where(p => p.GetIndexParameters().Length == 0 && (p.PropertyType.IsPrimitive || p.PropertyType.IsEnum || p.PropertyType == typeof(string) || p.PropertyType == typeof(Guid) || p.PropertyType == typeof(DateTime)))
+                .Select(p => p.Name + "=" + Convert.ToString(p.GetValue(value), CultureInfo.InvariantCulture));
+            return value.GetType().Name + " " + string.Join(" ", properties);
+        }
+
+        internal void Print(string name, params object[] values)
+        {
+            lock (m_output)
+                m_output.WriteLine(name + ": " + string.Join(" ", values.Select(v => Convert.ToString(v, CultureInfo.InvariantCulture))));
+            Received?.Invoke(name, values);
+        }
+
+        /// <summary>'quit': disposes the role, then every service domain, then the Directory connections.</summary>
+        public void Dispose()
+        {
+            m_ptz.Dispose();
+            if (Role != null)
+            {
+                Role.Dispose();
+                Print("Role", "disposed");
+            }
+            foreach (var domain in Host.ServiceDomains)
+                Host.DestroyServiceDomain(domain.ServiceDomainId);
+            lock (m_connections)
+                foreach (var connection in m_connections)
+                    connection.Dispose();
+        }
+    }
+}

@@ -1,0 +1,339 @@
+// Part of the Directory server stand-in: one connection to it, as a role or service holds it
+// through IDatastoreProxy. Entity edits and change notices run on the connection's own update
+// thread, as the platform's proxy does.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Lantedor.Directory.Proxy;
+using Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims;
+using Lantedor.Sentinel.Common.DataSet.EntityQuery;
+using Lantedor.Synergis.Common;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
+using Lantedor.Synergis.Routables;
+
+namespace Lantedor.Directory.StandIn
+{
+    public class DirectoryProxy : IDatastoreProxy, IEntityManager, IEventManager, ISecurityManager, IDisposable
+    {
+        private readonly DirectoryServer m_server;
+        private readonly BlockingCollection<Action> m_updateQueue = new BlockingCollection<Action>();
+        private readonly Thread m_updateThread;
+        private BOUser m_user;
+
+        internal DirectoryProxy(DirectoryServer server, ApplicationType applicationType)
+        {
+            m_server = server;
+            ApplicationType = applicationType;
+            m_updateThread = new Thread(RunUpdates) { IsBackground = true, Name = "Directory proxy updates" };
+            m_updateThread.Start();
+        }
+
+        public event EventHandler<LoggedOnEventArgs> BeforeLoggedOn;
+        public event EventHandler<LoggedOnEventArgs> LoggedOn;
+        public event EventHandler<LoggedOffEventArgs> LoggedOff;
+        public event EventHandler<EntityRemovedEventArgs> EntityRemoved;
+        public event EventHandler<EntityInvalidatedEventArgs> EntityInvalidated;
+        public event EventHandler<EntityQueryCompletedEventArgs> EntityQueryCompleted;
+
+        /// <summary>An action or event another connection (or the Directory) sent.</summary>
+        public event EventHandler<RoutableSentEventArgs> RoutableReceived;
+
+        public bool IsLoggedOn { get; private set; }
+        public ApplicationType ApplicationType { get; private set; }
+
+        /// <summary>The server this connection logged on for, when a server process logged it on.</summary>
+        public Guid LoggedOnServer { get; private set; }
+
+        public Guid CurrentUserGuid { get { return m_user == null ? Guid.Empty : m_user.EntityGuid; } }
+        public IBOUser CurrentUser { get { return m_user; } }
+        public bool IsAdministrator { get { return m_user != null && m_user.IsAdministrator; } }
+        public bool ObfuscateEntityNames { get { return false; } }
+        public ILogin Login { get { return null; } }
+        public IVisitorManager VisitorManager { get { return null; } }
+        public INetworkManager NetworkManager { get { return null; } }
+        public IEntityManager EntityManager { get { return this; } }
+        public IEventManager EventManager { get { return this; } }
+        public ISecurityManager SecurityManager { get { return this; } }
+        public IBOSystemConfiguration SystemConfiguration { get { return m_server.SystemConfiguration; } }
+
+        /// <summary>Logs on as a user of the Directory file; false for an unknown user or a wrong password.</summary>
+        public bool Logon(string userName, string password)
+        {
+            var user = m_server.FindByName(userName) as BOUser;
+            if (user == null || user.Type != EntityType.User || user.Password != password) return false;
+            m_user = user;
+            SetLoggedOn();
+            return true;
+        }
+
+        /// <summary>Logs on as the server process of a server of the Directory file; false for a server it does not list.</summary>
+        public bool LogonAsServer(Guid serverId)
+        {
+            var server = m_server.Find(serverId);
+            if (server == null || server.Type != EntityType.Server) return false;
+            LoggedOnServer = serverId;
+            SetLoggedOn();
+            return true;
+        }
+
+        private void SetLoggedOn()
+        {
+            BeforeLoggedOn?.Invoke(this, new LoggedOnEventArgs());
+            IsLoggedOn = true;
+            LoggedOn?.Invoke(this, new LoggedOnEventArgs());
+        }
+
+        public void Logoff()
+        {
+            if (!IsLoggedOn) return;
+            IsLoggedOn = false;
+            m_user = null;
+            LoggedOff?.Invoke(this, new LoggedOffEventArgs());
+        }
+
+        public void Dispose()
+        {
+            Logoff();
+            m_server.Disconnect(this);
+            m_updateQueue.CompleteAdding();
+        }
+
+        private void RunUpdates()
+        {
+            foreach (var workItem in m_updateQueue.GetConsumingEnumerable())
+                workItem();
+        }
+
+        public bool IsProxyThread()
+        {
+            return Thread.CurrentThread == m_updateThread;
+        }
+
+        public void QueueUpdateWorkItem(Action workItem)
+        {
+            m_updateQueue.Add(workItem);
+        }
+
+        /// <summary>Runs the work on the update thread and waits for it; its exception is thrown here.</summary>
+        public void QueueAndWaitUpdateWorkItem(Action workItem)
+        {
+            if (IsProxyThread())
+            {
+                workItem();
+                return;
+            }
+            Exception error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                m_updateQueue.Add(() =>
+                {
+                    try { workItem(); }
+                    catch (Exception ex) { error = ex; }
+                    finally { done.Set(); }
+                });
+                done.Wait();
+            }
+            if (error != null) throw error;
+        }
+
+        internal void RaiseEntityInvalidated(EntityInvalidatedEventArgs args)
+        {
+            QueueUpdateWorkItem(() => EntityInvalidated?.Invoke(this, args));
+        }
+
+        internal void RaiseEntityRemoved(EntityRemovedEventArgs args)
+        {
+            QueueUpdateWorkItem(() => EntityRemoved?.Invoke(this, args));
+        }
+
+        internal void RaiseRoutableReceived(Routable routable)
+        {
+            RoutableReceived?.Invoke(this, new RoutableSentEventArgs(null, routable));
+        }
+
+        // IEntityManager: the entities are the Directory's own, every data group loaded.
+
+        public T GetEntity<T>(Guid entityId) where T : class, IBOEntity
+        {
+            var entity = m_server.Find(entityId);
+            return entity == null || entity.Deleted ? null : entity as T;
+        }
+
+        public T GetEntity<T>(Guid entityId, EntityType type, ValidFlags flags) where T : class, IBOEntity
+        {
+            var entity = GetEntity<T>(entityId);
+            return entity != null && entity.Type == type ? entity : null;
+        }
+
+        public List<Guid> GetEntityList(EntityType type)
+        {
+            return m_server.FindAll(type).Select(e => e.EntityGuid).ToList();
+        }
+
+        public bool EntityExist(Guid entityGuid)
+        {
+            return GetEntity<IBOEntity>(entityGuid) != null;
+        }
+
+        /// <summary>The ids of the queried entities that the Directory holds.</summary>
+        public WFEntityQueryResult ExecuteEntityQuery(EntityQuery query)
+        {
+            var guidQuery = query as EntityGuidQuery;
+            var found = guidQuery == null ? Enumerable.Empty<Guid>() : guidQuery.Entries.Where(e => EntityExist(e.EntityGuid)).Select(e => e.EntityGuid);
+            return new WFEntityQueryResult(found.ToList());
+        }
+
+        public IAsyncResult BeginEntityQuery(EntityQuery query, AsyncCallback callback, object state)
+        {
+            var result = new AsyncResult<WFEntityQueryResult>(callback, state);
+            Task.Run(() => result.Complete(ExecuteEntityQuery(query)));
+            return result;
+        }
+
+        public WFEntityQueryResult EndEntityQuery(IAsyncResult asyncResult)
+        {
+            return ((AsyncResult<WFEntityQueryResult>)asyncResult).EndInvoke();
+        }
+
+        /// <summary>Runs the query; its result comes through EntityQueryCompleted with the id returned.</summary>
+        public int BeginEntityQuery(EntityQuery query)
+        {
+            var id = m_server.NextQueryId();
+            Task.Run(() => EntityQueryCompleted?.Invoke(this, new EntityQueryCompletedEventArgs(id, ExecuteEntityQuery(query).Results)));
+            return id;
+        }
+
+        public void EntityQuery(EntityQuery query)
+        {
+            BeginEntityQuery(query);
+        }
+
+        public T CreateEntity<T>(EntityType type) where T : class, IBOEntity
+        {
+            BOEntity entity;
+            var id = Guid.NewGuid();
+            switch (type)
+            {
+                case EntityType.Camera: entity = new BOCamera(m_server, id); break;
+                case EntityType.VideoEncoderDevice: entity = new BOVideoEncoderDevice(m_server, id); break;
+                case EntityType.Application: entity = new BOApplication(m_server, id); break;
+                case EntityType.User:
+                case EntityType.UserGroup: entity = new BOUser(m_server, id, type); break;
+                default: entity = new BOEntity(m_server, id, type); break;
+            }
+            m_server.Add(entity);
+            entity.ChangedFlags = ValidFlags.Entity;
+            m_server.NoteChanged(entity);
+            return entity as T;
+        }
+
+        public bool RemoveEntity(Guid entityGuid)
+        {
+            return m_server.Remove(entityGuid);
+        }
+
+        public bool HasChanges
+        {
+            get { return m_server.HasChanges; }
+        }
+
+        public bool SafeUpdateDS()
+        {
+            m_server.Commit(this);
+            return true;
+        }
+
+        public bool UpdateDS()
+        {
+            return SafeUpdateDS();
+        }
+
+        public bool UpdateDS(out SystemError error)
+        {
+            error = null;
+            return SafeUpdateDS();
+        }
+
+        public void Rollback()
+        {
+            m_server.Rollback();
+        }
+
+        // IEventManager
+
+        public DescriptionHelper BuildDescriptionHelper(List<Parameter> parameters, int template)
+        {
+            return new DescriptionHelper(template, parameters);
+        }
+
+        public void SendRoutable(Routable routable)
+        {
+            m_server.Send(this, routable);
+        }
+
+        public void SendAction(Lantedor.Synergis.Routables.Actions.Action action)
+        {
+            m_server.Send(this, action);
+        }
+
+        // ISecurityManager: privileges as the Directory file grants them.
+
+        /// <summary>Whether the user (or group) is granted the privilege; the entity must be one the user reaches.</summary>
+        public bool IsPrivilegeGranted(Guid privilege, Guid privilegedEntityId, Guid entityId)
+        {
+            var user = m_server.Find(privilegedEntityId) as BOUser;
+            return user != null && user.IsGranted(privilege) && user.HasAccess(entityId);
+        }
+
+        public bool IsEntityTypeDisplayed(EntityType entityType)
+        {
+            return true;
+        }
+
+        public bool IsActionDisplayed(ActionType actionType)
+        {
+            return true;
+        }
+
+        public bool AreAccessLevelsOnLoggedOnUserSufficient(ActionType actionType)
+        {
+            return IsLoggedOn;
+        }
+
+        public bool AreAccessLevelsOnLoggedOnUserSufficient(Guid recipient, ActionType actionType)
+        {
+            return IsLoggedOn && (m_user == null || m_user.HasAccess(recipient));
+        }
+
+        public bool AreAccessLevelsOnLoggedOnUserSufficient(EntityAccessLevel level, Guid entityGuid)
+        {
+            return IsLoggedOn && (m_user == null || m_user.HasAccess(entityGuid));
+        }
+
+        /// <summary>The Directory stand-in issues no access tokens.</summary>
+        public Task<EntityAccessTokenQueryResult> GetAccessTokenAsync(IAccessTokenDescriptor descriptor, List<Guid> entities)
+        {
+            return Faulted<EntityAccessTokenQueryResult>();
+        }
+
+        /// <summary>The Directory stand-in issues no access tokens.</summary>
+        public Task<SecurityCenterAccessTokenResponse> ObtainTokensAsync(SecurityCenterAccessTokenRequest request)
+        {
+            return Faulted<SecurityCenterAccessTokenResponse>();
+        }
+
+        private static Task<T> Faulted<T>()
+        {
+            var source = new TaskCompletionSource<T>();
+            source.SetException(new NotSupportedException("The Directory stand-in issues no access tokens."));
+            return source.Task;
+        }
+    }
+}

@@ -1,0 +1,342 @@
+// Stand-in for the Directory server's entities (the platform's Directory is a server that is not
+// here): plain objects holding what the XML file gives them. Edits made between BeginEdit and
+// EndEdit are noted for the next UpdateDS, which tells every connection what changed.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Lantedor.Synergis.Common;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Synergis.Common.Interfaces.User;
+using Lantedor.Sentinel.Common.Interfaces.CustomFields;
+using Lantedor.Sentinel.Common.Interfaces.License;
+using Lantedor.Synergis.Common.Config.Enumerations;
+using Lantedor.Synergis.Common.XmlBusinessObjects.SystemConfig;
+
+namespace Lantedor.Directory.StandIn
+{
+    /// <summary>An entity of any type: its name, relations, custom fields, and the XML attributes it was read with.</summary>
+    public class BOEntity : IBOEntity
+    {
+        private readonly Dictionary<Guid, object> m_customFields = new Dictionary<Guid, object>();
+        private BOEntity m_snapshot;
+
+        public BOEntity(DirectoryServer server, Guid id, EntityType type)
+        {
+            Server = server;
+            EntityGuid = id;
+            Type = type;
+            Name = string.Empty;
+            Description = string.Empty;
+            CreationTime = DateTime.UtcNow;
+            Children = new List<Guid>();
+            Parents = new List<Guid>();
+            HierarchicalParents = new List<Guid>();
+            HierarchicalChildren = new List<Guid>();
+            Partitions = new List<Guid>();
+            Attributes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        }
+
+        internal DirectoryServer Server { get; private set; }
+
+        /// <summary>The attributes of the entity's element in the Directory file.</summary>
+        public Dictionary<string, string> Attributes { get; private set; }
+
+        /// <summary>The data groups changed since the last UpdateDS.</summary>
+        internal ValidFlags ChangedFlags { get; set; }
+
+        public Guid EntityGuid { get; private set; }
+        public EntityType Type { get; private set; }
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public DateTime CreationTime { get; private set; }
+        public IEntityOwners Owners { get { return null; } }
+        public bool Shared { get { return false; } }
+        public bool Synchronised { get { return false; } }
+        public bool Deleted { get; internal set; }
+        public ICollection<Guid> Partitions { get; private set; }
+        public List<Guid> Children { get; private set; }
+        public List<Guid> Parents { get; private set; }
+        public List<Guid> HierarchicalParents { get; private set; }
+        public ICollection<Guid> HierarchicalChildren { get; private set; }
+
+        public void BeginEdit()
+        {
+            m_snapshot = (BOEntity)MemberwiseClone();
+        }
+
+        /// <summary>Notes the data groups whose values differ from those at BeginEdit, for the next UpdateDS.</summary>
+        public void EndEdit()
+        {
+            if (m_snapshot == null) return;
+            ChangedFlags |= ChangedSince(m_snapshot);
+            Server.NoteChanged(this);
+        }
+
+        /// <summary>Puts back the values the entity had at BeginEdit.</summary>
+        internal void Restore()
+        {
+            if (m_snapshot == null) return;
+            for (var type = GetType(); type != typeof(object); type = type.BaseType)
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                    if (field.Name != nameof(m_snapshot)) field.SetValue(this, field.GetValue(m_snapshot));
+            m_snapshot = null;
+            ChangedFlags = ValidFlags.None;
+        }
+
+        protected virtual ValidFlags ChangedSince(BOEntity before)
+        {
+            return before.Name != Name || before.Description != Description ? ValidFlags.Entity : ValidFlags.None;
+        }
+
+        public void GetAllParents(ref List<Guid> parents)
+        {
+            var known = parents;
+            foreach (var parent in Parents.Where(p => !known.Contains(p)).ToList())
+            {
+                parents.Add(parent);
+                var entity = Server.Find(parent);
+                if (entity != null) entity.GetAllParents(ref parents);
+            }
+        }
+
+        public void GetAllHierarchicalParents(ref List<Guid> parents)
+        {
+            var known = parents;
+            foreach (var parent in HierarchicalParents.Where(p => !known.Contains(p)).ToList())
+            {
+                parents.Add(parent);
+                var entity = Server.Find(parent);
+                if (entity != null) entity.GetAllHierarchicalParents(ref parents);
+            }
+        }
+
+        public bool AddChild(Guid child)
+        {
+            if (Children.Contains(child)) return false;
+            Children.Add(child);
+            return true;
+        }
+
+        public bool RemoveChild(Guid child)
+        {
+            return Children.Remove(child);
+        }
+
+        public void AddHierarchicalChildren(Guid child)
+        {
+            if (!HierarchicalChildren.Contains(child)) HierarchicalChildren.Add(child);
+        }
+
+        public void RemoveHierarchicalChildren(Guid child)
+        {
+            HierarchicalChildren.Remove(child);
+        }
+
+        public object GetCustomFieldValue(Guid customFieldGuid)
+        {
+            object value;
+            return m_customFields.TryGetValue(customFieldGuid, out value) ? value : null;
+        }
+
+        public void SetCustomFieldValue(Guid customFieldGuid, object value)
+        {
+            m_customFields[customFieldGuid] = value;
+        }
+
+        public override string ToString()
+        {
+            return Type + " " + Name + " " + EntityGuid.ToString("B");
+        }
+    }
+
+    public class BOCamera : BOEntity, IBOCamera
+    {
+        public BOCamera(DirectoryServer server, Guid id)
+            : base(server, id, EntityType.Camera)
+        {
+        }
+
+        public PtzLockState LockState { get; set; }
+        public Guid LockingUserId { get; set; }
+        public Guid LockingUserAppId { get; set; }
+        public DateTime PtzLockStateTimeUp { get; set; }
+        public long PtzLockDelay { get; set; }
+        public long PtzIdleDelay { get; set; }
+        public PtzIdleActionType PtzIdleAction { get; set; }
+        public int PtzIdleActionNumber { get; set; }
+        public Guid VideoEncoderDevice { get; set; }
+
+        protected override ValidFlags ChangedSince(BOEntity before)
+        {
+            var camera = (BOCamera)before;
+            var flags = base.ChangedSince(before);
+            if (camera.LockState != LockState || camera.LockingUserId != LockingUserId || camera.LockingUserAppId != LockingUserAppId || camera.PtzLockStateTimeUp != PtzLockStateTimeUp)
+                flags |= ValidFlags.ValidCameraLock;
+            return flags;
+        }
+    }
+
+    public class BOVideoEncoderDevice : BOEntity, IBOVideoEncoderDevice
+    {
+        public BOVideoEncoderDevice(DirectoryServer server, Guid id)
+            : base(server, id, EntityType.VideoEncoderDevice)
+        {
+        }
+
+        public Guid CameraId { get; set; }
+    }
+
+    public class BOApplication : BOEntity, IBOApplication
+    {
+        public BOApplication(DirectoryServer server, Guid id)
+            : base(server, id, EntityType.Application)
+        {
+        }
+
+        public ApplicationType AppType { get; set; }
+        public string ApplicationVersion { get; set; }
+        public string MachineName { get; set; }
+        public Guid LoggedUser { get; set; }
+    }
+
+    /// <summary>A user (or user group): password, PTZ priority, privileges granted and group membership.</summary>
+    public class BOUser : BOEntity, IBOUser
+    {
+        public BOUser(DirectoryServer server, Guid id, EntityType type)
+            : base(server, id, type)
+        {
+            Privileges = new HashSet<Guid>();
+            PtzPriorities = new List<IPtzPriority>();
+        }
+
+        public string Password { get; set; }
+        public byte SecurityLevel { get; set; }
+        public bool IsAdministrator { get; set; }
+        public HashSet<Guid> Privileges { get; private set; }
+        public List<IPtzPriority> PtzPriorities { get; private set; }
+        public string XmlLayouts { get; set; }
+        public Guid LastSelectedPartition { get; set; }
+
+        /// <summary>The user's own PTZ priorities, then those of its groups.</summary>
+        public IEnumerable<IPtzPriority> PtzPrioritiesRecursive
+        {
+            get { return PtzPriorities.Concat(Groups().SelectMany(g => g.PtzPriorities)); }
+        }
+
+        public bool IsMemberOfGroup(Guid userGroup, bool recursive)
+        {
+            return recursive ? Groups().Any(g => g.EntityGuid == userGroup) : Parents.Contains(userGroup);
+        }
+
+        public bool IsPartitionAdmin()
+        {
+            return false;
+        }
+
+        /// <summary>An administrator reaches everything; another user the entities of its partitions, or all when it has none.</summary>
+        public bool HasAccess(Guid entityGuid)
+        {
+            var entity = Server.Find(entityGuid);
+            return IsAdministrator || entity == null || entity.Partitions.Count == 0 || entity.Partitions.Any(Partitions.Contains);
+        }
+
+        /// <summary>Whether the user, or one of its groups, is granted the privilege.</summary>
+        public bool IsGranted(Guid privilege)
+        {
+            return IsAdministrator || Privileges.Contains(privilege) || Groups().Any(g => g.IsAdministrator || g.Privileges.Contains(privilege));
+        }
+
+        private IEnumerable<BOUser> Groups()
+        {
+            var parents = new List<Guid>();
+            GetAllParents(ref parents);
+            return parents.Select(Server.Find).OfType<BOUser>();
+        }
+
+        protected override ValidFlags ChangedSince(BOEntity before)
+        {
+            var user = (BOUser)before;
+            var flags = base.ChangedSince(before);
+            if (user.XmlLayouts != XmlLayouts || user.LastSelectedPartition != LastSelectedPartition) flags |= ValidFlags.ValidUserWrite;
+            return flags;
+        }
+    }
+
+    public class PtzPriority : IPtzPriority
+    {
+        public PtzPriority(Guid task, int priority)
+        {
+            Task = task;
+            Priority = priority;
+        }
+
+        public Guid Task { get; private set; }
+        public int Priority { get; private set; }
+    }
+
+    /// <summary>The system's configuration. Its licence licenses nothing: every item's maximum is 0.</summary>
+    public class BOSystemConfiguration : BOEntity, IBOSystemConfiguration
+    {
+        private readonly Dictionary<SystemConfigurationType, List<SystemConfigData>> m_elements = new Dictionary<SystemConfigurationType, List<SystemConfigData>>();
+
+        public BOSystemConfiguration(DirectoryServer server, Guid id)
+            : base(server, id, EntityType.SystemConfiguration)
+        {
+            License = new TLicenseInfo();
+            AuditedActivities = new HashSet<ActivityType>();
+            RootPartitions = new List<Guid>();
+            CustomFields = new List<ICustomField>();
+        }
+
+        public HashSet<ActivityType> AuditedActivities { get; private set; }
+        public TLicenseInfo License { get; private set; }
+        public List<Guid> RootPartitions { get; private set; }
+        public Guid DefaultNetwork { get; set; }
+        public IList<ICustomField> CustomFields { get; private set; }
+
+        public bool IsEnabledAuditLog(ActivityType activity)
+        {
+            return AuditedActivities.Contains(activity);
+        }
+
+        public int GetLicenseItemUsage(TLicenseInfo.LicenseItem item)
+        {
+            return 0;
+        }
+
+        public int GetLicenseItemMaxUsage(TLicenseInfo.LicenseItem item)
+        {
+            return 0;
+        }
+
+        public ICustomEvent GetCustomEvent(int eventType)
+        {
+            return null;
+        }
+
+        public ICustomField GetCustomField(Guid customFieldGuid)
+        {
+            return null;
+        }
+
+        public List<SystemConfigData> GetSystemConfigElements(SystemConfigurationType type)
+        {
+            List<SystemConfigData> elements;
+            return m_elements.TryGetValue(type, out elements) ? new List<SystemConfigData>(elements) : new List<SystemConfigData>();
+        }
+
+        public void AddOrUpdateSystemConfigElement(SystemConfigurationType type, Guid elementId, Guid ownerId, string data, int version)
+        {
+            List<SystemConfigData> elements;
+            if (!m_elements.TryGetValue(type, out elements)) m_elements.Add(type, elements = new List<SystemConfigData>());
+            elements.RemoveAll(e => e.Id == elementId);
+            elements.Add(new SystemConfigData(elementId, data));
+            ChangedFlags |= ValidFlags.System;
+            Server.NoteChanged(this);
+        }
+    }
+}
