@@ -142,6 +142,17 @@ namespace Lantedor.ServiceModel
             }
         }
 
+        /// <summary>The same, for a proxy reached through its interface T.</summary>
+        public static void SubscribeServiceLost<T>(this T proxy, EventHandler<ServiceLostEventArgs> handler) where T : class
+        {
+            SubscribeServiceLost((object)proxy, handler);
+        }
+
+        public static void UnsubscribeServiceLost<T>(this T proxy, EventHandler<ServiceLostEventArgs> handler) where T : class
+        {
+            UnsubscribeServiceLost((object)proxy, handler);
+        }
+
         public static void UnsubscribeServiceLost(object proxy, EventHandler<ServiceLostEventArgs> handler)
         {
             if (proxy == null)
@@ -202,6 +213,13 @@ namespace Lantedor.ServiceModel.Publishing
             ServiceId = serviceId;
             ServiceUri = serviceUri;
             OnInitialize();
+        }
+
+        /// <summary>Has the service's domain destroy it, once the caller has returned.</summary>
+        protected void AutoDestroy()
+        {
+            if (ServiceDomain != null)
+                ServiceDomain.DestroyServiceAsync(ServiceId);
         }
 
         /// <summary>Runs once the service is published in its domain.</summary>

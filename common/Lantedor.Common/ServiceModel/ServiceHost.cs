@@ -19,7 +19,11 @@ namespace Lantedor.ServiceModel
             Portal = portal;
             ServerGuid = serverGuid;
             HostUri = GSpotProtocol.CreateUri(serverGuid.ToString());
+            TrustManager = new TrustManager();
         }
+
+        /// <summary>The server's certificates, shared by its domains.</summary>
+        public TrustManager TrustManager { get; private set; }
 
         public ServicePortal Portal { get; private set; }
         public Guid ServerGuid { get; private set; }

@@ -16,6 +16,7 @@ namespace Lantedor.ServiceModel.Publishing
     {
         private readonly Dictionary<string, object> m_services = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         private readonly ServiceHost m_host;
+        private static readonly TrustManager s_standaloneTrust = new TrustManager();
 
         /// <summary>A domain of its own, on a portal of its own, that no host serves.</summary>
         public ServiceDomain()
@@ -36,6 +37,18 @@ namespace Lantedor.ServiceModel.Publishing
         }
 
         public ServicePortal Portal { get; private set; }
+
+        /// <summary>The certificates of the server the domain runs on.</summary>
+        public TrustManager TrustManager
+        {
+            get { return m_host == null ? s_standaloneTrust : m_host.TrustManager; }
+        }
+
+        /// <summary>Where the domain's host serves its services: this process, on the loopback address (no socket: calls are direct).</summary>
+        public System.Net.IPEndPoint HostEndPoint
+        {
+            get { return new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0); }
+        }
         public Guid ServerGuid { get; private set; }
         public string ServiceDomainId { get; private set; }
         public ServiceDomainCreationInfo CreationInfo { get; private set; }
