@@ -38,6 +38,7 @@ namespace Lantedor.Directory.StandIn
         public event EventHandler<LoggedOnEventArgs> BeforeLoggedOn;
         public event EventHandler<LoggedOnEventArgs> LoggedOn;
         public event EventHandler<LoggedOffEventArgs> LoggedOff;
+        public event EventHandler<EntityAddedEventArgs> EntityAdded;
         public event EventHandler<EntityRemovedEventArgs> EntityRemoved;
         public event EventHandler<EntityInvalidatedEventArgs> EntityInvalidated;
         public event EventHandler<EntityQueryCompletedEventArgs> EntityQueryCompleted;

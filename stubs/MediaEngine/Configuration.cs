@@ -130,7 +130,7 @@ namespace Lantedor.Media
         public List<PlaybackSourceSelection> PlaybackVideoSources { get; set; }
         public StreamUsage StreamUsage { get; set; }
         public MediaComponentUsage Usage { get; set; }
-        public object SpecificRenderingEngineFactory { get; set; }
+        public Lantedor.Media.Rendering.Engine.Factory.IRenderingEngineFactory SpecificRenderingEngineFactory { get; set; }
         public TimeSpan ArchiveViewingLimitation { get; set; }
         public TimeSpan StreamStatisticsRefreshInterval { get; set; }
         public CameraStreams Streams { get; } = new CameraStreams();

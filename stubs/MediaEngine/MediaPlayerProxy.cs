@@ -396,7 +396,7 @@ namespace Lantedor.Media
         }
 
         /// <summary>The JPEG pictures of a clip file (a path or a file: URI): each runs from a start-of-image to its end-of-image marker.</summary>
-        private static List<byte[]> ReadClip(string address)
+        public static List<byte[]> ReadClip(string address)
         {
             if (string.IsNullOrEmpty(address))
                 throw new FileNotFoundException("The camera has no video stream.");
@@ -422,7 +422,7 @@ namespace Lantedor.Media
         }
 
         /// <summary>The size a JPEG's start-of-frame marker gives.</summary>
-        private static Resolution ReadResolution(byte[] jpeg)
+        public static Resolution ReadResolution(byte[] jpeg)
         {
             for (int i = 2; i + 8 < jpeg.Length;)
             {

@@ -108,6 +108,24 @@ namespace Lantedor.Media.Gateway.Source
 
         #region Async methods
 
+        /// <summary>
+        /// Sets up the player for the requested camera and the timeline of its bookmarks and
+        /// sequences; the source is usable from then on.
+        /// </summary>
+        /// <exception cref="CameraNotFoundException">The camera is not in the Directory.</exception>
+        public override async Task InitializeAsync()
+        {
+            var camera = m_proxy.EntityManager.GetEntity<IBOCamera>(StreamRequest.CameraId);
+            if (camera == null)
+                throw new CameraNotFoundException(StreamRequest.CameraId);
+
+            await m_player.InitializeAsync(CreateConfiguration(StreamRequest, camera));
+
+            m_bookmarkProxyRegistry.RegisterEntity(StreamRequest.CameraId);
+            m_timelinePoller = new TimelinePoller(new TimelineSourceFactory(m_player, m_proxy, StreamRequest.UserGuid, StreamRequest.CameraId));
+            m_timelinePoller.TimelineUpdate += OnTimelineUpdated;
+        }
+
         public override async Task DisposeAsync()
         {
             TaskCompletionSource<SessionDescriptor> awaitSdpTask;

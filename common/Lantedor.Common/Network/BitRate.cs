@@ -20,6 +20,7 @@ namespace Lantedor.Network
         public double BitsPerSecond { get; private set; }
         public double KilobitsPerSecond { get { return BitsPerSecond / 1000d; } }
         public double MegabitsPerSecond { get { return BitsPerSecond / 1000000d; } }
+        public double BytesPerSecond { get { return BitsPerSecond / 8d; } }
 
         public static BitRate FromBitsPerSecond(double value) { return new BitRate(value); }
         public static BitRate FromKilobitsPerSecond(double value) { return new BitRate(value * 1000d); }

@@ -4,7 +4,7 @@ using System.Security.Cryptography.X509Certificates;
 namespace Lantedor.ServiceModel.Publishing
 {
     /// <summary>The certificate a server presents (null while it has none); its services are told when it changes.</summary>
-    public class TrustManager
+    public class TrustManager : Lantedor.ServiceModel.ServiceInterfaces.ITrustedCertificatesManager
     {
         private X509Certificate2 m_serverCertificate;
 
