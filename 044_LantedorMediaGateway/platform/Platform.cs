@@ -96,12 +96,3 @@ namespace Lantedor.Net.Streaming.Rtcp
         public override string ToString() => $"SR ssrc={Ssrc:X8} ntp={NtpTime:o} rtp={RtpTime} packets={PacketCount} octets={OctetCount}";
     }
 }
-
-namespace Lantedor.Platform.Interfaces.Security
-{
-    /// <summary>What a proxy logs on to the Directory with.</summary>
-    public interface ILoginCredential
-    {
-        string UserName { get; }
-    }
-}

@@ -20,7 +20,7 @@ using Lantedor.Synergis.Routables;
 
 namespace Lantedor.Directory.StandIn
 {
-    public class DirectoryProxy : IDatastoreProxy, IEntityManager, IEventManager, ISecurityManager, IDisposable
+    public partial class DirectoryProxy : IDatastoreProxy, IEntityManager, IEventManager, ISecurityManager, IDisposable
     {
         private readonly DirectoryServer m_server;
         private readonly BlockingCollection<Action> m_updateQueue = new BlockingCollection<Action>();
@@ -56,7 +56,7 @@ namespace Lantedor.Directory.StandIn
         public IBOUser CurrentUser { get { return m_user; } }
         public bool IsAdministrator { get { return m_user != null && m_user.IsAdministrator; } }
         public bool ObfuscateEntityNames { get { return false; } }
-        public ILogin Login { get { return null; } }
+        public ILogin Login { get { return m_login ?? (m_login = new DirectoryLogin(this)); } }
         public IVisitorManager VisitorManager { get { return null; } }
         public INetworkManager NetworkManager { get { return null; } }
         public IEntityManager EntityManager { get { return this; } }
@@ -82,6 +82,12 @@ namespace Lantedor.Directory.StandIn
             LoggedOnServer = serverId;
             SetLoggedOn();
             return true;
+        }
+
+        /// <summary>Logs on as the platform's service account (a server's roles and agents).</summary>
+        internal void SetLoggedOnAsService()
+        {
+            SetLoggedOn();
         }
 
         private void SetLoggedOn()

@@ -15,7 +15,7 @@ using Lantedor.Synergis.Routables;
 
 namespace Lantedor.Directory.StandIn
 {
-    public class DirectoryServer
+    public partial class DirectoryServer
     {
         private readonly Dictionary<Guid, BOEntity> m_entities = new Dictionary<Guid, BOEntity>();
         private readonly HashSet<BOEntity> m_changed = new HashSet<BOEntity>();

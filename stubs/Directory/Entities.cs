@@ -153,7 +153,7 @@ namespace Lantedor.Directory.StandIn
         }
     }
 
-    public class BOCamera : BOEntity, IBOCamera
+    public partial class BOCamera : BOEntity, IBOCamera
     {
         public BOCamera(DirectoryServer server, Guid id)
             : base(server, id, EntityType.Camera)
@@ -204,7 +204,7 @@ namespace Lantedor.Directory.StandIn
     }
 
     /// <summary>A user (or user group): password, PTZ priority, privileges granted and group membership.</summary>
-    public class BOUser : BOEntity, IBOUser
+    public partial class BOUser : BOEntity, IBOUser
     {
         public BOUser(DirectoryServer server, Guid id, EntityType type)
             : base(server, id, type)
@@ -279,7 +279,7 @@ namespace Lantedor.Directory.StandIn
     }
 
     /// <summary>The system's configuration. Its licence licenses nothing: every item's maximum is 0.</summary>
-    public class BOSystemConfiguration : BOEntity, IBOSystemConfiguration
+    public partial class BOSystemConfiguration : BOEntity, IBOSystemConfiguration
     {
         private readonly Dictionary<SystemConfigurationType, List<SystemConfigData>> m_elements = new Dictionary<SystemConfigurationType, List<SystemConfigData>>();
 

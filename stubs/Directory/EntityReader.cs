@@ -18,6 +18,8 @@ namespace Lantedor.Directory.StandIn
                 throw new InvalidDataException("The Directory file names no entity type " + element.Name.LocalName + ".");
             if (type == EntityType.SystemConfiguration)
             {
+                foreach (var attribute in element.Attributes())
+                    server.SystemConfiguration.Attributes[attribute.Name.LocalName] = attribute.Value;
                 foreach (var activity in List(element, "AuditLog"))
                     server.SystemConfiguration.AuditedActivities.Add((ActivityType)System.Enum.Parse(typeof(ActivityType), activity));
                 return server.SystemConfiguration;
@@ -76,6 +78,14 @@ namespace Lantedor.Directory.StandIn
                     foreach (var priority in element.Elements("PtzPriority"))
                         user.PtzPriorities.Add(new PtzPriority(Guid.Parse((string)priority.Attribute("Task")), (int)priority.Attribute("Priority")));
                     return user;
+                case EntityType.Server:
+                    return new BOServer(server, id);
+                case EntityType.Role:
+                    return new BORole(server, id)
+                    {
+                        SpecificXml = InnerXml(element.Element("SpecificXml")),
+                        PrivateXml = InnerXml(element.Element("PrivateXml"))
+                    };
                 default:
                     return new BOEntity(server, id, type);
             }
@@ -90,6 +100,13 @@ namespace Lantedor.Directory.StandIn
             if (field == null || field.FieldType != typeof(Privilege))
                 throw new InvalidDataException("No privilege is named " + text + ".");
             return (Privilege)field.GetValue(null);
+        }
+
+        /// <summary>The one element inside, as text; null when there is none.</summary>
+        private static string InnerXml(XElement element)
+        {
+            var inner = element?.Elements().FirstOrDefault();
+            return inner?.ToString();
         }
 
         private static string[] List(XElement element, string name)

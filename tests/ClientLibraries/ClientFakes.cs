@@ -69,6 +69,11 @@ namespace Tests.ClientLibraries
     }
     class FakeCamera : FakeEntity, IBOCamera
     {
+        public bool IsGhostCamera => false;
+        public bool IsFederated => false;
+        public Lantedor.Media.StreamUsage FederationStreamUsage => Lantedor.Media.StreamUsage.Live;
+        public Guid FederationUserId => Guid.Empty;
+        public Lantedor.VideoSurveillance.Common.CameraStreams GetStreams(Guid networkId, Lantedor.Media.StreamUsage usage) => new Lantedor.VideoSurveillance.Common.CameraStreams();
         public FakeCamera() : base(EntityType.Camera) { }
         public PtzLockState LockState { get; set; }
         public Guid LockingUserId { get; set; }
@@ -99,6 +104,7 @@ namespace Tests.ClientLibraries
 
     class FakeUser : FakeEntity, IBOUser
     {
+        public TimeSpan ArchiveViewingLimitation => TimeSpan.Zero;
         public FakeUser() : base(EntityType.User) { }
         public byte SecurityLevel => 0;
         public bool IsAdministrator => false;
@@ -112,6 +118,7 @@ namespace Tests.ClientLibraries
 
     class FakeSystemConfiguration : FakeEntity, IBOSystemConfiguration
     {
+        public Guid LocatorId => Guid.Empty;
         public FakeSystemConfiguration() : base(EntityType.SystemConfiguration) { }
         public TLicenseInfo License { get; set; }
         public bool IsEnabledAuditLog(ActivityType activity) => false;
@@ -128,6 +135,22 @@ namespace Tests.ClientLibraries
 
     class FakeProxy : IDatastoreProxy, IEntityManager, ISecurityManager
     {
+        // Members the Media Gateway calls, which the client libraries' tests do not reach.
+        public event EventHandler<RoutableReceivedEventArgs> RoutableReceived { add { } remove { } }
+        public Guid ApplicationGuid => Guid.Empty;
+        public IReportManager ReportManager => null;
+        public ILicenseManager LicenseManager => null;
+        public void LogOff() { }
+        public void Dispose() { }
+        public System.Threading.Tasks.Task<WFEntityQueryResult> EntityQueryAsync(EntityQuery query) => System.Threading.Tasks.Task.FromResult(ExecuteEntityQuery(query));
+        public bool IsProxyThread() => true;
+        public System.Threading.Tasks.Task DoWorkItemAsync(Action workItem) { workItem(); return System.Threading.Tasks.Task.FromResult(true); }
+        public IAsyncResult BeginUpdateDS(AsyncCallback callback, object state) => throw new NotSupportedException();
+        public EntityUpdateResult EndUpdateDS(IAsyncResult asyncResult) => throw new NotSupportedException();
+        public AppFilter GetFilter() => new AppFilter();
+        public void SetFilter(AppFilter filter) { }
+        public void AddFilter(AppFilter filter) { }
+        public bool IsPrivilegeGranted(Guid privilege, Guid userId) => false;
         public readonly Dictionary<Guid, IBOEntity> Entities = new Dictionary<Guid, IBOEntity>();
         public readonly FakeUser User = new FakeUser();
         public readonly FakeSystemConfiguration Configuration = new FakeSystemConfiguration();

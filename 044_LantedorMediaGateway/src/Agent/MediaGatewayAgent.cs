@@ -707,8 +707,8 @@ namespace Lantedor.Media.Gateway.Agent
             // Only RTP requests use a streaming licence; every other format takes an export
             // licence.
             var kind = streamRequest.Format == SupportedVideoFormat.Rtp
-                       ? LicenseKind.Streaming
-                       : LicenseKind.Export;
+                       ? LicenseKind.Rtsp
+                       : LicenseKind.WebClient;
 
             if (!(await RequestLicenseAsync(sessionId, kind)))
             {

@@ -5,6 +5,7 @@ using System.Net;
 using System.Runtime.InteropServices;
 using System.Security;
 using System.Security.Cryptography.X509Certificates;
+using System.Threading;
 using System.Threading.Tasks;
 using Lantedor.Diagnostics.Logging;
 using Lantedor.Media.Gateway.Role;
@@ -98,6 +99,11 @@ namespace Lantedor.Media.Gateway.Agent
                 serverName = server?.Name;
             }
             return serverName;
+        }
+
+        public Task<Synergis.Common.Interfaces.DatastoreProxy.AsyncResults.ReportQueryAsyncResult> ReportQueryAsync(Sentinel.Common.Interfaces.ReportQuery.IReportQuery reportQuery)
+        {
+            return m_proxy.ReportManager.QueryAsync(reportQuery, TimeSpan.FromSeconds(30), CancellationToken.None);
         }
 
         public bool GetUserId(string userName, out Guid userId)

@@ -137,7 +137,7 @@ namespace Lantedor.Media.Gateway.Agent
             IStreamWriterFactory streamWriterFactory;
             // A request without a live stream usage falls back to Standard. A value that is
             // present is cast straight to RequestedStreamUsage, so both enums must stay in step.
-            RequestedStreamUsage requestedStreamUsage = stream.LiveStreamUsage.HasValue ? (RequestedStreamUsage)stream.LiveStreamUsage.Value : RequestedStreamUsage.Standard;
+            RequestedStreamUsage requestedStreamUsage = stream.LiveStreamUsage.HasValue ? (RequestedStreamUsage)stream.LiveStreamUsage.Value : RequestedStreamUsage.Live;
 
             switch (selectedVideoFormat)
             {
@@ -150,7 +150,7 @@ namespace Lantedor.Media.Gateway.Agent
                         ? new MultiCodecStreamWriterFactory(outputStream, sessionId, m_mediaStreamingAgent.Configuration, request)
                         : (IStreamWriterFactory)new MseStreamWriterFactory(outputStream, sessionId, m_mediaStreamingAgent.Configuration, request);
                     break;
-                case SupportedVideoFormat.Jpeg:
+                case SupportedVideoFormat.Mjpeg:
 
                     // Only the Jpeg path uses transcoding parameters, so they are validated here
                     // before the request is built. An invalid set is rejected as a bad request.

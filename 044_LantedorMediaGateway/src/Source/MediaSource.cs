@@ -1040,7 +1040,7 @@ namespace Lantedor.Media.Gateway.Source
                     // requested value. Any other source leaves the resolution null. The frame rate
                     // interval follows the same rule, and any other source gives zero.
                     resolution = m_transcodingParameters.Resolution.Source == ConfigurationSource.UseServerDefault ||
-                                 m_transcodingParameters.Resolution.Source == ConfigurationSource.None
+                                 m_transcodingParameters.Resolution.Source == ConfigurationSource.Unspecified
                         ? m_agentConfiguration.JpegMaxResolution
                         :
                         m_transcodingParameters.Resolution.Source == ConfigurationSource.UseSpecific
@@ -1050,7 +1050,7 @@ namespace Lantedor.Media.Gateway.Source
                     minimumFrameRateInterval = m_transcodingParameters.MinimumFrameRateUpdate.Source ==
                                                ConfigurationSource.UseServerDefault ||
                                                m_transcodingParameters.MinimumFrameRateUpdate.Source ==
-                                               ConfigurationSource.None
+                                               ConfigurationSource.Unspecified
                         ? m_agentConfiguration.JpegUpdateRate
                         : m_transcodingParameters.MinimumFrameRateUpdate.Source ==
                           ConfigurationSource.UseSpecific

@@ -26,6 +26,8 @@ namespace Lantedor.Media.Gateway.Controllers.Api
         /// The client accepts rtp.
         /// </summary>
         [EnumMember]
-        Rtp
+        Rtp,
+        [EnumMember]
+        MessageCustomer
     }
 }

@@ -13,6 +13,18 @@ namespace Lantedor.Diagnostics.Logging
         Information = 2,
         Warning = 3,
         Error = 4,
+        Fatal = 5,
+    }
+
+    /// <summary>The level of a trace chosen at run time.</summary>
+    public enum LogSeverity
+    {
+        Debug = LogLevel.Debug,
+        Performance = LogLevel.Performance,
+        Information = LogLevel.Information,
+        Warning = LogLevel.Warning,
+        Error = LogLevel.Error,
+        Fatal = LogLevel.Fatal,
     }
 
     /// <summary>
@@ -26,6 +38,14 @@ namespace Lantedor.Diagnostics.Logging
             Format = format ?? string.Empty;
             Args = args ?? new object[0];
         }
+
+        public TraceEntry(Exception exception, string format, params object[] args) : this(format, args)
+        {
+            Exception = exception;
+        }
+
+        /// <summary>The exception the trace is about, written after the message.</summary>
+        public Exception Exception { get; set; }
 
         public string Format { get; private set; }
         public object[] Args { get; private set; }
@@ -82,6 +102,7 @@ namespace Lantedor.Diagnostics.Logging
 
         bool IsDebugEnabled { get; }
         bool IsPerformanceEnabled { get; }
+        bool IsInformationEnabled { get; }
 
         /// <summary>Null while the level is disabled.</summary>
         LogChannel Debug { get; }
@@ -100,6 +121,14 @@ namespace Lantedor.Diagnostics.Logging
         void TraceWarning(TraceEntry entry);
         void TraceError(string format, params object[] args);
         void TraceError(Exception exception, string format, params object[] args);
+        void TraceError(TraceEntry entry);
+        void TraceFatal(string format, params object[] args);
+
+        /// <summary>Traces the entry at the severity.</summary>
+        void Trace(LogSeverity severity, TraceEntry entry);
+
+        /// <summary>Traces the message when disposed, with the time since the call (at debug level).</summary>
+        IDisposable TraceStopWatch(string message);
 
         /// <summary>Traces an error naming the failed condition when it is false.</summary>
         void Assert(bool condition, string message);
@@ -136,6 +165,7 @@ namespace Lantedor.Diagnostics.Logging
 
         public bool IsDebugEnabled { get { return IsEnabled(LogLevel.Debug); } }
         public bool IsPerformanceEnabled { get { return IsEnabled(LogLevel.Performance); } }
+        public bool IsInformationEnabled { get { return IsEnabled(LogLevel.Information); } }
         public LogChannel Debug { get { return Channel(LogLevel.Debug); } }
         public LogChannel Performance { get { return Channel(LogLevel.Performance); } }
         public LogChannel Info { get { return Channel(LogLevel.Information); } }
@@ -152,6 +182,30 @@ namespace Lantedor.Diagnostics.Logging
         public void TraceWarning(TraceEntry entry) { Write(LogLevel.Warning, null, entry); }
         public void TraceError(string format, params object[] args) { Write(LogLevel.Error, null, new TraceEntry(format, args)); }
         public void TraceError(Exception exception, string format, params object[] args) { Write(LogLevel.Error, exception, new TraceEntry(format, args)); }
+        public void TraceError(TraceEntry entry) { Write(LogLevel.Error, null, entry); }
+        public void TraceFatal(string format, params object[] args) { Write(LogLevel.Fatal, null, new TraceEntry(format, args)); }
+        public void Trace(LogSeverity severity, TraceEntry entry) { Write((LogLevel)severity, null, entry); }
+
+        public IDisposable TraceStopWatch(string message)
+        {
+            var stopwatch = Stopwatch.StartNew();
+            return new StopWatchTrace(() => Write(LogLevel.Debug, null, new TraceEntry("{0}: {1} ms", message, stopwatch.ElapsedMilliseconds)));
+        }
+
+        private sealed class StopWatchTrace : IDisposable
+        {
+            private Action m_onDispose;
+
+            public StopWatchTrace(Action onDispose)
+            {
+                m_onDispose = onDispose;
+            }
+
+            public void Dispose()
+            {
+                Interlocked.Exchange(ref m_onDispose, null)?.Invoke();
+            }
+        }
 
         public void Assert(bool condition, string message)
         {
@@ -173,6 +227,7 @@ namespace Lantedor.Diagnostics.Logging
                 // A message whose arguments do not fit its format is written as it stands.
                 text = entry.Format;
             }
+            exception = exception ?? entry.Exception;
             if (exception != null)
                 text += Environment.NewLine + exception;
             GlobalLogManager.Write(level, Name, text);
@@ -235,13 +290,40 @@ namespace Lantedor.Diagnostics.Logging
             get { return m_logger ?? (m_logger = GlobalLogManager.CreateInstanceLogger(this, m_name)); }
         }
 
-        /// <summary>Runs <see cref="OnDispose"/> once, then closes the logger.</summary>
+        private readonly System.Collections.Generic.List<IDisposable> m_members = new System.Collections.Generic.List<IDisposable>();
+
+        public bool IsDisposed
+        {
+            get { return m_disposed; }
+        }
+
+        /// <summary>Adds an object disposed with this one (after <see cref="OnDispose"/>, in reverse order); added after disposal, it is disposed at once.</summary>
+        protected void AddDisposableMember(IDisposable member)
+        {
+            if (member == null) return;
+            lock (m_members)
+            {
+                if (!m_disposed)
+                {
+                    m_members.Add(member);
+                    return;
+                }
+            }
+            member.Dispose();
+        }
+
+        /// <summary>Runs <see cref="OnDispose"/> once, disposes the members, then closes the logger.</summary>
         public void Dispose()
         {
-            if (m_disposed)
-                return;
-            m_disposed = true;
+            lock (m_members)
+            {
+                if (m_disposed)
+                    return;
+                m_disposed = true;
+            }
             OnDispose();
+            for (int i = m_members.Count - 1; i >= 0; i--)
+                m_members[i].Dispose();
             if (m_logger != null)
                 m_logger.Dispose();
         }

@@ -25,7 +25,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
     }
 
     /// <summary>The Directory the proxy logged on to and with what credentials.</summary>
-    public interface ILogin
+    public partial interface ILogin
     {
         string ActualDirectoryEndpoint { get; }
         int DirectoryPort { get; }
@@ -168,7 +168,11 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         IEntityOwners Owners { get; }
     }
 
-    public interface IBORole : IBOEntity
+    public partial interface IBOServer : IBOEntity
+    {
+    }
+
+    public partial interface IBORole : IBOEntity
     {
         Guid RoleType { get; }
         string SpecificXml { get; }
@@ -267,10 +271,6 @@ namespace Lantedor.Synergis.Common.Interfaces.Datastore
     public interface IBODoor : IBOEntity
     {
         void FetchDoorSides(out IBOAccessPoint entrance, out IBOAccessPoint exit);
-    }
-
-    public interface IBOServer : IBOEntity
-    {
     }
 
     public interface IBONetwork : IBOEntity

@@ -7,5 +7,8 @@ namespace Lantedor.Synergis.Common
     {
         /// <summary>The service account the platform's own roles and agents act as.</summary>
         public static readonly Guid Service = new Guid("00000000-0000-0000-0000-000000000003");
+
+        /// <summary>The built-in administrator user.</summary>
+        public static readonly Guid Administrator = new Guid("00000000-0000-0000-0000-000000000002");
     }
 }

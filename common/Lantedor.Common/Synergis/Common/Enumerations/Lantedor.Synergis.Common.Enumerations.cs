@@ -129,6 +129,16 @@ namespace Lantedor.Synergis.Common.Enumerations
         RunningStates = RunningState,
         /// <summary>The entity's parents.</summary>
         Parents = ParentGuid,
+        /// <summary>A role's operation data (its servers, running state).</summary>
+        Operation = 1L << 25,
+        /// <summary>A role's configuration (its specific XML).</summary>
+        Config = 1L << 26,
+        /// <summary>A server's addresses and ports.</summary>
+        NetworkProperties = 1L << 27,
+        /// <summary>A camera's video events (bookmarks).</summary>
+        ImVC = 1L << 28,
+        /// <summary>Every property group of an entity.</summary>
+        AllProperties = FullValid,
         /// <summary>Every data group.</summary>
         FullValid = ~0L,
     }
@@ -164,6 +174,10 @@ namespace Lantedor.Synergis.Common.Enumerations
         ThreatLevelCleared,
         /// <summary>An event type this client does not know; never offered in event filters.</summary>
         UnknownEvent,
+        BookmarkActive,
+        BookmarkDeleted,
+        BookmarkStarted,
+        BookmarkStopped,
     }
 
     /// <summary>Lock held on a PTZ camera. Unlocked is the default: a camera nobody holds.</summary>
@@ -232,6 +246,24 @@ namespace Lantedor.Synergis.Common.Enumerations
         GetAllPtzDeviceConfig,
         SetExplicitLock,
         ClearExplicitLock,
+        ContinuousMoveCommand,
+        StopPanTiltCommand,
+        ContinuousZoomCommand,
+        StopZoomCommand,
+        AbsoluteMoveCommand,
+        RelativeMoveCommand,
+        // The web interface's names of the commands above.
+        HomePositionCommand = Home,
+        PresetCommand = GotoPreset,
+        PatternCommand = RunPattern,
+        PanTilt = ContinuousMoveCommand,
+        StopPanTilt = StopPanTiltCommand,
+        Zoom = ContinuousZoomCommand,
+        StopZoom = StopZoomCommand,
+        AbsolutePosition = AbsoluteMoveCommand,
+        RelativePosition = RelativeMoveCommand,
+        GoHome = Home,
+        GoToPreset = GotoPreset,
     }
 
     /// <summary>
@@ -240,6 +272,8 @@ namespace Lantedor.Synergis.Common.Enumerations
     /// </summary>
     public partial struct Privilege : IEquatable<Privilege>
     {
+        /// <summary>Viewing the bookmarks of cameras (the bookmark report).</summary>
+        public static readonly Privilege VideoBookmarkReport = new Privilege(new Guid("7f5b2c3e-2b1f-4d8e-9a61-0c4d1e8f2a11"));
         /// <summary>Moving a PTZ camera.</summary>
         public static readonly Privilege PtzControl = new Privilege(new Guid("7f5b2c3e-2b1f-4d8e-9a61-0c4d1e8f2a01"));
         /// <summary>Setting or clearing an explicit PTZ lock.</summary>

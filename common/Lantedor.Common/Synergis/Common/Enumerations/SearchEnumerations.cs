@@ -31,6 +31,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         StreamManagement,
         WebSdk,
         ZoneManager,
+        WebServerApplication,
     }
 
     /// <summary>Kinds of devices of a unit.</summary>

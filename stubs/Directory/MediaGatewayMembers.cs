@@ -1,0 +1,374 @@
+// Part of the Directory server stand-in: what the Media Gateway (044) reads of the Directory. The
+// file gives servers (addresses, web ports, networks), roles (servers, specific and private XML),
+// cameras (stream addresses), users (archive viewing limitation) and the system's Media Router.
+// The system's licence licenses nothing: every licence item asked for is refused.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Security;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+using System.Xml.Serialization;
+using Lantedor.Platform.Interfaces.Security;
+using Lantedor.Platform.Security.Credentials;
+using Lantedor.Sentinel.Common.DataSet.EntityQuery;
+using Lantedor.Sentinel.Common.Interfaces.License;
+using Lantedor.Sentinel.Common.Interfaces.ReportQuery;
+using Lantedor.Synergis.Common;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.AsyncResults;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
+using Lantedor.Synergis.Routables;
+using Lantedor.VideoSurveillance.Common;
+
+namespace Lantedor.Directory.StandIn
+{
+    public partial class DirectoryProxy : ILicenseManager, IReportManager
+    {
+        private ILogin m_login;
+        private AppFilter m_filter = new AppFilter();
+        private EventHandler<RoutableReceivedEventArgs> m_routableReceived;
+
+        /// <summary>A connection made by a client library before it logs on (through <see cref="Login"/>) to the Directory the endpoint names.</summary>
+        public DirectoryProxy() : this(DirectoryServer.Running, ApplicationType.Undefined)
+        {
+            m_server?.Attach(this);
+        }
+
+        event EventHandler<RoutableReceivedEventArgs> IDatastoreProxy.RoutableReceived
+        {
+            add { m_routableReceived += value; RoutableReceived += Forward; }
+            remove { m_routableReceived -= value; }
+        }
+
+        private void Forward(object sender, RoutableSentEventArgs e)
+        {
+            m_routableReceived?.Invoke(this, new RoutableReceivedEventArgs(e.Routable));
+        }
+
+        public Guid ApplicationGuid { get; } = Guid.NewGuid();
+        public IReportManager ReportManager => this;
+        public ILicenseManager LicenseManager => this;
+
+        public void LogOff() => Logoff();
+
+        /// <summary>Refused: the licence of this Directory licenses nothing.</summary>
+        public LicenseRequestError IncrementLicense(TLicenseInfo.LicenseItem item, int count)
+        {
+            return SystemConfiguration is BOSystemConfiguration configuration && configuration.GetLicenseItemMaxUsage(item) >= count
+                ? LicenseRequestError.Success
+                : LicenseRequestError.LicenseExceeded;
+        }
+
+        public void DecrementLicense(TLicenseInfo.LicenseItem item, int count)
+        {
+        }
+
+        /// <summary>Routes the query to the roles of the Directory and gathers the answers they send back within the timeout.</summary>
+        public async Task<ReportQueryAsyncResult> QueryAsync(IReportQuery query, TimeSpan timeout, CancellationToken token)
+        {
+            var answers = m_server.RouteQuery(query, LoggedOnServer);
+            try
+            {
+                await Task.WhenAny(answers.Completion, Task.Delay(timeout, token)).ConfigureAwait(false);
+            }
+            catch (TaskCanceledException)
+            {
+            }
+            token.ThrowIfCancellationRequested();
+            return new ReportQueryAsyncResult(answers.Results);
+        }
+
+        public Task<WFEntityQueryResult> EntityQueryAsync(EntityQuery query)
+        {
+            return Task.Run(() => ExecuteEntityQuery(query));
+        }
+
+        public Task DoWorkItemAsync(Action workItem)
+        {
+            var done = new TaskCompletionSource<bool>();
+            QueueUpdateWorkItem(() =>
+            {
+                try
+                {
+                    workItem();
+                    done.TrySetResult(true);
+                }
+                catch (Exception e)
+                {
+                    done.TrySetException(e);
+                }
+            });
+            return done.Task;
+        }
+
+        public IAsyncResult BeginUpdateDS(AsyncCallback callback, object state)
+        {
+            var result = new Lantedor.AsyncResult<EntityUpdateResult>(callback, state);
+            QueueUpdateWorkItem(() => result.Complete(new EntityUpdateResult(SafeUpdateDS())));
+            return result;
+        }
+
+        public EntityUpdateResult EndUpdateDS(IAsyncResult asyncResult)
+        {
+            return ((Lantedor.AsyncResult<EntityUpdateResult>)asyncResult).EndInvoke();
+        }
+
+        public AppFilter GetFilter()
+        {
+            lock (m_filter)
+            {
+                var copy = new AppFilter();
+                foreach (var entry in m_filter.InternalEntityFilter) copy.InternalEntityFilter[entry.Key] = entry.Value;
+                foreach (var entry in m_filter.InternalEntityTypeFilter) copy.InternalEntityTypeFilter[entry.Key] = entry.Value;
+                copy.InternalEventFilter.UnionWith(m_filter.InternalEventFilter);
+                return copy;
+            }
+        }
+
+        public void SetFilter(AppFilter filter)
+        {
+            lock (m_filter)
+                m_filter = filter ?? new AppFilter();
+        }
+
+        public void AddFilter(AppFilter filter)
+        {
+            lock (m_filter)
+            {
+                foreach (var entry in filter.InternalEntityFilter) m_filter.InternalEntityFilter[entry.Key] = entry.Value;
+                foreach (var entry in filter.InternalEntityTypeFilter) m_filter.InternalEntityTypeFilter[entry.Key] = entry.Value;
+                m_filter.InternalEventFilter.UnionWith(filter.InternalEventFilter);
+            }
+        }
+
+        public bool IsPrivilegeGranted(Guid privilege, Guid userId)
+        {
+            var user = m_server.Find(userId) as BOUser;
+            return user != null && user.IsGranted(privilege);
+        }
+
+        /// <summary>Logs a connection on to the Directory: a user of the file with its password, or the platform's service account with a certificate.</summary>
+        private sealed class DirectoryLogin : ILogin
+        {
+            private readonly DirectoryProxy m_proxy;
+
+            public DirectoryLogin(DirectoryProxy proxy)
+            {
+                m_proxy = proxy;
+            }
+
+            public string ActualDirectoryEndpoint { get; private set; }
+            public int DirectoryPort => 0;
+            public IUserCredentials UserCredentials => null;
+
+            public Task<LogonResult> LogOnAsync(int timeoutMilliseconds, string directory, ILoginCredential credential)
+            {
+                if (m_proxy.m_server == null || !string.Equals(directory, DirectoryServer.RunningEndpoint, StringComparison.OrdinalIgnoreCase))
+                    return Task.FromResult(LogonResult.DirectoryNotFound);
+                ActualDirectoryEndpoint = directory;
+                if (credential is CertificateCredentials && credential.UserName == "Service")
+                {
+                    m_proxy.SetLoggedOnAsService();
+                    return Task.FromResult(LogonResult.Success);
+                }
+                return Task.FromResult(LogonResult.InvalidCredentials);
+            }
+        }
+    }
+
+    public partial class BOCamera
+    {
+        /// <summary>The address of the camera's video, from the file's Stream attribute.</summary>
+        public string Stream => Attributes.TryGetValue("Stream", out var stream) ? stream : null;
+        public bool IsGhostCamera => Attributes.TryGetValue("Ghost", out var ghost) && bool.Parse(ghost);
+        public bool IsFederated => false;
+        public Lantedor.Media.StreamUsage FederationStreamUsage => Lantedor.Media.StreamUsage.Live;
+        public Guid FederationUserId => Guid.Empty;
+
+        /// <summary>The camera's one video stream, whatever the network and usage.</summary>
+        public CameraStreams GetStreams(Guid networkId, Lantedor.Media.StreamUsage usage)
+        {
+            var streams = new CameraStreams();
+            if (Stream != null)
+                streams.Add(Lantedor.Sentinel.Common.Config.Enumerations.StreamingType.Video, StreamingMode.Unicast, Stream);
+            return streams;
+        }
+    }
+
+    public partial class BOUser
+    {
+        public TimeSpan ArchiveViewingLimitation => Attributes.TryGetValue("ArchiveViewingLimitation", out var limit) ? TimeSpan.Parse(limit) : TimeSpan.Zero;
+    }
+
+    public partial class BOSystemConfiguration
+    {
+        /// <summary>The Media Router role, from the file's Locator attribute.</summary>
+        public Guid LocatorId => Attributes.TryGetValue("Locator", out var locator) ? Guid.Parse(locator) : Guid.Empty;
+    }
+
+    /// <summary>A server of the file: its addresses (Addresses), web ports (WebPort, SecureWebPort), public end point and networks.</summary>
+    public class BOServer : BOEntity, IBOServer
+    {
+        public BOServer(DirectoryServer server, Guid id) : base(server, id, EntityType.Server)
+        {
+        }
+
+        private string Attribute(string name, string fallback) => Attributes.TryGetValue(name, out var value) ? value : fallback;
+
+        private IEnumerable<string> Addresses => Attribute("Addresses", "127.0.0.1").Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+
+        public IList<ServerNetworkInterface> NetworkInterfaces => Addresses.Select(a => IPAddress.Parse(a))
+            .Select(a => new ServerNetworkInterface { IPv4 = a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork ? a.ToString() : null, IPv6 = a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6 ? a.ToString() : null }).ToList();
+        public IList<ServerPrivateAddress> PrivateAddresses => Addresses.Select(a => new ServerPrivateAddress { IPAddress = IPAddress.Parse(a), IsEnabled = true }).ToList();
+        public string PublicEndPoint => Attribute("PublicEndPoint", string.Empty);
+        public IList<Guid> ParentNetworks => Attribute("Networks", string.Empty).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Guid.Parse).DefaultIfEmpty(Guid.Empty).ToList();
+        public int WebPort => int.Parse(Attribute("WebPort", "80"));
+        public int SecureWebPort => int.Parse(Attribute("SecureWebPort", "443"));
+        public int MajorVersion => int.Parse(Attribute("Version", "5"));
+    }
+
+    /// <summary>A role of the file: its type (Type), servers (Servers), running state, and the SpecificXml and PrivateXml child elements.</summary>
+    public class BORole : BOEntity, IBORole
+    {
+        private readonly Dictionary<string, SecureString> m_privateValues = new Dictionary<string, SecureString>();
+
+        public BORole(DirectoryServer server, Guid id) : base(server, id, EntityType.Role)
+        {
+        }
+
+        public string SpecificXml { get; set; }
+        public string PrivateXml { get; set; }
+        public Guid RoleType => Attributes.TryGetValue("Type", out var type) ? new Guid(type) : Guid.Empty;
+
+        public IDictionary<Guid, int> RoleServers => (Attributes.TryGetValue("Servers", out var servers) ? servers : string.Empty)
+            .Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select((s, i) => new { Server = Guid.Parse(s), Order = i }).ToDictionary(s => s.Server, s => s.Order);
+
+        public RunningState RunningState { get; private set; } = RunningState.NotRunning;
+        public bool Running => Attributes.TryGetValue("Running", out var running) ? bool.Parse(running) : RunningState == RunningState.Running;
+
+        public bool UserIsPartitionAdmin(Guid userGuid) => false;
+
+        public void SetRunningState(DateTime time, RunningState state)
+        {
+            RunningState = state;
+            ChangedFlags |= ValidFlags.RunningState;
+            Server.NoteChanged(this);
+        }
+
+        public T GetSpecificPrivateXml<T>() where T : class, new()
+        {
+            if (string.IsNullOrEmpty(PrivateXml))
+                return new T();
+            using (var reader = new StringReader(PrivateXml))
+                return (T)new XmlSerializer(typeof(T)).Deserialize(reader);
+        }
+
+        public void UpdateSpecificPrivateXml<T>(Action<T> update) where T : class, new()
+        {
+            var xml = GetSpecificPrivateXml<T>();
+            update(xml);
+            using (var writer = new StringWriter())
+            {
+                new XmlSerializer(typeof(T)).Serialize(writer, xml);
+                PrivateXml = writer.ToString();
+            }
+            ChangedFlags |= ValidFlags.Config;
+            Server.NoteChanged(this);
+        }
+
+        public SecureString GetPrivateValue(string key)
+        {
+            lock (m_privateValues)
+                return m_privateValues.TryGetValue(key, out var value) ? value : null;
+        }
+
+        public void UpdatePrivateValue(string key, SecureString value)
+        {
+            lock (m_privateValues)
+                m_privateValues[key] = value;
+        }
+    }
+}
+
+namespace Lantedor.Directory.StandIn
+{
+    public partial class DirectoryServer
+    {
+        private readonly Dictionary<int, QueryAnswers> m_pendingQueries = new Dictionary<int, QueryAnswers>();
+
+        /// <summary>The Directory this process serves, which client connections made with <c>new DirectoryProxy()</c> reach.</summary>
+        public static DirectoryServer Running { get; private set; }
+
+        /// <summary>The end point clients name to reach <see cref="Running"/>.</summary>
+        public static string RunningEndpoint { get; private set; }
+
+        /// <summary>Makes this Directory the one the process's clients reach at the end point.</summary>
+        public void Serve(string endpoint)
+        {
+            RunningEndpoint = endpoint;
+            Running = this;
+        }
+
+        internal void Attach(DirectoryProxy proxy)
+        {
+            lock (m_connections)
+                m_connections.Add(proxy);
+        }
+
+        /// <summary>Sends the query to every role (ReportQueryRouted, Role empty); the roles answer through <see cref="AnswerQuery"/>.</summary>
+        internal QueryAnswers RouteQuery(IReportQuery query, Guid querySource)
+        {
+            var answers = new QueryAnswers(Math.Max(1, FindAll(EntityType.Role).Count));
+            var id = NextQueryId();
+            lock (m_pendingQueries)
+                m_pendingQueries[id] = answers;
+            ReportQueryRouted?.Invoke(this, new ReportQueryRoutedEventArgs(id, Guid.Empty, querySource, query));
+            return answers;
+        }
+
+        /// <summary>One role's answer to a routed query.</summary>
+        public void AnswerQuery(int uniqueId, Guid role, System.Data.DataSet result)
+        {
+            QueryAnswers answers;
+            lock (m_pendingQueries)
+                if (!m_pendingQueries.TryGetValue(uniqueId, out answers))
+                    return;
+            answers.Add(new ReportQueryResultReceivedEventArgs(role, result));
+        }
+
+        internal sealed class QueryAnswers
+        {
+            private readonly int m_expected;
+            private readonly List<ReportQueryResultReceivedEventArgs> m_results = new List<ReportQueryResultReceivedEventArgs>();
+            private readonly TaskCompletionSource<bool> m_completion = new TaskCompletionSource<bool>();
+
+            public QueryAnswers(int expected)
+            {
+                m_expected = expected;
+            }
+
+            public Task Completion => m_completion.Task;
+
+            public List<ReportQueryResultReceivedEventArgs> Results
+            {
+                get { lock (m_results) return m_results.ToList(); }
+            }
+
+            public void Add(ReportQueryResultReceivedEventArgs result)
+            {
+                lock (m_results)
+                {
+                    m_results.Add(result);
+                    if (m_results.Count >= m_expected)
+                        m_completion.TrySetResult(true);
+                }
+            }
+        }
+    }
+}
