@@ -116,7 +116,7 @@ namespace Lantedor.Concurrency
 
 namespace Lantedor.Concurrency.Tasks
 {
-    public sealed class AsyncManualResetEvent
+    public sealed class AsyncManualResetEvent : IDisposable
     {
         private volatile TaskCompletionSource<bool> m_tcs = new TaskCompletionSource<bool>();
 
@@ -127,6 +127,10 @@ namespace Lantedor.Concurrency.Tasks
         }
 
         public void Set() => m_tcs.TrySetResult(true);
+
+        public void Dispose()
+        {
+        }
 
         /// <summary>True once set; false when the token is cancelled first.</summary>
         public async Task<bool> WaitAsync(CancellationToken cancellationToken)

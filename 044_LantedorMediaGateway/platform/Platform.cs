@@ -6,13 +6,13 @@ using System.Security.Cryptography.X509Certificates;
 namespace Lantedor.Sentinel.Resources
 {
     /// <summary>Resource numbers of the Media Gateway's translated strings.</summary>
-    public enum TIdRes
+    public static class TIdRes
     {
-        TId_Role = 12001,
-        TId_NetworkRTSPRole = 12002,
-        TId_FailedToStartRTSPStreaming = 12003,
-        TId_ServerHostedOnXDidNotFulfillT = 12004,
-        TId_MediaRouterNotRunning = 12005,
+        public const int TId_Role = 12001;
+        public const int TId_NetworkRTSPRole = 12002;
+        public const int TId_FailedToStartRTSPStreaming = 12003;
+        public const int TId_ServerHostedOnXDidNotFulfillT = 12004;
+        public const int TId_MediaRouterNotRunning = 12005;
     }
 }
 
@@ -94,5 +94,14 @@ namespace Lantedor.Net.Streaming.Rtcp
         }
 
         public override string ToString() => $"SR ssrc={Ssrc:X8} ntp={NtpTime:o} rtp={RtpTime} packets={PacketCount} octets={OctetCount}";
+    }
+}
+
+namespace Lantedor.Serialization
+{
+    /// <summary>Marks a service interface whose members may be called synchronously across domains.</summary>
+    [AttributeUsage(AttributeTargets.Interface)]
+    public sealed class AllowSynchronousCallsAttribute : Attribute
+    {
     }
 }

@@ -54,7 +54,6 @@ namespace Lantedor.RoleManagement.Helpers { }
 namespace Lantedor.RoleManagement.Routables { }
 namespace Lantedor.RoleManagement.Services { }
 namespace Lantedor.RoleManagement.Utilities { }
-namespace Lantedor.Sentinel.Common.DataSet.ThumbnailDataSet { }
 namespace Lantedor.Sentinel.Common.DataSet.Video { }
 namespace Lantedor.Sentinel.Common.Interfaces.Role { }
 namespace Lantedor.Sentinel.Common.Security { }
@@ -62,13 +61,11 @@ namespace Lantedor.Serialization.Memory { }
 namespace Lantedor.ServiceModel.GSpot { }
 namespace Lantedor.ServiceModel.Publishing.Core { }
 namespace Lantedor.ServiceModel.ServiceInterfaces { }
-namespace Lantedor.SingletonHideout { }
 namespace Lantedor.SpotlightServer { }
 namespace Lantedor.Synergis.Common.Definitions { }
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.AsyncResults { }
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Tasks { }
 namespace Lantedor.Synergis.Routables.Actions.Diagnostic { }
-namespace Lantedor.Synergis.Routables.EventType { }
 namespace Lantedor.Synergis.Routables.Notifications { }
 namespace Lantedor.Utils.Cryptography { }
 namespace Lantedor.Utils.FileSystem { }
@@ -94,3 +91,4 @@ namespace Lantedor.SpotlightServer.PlaybackObjects { }
 namespace Lantedor.Synergis.Common.Definitions.Secure { }
 namespace Lantedor.VideoSurveillance.Server.Configuration { }
 namespace Platform.Interfaces.UI.Pages { }
+namespace Lantedor.MediaGateway { }

@@ -230,7 +230,7 @@ namespace Lantedor.Directory.StandIn
         public IList<Guid> ParentNetworks => Attribute("Networks", string.Empty).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Guid.Parse).DefaultIfEmpty(Guid.Empty).ToList();
         public int WebPort => int.Parse(Attribute("WebPort", "80"));
         public int SecureWebPort => int.Parse(Attribute("SecureWebPort", "443"));
-        public int MajorVersion => int.Parse(Attribute("Version", "5"));
+        public Version MajorVersion => new Version(Attribute("Version", "5.6"));
     }
 
     /// <summary>A role of the file: its type (Type), servers (Servers), running state, and the SpecificXml and PrivateXml child elements.</summary>

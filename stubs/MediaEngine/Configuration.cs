@@ -21,6 +21,64 @@ namespace Lantedor.Media
         public static long MaximumCacheSize { get; set; }
     }
 
+    /// <summary>How players put RTP packets together into frames.</summary>
+    public sealed class RtpFrameBuilderConfiguration
+    {
+        public static RtpFrameBuilderConfiguration Default { get; } = new RtpFrameBuilderConfiguration();
+
+        /// <summary>A frame with a missing packet is dropped rather than handed on.</summary>
+        public bool DropIncompleteFrames { get; set; }
+    }
+
+    /// <summary>The cleanup of the players' cache folder, started with the first player.</summary>
+    public static class CacheCleanerStarter
+    {
+        private static System.Threading.Timer s_timer;
+
+        /// <summary>Starts deleting, every cleanup interval, the oldest files of the cache beyond its maximum size.</summary>
+        internal static void Start()
+        {
+            lock (typeof(CacheCleanerStarter))
+            {
+                if (s_timer != null)
+                    return;
+                var interval = TimeSpan.FromSeconds(Math.Max(1, PlaybackCacheConfiguration.Default.CleanupIntervalInSeconds));
+                s_timer = new System.Threading.Timer(_ => Clean(), null, interval, interval);
+            }
+        }
+
+        public static void Stop()
+        {
+            lock (typeof(CacheCleanerStarter))
+            {
+                s_timer?.Dispose();
+                s_timer = null;
+            }
+        }
+
+        private static void Clean()
+        {
+            try
+            {
+                var directory = new DirectoryInfo(GlobalMediaConfiguration.CacheRootLocation);
+                if (!directory.Exists || GlobalMediaConfiguration.MaximumCacheSize <= 0)
+                    return;
+                var files = directory.GetFiles("*", SearchOption.AllDirectories);
+                long size = 0;
+                foreach (var file in System.Linq.Enumerable.OrderByDescending(files, f => f.LastWriteTimeUtc))
+                {
+                    size += file.Length;
+                    if (size > GlobalMediaConfiguration.MaximumCacheSize * 1024 * 1024)
+                        file.Delete();
+                }
+            }
+            catch (IOException)
+            {
+                // A file in use stays until the next cleanup.
+            }
+        }
+    }
+
     public sealed class PlaybackCacheConfiguration
     {
         public static PlaybackCacheConfiguration Default { get; } = new PlaybackCacheConfiguration();

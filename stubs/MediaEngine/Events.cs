@@ -163,3 +163,49 @@ namespace Lantedor.Media.Events
         public bool IsCancelled { get; }
     }
 }
+
+namespace Lantedor.Media.Diagnostics
+{
+    using Lantedor.Media.Events;
+    using Lantedor.Synergis.Common.Enumerations;
+
+    /// <summary>What a viewer shows of a player's state, each by its translated string.</summary>
+    public enum VideoState
+    {
+        [Enumeration(13001)] Stopped,
+        [Enumeration(13002)] Loading,
+        [Enumeration(13003)] Playing,
+        [Enumeration(13004)] Paused,
+        [Enumeration(13005)] EndOfVideo,
+        [Enumeration(13006)] NoVideo,
+        [Enumeration(13007)] InsufficientPrivilege,
+        [Enumeration(13008)] CannotDecrypt,
+        [Enumeration(13009)] Error,
+    }
+
+    /// <summary>Turns a player's state into what a viewer shows of it.</summary>
+    public static class VideoStateConverter
+    {
+        /// <summary>The <see cref="VideoState"/> of a <see cref="PlayerState"/>; any other value as it is.</summary>
+        public static object Convert(Type type, object value)
+        {
+            if (type != typeof(PlayerState))
+                return value;
+            switch ((PlayerState)value)
+            {
+                case PlayerState.Initializing:
+                case PlayerState.Buffering: return VideoState.Loading;
+                case PlayerState.Playing: return VideoState.Playing;
+                case PlayerState.Paused: return VideoState.Paused;
+                case PlayerState.EndReached:
+                case PlayerState.BeginReached: return VideoState.EndOfVideo;
+                case PlayerState.NoVideo: return VideoState.NoVideo;
+                case PlayerState.InsufficientPrivilege: return VideoState.InsufficientPrivilege;
+                case PlayerState.MissingCertificate:
+                case PlayerState.EncryptionFailed: return VideoState.CannotDecrypt;
+                case PlayerState.UnhandledError: return VideoState.Error;
+                default: return VideoState.Stopped;
+            }
+        }
+    }
+}

@@ -21,6 +21,36 @@ namespace Lantedor.Media.Export
     {
     }
 
+    public enum ExportResult
+    {
+        Success,
+        SuccessWithLatentFrames,
+        NoVideoStreamWithinTimeRange,
+        EncryptionTechnicalError,
+        CameraNotFound,
+        TooManyConnectionsTechnicalError,
+        MaxConnectionLimitReached,
+        InsufficientPrivilegeWithinTimeRange,
+        ExportTechnicalError,
+    }
+
+    /// <summary>A failed export, with its result.</summary>
+    public class ExportException : Exception
+    {
+        public ExportException(ExportResult result, string message = null) : base(message ?? result.ToString())
+        {
+            Result = result;
+        }
+
+        public ExportException(ExportResult result, Exception innerException) : base(result.ToString(), innerException)
+        {
+            Result = result;
+        }
+
+        public ExportResult Result { get; }
+    }
+
+
     /// <summary>What to export: the camera, its export stream, the range and where the file goes.</summary>
     public class G64ExportConfiguration
     {
@@ -93,6 +123,7 @@ namespace Lantedor.Media.Export
 namespace Lantedor.Media
 {
     using Lantedor.Media.Exporters;
+    using Lantedor.Media.Export;
 
     public interface IMediaExporter : IDisposable
     {
@@ -106,19 +137,6 @@ namespace Lantedor.Media
 namespace Lantedor.Media.Exporters
 {
     using Lantedor.Media.Export;
-
-    public enum ExportResult
-    {
-        Success,
-        SuccessWithLatentFrames,
-        NoVideoStreamWithinTimeRange,
-        EncryptionTechnicalError,
-        CameraNotFound,
-        TooManyConnectionsTechnicalError,
-        MaxConnectionLimitReached,
-        InsufficientPrivilegeWithinTimeRange,
-        ExportTechnicalError,
-    }
 
     public class ExportEndedEventArgs : EventArgs
     {
@@ -138,22 +156,6 @@ namespace Lantedor.Media.Exporters
         }
 
         public double ExportPercentComplete { get; }
-    }
-
-    /// <summary>A failed export, with its result.</summary>
-    public class ExportException : Exception
-    {
-        public ExportException(ExportResult result, string message = null) : base(message ?? result.ToString())
-        {
-            Result = result;
-        }
-
-        public ExportException(ExportResult result, Exception innerException) : base(result.ToString(), innerException)
-        {
-            Result = result;
-        }
-
-        public ExportResult Result { get; }
     }
 
     /// <summary>

@@ -120,6 +120,7 @@ namespace Lantedor.Media
             }
             if (configuration.PipelineConfiguration is TranscodingPipelineConfiguration transcoding)
                 m_encodingParameters = transcoding.EncodingParameters;
+            CacheCleanerStarter.Start();
             m_packetizer = new JPEGPacketizer.JPEGPacketizer();
             m_packetizer.SetForwarder(m_collector);
             IsEngineInitialized = true;

@@ -12,6 +12,8 @@ using Lantedor.VideoSurveillance.Common;
 
 namespace Lantedor.Media.Gateway.Agent
 {
+    using Directory = System.IO.Directory;
+
     /// <summary>
     /// Agent configuration. This info is the one provided to the agent at boot time. Currently this info
     /// is provided as application args. This will become static upon creation.

@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Lantedor.Concurrency.Tasks;
 using Lantedor.Directory.Proxy;
+using Lantedor.Synergis.Common.Extensions;
 using Lantedor.Diagnostics.Logging;
 using Lantedor.Media.Conversion;
 using Lantedor.Media.Events;
@@ -21,6 +22,8 @@ using StreamMode = Lantedor.Media.Export.StreamMode;
 
 namespace Lantedor.Media.Gateway.Agent
 {
+    using Directory = System.IO.Directory;
+
     internal abstract class ExportSession : Loggable
     {
         #region Private fields
@@ -254,7 +257,7 @@ namespace Lantedor.Media.Gateway.Agent
 
                 var cancellationToken = m_cancellationTokenSource.Token;
                 using (await m_requestLimiter.TakeOneAsync(
-                    onSuccessFunc: async () =>
+                    requestThrottledCallback: async () =>
                     {
                         // Runs when a slot is obtained from the limiter; as a non-Running status
                         // it is sent with progress 1.
@@ -262,7 +265,7 @@ namespace Lantedor.Media.Gateway.Agent
                             status: ExportStatus.RequestIsThrottled
                         );
                     },
-                    onTimeoutFunc: async () =>
+                    requestDeniedCallback: async () =>
                     {
                         // On timeout the aggregator is completed before the error status goes out,
                         // so the client sees this as a finished job.

@@ -7,6 +7,7 @@ using System.IO;
 
 using Lantedor.Codec.Video;
 using Lantedor.Diagnostics.Logging;
+using Lantedor.Synergis.Common.Interfaces.Reporting;
 
 using Lantedor.Media.Gateway.Agent.Messages;
 using Lantedor.Media.Gateway.Controllers.Api;
@@ -28,7 +29,6 @@ using Lantedor.ServiceModel.GSpot;
 using Lantedor.ServiceModel.Publishing;
 using Lantedor.ServiceModel.Publishing.Core;
 using Lantedor.ServiceModel.ServiceInterfaces;
-using Lantedor.SingletonHideout;
 using Lantedor.SpotlightServer.PlaybackObjects;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Threading.Tasks;
@@ -36,10 +36,12 @@ using Lantedor.VideoSurveillance.Common.Definitions;
 
 namespace Lantedor.Media.Gateway.Agent
 {
+    using Directory = System.IO.Directory;
+
     /// <summary>
     /// This is the main controller for the Media Gateway Agent service and the entry point for all requests made to the agent.
     /// </summary>
-    internal class MediaGatewayAgent : LantedorService, IMediaGatewayAgent
+    internal class MediaGatewayAgent : LantedorService, IMediaGatewayAgent, IMediaStreamingAgent, IMediaSessionAgent
     {
         //Trace markers
         public const string HealthEventRtsp = "RtspServer";

@@ -451,7 +451,7 @@ namespace Lantedor.Media.Gateway.Controllers
             }
 
             // Update the transcoding settings
-            var transcodingParameters = Lantedor.Media.Gateway.Utility.TranscodingParameters.FromStream(stream);
+            var transcodingParameters = Lantedor.Media.Gateway.TranscodingParameters.FromStream(stream);
             // This call has no timeout, unlike the other session updates.
             await RestListener.SetTranscodingParametersAsync(sessionId, stream.SupportedVideoFormats, transcodingParameters);
         }

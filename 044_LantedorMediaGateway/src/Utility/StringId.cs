@@ -16,7 +16,7 @@ namespace Lantedor.Media.Gateway.Utility
             return m_value;
         }
 
-        public static explicit operator String(StringId<T> id)
+        public static implicit operator String(StringId<T> id)
         {
             return id.m_value;
         }

@@ -258,8 +258,59 @@ namespace Lantedor.Concurrency
         }
     }
 
+    /// <summary>A running callflow, as its end callback sees it.</summary>
+    public abstract class CallFlowAsyncResult : ICallFlowAsyncResult
+    {
+        public abstract object AsyncState { get; }
+        public abstract WaitHandle AsyncWaitHandle { get; }
+        public abstract bool CompletedSynchronously { get; }
+        public abstract bool IsCompleted { get; }
+        public abstract object EndExecute();
+
+        /// <summary>The exception that ended the flow, or null.</summary>
+        public abstract Exception Exception { get; }
+
+        /// <summary>Waits for the flow to end without throwing; its exception is in <see cref="Exception"/>.</summary>
+        public void EndInvokeSilent()
+        {
+            AsyncWaitHandle.WaitOne();
+        }
+    }
+
+    /// <summary>Goes on once the task has ended; <see cref="EndContinuation"/> throws its exception.</summary>
+    public sealed class TaskContinuation : IContinuation
+    {
+        private readonly System.Threading.Tasks.Task m_task;
+
+        public TaskContinuation(System.Threading.Tasks.Task task)
+        {
+            m_task = task;
+        }
+
+        public void EndContinuation()
+        {
+            m_task.GetAwaiter().GetResult();
+        }
+
+        void IContinuation.Schedule(Action resume)
+        {
+            m_task.ContinueWith(_ => resume(), System.Threading.Tasks.TaskContinuationOptions.ExecuteSynchronously);
+        }
+    }
+
+    /// <summary>Runs actions somewhere else than on the caller's thread.</summary>
+    public sealed class ActionInvoker
+    {
+        public static readonly ActionInvoker ThreadPool = new ActionInvoker();
+
+        public void Invoke(Action action)
+        {
+            System.Threading.ThreadPool.QueueUserWorkItem(_ => action());
+        }
+    }
+
     /// <summary>One callflow being run: steps its iterator each time a continuation resumes it.</summary>
-    internal sealed class CallflowRun : ICallFlowAsyncResult
+    internal sealed class CallflowRun : CallFlowAsyncResult
     {
         private readonly object m_lock = new object();
         private readonly IEnumerator<IContinuation> m_flow;
@@ -279,10 +330,12 @@ namespace Lantedor.Concurrency
         }
 
         public object Result { get; private set; }
-        public bool IsCompleted { get; private set; }
-        public object AsyncState { get { return null; } }
-        public WaitHandle AsyncWaitHandle { get { return m_completedEvent; } }
-        public bool CompletedSynchronously { get { return false; } }
+        private bool m_isCompleted;
+        public override bool IsCompleted { get { return m_isCompleted; } }
+        public override object AsyncState { get { return null; } }
+        public override WaitHandle AsyncWaitHandle { get { return m_completedEvent; } }
+        public override bool CompletedSynchronously { get { return false; } }
+        public override Exception Exception { get { return m_exception; } }
 
         /// <summary>Runs steps until the flow waits on a continuation that has not resumed it yet, or ends.</summary>
         public void Run()
@@ -378,7 +431,7 @@ namespace Lantedor.Concurrency
             {
                 Result = result;
                 m_exception = exception;
-                IsCompleted = true;
+                m_isCompleted = true;
                 whenCompleted = m_whenCompleted.ToArray();
                 m_whenCompleted.Clear();
             }
@@ -389,7 +442,7 @@ namespace Lantedor.Concurrency
                 m_callback(this);
         }
 
-        public object EndExecute()
+        public override object EndExecute()
         {
             m_completedEvent.WaitOne();
             if (m_exception != null)

@@ -17,6 +17,12 @@ namespace Lantedor
                 throw new ArgumentNullException(argumentName);
         }
 
+        public static void ArgumentNotNullOrEmptyString(string argument, string argumentName)
+        {
+            if (argument == null) throw new ArgumentNullException(argumentName);
+            if (argument.Length == 0) throw new ArgumentException("The string is empty.", argumentName);
+        }
+
         public static void NotEmptyGuid(Guid argument, string argumentName)
         {
             if (argument == Guid.Empty)
@@ -38,6 +44,11 @@ namespace Lantedor
     /// <summary>Raising of events with the null check done once, on a copy of the delegate.</summary>
     public static class EventHandlerExtentions
     {
+        public static void Raise(this EventHandler handler, object sender)
+        {
+            Raise(handler, sender, EventArgs.Empty);
+        }
+
         public static void Raise(this EventHandler handler, object sender, EventArgs e)
         {
             if (handler != null)

@@ -20,6 +20,11 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
         public IList<Entry> QueryData { get { return m_entries; } }
 
         /// <summary>Adds an entity; asking again for one already listed widens its data groups.</summary>
+        public void AddQuery(Guid entityGuid, EntityType entityType)
+        {
+            AddQuery(entityGuid, entityType, ValidFlags.Entity);
+        }
+
         public void AddQuery(Guid entityGuid, EntityType entityType, ValidFlags flags)
         {
             var existing = m_entries.Find(e => e.EntityGuid == entityGuid);

@@ -10,6 +10,13 @@ namespace Lantedor.ServiceModel
             ServiceUri = serviceUri;
         }
 
+        public ServiceLostEventArgs(string serviceUri, ServiceLostReason reason) : this(serviceUri)
+        {
+            Reason = reason;
+        }
+
         public string ServiceUri { get; private set; }
+
+        public ServiceLostReason Reason { get; private set; }
     }
 }

@@ -28,6 +28,70 @@ namespace Lantedor.Threading
             }
         }
 
+        public void QueueWorkItem(Action action)
+        {
+            Push(action);
+        }
+
+        /// <summary>Queues the last action; once it has run, nothing more is accepted.</summary>
+        public void QueueFinalWorkItem(Action action)
+        {
+            Push(() =>
+            {
+                action();
+                lock (m_actions)
+                    m_disposed = true;
+            });
+        }
+
+        /// <summary>Runs the action on the thread; <see cref="EndWorkItem"/> waits for it and throws its exception.</summary>
+        public IAsyncResult BeginWorkItem(Action action, AsyncCallback callback, object state)
+        {
+            var result = new AsyncResult(callback, state);
+            Push(() =>
+            {
+                try
+                {
+                    action();
+                    result.Complete((object)null);
+                }
+                catch (Exception e)
+                {
+                    result.Complete(e);
+                }
+            });
+            return result;
+        }
+
+        public void EndWorkItem(IAsyncResult asyncResult)
+        {
+            ((AsyncResult)asyncResult).EndInvoke();
+        }
+
+        /// <summary><c>await worker</c> goes on on the worker's thread (at once when already on it).</summary>
+        public WorkerThreadAwaiter GetAwaiter()
+        {
+            return new WorkerThreadAwaiter(this);
+        }
+
+        public struct WorkerThreadAwaiter : System.Runtime.CompilerServices.INotifyCompletion
+        {
+            private readonly WorkerThread m_worker;
+
+            internal WorkerThreadAwaiter(WorkerThread worker)
+            {
+                m_worker = worker;
+            }
+
+            public bool IsCompleted => Thread.CurrentThread == m_worker.m_thread;
+
+            public void OnCompleted(Action continuation) => m_worker.Push(continuation);
+
+            public void GetResult()
+            {
+            }
+        }
+
         /// <summary>Stops the thread once the actions already pushed have run.</summary>
         public void Dispose()
         {

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Lantedor;
 using Lantedor.Diagnostics.Logging;
+using Lantedor.Synergis.Common.Interfaces.Reporting;
 using Lantedor.Sentinel.Common.DataSet;
 using Lantedor.Sentinel.Common.DataSet.Video;
 using Lantedor.Sentinel.Common.Interfaces.ReportQuery;
@@ -16,7 +17,7 @@ using Lantedor.Synergis.Routables;
 using Lantedor.Synergis.Routables.Events;
 using Event = Lantedor.Synergis.Routables.Events.Event;
 using RoutableType = Lantedor.Synergis.Routables.RoutableType;
-using EventType = Lantedor.Synergis.Routables.EventType;
+using EventType = Lantedor.Synergis.Common.Enumerations.EventType;
 
 namespace Lantedor.Media.Gateway.Source.Timeline
 {

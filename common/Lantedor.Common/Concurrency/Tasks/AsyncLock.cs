@@ -9,6 +9,18 @@ namespace Lantedor.Concurrency.Tasks
     {
         private readonly SemaphoreSlim m_semaphore = new SemaphoreSlim(1, 1);
 
+        public AsyncLock()
+        {
+        }
+
+        /// <param name="name">What the lock guards, for traces.</param>
+        public AsyncLock(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; private set; }
+
         public async Task<IDisposable> LockAsync()
         {
             await m_semaphore.WaitAsync().ConfigureAwait(false);

@@ -113,6 +113,8 @@ namespace Lantedor.Diagnostics.Logging
 
         void TraceDebug(string format, params object[] args);
         void TraceDebug(TraceEntry entry);
+        void TraceDebug(Exception exception, string format, params object[] args);
+        void TraceInformation(TraceEntry entry);
         void TracePerformance(string format, params object[] args);
         void TracePerformance(TraceEntry entry);
         void TraceInformation(string format, params object[] args);
@@ -174,6 +176,8 @@ namespace Lantedor.Diagnostics.Logging
 
         public void TraceDebug(string format, params object[] args) { Write(LogLevel.Debug, null, new TraceEntry(format, args)); }
         public void TraceDebug(TraceEntry entry) { Write(LogLevel.Debug, null, entry); }
+        public void TraceDebug(Exception exception, string format, params object[] args) { Write(LogLevel.Debug, exception, new TraceEntry(format, args)); }
+        public void TraceInformation(TraceEntry entry) { Write(LogLevel.Information, null, entry); }
         public void TracePerformance(string format, params object[] args) { Write(LogLevel.Performance, null, new TraceEntry(format, args)); }
         public void TracePerformance(TraceEntry entry) { Write(LogLevel.Performance, null, entry); }
         public void TraceInformation(string format, params object[] args) { Write(LogLevel.Information, null, new TraceEntry(format, args)); }

@@ -8,6 +8,12 @@ namespace Lantedor.Threading.Tasks
         /// <summary>A task already completed successfully.</summary>
         public static readonly Task CompletedTask = Task.FromResult(true);
 
+        /// <summary>The task, awaited without coming back to the caller's synchronization context.</summary>
+        public static System.Runtime.CompilerServices.ConfiguredTaskAwaitable<T> NoCapture<T>(Task<T> task)
+        {
+            return task.ConfigureAwait(false);
+        }
+
         /// <summary>
         /// Lets the task run on without waiting for it; a fault is observed (so it is never
         /// rethrown as an unobserved exception) and traced.

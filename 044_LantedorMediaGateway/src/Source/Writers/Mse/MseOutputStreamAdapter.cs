@@ -13,6 +13,8 @@ using System.Threading.Tasks;
 
 namespace Lantedor.Media.Gateway.Source.Writers.Mse
 {
+    using Directory = System.IO.Directory;
+
     /// <summary>
     /// Packages encoded frames into MP4 fragments for browser playback, sending the initialization
     /// segment once before the first media fragment after each reset.

@@ -9,6 +9,7 @@ using Lantedor.Media.Activities;
 using Lantedor.Media.Gateway.Agent;
 using Lantedor.Media.Gateway.Utility;
 using Lantedor.Net;
+using Lantedor.Utils;
 using Lantedor.Net.Streaming.Rtcp;
 using Lantedor.Net.Streaming.Rtsp.Header;
 using Lantedor.VideoSurveillance.Common;

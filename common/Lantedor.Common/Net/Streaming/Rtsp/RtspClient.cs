@@ -24,6 +24,12 @@ namespace Lantedor.Net.Streaming.Rtsp
             return new RtspUrl(url);
         }
 
+        /// <summary>The address a request names (its URL as the server read it).</summary>
+        public static implicit operator RtspUrl(Uri uri)
+        {
+            return uri == null ? null : new RtspUrl(uri.OriginalString);
+        }
+
         public int Port
         {
             get { return Uri.IsDefaultPort || Uri.Port <= 0 ? 554 : Uri.Port; }

@@ -27,7 +27,7 @@ namespace Lantedor.Net.Streaming.Rtsp.Header
         public virtual string Value
         {
             get { return m_value; }
-            protected set { m_value = value ?? string.Empty; }
+            set { m_value = value ?? string.Empty; }
         }
 
         /// <summary>The typed field for a known header name, else a plain field.</summary>
@@ -43,6 +43,8 @@ namespace Lantedor.Net.Streaming.Rtsp.Header
                 return RtspHeaderTransport.Parse(value);
             if (string.Equals(name, RtspHeaderAuthorization.HeaderName, StringComparison.OrdinalIgnoreCase))
                 return new RtspHeaderAuthorization(value);
+            if (string.Equals(name, Header.RtspHeaderRange.HeaderName, StringComparison.OrdinalIgnoreCase))
+                return new Header.RtspHeaderRange(value);
             return new RtspHeaderField(name, value);
         }
 
@@ -371,6 +373,12 @@ namespace Lantedor.Net.Streaming.Rtsp
 
         public string Method { get; private set; }
         public Uri Url { get; private set; }
+
+        /// <summary>The request as it was read (its wire text).</summary>
+        public string RawMessage
+        {
+            get { return ToWireText(); }
+        }
 
         /// <summary>The client's TLS certificate (base 64 DER) when the request came over RTSPS.</summary>
         public string ClientCertificate { get; set; }

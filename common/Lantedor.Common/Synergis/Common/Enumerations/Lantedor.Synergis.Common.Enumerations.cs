@@ -82,6 +82,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         VisitationReportTask,
         Web,
         Zone,
+        /// <summary>The system's Media Router (stream locator) configuration.</summary>
+        MediaRouter,
     }
 
     /// <summary>
@@ -137,6 +139,12 @@ namespace Lantedor.Synergis.Common.Enumerations
         NetworkProperties = 1L << 27,
         /// <summary>A camera's video events (bookmarks).</summary>
         ImVC = 1L << 28,
+        /// <summary>The entity's minimal data (its name and type).</summary>
+        Minimal = 1L << 29,
+        /// <summary>The entity's private data (a role's private XML and values).</summary>
+        Private = 1L << 30,
+        /// <summary>The data the entity shares with other roles (a server's addresses).</summary>
+        Shared = 1L << 31,
         /// <summary>Every property group of an entity.</summary>
         AllProperties = FullValid,
         /// <summary>Every data group.</summary>

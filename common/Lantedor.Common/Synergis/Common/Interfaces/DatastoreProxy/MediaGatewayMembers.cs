@@ -138,7 +138,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         IList<Guid> ParentNetworks { get; }
         int WebPort { get; }
         int SecureWebPort { get; }
-        int MajorVersion { get; }
+        Version MajorVersion { get; }
     }
 
     public partial interface IBORole

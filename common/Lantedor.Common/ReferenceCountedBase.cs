@@ -1,12 +1,12 @@
 using System.Threading;
 
-namespace Lantedor.Memory
+namespace Lantedor
 {
     /// <summary>
     /// Reference counting for shared data: it starts with the creator's reference, and
     /// <see cref="OnFinalRelease"/> runs once the count falls to zero.
     /// </summary>
-    public abstract class ReferenceCountedBase : IReferencableData
+    public abstract class ReferenceCountedBase : Lantedor.Memory.IReferencableData
     {
         private int m_count = 1;
 

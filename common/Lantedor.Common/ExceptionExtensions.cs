@@ -1,0 +1,22 @@
+using System;
+
+namespace Lantedor
+{
+    public static class ExceptionExtensions
+    {
+        /// <summary>The innermost exception: through inner exceptions, and aggregates of one.</summary>
+        public static Exception GetDeepestException(this Exception exception)
+        {
+            while (true)
+            {
+                var aggregate = exception as AggregateException;
+                if (aggregate != null && aggregate.InnerExceptions.Count == 1)
+                    exception = aggregate.InnerExceptions[0];
+                else if (exception.InnerException != null)
+                    exception = exception.InnerException;
+                else
+                    return exception;
+            }
+        }
+    }
+}

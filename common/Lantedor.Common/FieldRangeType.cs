@@ -1,0 +1,15 @@
+using System;
+
+namespace Lantedor
+{
+    /// <summary>How a bound of a range holds its value.</summary>
+    public enum FieldRangeType
+    {
+        Inclusive,
+        Exclusive,
+        GreaterThanOrEqual = Inclusive,
+        LessThanOrEqual = Inclusive,
+        GreaterThan = Exclusive,
+        LessThan = Exclusive,
+    }
+}

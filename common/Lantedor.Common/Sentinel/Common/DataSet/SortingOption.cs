@@ -1,0 +1,10 @@
+namespace Lantedor.Sentinel.Common.DataSet
+{
+    /// <summary>The order of a report's rows.</summary>
+    public enum SortingOption
+    {
+        Unsorted = 0,
+        SortAscending,
+        SortDescending,
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Collections.Generic;
+using Lantedor.Sentinel.Common.Interfaces.ReportQuery;
+using Lantedor.Synergis.Common.Enumerations;
+
+namespace Lantedor.Sentinel.Common.DataSet.Video
+{
+    /// <summary>Asks the archivers for the bookmarks of entities over a time range.</summary>
+    public class BookmarkEventQuery : IReportQuery
+    {
+        public BookmarkEventQuery(bool includeEncrypted)
+        {
+            IncludeEncrypted = includeEncrypted;
+        }
+
+        public bool IncludeEncrypted { get; }
+
+        public Dictionary<Guid, EntityType> Entities { get; } = new Dictionary<Guid, EntityType>();
+
+        public SortingOption SortOrder { get; set; }
+
+        public Lantedor.Synergis.Common.Interfaces.Reporting.DataRange<DateTime> TimeRange { get; set; }
+
+        public void AddEntityToQuery(Guid entity, EntityType type)
+        {
+            Entities[entity] = type;
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using Lantedor.Sentinel.Common.Interfaces.ReportQuery;
+
+namespace Lantedor.Sentinel.Common.DataSet.Video
+{
+    /// <summary>Asks the archivers for pictures of cameras: at instants, or spread over ranges; each of the width asked.</summary>
+    public class ThumbnailQuery : IReportQuery
+    {
+        public ThumbnailQuery(bool includeEncrypted)
+        {
+            IncludeEncrypted = includeEncrypted;
+        }
+
+        public bool IncludeEncrypted { get; }
+
+        public List<Request> Requests { get; } = new List<Request>();
+
+        public void AddTimestamp(Guid camera, DateTime time, int width)
+        {
+            Requests.Add(new Request(camera, new DateTimeRange(time, time), 1, width));
+        }
+
+        public void AddTimestampRange(Guid camera, DateTimeRange range, int count, int width)
+        {
+            Requests.Add(new Request(camera, range, count, width));
+        }
+
+        public class Request
+        {
+            public Request(Guid camera, DateTimeRange range, int count, int width)
+            {
+                Camera = camera;
+                Range = range;
+                Count = count;
+                Width = width;
+            }
+
+            public Guid Camera { get; }
+            public DateTimeRange Range { get; }
+            public int Count { get; }
+            public int Width { get; }
+        }
+    }
+}
