@@ -128,9 +128,7 @@ namespace ONVIFUnitDriver
             if (networkGateway != null)
             {
                 string[] ipv4Addresses = { string.Empty };
-                ParamValuePair pair = setConfigParams.Params.GetPairOfType(ParameterType.Network_DefaultGateway);
-                // Without a default gateway parameter nothing is written and the method still
-                // finishes normally.
+                ParamValuePair pair = setConfigParams.Params.GetPairOfType(ParameterType.DEFAULT_GATEWAY_ADDR);
                 if (pair != null)
                 {
                     ipv4Addresses[0] = pair.Value;

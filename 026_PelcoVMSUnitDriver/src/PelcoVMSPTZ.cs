@@ -207,7 +207,7 @@ namespace PelcoVMSUnitDriver
 
         /// <summary>
         /// Queues the command and returns before it is sent; the camera call happens later in
-        /// OnSendPtzCommand.
+        /// OnSendPtzCommand. A position request is answered before it returns.
         /// </summary>
         public IEnumerator<ITask> SendCommand(ResponseMsg responseMsg, Command sendCommandParams)
         {
@@ -233,13 +233,8 @@ namespace PelcoVMSUnitDriver
 
                 if (sendCommandParams.CommandType == CommandType.OnUnitGetCurrentPosition)
                 {
-                    // A position request already waiting makes this one redundant. It returns
-                    // without being queued, so its GetPositionCommand coordinates are not filled
-                    // in.
-                    if (m_ptzThrottledCommands.Any((command) => command.CommandType == CommandType.OnUnitGetCurrentPosition))
-                    {
-                        yield break;
-                    }
+                    yield return new SafeIterativeTask(() => GetPosition(responseMsg, sendCommandParams));
+                    yield break;
                 }
 
                 m_ptzThrottledCommands.Add(sendCommandParams);

@@ -436,9 +436,7 @@ namespace PelcoVMSUnitDriver
             getPositionParams.hexData = sendCommandParams.hexData;
             getPositionParams.Params = sendCommandParams.Params;
             getPositionParams.RequiresResponse = sendCommandParams.RequiresResponse;
-            // The original command is sent; getPositionParams, which carries the normalized
-            // coordinates, is never passed on.
-            yield return new SafeIterativeTask(() => DoSendCommand_Ptz(responseMsg, (sendCommandParams))); // Try to send the original command
+            yield return new SafeIterativeTask(() => DoSendCommand_Ptz(responseMsg, getPositionParams));
            
 
         }

@@ -55,6 +55,11 @@ int period;
             };
         }
 
+        public void SetCredentials(string user, string password)
+        {
+            Onvif.SetCredentials(user, password);
+        }
+
         public void Start(IPAddress address, int[] ports)
         {
             Onvif.Start(address, ports);

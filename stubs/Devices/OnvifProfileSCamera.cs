@@ -9,6 +9,11 @@ namespace Devices
     {
         public OnvifDevice Device { get; } = new OnvifDevice { ProfilePtzSpaces = true };
 
+        public void SetCredentials(string user, string password)
+        {
+            Device.SetCredentials(user, password);
+        }
+
         public void Start(IPAddress address, int[] ports)
         {
             Device.Start(address, ports);

@@ -29,6 +29,8 @@ namespace Devices
             }
             var ports = args.Skip(1).Select(int.Parse).ToArray();
             var device = (IDevice)Activator.CreateInstance(type);
+            // The ONVIF stand-ins check the WS-UsernameToken of the user their README row names.
+            type.GetMethod("SetCredentials")?.Invoke(device, new object[] { "admin", device is SamsungCamera ? "4321" : "admin" });
             device.Start(IPAddress.Loopback, ports);
             Console.WriteLine(type.Name + " on 127.0.0.1:" + string.Join(",", ports));
 

@@ -20,7 +20,8 @@ namespace Devices
     /// channel 0, two alarm inputs, one output, recording search); media.cgi videoprofile,
     /// videoprofilepolicy, streamuri and audiooutput; ptzcontrol.cgi query/absolute/relative/
     /// continuous/preset/home (moves change the position it reports); ptzconfig.cgi preset and autorun;
-    /// image.cgi camera (channel 0's iris mode and F-number);
+    /// image.cgi camera (channel 0's iris mode and F-number); io.cgi localoutput (its one output's
+    /// sensor type and relay state);
     /// recording.cgi timeline (the recordings it holds); eventstatus.cgi monitor (a kept-open stream
     /// of its event states, sent at once, on each change and every Periodicity seconds). Unknown
     /// requests get the four-line "NG" error page. On UDP it answers the discovery request sent to
@@ -70,6 +71,10 @@ namespace Devices
         /// <summary>Channel 0's auto-run: its mode (Off, Home) and activation time.</summary>
         public string AutoRunMode { get; set; } = "Home";
         public string AutoRunActivationTime { get; set; } = "30";
+
+        /// <summary>The local output's sensor type and its relay state (On or Off, io.cgi localoutput).</summary>
+        public string LocalOutputSensor { get; set; } = "NormallyOpen";
+        public string LocalOutputState { get; set; } = "Off";
 
         /// <summary>How many restarts were asked for (system.cgi power).</summary>
         public int Restarts { get; private set; }
@@ -337,7 +342,7 @@ namespace Devices
 
         private static string Error(int code, string details)
         {
-            return "NG\r\nError Code: " + code + "\r\n\r\nError Details: " + details + "\r\n";
+            return "NG\r\nError Code: " + code + "\r\nError Details:\r\n" + details + "\r\n";
         }
 
         internal string Answer(string path, Dictionary<string, string> query, out string contentType)
@@ -384,6 +389,17 @@ namespace Devices
                                 IrisFno = Get(query, "IrisFno") ?? IrisFno;
                                 return "OK\r\n";
                             }
+                        }
+                        break;
+                    case "stw-cgi/io.cgi":
+                        if (submenu == "localoutput" && action == "view")
+                        {
+                            return Lines(new[] { "LocalOutput.1.Sensor=" + LocalOutputSensor });
+                        }
+                        if (submenu == "localoutput" && action == "updaterequest" && Get(query, "LocalOutput.1") != null)
+                        {
+                            LocalOutputState = Get(query, "LocalOutput.1");
+                            return "OK\r\n";
                         }
                         break;
                     case "stw-cgi/recording.cgi":

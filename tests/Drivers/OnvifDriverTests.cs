@@ -151,6 +151,44 @@ namespace Tests.Drivers
         }
 
         [Fact]
+        public void Setconfig_of_the_default_gateway_sets_the_devices_gateway()
+        {
+            var port = OnvifProxyTests.FreePort();
+            using (var device = StartDevice(port))
+            using (var session = new HostSession(Driver))
+            {
+                Caps(session, port);
+                session.Run($"setconfig {Unit} {Unit} DEFAULT_GATEWAY_ADDR=127.0.0.7");
+                Assert.Equal(StatusCode.OK, session.Next<OnSetConfigParams>("OnSetConfig").StatusCode);
+                Assert.Equal("127.0.0.7", device.Gateway);
+            }
+        }
+
+        [Fact]
+        public void A_stand_in_started_as_the_readme_starts_it_refuses_a_wrong_password()
+        {
+            var port = OnvifProxyTests.FreePort();
+            var start = new System.Diagnostics.ProcessStartInfo("mono", $"Devices.exe onvif {port}")
+            {
+                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory, UseShellExecute = false, RedirectStandardOutput = true
+            };
+            using (var device = System.Diagnostics.Process.Start(start))
+            using (var session = new HostSession(Driver))
+            {
+                try
+                {
+                    Assert.StartsWith("OnvifDevice on", device.StandardOutput.ReadLine());
+                    session.Run($"connect - IPv4=127.0.0.1 ControlPort={port} UserName=admin Password=wrong ArchiverIPv4=127.0.0.1");
+                    Assert.Equal(StatusCode.Unauthorized, session.Next<OnConnect>("OnConnect").StatusCode);
+                }
+                finally
+                {
+                    device.Kill();
+                }
+            }
+        }
+
+        [Fact]
         public void Setconfig_of_a_stream_sets_the_encoder_bitrate()
         {
             var port = OnvifProxyTests.FreePort();

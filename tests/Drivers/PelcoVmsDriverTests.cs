@@ -119,8 +119,10 @@ namespace Tests.Drivers
                 WaitFor(() => server.LastLens.StartsWith("Zoom"));
                 Assert.Equal(StatusCode.OK, Command(session, Ptz, "OnUnitGotoPresetPosition PtzSpecificCommandCode=3").StatusCode);
                 WaitFor(() => server.Scripts.Contains("ExecuteScript PRESET3"));
-                Assert.Equal(StatusCode.OK, Command(session, Ptz, "OnUnitGetCurrentPosition").StatusCode);
-                WaitFor(() => server.Calls.Contains("GetPosition"));
+                var position = Command(session, Ptz, "OnUnitGetCurrentPosition");
+                Assert.Equal(StatusCode.OK, position.StatusCode);
+                Assert.Equal("10.00", position.Params.Single(p => p.ParamEnum == ParameterType.PAN_POSITION).Value);
+                Assert.Equal("20.00", position.Params.Single(p => p.ParamEnum == ParameterType.TILT_POSITION).Value);
             }
         }
 

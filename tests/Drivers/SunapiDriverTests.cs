@@ -2,7 +2,11 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using Devices;
+using Microsoft.Ccr.Core;
+using SunapiCommon.Http;
+using UnitDriverBase;
 using UnitDriverCommon;
 using Xunit;
 
@@ -22,6 +26,7 @@ namespace Tests.Drivers
         private const string Stream1 = "00000001-0000-0001-0082-0009184a0009";
         private const string Ptz = "00000091-0000-0000-0082-0009184a0009";
         private const string InputPin2 = "00000072-0000-0000-0082-0009184a0009";
+        private const string OutputPin1 = "00000081-0000-0000-0082-0009184a0009";
 
         private static SunapiRecorder StartRecorder()
         {
@@ -312,6 +317,37 @@ namespace Tests.Drivers
                 session.Run($"discover RebootUnit IPv4=127.0.0.1 UnitSpecific_ControlPort={recorder.Port} UserName=admin UserPassword=4321");
                 Assert.Equal(StatusCode.OK, session.Next<OnDiscoveryCommand>("OnSendDiscoveryCommand").StatusCode);
                 Assert.Equal(1, recorder.Restarts);
+            }
+        }
+
+        [Fact]
+        public void Output_pin_state_is_set_on_the_recorders_local_output()
+        {
+            using (var recorder = StartRecorder())
+            using (var session = new HostSession(Driver))
+            {
+                Connect(session, recorder);
+                Capabilities(session);
+                session.Run($"setconfig {UnitGuid} {OutputPin1} OutputPinIdleState=close");
+                Assert.Equal(StatusCode.OK, session.Next<OnSetConfigParams>("OnSetConfig").StatusCode);
+                Assert.Equal("On", recorder.LocalOutputState);
+            }
+        }
+
+        [Fact]
+        public void A_refused_request_is_read_with_its_error_code_and_details()
+        {
+            using (var recorder = StartRecorder())
+            using (var dispatcher = new Dispatcher(0, ThreadPriority.Normal, true, "Sunapi"))
+            {
+                var connectParams = new ConnectParams { IPv4 = "127.0.0.1", ControlPort = (uint)recorder.Port, UserName = "admin", Password = "4321" };
+                var presetValues = new SunapiValuePairList { ParamValuePairBuilder<SunapiMsgParam, SunapiValuePair>.Build(SunapiMsgParam.Preset, "9") };
+                var request = new SunapiCgiRequestMsg(connectParams, SunapiMsgCgi.PtzControl, SunapiMsgSubmenu.Preset, SunapiMsgAction.Control, presetValues);
+                var responseMsg = new ResponseMsg();
+                var page = new SunapiHttpResponseMsg();
+                Assert.True(CcrHelpers.CcrSyncTask(new DispatcherQueue("Sunapi", dispatcher), new SafeIterativeTask(() => new SunapiHttpPageRetriever().GetWebPage(request, responseMsg, page)), 20000));
+                Assert.Equal("608", page.Params.GetValue(SunapiMsgParam.ErrorCode));
+                Assert.Equal("Preset not found", page.Params.GetValue(SunapiMsgParam.ErrorDetails));
             }
         }
     }

@@ -96,7 +96,12 @@ namespace SunapiCommon.Http
                     case SunapiMsgCgi.Media:
                         return MediaPath;
                     case SunapiMsgCgi.Io:
+                    case SunapiMsgCgi.LocalOutputCgi:
                         return IoPath;
+                    case SunapiMsgCgi.ImageEnhancements:
+                        return MediaPath;
+                    case SunapiMsgCgi.Option:
+                        return ImagePath;
                     // An area without a mapping yields an empty path, so the address points at the
                     // host root rather than failing.
                     default:

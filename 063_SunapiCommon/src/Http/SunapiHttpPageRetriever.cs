@@ -133,6 +133,7 @@ namespace SunapiCommon.Http
                         ParseRecordingPage(requestMsg, responseMsg, page);
                         break;
                     case SunapiMsgCgi.Io:
+                    case SunapiMsgCgi.LocalOutputCgi:
                         ParseIoPage(requestMsg, responseMsg, page);
                         break;
                     default:
@@ -699,6 +700,10 @@ namespace SunapiCommon.Http
                     if (param == "IdleState")
                     {
                         responseMsg.Add(SunapiMsgParam.AlarmOutputIdleState, line[1], parameters[1]);
+                    }
+                    else if (param == "Sensor")
+                    {
+                        responseMsg.Add(SunapiMsgParam.LocalOutputSensor, line[1], parameters[1]);
                     }
                 }
             }

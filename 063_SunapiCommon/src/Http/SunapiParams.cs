@@ -24,8 +24,7 @@ namespace SunapiCommon.Http
         Sdk = 12,
         Media = 13,
         Io = 14,
-        // Names the drivers use, added with the next numbers. SunapiCgiRequestMsg.RequestPath
-        // has no path for them yet.
+        // Names the drivers use, added with the next numbers.
         ImageEnhancements = 15,
         Option = 16,
         LocalOutputCgi = 17
@@ -177,8 +176,8 @@ namespace SunapiCommon.Http
         Recording_StartTime = 104,
         Recording_EndTime = 105,
         Recording_Type = 106,
-        // Names the drivers use, added with the next numbers. SystemSerialNumber has its entry
-        // in SunapiParamsMap.Init; the others still need theirs.
+        // Names the drivers use, added with the next numbers. View and OptionStatus have no
+        // entry in SunapiParamsMap.Init.
         SystemSerialNumber = 107,
         View = 108,
         OptionStatus = 109,

@@ -85,6 +85,8 @@ namespace SunapiCommon.Http
         /// </summary>
         private const string ALARMOUTPUT_X_IDLESTATE = "AlarmOutput.{0}.IdleState";
         private const string ALARMOUTPUT_X_STATE = "AlarmOutput.{0}.State";
+        private const string LOCALOUTPUT_X = "LocalOutput.{0}";
+        private const string LOCALOUTPUT_X_SENSOR = LOCALOUTPUT_X + ".Sensor";
 
         // Recording Search
         private const string CHANNEL_X_RESULT_Y = "Channel.{0}Result.{1}";
@@ -236,6 +238,8 @@ namespace SunapiCommon.Http
             m_UnitParamDict.Add(SunapiMsgParam.Recording_EndTime, CHANNEL_X_RESULT_Y_ENDTIME);
             m_UnitParamDict.Add(SunapiMsgParam.Recording_Type, CHANNEL_X_RESULT_Y_TYPE);
             m_UnitParamDict.Add(SunapiMsgParam.SystemSerialNumber, "SerialNumber");
+            m_UnitParamDict.Add(SunapiMsgParam.LocalOutput, LOCALOUTPUT_X);
+            m_UnitParamDict.Add(SunapiMsgParam.LocalOutputSensor, LOCALOUTPUT_X_SENSOR);
         }
 
         /// <summary>
