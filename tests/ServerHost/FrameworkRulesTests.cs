@@ -11,6 +11,8 @@ using Lantedor.Net.Streaming.Rtsp.Header;
 using Lantedor.Net.Streaming.Rtsp.Message.Authentication;
 using Lantedor.Net.Streaming.Rtsp.Requests;
 using Lantedor.Net.Streaming.Rtsp.Server;
+using Lantedor.Net.Streaming.Sdp;
+using Lantedor.Net.Streaming.Sdp.Media;
 using Lantedor.ServiceModel;
 using Lantedor.ServiceModel.GSpot;
 using Lantedor.ServiceModel.Publishing;
@@ -162,6 +164,36 @@ namespace Tests.ServerHost
                     Assert.Equal(7, interleaved.CSeq);
                 }
             }
+        }
+
+        [Fact]
+        public void A_session_description_keeps_its_lines_and_is_handed_out_with_its_own_control()
+        {
+            var sdp = SessionDescriptor.Parse("v=0\r\no=- 1 1 IN IP4 127.0.0.1\r\ns=Lobby\r\nc=IN IP4 127.0.0.1\r\nt=0 0\r\na=X-ServerVersion: 5.6\r\n"
+                + "m=video 0 RTP/AVP 96 97\r\ni=Lobby camera\r\na=rtpmap:96 H264/90000\r\na=rtpmap:97 JPEG/90000\r\na=Transport: 4\r\n"
+                + "m=audio 0 RTP/AVP 0\r\na=recvonly\r\n");
+            Assert.Equal("- 1 1 IN IP4 127.0.0.1", sdp.Owner);
+            Assert.Equal("5.6", sdp.Attributes["X-ServerVersion"]);
+            Assert.Equal(new[] { MediaType.Video, MediaType.Audio }, new[] { sdp.Media[0].Media, sdp.Media[1].Media });
+            Assert.Equal(new[] { 96, 97 }, sdp.Media[0].PayloadFormats);
+            Assert.Equal("Lobby camera", sdp.Media[0].Title);
+            Assert.Null(sdp.Media[1].Attributes["recvonly"]);
+
+            var copy = new MediaDescriptor(sdp.Media[0]);
+            copy.Attributes["X-StreamUrl"] = "rtsp://127.0.0.1/lobby";
+            Assert.False(sdp.Media[0].Attributes.ContainsKey("X-StreamUrl"));
+
+            var text = sdp.ToString();
+            Assert.Contains("c=IN IP4 127.0.0.1\r\nt=0 0\r\n", text);
+            Assert.Contains("a=rtpmap:96 H264/90000\r\n", text);
+            Assert.Contains("a=rtpmap:97 JPEG/90000\r\n", text);
+            Assert.Equal(text, SessionDescriptor.Parse(text).ToString());
+
+            var handedOut = SessionDescriptor.Parse(sdp.SanitizeTransportAndControl("rtsp://127.0.0.1:554/lobby"));
+            Assert.Equal("rtsp://127.0.0.1:554/lobby", handedOut.Attributes["control"]);
+            Assert.False(handedOut.Media[0].Attributes.ContainsKey("Transport"));
+            Assert.Equal(new[] { "trackID=0", "trackID=1" }, new[] { handedOut.Media[0].Attributes["control"], handedOut.Media[1].Attributes["control"] });
+            Assert.Throws<InvalidDataException>(() => SessionDescriptor.Parse("v=0\r\nnot sdp\r\n"));
         }
 
         private class Passwords : IPasswordProvider

@@ -37,6 +37,9 @@ namespace Lantedor.ServiceModel
         internal ServiceHost FindHost(string hostUri)
         {
             var name = Lantedor.ServiceModel.GSpot.GSpotProtocol.GetHost(hostUri ?? string.Empty);
+            Guid serverGuid;
+            if (Guid.TryParse(name, out serverGuid))
+                name = serverGuid.ToString();
             lock (m_hosts)
             {
                 if (name.Length == 0 || name.Equals("localhost", StringComparison.OrdinalIgnoreCase) || name.StartsWith("127.0.0.1", StringComparison.Ordinal))

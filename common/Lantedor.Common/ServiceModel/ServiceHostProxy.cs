@@ -63,7 +63,7 @@ namespace Lantedor.ServiceModel
             where TIface : class
         {
             var created = CreateServiceIfNotExist(info, typeof(TImpl), serviceId);
-            service = Host.FindServiceDomain(info.ServiceDomainId).GetService<TIface>(serviceId);
+            service = m_portal.CreateServiceProxy<TIface>(Host.FindServiceDomain(info.ServiceDomainId).Uri + serviceId);
             return created;
         }
 

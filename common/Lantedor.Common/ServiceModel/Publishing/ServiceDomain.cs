@@ -61,7 +61,7 @@ namespace Lantedor.ServiceModel.Publishing
             get
             {
                 lock (m_services)
-                    return m_services.Select(pair => new ServiceInfo(pair.Key, pair.Value.GetType().FullName, Uri + pair.Key)).ToList();
+                    return m_services.Where(pair => pair.Value != this).Select(pair => new ServiceInfo(pair.Key, pair.Value.GetType().FullName, Uri + pair.Key)).ToList();
             }
         }
 
@@ -71,7 +71,7 @@ namespace Lantedor.ServiceModel.Publishing
             lock (m_services)
             {
                 object service;
-                return m_services.TryGetValue(serviceId, out service) ? service as T : null;
+                return m_services.TryGetValue(serviceId, out service) && service != this ? service as T : null;
             }
         }
 
