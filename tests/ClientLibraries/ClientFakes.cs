@@ -186,6 +186,19 @@ namespace Tests.ClientLibraries
         public System.Threading.Tasks.Task<Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims.EntityAccessTokenQueryResult> GetAccessTokenAsync(Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims.IAccessTokenDescriptor descriptor, List<Guid> entities) => throw new NotSupportedException();
         public System.Threading.Tasks.Task<Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims.SecurityCenterAccessTokenResponse> ObtainTokensAsync(Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims.SecurityCenterAccessTokenRequest request) => throw new NotSupportedException();
         public bool AreAccessLevelsOnLoggedOnUserSufficient(EntityAccessLevel level, Guid entityGuid) => !NoAccess.Contains(entityGuid);
+        // The intrusion kit's entity manager (042): not used by the client libraries.
+        public event EventHandler<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs.LogonFailedEventArgs> LogonFailed { add { } remove { } }
+        public Guid ApplicationGuid => Guid.Empty;
+        public IFileCacheManager FileCacheManager => null;
+        public event EventHandler<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs.EntityAddedEventArgs> EntityAdded { add { } remove { } }
+        public object SyncRoot => this;
+        public bool IsProxyThread() => true;
+        public IAsyncResult BeginUpdateDS(AsyncCallback callback, object state) => throw new NotSupportedException();
+        public Lantedor.Synergis.Common.SystemError EndUpdateDS(IAsyncResult asyncResult) => throw new NotSupportedException();
+        public System.Threading.Tasks.Task<Lantedor.Synergis.Common.SystemError> DoUpdateAsync(Action updateAction) => throw new NotSupportedException();
+        public System.Threading.Tasks.Task DoWorkItemAsync(Action workItem) => throw new NotSupportedException();
+        public System.Threading.Tasks.Task PrefetchAsync(IEnumerable<Guid> entities, ValidFlags flags) => throw new NotSupportedException();
+        public System.Threading.Tasks.Task<WFEntityQueryResult> QueryAsync(EntityQuery query) => throw new NotSupportedException();
     }
 
     class FakeWorkspace : Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace, IPrivileges, IServiceRegistry

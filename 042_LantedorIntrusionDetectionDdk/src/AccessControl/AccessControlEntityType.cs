@@ -1,4 +1,3 @@
-using Lantedor.Sdk.Enums;
 using Lantedor.Synergis.Common.Enumerations;
 
 namespace Lantedor.IntrusionDetection.Ddk.AccessControl
@@ -42,6 +41,12 @@ namespace Lantedor.IntrusionDetection.Ddk.AccessControl
         /// Represents a credential.
         /// </summary>
         [EnumerationConverter(Lantedor.Synergis.Common.Enumerations.EntityType.Credential)]
-        Credential = 9
+        Credential = 9,
+
+        /// <summary>
+        /// Represents any other entity of the system, which the access-control side leaves out.
+        /// </summary>
+        [EnumerationConverter(Lantedor.Synergis.Common.Enumerations.EntityType.System)]
+        System
     }
 }

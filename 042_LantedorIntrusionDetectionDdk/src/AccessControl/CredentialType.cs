@@ -1,4 +1,3 @@
-using Lantedor.Sdk.Enums;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Sentinel.Common.Interfaces.Credentials;
 

@@ -124,7 +124,7 @@ namespace Lantedor.IntrusionDetection.Ddk.Loader
 
             // Any DLL in the base directory whose name contains "ddk" is a candidate, matched the
             // way Windows file search matches names.
-            string[] files = Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*ddk*.dll").Distinct().ToArray();
+            string[] files = System.IO.Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*ddk*.dll").Distinct().ToArray();
             foreach (string filePath in files)
             {
                 // The comparison ignores case, so the DDK assembly itself is skipped whatever the

@@ -10,8 +10,6 @@ using Lantedor.IntrusionDetection.Ddk.Attributes;
 using Lantedor.IntrusionDetection.Ddk.Controls;
 using Lantedor.IntrusionDetection.Ddk.Interfaces;
 using Lantedor.IntrusionDetection.Interfaces;
-using Lantedor.IntrusionDetection.Routables;
-using Lantedor.IntrusionDetection.Routables.Status;
 
 using Lantedor.Sentinel.Resources;
 

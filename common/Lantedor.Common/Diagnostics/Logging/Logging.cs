@@ -13,6 +13,7 @@ namespace Lantedor.Diagnostics.Logging
         Information = 2,
         Warning = 3,
         Error = 4,
+        Fatal = 5,
     }
 
     /// <summary>
@@ -31,6 +32,19 @@ namespace Lantedor.Diagnostics.Logging
         public object[] Args { get; private set; }
         public string DetailedMessage { get; set; }
 
+        /// <summary>The arguments of <see cref="DetailedMessage"/> when it is a composite format.</summary>
+        public object[] DetailedMessageArguments { get; set; }
+
+        /// <summary>The exception the entry is about, written under it.</summary>
+        public Exception Exception { get; set; }
+
+        /// <summary>The arguments of the message's format.</summary>
+        public object[] MessageArguments
+        {
+            get { return Args; }
+            set { Args = value ?? new object[0]; }
+        }
+
         public TraceEntry SetDetailedMessage(string detailedMessage)
         {
             DetailedMessage = detailedMessage;
@@ -43,14 +57,20 @@ namespace Lantedor.Diagnostics.Logging
             return this;
         }
 
+        /// <summary>The formatted message; setting it replaces the format.</summary>
         public string Message
         {
             get { return Args.Length == 0 ? Format : string.Format(CultureInfo.InvariantCulture, Format, Args); }
+            set { Format = value ?? string.Empty; }
         }
 
         public override string ToString()
         {
-            return DetailedMessage == null ? Message : Message + Environment.NewLine + DetailedMessage;
+            var detail = DetailedMessage == null || DetailedMessageArguments == null || DetailedMessageArguments.Length == 0
+                ? DetailedMessage
+                : string.Format(CultureInfo.InvariantCulture, DetailedMessage, DetailedMessageArguments);
+            var text = detail == null ? Message : Message + Environment.NewLine + detail;
+            return Exception == null ? text : text + Environment.NewLine + Exception;
         }
     }
 
@@ -60,9 +80,9 @@ namespace Lantedor.Diagnostics.Logging
     /// </summary>
     public sealed class LogChannel
     {
-        private readonly Logger m_logger;
+        private readonly InstanceLogger m_logger;
 
-        internal LogChannel(Logger logger, LogLevel level)
+        internal LogChannel(InstanceLogger logger, LogLevel level)
         {
             m_logger = logger;
             Level = level;
@@ -82,6 +102,10 @@ namespace Lantedor.Diagnostics.Logging
 
         bool IsDebugEnabled { get; }
         bool IsPerformanceEnabled { get; }
+        bool IsInformationEnabled { get; }
+        bool IsWarningEnabled { get; }
+        bool IsErrorEnabled { get; }
+        bool IsFatalEnabled { get; }
 
         /// <summary>Null while the level is disabled.</summary>
         LogChannel Debug { get; }
@@ -89,6 +113,7 @@ namespace Lantedor.Diagnostics.Logging
         LogChannel Info { get; }
         LogChannel Warning { get; }
         LogChannel Error { get; }
+        LogChannel Fatal { get; }
 
         void TraceDebug(string format, params object[] args);
         void TraceDebug(TraceEntry entry);
@@ -111,11 +136,12 @@ namespace Lantedor.Diagnostics.Logging
         object Owner { get; }
     }
 
-    internal class Logger : IInstanceLogger
+    /// <summary>The logger the manager hands out; <see cref="Core.ClassLogger"/> is the one named after a class.</summary>
+    public class InstanceLogger : IInstanceLogger
     {
         private bool m_disposed;
 
-        internal Logger(string name, object owner)
+        internal InstanceLogger(string name, object owner)
         {
             Name = name;
             Owner = owner;
@@ -136,11 +162,16 @@ namespace Lantedor.Diagnostics.Logging
 
         public bool IsDebugEnabled { get { return IsEnabled(LogLevel.Debug); } }
         public bool IsPerformanceEnabled { get { return IsEnabled(LogLevel.Performance); } }
+        public bool IsInformationEnabled { get { return IsEnabled(LogLevel.Information); } }
+        public bool IsWarningEnabled { get { return IsEnabled(LogLevel.Warning); } }
+        public bool IsErrorEnabled { get { return IsEnabled(LogLevel.Error); } }
+        public bool IsFatalEnabled { get { return IsEnabled(LogLevel.Fatal); } }
         public LogChannel Debug { get { return Channel(LogLevel.Debug); } }
         public LogChannel Performance { get { return Channel(LogLevel.Performance); } }
         public LogChannel Info { get { return Channel(LogLevel.Information); } }
         public LogChannel Warning { get { return Channel(LogLevel.Warning); } }
         public LogChannel Error { get { return Channel(LogLevel.Error); } }
+        public LogChannel Fatal { get { return Channel(LogLevel.Fatal); } }
 
         public void TraceDebug(string format, params object[] args) { Write(LogLevel.Debug, null, new TraceEntry(format, args)); }
         public void TraceDebug(TraceEntry entry) { Write(LogLevel.Debug, null, entry); }
@@ -201,14 +232,14 @@ namespace Lantedor.Diagnostics.Logging
 
         public static ILogger GetClassLogger(Type type)
         {
-            return new Logger(type.FullName, null);
+            return new Core.ClassLogger(type.FullName);
         }
 
         /// <summary>A logger named after the owner's type (or the given name) and numbered.</summary>
         public static IInstanceLogger CreateInstanceLogger(object owner, string name = null)
         {
             var baseName = name ?? (owner == null ? "Instance" : owner.GetType().Name);
-            return new Logger(baseName + "#" + Interlocked.Increment(ref s_instanceCount), owner);
+            return new InstanceLogger(baseName + "#" + Interlocked.Increment(ref s_instanceCount), owner);
         }
 
         internal static void Write(LogLevel level, string loggerName, string text)

@@ -1,4 +1,5 @@
-// Written from their callers in 049 (entity search providers and the search presenter).
+// Written from their callers in 049 (entity search providers and the search presenter) and 042 (the
+// intrusion kit's entity manager asks for given entities).
 using System;
 using System.Collections.Generic;
 using Lantedor.Synergis.Common.Config;
@@ -17,6 +18,7 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
         private readonly List<ExternalSystemType> m_entityExternalSystemTypes = new List<ExternalSystemType>();
         private readonly List<CustomFieldFilterValue> m_customFields = new List<CustomFieldFilterValue>();
         private readonly List<Guid> m_excludedGuids = new List<Guid>();
+        private readonly List<Guid> m_entityGuids = new List<Guid>();
         private readonly StateFilter m_state = new StateFilter();
 
         public EntityPageQuery()
@@ -27,6 +29,9 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
 
         /// <summary>The entity types searched, each with the sub types it is restricted to.</summary>
         public EntityTypeCollection EntityTypes { get { return m_entityTypes; } }
+
+        /// <summary>The entities searched; empty for any entity.</summary>
+        public List<Guid> EntityGuids { get { return m_entityGuids; } }
 
         /// <summary>The data groups loaded for the entities found.</summary>
         public ValidFlags ValidFlag { get; set; }

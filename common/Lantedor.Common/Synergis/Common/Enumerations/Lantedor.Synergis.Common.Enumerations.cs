@@ -10,6 +10,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         System,
         User,
         UserGroup,
+        /// <summary>The same kind as <see cref="UserGroup"/>, under the name the intrusion driver kit uses.</summary>
+        Usergroup = UserGroup,
         Camera,
         VideoEncoderDevice,
         Application,
@@ -125,6 +127,14 @@ namespace Lantedor.Synergis.Common.Enumerations
         WorkspaceValid = 1L << 23,
         /// <summary>A partition's description and rights: what the access-right views check admin status with.</summary>
         EE_RB_DescRib = 1L << 24,
+        /// <summary>The entity's dates (creation, activation, expiration).</summary>
+        DateTime = 1L << 25,
+        /// <summary>The entity's text fields (first and last names, ...).</summary>
+        String = 1L << 26,
+        /// <summary>Who may see and change the entity.</summary>
+        SecurityDescriptor = 1L << 27,
+        /// <summary>The roles and external systems that own the entity.</summary>
+        ExternalOwnershipInfo = 1L << 28,
         /// <summary>The running states of an application or role.</summary>
         RunningStates = RunningState,
         /// <summary>The entity's parents.</summary>

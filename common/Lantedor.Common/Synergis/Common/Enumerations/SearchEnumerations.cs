@@ -31,6 +31,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         StreamManagement,
         WebSdk,
         ZoneManager,
+        /// <summary>The platform itself (an entity a role of the platform owns).</summary>
+        SynergisSoftware,
     }
 
     /// <summary>Kinds of devices of a unit.</summary>

@@ -17,6 +17,13 @@ namespace Lantedor.Synergis.Common
         }
 
         public int ResourceId { get; private set; }
+
+        /// <summary>The exception behind the error, when there is one.</summary>
+        public Exception Origin { get; set; }
+
+        /// <summary>The entity the error is about, and a second one it names.</summary>
+        public Guid Guid { get; set; }
+        public Guid GuidParam { get; set; }
     }
 }
 

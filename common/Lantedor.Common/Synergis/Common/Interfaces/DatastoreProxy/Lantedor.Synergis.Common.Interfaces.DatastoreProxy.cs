@@ -77,6 +77,17 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
             : base(entityGuid, entityType, validFlag)
         {
         }
+
+        public string EntityName { get; set; }
+
+        /// <summary>The application that owns the entity.</summary>
+        public Guid OwnerApplicationGuid { get; set; }
+
+        /// <summary>The same as <see cref="OwnerApplicationGuid"/>, the name invalidation handlers read.</summary>
+        public Guid ApplicationGuid
+        {
+            get { return OwnerApplicationGuid; }
+        }
     }
 
     public class EntityRemovedEventArgs : System.EventArgs
@@ -87,6 +98,12 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
         }
 
         public IList<EntityUpdate> Updates { get; private set; }
+
+        /// <summary>True when the change was written by this process.</summary>
+        public bool IsLocalUpdate { get; set; }
+
+        /// <summary>True when the change undoes an update that failed.</summary>
+        public bool IsRollbackUpdate { get; set; }
     }
 
     public class EntityInvalidatedEventArgs : System.EventArgs
@@ -101,6 +118,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
 
         /// <summary>True when the change was written by this process.</summary>
         public bool IsLocalUpdate { get; private set; }
+
+        /// <summary>True when the change undoes an update that failed.</summary>
+        public bool IsRollbackUpdate { get; set; }
     }
 }
 

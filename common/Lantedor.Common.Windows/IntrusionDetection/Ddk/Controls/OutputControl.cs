@@ -1,0 +1,9 @@
+using System.Windows.Controls;
+
+namespace Lantedor.IntrusionDetection.Ddk.Controls
+{
+    /// <summary>Base of a panel plug-in's Output control; the kit creates it with the culture to show.</summary>
+    public class OutputControl : UserControl
+    {
+    }
+}

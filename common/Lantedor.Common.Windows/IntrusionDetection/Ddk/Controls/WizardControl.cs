@@ -1,0 +1,9 @@
+using System.Windows.Controls;
+
+namespace Lantedor.IntrusionDetection.Ddk.Controls
+{
+    /// <summary>Base of a panel plug-in's add-panel wizard page; the kit creates it with the culture to show.</summary>
+    public class WizardControl : UserControl
+    {
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+
+namespace Lantedor.Diagnostics.Logging
+{
+    /// <summary>The trace overloads that take an exception or an entry, written through the logger's level channels.</summary>
+    public static class LoggerExtensions
+    {
+        public static void TraceDebug(this ILogger logger, Exception exception) { logger.Debug?.Trace(exception, string.Empty); }
+        public static void TraceDebug(this ILogger logger, Exception exception, string format, params object[] args) { logger.Debug?.Trace(exception, format, args); }
+        public static void TracePerformance(this ILogger logger, Exception exception) { logger.Performance?.Trace(exception, string.Empty); }
+        public static void TracePerformance(this ILogger logger, Exception exception, string format, params object[] args) { logger.Performance?.Trace(exception, format, args); }
+        public static void TraceInformation(this ILogger logger, Exception exception) { logger.Info?.Trace(exception, string.Empty); }
+        public static void TraceInformation(this ILogger logger, Exception exception, string format, params object[] args) { logger.Info?.Trace(exception, format, args); }
+        public static void TraceInformation(this ILogger logger, TraceEntry entry) { logger.Info?.Trace(entry); }
+        public static void TraceWarning(this ILogger logger, Exception exception) { logger.Warning?.Trace(exception, string.Empty); }
+        public static void TraceError(this ILogger logger, Exception exception) { logger.Error?.Trace(exception, string.Empty); }
+        public static void TraceError(this ILogger logger, TraceEntry entry) { logger.Error?.Trace(entry); }
+        public static void TraceFatal(this ILogger logger, Exception exception) { logger.Fatal?.Trace(exception, string.Empty); }
+        public static void TraceFatal(this ILogger logger, Exception exception, string format, params object[] args) { logger.Fatal?.Trace(exception, format, args); }
+        public static void TraceFatal(this ILogger logger, string format, params object[] args) { logger.Fatal?.Trace(format, args); }
+        public static void TraceFatal(this ILogger logger, TraceEntry entry) { logger.Fatal?.Trace(entry); }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Lantedor.Sentinel.Common.Interfaces.Credentials
+{
+    /// <summary>How a credential is presented.</summary>
+    public enum CredentialType
+    {
+        None,
+        Keypad,
+        UndecodedWiegand,
+        LicensePlate
+    }
+}

@@ -1,0 +1,41 @@
+// Written from its callers in 042 (the intrusion kit's entity manager reads and creates entities through it).
+using System;
+using System.Collections.Generic;
+using Lantedor.Synergis.Common;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+
+namespace Lantedor.Sentinel.DSProxy.BO
+{
+    /// <summary>The directory proxy's business object of an entity; the proxy makes the concrete ones.</summary>
+    public abstract class TBOEntity : IBOEntity
+    {
+        /// <summary>Makes the role (of the given kind, in the given application) an owner of the entity.</summary>
+        public abstract void AddOwner(EntityOwnershipInfo owner);
+
+        public abstract Guid EntityGuid { get; }
+        public abstract string Name { get; set; }
+        public abstract string Description { get; set; }
+        public abstract EntityType Type { get; }
+        public abstract DateTime CreationTime { get; }
+        public abstract bool Deleted { get; }
+        public abstract bool Shared { get; }
+        public abstract bool Synchronised { get; }
+        public abstract IEntityOwners Owners { get; }
+        public abstract ICollection<Guid> Partitions { get; }
+        public abstract List<Guid> Children { get; }
+        public abstract List<Guid> Parents { get; }
+        public abstract ICollection<Guid> HierarchicalChildren { get; }
+        public abstract List<Guid> HierarchicalParents { get; }
+        public abstract void BeginEdit();
+        public abstract void EndEdit();
+        public abstract bool AddChild(Guid child);
+        public abstract bool RemoveChild(Guid child);
+        public abstract void AddHierarchicalChildren(Guid child);
+        public abstract void RemoveHierarchicalChildren(Guid child);
+        public abstract void GetAllParents(ref List<Guid> parents);
+        public abstract void GetAllHierarchicalParents(ref List<Guid> parents);
+        public abstract object GetCustomFieldValue(Guid customFieldGuid);
+        public abstract void SetCustomFieldValue(Guid customFieldGuid, object value);
+    }
+}

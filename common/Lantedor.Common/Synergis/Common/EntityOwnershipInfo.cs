@@ -1,0 +1,20 @@
+using System;
+using Lantedor.Synergis.Common.Enumerations;
+
+namespace Lantedor.Synergis.Common
+{
+    /// <summary>A role that owns an entity: the role, its kind and the application it runs in.</summary>
+    public class EntityOwnershipInfo
+    {
+        public EntityOwnershipInfo(Guid roleGuid, ExternalSystemType type, Guid applicationGuid)
+        {
+            RoleGuid = roleGuid;
+            Type = type;
+            ApplicationGuid = applicationGuid;
+        }
+
+        public Guid RoleGuid { get; private set; }
+        public ExternalSystemType Type { get; private set; }
+        public Guid ApplicationGuid { get; private set; }
+    }
+}

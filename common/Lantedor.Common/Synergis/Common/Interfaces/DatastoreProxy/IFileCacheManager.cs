@@ -1,0 +1,12 @@
+using System;
+using System.Drawing;
+
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
+{
+    /// <summary>The directory proxy's store of files kept with entities (cardholder pictures, ...).</summary>
+    public interface IFileCacheManager
+    {
+        /// <summary>Stores the cardholder's picture; the image may be replaced by the one kept.</summary>
+        void SetCardholderPicture(Guid cardholderGuid, ref Image picture);
+    }
+}
