@@ -34,12 +34,12 @@ namespace Tests.IntrusionDdk
         }
 
         /// <summary>Pushes the queued changes and waits until the processing thread has raised them.</summary>
-        public List<string> Push()
+        public List<string> Push(TimeSpan? wait = null)
         {
             lock (Events)
                 Events.Clear();
             Panel.UpdateAlarmPanel();
-            m_batchDone.WaitOne(TimeSpan.FromSeconds(5));
+            m_batchDone.WaitOne(wait ?? TimeSpan.FromSeconds(5));
             lock (Events)
                 return new List<string>(Events);
         }
