@@ -1,20 +1,13 @@
-using System;
 using System.Collections.Generic;
 
 namespace Lantedor.IntrusionDetection.Ddk.AccessControl
 {
     /// <summary>Access-control entities were added in the directory.</summary>
-    public class AddedEventArgs : EventArgs
+    public class AddedEventArgs : EntitiesEventArgs
     {
         public AddedEventArgs(IList<EntityEventData> entities, bool isLocalUpdate, bool isRollbackUpdate)
+            : base(entities, isLocalUpdate, isRollbackUpdate)
         {
-            Entities = entities;
-            IsLocalUpdate = isLocalUpdate;
-            IsRollbackUpdate = isRollbackUpdate;
         }
-
-        public IList<EntityEventData> Entities { get; private set; }
-        public bool IsLocalUpdate { get; private set; }
-        public bool IsRollbackUpdate { get; private set; }
     }
 }
