@@ -45,7 +45,15 @@ namespace Lantedor.Directory.StandIn
         /// <summary>An action or event another connection (or the Directory) sent.</summary>
         public event EventHandler<RoutableSentEventArgs> RoutableReceived;
 
+        public event EventHandler<LogonFailedEventArgs> LogonFailed;
+        public event EventHandler<EntityAddedEventArgs> EntityAdded;
+
         public bool IsLoggedOn { get; private set; }
+        public Guid ApplicationGuid { get; } = Guid.NewGuid();
+
+        /// <summary>The Directory stand-in keeps no file cache.</summary>
+        public IFileCacheManager FileCacheManager { get { return null; } }
+        public object SyncRoot { get; } = new object();
         public ApplicationType ApplicationType { get; private set; }
 
         /// <summary>The server this connection logged on for, when a server process logged it on.</summary>
@@ -67,7 +75,11 @@ namespace Lantedor.Directory.StandIn
         public bool Logon(string userName, string password)
         {
             var user = m_server.FindByName(userName) as BOUser;
-            if (user == null || user.Type != EntityType.User || user.Password != password) return false;
+            if (user == null || user.Type != EntityType.User || user.Password != password)
+            {
+                LogonFailed?.Invoke(this, new LogonFailedEventArgs());
+                return false;
+            }
             m_user = user;
             SetLoggedOn();
             return true;
@@ -259,6 +271,40 @@ namespace Lantedor.Directory.StandIn
         {
             error = null;
             return SafeUpdateDS();
+        }
+
+        public IAsyncResult BeginUpdateDS(AsyncCallback callback, object state)
+        {
+            var result = new AsyncResult<SystemError>(callback, state);
+            QueueUpdateWorkItem(() => { SafeUpdateDS(); result.Complete((SystemError)null); });
+            return result;
+        }
+
+        public SystemError EndUpdateDS(IAsyncResult asyncResult)
+        {
+            return ((AsyncResult<SystemError>)asyncResult).EndInvoke();
+        }
+
+        /// <summary>Runs the edits on the update thread and writes them.</summary>
+        public Task<SystemError> DoUpdateAsync(Action updateAction)
+        {
+            return Task.Run(() => { QueueAndWaitUpdateWorkItem(() => { updateAction(); SafeUpdateDS(); }); return (SystemError)null; });
+        }
+
+        public Task DoWorkItemAsync(Action workItem)
+        {
+            return Task.Run(() => QueueAndWaitUpdateWorkItem(workItem));
+        }
+
+        /// <summary>Every entity of the Directory file is loaded with all its data groups.</summary>
+        public Task PrefetchAsync(IEnumerable<Guid> entities, ValidFlags flags)
+        {
+            return Task.FromResult(0);
+        }
+
+        public Task<WFEntityQueryResult> QueryAsync(EntityQuery query)
+        {
+            return Task.Run(() => ExecuteEntityQuery(query));
         }
 
         public void Rollback()
