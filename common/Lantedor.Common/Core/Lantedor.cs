@@ -11,6 +11,14 @@ namespace Lantedor
                 throw new ArgumentNullException(argumentName);
         }
 
+        public static void ArgumentNotNullOrEmptyString(string argument, string argumentName)
+        {
+            if (argument == null)
+                throw new ArgumentNullException(argumentName);
+            if (argument.Length == 0)
+                throw new ArgumentException("The string must not be empty.", argumentName);
+        }
+
         public static void NotNull(object argument, string argumentName)
         {
             if (argument == null)

@@ -1,4 +1,3 @@
-using Lantedor.Lpr.Model.Model.ReadQuery;
 using Lantedor.ParkingManagement.Database.Domain.Model;
 using Lantedor.ParkingManagement.Database.Repository;
 using System;

@@ -28,7 +28,7 @@ namespace Lantedor.ParkingManagement.Database.Domain.Repository
 
     public override async Task AddAsync(IEnumerable<Model.Occupancy> entities)
     {
-      string sql = GenerateSql("GetInsertBulk");
+      string sql = GenerateSql("GetInsertBulk", null);
       Console.WriteLine("OccupancyRepository.AddAsync (bulk): " + sql);
 
       IList<Model.Occupancy> occupancies = entities as IList<Model.Occupancy> ?? entities.ToList();
@@ -53,7 +53,7 @@ namespace Lantedor.ParkingManagement.Database.Domain.Repository
       var endDate = filters.UpperTimeRange;
 
       string sql = filters.ToSql();
-      var occupancies = (await RunQueryAsync<Model.Occupancy>(sql)).ToList();
+      var occupancies = (await RunQueryAsync<Model.Occupancy>(sql, null)).ToList();
 
       return FillTheGaps(occupancies, filters.Granularity, startDate, endDate);
     }

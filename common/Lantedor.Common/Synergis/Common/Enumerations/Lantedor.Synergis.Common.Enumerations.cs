@@ -164,6 +164,29 @@ namespace Lantedor.Synergis.Common.Enumerations
         ThreatLevelCleared,
         /// <summary>An event type this client does not know; never offered in event filters.</summary>
         UnknownEvent,
+        /// <summary>Parking zone events (045): a vehicle parked in or left a zone.</summary>
+        ParkingAreaParked = 9720,
+        ParkingAreaExit,
+        /// <summary>Parking session events (045), one a state of the session; 046 stores them under the
+        /// short names below.</summary>
+        ParkingSessionStart = 9731,
+        ParkingSessionConvenienceTime,
+        ParkingSessionGracePeriod,
+        ParkingSessionValidatingPaidTime,
+        ParkingSessionPaidTime,
+        ParkingSessionInViolation,
+        ParkingSessionEnforcement,
+        ParkingSessionCompletion,
+        ParkingStart = ParkingSessionStart,
+        ParkingConvenience = ParkingSessionConvenienceTime,
+        ParkingGrace = ParkingSessionGracePeriod,
+        /// <summary>Paid time is being validated: the phase before it goes on.</summary>
+        ParkingEnd = ParkingSessionValidatingPaidTime,
+        ParkingPaid = ParkingSessionPaidTime,
+        PaidTime = ParkingSessionPaidTime,
+        ParkingViolation = ParkingSessionInViolation,
+        ParkingEnforced = ParkingSessionEnforcement,
+        ParkingUnpaid = ParkingSessionCompletion,
     }
 
     /// <summary>Lock held on a PTZ camera. Unlocked is the default: a camera nobody holds.</summary>
