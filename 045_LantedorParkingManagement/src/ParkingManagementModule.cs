@@ -14,7 +14,9 @@ using Lantedor.Sentinel.Common.XmlBusinessObjects.ExternalSystem;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Routables.Actions;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
+using Unity.Injection;
 using IReadRepository = Lantedor.LicensePlateManagement.DataSet.IReadRepository;
 using Action = Lantedor.Synergis.Routables.Actions.Action;
 using LoggerFactory = Lantedor.LicensePlateManagement.Core.Diagnostics.LoggerFactory;
@@ -88,7 +90,7 @@ using IConfigurationManager = Lantedor.ParkingManagement.Configuration.IConfigur
             typeof(ParkingZoneEventsService),
             typeof(PbpSyncProxy),
             typeof(PbpSyncConnection),
-            typeof(Lantedor.Configuration.Core.ConfigurationManager),
+            typeof(ConfigurationManager),
             typeof(ActionDispatcher),
             typeof(ParkingExportManager),
             typeof(ViolationHotlistUpdater),
@@ -120,7 +122,7 @@ using IConfigurationManager = Lantedor.ParkingManagement.Configuration.IConfigur
         /// </summary>
         private static readonly Type[] ExportLoggers =
         {
-            typeof(Lantedor.Configuration.Core.ConfigurationManager),
+            typeof(ConfigurationManager),
             typeof(ParkingExportManager),
             typeof(ViolationHotlistUpdater),
         };
@@ -130,7 +132,7 @@ using IConfigurationManager = Lantedor.ParkingManagement.Configuration.IConfigur
             typeof(PbpSyncConnection),
             typeof(PbpSyncProxy),
             typeof(SessionStateMachine),
-            typeof(Lantedor.Configuration.Core.ConfigurationManager)
+            typeof(ConfigurationManager)
         };
 
         private static readonly Type[] ProxyEventsLoggers =

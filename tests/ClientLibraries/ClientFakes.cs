@@ -175,6 +175,8 @@ namespace Tests.ClientLibraries
         public bool AreAccessLevelsOnLoggedOnUserSufficient(ActionType actionType) => true;
         public bool AreAccessLevelsOnLoggedOnUserSufficient(Guid recipient, ActionType actionType) => true;
         public bool EntityExist(Guid entityGuid) => Entities.ContainsKey(entityGuid);
+        public bool EntityExist(Guid entityGuid, bool queryIfMissing) => Entities.ContainsKey(entityGuid);
+        public event EventHandler<EntityAddedEventArgs> EntityAdded { add { } remove { } }
         public bool RemoveEntity(Guid entityGuid) => Entities.Remove(entityGuid);
         public T CreateEntity<T>(EntityType type) where T : class, IBOEntity => null;
         public void QueueUpdateWorkItem(Action workItem) => workItem();

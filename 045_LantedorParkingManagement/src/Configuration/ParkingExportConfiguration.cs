@@ -54,8 +54,8 @@ namespace Lantedor.ParkingManagement.Configuration
             // Each enabled setting ORs in one export type. Occupancy and violations enabled gives
             // Occupancy | Violation, and nothing enabled gives None.
             ExportType = (parkingSettings.ExportOccupancy ? ParkingExportType.Occupancy : ParkingExportType.None) |
-                (parkingSettings.ExportViolations ? ParkingExportType.Violation : ParkingExportType.None) |
-                (parkingSettings.ExportCompletedSessions ? ParkingExportType.CompletedSession : ParkingExportType.None);
+                (parkingSettings.ExportViolations ? ParkingExportType.Violations : ParkingExportType.None) |
+                (parkingSettings.ExportCompletedSessions ? ParkingExportType.SessionCompleted : ParkingExportType.None);
             ExportVehicleImages = parkingSettings.ExportVehicleImages;
             ExportFolder = parkingSettings.ExportFolder;
         }

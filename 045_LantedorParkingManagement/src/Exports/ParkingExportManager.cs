@@ -14,7 +14,9 @@ using Lantedor.ParkingManagement.Models;
 using Lantedor.ParkingManagement.ParkingSessions;
 using Lantedor.ParkingManagement.ParkingSessions.StateMachine;
 using Lantedor.ParkingManagement.Proxy;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
+using Unity.Injection;
 
 namespace Lantedor.ParkingManagement.Exports
 {

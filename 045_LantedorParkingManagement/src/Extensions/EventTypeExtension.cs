@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Lantedor.ParkingManagement.ParkingSessions.StateMachine;
 using Lantedor.Synergis.Common.Enumerations;
+using SessionState = Lantedor.ParkingManagement.ParkingSessions.StateMachine.SessionState;
 
 namespace Lantedor.ParkingManagement.Extensions
 {

@@ -33,7 +33,7 @@ namespace Lantedor.ParkingManagement.Extensions
             // error table.
             switch (result.LastChanceLookupResult)
             {
-                case Success:
+                case HitValid:
                     // A successful lookup carries no expiration and no matches.
                     return new PbpPermitValidationResult();
                 case HitInvalid:

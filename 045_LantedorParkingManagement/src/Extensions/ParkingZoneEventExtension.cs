@@ -1,5 +1,6 @@
 using Lantedor.ParkingManagement.Database.Domain.Model;
 using Lantedor.Synergis.Routables.Events;
+using Event = Lantedor.ParkingManagement.Database.Domain.Model.Event;
 
 namespace Lantedor.ParkingManagement.Extensions
 {

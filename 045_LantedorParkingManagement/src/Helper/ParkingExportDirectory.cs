@@ -3,6 +3,8 @@ using System.Xml.Serialization;
 
 namespace Lantedor.ParkingManagement.Helper
 {
+    using Directory = System.IO.Directory;
+
     internal class ParkingExportDirectory : IExportDirectory
     {
         public bool DirectoryExists(string directoryPath)

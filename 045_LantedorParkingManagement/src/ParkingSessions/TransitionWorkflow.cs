@@ -7,6 +7,7 @@ using Lantedor.ParkingManagement.Database.Domain.Model;
 using Lantedor.ParkingManagement.ParkingSessions.StateMachine;
 using Lantedor.ParkingManagement.Services;
 using Lantedor.Synergis.Routables.Events;
+using Event = Lantedor.ParkingManagement.Database.Domain.Model.Event;
 using Lantedor.ParkingManagement.Exports;
 
 namespace Lantedor.ParkingManagement.ParkingSessions

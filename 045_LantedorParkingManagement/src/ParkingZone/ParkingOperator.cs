@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Lantedor.LicensePlateManagement.Core.Diagnostics;
-using Lantedor.LicensePlateManagement.Routables;
 using Lantedor.ParkingManagement.Configuration;
 using Lantedor.ParkingManagement.Database.Domain.Model;
 using Lantedor.ParkingManagement.Extensions;

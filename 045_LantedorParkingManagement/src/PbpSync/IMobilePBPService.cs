@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ServiceModel;
 using System.Threading.Tasks;
-using Lantedor.Synergis.PbpSync;
 
 namespace Lantedor.ParkingManagement.PbpSync
 {

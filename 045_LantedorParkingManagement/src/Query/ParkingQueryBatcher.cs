@@ -1,7 +1,6 @@
 namespace Lantedor.ParkingManagement.Query
 {
     using System.Linq;
-    using Lantedor.Extensions;
     using Lantedor.Sentinel.Common.DataSet;
     using Lantedor.Synergis.Common.Enumerations;
 

@@ -9,6 +9,7 @@ using Lantedor.ParkingManagement.Database.Domain.Repository;
 using Lantedor.ParkingManagement.Database.Repository;
 using Lantedor.ParkingManagement.Proxy;
 using Lantedor.ParkingManagement.Query.PreFilters;
+using Lantedor.LicensePlateManagement.DataSet.ReportQuery;
 using Lantedor.Sentinel.Common.DataSet;
 using Lantedor.Sentinel.Common.Interfaces.ReportQuery;
 
@@ -55,6 +56,37 @@ namespace Lantedor.ParkingManagement.Query
         /// </summary>
         /// <param name="sessions">A sequence of sessions</param>
         /// <returns>A report dataset containing session information.</returns>
+        /// <summary>
+        /// The database query for a platform report query, by the report's own interface, with the
+        /// pre-filters applied in their order.
+        /// </summary>
+        public T CreateDatabaseQuery<T>(IReportQuery platformQuery)
+            where T : ParkingReportQuery
+        {
+            ParkingReportQuery databaseQuery;
+            switch (platformQuery)
+            {
+                case IParkingZoneSessionsQuery sessionsQuery:
+                    databaseQuery = new SessionQuery(sessionsQuery);
+                    break;
+                case IParkingZoneEventsQuery eventsQuery:
+                    databaseQuery = new EventQuery(eventsQuery);
+                    break;
+                case IParkingZoneOccupancyQuery occupancyQuery:
+                    databaseQuery = new OccupancyQuery(occupancyQuery);
+                    break;
+                default:
+                    throw new ArgumentException($"No parking database query for {platformQuery?.ReportQueryType}", nameof(platformQuery));
+            }
+
+            foreach (var modification in m_creationPostModfifications)
+            {
+                modification.Adjust(databaseQuery);
+            }
+
+            return (T)databaseQuery;
+        }
+
         public DataSet CreateSessionQueryResult(IEnumerable<Session> sessions)
         {
             var queryResult = new AutoVuDataSet();

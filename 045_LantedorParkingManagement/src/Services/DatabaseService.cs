@@ -11,7 +11,6 @@ namespace Lantedor.ParkingManagement.Services
     using Lantedor.ParkingManagement.Database.Domain.Repository;
     using Lantedor.ParkingManagement.Extensions;
     using Lantedor.ParkingManagement.Query;
-    using Lantedor.ParkingManagement.Services.Statistics;
     using Lantedor.Sentinel.Common.Interfaces.ReportQuery;
     using Lantedor.Synergis.Common.Enumerations;
     using Lantedor.Synergis.Routables.Events;
@@ -151,12 +150,12 @@ namespace Lantedor.ParkingManagement.Services
             }
             catch (Exception e)
             {
-                m_logger.Error?.Trace(e, $"Exception occurred while retrieving read time range for {query.QueryType} id = {query.UniqueId}");
+                m_logger.Error?.Trace(e, $"Exception occurred while retrieving read time range for {query.ReportQueryType} id = {query.UniqueId}");
             }
 
             // Logged after the try block so the range is traced even when the query failed and the
             // default is returned.
-            m_logger.Debug?.Trace($"Read time range obtained for {query.QueryType} id = {query.UniqueId} was {timeRange.MinReadTimestampUtc} to {timeRange.MaxReadTimestampUtc}");
+            m_logger.Debug?.Trace($"Read time range obtained for {query.ReportQueryType} id = {query.UniqueId} was {timeRange.MinReadTimestampUtc} to {timeRange.MaxReadTimestampUtc}");
 
             return new DateTimeRange(timeRange.MinReadTimestampUtc, timeRange.MaxReadTimestampUtc);
         }
@@ -164,7 +163,7 @@ namespace Lantedor.ParkingManagement.Services
         /// <inheritdoc />
         public async Task<DataSet> ProcessQueryAsync(IReportQuery query)
         {
-            m_logger.Debug?.Trace($"Processing query {query.QueryType} id = {query.UniqueId}");
+            m_logger.Debug?.Trace($"Processing query {query.ReportQueryType} id = {query.UniqueId}");
 
             // Unlike the other methods, this one has no catch, so database and cast failures reach
             // the caller.

@@ -6,6 +6,7 @@ using Lantedor.Sentinel.Common.Interfaces.ReportQuery;
 using Lantedor.ParkingManagement.Database.Domain.Model;
 using Lantedor.ParkingManagement.Models;
 using Lantedor.Synergis.Routables.Events;
+using Event = Lantedor.ParkingManagement.Database.Domain.Model.Event;
 
 namespace Lantedor.ParkingManagement.Services
 {

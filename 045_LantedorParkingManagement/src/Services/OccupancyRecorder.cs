@@ -6,14 +6,12 @@ namespace Lantedor.ParkingManagement.Services
     using System.Threading.Tasks;
 
     using Lantedor.Diagnostics.Logging;
-    using Lantedor.Extensions;
     using Lantedor.LicensePlateManagement.Core.Diagnostics;
     using Lantedor.ParkingManagement.Database.Domain.Model;
     using Lantedor.ParkingManagement.Exports;
     using Lantedor.ParkingManagement.Models;
     using Lantedor.ParkingManagement.ParkingZone;
     using Lantedor.ParkingManagement.Proxy;
-    using Lantedor.Sentinel.Common.Datastore;
     using Lantedor.Synergis.Common.Enumerations;
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
     using Lantedor.Threading.Tasks;

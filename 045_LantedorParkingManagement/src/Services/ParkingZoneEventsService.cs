@@ -11,7 +11,6 @@ namespace Lantedor.ParkingManagement.Services
     using Lantedor.ParkingManagement.ParkingSessions.Factory;
     using Lantedor.ParkingManagement.ParkingSessions.StateMachine;
     using Lantedor.ParkingManagement.Proxy;
-    using Lantedor.LicensePlateManagement.Routables;
     using Lantedor.ParkingManagement.Events;
     using Lantedor.ParkingManagement.ParkingSessions;
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;

@@ -11,6 +11,7 @@ using Lantedor.ParkingManagement.ParkingSessions;
 using Lantedor.ParkingManagement.ParkingSessions.StateMachine;
 using Lantedor.ParkingManagement.Proxy;
 using Lantedor.Synergis.Common.Enumerations;
+using SessionState = Lantedor.ParkingManagement.ParkingSessions.StateMachine.SessionState;
 
 namespace Lantedor.ParkingManagement.Exports.XmlExporters
 {

@@ -15,6 +15,7 @@ using Lantedor.ParkingManagement.Models;
 using Lantedor.ParkingManagement.ParkingSessions.Rule;
 using Lantedor.ParkingManagement.PbpSync;
 using Lantedor.Synergis.Common.XmlBusinessObjects.AutoVu;
+using EventType = Lantedor.Synergis.Common.Enumerations.EventType;
 using Stateless;
 
 namespace Lantedor.ParkingManagement.ParkingSessions.StateMachine
@@ -59,7 +60,7 @@ namespace Lantedor.ParkingManagement.ParkingSessions.StateMachine
 
         public SessionState CurrentState => m_stateMachine.State;
 
-        public string DotGraphStateMachine => m_stateMachine.ToDotGraph();
+        public string DotGraphStateMachine => Stateless.Graph.UmlDotGraph.Format(m_stateMachine.GetInfo());
 
         private bool HasGracePeriod => m_session.Rule.GracePeriod != TimeSpan.Zero;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Lantedor.Synergis.PbpSync;
 
 namespace Lantedor.ParkingManagement.PbpSync.Proxy
 {

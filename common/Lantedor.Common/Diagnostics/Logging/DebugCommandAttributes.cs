@@ -18,5 +18,9 @@ namespace Lantedor.Diagnostics.Logging
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = false)]
     public sealed class DebugMethodAttribute : Attribute
     {
+        /// <summary>The command's name in the console; the method's name when null.</summary>
+        public string DisplayName { get; set; }
+
+        public string Description { get; set; }
     }
 }

@@ -126,7 +126,8 @@ namespace Lantedor.Diagnostics.Logging
 
         private bool IsEnabled(LogLevel level)
         {
-            return !m_disposed && level >= GlobalLogManager.MinimumLevel;
+            return !m_disposed && (level >= GlobalLogManager.MinimumLevel
+                || DebugMethodContext.IsSubscribed(Owner == null ? Name : Owner.GetType().FullName, level));
         }
 
         private LogChannel Channel(LogLevel level)

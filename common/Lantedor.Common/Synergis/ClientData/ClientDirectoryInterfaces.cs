@@ -296,12 +296,6 @@ namespace Lantedor.Synergis.Common.Interfaces.Datastore
     {
     }
 
-    public interface IBOParkingZone : IBOEntity
-    {
-        void AddCamera(Guid camera);
-        void RemoveCamera(Guid camera);
-    }
-
     /// <summary>What child types a custom entity type accepts.</summary>
     public interface ICustomEntityTypeDescriptor
     {

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace Lantedor.LicensePlateManagement.DataSet.ReportQuery
 {
     /// <summary>A parking report that may be narrowed to the reads of some plates.</summary>
-    public interface IParkingReportPlateFilterQuery
+    public interface IParkingReportPlateFilterQuery : Lantedor.Sentinel.Common.Interfaces.ReportQuery.IReportQuery
     {
         IEnumerable<Guid> ParkingZones { get; }
 

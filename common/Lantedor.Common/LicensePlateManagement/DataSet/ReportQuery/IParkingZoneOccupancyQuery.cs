@@ -6,7 +6,7 @@ using Lantedor.Synergis.Common.Enumerations;
 
 namespace Lantedor.LicensePlateManagement.DataSet.ReportQuery
 {
-    public interface IParkingZoneOccupancyQuery
+    public interface IParkingZoneOccupancyQuery : IReportQuery
     {
         /// <summary>The zones, by their guid.</summary>
         IDictionary<Guid, QueryEntity> QueryEntities { get; }

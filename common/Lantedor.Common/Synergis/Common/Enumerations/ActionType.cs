@@ -8,5 +8,9 @@ namespace Lantedor.Synergis.Common.Enumerations
         PlaybackInSecurityDesk,
         SetReaderMode,
         SetThreatLevel,
+        /// <summary>Clears the vehicles counted in a parking zone (045).</summary>
+        ResetParkingZoneInventory,
+        /// <summary>Marks in-violation sessions of a parking zone as enforced (045).</summary>
+        EnforceInLotViolation,
     }
 }

@@ -82,6 +82,9 @@ namespace Lantedor.Synergis.Common.Enumerations
         VisitationReportTask,
         Web,
         Zone,
+        /// <summary>A parking zone of the LPR role (045), and its rules (parking rules and permits).</summary>
+        Lpr,
+        LprHotlistRule,
     }
 
     /// <summary>
@@ -154,6 +157,10 @@ namespace Lantedor.Synergis.Common.Enumerations
     {
         None = 0,
         PtzCommand,
+        /// <summary>An operator asked for a parking zone's inventory reset (045).</summary>
+        ResetRequested,
+        /// <summary>An operator asked for the in-lot violations of a parking zone to be enforced (045).</summary>
+        EnforceRequested,
     }
 
     /// <summary>Event types of the platform; NoEvent marks a trail entry that no event produced.</summary>
@@ -167,6 +174,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         /// <summary>Parking zone events (045): a vehicle parked in or left a zone.</summary>
         ParkingAreaParked = 9720,
         ParkingAreaExit,
+        ParkingZoneInventoryReset,
+        ParkingZoneCapacityThresholdReached,
         /// <summary>Parking session events (045), one a state of the session; 046 stores them under the
         /// short names below.</summary>
         ParkingSessionStart = 9731,

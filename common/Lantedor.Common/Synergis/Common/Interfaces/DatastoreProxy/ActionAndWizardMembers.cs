@@ -17,6 +17,9 @@ namespace Lantedor.Synergis.Common
         }
 
         public int ResourceId { get; private set; }
+
+        /// <summary>The kind of refusal (045 traces it).</summary>
+        public int ErrorType { get; set; }
     }
 }
 

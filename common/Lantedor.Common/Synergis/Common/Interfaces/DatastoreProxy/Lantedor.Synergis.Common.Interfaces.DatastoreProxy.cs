@@ -79,17 +79,19 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
         }
     }
 
-    public class EntityRemovedEventArgs : System.EventArgs
+    public class EntityRemovedEventArgs : UpdateEventArgs
     {
         public EntityRemovedEventArgs(IEnumerable<EntityUpdate> updates)
         {
             Updates = new List<EntityUpdate>(updates);
         }
 
-        public IList<EntityUpdate> Updates { get; private set; }
+        public new IList<EntityUpdate> Updates { get; private set; }
+
+        protected override IEnumerable<EntityUpdate> GetUpdates() => Updates;
     }
 
-    public class EntityInvalidatedEventArgs : System.EventArgs
+    public class EntityInvalidatedEventArgs : UpdateEventArgs
     {
         public EntityInvalidatedEventArgs(IEnumerable<EntityUpdate> updates, bool isLocalUpdate)
         {
@@ -97,7 +99,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
             IsLocalUpdate = isLocalUpdate;
         }
 
-        public IList<EntityUpdate> Updates { get; private set; }
+        public new IList<EntityUpdate> Updates { get; private set; }
+
+        protected override IEnumerable<EntityUpdate> GetUpdates() => Updates;
 
         /// <summary>True when the change was written by this process.</summary>
         public bool IsLocalUpdate { get; private set; }

@@ -1,0 +1,43 @@
+// Written from its callers in 045 (activity trail entries sent as actions).
+using System;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Synergis.Routables.Actions;
+using Lantedor.Synergis.Routables.Actions.AuditTrail.ActivityTrailInfo;
+
+namespace Lantedor.Platform.Common.Core.Actions
+{
+    public static class ActionsHelper
+    {
+        /// <summary>The trail entry of an activity of the initiator on the impacted entity; null when the impacted entity is unknown.</summary>
+        public static ActivityTrailInfo BuildActivityTrailInfo(IDatastoreProxy proxy, ActivityType activityType, Guid initiatorId, Guid impactedEntityId, DescriptionHelper description)
+        {
+            var impacted = proxy.EntityManager.GetEntity<IBOEntity>(impactedEntityId);
+            if (impacted == null)
+                return null;
+            var initiator = proxy.EntityManager.GetEntity<IBOEntity>(initiatorId);
+            return new ActivityTrailInfo
+            {
+                Activity = activityType,
+                InitiatorEntityId = initiatorId,
+                InitiatorEntityName = initiator?.Name,
+                InitiatorEntityType = initiator?.Type ?? EntityType.None,
+                ImpactedEntityId = impactedEntityId,
+                ImpactedEntityName = impacted.Name,
+                ImpactedEntityType = impacted.Type,
+                Description = description?.Serialize(),
+                Machine = Environment.MachineName,
+                ApplicationType = proxy.ApplicationType,
+            };
+        }
+
+        public static InsertActivityTrailsAction CreateActionInsertActivityTrails(IDatastoreProxy proxy, ActivityTrailInfo activityTrailInfo)
+        {
+            var action = new InsertActivityTrailsAction();
+            action.InsertList.Add(activityTrailInfo);
+            return action;
+        }
+    }
+}

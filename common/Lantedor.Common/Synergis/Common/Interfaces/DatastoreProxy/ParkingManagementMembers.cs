@@ -1,0 +1,15 @@
+using System;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
+
+// Members of the directory interfaces that the parking module (045) calls.
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
+{
+    public partial interface IEntityManager
+    {
+        /// <summary>Raised when entities were added to the Directory.</summary>
+        event EventHandler<EntityAddedEventArgs> EntityAdded;
+
+        /// <summary>True when the Directory holds the entity; with <paramref name="queryIfMissing"/>, an entity not cached yet is asked for.</summary>
+        bool EntityExist(Guid entityGuid, bool queryIfMissing);
+    }
+}

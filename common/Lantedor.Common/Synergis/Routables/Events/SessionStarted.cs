@@ -1,0 +1,14 @@
+// Written from its callers in 045 (ParkingSessionEventFactory).
+using Lantedor.Synergis.Common.Enumerations;
+
+namespace Lantedor.Synergis.Routables.Events
+{
+    /// <summary>A parking session entered this state.</summary>
+    public class SessionStarted : ParkingSessionEvent
+    {
+        public SessionStarted()
+        {
+            Type = EventType.ParkingSessionStart;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+// Written from its callers in 045 (ParkingSessionEventFactory).
+using Lantedor.Synergis.Common.Enumerations;
+
+namespace Lantedor.Synergis.Routables.Events
+{
+    /// <summary>The state entered on this trigger (the subtype).</summary>
+    public class ViolationDetectedByPaidTimeInvalid : ViolationDetected
+    {
+        public ViolationDetectedByPaidTimeInvalid()
+        {
+            SubType = (int)ParkingSessionEventSubType.PaidTimeInvalid;
+        }
+    }
+}
