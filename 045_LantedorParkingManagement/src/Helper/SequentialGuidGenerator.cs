@@ -21,8 +21,15 @@ namespace Lantedor.ParkingManagement.Helper
         {
             Guid result;
             // A nonzero status also covers the local-only result, and either way a random Guid is
-            // returned.
-            if (UuidCreateSequential(out result) != 0) // Gets a sequential Guid
+            // returned; so is one where rpcrt4.dll does not exist (not on Windows).
+            try
+            {
+                if (UuidCreateSequential(out result) != 0) // Gets a sequential Guid
+                {
+                    return Guid.NewGuid();
+                }
+            }
+            catch (DllNotFoundException)
             {
                 return Guid.NewGuid();
             }
