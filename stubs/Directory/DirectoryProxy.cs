@@ -39,6 +39,7 @@ namespace Lantedor.Directory.StandIn
         public event EventHandler<LoggedOnEventArgs> LoggedOn;
         public event EventHandler<LoggedOffEventArgs> LoggedOff;
         public event EventHandler<EntityRemovedEventArgs> EntityRemoved;
+        public event EventHandler<EntityAddedEventArgs> EntityAdded;
         public event EventHandler<EntityInvalidatedEventArgs> EntityInvalidated;
         public event EventHandler<EntityQueryCompletedEventArgs> EntityQueryCompleted;
 
@@ -180,6 +181,11 @@ namespace Lantedor.Directory.StandIn
         public bool EntityExist(Guid entityGuid)
         {
             return GetEntity<IBOEntity>(entityGuid) != null;
+        }
+
+        public bool EntityExist(Guid entityGuid, bool queryIfMissing)
+        {
+            return EntityExist(entityGuid);
         }
 
         /// <summary>The ids of the queried entities that the Directory holds.</summary>

@@ -77,7 +77,7 @@ namespace Lantedor.Directory.StandIn
                         user.PtzPriorities.Add(new PtzPriority(Guid.Parse((string)priority.Attribute("Task")), (int)priority.Attribute("Priority")));
                     return user;
                 default:
-                    return new BOEntity(server, id, type);
+                    return ParkingEntityReader.Create(server, id, type, element) ?? new BOEntity(server, id, type);
             }
         }
 
