@@ -39,6 +39,7 @@ namespace Lantedor.Directory.StandIn
         public event EventHandler<LoggedOnEventArgs> LoggedOn;
         public event EventHandler<LoggedOffEventArgs> LoggedOff;
         public event EventHandler<EntityRemovedEventArgs> EntityRemoved;
+        public event EventHandler<EntityAddedEventArgs> EntityAdded;
         public event EventHandler<EntityInvalidatedEventArgs> EntityInvalidated;
         public event EventHandler<EntityQueryCompletedEventArgs> EntityQueryCompleted;
 
@@ -46,7 +47,6 @@ namespace Lantedor.Directory.StandIn
         public event EventHandler<RoutableSentEventArgs> RoutableReceived;
 
         public event EventHandler<LogonFailedEventArgs> LogonFailed;
-        public event EventHandler<EntityAddedEventArgs> EntityAdded;
 
         public bool IsLoggedOn { get; private set; }
         public Guid ApplicationGuid { get; } = Guid.NewGuid();
@@ -192,6 +192,11 @@ namespace Lantedor.Directory.StandIn
         public bool EntityExist(Guid entityGuid)
         {
             return GetEntity<IBOEntity>(entityGuid) != null;
+        }
+
+        public bool EntityExist(Guid entityGuid, bool queryIfMissing)
+        {
+            return EntityExist(entityGuid);
         }
 
         /// <summary>The ids of the queried entities that the Directory holds.</summary>
