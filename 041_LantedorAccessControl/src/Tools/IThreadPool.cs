@@ -20,6 +20,11 @@ namespace Lantedor.AccessControl.Tools
         /// </summary>
         /// <param name="work">A given delegate.</param>
         void QueueWorkItem(Action work);
+
+        /// <summary>
+        /// Raised with each exception that escapes a work item.
+        /// </summary>
+        event Action<Exception> UnhandledException;
     }
 
     /// <summary>

@@ -244,6 +244,13 @@ namespace Lantedor.AccessControl.Utils
 
         public object UnderlyingResourceIdentity => m_baseThreadPool;
 
+        /// <summary>The work items run on the base pool, which sees what escapes them.</summary>
+        public event Action<Exception> UnhandledException
+        {
+            add { m_baseThreadPool.UnhandledException += value; }
+            remove { m_baseThreadPool.UnhandledException -= value; }
+        }
+
         public override string ToString()
         {
             return m_baseThreadPool.ToString() + m_identifier;

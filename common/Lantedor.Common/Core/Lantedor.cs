@@ -11,6 +11,12 @@ namespace Lantedor
                 throw new ArgumentNullException(argumentName);
         }
 
+        public static void ArgumentNotNullOrEmptyString(string argument, string argumentName)
+        {
+            if (string.IsNullOrEmpty(argument))
+                throw new ArgumentException("The string must not be null or empty.", argumentName);
+        }
+
         public static void NotNull(object argument, string argumentName)
         {
             if (argument == null)

@@ -92,9 +92,11 @@ namespace Lantedor.Diagnostics.Logging
 
         void TraceDebug(string format, params object[] args);
         void TraceDebug(TraceEntry entry);
+        void TraceDebug(Exception exception, string format, params object[] args);
         void TracePerformance(string format, params object[] args);
         void TracePerformance(TraceEntry entry);
         void TraceInformation(string format, params object[] args);
+        void TraceInformation(Exception exception, string format, params object[] args);
         void TraceWarning(string format, params object[] args);
         void TraceWarning(Exception exception, string format, params object[] args);
         void TraceWarning(TraceEntry entry);
@@ -144,9 +146,11 @@ namespace Lantedor.Diagnostics.Logging
 
         public void TraceDebug(string format, params object[] args) { Write(LogLevel.Debug, null, new TraceEntry(format, args)); }
         public void TraceDebug(TraceEntry entry) { Write(LogLevel.Debug, null, entry); }
+        public void TraceDebug(Exception exception, string format, params object[] args) { Write(LogLevel.Debug, exception, new TraceEntry(format, args)); }
         public void TracePerformance(string format, params object[] args) { Write(LogLevel.Performance, null, new TraceEntry(format, args)); }
         public void TracePerformance(TraceEntry entry) { Write(LogLevel.Performance, null, entry); }
         public void TraceInformation(string format, params object[] args) { Write(LogLevel.Information, null, new TraceEntry(format, args)); }
+        public void TraceInformation(Exception exception, string format, params object[] args) { Write(LogLevel.Information, exception, new TraceEntry(format, args)); }
         public void TraceWarning(string format, params object[] args) { Write(LogLevel.Warning, null, new TraceEntry(format, args)); }
         public void TraceWarning(Exception exception, string format, params object[] args) { Write(LogLevel.Warning, exception, new TraceEntry(format, args)); }
         public void TraceWarning(TraceEntry entry) { Write(LogLevel.Warning, null, entry); }
@@ -198,6 +202,16 @@ namespace Lantedor.Diagnostics.Logging
         }
 
         public static LogLevel MinimumLevel { get; set; }
+
+        /// <summary>A logger that writes nothing (a disposed one).</summary>
+        public static readonly ILogger NullLogger = CreateNullLogger();
+
+        private static ILogger CreateNullLogger()
+        {
+            var logger = new Logger("Null", null);
+            logger.Dispose();
+            return logger;
+        }
 
         public static ILogger GetClassLogger(Type type)
         {

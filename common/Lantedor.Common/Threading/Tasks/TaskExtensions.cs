@@ -6,6 +6,11 @@ namespace Lantedor.Threading.Tasks
 {
     public static class TaskExtensions
     {
+        public static bool IsFaultedOrCancelled(this Task task)
+        {
+            return task.IsFaulted || task.IsCanceled;
+        }
+
         /// <summary>
         /// Completes with the task's own result, or throws OperationCanceledException as soon as
         /// the token is cancelled; the task itself is not stopped.

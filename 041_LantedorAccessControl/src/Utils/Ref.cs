@@ -1,0 +1,37 @@
+using System;
+using System.Threading;
+
+namespace Lantedor.AccessControl.Utils
+{
+    /// <summary>A shared reference to an immutable value, replaced atomically.</summary>
+    public interface IRef<T> where T : class
+    {
+        T Value { get; }
+
+        /// <summary>Replaces the value by <paramref name="update"/> of it, retrying while others
+        /// swap in between, and returns the value it replaced.</summary>
+        T Swap(Func<T, T> update);
+    }
+
+    public class Ref<T> : IRef<T> where T : class
+    {
+        private T m_value;
+
+        public Ref(T value)
+        {
+            m_value = value;
+        }
+
+        public T Value => Volatile.Read(ref m_value);
+
+        public T Swap(Func<T, T> update)
+        {
+            while (true)
+            {
+                var old = Value;
+                if (Interlocked.CompareExchange(ref m_value, update(old), old) == old)
+                    return old;
+            }
+        }
+    }
+}
