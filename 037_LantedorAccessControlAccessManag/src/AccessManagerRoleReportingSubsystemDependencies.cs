@@ -57,7 +57,6 @@ using Lantedor.UnitManagement.Common.Wogan;
 using Microsoft.Practices.Unity;
 using ContainerControlledLifetimeManager = Microsoft.Practices.Unity.ContainerControlledLifetimeManager;
 using ExternallyControlledLifetimeManager = Microsoft.Practices.Unity.ExternallyControlledLifetimeManager;
-using IConfigurationSource = Lantedor.AccessControl.Common.Configuration.IConfigurationSource;
 using InjectionConstructor = Microsoft.Practices.Unity.InjectionConstructor;
 using Subsystem = Lantedor.AccessControl.AccessManager.HostServer.Subsystem;
 using Lantedor.AccessControl.AccessManager.Tasks;

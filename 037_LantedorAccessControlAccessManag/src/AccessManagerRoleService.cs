@@ -140,24 +140,24 @@ namespace Lantedor.AccessControl.AccessManager
         {
             // Replaces the whole set of devices with a duplicate unique id rather than merging, so
             // each message carries the full current list.
-            return Task.FromResult(enteringState.With(deviceGuidsWithDuplicateUniqueId: message.DeviceGuidsWithDuplicateUniqueId));
+            return Task.FromResult(enteringState.With(DeviceGuidsWithDuplicateUniqueId: message.DeviceGuidsWithDuplicateUniqueId));
         }
 
         protected override Task<AccessManagerRoleServiceState> Handle(AccessManagerRoleServiceState enteringState, RoleCommand.ProcessRepositoryEntitiesCannotBeLoaded message)
         {
             // Entities that cannot be loaded accumulate across messages; the hash set drops
             // entries reported more than once. Nothing in this service removes them.
-            return Task.FromResult(enteringState.With(repositoryEntitiesCannotBeLoaded: enteringState.RepositoryEntitiesCannotBeLoaded.Concat(message.Entities).ToImmutableHashSet()));
+            return Task.FromResult(enteringState.With(RepositoryEntitiesCannotBeLoaded: enteringState.RepositoryEntitiesCannotBeLoaded.Concat(message.Entities).ToImmutableHashSet()));
         }
 
         protected override Task<AccessManagerRoleServiceState> Handle(AccessManagerRoleServiceState enteringState, RoleCommand.ProcessDirectoryPrefetchStarted message)
         {
-            return Task.FromResult(enteringState.With(directoryPrefetchInProgress: true));
+            return Task.FromResult(enteringState.With(DirectoryPrefetchInProgress: true));
         }
 
         protected override Task<AccessManagerRoleServiceState> Handle(AccessManagerRoleServiceState enteringState, RoleCommand.ProcessDirectoryPrefetchCompleted message)
         {
-            return Task.FromResult(enteringState.With(directoryPrefetchInProgress: false));
+            return Task.FromResult(enteringState.With(DirectoryPrefetchInProgress: false));
         }
 
         protected override Task<AccessManagerRoleServiceState> Handle(AccessManagerRoleServiceState enteringState, RoleCommand.ReportingSubsystemIsUp message)
@@ -166,7 +166,7 @@ namespace Lantedor.AccessControl.AccessManager
             // Dependencies are always built on the baseline container, so restarting the subsystem
             // never reuses the container of a previous run.
             var dependencies = new AccessManagerRoleReportingSubsystemDependencies(DirectoryProxy, Logger, message.ConnectionString, m_configurationSource, message.ReportingSubsystem, message.CoordinationService, container);
-            enteringState = enteringState.With(dependencies: dependencies);
+            enteringState = enteringState.With(Dependencies: dependencies);
 
             var logic = new RoleLogicReadModel();
             enteringState = logic.Apply(enteringState, new RoleEntity.RoleEvent.ReportingSubsystemBecameUp(m_roleguid, DateTime.UtcNow));
@@ -186,16 +186,16 @@ namespace Lantedor.AccessControl.AccessManager
             // The in-progress flag stays set until
             // ReportingSubsystemDependenciesInitializationCompleted clears it. While it is set,
             // the health state reports a prefetch in progress.
-            return Task.FromResult(enteringState.With(reportingSubsystemDependenciesInitializationInProgress: true));
+            return Task.FromResult(enteringState.With(ReportingSubsystemDependenciesInitializationInProgress: true));
         }
 
         protected override Task<AccessManagerRoleServiceState> Handle(AccessManagerRoleServiceState enteringState, RoleCommand.ReportingSubsystemDependenciesInitializationCompleted message)
         {
-            enteringState = enteringState.With(applicationService: message.AppService);
+            enteringState = enteringState.With(ApplicationService: message.AppService);
             // Reevaluates once the application service is in place and the in-progress flag is
             // cleared, so health stops reporting a prefetch caused by initialization.
             Post(new RoleCommand.ReevaluateRunningState(new TaskCompletionSource<HealthState>()));
-            return Task.FromResult(enteringState.With(reportingSubsystemDependenciesInitializationInProgress: false));
+            return Task.FromResult(enteringState.With(ReportingSubsystemDependenciesInitializationInProgress: false));
         }
 
         protected override Task<AccessManagerRoleServiceState> Handle(AccessManagerRoleServiceState enteringState, RoleCommand.ProcessCustomEvent message)
@@ -344,7 +344,7 @@ namespace Lantedor.AccessControl.AccessManager
                             DirectoryProxy.EntityManager.SafeUpdateDS();
                         });
 
-                    enteringState = enteringState.With(runningState: expectedRunningState);
+                    enteringState = enteringState.With(RunningState: expectedRunningState);
                 }
 
                 // Completion is always a fresh source when posted from this class, and no caller
@@ -448,7 +448,7 @@ namespace Lantedor.AccessControl.AccessManager
         {
             // External reports accumulate for the life of this service; nothing here removes or
             // replaces an earlier report.
-            return Task.FromResult(enteringState.With(externalHealthReports: enteringState.ExternalHealthReports.Add(message.Report)));
+            return Task.FromResult(enteringState.With(ExternalHealthReports: enteringState.ExternalHealthReports.Add(message.Report)));
         }
 
         private void SendWarning(string message)

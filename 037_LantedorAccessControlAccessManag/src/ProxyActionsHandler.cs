@@ -88,7 +88,7 @@ namespace Lantedor.AccessControl.AccessManager
             IZoneCommandProcessor zoneCommandProcessor,
             IProxyActionSource proxyActionSource,
             [Dependency("ActionHandlerThreadPool")] IThreadPool defaultExecutionThreadPool)
-            : base("ActionHandler")
+            : base("ActionHandler", 0, defaultExecutionThreadPool)
         {
             m_proxyActionSource = proxyActionSource;
             m_proxyEntityUpdater = proxyEntityUpdater;

@@ -172,7 +172,22 @@ namespace Lantedor.AccessControl.AccessManager
             });
         }
 
-        
+        /// <summary>
+        /// Sets the role up before Start: the service domain, the configuration and the strategies
+        /// read from it, the activity-log settings, the unit status provider, the directory prefetch
+        /// and the remote jobs.
+        /// </summary>
+        public void Initialize()
+        {
+            EnsureUnderServiceDomain();
+            LoadConfiguration();
+            RegisterStrategies(m_unityContainer);
+            LoadActivityLoggerConfig(m_unityContainer);
+            AttachUnitStatusProvider();
+            DoPrefetchQuery(m_unityContainer.Resolve<IEntityRequiredDataStrategy>(), m_unityContainer.Resolve<IEntityOwnershipStrategy>());
+            SubscribeRemoteJob();
+        }
+
         public void Start()
         {
             // The measurement service is resolved from the parent container, not from the
@@ -393,7 +408,7 @@ namespace Lantedor.AccessControl.AccessManager
                 // The attribute default must be a string that TimeSpan.Parse accepts; otherwise
                 // this throws during configuration loading.
                 syncConfig.GracePeriod = TimeSpan.Parse((string)GetDefaultValueFromConfiguration<AccessControlOfflineSyncConfig>(nameof(AccessControlOfflineSyncConfig.GracePeriod)));
-                syncConfig.OfflineAlarmPeriod = TimeSpan.Parse((string)GetDefaultValueFromConfiguration<AccessControlOfflineSyncConfig>(nameof(AccessControlOfflineSyncConfig.GracePeriod)));
+                syncConfig.OfflineAlarmPeriod = TimeSpan.Parse((string)GetDefaultValueFromConfiguration<AccessControlOfflineSyncConfig>(nameof(AccessControlOfflineSyncConfig.OfflineAlarmPeriod)));
                 ServiceLogger.TraceWarning(
                     "OfflineGracePeriod and/or OfflineAlarmPeriod settings found in configuration file are invalid. Default will be used. OfflineGracePeriod: {0}, OfflineAlarmPeriod: {1}",
                     syncConfig.GracePeriod,

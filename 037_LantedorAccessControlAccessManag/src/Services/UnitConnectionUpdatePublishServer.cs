@@ -108,7 +108,7 @@ namespace Lantedor.AccessControl.AccessManager.Services
         private readonly IDictionary<string /* guid of unit */, IEnumerable<InterestedApplication>> m_registeredInterestedApplications = new Dictionary<string, IEnumerable<InterestedApplication>>();
 
         public UnitConnectionUpdatePublishServer(IDatastoreProxy proxy,
-                                                 IProxyEntityUpdaterService proxyentityUpdater) : base("UnitConnectionUpdatePublishServer", false)
+                                                 IProxyEntityUpdaterService proxyentityUpdater) : base("UnitConnectionUpdatePublishServer", false, new NetDelegatedThreadPool("UnitConnectionUpdatePublishServer"))
         {
             m_proxyentityUpdater = proxyentityUpdater;
             m_proxy = proxy;
