@@ -47,7 +47,7 @@ namespace Lantedor.AccessControl.AccessManager
     using Lantedor.Synergis.Routables.Actions.Diagnostic;
     using Lantedor.Synergis.Routables.Notifications;
     using Lantedor.Synergis.IntegrationCommon.Interfaces;
-    using Microsoft.Practices.Unity;
+    using Unity; using Unity.Lifetime; using Unity.Injection; using Unity.Resolution;
 
     /// <summary>
     /// Role of Access Control

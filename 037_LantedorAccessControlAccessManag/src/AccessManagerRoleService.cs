@@ -38,7 +38,7 @@ using Lantedor.Synergis.Common.XmlBusinessObjects.Role;
 using Lantedor.Synergis.Routables.Actions.Diagnostic;
 using Lantedor.Synergis.Routables.Events;
 using Lantedor.Synergis.Routables.Notifications;
-using Microsoft.Practices.Unity;
+using Unity; using Unity.Lifetime; using Unity.Injection; using Unity.Resolution;
 
 namespace Lantedor.AccessControl.AccessManager
 {
@@ -71,7 +71,7 @@ namespace Lantedor.AccessControl.AccessManager
         /// from AccessManagerRoleServiceState.Empty, so Dependencies and ApplicationService are
         /// null until the reporting subsystem is reported up.
         /// </summary>
-        public AccessManagerRoleService([Microsoft.Practices.Unity.Dependency("Role")] Guid roleGuid, IDatastoreProxy proxy, UnityContainer baselineUnitycontainer,
+        public AccessManagerRoleService([Unity.Dependency("Role")] Guid roleGuid, IDatastoreProxy proxy, UnityContainer baselineUnitycontainer,
             IHealthComponent roleHealthComponent, Func<string> getSpecificData, CustomEventLoggingStrategy customEventLoggingStrategy,
             IConfigurationSource configurationSource, IThreadPool threadPool)
             : base("AccessManagerService", AccessManagerRoleServiceState.Empty, threadPool, true, null)

@@ -2,7 +2,7 @@ using Lantedor.AccessControl.AccessManager.Services;
 using Lantedor.AccessControl.Domain.Interfaces;
 using Lantedor.AccessControl.UnitManagement.Azure;
 using Lantedor.Sentinel.Common.Interfaces.DeviceExtension;
-using Microsoft.Practices.Unity;
+using Unity; using Unity.Lifetime; using Unity.Injection; using Unity.Resolution;
 using System;
 using DC = Lantedor.AccessControl.UnitManagement;
 

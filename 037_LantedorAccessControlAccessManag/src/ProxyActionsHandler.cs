@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Microsoft.Practices.Unity;
+using Unity; using Unity.Lifetime; using Unity.Injection; using Unity.Resolution;
 using Lantedor.Diagnostics.Logging;
 using Lantedor.Diagnostics.Performance;
 using Lantedor.AccessControl.AccessManager.Services;

@@ -41,7 +41,7 @@ using Lantedor.Synergis.Common.Interfaces.Role;
 using Lantedor.Synergis.IntegrationCommon.Interfaces;
 using Lantedor.Synergis.Routables.Actions.AccessControl;
 using Lantedor.Synergis.Routables.Events;
-using Microsoft.Practices.Unity;
+using Unity; using Unity.Lifetime; using Unity.Injection; using Unity.Resolution;
 using System.Diagnostics;
 using System.Reactive.Linq;
 using Lantedor.ServiceModel;

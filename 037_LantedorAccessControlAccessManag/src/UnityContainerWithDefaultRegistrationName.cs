@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity; using Unity.Lifetime; using Unity.Injection; using Unity.Resolution;
 using System;
 using System.Collections.Generic;
 using System.Linq;

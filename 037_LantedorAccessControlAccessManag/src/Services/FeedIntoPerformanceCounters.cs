@@ -28,7 +28,7 @@ using Lantedor.AccessControl.UnitManagement.Monitoring;
 using Lantedor.AccessControl.Utils;
 using Lantedor.Diagnostics.Logging;
 using Lantedor.Diagnostics.Performance;
-using Microsoft.Practices.Unity;
+using Unity; using Unity.Lifetime; using Unity.Injection; using Unity.Resolution;
 
 namespace Lantedor.AccessControl.AccessManager.Services
 {

@@ -6,7 +6,7 @@ using Lantedor.HostServer;
 using Lantedor.Platform.Common;
 using Lantedor.Platform.Resources.Provider;
 using Microsoft.Practices.ObjectBuilder2;
-using Microsoft.Practices.Unity;
+using Unity; using Unity.Lifetime; using Unity.Injection; using Unity.Resolution;
 using Microsoft.Practices.Unity.ObjectBuilder;
 using System;
 using System.Collections.Generic;
