@@ -1,0 +1,8 @@
+namespace Lantedor.AccessControl.Extensions.HID.VertX.Common.DataTypes
+{
+    /// <summary>What the controller does with the firmware file transferred to it.</summary>
+    public enum FirmwareUpgradeCommand
+    {
+        InstallAndChangeover,
+    }
+}
