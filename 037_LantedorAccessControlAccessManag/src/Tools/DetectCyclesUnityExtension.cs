@@ -5,9 +5,9 @@ using Lantedor.Diagnostics.Logging.XmlMessages;
 using Lantedor.HostServer;
 using Lantedor.Platform.Common;
 using Lantedor.Platform.Resources.Provider;
-using Microsoft.Practices.ObjectBuilder2;
+using Unity.Builder; using Unity.Strategies;
 using Unity; using Unity.Lifetime; using Unity.Injection; using Unity.Resolution;
-using Microsoft.Practices.Unity.ObjectBuilder;
+using Unity.Extension;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -57,7 +57,7 @@ namespace Lantedor.AccessControl.AccessManager.Tools
             Context.Strategies.Add(strategy, UnityBuildStage.PreCreation);
         }
 
-        private class ResolveTrackingStrategy : BuilderStrategy, IRequiresRecovery
+        private class ResolveTrackingStrategy : BuilderStrategy
         {
             private readonly DetectCyclesUnityExtension m_extension;
 
@@ -66,25 +66,22 @@ namespace Lantedor.AccessControl.AccessManager.Tools
                 m_extension = extension;
             }
 
-            public override void PreBuildUp(IBuilderContext context)
+            public override void PreBuildUp(ref BuilderContext context)
             {
                 // The build key's type is pushed onto this thread's resolution chain; a repeat of
                 // a type already in the chain reports the cycle.
-                CycleDetectionContext.Resolving(m_extension.ResolveCycleDetected, context.OriginalBuildKey.Type);
-
-                // Needed so the strategy gets called back, to clean up the current chain of resolution
-                context.RecoveryStack.Add(this);
+                CycleDetectionContext.Resolving(m_extension.ResolveCycleDetected, context.Type);
             }
 
-            public override void PostBuildUp(IBuilderContext context)
+            public override void PostBuildUp(ref BuilderContext context)
             {
-                CycleDetectionContext.Resolved(context.OriginalBuildKey.Type);
+                CycleDetectionContext.Resolved(context.Type);
             }
 
             public void Recover()
             {
-                // This is called when the resolving of a type fails. The current chain of resolution will stop here, as the
-                // stack unwinds.
+                // Clears the chain after a failed resolve. Unity 5 gives strategies no recovery call, so
+                // after a failure the chain of this thread keeps its entries unless this is called.
                 CycleDetectionContext.Failed();
             }
 

@@ -94,6 +94,32 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.Secure.MockedConfig
         {
         }
 
+        public Task ConnectVertXAsync(CancellationToken token)
+        {
+            return Success();
+        }
+
+        public Task StartWatchDogAsync(CancellationToken token)
+        {
+            return Success();
+        }
+
+        public Task StopWatchDogAsync(CancellationToken token)
+        {
+            return Success();
+        }
+
+        public Task DownloadFileAsync(string remotePath, string localPath, CancellationToken token)
+        {
+            DownloadFile(remotePath, localPath);
+            return Success();
+        }
+
+        public Task<bool> UploadFileAsync(string remotePath, string localPath, CancellationToken token)
+        {
+            return Task.FromResult(UploadFile(remotePath, localPath));
+        }
+
         public void Disconnect()
         {
         }
