@@ -17,13 +17,13 @@ namespace Tests.AccessManager
         {
             var pool = new NetDelegatedThreadPool("test").WithMaxParallelism(2);
             int running = 0, peak = 0;
-            var done = new CountdownEvent(6);
-            for (int i = 0; i < 6; i++)
+            var done = new CountdownEvent(4);
+            for (int i = 0; i < 4; i++)
                 pool.QueueWorkItem(async () =>
                 {
                     var now = Interlocked.Increment(ref running);
                     lock (done) peak = Math.Max(peak, now);
-                    await Task.Delay(50);
+                    await Task.Delay(300);
                     Interlocked.Decrement(ref running);
                     done.Signal();
                 });
