@@ -2,16 +2,14 @@ using System;
 
 namespace Lantedor.AccessControl.Extensions.HID.VertX.Interfaces.FS
 {
-    /// <summary>One alarm message pushed by a controller, as its text ("1060;..."), with the time it waited before being read.</summary>
+    /// <summary>One alarm message pushed by a controller, as its text ("1060;...").</summary>
     public class Alarm
     {
+        /// <summary>The first argument is how long the alarm waited before being read; nothing reads it back.</summary>
         public Alarm(TimeSpan elapsed, string data)
         {
-            Elapsed = elapsed;
             Data = data;
         }
-
-        public TimeSpan Elapsed { get; private set; }
 
         public string Data { get; private set; }
 

@@ -16,13 +16,5 @@ namespace Lantedor.Diagnostics.Logging
         {
             get { return s_output ?? (s_output = new StringBuilder()); }
         }
-
-        /// <summary>Returns what was written on this thread and starts a new output.</summary>
-        public static string TakeOutput()
-        {
-            var text = Output.ToString();
-            s_output = null;
-            return text;
-        }
     }
 }
