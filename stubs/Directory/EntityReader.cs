@@ -83,11 +83,12 @@ namespace Lantedor.Directory.StandIn
                 case EntityType.Role:
                     return new BORole(server, id)
                     {
+                        RoleType = GuidOf(element, element.Attribute("RoleType") != null ? "RoleType" : "Type"),
                         SpecificXml = InnerXml(element.Element("SpecificXml")),
                         PrivateXml = InnerXml(element.Element("PrivateXml"))
                     };
                 default:
-                    return new BOEntity(server, id, type);
+                    return ParkingEntityReader.Create(server, id, type, element) ?? new BOEntity(server, id, type);
             }
         }
 

@@ -51,7 +51,6 @@ namespace Lantedor.Directory.StandIn
             m_routableReceived?.Invoke(this, new RoutableReceivedEventArgs(e.Routable));
         }
 
-        public Guid ApplicationGuid { get; } = Guid.NewGuid();
         public IReportManager ReportManager => this;
         public ILicenseManager LicenseManager => this;
 
@@ -87,36 +86,6 @@ namespace Lantedor.Directory.StandIn
         public Task<WFEntityQueryResult> EntityQueryAsync(EntityQuery query)
         {
             return Task.Run(() => ExecuteEntityQuery(query));
-        }
-
-        public Task DoWorkItemAsync(Action workItem)
-        {
-            var done = new TaskCompletionSource<bool>();
-            QueueUpdateWorkItem(() =>
-            {
-                try
-                {
-                    workItem();
-                    done.TrySetResult(true);
-                }
-                catch (Exception e)
-                {
-                    done.TrySetException(e);
-                }
-            });
-            return done.Task;
-        }
-
-        public IAsyncResult BeginUpdateDS(AsyncCallback callback, object state)
-        {
-            var result = new Lantedor.AsyncResult<EntityUpdateResult>(callback, state);
-            QueueUpdateWorkItem(() => result.Complete(new EntityUpdateResult(SafeUpdateDS())));
-            return result;
-        }
-
-        public EntityUpdateResult EndUpdateDS(IAsyncResult asyncResult)
-        {
-            return ((Lantedor.AsyncResult<EntityUpdateResult>)asyncResult).EndInvoke();
         }
 
         public AppFilter GetFilter()
@@ -244,7 +213,8 @@ namespace Lantedor.Directory.StandIn
 
         public string SpecificXml { get; set; }
         public string PrivateXml { get; set; }
-        public Guid RoleType => Attributes.TryGetValue("Type", out var type) ? new Guid(type) : Guid.Empty;
+        /// <summary>The role's type, from the file's RoleType (or Type) attribute.</summary>
+        public Guid RoleType { get; set; }
 
         public IDictionary<Guid, int> RoleServers => (Attributes.TryGetValue("Servers", out var servers) ? servers : string.Empty)
             .Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select((s, i) => new { Server = Guid.Parse(s), Order = i }).ToDictionary(s => s.Server, s => s.Order);

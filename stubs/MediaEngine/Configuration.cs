@@ -13,7 +13,7 @@ namespace Lantedor.Media
     public static class GlobalMediaConfiguration
     {
         public static TimeSpan AntijitterBufferLength { get; set; } = TimeSpan.FromMilliseconds(300);
-        public static Lantedor.Synergis.Common.Interfaces.Reporting.DataRange<int> UnicastPortAllocations { get; set; }
+        public static Lantedor.DataRange<int> UnicastPortAllocations { get; set; }
         public static string CacheRootLocation { get; set; } = Path.Combine(Path.GetTempPath(), "MediaCache");
         public static bool ClearCacheAtStartup { get; set; }
         public static bool DisplayOverlaysAtDiscovery { get; set; } = true;

@@ -137,16 +137,11 @@ namespace Tests.ClientLibraries
     {
         // Members the Media Gateway calls, which the client libraries' tests do not reach.
         public event EventHandler<RoutableReceivedEventArgs> RoutableReceived { add { } remove { } }
-        public Guid ApplicationGuid => Guid.Empty;
         public IReportManager ReportManager => null;
         public ILicenseManager LicenseManager => null;
         public void LogOff() { }
         public void Dispose() { }
         public System.Threading.Tasks.Task<WFEntityQueryResult> EntityQueryAsync(EntityQuery query) => System.Threading.Tasks.Task.FromResult(ExecuteEntityQuery(query));
-        public bool IsProxyThread() => true;
-        public System.Threading.Tasks.Task DoWorkItemAsync(Action workItem) { workItem(); return System.Threading.Tasks.Task.FromResult(true); }
-        public IAsyncResult BeginUpdateDS(AsyncCallback callback, object state) => throw new NotSupportedException();
-        public EntityUpdateResult EndUpdateDS(IAsyncResult asyncResult) => throw new NotSupportedException();
         public AppFilter GetFilter() => new AppFilter();
         public void SetFilter(AppFilter filter) { }
         public void AddFilter(AppFilter filter) { }
@@ -172,7 +167,6 @@ namespace Tests.ClientLibraries
         public bool ObfuscateEntityNames => false;
         public ILogin Login => null;
 
-        public event EventHandler<EntityAddedEventArgs> EntityAdded { add { } remove { } }
         public event EventHandler<EntityRemovedEventArgs> EntityRemoved { add { } remove { } }
         public event EventHandler<EntityInvalidatedEventArgs> EntityInvalidated { add { } remove { } }
         public IBOSystemConfiguration SystemConfiguration => Configuration;
@@ -199,6 +193,7 @@ namespace Tests.ClientLibraries
         public bool AreAccessLevelsOnLoggedOnUserSufficient(ActionType actionType) => true;
         public bool AreAccessLevelsOnLoggedOnUserSufficient(Guid recipient, ActionType actionType) => true;
         public bool EntityExist(Guid entityGuid) => Entities.ContainsKey(entityGuid);
+        public bool EntityExist(Guid entityGuid, bool queryIfMissing) => Entities.ContainsKey(entityGuid);
         public bool RemoveEntity(Guid entityGuid) => Entities.Remove(entityGuid);
         public T CreateEntity<T>(EntityType type) where T : class, IBOEntity => null;
         public void QueueUpdateWorkItem(Action workItem) => workItem();
@@ -210,6 +205,19 @@ namespace Tests.ClientLibraries
         public System.Threading.Tasks.Task<Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims.EntityAccessTokenQueryResult> GetAccessTokenAsync(Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims.IAccessTokenDescriptor descriptor, List<Guid> entities) => throw new NotSupportedException();
         public System.Threading.Tasks.Task<Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims.SecurityCenterAccessTokenResponse> ObtainTokensAsync(Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims.SecurityCenterAccessTokenRequest request) => throw new NotSupportedException();
         public bool AreAccessLevelsOnLoggedOnUserSufficient(EntityAccessLevel level, Guid entityGuid) => !NoAccess.Contains(entityGuid);
+        // The intrusion kit's entity manager (042): not used by the client libraries.
+        public event EventHandler<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs.LogonFailedEventArgs> LogonFailed { add { } remove { } }
+        public Guid ApplicationGuid => Guid.Empty;
+        public IFileCacheManager FileCacheManager => null;
+        public event EventHandler<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs.EntityAddedEventArgs> EntityAdded { add { } remove { } }
+        public object SyncRoot => this;
+        public bool IsProxyThread() => true;
+        public IAsyncResult BeginUpdateDS(AsyncCallback callback, object state) => throw new NotSupportedException();
+        public Lantedor.Synergis.Common.SystemError EndUpdateDS(IAsyncResult asyncResult) => throw new NotSupportedException();
+        public System.Threading.Tasks.Task<Lantedor.Synergis.Common.SystemError> DoUpdateAsync(Action updateAction) => throw new NotSupportedException();
+        public System.Threading.Tasks.Task DoWorkItemAsync(Action workItem) => throw new NotSupportedException();
+        public System.Threading.Tasks.Task PrefetchAsync(IEnumerable<Guid> entities, ValidFlags flags) => throw new NotSupportedException();
+        public System.Threading.Tasks.Task<WFEntityQueryResult> QueryAsync(EntityQuery query) => throw new NotSupportedException();
     }
 
     class FakeWorkspace : Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace, IPrivileges, IServiceRegistry

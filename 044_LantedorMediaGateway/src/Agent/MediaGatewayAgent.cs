@@ -7,7 +7,6 @@ using System.IO;
 
 using Lantedor.Codec.Video;
 using Lantedor.Diagnostics.Logging;
-using Lantedor.Synergis.Common.Interfaces.Reporting;
 
 using Lantedor.Media.Gateway.Agent.Messages;
 using Lantedor.Media.Gateway.Controllers.Api;

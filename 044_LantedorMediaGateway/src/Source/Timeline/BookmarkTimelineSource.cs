@@ -5,7 +5,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Lantedor;
 using Lantedor.Diagnostics.Logging;
-using Lantedor.Synergis.Common.Interfaces.Reporting;
 using Lantedor.Sentinel.Common.DataSet;
 using Lantedor.Sentinel.Common.DataSet.Video;
 using Lantedor.Sentinel.Common.Interfaces.ReportQuery;

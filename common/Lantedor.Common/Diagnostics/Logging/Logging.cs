@@ -16,17 +16,6 @@ namespace Lantedor.Diagnostics.Logging
         Fatal = 5,
     }
 
-    /// <summary>The level of a trace chosen at run time.</summary>
-    public enum LogSeverity
-    {
-        Debug = LogLevel.Debug,
-        Performance = LogLevel.Performance,
-        Information = LogLevel.Information,
-        Warning = LogLevel.Warning,
-        Error = LogLevel.Error,
-        Fatal = LogLevel.Fatal,
-    }
-
     /// <summary>
     /// One trace message: a composite format with its arguments, and an optional detailed message
     /// (a stack, a dump) written under it.
@@ -44,12 +33,22 @@ namespace Lantedor.Diagnostics.Logging
             Exception = exception;
         }
 
-        /// <summary>The exception the trace is about, written after the message.</summary>
-        public Exception Exception { get; set; }
-
         public string Format { get; private set; }
         public object[] Args { get; private set; }
         public string DetailedMessage { get; set; }
+
+        /// <summary>The arguments of <see cref="DetailedMessage"/> when it is a composite format.</summary>
+        public object[] DetailedMessageArguments { get; set; }
+
+        /// <summary>The exception the entry is about, written under it.</summary>
+        public Exception Exception { get; set; }
+
+        /// <summary>The arguments of the message's format.</summary>
+        public object[] MessageArguments
+        {
+            get { return Args; }
+            set { Args = value ?? new object[0]; }
+        }
 
         public TraceEntry SetDetailedMessage(string detailedMessage)
         {
@@ -63,14 +62,20 @@ namespace Lantedor.Diagnostics.Logging
             return this;
         }
 
+        /// <summary>The formatted message; setting it replaces the format.</summary>
         public string Message
         {
             get { return Args.Length == 0 ? Format : string.Format(CultureInfo.InvariantCulture, Format, Args); }
+            set { Format = value ?? string.Empty; }
         }
 
         public override string ToString()
         {
-            return DetailedMessage == null ? Message : Message + Environment.NewLine + DetailedMessage;
+            var detail = DetailedMessage == null || DetailedMessageArguments == null || DetailedMessageArguments.Length == 0
+                ? DetailedMessage
+                : string.Format(CultureInfo.InvariantCulture, DetailedMessage, DetailedMessageArguments);
+            var text = detail == null ? Message : Message + Environment.NewLine + detail;
+            return Exception == null ? text : text + Environment.NewLine + Exception;
         }
     }
 
@@ -80,9 +85,9 @@ namespace Lantedor.Diagnostics.Logging
     /// </summary>
     public sealed class LogChannel
     {
-        private readonly Logger m_logger;
+        private readonly InstanceLogger m_logger;
 
-        internal LogChannel(Logger logger, LogLevel level)
+        internal LogChannel(InstanceLogger logger, LogLevel level)
         {
             m_logger = logger;
             Level = level;
@@ -103,6 +108,9 @@ namespace Lantedor.Diagnostics.Logging
         bool IsDebugEnabled { get; }
         bool IsPerformanceEnabled { get; }
         bool IsInformationEnabled { get; }
+        bool IsWarningEnabled { get; }
+        bool IsErrorEnabled { get; }
+        bool IsFatalEnabled { get; }
 
         /// <summary>Null while the level is disabled.</summary>
         LogChannel Debug { get; }
@@ -110,6 +118,7 @@ namespace Lantedor.Diagnostics.Logging
         LogChannel Info { get; }
         LogChannel Warning { get; }
         LogChannel Error { get; }
+        LogChannel Fatal { get; }
 
         void TraceDebug(string format, params object[] args);
         void TraceDebug(TraceEntry entry);
@@ -118,6 +127,7 @@ namespace Lantedor.Diagnostics.Logging
         void TracePerformance(string format, params object[] args);
         void TracePerformance(TraceEntry entry);
         void TraceInformation(string format, params object[] args);
+        void TraceInformation(Exception exception, string format, params object[] args);
         void TraceWarning(string format, params object[] args);
         void TraceWarning(Exception exception, string format, params object[] args);
         void TraceWarning(TraceEntry entry);
@@ -127,7 +137,7 @@ namespace Lantedor.Diagnostics.Logging
         void TraceFatal(string format, params object[] args);
 
         /// <summary>Traces the entry at the severity.</summary>
-        void Trace(LogSeverity severity, TraceEntry entry);
+        void Trace(Core.LogSeverity severity, TraceEntry entry);
 
         /// <summary>Traces the message when disposed, with the time since the call (at debug level).</summary>
         IDisposable TraceStopWatch(string message);
@@ -142,11 +152,12 @@ namespace Lantedor.Diagnostics.Logging
         object Owner { get; }
     }
 
-    internal class Logger : IInstanceLogger
+    /// <summary>The logger the manager hands out; <see cref="Core.ClassLogger"/> is the one named after a class.</summary>
+    public class InstanceLogger : IInstanceLogger
     {
         private bool m_disposed;
 
-        internal Logger(string name, object owner)
+        internal InstanceLogger(string name, object owner)
         {
             Name = name;
             Owner = owner;
@@ -157,7 +168,8 @@ namespace Lantedor.Diagnostics.Logging
 
         private bool IsEnabled(LogLevel level)
         {
-            return !m_disposed && level >= GlobalLogManager.MinimumLevel;
+            return !m_disposed && (level >= GlobalLogManager.MinimumLevel
+                || DebugMethodContext.IsSubscribed(Owner == null ? Name : Owner.GetType().FullName, level));
         }
 
         private LogChannel Channel(LogLevel level)
@@ -168,11 +180,15 @@ namespace Lantedor.Diagnostics.Logging
         public bool IsDebugEnabled { get { return IsEnabled(LogLevel.Debug); } }
         public bool IsPerformanceEnabled { get { return IsEnabled(LogLevel.Performance); } }
         public bool IsInformationEnabled { get { return IsEnabled(LogLevel.Information); } }
+        public bool IsWarningEnabled { get { return IsEnabled(LogLevel.Warning); } }
+        public bool IsErrorEnabled { get { return IsEnabled(LogLevel.Error); } }
+        public bool IsFatalEnabled { get { return IsEnabled(LogLevel.Fatal); } }
         public LogChannel Debug { get { return Channel(LogLevel.Debug); } }
         public LogChannel Performance { get { return Channel(LogLevel.Performance); } }
         public LogChannel Info { get { return Channel(LogLevel.Information); } }
         public LogChannel Warning { get { return Channel(LogLevel.Warning); } }
         public LogChannel Error { get { return Channel(LogLevel.Error); } }
+        public LogChannel Fatal { get { return Channel(LogLevel.Fatal); } }
 
         public void TraceDebug(string format, params object[] args) { Write(LogLevel.Debug, null, new TraceEntry(format, args)); }
         public void TraceDebug(TraceEntry entry) { Write(LogLevel.Debug, null, entry); }
@@ -181,6 +197,7 @@ namespace Lantedor.Diagnostics.Logging
         public void TracePerformance(string format, params object[] args) { Write(LogLevel.Performance, null, new TraceEntry(format, args)); }
         public void TracePerformance(TraceEntry entry) { Write(LogLevel.Performance, null, entry); }
         public void TraceInformation(string format, params object[] args) { Write(LogLevel.Information, null, new TraceEntry(format, args)); }
+        public void TraceInformation(Exception exception, string format, params object[] args) { Write(LogLevel.Information, exception, new TraceEntry(format, args)); }
         public void TraceWarning(string format, params object[] args) { Write(LogLevel.Warning, null, new TraceEntry(format, args)); }
         public void TraceWarning(Exception exception, string format, params object[] args) { Write(LogLevel.Warning, exception, new TraceEntry(format, args)); }
         public void TraceWarning(TraceEntry entry) { Write(LogLevel.Warning, null, entry); }
@@ -188,7 +205,16 @@ namespace Lantedor.Diagnostics.Logging
         public void TraceError(Exception exception, string format, params object[] args) { Write(LogLevel.Error, exception, new TraceEntry(format, args)); }
         public void TraceError(TraceEntry entry) { Write(LogLevel.Error, null, entry); }
         public void TraceFatal(string format, params object[] args) { Write(LogLevel.Fatal, null, new TraceEntry(format, args)); }
-        public void Trace(LogSeverity severity, TraceEntry entry) { Write((LogLevel)severity, null, entry); }
+        public void Trace(Core.LogSeverity severity, TraceEntry entry) { Write(ToLevel(severity), null, entry); }
+
+        private static LogLevel ToLevel(Core.LogSeverity severity)
+        {
+            if ((severity & Core.LogSeverity.ERROR) != 0) return LogLevel.Error;
+            if ((severity & Core.LogSeverity.WARNING) != 0) return LogLevel.Warning;
+            if ((severity & Core.LogSeverity.INFORMATION) != 0) return LogLevel.Information;
+            if ((severity & Core.LogSeverity.PERFORMANCE) != 0) return LogLevel.Performance;
+            return LogLevel.Debug;
+        }
 
         public IDisposable TraceStopWatch(string message)
         {
@@ -258,16 +284,26 @@ namespace Lantedor.Diagnostics.Logging
 
         public static LogLevel MinimumLevel { get; set; }
 
+        /// <summary>A logger that writes nothing (a disposed one).</summary>
+        public static readonly ILogger NullLogger = CreateNullLogger();
+
+        private static ILogger CreateNullLogger()
+        {
+            var logger = new InstanceLogger("Null", null);
+            logger.Dispose();
+            return logger;
+        }
+
         public static ILogger GetClassLogger(Type type)
         {
-            return new Logger(type.FullName, null);
+            return new Core.ClassLogger(type.FullName);
         }
 
         /// <summary>A logger named after the owner's type (or the given name) and numbered.</summary>
         public static IInstanceLogger CreateInstanceLogger(object owner, string name = null)
         {
             var baseName = name ?? (owner == null ? "Instance" : owner.GetType().Name);
-            return new Logger(baseName + "#" + Interlocked.Increment(ref s_instanceCount), owner);
+            return new InstanceLogger(baseName + "#" + Interlocked.Increment(ref s_instanceCount), owner);
         }
 
         internal static void Write(LogLevel level, string loggerName, string text)

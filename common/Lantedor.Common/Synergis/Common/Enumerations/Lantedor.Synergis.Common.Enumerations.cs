@@ -10,6 +10,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         System,
         User,
         UserGroup,
+        /// <summary>The same kind as <see cref="UserGroup"/>, under the name the intrusion driver kit uses.</summary>
+        Usergroup = UserGroup,
         Camera,
         VideoEncoderDevice,
         Application,
@@ -82,6 +84,9 @@ namespace Lantedor.Synergis.Common.Enumerations
         VisitationReportTask,
         Web,
         Zone,
+        /// <summary>A parking zone of the LPR role (045), and its rules (parking rules and permits).</summary>
+        Lpr,
+        LprHotlistRule,
         /// <summary>The system's Media Router (stream locator) configuration.</summary>
         MediaRouter,
     }
@@ -127,6 +132,14 @@ namespace Lantedor.Synergis.Common.Enumerations
         WorkspaceValid = 1L << 23,
         /// <summary>A partition's description and rights: what the access-right views check admin status with.</summary>
         EE_RB_DescRib = 1L << 24,
+        /// <summary>The entity's dates (creation, activation, expiration).</summary>
+        DateTime = 1L << 25,
+        /// <summary>The entity's text fields (first and last names, ...).</summary>
+        String = 1L << 26,
+        /// <summary>Who may see and change the entity.</summary>
+        SecurityDescriptor = 1L << 27,
+        /// <summary>The roles and external systems that own the entity.</summary>
+        ExternalOwnershipInfo = 1L << 28,
         /// <summary>The running states of an application or role.</summary>
         RunningStates = RunningState,
         /// <summary>The entity's parents.</summary>
@@ -172,6 +185,10 @@ namespace Lantedor.Synergis.Common.Enumerations
     {
         None = 0,
         PtzCommand,
+        /// <summary>An operator asked for a parking zone's inventory reset (045).</summary>
+        ResetRequested,
+        /// <summary>An operator asked for the in-lot violations of a parking zone to be enforced (045).</summary>
+        EnforceRequested,
     }
 
     /// <summary>Event types of the platform; NoEvent marks a trail entry that no event produced.</summary>
@@ -182,6 +199,31 @@ namespace Lantedor.Synergis.Common.Enumerations
         ThreatLevelCleared,
         /// <summary>An event type this client does not know; never offered in event filters.</summary>
         UnknownEvent,
+        /// <summary>Parking zone events (045): a vehicle parked in or left a zone.</summary>
+        ParkingAreaParked = 9720,
+        ParkingAreaExit,
+        ParkingZoneInventoryReset,
+        ParkingZoneCapacityThresholdReached,
+        /// <summary>Parking session events (045), one a state of the session; 046 stores them under the
+        /// short names below.</summary>
+        ParkingSessionStart = 9731,
+        ParkingSessionConvenienceTime,
+        ParkingSessionGracePeriod,
+        ParkingSessionValidatingPaidTime,
+        ParkingSessionPaidTime,
+        ParkingSessionInViolation,
+        ParkingSessionEnforcement,
+        ParkingSessionCompletion,
+        ParkingStart = ParkingSessionStart,
+        ParkingConvenience = ParkingSessionConvenienceTime,
+        ParkingGrace = ParkingSessionGracePeriod,
+        /// <summary>Paid time is being validated: the phase before it goes on.</summary>
+        ParkingEnd = ParkingSessionValidatingPaidTime,
+        ParkingPaid = ParkingSessionPaidTime,
+        PaidTime = ParkingSessionPaidTime,
+        ParkingViolation = ParkingSessionInViolation,
+        ParkingEnforced = ParkingSessionEnforcement,
+        ParkingUnpaid = ParkingSessionCompletion,
         BookmarkActive,
         BookmarkDeleted,
         BookmarkStarted,

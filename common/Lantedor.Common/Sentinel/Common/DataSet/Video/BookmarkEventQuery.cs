@@ -15,11 +15,15 @@ namespace Lantedor.Sentinel.Common.DataSet.Video
 
         public bool IncludeEncrypted { get; }
 
+        public Lantedor.Synergis.Common.Enumerations.ReportQueryType ReportQueryType => Lantedor.Synergis.Common.Enumerations.ReportQueryType.VideoEvent;
+
+        public Guid UniqueId { get; } = Guid.NewGuid();
+
         public Dictionary<Guid, EntityType> Entities { get; } = new Dictionary<Guid, EntityType>();
 
         public SortingOption SortOrder { get; set; }
 
-        public Lantedor.Synergis.Common.Interfaces.Reporting.DataRange<DateTime> TimeRange { get; set; }
+        public DataRange<DateTime> TimeRange { get; set; }
 
         public void AddEntityToQuery(Guid entity, EntityType type)
         {

@@ -14,6 +14,10 @@ namespace Lantedor.Sentinel.Common.DataSet.Video
 
         public bool IncludeEncrypted { get; }
 
+        public Lantedor.Synergis.Common.Enumerations.ReportQueryType ReportQueryType => Lantedor.Synergis.Common.Enumerations.ReportQueryType.Thumbnail;
+
+        public Guid UniqueId { get; } = Guid.NewGuid();
+
         public List<Request> Requests { get; } = new List<Request>();
 
         public void AddTimestamp(Guid camera, DateTime time, int width)

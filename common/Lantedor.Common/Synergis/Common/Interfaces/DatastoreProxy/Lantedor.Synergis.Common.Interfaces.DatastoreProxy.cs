@@ -24,7 +24,6 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
     /// <summary>The proxy's cache of Directory entities.</summary>
     public partial interface IEntityManager : IWorkItemQueuer
     {
-        event EventHandler<EntityAddedEventArgs> EntityAdded;
         event EventHandler<EntityRemovedEventArgs> EntityRemoved;
         event EventHandler<EntityInvalidatedEventArgs> EntityInvalidated;
 
@@ -72,28 +71,44 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Workflows
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
 {
     /// <summary>One entity named by a change notification, with the data groups that changed.</summary>
-    public class EntityUpdate : Lantedor.Synergis.Routables.Events.EventInsertData
+    public class EntityUpdate : Lantedor.Synergis.Routables.Events.EventUpdateData
     {
         public EntityUpdate(Guid entityGuid, EntityType entityType, ValidFlags validFlag)
             : base(entityGuid, entityType, validFlag)
         {
         }
+
+        public string EntityName { get; set; }
+
+        /// <summary>The application that owns the entity.</summary>
+        public Guid OwnerApplicationGuid { get; set; }
+
+        /// <summary>The same as <see cref="OwnerApplicationGuid"/>, the name invalidation handlers read.</summary>
+        public Guid ApplicationGuid
+        {
+            get { return OwnerApplicationGuid; }
+        }
     }
 
-    public class EntityRemovedEventArgs : System.EventArgs
+    public class EntityRemovedEventArgs : UpdateEventArgs
     {
         public EntityRemovedEventArgs(IEnumerable<EntityUpdate> updates)
         {
             Updates = new List<EntityUpdate>(updates);
         }
 
-        public IList<EntityUpdate> Updates { get; private set; }
+        public new IList<EntityUpdate> Updates { get; private set; }
 
-        /// <summary>True when the entities were removed by this process.</summary>
+        protected override IEnumerable<EntityUpdate> GetUpdates() => Updates;
+
+        /// <summary>True when the change was written by this process.</summary>
         public bool IsLocalUpdate { get; set; }
+
+        /// <summary>True when the change undoes an update that failed.</summary>
+        public bool IsRollbackUpdate { get; set; }
     }
 
-    public class EntityInvalidatedEventArgs : System.EventArgs
+    public class EntityInvalidatedEventArgs : UpdateEventArgs
     {
         public EntityInvalidatedEventArgs(IEnumerable<EntityUpdate> updates, bool isLocalUpdate)
         {
@@ -101,10 +116,15 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
             IsLocalUpdate = isLocalUpdate;
         }
 
-        public IList<EntityUpdate> Updates { get; private set; }
+        public new IList<EntityUpdate> Updates { get; private set; }
+
+        protected override IEnumerable<EntityUpdate> GetUpdates() => Updates;
 
         /// <summary>True when the change was written by this process.</summary>
         public bool IsLocalUpdate { get; private set; }
+
+        /// <summary>True when the change undoes an update that failed.</summary>
+        public bool IsRollbackUpdate { get; set; }
     }
 }
 

@@ -19,9 +19,6 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         /// <summary>Actions, events and notifications the Directory sends to this connection.</summary>
         event EventHandler<RoutableReceivedEventArgs> RoutableReceived;
 
-        /// <summary>The id of the application this connection is.</summary>
-        Guid ApplicationGuid { get; }
-
         IReportManager ReportManager { get; }
 
         ILicenseManager LicenseManager { get; }
@@ -51,6 +48,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         void DecrementLicense(TLicenseInfo.LicenseItem item, int count);
     }
 
+    /// <summary>How writing the entity edits to the Directory went.</summary>
     public class EntityUpdateResult
     {
         public EntityUpdateResult(bool success, string error = null)
@@ -61,6 +59,12 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
 
         public bool Success { get; private set; }
         public string Error { get; private set; }
+
+        /// <summary>The result of an update that ended with the error, or with none (null).</summary>
+        public static implicit operator EntityUpdateResult(SystemError error)
+        {
+            return error == null ? new EntityUpdateResult(true) : new EntityUpdateResult(false, "Error #" + error.ResourceId + (error.Origin == null ? string.Empty : ": " + error.Origin.Message));
+        }
     }
 
     /// <summary>What a connection asks the Directory to keep it informed of: entities (with their data groups), entity types, events.</summary>
@@ -74,16 +78,6 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
     public partial interface IEntityManager
     {
         Task<WFEntityQueryResult> EntityQueryAsync(EntityQuery query);
-
-        /// <summary>True on the thread that runs the connection's entity updates.</summary>
-        bool IsProxyThread();
-
-        /// <summary>Runs the work on the update thread.</summary>
-        Task DoWorkItemAsync(Action workItem);
-
-        IAsyncResult BeginUpdateDS(AsyncCallback callback, object state);
-
-        EntityUpdateResult EndUpdateDS(IAsyncResult asyncResult);
 
         /// <summary>A copy of the connection's filter.</summary>
         AppFilter GetFilter();
