@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using Lantedor.VideoSurveillance.Common.Messages;
 
 namespace Lantedor.Archiver.Database.Data
 {

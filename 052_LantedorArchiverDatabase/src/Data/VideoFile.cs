@@ -8,7 +8,6 @@ using System.Text;
 using Lantedor.Data;
 using Lantedor.Data.BulkTable;
 using Lantedor.Utils;
-using Lantedor.VideoSurveillance.Common.Messages;
 
 namespace Lantedor.Archiver.Database.Data
 {

@@ -6,7 +6,6 @@ using Lantedor.Archiver.Database.DataLayer.Queries;
 using Lantedor.Archiver.Database.Query;
 using Lantedor.VideoSurveillance.Common.Enumerations;
 using Microsoft.Ccr.Core;
-using Lantedor.Sentinel.Common.Config.EntityConfig;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Sentinel.Common.Config.Enumerations;
 

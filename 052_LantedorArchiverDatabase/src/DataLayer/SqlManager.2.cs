@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Linq;
-using Lantedor.Archiver.Database.Configuration;
 using Lantedor.Archiver.Database.Data;
 using Lantedor.Archiver.Database.DataLayer.Queries;
 using Lantedor.Archiver.Database.Query;
@@ -22,7 +21,7 @@ namespace Lantedor.Archiver.Database.DataLayer
             string sourceName = string.Empty;
             // Directory.GetParent returns null for a root or empty parent; both levels are checked
             // so a shallow path yields an empty source name instead of a null dereference.
-            DirectoryInfo info = Directory.GetParent(file.Path);
+            DirectoryInfo info = System.IO.Directory.GetParent(file.Path);
             if (info != null && info.Parent != null)
             {
                 // The file's grandparent folder names the source: for a path shaped like
@@ -96,6 +95,10 @@ namespace Lantedor.Archiver.Database.DataLayer
             }
         }
 
+        // Dbg_RepairUnclosedVideoFiles reads each unclosed file's end time from the header of the
+        // recording engine's archive format (IG64ArchiveReader.Header), which only the engine
+        // knows and this checkout does not describe; it stays out of the build.
+#if SQLMANAGER_ARCHIVE_HEADER
         [DebugMethod(DisplayName = "Repair unclosed video files")]
         [UserCommand("Archiver Database commands")]
         private void Dbg_RepairUnclosedVideoFiles()
@@ -163,6 +166,7 @@ namespace Lantedor.Archiver.Database.DataLayer
                 output.AppendLine("Database not connected.");
             }
         }
+#endif
 
         string ISqlManager.Name => Name;
     }

@@ -8,20 +8,9 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using Lantedor.Archiver.Database.Data;
 using Lantedor.Archiver.Database.DataLayer.Queries;
-using Lantedor.Archiver.Database.EventSynchronization;
 using Lantedor.Archiver.Database.Query;
-using Lantedor.Bcl;
-using Lantedor.Communication.DataSocket;
 using Lantedor.Concurrency;
-using Lantedor.ControlService.WebSocketExtensions;
-using Lantedor.Data.Messages;
 using Lantedor.Diagnostics.Logging;
-using Lantedor.Platform.Interfaces.Services;
-using Lantedor.Platform.Resources.Cache;
-using Lantedor.RoleManagement.Lib;
-using Lantedor.ServiceModel.DataSocket;
-using Lantedor.ServiceModel.Monitoring;
-using Lantedor.ServiceModel.WCF;
 using Lantedor.Utils;
 using Microsoft.Ccr.Core;
 
@@ -95,7 +84,7 @@ namespace Lantedor.Archiver.Database.DataLayer
         /// IAsyncResult to the port, so the caller's thread is never blocked. A result is always
         /// returned to the query, even when the lookup fails.
         /// </summary>
-        private IEnumerator<ITask> GetBackupFilesTask(GetBackupFilesQuery query)
+        protected virtual IEnumerator<ITask> GetBackupSets(GetBackupFilesQuery query)
         {
             Logger.TraceInformation("SqlManager: Get backup sets.");
             var port = new Port<IAsyncResult>();
@@ -156,40 +145,8 @@ namespace Lantedor.Archiver.Database.DataLayer
             ReturnQueryResult(query, new GetBackupFilesQueryResult(query, backupSets));
         }
 
-        private
-            sealed partial class cx :
-                IEnumerator<ITask>,
-                IDisposable,
-                IEnumerator
-        {
-
-            private
-                int
-                state;
-            private
-                ITask
-                current;
-            public
-                SqlManager
-                owner;
-            public
-                SqlQuery
-                query;
-            private
-                Stopwatch
-                stopwatch;
-
-            [DebuggerHidden]
-            public cx(int initialState)
-            {
-                // The state value selects where MoveNext resumes.
-                state = initialState;
-            }
-
-            [DebuggerHidden]
-            void IDisposable.Dispose()
-            {
-            }
-        }
+        // The decompiled state machine 'cx' of an iterator (fields owner, query, stopwatch) stood
+        // here; it only repeats the iterator that SqlManager.4.cs's ExecuteQuery holds in source
+        // form, and is left out.
     }
 }

@@ -10,15 +10,9 @@ using System.Linq;
 using System.Threading;
 using Lantedor.Archiver.Database.Data;
 using Lantedor.Archiver.Database.DataLayer.Queries;
-using Lantedor.Archiver.Database.DataLayer.Upgrade;
-using Lantedor.Archiver.Database.Validation;
 using Lantedor.Concurrency;
 using Lantedor.Diagnostics.Logging;
 using Lantedor.Platform;
-using Lantedor.Platform.Authentication.Impersonation;
-using Lantedor.Platform.Roles;
-using Lantedor.Platform.Roles.Info;
-using Lantedor.Platform.Routables;
 using Lantedor.Utils;
 using Microsoft.Ccr.Core;
 using System.Configuration;
@@ -34,37 +28,13 @@ namespace Lantedor.Archiver.Database.DataLayer
     {
         #region Fields
 
-        private readonly List<SqlQuery> m_pendingQueries;
-        private IDatabaseHandler m_databaseHandler;
-        private bool m_databaseConnected;
+        // The pending queries and the connected flag are SqlManager.cs's (one copy each); this
+        // revision's database handler, connection string and constructor from (ILogger, string,
+        // IServiceProvider) belong to a core that SqlManager.cs replaces, and are left out.
         private bool m_configurationLoaded;
 
         #endregion
 
-        #region Constructor / Destructor
-
-        /// <summary>
-        /// Initializes a new instance of the <see cref="SqlManager"/> class.
-        /// </summary>
-        /// <param name="logger">The logger.</param>
-        /// <param name="connectionString">The connection string to the sql database</param>
-        /// <param name="context">The component context</param>
-        public SqlManager(ILogger logger, string connectionString, IServiceProvider context)
-            : base(logger)
-        {
-            // The pending list is created before anything else so a query arriving before the
-            // first connection can always be parked.
-            m_pendingQueries = new List<SqlQuery>();
-            Context = context;
-            // Registry settings must be loaded before reading AppSettings below, or the extra
-            // connection options would be missing from ConnectionString.
-            ConfigurationManager.InitializeAppSettingsConfigurationSettingsFromRegistry(logger);
-
-            ConnectionString = SqlConnectionStringBuilderExtension.AddConnectionOptionsToConnectionString(connectionString, ConfigurationManager.AppSettings[ArchiverSettings.ArchiverDBConnectionOptions.Value], logger);
-            
-        }
-
-        #endregion
 
         #region Event processing
 
@@ -143,7 +113,7 @@ namespace Lantedor.Archiver.Database.DataLayer
                     {
                         var info = ((object)query) as UpdateVideoFileQuery;
                         if (info != null)
-                            yield return new SafeIterativeTask<UpdateVideoFileQuery>(info, UpdateVideoFiles);
+                            yield return new SafeIterativeTask<UpdateVideoFileQuery>(info, BeginUpdateVideoFile);
                     }
                     break;
                 case SqlQueryType.DeleteEvent:
@@ -171,28 +141,28 @@ namespace Lantedor.Archiver.Database.DataLayer
                     {
                         var info = ((object)query) as GetSourcesQuery;
                         if (info != null)
-                            yield return new SafeIterativeTask<GetSourcesQuery>(info, GetSources);
+                            yield return new SafeIterativeTask<GetSourcesQuery>(info, DoGetSources);
                     }
                     break;
                 case SqlQueryType.GetCollections:
                     {
                         var info = ((object)query) as GetCollectionsQuery;
                         if (info != null)
-                            yield return new SafeIterativeTask<GetCollectionsQuery>(info, GetCollections);
+                            yield return new SafeIterativeTask<GetCollectionsQuery>(info, ExecuteGetCollectionsQuery);
                     }
                     break;
                 case SqlQueryType.GetAllVideoFiles:
                     {
                         var info = ((object)query) as GetAllVideoFilesQuery;
                         if (info != null)
-                            yield return new SafeIterativeTask<GetAllVideoFilesQuery>(info, GetAllVideoFiles);
+                            yield return new SafeIterativeTask<GetAllVideoFilesQuery>(info, ExecuteAllVideoFilesQuery);
                     }
                     break;
                 case SqlQueryType.GetVideoFileFromPath:
                     {
                         var info = ((object)query) as GetVideoFileFromPathQuery;
                         if (info != null)
-                            yield return new SafeIterativeTask<GetVideoFileFromPathQuery>(info, GetVideoFileFromPath);
+                            yield return new SafeIterativeTask<GetVideoFileFromPathQuery>(info, DoGetVideoFileFromPath);
                     }
                     break;
                 case SqlQueryType.GetVideoFilesToDelete:
@@ -206,14 +176,14 @@ namespace Lantedor.Archiver.Database.DataLayer
                     {
                         var info = ((object)query) as GetExpiredVideoFilesQuery;
                         if (info != null)
-                            yield return new SafeIterativeTask<GetExpiredVideoFilesQuery>(info, GetExpiredVideoFiles);
+                            yield return new SafeIterativeTask<GetExpiredVideoFilesQuery>(info, ExecuteExpiredVideoFilesQuery);
                     }
                     break;
                 case SqlQueryType.GetLostVideoFiles:
                     {
                         var info = ((object)query) as GetLostVideoFilesQuery;
                         if (info != null)
-                            yield return new SafeIterativeTask<GetLostVideoFilesQuery>(info, GetLostVideoFiles);
+                            yield return new SafeIterativeTask<GetLostVideoFilesQuery>(info, ExecuteGetLostVideoFilesQuery);
                     }
                     break;
                 case SqlQueryType.CheckForGhostArchives:
@@ -227,7 +197,7 @@ namespace Lantedor.Archiver.Database.DataLayer
                     {
                         var info = ((object)query) as GetProtectionInfoQuery;
                         if (info != null)
-                            yield return new SafeIterativeTask<GetProtectionInfoQuery>(info, GetProtectionInfo);
+                            yield return new SafeIterativeTask<GetProtectionInfoQuery>(info, ExecuteGetProtectionInfoQuery);
                     }
                     break;
                 case SqlQueryType.ProtectVideoFile:
@@ -255,14 +225,14 @@ namespace Lantedor.Archiver.Database.DataLayer
                     {
                         var info = ((object)query) as GetDiskUsageQuery;
                         if (info != null)
-                            yield return new SafeIterativeTask<GetDiskUsageQuery>(info, GetDiskUsage);
+                            yield return new SafeIterativeTask<GetDiskUsageQuery>(info, ExecuteDiskUsageQuery);
                     }
                     break;
                 case SqlQueryType.GetEncoderStats:
                     {
                         var info = ((object)query) as GetEncoderStatsQuery;
                         if (info != null)
-                            yield return new SafeIterativeTask<GetEncoderStatsQuery>(info, GetEncoderStats);
+                            yield return new SafeIterativeTask<GetEncoderStatsQuery>(info, ExecuteEncoderStatsQuery);
                     }
                     break;
                 case SqlQueryType.UpdateBlockingInfo:
@@ -304,7 +274,7 @@ namespace Lantedor.Archiver.Database.DataLayer
                     {
                         var info = ((object)query) as GetExcessiveRetentionEventQuery;
                         if (info != null)
-                            yield return new SafeIterativeTask<GetExcessiveRetentionEventQuery>(info, GetExcessiveRetentionEvent);
+                            yield return new SafeIterativeTask<GetExcessiveRetentionEventQuery>(info, ExecuteGetExcessiveRetentionEventQuery);
                     }
                     break;
             }
@@ -316,7 +286,7 @@ namespace Lantedor.Archiver.Database.DataLayer
             if (stopWatch.ElapsedMilliseconds > 0)
             {
                 // Trace simple information about the treating time for this query
-                Logger.TraceInformation("SqlManager: Treating query {0} from source {1} in {2} ms ({3}).", query.QueryType, query.Source, stopWatch.ElapsedMilliseconds, Utilities.ToLogTime(query.QueryTime));
+                Logger.TraceInformation("SqlManager: Treating query {0} from source {1} in {2} ms ({3}).", query.QueryType, query.Source, stopWatch.ElapsedMilliseconds, query.QueryTime.ToLogTime());
             }
 
             // Integrity checks are skipped for inserts and video file updates even when requested,
@@ -335,6 +305,10 @@ namespace Lantedor.Archiver.Database.DataLayer
 
         #region Callbacks
 
+        // OnSqlCallback below is the other revision's: it reads a reply port from a single query
+        // as the async state, which this checkout's queries do not carry (its batched video file
+        // update passes the list of its queries). SqlManager.Handlers.cs holds this checkout's.
+#if SQLMANAGER_OTHER_REVISION
         /// <summary>
         /// Calls the deferred sql callback.
         /// </summary>
@@ -352,6 +326,7 @@ namespace Lantedor.Archiver.Database.DataLayer
                                              });
         }
 
+#endif
         #endregion
 
         #region IArchiverDatabaseContainer Members
@@ -363,7 +338,7 @@ namespace Lantedor.Archiver.Database.DataLayer
         {
             get
             {
-                return Configuration.CurrentDatabaseUser;
+                return m_databaseConfiguration.DatabaseUser;
             }
         }
 
@@ -385,14 +360,12 @@ namespace Lantedor.Archiver.Database.DataLayer
             // Marking the database disconnected first means queries arriving after this point are
             // parked or answered empty instead of hitting the failed connection.
             m_databaseConnected = false;
-            // The handler field is copied to a local so the null check and the post act on the
-            // same instance if the field is cleared meanwhile.
-            var tempDatabaseHandler = m_databaseHandler;
-            if (tempDatabaseHandler != null)
+            // The state machine goes back to startup and reconnects, rather than this thread that
+            // saw the SQL error.
+            var databaseLayer = m_archiverDatabaseLayer;
+            if (databaseLayer != null)
             {
-                // Posting BadConnectError to the handler's port lets the connection logic react
-                // asynchronously, rather than reconnecting on the thread that saw the SQL error.
-                tempDatabaseHandler.Database.TypedPost(m_databaseHandler.Database.BadConnectError());
+                databaseLayer.ResetStateMachine();
             }
         }
 
@@ -402,7 +375,7 @@ namespace Lantedor.Archiver.Database.DataLayer
         /// <param name="dumpFolderPath">The path of the dump folder.</param>
         public void DumpDatabase(string dumpFolderPath)
         {
-            if (Directory.Exists(dumpFolderPath) == false)
+            if (System.IO.Directory.Exists(dumpFolderPath) == false)
             {
                 LogError("SqlManager: Cannot dump database, the directory '{0}' does not exist.", dumpFolderPath);
                 return;
@@ -474,7 +447,7 @@ namespace Lantedor.Archiver.Database.DataLayer
         /// <summary>
         /// Retrieves the database queue.
         /// </summary>
-        public TaskQueue DatabaseQueue
+        public DispatcherQueue DatabaseQueue
         {
             get
             {
@@ -497,16 +470,9 @@ namespace Lantedor.Archiver.Database.DataLayer
         /// </summary>
         public void Reconnect()
         {
-            // Reuses the connection string built in the constructor, so connection options from
-            // configuration also apply on reconnect.
-            PostConnectToDatabase(this.ConnectionString, true);
+            // The state machine reconnects with the configured database settings.
+            m_archiverDatabaseLayer.ResetStateMachine();
         }
-
-        /// <summary>
-        /// The connection string for this SqlManager - should contain shard information
-        /// for mirrored instances.
-        /// </summary>
-        public string ConnectionString { get; private set; }
 
         #endregion
     }

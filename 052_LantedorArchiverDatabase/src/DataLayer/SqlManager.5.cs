@@ -7,28 +7,14 @@ using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using Lantedor.Archiver.Database.Data;
-using Lantedor.Archiver.Database.DataLayer.Extensions;
 using Lantedor.Archiver.Database.DataLayer.Queries;
-using Lantedor.Archiver.Database.Logic;
 using Lantedor.Archiver.Database.Query;
-using Lantedor.Base;
-using Lantedor.CalendarManager;
-using Lantedor.CalendarManager.Core;
-using Lantedor.CalendarManager.Helpers;
-using Lantedor.CalendarManager.Objects;
 using Lantedor.Concurrency;
 using Lantedor.Diagnostics.Logging;
-using Lantedor.FileSystem;
-using Lantedor.Platform.Schedules;
-using Lantedor.SQLite;
-using Lantedor.RoleManagement.Utilities.Interfaces;
-using Lantedor.VideoSurveillance.Core.Interfaces;
 using Lantedor.VideoSurveillance.Common;
-using Lantedor.VideoSurveillance.Common.Enums;
 using Microsoft.Ccr.Core;
-using Lantedor.VideoSurveillance.Common.Events;
 using Environment = System.Environment;
-using FileUtils = Lantedor.VideoSurveillance.Common.FileUtils;
+using UniqueSource = Lantedor.Archiver.Database.Data.UniqueSource;
 
 namespace Lantedor.Archiver.Database.DataLayer
 {
@@ -304,6 +290,11 @@ namespace Lantedor.Archiver.Database.DataLayer
             ReturnQueryResult(query, new GetProtectionInfoQueryResult(query, protectionInfos));
         }
 
+        // GetSources and ExecuteGetSourcesQuery below are written against another revision's
+        // GetSourcesQuery (several search criteria, filter flags, archiving sources) and its
+        // extent results, which this checkout does not hold; SqlManager.6.cs's DoGetSources
+        // answers this checkout's GetSourcesQuery. They stay out of the build.
+#if SQLMANAGER_OTHER_REVISION
         public void GetSources(GetSourcesQuery query)
         {
             TaskEnumerator(ExecuteGetSourcesQuery(query), $"{Name} query {query.QueryType}");
@@ -380,5 +371,6 @@ namespace Lantedor.Archiver.Database.DataLayer
             // filter was given.
             ReturnQueryResult(query, new GetSourcesQueryResult(query, extentsList, filteredSources ?? sourcesList, filteredExtents ?? sourcesExtent, filteredAdvancedExtents ?? sourcesExtent.Select(x => new AdvancedExtentInfo(x, false))) { SourcesWithEncoder = uniqueSourcesWithEncoder});
         }
+#endif
     }
 }

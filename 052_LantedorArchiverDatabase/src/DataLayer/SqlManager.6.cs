@@ -12,11 +12,9 @@ using Lantedor.Archiver.Database.Query;
 using Lantedor.Concurrency;
 using Lantedor.Diagnostics;
 using Lantedor.Diagnostics.Logging;
-using Lantedor.Diagnostics.Tracing;
 using Lantedor.Sentinel.Common.Config.Enumerations;
-using Lantedor.Sentinel.Common.Settings;
-using Lantedor.Sentinel.Common.Settings.Path;
 using Microsoft.Ccr.Core;
+using SourceFilter = Lantedor.Archiver.Database.Query.SourceFilter;
 
 namespace Lantedor.Archiver.Database.DataLayer
 {
@@ -142,7 +140,7 @@ namespace Lantedor.Archiver.Database.DataLayer
                         Disks = query.EnabledDisks,
                         Lost = false,
                         MaximumResultsCount = query.MaximumResultCount,
-                        ProtectionStates = new[] { (int)VideoFileProtectionState.NotProtected, (int)VideoFileProtectionState.ProtectedWithDeletion, 0}
+                        ProtectionStates = new[] { (int)FileProtectionStatus.Unprotected, (int)FileProtectionStatus.UnprotectionPending, 0}
                     }, new List<UniqueSource>(),
                     getVideoFilesToDeletePort.Post);
 
@@ -345,6 +343,13 @@ namespace Lantedor.Archiver.Database.DataLayer
             Queue.EnqueueTimer(m_timerFindUnusedSourcesSpan, m_timerFindUnusedSourcesPort);
         }
 
+        // ProtectVideoFile, TransferVideo, UnprotectVideoFile and UpdateBlockingVideoFileInfo below
+        // are written against another revision's queries (ProtectVideoFileQuery with Sources,
+        // Period, Protection and audit fields; TransferVideoQuery with file paths, copy status and
+        // pre-processing; UnprotectVideoFileQuery with a date range; UpdateBlockingInfoQuery with an
+        // IP end point, system and logon) and result classes that this checkout does not hold.
+        // They stay out of the build; SqlManager.Handlers.cs handles this checkout's queries.
+#if SQLMANAGER_OTHER_REVISION
         /// <summary>
         /// Receive iterator to update video file criteria.
         /// </summary>
@@ -672,5 +677,6 @@ namespace Lantedor.Archiver.Database.DataLayer
 
             ReturnQueryResult(query, new UpdateBlockingInfoQueryResult(query));
         }
+#endif
     }
 }

@@ -13,19 +13,15 @@ using Lantedor.Archiver.Database.Data;
 using Lantedor.Archiver.Database.DataLayer.Queries;
 
 using Lantedor.Concurrency.Messages;
-using Lantedor.RoleManagement.Utilities;
-using Lantedor.RoleManagement.Utilities.RoleManagementService.DatabaseLayer;
 using Lantedor.RoleManagement.Utilities.DatabaseManagement;
 using Lantedor.Archiver.Database.Management;
 
 using Lantedor.ServiceModel.Publishing;
 
-using Lantedor.Sentinel.Common.Config.Diagnostic;
 using Lantedor.Sentinel.Resources;
 
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 
-using Lantedor.Sentinel.Diagnostics;
 using Lantedor.Concurrency;
 
 namespace Lantedor.Archiver.Database.DataLayer
@@ -655,6 +651,7 @@ namespace Lantedor.Archiver.Database.DataLayer
         protected override ReceiverTask[] CreateConcurrentReceiversList()
         {
             List<ReceiverTask> tasks = new List<ReceiverTask>(base.CreateConcurrentReceiversList());
+            tasks.AddRange(ReadReceivers());
             return tasks.ToArray();
         }
 
@@ -858,13 +855,13 @@ namespace Lantedor.Archiver.Database.DataLayer
                         }
                         else
                         {
-                            var criteria = new Lantedor.Archiver.Database.Query.SourceSearchCriteria(null)
+                            var criteria = new Lantedor.Archiver.Database.Query.SourceSearchCriteria((Lantedor.Archiver.Database.Query.SourceFilter)null)
                             {
                                 Filter = new Lantedor.Archiver.Database.Query.SourceFilter(guidColl, guidEnc, guidUsage, guidOrigin, guidMediaType, Lantedor.VideoSurveillance.Common.Enumerations.OriginType.None),
                                 MaximumResultsCount = 1
                             };
 
-                            List<UniqueSource> results = ArchiverDatabase.EndGetData(m_archiverDatabase.BeginGetData(criteria, new List<UniqueSource>(0), null, null));
+                            List<UniqueSource> results = ArchiverDatabase.EndGetData<UniqueSource>(m_archiverDatabase.BeginGetData<UniqueSource>(criteria, new List<UniqueSource>(0), null, null));
                             return results.FirstOrDefault();
                         }
                     }

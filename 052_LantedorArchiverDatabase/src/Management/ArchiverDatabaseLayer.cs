@@ -8,7 +8,6 @@ namespace Lantedor.Archiver.Database.Management
   using Lantedor.RoleManagement.Utilities.DatabaseManagement;
   using Lantedor.RoleManagement.Utilities.DatabaseManagement.Upgrades;
   using Lantedor.ServiceModel.Publishing;
-  using Lantedor.Synergis.Routables.Notifications;
   using Lantedor.VideoSurveillance.Common;
   using Upgrades;
 

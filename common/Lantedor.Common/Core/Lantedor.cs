@@ -17,6 +17,18 @@ namespace Lantedor
                 throw new ArgumentNullException(argumentName);
         }
 
+        public static void ArgumentNotNullOrEmptyString(string argument, string argumentName)
+        {
+            if (string.IsNullOrEmpty(argument))
+                throw new ArgumentException("The string must not be null or empty.", argumentName);
+        }
+
+        public static void EnumValueIsDefined(Type enumType, object value, string argumentName)
+        {
+            if (!Enum.IsDefined(enumType, value))
+                throw new ArgumentOutOfRangeException(argumentName, value, "Not a value of " + enumType.Name);
+        }
+
         public static void NotEmptyGuid(Guid argument, string argumentName)
         {
             if (argument == Guid.Empty)

@@ -1,8 +1,8 @@
 using System;
-using Lantedor.Archiver.Database.Management.Diagnostics;
 using Lantedor.Diagnostics;
 using Lantedor.RoleManagement.Utilities.DatabaseManagement.States;
 using Lantedor.Data;
+using Lantedor.RoleManagement.Utilities.DatabaseManagement;
 using Lantedor.Synergis.Routables.Notifications;
 
 namespace Lantedor.Archiver.Database.Management.States

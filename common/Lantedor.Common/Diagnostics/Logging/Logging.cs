@@ -82,6 +82,7 @@ namespace Lantedor.Diagnostics.Logging
 
         bool IsDebugEnabled { get; }
         bool IsPerformanceEnabled { get; }
+        bool IsInformationEnabled { get; }
 
         /// <summary>Null while the level is disabled.</summary>
         LogChannel Debug { get; }
@@ -95,6 +96,7 @@ namespace Lantedor.Diagnostics.Logging
         void TracePerformance(string format, params object[] args);
         void TracePerformance(TraceEntry entry);
         void TraceInformation(string format, params object[] args);
+        void TraceInformation(Exception exception, string format, params object[] args);
         void TraceWarning(string format, params object[] args);
         void TraceWarning(Exception exception, string format, params object[] args);
         void TraceWarning(TraceEntry entry);
@@ -136,6 +138,7 @@ namespace Lantedor.Diagnostics.Logging
 
         public bool IsDebugEnabled { get { return IsEnabled(LogLevel.Debug); } }
         public bool IsPerformanceEnabled { get { return IsEnabled(LogLevel.Performance); } }
+        public bool IsInformationEnabled { get { return IsEnabled(LogLevel.Information); } }
         public LogChannel Debug { get { return Channel(LogLevel.Debug); } }
         public LogChannel Performance { get { return Channel(LogLevel.Performance); } }
         public LogChannel Info { get { return Channel(LogLevel.Information); } }
@@ -148,6 +151,7 @@ namespace Lantedor.Diagnostics.Logging
         public void TracePerformance(TraceEntry entry) { Write(LogLevel.Performance, null, entry); }
         public void TraceInformation(string format, params object[] args) { Write(LogLevel.Information, null, new TraceEntry(format, args)); }
         public void TraceWarning(string format, params object[] args) { Write(LogLevel.Warning, null, new TraceEntry(format, args)); }
+        public void TraceInformation(Exception exception, string format, params object[] args) { Write(LogLevel.Information, exception, new TraceEntry(format, args)); }
         public void TraceWarning(Exception exception, string format, params object[] args) { Write(LogLevel.Warning, exception, new TraceEntry(format, args)); }
         public void TraceWarning(TraceEntry entry) { Write(LogLevel.Warning, null, entry); }
         public void TraceError(string format, params object[] args) { Write(LogLevel.Error, null, new TraceEntry(format, args)); }

@@ -19,6 +19,8 @@ namespace Lantedor.Sentinel.Common.Config.Enumerations
         public static readonly Guid Archiving = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a10006");
         /// <summary>The single media type of recordings made before several streams per camera.</summary>
         public static readonly Guid Legacy = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a10007");
+        /// <summary>The events an archiver keeps for a whole camera (collection), not for one stream.</summary>
+        public static readonly Guid CollectionEvents = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a10008");
 
         private static readonly Dictionary<Guid, string> s_names = typeof(StreamingType)
             .GetFields(BindingFlags.Public | BindingFlags.Static)

@@ -41,6 +41,11 @@ namespace Lantedor.Video.IO
             return File.Exists(filePath);
         }
 
+        public static void Delete(string filePath)
+        {
+            File.Delete(filePath);
+        }
+
         /// <summary>Opens an archive file for shared reading; <paramref name="bufferPool"/> lends the read buffers when given.</summary>
         public static IG64ArchiveReader OpenG64Archive(string filePath, IBufferPool bufferPool = null)
         {
