@@ -106,13 +106,7 @@ namespace Lantedor.Archiver.Database.Data
             command.PreQueryActions.Add(connection =>
             {
                 foreach (var path in paths)
-                {
-                    using (var delete = new SqlCommand("DELETE FROM [BackupSets] WHERE [Path] = @Path", connection))
-                    {
-                        delete.Parameters.AddWithValue("@Path", path);
-                        delete.ExecuteNonQuery();
-                    }
-                }
+                    ArchiverDatabase.Execute(connection, "DELETE FROM [BackupSets] WHERE [Path] = @Path", "@Path", path);
             });
             return command;
         }

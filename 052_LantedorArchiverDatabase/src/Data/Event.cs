@@ -111,14 +111,7 @@ namespace Lantedor.Archiver.Database.Data
                     var sql = ev.RowNo != -1
                         ? "DELETE FROM [Event" + (ev.Source.Value % 32) + "] WHERE [No] = @No"
                         : "DELETE FROM [Event" + (ev.Source.Value % 32) + "] WHERE [SourceNo] = @SourceNo AND [DateTime] = @DateTime AND (@Type = 0 OR [Type] = @Type)";
-                    using (var delete = new SqlCommand(sql, connection))
-                    {
-                        delete.Parameters.AddWithValue("@No", ev.RowNo);
-                        delete.Parameters.AddWithValue("@SourceNo", ev.Source.Value);
-                        delete.Parameters.AddWithValue("@DateTime", ev.Time);
-                        delete.Parameters.AddWithValue("@Type", ev.Type);
-                        delete.ExecuteNonQuery();
-                    }
+                    ArchiverDatabase.Execute(connection, sql, "@No", ev.RowNo, "@SourceNo", ev.Source.Value, "@DateTime", ev.Time, "@Type", ev.Type);
                 }
             });
             return command;

@@ -127,11 +127,7 @@ namespace Lantedor.Archiver.Database.Data
                 {
                     var sql = (doCascadingDelete ? "DELETE FROM [VideoFile" + (no % 32) + "] WHERE [SourceNo] = @No; DELETE FROM [Event" + (no % 32) + "] WHERE [SourceNo] = @No; " : string.Empty)
                               + "DELETE FROM [Source] WHERE [No] = @No";
-                    using (var delete = new SqlCommand(sql, connection))
-                    {
-                        delete.Parameters.AddWithValue("@No", no);
-                        delete.ExecuteNonQuery();
-                    }
+                    ArchiverDatabase.Execute(connection, sql, "@No", no);
                 }
             });
             return command;

@@ -87,16 +87,6 @@ namespace Lantedor.RoleManagement.Utilities.DatabaseManagement
             return info;
         }
 
-        protected void RaiseDatabaseUsage(DatabaseUsageEventArgs args)
-        {
-            DatabaseUsage?.Invoke(this, args);
-        }
-
-        protected void RaiseAvailableDiskSpace(AvailableDiskSpaceEventArgs args)
-        {
-            AvailableDiskSpace?.Invoke(this, args);
-        }
-
         private void OnStateChanged(object sender, Lantedor.DatabaseManagement.DatabaseStateEventArgs e)
         {
             if (e.Message != null)
