@@ -857,7 +857,7 @@ namespace Lantedor.Archiver.Database.DataLayer
                         {
                             var criteria = new Lantedor.Archiver.Database.Query.SourceSearchCriteria((Lantedor.Archiver.Database.Query.SourceFilter)null)
                             {
-                                Filter = new Lantedor.Archiver.Database.Query.SourceFilter(guidColl, guidEnc, guidUsage, guidOrigin, guidMediaType, Lantedor.VideoSurveillance.Common.Enumerations.OriginType.None),
+                                Filter = new Lantedor.Archiver.Database.Query.SourceFilter(guidColl, guidEnc, guidUsage, guidOrigin, guidMediaType, Lantedor.VideoSurveillance.Common.Enumerations.OriginType.Undefined),
                                 MaximumResultsCount = 1
                             };
 

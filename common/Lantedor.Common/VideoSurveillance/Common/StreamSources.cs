@@ -9,8 +9,6 @@ namespace Lantedor.VideoSurveillance.Common.Enumerations
     public enum OriginType
     {
         Undefined = 0,
-        /// <summary>No origin type given: a filter on it matches every type.</summary>
-        None = Undefined,
         Device,
         UnitReplacement,
         ArchiveTransfer,
