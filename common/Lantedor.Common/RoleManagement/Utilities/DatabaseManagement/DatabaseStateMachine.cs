@@ -193,11 +193,12 @@ namespace Lantedor.RoleManagement.Utilities.DatabaseManagement
                 handler(this, new DatabaseStateEventArgs(state, reason, message));
         }
 
-        internal void OnDiskOrDatabaseFull()
+        /// <summary>Tells the listeners when an error is the server's "filegroup full" (1105) or "log full" (9002).</summary>
+        internal void ReportIfFull(Exception error)
         {
-            var handler = DiskOrDatabaseFull;
-            if (handler != null)
-                handler(this, EventArgs.Empty);
+            var sql = error as SqlException;
+            if (sql != null && (sql.Number == 1105 || sql.Number == 9002))
+                DiskOrDatabaseFull?.Invoke(this, EventArgs.Empty);
         }
 
         internal void GoToCreatingFromStartup(DatabaseCreateInfo info)

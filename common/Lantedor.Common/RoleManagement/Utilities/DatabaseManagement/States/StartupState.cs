@@ -96,6 +96,7 @@ namespace Lantedor.RoleManagement.Utilities.DatabaseManagement.States
             }
             catch (Exception e)
             {
+                machine.ReportIfFull(e);
                 machine.SetState(DatabaseState.Disconnected, TransitionReason.ConnectionFailed, e.Message);
             }
         }
@@ -156,6 +157,7 @@ namespace Lantedor.RoleManagement.Utilities.DatabaseManagement.States
                 }
                 catch (Exception e)
                 {
+                    machine.ReportIfFull(e);
                     machine.SetState(DatabaseState.Disconnected, TransitionReason.UpgradeFailed, step + ": " + e.Message);
                     return false;
                 }
