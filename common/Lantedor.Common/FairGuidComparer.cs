@@ -3,10 +3,7 @@ using System.Collections.Generic;
 
 namespace Lantedor
 {
-    /// <summary>
-    /// Compares GUIDs by value, hashing all sixteen bytes so that GUIDs that differ only in their
-    /// last bytes (as sequential ones do) still spread over a dictionary's buckets.
-    /// </summary>
+    /// <summary>Compares GUIDs by value with a hash taken from all sixteen bytes.</summary>
     public sealed class FairGuidComparer : IEqualityComparer<Guid>
     {
         public static readonly FairGuidComparer Default = new FairGuidComparer();
@@ -18,13 +15,11 @@ namespace Lantedor
 
         public int GetHashCode(Guid obj)
         {
-            unchecked
-            {
-                int hash = (int)2166136261;
-                foreach (var b in obj.ToByteArray())
-                    hash = (hash ^ b) * 16777619;
-                return hash;
-            }
+            var bytes = obj.ToByteArray();
+            int hash = 17;
+            foreach (var b in bytes)
+                hash = hash * 31 + b;
+            return hash;
         }
     }
 }

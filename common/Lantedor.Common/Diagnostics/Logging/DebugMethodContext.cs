@@ -3,22 +3,25 @@ using System.Text;
 
 namespace Lantedor.Diagnostics.Logging
 {
-    /// <summary>The output of the debug method running on this thread, which the debugging console shows once it returns.</summary>
+    /// <summary>
+    /// The output of the debug method running on this thread: a console that calls a
+    /// <see cref="DebugMethodAttribute"/> method reads what it appended here.
+    /// </summary>
     public static class DebugMethodContext
     {
         [ThreadStatic]
-        private static StringBuilder t_output;
+        private static StringBuilder s_output;
 
         public static StringBuilder Output
         {
-            get { return t_output ?? (t_output = new StringBuilder()); }
+            get { return s_output ?? (s_output = new StringBuilder()); }
         }
 
-        /// <summary>Takes the output written so far and starts a new one.</summary>
+        /// <summary>Returns what was written on this thread and starts a new output.</summary>
         public static string TakeOutput()
         {
-            var text = t_output == null ? string.Empty : t_output.ToString();
-            t_output = null;
+            var text = Output.ToString();
+            s_output = null;
             return text;
         }
     }

@@ -50,7 +50,7 @@ namespace Lantedor.RoleManagement.Utilities.DatabaseManagement
             RoleEntityGuid = roleEntityGuid;
             ServiceDomain = serviceDomain;
             m_stateMachine = (DatabaseStateMachine)databaseStateMachine;
-            m_stateMachine.UpgradeItems = GetDatabaseUpgradeItems;
+            m_stateMachine.UpgradeItems = GetDatabaseUpgradeItems();
             m_stateMachine.DatabaseStateChanged += OnStateChanged;
         }
 

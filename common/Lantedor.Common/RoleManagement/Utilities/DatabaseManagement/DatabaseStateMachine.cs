@@ -29,7 +29,7 @@ namespace Lantedor.RoleManagement.Utilities.DatabaseManagement
             ExpectedVersion = expectedVersion;
             Logger = logger;
             PreviousState = DbState.Stopped;
-            UpgradeItems = () => new UpgradeItem[0];
+            UpgradeItems = new List<UpgradeItem>();
         }
 
         public event EventHandler<DatabaseStateEventArgs> DatabaseStateChanged;
@@ -66,7 +66,7 @@ namespace Lantedor.RoleManagement.Utilities.DatabaseManagement
         public int ExpectedVersion { get; private set; }
 
         /// <summary>The version read from the version table; -1 until read.</summary>
-        public int CurrentVersion { get; internal set; } = -1;
+        public int CurrentVersion { get; set; } = -1;
 
         public DbState CurrentState
         {
@@ -93,7 +93,7 @@ namespace Lantedor.RoleManagement.Utilities.DatabaseManagement
         }
 
         /// <summary>The steps from any older version up to <see cref="ExpectedVersion"/>.</summary>
-        public Func<IEnumerable<UpgradeItem>> UpgradeItems { get; set; }
+        public IEnumerable<UpgradeItem> UpgradeItems { get; set; }
 
         protected object StateLock { get; } = new object();
 
@@ -183,7 +183,7 @@ namespace Lantedor.RoleManagement.Utilities.DatabaseManagement
         }
 
         /// <summary>Moves to a state and tells the listeners.</summary>
-        public void SetState(DbState state, TransitionReason reason, string message)
+        public void SetState(DbState state, TransitionReason reason, string message = null)
         {
             PreviousState = m_currentState;
             m_currentState = state;
@@ -198,10 +198,15 @@ namespace Lantedor.RoleManagement.Utilities.DatabaseManagement
         {
             var sql = error as SqlException;
             if (sql != null && (sql.Number == 1105 || sql.Number == 9002))
-                DiskOrDatabaseFull?.Invoke(this, EventArgs.Empty);
+                OnDiskOrDatabaseFull();
         }
 
-        internal void GoToCreatingFromStartup(DatabaseCreateInfo info)
+        protected void OnDiskOrDatabaseFull()
+        {
+            DiskOrDatabaseFull?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected internal void GoToCreatingFromState(DatabaseCreateInfo info)
         {
             GoToCreating(info);
         }

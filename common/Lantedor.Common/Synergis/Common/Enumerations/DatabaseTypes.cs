@@ -1,15 +1,16 @@
 namespace Lantedor.Synergis.Common.Enumerations
 {
-    /// <summary>The kind of role database, as its version table names it.</summary>
+    /// <summary>The kinds of databases roles keep; the version table records it.</summary>
     public enum DatabaseTypes
     {
-        None = 0,
         RoleDB,
+        Locator,
         Archiver,
         Auxiliary,
         ArchiveDatabase,
-        Locator,
         AccessManager,
         IdentitySource,
+        // No type: the version table holds no row.
+        None,
     }
 }

@@ -1,15 +1,16 @@
 namespace Lantedor.Synergis.Routables.Notifications
 {
-    /// <summary>The state a role database goes through, as its state machine reports it.</summary>
+    /// <summary>Where a role's database stands.</summary>
     public enum DatabaseState
     {
         Stopped,
         Disconnected,
         Creating,
-        Created,
         WaitingForUpgrade,
         Upgrading,
-        Migrated,
         Connected,
+        // The archiver database layer also tells of a database created or upgraded.
+        Created,
+        Migrated,
     }
 }

@@ -1,17 +1,20 @@
 namespace Lantedor.Synergis.Routables.Notifications
 {
-    /// <summary>Why a role database changed state.</summary>
+    /// <summary>Why a role's database changed state.</summary>
     public enum TransitionReason
     {
         None,
-        Startup,
         Shutdown,
         ConnectionFailed,
+        CreatingNewDatabase,
+        DatabaseCreated,
+        UpgradeRequired,
+        UpgradeFailed,
+        VersionNewerThanExpected,
+        // Reasons the archiver database state machine gives.
+        Startup,
         DatabaseNotFound,
         WrongDatabaseType,
-        VersionTooRecent,
-        UpgradeFailed,
-        CreatingNewDatabase,
         CreationFailed,
         OwnedByOtherArchiver,
     }

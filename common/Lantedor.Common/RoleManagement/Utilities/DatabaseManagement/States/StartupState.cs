@@ -37,7 +37,7 @@ namespace Lantedor.RoleManagement.Utilities.DatabaseManagement.States
                 {
                     if (machine.CreateIfMissing)
                     {
-                        machine.GoToCreatingFromStartup(new DatabaseCreateInfo
+                        machine.GoToCreatingFromState(new DatabaseCreateInfo
                         {
                             Instance = machine.ServerName,
                             Database = machine.DatabaseName,
@@ -74,7 +74,7 @@ namespace Lantedor.RoleManagement.Utilities.DatabaseManagement.States
 
                 if (info.Value > machine.ExpectedVersion)
                 {
-                    machine.SetState(DatabaseState.Disconnected, TransitionReason.VersionTooRecent, info.Value.ToString());
+                    machine.SetState(DatabaseState.Disconnected, TransitionReason.VersionNewerThanExpected, info.Value.ToString());
                     return;
                 }
 
@@ -131,7 +131,7 @@ namespace Lantedor.RoleManagement.Utilities.DatabaseManagement.States
         private bool Upgrade(DatabaseTypes type, int version)
         {
             var machine = DatabaseStateMachine;
-            var steps = machine.UpgradeItems().ToList();
+            var steps = machine.UpgradeItems.ToList();
             while (version < machine.ExpectedVersion)
             {
                 var step = steps.FirstOrDefault(s => s.FromVersion == version);

@@ -25,6 +25,11 @@ namespace Lantedor.RoleManagement.Utilities.DatabaseManagement.Upgrades
         /// <summary>Raised as the step goes, with points done and points in all.</summary>
         public event Action<UpgradeItem, uint, uint> Progress;
 
+        public void Run(SqlConnection connection)
+        {
+            Run(connection, null);
+        }
+
         /// <summary>Runs the step on the connection, in the transaction when one is given.</summary>
         public void Run(SqlConnection connection, SqlTransaction transaction)
         {
@@ -50,7 +55,7 @@ namespace Lantedor.RoleManagement.Utilities.DatabaseManagement.Upgrades
             return new SqlCommand { Connection = m_connection, Transaction = m_transaction, CommandTimeout = 0 };
         }
 
-        protected void OnProgess(uint done, uint total)
+        protected virtual void OnProgess(uint done, uint total)
         {
             var handler = Progress;
             if (handler != null)

@@ -1,12 +1,17 @@
 using System;
 using System.Data.SqlClient;
-using Lantedor.Data;
+using Lantedor.RoleManagement.Utilities.DatabaseManagement;
 
-namespace Lantedor.RoleManagement.Utilities.DatabaseManagement
+namespace Lantedor.Data
 {
-    /// <summary>Runs T-SQL text against a database of a server with integrated security.</summary>
     public static class TSqlDatabaseHelper
     {
+        /// <summary>Whether the server named is an Azure SQL server (its name ends in database.windows.net).</summary>
+        public static bool IsAzure(string server)
+        {
+            return !string.IsNullOrEmpty(server) && server.Trim().TrimEnd(',', '0', '1', '2', '3', '4', '5', '6', '7', '8', '9').TrimEnd(',').EndsWith(".database.windows.net", StringComparison.OrdinalIgnoreCase);
+        }
+
         public static bool IsDatabasePresent(string server, string databaseName)
         {
             try
