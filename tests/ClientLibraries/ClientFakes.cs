@@ -210,6 +210,9 @@ namespace Tests.ClientLibraries
         public void GetPartitionsWithPrivilege(Guid privilege, out ICollection<Guid> partitions) { partitions = new List<Guid>(); }
         public Lantedor.Workspace.Commands.ICommandManager CommandManager => null;
         public Lantedor.Workspace.Options.IWorkspaceOptions Options => null;
+        public Lantedor.Workspace.Components.IComponentManager Components => null;
+        public Lantedor.Workspace.Modules.IModuleManager Modules => null;
+        public void Register(object service) { }
         public event EventHandler<InitializedEventArgs> Initialized { add { } remove { } }
     }
 }

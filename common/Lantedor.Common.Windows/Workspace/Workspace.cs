@@ -22,6 +22,10 @@ namespace Lantedor.Workspace
         Lantedor.Workspace.Commands.ICommandManager CommandManager { get; }
         /// <summary>The workspace's options, by extension name.</summary>
         global::Lantedor.Workspace.Options.IWorkspaceOptions Options { get; }
+        /// <summary>The components the modules registered, by category.</summary>
+        Lantedor.Workspace.Components.IComponentManager Components { get; }
+        /// <summary>The workspace's modules.</summary>
+        Lantedor.Workspace.Modules.IModuleManager Modules { get; }
     }
 
     /// <summary>The workspace's services, found by their interface.</summary>
@@ -29,6 +33,8 @@ namespace Lantedor.Workspace
     {
         /// <summary>The service implementing T, or null when none is registered.</summary>
         T Get<T>() where T : class;
+        /// <summary>Adds a service; Get finds it by any interface or base type it has.</summary>
+        void Register(object service);
     }
 
     /// <summary>Something the workspace initializes with itself once it is loaded.</summary>

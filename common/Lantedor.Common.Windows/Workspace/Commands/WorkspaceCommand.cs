@@ -51,6 +51,9 @@ namespace Lantedor.Workspace.Commands
         /// <param name="parameter">The parameter the command is evaluated for, or null for any.</param>
         void InvalidateCommand(Guid commandId, object parameter = null);
 
+        /// <summary>Adds a command that a module found.</summary>
+        void Register(IWorkspaceCommand command);
+
         /// <summary>Raised by InvalidateCommand.</summary>
         event EventHandler<CommandInvalidatedEventArgs> CommandInvalidated;
     }

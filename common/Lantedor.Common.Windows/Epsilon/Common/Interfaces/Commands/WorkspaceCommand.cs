@@ -1,0 +1,47 @@
+// The client module framework: the base of the commands that modules hold; the module creates each one with the
+// workspace and registers it in the workspace's command manager.
+using System;
+using System.Windows.Media;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+using Lantedor.Workspace.Commands;
+
+namespace Lantedor.Epsilon.Common.Interfaces.Commands
+{
+    /// <summary>A command of the workspace, found in a module's assembly by its base type.</summary>
+    public abstract class WorkspaceCommand : IWorkspaceCommand
+    {
+        protected WorkspaceCommand(Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace workspace)
+        {
+            Workspace = workspace;
+        }
+
+        public abstract Guid Id { get; }
+
+        public abstract string Name { get; }
+
+        public virtual ImageSource Icon { get { return null; } }
+
+        public virtual CommandScope Scope { get { return CommandScope.Workspace; } }
+
+        /// <summary>Gets the group the command is shown in, or null.</summary>
+        public virtual ICommandInfoGroup Group { get { return null; } }
+
+        /// <summary>Gets the priority of the command among those with the same id (higher is better).</summary>
+        public virtual int Priority { get { return 0; } }
+
+        public Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace Workspace { get; private set; }
+
+        /// <summary>Gets the workspace's Directory proxy.</summary>
+        public IDatastoreProxy Proxy { get { return Workspace == null ? null : Workspace.Proxy; } }
+
+        /// <summary>Leaves the answer to the command itself; the base handles nothing.</summary>
+        public virtual void Evaluate(EvaluateCommandEventArgs args)
+        {
+        }
+
+        /// <summary>Runs nothing; the command itself runs and sets Handled.</summary>
+        public virtual void Execute(ExecuteCommandEventArgs args)
+        {
+        }
+    }
+}

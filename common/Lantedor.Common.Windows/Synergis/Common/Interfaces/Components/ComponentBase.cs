@@ -1,0 +1,23 @@
+// The client module framework: the base of the components that modules hold (tile viewers, badge printers, ...).
+using System;
+
+namespace Lantedor.Synergis.Common.Interfaces.Components
+{
+    /// <summary>A workspace component; the module that finds it registers it and hands it the workspace.</summary>
+    public abstract class ComponentBase : Lantedor.Workspace.Components.IComponent
+    {
+        public abstract string Name { get; }
+
+        public abstract Guid Type { get; }
+
+        public abstract Guid UniqueId { get; }
+
+        /// <summary>Gets the workspace the component works in; null until it is registered.</summary>
+        public Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace Workspace { get; private set; }
+
+        public virtual void Initialize(Lantedor.Workspace.IWorkspace workspace)
+        {
+            Workspace = workspace as Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
+        }
+    }
+}
