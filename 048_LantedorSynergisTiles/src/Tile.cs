@@ -5,7 +5,6 @@ using Lantedor.Epsilon.Common.Interfaces.Commands;
 using Lantedor.Epsilon.Common.Interfaces.Monitors;
 using Lantedor.Epsilon.Common.Interfaces.Reporting;
 using Lantedor.Platform.Common.Configuration;
-using Lantedor.Platform.Common.Interfaces.Tiles;
 using Lantedor.Platform.Interfaces.ContextualActions;
 using Lantedor.Platform.Interfaces.Services;
 using Lantedor.Platform.Tiles.Overlay;
@@ -15,7 +14,6 @@ using Lantedor.Synergis.Common.Interfaces.Components;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
 using Lantedor.Synergis.Common.Interfaces.Tiles;
 using Lantedor.Synergis.Configuration.ApplicationSettings;
-using Lantedor.Synergis.Tiles.Commands;
 using Lantedor.Synergis.Tiles.ContextualActions;
 using Lantedor.Synergis.Tiles.Contents;
 using Lantedor.Synergis.Tiles.Helpers;
@@ -28,7 +26,7 @@ using Lantedor.Windows.Hooks;
 using Lantedor.Diagnostics;
 using Lantedor.Windows.Data.Diagnostics;
 using Lantedor.Windows.Forms;
-using Lantedor.Synergis.Tiles.Rendering;
+using Lantedor.Sentinel.Resources;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -48,7 +46,7 @@ namespace Lantedor.Synergis.Tiles
     using Lantedor.Synergis.Common.Interfaces.Contents;
     using Lantedor.Synergis.Common.Interfaces.Monitors;
     using Lantedor.Synergis.Common.Interfaces.Reporting;
-    using Lantedor.Synergis.Common.Interfaces.Workspace;
+    using Lantedor.Synergis.Common.Extensions;
     using Microsoft.Win32;
 
     /// <summary>

@@ -25,7 +25,6 @@ namespace Lantedor.Synergis.Tiles
     using Lantedor.Windows.Controls;
     using Lantedor.Workspace;
     using Lantedor.Workspace.Commands;
-    using Lantedor.Workspace.Monitors;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -973,7 +972,7 @@ namespace Lantedor.Synergis.Tiles
                 {
                     // The flag is already false here. Completion is queued on the dispatcher, so
                     // it runs after this handler returns.
-                    Dispatcher.BeginInvoke(new Action(state.CompleteIncidentRecording));
+                    Dispatcher.BeginInvoke(new System.Action(state.CompleteIncidentRecording));
                 }
             }
 
@@ -3057,7 +3056,7 @@ namespace Lantedor.Synergis.Tiles
 
         private void DisplayError(string error, EmoMessageBoxImage image)
         {
-            Action displayError = () =>
+            System.Action displayError = () =>
                 {
                     if (Workspace != null)
                     {

@@ -197,7 +197,12 @@ namespace Tests.ClientLibraries
         public IServiceRegistry Services => this;
         public ApplicationType ApplicationType => ApplicationType.Undefined;
         public IPrivileges Privileges => this;
-        public IMonitor ActiveMonitor => null;
+        public IMonitor ActiveMonitor { get; set; }
+        public IEnumerable<IMonitor> Monitors => new IMonitor[0];
+        public bool IsMultipleMonitor => false;
+        public event EventHandler IsMultipleMonitorPropertyChanged { add { } remove { } }
+        public event EventHandler<LoggedOnEventArgs> Connected { add { } remove { } }
+        public bool HasPrivileges(params Privilege[] privileges) => System.Linq.Enumerable.All(privileges, p => !Denied.Contains(p.Id));
         public event EventHandler<LoggedOffEventArgs> Disconnected;
         public void Disconnect() => Disconnected?.Invoke(this, new LoggedOffEventArgs());
         public HashSet<Guid> Denied = new HashSet<Guid>();

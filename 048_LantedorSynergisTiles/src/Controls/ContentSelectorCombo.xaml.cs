@@ -9,7 +9,6 @@ namespace Lantedor.Synergis.Tiles.Controls
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
     using Lantedor.Synergis.Common.Interfaces.Tiles;
-    using Lantedor.Synergis.Common.Interfaces.Visual;
     using Lantedor.Synergis.Routables.Events;
     using System;
     using System.Collections.Generic;

@@ -1,5 +1,6 @@
 using Lantedor.Sentinel.Common.Enumerations;
 using Lantedor.Sentinel.Resources;
+using static Lantedor.Sentinel.Common.Enumerations.Images;
 
 using System.Text;
 using System.Windows;

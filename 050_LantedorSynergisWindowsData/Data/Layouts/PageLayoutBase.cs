@@ -111,7 +111,7 @@ namespace Lantedor.Synergis.Windows.Data.Layouts
         }
 
         /// <summary>Answers whether the command can run when the page registered a handler for it.</summary>
-        public void EvaluateCommand(IWorkspaceCommand command, EvaluateCommandEventArgs args)
+        public virtual void EvaluateCommand(IWorkspaceCommand command, EvaluateCommandEventArgs args)
         {
             CommandHandler handler;
             if (command != null && m_commandHandlers.TryGetValue(command.Id, out handler) && handler.Evaluated != null)
@@ -121,7 +121,7 @@ namespace Lantedor.Synergis.Windows.Data.Layouts
         }
 
         /// <summary>Runs the command when the page registered a handler for it.</summary>
-        public void ExecuteCommand(IWorkspaceCommand command, ExecuteCommandEventArgs args)
+        public virtual void ExecuteCommand(IWorkspaceCommand command, ExecuteCommandEventArgs args)
         {
             CommandHandler handler;
             if (command != null && m_commandHandlers.TryGetValue(command.Id, out handler) && handler.Executed != null)

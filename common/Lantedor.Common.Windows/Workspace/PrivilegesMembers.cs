@@ -10,6 +10,9 @@ namespace Lantedor.Epsilon.Common.Interfaces.Workspace
         /// <summary>Indicates whether the logged-on user holds the access level on the entity.</summary>
         bool HasPrivilege(Guid entityGuid, EntityAccessLevel accessLevel);
 
+        /// <summary>Indicates whether the logged-on user holds every one of the privileges.</summary>
+        bool HasPrivileges(params Privilege[] privileges);
+
         /// <summary>Indicates whether the logged-on user may run actions of the type.</summary>
         bool HasPrivilege(ActionType actionType);
 

@@ -58,7 +58,15 @@ namespace Lantedor.Epsilon.Common.Interfaces.Workspace
         IDatastoreProxy Proxy { get; }
         ApplicationType ApplicationType { get; }
         IPrivileges Privileges { get; }
-        IMonitor ActiveMonitor { get; }
+        /// <summary>Gets or sets the monitor the user works in.</summary>
+        IMonitor ActiveMonitor { get; set; }
+        /// <summary>The monitors of the workspace.</summary>
+        IEnumerable<IMonitor> Monitors { get; }
+        /// <summary>True when the workspace spans several monitors.</summary>
+        bool IsMultipleMonitor { get; }
+        event EventHandler IsMultipleMonitorPropertyChanged;
+        /// <summary>Raised when the workspace has logged on to a Directory.</summary>
+        event EventHandler<LoggedOnEventArgs> Connected;
         /// <summary>Raised when the connection to the Directory ends.</summary>
         event EventHandler<LoggedOffEventArgs> Disconnected;
     }
@@ -77,6 +85,14 @@ namespace Lantedor.Epsilon.Common.Interfaces.Workspace
         Window Window { get; }
         /// <summary>Gets or sets whether the monitor's layout (its tasks and their state) changed since it was saved.</summary>
         bool IsDirty { get; set; }
+        /// <summary>Gets the pages (tasks) open in the monitor.</summary>
+        IEnumerable<object> Pages { get; }
+        /// <summary>Gets or sets the page shown.</summary>
+        object ActivePage { get; set; }
+        /// <summary>True while the monitor opens its saved pages.</summary>
+        bool IsLoadingPages { get; }
+        /// <summary>The components the monitor shares between its pages, by type.</summary>
+        Lantedor.Workspace.SharedComponents.ISharedComponentManager SharedComponents { get; }
     }
 }
 

@@ -146,30 +146,9 @@ namespace Lantedor.Platform.Interfaces.Services
     {
         /// <summary>Builds the menu items of the actions (and groups) that support the context.</summary>
         IList<MenuItem> BuildMenuItems(IContextualActionContext context);
-    }
-}
 
-namespace Lantedor.Synergis.Common.Interfaces.Tiles
-{
-    using Lantedor.Workspace.Commands;
-
-    /// <summary>What a tile shows; workspace commands are routed to it (ICommandThunk).</summary>
-    public interface ITileContent : ICommandThunk
-    {
-    }
-
-    /// <summary>The contents a tile cycles through; it handles workspace-scoped commands itself.</summary>
-    public interface ITileContentGroup : ITileContent
-    {
-        /// <summary>Gets the content currently shown, or null.</summary>
-        ITileContent Current { get; }
-    }
-
-    /// <summary>The state of a tile.</summary>
-    public interface ITileState
-    {
-        /// <summary>Gets the content group shown in the tile, or null when the tile is empty.</summary>
-        ITileContentGroup Content { get; }
+        /// <summary>Builds the menu items of the actions whose priority lies between the bounds (both included).</summary>
+        IList<MenuItem> BuildMenuItems(IContextualActionContext context, int minimumPriority, int maximumPriority);
     }
 }
 
@@ -178,6 +157,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Contents
     /// <summary>Something the workspace can display in a tile (built from an entity by ITileContentBuilderService).</summary>
     public interface IContent
     {
+        /// <summary>The entities the content will need, to load ahead; null when it needs none.</summary>
+        System.Collections.Generic.ICollection<Lantedor.Epsilon.Common.Interfaces.Pages.PrefetchQueryData> Prefetch();
     }
 }
 
@@ -189,6 +170,9 @@ namespace Lantedor.Synergis.Common.Interfaces.Services
     public interface ITileContentBuilderService
     {
         /// <summary>The content for the entity, or null when it cannot be displayed.</summary>
-        IContent Build(Guid entityGuid);
+        Lantedor.Synergis.Common.Interfaces.Tiles.ITileContentGroup Build(Guid entityGuid);
+
+        /// <summary>The content of the given type for the fields (of an event), or null.</summary>
+        Lantedor.Synergis.Common.Interfaces.Tiles.ITileContentGroup Build(Lantedor.Synergis.Common.Interfaces.Fields.FieldsCollection fields, ContentTypes type);
     }
 }

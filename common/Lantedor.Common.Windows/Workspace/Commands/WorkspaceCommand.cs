@@ -51,6 +51,9 @@ namespace Lantedor.Workspace.Commands
         /// <param name="parameter">The parameter the command is evaluated for, or null for any.</param>
         void InvalidateCommand(Guid commandId, object parameter = null);
 
+        /// <summary>Gets where the commands run (this workstation or a remote one) and what they act on.</summary>
+        ICommandManagerContext Context { get; }
+
         /// <summary>Adds a command that a module found.</summary>
         void Register(IWorkspaceCommand command);
 
@@ -92,6 +95,12 @@ namespace Lantedor.Workspace.Commands
 
         /// <summary>Gets or sets whether a handler has answered.</summary>
         public bool Handled { get; set; }
+
+        /// <summary>Gets or sets the name to show for the command in this state, or null for its own.</summary>
+        public string OverridenName { get; set; }
+
+        /// <summary>Gets or sets the icon to show for the command in this state, or null for its own.</summary>
+        public ImageSource OverridenIcon { get; set; }
     }
 
     /// <summary>Runs a command; the handler that ran it sets Handled.</summary>
@@ -121,5 +130,8 @@ namespace Lantedor.Workspace.Commands
 
         /// <summary>Gets or sets whether a handler has run the command.</summary>
         public bool Handled { get; set; }
+
+        /// <summary>Gets or sets what the command gave back, or null.</summary>
+        public object Result { get; set; }
     }
 }

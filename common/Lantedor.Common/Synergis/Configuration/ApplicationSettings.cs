@@ -107,5 +107,8 @@ namespace Lantedor.Synergis.Configuration.Sections
     {
         /// <summary>Gets or sets whether the menus and controls are laid out for touch screens.</summary>
         public bool UseTouchOptimization { get; set; }
+
+        /// <summary>Gets or sets whether tiles are drawn without borders.</summary>
+        public bool BorderlessMode { get; set; }
     }
 }

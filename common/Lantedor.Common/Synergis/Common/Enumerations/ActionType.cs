@@ -8,5 +8,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         PlaybackInSecurityDesk,
         SetReaderMode,
         SetThreatLevel,
+        /// <summary>Tells the other workstations which tile of a monitoring page is selected and what it shows.</summary>
+        UpdateCurrentTileContext,
     }
 }

@@ -125,6 +125,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         WorkspaceValid = 1L << 23,
         /// <summary>A partition's description and rights: what the access-right views check admin status with.</summary>
         EE_RB_DescRib = 1L << 24,
+        /// <summary>What the entity looks like in a tile or a browser (its icon and colours).</summary>
+        VisualUpdated = 1L << 25,
         /// <summary>The running states of an application or role.</summary>
         RunningStates = RunningState,
         /// <summary>The entity's parents.</summary>

@@ -13,6 +13,11 @@ namespace Lantedor.Synergis.Routables.Actions
                 return null;
             }
 
+            if (actionType == ActionType.UpdateCurrentTileContext)
+            {
+                return new Application.UpdateCurrentTileContextAction { ActionType = actionType };
+            }
+
             return new ConfigurableAction { ActionType = actionType };
         }
 

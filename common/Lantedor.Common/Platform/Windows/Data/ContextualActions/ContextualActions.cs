@@ -12,6 +12,8 @@ namespace Lantedor.Platform.Windows.Data.ContextualActions
         public static readonly Guid Configuration = new Guid("c7383566-a9f0-413f-ab62-d37f7161b683");
         /// <summary>An entity browser.</summary>
         public static readonly Guid EntityBrowser = new Guid("7dfac37d-0a9d-48e5-a2f4-d39af11cc082");
+        /// <summary>A tile of a monitoring page.</summary>
+        public static readonly Guid Tile = new Guid("0b6f3a52-8d41-4e7a-b1c9-5f2e8d7a6c30");
         /// <summary>The system status page.</summary>
         public static readonly Guid SystemStatus = new Guid("fad80323-5381-444b-a341-8479d18349ed");
     }

@@ -1,0 +1,25 @@
+// Written from its callers in 048 (Tile hands the converters of its resources the workspace) and 054.
+using System;
+using System.Globalization;
+using System.Windows.Data;
+
+namespace Lantedor.Synergis.Windows.Data.Converters
+{
+    /// <summary>A value converter that needs the workspace (to read entities, options, ...).</summary>
+    public abstract class WorkspaceConverter : IValueConverter
+    {
+        public Lantedor.Workspace.IWorkspace Workspace { get; private set; }
+
+        public virtual void Initialize(Lantedor.Workspace.IWorkspace workspace)
+        {
+            Workspace = workspace;
+        }
+
+        public abstract object Convert(object value, Type targetType, object parameter, CultureInfo culture);
+
+        public virtual object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}

@@ -1,0 +1,64 @@
+// Written from its subclass in 048 (TileLayout).
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using Lantedor.Epsilon.Common.Interfaces.Pages;
+using Lantedor.Synergis.Common.Interfaces.Remoting;
+using Lantedor.Synergis.Common.Interfaces.Tiles;
+
+namespace Lantedor.Synergis.Windows.Data.Layouts
+{
+    /// <summary>A page laid out in fields (the tiles of a monitoring page), with its selector pane; it reports changes.</summary>
+    public abstract class FieldLayout : PageLayoutBase
+    {
+        public static readonly DependencyProperty IsSelectorPaneVisibleProperty =
+            DependencyProperty.Register("IsSelectorPaneVisible", typeof(bool), typeof(FieldLayout), new PropertyMetadata(true));
+
+        public static readonly DependencyProperty SelectorPaneWidthProperty =
+            DependencyProperty.Register("SelectorPaneWidth", typeof(double), typeof(FieldLayout), new PropertyMetadata(250d));
+
+        /// <summary>Raised when a command that ran on the page is to be repeated on the workstations that follow it.</summary>
+        public event EventHandler<CommandExecutedEventArgs> CommandExecuted;
+
+        /// <summary>Raised when the page changed since it was saved.</summary>
+        public event EventHandler<ModifiedEventArgs> Modified;
+
+        /// <summary>Gets or sets whether the page changed since it was saved.</summary>
+        public bool IsDirty { get; set; }
+
+        public bool IsSelectorPaneVisible
+        {
+            get { return (bool)GetValue(IsSelectorPaneVisibleProperty); }
+            set { SetValue(IsSelectorPaneVisibleProperty, value); }
+        }
+
+        public double SelectorPaneWidth
+        {
+            get { return (double)GetValue(SelectorPaneWidthProperty); }
+            set { SetValue(SelectorPaneWidthProperty, value); }
+        }
+
+        /// <summary>The entities the page's fields will show, to load ahead.</summary>
+        public virtual ICollection<PrefetchQueryData> Prefetch()
+        {
+            return new List<PrefetchQueryData>();
+        }
+
+        protected void OnCommandExecuted(object sender, CommandExecutedEventArgs e)
+        {
+            CommandExecuted?.Invoke(sender, e);
+        }
+
+        protected void OnModified(object sender, ModifiedEventArgs e)
+        {
+            IsDirty = true;
+            Modified?.Invoke(sender, e);
+        }
+
+        /// <summary>The page itself in a content control: the application's data template for the page's type draws it.</summary>
+        protected override UIElement CreateView()
+        {
+            return new System.Windows.Controls.ContentControl { Content = this };
+        }
+    }
+}

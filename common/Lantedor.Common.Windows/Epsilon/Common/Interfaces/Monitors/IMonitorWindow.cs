@@ -1,0 +1,10 @@
+// Written from its callers in 048 (TileLayout).
+namespace Lantedor.Epsilon.Common.Interfaces.Monitors
+{
+    /// <summary>The window of a monitor.</summary>
+    public interface IMonitorWindow
+    {
+        /// <summary>Gets or sets whether the window shows only the video of the active page, full screen.</summary>
+        bool IsFullscreenVideo { get; set; }
+    }
+}

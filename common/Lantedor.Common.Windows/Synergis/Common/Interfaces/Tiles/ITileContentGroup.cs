@@ -1,0 +1,44 @@
+// Written from its callers in 049 and 048 (Tile, TileLayout, ContentSelectorCombo).
+using System.Collections.Generic;
+
+namespace Lantedor.Synergis.Common.Interfaces.Tiles
+{
+    /// <summary>The contents a tile cycles through; it handles workspace-scoped commands itself.</summary>
+    public interface ITileContentGroup : ITileContent, Lantedor.Synergis.Common.Interfaces.Contents.IContent
+    {
+        /// <summary>Gets or sets the title shown for the group.</summary>
+        new string Title { get; set; }
+
+        /// <summary>Gets or sets the title with the path of the entity shown.</summary>
+        new string FullPathTitle { get; set; }
+
+        /// <summary>Gets or sets the icon of the group.</summary>
+        new System.Windows.Media.ImageSource ImageSource { get; set; }
+
+        /// <summary>Gets or sets the logical id of what the group shows.</summary>
+        new int LogicalId { get; set; }
+
+        /// <summary>Gets or sets whether the group is one of the tiles of an unpacked group.</summary>
+        bool IsMemberOfUnpackedGroup { get; set; }
+
+        /// <summary>Gets or sets the content currently shown, or null.</summary>
+        ITileContent Current { get; set; }
+
+        /// <summary>Gets the contents of the group, in cycling order.</summary>
+        IList<ITileContent> Contents { get; }
+
+        /// <summary>Gets or sets whether the group is shown unpacked (one content a tile).</summary>
+        bool IsUnpacked { get; set; }
+
+        /// <summary>Gets whether the group can be shown (it has contents).</summary>
+        bool IsValid { get; }
+
+        void Initialize(Lantedor.Workspace.IWorkspace workspace);
+
+        /// <summary>Keeps the content alone in the group (a copy of a multi-content group showing one of them).</summary>
+        void Merge(ITileContent content);
+
+        /// <summary>A copy of the group; with deep, a copy of each content too.</summary>
+        ITileContentGroup Clone(bool deep);
+    }
+}

@@ -1,0 +1,14 @@
+// Written from its callers in 048 (TileLayout) and 054: the configuration of an application with a user interface.
+namespace Lantedor.Synergis.Configuration.ApplicationSettings
+{
+    /// <summary>The configuration of a client application: its tile settings.</summary>
+    public class UiApplicationConfigurationBase : ApplicationConfigurationBase
+    {
+        public UiApplicationConfigurationBase()
+        {
+            Tiles = new TilesConfiguration();
+        }
+
+        public TilesConfiguration Tiles { get; private set; }
+    }
+}
