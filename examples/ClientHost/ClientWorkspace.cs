@@ -1,0 +1,263 @@
+// The client application's workspace: its services, components, commands and modules, on a Directory connection.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Reflection;
+using System.Windows;
+using Lantedor.Epsilon.Common.Interfaces.Commands;
+using Lantedor.Epsilon.Common.Interfaces.Workspace;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
+using Lantedor.Workspace;
+using Lantedor.Workspace.Commands;
+using Lantedor.Workspace.Components;
+using Lantedor.Workspace.Modules;
+using Lantedor.Workspace.Options;
+using Lantedor.Workspace.SharedComponents;
+using IWorkspace = Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
+
+namespace ClientHost
+{
+    /// <summary>
+    /// The workspace the modules see. Services are found by any type they have; components are listed by category in
+    /// the order registered; a command id has the commands the modules registered, asked from the highest priority,
+    /// after the active page (which handles the tile commands itself).
+    /// </summary>
+    public class ClientWorkspace : IWorkspace, IServiceRegistry, IComponentManager, IModuleManager, ICommandManager, ICommandManagerContext, IPrivileges, IWorkspaceOptions
+    {
+        private readonly List<object> m_services = new List<object>();
+        private readonly List<IComponent> m_components = new List<IComponent>();
+        private readonly Dictionary<Guid, List<IWorkspaceCommand>> m_commands = new Dictionary<Guid, List<IWorkspaceCommand>>();
+        private readonly List<IMonitor> m_monitors = new List<IMonitor>();
+
+        public ClientWorkspace(IDatastoreProxy proxy, ApplicationType applicationType)
+        {
+            Proxy = proxy;
+            ApplicationType = applicationType;
+            proxy.LoggedOn += (s, e) => Connected?.Invoke(this, e);
+            proxy.LoggedOff += (s, e) => Disconnected?.Invoke(this, e);
+        }
+
+        public event EventHandler<InitializedEventArgs> Initialized;
+        public event EventHandler<LoggedOnEventArgs> Connected;
+        public event EventHandler<LoggedOffEventArgs> Disconnected;
+        public event EventHandler IsMultipleMonitorPropertyChanged { add { } remove { } }
+        public event EventHandler Loaded;
+        public event EventHandler<CommandInvalidatedEventArgs> CommandInvalidated;
+
+        public IDatastoreProxy Proxy { get; private set; }
+        public ApplicationType ApplicationType { get; private set; }
+        public bool IsInitialized { get; private set; }
+        public bool IsConnected { get { return Proxy.IsLoggedOn; } }
+        public IServiceRegistry Services { get { return this; } }
+        public ICommandManager CommandManager { get { return this; } }
+        public IWorkspaceOptions Options { get { return this; } }
+        public IComponentManager Components { get { return this; } }
+        public IModuleManager Modules { get { return this; } }
+        public IPrivileges Privileges { get { return this; } }
+        public IMonitor ActiveMonitor { get; set; }
+        public IEnumerable<IMonitor> Monitors { get { return m_monitors; } }
+        public bool IsMultipleMonitor { get { return m_monitors.Count > 1; } }
+        public ICommandManagerContext Context { get { return this; } }
+        public bool IsLocal { get { return true; } }
+
+        /// <summary>Options extensions by name; modules add none here.</summary>
+        public IOptionsExtension this[string name] { get { return null; } }
+
+        /// <summary>Registers the workspace's own commands (WorkspaceCommands): each is run by the active page.</summary>
+        public void RegisterPageCommands()
+        {
+            foreach (FieldInfo field in typeof(WorkspaceCommands).GetFields(BindingFlags.Public | BindingFlags.Static))
+                Register(new PageCommand(this, (Guid)field.GetValue(null), field.Name));
+        }
+
+        public void AddMonitor(IMonitor monitor)
+        {
+            m_monitors.Add(monitor);
+            if (ActiveMonitor == null)
+                ActiveMonitor = monitor;
+        }
+
+        /// <summary>Tells the modules that every one of them is loaded, then that the workspace is up.</summary>
+        public void CompleteInitialization()
+        {
+            Loaded?.Invoke(this, EventArgs.Empty);
+            IsInitialized = true;
+            Initialized?.Invoke(this, new InitializedEventArgs());
+        }
+
+        public T Get<T>() where T : class
+        {
+            return m_services.OfType<T>().FirstOrDefault();
+        }
+
+        public void Register(object service)
+        {
+            m_services.Add(service);
+        }
+
+        public ReadOnlyCollection<IComponent> this[Guid type]
+        {
+            get { return m_components.Where(c => c.Type == type).ToList().AsReadOnly(); }
+        }
+
+        public void Register(IComponent component)
+        {
+            if (m_components.All(c => c.UniqueId != component.UniqueId))
+                m_components.Add(component);
+        }
+
+        IWorkspaceCommand ICommandManager.this[Guid commandId]
+        {
+            get
+            {
+                List<IWorkspaceCommand> commands;
+                return m_commands.TryGetValue(commandId, out commands) ? commands[0] : null;
+            }
+        }
+
+        public void Register(IWorkspaceCommand command)
+        {
+            List<IWorkspaceCommand> commands;
+            if (!m_commands.TryGetValue(command.Id, out commands))
+                m_commands[command.Id] = commands = new List<IWorkspaceCommand>();
+            commands.Add(command);
+            commands.Sort((a, b) => Priority(b).CompareTo(Priority(a)));
+        }
+
+        public void ExecuteCommand(Guid commandId, object parameter = null)
+        {
+            var args = new ExecuteCommandEventArgs(parameter);
+            foreach (IWorkspaceCommand command in CommandsOf(commandId))
+            {
+                command.Execute(args);
+                if (args.Handled)
+                    break;
+            }
+        }
+
+        public void InvalidateCommand(Guid commandId, object parameter = null)
+        {
+            CommandInvalidated?.Invoke(this, new CommandInvalidatedEventArgs(commandId, parameter));
+        }
+
+        public void UpdateContext()
+        {
+            foreach (Guid id in m_commands.Keys.ToList())
+                InvalidateCommand(id);
+        }
+
+        public bool HasPrivilege(Guid privilege)
+        {
+            var user = Proxy.EntityManager.GetEntity<Lantedor.Directory.StandIn.BOUser>(Proxy.CurrentUserGuid);
+            return user != null && (user.IsAdministrator || user.Privileges.Contains(privilege));
+        }
+
+        public bool HasPrivilege(Guid entityGuid, Privilege privilege)
+        {
+            return HasPrivilege(privilege.Id);
+        }
+
+        public bool HasPrivilege(Guid entityGuid, EntityAccessLevel accessLevel)
+        {
+            return Proxy.EntityManager.EntityExist(entityGuid);
+        }
+
+        public bool HasPrivileges(params Privilege[] privileges)
+        {
+            return privileges.All(p => HasPrivilege(p.Id));
+        }
+
+        public bool HasPrivilege(ActionType actionType)
+        {
+            return HasPrivilege(Guid.Empty, Privilege.ChangeTileContext);
+        }
+
+        public void GetAccessLevelOnEntityType(EntityAccessLevel accessLevel, EntityType entityType, out Guid privilege)
+        {
+            privilege = Guid.Empty;
+        }
+
+        public void GetPartitionsWithPrivilege(Guid privilege, out ICollection<Guid> partitions)
+        {
+            partitions = new List<Guid>();
+        }
+
+        private static int Priority(IWorkspaceCommand command)
+        {
+            var workspaceCommand = command as WorkspaceCommand;
+            return workspaceCommand == null ? 0 : workspaceCommand.Priority;
+        }
+
+        private IEnumerable<IWorkspaceCommand> CommandsOf(Guid commandId)
+        {
+            List<IWorkspaceCommand> commands;
+            return m_commands.TryGetValue(commandId, out commands) ? commands.ToList() : new List<IWorkspaceCommand>();
+        }
+
+        /// <summary>A workspace command that the active page runs (the tile pages handle the tile commands).</summary>
+        private sealed class PageCommand : IWorkspaceCommand
+        {
+            private readonly ClientWorkspace m_workspace;
+
+            public PageCommand(ClientWorkspace workspace, Guid id, string name)
+            {
+                m_workspace = workspace;
+                Id = id;
+                Name = name;
+            }
+
+            public Guid Id { get; private set; }
+            public string Name { get; private set; }
+            public System.Windows.Media.ImageSource Icon { get { return null; } }
+            public CommandScope Scope { get { return CommandScope.Workspace; } }
+
+            public void Evaluate(EvaluateCommandEventArgs args)
+            {
+                ICommandThunk page = ActivePage();
+                if (page != null)
+                    page.EvaluateCommand(this, args);
+            }
+
+            public void Execute(ExecuteCommandEventArgs args)
+            {
+                ICommandThunk page = ActivePage();
+                if (page != null)
+                    page.ExecuteCommand(this, args);
+            }
+
+            private ICommandThunk ActivePage()
+            {
+                return m_workspace.ActiveMonitor == null ? null : m_workspace.ActiveMonitor.ActivePage as ICommandThunk;
+            }
+        }
+    }
+
+    /// <summary>A monitor of the workspace: its window and the pages open in it.</summary>
+    public class ClientMonitor : IMonitor, ISharedComponentManager
+    {
+        private readonly List<object> m_pages = new List<object>();
+
+        public ClientMonitor(Window window)
+        {
+            Window = window;
+        }
+
+        public Window Window { get; private set; }
+        public bool IsDirty { get; set; }
+        public IEnumerable<object> Pages { get { return m_pages; } }
+        public object ActivePage { get; set; }
+        public bool IsLoadingPages { get { return false; } }
+        public ISharedComponentManager SharedComponents { get { return this; } }
+
+        public IEnumerable<ISharedComponent> this[Guid type] { get { return Enumerable.Empty<ISharedComponent>(); } }
+
+        public void Open(object page)
+        {
+            m_pages.Add(page);
+            ActivePage = page;
+        }
+    }
+}
