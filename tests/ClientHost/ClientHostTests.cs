@@ -42,14 +42,12 @@ namespace Tests.ClientHost
         public void Initialize(Lantedor.Workspace.IWorkspace workspace) { }
     }
 
-    public sealed class TextViewer : ComponentBase, ITileViewer
+    public sealed class TextViewer : Lantedor.Synergis.Tiles.Plugins.TileViewerBuilder
     {
         public override string Name => "Text viewer";
-        public override Guid Type => Components.TileViewBuilder;
         public override Guid UniqueId => new Guid("3c0d1f0e-6a1e-4a55-9d8c-1b2f7a6e9c03");
-        public int Priority => 1;
-        public bool IsSupported(ITilePluginContext context) => context.ContentGroup != null;
-        public ITileViewerView CreateView() => null;
+        public override bool IsSupported(ITilePluginContext context) => context.ContentGroup != null;
+        public override ITileViewerView CreateView() => null;
     }
 
     public sealed class TextService : Lantedor.Workspace.Services.IService
