@@ -61,9 +61,10 @@ namespace Tests.ClientHost
     {
         static ClientWorkspace Start()
         {
-            var directory = new DirectoryServer();
+            var directory = DirectoryServer.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "directories", "client.xml"));
             var proxy = directory.Connect(ApplicationType.SecurityDesk);
             var workspace = new ClientWorkspace(proxy, ApplicationType.SecurityDesk);
+            Assert.True(proxy.Logon("operator", "operator"));
             var manager = FeatureAvailabilityManager.Instance;
             manager.Initialize(workspace);
             manager.InitializeFeatures();
@@ -79,6 +80,8 @@ namespace Tests.ClientHost
             var module = (Module)ModuleLoader.Load(workspace, new[] { typeof(Module).Assembly }, TextWriter.Null).Single();
 
             Assert.Equal(1, module.WorkspaceInitializedCalls);
+            Assert.True(workspace.HasPrivilege(Privilege.ChangeTileContext.Id));
+            Assert.False(workspace.HasPrivileges(Privilege.ChangeTileContext, Privilege.StartStopSequence));
             Assert.Same(workspace, workspace.Get<TextService>().Workspace);
             var viewer = Assert.Single(workspace[Components.TileViewBuilder]);
             Assert.IsType<TextViewer>(viewer);
