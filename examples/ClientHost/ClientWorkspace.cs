@@ -170,9 +170,11 @@ namespace ClientHost
             return privileges.All(p => HasPrivilege(p.Id));
         }
 
+        /// <summary>The Directory file names no privilege per action type: only an administrator may run actions.</summary>
         public bool HasPrivilege(ActionType actionType)
         {
-            return HasPrivilege(Guid.Empty, Privilege.ChangeTileContext);
+            var user = Proxy.EntityManager.GetEntity<Lantedor.Directory.StandIn.BOUser>(Proxy.CurrentUserGuid);
+            return user != null && user.IsAdministrator;
         }
 
         public void GetAccessLevelOnEntityType(EntityAccessLevel accessLevel, EntityType entityType, out Guid privilege)

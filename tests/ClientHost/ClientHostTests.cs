@@ -89,6 +89,7 @@ namespace Tests.ClientHost
             Assert.DoesNotContain(typeof(SwitchedOffService), module.DiscoveredTypes);
             Assert.Null(workspace.Get<SwitchedOffService>());
             Assert.NotNull(workspace.Get<GatedService>());
+            Assert.Equal(new[] { typeof(GatedService) }, module.GetTypes<FeatureAvailabilityAttribute>());
         }
 
         [Fact]

@@ -20,7 +20,7 @@ namespace Lantedor.Synergis.Windows.Data.Layouts
         /// <summary>Raised when a command that ran on the page is to be repeated on the workstations that follow it.</summary>
         public event EventHandler<CommandExecutedEventArgs> CommandExecuted;
 
-        /// <summary>Raised when the page changed since it was saved.</summary>
+        /// <summary>Raised when a field of the page changed (its content, selection, tracking).</summary>
         public event EventHandler<ModifiedEventArgs> Modified;
 
         /// <summary>Gets or sets whether the page changed since it was saved.</summary>
@@ -51,7 +51,6 @@ namespace Lantedor.Synergis.Windows.Data.Layouts
 
         protected void OnModified(object sender, ModifiedEventArgs e)
         {
-            IsDirty = true;
             Modified?.Invoke(sender, e);
         }
 
