@@ -2,6 +2,7 @@ using System;
 
 namespace Lantedor
 {
+<<<<<<< HEAD
     public static class ExceptionExtensions
     {
         /// <summary>The innermost exception: through inner exceptions, and aggregates of one.</summary>
@@ -17,6 +18,15 @@ namespace Lantedor
                 else
                     return exception;
             }
+=======
+    /// <summary>Text of an exception for traces.</summary>
+    public static class ExceptionExtensions
+    {
+        /// <summary>The exception's type, message and stack, then each inner exception's.</summary>
+        public static string ToDetailedString(this Exception exception)
+        {
+            return exception == null ? string.Empty : exception.ToString();
+>>>>>>> main
         }
     }
 }

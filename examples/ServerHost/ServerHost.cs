@@ -37,6 +37,11 @@ namespace ServerHost
         {
             m_output = output;
             Directory = DirectoryServer.Load(directoryPath);
+            // Services that open their own Directory connection (an agent's proxy) reach this one,
+            // at the end point the process says it is connected to.
+            Directory.Serve(DirectoryEndpoint);
+            GlobalStorage.Instance.SetValue(KnownStorageKeys.ConnectedDirectoryEndpoint, DirectoryEndpoint);
+            DatastoreProxyFactory.CreateProxy = () => new DirectoryProxy();
             Directory.RoutableSent += (sender, e) => Print("Routable", Describe(e.Routable), "from " + (e.Sender == null ? "the Directory" : e.Sender.LoggedOnServer.ToString("B")));
             Directory.ReportQueryRouted += OnReportQueryRouted;
             Portal = new ServicePortal();
@@ -60,6 +65,9 @@ namespace ServerHost
                 LoadRole(assembly);
             }
         }
+
+        /// <summary>The end point of the Directory this server process is connected to.</summary>
+        public const string DirectoryEndpoint = "127.0.0.1";
 
         public DirectoryServer Directory { get; private set; }
         public ServicePortal Portal { get; private set; }
@@ -159,8 +167,10 @@ namespace ServerHost
                             Print("Unknown command", line);
                             break;
                         }
+                        Lantedor.Diagnostics.Logging.DebugMethodContext.Output.Clear();
                         var result = UserCommands.Call(command.Item1, command.Item2, args, ResolveEntity);
-                        Print(command.Item2.Name, result == null ? "(done)" : result);
+                        var output = Lantedor.Diagnostics.Logging.DebugMethodContext.Output.ToString();
+                        Print(command.Item2.Name, result ?? (output.Length > 0 ? (object)output.TrimEnd() : "(done)"));
                         break;
                 }
             }

@@ -14,7 +14,23 @@ namespace Lantedor.Media
     {
         public static TimeSpan AntijitterBufferLength { get; set; } = TimeSpan.FromMilliseconds(300);
         public static Lantedor.DataRange<int> UnicastPortAllocations { get; set; }
-        public static string CacheRootLocation { get; set; } = Path.Combine(Path.GetTempPath(), "MediaCache");
+        private static string s_cacheRootLocation;
+
+        static GlobalMediaConfiguration()
+        {
+            CacheRootLocation = Path.Combine(Path.GetTempPath(), "MediaCache");
+        }
+
+        /// <summary>The players' cache folder; the engine creates it when it is set.</summary>
+        public static string CacheRootLocation
+        {
+            get { return s_cacheRootLocation; }
+            set
+            {
+                System.IO.Directory.CreateDirectory(value);
+                s_cacheRootLocation = value;
+            }
+        }
         public static bool ClearCacheAtStartup { get; set; }
         public static bool DisplayOverlaysAtDiscovery { get; set; } = true;
         /// <summary>Megabytes.</summary>

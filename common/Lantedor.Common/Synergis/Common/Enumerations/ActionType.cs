@@ -12,5 +12,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         ResetParkingZoneInventory,
         /// <summary>Marks in-violation sessions of a parking zone as enforced (045).</summary>
         EnforceInLotViolation,
+        /// <summary>Tells the other workstations which tile of a monitoring page is selected and what it shows.</summary>
+        UpdateCurrentTileContext,
     }
 }
