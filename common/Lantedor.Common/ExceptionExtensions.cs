@@ -2,9 +2,15 @@ using System;
 
 namespace Lantedor
 {
-<<<<<<< HEAD
+    /// <summary>Text of an exception for traces.</summary>
     public static class ExceptionExtensions
     {
+        /// <summary>The exception's type, message and stack, then each inner exception's.</summary>
+        public static string ToDetailedString(this Exception exception)
+        {
+            return exception == null ? string.Empty : exception.ToString();
+        }
+
         /// <summary>The innermost exception: through inner exceptions, and aggregates of one.</summary>
         public static Exception GetDeepestException(this Exception exception)
         {
@@ -18,15 +24,6 @@ namespace Lantedor
                 else
                     return exception;
             }
-=======
-    /// <summary>Text of an exception for traces.</summary>
-    public static class ExceptionExtensions
-    {
-        /// <summary>The exception's type, message and stack, then each inner exception's.</summary>
-        public static string ToDetailedString(this Exception exception)
-        {
-            return exception == null ? string.Empty : exception.ToString();
->>>>>>> main
         }
     }
 }
