@@ -27,6 +27,7 @@ namespace Lantedor.Media.Gateway.Agent
             m_requestLimiter = requestLimiter;
             m_exporterFactory = exporterFactory;
             m_configuration = configuration;
+            System.IO.Directory.CreateDirectory(configuration.ExportWorkingDirectory);
         }
 
         public Task<StringId<ExportId>> CreateExportAsfAsync(Guid cameraId, Guid userId, DateTimeRange timeRange, bool exportAudio, bool displayDateTime,

@@ -111,7 +111,7 @@ namespace Lantedor.ServiceModel
             lock (m_services)
             {
                 if (uri == null || !m_services.TryGetValue(uri, out service))
-                    throw new ServiceNotFoundException("No service is published at " + (uri ?? "(null)") + ".");
+                    throw new InvalidOperationException("No service is published at " + (uri ?? "(null)") + ".");
             }
             var proxy = service as T;
             if (proxy == null)
