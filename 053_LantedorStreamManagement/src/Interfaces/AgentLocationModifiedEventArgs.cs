@@ -9,7 +9,7 @@ namespace Lantedor.StreamManagement.Interfaces
     /// By convention, if the NewLantedorServer is equal to Guid.Empty, the agent was not associated 
     /// to any lantedorServer.
     /// </remarks>
-    public class AgentLocationModifiedEventArgs : EventArgs
+    public class AgentLocationModifiedEventArgs : System.EventArgs
     {
         /// <summary>
         /// New associated media router unique GUID.

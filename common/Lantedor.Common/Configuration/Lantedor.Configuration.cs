@@ -20,26 +20,43 @@ namespace Lantedor.Configuration
     public sealed class ConfigurationPropertyAttribute : Attribute
     {
         public object DefaultValue { get; set; }
+
+        /// <summary>The setting's name in the configuration; the property's name when not given.</summary>
+        public string Name { get; set; }
+
+        public bool IsRequired { get; set; }
     }
 
     /// <summary>
     /// Builds configuration sections: each [ConfigurationProperty] takes its default, then the
     /// application setting named "group/section/Property" when the config file has one.
     /// </summary>
-    public static class GlobalConfigurationManager
+    public sealed class GlobalConfigurationManager
     {
+        public static readonly GlobalConfigurationManager Instance = new GlobalConfigurationManager();
+
+        private GlobalConfigurationManager()
+        {
+        }
+
+        /// <summary>The section of the group, read once and held by its container.</summary>
+        public Core.SectionContainer<T> GetSectionContainer<T>(string groupName) where T : new()
+        {
+            return new Core.SectionContainer<T>(GetConfigurationSection<T>(groupName));
+        }
+
         public static T GetConfigurationSection<T>(string groupName) where T : new()
         {
             var section = new T();
             var classAttribute = typeof(T).GetCustomAttribute<ConfigurationClassAttribute>();
             var sectionName = classAttribute != null && classAttribute.DefaultName != null ? classAttribute.DefaultName : typeof(T).Name;
-            foreach (var property in typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            foreach (var property in typeof(T).GetProperties(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
             {
                 var propertyAttribute = property.GetCustomAttribute<ConfigurationPropertyAttribute>();
                 if (propertyAttribute == null || !property.CanWrite)
                     continue;
                 object value = propertyAttribute.DefaultValue;
-                var configured = ReadAppSetting(groupName + "/" + sectionName + "/" + property.Name);
+                var configured = ReadAppSetting(groupName + "/" + sectionName + "/" + (propertyAttribute.Name ?? property.Name));
                 if (configured != null)
                     value = configured;
                 if (value == null)

@@ -10,7 +10,7 @@ namespace Lantedor.StreamManagement.Role.AgentManagement
     /// Holds one relay record per stream URI and subnet in the shared data store. The lock covers
     /// only the writes, not the reads.
     /// </summary>
-    internal class AgentCache : Interfaces.IAgentCache
+    internal class AgentCache : Lantedor.StreamManagement.Interfaces.IAgentCache
     {
         #region Events
 

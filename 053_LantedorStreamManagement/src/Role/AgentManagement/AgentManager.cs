@@ -28,7 +28,6 @@ using Lantedor.StreamManagement.Role.RouteResolving.StreamRouting;
 using Lantedor.StreamManagement.StreamingStatus;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.VideoSurveillance.DataModel.Claims;
-using ExceptionFactory = Lantedor.StreamManagement.Role.RouteResolving.ExceptionFactory;
 #endregion
 
     /// <summary>

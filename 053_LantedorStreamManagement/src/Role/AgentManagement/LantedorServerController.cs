@@ -23,7 +23,6 @@ using static Lantedor.StreamManagement.Role.AgentManagement.LantedorServerContro
 using Lantedor.Net.Streaming;
 using Lantedor.Concurrency;
 using Lantedor.Threading.Tasks;
-using Lantedor.StreamManagement.Role.DataAccess;
 
 namespace Lantedor.StreamManagement.Role.AgentManagement
 {

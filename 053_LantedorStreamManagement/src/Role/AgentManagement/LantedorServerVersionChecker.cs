@@ -12,6 +12,7 @@ using Lantedor.StreamManagement.Agent.Configuration;
 using Lantedor.StreamManagement.Agent.Interface;
 using Lantedor.StreamManagement.Role.Common;
 using Lantedor.StreamManagement.Role.DataLayer;
+using Lantedor.StreamManagement.Role.Interfaces;
 using Lantedor.Threading.Tasks;
 using Constants = Lantedor.StreamManagement.Agent.Constants;
 using StreamFilterAgent = Lantedor.StreamManagement.Agent.StreamFilterAgent;

@@ -43,7 +43,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer
         /// <summary>
         /// Raised when a LantedorServer cache is modified
         /// </summary>
-        public event EventHandler<EventArgs> LantedorServerModified;
+        public event EventHandler<System.EventArgs> LantedorServerModified;
 
         #endregion
 
@@ -73,7 +73,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer
             base.Dispose();
         }
 
-        protected void OnObjectUpdated(object sender, EventArgs args)
+        protected void OnObjectUpdated(object sender, System.EventArgs args)
         {
             m_Logger.TraceDebug(
                 string.Format("There are now {0} LantedorServers in the cache", m_oValues.Count));
@@ -152,7 +152,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer
 
         #region Event raiser
 
-        private void RaiseLantedorServerModified(EventArgs e)
+        private void RaiseLantedorServerModified(System.EventArgs e)
         {
             // The handler is copied first, so an unsubscribe on another thread between the check
             // and the call cannot cause a null call.

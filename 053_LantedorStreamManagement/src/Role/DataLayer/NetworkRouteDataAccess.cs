@@ -245,7 +245,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer
     /// </summary>
     public class NetworkRouteDataAccess : DataAccessObjectCached<NetworkRoute, System.Guid>
     {
-        public event EventHandler<EventArgs> NetworkRoutesModified;
+        public event EventHandler<System.EventArgs> NetworkRoutesModified;
 
         /// <summary>
         /// key[SubnetA, SubnetB]: Networkroute connecting SubnetA and SubnetB.
@@ -403,7 +403,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer
             return route;
         }
 
-        private void RaiseNetworkRoutesModified(object sender, EventArgs e)
+        private void RaiseNetworkRoutesModified(object sender, System.EventArgs e)
         {
             // Copying to a local avoids a race with a concurrent unsubscribe between the null
             // check and the call.

@@ -15,7 +15,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer
         /// <summary>
         /// invoked when the subnet set has been modified
         /// </summary>
-        public event EventHandler<EventArgs> SubnetsModified;
+        public event EventHandler<System.EventArgs> SubnetsModified;
         #endregion
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer
         /// </summary>
         /// <param name="sender">the sender</param>
         /// <param name="e">its args</param>
-        private void RaiseSubnetsModified(object sender, EventArgs e)
+        private void RaiseSubnetsModified(object sender, System.EventArgs e)
         {
             // Copy to a local so a listener removed by another thread between the check and the
             // call cannot cause a null invocation.

@@ -1,3 +1,4 @@
+using Lantedor.StreamManagement.MulticastManagement;
 using Lantedor.StreamManagement.Role.DataLayer;
 using System;
 using System.Collections.Generic;

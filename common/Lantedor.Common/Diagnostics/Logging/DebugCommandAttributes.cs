@@ -18,5 +18,8 @@ namespace Lantedor.Diagnostics.Logging
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = false)]
     public sealed class DebugMethodAttribute : Attribute
     {
+        public string DisplayName { get; set; }
+
+        public string Description { get; set; }
     }
 }

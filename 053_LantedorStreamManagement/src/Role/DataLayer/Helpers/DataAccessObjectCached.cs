@@ -21,17 +21,17 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
         /// <summary>
         /// Occurs when [event added].
         /// </summary>
-        public event EventHandler<EventArgs> EventAdded;
+        public event EventHandler<System.EventArgs> EventAdded;
 
         /// <summary>
         /// Occurs when [event deleted].
         /// </summary>
-        public event EventHandler<EventArgs> EventDeleted;
+        public event EventHandler<System.EventArgs> EventDeleted;
 
         /// <summary>
         /// Occurs when [event updated].
         /// </summary>
-        public event EventHandler<EventArgs> EventUpdated;
+        public event EventHandler<System.EventArgs> EventUpdated;
 
         #endregion
 
@@ -155,17 +155,17 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
         /// <summary>
         /// These handlers relay the inner object's events.
         /// </summary>
-        private void OnObjectAdded(object sender, EventArgs args)
+        private void OnObjectAdded(object sender, System.EventArgs args)
         {
             Raise(EventAdded, args);
         }
 
-        private void OnObjectDeleted(object sender, EventArgs args)
+        private void OnObjectDeleted(object sender, System.EventArgs args)
         {
             Raise(EventDeleted, args);
         }
 
-        private void OnObjectUpdated(object sender, EventArgs args)
+        private void OnObjectUpdated(object sender, System.EventArgs args)
         {
             Raise(EventUpdated, args);
         }

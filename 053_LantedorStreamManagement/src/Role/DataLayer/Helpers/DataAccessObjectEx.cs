@@ -20,17 +20,17 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
         /// <summary>
         /// Occurs when [event added].
         /// </summary>
-        public event EventHandler<EventArgs> EventAdded;
+        public event EventHandler<System.EventArgs> EventAdded;
 
         /// <summary>
         /// Occurs when [event deleted].
         /// </summary>
-        public event EventHandler<EventArgs> EventDeleted;
+        public event EventHandler<System.EventArgs> EventDeleted;
 
         /// <summary>
         /// Occurs when [event updated].
         /// </summary>
-        public event EventHandler<EventArgs> EventUpdated;
+        public event EventHandler<System.EventArgs> EventUpdated;
 
         #endregion
 

@@ -9,7 +9,7 @@ namespace Lantedor.StreamManagement.Role.NetworkDetection.Services
     /// </summary>
     [DataContract]
     [SuppressMessage("Microsoft.Naming", "CA1712:DoNotPrefixValuesWithEnumTypeName")]
-    public class NetworkTestEventArg : EventArgs
+    public class NetworkTestEventArg : System.EventArgs
     {
 
         [DataMember]

@@ -5,7 +5,6 @@ using Lantedor.StreamManagement.Interfaces;
 using Lantedor.StreamManagement.Role.DataLayer;
 using Lantedor.StreamManagement.Role.RouteResolving.NetworkWeightedGraph.Weight;
 using Lantedor.StreamManagement.Role.RouteResolving.StreamRouting;
-using Lantedor.StreamManagement.WeightedGraph;
 using Lantedor.VideoSurveillance.Common.WeightedGraph;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,7 @@ using System;
 using Lantedor.StreamManagement.Interfaces;
 using Lantedor.StreamManagement.Role.DataLayer;
 using Lantedor.StreamManagement.Role.RouteResolving.NetworkWeightedGraph.Weight;
-using Lantedor.StreamManagement.WeightedGraph;
+using Lantedor.VideoSurveillance.Common.WeightedGraph;
 
 namespace Lantedor.StreamManagement.Role.RouteResolving.NetworkWeightedGraph
 {
@@ -116,19 +116,19 @@ namespace Lantedor.StreamManagement.Role.RouteResolving.NetworkWeightedGraph
             m_dataAccess.LantedorServer.LantedorServerModified -= OnLantedorServerModified;
         }
 
-        private void OnLantedorServerModified(object sender, EventArgs e)
+        private void OnLantedorServerModified(object sender, System.EventArgs e)
         {
             // Any change to subnets, network routes or servers bumps the version, which makes the
             // next GetRouteGraph rebuild. Interlocked is used because the events may be raised on
             // other threads.
             System.Threading.Interlocked.Increment(ref m_dataVersion);
         }
-        private void OnNetworkRoutesModified(object sender, EventArgs e)
+        private void OnNetworkRoutesModified(object sender, System.EventArgs e)
         {
             System.Threading.Interlocked.Increment(ref m_dataVersion);
         }
 
-        private void OnSubnetsModified(object sender, EventArgs e)
+        private void OnSubnetsModified(object sender, System.EventArgs e)
         {
             System.Threading.Interlocked.Increment(ref m_dataVersion);
         }

@@ -4,7 +4,6 @@ using System.Linq;
 using Lantedor.Sentinel.Common.Config.Enumerations;
 using Lantedor.StreamManagement.Interfaces;
 using Lantedor.StreamManagement.Role.Common;
-using Lantedor.StreamManagement.Role.DataLayer.EventArgs;
 using Lantedor.Utils;
 
 namespace Lantedor.StreamManagement.Role.RouteResolving.StreamRouting

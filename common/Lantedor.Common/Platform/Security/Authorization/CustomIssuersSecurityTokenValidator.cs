@@ -1,0 +1,9 @@
+using System;
+using System.Collections.Generic;
+
+namespace Lantedor.Platform.Security.Authorization
+{
+    public class CustomIssuersSecurityTokenValidator
+    {
+    }
+}

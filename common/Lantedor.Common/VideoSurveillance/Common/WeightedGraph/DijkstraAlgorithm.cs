@@ -1,0 +1,9 @@
+using System;
+using System.Collections.Generic;
+
+namespace Lantedor.VideoSurveillance.Common.WeightedGraph
+{
+    public class DijkstraAlgorithm<TContext, TWeight>
+    {
+    }
+}
