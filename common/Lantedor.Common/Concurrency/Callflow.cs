@@ -66,6 +66,26 @@ namespace Lantedor.Concurrency
         /// Starts a child flow (now: on the calling thread, else on the thread pool); a parent flow that
         /// yields it goes on once the child has ended, on the thread the child ended on.
         /// </summary>
+        /// <summary>A task a flow waits on: the flow goes on once the task has ended.</summary>
+        public static TaskContinuation CreateContinuation(System.Threading.Tasks.Task task)
+        {
+            return new TaskContinuation(task);
+        }
+
+        /// <summary>Runs the flow to its end on this thread's behalf; returns its result or throws what ended it.</summary>
+        public static object Execute(IEnumerator<IContinuation> flow)
+        {
+            var run = new CallflowRun(flow, null);
+            run.Run();
+            return run.EndExecute();
+        }
+
+        /// <summary>A pause in a flow: it goes on once the time has passed.</summary>
+        public static SleepContinuation Sleep(TimeSpan duration)
+        {
+            return new SleepContinuation(duration);
+        }
+
         public static CallFlowContinuation CreateContinuation(IEnumerator<IContinuation> flow, bool now = false)
         {
             var run = new CallflowRun(flow, null);
@@ -194,6 +214,12 @@ namespace Lantedor.Concurrency
         private readonly int m_maxConcurrency;
         private readonly int m_timeout;
         private int m_running;
+
+        /// <summary>The flows waiting for their turn to run.</summary>
+        public int QueuedRequestCount
+        {
+            get { lock (m_lock) return m_queue.Count; }
+        }
 
         public CallflowExecutor(int maxConcurrency, int timeout)
         {

@@ -6,7 +6,6 @@ using System.Data.SqlClient;
 using System.Linq;
 using Lantedor.Data;
 using Lantedor.Extensions;
-using Utilities = Lantedor.Data.Utilities;
 
 namespace Lantedor.StreamManagement.Role.DataLayer
 {

@@ -27,9 +27,24 @@ namespace Lantedor.Diagnostics.Logging
             Args = args ?? new object[0];
         }
 
+        public TraceEntry()
+            : this(string.Empty)
+        {
+        }
+
         public string Format { get; private set; }
         public object[] Args { get; private set; }
         public string DetailedMessage { get; set; }
+
+        /// <summary>The arguments of the message's format.</summary>
+        public object[] MessageArguments
+        {
+            get { return Args; }
+            set { Args = value ?? new object[0]; }
+        }
+
+        /// <summary>The exception the trace is about, written under it.</summary>
+        public Exception Exception { get; set; }
 
         public TraceEntry SetDetailedMessage(string detailedMessage)
         {
@@ -43,9 +58,11 @@ namespace Lantedor.Diagnostics.Logging
             return this;
         }
 
+        /// <summary>The formatted message; set, it becomes the format.</summary>
         public string Message
         {
             get { return Args.Length == 0 ? Format : string.Format(CultureInfo.InvariantCulture, Format, Args); }
+            set { Format = value ?? string.Empty; }
         }
 
         public override string ToString()
@@ -72,7 +89,7 @@ namespace Lantedor.Diagnostics.Logging
 
         public void Trace(string format, params object[] args) { m_logger.Write(Level, null, new TraceEntry(format, args)); }
         public void Trace(Exception exception, string format, params object[] args) { m_logger.Write(Level, exception, new TraceEntry(format, args)); }
-        public void Trace(TraceEntry entry) { m_logger.Write(Level, null, entry); }
+        public void Trace(TraceEntry entry) { m_logger.Write(Level, entry.Exception, entry); }
         public void Trace(Exception exception, TraceEntry entry) { m_logger.Write(Level, exception, entry); }
     }
 
@@ -82,6 +99,8 @@ namespace Lantedor.Diagnostics.Logging
 
         bool IsDebugEnabled { get; }
         bool IsPerformanceEnabled { get; }
+        bool IsInformationEnabled { get; }
+        bool IsWarningEnabled { get; }
 
         /// <summary>Null while the level is disabled.</summary>
         LogChannel Debug { get; }
@@ -136,6 +155,8 @@ namespace Lantedor.Diagnostics.Logging
 
         public bool IsDebugEnabled { get { return IsEnabled(LogLevel.Debug); } }
         public bool IsPerformanceEnabled { get { return IsEnabled(LogLevel.Performance); } }
+        public bool IsInformationEnabled { get { return IsEnabled(LogLevel.Information); } }
+        public bool IsWarningEnabled { get { return IsEnabled(LogLevel.Warning); } }
         public LogChannel Debug { get { return Channel(LogLevel.Debug); } }
         public LogChannel Performance { get { return Channel(LogLevel.Performance); } }
         public LogChannel Info { get { return Channel(LogLevel.Information); } }

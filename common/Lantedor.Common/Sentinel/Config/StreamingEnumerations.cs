@@ -19,6 +19,11 @@ namespace Lantedor.Sentinel.Common.Config.Enumerations
         public static readonly Guid Archiving = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a10006");
         /// <summary>The single media type of recordings made before several streams per camera.</summary>
         public static readonly Guid Legacy = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a10007");
+        public static readonly Guid EncryptionKey = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a10008");
+        public static readonly Guid Ptz = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a10009");
+        /// <summary>PTZ commands an agent sends on behalf of a user.</summary>
+        public static readonly Guid AgentPtz = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a1000a");
+        public static readonly Guid OverlayUpdate = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a1000b");
 
         private static readonly Dictionary<Guid, string> s_names = typeof(StreamingType)
             .GetFields(BindingFlags.Public | BindingFlags.Static)
@@ -28,6 +33,12 @@ namespace Lantedor.Sentinel.Common.Config.Enumerations
         public static bool IsAudio(Guid mediaType)
         {
             return mediaType == AudioIn || mediaType == AudioOut;
+        }
+
+        /// <summary>A stream that flows into the device (audio sent to a camera's speaker).</summary>
+        public static bool IsStreamOutput(Guid mediaType)
+        {
+            return mediaType == AudioOut;
         }
 
         public static bool IsOverlayStream(Guid mediaType)
@@ -51,6 +62,21 @@ namespace Lantedor.Sentinel.Common.Config.Enumerations
         Udp = 1,
         Tcp = 2,
         Multicast = 4,
+        /// <summary>RTSP tunnelled in HTTP.</summary>
+        TcpHttp = 8,
+        Unknown = None,
+        UnicastUdp = Udp,
+        UDPUnicast = Udp,
+        TCP = Tcp,
+        TcpInterleaved = Tcp,
+        UnicastTcpInterleaved = Tcp,
+        MulticastDirect = Multicast,
+        UDPMulticast = Multicast,
+        /// <summary>What a consumer takes when it names nothing: UDP, TCP or multicast.</summary>
+        Default = Udp | Tcp | Multicast,
+        NetworkTransport_Default = Default,
+        Any = Udp | Tcp | Multicast | TcpHttp,
+        All = Any,
     }
 }
 
@@ -63,6 +89,13 @@ namespace Lantedor.Synergis.Common.Enumerations
         Live,
         Playback,
         Ptz,
+        PlayBack = Playback,
+        Control,
+        Export,
+        Fusion,
+        MediaRouter,
+        MultifocalLive,
+        RemoteServer,
     }
 }
 

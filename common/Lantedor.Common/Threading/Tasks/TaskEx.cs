@@ -19,5 +19,25 @@ namespace Lantedor.Threading.Tasks
             task.ContinueWith(t => System.Diagnostics.Trace.TraceWarning("Fire-and-forget task failed: {0}", t.Exception),
                 TaskContinuationOptions.OnlyOnFaulted | TaskContinuationOptions.ExecuteSynchronously);
         }
+
+        /// <summary>Waits for the task and throws what made it fail (not wrapped in an AggregateException).</summary>
+        public static void WaitOrRethrow(Task task)
+        {
+            try
+            {
+                task.Wait();
+            }
+            catch (AggregateException ex) when (ex.InnerExceptions.Count == 1)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
+            }
+        }
+
+        /// <summary>The task's result once it has ended; throws what made it fail.</summary>
+        public static T GetResultOrRethrow<T>(Task<T> task)
+        {
+            WaitOrRethrow(task);
+            return task.Result;
+        }
     }
 }

@@ -30,6 +30,12 @@ namespace Lantedor.VideoSurveillance.Common
 
         /// <summary>Fusion stream URIs carry audio and overlay media types that need their own claims.</summary>
         public static readonly Version FusionStreamVersion = new Version(5, 8, 0, 0);
+
+        /// <summary>Encrypted streams and their key streams.</summary>
+        public static readonly Version StreamEncryption = new Version(5, 4, 0, 0);
+
+        /// <summary>The version this platform speaks.</summary>
+        public static readonly Version Current = new Version(5, 8, 0, 0);
     }
 
     /// <summary>The identity of one recorded stream: collection, encoder, usage, origin, media type and origin type.</summary>

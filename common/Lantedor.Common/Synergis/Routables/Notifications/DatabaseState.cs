@@ -1,0 +1,13 @@
+namespace Lantedor.Synergis.Routables.Notifications
+{
+    /// <summary>Where a role's database stands.</summary>
+    public enum DatabaseState
+    {
+        Stopped,
+        Disconnected,
+        Creating,
+        WaitingForUpgrade,
+        Upgrading,
+        Connected
+    }
+}

@@ -1,0 +1,9 @@
+namespace Lantedor.Utils
+{
+    public enum EnumToStringStyle
+    {
+        AsIs,
+        LowerCase,
+        UpperCase
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+using System.Collections.Generic;
+
+namespace Lantedor.StreamManagement.Agent
+{
+    public static class Constants
+    {
+    }
+}
