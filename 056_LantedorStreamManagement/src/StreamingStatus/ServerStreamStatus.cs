@@ -14,6 +14,15 @@ namespace Lantedor.StreamManagement.StreamingStatus
         [DataMember]
         public DateTime LastStateChange { get; set; }
 
+        /// <summary>The server's id, subnet, private addresses ('|'-separated) and port, as the router knows them.</summary>
+        public Guid Id { get; set; }
+
+        public Guid Subnet { get; set; }
+
+        public string Addresses { get; set; }
+
+        public int Port { get; set; }
+
         public override string ToString()
         {
             return string.Format("Connected: {0} (since {1:o})", IsConnected, LastStateChange);
@@ -30,6 +39,11 @@ namespace Lantedor.StreamManagement.StreamingStatus
         [DataMember]
         public long BitRateReceived { get; set; }
 
+        /// <summary>The URI the redirector reads its stream from.</summary>
+        public string Uri { get; set; }
+
+        public NetworkInputStatus NetworkInputStatus { get; set; } = new NetworkInputStatus();
+
         public override string ToString()
         {
             return new StringBuilder().AppendFormat("Input streams:     {0}\r\n", StreamCount).AppendFormat("Bit rate received: {0} bps", BitRateReceived).ToString();
@@ -45,6 +59,9 @@ namespace Lantedor.StreamManagement.StreamingStatus
 
         [DataMember]
         public long BitRateSent { get; set; }
+
+        /// <summary>The consumers the redirector sends to (one per RTSP session).</summary>
+        public System.Collections.Generic.List<NetworkOutputStatus> NetworkOutptuts { get; set; } = new System.Collections.Generic.List<NetworkOutputStatus>();
 
         public override string ToString()
         {

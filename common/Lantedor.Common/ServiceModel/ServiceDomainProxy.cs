@@ -1,3 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Lantedor.ServiceModel.Publishing;
+
 namespace Lantedor.ServiceModel
 {
     /// <summary>A service domain reached by its address; its services are reached by id.</summary>
@@ -17,6 +22,80 @@ namespace Lantedor.ServiceModel
         public T CreateServiceProxy<T>(string serviceId) where T : class
         {
             return m_portal.CreateServiceProxy<T>(ServiceDomainUri + serviceId);
+        }
+
+        /// <summary>A service of the domain was destroyed.</summary>
+        public event EventHandler<ServiceEventArgs> ServiceDestroyed
+        {
+            add { Domain.ServiceDestroyed += value; }
+            remove
+            {
+                var domain = FindDomain();
+                if (domain != null)
+                    domain.ServiceDestroyed -= value;
+            }
+        }
+
+        public IEnumerable<ServiceInfo> GetServices()
+        {
+            return Domain.Services;
+        }
+
+        public Task<IEnumerable<ServiceInfo>> GetServicesAsync()
+        {
+            return Task.Run(() => GetServices());
+        }
+
+        public void DestroyService(string serviceId)
+        {
+            Domain.DestroyService(serviceId);
+        }
+
+        public IAsyncResult BeginDestroyService(string serviceId, AsyncCallback callback, object state)
+        {
+            var result = new AsyncResult(callback, state);
+            Task.Run(() =>
+            {
+                try
+                {
+                    DestroyService(serviceId);
+                }
+                catch (Exception ex)
+                {
+                    result.Complete(ex);
+                    return;
+                }
+                result.Complete(null);
+            });
+            return result;
+        }
+
+        public void EndDestroyService(IAsyncResult asyncResult)
+        {
+            ((AsyncResult)asyncResult).EndInvoke();
+        }
+
+        /// <summary>The domain this proxy addresses.</summary>
+        /// <exception cref="ServiceHostUnreachableException">No host serves the address.</exception>
+        /// <exception cref="ServiceDomainNotFoundException">The host has no such domain.</exception>
+        private ServiceDomain Domain
+        {
+            get
+            {
+                if (m_portal.FindHost(ServiceDomainUri) == null)
+                    throw new ServiceHostUnreachableException(ServiceDomainUri);
+                var domain = FindDomain();
+                if (domain == null)
+                    throw new ServiceDomainNotFoundException(ServiceDomainUri);
+                return domain;
+            }
+        }
+
+        private ServiceDomain FindDomain()
+        {
+            var host = m_portal.FindHost(ServiceDomainUri);
+            var path = ServiceDomainUri.Substring(Lantedor.ServiceModel.GSpot.GSpotProtocol.SchemePrefix.Length + Lantedor.ServiceModel.GSpot.GSpotProtocol.GetHost(ServiceDomainUri).Length).Trim('/');
+            return host == null ? null : host.FindServiceDomain(path);
         }
     }
 }

@@ -1,5 +1,6 @@
 using Lantedor.Diagnostics.Logging;
 using Lantedor.ServiceModel;
+using Lantedor.ServiceModel.Publishing;
 using Lantedor.ServiceModel.ServiceInterfaces;
 using Lantedor.Sentinel.Common.XmlBusinessObjects;
 using Lantedor.StreamManagement.Agent;

@@ -5,7 +5,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using Lantedor.Data;
-using Lantedor.Extensions;
 
 namespace Lantedor.StreamManagement.Role.DataLayer
 {

@@ -1,5 +1,4 @@
 using Lantedor.Collections;
-using Lantedor.Extensions;
 using Lantedor.Net.Streaming;
 using Lantedor.Sentinel.Common.Config.Enumerations;
 using Lantedor.StreamManagement.Interfaces;

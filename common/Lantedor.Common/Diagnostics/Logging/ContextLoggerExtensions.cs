@@ -24,6 +24,11 @@ namespace Lantedor.Diagnostics.Logging
             logger.Warning?.TraceContext(debugContext, format, args);
         }
 
+        public static void TraceContextWarning(this ILogger logger, string debugContext, Exception exception, string format, params object[] args)
+        {
+            logger.Warning?.TraceContext(debugContext, exception, format, args);
+        }
+
         public static void TraceRtspInformation(this ILogger logger, RtspMessage message, string format, params object[] args)
         {
             logger.Info?.Trace(RtspEntry(message, format, args));

@@ -32,6 +32,12 @@ namespace Lantedor.Diagnostics.Logging
         {
         }
 
+        public TraceEntry(Exception exception, string format, params object[] args)
+            : this(format, args)
+        {
+            Exception = exception;
+        }
+
         public string Format { get; private set; }
         public object[] Args { get; private set; }
         public string DetailedMessage { get; set; }
@@ -170,7 +176,7 @@ namespace Lantedor.Diagnostics.Logging
         public void TraceInformation(string format, params object[] args) { Write(LogLevel.Information, null, new TraceEntry(format, args)); }
         public void TraceWarning(string format, params object[] args) { Write(LogLevel.Warning, null, new TraceEntry(format, args)); }
         public void TraceWarning(Exception exception, string format, params object[] args) { Write(LogLevel.Warning, exception, new TraceEntry(format, args)); }
-        public void TraceWarning(TraceEntry entry) { Write(LogLevel.Warning, null, entry); }
+        public void TraceWarning(TraceEntry entry) { Write(LogLevel.Warning, entry.Exception, entry); }
         public void TraceError(string format, params object[] args) { Write(LogLevel.Error, null, new TraceEntry(format, args)); }
         public void TraceError(Exception exception, string format, params object[] args) { Write(LogLevel.Error, exception, new TraceEntry(format, args)); }
 

@@ -33,6 +33,18 @@ namespace Lantedor.ServiceModel.Publishing
             ServiceDomainId = info.ServiceDomainId;
             CreationInfo = info;
             Uri = host.HostUri + ServiceDomainId + "/";
+            Portal.PublishService(Uri + "ServiceController", new ServiceController(this));
+        }
+
+        /// <summary>A service of the domain was destroyed.</summary>
+        public event EventHandler<ServiceEventArgs> ServiceDestroyed;
+
+        /// <summary>The certificates the domain's services trust and present.</summary>
+        public Lantedor.Platform.Security.Trust.TrustManager TrustManager { get; } = new Lantedor.Platform.Security.Trust.TrustManager();
+
+        public System.Security.Cryptography.X509Certificates.X509Certificate2 ServerCertificate
+        {
+            get { return TrustManager.ServerCertificate; }
         }
 
         public ServicePortal Portal { get; private set; }
@@ -133,6 +145,7 @@ namespace Lantedor.ServiceModel.Publishing
             var disposable = service as IDisposable;
             if (disposable != null)
                 disposable.Dispose();
+            ServiceDestroyed?.Invoke(this, new ServiceEventArgs(serviceId));
         }
 
         public Task DestroyServiceAsync(string serviceId)

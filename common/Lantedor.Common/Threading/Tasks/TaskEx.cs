@@ -21,7 +21,7 @@ namespace Lantedor.Threading.Tasks
         }
 
         /// <summary>Waits for the task and throws what made it fail (not wrapped in an AggregateException).</summary>
-        public static void WaitOrRethrow(Task task)
+        public static void WaitOrRethrow(this Task task)
         {
             try
             {

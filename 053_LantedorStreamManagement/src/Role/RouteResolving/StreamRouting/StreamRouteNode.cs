@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Lantedor.Extensions;
 using System.Linq;
 using Lantedor.Net.Streaming;
 using Lantedor.StreamManagement.Role.Common;
