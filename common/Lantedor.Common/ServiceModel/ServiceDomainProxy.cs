@@ -55,11 +55,6 @@ namespace Lantedor.ServiceModel
             return Task.Run(() => GetServices());
         }
 
-        public void DestroyService(string serviceId)
-        {
-            Domain.DestroyService(serviceId);
-        }
-
         public IAsyncResult BeginDestroyService(string serviceId, AsyncCallback callback, object state)
         {
             var result = new AsyncResult(callback, state);

@@ -40,9 +40,6 @@ namespace Lantedor.ServiceModel.Publishing
         /// <summary>A service of the domain was destroyed.</summary>
         public event EventHandler<ServiceEventArgs> ServiceDestroyed;
 
-        /// <summary>The certificates the domain's services trust and present.</summary>
-        public Lantedor.Platform.Security.Trust.TrustManager TrustManager { get; } = new Lantedor.Platform.Security.Trust.TrustManager();
-
         public System.Security.Cryptography.X509Certificates.X509Certificate2 ServerCertificate
         {
             get { return TrustManager.ServerCertificate; }
