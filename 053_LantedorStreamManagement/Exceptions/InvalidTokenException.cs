@@ -9,11 +9,11 @@ namespace Lantedor.StreamManagement
         public InvalidTokenException(IFusionUriPath source, string error)
             : base("No valid token for the stream " + (source == null ? "(none)" : source.Uri()) + ": " + error)
         {
-            Source = source;
+            StreamSource = source;
             Error = error;
         }
 
-        public new IFusionUriPath Source { get; private set; }
+        public IFusionUriPath StreamSource { get; private set; }
 
         public string Error { get; private set; }
     }

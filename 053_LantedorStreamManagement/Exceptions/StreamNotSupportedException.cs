@@ -9,9 +9,9 @@ namespace Lantedor.StreamManagement
         public StreamNotSupportedException(IFusionUriPath source)
             : base("The stream " + (source == null ? "(none)" : source.Uri()) + " is not supported.")
         {
-            Source = source;
+            StreamSource = source;
         }
 
-        public new IFusionUriPath Source { get; private set; }
+        public IFusionUriPath StreamSource { get; private set; }
     }
 }

@@ -9,11 +9,11 @@ namespace Lantedor.StreamManagement
         public StreamOwnerNotFoundException(IFusionUriPath source, Guid streamOwner)
             : base("No owner " + (streamOwner == Guid.Empty ? string.Empty : streamOwner + " ") + "serves the stream " + (source == null ? "(none)" : source.Uri()) + ".")
         {
-            Source = source;
+            StreamSource = source;
             StreamOwner = streamOwner;
         }
 
-        public new IFusionUriPath Source { get; private set; }
+        public IFusionUriPath StreamSource { get; private set; }
 
         public Guid StreamOwner { get; private set; }
     }

@@ -16,6 +16,11 @@ namespace Lantedor.StreamManagement
         public enum Type
         {
             /// <summary>
+            /// The counters of this process's own RTSP server.
+            /// </summary>
+            Local,
+
+            /// <summary>
             /// MediaRouter
             /// </summary>
             MediaRouter,

@@ -1,4 +1,5 @@
 using System;
+using Lantedor.Synergis.Common.Enumerations;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;

@@ -26,6 +26,11 @@ namespace Lantedor.StreamManagement.Configuration
             None,
 
             /// <summary>
+            /// No load balancing (the name the configuration change handler uses).
+            /// </summary>
+            NoLoadBalancing = None,
+
+            /// <summary>
             /// Round-robin load balancing.
             /// </summary>
             RoundRobin

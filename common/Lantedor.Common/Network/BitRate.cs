@@ -80,5 +80,25 @@ namespace Lantedor.Network
             }
             result = host + ":" + port.ToString(CultureInfo.InvariantCulture);
         }
+
+        /// <summary>Splits "host[:port]" ("[v6]:port" for IPv6); the port is 0 when none is given. False when the text is empty or the port is not a number.</summary>
+        public static bool SplitAddress(string address, out string host, out int port)
+        {
+            host = null;
+            port = 0;
+            if (string.IsNullOrWhiteSpace(address))
+                return false;
+            address = address.Trim();
+            int colon = address.LastIndexOf(':');
+            bool bracketed = address.StartsWith("[", StringComparison.Ordinal);
+            // A bare IPv6 literal has colons but no port.
+            if (colon < 0 || (!bracketed && address.IndexOf(':') != colon) || (bracketed && colon < address.IndexOf(']')))
+            {
+                host = address.Trim('[', ']');
+                return true;
+            }
+            host = address.Substring(0, colon).Trim('[', ']');
+            return int.TryParse(address.Substring(colon + 1), NumberStyles.Integer, CultureInfo.InvariantCulture, out port);
+        }
     }
 }

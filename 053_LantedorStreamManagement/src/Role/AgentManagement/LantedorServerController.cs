@@ -12,6 +12,7 @@ using Lantedor.StreamManagement.Role.EventArgs;
 using Lantedor.StreamManagement.Role.Interfaces;
 using Lantedor.StreamManagement.Role.RouteResolving.StreamRouting;
 using Lantedor.StreamManagement.Role.Common;
+using Constants = Lantedor.StreamManagement.Agent.Constants;
 using Lantedor.StreamManagement.StreamingStatus;
 using Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance;
 using Lantedor.VideoSurveillance.Common;

@@ -49,7 +49,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer
 
         #region Constructors
 
-        public LantedorServerDataAccess(DataAccessContext dataAccessContext, DataAccess dataAccess, IEnumerable<ForeignKeyTableInfo<IDataAccessObject>> foreignKeyInfos)
+        public LantedorServerDataAccess(DataAccessContext dataAccessContext, DataAccess dataAccess, params ForeignKeyTableInfo<IDataAccessObject>[] foreignKeyInfos)
             : base(dataAccessContext, dataAccess, foreignKeyInfos)
         {
             // Add, delete and update all go through one handler, so subscribers see a single
@@ -156,7 +156,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer
         {
             // The handler is copied first, so an unsubscribe on another thread between the check
             // and the call cannot cause a null call.
-            EventHandler<EventArgs> handler = LantedorServerModified;
+            EventHandler<System.EventArgs> handler = LantedorServerModified;
             if (handler != null)
                 handler(this, e);
         }

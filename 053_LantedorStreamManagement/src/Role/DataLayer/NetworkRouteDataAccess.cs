@@ -407,7 +407,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer
         {
             // Copying to a local avoids a race with a concurrent unsubscribe between the null
             // check and the call.
-            EventHandler<EventArgs> handler = NetworkRoutesModified;
+            EventHandler<System.EventArgs> handler = NetworkRoutesModified;
             if (handler != null) handler(this, e);
         }
 

@@ -31,7 +31,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer
         /// <param name="dataAccessContext">DataAccess context</param>
         /// <param name="dataAccess">DataAccess object for DataObject</param>
         /// <param name="foreignKeyInfos">The foreign keys the data objects needs</param>
-        public SubnetDataAccess(DataAccessContext dataAccessContext, DataAccess dataAccess, IEnumerable<ForeignKeyTableInfo<IDataAccessObject>> foreignKeyInfos = null)
+        public SubnetDataAccess(DataAccessContext dataAccessContext, DataAccess dataAccess, params ForeignKeyTableInfo<IDataAccessObject>[] foreignKeyInfos)
             : base(dataAccessContext, dataAccess, foreignKeyInfos)
         {
             // Forwards the base add, delete and update notifications as one SubnetsModified event;

@@ -257,6 +257,11 @@ namespace Lantedor.Diagnostics.Logging
             m_name = name;
         }
 
+        protected bool IsDisposed
+        {
+            get { return m_disposed; }
+        }
+
         protected IInstanceLogger Logger
         {
             get { return m_logger ?? (m_logger = GlobalLogManager.CreateInstanceLogger(this, m_name)); }

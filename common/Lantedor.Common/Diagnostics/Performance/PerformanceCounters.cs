@@ -98,6 +98,7 @@ namespace Lantedor.Diagnostics.Performance
         public long Increment() { return IncrementBy(1); }
         public long Decrement() { return IncrementBy(-1); }
         public long Add(long value) { return IncrementBy(value); }
+        public void Reset() { RawValue = 0; }
     }
 
     /// <summary>

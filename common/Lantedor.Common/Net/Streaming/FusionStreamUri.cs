@@ -35,6 +35,16 @@ namespace Lantedor.Net.Streaming
         /// <summary>The URI version (query "v"); 0.0 when the URI names none.</summary>
         public Version Version { get; private set; }
 
+        public bool IsCollectionIdValid
+        {
+            get { return CollectionId != Guid.Empty; }
+        }
+
+        public bool IsMediaTypeValid
+        {
+            get { return MediaType != Guid.Empty; }
+        }
+
         public string AbsolutePath
         {
             get
@@ -71,6 +81,7 @@ namespace Lantedor.Net.Streaming
             SourceType = query.SourceType;
             StreamLocators = query.StreamLocators.ToList();
             IsSecure = builder.IsSecure;
+            Host = builder.Host;
             var endPoints = new List<string>();
             if (!string.IsNullOrEmpty(builder.Host))
                 endPoints.Add(builder.EndPoint);
@@ -93,6 +104,7 @@ namespace Lantedor.Net.Streaming
         /// <summary>A stream reached through other systems' routers (the URI names their locators).</summary>
         public bool IsFederatedStream { get { return StreamLocators.Any(); } }
         public bool IsSecure { get; private set; }
+        public string Host { get; private set; }
 
         /// <summary>The host end point first, then the other end points of the query.</summary>
         public IEnumerable<string> AllEndPoints { get; private set; }

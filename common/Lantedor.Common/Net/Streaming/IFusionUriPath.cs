@@ -13,6 +13,8 @@ namespace Lantedor.Net.Streaming
         int UriVersion { get; }
         Version Version { get; }
         string AbsolutePath { get; }
+        bool IsCollectionIdValid { get; }
+        bool IsMediaTypeValid { get; }
         string Uri();
     }
 }

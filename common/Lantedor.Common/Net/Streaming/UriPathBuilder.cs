@@ -12,6 +12,13 @@ namespace Lantedor.Net.Streaming
             Version = new Version(0, 0);
         }
 
+        /// <summary>A builder holding the parts of the path given.</summary>
+        public UriPathBuilder(string path)
+            : this()
+        {
+            TryParsePath(path);
+        }
+
         public StreamingMode StreamingMode { get; set; }
         public Guid CollectionId { get; set; }
         public Guid ElementaryId { get; set; }
@@ -53,6 +60,20 @@ namespace Lantedor.Net.Streaming
                 builder.MediaType = id;
             }
             return builder;
+        }
+
+        /// <summary>Takes the parts of the path given; false (nothing changed) when it names no stream mode.</summary>
+        public bool TryParsePath(string path)
+        {
+            var parsed = Create(path);
+            if (parsed.StreamingMode == StreamingMode.Unknown)
+                return false;
+            StreamingMode = parsed.StreamingMode;
+            CollectionId = parsed.CollectionId;
+            ElementaryId = parsed.ElementaryId;
+            MediaType = parsed.MediaType;
+            UriVersion = parsed.UriVersion;
+            return true;
         }
 
         public static UriPathBuilder Create(Uri uri)

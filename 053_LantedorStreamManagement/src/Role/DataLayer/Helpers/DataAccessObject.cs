@@ -45,7 +45,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
             s_sqlStatements = DataObjectAttribute.GetSqlStatements(typeof(TDataObject));
         }
 
-        protected DataAccessObject(DataAccessContext dataAccessContext, DataAccess dataAccess, IEnumerable<ForeignKeyTableInfo<IDataAccessObject>> foreignKeyInfos)
+        protected DataAccessObject(DataAccessContext dataAccessContext, DataAccess dataAccess, IEnumerable<ForeignKeyTableInfo<IDataAccessObject>> foreignKeyInfos = null)
         {
             Context = dataAccessContext;
 

@@ -293,7 +293,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
                 // EventDeleted.
                 m_oValues.Remove(id);
             }
-            Raise(EventDeleted, EventArgs.Empty);
+            Raise(EventDeleted, System.EventArgs.Empty);
         }
 
         /// <summary>
@@ -322,7 +322,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
                     m_oValues.Remove(id);
                 }
             }
-            Raise(EventDeleted, EventArgs.Empty);
+            Raise(EventDeleted, System.EventArgs.Empty);
             return rowsDeleted;
         }
 
@@ -341,7 +341,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
                 m_oValues.Clear();
                 OnClearAllLocked();
             }
-            Raise(EventDeleted, EventArgs.Empty);
+            Raise(EventDeleted, System.EventArgs.Empty);
         }
 
         /// <summary>
@@ -379,7 +379,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
                         m_oValues.Remove(id);
                     }
                 }
-                Raise(EventDeleted, EventArgs.Empty);
+                Raise(EventDeleted, System.EventArgs.Empty);
             }
 
             return ids;
@@ -406,7 +406,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
                 m_oValues[(TId)obj.Identity] = obj;
                 OnAddLocked(obj);
             }
-            Raise(EventAdded, EventArgs.Empty);
+            Raise(EventAdded, System.EventArgs.Empty);
         }
 
         /// <summary>
@@ -431,7 +431,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
                     OnAddLocked(obj);
                 }
             }
-            Raise(EventAdded, EventArgs.Empty);
+            Raise(EventAdded, System.EventArgs.Empty);
         }
 
         /// <summary>
@@ -450,7 +450,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
                 OnUpdateLocked(obj);
             }
 
-            Raise(EventUpdated, EventArgs.Empty);
+            Raise(EventUpdated, System.EventArgs.Empty);
         }
 
         /// <summary>
@@ -471,7 +471,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
                     OnUpdateLocked(obj);
                 }
             }
-            Raise(EventUpdated, EventArgs.Empty);
+            Raise(EventUpdated, System.EventArgs.Empty);
         }
 
         #endregion

@@ -59,7 +59,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
         {
             // Override hooks from the base data access object, turned into public events that
             // listeners can subscribe to.
-            Raise(EventAdded, EventArgs.Empty);
+            Raise(EventAdded, System.EventArgs.Empty);
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
         /// </summary>
         protected override void OnObjectDeleted()
         {
-            Raise(EventDeleted, EventArgs.Empty);
+            Raise(EventDeleted, System.EventArgs.Empty);
         }
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
         /// </summary>
         protected override void OnObjectUpdated()
         {
-            Raise(EventUpdated, EventArgs.Empty);
+            Raise(EventUpdated, System.EventArgs.Empty);
         }
 
         /// <summary>

@@ -46,6 +46,36 @@ namespace Lantedor.Net.Streaming.Rtsp
             ReasonPhrase = reasonPhrase;
         }
 
+        /// <summary>A request that got no answer (or the answer given), with what went wrong on the way.</summary>
+        public RtspRequestStatus(RtspResponse response, RtspConnectionError error, string errorMessage)
+            : this(response == null ? 0 : (int)response.Status, errorMessage)
+        {
+            Response = response;
+            m_error = error;
+            ErrorMessage = errorMessage;
+        }
+
+        private RtspConnectionError? m_error;
+
+        /// <summary>Whether an answer came (Success) or what kept it from coming.</summary>
+        public RtspConnectionError Error
+        {
+            get { return m_error ?? (StatusCode == 0 ? RtspConnectionError.ServerError : RtspConnectionError.Success); }
+        }
+
+        public string ErrorMessage { get; private set; }
+
+        public RtspResponseStatusCodes Status
+        {
+            get { return (RtspResponseStatusCodes)StatusCode; }
+        }
+
+        /// <summary>The body of the answer (a DESCRIBE's session description); empty when there is none.</summary>
+        public string SDP
+        {
+            get { return Response == null ? string.Empty : Response.Body ?? string.Empty; }
+        }
+
         public int StatusCode { get; private set; }
         public string ReasonPhrase { get; private set; }
 

@@ -43,6 +43,10 @@ namespace Lantedor.Net.Streaming.Rtsp.Header
                 return RtspHeaderTransport.Parse(value);
             if (string.Equals(name, RtspHeaderAuthorization.HeaderName, StringComparison.OrdinalIgnoreCase))
                 return new RtspHeaderAuthorization(value);
+            if (string.Equals(name, RtspHeaderUserAgent.HeaderName, StringComparison.OrdinalIgnoreCase))
+                return new RtspHeaderUserAgent(value);
+            if (string.Equals(name, RtspHeaderClientInfo.HeaderName, StringComparison.OrdinalIgnoreCase))
+                return new RtspHeaderClientInfo(value);
             return new RtspHeaderField(name, value);
         }
 
@@ -155,6 +159,17 @@ namespace Lantedor.Net.Streaming.Rtsp.Header
             {
                 var session = GetHeaderField("Session");
                 return session == null ? null : session.Value.Split(';')[0].Trim();
+            }
+        }
+
+        /// <summary>The platform version the client speaks (X-RtspClientVersion); 0.0 for a client that names none.</summary>
+        public Version ClientVersion
+        {
+            get
+            {
+                var versionField = GetHeaderField("X-RtspClientVersion");
+                Version version;
+                return versionField != null && Version.TryParse(versionField.Value.Trim(), out version) ? version : new Version(0, 0);
             }
         }
 
@@ -280,9 +295,26 @@ namespace Lantedor.Net.Streaming.Rtsp
             get { return Header.CSeq; }
         }
 
+        private string m_debugContext;
+
+        /// <summary>Whether the body came compressed (a Content-Encoding field).</summary>
+        public bool IsBodyCompressed()
+        {
+            var encoding = Header.GetHeaderField("Content-Encoding");
+            return encoding != null && !string.IsNullOrWhiteSpace(encoding.Value) && !encoding.Value.Trim().Equals("identity", StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>Names the request this message belongs to in the logs (the request's debug context).</summary>
+        public void SetDebugContext(string debugContext)
+        {
+            m_debugContext = debugContext;
+        }
+
         /// <summary>A short description for logs: the first line and the sequence number.</summary>
         public virtual string GetDebugContext()
         {
+            if (m_debugContext != null)
+                return m_debugContext;
             return string.Format(CultureInfo.InvariantCulture, "{0} (CSeq {1})", FirstLine, CSeq);
         }
 
@@ -513,6 +545,9 @@ namespace Lantedor.Net.Streaming.Rtsp.Server
         void SendResponse(RtspMessageReceivedEventArgs request, RtspResponseStatusCodes status);
 
         IAsyncResult BeginSendResponse(RtspMessageReceivedEventArgs request, RtspResponse response, AsyncCallback callback, object state);
+
+        /// <summary>As the four-argument form; compress asks for the body to be compressed as the request's was.</summary>
+        IAsyncResult BeginSendResponse(RtspMessageReceivedEventArgs request, RtspResponse response, bool compress, AsyncCallback callback, object state);
 
         void EndSendResponse(RtspMessageReceivedEventArgs request, IAsyncResult asyncResult);
 

@@ -11,5 +11,8 @@ namespace Lantedor.Net.Streaming.Rtsp
         public const string Option = "OPTIONS";
         public const string GetParameter = "GET_PARAMETER";
         public const string ANNOUNCE = "ANNOUNCE";
+        public const string DESCRIBE = Describe;
+        public const string SETUP = Setup;
+        public const string GET_PARAMETER = GetParameter;
     }
 }

@@ -43,6 +43,12 @@ namespace Lantedor.Net.Streaming.Rtsp.Header
         public string Scheme { get; private set; }
         public string Username { get; private set; }
 
+        /// <summary>The password a Basic field carries; null for Digest, which proves it without sending it.</summary>
+        public string Password
+        {
+            get { return m_basicPassword; }
+        }
+
         /// <summary>
         /// Whether the field proves the password: Basic carries it; Digest's response must match the
         /// one computed for the method and the nonce the server gave.

@@ -81,6 +81,18 @@ namespace Lantedor.Net.Streaming.Rtsp.Server
         public bool IsAuthenticationEnabled { get; set; }
 
         public event EventHandler<RtspMessageReceivedEventArgs> MessageReceived;
+
+        /// <summary>The open connections with the sessions each has opened, one line a connection.</summary>
+        public string GetSessionStatus()
+        {
+            List<RtspServerConnection> connections;
+            lock (m_connections) connections = m_connections.ToList();
+            var text = new System.Text.StringBuilder();
+            text.AppendFormat("Connections: {0}\r\n", connections.Count);
+            foreach (var connection in connections)
+                text.AppendFormat("{0}: {1}\r\n", connection.RemoteEndPoint, string.Join(", ", connection.Sessions));
+            return text.ToString();
+        }
         public event EventHandler<RtspStreamEndArgs> StreamEnd;
 
         private static X509Certificate2 FindCertificate(string certificate)

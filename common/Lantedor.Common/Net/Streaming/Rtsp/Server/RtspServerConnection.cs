@@ -11,7 +11,7 @@ namespace Lantedor.Net.Streaming.Rtsp.Server
     /// One client connection of an <see cref="RtspServer"/>: answers its requests (each response
     /// takes the request's CSeq, and its Session unless it names one) and carries its interleaved data.
     /// </summary>
-    public class RtspServerConnection : IRtspServerCallback
+    public class RtspServerConnection : RtspConnection, IRtspServerCallback
     {
         private readonly TcpClient m_client;
         private readonly Stream m_stream;
@@ -81,6 +81,22 @@ namespace Lantedor.Net.Streaming.Rtsp.Server
             return result;
         }
 
+        /// <summary>Bodies are sent as they are: this server writes no Content-Encoding.</summary>
+        public IAsyncResult BeginSendResponse(RtspMessageReceivedEventArgs request, RtspResponse response, bool compress, AsyncCallback callback, object state)
+        {
+            return BeginSendResponse(request, response, callback, state);
+        }
+
+        public bool IsDisposed
+        {
+            get { return IsClosed; }
+        }
+
+        public bool Connected
+        {
+            get { return !IsClosed; }
+        }
+
         public void EndSendResponse(RtspMessageReceivedEventArgs request, IAsyncResult asyncResult)
         {
             ((AsyncResult<bool>)asyncResult).EndInvoke();
@@ -121,6 +137,7 @@ namespace Lantedor.Net.Streaming.Rtsp.Server
             }
             m_stream.Dispose();
             m_client.Close();
+            OnClosed(null);
         }
     }
 }
