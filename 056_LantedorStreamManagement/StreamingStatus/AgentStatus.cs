@@ -102,6 +102,12 @@ namespace Lantedor.StreamManagement.StreamingStatus
             return status;
         }
 
+        /// <summary>The status XML, indented for a reader or on one line.</summary>
+        public string ToString(bool indented)
+        {
+            return XElement.Parse(ToString()).ToString(indented ? SaveOptions.None : SaveOptions.DisableFormatting);
+        }
+
         public override string ToString()
         {
             var root = new XElement("AgentStatus");

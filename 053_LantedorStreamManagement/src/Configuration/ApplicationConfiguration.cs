@@ -1,6 +1,5 @@
 using Lantedor.Configuration;
 using Lantedor.Configuration.Core;
-using Lantedor.ServiceModel.Publishing.Diagnostics;
 using System;
 using Common = Lantedor.StreamManagement.Common;
 

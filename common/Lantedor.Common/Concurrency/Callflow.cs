@@ -86,6 +86,11 @@ namespace Lantedor.Concurrency
             return new SleepContinuation(duration);
         }
 
+        public static SleepContinuation Sleep(int milliseconds)
+        {
+            return new SleepContinuation(TimeSpan.FromMilliseconds(milliseconds));
+        }
+
         public static CallFlowContinuation CreateContinuation(IEnumerator<IContinuation> flow, bool now = false)
         {
             var run = new CallflowRun(flow, null);

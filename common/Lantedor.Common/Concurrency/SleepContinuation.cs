@@ -13,6 +13,11 @@ namespace Lantedor.Concurrency
             m_duration = duration;
         }
 
+        public SleepContinuation(int milliseconds)
+            : this(TimeSpan.FromMilliseconds(milliseconds))
+        {
+        }
+
         void IContinuation.Schedule(Action resume)
         {
             Timer timer = null;

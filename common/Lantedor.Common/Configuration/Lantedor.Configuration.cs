@@ -39,6 +39,20 @@ namespace Lantedor.Configuration
         {
         }
 
+        private readonly System.Collections.Generic.Dictionary<string, ConfigurationGroup> m_groups = new System.Collections.Generic.Dictionary<string, ConfigurationGroup>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>The configuration group of that name (one object a name), whose Changed tells of a new configuration.</summary>
+        public ConfigurationGroup GetConfiguration(string groupName)
+        {
+            lock (m_groups)
+            {
+                ConfigurationGroup group;
+                if (!m_groups.TryGetValue(groupName, out group))
+                    m_groups.Add(groupName, group = new ConfigurationGroup(groupName));
+                return group;
+            }
+        }
+
         /// <summary>The section of the group, read once and held by its container.</summary>
         public Core.SectionContainer<T> GetSectionContainer<T>(string groupName) where T : new()
         {

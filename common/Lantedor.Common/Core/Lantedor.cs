@@ -38,6 +38,11 @@ namespace Lantedor
     /// <summary>Raising of events with the null check done once, on a copy of the delegate.</summary>
     public static class EventHandlerExtentions
     {
+        public static void Raise(this EventHandler handler, object sender)
+        {
+            Raise(handler, sender, EventArgs.Empty);
+        }
+
         public static void Raise(this EventHandler handler, object sender, EventArgs e)
         {
             if (handler != null)

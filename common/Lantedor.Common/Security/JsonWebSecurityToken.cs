@@ -40,6 +40,67 @@ namespace Lantedor.Security
             return Audiences.Any(a => string.Equals(a, audience, StringComparison.OrdinalIgnoreCase));
         }
 
+        public bool HasAudienceWithPrefix(string prefix)
+        {
+            return Audiences.Any(a => a.StartsWith(prefix, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// Reads a signed token ("header.payload.signature", base64url) without checking it; null
+        /// when the text is not one. <see cref="VerifySignature"/> checks it against a certificate.
+        /// </summary>
+        public static JsonWebSecurityToken Parse(string rawData)
+        {
+            var parts = (rawData ?? string.Empty).Split('.');
+            if (parts.Length != 3)
+                return null;
+            Dictionary<string, object> payload;
+            try
+            {
+                payload = new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<Dictionary<string, object>>(Encoding.UTF8.GetString(FromBase64Url(parts[1])));
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+            if (payload == null)
+                return null;
+            object value;
+            var issuer = payload.TryGetValue("iss", out value) ? value as string : null;
+            var audiences = payload.TryGetValue("aud", out value) ? Values(value) : new List<string>();
+            var validFrom = payload.TryGetValue("nbf", out value) ? Epoch.AddSeconds(Convert.ToDouble(value, CultureInfo.InvariantCulture)) : DateTime.MinValue;
+            var validTo = payload.TryGetValue("exp", out value) ? Epoch.AddSeconds(Convert.ToDouble(value, CultureInfo.InvariantCulture)) : DateTime.MaxValue;
+            var claims = payload.Where(p => p.Key != "iss" && p.Key != "aud" && p.Key != "nbf" && p.Key != "exp")
+                .SelectMany(p => Values(p.Value).Select(v => new Claim(p.Key, v)));
+            return new JsonWebSecurityToken(issuer, audiences, validFrom, validTo, claims) { RawData = rawData };
+        }
+
+        /// <summary>Whether the token was signed with the certificate's key.</summary>
+        public bool VerifySignature(X509Certificate2 certificate)
+        {
+            var parts = (RawData ?? string.Empty).Split('.');
+            if (certificate == null || parts.Length != 3)
+                return false;
+            using (var rsa = certificate.GetRSAPublicKey())
+            {
+                return rsa != null && rsa.VerifyData(Encoding.ASCII.GetBytes(parts[0] + "." + parts[1]), FromBase64Url(parts[2]), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            }
+        }
+
+        private static List<string> Values(object value)
+        {
+            var list = value as System.Collections.IEnumerable;
+            if (value is string || list == null)
+                return new List<string> { Convert.ToString(value, CultureInfo.InvariantCulture) };
+            return list.Cast<object>().Select(v => Convert.ToString(v, CultureInfo.InvariantCulture)).ToList();
+        }
+
+        private static byte[] FromBase64Url(string text)
+        {
+            var base64 = text.Replace('-', '+').Replace('_', '/');
+            return Convert.FromBase64String(base64 + new string('=', (4 - base64.Length % 4) % 4));
+        }
+
         public IEnumerable<string> GetAudiences()
         {
             return Audiences;
@@ -139,6 +200,12 @@ namespace Lantedor.Security
         public Exception Exception { get; private set; }
         public JsonWebSecurityToken Token { get; private set; }
         public ClaimsIdentity Identity { get; private set; }
+
+        /// <summary>The token that was validated (the same as <see cref="Token"/>).</summary>
+        public JsonWebSecurityToken UserToken { get { return Token; } }
+
+        /// <summary>The identity the token gives (the same as <see cref="Identity"/>).</summary>
+        public ClaimsIdentity UserIdentity { get { return Identity; } }
     }
 }
 

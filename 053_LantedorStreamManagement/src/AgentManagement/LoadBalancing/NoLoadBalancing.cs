@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Lantedor.StreamManagement.Interfaces;
-using Lantedor.Trace;
 
 namespace Lantedor.StreamManagement.AgentManagement.LoadBalancing
 {

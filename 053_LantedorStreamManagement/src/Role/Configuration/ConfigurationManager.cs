@@ -1,19 +1,15 @@
 using Lantedor.Diagnostics.Logging;
-using Lantedor.StreamManagement.Agent.Synchronizer;
 using Lantedor.StreamManagement.Configuration;
 using Lantedor.StreamManagement.EventArgs;
 using Lantedor.StreamManagement.Interfaces;
 using Lantedor.StreamManagement.MulticastManagement;
 using Lantedor.StreamManagement.Role;
 using Lantedor.StreamManagement.Role.DataLayer;
-using Lantedor.StreamManagement.Role.DataLayer.Extensions;
 using Lantedor.StreamManagement.Role.DataLayer.Helpers;
-using Lantedor.StreamManagement.Role.Entities.BusinessObjects;
 using Lantedor.StreamManagement.Role.EntityManagement;
 using Lantedor.StreamManagement.Role.EventArgs;
 using Lantedor.StreamManagement.Role.Extensions;
 using Lantedor.StreamManagement.Role.Interfaces;
-using Lantedor.StreamManagement.Role.RequestManagement;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Threading;
@@ -702,7 +698,7 @@ namespace Lantedor.StreamManagement.Role.Configuration
 
             int notLiveCount = 0;
             StringBuilder notLiveSourceIds = new StringBuilder();
-            foreach (var streamSource in sources.Where(x => x.StreamingMode != StreamingMode.Live))
+            foreach (var streamSource in sources.Where(x => x.StreamingMode != (byte)Lantedor.Synergis.Common.Enumerations.StreamingMode.Live))
             {
                 notLiveSourceIds.AppendFormat("{0}/{1}{2}", streamSource.SourceId, streamSource.StreamType, Environment.NewLine);
                 notLiveCount++;

@@ -3,7 +3,6 @@ using Lantedor.Data;
 using Lantedor.Diagnostics.Logging;
 using Lantedor.StreamManagement.Role.Common;
 using Lantedor.StreamManagement.Role.DataLayer.Helpers;
-using Lantedor.Utilities.Linq;
 
 namespace Lantedor.StreamManagement.Role.DataLayer
 {

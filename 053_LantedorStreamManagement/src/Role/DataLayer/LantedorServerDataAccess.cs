@@ -1,6 +1,5 @@
 using Lantedor.Diagnostics;
 using Lantedor.Diagnostics.Logging;
-using Lantedor.Diagnostics.Logging.Events;
 using Lantedor.Network;
 using Lantedor.Net.Streaming;
 using Lantedor.Security;
@@ -16,7 +15,6 @@ using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance;
 using Lantedor.VideoSurveillance;
-using Lantedor.VideoSurveillance.BusinessObjects;
 using System;
 using System.Collections.Generic;
 using System.Data;

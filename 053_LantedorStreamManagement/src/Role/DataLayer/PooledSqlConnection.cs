@@ -1,4 +1,3 @@
-using Lantedor.Utilities.Linq;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,4 +1,3 @@
-using Lantedor.Common.Constants;
 using Lantedor.Net.Streaming;
 using Lantedor.Net.Streaming.Sdp.Media;
 using Lantedor.VideoSurveillance.Common;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 
-using Lantedor.DatabaseManagement;
 using Lantedor.Diagnostics.Logging;
 using Lantedor.RoleManagement.Utilities.DatabaseManagement;
 using Lantedor.RoleManagement.Utilities.DatabaseManagement.Upgrades;

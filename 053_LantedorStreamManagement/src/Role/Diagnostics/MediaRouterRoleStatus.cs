@@ -1,4 +1,3 @@
-using Lantedor.Collections;
 using Lantedor.Net.Streaming;
 using Lantedor.Sentinel.Common.Config.Enumerations;
 using Lantedor.StreamManagement.Interfaces;

@@ -4,7 +4,6 @@ namespace Lantedor.StreamManagement.Role.RouteResolving
     using System.Collections.Generic;
     using System.Text;
     using System.Threading;
-    using Lantedor.Collections;
     using Lantedor.Sentinel.Common.Config.Enumerations;
     using Lantedor.StreamManagement.EventArgs;
     using Lantedor.StreamManagement.Interfaces;

@@ -11,7 +11,6 @@ using Lantedor.Diagnostics.Logging;
 using Lantedor.VideoSurveillance.Common;
 using System.Text;
 using Lantedor.Net.Streaming;
-using Lantedor.Sentinel.Common.Config.DataModel.ServiceModels;
 using Lantedor.StreamManagement.Role.RouteResolving.RouteResolvingLayers;
 
 namespace Lantedor.StreamManagement.Role.RouteResolving

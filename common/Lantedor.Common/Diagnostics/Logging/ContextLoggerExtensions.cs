@@ -14,6 +14,17 @@ namespace Lantedor.Diagnostics.Logging
             logger.Info?.Trace(entry);
         }
 
+        public static void TraceError(this ILogger logger, TraceEntry entry)
+        {
+            logger.Error?.Trace(entry);
+        }
+
+        /// <summary>A trace about one request whose details (a dump of the request) go under it.</summary>
+        public static void TraceContextInformation(this ILogger logger, string debugContext, System.Text.StringBuilder details, string format, params object[] args)
+        {
+            logger.Info?.Trace(new TraceEntry("[" + debugContext + "] " + format, args) { DetailedMessage = details == null ? null : details.ToString() });
+        }
+
         public static void TraceContextInformation(this ILogger logger, string debugContext, string format, params object[] args)
         {
             logger.Info?.TraceContext(debugContext, format, args);

@@ -186,6 +186,12 @@ namespace Lantedor.Net.Streaming
             return new FusionStreamUriBuilder();
         }
 
+        public static FusionStreamUriBuilder Create(Uri uri)
+        {
+            if (uri == null) throw new ArgumentNullException(nameof(uri));
+            return Create(uri.ToString());
+        }
+
         public static FusionStreamUriBuilder Create(IFusionStreamUri uri)
         {
             if (uri == null) throw new ArgumentNullException(nameof(uri));

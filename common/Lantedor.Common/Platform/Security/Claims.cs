@@ -92,11 +92,25 @@ namespace Lantedor.Platform.Security.Claims
     public static class EntityAccessTokenRequest
     {
         public const string EntityClaimType = "lantedor://claims/entity";
+
+        /// <summary>The entity a token was first issued for, kept when tokens are re-issued around it.</summary>
+        public const string AuthorizedEntityClaimType = "lantedor://claims/authorizedentity";
         public const string AllEntities = "*";
 
         public static Claim CreateEntityClaim(Guid entityId)
         {
             return new Claim(EntityClaimType, entityId.ToString("D"));
+        }
+
+        /// <summary>As the two-argument form; gives the entity the token was first issued for (the entity itself when the token names none).</summary>
+        public static bool IsEntityAuthorized(ClaimsIdentity identity, Guid entityId, out Guid originalAuthorizedEntity)
+        {
+            originalAuthorizedEntity = entityId;
+            var original = identity == null ? null : identity.FindFirst(AuthorizedEntityClaimType);
+            Guid id;
+            if (original != null && Guid.TryParse(original.Value, out id))
+                originalAuthorizedEntity = id;
+            return IsEntityAuthorized(identity, entityId);
         }
 
         public static bool IsEntityAuthorized(ClaimsIdentity identity, Guid entityId)
@@ -137,6 +151,7 @@ namespace Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims
     {
         public bool Success { get; set; }
         public string ErrorDescription { get; set; }
+        public DateTime ValidFrom { get; set; }
         public DateTime ValidUntil { get; set; }
         public IList<SecurityCenterAccessToken> Tokens { get; set; } = new List<SecurityCenterAccessToken>();
     }
@@ -147,6 +162,7 @@ namespace Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims
         public Guid EntityId { get; set; }
         public bool Success { get; set; }
         public string Token { get; set; }
+        public DateTime ValidityStart { get; set; }
         public DateTime ValidityEnd { get; set; }
         public string ErrorDescription { get; set; }
     }

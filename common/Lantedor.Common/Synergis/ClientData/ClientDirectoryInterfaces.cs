@@ -269,10 +269,6 @@ namespace Lantedor.Synergis.Common.Interfaces.Datastore
         void FetchDoorSides(out IBOAccessPoint entrance, out IBOAccessPoint exit);
     }
 
-    public interface IBOServer : IBOEntity
-    {
-    }
-
     public interface IBONetwork : IBOEntity
     {
         ICollection<Guid> Servers { get; }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Security.Claims;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
@@ -115,6 +116,29 @@ namespace Lantedor.VideoSurveillance.DataModel.Claims
 
         /// <summary>The claim naming the certificate (thumbprint) a presenter must hold.</summary>
         public const string ProofClaimType = "lantedor://claims/proof";
+
+        /// <summary>The issuer name of the tokens an agent or role issues (the tokens' "iss").</summary>
+        public static string GetIssuerName(Guid issuerId)
+        {
+            return "lantedor://Agent/" + issuerId.ToString("D");
+        }
+
+        /// <summary>The server the token lets redirect (its entity claim); Guid.Empty when it names none.</summary>
+        public static Guid GetSourceServerFromClaims(ClaimsIdentity identity)
+        {
+            var claim = identity == null ? null : identity.FindFirst(EntityAccessTokenRequest.EntityClaimType);
+            Guid id;
+            return claim != null && Guid.TryParse(claim.Value, out id) ? id : Guid.Empty;
+        }
+
+        /// <summary>The server the token was issued for (its redirector audience); Guid.Empty when it has none.</summary>
+        public static Guid GetDestinationServerFromToken(Lantedor.Security.JsonWebSecurityToken token)
+        {
+            var prefix = GetAudienceName(Guid.Empty).Substring(0, GetAudienceName(Guid.Empty).Length - Guid.Empty.ToString("D").Length);
+            var audience = token.Audiences.FirstOrDefault(a => a.StartsWith(prefix, StringComparison.OrdinalIgnoreCase));
+            Guid id;
+            return audience != null && Guid.TryParse(audience.Substring(prefix.Length), out id) ? id : Guid.Empty;
+        }
     }
 
     /// <summary>The audiences of stream tokens.</summary>
@@ -163,6 +187,42 @@ namespace Lantedor.VideoSurveillance.DataModel.Claims
         /// The identity's claims with AllStreams expanded into each stream privilege, so each
         /// privilege can be checked on its own.
         /// </summary>
+        /// <summary>Federated media tokens: those another system's directory issues for its streams.</summary>
+        public static readonly Lantedor.Platform.Security.Authorization.FederationTokenDescriptor FederationTokenHandler =
+            new Lantedor.Platform.Security.Authorization.FederationTokenDescriptor(FusionStreamAudience.MediaAccessToken);
+
+        /// <summary>The claim naming the server a full-privileged federated token lets redirect.</summary>
+        public const string RedirectorServerIdClaimType = "lantedor://claims/redirectorserver";
+
+        /// <summary>A token of this role around another system's token, for a redirecting server (bound to its certificate when given).</summary>
+        public static string CreateFullPrivilegedFederatedToken(string federatedToken, Guid entityId, DateTime validFrom, DateTime validTo, Guid redirectorServerId,
+            X509Certificate2 proofCertificate, X509Certificate2 signingCertificate, Guid issuerId)
+        {
+            var claims = new List<Claim>
+            {
+                EntityAccessTokenRequest.CreateEntityClaim(entityId),
+                new Claim(EntityAccessTokenRequest.AuthorizedEntityClaimType, entityId.ToString("D")),
+                new Claim(RedirectorServerIdClaimType, redirectorServerId.ToString("D")),
+                new Claim(Lantedor.Platform.Security.Authorization.FederatedTokenClaims.FederatedTokenClaimType, federatedToken ?? string.Empty),
+                AllStreams.CreateClaim(),
+            };
+            if (proofCertificate != null)
+                claims.Add(new Claim(MediaRedirectorToken.ProofClaimType, proofCertificate.Thumbprint));
+            return new Lantedor.Security.JsonWebSecurityToken(MediaRedirectorToken.GetIssuerName(issuerId), new[] { FusionStreamAudience.MediaAccessToken }, validFrom, validTo, claims).Sign(signingCertificate);
+        }
+
+        /// <summary>A token of this role around another system's token, for a client: the client's own claims go with it.</summary>
+        public static string CreateClientFederatedToken(string federatedToken, Guid entityId, DateTime validFrom, DateTime validTo, ClaimsIdentity requestor,
+            X509Certificate2 signingCertificate, Guid issuerId)
+        {
+            var claims = new List<Claim>((requestor?.Claims ?? new Claim[0]).Where(c => c.Type != EntityAccessTokenRequest.AuthorizedEntityClaimType))
+            {
+                new Claim(EntityAccessTokenRequest.AuthorizedEntityClaimType, entityId.ToString("D")),
+                new Claim(Lantedor.Platform.Security.Authorization.FederatedTokenClaims.FederatedTokenClaimType, federatedToken ?? string.Empty),
+            };
+            return new Lantedor.Security.JsonWebSecurityToken(MediaRedirectorToken.GetIssuerName(issuerId), new[] { FusionStreamAudience.MediaAccessToken }, validFrom, validTo, claims).Sign(signingCertificate);
+        }
+
         public static ClaimsIdentity CreateEffectiveClaims(ClaimsIdentity identity)
         {
             var effective = new ClaimsIdentity(identity?.Claims ?? new Claim[0], identity?.AuthenticationType);
@@ -215,6 +275,20 @@ namespace Lantedor.VideoSurveillance.DataModel.Claims
     /// <summary>The token of the PTZ agent for the aggregated PTZ stream.</summary>
     public sealed class PtzStreamAccessTokenDescriptor : IAccessTokenDescriptor
     {
+        /// <summary>Federated PTZ tokens: those another system's directory issues for its PTZ streams.</summary>
+        public static readonly Lantedor.Platform.Security.Authorization.FederationTokenDescriptor FederationTokenHandler =
+            new Lantedor.Platform.Security.Authorization.FederationTokenDescriptor(FusionStreamAudience.PtzAggregateStream);
+
+        /// <summary>A token of this role around another system's PTZ token, with the requestor's claims.</summary>
+        public static string CreateFederatedToken(ClaimsIdentity requestor, string federatedToken, DateTime validFrom, DateTime validTo, X509Certificate2 signingCertificate, Guid issuerId)
+        {
+            var claims = new List<Claim>(requestor?.Claims ?? new Claim[0])
+            {
+                new Claim(Lantedor.Platform.Security.Authorization.FederatedTokenClaims.FederatedTokenClaimType, federatedToken ?? string.Empty),
+            };
+            return new Lantedor.Security.JsonWebSecurityToken(MediaRedirectorToken.GetIssuerName(issuerId), new[] { FusionStreamAudience.PtzAggregateStream }, validFrom, validTo, claims).Sign(signingCertificate);
+        }
+
         public string Audience
         {
             get { return FusionStreamAudience.PtzAggregateStream; }

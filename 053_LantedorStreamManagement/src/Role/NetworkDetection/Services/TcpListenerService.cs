@@ -6,7 +6,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
-using Lantedor.Diagnostics.Logging.TraceDebugger.EDAPI;
 using Lantedor.ServiceModel.Publishing;
 
 namespace Lantedor.StreamManagement.Role.NetworkDetection.Services

@@ -4,7 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
-using Lantedor.Diagnostics.Logging.TraceDebugger.EDAPI;
 using Lantedor.ServiceModel.Publishing;
 
 namespace Lantedor.StreamManagement.Role.NetworkDetection.Services

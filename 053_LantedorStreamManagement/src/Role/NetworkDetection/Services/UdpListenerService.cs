@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
-using Lantedor.Diagnostics.Logging.TraceDebugger.EDAPI;
 using Lantedor.ServiceModel.Publishing;
 using Lantedor.Net;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Net.Sockets;
 using System.Threading;
-using Lantedor.Diagnostics.Logging.TraceDebugger.EDAPI;
 using Lantedor.ServiceModel.Publishing;
 using Lantedor.Net;
 

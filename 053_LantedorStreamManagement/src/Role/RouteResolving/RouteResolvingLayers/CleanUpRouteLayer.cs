@@ -3,7 +3,6 @@ using Lantedor.Diagnostics.Logging;
 using Lantedor.Net.Streaming;
 using Lantedor.StreamManagement.Role.DataLayer;
 using Lantedor.StreamManagement.Role.RouteResolving.StreamRouting;
-using Lantedor.VideoSurveillance.StreamManagement.Descriptors;
 using NetworkTransports = Lantedor.Sentinel.Common.Config.Enumerations.NetworkTransports;
 
 namespace Lantedor.StreamManagement.Role.RouteResolving.RouteResolvingLayers

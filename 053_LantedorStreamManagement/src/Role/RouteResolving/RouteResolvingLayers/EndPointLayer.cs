@@ -7,8 +7,6 @@ using Lantedor.Net.Streaming;
 using Lantedor.StreamManagement.Interfaces;
 using Lantedor.StreamManagement.Role.DataLayer;
 using Lantedor.StreamManagement.Role.RouteResolving.StreamRouting;
-using Lantedor.VideoSurveillance.StreamManagement.Descriptors;
-using Lantedor.VideoSurveillance.StreamManagement.Interfaces;
 
 namespace Lantedor.StreamManagement.Role.RouteResolving.RouteResolvingLayers
 {

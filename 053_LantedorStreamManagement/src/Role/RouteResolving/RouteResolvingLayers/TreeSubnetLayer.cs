@@ -4,8 +4,6 @@ using Lantedor.Diagnostics.Logging;
 using Lantedor.Net.Streaming;
 using Lantedor.StreamManagement.Role.DataLayer;
 using Lantedor.StreamManagement.Role.RouteResolving.StreamRouting;
-using Lantedor.VideoSurveillance.StreamManagement.Descriptors;
-using Lantedor.VideoSurveillance.StreamManagement.Interfaces;
 
 namespace Lantedor.StreamManagement.Role.RouteResolving.RouteResolvingLayers
 {

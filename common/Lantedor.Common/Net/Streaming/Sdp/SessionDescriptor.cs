@@ -86,6 +86,18 @@ namespace Lantedor.Net.Streaming.Sdp
             return sanitized.ToString();
         }
 
+        /// <summary>The description with only the media at that index.</summary>
+        public string ToString(int mediaIndex)
+        {
+            var text = new StringBuilder("v=0\r\n");
+            text.Append("o=").Append(Owner).Append("\r\n");
+            text.Append("s=").Append(SessionName).Append("\r\n");
+            foreach (var line in m_otherLines) text.Append(line).Append("\r\n");
+            Attributes.Write(text);
+            Media[mediaIndex].Write(text);
+            return text.ToString();
+        }
+
         public override string ToString()
         {
             var text = new StringBuilder("v=0\r\n");
