@@ -9,16 +9,6 @@ namespace Lantedor.Diagnostics.Logging
     /// </summary>
     public static class ContextLoggerExtensions
     {
-        public static void TraceInformation(this ILogger logger, TraceEntry entry)
-        {
-            logger.Info?.Trace(entry);
-        }
-
-        public static void TraceError(this ILogger logger, TraceEntry entry)
-        {
-            logger.Error?.Trace(entry);
-        }
-
         /// <summary>A trace about one request whose details (a dump of the request) go under it.</summary>
         public static void TraceContextInformation(this ILogger logger, string debugContext, System.Text.StringBuilder details, string format, params object[] args)
         {
