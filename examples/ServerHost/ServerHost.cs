@@ -160,7 +160,9 @@ namespace ServerHost
                             break;
                         }
                         var result = UserCommands.Call(command.Item1, command.Item2, args, ResolveEntity);
-                        Print(command.Item2.Name, result == null ? "(done)" : result);
+                        // A debug method writes its answer to the debug output of the call.
+                        var output = Lantedor.Diagnostics.Logging.DebugMethodContext.TakeOutput().TrimEnd();
+                        Print(command.Item2.Name, result == null ? (output.Length > 0 ? output : "(done)") : result);
                         break;
                 }
             }

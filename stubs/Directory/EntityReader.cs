@@ -76,6 +76,18 @@ namespace Lantedor.Directory.StandIn
                     foreach (var priority in element.Elements("PtzPriority"))
                         user.PtzPriorities.Add(new PtzPriority(Guid.Parse((string)priority.Attribute("Task")), (int)priority.Attribute("Priority")));
                     return user;
+                case EntityType.Role:
+                    return new BORole(server, id)
+                    {
+                        RoleType = GuidOf(element, "Type"),
+                        // The role's configuration XML is the element's child, as the role stores it.
+                        SpecificXml = element.Elements().Select(e => e.ToString()).FirstOrDefault() ?? string.Empty
+                    };
+                case EntityType.Server:
+                    var boServer = new BOServer(server, id);
+                    foreach (var address in List(element, "PrivateAddresses"))
+                        boServer.PrivateAddresses.Add(address);
+                    return boServer;
                 default:
                     return new BOEntity(server, id, type);
             }
