@@ -1,0 +1,121 @@
+using System;
+using System.Linq;
+using System.Net;
+using Lantedor.Concurrency;
+using Lantedor.Sentinel.Common.Config.Enumerations;
+using Lantedor.StreamManagement.AgentManagement.LoadBalancing;
+using Lantedor.StreamManagement.Configuration;
+using Lantedor.StreamManagement.Role;
+using Lantedor.StreamManagement.Role.RequestThrottling;
+using Lantedor.StreamManagement.Role.RouteResolving.NetworkWeightedGraph;
+using Lantedor.StreamManagement.Role.RouteResolving.NetworkWeightedGraph.Weight;
+using Lantedor.VideoSurveillance.Common.WeightedGraph;
+using Xunit;
+
+namespace Tests.MediaRouter
+{
+    /// <summary>The rules 053's route resolving rests on: the subnet graph's weights, server balancing, who may ask, how many at once.</summary>
+    public class RouteRulesTests
+    {
+        private static readonly Guid A = Guid.NewGuid(), B = Guid.NewGuid(), C = Guid.NewGuid();
+
+        private static WeightedGraph<Guid, RouteWeight> Graph(params Tuple<Guid, Guid, NetworkTransports, bool>[] routes)
+        {
+            var graph = new WeightedGraph<Guid, RouteWeight>();
+            foreach (var id in new[] { A, B, C })
+                graph.AddNodeToGraph(new RouteGraphNode(id));
+            foreach (var route in routes)
+                graph.GetNode(route.Item1).AddConnectedNode(graph.GetNode(route.Item2), new RouteGraphWeight(route.Item3, route.Item4, false, route.Item4, false));
+            return graph;
+        }
+
+        private static Guid[] Path(WeightedGraph<Guid, RouteWeight> graph)
+        {
+            return new DijkstraAlgorithm<Guid, RouteWeight>(null) { Graph = graph }.FindOptimalPath(A, C).Select(n => n.Context).ToArray();
+        }
+
+        [Fact]
+        public void The_route_graph_counts_a_multicast_chain_as_one_hop_prefers_fewer_hops_then_multicast_and_needs_redirecting_subnets_between()
+        {
+            var all = NetworkTransports.Multicast | NetworkTransports.Udp | NetworkTransports.Tcp;
+            // Only through B.
+            Assert.Equal(new[] { A, B, C }, Path(Graph(Tuple.Create(A, B, all, true), Tuple.Create(B, C, all, true))));
+            // A multicast chain counts as one hop: through B by multicast beats a direct TCP route...
+            Assert.Equal(new[] { A, B, C }, Path(Graph(Tuple.Create(A, B, all, true), Tuple.Create(B, C, all, true), Tuple.Create(A, C, NetworkTransports.Tcp, true))));
+            // ...but once the chain breaks (B to C without multicast), the direct route has fewer hops.
+            Assert.Equal(new[] { A, C }, Path(Graph(Tuple.Create(A, B, all, true), Tuple.Create(B, C, NetworkTransports.Tcp, true), Tuple.Create(A, C, NetworkTransports.Tcp, true))));
+            // Routes lead one way only.
+            Assert.Empty(Path(Graph(Tuple.Create(C, A, all, true))));
+
+            // At equal hops, multicast ranks before TCP; a subnet with no redirector cannot be crossed.
+            var multicast = new RouteGraphWeight(NetworkTransports.Multicast, true, false, true, false);
+            var tcp = new RouteGraphWeight(NetworkTransports.Tcp, true, false, true, false);
+            Assert.True(multicast.CompareTo(tcp) < 0);
+            var throughRedirector = new RouteGraphWeight(NetworkTransports.Tcp, true, false, true, false).AddWeight(tcp);
+            var throughPlainSubnet = new RouteGraphWeight(NetworkTransports.Tcp, true, false, false, false).AddWeight(new RouteGraphWeight(NetworkTransports.Tcp, false, false, true, false));
+            Assert.True(throughRedirector.CompareTo(throughPlainSubnet) < 0);
+        }
+
+        [Fact]
+        public void Round_robin_turns_through_a_subnets_servers_and_keeps_each_subnet_apart()
+        {
+            var balancing = new RoundRobinLoadBalancing();
+            var servers = new[] { Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid() };
+            var other = new[] { Guid.NewGuid() };
+            Assert.Equal(servers[0], balancing.SelectBestLantedorServer(A, servers));
+            Assert.Equal(other[0], balancing.SelectBestLantedorServer(B, other));
+            Assert.Equal(servers[1], balancing.SelectBestLantedorServer(A, servers));
+            Assert.Equal(servers[2], balancing.SelectBestLantedorServer(A, servers));
+            Assert.Equal(servers[0], balancing.SelectBestLantedorServer(A, servers));
+            Assert.Equal(Guid.Empty, balancing.SelectBestLantedorServer(C, new Guid[0]));
+            Assert.Equal(Guid.Empty, new NoLoadBalancing().SelectBestLantedorServer(C, new Guid[0]));
+        }
+
+        [Fact]
+        public void The_allow_list_lets_every_address_through_until_one_is_listed()
+        {
+            using (var list = new AddressAllowedList())
+            {
+                Assert.False(list.IsBlocked(IPAddress.Parse("10.0.0.7")));
+                list.AddAddress(IPAddress.Loopback);
+                Assert.False(list.IsBlocked(IPAddress.Loopback));
+                Assert.True(list.IsBlocked(IPAddress.Parse("10.0.0.7")));
+                list.RemoveAddress(IPAddress.Loopback);
+                Assert.False(list.IsBlocked(IPAddress.Parse("10.0.0.7")));
+            }
+        }
+
+        [Fact]
+        public void The_throttler_refuses_requests_beyond_the_pending_limit()
+        {
+            var throttler = new RequestThrottler(ApplicationConfiguration.Instance)
+            {
+                MaxPendingStreamRequestCount = 1,
+            };
+            // One request runs at a time on each of the two executors built from the configuration.
+            var configured = ApplicationConfiguration.Instance;
+            Assert.Equal(50, throttler.MaxLocalStreamRequestConcurrency);
+            var gate = new System.Threading.ManualResetEventSlim();
+            System.Collections.Generic.IEnumerator<IContinuation> Blocked()
+            {
+                gate.Wait();
+                yield break;
+            }
+            var started = Enumerable.Range(0, 200).Select(i =>
+            {
+                try
+                {
+                    throttler.BeginExecute(Blocked(), false, null, null);
+                    return true;
+                }
+                catch (Exception ex)
+                {
+                    Assert.Equal("TooManyRequestException", ex.GetType().Name);
+                    return false;
+                }
+            }).ToList();
+            gate.Set();
+            Assert.Contains(false, started);
+        }
+    }
+}
