@@ -1,5 +1,6 @@
 using Lantedor.Diagnostics.Logging;
 using Lantedor.ServiceModel;
+using Lantedor.ServiceModel.Publishing;
 using Lantedor.ServiceModel.ServiceInterfaces;
 using Lantedor.Sentinel.Common.XmlBusinessObjects;
 using Lantedor.StreamManagement.Agent;
@@ -11,6 +12,7 @@ using Lantedor.StreamManagement.Role.EventArgs;
 using Lantedor.StreamManagement.Role.Interfaces;
 using Lantedor.StreamManagement.Role.RouteResolving.StreamRouting;
 using Lantedor.StreamManagement.Role.Common;
+using Constants = Lantedor.StreamManagement.Agent.Constants;
 using Lantedor.StreamManagement.StreamingStatus;
 using Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance;
 using Lantedor.VideoSurveillance.Common;
@@ -23,7 +25,6 @@ using static Lantedor.StreamManagement.Role.AgentManagement.LantedorServerContro
 using Lantedor.Net.Streaming;
 using Lantedor.Concurrency;
 using Lantedor.Threading.Tasks;
-using Lantedor.StreamManagement.Role.DataAccess;
 
 namespace Lantedor.StreamManagement.Role.AgentManagement
 {

@@ -1,12 +1,9 @@
-using Lantedor.Utilities.Linq;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using Lantedor.Data;
-using Lantedor.Extensions;
-using Utilities = Lantedor.Data.Utilities;
 
 namespace Lantedor.StreamManagement.Role.DataLayer
 {

@@ -26,6 +26,14 @@ namespace Lantedor.Diagnostics.Logging
             get { return s_output ?? (s_output = new StringBuilder()); }
         }
 
+        /// <summary>What the debug method wrote on this thread; the output starts empty again.</summary>
+        public static string TakeOutput()
+        {
+            var text = Output.ToString();
+            s_output = null;
+            return text;
+        }
+
         public static void SubscribeLogger(LogSeverity severity, string loggerName)
         {
             lock (s_subscriptions)

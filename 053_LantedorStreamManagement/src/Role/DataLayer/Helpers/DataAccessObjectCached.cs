@@ -21,17 +21,17 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
         /// <summary>
         /// Occurs when [event added].
         /// </summary>
-        public event EventHandler<EventArgs> EventAdded;
+        public event EventHandler<System.EventArgs> EventAdded;
 
         /// <summary>
         /// Occurs when [event deleted].
         /// </summary>
-        public event EventHandler<EventArgs> EventDeleted;
+        public event EventHandler<System.EventArgs> EventDeleted;
 
         /// <summary>
         /// Occurs when [event updated].
         /// </summary>
-        public event EventHandler<EventArgs> EventUpdated;
+        public event EventHandler<System.EventArgs> EventUpdated;
 
         #endregion
 
@@ -155,17 +155,17 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
         /// <summary>
         /// These handlers relay the inner object's events.
         /// </summary>
-        private void OnObjectAdded(object sender, EventArgs args)
+        private void OnObjectAdded(object sender, System.EventArgs args)
         {
             Raise(EventAdded, args);
         }
 
-        private void OnObjectDeleted(object sender, EventArgs args)
+        private void OnObjectDeleted(object sender, System.EventArgs args)
         {
             Raise(EventDeleted, args);
         }
 
-        private void OnObjectUpdated(object sender, EventArgs args)
+        private void OnObjectUpdated(object sender, System.EventArgs args)
         {
             Raise(EventUpdated, args);
         }
@@ -293,7 +293,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
                 // EventDeleted.
                 m_oValues.Remove(id);
             }
-            Raise(EventDeleted, EventArgs.Empty);
+            Raise(EventDeleted, System.EventArgs.Empty);
         }
 
         /// <summary>
@@ -322,7 +322,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
                     m_oValues.Remove(id);
                 }
             }
-            Raise(EventDeleted, EventArgs.Empty);
+            Raise(EventDeleted, System.EventArgs.Empty);
             return rowsDeleted;
         }
 
@@ -341,7 +341,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
                 m_oValues.Clear();
                 OnClearAllLocked();
             }
-            Raise(EventDeleted, EventArgs.Empty);
+            Raise(EventDeleted, System.EventArgs.Empty);
         }
 
         /// <summary>
@@ -379,7 +379,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
                         m_oValues.Remove(id);
                     }
                 }
-                Raise(EventDeleted, EventArgs.Empty);
+                Raise(EventDeleted, System.EventArgs.Empty);
             }
 
             return ids;
@@ -406,7 +406,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
                 m_oValues[(TId)obj.Identity] = obj;
                 OnAddLocked(obj);
             }
-            Raise(EventAdded, EventArgs.Empty);
+            Raise(EventAdded, System.EventArgs.Empty);
         }
 
         /// <summary>
@@ -431,7 +431,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
                     OnAddLocked(obj);
                 }
             }
-            Raise(EventAdded, EventArgs.Empty);
+            Raise(EventAdded, System.EventArgs.Empty);
         }
 
         /// <summary>
@@ -450,7 +450,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
                 OnUpdateLocked(obj);
             }
 
-            Raise(EventUpdated, EventArgs.Empty);
+            Raise(EventUpdated, System.EventArgs.Empty);
         }
 
         /// <summary>
@@ -471,7 +471,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
                     OnUpdateLocked(obj);
                 }
             }
-            Raise(EventUpdated, EventArgs.Empty);
+            Raise(EventUpdated, System.EventArgs.Empty);
         }
 
         #endregion

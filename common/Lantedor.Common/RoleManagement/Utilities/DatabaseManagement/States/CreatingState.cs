@@ -25,6 +25,14 @@ namespace Lantedor.RoleManagement.Utilities.DatabaseManagement.States
 
         protected abstract string GetSpecificTablesCreationScript();
 
+        /// <summary>The Azure SQL edition, service objective and size a role asks for; none by default.</summary>
+        protected virtual void GetAzureSqlInfo(out string edition, out string serviceObjective, out string size)
+        {
+            edition = string.Empty;
+            serviceObjective = string.Empty;
+            size = string.Empty;
+        }
+
         /// <summary>The batches of a script, split on lines that hold only GO.</summary>
         public static string[] SplitBatches(string script)
         {
