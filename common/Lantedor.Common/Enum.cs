@@ -2,6 +2,7 @@ using System;
 
 namespace Lantedor
 {
+<<<<<<< HEAD
     /// <summary>Typed parsing of enumerations.</summary>
     public static class Enum<T> where T : struct
     {
@@ -9,6 +10,14 @@ namespace Lantedor
         public static T Parse(string value, bool ignoreCase = false)
         {
             return (T)System.Enum.Parse(typeof(T), value, ignoreCase);
+=======
+    /// <summary>Enum parsing typed by the enum.</summary>
+    public static class Enum<T> where T : struct
+    {
+        public static bool TryParse(string value, bool ignoreCase, out T result)
+        {
+            return Enum.TryParse(value, ignoreCase, out result);
+>>>>>>> main
         }
     }
 }

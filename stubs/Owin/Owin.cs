@@ -197,8 +197,9 @@ namespace Microsoft.Owin.Hosting
             {
                 await Run(context, 0).ConfigureAwait(false);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                System.Diagnostics.Trace.TraceError("OWIN request {0} failed: {1}", listenerContext.Request.Url, e);
                 try { listenerContext.Response.StatusCode = 500; } catch (Exception) { }
             }
             try { listenerContext.Response.Close(); } catch (Exception) { }

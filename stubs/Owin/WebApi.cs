@@ -12,20 +12,58 @@ using Microsoft.Owin;
 
 namespace Owin
 {
+    /// <summary>
+    /// The process's assemblies whose types all load: one referencing a framework this runtime
+    /// lacks (WPF under Mono) would stop Web API's search for controllers.
+    /// </summary>
+    internal sealed class LoadableAssembliesResolver : System.Web.Http.Dispatcher.IAssembliesResolver
+    {
+        public System.Collections.Generic.ICollection<System.Reflection.Assembly> GetAssemblies()
+        {
+            return AppDomain.CurrentDomain.GetAssemblies().Where(Loads).ToList();
+        }
+
+        private static bool Loads(System.Reflection.Assembly assembly)
+        {
+            try
+            {
+                foreach (var type in assembly.GetTypes())
+                    typeof(System.Web.Http.Controllers.IHttpController).IsAssignableFrom(type);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+    }
+
     public static class WebApiAppBuilderExtensions
     {
         public static IAppBuilder UseWebApi(this IAppBuilder builder, HttpConfiguration configuration)
         {
-            // Web API builds its pipeline from the configuration on the first request, so message
-            // handlers added after this call still run.
+            // Web API builds its pipeline from the configuration on the first request (initializing
+            // it), so message handlers added after this call still run.
+            configuration.Services.Replace(typeof(System.Web.Http.Dispatcher.IAssembliesResolver), new LoadableAssembliesResolver());
             var invoker = new HttpMessageInvoker(new HttpServer(configuration), true);
-            return builder.Use((context, next) => Invoke(invoker, context));
+            return builder.Use((context, next) => Invoke(invoker, configuration, context, next));
         }
 
-        private static async Task Invoke(HttpMessageInvoker invoker, IOwinContext context)
+        private static async Task Invoke(HttpMessageInvoker invoker, HttpConfiguration configuration, IOwinContext context, Func<Task> next)
         {
             var listener = context.ListenerContext;
             var request = new HttpRequestMessage(new HttpMethod(context.Request.Method), context.Request.Uri);
+            // A request no route of Web API takes goes on to the next middleware (Web API's own
+            // adapter answers such a request "soft not found").
+            var virtualPathRoot = context.Request.PathBase.TrimEnd('/');
+            request.Properties[HttpPropertyKeys.RequestContextKey] = new System.Web.Http.Controllers.HttpRequestContext { VirtualPathRoot = virtualPathRoot.Length == 0 ? "/" : virtualPathRoot };
+            configuration.EnsureInitialized();
+            if (configuration.Routes.GetRouteData(request) == null)
+            {
+                request.Dispose();
+                await next().ConfigureAwait(false);
+                return;
+            }
             if (listener.Request.HasEntityBody)
                 request.Content = new StreamContent(listener.Request.InputStream);
             foreach (string name in listener.Request.Headers)

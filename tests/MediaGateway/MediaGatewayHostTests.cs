@@ -48,6 +48,21 @@ namespace Tests.MediaGateway
         }
 
         [Fact]
+        public void The_web_interface_serves_signalr_connections_and_refuses_a_stream_without_a_web_token()
+        {
+            using (var client = new System.Net.Http.HttpClient { Timeout = TimeSpan.FromSeconds(20) })
+            {
+                var post = client.PostAsync("http://127.0.0.1:18080/Media/api/v1/streams",
+                    new System.Net.Http.StringContent("{\"camera\":\"" + MediaGatewaySession.Camera + "\"}", System.Text.Encoding.UTF8, "application/json")).Result;
+                Assert.Equal(System.Net.HttpStatusCode.Unauthorized, post.StatusCode);
+
+                using (var connect = client.GetAsync("http://127.0.0.1:18080/Media/signalr/connect", System.Net.Http.HttpCompletionOption.ResponseHeadersRead).Result)
+                using (var reader = new System.IO.StreamReader(connect.Content.ReadAsStreamAsync().Result))
+                    Assert.Matches("^\\{\"C\":\"[0-9a-f-]{36}\"\\}$", reader.ReadLine());
+            }
+        }
+
+        [Fact]
         public void An_unknown_camera_is_answered_camera_not_found()
         {
             using (var client = MediaGatewaySession.Connect())

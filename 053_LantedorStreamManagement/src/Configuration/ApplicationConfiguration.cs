@@ -1,6 +1,5 @@
 using Lantedor.Configuration;
 using Lantedor.Configuration.Core;
-using Lantedor.ServiceModel.Publishing.Diagnostics;
 using System;
 using Common = Lantedor.StreamManagement.Common;
 
@@ -24,6 +23,11 @@ namespace Lantedor.StreamManagement.Configuration
             /// No load balancing.
             /// </summary>
             None,
+
+            /// <summary>
+            /// No load balancing (the name the configuration change handler uses).
+            /// </summary>
+            NoLoadBalancing = None,
 
             /// <summary>
             /// Round-robin load balancing.

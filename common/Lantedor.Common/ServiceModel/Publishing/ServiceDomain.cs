@@ -34,6 +34,15 @@ namespace Lantedor.ServiceModel.Publishing
             ServiceDomainId = info.ServiceDomainId;
             CreationInfo = info;
             Uri = host.HostUri + ServiceDomainId + "/";
+            Portal.PublishService(Uri + "ServiceController", new ServiceController(this));
+        }
+
+        /// <summary>A service of the domain was destroyed.</summary>
+        public event EventHandler<ServiceEventArgs> ServiceDestroyed;
+
+        public System.Security.Cryptography.X509Certificates.X509Certificate2 ServerCertificate
+        {
+            get { return TrustManager.ServerCertificate; }
         }
 
         public ServicePortal Portal { get; private set; }
@@ -158,6 +167,7 @@ namespace Lantedor.ServiceModel.Publishing
             var disposable = service as IDisposable;
             if (disposable != null)
                 disposable.Dispose();
+            ServiceDestroyed?.Invoke(this, new ServiceEventArgs(serviceId));
         }
 
         public Task DestroyServiceAsync(string serviceId)

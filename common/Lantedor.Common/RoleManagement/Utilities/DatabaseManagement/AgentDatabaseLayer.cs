@@ -5,6 +5,7 @@ using Lantedor.Data;
 using Lantedor.RoleManagement.Utilities.DatabaseManagement.Upgrades;
 using Lantedor.ServiceModel.Publishing;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Synergis.Routables.Notifications;
 
 namespace Lantedor.RoleManagement.Utilities.DatabaseManagement
 {
