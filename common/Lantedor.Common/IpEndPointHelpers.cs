@@ -15,5 +15,12 @@ namespace Lantedor
                 return null;
             return new IPEndPoint(address, port == 0 ? defaultPort : port);
         }
+
+        /// <summary>"address:port" as an end point; false when the text is not one.</summary>
+        public static bool TryParse(string value, out IPEndPoint endPoint)
+        {
+            endPoint = Parse(value);
+            return endPoint != null;
+        }
     }
 }

@@ -167,16 +167,10 @@ namespace ServerHost
                             Print("Unknown command", line);
                             break;
                         }
-                        Lantedor.Diagnostics.Logging.DebugMethodContext.Output.Clear();
                         var result = UserCommands.Call(command.Item1, command.Item2, args, ResolveEntity);
-<<<<<<< HEAD
-                        var output = Lantedor.Diagnostics.Logging.DebugMethodContext.Output.ToString();
-                        Print(command.Item2.Name, result ?? (output.Length > 0 ? (object)output.TrimEnd() : "(done)"));
-=======
                         // A debug method writes its answer to the debug output of the call.
                         var output = Lantedor.Diagnostics.Logging.DebugMethodContext.TakeOutput().TrimEnd();
                         Print(command.Item2.Name, result == null ? (output.Length > 0 ? output : "(done)") : result);
->>>>>>> main
                         break;
                 }
             }

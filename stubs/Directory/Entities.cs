@@ -190,35 +190,6 @@ namespace Lantedor.Directory.StandIn
         public Guid CameraId { get; set; }
     }
 
-    /// <summary>A role: its type and the configuration XML it keeps.</summary>
-    public class BORole : BOEntity, IBORole
-    {
-        public BORole(DirectoryServer server, Guid id)
-            : base(server, id, EntityType.Role)
-        {
-        }
-
-        public Guid RoleType { get; set; }
-        public string SpecificXml { get; set; }
-
-        public bool UserIsPartitionAdmin(Guid userGuid)
-        {
-            return false;
-        }
-    }
-
-    /// <summary>A server: the private addresses it is reached at.</summary>
-    public class BOServer : BOEntity, IBOServer
-    {
-        public BOServer(DirectoryServer server, Guid id)
-            : base(server, id, EntityType.Server)
-        {
-            PrivateAddresses = new List<string>();
-        }
-
-        public IList<string> PrivateAddresses { get; private set; }
-    }
-
     public class BOApplication : BOEntity, IBOApplication
     {
         public BOApplication(DirectoryServer server, Guid id)

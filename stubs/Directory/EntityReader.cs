@@ -78,30 +78,15 @@ namespace Lantedor.Directory.StandIn
                     foreach (var priority in element.Elements("PtzPriority"))
                         user.PtzPriorities.Add(new PtzPriority(Guid.Parse((string)priority.Attribute("Task")), (int)priority.Attribute("Priority")));
                     return user;
-<<<<<<< HEAD
                 case EntityType.Server:
                     return new BOServer(server, id);
                 case EntityType.Role:
                     return new BORole(server, id)
                     {
                         RoleType = GuidOf(element, element.Attribute("RoleType") != null ? "RoleType" : "Type"),
-                        SpecificXml = InnerXml(element.Element("SpecificXml")),
+                        SpecificXml = element.Element("SpecificXml") != null ? InnerXml(element.Element("SpecificXml")) : element.Elements().Select(e => e.ToString()).FirstOrDefault() ?? string.Empty,
                         PrivateXml = InnerXml(element.Element("PrivateXml"))
                     };
-=======
-                case EntityType.Role:
-                    return new BORole(server, id)
-                    {
-                        RoleType = GuidOf(element, "Type"),
-                        // The role's configuration XML is the element's child, as the role stores it.
-                        SpecificXml = element.Elements().Select(e => e.ToString()).FirstOrDefault() ?? string.Empty
-                    };
-                case EntityType.Server:
-                    var boServer = new BOServer(server, id);
-                    foreach (var address in List(element, "PrivateAddresses"))
-                        boServer.PrivateAddresses.Add(address);
-                    return boServer;
->>>>>>> main
                 default:
                     return ParkingEntityReader.Create(server, id, type, element) ?? new BOEntity(server, id, type);
             }

@@ -190,7 +190,8 @@ namespace Lantedor.Directory.StandIn
 
         private string Attribute(string name, string fallback) => Attributes.TryGetValue(name, out var value) ? value : fallback;
 
-        private IEnumerable<string> Addresses => Attribute("Addresses", "127.0.0.1").Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+        /// <summary>The file's Addresses (or PrivateAddresses) attribute.</summary>
+        private IEnumerable<string> Addresses => Attribute("Addresses", Attribute("PrivateAddresses", "127.0.0.1")).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
 
         public IList<ServerNetworkInterface> NetworkInterfaces => Addresses.Select(a => IPAddress.Parse(a))
             .Select(a => new ServerNetworkInterface { IPv4 = a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork ? a.ToString() : null, IPv6 = a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6 ? a.ToString() : null }).ToList();

@@ -28,7 +28,7 @@ namespace Lantedor.StreamManagement.Role.EntityManagement
             {
                 Id = server.EntityGuid,
                 IsProxy = isProxy,
-                PrivateAddressList = new PrivateAddressList((server.PrivateAddresses ?? new string[0]).Select(a => new PrivateAddress(a))),
+                PrivateAddressList = new PrivateAddressList((server.PrivateAddresses ?? new ServerPrivateAddress[0]).Select(a => new PrivateAddress(a.IPAddress.ToString()))),
             };
         }
     }

@@ -308,27 +308,6 @@ namespace Lantedor.Concurrency
         }
     }
 
-    /// <summary>Goes on once the task has ended; <see cref="EndContinuation"/> throws its exception.</summary>
-    public sealed class TaskContinuation : IContinuation
-    {
-        private readonly System.Threading.Tasks.Task m_task;
-
-        public TaskContinuation(System.Threading.Tasks.Task task)
-        {
-            m_task = task;
-        }
-
-        public void EndContinuation()
-        {
-            m_task.GetAwaiter().GetResult();
-        }
-
-        void IContinuation.Schedule(Action resume)
-        {
-            m_task.ContinueWith(_ => resume(), System.Threading.Tasks.TaskContinuationOptions.ExecuteSynchronously);
-        }
-    }
-
     /// <summary>Runs actions somewhere else than on the caller's thread.</summary>
     public sealed class ActionInvoker
     {

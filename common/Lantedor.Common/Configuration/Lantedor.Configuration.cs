@@ -21,15 +21,10 @@ namespace Lantedor.Configuration
     {
         public object DefaultValue { get; set; }
 
-<<<<<<< HEAD
-        /// <summary>The setting's name in the file, when it is not the property's.</summary>
-        public string Name { get; set; }
-=======
         /// <summary>The setting's name in the configuration; the property's name when not given.</summary>
         public string Name { get; set; }
 
         public bool IsRequired { get; set; }
->>>>>>> main
     }
 
     /// <summary>
@@ -38,19 +33,6 @@ namespace Lantedor.Configuration
     /// </summary>
     public sealed class GlobalConfigurationManager
     {
-<<<<<<< HEAD
-        /// <summary>The sections of the process, each read once by its group name.</summary>
-        public static SectionSource Instance { get; } = new SectionSource();
-
-        public sealed class SectionSource
-        {
-            public SectionContainer<T> GetSectionContainer<T>(string groupName) where T : new()
-            {
-                return new SectionContainer<T>(GetConfigurationSection<T>(groupName));
-            }
-        }
-
-=======
         public static readonly GlobalConfigurationManager Instance = new GlobalConfigurationManager();
 
         private GlobalConfigurationManager()
@@ -77,7 +59,6 @@ namespace Lantedor.Configuration
             return new Core.SectionContainer<T>(GetConfigurationSection<T>(groupName));
         }
 
->>>>>>> main
         public static T GetConfigurationSection<T>(string groupName) where T : new()
         {
             var section = new T();

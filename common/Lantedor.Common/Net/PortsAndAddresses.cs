@@ -98,21 +98,6 @@ namespace Lantedor.Net
 {
     public static class IpEndPointHelpers
     {
-        /// <summary>Reads "address:port" as <see cref="Parse"/> does; false when the text is not one.</summary>
-        public static bool TryParse(string text, out IPEndPoint endPoint)
-        {
-            try
-            {
-                endPoint = Parse(text);
-                return true;
-            }
-            catch (FormatException)
-            {
-                endPoint = null;
-                return false;
-            }
-        }
-
         /// <summary>Reads "address:port", with IPv6 addresses in brackets ("[::1]:554").</summary>
         public static IPEndPoint Parse(string text)
         {

@@ -32,11 +32,6 @@ namespace Lantedor.Threading
             get { return Thread.CurrentThread == m_thread; }
         }
 
-        public void QueueWorkItem(Action action)
-        {
-            Push(action);
-        }
-
         public void QueueWorkItem<T>(Action<T> action, T arg)
         {
             Push(() => action(arg));
@@ -97,30 +92,6 @@ namespace Lantedor.Threading
                 lock (m_actions)
                     m_disposed = true;
             });
-        }
-
-        /// <summary>Runs the action on the thread; <see cref="EndWorkItem"/> waits for it and throws its exception.</summary>
-        public IAsyncResult BeginWorkItem(Action action, AsyncCallback callback, object state)
-        {
-            var result = new AsyncResult(callback, state);
-            Push(() =>
-            {
-                try
-                {
-                    action();
-                    result.Complete((object)null);
-                }
-                catch (Exception e)
-                {
-                    result.Complete(e);
-                }
-            });
-            return result;
-        }
-
-        public void EndWorkItem(IAsyncResult asyncResult)
-        {
-            ((AsyncResult)asyncResult).EndInvoke();
         }
 
         /// <summary><c>await worker</c> goes on on the worker's thread (at once when already on it).</summary>

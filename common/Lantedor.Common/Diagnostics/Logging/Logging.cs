@@ -28,9 +28,6 @@ namespace Lantedor.Diagnostics.Logging
             Args = args ?? new object[0];
         }
 
-<<<<<<< HEAD
-        public TraceEntry(Exception exception, string format, params object[] args) : this(format, args)
-=======
         public TraceEntry()
             : this(string.Empty)
         {
@@ -38,7 +35,6 @@ namespace Lantedor.Diagnostics.Logging
 
         public TraceEntry(Exception exception, string format, params object[] args)
             : this(format, args)
->>>>>>> main
         {
             Exception = exception;
         }
@@ -333,11 +329,6 @@ namespace Lantedor.Diagnostics.Logging
         protected Loggable(string name = null)
         {
             m_name = name;
-        }
-
-        protected bool IsDisposed
-        {
-            get { return m_disposed; }
         }
 
         protected IInstanceLogger Logger

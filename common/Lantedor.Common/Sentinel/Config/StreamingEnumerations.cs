@@ -91,10 +91,6 @@ namespace Lantedor.Synergis.Common.Enumerations
         Live,
         Playback,
         Ptz,
-<<<<<<< HEAD
-        /// <summary>Sent to one receiver.</summary>
-        Unicast,
-=======
         PlayBack = Playback,
         Control,
         Export,
@@ -102,7 +98,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         MediaRouter,
         MultifocalLive,
         RemoteServer,
->>>>>>> main
+        /// <summary>Sent to one receiver.</summary>
+        Unicast,
     }
 }
 

@@ -58,12 +58,6 @@ namespace Lantedor.ServiceModel.Publishing
         {
             get { return new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0); }
         }
-        /// <summary>The certificate of the server the domain runs on; null when it has none.</summary>
-        public System.Security.Cryptography.X509Certificates.X509Certificate2 ServerCertificate
-        {
-            get { return TrustManager.ServerCertificate; }
-        }
-
         /// <summary>The values the server process shares with every domain (the Directory it is connected to, ...).</summary>
         public GlobalStorage GlobalStorage
         {

@@ -168,10 +168,6 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         IEntityOwners Owners { get; }
     }
 
-    public partial interface IBOServer : IBOEntity
-    {
-    }
-
     public partial interface IBORole : IBOEntity
     {
         Guid RoleType { get; }

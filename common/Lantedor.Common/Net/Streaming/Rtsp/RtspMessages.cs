@@ -43,15 +43,12 @@ namespace Lantedor.Net.Streaming.Rtsp.Header
                 return RtspHeaderTransport.Parse(value);
             if (string.Equals(name, RtspHeaderAuthorization.HeaderName, StringComparison.OrdinalIgnoreCase))
                 return new RtspHeaderAuthorization(value);
-<<<<<<< HEAD
-            if (string.Equals(name, Header.RtspHeaderRange.HeaderName, StringComparison.OrdinalIgnoreCase))
-                return new Header.RtspHeaderRange(value);
-=======
             if (string.Equals(name, RtspHeaderUserAgent.HeaderName, StringComparison.OrdinalIgnoreCase))
                 return new RtspHeaderUserAgent(value);
             if (string.Equals(name, RtspHeaderClientInfo.HeaderName, StringComparison.OrdinalIgnoreCase))
                 return new RtspHeaderClientInfo(value);
->>>>>>> main
+            if (string.Equals(name, Header.RtspHeaderRange.HeaderName, StringComparison.OrdinalIgnoreCase))
+                return new Header.RtspHeaderRange(value);
             return new RtspHeaderField(name, value);
         }
 

@@ -126,7 +126,6 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     public partial interface IBOServer
     {
         IList<ServerNetworkInterface> NetworkInterfaces { get; }
-        IList<ServerPrivateAddress> PrivateAddresses { get; }
         /// <summary>The server's public host name or address, with its port; empty when it has none.</summary>
         string PublicEndPoint { get; }
         IList<Guid> ParentNetworks { get; }
