@@ -77,6 +77,17 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
             : base(entityGuid, entityType, validFlag)
         {
         }
+
+        public string EntityName { get; set; }
+
+        /// <summary>The application that owns the entity.</summary>
+        public Guid OwnerApplicationGuid { get; set; }
+
+        /// <summary>The same as <see cref="OwnerApplicationGuid"/>, the name invalidation handlers read.</summary>
+        public Guid ApplicationGuid
+        {
+            get { return OwnerApplicationGuid; }
+        }
     }
 
     public class EntityRemovedEventArgs : UpdateEventArgs
@@ -89,6 +100,12 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
         public new IList<EntityUpdate> Updates { get; private set; }
 
         protected override IEnumerable<EntityUpdate> GetUpdates() => Updates;
+
+        /// <summary>True when the change was written by this process.</summary>
+        public bool IsLocalUpdate { get; set; }
+
+        /// <summary>True when the change undoes an update that failed.</summary>
+        public bool IsRollbackUpdate { get; set; }
     }
 
     public class EntityInvalidatedEventArgs : UpdateEventArgs
@@ -105,6 +122,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
 
         /// <summary>True when the change was written by this process.</summary>
         public bool IsLocalUpdate { get; private set; }
+
+        /// <summary>True when the change undoes an update that failed.</summary>
+        public bool IsRollbackUpdate { get; set; }
     }
 }
 
