@@ -227,3 +227,30 @@ namespace Tests.Parking
         }
     }
 }
+
+namespace Tests.Parking
+{
+    public class ParkingRuleMatchTests
+    {
+        [Fact]
+        public void ZoneRuleIsTheFirstOneOfAnOwnedZoneAndPermitsComeFromPayByPlateRules()
+        {
+            var directory = DirectoryServer.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "parking.xml"));
+            var proxy = new ParkingManagementProxy(directory.Connect(ApplicationType.Undefined), Guid.Parse("0fc53fee-2a98-4bb2-ae1e-444752bfdbe3"));
+            var matcher = new ParkingRuleMatcher(proxy);
+            Guid north = Guid.Parse("b979f0d4-bf65-4ca6-9c0f-b14c1f7ba3e4"), south = Guid.Parse("ee8db00c-177e-44ba-83a8-955d89169c13");
+
+            Assert.Equal("North 3 s free, 3 s grace", matcher.Match(north, "ABC123").Name);
+            Assert.True(new SessionRule(matcher.Match(south, "PAID42")).UsePbp);
+            Assert.Null(matcher.Match(Guid.NewGuid(), "ABC123"));
+            Assert.Equal(new[] { Guid.Parse("0e35d58f-5238-4c19-b689-4bacaeb5cb8e") }, proxy.GetPbPPermits());
+
+            var zone = (BOParkingZone)directory.Find(north);
+            zone.ParkingZoneRules.Insert(0, Guid.NewGuid());
+            Assert.Null(matcher.Match(north, "ABC123"));
+            zone.ParkingZoneRules.Clear();
+            Assert.Null(matcher.Match(north, "ABC123"));
+            Assert.False(new SessionRule(matcher.Match(north, "ABC123")).HasParkingZoneRuleAssigned);
+        }
+    }
+}
