@@ -39,7 +39,6 @@ namespace Lantedor.Directory.StandIn
         public event EventHandler<LoggedOnEventArgs> LoggedOn;
         public event EventHandler<LoggedOffEventArgs> LoggedOff;
         public event EventHandler<EntityRemovedEventArgs> EntityRemoved;
-        public event EventHandler<EntityAddedEventArgs> EntityAdded;
         public event EventHandler<EntityInvalidatedEventArgs> EntityInvalidated;
         public event EventHandler<EntityQueryCompletedEventArgs> EntityQueryCompleted;
 
