@@ -11,10 +11,24 @@ namespace Lantedor
                 throw new ArgumentNullException(argumentName);
         }
 
+        public static void ArgumentNotNullOrEmptyString(string argument, string argumentName)
+        {
+            if (argument == null)
+                throw new ArgumentNullException(argumentName);
+            if (argument.Length == 0)
+                throw new ArgumentException("The string must not be empty.", argumentName);
+        }
+
         public static void NotNull(object argument, string argumentName)
         {
             if (argument == null)
                 throw new ArgumentNullException(argumentName);
+        }
+
+        public static void EnumValueIsDefined(Type enumType, object value, string argumentName)
+        {
+            if (!Enum.IsDefined(enumType, value))
+                throw new ArgumentOutOfRangeException(argumentName, value, "Not a value of " + enumType.Name);
         }
 
         public static void NotEmptyGuid(Guid argument, string argumentName)

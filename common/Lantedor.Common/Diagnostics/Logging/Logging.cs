@@ -128,9 +128,11 @@ namespace Lantedor.Diagnostics.Logging
 
         void TraceDebug(string format, params object[] args);
         void TraceDebug(TraceEntry entry);
+        void TraceDebug(Exception exception, string format, params object[] args);
         void TracePerformance(string format, params object[] args);
         void TracePerformance(TraceEntry entry);
         void TraceInformation(string format, params object[] args);
+        void TraceInformation(Exception exception, string format, params object[] args);
         void TraceWarning(string format, params object[] args);
         void TraceWarning(Exception exception, string format, params object[] args);
         void TraceWarning(TraceEntry entry);
@@ -163,7 +165,8 @@ namespace Lantedor.Diagnostics.Logging
 
         private bool IsEnabled(LogLevel level)
         {
-            return !m_disposed && level >= GlobalLogManager.MinimumLevel;
+            return !m_disposed && (level >= GlobalLogManager.MinimumLevel
+                || DebugMethodContext.IsSubscribed(Owner == null ? Name : Owner.GetType().FullName, level));
         }
 
         private LogChannel Channel(LogLevel level)
@@ -186,9 +189,11 @@ namespace Lantedor.Diagnostics.Logging
 
         public void TraceDebug(string format, params object[] args) { Write(LogLevel.Debug, null, new TraceEntry(format, args)); }
         public void TraceDebug(TraceEntry entry) { Write(LogLevel.Debug, null, entry); }
+        public void TraceDebug(Exception exception, string format, params object[] args) { Write(LogLevel.Debug, exception, new TraceEntry(format, args)); }
         public void TracePerformance(string format, params object[] args) { Write(LogLevel.Performance, null, new TraceEntry(format, args)); }
         public void TracePerformance(TraceEntry entry) { Write(LogLevel.Performance, null, entry); }
         public void TraceInformation(string format, params object[] args) { Write(LogLevel.Information, null, new TraceEntry(format, args)); }
+        public void TraceInformation(Exception exception, string format, params object[] args) { Write(LogLevel.Information, exception, new TraceEntry(format, args)); }
         public void TraceWarning(string format, params object[] args) { Write(LogLevel.Warning, null, new TraceEntry(format, args)); }
         public void TraceWarning(Exception exception, string format, params object[] args) { Write(LogLevel.Warning, exception, new TraceEntry(format, args)); }
         public void TraceWarning(TraceEntry entry) { Write(LogLevel.Warning, entry.Exception, entry); }
@@ -240,6 +245,16 @@ namespace Lantedor.Diagnostics.Logging
         }
 
         public static LogLevel MinimumLevel { get; set; }
+
+        /// <summary>A logger that writes nothing (a disposed one).</summary>
+        public static readonly ILogger NullLogger = CreateNullLogger();
+
+        private static ILogger CreateNullLogger()
+        {
+            var logger = new InstanceLogger("Null", null);
+            logger.Dispose();
+            return logger;
+        }
 
         public static ILogger GetClassLogger(Type type)
         {

@@ -25,7 +25,7 @@ namespace Lantedor.RoleManagement.Utilities.DatabaseManagement
 
         public string DatabaseName => m_stateMachine?.DatabaseName;
 
-        public DatabaseState CurrentState => m_stateMachine?.CurrentState ?? DatabaseState.Stopped;
+        public Lantedor.Synergis.Routables.Notifications.DatabaseState CurrentState => m_stateMachine?.CurrentState ?? Lantedor.Synergis.Routables.Notifications.DatabaseState.Stopped;
 
         protected void Initialize(Guid roleGuid, DatabaseStateMachine stateMachine, ServiceDomain serviceDomain)
         {

@@ -9,6 +9,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         Auxiliary,
         ArchiveDatabase,
         AccessManager,
-        IdentitySource
+        IdentitySource,
+        // No type: the version table holds no row.
+        None,
     }
 }

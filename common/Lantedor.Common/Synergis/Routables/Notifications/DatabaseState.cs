@@ -8,6 +8,9 @@ namespace Lantedor.Synergis.Routables.Notifications
         Creating,
         WaitingForUpgrade,
         Upgrading,
-        Connected
+        Connected,
+        // The archiver database layer also tells of a database created or upgraded.
+        Created,
+        Migrated,
     }
 }

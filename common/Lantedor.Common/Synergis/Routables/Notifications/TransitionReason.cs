@@ -10,6 +10,12 @@ namespace Lantedor.Synergis.Routables.Notifications
         DatabaseCreated,
         UpgradeRequired,
         UpgradeFailed,
-        VersionNewerThanExpected
+        VersionNewerThanExpected,
+        // Reasons the archiver database state machine gives.
+        Startup,
+        DatabaseNotFound,
+        WrongDatabaseType,
+        CreationFailed,
+        OwnedByOtherArchiver,
     }
 }

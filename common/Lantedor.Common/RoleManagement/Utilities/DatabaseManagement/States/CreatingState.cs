@@ -1,12 +1,17 @@
 using System;
 using System.Data.SqlClient;
+using System.Text.RegularExpressions;
+using Lantedor.Data;
 using Lantedor.Synergis.Routables.Notifications;
 
 namespace Lantedor.RoleManagement.Utilities.DatabaseManagement.States
 {
+    using DatabaseState = Lantedor.Synergis.Routables.Notifications.DatabaseState;
+
     /// <summary>
-    /// Creates the role's database, its version table at the expected version, and the role's own
-    /// tables from its creation script; then starts over.
+    /// Creates the database (dropping it first when overwriting), runs the role's table creation
+    /// script batch by batch (batches split on GO lines), writes the version table at the expected
+    /// version, then goes back to startup.
     /// </summary>
     public abstract class CreatingState : DatabaseStateBase
     {
@@ -20,6 +25,7 @@ namespace Lantedor.RoleManagement.Utilities.DatabaseManagement.States
 
         protected abstract string GetSpecificTablesCreationScript();
 
+        /// <summary>The edition, service objective and size of a database created on Azure SQL; empty ones ask for none.</summary>
         protected virtual void GetAzureSqlInfo(out string edition, out string serviceObjective, out string size)
         {
             edition = string.Empty;
@@ -27,41 +33,52 @@ namespace Lantedor.RoleManagement.Utilities.DatabaseManagement.States
             size = string.Empty;
         }
 
+        /// <summary>The batches of a script, split on lines that hold only GO.</summary>
+        public static string[] SplitBatches(string script)
+        {
+            return Regex.Split(script ?? string.Empty, @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase);
+        }
+
         public override void Enter()
         {
             var machine = DatabaseStateMachine;
-            machine.SetState(DatabaseState.Creating, TransitionReason.CreatingNewDatabase);
+            machine.SetState(DatabaseState.Creating, TransitionReason.CreatingNewDatabase, null);
             try
             {
-                string name = "[" + m_info.Database.Replace("]", "]]") + "]";
-                var masterBuilder = new SqlConnectionStringBuilder(ConnectionString) { InitialCatalog = "master" };
-                using (var master = new SqlConnection(masterBuilder.ConnectionString))
+                using (var master = new SqlConnection(DatabaseHelper.BuildConnectionString(m_info.Instance, "master", m_info.User, m_info.Password)))
                 {
-                    master.Open();
-                    if (m_info.Overwrite)
-                        ExecuteScript(master, "IF DB_ID(N'" + m_info.Database.Replace("'", "''") + "') IS NOT NULL DROP DATABASE " + name);
-                    ExecuteScript(master, "CREATE DATABASE " + name);
-                }
-                using (var database = new SqlConnection(ConnectionString))
-                {
-                    database.Open();
-                    string versionTable = "[" + machine.VersionTableName.Replace("]", "]]") + "]";
-                    ExecuteScript(database, "CREATE TABLE " + versionTable + " ([DatabaseType] int NOT NULL, [Version] int NOT NULL)");
-                    using (var command = new SqlCommand("INSERT INTO " + versionTable + " ([DatabaseType], [Version]) VALUES (@type, @version)", database))
+                    master.OpenWithRetry();
+                    var sql = (m_info.Overwrite ? "IF DB_ID(@name) IS NOT NULL BEGIN DECLARE @drop nvarchar(400) = N'ALTER DATABASE ' + QUOTENAME(@name) + N' SET SINGLE_USER WITH ROLLBACK IMMEDIATE; DROP DATABASE ' + QUOTENAME(@name); EXEC (@drop) END; " : string.Empty)
+                              + "IF DB_ID(@name) IS NULL BEGIN DECLARE @create nvarchar(400) = N'CREATE DATABASE ' + QUOTENAME(@name); EXEC (@create) END";
+                    using (var command = new SqlCommand(sql, master))
                     {
-                        command.Parameters.AddWithValue("@type", (int)machine.DatabaseType);
-                        command.Parameters.AddWithValue("@version", machine.ExpectedVersion);
-                        command.ExecuteNonQuery();
+                        command.Parameters.AddWithValue("@name", m_info.Database);
+                        command.ExecuteNonQueryWithRetry();
                     }
-                    ExecuteScript(database, GetSpecificTablesCreationScript());
                 }
+
+                using (var connection = new SqlConnection(DatabaseHelper.BuildConnectionString(m_info.Instance, m_info.Database, m_info.User, m_info.Password)))
+                {
+                    connection.OpenWithRetry();
+                    foreach (var batch in SplitBatches(GetSpecificTablesCreationScript()))
+                    {
+                        if (batch.Trim().Length == 0)
+                            continue;
+                        using (var command = new SqlCommand(batch, connection) { CommandTimeout = 0 })
+                            command.ExecuteNonQuery();
+                    }
+
+                    DatabaseStateMachine.CreateVersionTable(connection, null, machine.VersionTableName, machine.DatabaseTypeColumnName, machine.VersionColumnName, machine.DatabaseType, machine.ExpectedVersion);
+                }
+
+                machine.SetState(DatabaseState.Created, TransitionReason.CreatingNewDatabase, null);
             }
-            catch (Exception ex)
+            catch (Exception e)
             {
-                machine.Logger?.TraceWarning("Database {0} could not be created: {1}", m_info.Database, ex.Message);
-                machine.SetState(DatabaseState.Disconnected, TransitionReason.ConnectionFailed, ex.Message);
+                machine.SetState(DatabaseState.Disconnected, TransitionReason.CreationFailed, e.Message);
                 return;
             }
+
             machine.GoToStartupState();
         }
     }

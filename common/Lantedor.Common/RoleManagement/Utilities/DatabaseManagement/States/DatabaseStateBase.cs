@@ -3,7 +3,7 @@ using System.Data.SqlClient;
 
 namespace Lantedor.RoleManagement.Utilities.DatabaseManagement.States
 {
-    /// <summary>One state of a role's database: entered once, exited once.</summary>
+    /// <summary>One state of a <see cref="DatabaseManagement.DatabaseStateMachine"/>, working on its connection.</summary>
     public abstract class DatabaseStateBase : IDisposable
     {
         protected DatabaseStateBase(string connectionString, SqlConnection connection, DatabaseStateMachine databaseStateMachine)
@@ -25,21 +25,8 @@ namespace Lantedor.RoleManagement.Utilities.DatabaseManagement.States
         {
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
-            Exit();
-        }
-
-        /// <summary>Runs a script batch by batch; batches are separated by lines holding only GO.</summary>
-        protected void ExecuteScript(SqlConnection connection, string script)
-        {
-            foreach (var batch in System.Text.RegularExpressions.Regex.Split(script, @"^\s*GO\s*$", System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.IgnoreCase))
-            {
-                if (string.IsNullOrWhiteSpace(batch))
-                    continue;
-                using (var command = new SqlCommand(batch, connection))
-                    command.ExecuteNonQuery();
-            }
         }
     }
 }

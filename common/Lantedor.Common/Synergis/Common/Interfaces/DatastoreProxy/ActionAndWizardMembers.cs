@@ -24,6 +24,9 @@ namespace Lantedor.Synergis.Common
         /// <summary>The entity the error is about, and a second one it names.</summary>
         public Guid Guid { get; set; }
         public Guid GuidParam { get; set; }
+
+        /// <summary>The kind of refusal (045 traces it).</summary>
+        public int ErrorType { get; set; }
     }
 }
 
