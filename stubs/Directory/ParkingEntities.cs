@@ -24,7 +24,12 @@ namespace Lantedor.Directory.StandIn
             switch (type)
             {
                 case EntityType.Role:
-                    return new BORole(server, id) { RoleType = GuidOf(element, "RoleType") };
+                    return new BORole(server, id)
+                    {
+                        RoleType = GuidOf(element, element.Attribute("RoleType") != null ? "RoleType" : "Type"),
+                        // The role's configuration XML is the element's child, as the role stores it.
+                        SpecificXml = element.Elements().Select(e => e.ToString()).FirstOrDefault() ?? string.Empty
+                    };
                 case EntityType.Lpr:
                     var zone = new BOParkingZone(server, id)
                     {
@@ -71,6 +76,18 @@ namespace Lantedor.Directory.StandIn
             var text = (string)element.Attribute(name);
             return text == null ? missing : TimeSpan.Parse(text);
         }
+    }
+
+    public class BORole : BOEntity, IBORole
+    {
+        public BORole(DirectoryServer server, Guid id) : base(server, id, EntityType.Role)
+        {
+        }
+
+        public Guid RoleType { get; set; }
+        /// <summary>The role's configuration XML (the role element's child in the Directory file); empty when it has none.</summary>
+        public string SpecificXml { get; set; } = string.Empty;
+        public bool UserIsPartitionAdmin(Guid userGuid) { return false; }
     }
 
     /// <summary>
