@@ -73,17 +73,6 @@ namespace Lantedor.Directory.StandIn
         }
     }
 
-    public class BORole : BOEntity, IBORole
-    {
-        public BORole(DirectoryServer server, Guid id) : base(server, id, EntityType.Role)
-        {
-        }
-
-        public Guid RoleType { get; set; }
-        public string SpecificXml { get { return string.Empty; } }
-        public bool UserIsPartitionAdmin(Guid userGuid) { return false; }
-    }
-
     /// <summary>
     /// A parking zone. A camera listed as an entry or an exit is that to the zone; one listed as
     /// both is an entry for a vehicle approaching it and an exit for one moving away. The last

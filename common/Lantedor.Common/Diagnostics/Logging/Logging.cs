@@ -28,6 +28,17 @@ namespace Lantedor.Diagnostics.Logging
             Args = args ?? new object[0];
         }
 
+        public TraceEntry()
+            : this(string.Empty)
+        {
+        }
+
+        public TraceEntry(Exception exception, string format, params object[] args)
+            : this(format, args)
+        {
+            Exception = exception;
+        }
+
         public string Format { get; private set; }
         public object[] Args { get; private set; }
         public string DetailedMessage { get; set; }
@@ -92,7 +103,7 @@ namespace Lantedor.Diagnostics.Logging
 
         public void Trace(string format, params object[] args) { m_logger.Write(Level, null, new TraceEntry(format, args)); }
         public void Trace(Exception exception, string format, params object[] args) { m_logger.Write(Level, exception, new TraceEntry(format, args)); }
-        public void Trace(TraceEntry entry) { m_logger.Write(Level, null, entry); }
+        public void Trace(TraceEntry entry) { m_logger.Write(Level, entry.Exception, entry); }
         public void Trace(Exception exception, TraceEntry entry) { m_logger.Write(Level, exception, entry); }
     }
 
@@ -117,9 +128,11 @@ namespace Lantedor.Diagnostics.Logging
 
         void TraceDebug(string format, params object[] args);
         void TraceDebug(TraceEntry entry);
+        void TraceDebug(Exception exception, string format, params object[] args);
         void TracePerformance(string format, params object[] args);
         void TracePerformance(TraceEntry entry);
         void TraceInformation(string format, params object[] args);
+        void TraceInformation(Exception exception, string format, params object[] args);
         void TraceWarning(string format, params object[] args);
         void TraceWarning(Exception exception, string format, params object[] args);
         void TraceWarning(TraceEntry entry);
@@ -176,12 +189,14 @@ namespace Lantedor.Diagnostics.Logging
 
         public void TraceDebug(string format, params object[] args) { Write(LogLevel.Debug, null, new TraceEntry(format, args)); }
         public void TraceDebug(TraceEntry entry) { Write(LogLevel.Debug, null, entry); }
+        public void TraceDebug(Exception exception, string format, params object[] args) { Write(LogLevel.Debug, exception, new TraceEntry(format, args)); }
         public void TracePerformance(string format, params object[] args) { Write(LogLevel.Performance, null, new TraceEntry(format, args)); }
         public void TracePerformance(TraceEntry entry) { Write(LogLevel.Performance, null, entry); }
         public void TraceInformation(string format, params object[] args) { Write(LogLevel.Information, null, new TraceEntry(format, args)); }
+        public void TraceInformation(Exception exception, string format, params object[] args) { Write(LogLevel.Information, exception, new TraceEntry(format, args)); }
         public void TraceWarning(string format, params object[] args) { Write(LogLevel.Warning, null, new TraceEntry(format, args)); }
         public void TraceWarning(Exception exception, string format, params object[] args) { Write(LogLevel.Warning, exception, new TraceEntry(format, args)); }
-        public void TraceWarning(TraceEntry entry) { Write(LogLevel.Warning, null, entry); }
+        public void TraceWarning(TraceEntry entry) { Write(LogLevel.Warning, entry.Exception, entry); }
         public void TraceError(string format, params object[] args) { Write(LogLevel.Error, null, new TraceEntry(format, args)); }
         public void TraceError(Exception exception, string format, params object[] args) { Write(LogLevel.Error, exception, new TraceEntry(format, args)); }
 
@@ -231,6 +246,16 @@ namespace Lantedor.Diagnostics.Logging
 
         public static LogLevel MinimumLevel { get; set; }
 
+        /// <summary>A logger that writes nothing (a disposed one).</summary>
+        public static readonly ILogger NullLogger = CreateNullLogger();
+
+        private static ILogger CreateNullLogger()
+        {
+            var logger = new InstanceLogger("Null", null);
+            logger.Dispose();
+            return logger;
+        }
+
         public static ILogger GetClassLogger(Type type)
         {
             return new Core.ClassLogger(type.FullName);
@@ -260,6 +285,11 @@ namespace Lantedor.Diagnostics.Logging
         protected Loggable(string name = null)
         {
             m_name = name;
+        }
+
+        protected bool IsDisposed
+        {
+            get { return m_disposed; }
         }
 
         protected IInstanceLogger Logger
