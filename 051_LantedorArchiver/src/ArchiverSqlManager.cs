@@ -30,6 +30,7 @@ namespace Lantedor.Archiver
     using Microsoft.Ccr.Core;
     using Microsoft.Ccr.Core.Arbiters;
     using IteratorHandler = System.Collections.Generic.IEnumerator<Microsoft.Ccr.Core.ITask>;
+    using Event = Lantedor.Archiver.Database.Data.Event;
 
     #endregion
 

@@ -11,7 +11,7 @@ using Lantedor.Archiver.Entities.Entities.Application.VideoImportAction;
 using Lantedor.Archiver.Entities.Entities.Application.VideoRestoreAction;
 using Lantedor.Archiver.Entities.Interfaces;
 using Lantedor.Archiver.Entities.Query;
-using Lantedor.Archiver.Entities.TransferGroup;
+using static Lantedor.Archiver.Entities.TransferGroup;
 using Lantedor.Concurrency;
 using Lantedor.Concurrency.Messages;
 using Lantedor.Diagnostics;

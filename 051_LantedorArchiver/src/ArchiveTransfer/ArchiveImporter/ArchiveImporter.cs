@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 using Lantedor.Archiver.ArchiveTransfer.Common;
 using Lantedor.Archiver.Database;
 using Lantedor.Archiver.Database.Data;
-using Lantedor.Archiver.Entities.TransferGroup;
+using static Lantedor.Archiver.Entities.TransferGroup;
 using Lantedor.Concurrency;
 using Lantedor.Diagnostics.Logging;
 using Lantedor.Media;

@@ -18,7 +18,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.ArchiveImporter
     using Common;
     using Video.IO.Helpers;
     using System.Threading.Tasks;
-    using Archiver.Entities.TransferGroup;
+    using static Lantedor.Archiver.Entities.TransferGroup;
     using System.IO;
     using VideoSurveillance.Archiver.LegacyImporter;
     using Media.Export;

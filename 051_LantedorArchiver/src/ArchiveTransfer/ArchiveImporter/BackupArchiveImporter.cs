@@ -9,12 +9,12 @@ using System.Windows.Forms;
 
 using Lantedor.Archiver.ArchiveTransfer.Common;
 using Lantedor.Archiver.Database.Data;
-using Lantedor.Archiver.Entities.TransferGroup;
+using static Lantedor.Archiver.Entities.TransferGroup;
 using Lantedor.Archiver.Interfaces;
 using Lantedor.Concurrency;
 using Lantedor.Diagnostics;
 using Lantedor.Diagnostics.Logging;
-using Lantedor.Extensions;
+using static Lantedor.Extensions;
 using Lantedor.Media.Export;
 using Lantedor.Net.Streaming.Rtsp.Client;
 using Lantedor.Network;

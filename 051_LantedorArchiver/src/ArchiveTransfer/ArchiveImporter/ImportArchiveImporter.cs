@@ -17,6 +17,7 @@ using Lantedor.VideoSurveillance.Common;
 using Lantedor.VideoSurveillance.Common.Enumerations;
 using Lantedor.Sentinel.Common.Config.Enumerations;
 using Lantedor.Sentinel.Resources;
+using UniqueSource = Lantedor.Archiver.Database.Data.UniqueSource;
 
 namespace Lantedor.Archiver.ArchiveTransfer.ArchiveImporter
 {
