@@ -50,7 +50,12 @@ namespace Lantedor.Archiver.Database.Query
             /// <summary>
             /// Greater-than or equal to operator.
             /// </summary>
-            GreaterOrEqual
+            GreaterOrEqual,
+            // The names 051's callers use for the same operators.
+            LessThan = Less,
+            LessOrEqualThan = LessOrEqual,
+            GreaterOrEqualThan = GreaterOrEqual,
+            GreaterThanOrEqual = GreaterOrEqual
         }
 
         protected QueryCriteria()
