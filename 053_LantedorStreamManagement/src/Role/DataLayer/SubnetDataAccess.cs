@@ -15,7 +15,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer
         /// <summary>
         /// invoked when the subnet set has been modified
         /// </summary>
-        public event EventHandler<EventArgs> SubnetsModified;
+        public event EventHandler<System.EventArgs> SubnetsModified;
         #endregion
 
         /// <summary>
@@ -31,7 +31,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer
         /// <param name="dataAccessContext">DataAccess context</param>
         /// <param name="dataAccess">DataAccess object for DataObject</param>
         /// <param name="foreignKeyInfos">The foreign keys the data objects needs</param>
-        public SubnetDataAccess(DataAccessContext dataAccessContext, DataAccess dataAccess, IEnumerable<ForeignKeyTableInfo<IDataAccessObject>> foreignKeyInfos = null)
+        public SubnetDataAccess(DataAccessContext dataAccessContext, DataAccess dataAccess, params ForeignKeyTableInfo<IDataAccessObject>[] foreignKeyInfos)
             : base(dataAccessContext, dataAccess, foreignKeyInfos)
         {
             // Forwards the base add, delete and update notifications as one SubnetsModified event;
@@ -83,7 +83,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer
         /// </summary>
         /// <param name="sender">the sender</param>
         /// <param name="e">its args</param>
-        private void RaiseSubnetsModified(object sender, EventArgs e)
+        private void RaiseSubnetsModified(object sender, System.EventArgs e)
         {
             // Copy to a local so a listener removed by another thread between the check and the
             // call cannot cause a null invocation.
