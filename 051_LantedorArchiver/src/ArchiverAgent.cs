@@ -196,10 +196,7 @@ namespace Lantedor.Archiver
 
         private ArchiveTransferManager m_archiveTransferManager;
 
-        private ArchivingAuthorizationProxy ArchivingAuthorizationProxy
-        {
-            get; set;
-        }
+        // ArchivingAuthorizationProxy is declared once, in ArchiverAgentClass.cs.
 
         private BlockCameraManager m_blockCameraManager;
 

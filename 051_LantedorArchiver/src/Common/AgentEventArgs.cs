@@ -5,17 +5,6 @@ using Lantedor.Archiver.Common.HeathMonitoring;
 
 namespace Lantedor.Archiver.Common.EventArgs
 {
-    /// <summary>A health message the agent sends its role.</summary>
-    public class HealthMonitoringArgs : System.EventArgs
-    {
-        public HealthMonitoringArgs(HealthMessage message)
-        {
-            Message = message;
-        }
-
-        public HealthMessage Message { get; private set; }
-    }
-
     /// <summary>A multicast address given to a camera's stream.</summary>
     public class MulticastAssignationEventArgs : System.EventArgs
     {

@@ -45,9 +45,9 @@ namespace Lantedor.Archiver.Common.HeathMonitoring
             return new HealthMessage(context, message, HealthMessageType.Warning, sourceId, null);
         }
 
-        public static HealthMessage Warning(string context, string message, Exception exception)
+        public static HealthMessage Warning(string context, string message, Exception exception, Guid sourceId = default(Guid))
         {
-            return new HealthMessage(context, message, HealthMessageType.Warning, Guid.Empty, exception == null ? null : exception.Message);
+            return new HealthMessage(context, message, HealthMessageType.Warning, sourceId, exception == null ? null : exception.Message);
         }
 
         public static HealthMessage Error(string context, string message, string details, Guid sourceId = default(Guid))

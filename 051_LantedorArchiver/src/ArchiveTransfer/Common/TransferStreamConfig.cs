@@ -1,3 +1,4 @@
+using Lantedor.Archiver.Entities;
 using Lantedor.StreamManagement.Security;
 using System;
 
