@@ -6,6 +6,7 @@ using Lantedor.Archiver.Database;
 using Lantedor.Archiver.Database.Data;
 using Lantedor.Archiver.Database.Query;
 using Lantedor.Archiver.Entities;
+using Lantedor.Archiver.Managers;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Threading;
 using System;
@@ -34,10 +35,11 @@ namespace Lantedor.Archiver
             m_healthMessages = new Dictionary<string, HealthMessage>();
             AllStreamUsages = new List<StreamUsage>();
             m_reannounceThreshold = TimeSpan.FromSeconds(30);
-            m_ptzManager = new PtzManager();
-            m_queryManager = new QueryManager();
-            m_testHookManager = new TestHookManager();
-            m_videoFileImporterManager = new VideoFileImporterManager();
+            // The agent's services queue their work on the agent's worker thread.
+            m_ptzManager = new PtzManager { WorkerThread = this };
+            m_queryManager = new QueryManager { WorkerThread = this };
+            m_testHookManager = new TestHookManager { WorkerThread = this };
+            m_videoFileImporterManager = new VideoFileImporterManager { WorkerThread = this };
             m_archiverManager = new ArchiverManager();
             m_timerUnitControlProxyConnect = new Timer(5000) { AutoReset = false };
             m_timerDatabaseOwnershipVerification = new Timer(60000);

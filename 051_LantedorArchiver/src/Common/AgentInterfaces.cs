@@ -22,4 +22,10 @@ namespace Lantedor.Archiver.Common.Interfaces
 
         void SetConfiguration(IDatabaseConfiguration databaseConfiguration);
     }
+
+    /// <summary>Imports a media file into a camera's archive (the "VideoFileImporter" service).</summary>
+    public interface IVideoFileImporter
+    {
+        void ImportVideoFile(Guid encoderGuid, string filePath, bool isDeleteFileOnSuccess, string collectionName, string timeZoneIndex, bool assumeDatesAsLocal);
+    }
 }

@@ -1,0 +1,32 @@
+// The recording request types IArchiver takes, written from IArchiver and ArchiverManager.
+using System;
+
+namespace Lantedor.Archiver.Entities.Entities
+{
+    /// <summary>Who asks a camera to record or stop.</summary>
+    public enum RecordingInitiator
+    {
+        None,
+        Manual,
+        Schedule,
+        Alarm,
+        Motion,
+        Action,
+    }
+
+    /// <summary>A quality boost of a camera's recording: on or off, for how long.</summary>
+    [Serializable]
+    public class BoostQuality
+    {
+        public bool Enabled { get; set; }
+        public TimeSpan Duration { get; set; }
+    }
+
+    /// <summary>A command to an edge trickling transfer of an encoder.</summary>
+    [Serializable]
+    public class TricklingAction
+    {
+        public Guid EncoderId { get; set; }
+        public bool Start { get; set; }
+    }
+}
