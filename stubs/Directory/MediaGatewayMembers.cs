@@ -212,7 +212,8 @@ namespace Lantedor.Directory.StandIn
         {
         }
 
-        public string SpecificXml { get; set; }
+        /// <summary>The role's configuration XML (the role element's SpecificXml or first child in the Directory file); empty when it has none.</summary>
+        public string SpecificXml { get; set; } = string.Empty;
         public string PrivateXml { get; set; }
         /// <summary>The role's type, from the file's RoleType (or Type) attribute.</summary>
         public Guid RoleType { get; set; }

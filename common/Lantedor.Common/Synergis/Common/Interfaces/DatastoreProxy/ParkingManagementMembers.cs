@@ -1,5 +1,4 @@
 using System;
-using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
 
 // Members of the directory interfaces that the parking module (045) calls.
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
