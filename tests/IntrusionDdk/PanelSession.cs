@@ -38,6 +38,7 @@ namespace Tests.IntrusionDdk
         {
             lock (Events)
                 Events.Clear();
+            m_batchDone.Reset();
             Panel.UpdateAlarmPanel();
             m_batchDone.WaitOne(wait ?? TimeSpan.FromSeconds(5));
             lock (Events)
