@@ -26,7 +26,7 @@ namespace Lantedor.Diagnostics.Logging
             get { return s_output ?? (s_output = new StringBuilder()); }
         }
 
-        /// <summary>Returns what was written on this thread and starts a new output.</summary>
+        /// <summary>What the debug method wrote on this thread; the output starts empty again.</summary>
         public static string TakeOutput()
         {
             var text = Output.ToString();

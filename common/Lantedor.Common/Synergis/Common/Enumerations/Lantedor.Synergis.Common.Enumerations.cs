@@ -138,6 +138,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         SecurityDescriptor = 1L << 27,
         /// <summary>The roles and external systems that own the entity.</summary>
         ExternalOwnershipInfo = 1L << 28,
+        /// <summary>What the entity looks like in a tile or a browser (its icon and colours).</summary>
+        VisualUpdated = 1L << 29,
         /// <summary>The running states of an application or role.</summary>
         RunningStates = RunningState,
         /// <summary>The entity's parents.</summary>

@@ -25,7 +25,7 @@ namespace Lantedor.RoleManagement.Utilities.DatabaseManagement.States
 
         protected abstract string GetSpecificTablesCreationScript();
 
-        /// <summary>The edition, service objective and size of a database created on Azure SQL; empty ones ask for none.</summary>
+        /// <summary>The Azure SQL edition, service objective and size a role asks for; none by default.</summary>
         protected virtual void GetAzureSqlInfo(out string edition, out string serviceObjective, out string size)
         {
             edition = string.Empty;
