@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -27,7 +28,7 @@ namespace Tests.MediaRouter
                 int length = 0;
                 while (!string.IsNullOrEmpty(line = reader.ReadLine()))
                 {
-                    text.AppendLine(line);
+                    text.Append(line).Append("\r\n");
                     if (line.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase))
                         length = int.Parse(line.Substring(15).Trim());
                 }
@@ -89,5 +90,47 @@ namespace Tests.MediaRouter
                 controller.StopListen();
             }
         }
-    }
+    
+        [Fact]
+        public void An_announce_names_its_owner_and_gets_the_multicast_end_points_assigned_to_its_streams()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            Guid owner = Guid.NewGuid(), ownerType = Guid.NewGuid(), server = Guid.NewGuid();
+            var announced = new BlockingCollection<Lantedor.StreamManagement.Role.EventArgs.StreamAnnouncementEventArgs>();
+            var addresses = new Lantedor.StreamManagement.Role.MulticastManagement.MulticastAddressManager(null, new IPEndPoint(IPAddress.Parse("239.192.0.1"), 47806));
+            using (var controller = new RtspServerController(true, string.Empty))
+            {
+                controller.AnnouncedReceived += (sender, e) =>
+                {
+                    announced.Add(e);
+                    // Each announced medium is a new stream and gets the next free end point.
+                    var sources = e.Sdp.Media.Select(m => new Lantedor.StreamManagement.Role.DataLayer.StreamSource()).ToList();
+                    System.Collections.Generic.List<Lantedor.StreamManagement.MulticastManagement.MulticastAssignation> assignations;
+                    addresses.GetMulticastAddressAssignationsForNewStreams(sources, out assignations);
+                    controller.SendAnnounceResponse(assignations, e.Context);
+                };
+                controller.StartListen(port, false);
+
+                var sdp = "v=0\r\no=- 0 0 IN IP4 127.0.0.1\r\ns=streams\r\nm=video 0 RTP/AVP 96\r\nm=audio 0 RTP/AVP 97\r\n";
+                var answer = Ask(port, "ANNOUNCE rtsp://127.0.0.1:" + port + "/ RTSP/1.0\r\nCSeq: 7\r\nUser-Agent: Archiver/5.8 (" + owner + "; " + ownerType + ")\r\nHost: 127.0.0.1:15560\r\nX-LantedorServerId: " + server
+                    + "\r\nContent-Type: application/sdp\r\nContent-Length: " + sdp.Length + "\r\n\r\n" + sdp);
+                Lantedor.StreamManagement.Role.EventArgs.StreamAnnouncementEventArgs e2;
+                Assert.True(announced.TryTake(out e2, 10000));
+                Assert.Equal(owner, e2.StreamOwner.Id);
+                Assert.Equal(server, e2.StreamOwner.LantedorServer);
+                Assert.Equal(15560, e2.StreamOwner.RtspPort);
+                Assert.StartsWith("RTSP/1.0 200", answer);
+                var assigned = Lantedor.StreamManagement.MulticastManagement.MulticastAssignation.FromXml(answer.Substring(answer.IndexOf("\r\n\r\n", StringComparison.Ordinal) + 4));
+                Assert.Equal(new[] { "239.192.0.1:47806", "239.192.0.2:47806" }, assigned.Select(a => a.MulticastEndPoint.ToString()));
+
+                // An announce that does not say which server it comes from is refused.
+                Assert.StartsWith("RTSP/1.0 400", Ask(port, "ANNOUNCE rtsp://127.0.0.1:" + port + "/ RTSP/1.0\r\nCSeq: 8\r\nUser-Agent: Archiver/5.8 (" + owner + "; " + ownerType + ")\r\nHost: 127.0.0.1:15560\r\n\r\n"));
+                controller.StopListen();
+            }
+        }
+}
 }
