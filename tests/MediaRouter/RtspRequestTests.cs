@@ -14,7 +14,7 @@ namespace Tests.MediaRouter
     /// <summary>053's RTSP server controller on 127.0.0.1: a consumer's DESCRIBE reaches the role as a route request and gets the description; a request the code refuses gets its error.</summary>
     public class RtspRequestTests
     {
-        private static string Ask(int port, string request)
+        internal static string Ask(int port, string request)
         {
             using (var client = new TcpClient("127.0.0.1", port))
             {
