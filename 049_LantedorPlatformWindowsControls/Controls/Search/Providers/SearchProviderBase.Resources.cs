@@ -37,25 +37,5 @@ namespace Lantedor.Platform.Windows.Controls.Search.Providers
             text.SetBinding(TextBlock.TextProperty, binding);
             return new DataTemplate { VisualTree = text };
         }
-
-        /// <summary>Shows a time the Directory stores in UTC as local time.</summary>
-        private sealed class UtcToLocalTimeConverter : IValueConverter
-        {
-            public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
-            {
-                if (value is DateTime)
-                {
-                    var time = (DateTime)value;
-                    return time.Kind == DateTimeKind.Local ? time : DateTime.SpecifyKind(time, DateTimeKind.Utc).ToLocalTime();
-                }
-
-                return value;
-            }
-
-            public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
-            {
-                throw new NotSupportedException();
-            }
-        }
     }
 }

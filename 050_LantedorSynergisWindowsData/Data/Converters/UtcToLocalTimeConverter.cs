@@ -1,0 +1,27 @@
+// Written from its callers: 047's MapDiagnosticCtl.xaml and 049's search provider templates.
+using System;
+using System.Globalization;
+using System.Windows.Data;
+
+namespace Lantedor.Synergis.Windows.Data.Converters
+{
+    /// <summary>Shows a time the Directory stores in UTC as local time.</summary>
+    public sealed class UtcToLocalTimeConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (value is DateTime)
+            {
+                var time = (DateTime)value;
+                return time.Kind == DateTimeKind.Local ? time : DateTime.SpecifyKind(time, DateTimeKind.Utc).ToLocalTime();
+            }
+
+            return value;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}
