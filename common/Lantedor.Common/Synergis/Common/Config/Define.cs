@@ -1,0 +1,18 @@
+// Written from its callers (047's tile cache): the product's machine-wide folders.
+using System;
+using System.IO;
+
+namespace Lantedor.Synergis.Common.Config
+{
+    public static class Define
+    {
+        public static class Product
+        {
+            /// <summary>The product's folder in the machine's common application data.</summary>
+            public static string MachineApplicationData
+            {
+                get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Lantedor"); }
+            }
+        }
+    }
+}
