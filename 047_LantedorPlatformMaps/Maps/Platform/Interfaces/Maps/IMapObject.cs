@@ -1,0 +1,51 @@
+// Written from its implementer (MapObject) and callers (MapHost, clustering, smart-click): an
+// object placed on a map.
+using System;
+using System.Collections.Generic;
+using Lantedor.Epsilon.Common.Interfaces.Workspace;
+
+namespace Lantedor.Platform.Interfaces.Maps
+{
+    public interface IMapObject
+    {
+        Guid Type { get; }
+
+        Guid Guid { get; }
+
+        Guid Id { get; }
+
+        Guid? Map { get; }
+
+        Guid? Link { get; }
+
+        Guid LayerId { get; }
+
+        double Latitude { get; set; }
+
+        double Longitude { get; set; }
+
+        double RelativeHeight { get; set; }
+
+        double RelativeWidth { get; set; }
+
+        double Rotation { get; set; }
+
+        int ZIndex { get; set; }
+
+        bool IsClusterable { get; }
+
+        IMapObjectProvider Owner { get; }
+
+        IWorkspace Workspace { get; }
+
+        void Initialize(IWorkspace workspace, IMapObjectProvider owner);
+
+        IMapObjectView CreateView(IMapContext context);
+
+        bool IsValid();
+
+        string Serialize(Guid mapId);
+
+        void Deserialize(Guid mapId, string xml);
+    }
+}
