@@ -1,8 +1,17 @@
-// Written from its callers (MapObject.CreateView, MapHost): the view of a map object on a map.
+// Written from its callers (MapObject.CreateView, MapHost) and implementer (MapItem): the view of a
+// map object on a map.
+using System.Windows;
+
 namespace Lantedor.Platform.Interfaces.Maps
 {
     public interface IMapObjectView
     {
+        Visibility Visibility { get; }
+
+        double ActualHeight { get; }
+
+        double ActualWidth { get; }
+
         /// <summary>Redraws the parts of the view that the flags name.</summary>
         void Invalidate(MapObjectValidFlags flags, bool isLocalUpdate);
     }
