@@ -18,7 +18,7 @@ namespace Lantedor.Platform.Maps.MapObjects
     /// provider through Invalidate. Persistence is driven by the serializer type named in the
     /// class's MapObject attribute.
     /// </summary>
-    public abstract class MapObject : Interfaces.Maps.IMapObject, Synergis.Common.Interfaces.DatastoreProxy.Entities.IMapObject, IEquatable<Interfaces.Maps.IMapObject>
+    public abstract class MapObject : Lantedor.Platform.Interfaces.Maps.IMapObject, Synergis.Common.Interfaces.DatastoreProxy.Entities.IMapObject, IEquatable<Lantedor.Platform.Interfaces.Maps.IMapObject>
     {
         #region Fields
 
@@ -60,7 +60,7 @@ namespace Lantedor.Platform.Maps.MapObjects
         /// Creates the view.
         /// </summary>
         /// <returns></returns>
-        public abstract Interfaces.Maps.IMapObjectView CreateView();
+        public abstract Lantedor.Platform.Interfaces.Maps.IMapObjectView CreateView();
 
         /// <summary>
         /// Gets the fields.
@@ -434,7 +434,7 @@ namespace Lantedor.Platform.Maps.MapObjects
         /// <returns>
         /// true if the current object is equal to the <paramref name="other" /> parameter; otherwise, false.
         /// </returns>
-        public virtual bool Equals(Interfaces.Maps.IMapObject other)
+        public virtual bool Equals(Lantedor.Platform.Interfaces.Maps.IMapObject other)
         {
             if (other == null)
             {
