@@ -332,7 +332,7 @@ namespace Lantedor.Platform.Maps.Controls
         /// <value>
         /// The selected items.
         /// </value>
-        public ObservableCollection<Lantedor.Mapping.Interface.IMapObjectView> SelectedItems
+        public ObservableCollection<Lantedor.Platform.Interfaces.Maps.IMapObjectView> SelectedItems
         {
             get { return m_mapCtl.SelectedItems; }
         }
@@ -1186,7 +1186,7 @@ namespace Lantedor.Platform.Maps.Controls
         public void Add(IList<IMapObjectView> items)
         {
             var layerManager = LayersManager;
-            var mapObjects = new List<Lantedor.Mapping.Interface.IMapObjectView>(items.Count);
+            var mapObjects = new List<Lantedor.Platform.Interfaces.Maps.IMapObjectView>(items.Count);
             foreach (var mapObject in items)
             {
                 var defaultMapObject = mapObject as KmlVisual;
@@ -1272,7 +1272,7 @@ namespace Lantedor.Platform.Maps.Controls
         /// </summary>
         /// <param name="items">The items.</param>
         /// <exception cref="ArgumentNullException">items</exception>
-        public void Remove(IList<Lantedor.Mapping.Interface.IMapObjectView> items)
+        public void Remove(IList<Lantedor.Platform.Interfaces.Maps.IMapObjectView> items)
         {
             if (items == null)
             {

@@ -1977,13 +1977,13 @@ namespace Lantedor.Platform.Maps.Controls
 		/// Selects the item.
 		/// </summary>
 		/// <param name="item">The item.</param>
-		public void SelectItem(Lantedor.Mapping.Interface.IMapObjectView item)
+		public void SelectItem(Lantedor.Platform.Interfaces.Maps.IMapObjectView item)
 		{
 			// Holding left Ctrl adds to the existing selection instead of replacing it.
 			SelectItem(item, Keyboard.IsKeyDown(Key.LeftCtrl));
 		}
 
-		public void SelectItems(IList<Lantedor.Mapping.Interface.IMapObjectView> items)
+		public void SelectItems(IList<Lantedor.Platform.Interfaces.Maps.IMapObjectView> items)
 		{
 			SelectItems(items, false);
 		}
@@ -1992,7 +1992,7 @@ namespace Lantedor.Platform.Maps.Controls
 		/// Selects the item.
 		/// </summary>
 		/// <param name="item">The item.</param>
-		public void SelectItem(Lantedor.Mapping.Interface.IMapObjectView item, bool keepOtherItems)
+		public void SelectItem(Lantedor.Platform.Interfaces.Maps.IMapObjectView item, bool keepOtherItems)
 		{
 			if (!keepOtherItems)
 			{
@@ -2004,7 +2004,7 @@ namespace Lantedor.Platform.Maps.Controls
 					ClearSelection();
 				}
 			}
-			SelectItems(new List<Lantedor.Mapping.Interface.IMapObjectView> { item }, keepOtherItems);
+			SelectItems(new List<Lantedor.Platform.Interfaces.Maps.IMapObjectView> { item }, keepOtherItems);
 		}
 
 		public void RemoveFields(IMapObjectView view)
@@ -2026,7 +2026,7 @@ namespace Lantedor.Platform.Maps.Controls
 		/// Selects the specified items.
 		/// </summary>
 		/// <param name="items">The items.</param>
-		public void SelectItems(IList<Lantedor.Mapping.Interface.IMapObjectView> items, bool keepOtherItems)
+		public void SelectItems(IList<Lantedor.Platform.Interfaces.Maps.IMapObjectView> items, bool keepOtherItems)
 		{
 			if (!keepOtherItems && m_currentlySelected.Count > 0)
 			{
@@ -2037,7 +2037,7 @@ namespace Lantedor.Platform.Maps.Controls
 
 			// Selection toggles: items already selected are deselected and their bubbles detached.
 			// Items that are not platform map views are ignored.
-			foreach (Lantedor.Mapping.Interface.IMapObjectView item in items)
+			foreach (Lantedor.Platform.Interfaces.Maps.IMapObjectView item in items)
 			{
 				if (m_currentlySelected.Find(x => x.UniqueId == item.Id) == null)
 				{
@@ -2121,7 +2121,7 @@ namespace Lantedor.Platform.Maps.Controls
 			return m_bubbleManager.HasAlarmNotification(view);
 		}
 
-		public void DisplayTile(Lantedor.Mapping.Interface.IMapObjectView item)
+		public void DisplayTile(Lantedor.Platform.Interfaces.Maps.IMapObjectView item)
 		{
 			DisplayTile(item, null);
 		}
@@ -2132,7 +2132,7 @@ namespace Lantedor.Platform.Maps.Controls
 		/// <param name="item">The item.</param>
 		/// <param name="content">The content.</param>
 		/// <param name="force">The force.</param>
-		public void DisplayTile(Lantedor.Mapping.Interface.IMapObjectView item, ITileContentGroup content, bool force = false)
+		public void DisplayTile(Lantedor.Platform.Interfaces.Maps.IMapObjectView item, ITileContentGroup content, bool force = false)
 		{
 			var view = item as IMapObjectView;
 
@@ -2583,7 +2583,7 @@ namespace Lantedor.Platform.Maps.Controls
 		{
 			lock (m_views)
 			{
-				var views = new List<Lantedor.Mapping.Interface.IMapObjectView>(m_views.Values);
+				var views = new List<Lantedor.Platform.Interfaces.Maps.IMapObjectView>(m_views.Values);
 				m_geographicMapCanvas.Remove(views);
 				m_views.Clear();
 				m_bubbleManager.DetachAll(Guid.Empty);

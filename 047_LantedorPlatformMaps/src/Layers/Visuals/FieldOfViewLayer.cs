@@ -10,7 +10,7 @@ namespace Lantedor.Platform.Maps.Layers.Visuals
     using System.Windows;
     using System.Windows.Media;
     using Lantedor.Workspace;
-    using Interface.Layers;
+    using Lantedor.Mapping.Interface.Layers;
     using Lantedor.Workspace.Interfaces;
 
     /// <summary>

@@ -6,7 +6,7 @@ namespace Lantedor.Platform.Interfaces.Maps
 {
     public interface IMapObjectView
     {
-        Visibility Visibility { get; }
+        Visibility Visibility { get; set; }
 
         double ActualHeight { get; }
 

@@ -1,8 +1,9 @@
 // Written from its callers (047's clustering, map items, views): a geographic box, its top-left the
 // north-west corner and its bottom-right the south-east one.
 using System;
+using Lantedor.Geometry;
 
-namespace Lantedor.Geometry
+namespace Lantedor.Mapping.Interface
 {
     public struct LatLngRectangle : IEquatable<LatLngRectangle>
     {
