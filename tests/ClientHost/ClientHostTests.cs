@@ -5,6 +5,7 @@ using System.Linq;
 using ClientHost;
 using Lantedor.Directory.StandIn;
 using Lantedor.Platform.Interfaces.Components;
+using Lantedor.Synergis.Common.Config.Enumerations;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.Components;
 using Lantedor.Synergis.Common.Interfaces.Tiles;

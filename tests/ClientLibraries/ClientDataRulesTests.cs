@@ -3,6 +3,7 @@ using Lantedor.Sentinel.Common.Config;
 using Lantedor.Sentinel.Common.Interfaces.License;
 using Lantedor.Sentinel.Common.XmlBusinessObjects.User;
 using Lantedor.Synergis.Common;
+using Lantedor.Synergis.Common.Config.Enumerations;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Windows.Data.EntityRelations;
 using Lantedor.Synergis.Windows.Data.FeatureManager;

@@ -1,6 +1,8 @@
 // The client module framework: the base of the commands that modules hold; the module creates each one with the
 // workspace and registers it in the workspace's command manager.
 using System;
+using System.Linq;
+using System.Windows.Input;
 using System.Windows.Media;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Workspace.Commands;
@@ -28,6 +30,31 @@ namespace Lantedor.Epsilon.Common.Interfaces.Commands
 
         /// <summary>Gets the priority of the command among those with the same id (higher is better).</summary>
         public virtual int Priority { get { return 0; } }
+
+        /// <summary>Whether the command runs on this workstation only (not sent to remote ones).</summary>
+        public virtual bool IsLocalOnly { get { return true; } }
+
+        public virtual bool IsVisible { get { return true; } }
+
+        /// <summary>The shape drawn for the command where it has no icon.</summary>
+        public virtual Geometry ShapeGeometry { get { return null; } }
+
+        /// <summary>The type of the parameter the command takes, or null.</summary>
+        public virtual Type ArgumentType { get { return null; } }
+
+        /// <summary>The key gestures that start the command.</summary>
+        public InputGestureCollection InputGestures { get; } = new InputGestureCollection();
+
+        public virtual bool IsInputGestureTypeSupported(CommandGesturesType gestureType)
+        {
+            return true;
+        }
+
+        /// <summary>Whether the input is one of the command's gestures.</summary>
+        public virtual bool IsInputSupported(InputEventArgs args)
+        {
+            return args != null && InputGestures.Cast<InputGesture>().Any(g => g.Matches(null, args));
+        }
 
         public Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace Workspace { get; private set; }
 

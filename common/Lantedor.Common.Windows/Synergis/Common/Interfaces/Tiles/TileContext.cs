@@ -1,11 +1,25 @@
 // Written from its callers in 048 (Tile): what a tile's plug-ins and their hosts share.
+using System;
 using System.Windows;
 
 namespace Lantedor.Synergis.Common.Interfaces.Tiles
 {
-    /// <summary>The context of one tile shared by its plug-ins: the size the tile was last drawn at.</summary>
-    public class TileContext
+    public class TileContext : ITileContext
     {
-        public Size RenderSize { get; set; }
+        private Size m_renderSize;
+
+        public Size RenderSize
+        {
+            get { return m_renderSize; }
+            set
+            {
+                if (m_renderSize == value)
+                    return;
+                m_renderSize = value;
+                RenderSizeChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public event EventHandler RenderSizeChanged;
     }
 }

@@ -17,6 +17,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Components
         public static readonly Guid KeyHandler = new Guid("a7f0c1d2-5b3e-4f60-8a91-2c3d4e5f6077");
         public static readonly Guid BadgePrinter = new Guid("a7f0c1d2-5b3e-4f60-8a91-2c3d4e5f6078");
         public static readonly Guid CredentialEncoder = new Guid("a7f0c1d2-5b3e-4f60-8a91-2c3d4e5f6079");
+        /// <summary>Tile widgets (the side panel of the monitoring page).</summary>
+        public static readonly Guid TileWidgetBuilder = new Guid("a7f0c1d2-5b3e-4f60-8a91-2c3d4e5f607b");
         public static readonly Guid CredentialReader = new Guid("a7f0c1d2-5b3e-4f60-8a91-2c3d4e5f607a");
     }
 }

@@ -1,0 +1,9 @@
+// Written from its callers in 054 (the Config Tool tabs' presenters create their views as this).
+namespace Lantedor.Platform.Windows.Controls.Configurations
+{
+    /// <summary>The view of a Config Tool tab; it is given the presenter that created it.</summary>
+    public interface IConfigurationSubPageView
+    {
+        void SetPresenter(ConfigurationSubPagePresenter presenter);
+    }
+}
