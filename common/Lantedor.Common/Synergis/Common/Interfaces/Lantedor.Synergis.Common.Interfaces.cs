@@ -37,7 +37,7 @@ namespace Lantedor.Synergis.Common.Interfaces
             {
                 root.Add(new XElement("Parameter",
                     new XAttribute("KeepFormat", parameter.KeepFormat),
-                    Convert.ToString(parameter.Value, CultureInfo.InvariantCulture)));
+                    System.Convert.ToString(parameter.Value, CultureInfo.InvariantCulture)));
             }
             return root.ToString(SaveOptions.DisableFormatting);
         }

@@ -1,0 +1,11 @@
+// Written from its callers in 054.
+
+namespace Lantedor.Platform.Windows.Controls.Timeline
+{
+    public enum AutoHideMode
+    {
+        AlwaysDisable,
+        AlwaysEnable,
+        AutoHide,
+    }
+}

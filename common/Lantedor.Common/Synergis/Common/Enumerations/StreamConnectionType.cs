@@ -1,0 +1,12 @@
+// Written from its callers in 054.
+
+namespace Lantedor.Synergis.Common.Enumerations
+{
+    public enum StreamConnectionType
+    {
+        Auto,
+        Default,
+        Encapsulate,
+        None,
+    }
+}

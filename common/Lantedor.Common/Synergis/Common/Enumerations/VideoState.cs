@@ -1,0 +1,45 @@
+// Written from its callers in 054.
+
+namespace Lantedor.Synergis.Common.Enumerations
+{
+    public enum VideoState
+    {
+        BeginReached,
+        Closed,
+        Closing,
+        Connecting,
+        Disconnected,
+        Disconnecting,
+        End,
+        EndReached,
+        Exit,
+        Forward,
+        Invalid,
+        Live,
+        LiveAndTailPaused,
+        Loading,
+        NoSignal,
+        None,
+        NotInitialized,
+        NotStarted,
+        Paused,
+        Play,
+        Playback,
+        PlaybackModeFrozen,
+        Playing,
+        PlayingForward,
+        PlayingReverse,
+        ReadyToPlay,
+        Resetting,
+        Reverse,
+        Rewind,
+        Rewinding,
+        SeeFrame,
+        Started,
+        Still,
+        Stopped,
+        WaitForTime,
+        WaitingForRecordedVideo,
+        Zero,
+    }
+}

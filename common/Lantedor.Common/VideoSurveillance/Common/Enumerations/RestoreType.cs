@@ -1,0 +1,14 @@
+// Written from its callers in 054.
+
+namespace Lantedor.VideoSurveillance.Common.Enumerations
+{
+    public enum RestoreType
+    {
+        Auto,
+        CameraOnly,
+        Custom,
+        CustomSource,
+        ExtensionStoreOnly,
+        Manual,
+    }
+}
