@@ -77,19 +77,38 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
             : base(entityGuid, entityType, validFlag)
         {
         }
+
+        public string EntityName { get; set; }
+
+        /// <summary>The application that owns the entity.</summary>
+        public Guid OwnerApplicationGuid { get; set; }
+
+        /// <summary>The same as <see cref="OwnerApplicationGuid"/>, the name invalidation handlers read.</summary>
+        public Guid ApplicationGuid
+        {
+            get { return OwnerApplicationGuid; }
+        }
     }
 
-    public class EntityRemovedEventArgs : System.EventArgs
+    public class EntityRemovedEventArgs : UpdateEventArgs
     {
         public EntityRemovedEventArgs(IEnumerable<EntityUpdate> updates)
         {
             Updates = new List<EntityUpdate>(updates);
         }
 
-        public IList<EntityUpdate> Updates { get; private set; }
+        public new IList<EntityUpdate> Updates { get; private set; }
+
+        protected override IEnumerable<EntityUpdate> GetUpdates() => Updates;
+
+        /// <summary>True when the change was written by this process.</summary>
+        public bool IsLocalUpdate { get; set; }
+
+        /// <summary>True when the change undoes an update that failed.</summary>
+        public bool IsRollbackUpdate { get; set; }
     }
 
-    public class EntityInvalidatedEventArgs : System.EventArgs
+    public class EntityInvalidatedEventArgs : UpdateEventArgs
     {
         public EntityInvalidatedEventArgs(IEnumerable<EntityUpdate> updates, bool isLocalUpdate)
         {
@@ -97,10 +116,15 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
             IsLocalUpdate = isLocalUpdate;
         }
 
-        public IList<EntityUpdate> Updates { get; private set; }
+        public new IList<EntityUpdate> Updates { get; private set; }
+
+        protected override IEnumerable<EntityUpdate> GetUpdates() => Updates;
 
         /// <summary>True when the change was written by this process.</summary>
         public bool IsLocalUpdate { get; private set; }
+
+        /// <summary>True when the change undoes an update that failed.</summary>
+        public bool IsRollbackUpdate { get; set; }
     }
 }
 
