@@ -43,14 +43,12 @@ namespace Tests.ClientHost
         public void Initialize(Lantedor.Workspace.IWorkspace workspace) { }
     }
 
-    public sealed class TextViewer : ComponentBase, ITileViewer
+    public sealed class TextViewer : Lantedor.Synergis.Tiles.Plugins.TileViewerBuilder
     {
         public override string Name => "Text viewer";
-        public override Guid Type => Components.TileViewBuilder;
         public override Guid UniqueId => new Guid("3c0d1f0e-6a1e-4a55-9d8c-1b2f7a6e9c03");
-        public int Priority => 1;
-        public bool IsSupported(ITilePluginContext context) => context.ContentGroup != null;
-        public ITileViewerView CreateView() => null;
+        public override bool IsSupported(ITilePluginContext context) => context.ContentGroup != null;
+        public override ITileViewerView CreateView() => null;
     }
 
     public sealed class TextService : Lantedor.Workspace.Services.IService
@@ -64,9 +62,10 @@ namespace Tests.ClientHost
     {
         static ClientWorkspace Start()
         {
-            var directory = new DirectoryServer();
+            var directory = DirectoryServer.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "directories", "client.xml"));
             var proxy = directory.Connect(ApplicationType.SecurityDesk);
             var workspace = new ClientWorkspace(proxy, ApplicationType.SecurityDesk);
+            Assert.True(proxy.Logon("operator", "operator"));
             var manager = FeatureAvailabilityManager.Instance;
             manager.Initialize(workspace);
             manager.InitializeFeatures();
@@ -82,6 +81,8 @@ namespace Tests.ClientHost
             var module = (Module)ModuleLoader.Load(workspace, new[] { typeof(Module).Assembly }, TextWriter.Null).Single();
 
             Assert.Equal(1, module.WorkspaceInitializedCalls);
+            Assert.True(workspace.HasPrivilege(Privilege.ChangeTileContext.Id));
+            Assert.False(workspace.HasPrivileges(Privilege.ChangeTileContext, Privilege.StartStopSequence));
             Assert.Same(workspace, workspace.Get<TextService>().Workspace);
             var viewer = Assert.Single(workspace[Components.TileViewBuilder]);
             Assert.IsType<TextViewer>(viewer);
@@ -89,6 +90,7 @@ namespace Tests.ClientHost
             Assert.DoesNotContain(typeof(SwitchedOffService), module.DiscoveredTypes);
             Assert.Null(workspace.Get<SwitchedOffService>());
             Assert.NotNull(workspace.Get<GatedService>());
+            Assert.Equal(new[] { typeof(GatedService) }, module.GetTypes<FeatureAvailabilityAttribute>());
         }
 
         [Fact]

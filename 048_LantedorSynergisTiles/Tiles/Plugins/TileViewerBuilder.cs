@@ -1,4 +1,5 @@
-// Written from its subclasses in 054 and 039 (the viewers listed under Components.TileViewBuilder) and 048's Tile.
+// Written from its subclasses in 039 and 054 (the tile viewers of the modules) and its caller in 048 (Tile.LoadPlugins,
+// which lists the components of the TileViewBuilder category).
 using System;
 using Lantedor.Synergis.Common.Interfaces.Components;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
@@ -6,15 +7,25 @@ using Lantedor.Synergis.Common.Interfaces.Tiles;
 
 namespace Lantedor.Synergis.Tiles.Plugins
 {
-    /// <summary>A tile viewer component: it says which contents it shows and creates the views that show them.</summary>
+    /// <summary>A tile viewer component: it says which contents it shows and creates the view it shows them in.</summary>
     public abstract class TileViewerBuilder : ComponentBase, ITileViewer
     {
-        public override Guid Type => Components.TileViewBuilder;
+        public sealed override Guid Type
+        {
+            get { return Components.TileViewBuilder; }
+        }
 
-        /// <summary>Lower priorities are tried first; a builder that says nothing comes after those that do.</summary>
-        public virtual int Priority => 1000;
+        /// <summary>Gets the priority of the viewer: lower priorities are tried and drawn first.</summary>
+        public virtual int Priority
+        {
+            get { return 0; }
+        }
 
-        public IDatastoreProxy Proxy => Workspace?.Proxy;
+        /// <summary>Gets the workspace's connection to the Directory (054's builders look the contents' cameras up in it).</summary>
+        public IDatastoreProxy Proxy
+        {
+            get { return Workspace == null ? null : Workspace.Proxy; }
+        }
 
         public abstract bool IsSupported(ITilePluginContext context);
 
