@@ -1,8 +1,18 @@
-// Written from its callers in 054.
+// Written from its callers in 054 and 039.
+using System;
+using Lantedor.Synergis.Common.Enumerations;
+
 namespace Lantedor.Synergis.Windows.Data.DrillsDown
 {
-    [System.AttributeUsage(System.AttributeTargets.All, AllowMultiple = true)]
-    public sealed class EntityDrillDownAttribute : System.Attribute
+    /// <summary>Registers the class as the drill down of the entities of these types.</summary>
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = false, Inherited = true)]
+    public sealed class EntityDrillDownAttribute : Attribute
     {
+        public EntityDrillDownAttribute(params EntityType[] entityTypes)
+        {
+            EntityTypes = entityTypes ?? new EntityType[0];
+        }
+
+        public EntityType[] EntityTypes { get; private set; }
     }
 }

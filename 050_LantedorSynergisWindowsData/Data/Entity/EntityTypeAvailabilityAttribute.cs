@@ -1,8 +1,18 @@
-// Written from its callers in 054.
+// Written from its callers in 054 and 039.
+using System;
+using Lantedor.Synergis.Common.Enumerations;
+
 namespace Lantedor.Synergis.Windows.Data.Entity
 {
-    [System.AttributeUsage(System.AttributeTargets.All, AllowMultiple = true)]
-    public sealed class EntityTypeAvailabilityAttribute : System.Attribute
+    /// <summary>Makes the class available only where the entity type is.</summary>
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = false, Inherited = true)]
+    public sealed class EntityTypeAvailabilityAttribute : Attribute
     {
+        public EntityTypeAvailabilityAttribute(EntityType entityType)
+        {
+            EntityType = entityType;
+        }
+
+        public EntityType EntityType { get; private set; }
     }
 }

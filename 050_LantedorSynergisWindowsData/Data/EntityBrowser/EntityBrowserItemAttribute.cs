@@ -1,8 +1,18 @@
-// Written from its callers in 054.
+// Written from its callers in 054 and 039.
+using System;
+using Lantedor.Synergis.Common.Enumerations;
+
 namespace Lantedor.Synergis.Windows.Data.EntityBrowser
 {
-    [System.AttributeUsage(System.AttributeTargets.All, AllowMultiple = true)]
-    public sealed class EntityBrowserItemAttribute : System.Attribute
+    /// <summary>Registers the class as the entity browser item of the entities of a type.</summary>
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = false, Inherited = true)]
+    public sealed class EntityBrowserItemAttribute : Attribute
     {
+        public EntityBrowserItemAttribute(EntityType entityType)
+        {
+            EntityType = entityType;
+        }
+
+        public EntityType EntityType { get; private set; }
     }
 }

@@ -12,6 +12,8 @@ namespace Lantedor.ServiceModel
         AppDomainPerService,
         SharedNewProcess,
         Isolated,
-        ExternalProcess
+        ExternalProcess,
+        // Named by 054 (the video module).
+        NonLoadableService,
     }
 }

@@ -319,7 +319,9 @@ namespace Lantedor.Synergis.Common.Enumerations
     public sealed class EnumerationAttribute : Attribute
     {
         public EnumerationAttribute(int resourceId) { ResourceId = resourceId; }
-        public int ResourceId { get; private set; }
+        /// <summary>054 names the resource as a named argument; -1 stands for none.</summary>
+        public EnumerationAttribute() { ResourceId = -1; }
+        public int ResourceId { get; set; }
         /// <summary>The large image of the value (its icon in navigation bars), or None.</summary>
         public Lantedor.Sentinel.Common.Enumerations.Images.LargeImage LargeImage { get; set; }
         /// <summary>The small image of the value (its icon in lists and trees), or None.</summary>

@@ -14,5 +14,12 @@ namespace Lantedor.Synergis.Common.Enumerations
         EnforceInLotViolation,
         /// <summary>Tells the other workstations which tile of a monitoring page is selected and what it shows.</summary>
         UpdateCurrentTileContext,
+        // Named by 054 (the video module).
+        StopFileProtection,
+        StartFileProtection,
+        RunPattern,
+        GoToPreset,
+        DisplayOnAnalogMonitor,
+        BlockUnblockVideo,
     }
 }

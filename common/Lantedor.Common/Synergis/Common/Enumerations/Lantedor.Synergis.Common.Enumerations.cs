@@ -87,6 +87,14 @@ namespace Lantedor.Synergis.Common.Enumerations
         /// <summary>A parking zone of the LPR role (045), and its rules (parking rules and permits).</summary>
         Lpr,
         LprHotlistRule,
+        // Named by 054 (the video module).
+        VideoUnit,
+        AnalogMonitor,
+        Sequence,
+        Stream,
+        CashRegisterDoor,
+        CameraUnit,
+        AreaViewLayout,
     }
 
     /// <summary>
@@ -162,6 +170,18 @@ namespace Lantedor.Synergis.Common.Enumerations
         SecurityDesk,
         /// <summary>The server admin application, which looks the system's SMA up online.</summary>
         ServerAdmin,
+        // Named by 054 (the video module).
+        Epsilon,
+        Monitoring,
+        GroupsManager,
+        SynergisOrchid,
+        Editor,
+        Config,
+        Client,
+        Workspace,
+        VideoProSingle,
+        Security,
+        Export,
     }
 
     /// <summary>User activities that the audit trail can record, each switched on or off in the system configuration.</summary>

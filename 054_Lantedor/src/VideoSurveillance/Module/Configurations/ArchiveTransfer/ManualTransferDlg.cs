@@ -290,6 +290,12 @@ namespace Lantedor.VideoSurveillance.Module.Configurations.ArchiveTransfer
             }
         }
 
+        public static readonly DependencyProperty TimeOfDayProperty =
+            DependencyProperty.Register("TimeOfDay", typeof(TimeSpan), typeof(ManualTransferDlg), new PropertyMetadata(TimeSpan.Zero));
+
+        public static readonly DependencyProperty DaysOfWeekProperty =
+            DependencyProperty.Register("DaysOfWeek", typeof(TransferDateFlag), typeof(ManualTransferDlg), new PropertyMetadata(TransferDateFlag.None));
+
         public static readonly DependencyProperty TransferTypeProperty =
             DependencyProperty.Register("TransferType", typeof(TransferGroupType), typeof(ManualTransferDlg),
             new PropertyMetadata(TransferGroupType.ArchiverBackup, OnPropertyTransferTypeChanged));

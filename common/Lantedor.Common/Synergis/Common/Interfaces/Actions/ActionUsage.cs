@@ -13,5 +13,11 @@ namespace Lantedor.Synergis.Common.Interfaces.Actions
         Wildcard = 2,
         /// <summary>The action runs when a threat level is set or cleared.</summary>
         ThreatLevel = 4,
+        // Named by 054 (the video module's action editors and handlers).
+        /// <summary>The action is configured in an event-to-action.</summary>
+        Standard = 8,
+        /// <summary>The action is run by a client action handler.</summary>
+        ActionHandler = 16,
+        All = Immediate | Wildcard | ThreatLevel | Standard | ActionHandler,
     }
 }
