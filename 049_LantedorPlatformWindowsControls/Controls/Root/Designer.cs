@@ -48,6 +48,12 @@ namespace Lantedor.Platform.Windows.Controls
         /// Gets the content control that hosts the designed surface: the template's PART_SurfaceEditor, or the
         /// designer itself while no template supplies one. Its Content is the designer's content.
         /// </summary>
+        /// <summary>Gets the items of the designer's toolbar (cut, copy, paste, ...), as the XAML lists them.</summary>
+        public System.Collections.ObjectModel.ObservableCollection<object> ToolbarItems { get; } = new System.Collections.ObjectModel.ObservableCollection<object>();
+
+        /// <summary>Gets the drawing tools of the surface, as the XAML lists them.</summary>
+        public System.Collections.ObjectModel.ObservableCollection<DesignerTool> Tools { get; } = new System.Collections.ObjectModel.ObservableCollection<DesignerTool>();
+
         public ContentControl SurfaceEditor
         {
             get { return m_surfaceEditorPart ?? this; }

@@ -105,6 +105,22 @@ namespace Lantedor.Windows.Controls
             m_sortDirection = property == m_sortProperty && m_sortDirection == ListSortDirection.Ascending
                 ? ListSortDirection.Descending : ListSortDirection.Ascending;
             m_sortProperty = property;
+            try
+            {
+                SortItems(property, naturalSorting);
+            }
+            finally
+            {
+                // 054's lists sort again their own way (the vault keeps its folders first).
+                ListSortingChange?.Invoke(this, new SortingEventArgs(property, m_sortDirection));
+            }
+        }
+
+        /// <summary>Raised once the items are sorted by a column: the owner may sort them its own way.</summary>
+        public event EventHandler<SortingEventArgs> ListSortingChange;
+
+        private void SortItems(string property, bool naturalSorting)
+        {
             ICollectionView view = CollectionViewSource.GetDefaultView(ItemsSource ?? Items);
             if (view == null) return;
             var listView = view as ListCollectionView;
