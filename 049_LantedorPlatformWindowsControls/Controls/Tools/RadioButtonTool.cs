@@ -44,9 +44,13 @@ namespace Lantedor.Platform.Windows.Controls.Tools
         {
         }
 
+        /// <summary>Raised when the tool is selected or unselected (054's tailing tab follows its drawing tools).</summary>
+        public event System.EventHandler<Lantedor.Platform.Windows.Controls.Widgets.BoolEventArgs> IsSelectedChanged;
+
         private static void OnIsSelectedPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var tool = (RadioButtonTool)d;
+            tool.IsSelectedChanged?.Invoke(tool, new Lantedor.Platform.Windows.Controls.Widgets.BoolEventArgs((bool)e.NewValue));
             if ((bool)e.NewValue)
             {
                 // The designer unselects the previous tool first, so its OnUnselected runs before this OnSelected.

@@ -1,0 +1,141 @@
+// Written from its users in 054 (the camera, monitor, archiver, server and device pickers of its dialogs and tabs).
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using Lantedor.Epsilon.Common.Interfaces.Workspace;
+using Lantedor.Synergis.Common.Config;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+
+namespace Lantedor.Platform.Windows.Controls
+{
+    /// <summary>
+    /// Picks one entity: a button that shows the chosen entity's name and opens an entity browser of the types
+    /// listed; choosing an entity of a selectable type there selects it and closes the browser.
+    /// </summary>
+    public class ComboEntityBrowser : UserControl, IDisposable
+    {
+        public static readonly DependencyProperty SelectedEntityProperty = DependencyProperty.Register("SelectedEntity", typeof(Guid), typeof(ComboEntityBrowser),
+            new FrameworkPropertyMetadata(Guid.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((ComboEntityBrowser)d).OnSelectedEntityChanged()));
+
+        private readonly EntityBrowser m_browser = new EntityBrowser();
+        private readonly ToggleButton m_button = new ToggleButton { HorizontalContentAlignment = HorizontalAlignment.Left };
+        private readonly Popup m_popup = new Popup { StaysOpen = false, MaxHeight = 400, MinWidth = 250 };
+        private IWorkspace m_workspace;
+        private bool m_isDisposed;
+
+        public ComboEntityBrowser()
+        {
+            m_popup.Child = new Border { Child = m_browser, Background = SystemColors.WindowBrush, BorderBrush = SystemColors.ActiveBorderBrush, BorderThickness = new Thickness(1) };
+            m_popup.PlacementTarget = m_button;
+            m_button.Checked += (sender, e) => m_popup.IsOpen = true;
+            m_popup.Closed += (sender, e) => m_button.IsChecked = false;
+            m_browser.SelectionChanged += OnBrowserSelectionChanged;
+            var panel = new Grid();
+            panel.Children.Add(m_button);
+            panel.Children.Add(m_popup);
+            Content = panel;
+            ShowSelection();
+        }
+
+        /// <summary>Raised when another entity is chosen.</summary>
+        public event EventHandler SelectionChanged;
+
+        /// <summary>Gets the entity types browsed.</summary>
+        public EntityTypeCollection EntityTypes => m_browser.EntityTypes;
+
+        /// <summary>Gets the entity types that may be chosen (the others only lead to them).</summary>
+        public ObservableCollection<EntityType> SelectableEntityTypes => m_browser.SelectableEntityTypes;
+
+        public Type ViewType
+        {
+            get { return m_browser.ViewType; }
+            set { m_browser.ViewType = value; }
+        }
+
+        public Guid SelectedEntity
+        {
+            get { return (Guid)GetValue(SelectedEntityProperty); }
+            set { SetValue(SelectedEntityProperty, value); }
+        }
+
+        /// <summary>Gets or sets whether no entity is a valid choice.</summary>
+        public bool IsEmptyGuidAllowed { get; set; }
+
+        /// <summary>Gets or sets what the button shows while no entity is chosen.</summary>
+        public string EmptySelectionMessage { get; set; }
+
+        /// <summary>Gets or sets whether entities synchronized from another system may be chosen.</summary>
+        public bool AllowSynchronizedEntities { get; set; } = true;
+
+        public void Initialize(IWorkspace workspace)
+        {
+            m_workspace = workspace;
+            m_browser.Initialize(workspace);
+            ShowSelection();
+        }
+
+        public void Refresh()
+        {
+            m_browser.AutoDetermineMode();
+            m_browser.Refresh();
+        }
+
+        public void SelectEntity(Guid entity)
+        {
+            SelectedEntity = entity;
+        }
+
+        /// <summary>Chooses the first entity of the selectable types that the Directory holds.</summary>
+        public void SelectFirstEntity()
+        {
+            var manager = m_workspace?.Proxy?.EntityManager;
+            if (manager == null)
+                return;
+            var types = SelectableEntityTypes.Count > 0 ? SelectableEntityTypes.ToList() : EntityTypes.ToList();
+            foreach (EntityType type in types)
+            {
+                var first = manager.GetEntityList(type).FirstOrDefault();
+                if (first != Guid.Empty)
+                {
+                    SelectedEntity = first;
+                    return;
+                }
+            }
+        }
+
+        private void OnBrowserSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            Guid chosen = m_browser.SelectedEntity;
+            if (chosen == Guid.Empty && !IsEmptyGuidAllowed)
+                return;
+            SelectedEntity = chosen;
+            m_popup.IsOpen = false;
+        }
+
+        private void OnSelectedEntityChanged()
+        {
+            ShowSelection();
+            SelectionChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        private void ShowSelection()
+        {
+            var manager = m_workspace?.Proxy?.EntityManager;
+            IBOEntity entity = manager != null && SelectedEntity != Guid.Empty ? manager.GetEntity<IBOEntity>(SelectedEntity) : null;
+            m_button.Content = entity != null ? entity.Name : EmptySelectionMessage;
+        }
+
+        public void Dispose()
+        {
+            if (m_isDisposed)
+                return;
+            m_isDisposed = true;
+            m_browser.SelectionChanged -= OnBrowserSelectionChanged;
+            m_browser.Dispose();
+        }
+    }
+}

@@ -1,0 +1,65 @@
+// Written from its subclasses in 054 (the tile's play state popup and the tailing box).
+using System;
+using System.Windows;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
+
+namespace Lantedor.Windows.Controls
+{
+    /// <summary>
+    /// A popup that keeps its own open state: it stays open until a click elsewhere in the application window
+    /// that holds the element it belongs to, which closes it.
+    /// </summary>
+    public class CustomOpenStatePopup : Popup, IDisposable
+    {
+        private Window m_window;
+
+        public CustomOpenStatePopup()
+        {
+            StaysOpen = true;
+            PreviewMouseDown += OnPreviewMouseDown;
+        }
+
+        /// <summary>Gets the element the popup belongs to: its placement target, else its parent.</summary>
+        public UIElement DirectParentElement => PlacementTarget ?? Parent as UIElement;
+
+        protected virtual void OnPreviewMouseDown(object sender, MouseButtonEventArgs e)
+        {
+        }
+
+        /// <summary>A click in the application window outside the popup closes it.</summary>
+        protected virtual void OnApplicationWindowPreviewMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            if (IsOpen && !IsMouseOver)
+                IsOpen = false;
+        }
+
+        protected override void OnOpened(EventArgs e)
+        {
+            base.OnOpened(e);
+            Unsubscribe();
+            m_window = DirectParentElement != null ? Window.GetWindow(DirectParentElement) : null;
+            if (m_window != null)
+                m_window.PreviewMouseDown += OnApplicationWindowPreviewMouseDown;
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            base.OnClosed(e);
+            Unsubscribe();
+        }
+
+        private void Unsubscribe()
+        {
+            if (m_window != null)
+                m_window.PreviewMouseDown -= OnApplicationWindowPreviewMouseDown;
+            m_window = null;
+        }
+
+        public virtual void Dispose()
+        {
+            PreviewMouseDown -= OnPreviewMouseDown;
+            Unsubscribe();
+        }
+    }
+}
