@@ -41,7 +41,7 @@ using Lantedor.Synergis.Common.Interfaces.Role;
 using Lantedor.Synergis.IntegrationCommon.Interfaces;
 using Lantedor.Synergis.Routables.Actions.AccessControl;
 using Lantedor.Synergis.Routables.Events;
-using Microsoft.Practices.Unity;
+using Unity; using Unity.Lifetime; using Unity.Injection; using Unity.Resolution;
 using System.Diagnostics;
 using System.Reactive.Linq;
 using Lantedor.ServiceModel;
@@ -172,7 +172,22 @@ namespace Lantedor.AccessControl.AccessManager
             });
         }
 
-        
+        /// <summary>
+        /// Sets the role up before Start: the service domain, the configuration and the strategies
+        /// read from it, the activity-log settings, the unit status provider, the directory prefetch
+        /// and the remote jobs.
+        /// </summary>
+        public void Initialize()
+        {
+            EnsureUnderServiceDomain();
+            LoadConfiguration();
+            RegisterStrategies(m_unityContainer);
+            LoadActivityLoggerConfig(m_unityContainer);
+            AttachUnitStatusProvider();
+            DoPrefetchQuery(m_unityContainer.Resolve<IEntityRequiredDataStrategy>(), m_unityContainer.Resolve<IEntityOwnershipStrategy>());
+            SubscribeRemoteJob();
+        }
+
         public void Start()
         {
             // The measurement service is resolved from the parent container, not from the
@@ -393,7 +408,7 @@ namespace Lantedor.AccessControl.AccessManager
                 // The attribute default must be a string that TimeSpan.Parse accepts; otherwise
                 // this throws during configuration loading.
                 syncConfig.GracePeriod = TimeSpan.Parse((string)GetDefaultValueFromConfiguration<AccessControlOfflineSyncConfig>(nameof(AccessControlOfflineSyncConfig.GracePeriod)));
-                syncConfig.OfflineAlarmPeriod = TimeSpan.Parse((string)GetDefaultValueFromConfiguration<AccessControlOfflineSyncConfig>(nameof(AccessControlOfflineSyncConfig.GracePeriod)));
+                syncConfig.OfflineAlarmPeriod = TimeSpan.Parse((string)GetDefaultValueFromConfiguration<AccessControlOfflineSyncConfig>(nameof(AccessControlOfflineSyncConfig.OfflineAlarmPeriod)));
                 ServiceLogger.TraceWarning(
                     "OfflineGracePeriod and/or OfflineAlarmPeriod settings found in configuration file are invalid. Default will be used. OfflineGracePeriod: {0}, OfflineAlarmPeriod: {1}",
                     syncConfig.GracePeriod,

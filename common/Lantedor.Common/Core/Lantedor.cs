@@ -25,6 +25,12 @@ namespace Lantedor
                 throw new ArgumentNullException(argumentName);
         }
 
+        public static void EnumValueIsDefined(Type enumType, object value, string argumentName)
+        {
+            if (!Enum.IsDefined(enumType, value))
+                throw new ArgumentOutOfRangeException(argumentName, value, "Not a value of " + enumType.Name);
+        }
+
         public static void NotEmptyGuid(Guid argument, string argumentName)
         {
             if (argument == Guid.Empty)
@@ -46,6 +52,11 @@ namespace Lantedor
     /// <summary>Raising of events with the null check done once, on a copy of the delegate.</summary>
     public static class EventHandlerExtentions
     {
+        public static void Raise(this EventHandler handler, object sender)
+        {
+            Raise(handler, sender, EventArgs.Empty);
+        }
+
         public static void Raise(this EventHandler handler, object sender, EventArgs e)
         {
             if (handler != null)
