@@ -1,5 +1,5 @@
 // Written from its callers in 054 (QualityCalibrationService lowers and restores the quality of the tiles' players).
-namespace Lantedor.Synergis.Common.Interfaces.Services
+namespace Lantedor.Sentinel.Common.Interfaces.Video
 {
     /// <summary>A component whose quality can be lowered to spare the processor.</summary>
     public interface IQualityDegradable
