@@ -17,5 +17,15 @@ namespace Lantedor.VideoSurveillance.Common.Enumerations
         NotEnoughSpace,
         ServerAccessFailed,
         ServerNotAvailable,
+        // The states the video module (054) shows for a transfer group.
+        Disabled,
+        InProgress,
+        Inactive,
+        Partial,
+        Paused,
+        Running,
+        Stopped,
+        Stopping,
+        Waiting,
     }
 }
