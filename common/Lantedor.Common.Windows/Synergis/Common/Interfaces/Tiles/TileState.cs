@@ -9,8 +9,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
 {
     /// <summary>
     /// The state of a tile. Setting a content asks the CoerceContent listeners first, stamps the time (the oldest
-    /// tile is the one refilled), keeps the history and raises ContentChanged and Modified. Cycling steps through the
-    /// contents of the group shown.
+    /// tile is the one refilled), adds a new content to the history and raises ContentChanged and Modified. Cycling
+    /// steps through the contents of the group shown.
     /// </summary>
     [DataContract(Name = "TileState")]
     public class TileState : ITileState, Lantedor.Workspace.IWorkspaceExtension
@@ -57,9 +57,9 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
                 m_content = content;
                 m_isContentCycling = false;
                 Timestamp = DateTime.Now;
-                if (content != null && IsHistoryEnabled)
+                // Going back or forward sets a content the history holds: it stays where it is.
+                if (content != null && IsHistoryEnabled && !m_history.Contains(content))
                 {
-                    m_history.Remove(content);
                     m_history.Add(content);
                 }
 
