@@ -1,3 +1,4 @@
+using Lantedor.IntrusionDetection.Common.Enumerations;
 namespace Lantedor.IntrusionDetection.Ddk
 {
     /// <summary>An input (zone) of a panel.</summary>

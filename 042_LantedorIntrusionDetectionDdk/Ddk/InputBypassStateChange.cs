@@ -1,3 +1,4 @@
+using Lantedor.IntrusionDetection.Common.Enumerations;
 using System;
 using System.Threading.Tasks;
 using Lantedor.IntrusionDetection.Interfaces;

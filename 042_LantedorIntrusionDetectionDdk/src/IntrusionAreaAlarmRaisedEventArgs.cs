@@ -1,3 +1,4 @@
+using Lantedor.IntrusionDetection.Common.Enumerations;
 using System;
 
 namespace Lantedor.IntrusionDetection.Ddk

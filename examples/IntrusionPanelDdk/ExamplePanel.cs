@@ -1,3 +1,4 @@
+using Lantedor.IntrusionDetection.Common.Enumerations;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -178,6 +178,13 @@ namespace Lantedor.Directory.StandIn
             return entity == null || entity.Deleted ? null : entity as T;
         }
 
+        /// <summary>The entity as the user sees it: null when the file gives the user no access to it.</summary>
+        public T GetSecureEntity<T>(Guid entityId, Guid userId) where T : class, IBOEntity
+        {
+            var user = m_server.Find(userId) as BOUser;
+            return user != null && user.HasAccess(entityId) ? GetEntity<T>(entityId) : null;
+        }
+
         public T GetEntity<T>(Guid entityId, EntityType type, ValidFlags flags) where T : class, IBOEntity
         {
             var entity = GetEntity<T>(entityId);
@@ -341,6 +348,12 @@ namespace Lantedor.Directory.StandIn
         {
             var user = m_server.Find(privilegedEntityId) as BOUser;
             return user != null && user.IsGranted(privilege) && user.HasAccess(entityId);
+        }
+
+        /// <summary>Whether the logged-on user is granted the privilege.</summary>
+        public bool IsPrivilegeGranted(Privilege privilege)
+        {
+            return m_user != null && m_user.IsGranted(privilege);
         }
 
         public bool IsEntityTypeDisplayed(EntityType entityType)

@@ -154,6 +154,7 @@ namespace Tests.ClientLibraries
         public IBOSystemConfiguration SystemConfiguration => Configuration;
         public IBOUser CurrentUser => User;
         public T GetEntity<T>(Guid entityId) where T : class, IBOEntity => Entities.TryGetValue(entityId, out var e) ? e as T : null;
+        public T GetSecureEntity<T>(Guid entityId, Guid userId) where T : class, IBOEntity => GetEntity<T>(entityId);
         public T GetEntity<T>(Guid entityId, EntityType type, ValidFlags flags) where T : class, IBOEntity => GetEntity<T>(entityId);
         public List<Guid> GetEntityList(EntityType type) => new List<Guid>();
         public WFEntityQueryResult ExecuteEntityQuery(EntityQuery query) => throw new NotSupportedException();
@@ -182,6 +183,7 @@ namespace Tests.ClientLibraries
         public void QueueAndWaitUpdateWorkItem(Action workItem) => workItem();
 
         public bool IsPrivilegeGranted(Guid privilege, Guid privilegedEntityId, Guid entityId) => true;
+        public bool IsPrivilegeGranted(Privilege privilege) => true;
         // Claims-based access (added to the directory interfaces for 056): not used by the client libraries.
         public INetworkManager NetworkManager => null;
         public System.Threading.Tasks.Task<Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims.EntityAccessTokenQueryResult> GetAccessTokenAsync(Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims.IAccessTokenDescriptor descriptor, List<Guid> entities) => throw new NotSupportedException();

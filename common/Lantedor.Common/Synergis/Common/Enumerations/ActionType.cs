@@ -14,5 +14,16 @@ namespace Lantedor.Synergis.Common.Enumerations
         ResetParkingZoneInventory,
         /// <summary>Marks in-violation sessions of a parking zone as enforced (045).</summary>
         EnforceInLotViolation,
+        /// <summary>Arms an intrusion area.</summary>
+        IntrusionArm,
+        IntrusionArmAction = IntrusionArm,
+        IntrusionDisarm,
+        /// <summary>Triggers an intrusion area's alarm.</summary>
+        IntrusionTriggerAlert,
+        TriggerIntrusionAlarm = IntrusionTriggerAlert,
+        PostponeIntrusionAreaArming,
+        IntrusionCancelPostponeArming,
+        IntrusionBypassInput,
+        IntrusionUnbypassInput,
     }
 }

@@ -56,6 +56,18 @@ namespace Lantedor.Synergis.Common.Enumerations
         IntrusionPanelArea,
         IntrusionPanelZone,
         IntrusionZone,
+        /// <summary>An intrusion unit (panel): the names the client modules use for <see cref="IntrusionPanel"/>.</summary>
+        IntrusionUnit = IntrusionPanel,
+        IntrusionDetectionUnit = IntrusionPanel,
+        IntrusionUnitEntity = IntrusionPanel,
+        /// <summary>An intrusion area: the names the client modules use for <see cref="IntrusionPanelArea"/>.</summary>
+        IntrusionArea = IntrusionPanelArea,
+        IntrusionAreaEntity = IntrusionPanelArea,
+        /// <summary>An intrusion unit's input or output device: the names the client modules use for <see cref="IntrusionPanelZone"/>.</summary>
+        IntrusionDevice = IntrusionPanelZone,
+        IntrusionUnitInput = IntrusionPanelZone,
+        /// <summary>An input's function (sensor, ...), its sub type telling which.</summary>
+        InputFunction,
         Iso,
         LocationReport,
         LprUnit,
@@ -162,6 +174,9 @@ namespace Lantedor.Synergis.Common.Enumerations
         SecurityDesk,
         /// <summary>The server admin application, which looks the system's SMA up online.</summary>
         ServerAdmin,
+        /// <summary>The names the client modules use for the configuration and monitoring applications.</summary>
+        Config = SentinelWorkspace,
+        Monitoring = SecurityDesk,
     }
 
     /// <summary>User activities that the audit trail can record, each switched on or off in the system configuration.</summary>
@@ -179,6 +194,16 @@ namespace Lantedor.Synergis.Common.Enumerations
     public enum EventType
     {
         NoEvent = 0,
+        None = NoEvent,
+        CustomEvent,
+        ManualAction,
+        IntrusionInputAlarm,
+        IntrusionInputNormal,
+        IntrusionInputProblem,
+        IntrusionInputRestored,
+        IntrusionInputTrouble,
+        IntrusionInputViolated,
+        ItemStatusBypassed,
         ThreatLevelSet,
         ThreatLevelCleared,
         /// <summary>An event type this client does not know; never offered in event filters.</summary>

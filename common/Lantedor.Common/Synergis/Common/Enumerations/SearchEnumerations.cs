@@ -39,6 +39,10 @@ namespace Lantedor.Synergis.Common.Enumerations
     public enum DeviceType
     {
         None = 0,
+        IntrusionInput,
+        IntrusionOutput,
+        /// <summary>An intrusion input that reports a sensor (detector).</summary>
+        IntrusionSensor,
     }
 
     /// <summary>Running states of an entity that an entity query can require on or off.</summary>

@@ -18,6 +18,16 @@ namespace Lantedor.Synergis.Common.Config.Enumerations
         AcknowledgeAlarm = 256,
         ForceArm = 512,
         ChangeArmTypeWithoutDisarm = 1024,
+        /// <summary>The names the client modules use for the same capabilities.</summary>
+        IdsDisarm = Disarm,
+        CanBeTripped = TriggerIntrusionAlarm,
+        CanBeSilenced = SilenceAlarm,
+        SupportSilenceIntrusionAlarm = SilenceAlarm,
+        CanAcknowledge = AcknowledgeAlarm,
+        SupportIntrusionAlarmAck = AcknowledgeAlarm,
+        SupportsConfigurableArmingDelay = CanSpecifyDelayOnArm,
+        /// <summary>The area switches from one armed scope to the other (bypassing what the switch needs) without a disarm.</summary>
+        AllowForcedBypass = ChangeArmTypeWithoutDisarm,
         All = 0xffffffff
     }
 }

@@ -13,5 +13,11 @@ namespace Lantedor.Synergis.Common.Interfaces.Actions
         Wildcard = 2,
         /// <summary>The action runs when a threat level is set or cleared.</summary>
         ThreatLevel = 4,
+        /// <summary>The action is configured as a reaction to an event (event-to-action).</summary>
+        Reaction = 8,
+        /// <summary>The action is configured as a shortcut (hot action) a user runs.</summary>
+        Shortcut = 16,
+        /// <summary>Every usage.</summary>
+        Any = Immediate | Wildcard | ThreatLevel | Reaction | Shortcut,
     }
 }

@@ -13,6 +13,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Tasks
     /// </summary>
     public enum SubTask
     {
+        /// <summary>The intrusion detection view of the configuration task.</summary>
+        Intrusions = 1,
     }
 
     /// <summary>The entity types a sub-task lists in its entity browser.</summary>
