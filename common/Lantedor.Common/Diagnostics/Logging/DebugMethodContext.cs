@@ -1,4 +1,5 @@
-// Written from its callers in 045 (debug commands that write their output and switch traces on).
+// Written from its callers in 041 and 045 (debug commands that write their output and switch traces on).
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -15,7 +16,15 @@ namespace Lantedor.Diagnostics.Logging
     {
         private static readonly Dictionary<string, LogSeverity> s_subscriptions = new Dictionary<string, LogSeverity>();
 
-        public static StringBuilder Output { get; } = new StringBuilder();
+        [ThreadStatic]
+        private static StringBuilder s_output;
+
+        /// <summary>The output of the debug method running on this thread: a console that calls a
+        /// <see cref="DebugMethodAttribute"/> method reads what it appended here.</summary>
+        public static StringBuilder Output
+        {
+            get { return s_output ?? (s_output = new StringBuilder()); }
+        }
 
         public static void SubscribeLogger(LogSeverity severity, string loggerName)
         {

@@ -8,12 +8,12 @@ namespace Lantedor.Synergis.Common.Enumerations
         PlaybackInSecurityDesk,
         SetReaderMode,
         SetThreatLevel,
-        /// <summary>Tells the other workstations which tile of a monitoring page is selected and what it shows.</summary>
-        UpdateCurrentTileContext,
         /// <summary>Clears the vehicles counted in a parking zone (045).</summary>
         ResetParkingZoneInventory,
         /// <summary>Marks in-violation sessions of a parking zone as enforced (045).</summary>
         EnforceInLotViolation,
+        /// <summary>Tells the other workstations which tile of a monitoring page is selected and what it shows.</summary>
+        UpdateCurrentTileContext,
         /// <summary>Arms an intrusion area.</summary>
         IntrusionArm,
         IntrusionArmAction = IntrusionArm,
