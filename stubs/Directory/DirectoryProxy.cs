@@ -44,7 +44,7 @@ namespace Lantedor.Directory.StandIn
         public event EventHandler<EntityQueryCompletedEventArgs> EntityQueryCompleted;
 
         /// <summary>An action or event another connection (or the Directory) sent.</summary>
-        public event EventHandler<RoutableSentEventArgs> RoutableReceived;
+        public event EventHandler<RoutableReceivedEventArgs> RoutableReceived;
 
         public event EventHandler<LogonFailedEventArgs> LogonFailed;
 
@@ -167,7 +167,7 @@ namespace Lantedor.Directory.StandIn
 
         internal void RaiseRoutableReceived(Routable routable)
         {
-            RoutableReceived?.Invoke(this, new RoutableSentEventArgs(null, routable));
+            RoutableReceived?.Invoke(this, new RoutableReceivedEventArgs(routable));
         }
 
         // IEntityManager: the entities are the Directory's own, every data group loaded.

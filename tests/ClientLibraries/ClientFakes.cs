@@ -140,6 +140,7 @@ namespace Tests.ClientLibraries
         public event EventHandler<LoggedOnEventArgs> LoggedOn { add { } remove { } }
         public event EventHandler<LoggedOffEventArgs> LoggedOff { add { } remove { } }
         public event EventHandler<LoggedOnEventArgs> BeforeLoggedOn { add { } remove { } }
+        public event EventHandler<RoutableReceivedEventArgs> RoutableReceived { add { } remove { } }
         public bool IsLoggedOn => LoggedOnValue;
         public IEntityManager EntityManager => this;
         public IEventManager EventManager => null;

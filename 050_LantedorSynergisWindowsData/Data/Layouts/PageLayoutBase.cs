@@ -174,6 +174,21 @@ namespace Lantedor.Synergis.Windows.Data.Layouts
             }
         }
 
+        /// <summary>The state the layout saves of the page (what [SerializationServiceSurrogate] names): its data class, filled.</summary>
+        public virtual object SerializeSurrogate()
+        {
+            var data = new PageLayoutBaseSerializationData();
+            FillSerializationData(data);
+            return data;
+        }
+
+        /// <summary>Restores the page from the state the layout saved; returns the page.</summary>
+        public virtual object DeserializeSurrogate(IWorkspace workspace, object obj)
+        {
+            ApplySerializationData(obj as PageLayoutBaseSerializationData);
+            return this;
+        }
+
         /// <summary>Restores the state the layout saved.</summary>
         protected virtual void ApplySerializationData(PageLayoutBaseSerializationData data)
         {

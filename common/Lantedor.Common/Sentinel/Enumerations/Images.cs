@@ -13,6 +13,10 @@ namespace Lantedor.Sentinel.Common.Enumerations
             Application,
         }
 
+        /// <summary>The intrusion unit staging task's images.</summary>
+        public const SmallImage IntrusionUnitStagingSmall = SmallImage.IntrusionUnitStaging;
+        public const LargeImage IntrusionUnitStagingBig = LargeImage.IntrusionUnitStaging;
+
         public enum SmallImage
         {
             None = 0,
@@ -353,6 +357,7 @@ namespace Lantedor.Sentinel.Common.Enumerations
             SpeakerItem,
             ThinClient,
             WebClient,
+            IntrusionUnitStaging,
         }
 
         public enum LargeImage
@@ -419,6 +424,7 @@ namespace Lantedor.Sentinel.Common.Enumerations
             VideoPlayerExe,
             Visitor,
             VisitorReport_32,
+            IntrusionUnitStaging,
         }
 
         public enum MediumImage

@@ -15,6 +15,11 @@ namespace Lantedor.Synergis.Common.Enumerations
             AccessAllowedToPartitionAdmin = accessAllowedToPartitionAdmin;
         }
 
+        /// <summary>Reserved to administrators only.</summary>
+        public AccessReservedToAdminAttribute() : this(false)
+        {
+        }
+
         /// <summary>Gets whether partition administrators have access too.</summary>
         public bool AccessAllowedToPartitionAdmin { get; private set; }
     }

@@ -33,5 +33,10 @@ namespace Lantedor.Synergis.Common.Enumerations
     public enum UnitType
     {
         None = 0,
+        AccessControlUnit,
+        VideoUnit,
+        /// <summary>An intrusion panel: the enroller's units and the extensions that drive them.</summary>
+        IntrusionDetectionPanel,
+        IntrusionDetectionMasterBoard = IntrusionDetectionPanel,
     }
 }

@@ -29,6 +29,11 @@ namespace Lantedor.Platform.Windows.Data.ContextualActions
             Group = string.IsNullOrEmpty(group) ? Guid.Empty : new Guid(group);
         }
 
+        /// <summary>An action outside any group.</summary>
+        public ContextualActionAttribute(int priority) : this(priority, null)
+        {
+        }
+
         /// <summary>Gets the priority of the action.</summary>
         public int Priority { get; private set; }
 

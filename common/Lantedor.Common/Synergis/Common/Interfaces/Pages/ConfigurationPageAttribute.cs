@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Lantedor.Synergis.Common.Config;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Synergis.Common.Interfaces.Tasks;
 
 namespace Lantedor.Synergis.Common.Interfaces.Pages
 {
@@ -17,6 +18,27 @@ namespace Lantedor.Synergis.Common.Interfaces.Pages
         private readonly EntityTypeCollection m_supportedEntityTypes = new EntityTypeCollection();
 
         private readonly List<ExternalSystemType> m_supportedRoleTypes = new List<ExternalSystemType>();
+
+        public ConfigurationPageAttribute()
+        {
+        }
+
+        /// <summary>A page of the given sub-tasks: it configures the entity types (and role types) each one lists.</summary>
+        public ConfigurationPageAttribute(params SubTask[] subTasks)
+        {
+            foreach (SubTask subTask in subTasks ?? new SubTask[0])
+            {
+                foreach (SubTaskEntitiesAttribute entities in subTask.GetFieldAttributes<SubTaskEntitiesAttribute>())
+                {
+                    foreach (EntityType entityType in entities.EntityTypes)
+                        if (!m_supportedEntityTypes.Contains(entityType))
+                            m_supportedEntityTypes.Add(entityType);
+                    var roles = entities as SubTaskRoleAttribute;
+                    if (roles != null)
+                        m_supportedRoleTypes.AddRange(roles.RoleTypes);
+                }
+            }
+        }
 
         /// <summary>Gets the entity types the page configures.</summary>
         public EntityTypeCollection SupportedEntityTypes

@@ -13,7 +13,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Tasks
     /// </summary>
     public enum SubTask
     {
-        /// <summary>The intrusion detection view of the configuration task.</summary>
+        /// <summary>The intrusion detection view of the configuration task: intrusion units and areas.</summary>
+        [SubTaskEntities(EntityType.IntrusionUnit, EntityType.IntrusionArea)]
         Intrusions = 1,
     }
 

@@ -1,0 +1,46 @@
+using System;
+using System.Net;
+using System.Windows.Media;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Routables.Actions;
+
+namespace Lantedor.Platform.UnitDiscovery
+{
+    /// <summary>A unit found by discovery, or one already in the system, as the enrolment tool lists it.</summary>
+    public class DiscoveredUnit
+    {
+        public DiscoveredUnit(Guid id, UnitType unitType)
+        {
+            Id = id;
+            UnitType = unitType;
+        }
+
+        public Guid Id { get; private set; }
+        public UnitType UnitType { get; private set; }
+        public string Name { get; set; }
+        public Guid ExtensionId { get; set; }
+        public string ManufacturerName { get; set; }
+        public string ProductType { get; set; }
+        public string HardwareVersion { get; set; }
+        /// <summary>The extension's own settings of the unit (its XML).</summary>
+        public string XmlConfiguration { get; set; }
+        public UnitEndPointType EndPointType { get; set; }
+        public IPAddress Ip { get; set; }
+        public int CommandPort { get; set; }
+        public int DiscoveryPort { get; set; }
+        /// <summary>The serial port's name (COM1, ...).</summary>
+        public string SerialPort { get; set; }
+        public string Username { get; set; }
+        public string Password { get; set; }
+        public ImageSource Icon { get; set; }
+        public bool IsUnitInSystem { get; set; }
+        public bool AddUnitSupported { get; set; }
+        public bool ChangeCommandPortSupported { get; set; }
+        public bool ChangeDiscoveryPortSupported { get; set; }
+        public bool ChangeIPSupported { get; set; }
+        public bool IdentifySupported { get; set; }
+        public bool SupportsAudio { get; set; }
+        public bool RebootSupported { get; set; }
+        public bool FirmwareUpgradeSupported { get; set; }
+    }
+}

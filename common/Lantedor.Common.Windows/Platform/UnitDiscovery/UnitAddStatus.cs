@@ -1,0 +1,58 @@
+using System;
+using System.Net;
+using System.Windows.Media;
+using Lantedor.Platform.Interfaces.Services.UnitEnrollment;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+using Lantedor.Synergis.Routables.Actions;
+using Lantedor.Synergis.Routables.Actions.Unit;
+
+namespace Lantedor.Platform.UnitDiscovery
+{
+    /// <summary>Where one unit's enrolment stands: what an enroller reports to the enrolment tool.</summary>
+    public class UnitAddStatus : IUnitAddStatus
+    {
+        private readonly IDatastoreProxy m_proxy;
+
+        public UnitAddStatus(IDatastoreProxy proxy)
+        {
+            m_proxy = proxy;
+        }
+
+        /// <summary>The unit created, once it is.</summary>
+        public Guid Guid { get; set; }
+        public Guid UnitId { get; set; }
+        public EntityType Type { get; set; }
+        public string Name { get; set; }
+        public AddUnitInfo UnitInfo { get; set; }
+        public ImageSource Image { get; set; }
+        public UnitEndPointType EndPointType { get; set; }
+        public IPAddress UnitAddress { get; set; }
+        public ushort UnitPort { get; set; }
+        public string SerialPort { get; set; }
+        public ManualUnitEnrollmentState ProgressState { get; set; }
+        public string Status { get; set; }
+        public AddUnitResultsAction.AddResult Result { get; set; }
+        public bool IsFinished { get; set; }
+        public bool IsSuccess { get; set; }
+        public bool HasWarning { get; set; }
+
+        /// <summary>The unit as the list names it: its name and where it is reached.</summary>
+        public string DescriptionName { get; private set; }
+
+        /// <summary>The name of the unit's entity in the list.</summary>
+        public string DescriptionEntityName { get; set; }
+
+        /// <summary>Builds <see cref="DescriptionName"/> from the name and the end point (the created unit's name once it exists).</summary>
+        public void UpdateDescription()
+        {
+            string name = Name;
+            var entity = Guid != Guid.Empty && m_proxy != null ? m_proxy.EntityManager.GetEntity<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOEntity>(Guid) : null;
+            if (entity != null)
+                name = entity.Name;
+
+            string endPoint = EndPointType == UnitEndPointType.Serial ? SerialPort : UnitAddress == null ? null : UnitAddress + ":" + UnitPort;
+            DescriptionName = string.IsNullOrEmpty(endPoint) ? name : string.IsNullOrEmpty(name) ? endPoint : name + " (" + endPoint + ")";
+        }
+    }
+}

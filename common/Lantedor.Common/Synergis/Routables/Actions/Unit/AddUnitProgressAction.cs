@@ -1,0 +1,20 @@
+using System;
+
+namespace Lantedor.Synergis.Routables.Actions.Unit
+{
+    /// <summary>A role's notice on the enrolment a client asked for (by the request's id).</summary>
+    public class AddUnitProgressAction : Lantedor.Synergis.Routables.Actions.Action
+    {
+        /// <summary>The id of the request (the enrolment action) this tells of.</summary>
+        public Guid RequestId { get; set; }
+        public ManualUnitEnrollmentState State { get; set; }
+        public int ProgressPercent { get; set; }
+        /// <summary>The text of the notice: a string resource, with its format parameters.</summary>
+        public int ResourceId { get; set; }
+        public object[] FormatParameters { get; set; }
+        /// <summary>The extension's own error code (a <see cref="UnitEnrollmentError"/> for intrusion units).</summary>
+        public int DeviceSpecificErrorCode { get; set; }
+        /// <summary>The role (agent) that sent the notice.</summary>
+        public Guid SourceAgent { get; set; }
+    }
+}

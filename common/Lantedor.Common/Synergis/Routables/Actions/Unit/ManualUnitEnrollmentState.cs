@@ -1,0 +1,18 @@
+namespace Lantedor.Synergis.Routables.Actions.Unit
+{
+    /// <summary>Where a unit's enrolment stands, as the role tells it.</summary>
+    public enum ManualUnitEnrollmentState
+    {
+        None = 0,
+        Pending,
+        AttemptingContact,
+        AttemptingDatabaseSave,
+        Progress,
+        Succeeded,
+        SucceededWithWarning,
+        Failed,
+        Success = Succeeded,
+        Warning = SucceededWithWarning,
+        Fail = Failed,
+    }
+}
