@@ -1,6 +1,5 @@
 using Lantedor.Diagnostics;
 using Lantedor.Diagnostics.Logging;
-using Lantedor.Diagnostics.Logging.Events;
 using Lantedor.Network;
 using Lantedor.Net.Streaming;
 using Lantedor.Security;
@@ -16,7 +15,6 @@ using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance;
 using Lantedor.VideoSurveillance;
-using Lantedor.VideoSurveillance.BusinessObjects;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -43,13 +41,13 @@ namespace Lantedor.StreamManagement.Role.DataLayer
         /// <summary>
         /// Raised when a LantedorServer cache is modified
         /// </summary>
-        public event EventHandler<EventArgs> LantedorServerModified;
+        public event EventHandler<System.EventArgs> LantedorServerModified;
 
         #endregion
 
         #region Constructors
 
-        public LantedorServerDataAccess(DataAccessContext dataAccessContext, DataAccess dataAccess, IEnumerable<ForeignKeyTableInfo<IDataAccessObject>> foreignKeyInfos)
+        public LantedorServerDataAccess(DataAccessContext dataAccessContext, DataAccess dataAccess, params ForeignKeyTableInfo<IDataAccessObject>[] foreignKeyInfos)
             : base(dataAccessContext, dataAccess, foreignKeyInfos)
         {
             // Add, delete and update all go through one handler, so subscribers see a single
@@ -73,7 +71,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer
             base.Dispose();
         }
 
-        protected void OnObjectUpdated(object sender, EventArgs args)
+        protected void OnObjectUpdated(object sender, System.EventArgs args)
         {
             m_Logger.TraceDebug(
                 string.Format("There are now {0} LantedorServers in the cache", m_oValues.Count));
@@ -152,11 +150,11 @@ namespace Lantedor.StreamManagement.Role.DataLayer
 
         #region Event raiser
 
-        private void RaiseLantedorServerModified(EventArgs e)
+        private void RaiseLantedorServerModified(System.EventArgs e)
         {
             // The handler is copied first, so an unsubscribe on another thread between the check
             // and the call cannot cause a null call.
-            EventHandler<EventArgs> handler = LantedorServerModified;
+            EventHandler<System.EventArgs> handler = LantedorServerModified;
             if (handler != null)
                 handler(this, e);
         }

@@ -1,4 +1,3 @@
-using Lantedor.Utilities.Linq;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -245,7 +244,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer
     /// </summary>
     public class NetworkRouteDataAccess : DataAccessObjectCached<NetworkRoute, System.Guid>
     {
-        public event EventHandler<EventArgs> NetworkRoutesModified;
+        public event EventHandler<System.EventArgs> NetworkRoutesModified;
 
         /// <summary>
         /// key[SubnetA, SubnetB]: Networkroute connecting SubnetA and SubnetB.
@@ -403,11 +402,11 @@ namespace Lantedor.StreamManagement.Role.DataLayer
             return route;
         }
 
-        private void RaiseNetworkRoutesModified(object sender, EventArgs e)
+        private void RaiseNetworkRoutesModified(object sender, System.EventArgs e)
         {
             // Copying to a local avoids a race with a concurrent unsubscribe between the null
             // check and the call.
-            EventHandler<EventArgs> handler = NetworkRoutesModified;
+            EventHandler<System.EventArgs> handler = NetworkRoutesModified;
             if (handler != null) handler(this, e);
         }
 
