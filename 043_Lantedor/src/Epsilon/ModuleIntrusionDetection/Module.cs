@@ -5,6 +5,7 @@ using Lantedor.Synergis.Common.Config.Enumerations;
 using Lantedor.Synergis.Reporting.AccessControl;
 using Lantedor.Synergis.Windows.Data;
 using Lantedor.Synergis.Windows.Data.FeatureManager;
+using Lantedor.Synergis.Common.Enumerations;
 
 
 namespace Lantedor.Epsilon.ModuleIntrusionDetection

@@ -16,6 +16,7 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Windows.Data.Commands;
 using Lantedor.Workspace;
 using Lantedor.Workspace.Commands;
+using IWorkspace = Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
 
 namespace Lantedor.Epsilon.ModuleIntrusionDetection.Contents
 {

@@ -19,7 +19,7 @@ namespace Lantedor.Synergis.Common.Interfaces
     }
 
     /// <summary>A description made of a resource template number and its parameters, carried as XML and rendered by the reader in its own language.</summary>
-    public class DescriptionHelper
+    public class DescriptionHelper : IDescriptionHelper
     {
         public DescriptionHelper(int template, IEnumerable<Parameter> parameters)
         {

@@ -2,7 +2,7 @@ using Lantedor.Epsilon.Common.DataModel.Helpers;
 using Lantedor.Epsilon.Common.Interfaces.Commands;
 using Lantedor.Epsilon.Module.Resources;
 using Lantedor.Epsilon.Workspace.Tasks.Plugins.Command;
-using Lantedor.Sentinel.Common.Enumerations.Images;
+using static Lantedor.Sentinel.Common.Enumerations.Images;
 using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;

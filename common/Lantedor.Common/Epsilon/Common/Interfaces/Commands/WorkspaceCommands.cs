@@ -91,5 +91,17 @@ namespace Lantedor.Epsilon.Common.Interfaces.Commands
         public static readonly Guid ToggleTailing = new Guid("0531e585-1fd4-5f9c-b8be-4f900f839c17");
         public static readonly Guid ToggleTalkAll = new Guid("f43bdbe9-e282-5fab-a3ee-62ccc7c593eb");
         public static readonly Guid ToggleTracking = new Guid("8933b3ec-e2a5-5875-a3c3-9a1d62c43aba");
+        /// <summary>The intrusion area commands (043): arm, disarm, trigger, silence and acknowledge an area, or every area of an area.</summary>
+        public static readonly Guid IntrusionAreaAckAlarm = new Guid("39babfef-8894-5140-8eda-15e1185345cc");
+        public static readonly Guid IntrusionAreaArm = new Guid("f133a867-b9ac-5092-a60d-e466787b06c9");
+        public static readonly Guid IntrusionAreaDisarm = new Guid("a3a8e38d-742a-5712-ae66-3a4c12db9f34");
+        public static readonly Guid IntrusionAreaDisarmRecursive = new Guid("0aa1718d-d49f-56b1-9255-4efd5a8d1996");
+        public static readonly Guid IntrusionAreaMasterArm = new Guid("eaeff242-916d-5371-ae4d-2edcca2fbe4e");
+        public static readonly Guid IntrusionAreaMasterArmRecursive = new Guid("ee035395-3ced-5193-a3ec-379202a01b3e");
+        public static readonly Guid IntrusionAreaPerimeterArm = new Guid("99988cb0-07ae-57a8-80f3-0aab0d57d236");
+        public static readonly Guid IntrusionAreaPerimeterArmRecursive = new Guid("d16482ca-6651-5507-b0e7-60cc666cf942");
+        public static readonly Guid IntrusionAreaSilenceAlarm = new Guid("bdd546a1-9865-56ed-9891-9411297cfe8b");
+        public static readonly Guid IntrusionAreaTriggerAlarm = new Guid("d172dba9-9e7b-548b-a783-aba0547c305c");
+        public static readonly Guid IntrusionAreaTriggerAlarmRecursive = new Guid("215848a3-3248-50d9-8ef6-c177e65cb0d5");
     }
 }
