@@ -288,10 +288,6 @@ namespace Lantedor.Synergis.Common.Interfaces.Datastore
         List<Guid> Devices { get; }
     }
 
-    public interface IBODevice : IBOEntity
-    {
-    }
-
     /// <summary>What child types a custom entity type accepts.</summary>
     public interface ICustomEntityTypeDescriptor
     {

@@ -7,8 +7,12 @@ using Lantedor.Synergis.Common.Config.Enumerations;
 
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 {
-    /// <summary>An intrusion area entity of the directory: its state, its inputs, and the commands sent to its role.</summary>
-    public interface IBOIntrusionArea : IBOEntity
+    /// <summary>
+    /// An intrusion area entity of the directory: its state, its inputs, and the commands sent to its role. It is the
+    /// area that 047 and 050 know by its cameras (<see cref="Lantedor.Synergis.Common.Interfaces.Datastore.IBOIntrusionArea"/>), with what the
+    /// intrusion module reads and sends.
+    /// </summary>
+    public interface IBOIntrusionArea : Lantedor.Synergis.Common.Interfaces.Datastore.IBOIntrusionArea
     {
         ArmingState ArmingState { get; }
         IntrusionAlarmState AlarmState { get; }
@@ -21,7 +25,6 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         Guid IntrusionUnit { get; set; }
         /// <summary>The input devices assigned to the area.</summary>
         IList<Guid> Inputs { get; }
-        IList<Guid> Cameras { get; }
         void SetInputs(IEnumerable<Guid> inputs);
         void AddOwner(EntityOwnershipInfo owner);
         void ArmZone(ArmingData arming);
