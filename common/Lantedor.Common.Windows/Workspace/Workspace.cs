@@ -136,7 +136,7 @@ namespace Lantedor.Synergis.Common.Interfaces.Tasks
         string Name { get; }
         string Description { get; }
         ImageSource Thumbnail { get; }
-        Lantedor.Platform.Interfaces.Home.TechnologyType Technology { get; }
+        Lantedor.TechnologyType Technology { get; }
         IList<string> SupportedEntityNames { get; }
         IList<string> SupportedRoleNames { get; }
         /// <summary>Null for tasks that are not configuration pages.</summary>
@@ -152,15 +152,6 @@ namespace Lantedor.Synergis.Common.Interfaces.Tasks
 
 namespace Lantedor.Platform.Interfaces.Home
 {
-    public enum TechnologyType
-    {
-        Automatic = 0,
-        Video,
-        AccessControl,
-        Lpr,
-        Intrusion,
-    }
-
     /// <summary>An item shown on the home page and in its search.</summary>
     public interface IHomeItem
     {
