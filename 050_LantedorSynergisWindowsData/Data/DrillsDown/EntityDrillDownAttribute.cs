@@ -5,7 +5,7 @@ using Lantedor.Synergis.Common.Enumerations;
 namespace Lantedor.Synergis.Windows.Data.DrillsDown
 {
     /// <summary>Registers the class as the drill down of the entities of these types.</summary>
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = false, Inherited = true)]
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = true)]
     public sealed class EntityDrillDownAttribute : Attribute
     {
         public EntityDrillDownAttribute(params EntityType[] entityTypes)

@@ -5,7 +5,7 @@ using Lantedor.Synergis.Common.Enumerations;
 namespace Lantedor.Synergis.Windows.Data.Entity
 {
     /// <summary>Makes the class available only where the entity type is.</summary>
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = false, Inherited = true)]
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = true)]
     public sealed class EntityTypeAvailabilityAttribute : Attribute
     {
         public EntityTypeAvailabilityAttribute(EntityType entityType)

@@ -5,7 +5,7 @@ using Lantedor.Synergis.Common.Enumerations;
 namespace Lantedor.Synergis.Windows.Data.EntityBrowser
 {
     /// <summary>Registers the class as the entity browser item of the entities of a type.</summary>
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = false, Inherited = true)]
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = true)]
     public sealed class EntityBrowserItemAttribute : Attribute
     {
         public EntityBrowserItemAttribute(EntityType entityType)

@@ -21,5 +21,16 @@ namespace Lantedor.Synergis.Common.Enumerations
         GoToPreset,
         DisplayOnAnalogMonitor,
         BlockUnblockVideo,
+        /// <summary>Arms an intrusion area.</summary>
+        IntrusionArm,
+        IntrusionArmAction = IntrusionArm,
+        IntrusionDisarm,
+        /// <summary>Triggers an intrusion area's alarm.</summary>
+        IntrusionTriggerAlert,
+        TriggerIntrusionAlarm = IntrusionTriggerAlert,
+        PostponeIntrusionAreaArming,
+        IntrusionCancelPostponeArming,
+        IntrusionBypassInput,
+        IntrusionUnbypassInput,
     }
 }

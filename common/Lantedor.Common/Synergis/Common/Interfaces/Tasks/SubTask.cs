@@ -13,6 +13,9 @@ namespace Lantedor.Synergis.Common.Interfaces.Tasks
     /// </summary>
     public enum SubTask
     {
+        /// <summary>The intrusion detection view of the configuration task: intrusion units and areas.</summary>
+        [SubTaskEntities(EntityType.IntrusionUnit, EntityType.IntrusionArea)]
+        Intrusions = 1,
     }
 
     /// <summary>The entity types a sub-task lists in its entity browser.</summary>
