@@ -32,23 +32,11 @@ namespace Lantedor.Directory.StandIn
     {
         private ILogin m_login;
         private AppFilter m_filter = new AppFilter();
-        private EventHandler<RoutableReceivedEventArgs> m_routableReceived;
 
         /// <summary>A connection made by a client library before it logs on (through <see cref="Login"/>) to the Directory the endpoint names.</summary>
         public DirectoryProxy() : this(DirectoryServer.Running, ApplicationType.Undefined)
         {
             m_server?.Attach(this);
-        }
-
-        event EventHandler<RoutableReceivedEventArgs> IDatastoreProxy.RoutableReceived
-        {
-            add { m_routableReceived += value; RoutableReceived += Forward; }
-            remove { m_routableReceived -= value; }
-        }
-
-        private void Forward(object sender, RoutableSentEventArgs e)
-        {
-            m_routableReceived?.Invoke(this, new RoutableReceivedEventArgs(e.Routable));
         }
 
         public IReportManager ReportManager => this;

@@ -14,5 +14,23 @@ namespace Lantedor.Synergis.Common.Enumerations
         EnforceInLotViolation,
         /// <summary>Tells the other workstations which tile of a monitoring page is selected and what it shows.</summary>
         UpdateCurrentTileContext,
+        // Named by 054 (the video module).
+        StopFileProtection,
+        StartFileProtection,
+        RunPattern,
+        GoToPreset,
+        DisplayOnAnalogMonitor,
+        BlockUnblockVideo,
+        /// <summary>Arms an intrusion area.</summary>
+        IntrusionArm,
+        IntrusionArmAction = IntrusionArm,
+        IntrusionDisarm,
+        /// <summary>Triggers an intrusion area's alarm.</summary>
+        IntrusionTriggerAlert,
+        TriggerIntrusionAlarm = IntrusionTriggerAlert,
+        PostponeIntrusionAreaArming,
+        IntrusionCancelPostponeArming,
+        IntrusionBypassInput,
+        IntrusionUnbypassInput,
     }
 }

@@ -13,5 +13,15 @@ namespace Lantedor.Synergis.Common.Interfaces.Actions
         Wildcard = 2,
         /// <summary>The action runs when a threat level is set or cleared.</summary>
         ThreatLevel = 4,
+        /// <summary>The action is configured as a reaction to an event (event-to-action).</summary>
+        Standard = 8,
+        Reaction = Standard,
+        /// <summary>The action is run by a client action handler.</summary>
+        ActionHandler = 16,
+        /// <summary>The action is configured as a shortcut (hot action) a user runs.</summary>
+        Shortcut = 32,
+        /// <summary>Every usage.</summary>
+        All = Immediate | Wildcard | ThreatLevel | Standard | ActionHandler | Shortcut,
+        Any = All,
     }
 }

@@ -16,9 +16,6 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
 {
     public partial interface IDatastoreProxy : IDisposable
     {
-        /// <summary>Actions, events and notifications the Directory sends to this connection.</summary>
-        event EventHandler<RoutableReceivedEventArgs> RoutableReceived;
-
         IReportManager ReportManager { get; }
 
         ILicenseManager LicenseManager { get; }

@@ -1,12 +1,12 @@
 using System;
-using System.Data;
 
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
 {
+    // Written from its callers in 044 and 054.
     /// <summary>One role's answer to a report query.</summary>
     public class ReportQueryResultReceivedEventArgs : System.EventArgs
     {
-        public ReportQueryResultReceivedEventArgs(Guid source, DataSet result)
+        public ReportQueryResultReceivedEventArgs(Guid source, System.Data.DataSet result)
         {
             Source = source;
             Result = result;
@@ -15,6 +15,6 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
         /// <summary>The role that answered.</summary>
         public Guid Source { get; private set; }
 
-        public DataSet Result { get; private set; }
+        public System.Data.DataSet Result { get; private set; }
     }
 }

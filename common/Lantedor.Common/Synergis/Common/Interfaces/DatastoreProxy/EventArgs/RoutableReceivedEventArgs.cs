@@ -1,8 +1,9 @@
+using System;
 using Lantedor.Synergis.Routables;
 
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
 {
-    /// <summary>A routable (event, action, notification) the proxy received from the Directory.</summary>
+    /// <summary>An action or event the Directory passed to this connection.</summary>
     public class RoutableReceivedEventArgs : System.EventArgs
     {
         public RoutableReceivedEventArgs(Routable routable)
