@@ -21,11 +21,11 @@ namespace Lantedor.Sentinel.Common.Config.Enumerations
         public static readonly Guid Legacy = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a10007");
         /// <summary>The events an archiver keeps for a whole camera (collection), not for one stream.</summary>
         public static readonly Guid CollectionEvents = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a10008");
-        public static readonly Guid EncryptionKey = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a1000c");
-        public static readonly Guid Ptz = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a10009");
+        public static readonly Guid EncryptionKey = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a10009");
+        public static readonly Guid Ptz = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a1000a");
         /// <summary>PTZ commands an agent sends on behalf of a user.</summary>
-        public static readonly Guid AgentPtz = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a1000a");
-        public static readonly Guid OverlayUpdate = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a1000b");
+        public static readonly Guid AgentPtz = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a1000b");
+        public static readonly Guid OverlayUpdate = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a1000c");
 
         private static readonly Dictionary<Guid, string> s_names = typeof(StreamingType)
             .GetFields(BindingFlags.Public | BindingFlags.Static)
