@@ -47,7 +47,6 @@ namespace Lantedor.Directory.StandIn
         public event EventHandler<RoutableSentEventArgs> RoutableReceived;
 
         public event EventHandler<LogonFailedEventArgs> LogonFailed;
-        public event EventHandler<EntityAddedEventArgs> EntityAdded;
 
         public bool IsLoggedOn { get; private set; }
         public Guid ApplicationGuid { get; } = Guid.NewGuid();
