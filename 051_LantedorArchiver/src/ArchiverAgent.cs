@@ -59,6 +59,7 @@ using Lantedor.RoleManagement.Interfaces;
 using Lantedor.RoleManagement.Utilities.DatabaseManagement;
 using Lantedor.RoleManagement.Utilities.Services;
 using Lantedor.ServiceModel;
+using Lantedor.ServiceModel.Publishing;
 using Lantedor.ServiceModel.ServiceInterfaces;
 using Lantedor.StreamManagement.Provider.BlockCamera;
 using Lantedor.StreamManagement.Provider.Data;

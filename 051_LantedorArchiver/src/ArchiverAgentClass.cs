@@ -67,6 +67,7 @@ using Lantedor.RoleManagement.Utilities.Resources;
 using Lantedor.RoleManagement.Utilities.Services;
 using Lantedor.ServiceModel;
 using Lantedor.ServiceModel.Publishing;
+using IQueryable = Lantedor.Archiver.Entities.Interfaces.IQueryable;
 using Lantedor.Synergis.Common.Interfaces.Services;
 using Lantedor.Archiver.StreamSynchronizationAgent;
 using Lantedor.Archiver.TimestampOpenSSL;
