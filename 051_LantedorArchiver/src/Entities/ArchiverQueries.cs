@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Lantedor.Archiver.Entities.Interfaces;
 
 namespace Lantedor.Archiver.Entities
 {
@@ -43,19 +44,6 @@ namespace Lantedor.Archiver.Entities
         TimeSpan QueryTotalDuration { get; }
         bool OnlyActiveTransfer { get; }
         List<Guid> SpecificGroupsToQuery { get; }
-    }
-
-    /// <summary>The queries answered from the backup sets.</summary>
-    public interface IArchiverBackupQuery : IArchiverQuery
-    {
-        Guid[] Cameras { get; }
-        string CustomFolderPath { get; }
-        Guid DestinationAgentId { get; }
-        DateTime CreationTime { get; }
-        DateTime StartTime { get; }
-        DateTime EndTime { get; }
-        int MaxResults { get; }
-        bool SortAscending { get; }
     }
 
     /// <summary>What every archiver query holds.</summary>
