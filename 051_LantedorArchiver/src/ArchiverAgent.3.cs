@@ -8,6 +8,8 @@ using Lantedor.Archiver.Database.Query;
 using Lantedor.Archiver.Entities;
 using Lantedor.Archiver.Managers;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.ServiceModel;
+using Lantedor.ServiceModel.ServiceInterfaces;
 using Lantedor.Threading;
 using System;
 using System.Collections.Generic;
@@ -151,6 +153,7 @@ namespace Lantedor.Archiver
                 m_specialEntities = specialEntities ?? new List<Entity>();
                 if (AgentId == Guid.Empty)
                     AgentId = config.AgentId;
+                m_archiverGuid = config.AgentId;
                 WorkerThread = new WorkerThread("ArchiverAgent " + config.AgentId);
                 WorkerThread.UnhandledException += WorkerThreadUnhandledException;
                 pending = new List<Action>(m_pendingWork);
@@ -166,8 +169,11 @@ namespace Lantedor.Archiver
         {
             Push(() =>
             {
+                if (m_roleService != null)
+                    ServiceProxy.UnsubscribeServiceLost<ILantedorService>(m_roleService, OnRoleLost);
                 m_roleServiceUri = roleServiceUri;
-                m_archiverGuid = roleGuid;
+                m_roleService = ServicePortal.CreateServiceProxy<ILantedorService>(roleServiceUri);
+                ServiceProxy.SubscribeServiceLost(m_roleService, OnRoleLost);
                 if (m_sqlManager != null)
                     m_sqlManager.AssociateWithRole(roleGuid);
             });
@@ -271,6 +277,16 @@ namespace Lantedor.Archiver
                     m_archiverConfig.DatabaseConfiguration = databaseConfiguration;
                 if (m_sqlManager != null)
                     m_sqlManager.Start(databaseConfiguration);
+            });
+        }
+
+        /// <summary>The role's service is gone: the agent keeps archiving and waits for the role to associate again.</summary>
+        private void OnRoleLost(object sender, ServiceLostEventArgs e)
+        {
+            Push(() =>
+            {
+                ServiceLogger.TraceWarning("The role service {0} is lost.", m_roleServiceUri);
+                m_roleService = null;
             });
         }
 
