@@ -2,6 +2,7 @@
 // which lists the components of the TileViewBuilder category).
 using System;
 using Lantedor.Synergis.Common.Interfaces.Components;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.Tiles;
 
 namespace Lantedor.Synergis.Tiles.Plugins
@@ -18,6 +19,12 @@ namespace Lantedor.Synergis.Tiles.Plugins
         public virtual int Priority
         {
             get { return 0; }
+        }
+
+        /// <summary>Gets the workspace's connection to the Directory (054's builders look the contents' cameras up in it).</summary>
+        public IDatastoreProxy Proxy
+        {
+            get { return Workspace == null ? null : Workspace.Proxy; }
         }
 
         public abstract bool IsSupported(ITilePluginContext context);
