@@ -2,4 +2,7 @@ namespace Lantedor
 {
     /// <summary>A handler that takes and returns nothing.</summary>
     public delegate void VoidDelegate();
+
+    /// <summary>A handler of two values that returns nothing (051's transfer state query updates: the result and whether it is the last).</summary>
+    public delegate void VoidDelegate<T1, T2>(T1 arg1, T2 arg2);
 }
