@@ -145,8 +145,44 @@ namespace Lantedor.Archiver.Database.DataLayer
             ReturnQueryResult(query, new GetBackupFilesQueryResult(query, backupSets));
         }
 
-        // The decompiled state machine 'cx' of an iterator (fields owner, query, stopwatch) stood
-        // here; it only repeats the iterator that SqlManager.4.cs's ExecuteQuery holds in source
-        // form, and is left out.
+        // The decompiled state machine 'cx' of an iterator only repeats the iterator that
+        // SqlManager.4.cs's ExecuteQuery holds in source form, and is left out of the build.
+#if REPEAT_BUILT_ELSEWHERE
+        private
+            sealed partial class cx :
+                IEnumerator<ITask>,
+                IDisposable,
+                IEnumerator
+        {
+
+            private
+                int
+                state;
+            private
+                ITask
+                current;
+            public
+                SqlManager
+                owner;
+            public
+                SqlQuery
+                query;
+            private
+                Stopwatch
+                stopwatch;
+
+            [DebuggerHidden]
+            public cx(int initialState)
+            {
+                // The state value selects where MoveNext resumes.
+                state = initialState;
+            }
+
+            [DebuggerHidden]
+            void IDisposable.Dispose()
+            {
+            }
+        }
+#endif
     }
 }
