@@ -17,16 +17,20 @@ namespace Tests.AccessManager
         {
             var pool = new NetDelegatedThreadPool("test").WithMaxParallelism(2);
             int running = 0, peak = 0;
+            var gate = new TaskCompletionSource<bool>();
             var done = new CountdownEvent(4);
             for (int i = 0; i < 4; i++)
                 pool.QueueWorkItem(async () =>
                 {
                     var now = Interlocked.Increment(ref running);
                     lock (done) peak = Math.Max(peak, now);
-                    await Task.Delay(300);
+                    await gate.Task;
                     Interlocked.Decrement(ref running);
                     done.Signal();
                 });
+            await Task.Delay(1000);
+            Assert.Equal(2, peak);
+            gate.SetResult(true);
             Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
             Assert.Equal(2, peak);
         }
