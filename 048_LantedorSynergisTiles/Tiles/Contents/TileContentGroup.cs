@@ -8,6 +8,8 @@ using System.Windows;
 using System.Windows.Media;
 using Lantedor.Synergis.Common.Interfaces.Tiles;
 using Lantedor.Workspace.Commands;
+using Lantedor.Epsilon.Common.Interfaces.Serialization;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 
 namespace Lantedor.Synergis.Tiles.Contents
 {
@@ -24,6 +26,12 @@ namespace Lantedor.Synergis.Tiles.Contents
             DependencyProperty.Register("Foreground", typeof(Brush), typeof(TileContentGroup), new PropertyMetadata(null));
 
         private readonly List<ITileContent> m_contents = new List<ITileContent>();
+
+        /// <summary>A group whose contents are merged in later (a content that is its own group).</summary>
+        protected TileContentGroup()
+            : this(Enumerable.Empty<ITileContent>())
+        {
+        }
 
         public TileContentGroup(IEnumerable<ITileContent> contents)
         {
@@ -87,6 +95,74 @@ namespace Lantedor.Synergis.Tiles.Contents
         public void Initialize(Lantedor.Workspace.IWorkspace workspace)
         {
             Workspace = workspace;
+            Initialize();
+        }
+
+        /// <summary>Runs once the workspace is set; a content reads what it shows from the Directory here.</summary>
+        protected virtual void Initialize()
+        {
+        }
+
+        /// <summary>The Directory connection of the workspace, once initialized.</summary>
+        protected IDatastoreProxy Proxy
+        {
+            get { return (Workspace as Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace)?.Proxy; }
+        }
+
+        /// <summary>True when the group is kept with the saved tile layout.</summary>
+        public virtual bool IsSerializable { get { return false; } }
+
+        /// <summary>The data the group is saved as.</summary>
+        public virtual object SerializeSurrogate()
+        {
+            var data = new TileContentGroupSerializationData();
+            FillSerializationData(data);
+            return data;
+        }
+
+        /// <summary>The group, restored from the data it was saved as.</summary>
+        public virtual object DeserializeSurrogate(Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace workspace, object obj)
+        {
+            ApplySerializationData(obj as ContentSerializationData);
+            return this;
+        }
+
+        /// <summary>The data the group is dragged as.</summary>
+        public virtual object SerializeDragDropSurrogate()
+        {
+            var data = new TileContentGroupSerializationDragDropData();
+            FillDragDropSerializationData(data);
+            return data;
+        }
+
+        protected virtual void FillSerializationData(ContentSerializationData data)
+        {
+            if (data != null)
+                data.Title = Title;
+        }
+
+        protected virtual void ApplySerializationData(ContentSerializationData data)
+        {
+            if (data != null)
+                Title = data.Title;
+        }
+
+        protected virtual void FillDragDropSerializationData(ContentSerializationDragDropData data)
+        {
+            if (data != null)
+                data.Title = Title;
+        }
+
+        protected virtual void ApplyDragDropSerializationData(Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace workspace, ContentSerializationDragDropData data)
+        {
+            if (data != null)
+                Title = data.Title;
+            Initialize(workspace);
+        }
+
+        /// <summary>Copies this group's own state into its clone.</summary>
+        protected virtual void CloneCore(IContent clone)
+        {
         }
 
         public void Merge(ITileContent content)
@@ -113,7 +189,18 @@ namespace Lantedor.Synergis.Tiles.Contents
 
         public ITileContentGroup Clone(bool deep)
         {
-            var clone = new TileContentGroup(deep ? m_contents.Select(c => c.Clone()) : m_contents);
+            var contents = deep ? m_contents.Select(c => c.Clone()) : m_contents;
+            TileContentGroup clone;
+            if (GetType() == typeof(TileContentGroup))
+            {
+                clone = new TileContentGroup(contents);
+            }
+            else
+            {
+                // A derived content is cloned as its own type; CloneCore then copies what it adds.
+                clone = (TileContentGroup)System.Activator.CreateInstance(GetType(), true);
+                clone.m_contents.AddRange(contents);
+            }
             int index = m_contents.IndexOf(Current);
             if (index >= 0)
                 clone.Current = clone.m_contents[index];
@@ -124,6 +211,7 @@ namespace Lantedor.Synergis.Tiles.Contents
             clone.Background = Background;
             clone.Foreground = Foreground;
             clone.Initialize(Workspace);
+            CloneCore(clone);
             return clone;
         }
 
@@ -136,13 +224,13 @@ namespace Lantedor.Synergis.Tiles.Contents
             return Clone(true);
         }
 
-        public void EvaluateCommand(IWorkspaceCommand command, EvaluateCommandEventArgs args)
+        public virtual void EvaluateCommand(IWorkspaceCommand command, EvaluateCommandEventArgs args)
         {
             if (command.Scope != CommandScope.Workspace && Current != null)
                 Current.EvaluateCommand(command, args);
         }
 
-        public void ExecuteCommand(IWorkspaceCommand command, ExecuteCommandEventArgs args)
+        public virtual void ExecuteCommand(IWorkspaceCommand command, ExecuteCommandEventArgs args)
         {
             if (command.Scope != CommandScope.Workspace && Current != null)
                 Current.ExecuteCommand(command, args);

@@ -165,6 +165,7 @@ namespace Lantedor.Synergis.Common.Interfaces.Contents
 namespace Lantedor.Synergis.Common.Interfaces.Services
 {
     using Lantedor.Synergis.Common.Interfaces.Contents;
+    using Lantedor.Synergis.Common.Enumerations;
 
     /// <summary>Builds the tile content that displays an entity.</summary>
     public interface ITileContentBuilderService

@@ -1,7 +1,7 @@
 using System;
 using System.Net;
 using System.Windows.Media;
-using Lantedor.Platform.Interfaces.Services.UnitEnrollment;
+using Lantedor.Platform.Interfaces.Unit;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Routables.Actions;

@@ -15,7 +15,7 @@ namespace Lantedor.IntrusionDetection.Module.Commands
     /// Command used to arm an intrusion area
     /// </summary>
     [SupportedApplicationType(ApplicationType.Monitoring)]
-    [Synergis.Common.Enumerations.FeatureAvailability("9fa21823-d7a7-4926-960c-1e43dce203cb")]
+    [Synergis.Common.Config.Enumerations.FeatureAvailability("9fa21823-d7a7-4926-960c-1e43dce203cb")]
     internal class ArmIntrusionAreaCommand : WorkspaceCommand
     {
         /// <summary>

@@ -16,5 +16,14 @@ namespace Lantedor.Platform.Common.Core
             var entity = proxy.EntityManager.GetEntity<IBOEntity>(entityGuid);
             return entity == null ? null : ImageProvider.GetImageSource(entity.Type.GetSmallImage());
         }
+
+        /// <summary>
+        /// The small image of the entity (043 asks again when an entity's icon changes); the entities here carry no
+        /// icon of their own, so it is their type's image whether or not a custom one is asked for.
+        /// </summary>
+        public static ImageSource GetSmallImage(IDatastoreProxy proxy, Guid entityGuid, bool useCustomIcon)
+        {
+            return GetSmallImage(proxy, entityGuid);
+        }
     }
 }

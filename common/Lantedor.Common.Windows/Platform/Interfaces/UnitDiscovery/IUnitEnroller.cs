@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Lantedor.Platform.Interfaces.Services.UnitEnrollment;
+using Lantedor.Platform.Interfaces.Unit;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Platform.UnitDiscovery;
 using Lantedor.Synergis.Common.Interfaces.Unit;

@@ -1,4 +1,6 @@
 // Written from its callers in 049 (criteria initialized from the fields of a result row).
+using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Lantedor.Synergis.Common.Interfaces.Reporting;
 
@@ -7,6 +9,36 @@ namespace Lantedor.Synergis.Common.Interfaces.Fields
     /// <summary>The fields of a report, used to give the members of a criteria their display text.</summary>
     public class FieldsCollection : Collection<IField>
     {
+        private readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
+
+        /// <summary>Gives the field of this name a value (the fields of an event or a result row).</summary>
+        public void SetValue(string name, object value)
+        {
+            m_values[name] = value;
+        }
+
+        /// <summary>The value of the field of this name converted to T; T's default when it has none or another type.</summary>
+        public T GetValueOrDefault<T>(string name)
+        {
+            object value;
+            if (!m_values.TryGetValue(name, out value) || value == null)
+                return default(T);
+            if (value is T)
+                return (T)value;
+            try
+            {
+                if (typeof(T) == typeof(Guid))
+                    return (T)(object)new Guid(value.ToString());
+                if (typeof(T).IsEnum)
+                    return (T)Enum.ToObject(typeof(T), value is string ? Enum.Parse(typeof(T), (string)value) : value);
+                return (T)System.Convert.ChangeType(value, typeof(T));
+            }
+            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is ArgumentException || e is OverflowException)
+            {
+                return default(T);
+            }
+        }
+
         /// <summary>The field with this name, or null.</summary>
         public IField this[string name]
         {

@@ -1,0 +1,12 @@
+// Written from its callers in 039, 043 and 054 (the unit extensions the client knows, by id).
+using System;
+
+namespace Lantedor.Synergis.Common.Interfaces.Services
+{
+    /// <summary>The client's unit extensions (the plug-ins of a manufacturer's units).</summary>
+    public interface IUnitExtensionService
+    {
+        /// <summary>The extension with this id; null when none is installed.</summary>
+        IUnitExtension GetExtension(Guid extensionId);
+    }
+}
