@@ -123,8 +123,14 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
 
         public virtual void Initialize(Lantedor.Workspace.IWorkspace workspace)
         {
+            Initialize(workspace as Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace);
+        }
+
+        /// <summary>Sets the workspace (the pages of 043 override this form).</summary>
+        public virtual void Initialize(Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace workspace)
+        {
             UnsubscribeProxy();
-            Workspace = workspace as Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
+            Workspace = workspace;
             SubscribeProxy();
         }
 
@@ -143,7 +149,9 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
         }
 
         /// <summary>Reads the entity into the view.</summary>
-        public abstract void RefreshData();
+        public virtual void RefreshData()
+        {
+        }
 
         /// <summary>Writes the view's changes to the entity and the Directory; false when they were not written.</summary>
         public bool Save()

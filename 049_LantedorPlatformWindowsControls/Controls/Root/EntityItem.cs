@@ -1,21 +1,72 @@
-// Written from its callers in 049 (EntityBrowserPopup, ConfigurationPage, BrowserItem).
+// Written from its callers in 049 (EntityBrowserPopup, ConfigurationPage, BrowserItem) and 043 (the items of an
+// intrusion area's inputs and of a unit's devices).
 using System;
 using System.Windows;
 using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.Entities;
 
 namespace Lantedor.Platform.Windows.Controls
 {
     /// <summary>
-    /// The base of the items shown for an entity (browser items, list items): the entity's id and
-    /// type.
+    /// An item shown for an entity (browser items, list items): the entity's id, type and name, read from the
+    /// Directory when the item is made and again on UpdateStatus.
     /// </summary>
-    public abstract class EntityItem : DependencyObject, IEntityItem
+    public class EntityItem : DependencyObject, IEntityItem
     {
+        public static readonly DependencyProperty NameProperty =
+            DependencyProperty.Register("Name", typeof(string), typeof(EntityItem), new PropertyMetadata(string.Empty, (d, e) => ((EntityItem)d).OnNameChanged()));
+
+        private readonly Guid m_guid;
+        private EntityType m_type;
+
+        protected EntityItem()
+        {
+        }
+
+        public EntityItem(IDatastoreProxy proxy, Guid entityGuid)
+        {
+            Proxy = proxy;
+            m_guid = entityGuid;
+            UpdateStatus();
+        }
+
+        public EntityItem(IDatastoreProxy proxy, IBOEntity entity)
+            : this(proxy, entity == null ? Guid.Empty : entity.EntityGuid)
+        {
+        }
+
+        protected IDatastoreProxy Proxy { get; private set; }
+
         /// <summary>Gets the id of the entity.</summary>
-        public abstract Guid Guid { get; }
+        public virtual Guid Guid { get { return m_guid; } }
 
         /// <summary>Gets the type of the entity.</summary>
-        public abstract EntityType Type { get; }
+        public virtual EntityType Type { get { return m_type; } }
+
+        public string Name
+        {
+            get { return (string)GetValue(NameProperty); }
+            set { SetValue(NameProperty, value); }
+        }
+
+        /// <summary>The number the user gives the entity; null when it has none.</summary>
+        public virtual int? LogicalId { get; set; }
+
+        /// <summary>Reads the entity's name and type again.</summary>
+        public virtual void UpdateStatus()
+        {
+            var entity = Proxy != null && Proxy.EntityManager != null ? Proxy.EntityManager.GetEntity<IBOEntity>(m_guid) : null;
+            if (entity != null)
+            {
+                m_type = entity.Type;
+                Name = entity.Name;
+            }
+        }
+
+        protected virtual void OnNameChanged()
+        {
+        }
     }
 }

@@ -15,7 +15,12 @@ namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
         private readonly AddEntityWizardStateMachine m_stateMachine;
 
         public BasicInfoPage(AddEntityWizardStateMachine stateMachine, EntityType entityType)
-            : base(stateMachine, TLanguage.GetString(GlobalTypes.GetEntityDefinition(entityType).NameResourceID))
+            : this(stateMachine, entityType, null, null)
+        {
+        }
+
+        public BasicInfoPage(AddEntityWizardStateMachine stateMachine, EntityType entityType, Lantedor.Windows.Controls.Wizards.GetPageDelegate backPage, Lantedor.Windows.Controls.Wizards.GetPageDelegate nextPage)
+            : base(stateMachine, TLanguage.GetString(GlobalTypes.GetEntityDefinition(entityType).NameResourceID), backPage, nextPage)
         {
             m_stateMachine = stateMachine;
             EntityName = string.Empty;
@@ -25,6 +30,16 @@ namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
         public string EntityName { get; set; }
 
         public string EntityDescription { get; set; }
+
+        /// <summary>The names of the partitions the entity will be added to, as the creation summary lists them.</summary>
+        public string PartitionName
+        {
+            get
+            {
+                return m_stateMachine.DesiredPartitions == null ? string.Empty
+                    : string.Join(", ", m_stateMachine.GetDesiredPartitions().ConvertAll(p => p.Name));
+            }
+        }
 
         /// <summary>
         /// Adds the entity to each desired partition. False when a partition refuses it, which is then

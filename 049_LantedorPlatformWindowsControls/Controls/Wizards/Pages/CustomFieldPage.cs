@@ -15,7 +15,12 @@ namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
         private readonly ObservableCollection<TypedFieldItemValueBase> m_customFields = new ObservableCollection<TypedFieldItemValueBase>();
 
         public CustomFieldPage(WizardStateMachine stateMachine, EntityType entityType)
-            : base(stateMachine, TLanguage.GetString(1823))
+            : this(stateMachine, entityType, null, null)
+        {
+        }
+
+        public CustomFieldPage(WizardStateMachine stateMachine, EntityType entityType, GetPageDelegate backPage, GetPageDelegate nextPage)
+            : base(stateMachine, TLanguage.GetString(1823), backPage, nextPage)
         {
             EntityType = entityType;
         }

@@ -1,22 +1,103 @@
+using System;
 using System.Windows.Controls;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Windows.Controls.Wizards;
 
 namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
 {
-    /// <summary>A page of a wizard, shown as one step of the wizard's step tree.</summary>
-    public class WizardPageBase : UserControl
+    /// <summary>
+    /// A page of a wizard (written from its callers in 049, 039 and 043): its step, the state machine it belongs to,
+    /// and the pages before and after it.
+    /// </summary>
+    public class WizardPageBase : UserControl, IWizardPage
     {
-        /// <summary>For pages whose XAML creates them (054's initial configuration pages), outside a state machine.</summary>
+        private readonly GetPageDelegate m_backPage;
+        private readonly GetPageDelegate m_nextPage;
+
         public WizardPageBase()
             : this(null, string.Empty)
         {
         }
 
         protected WizardPageBase(WizardStateMachine stateMachine, string title)
+            : this(stateMachine, title, null, null)
         {
+        }
+
+        protected WizardPageBase(WizardStateMachine stateMachine, GetPageDelegate backPage, GetPageDelegate nextPage)
+            : this(stateMachine, string.Empty, backPage, nextPage)
+        {
+        }
+
+        protected WizardPageBase(WizardStateMachine stateMachine, string title, GetPageDelegate backPage, GetPageDelegate nextPage)
+        {
+            StateMachine = stateMachine;
             Step = new WizardStep(title);
+            m_backPage = backPage;
+            m_nextPage = nextPage;
+            AcceptPrevious = true;
         }
 
         public IWizardStep Step { get; private set; }
+
+        public WizardStateMachine StateMachine { get; private set; }
+
+        public Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace Workspace
+        {
+            get { return (StateMachine as WorkspaceDependantWizardStateMachine)?.Workspace; }
+        }
+
+        public IDatastoreProxy Proxy
+        {
+            get { return Workspace?.Proxy; }
+        }
+
+        public virtual string StepTitle
+        {
+            get { return Step.Title; }
+        }
+
+        public virtual bool IsStateValid
+        {
+            get { return true; }
+        }
+
+        /// <summary>False on a page the user may not go back from.</summary>
+        public bool AcceptPrevious { get; set; }
+
+        /// <summary>True on the page whose Next creates the entity.</summary>
+        public bool IsCreationPage { get; set; }
+
+        /// <summary>True on the last page.</summary>
+        public bool IsFinishPage { get; set; }
+
+        /// <summary>Raised when what the page holds changes, so the wizard asks IsStateValid again.</summary>
+        public event EventHandler StateChanged;
+
+        public virtual void BeforeShowing()
+        {
+            if (StateMachine != null && StateMachine.WizardDialog != null)
+            {
+                StateMachine.WizardDialog.StepTitle = StepTitle;
+                StateMachine.WizardDialog.StepSubtitle = string.Empty;
+            }
+        }
+
+        public IWizardPage GetPreviousPage()
+        {
+            return AcceptPrevious && m_backPage != null ? m_backPage() : null;
+        }
+
+        public IWizardPage GetNextPage()
+        {
+            return m_nextPage != null ? m_nextPage() : null;
+        }
+
+        protected void RaiseStateChanged()
+        {
+            if (StateMachine != null && StateMachine.WizardDialog != null)
+                StateMachine.WizardDialog.IsNextEnabled = IsStateValid;
+            StateChanged?.Invoke(this, EventArgs.Empty);
+        }
     }
 }

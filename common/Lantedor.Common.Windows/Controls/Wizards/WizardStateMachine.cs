@@ -24,6 +24,16 @@ namespace Lantedor.Windows.Controls.Wizards
     public interface IWizard
     {
         Collection<IWizardStep> WizardSteps { get; set; }
+
+        string Caption { get; set; }
+
+        System.Windows.Media.ImageSource Thumbnail { get; set; }
+
+        string StepTitle { get; set; }
+
+        string StepSubtitle { get; set; }
+
+        bool IsNextEnabled { get; set; }
     }
 
     /// <summary>
@@ -53,6 +63,47 @@ namespace Lantedor.Windows.Controls.Wizards
         /// <summary>Fills the dialog's step tree; the base has no steps of its own.</summary>
         public virtual void PopulateStepTree()
         {
+        }
+
+        /// <summary>The pages of the wizard, in the order their steps are listed.</summary>
+        public Collection<IWizardPage> WizardPages { get; } = new Collection<IWizardPage>();
+
+        /// <summary>The page the wizard starts on.</summary>
+        protected virtual IWizardPage InitialWizardPage
+        {
+            get { return WizardPages.Count > 0 ? WizardPages[0] : null; }
+        }
+
+        /// <summary>The page shown; null before Start.</summary>
+        public IWizardPage CurrentPage { get; private set; }
+
+        /// <summary>Shows the initial page.</summary>
+        public void Start()
+        {
+            Show(InitialWizardPage);
+        }
+
+        /// <summary>Leaves the current page forward when its state is valid; false when it stays.</summary>
+        public bool MoveNext()
+        {
+            if (CurrentPage == null || !CurrentPage.IsStateValid)
+                return false;
+            return Show(CurrentPage.GetNextPage());
+        }
+
+        /// <summary>Goes back to the page before the current one; false when there is none.</summary>
+        public bool MovePrevious()
+        {
+            return CurrentPage != null && Show(CurrentPage.GetPreviousPage());
+        }
+
+        private bool Show(IWizardPage page)
+        {
+            if (page == null)
+                return false;
+            CurrentPage = page;
+            page.BeforeShowing();
+            return true;
         }
     }
 }

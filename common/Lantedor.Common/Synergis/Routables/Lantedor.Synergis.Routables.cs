@@ -86,7 +86,7 @@ namespace Lantedor.Synergis.Routables.Actions
         public Guid Recipient { get; set; }
 
         /// <summary>The kind of action; set by ActionBuilder, Unknown otherwise.</summary>
-        public ActionType ActionType { get; internal set; }
+        public ActionType ActionType { get; protected internal set; }
 
         /// <summary>The number of the translated name of the action type, 0 when it has none.</summary>
         public int ActionName
