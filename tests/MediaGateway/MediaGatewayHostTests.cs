@@ -1,5 +1,9 @@
 using System;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
+using Lantedor.Media.Gateway;
+using Lantedor.Media.Gateway.Role;
+using Lantedor.Media.Gateway.Utility;
 using Xunit;
 
 namespace Tests.MediaGateway
@@ -60,6 +64,55 @@ namespace Tests.MediaGateway
                 using (var reader = new System.IO.StreamReader(connect.Content.ReadAsStreamAsync().Result))
                     Assert.Matches("^\\{\"C\":\"[0-9a-f-]{36}\"\\}$", reader.ReadLine());
             }
+        }
+
+        [Fact]
+        public void A_request_is_redirected_to_the_agent_that_already_streams_the_camera_else_to_the_least_busy_one()
+        {
+            var role = (IMediaGatewayRole)m_session.Host.Role;
+            string first = AgentInfo.GetAgentUri(MediaGatewaySession.FirstServer), second = AgentInfo.GetAgentUri(MediaGatewaySession.SecondServer);
+            Guid camera = Guid.Parse(MediaGatewaySession.Camera), other = Guid.NewGuid(), third = Guid.NewGuid();
+            Func<string, Guid?, RequestedStreamUsage, int> redirect = (agent, id, usage) =>
+                role.VerifyRequestRedirectionAsync(agent, AddressFamily.InterNetwork, CommunicationProtocol.Rtsp, id, usage).Result.RtspPort;
+            Func<Guid, StreamRequest> live = id => new StreamRequest(new RtspServerUri($"/{id}/live"), Guid.Empty);
+
+            // Equal loads: the request stays where it came.
+            Assert.Equal(15554, redirect(first, camera, RequestedStreamUsage.Live));
+
+            Assert.True(role.AddServerConnectionAsync(second, live(camera), "a").Result);
+            // The second agent streams the camera: a live request joins it, a playback one does not.
+            Assert.Equal(15555, redirect(first, camera, RequestedStreamUsage.Live));
+            Assert.Equal(15554, redirect(first, camera, RequestedStreamUsage.Playback));
+
+            // The first agent streams two cameras, the second one: a new camera goes to the second.
+            Assert.True(role.AddServerConnectionAsync(first, live(other), "b").Result);
+            Assert.True(role.AddServerConnectionAsync(first, live(third), "c").Result);
+            Assert.Equal(15555, redirect(first, Guid.NewGuid(), RequestedStreamUsage.Live));
+            Assert.Equal(15555, redirect(second, null, RequestedStreamUsage.Live));
+            // The first agent's own camera stays there.
+            Assert.Equal(15554, redirect(second, other, RequestedStreamUsage.Live));
+
+            role.RemoveServerConnectionAsync(second, live(camera), "a").Wait();
+            role.RemoveServerConnectionAsync(first, live(other), "b").Wait();
+            role.RemoveServerConnectionAsync(first, live(third), "c").Wait();
+            Assert.Equal(15555, redirect(second, camera, RequestedStreamUsage.Live));
+        }
+
+        [Fact]
+        public void An_rtsp_session_is_counted_against_the_licence_and_a_web_session_is_not()
+        {
+            var role = (IMediaGatewayRole)m_session.Host.Role;
+            var agent = AgentInfo.GetAgentUri(MediaGatewaySession.FirstServer);
+
+            // The Directory's licence licenses nothing: the counted session is refused and not counted.
+            Assert.False(role.RequestLicenseAsync(agent, "rtsp-1", LicenseKind.Rtsp).Result);
+            Assert.True(role.RequestLicenseAsync(agent, "web-1", LicenseKind.WebClient).Result);
+            Assert.Contains("Rtsp License usage: 0", m_session.Command("RoleStatus"));
+
+            // Releasing what was never counted takes nothing off.
+            role.ReleaseLicenseAsync(agent, "rtsp-1", LicenseKind.Rtsp).Wait();
+            role.ReleaseLicenseAsync(agent, "web-1", LicenseKind.WebClient).Wait();
+            Assert.Contains("Rtsp License usage: 0", m_session.Command("RoleStatus"));
         }
 
         [Fact]

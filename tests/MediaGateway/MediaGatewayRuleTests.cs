@@ -1,13 +1,19 @@
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using Lantedor.Media.Gateway.Agent;
+using Lantedor;
+using Lantedor.Media.Gateway.Source.Timeline;
 using Lantedor.Media.Gateway.Utility;
 using Xunit;
 
 namespace Tests.MediaGateway
 {
-    /// <summary>044's rules run through its own classes: the stream URIs its RTSP interface takes, and its request limiter.</summary>
+    /// <summary>044's rules run through its own classes: the stream URIs its RTSP interface takes, its request limiter, multicast address pool and timeline.</summary>
     public class MediaGatewayRuleTests
     {
         private static readonly Guid Camera = Guid.Parse("5f0a3c1e-7d24-4b6a-9c55-1e2d3f4a5b31");
@@ -83,14 +89,150 @@ namespace Tests.MediaGateway
             var timeout = Assert.Throws<AggregateException>(() => waiting.Wait(3000));
             Assert.IsType<TimeoutException>(timeout.InnerException);
 
-            // The timed-out request no longer counts: the next one is throttled, not refused.
-            // (Its wait for the semaphore is not cancelled, though: when the first request ends,
-            // that abandoned wait takes the slot and nothing gives it back, so this one times out too.)
+            // The timed-out request no longer counts: the next one is throttled, not refused, and
+            // gets the slot when the first request ends (the abandoned wait gives it back).
             var next = limiter.TakeOneAsync(none, onDenied);
             Assert.Equal(0, denied);
             first.Dispose();
-            Assert.Throws<AggregateException>(() => next.Wait(3000));
+            Assert.True(next.Wait(3000));
             Assert.Equal(0, denied);
+        }
+
+        [Fact]
+        public void The_multicast_pool_gives_the_lowest_free_address_from_its_base_and_carries_into_the_next_byte()
+        {
+            var pool = new AddressManager(IPAddress.Parse("239.255.12.254"));
+            Assert.Equal(IPAddress.Parse("239.255.12.254"), pool.GetNextAvailableAddress());
+            Assert.Equal(IPAddress.Parse("239.255.12.255"), pool.GetNextAvailableAddress());
+            Assert.Equal(IPAddress.Parse("239.255.13.0"), pool.GetNextAvailableAddress());
+
+            pool.ReleaseAddress(IPAddress.Parse("239.255.12.255"));
+            Assert.Equal(IPAddress.Parse("239.255.12.255"), pool.GetNextAvailableAddress());
+            Assert.Equal(IPAddress.Parse("239.255.13.1"), pool.GetNextAvailableAddress());
+
+            // Past the last multicast address the search goes on from the first.
+            var top = new AddressManager(IPAddress.Parse("239.255.255.255"));
+            top.GetNextAvailableAddress();
+            Assert.Equal(IPAddress.Parse("224.0.0.0"), top.GetNextAvailableAddress());
+
+            pool.ReleaseAll();
+            Assert.Equal(IPAddress.Parse("239.255.12.254"), pool.GetNextAvailableAddress());
+        }
+
+        [Theory]
+        [InlineData("192.168.1.10")]
+        [InlineData("ff02::1")]
+        public void The_multicast_pool_takes_only_an_ipv4_multicast_base(string address)
+        {
+            Assert.Throws<ArgumentException>(() => new AddressManager(IPAddress.Parse(address)));
+        }
+
+        [Fact]
+        public void A_timeline_update_holds_the_events_of_every_source_that_touch_the_range_in_time_order()
+        {
+            var start = new DateTime(2026, 1, 2, 10, 0, 0, DateTimeKind.Utc);
+            var range = new DateTimeRange(start, start.AddHours(1));
+            var sequences = new TimelineSource(
+                new SequenceEvent(new DateTimeRange(start.AddHours(-2), start.AddMinutes(-1))),
+                new SequenceEvent(new DateTimeRange(start.AddMinutes(30), start.AddMinutes(40))),
+                new SequenceEvent(new DateTimeRange(start.AddMinutes(-10), start.AddMinutes(5))),
+                new SequenceEvent(new DateTimeRange(start.AddHours(2), start.AddHours(3))));
+            var bookmarks = new TimelineSource(new BookmarkEvent(start.AddMinutes(20), "door"), new BookmarkEvent(start.AddHours(1).AddSeconds(1), "late"));
+            var failing = new TimelineSource { Fails = true };
+            var updates = new BlockingCollection<TimelineEventsUpdate>();
+
+            using (var poller = new TimelinePoller(new TimelineSources(sequences, bookmarks, failing)))
+            {
+                poller.TimelineUpdate += (s, e) => updates.Add(e.Updates);
+                poller.SetTimelineRange(range);
+                Assert.True(updates.TryTake(out var update, 5000));
+
+                Assert.Same(range, update.Range);
+                Assert.Equal(new[] { start.AddMinutes(-10), start.AddMinutes(20), start.AddMinutes(30) }, update.Events.Select(e => e.EventTime));
+
+                // A source whose events changed brings a new update; without a range, none comes.
+                sequences.Invalidate();
+                Assert.True(updates.TryTake(out _, 5000));
+                poller.SetTimelineRange(null);
+                sequences.Invalidate();
+                Assert.False(updates.TryTake(out _, 500));
+            }
+        }
+
+        [Fact]
+        public void A_fetch_for_a_range_that_was_replaced_is_cancelled_and_never_reaches_the_client()
+        {
+            var start = new DateTime(2026, 1, 2, 10, 0, 0, DateTimeKind.Utc);
+            var first = new DateTimeRange(start, start.AddHours(1));
+            var second = new DateTimeRange(start.AddHours(1), start.AddHours(2));
+            var slow = new TimelineSource(new BookmarkEvent(start.AddMinutes(10), "first"), new BookmarkEvent(start.AddMinutes(70), "second")) { HoldFirstFetch = true };
+            var updates = new BlockingCollection<TimelineEventsUpdate>();
+
+            using (var poller = new TimelinePoller(new TimelineSources(slow)))
+            {
+                poller.TimelineUpdate += (s, e) => updates.Add(e.Updates);
+                poller.SetTimelineRange(first);
+                poller.SetTimelineRange(second);
+
+                Assert.True(updates.TryTake(out var update, 5000));
+                Assert.Same(second, update.Range);
+                Assert.Equal(new[] { start.AddMinutes(70) }, update.Events.Select(e => e.EventTime));
+                Assert.False(updates.TryTake(out _, 500));
+                Assert.True(slow.FirstFetchCancelled);
+            }
+        }
+
+        /// <summary>A timeline source of fixed events for the tests.</summary>
+        private sealed class TimelineSource : ITimelineSource
+        {
+            private readonly ITimelineEvent[] m_events;
+            private int m_fetches;
+
+            public TimelineSource(params ITimelineEvent[] events)
+            {
+                m_events = events;
+            }
+
+            public bool Fails { get; set; }
+            public bool HoldFirstFetch { get; set; }
+            public bool FirstFetchCancelled { get; private set; }
+            public event EventHandler SourceInvalidated;
+
+            public void Invalidate() => SourceInvalidated?.Invoke(this, EventArgs.Empty);
+
+            public async Task<IEnumerable<ITimelineEvent>> FetchAsync(IDateTimeRange scope, CancellationToken token)
+            {
+                if (Fails)
+                    throw new InvalidOperationException("The source is down.");
+                if (HoldFirstFetch && Interlocked.Increment(ref m_fetches) == 1)
+                {
+                    try
+                    {
+                        await Task.Delay(Timeout.Infinite, token);
+                    }
+                    catch (TaskCanceledException)
+                    {
+                        FirstFetchCancelled = true;
+                    }
+                }
+                return m_events;
+            }
+
+            public void Dispose()
+            {
+            }
+        }
+
+        private sealed class TimelineSources : ITimelineSourceFactory
+        {
+            private readonly ITimelineSource[] m_sources;
+
+            public TimelineSources(params ITimelineSource[] sources)
+            {
+                m_sources = sources;
+            }
+
+            public List<ITimelineSource> CreateTimelineSources() => m_sources.ToList();
         }
     }
 }

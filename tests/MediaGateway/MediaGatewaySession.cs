@@ -19,6 +19,8 @@ namespace Tests.MediaGateway
     {
         public const string Camera = "5f0a3c1e-7d24-4b6a-9c55-1e2d3f4a5b31";
         public const int RtspPort = 15554;
+        public static readonly Guid FirstServer = Guid.Parse("5f0a3c1e-7d24-4b6a-9c55-1e2d3f4a5b01");
+        public static readonly Guid SecondServer = Guid.Parse("5f0a3c1e-7d24-4b6a-9c55-1e2d3f4a5b02");
         private readonly BlockingCollection<string> m_lines = new BlockingCollection<string>();
 
         public MediaGatewaySession()

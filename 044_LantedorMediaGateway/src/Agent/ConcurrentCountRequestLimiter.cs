@@ -110,16 +110,18 @@ namespace Lantedor.Media.Gateway.Agent
                 // Do not prevent throtlling of request;
             }
 
+            var wait = m_semaphore.TakeOneAsync(cancellationToken);
             try
             {
                 // Waits for a slot, bounded by both cancellation and m_timeout.
-                semaphoreHolder = await m_semaphore.TakeOneAsync(cancellationToken).TimeoutAfter(m_timeout);
+                semaphoreHolder = await wait.TimeoutAfter(m_timeout);
             }
             catch
             {
-                // On timeout or cancellation no slot was taken, so only the count is given back
-                // before the error is passed on.
+                // On timeout or cancellation the count is given back before the error is passed
+                // on, and a slot the abandoned wait takes later is given back too.
                 Interlocked.Decrement(ref m_activeRequestCount);
+                wait.ContinueWith(t => t.Result.Dispose(), TaskContinuationOptions.OnlyOnRanToCompletion);
                 throw;
             }
 
