@@ -5,10 +5,15 @@ using Lantedor.Concurrency;
 using Lantedor.Sentinel.Common.Config.Enumerations;
 using Lantedor.StreamManagement.AgentManagement.LoadBalancing;
 using Lantedor.StreamManagement.Configuration;
+using Lantedor.Diagnostics.Logging;
 using Lantedor.StreamManagement.Role;
+using Lantedor.StreamManagement.Role.DataLayer;
+using Lantedor.StreamManagement.Role.DataLayer.Helpers;
 using Lantedor.StreamManagement.Role.RequestThrottling;
 using Lantedor.StreamManagement.Role.RouteResolving.NetworkWeightedGraph;
 using Lantedor.StreamManagement.Role.RouteResolving.NetworkWeightedGraph.Weight;
+using Lantedor.StreamManagement.Role.RouteResolving.RouteResolvingLayers;
+using Lantedor.StreamManagement.Role.RouteResolving.StreamRouting;
 using Lantedor.VideoSurveillance.Common.WeightedGraph;
 using Xunit;
 
@@ -54,6 +59,67 @@ namespace Tests.MediaRouter
             var throughRedirector = new RouteGraphWeight(NetworkTransports.Tcp, true, false, true, false).AddWeight(tcp);
             var throughPlainSubnet = new RouteGraphWeight(NetworkTransports.Tcp, true, false, false, false).AddWeight(new RouteGraphWeight(NetworkTransports.Tcp, false, false, true, false));
             Assert.True(throughRedirector.CompareTo(throughPlainSubnet) < 0);
+        }
+
+        /// <summary>
+        /// The stored network routes as the data layer's cache holds them. The cache loads its
+        /// table from SQL Server in its constructor, which does not run here, so the test fills it
+        /// as that load would.
+        /// </summary>
+        private static NetworkRouteDataAccess StoredRoutes(params NetworkRoute[] routes)
+        {
+            var access = (NetworkRouteDataAccess)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(NetworkRouteDataAccess));
+            var cached = typeof(DataAccessObjectCached<NetworkRoute, Guid>);
+            const System.Reflection.BindingFlags field = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            cached.GetField("m_lock", field).SetValue(access, new System.Threading.ReaderWriterLockSlim());
+            cached.GetField("m_oValues", field).SetValue(access, routes.ToDictionary(r => r.Id));
+            return access;
+        }
+
+        private static NetworkRoute Route(Guid from, Guid to, int properties)
+        {
+            return new NetworkRoute { Id = Guid.NewGuid(), SubnetFrom = from, SubnetTo = to, Properties = properties };
+        }
+
+        private sealed class RoutesOnly : IDataAccess
+        {
+            public NetworkRouteDataAccess NetworkRoute { get; set; }
+            public LantedorServerDataAccess LantedorServer => null;
+            public IpRangeDataAccess IpRange => null;
+            public StreamFilterDataAccess StreamFilter => null;
+            public StreamFilterAgentDataAccess StreamFilterAgent => null;
+            public StreamOwnerDataAccess StreamOwner => null;
+            public StreamSourceDataAccess StreamSource => null;
+            public SubnetDataAccess Subnet => null;
+            public StreamLocatorDataAccess StreamLocator => null;
+        }
+
+        [Fact]
+        public void The_subnet_tree_climbs_parent_links_to_where_source_and_consumer_meet_and_puts_a_redirector_in_each_subnet_between()
+        {
+            Guid source = Guid.NewGuid(), parent = Guid.NewGuid(), top = Guid.NewGuid(), consumer = Guid.NewGuid(), apart = Guid.NewGuid();
+            // Parent links have Properties set; a plain route (Properties 0) is no link of the tree.
+            var routes = StoredRoutes(Route(source, parent, 1), Route(parent, top, 1), Route(consumer, top, 1), Route(source, consumer, 0), Route(apart, Guid.NewGuid(), 0));
+            Assert.Equal(new[] { source, parent, top, consumer }, routes.GetHierarchicalRoute(consumer, source));
+            Assert.Equal(new[] { consumer, top, parent, source }, routes.GetHierarchicalRoute(source, consumer));
+            Assert.Equal(new[] { parent, top, consumer }, routes.GetHierarchicalRoute(consumer, parent));
+            Assert.Equal(new[] { source }, routes.GetHierarchicalRoute(source, source));
+            // With no common parent, the consumer's whole chain follows the source's.
+            Assert.Equal(new[] { apart, top, consumer }, routes.GetHierarchicalRoute(consumer, apart));
+
+            // The tree layer: a camera's stream in the source subnet reaches the consumer through a redirector in the parent, then in the top subnet.
+            var route = new StreamRoute();
+            var camera = new StreamSourceNode(route, Lantedor.Net.Streaming.FusionStreamUriBuilder.Create("rtsp://127.0.0.1/Live/" + Guid.NewGuid().ToString("N") + "/" + Guid.NewGuid().ToString("N")).Build(), source);
+            var client = new StreamConsumerNode(route, consumer, NetworkTransports.Tcp);
+            route.AddNodeToRoute(camera);
+            route.AddNodeToRoute(client, true);
+            route.Connect(camera, 0, client, 0);
+            new TreeSubnetLayer(new RoutesOnly { NetworkRoute = routes }, GlobalLogManager.CreateInstanceLogger(this)).EvaluateSubnets(route, null);
+            var chain = new System.Collections.Generic.List<StreamRouteNode>();
+            for (StreamRouteNode node = client.GetRootNode(); node != camera; node = node.GetRootNode())
+                chain.Add(node);
+            Assert.All(chain, node => Assert.IsType<StreamRedirectorNode>(node));
+            Assert.Equal(new[] { top, parent }, chain.Select(node => node.Subnet));
         }
 
         [Fact]
