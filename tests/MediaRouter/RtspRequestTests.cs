@@ -53,7 +53,11 @@ namespace Tests.MediaRouter
                 controller.DescriptionRequested += (sender, e) =>
                 {
                     requests.Add(e);
-                    controller.SendDescriptionResponse("v=0\r\ns=" + e.FusionStreamUri.Path.CollectionId + "\r\n", e.Context);
+                    // The route resolver's answer for a stream no one announced.
+                    if (e.FusionStreamUri.Path.CollectionId != camera)
+                        controller.SendErrorResponse(Lantedor.StreamManagement.Common.RouteRequestErrorCode.UriNotFound, "Stream not found", e.Context);
+                    else
+                        controller.SendDescriptionResponse("v=0\r\ns=" + e.FusionStreamUri.Path.CollectionId + "\r\n", e.Context);
                 };
                 controller.SetupRequested += (sender, e) =>
                 {
@@ -75,6 +79,12 @@ namespace Tests.MediaRouter
                 Assert.StartsWith("RTSP/1.0 200", answer);
                 Assert.Contains("CSeq: 2", answer);
                 Assert.Contains("s=" + camera, answer);
+
+                // An unknown stream is answered 404 with the error's description.
+                var unknown = Ask(port, "DESCRIBE rtsp://127.0.0.1:" + port + "/Live/" + Guid.NewGuid().ToString("N") + " RTSP/1.0\r\nCSeq: 6\r\nAccept: application/sdp\r\n\r\n");
+                Assert.True(requests.TryTake(out request, 10000));
+                Assert.StartsWith("RTSP/1.0 404", unknown);
+                Assert.Contains("description=\"Stream not found\"", unknown);
 
                 // A SETUP is answered with where the stream is (303 and its Location).
                 var setup = Ask(port, "SETUP " + url + " RTSP/1.0\r\nCSeq: 4\r\nTransport: RTP/AVP/TCP;unicast;interleaved=0-1\r\nX-RtspClientVersion: 5.8\r\n\r\n");
