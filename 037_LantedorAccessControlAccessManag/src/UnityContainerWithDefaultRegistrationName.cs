@@ -1,4 +1,4 @@
-using Unity; using Unity.Lifetime; using Unity.Injection; using Unity.Resolution;
+using Unity; using Unity.Extension; using Unity.Lifetime; using Unity.Injection; using Unity.Resolution;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,7 +38,12 @@ namespace Lantedor.AccessControl.AccessManager
 
 		public IUnityContainer Parent => m_wrapped.Parent;
 
-		public IEnumerable<ContainerRegistration> Registrations => m_wrapped.Registrations;
+		public IEnumerable<IContainerRegistration> Registrations => m_wrapped.Registrations;
+
+		public bool IsRegistered(Type t, string name)
+		{
+			return m_wrapped.IsRegistered(t, name ?? InstanceNameFor(t));
+		}
 
 		public IUnityContainer AddExtension(UnityContainerExtension extension)
 		{
@@ -70,15 +75,20 @@ namespace Lantedor.AccessControl.AccessManager
 			m_wrapped.Dispose();
 		}
 
-		public IUnityContainer RegisterInstance(Type t, string name, object instance, LifetimeManager lifetime)
+		public IUnityContainer RegisterInstance(Type t, string name, object instance, IInstanceLifetimeManager lifetime)
 		{
 			return m_wrapped.RegisterInstance(t, name ?? InstanceNameFor(t), instance, lifetime);
 		}
 
-		public IUnityContainer RegisterType(Type from, Type to, string name, LifetimeManager lifetimeManager, params InjectionMember[] injectionMembers)
+		public IUnityContainer RegisterType(Type from, Type to, string name, ITypeLifetimeManager lifetimeManager, params InjectionMember[] injectionMembers)
 		{
 			// The default name is chosen by the "from" type, not by the implementation type.
 			return m_wrapped.RegisterType(from, to, name ?? InstanceNameFor(from), lifetimeManager, injectionMembers);
+		}
+
+		public IUnityContainer RegisterFactory(Type t, string name, Func<IUnityContainer, Type, string, object> factory, IFactoryLifetimeManager lifetimeManager)
+		{
+			return m_wrapped.RegisterFactory(t, name ?? InstanceNameFor(t), factory, lifetimeManager);
 		}
 
 		public IUnityContainer RemoveAllExtensions()

@@ -35,6 +35,13 @@ namespace Lantedor.AccessControl.AccessManager.Tools
 
         public object UnderlyingResourceIdentity => m_wrappedThreadPool;
 
+        /// <summary>The work items run on the wrapped pool, which sees what escapes them.</summary>
+        public event Action<Exception> UnhandledException
+        {
+            add { m_wrappedThreadPool.UnhandledException += value; }
+            remove { m_wrappedThreadPool.UnhandledException -= value; }
+        }
+
         public void QueueWorkItem(Action work)
         {
             // Started at queue time and stopped when the item begins running, so it measures time
