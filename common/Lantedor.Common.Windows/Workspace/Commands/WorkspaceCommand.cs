@@ -11,6 +11,10 @@ namespace Lantedor.Workspace.Commands
         Workspace = 0,
         /// <summary>The current content of the target handles the command.</summary>
         Current,
+        /// <summary>The command runs in the monitoring application (043's area commands); its contents handle it.</summary>
+        SecurityDesk,
+        /// <summary>The command is evaluated again each time the selection changes (043's area commands).</summary>
+        SelectionChanged,
     }
 
     /// <summary>A command of the workspace, known by its id, that menus, toolbars and contextual actions run.</summary>

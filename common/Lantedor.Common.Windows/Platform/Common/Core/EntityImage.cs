@@ -1,5 +1,7 @@
 using System;
+using System.Windows;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
@@ -24,6 +26,24 @@ namespace Lantedor.Platform.Common.Core
         public static ImageSource GetSmallImage(IDatastoreProxy proxy, Guid entityGuid, bool useCustomIcon)
         {
             return GetSmallImage(proxy, entityGuid);
+        }
+
+        /// <summary>
+        /// The image of a command that acts on an entity and all its children (043's recursive area commands): the
+        /// image with a small second copy of it in its lower right corner.
+        /// </summary>
+        public static ImageSource RenderRecursiveImage(BitmapSource image)
+        {
+            var visual = new DrawingVisual();
+            using (DrawingContext context = visual.RenderOpen())
+            {
+                context.DrawImage(image, new Rect(0, 0, image.Width, image.Height));
+                context.DrawImage(image, new Rect(image.Width / 2, image.Height / 2, image.Width / 2, image.Height / 2));
+            }
+            var result = new RenderTargetBitmap(image.PixelWidth, image.PixelHeight, image.DpiX, image.DpiY, PixelFormats.Pbgra32);
+            result.Render(visual);
+            result.Freeze();
+            return result;
         }
     }
 }
