@@ -1,7 +1,6 @@
 using System;
 using Lantedor.Archiver.Common.Interfaces;
 using Lantedor.Diagnostics;
-using Lantedor.EventArgs;
 using Lantedor.ServiceModel.Publishing;
 using Lantedor.Synergis.Routables.Actions;
 using Lantedor.VideoSurveillance.Interfaces.Ptz;

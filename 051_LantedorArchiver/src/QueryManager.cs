@@ -6,7 +6,6 @@ using Lantedor.Archiver.Entities.Classes.DataSet;
 using Lantedor.Archiver.Entities.Interfaces;
 using Lantedor.Archiver.Entities.SingleTransaction;
 using Lantedor.Archiver.Entities.SingleTransaction.Enums;
-using Lantedor.EventArgs;
 using Lantedor.ServiceModel.Commands;
 using Lantedor.ServiceModel.Publishing;
 using Lantedor.Synergis.Routables.Actions;

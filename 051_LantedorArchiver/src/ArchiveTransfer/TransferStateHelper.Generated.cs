@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Runtime;
 
+using Lantedor.VideoSurveillance.BusinessObjects;
 using Lantedor.VideoSurveillance.Common.Enumerations;
 using Lantedor.VideoSurveillance.DataModel.DataSet;
 using Lantedor.Archiver.ArchiveTransfer.Common;

@@ -1,0 +1,10 @@
+// Written from its callers in 051.
+namespace Lantedor.Diagnostics.Common
+{
+    /// <summary>The kind of data a diagnostic tool collected.</summary>
+    public enum DataType
+    {
+        Log,
+        Incidents,
+    }
+}
