@@ -32,7 +32,6 @@ using Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension.DeviceExte
 using Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Helpers;
 using Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Queries;
 using Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Responses;
-using Lantedor.AccessControl.Extensions.HID.VertX.DataModel.UI;
 using Lantedor.AccessControl.Extensions.HID.VertX.DataModel.VertXInfo;
 using Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Workflows;
 using Lantedor.AccessControl.Extensions.HID.VertX.FS;
@@ -41,7 +40,6 @@ using Lantedor.AccessControl.Extensions.HID.VertX.Secure.Api;
 using Lantedor.AccessControl.Extensions.HID.VertX.Secure.Api.Configurations;
 using Lantedor.AccessControl.Extensions.HID.VertX.Secure.Interop;
 using Lantedor.AccessControl.Extensions.HID.VertX.Secure.Workflows;
-using Lantedor.ActivityMonitoring;
 using Lantedor.Configuration;
 using Lantedor.Diagnostics;
 using Lantedor.Diagnostics.Logging;
@@ -56,24 +54,23 @@ using Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject;
 using Lantedor.Sentinel.Common.XmlBusinessObjects.Unit;
 using Lantedor.Sentinel.Credentials;
 using Lantedor.Sentinel.DeviceExtension;
-using Lantedor.Sentinel.DeviceExtension.VertX.Api.Responses;
 using Lantedor.Sentinel.DeviceExtension.VertX.Workflow;
 using Lantedor.Sentinel.Resources;
 using Lantedor.ServiceModel;
 using Lantedor.ServiceModel.Publishing;
 using Lantedor.ServiceModel.Publishing.Core;
 using Lantedor.Synergis.Common;
-using Lantedor.Synergis.Common.Config.Define;
+using static Lantedor.Synergis.Common.Config.Define;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.AccessManager;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+using Lantedor.Synergis.Common.Interfaces.Datastore;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Workflows;
 using Lantedor.Synergis.Common.Interfaces.DeviceExtension;
 using Lantedor.Synergis.DatastoreProxy;
 using Lantedor.Synergis.DeviceExtension.VertX;
 using Lantedor.Synergis.DeviceExtension.VertX.Workflow;
-using Lantedor.Synergis.Interfaces.DeviceExtension;
 using Lantedor.Synergis.Resources;
 using Lantedor.Synergis.Routables;
 using Lantedor.Synergis.Routables.Notifications;
@@ -1571,11 +1568,11 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.Secure
                     {
                         string szDirPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
                             $"Diagnostic\\{timestamp.Year:d4}{timestamp.Month:d2}{timestamp.Day:d2}-{timestamp.Hour:d2}{timestamp.Minute:d2}{timestamp.Second:d2}_{VertXFileLocation.ConvertMacAddressToValidPathFormat(VertXWrapper.ShortMacAddress)}");
-                        if (!Directory.Exists(szDirPath))
+                        if (!System.IO.Directory.Exists(szDirPath))
                         {
                             try
                             {
-                                Directory.CreateDirectory(szDirPath);
+                                System.IO.Directory.CreateDirectory(szDirPath);
                             }
                             catch (Exception)
                             {

@@ -5,4 +5,6 @@ namespace Lantedor
 
     /// <summary>A handler of two values that returns nothing (051's transfer state query updates: the result and whether it is the last).</summary>
     public delegate void VoidDelegate<T1, T2>(T1 arg1, T2 arg2);
+
+    public delegate void VoidDelegate<T1, T2, T3>(T1 arg1, T2 arg2, T3 arg3);
 }

@@ -209,6 +209,8 @@ namespace Lantedor.Directory.StandIn
         public IDictionary<Guid, int> RoleServers => (Attributes.TryGetValue("Servers", out var servers) ? servers : string.Empty)
             .Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select((s, i) => new { Server = Guid.Parse(s), Order = i }).ToDictionary(s => s.Server, s => s.Order);
 
+        public Guid CurrentServer => RoleServers.OrderBy(s => s.Value).Select(s => s.Key).FirstOrDefault();
+
         public RunningState RunningState { get; private set; } = RunningState.NotRunning;
         public bool Running => Attributes.TryGetValue("Running", out var running) ? bool.Parse(running) : RunningState == RunningState.Running;
 

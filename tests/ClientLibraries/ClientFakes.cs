@@ -100,6 +100,7 @@ namespace Tests.ClientLibraries
         public FakeDoor() : base(EntityType.Door) { }
         public FakeAccessPoint Entrance = new FakeAccessPoint(), Exit = new FakeAccessPoint();
         public void FetchDoorSides(out IBOAccessPoint entrance, out IBOAccessPoint exit) { entrance = Entrance; exit = Exit; }
+        public Lantedor.Synergis.Common.Interfaces.AccessManager.IDoorAutoUnlockOverride AutoUnlockOverride { get; set; }
     }
 
     class FakeUser : FakeEntity, IBOUser

@@ -1,8 +1,4 @@
-using Lantedor.AccessControl.Extensions.Cards;
 using Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Api;
-using Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Cache;
-using Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Reports;
-using Lantedor.Platform.Common.Tools;
 using Ciphers = Lantedor.Platform.Common.Security.Ciphers;
 
 namespace Lantedor.AccessControl.Extensions.HID.VertX.Secure.Api

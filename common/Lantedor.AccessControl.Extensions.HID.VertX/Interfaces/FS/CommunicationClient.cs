@@ -141,6 +141,11 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.Interfaces.FS
             RequestAsync("REBOOT", null, CancellationToken.None).GetAwaiter().GetResult();
         }
 
+        public string SendVertXCommand(string command)
+        {
+            return Encoding.ASCII.GetString(RequestAsync("VX " + command, null, CancellationToken.None).GetAwaiter().GetResult());
+        }
+
         public void Dispose()
         {
             Interlocked.Exchange(ref m_watchDog, null)?.Cancel();

@@ -44,5 +44,8 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.Interfaces.FS
         bool DeleteFile(string remotePath);
 
         void RebootUnit();
+
+        /// <summary>Sends a controller message ("CODE;LENGTH;fields;") and returns its answer (empty when it gives none).</summary>
+        string SendVertXCommand(string command);
     }
 }

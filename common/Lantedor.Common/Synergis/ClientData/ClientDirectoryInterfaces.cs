@@ -267,6 +267,9 @@ namespace Lantedor.Synergis.Common.Interfaces.Datastore
     public interface IBODoor : IBOEntity
     {
         void FetchDoorSides(out IBOAccessPoint entrance, out IBOAccessPoint exit);
+
+        /// <summary>The operator's override of the door's unlock schedule; null when none.</summary>
+        Lantedor.Synergis.Common.Interfaces.AccessManager.IDoorAutoUnlockOverride AutoUnlockOverride { get; set; }
     }
 
     public interface IBONetwork : IBOEntity

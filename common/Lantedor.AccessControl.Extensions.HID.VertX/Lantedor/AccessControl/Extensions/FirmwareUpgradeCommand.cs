@@ -1,4 +1,4 @@
-namespace Lantedor.AccessControl.Extensions.HID.VertX.Common.DataTypes
+namespace Lantedor.AccessControl.Extensions
 {
     /// <summary>What the controller does with the firmware file transferred to it.</summary>
     public enum FirmwareUpgradeCommand

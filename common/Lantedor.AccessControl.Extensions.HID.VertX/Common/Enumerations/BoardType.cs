@@ -1,0 +1,20 @@
+namespace Lantedor.AccessControl.Extensions.HID.VertX.Common.Enumerations
+{
+    /// <summary>The kind of a VertX board: a gateway (controller) or an interface module on its RS-485 chains.</summary>
+    public enum BoardType
+    {
+        Unknown,
+        Interface,
+        VertX100,
+        VertX300,
+        V1000,
+        V2000,
+        EH400,
+        EdgeEvo,
+        Gateway,
+        CC,
+        SIO,
+        RM,
+        R2,
+    }
+}

@@ -1,0 +1,182 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
+using System.Net;
+using System.Xml.Linq;
+using Lantedor.AccessControl.Extensions.HID.VertX.Common.Enumerations;
+using Lantedor.AccessControl.Extensions.HID.VertX.DataModel.VertXInfo;
+using Lantedor.Sentinel.Common.Interfaces.DeviceExtension;
+
+namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension.DeviceExtension.Descriptors
+{
+    /// <summary>
+    /// What the platform knows of one VertX unit: its network settings, credentials, firmware, readers
+    /// and the EEPROM values asked of its boards. XmlData is the form the unit entity stores.
+    /// </summary>
+    public class Descriptor : IDeviceExtensionDescriptor, ICloneable
+    {
+        /// <summary>The EEPROM values wanted on one interface board, by address.</summary>
+        public class EEPROMInterface
+        {
+            public EEPROMInterface(BoardType interfaceType, int interfaceId)
+            {
+                InterfaceType = interfaceType;
+                InterfaceID = interfaceId;
+                Settings = new SortedDictionary<ushort, ushort>();
+            }
+
+            public BoardType InterfaceType { get; private set; }
+
+            public int InterfaceID { get; private set; }
+
+            public SortedDictionary<ushort, ushort> Settings { get; private set; }
+        }
+
+        private readonly Dictionary<Tuple<BoardType, int>, EEPROMInterface> m_eeprom = new Dictionary<Tuple<BoardType, int>, EEPROMInterface>();
+        private readonly Dictionary<Tuple<BoardType, int, ushort>, ushort> m_a2dValues = new Dictionary<Tuple<BoardType, int, ushort>, ushort>();
+
+        public Descriptor()
+        {
+            StaticIPAddress = IPAddress.Any;
+            NetMaskIP = IPAddress.Any;
+            GatewayIP = IPAddress.Any;
+            Username = "admin";
+            Readers = new ReaderDescriptor[0];
+            EnabledCommunicationProtocols = CommunicationProtocols.Http;
+        }
+
+        public string UniqueID { get; set; }
+        public string Nickname { get; set; }
+        public string SerialNumber { get; set; }
+        public string PhysicalAddress { get; set; }
+        public string FirmwareVersion { get; set; }
+        public string CertificateID { get; set; }
+        public string Username { get; set; }
+        public string Password { get; set; }
+        public string WebAdminPassword { get; set; }
+        public string SharedSeed { get; set; }
+        public string TranslatedHostAddress { get; set; }
+        public string DHCPNameResolution { get; set; }
+        public bool SecureMode { get; set; }
+        public bool IsDHCP { get; set; }
+        public bool IsEncrypted { get; set; }
+        public bool IsEdgeEvo { get; set; }
+        public bool IsEvo { get; set; }
+        public bool MonitorACFailed { get; set; }
+        public bool MonitorBatFailed { get; set; }
+        public bool InterfaceDiscoveryRequired { get; set; }
+        public bool UnsafeProtocolToggleRequired { get; set; }
+        public int ControlPort { get; set; }
+        public int DiscoveryPort { get; set; }
+        public IPAddress StaticIPAddress { get; set; }
+        public IPAddress NetMaskIP { get; set; }
+        public IPAddress GatewayIP { get; set; }
+        public CommunicationProtocols EnabledCommunicationProtocols { get; set; }
+
+        /// <summary>The readers found on the unit's boards (not part of XmlData).</summary>
+        public ReaderDescriptor[] Readers { get; set; }
+
+        public string StaticIP => StaticIPAddress.ToString();
+
+        public string NetMask => NetMaskIP.ToString();
+
+        /// <summary>The MAC address without separators, as the unit's files name it.</summary>
+        public string MacAddressShort => (PhysicalAddress ?? string.Empty).Replace(":", string.Empty).Replace("-", string.Empty).ToUpperInvariant();
+
+        public bool IsMacAddressValid => MacAddressShort.Length == 12 && MacAddressShort.All(Uri.IsHexDigit) && MacAddressShort != "000000000000";
+
+        /// <summary>The descriptor as the unit entity stores it; setting it takes every value it names.</summary>
+        public string XmlData
+        {
+            get
+            {
+                var root = new XElement("VertXDescriptor");
+                foreach (var property in XmlProperties())
+                {
+                    var value = property.GetValue(this);
+                    if (value != null)
+                        root.Add(new XElement(property.Name, Convert.ToString(value, CultureInfo.InvariantCulture)));
+                }
+                foreach (var eeprom in m_eeprom.Values)
+                {
+                    foreach (var setting in eeprom.Settings)
+                        root.Add(new XElement("Eeprom", new XAttribute("Type", eeprom.InterfaceType), new XAttribute("Interface", eeprom.InterfaceID),
+                            new XAttribute("Address", setting.Key), new XAttribute("Value", setting.Value)));
+                }
+                return root.ToString(SaveOptions.DisableFormatting);
+            }
+            set
+            {
+                var root = XElement.Parse(value);
+                foreach (var property in XmlProperties())
+                {
+                    var element = root.Element(property.Name);
+                    if (element == null)
+                        continue;
+                    property.SetValue(this, property.PropertyType == typeof(IPAddress)
+                        ? IPAddress.Parse(element.Value)
+                        : TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(element.Value));
+                }
+                m_eeprom.Clear();
+                foreach (var element in root.Elements("Eeprom"))
+                {
+                    SetEEPROMSetting((BoardType)Enum.Parse(typeof(BoardType), (string)element.Attribute("Type")), (int)element.Attribute("Interface"),
+                        (ushort)(int)element.Attribute("Address"), (ushort)(int)element.Attribute("Value"));
+                }
+            }
+        }
+
+        /// <summary>XmlData without the values that only the unit updates (firmware, certificate).</summary>
+        public string XmlDataWithoutUpdate
+        {
+            get
+            {
+                var root = XElement.Parse(XmlData);
+                root.Elements(nameof(FirmwareVersion)).Remove();
+                root.Elements(nameof(CertificateID)).Remove();
+                return root.ToString(SaveOptions.DisableFormatting);
+            }
+        }
+
+        public void SetEEPROMSetting(BoardType interfaceType, int interfaceId, ushort address, ushort value)
+        {
+            var key = Tuple.Create(interfaceType, interfaceId);
+            EEPROMInterface eeprom;
+            if (!m_eeprom.TryGetValue(key, out eeprom))
+                m_eeprom.Add(key, eeprom = new EEPROMInterface(interfaceType, interfaceId));
+            eeprom.Settings[address] = value;
+        }
+
+        /// <summary>The analog (A2D) value last read at that address of a board.</summary>
+        public void SetA2DValue(BoardType interfaceType, int interfaceId, ushort address, ushort value)
+        {
+            m_a2dValues[Tuple.Create(interfaceType, interfaceId, address)] = value;
+        }
+
+        public ushort? GetA2DValue(BoardType interfaceType, int interfaceId, ushort address)
+        {
+            ushort value;
+            return m_a2dValues.TryGetValue(Tuple.Create(interfaceType, interfaceId, address), out value) ? value : (ushort?)null;
+        }
+
+        /// <summary>The EEPROM values wanted, board by board.</summary>
+        public List<EEPROMInterface> ConstructEepromDescriptor()
+        {
+            return m_eeprom.Values.ToList();
+        }
+
+        public object Clone()
+        {
+            var clone = new Descriptor { XmlData = XmlData };
+            clone.Readers = Readers;
+            return clone;
+        }
+
+        private static IEnumerable<System.Reflection.PropertyInfo> XmlProperties()
+        {
+            return typeof(Descriptor).GetProperties().Where(p => p.CanWrite && p.GetSetMethod() != null && p.PropertyType != typeof(ReaderDescriptor[]));
+        }
+    }
+}

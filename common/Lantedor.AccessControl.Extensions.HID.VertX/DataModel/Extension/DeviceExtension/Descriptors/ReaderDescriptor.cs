@@ -1,0 +1,24 @@
+using Lantedor.AccessControl.Extensions.HID.VertX.Common.Enumerations;
+using Lantedor.Sentinel.Common.Interfaces.DeviceExtension;
+
+namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension.DeviceExtension.Descriptors
+{
+    /// <summary>One reader port of a board: the unit's MAC, the interface and the reader's address on it.</summary>
+    public class ReaderDescriptor : DeviceDescriptor, IReader
+    {
+        public ReaderDescriptor(string physicalAddress, byte interfaceId, int address, BoardType boardType)
+        {
+            DeviceSerial = physicalAddress;
+            InterfaceID = interfaceId;
+            Address = address;
+            BoardType = boardType;
+            UniqueID = boardType + "_" + interfaceId + "_" + address;
+        }
+
+        public byte InterfaceID { get; private set; }
+
+        public int Address { get; private set; }
+
+        public BoardType BoardType { get; private set; }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Actions;
+
+namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Queries
+{
+    /// <summary>Reads the analog (A2D) values of reader ports.</summary>
+    public class QueryADValueAction : VertXSpecificAction
+    {
+        public QueryADValueAction(List<InterfaceAndAddress> query)
+        {
+            Query = query;
+        }
+
+        public List<InterfaceAndAddress> Query { get; private set; }
+    }
+}

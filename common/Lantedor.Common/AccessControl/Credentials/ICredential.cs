@@ -1,0 +1,7 @@
+namespace Lantedor.AccessControl.Credentials
+{
+    /// <summary>A credential presented at a reader.</summary>
+    public interface ICredential
+    {
+    }
+}
