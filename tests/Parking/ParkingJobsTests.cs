@@ -1,5 +1,6 @@
 // The parking module's jobs from its start (examples/ParkingHost) on the Directory stand-in of
-// parking.xml: sessions from entry to exit, the fuzzy exit match, pay-by-plate paid time,
+// parking.xml: sessions from entry to exit, the fuzzy exit match, pay-by-plate paid time from
+// the permit stand-in (stubs/PbpSyncServer) or its fallback,
 // operator actions, occupancy notified and exported, the hotlist file, report queries, and the
 // mistakes the code checks for. SQL Server is not here: the events the module stores first are
 // not raised, as the module does when its database refuses them.
@@ -7,6 +8,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using Lantedor.Directory.StandIn;
 using Lantedor.LicensePlateManagement.DataSet.ReportQuery;
@@ -87,11 +90,33 @@ namespace Tests.Parking
         }
 
         [Fact]
-        public void PayByPlateSessionGetsPaidTimeAfterItsFreeTime()
+        public void PayByPlatePermitGivesPaidTimeAndAPlateWithoutOneIsInViolation()
         {
-            // Mono's WCF client cannot call the Task-based pay-by-plate contract, so the check ends
-            // as the module's "server unreachable" answer, which gives paid time until the rule's
-            // default expiration.
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            using (PbpSyncServer.Program.Start(port, PbpSyncServer.Program.ReadPermits(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "parking.permits"))))
+            {
+                var (host, output) = Start(Folder(), "config Port=" + port);
+                using (host)
+                {
+                    WaitFor(output, "Diagnostic: ConnectionStatus Success");
+                    host.Execute($"read {SouthCamera} PAID42 Motion=Approaching");
+                    host.Execute($"read {SouthCamera} NOPAY7 Motion=Approaching");
+                    WaitFor(output, "for vehicle PAID42 transition from ValidatingPaidTime to PaidTime triggered by PaidTimeValid");
+                    Assert.Contains("2099", WaitFor(output, "Plate:PAID42 - Rule:South pay by plate - State:PaidTime)"));
+                    WaitFor(output, "for vehicle NOPAY7 transition from ValidatingPaidTime to InViolation triggered by PaidTimeInvalid");
+                    WaitFor(output, "Occupancy: South vehicles=2/10 violations=1");
+                }
+            }
+        }
+
+        [Fact]
+        public void PayByPlateSessionGetsPaidTimeWhenItsServerIsUnreachable()
+        {
+            // No pay-by-plate server on port 1: the module's "server unreachable" answer gives paid
+            // time until the rule's default expiration.
             var (host, output) = Start(Folder());
             using (host)
             {
@@ -153,9 +178,13 @@ namespace Tests.Parking
                 WaitFor(output, "for vehicle JKL456 transition from GracePeriod to InViolation");
                 WaitFor(output, "Update in-lot violations in hotlist : In-lot violations", 70);
                 Assert.Equal("North;QC;JKL456", File.ReadAllText(hotlist).Trim());
-                var export = Directory.GetFiles(folder, "Occupancy_*.xml").Single();
-                Assert.Contains("<ParkingZoneName>North</ParkingZoneName>", File.ReadAllText(export));
-                Assert.Contains("<Violations>1</Violations>", File.ReadAllText(export));
+                // Exported on each minute's turn: the first one may come before the violation.
+                var end = DateTime.UtcNow.AddSeconds(65);
+                string export;
+                while (!(export = File.ReadAllText(Directory.GetFiles(folder, "Occupancy_*.xml").Single())).Contains("<Violations>1</Violations>") && DateTime.UtcNow < end)
+                    Thread.Sleep(500);
+                Assert.Contains("<ParkingZoneName>North</ParkingZoneName>", export);
+                Assert.Contains("<Violations>1</Violations>", export);
             }
         }
 

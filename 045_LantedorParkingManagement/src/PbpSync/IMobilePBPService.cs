@@ -7,24 +7,30 @@ namespace Lantedor.ParkingManagement.PbpSync
 {
     /// <summary>
     /// WCF contract of the pay-by-plate sync service, used as a client channel.
+    /// The operations are declared in the Begin/End form that AsyncPattern names (Mono's WCF client
+    /// takes no Task-returning operations); MobilePBPServiceExtension gives their Task form.
     /// </summary>
     [ServiceContract]
     public interface IMobilePBPService : IClientChannel
     {
         [OperationContract(AsyncPattern = true)]
-        Task<bool> PingAsync();
+        IAsyncResult BeginPing(AsyncCallback callback, object state);
+        bool EndPing(IAsyncResult result);
 
         [OperationContract(AsyncPattern = true)]
-        Task<LastChanceLookupResult> IsPermitHitValidAsync(Guid entity, Plate plate, ICollection<Plate> sharedPermitHitPlates);
+        IAsyncResult BeginIsPermitHitValid(Guid entity, Plate plate, ICollection<Plate> sharedPermitHitPlates, AsyncCallback callback, object state);
+        LastChanceLookupResult EndIsPermitHitValid(IAsyncResult result);
 
         /// <summary>
         /// Batch form of the check; each result is matched to its plate by the plate number it
         /// carries.
         /// </summary>
         [OperationContract(AsyncPattern = true)]
-        Task<ICollection<IsPermitHitsValidResult>> IsPermitHitsValidAsync(ICollection<PermitHit> permitHits);
+        IAsyncResult BeginIsPermitHitsValid(ICollection<PermitHit> permitHits, AsyncCallback callback, object state);
+        ICollection<IsPermitHitsValidResult> EndIsPermitHitsValid(IAsyncResult result);
 
         [OperationContract(AsyncPattern = true)]
-        Task ActivateMatchingAsync(bool activate, List<Guid> plateContainers);
+        IAsyncResult BeginActivateMatching(bool activate, List<Guid> plateContainers, AsyncCallback callback, object state);
+        void EndActivateMatching(IAsyncResult result);
     }
 }
