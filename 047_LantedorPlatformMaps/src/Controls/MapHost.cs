@@ -48,7 +48,7 @@ using Lantedor.Synergis.Windows.Data.FeatureManager;
 using Lantedor.Threading.Tasks;
 using Lantedor.Workspace;
 using Coordinate = Lantedor.Geometry.Coordinate;
-using IMapLayer = Lantedor.Platform.Interfaces.Maps.IMapLayer;
+using IMapLayer = Lantedor.Mapping.Interface.Layers.IMapLayer;
 using IMapObject = Lantedor.Platform.Interfaces.Maps.IMapObject;
 using IMapObjectView = Lantedor.Platform.Interfaces.Maps.IMapObjectView;
 

@@ -14,6 +14,8 @@ namespace Lantedor.Platform.Maps.Items
     using Lantedor.Sentinel.Resources;
     using Lantedor.Synergis.Common.Config.Enumerations;
     using Lantedor.Synergis.Common.Enumerations;
+    using Lantedor.Synergis.Common.Interfaces.Datastore;
+    using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
     using Lantedor.Synergis.Common.Interfaces.Fields;
     using Lantedor.Synergis.Routables.Events;

@@ -102,6 +102,14 @@ namespace Lantedor.Platform.Maps.Items
 
         }
 
+        /// <summary>
+        /// Initializes a new instance of the <see cref="PolygonShapeItem"/> class from its map object.
+        /// </summary>
+        public PolygonShapeItem(MOPolygon polygon)
+            : base(polygon, new Polyline())
+        {
+        }
+
         #endregion
 
         #region Public Methods

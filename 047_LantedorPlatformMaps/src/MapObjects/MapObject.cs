@@ -18,7 +18,7 @@ namespace Lantedor.Platform.Maps.MapObjects
     /// provider through Invalidate. Persistence is driven by the serializer type named in the
     /// class's MapObject attribute.
     /// </summary>
-    public abstract class MapObject : Lantedor.Platform.Interfaces.Maps.IMapObject, Synergis.Common.Interfaces.DatastoreProxy.Entities.IMapObject, IEquatable<Lantedor.Platform.Interfaces.Maps.IMapObject>
+    public abstract class MapObject : Lantedor.Platform.Interfaces.Maps.IMapObject, IEquatable<Lantedor.Platform.Interfaces.Maps.IMapObject>
     {
         #region Fields
 

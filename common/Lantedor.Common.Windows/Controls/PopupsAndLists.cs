@@ -9,7 +9,7 @@ using System.Windows.Data;
 namespace Lantedor.Windows.Controls
 {
     /// <summary>Content shown modally above its owner window until Close is called.</summary>
-    public class ModalPopup : ContentControl
+    public class ModalPopup : ContentControl, IDisposable
     {
         private Popup m_popup;
 
@@ -46,7 +46,7 @@ namespace Lantedor.Windows.Controls
         }
 
         /// <summary>Closes the popup and gives the owner's content back its input.</summary>
-        public void Close()
+        public virtual void Close()
         {
             if (m_popup == null) return;
             m_popup.IsOpen = false;
@@ -67,6 +67,21 @@ namespace Lantedor.Windows.Controls
         /// <summary>Called once the popup is closed.</summary>
         protected virtual void OnClose()
         {
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        /// <summary>Closes the popup when it is still open.</summary>
+        protected virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                Close();
+            }
         }
     }
 

@@ -12,6 +12,7 @@ namespace Lantedor.Platform.Maps.Layers.Visuals
     using Lantedor.Workspace;
     using Lantedor.Mapping.Interface.Layers;
     using Lantedor.Workspace.Interfaces;
+    using IMapObjectView = Lantedor.Platform.Interfaces.Maps.IMapObjectView;
 
     /// <summary>
     /// Field of view layer

@@ -20,7 +20,7 @@ using Lantedor.Synergis.Common.Interfaces.Services;
 using Lantedor.Workspace;
 using Lantedor.Workspace.Monitors;
 using Lantedor.Workspace.Pages;
-using IMonitor = Lantedor.Epsilon.Common.Interfaces.Monitors.IMonitor;
+using IMonitor = Lantedor.Epsilon.Common.Interfaces.Workspace.IMonitor;
 
 namespace Lantedor.Platform.Maps.Logic.SmartClick
 {

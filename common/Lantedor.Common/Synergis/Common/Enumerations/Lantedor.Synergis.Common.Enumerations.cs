@@ -109,6 +109,26 @@ namespace Lantedor.Synergis.Common.Enumerations
         CashRegisterDoor,
         CameraUnit,
         AreaViewLayout,
+        // Named by 047 (the map library).
+        Alarm,
+        AppData,
+        AreaLogicalGroup,
+        BaseAccessControlUnit,
+        EntranceArea,
+        Field,
+        Map,
+        /// <summary>The map entity kinds a map update names: a map, a federated map, a public map.</summary>
+        IBOMap = Map,
+        IBOFederatedMap,
+        IBOPublicMap,
+        /// <summary>An intrusion area, under the name the map library uses.</summary>
+        IntrusionDetectionArea = IntrusionPanelArea,
+        LPRCamera,
+        MapNavigationLinkItem,
+        TilePlugin,
+        Unit,
+        Unknown,
+        Void,
     }
 
     /// <summary>

@@ -1,0 +1,15 @@
+// Written from its registration (AuditFormatterLoader), after its sibling AuditFormatterMapObjectAdded:
+// the audit text of a map object edited on a map.
+using Lantedor.Directory.Proxy.Audit;
+using Lantedor.Sentinel.Resources;
+
+namespace Lantedor.Platform.Maps.Audit
+{
+    public class AuditFormatterMapObjectEdited : AuditFormatterEntityOwnership
+    {
+        protected override string GenerateMessage(string group, string member)
+        {
+            return string.Format(TLanguage.GetString(13140), member, group);
+        }
+    }
+}

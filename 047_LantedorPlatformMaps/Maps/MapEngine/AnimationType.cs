@@ -1,0 +1,8 @@
+// Written from its caller (Camera): how a track animates.
+
+namespace Lantedor.Platform.Maps.MapEngine
+{
+    public enum AnimationType
+    {
+    }
+}

@@ -1,0 +1,8 @@
+// Written from its implementer (GeographicMapCanvas.MapInformation).
+
+namespace Lantedor.Mapping.Controls
+{
+    public interface IMapInformation
+    {
+    }
+}

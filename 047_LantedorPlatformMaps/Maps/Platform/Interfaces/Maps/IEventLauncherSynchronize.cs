@@ -1,0 +1,8 @@
+// Written from its implementer (MapHost).
+
+namespace Lantedor.Platform.Interfaces.Maps
+{
+    public interface IEventLauncherSynchronize
+    {
+    }
+}
