@@ -379,6 +379,9 @@ namespace Lantedor.Media.Conversion.Asf
             Name = name;
         }
 
+        /// <summary>The profile the export uses when none is chosen: the first one offered (054's conversion settings).</summary>
+        public static AsfProfile DefaultProfile => AsfProfiles.Profiles[0];
+
         public Guid Profile { get; }
         public string Name { get; }
     }

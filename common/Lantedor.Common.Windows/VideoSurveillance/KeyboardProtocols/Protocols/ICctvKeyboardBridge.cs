@@ -1,0 +1,34 @@
+// Written from its callers in 054: CctvKeyboardService drives the keyboard through this bridge, which
+// CctvExternalKeyboard implements in its own service domain ("KeyboardService").
+using System;
+using Lantedor.Synergis.Common.Interfaces.Joystick;
+
+namespace Lantedor.VideoSurveillance.KeyboardProtocols.Protocols
+{
+    /// <summary>The CCTV keyboard of the workspace: the protocol built for it, and what the protocol reports.</summary>
+    public interface ICctvKeyboardBridge : ICctvKeyboard
+    {
+        event EventHandler<KeyboardDataEventArgs> BadMatrixCommandReceived;
+
+        event EventHandler<KeyboardDataEventArgs> BadPtzCommandReceived;
+
+        event EventHandler Disconnected;
+
+        event EventHandler<KeyboardIdValidationEventArgs> IdValidationRequested;
+
+        event EventHandler<KeyboardMatrixCommandReceivedEventArgs> MatrixCommandReceived;
+
+        event EventHandler<KeyboardPtzCommandReceivedEventArgs> PtzCommandReceived;
+
+        /// <summary>The joystick of a USB keyboard, or Guid.Empty.</summary>
+        Guid LinkedJoystick { get; }
+
+        /// <summary>Connects to the workspace's keyboard client service at this address.</summary>
+        void Initialize(string cctvKeyboardClientServiceHost);
+
+        /// <summary>Builds the protocol of that identifier for the keyboard.</summary>
+        void BuildKeyboardProtocol(Guid protocolGuidToBuild);
+
+        void SetJoystick(IJoystick joystick);
+    }
+}
