@@ -1,7 +1,9 @@
-// Written from its callers in 048 (TileLayout) and the content builders of 039 and 054.
+// Written from its callers in 048 (TileLayout) and the content builders and groups of 039, 043 and 054 (a sequence,
+// a door, an area: built from an entity's id or from the fields of an event).
 using System;
 using System.Collections.Generic;
 using Lantedor.Synergis.Common.Interfaces.Contents;
+using Lantedor.Synergis.Common.Interfaces.Fields;
 using Lantedor.Synergis.Common.Interfaces.Tiles;
 
 namespace Lantedor.Synergis.Tiles.Contents
@@ -15,6 +17,20 @@ namespace Lantedor.Synergis.Tiles.Contents
             EntityGuid = entityGuid;
         }
 
-        public Guid EntityGuid { get; private set; }
+        /// <summary>An empty group, which the derived group fills once it knows its entity.</summary>
+        protected EntityContentGroup()
+        {
+        }
+
+        /// <summary>An empty group built from the fields of an event, which the derived group reads its entity from.</summary>
+        protected EntityContentGroup(FieldsCollection data)
+        {
+            Fields = data;
+        }
+
+        public Guid EntityGuid { get; protected set; }
+
+        /// <summary>The fields the group was built from, or null.</summary>
+        public FieldsCollection Fields { get; private set; }
     }
 }

@@ -37,11 +37,8 @@ namespace Lantedor.Synergis.Tiles.Contents
             get { return true; }
         }
 
-        /// <summary>True for a content that shows what happens now (live video, a monitor).</summary>
-        public virtual bool IsOnlineContent
-        {
-            get { return false; }
-        }
+        /// <summary>True for a content that shows what happens now (live video, a monitor); false until the content says so.</summary>
+        public virtual bool IsOnlineContent { get; protected set; }
 
         /// <summary>True when a layout saves the content (SerializeSurrogate).</summary>
         public virtual bool IsSerializable

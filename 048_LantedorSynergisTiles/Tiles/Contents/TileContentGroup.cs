@@ -1,7 +1,11 @@
 // Written from its callers in 048 (Tile binds its brushes; TileLayout places and cycles groups) and the content
 // builders of 039 and 054.
+using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using Lantedor.Epsilon.Common.Interfaces.Pages;
+using Lantedor.Epsilon.Common.Interfaces.Serialization;
 using Lantedor.Synergis.Common.Interfaces.Contents;
 using System.Linq;
 using System.Windows;
@@ -13,7 +17,8 @@ namespace Lantedor.Synergis.Tiles.Contents
 {
     /// <summary>
     /// The contents a tile shows, one at a time (Current). Workspace-scoped commands go to the group, the others to
-    /// its current content.
+    /// its current content. Groups of their own kind (a sequence, a monitor) derive from it and override the same
+    /// surface as a content does (Initialize, CloneCore, title and image, the saved and drag-and-drop state).
     /// </summary>
     public class TileContentGroup : DependencyObject, ITileContentGroup
     {
@@ -23,11 +28,20 @@ namespace Lantedor.Synergis.Tiles.Contents
         public static readonly DependencyProperty ForegroundProperty =
             DependencyProperty.Register("Foreground", typeof(Brush), typeof(TileContentGroup), new PropertyMetadata(null));
 
-        private readonly List<ITileContent> m_contents = new List<ITileContent>();
+        private readonly ObservableCollection<ITileContent> m_contents = new ObservableCollection<ITileContent>();
+        private ITileContent m_current;
+
+        /// <summary>An empty group, which a derived group fills.</summary>
+        protected TileContentGroup()
+            : this(Enumerable.Empty<ITileContent>())
+        {
+        }
 
         public TileContentGroup(IEnumerable<ITileContent> contents)
         {
-            m_contents.AddRange(contents.Where(c => c != null));
+            foreach (var content in contents.Where(c => c != null))
+                m_contents.Add(content);
+            m_contents.CollectionChanged += (sender, e) => OnContentCollectionChanged(sender, e);
             Current = m_contents.FirstOrDefault();
             if (Current != null)
             {
@@ -52,13 +66,37 @@ namespace Lantedor.Synergis.Tiles.Contents
 
         public Lantedor.Workspace.IWorkspace Workspace { get; private set; }
 
-        public ITileContent Current { get; set; }
+        /// <summary>The content shown; a change calls OnCurrentChanged.</summary>
+        public ITileContent Current
+        {
+            get { return m_current; }
+            set
+            {
+                if (!ReferenceEquals(m_current, value))
+                {
+                    m_current = value;
+                    OnCurrentChanged();
+                }
+            }
+        }
 
         public IList<ITileContent> Contents { get { return m_contents; } }
 
         public bool IsUnpacked { get; set; }
 
-        public bool IsValid { get { return m_contents.Count > 0; } }
+        public virtual bool IsValid { get { return m_contents.Count > 0; } }
+
+        /// <summary>True for a group that shows what happens now (a monitor).</summary>
+        public virtual bool IsOnlineContent
+        {
+            get { return false; }
+        }
+
+        /// <summary>True when a layout saves the group (SerializeSurrogate).</summary>
+        public virtual bool IsSerializable
+        {
+            get { return false; }
+        }
 
         public string Title { get; set; }
 
@@ -87,6 +125,9 @@ namespace Lantedor.Synergis.Tiles.Contents
         public void Initialize(Lantedor.Workspace.IWorkspace workspace)
         {
             Workspace = workspace;
+            Initialize();
+            DetermineTitle();
+            DetermineImage();
         }
 
         public void Merge(ITileContent content)
@@ -111,20 +152,109 @@ namespace Lantedor.Synergis.Tiles.Contents
             return queries;
         }
 
+        /// <summary>A group of the same type with the same (deep: cloned) contents, given this group's state by CloneCore.</summary>
         public ITileContentGroup Clone(bool deep)
         {
-            var clone = new TileContentGroup(deep ? m_contents.Select(c => c.Clone()) : m_contents);
+            var clone = GetType() == typeof(TileContentGroup)
+                ? new TileContentGroup(Enumerable.Empty<ITileContent>())
+                : (TileContentGroup)Activator.CreateInstance(GetType(), true);
+            foreach (var content in deep ? m_contents.Select(c => c.Clone()) : m_contents)
+                clone.m_contents.Add(content);
             int index = m_contents.IndexOf(Current);
-            if (index >= 0)
-                clone.Current = clone.m_contents[index];
-            clone.Title = Title;
-            clone.FullPathTitle = FullPathTitle;
-            clone.ImageSource = ImageSource;
-            clone.LogicalId = LogicalId;
-            clone.Background = Background;
-            clone.Foreground = Foreground;
+            clone.Current = index >= 0 ? clone.m_contents[index] : clone.m_contents.FirstOrDefault();
+            CloneCore(clone);
             clone.Initialize(Workspace);
             return clone;
+        }
+
+        /// <summary>The state a layout saves of the group: its data class, filled.</summary>
+        public virtual object SerializeSurrogate()
+        {
+            var data = new ContentSerializationData();
+            FillSerializationData(data);
+            return data;
+        }
+
+        /// <summary>Restores the group from the state a layout saved; returns the group.</summary>
+        public virtual object DeserializeSurrogate(Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace workspace, object obj)
+        {
+            ApplySerializationData(obj as ContentSerializationData);
+            return this;
+        }
+
+        /// <summary>The state a drag and drop carries of the group.</summary>
+        public virtual object SerializeDragDropSurrogate()
+        {
+            var data = new ContentSerializationDragDropData();
+            FillDragDropSerializationData(data);
+            return data;
+        }
+
+        /// <summary>Sets up the group's state; called by Initialize.</summary>
+        protected virtual void Initialize()
+        {
+        }
+
+        /// <summary>Gives the clone this group's title, image, id and brushes.</summary>
+        protected virtual void CloneCore(IContent clone)
+        {
+            var group = clone as TileContentGroup;
+            if (group != null)
+            {
+                group.Title = Title;
+                group.FullPathTitle = FullPathTitle;
+                group.ImageSource = ImageSource;
+                group.LogicalId = LogicalId;
+                group.Background = Background;
+                group.Foreground = Foreground;
+            }
+        }
+
+        /// <summary>Sets the title from what the group shows.</summary>
+        protected virtual void DetermineTitle()
+        {
+        }
+
+        /// <summary>Sets the image from what the group shows.</summary>
+        protected virtual void DetermineImage()
+        {
+        }
+
+        /// <summary>Called when another content is shown.</summary>
+        protected virtual void OnCurrentChanged()
+        {
+        }
+
+        /// <summary>Called when contents are added to or removed from the group.</summary>
+        protected virtual void OnContentCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+        }
+
+        /// <summary>Removes every content; none is shown.</summary>
+        protected void ClearContents()
+        {
+            m_contents.Clear();
+            Current = null;
+        }
+
+        /// <summary>Writes the state a layout saves.</summary>
+        protected virtual void FillSerializationData(ContentSerializationData data)
+        {
+        }
+
+        /// <summary>Restores the state a layout saved.</summary>
+        protected virtual void ApplySerializationData(ContentSerializationData data)
+        {
+        }
+
+        /// <summary>Writes the state a drag and drop carries.</summary>
+        protected virtual void FillDragDropSerializationData(ContentSerializationDragDropData data)
+        {
+        }
+
+        /// <summary>Restores the state a drag and drop carried.</summary>
+        protected virtual void ApplyDragDropSerializationData(Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace workspace, ContentSerializationDragDropData data)
+        {
         }
 
         public void UpdateParentGroup(ITileContentGroup group)
