@@ -178,10 +178,11 @@ namespace Tests.Parking
                 WaitFor(output, "for vehicle JKL456 transition from GracePeriod to InViolation");
                 WaitFor(output, "Update in-lot violations in hotlist : In-lot violations", 70);
                 Assert.Equal("North;QC;JKL456", File.ReadAllText(hotlist).Trim());
-                // Exported on each minute's turn: the first one may come before the violation.
+                // Exported on each minute's turn, after the failed store: the first may come before
+                // the violation, or after the hotlist.
                 var end = DateTime.UtcNow.AddSeconds(65);
                 string export;
-                while (!(export = File.ReadAllText(Directory.GetFiles(folder, "Occupancy_*.xml").Single())).Contains("<Violations>1</Violations>") && DateTime.UtcNow < end)
+                while (!(export = Directory.GetFiles(folder, "Occupancy_*.xml").Select(File.ReadAllText).SingleOrDefault() ?? "").Contains("<Violations>1</Violations>") && DateTime.UtcNow < end)
                     Thread.Sleep(500);
                 Assert.Contains("<ParkingZoneName>North</ParkingZoneName>", export);
                 Assert.Contains("<Violations>1</Violations>", export);
