@@ -1,4 +1,5 @@
-// Written from its callers in 048 (TileLayout) and the content builders of 039, 043 and 054.
+// Written from its callers in 048 (TileLayout) and the content builders and groups of 039, 043 and 054 (a sequence,
+// a door, an area: built from an entity's id or from the fields of an event).
 using System;
 using System.Collections.Generic;
 using Lantedor.Synergis.Common.Interfaces.Contents;
@@ -10,33 +11,34 @@ namespace Lantedor.Synergis.Tiles.Contents
     /// <summary>The contents built for one entity, shown together in a tile.</summary>
     public class EntityContentGroup : TileContentGroup, IEntityContentGroup
     {
-        private readonly FieldsCollection m_data;
-
         public EntityContentGroup(Guid entityGuid, IEnumerable<ITileContent> contents)
             : base(contents)
         {
             EntityGuid = entityGuid;
-            m_data = new FieldsCollection();
         }
 
-        /// <summary>A group for one entity, set by the derived content.</summary>
+        /// <summary>An empty group, which the derived group fills once it knows its entity.</summary>
         protected EntityContentGroup()
-            : this(new FieldsCollection())
         {
         }
 
-        /// <summary>A group built from the fields of an event or an entity.</summary>
+        /// <summary>An empty group built from the fields of an event, which the derived group reads its entity from.</summary>
         protected EntityContentGroup(FieldsCollection data)
         {
-            m_data = data ?? new FieldsCollection();
+            Fields = data;
         }
 
         public Guid EntityGuid { get; protected set; }
 
-        /// <summary>Sets a field of the content's data, read by what the content is built from again.</summary>
+        /// <summary>The fields the group was built from, or null.</summary>
+        public FieldsCollection Fields { get; private set; }
+
+        /// <summary>Sets a field of the group's data (043's area content keeps its area id there), making the data when the group has none.</summary>
         protected void EnsureFieldValue(string name, object value)
         {
-            m_data.SetValue(name, value);
+            if (Fields == null)
+                Fields = new FieldsCollection();
+            Fields.SetValue(name, value);
         }
     }
 }

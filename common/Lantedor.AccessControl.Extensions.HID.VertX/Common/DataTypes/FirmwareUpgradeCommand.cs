@@ -1,8 +1,0 @@
-namespace Lantedor.AccessControl.Extensions.HID.VertX.Common.DataTypes
-{
-    /// <summary>What the controller does with the firmware file transferred to it.</summary>
-    public enum FirmwareUpgradeCommand
-    {
-        InstallAndChangeover,
-    }
-}
