@@ -23,6 +23,7 @@ namespace Lantedor.AccessControl.AccessManager
     using Lantedor.AccessControl.UnitManagement;
     using Lantedor.AccessControl.Utils;
     using Lantedor.Configuration;
+    using Lantedor.Diagnostics;
     using Lantedor.Diagnostics.Logging;
     using Lantedor.HealthMonitoring;
     using Lantedor.Network;
@@ -34,7 +35,7 @@ namespace Lantedor.AccessControl.AccessManager
     using Lantedor.ServiceModel.GSpot;
     using Lantedor.ServiceModel.Publishing;
     using Lantedor.Sentinel.Common.Interfaces.ReportQuery;
-    using Lantedor.Sentinel.Common.Enumerations.Images;
+    using static Lantedor.Sentinel.Common.Enumerations.Images;
     using Lantedor.Sentinel.Common.Config.Define;
     using Lantedor.Sentinel.Common.Config.Diagnostic;
     using Lantedor.Sentinel.Common.Config.Enumerations;
