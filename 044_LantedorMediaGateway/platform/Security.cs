@@ -17,8 +17,8 @@ namespace Lantedor.Platform.Security.Trust
 {
     /// <summary>
     /// Checks the web tokens of a service: a JSON Web Token signed RS256 by a certificate the
-    /// server trusts (its own), within its lifetime, for one of the allowed audiences. The token's
-    /// claims become the identity.
+    /// server trusts (its own, or one of its trusted certificates: its Directory's), within its
+    /// lifetime, for one of the allowed audiences. The token's claims become the identity.
     /// </summary>
     public class ServiceModelSecurityTokenValidator : global::Lantedor.Platform.Security.Utilities.ISecurityTokenValidator
     {
@@ -46,14 +46,11 @@ namespace Lantedor.Platform.Security.Trust
                 var header = JObject.Parse(Encoding.UTF8.GetString(FromBase64Url(parts[0])));
                 if ((string)header["alg"] != "RS256")
                     return new SecurityTokenIdentityResult($"{m_name}: only RS256 tokens are accepted.");
-                var certificate = m_trust.ServerCertificate;
-                if (certificate == null)
+                var certificates = m_trust.TrustedCertificates.Cast<X509Certificate2>().Concat(new[] { m_trust.ServerCertificate }).Where(c => c != null).ToList();
+                if (certificates.Count == 0)
                     return new SecurityTokenIdentityResult($"{m_name}: the server trusts no certificate.");
-                using (var rsa = certificate.GetRSAPublicKey())
-                {
-                    if (!rsa.VerifyData(Encoding.ASCII.GetBytes(parts[0] + "." + parts[1]), FromBase64Url(parts[2]), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1))
-                        return new SecurityTokenIdentityResult($"{m_name}: the token's signature is not the trusted certificate's.");
-                }
+                if (!certificates.Any(certificate => Verify(certificate, parts)))
+                    return new SecurityTokenIdentityResult($"{m_name}: the token's signature is not a trusted certificate's.");
                 var payload = JObject.Parse(Encoding.UTF8.GetString(FromBase64Url(parts[1])));
                 var now = DateTime.UtcNow;
                 if (payload["nbf"] != null && Epoch.AddSeconds((long)payload["nbf"]) > now || payload["exp"] != null && Epoch.AddSeconds((long)payload["exp"]) <= now)
@@ -74,6 +71,12 @@ namespace Lantedor.Platform.Security.Trust
             {
                 return new SecurityTokenIdentityResult($"{m_name}: the token cannot be read.", e);
             }
+        }
+
+        private static bool Verify(X509Certificate2 certificate, string[] parts)
+        {
+            using (var rsa = certificate.GetRSAPublicKey())
+                return rsa != null && rsa.VerifyData(Encoding.ASCII.GetBytes(parts[0] + "." + parts[1]), FromBase64Url(parts[2]), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
         }
 
         private static byte[] FromBase64Url(string text)

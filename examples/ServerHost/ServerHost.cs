@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Security.Cryptography.X509Certificates;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Lantedor.Directory.StandIn;
@@ -48,8 +49,13 @@ namespace ServerHost
             var servers = Directory.FindAll(EntityType.Server);
             if (servers.Count == 0)
                 throw new InvalidDataException("The Directory file lists no server.");
+            // Each server trusts its Directory's certificate (the signer of its users' web tokens).
             foreach (var server in servers)
-                Portal.AddHost(server.EntityGuid);
+            {
+                var serverHost = Portal.AddHost(server.EntityGuid);
+                if (Directory.Certificate != null)
+                    serverHost.TrustManager.TrustedCertificates.Add(new X509Certificate2(Directory.Certificate.RawData));
+            }
             Host = Portal.AddHost(servers[0].EntityGuid);
             Print("Server", servers[0].Name, Host.HostUri);
             Proxy = Connect();
@@ -154,6 +160,9 @@ namespace ServerHost
                     case "ptzagent":
                     case "ptz":
                         m_ptz.Execute(verb, args);
+                        break;
+                    case "webtoken":
+                        Print("WebToken", Directory.IssueWebToken(args[0], args.Length > 1 ? args[1] : string.Empty) ?? "(refused)");
                         break;
                     case "wait":
                         Thread.Sleep(TimeSpan.FromSeconds(double.Parse(args[0], CultureInfo.InvariantCulture)));

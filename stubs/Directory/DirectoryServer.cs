@@ -47,6 +47,7 @@ namespace Lantedor.Directory.StandIn
         {
             var server = new DirectoryServer();
             var root = XDocument.Load(path).Root;
+            server.LoadCertificate((string)root.Attribute("Certificate"));
             foreach (var element in root.Elements())
                 server.Add(EntityReader.Read(server, element));
             foreach (var entity in server.m_entities.Values.ToList())

@@ -65,12 +65,13 @@ namespace Lantedor.Media.Events
         public override string ToString() => Code + (Details == null ? string.Empty : ": " + Details);
     }
 
+    /// <summary>The state of the player's connection to the camera's stream, each by its translated string (as a viewer shows it).</summary>
     public enum StreamingConnectionStatus
     {
-        Disconnected = 0,
-        Connecting,
-        Connected,
-        Blocked,
+        [Lantedor.Synergis.Common.Enumerations.Enumeration(13011)] Disconnected = 0,
+        [Lantedor.Synergis.Common.Enumerations.Enumeration(13012)] Connecting,
+        [Lantedor.Synergis.Common.Enumerations.Enumeration(13013)] Connected,
+        [Lantedor.Synergis.Common.Enumerations.Enumeration(13014)] Blocked,
     }
 
     public enum FrameKind

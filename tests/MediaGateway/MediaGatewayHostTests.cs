@@ -116,6 +116,110 @@ namespace Tests.MediaGateway
         }
 
         [Fact]
+        public void A_web_client_with_the_directorys_token_streams_the_camera_in_jpeg_pictures_over_signalr()
+        {
+            Assert.Contains("WebToken: (refused)", m_session.Command("webtoken operator wrong"));
+            using (var web = new WebClient(m_session, MediaGatewaySession.SecondWebPort, m_session.WebToken()))
+            {
+                Assert.Equal(System.Net.HttpStatusCode.Created, web.PostStream());
+                Assert.Equal(System.Net.HttpStatusCode.OK, web.Send(System.Net.Http.HttpMethod.Post, $"streams/{web.StreamId}/commands", "{\"commandType\":\"Play\"}").Item1);
+
+                var picture = web.Next("receiveJpeg", web.StreamId.ToString());
+                Assert.NotNull(picture);
+                var jpeg = Convert.FromBase64String(Regex.Match(picture, "\"A\":\\[\"[^\"]+\",\"([^\"]+)\"").Groups[1].Value);
+                Assert.Equal(new byte[] { 0xFF, 0xD8 }, new[] { jpeg[0], jpeg[1] });
+                // A web session is not counted against the licence.
+                Assert.Contains("Rtsp License usage: 0", m_session.Command("RoleStatus"));
+            }
+        }
+
+        [Fact]
+        public void A_web_stream_is_paused_resumed_sought_sped_up_stepped_and_given_a_timeline_by_its_commands()
+        {
+            using (var web = new WebClient(m_session, MediaGatewaySession.SecondWebPort, m_session.WebToken()))
+            {
+                Assert.Equal(System.Net.HttpStatusCode.Created, web.PostStream());
+                var commands = $"streams/{web.StreamId}/commands";
+                Func<string, System.Net.HttpStatusCode> command = json => web.Send(System.Net.Http.HttpMethod.Post, commands, json).Item1;
+
+                Assert.Equal(System.Net.HttpStatusCode.OK, command("{\"commandType\":\"Pause\"}"));
+                Assert.NotNull(web.Next("receivePlayerState", "\"State\":4"));
+                Assert.Equal(System.Net.HttpStatusCode.OK, command("{\"commandType\":\"Resume\"}"));
+                Assert.NotNull(web.Next("receivePlayerState", "\"State\":3"));
+                Assert.Equal(System.Net.HttpStatusCode.OK, command("{\"commandType\":\"Play\",\"seekTime\":\"2026-01-02T03:04:05Z\",\"speed\":2.0,\"generation\":1}"));
+                Assert.Equal(System.Net.HttpStatusCode.OK, command("{\"commandType\":\"PlayNextFrame\"}"));
+                Assert.Equal(System.Net.HttpStatusCode.OK, command("{\"commandType\":\"Play\"}"));
+
+                var configuration = $"{{\"camera\":\"{MediaGatewaySession.Camera}\",\"supportedVideoFormats\":[\"Mjpeg\"],\"selectedVideoFormat\":\"Mjpeg\",\"resolutionSource\":\"UseInputStream\",\"fpsSource\":\"UseInputStream\",\"speed\":4.0,\"generation\":2,\"hasTimeline\":true,\"timeline\":{{\"start\":\"2026-01-02T00:00:00Z\",\"end\":\"2026-01-02T06:00:00Z\"}}}}";
+                Assert.Equal(System.Net.HttpStatusCode.OK, web.Send(System.Net.Http.HttpMethod.Put, $"streams/{web.StreamId}", configuration).Item1);
+                Assert.NotNull(web.Next("receiveTimelineContent"));
+
+                // A command for a stream the agent does not hold is refused.
+                Assert.NotEqual(System.Net.HttpStatusCode.OK, web.Send(System.Net.Http.HttpMethod.Post, $"streams/{Guid.NewGuid()}/commands", "{\"commandType\":\"Pause\"}").Item1);
+            }
+        }
+
+        [Fact]
+        public void A_ptz_command_from_the_web_reaches_the_cameras_media_source()
+        {
+            var traces = new System.Collections.Concurrent.BlockingCollection<string>();
+            var listener = new Listener(traces);
+            System.Diagnostics.Trace.Listeners.Add(listener);
+            Lantedor.Diagnostics.Logging.DebugMethodContext.SubscribeLogger(Lantedor.Diagnostics.Logging.Core.LogSeverity.INFORMATION, "Lantedor.Media.MediaPlayerProxy");
+            try
+            {
+                using (var web = new WebClient(m_session, MediaGatewaySession.SecondWebPort, m_session.WebToken()))
+                {
+                    Assert.Equal(System.Net.HttpStatusCode.Created, web.PostStream());
+                    Assert.Equal(System.Net.HttpStatusCode.OK, web.Send(System.Net.Http.HttpMethod.Post, $"streams/{web.StreamId}/ptz/gotopreset", "{\"preset\":3}").Item1);
+
+                    string trace = null;
+                    while (traces.TryTake(out var line, 10000) && !(trace = line).Contains("PTZ "))
+                        trace = null;
+                    Assert.NotNull(trace);
+                    Assert.Contains($"PTZ GotoPreset 3 0 to camera {MediaGatewaySession.Camera}", trace);
+                }
+            }
+            finally
+            {
+                Lantedor.Diagnostics.Logging.DebugMethodContext.UnsubscribeLogger(Lantedor.Diagnostics.Logging.Core.LogSeverity.INFORMATION, "Lantedor.Media.MediaPlayerProxy");
+                System.Diagnostics.Trace.Listeners.Remove(listener);
+            }
+        }
+
+        [Fact]
+        public void An_rtsp_request_is_redirected_to_the_agent_that_streams_the_camera_to_a_web_client()
+        {
+            var url = $"rtsp://127.0.0.1:{MediaGatewaySession.RtspPort}/{MediaGatewaySession.Camera}/live";
+            using (var web = new WebClient(m_session, MediaGatewaySession.SecondWebPort, m_session.WebToken()))
+            {
+                Assert.Equal(System.Net.HttpStatusCode.Created, web.PostStream());
+                using (var client = MediaGatewaySession.Connect())
+                {
+                    var describe = MediaGatewaySession.Rtsp(client.GetStream(), "DESCRIBE", url, 1);
+                    Assert.StartsWith("RTSP/1.0 302", describe);
+                    Assert.Contains($"Location: rtsp://127.0.0.1:15555/{MediaGatewaySession.Camera}/live?redirected=true", describe);
+                }
+            }
+            // The web stream is gone: the request stays on the first agent.
+            using (var client = MediaGatewaySession.Connect())
+                Assert.StartsWith("RTSP/1.0 200", MediaGatewaySession.Rtsp(client.GetStream(), "DESCRIBE", url, 1));
+        }
+
+        private sealed class Listener : System.Diagnostics.TraceListener
+        {
+            private readonly System.Collections.Concurrent.BlockingCollection<string> m_lines;
+
+            public Listener(System.Collections.Concurrent.BlockingCollection<string> lines)
+            {
+                m_lines = lines;
+            }
+
+            public override void Write(string message) => m_lines.Add(message);
+            public override void WriteLine(string message) => m_lines.Add(message);
+        }
+
+        [Fact]
         public void An_unknown_camera_is_answered_camera_not_found()
         {
             using (var client = MediaGatewaySession.Connect())

@@ -7,6 +7,9 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using Lantedor.Media.Gateway.Role;
+using Lantedor.Media.Gateway.Utility;
+using Xunit;
 using Host = global::ServerHost.ServerHost;
 
 namespace Tests.MediaGateway
@@ -19,6 +22,7 @@ namespace Tests.MediaGateway
     {
         public const string Camera = "5f0a3c1e-7d24-4b6a-9c55-1e2d3f4a5b31";
         public const int RtspPort = 15554;
+        public const int SecondWebPort = 18081;
         public static readonly Guid FirstServer = Guid.Parse("5f0a3c1e-7d24-4b6a-9c55-1e2d3f4a5b01");
         public static readonly Guid SecondServer = Guid.Parse("5f0a3c1e-7d24-4b6a-9c55-1e2d3f4a5b02");
         private readonly BlockingCollection<string> m_lines = new BlockingCollection<string>();
@@ -26,6 +30,7 @@ namespace Tests.MediaGateway
         public MediaGatewaySession()
         {
             MakeClip("/tmp/044/lobby.mjpeg");
+            MakeDirectoryCertificate("/tmp/044/directory.pfx");
             // As the host program runs a server: traces from warnings up.
             Lantedor.Diagnostics.Logging.GlobalLogManager.MinimumLevel = Lantedor.Diagnostics.Logging.LogLevel.Warning;
             var baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
@@ -94,6 +99,40 @@ namespace Tests.MediaGateway
                         graphics.Clear(Color.FromArgb(40 * i, 80, 120));
                         bitmap.Save(output, ImageFormat.Jpeg);
                     }
+        }
+
+        /// <summary>The web token the Directory issues to the operator of the file.</summary>
+        public string WebToken()
+        {
+            var line = Command("webtoken operator operator").Trim();
+            Assert.StartsWith("WebToken: ey", line);
+            return line.Substring("WebToken: ".Length);
+        }
+
+        /// <summary>The RTSP port the role sends a live request for the camera to, from the first agent.</summary>
+        public int Redirect(Guid camera, RequestedStreamUsage usage = RequestedStreamUsage.Live, string agent = null)
+        {
+            return ((IMediaGatewayRole)Host.Role).VerifyRequestRedirectionAsync(agent ?? AgentInfo.GetAgentUri(FirstServer),
+                AddressFamily.InterNetwork, CommunicationProtocol.Rtsp, camera, usage).Result.RtspPort;
+        }
+
+        /// <summary>The Directory's certificate and key (a self-signed one, made with openssl), which signs the web tokens.</summary>
+        private static void MakeDirectoryCertificate(string path)
+        {
+            var key = Path.ChangeExtension(path, ".key");
+            var certificate = Path.ChangeExtension(path, ".crt");
+            RunOpenSsl($"req -x509 -newkey rsa:2048 -nodes -keyout {key} -out {certificate} -days 30 -subj /CN=Directory");
+            RunOpenSsl($"pkcs12 -export -in {certificate} -inkey {key} -out {path} -passout pass: -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1");
+        }
+
+        private static void RunOpenSsl(string arguments)
+        {
+            using (var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("openssl", arguments) { UseShellExecute = false, RedirectStandardError = true }))
+            {
+                process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                Assert.Equal(0, process.ExitCode);
+            }
         }
 
         public void Dispose()

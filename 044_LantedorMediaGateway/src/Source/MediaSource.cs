@@ -119,6 +119,8 @@ namespace Lantedor.Media.Gateway.Source
             if (camera == null)
                 throw new CameraNotFoundException(StreamRequest.CameraId);
 
+            // The request's formats decide the encodings of the pipeline built below.
+            m_supportedVideoFormats.AddRange(StreamRequest.SupportedVideoFormats);
             await m_player.InitializeAsync(CreateConfiguration(StreamRequest, camera));
 
             m_bookmarkProxyRegistry.RegisterEntity(StreamRequest.CameraId);

@@ -15,6 +15,9 @@ namespace Lantedor.ServiceModel.Publishing
 
         public event EventHandler<CertificateChangedEventArgs> CurrentServerCertificateChanged;
 
+        /// <summary>Filled by the server process with the certificates it trusts (its Directory's).</summary>
+        public X509Certificate2Collection TrustedCertificates { get; } = new X509Certificate2Collection();
+
         /// <summary>Called by the server process when the server's certificate is replaced.</summary>
         public void SetServerCertificate(X509Certificate2 certificate)
         {
