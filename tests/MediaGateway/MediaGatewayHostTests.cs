@@ -206,6 +206,32 @@ namespace Tests.MediaGateway
                 Assert.StartsWith("RTSP/1.0 200", MediaGatewaySession.Rtsp(client.GetStream(), "DESCRIBE", url, 1));
         }
 
+        [Fact]
+        public void A_web_client_exports_the_cameras_video_to_mp4_and_fetches_the_file()
+        {
+            using (var web = new WebClient(m_session, MediaGatewaySession.SecondWebPort, m_session.WebToken()))
+            {
+                var created = web.Send(System.Net.Http.HttpMethod.Post, "exports/mp4",
+                    $"{{\"camera\":\"{MediaGatewaySession.Camera}\",\"start\":\"2026-01-02T03:00:00Z\",\"end\":\"2026-01-02T03:00:05Z\",\"signalRConnectionId\":\"{web.ConnectionId}\"}}");
+                Assert.Equal(System.Net.HttpStatusCode.Created, created.Item1);
+                var export = Regex.Match(created.Item2, "\"exportId\":\"([^\"]+)\"").Groups[1].Value;
+                Assert.Equal(System.Net.HttpStatusCode.OK, web.Send(System.Net.Http.HttpMethod.Post, $"exports/{export}/start").Item1);
+
+                // Progress goes to the client until the export succeeds (status 1).
+                Assert.NotNull(web.Next("receiveExportProgress", "\"Status\":1"));
+                using (var zip = new System.IO.Compression.ZipArchive(new System.IO.MemoryStream(web.Fetch($"exports/{export}/data"))))
+                {
+                    var entry = Assert.Single(zip.Entries);
+                    Assert.Equal("Lobby.mp4", entry.Name);
+                    var header = new byte[8];
+                    using (var mp4 = entry.Open())
+                        mp4.Read(header, 0, 8);
+                    Assert.Equal("ftyp", System.Text.Encoding.ASCII.GetString(header, 4, 4));
+                }
+                Assert.Equal(System.Net.HttpStatusCode.NotFound, web.Send(System.Net.Http.HttpMethod.Post, $"exports/{Guid.NewGuid()}/start").Item1);
+            }
+        }
+
         private sealed class Listener : System.Diagnostics.TraceListener
         {
             private readonly System.Collections.Concurrent.BlockingCollection<string> m_lines;

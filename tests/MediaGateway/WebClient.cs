@@ -56,6 +56,15 @@ namespace Tests.MediaGateway
                 return Tuple.Create(answer.StatusCode, answer.Content.ReadAsStringAsync().Result);
         }
 
+        public byte[] Fetch(string path)
+        {
+            using (var answer = m_http.GetAsync(m_base + "api/v1/" + path).Result)
+            {
+                Assert.Equal(HttpStatusCode.OK, answer.StatusCode);
+                return answer.Content.ReadAsByteArrayAsync().Result;
+            }
+        }
+
         /// <summary>The next hub call to the client naming the method (and holding the text), or null when none comes in time.</summary>
         public string Next(string method, string holding = "", int milliseconds = 15000)
         {
