@@ -232,6 +232,18 @@ namespace Tests.MediaGateway
             }
         }
 
+        [Fact]
+        public void A_thumbnail_asked_from_the_web_goes_to_the_archive_through_the_directory_and_none_answers()
+        {
+            using (var web = new WebClient(m_session, MediaGatewaySession.SecondWebPort, m_session.WebToken()))
+            {
+                // No archiver runs here: the thumbnail query the agent routes through the Directory
+                // gets no answer before the web call's long timeout.
+                var thumbnail = web.Send(System.Net.Http.HttpMethod.Get, $"cameras/{MediaGatewaySession.Camera}/thumbnails/2026-01-02T03:00:00Z?width=160");
+                Assert.Equal(System.Net.HttpStatusCode.GatewayTimeout, thumbnail.Item1);
+            }
+        }
+
         private sealed class Listener : System.Diagnostics.TraceListener
         {
             private readonly System.Collections.Concurrent.BlockingCollection<string> m_lines;
