@@ -1,9 +1,13 @@
 // Stand-in for the COM recording engine (not here): a plain engine that keeps the configuration
-// it is given, which encoders it is told to record, and answers its status. It records nothing
-// to disk by itself.
+// it is given, which encoders it is told to record, and answers its status. The frames it is
+// handed for an encoder it records go to one file per encoder and recording under the first
+// disk path of its settings XML (<Path>), else the temporary folder: the signature "G64S", then
+// each frame's time (8 bytes, UTC ticks), length (4 bytes) and data, little-endian.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Xml;
 
 namespace Lantedor.Archiver.Entities
 {
@@ -17,12 +21,17 @@ namespace Lantedor.Archiver.Entities
         bool IsRecording(Guid encoderId);
         string GetStatus();
         void Shutdown();
+        void WriteFrame(Guid encoderId, DateTime time, byte[] data);
+        IList<string> GetFiles(Guid encoderId);
     }
 
     public class GxArchiverClass : IGxArchiver
     {
         private readonly object m_lock = new object();
         private readonly HashSet<Guid> m_recording = new HashSet<Guid>();
+        private readonly Dictionary<Guid, string> m_currentFiles = new Dictionary<Guid, string>();
+        private readonly Dictionary<Guid, List<string>> m_files = new Dictionary<Guid, List<string>>();
+        private string m_folder;
         private IArchiverConfig m_config;
         private string m_xml;
 
@@ -38,6 +47,7 @@ namespace Lantedor.Archiver.Entities
             {
                 m_config = config;
                 m_xml = config.ArchiverXmlConfiguration;
+                m_folder = ArchiveFolder(m_xml);
             }
         }
 
@@ -52,7 +62,64 @@ namespace Lantedor.Archiver.Entities
 
         public void StopRecording(Guid encoderId)
         {
-            lock (m_lock) m_recording.Remove(encoderId);
+            lock (m_lock)
+            {
+                m_recording.Remove(encoderId);
+                m_currentFiles.Remove(encoderId);
+            }
+        }
+
+        /// <summary>Appends the frame to the encoder's current file; frames of an encoder not recorded are dropped.</summary>
+        public void WriteFrame(Guid encoderId, DateTime time, byte[] data)
+        {
+            lock (m_lock)
+            {
+                if (!m_recording.Contains(encoderId) || data == null)
+                    return;
+                string file;
+                if (!m_currentFiles.TryGetValue(encoderId, out file))
+                {
+                    var folder = Path.Combine(m_folder, encoderId.ToString());
+                    Directory.CreateDirectory(folder);
+                    file = Path.Combine(folder, time.ToUniversalTime().Ticks + ".g64");
+                    File.WriteAllBytes(file, new[] { (byte)'G', (byte)'6', (byte)'4', (byte)'S' });
+                    m_currentFiles.Add(encoderId, file);
+                    List<string> files;
+                    if (!m_files.TryGetValue(encoderId, out files))
+                        m_files.Add(encoderId, files = new List<string>());
+                    files.Add(file);
+                }
+                using (var stream = new FileStream(file, FileMode.Append, FileAccess.Write))
+                using (var writer = new BinaryWriter(stream))
+                {
+                    writer.Write(time.ToUniversalTime().Ticks);
+                    writer.Write(data.Length);
+                    writer.Write(data);
+                }
+            }
+        }
+
+        /// <summary>The files written for the encoder, oldest first.</summary>
+        public IList<string> GetFiles(Guid encoderId)
+        {
+            lock (m_lock)
+            {
+                List<string> files;
+                return m_files.TryGetValue(encoderId, out files) ? files.ToList() : new List<string>();
+            }
+        }
+
+        private static string ArchiveFolder(string xml)
+        {
+            if (!string.IsNullOrEmpty(xml))
+            {
+                var document = new XmlDocument();
+                document.LoadXml(xml);
+                var path = document.GetElementsByTagName("Path").Cast<XmlNode>().Select(n => n.InnerText).FirstOrDefault(p => !string.IsNullOrWhiteSpace(p));
+                if (path != null)
+                    return path;
+            }
+            return Path.Combine(Path.GetTempPath(), "GxArchiver");
         }
 
         public bool IsRecording(Guid encoderId)
@@ -75,6 +142,7 @@ namespace Lantedor.Archiver.Entities
             lock (m_lock)
             {
                 m_recording.Clear();
+                m_currentFiles.Clear();
                 m_config = null;
             }
         }

@@ -47,6 +47,7 @@ namespace Lantedor.Media.Events
         StreamNotFound,
         ConnectionFailed,
         UnsupportedEncoding,
+        Error,
     }
 
     /// <summary>Why the player failed: a code and, when the player has one, a text of its own.</summary>

@@ -32,6 +32,11 @@ namespace Lantedor.Media.Export
         MaxConnectionLimitReached,
         InsufficientPrivilegeWithinTimeRange,
         ExportTechnicalError,
+        Aborted,
+        Skipped,
+        NoFootage,
+        Locked,
+        Unavailable,
     }
 
     /// <summary>A failed export, with its result.</summary>

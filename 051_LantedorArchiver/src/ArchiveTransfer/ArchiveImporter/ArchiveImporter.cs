@@ -15,6 +15,7 @@ using Lantedor.Diagnostics.Logging;
 using Lantedor.Media;
 using Lantedor.Media.BlockingCamera;
 using Lantedor.Media.Export;
+using Lantedor.Media.Exporters;
 using Lantedor.Net.Streaming.Rtsp;
 using Lantedor.Net.Streaming.Rtsp.Client;
 using Lantedor.Sentinel.Common.Config.Enumerations;

@@ -26,6 +26,14 @@ namespace Lantedor.Sentinel.Common.Config.Enumerations
         /// <summary>PTZ commands an agent sends on behalf of a user.</summary>
         public static readonly Guid AgentPtz = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a1000b");
         public static readonly Guid OverlayUpdate = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a1000c");
+        /// <summary>The encodings of a stream's media (051's media file import).</summary>
+        public static readonly Guid H264 = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a1000d");
+        public static readonly Guid Mpeg4 = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a1000e");
+        public static readonly Guid Mjpeg = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a1000f");
+        public static readonly Guid G711 = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a10010");
+        public static readonly Guid AAC = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a10011");
+        public static readonly Guid L16 = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a10012");
+        public static readonly Guid ADPCM_MS = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a10013");
 
         private static readonly Dictionary<Guid, string> s_names = typeof(StreamingType)
             .GetFields(BindingFlags.Public | BindingFlags.Static)

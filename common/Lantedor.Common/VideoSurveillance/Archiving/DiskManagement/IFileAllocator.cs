@@ -5,7 +5,7 @@ using System;
 namespace Lantedor.VideoSurveillance.Archiving.DiskManagement
 {
     /// <summary>Allocates an archive file on the archiver's disks for a described file.</summary>
-    public interface IFileAllocator
+    public interface IFileAllocator : Lantedor.Media.Export.IExportOutputPathProvider
     {
         IAsyncResult BeginAllocateArchiveFile(ExportedFileDescription description, ArchiverExportReasons reason, AsyncCallback callback, object state, string preferredFolder);
 

@@ -1,0 +1,229 @@
+// Part of the media engine stand-in: the trickling exporter, with which the archiver's
+// transfers (trickling, backup, restore; 051's archive importers) copy other archivers' video of
+// time ranges into their own archive, and the types it reports with. The engine's RTSP
+// playback of other archivers is not rebuilt: the stand-in reaches no archive source (the
+// owner list it answers is empty), so an export with ranges ends at once with NoFootage, and
+// one with none with Success; it reports the ranges' statistics as it ends.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Lantedor.Concurrency;
+using Lantedor.Media.Exporters;
+using Lantedor.StreamManagement.Playback.Data;
+using Lantedor.Video.IO.Helpers;
+using Lantedor.VideoSurveillance.Common;
+
+namespace Lantedor.Media.Export
+{
+    /// <summary>An archiver (or federated system) that holds video a transfer can export.</summary>
+    public class ExportArchiveOwner : IEquatable<ExportArchiveOwner>
+    {
+        public ExportArchiveOwner(Guid ownerId, bool isFederation)
+        {
+            OwnerId = ownerId;
+            IsFederation = isFederation;
+        }
+
+        public Guid OwnerId { get; }
+        public bool IsFederation { get; }
+
+        public bool Equals(ExportArchiveOwner other) => other != null && other.OwnerId == OwnerId;
+        public override bool Equals(object obj) => Equals(obj as ExportArchiveOwner);
+        public override int GetHashCode() => OwnerId.GetHashCode();
+        public override string ToString() => OwnerId.ToString();
+    }
+
+    /// <summary>The time ranges of one source of one owner to export.</summary>
+    public class ExportRange
+    {
+        public ExportRange(ExportArchiveOwner owner, UniqueSource source, List<DateTimeRange> ranges)
+        {
+            Owner = owner;
+            Source = source;
+            Ranges = ranges ?? new List<DateTimeRange>();
+        }
+
+        public ExportArchiveOwner Owner { get; }
+        public UniqueSource Source { get; }
+        public List<DateTimeRange> Ranges { get; }
+    }
+
+    /// <summary>The ranges to export, one entry per owner and source.</summary>
+    public class ExportRanges : IEnumerable<ExportRange>
+    {
+        private readonly List<ExportRange> m_ranges = new List<ExportRange>();
+
+        public int Count => m_ranges.Count;
+
+        /// <summary>The owner's ranges of the source, replacing those it had.</summary>
+        public void Set(ExportArchiveOwner owner, UniqueSource source, List<DateTimeRange> ranges)
+        {
+            Remove(owner, source);
+            m_ranges.Add(new ExportRange(owner, source, ranges));
+        }
+
+        /// <summary>Adds a range (none when null) to the owner's ranges of the source.</summary>
+        public void Add(ExportArchiveOwner owner, UniqueSource source, DateTimeRange range)
+        {
+            var entry = m_ranges.FirstOrDefault(r => Equals(r.Owner, owner) && Equals(r.Source, source));
+            if (entry == null)
+                m_ranges.Add(entry = new ExportRange(owner, source, null));
+            if (range != null)
+                entry.Ranges.Add(range);
+        }
+
+        public void Remove(ExportArchiveOwner owner, UniqueSource source)
+        {
+            m_ranges.RemoveAll(r => Equals(r.Owner, owner) && Equals(r.Source, source));
+        }
+
+        public int OwnersCount() => m_ranges.Select(r => r.Owner).Distinct().Count();
+
+        public IEnumerator<ExportRange> GetEnumerator() => m_ranges.ToList().GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    /// <summary>How a transfer exports: the pause allowed between sequences and the export's limits.</summary>
+    public class ArchiverTransferConfiguration
+    {
+        public int MinimumTimeBetweenSequencesSec { get; set; }
+        public int ArchiveMinutesPerTransfer { get; set; }
+        public bool ExportAllArchiveSources { get; set; }
+    }
+
+    /// <summary>A file the exporter wrote into the archive, with the source it holds.</summary>
+    public class ExportFileInfo
+    {
+        public string Filename { get; set; }
+        public Guid CollectionGuid { get; set; }
+        public Guid EncoderGuid { get; set; }
+        public Guid UsageGuid { get; set; }
+        public Guid OriginGuid { get; set; }
+        public Guid MediaTypeGuid { get; set; }
+        public int SourceId { get; set; }
+        public DateTime StartTime { get; set; }
+        public DateTime EndTime { get; set; }
+        public long FileSize { get; set; }
+        public List<Event> Events { get; set; } = new List<Event>();
+    }
+
+    public class ExportFileCreatedEventArgs : EventArgs
+    {
+        public ExportFileCreatedEventArgs(ExportFileInfo fileInfo) { FileInfo = fileInfo; }
+        public ExportFileInfo FileInfo { get; }
+    }
+
+    public class ExportFileClosedEventArgs : EventArgs
+    {
+        public ExportFileClosedEventArgs(ExportFileInfo fileInfo) { FileInfo = fileInfo; }
+        public ExportFileInfo FileInfo { get; }
+    }
+
+    public class ExportCollectionEventsEventArgs : EventArgs
+    {
+        public ExportCollectionEventsEventArgs(UniqueSource source, List<Event> collectionEvents)
+        {
+            Source = source;
+            CollectionEvents = collectionEvents;
+        }
+
+        public UniqueSource Source { get; }
+        public List<Event> CollectionEvents { get; }
+    }
+
+    public class ExportStatisticsEventArgs : EventArgs
+    {
+        public ExportStatisticsEventArgs(long totalBytesTransfered, double exportPercentComplete)
+        {
+            TotalBytesTransfered = totalBytesTransfered;
+            ExportPercentComplete = exportPercentComplete;
+        }
+
+        public long TotalBytesTransfered { get; }
+        public double ExportPercentComplete { get; }
+    }
+
+    public class ExportFilesCompletedEventArgs : EventArgs
+    {
+        public ExportFilesCompletedEventArgs(List<ExportFileInfo> files) { Files = files; }
+        public List<ExportFileInfo> Files { get; }
+    }
+
+    /// <summary>The media session an export runs in, with the security it presents.</summary>
+    public class MediaContext
+    {
+        public MediaContext(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; }
+        public object SecurityInfo { get; set; }
+    }
+
+    public sealed class TricklingExporterEngine : IDisposable
+    {
+        private readonly LeakyBucket m_bucket;
+
+        public TricklingExporterEngine(string friendlyName, MediaContext context, bool isBackup, bool allowSecondHand, LeakyBucket bucket)
+        {
+            FriendlyName = friendlyName;
+            Context = context;
+            IsBackup = isBackup;
+            AllowSecondHand = allowSecondHand;
+            m_bucket = bucket;
+        }
+
+        public string FriendlyName { get; }
+        public MediaContext Context { get; }
+        public bool IsBackup { get; }
+        public bool AllowSecondHand { get; }
+
+        public event EventHandler<ExportEndedEventArgs> ExportEnded;
+        public event EventHandler<ExportFileCreatedEventArgs> FileCreated;
+        public event EventHandler<ExportFileClosedEventArgs> FileClosed;
+        public event EventHandler<ExportCollectionEventsEventArgs> CollectionEventsReceived;
+        public event EventHandler<ExportStatisticsEventArgs> StatisticsReceived;
+        public event EventHandler<ExportStatisticsEventArgs> StatisticsCompleted;
+        public event EventHandler<ExportFilesCompletedEventArgs> FilesCompleted;
+
+        /// <summary>A callflow whose result is the owners reached with their sources: none here.</summary>
+        public IEnumerator<IContinuation> ConnectToAvailableArchiveSources(object streamEndPoint, Guid agentId, object filter = null)
+        {
+            yield return new CallFlowReturn(new List<KeyValuePair<ExportArchiveOwner, List<Source>>>());
+        }
+
+        /// <summary>Keeps the ranges as given (no owner is reached to narrow them to its sequences).</summary>
+        public void UpdateRanges(ExportRanges ranges, ExportRanges rangesNotFiltered, object sequenceFilter, object timezone, CancellationToken cancelToken,
+            int minimumTimeBetweenSequencesSec, bool isFederated, int userLevel)
+        {
+            if (rangesNotFiltered != null)
+                foreach (var range in ranges)
+                    rangesNotFiltered.Set(range.Owner, range.Source, range.Ranges.ToList());
+        }
+
+        /// <summary>Exports the ranges and waits for the end: no owner answers, so nothing is written.</summary>
+        public ExportResult ExportSync(ArchiverTransferConfiguration configuration, ExportRanges ranges, TimeSpan availableTime, CancellationToken cancelToken,
+            Dictionary<UniqueSource, HashSet<DateTimeRange>> lastOwnedSequenceEndTimePerSource = null)
+        {
+            var result = cancelToken.IsCancellationRequested ? ExportResult.Aborted : ranges.Any(r => r.Ranges.Count > 0) ? ExportResult.NoFootage : ExportResult.Success;
+            StatisticsCompleted?.Invoke(this, new ExportStatisticsEventArgs(0, 100));
+            FilesCompleted?.Invoke(this, new ExportFilesCompletedEventArgs(new List<ExportFileInfo>()));
+            ExportEnded?.Invoke(this, new ExportEndedEventArgs(result));
+            return result;
+        }
+
+        public void Dispose()
+        {
+            ExportEnded = null;
+            FileCreated = null;
+            FileClosed = null;
+            CollectionEventsReceived = null;
+            StatisticsReceived = null;
+            StatisticsCompleted = null;
+            FilesCompleted = null;
+        }
+    }
+}

@@ -1,0 +1,481 @@
+// Part of the media engine stand-in: what 051's media file import and test archive generation
+// call of the engine — the archive file writer, the media file reader, the RTP packetizers and
+// frame builder, the video generators. The engine's codecs and its archive format are not
+// rebuilt: files here are the stand-in's G64 layout (see Export.cs: "G64S", then each frame's UTC
+// ticks, length and bytes), the reader reads that layout, a packetizer cuts a frame into RTP
+// packets of at most 1400 bytes, the builder joins packets into frames at the marker bit, and the
+// generators write frames of a counter's bytes at the frame rate asked for.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Lantedor.Media.Events;
+using Lantedor.Memory;
+using Lantedor.Net.Streaming.Rtp;
+using Lantedor.Video.IO;
+
+namespace Lantedor.Video.IO
+{
+    public class OCTimeZoneInfo
+    {
+        public ushort[] DaylightDate { get; set; }
+        public ushort[] StandardDate { get; set; }
+        public ulong TimezoneIndex { get; set; }
+    }
+
+    /// <summary>What an archive file holds: its source and the time zone of its camera.</summary>
+    public class G64FileInfo
+    {
+        public Guid CollectionGuid { get; set; }
+        public string CollectionName { get; set; }
+        public Guid EncoderGuid { get; set; }
+        public string EncoderName { get; set; }
+        public Guid UsageGuid { get; set; }
+        public Guid OriginGuid { get; set; }
+        public Guid MediaTypeGuid { get; set; }
+        public OCTimeZoneInfo OcTimeZoneInfo { get; set; }
+        public bool Encrypted { get; set; }
+    }
+
+    public class VideoRotation
+    {
+        public VideoRotation(int angle)
+        {
+            Angle = angle;
+        }
+
+        public int Angle { get; }
+    }
+
+    /// <summary>One frame to write: its RTP packets and time.</summary>
+    public sealed class G64FrameInfo : IDisposable
+    {
+        public G64FrameInfo(RtpFrame frame)
+        {
+            Frame = frame;
+            FrameTime = frame.Count > 0 ? frame[0].Buffer.FrameTime : DateTime.MinValue;
+        }
+
+        public G64FrameInfo(IEnumerable<RtpPacket> packets) : this(new RtpFrame(null, packets))
+        {
+        }
+
+        public RtpFrame Frame { get; }
+        public DateTime FrameTime { get; set; }
+        public bool KeyFrame { get; set; }
+        public int CompressionType { get; set; }
+
+        /// <summary>Drops what a database time cannot hold (below the millisecond).</summary>
+        public void AdjustFrameTimeToSqlTime()
+        {
+            FrameTime = new DateTime(FrameTime.Ticks - FrameTime.Ticks % TimeSpan.TicksPerMillisecond, FrameTime.Kind);
+        }
+
+        /// <summary>The frame's payload: the packets' payloads in order.</summary>
+        public byte[] Payload()
+        {
+            return Frame.SelectMany(p => p.Buffer.Data.Skip(p.PayloadOffset).Take(p.PayloadSize)).ToArray();
+        }
+
+        public void Dispose()
+        {
+            Frame.Dispose();
+        }
+    }
+
+    public interface IG64FileWriter : IDisposable
+    {
+        /// <summary>Writes the frame; answers the bytes written.</summary>
+        long AddFrame(G64FrameInfo frame);
+        void Close();
+    }
+
+    public sealed class G64FileWriter : IG64FileWriter
+    {
+        private BinaryWriter m_writer;
+
+        public G64FileWriter(string path, G64FileInfo info)
+        {
+            Path = path;
+            Info = info;
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(path)));
+            m_writer = new BinaryWriter(File.Create(path));
+            m_writer.Write(new[] { (byte)'G', (byte)'6', (byte)'4', (byte)'S' });
+        }
+
+        public string Path { get; }
+        public G64FileInfo Info { get; }
+
+        public long AddFrame(G64FrameInfo frame)
+        {
+            var payload = frame.Payload();
+            m_writer.Write(frame.FrameTime.ToUniversalTime().Ticks);
+            m_writer.Write(payload.Length);
+            m_writer.Write(payload);
+            return payload.Length + 12;
+        }
+
+        public void Close()
+        {
+            m_writer?.Dispose();
+            m_writer = null;
+        }
+
+        public void Dispose()
+        {
+            Close();
+        }
+    }
+}
+
+namespace Lantedor.Media.Events
+{
+    /// <summary>A frame read from a media file.</summary>
+    public class MediaFrameReceivedEventArgs : EventArgs
+    {
+        public MediaFrameReceivedEventArgs(byte[] frameData, DateTime frameTime, DateTime frameDecodeTime)
+        {
+            FrameData = frameData;
+            FrameTime = frameTime;
+            FrameDecodeTime = frameDecodeTime;
+        }
+
+        public byte[] FrameData { get; }
+        public DateTime FrameTime { get; }
+        public DateTime FrameDecodeTime { get; }
+    }
+}
+
+namespace Lantedor.Media.Readers
+{
+    /// <summary>Reads a video file of the stand-in's G64 layout: one video stream (MJPEG), no audio.</summary>
+    public sealed class VideoFileReader : IDisposable
+    {
+        private List<KeyValuePair<DateTime, byte[]>> m_frames = new List<KeyValuePair<DateTime, byte[]>>();
+        private int m_next;
+
+        public event EventHandler<MediaFrameReceivedEventArgs> VideoFrameReceived;
+        public event EventHandler<MediaFrameReceivedEventArgs> AudioFrameReceived;
+
+        /// <summary>False when the file is missing or not of that layout.</summary>
+        public bool OpenFile(string path)
+        {
+            if (!File.Exists(path))
+                return false;
+            try
+            {
+                m_frames = Lantedor.Media.Export.G64File.Read(path);
+                m_next = 0;
+                return true;
+            }
+            catch (InvalidDataException)
+            {
+                return false;
+            }
+        }
+
+        public bool IsVideoStreamPresent() => m_frames.Count > 0;
+        public bool IsAudioStreamPresent() => false;
+        public DateTime GetVideoUTCCreationTime() => m_frames.Count > 0 ? m_frames[0].Key : DateTime.MinValue;
+        public TimeSpan GetVideoDuration() => m_frames.Count > 1 ? m_frames[m_frames.Count - 1].Key - m_frames[0].Key : TimeSpan.Zero;
+        public DateTime GetAudioUTCCreationTime() => DateTime.MinValue;
+        public TimeSpan GetAudioDuration() => TimeSpan.Zero;
+        public Guid GetVideoMediaType() => Lantedor.Sentinel.Common.Config.Enumerations.StreamingType.Mjpeg;
+        public Guid GetAudioMediaType() => Guid.Empty;
+        public int GetVideoWidth() => 0;
+        public int GetVideoHeight() => 0;
+        public int GetVideoPixelFormat() => 0;
+        public int GetVideoRotationAngle() => 0;
+        public int GetVideoRtpClock() => 90000;
+        public int GetAudioRtpClock() => 8000;
+        public int GetAudioChannelCount() => 0;
+        public string GetAudioSDP() => string.Empty;
+
+        /// <summary>Hands the next frame to VideoFrameReceived; false at the end.</summary>
+        public bool ReadNextFrame()
+        {
+            if (m_next >= m_frames.Count)
+                return false;
+            var frame = m_frames[m_next++];
+            VideoFrameReceived?.Invoke(this, new MediaFrameReceivedEventArgs(frame.Value, frame.Key, frame.Key));
+            return true;
+        }
+
+        public void Dispose()
+        {
+            m_frames.Clear();
+        }
+    }
+}
+
+namespace Lantedor.Media.Packetizers
+{
+    public abstract class RtpPacketizerBase : IDisposable
+    {
+        public const int MaximumPayload = 1400;
+        private IBufferPool m_pool;
+        private ushort m_sequence;
+        private RtpTimeComputer m_clock;
+        private int m_payloadType;
+
+        public event EventHandler<RtpPacketReceivedEventArgs> RtpPacketReceived;
+
+        public string Sdp { get; private set; }
+        public VideoRotation Rotation { get; private set; }
+
+        public bool OpenRTPOutput(Guid mediaType, int clockRate, IBufferPool pool)
+        {
+            m_pool = pool;
+            m_clock = new RtpTimeComputer(clockRate);
+            m_payloadType = mediaType == Lantedor.Sentinel.Common.Config.Enumerations.StreamingType.Mjpeg ? 26 : 96;
+            return true;
+        }
+
+        public void SetSDP(string sdp) => Sdp = sdp;
+        public void SetVideoRotation(VideoRotation rotation) => Rotation = rotation;
+
+        /// <summary>Cuts the frame into packets (the last one marked) and hands each on.</summary>
+        public bool WriteRawFrame(byte[] data, DateTime frameTime, DateTime decodeTime)
+        {
+            if (m_pool == null || data == null)
+                return false;
+            var timestamp = m_clock.ComputeRtspTimeStamp(frameTime);
+            var size = PacketPayloadSize(data.Length);
+            for (int offset = 0; offset < data.Length || offset == 0; offset += size)
+            {
+                var count = Math.Min(size, data.Length - offset);
+                var last = offset + count >= data.Length;
+                var packet = RtpPacket.Create(m_pool, m_payloadType, last, m_sequence++, timestamp, 0, data, offset, count, frameTime);
+                RtpPacketReceived?.Invoke(this, new RtpPacketReceivedEventArgs(packet));
+                if (last)
+                    break;
+            }
+            return true;
+        }
+
+        protected abstract int PacketPayloadSize(int frameSize);
+
+        public void EndWriteOutput()
+        {
+        }
+
+        public void Dispose()
+        {
+            RtpPacketReceived = null;
+        }
+    }
+
+    public class RtpPacketizer : RtpPacketizerBase
+    {
+        protected override int PacketPayloadSize(int frameSize) => MaximumPayload;
+    }
+
+    /// <summary>One packet a frame, whatever its size.</summary>
+    public class DumbRtpPacketizer : RtpPacketizerBase
+    {
+        protected override int PacketPayloadSize(int frameSize) => Math.Max(1, frameSize);
+    }
+
+    /// <summary>Joins RTP packets into frames: a frame ends at a marked packet (or a new timestamp).</summary>
+    public sealed class RtpFrameBuilder : IDisposable
+    {
+        private readonly IBufferPool m_pool;
+        private readonly List<RtpPacket> m_pending = new List<RtpPacket>();
+
+        public RtpFrameBuilder(IBufferPool pool, bool keyFrameOnFirst)
+        {
+            m_pool = pool;
+            KeyFrameOnFirst = keyFrameOnFirst;
+        }
+
+        public bool KeyFrameOnFirst { get; }
+        public Guid MediaType { get; private set; }
+        public int PayloadType { get; private set; }
+        public int FramesBuilt { get; private set; }
+
+        public event EventHandler<RtpFrameReceivedEventArgs> RtpFrameReceived;
+
+        public void UpdateFrameBuilder(Guid mediaType) => MediaType = mediaType;
+        public void UpdateFrameBuilder(int payloadType) => PayloadType = payloadType;
+
+        public void Add(RtpPacket packet)
+        {
+            if (m_pending.Count > 0 && m_pending[0].Timestamp != packet.Timestamp)
+                Flush();
+            m_pending.Add(packet);
+            if (packet.Marker)
+                Flush();
+        }
+
+        public void Flush()
+        {
+            if (m_pending.Count == 0)
+                return;
+            var frame = new RtpFrame(m_pool, m_pending);
+            m_pending.Clear();
+            var keyFrame = KeyFrameOnFirst && FramesBuilt == 0 || MediaType == Lantedor.Sentinel.Common.Config.Enumerations.StreamingType.Mjpeg;
+            FramesBuilt++;
+            RtpFrameReceived?.Invoke(this, new RtpFrameReceivedEventArgs(frame, keyFrame));
+        }
+
+        public void Dispose()
+        {
+            foreach (var packet in m_pending)
+                packet.Dispose();
+            m_pending.Clear();
+        }
+    }
+}
+
+namespace Lantedor.Media.Metadata
+{
+    /// <summary>A metadata frame (such as an encryption key frame) as bytes to packetize.</summary>
+    public class MetadataFrame
+    {
+        public MetadataFrame(byte[] data)
+        {
+            Data = data;
+        }
+
+        public byte[] Data { get; }
+    }
+}
+
+namespace Lantedor.Video.IO.Metadata.EncryptionSpecificTypes
+{
+    /// <summary>An encryption key as stored in an archive: encrypted with the archive's certificate.</summary>
+    public class EncryptionKeyInfo
+    {
+        public EncryptionKeyInfo(byte[] encryptedKey)
+        {
+            EncryptedKey = encryptedKey;
+        }
+
+        public byte[] EncryptedKey { get; }
+    }
+}
+
+namespace Lantedor.VideoGeneration
+{
+    public enum VideoScenario
+    {
+        Archiving,
+    }
+
+    /// <summary>A generated file: where it goes, its frame rate and bit rate, the sequences it holds.</summary>
+    public class VideoFileParameters
+    {
+        private readonly List<KeyValuePair<string, DateTimeRange>> m_sequences = new List<KeyValuePair<string, DateTimeRange>>();
+
+        public VideoFileParameters(VideoScenario scenario, int frameRate, int bitRate, string folder, G64FileInfo fileInfo)
+        {
+            Scenario = scenario;
+            FrameRate = frameRate;
+            BitRate = bitRate;
+            Folder = folder;
+            FileInfo = fileInfo;
+        }
+
+        public VideoScenario Scenario { get; }
+        public int FrameRate { get; }
+        public int BitRate { get; }
+        public string Folder { get; }
+        public G64FileInfo FileInfo { get; }
+        public IReadOnlyList<KeyValuePair<string, DateTimeRange>> Sequences => m_sequences;
+
+        public void AddSequence(string filePath, DateTimeRange sequence)
+        {
+            m_sequences.Add(new KeyValuePair<string, DateTimeRange>(filePath, sequence));
+        }
+    }
+
+    /// <summary>Writes the files of the parameters: for each sequence, a frame every 1/frame rate second of it.</summary>
+    public sealed class VideoFileGenerator
+    {
+        public IAsyncResult BeginGenerateFile(VideoFileParameters parameters, AsyncCallback callback, object state)
+        {
+            var result = new AsyncResult<int>(callback, state);
+            Task.Run(() =>
+            {
+                try
+                {
+                    result.Complete(Generate(parameters));
+                }
+                catch (Exception ex)
+                {
+                    result.Complete(ex);
+                }
+            });
+            return result;
+        }
+
+        /// <summary>The number of frames written.</summary>
+        public int EndGenerateFile(IAsyncResult result)
+        {
+            return ((AsyncResult<int>)result).EndInvoke();
+        }
+
+        public static int Generate(VideoFileParameters parameters)
+        {
+            var frames = 0;
+            var step = TimeSpan.FromSeconds(1.0 / Math.Max(1, parameters.FrameRate));
+            var frameSize = Math.Max(1, parameters.BitRate / 8 / Math.Max(1, parameters.FrameRate));
+            foreach (var file in parameters.Sequences.GroupBy(s => s.Key))
+            {
+                System.IO.Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(file.Key)));
+                using (var writer = new BinaryWriter(File.Create(file.Key)))
+                {
+                    writer.Write(new[] { (byte)'G', (byte)'6', (byte)'4', (byte)'S' });
+                    foreach (var sequence in file.Select(s => s.Value))
+                    {
+                        for (var time = sequence.StartTime; time < sequence.EndTime; time += step)
+                        {
+                            writer.Write(time.ToUniversalTime().Ticks);
+                            writer.Write(frameSize);
+                            writer.Write(Enumerable.Repeat((byte)(frames & 0xFF), frameSize).ToArray());
+                            frames++;
+                        }
+                    }
+                }
+            }
+            return frames;
+        }
+    }
+
+    /// <summary>Makes the RTP packets of generated JPEG frames.</summary>
+    public sealed class JpegGenerator : IDisposable
+    {
+        private readonly IBufferPool m_pool;
+        private readonly RtpTimeComputer m_clock;
+
+        public JpegGenerator(IBufferPool pool, RtpTimeComputer clock)
+        {
+            m_pool = pool;
+            m_clock = clock;
+        }
+
+        /// <summary>The picture as JPEG, in RTP packets (payload type 26) of at most 1400 bytes, numbered from the index.</summary>
+        public List<RtpPacket> GetJpegFrameFromBitmap(DateTime frameTime, System.Drawing.Bitmap bitmap, ushort sequenceIndex)
+        {
+            byte[] jpeg;
+            using (var stream = new MemoryStream())
+            {
+                bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
+                jpeg = stream.ToArray();
+            }
+            var timestamp = m_clock.ComputeRtspTimeStamp(frameTime);
+            var packets = new List<RtpPacket>();
+            for (int offset = 0; offset < jpeg.Length; offset += Lantedor.Media.Packetizers.RtpPacketizerBase.MaximumPayload)
+            {
+                var count = Math.Min(Lantedor.Media.Packetizers.RtpPacketizerBase.MaximumPayload, jpeg.Length - offset);
+                packets.Add(RtpPacket.Create(m_pool, 26, offset + count >= jpeg.Length, sequenceIndex++, timestamp, 0, jpeg, offset, count, frameTime));
+            }
+            return packets;
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}
