@@ -10,6 +10,7 @@ using Lantedor.ServiceModel;
 using Lantedor.ServiceModel.Publishing;
 using Lantedor.ServiceModel.Publishing.Core;
 using Lantedor.ServiceModel.ServiceInterfaces;
+using Lantedor.VideoSurveillance.UnitControl.UnitControlAgentProxy;
 using Lantedor.StreamManagement.Provider.BlockCamera;
 using System;
 using System.Threading;

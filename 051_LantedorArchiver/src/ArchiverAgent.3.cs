@@ -15,6 +15,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using StreamUsage = Lantedor.Media.StreamUsage;
 using Timer = System.Timers.Timer;
 
 namespace Lantedor.Archiver
@@ -154,6 +155,7 @@ namespace Lantedor.Archiver
                 if (AgentId == Guid.Empty)
                     AgentId = config.AgentId;
                 m_archiverGuid = config.AgentId;
+                CreateComponents(config);
                 WorkerThread = new WorkerThread("ArchiverAgent " + config.AgentId);
                 WorkerThread.UnhandledException += WorkerThreadUnhandledException;
                 pending = new List<Action>(m_pendingWork);

@@ -168,7 +168,7 @@ namespace Lantedor.Archiver
 
         private readonly Timer m_timerDelayedDump;
 
-        private readonly ProcessInstanceCleaner m_processInstanceCleaner;
+        private ProcessInstanceCleaner m_processInstanceCleaner;
         /// <summary>
         /// These are the number of attempts and the delay between them, in milliseconds, for
         /// connecting to the diagnostic domain.

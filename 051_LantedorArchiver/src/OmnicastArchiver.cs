@@ -348,7 +348,7 @@ namespace Lantedor.Archiver
         /// <summary>Transfers are not done by the engine stand-in: the request is answered as failed.</summary>
         public void TransferVideo(Guid sourceEncoder, Guid destinationEncoder, string destinationEncoderName, Guid context)
         {
-            TransferVideoError?.Invoke(this, new TransferVideoErrorEventArgs(default(TransferVideoStatusCode), context));
+            TransferVideoError?.Invoke(this, new TransferVideoErrorEventArgs(default(TransferVideoErrorEventArgs.TransferVideoStatusCode), context));
         }
 
         public void StartTricklingAction(TricklingAction tricklingCommand)

@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using Lantedor.Archiver.Database;
 using Lantedor.Archiver.Database.Data;
 using Lantedor.StreamManagement.Playback.Data;
+using Lantedor.Video.IO;
 using Lantedor.StreamManagement.Provider.Playback.Searching;
 using Lantedor.VideoSurveillance.Common.Enumerations;
 using DbEvent = Lantedor.Archiver.Database.Data.Event;
@@ -55,8 +56,8 @@ namespace Lantedor.StreamManagement.Provider.Data
 
         public IAsyncResult BeginUpdateVideoFiles(List<VideoFile> files, VideoFileSearchCriteria criteria, AsyncCallback callback, object state)
         {
-            var source = new UniqueSource { Encoder = criteria.SourceCollection };
-            return m_database.BeginUpdateData(files.Select(f => ToDb(f.Source != null ? f.Source.ToUniqueSource() : source, f)).ToList(), callback, state);
+            var source = new UniqueSource(criteria.SourceCollection, criteria.SourceCollection, Guid.Empty, Guid.Empty, Guid.Empty, 0);
+            return m_database.BeginUpdateData(files.Select(f => ToDb(f.Source != null ? new UniqueSource(f.Source.SourceGuid, f.Source.EncoderGuid, f.Source.UsageGuid, f.Source.OriginGuid, f.Source.MediaTypeGuid, (int)f.Source.OriginType) : source, f)).ToList(), callback, state);
         }
 
         public int EndUpdateVideoFiles(IAsyncResult result)

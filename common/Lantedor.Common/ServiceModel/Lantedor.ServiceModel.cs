@@ -230,7 +230,7 @@ namespace Lantedor.ServiceModel.Publishing
         {
         }
 
-        protected ILogger ServiceLogger
+        protected IInstanceLogger ServiceLogger
         {
             get { return m_serviceLogger ?? (m_serviceLogger = GlobalLogManager.CreateInstanceLogger(this)); }
         }

@@ -163,7 +163,7 @@ namespace Lantedor.VideoSurveillance.Archiving.DiskManagement
                 return false;
             try
             {
-                Directory.CreateDirectory(folder);
+                System.IO.Directory.CreateDirectory(folder);
                 return true;
             }
             catch (Exception)
@@ -280,7 +280,7 @@ namespace Lantedor.VideoSurveillance.Archiving.DiskManagement
                     return new ExportFilePathInfo(ExportFilePathStatus.NotEnoughSpace, null, false);
             }
             var path = Path.Combine(folder, description.EncoderId.ToString(), description.StartTime.ToUniversalTime().ToString("yyyyMMdd_HHmmss") + (description.IsEncrypted ? ".eg64" : ".g64"));
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            System.IO.Directory.CreateDirectory(Path.GetDirectoryName(path));
             return new ExportFilePathInfo(ExportFilePathStatus.Succeeded, path, false);
         }
 
@@ -288,7 +288,7 @@ namespace Lantedor.VideoSurveillance.Archiving.DiskManagement
         {
             try
             {
-                Directory.CreateDirectory(folder);
+                System.IO.Directory.CreateDirectory(folder);
                 return new DriveInfo(Path.GetPathRoot(Path.GetFullPath(folder))).AvailableFreeSpace;
             }
             catch (Exception)

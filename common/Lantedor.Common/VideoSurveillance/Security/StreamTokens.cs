@@ -41,13 +41,18 @@ namespace Lantedor.VideoSurveillance.Common.Security
     /// Asks a role for a token for an entity, in the Begin/End pattern; the request itself is the
     /// role's token service, given as a function.
     /// </summary>
-    public class SecurityTokenRequester
+    public class SecurityTokenRequester : IDisposable
     {
         private readonly Func<Guid, Task<SecurityTokenResult>> m_request;
 
         public SecurityTokenRequester(Func<Guid, Task<SecurityTokenResult>> request)
         {
             m_request = request ?? throw new ArgumentNullException(nameof(request));
+        }
+
+        /// <summary>Nothing is held: requests in progress end on their own.</summary>
+        public void Dispose()
+        {
         }
 
         public IAsyncResult BeginSecurityTokenRequest(Guid entityId, AsyncCallback callback, object state)
