@@ -51,7 +51,7 @@ namespace Lantedor.Epsilon.ModuleIntrusionDetection.DrillsDown
         /// <returns>
         /// Whether the drill down tree node is valid or not
         /// </returns>
-        public override bool CanInsert(Platform.Interfaces.DrillDown.IDrillDownTreeNode node)
+        public override bool CanInsert(Lantedor.Platform.Interfaces.DrillDown.IDrillDownTreeNode node)
         {
             var categoryDrillDownTreeNode = node as CategoryDrillDownTreeNode;
             if (categoryDrillDownTreeNode != null)
@@ -90,7 +90,7 @@ namespace Lantedor.Epsilon.ModuleIntrusionDetection.DrillsDown
         /// <returns>
         /// Whether the drill down tree node can be removed or not.
         /// </returns>
-        public override bool CanRemove(Platform.Interfaces.DrillDown.IDrillDownTreeNode drillDownTreeNode)
+        public override bool CanRemove(Lantedor.Platform.Interfaces.DrillDown.IDrillDownTreeNode drillDownTreeNode)
         {
             var entityDrillDown = drillDownTreeNode as EntityDrillDownTreeNode;
 
