@@ -9,12 +9,15 @@ using Microsoft.FSharp.Core;
 
 /// <summary>
 /// The web setup of a VertX unit (its admin pages): the settings are "key=value" lines read from
-/// {Scheme}://unit/setup/config and written back there; the unit's certificate is checked by the
-/// caller's callback. A setting of the host may point Scheme at plain http.
+/// {Scheme}://unit[:Port]/setup/config and written back there; the unit's certificate is checked
+/// by the caller's callback. A setting of the host may point Scheme and Port elsewhere (plain http).
 /// </summary>
 public static class VertxSetupAccessor
 {
     public static string Scheme { get; set; } = "https";
+
+    /// <summary>The web setup's port; the scheme's own when null.</summary>
+    public static int? Port { get; set; }
 
     private static readonly string[] s_unsafeProtocols = { "Telnet", "Ftp", "Ssh" };
 
@@ -74,7 +77,7 @@ public static class VertxSetupAccessor
         try
         {
             wc.Credentials = new NetworkCredential(user, password);
-            var address = Scheme + "://" + ip + "/setup/" + page;
+            var address = Scheme + "://" + ip + (Port.HasValue ? ":" + Port : string.Empty) + "/setup/" + page;
             return body == null ? wc.DownloadString(address) : wc.UploadString(address, body);
         }
         finally

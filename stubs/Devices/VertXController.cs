@@ -14,7 +14,7 @@ using System.Threading;
 namespace Devices
 {
     /// <summary>
-    /// Devices VertXController CONTROLPORT [DISCOVERYPORT] (the controller's are 4050 and 4070).
+    /// Devices VertXController CONTROLPORT [DISCOVERYPORT [WEBPORT]] (the controller's are 4050, 4070 and 443).
     /// Control channel (TCP), one request line at a time, each answered with "OK length" and that
     /// many bytes or "ERR reason": LOGIN user password (admin/vertx; the answer is its MAC), GET
     /// path, PUT path length + bytes, DEL path, PING, REBOOT (answers, then drops the connection),
@@ -23,8 +23,14 @@ namespace Devices
     /// handler installed, 0012 restart of the critical tasks, 0006 EEPROM read, 9990 door unlock,
     /// other known codes acknowledged), SIM INPUT n 0|1 (a door input changes, as a person at the
     /// door would make it). Every alarm ("1060;sequence;...") is pushed to the logged-in sessions
-    /// as "ALARM length" + text, and kept in its log. Discovery (UDP): any datagram gets the
-    /// device-info message back.
+    /// as "ALARM length" + text, and kept in its log; one raised while no session is logged in
+    /// waits for message 0061, which sends the waiting ones. Discovery (UDP): any datagram gets the
+    /// device-info message back. Web setup (HTTP, basic login admin/vertx): /setup/config reads
+    /// ("key=value" lines) and, posted to, changes its settings; /setup/addunconfigured.
+    /// The controller holds one interface board (message 0066 on chain 0: "V100,1,8,4,2": 8
+    /// inputs, 4 outputs, 2 readers), its identity and configuration files, and takes 0090 (output:
+    /// target;function;state, 1 pulse for state seconds, 2 on, 3 off), 0041 (logical input:
+    /// number;0|1) and 0005 (EEPROM write: interface;2;address;value).
     /// </summary>
     public sealed class VertXController : IDevice
     {
@@ -43,6 +49,14 @@ namespace Devices
         private readonly bool[] m_inputs = new bool[8];
         private readonly bool[] m_outputs = new bool[4];
         private readonly Dictionary<ushort, ulong> m_eeprom = new Dictionary<ushort, ulong> { { 0x0022, 0xC800580200000000 }, { 0x7E00, 0x0100000000000000 } };
+        private readonly HashSet<uint> m_logicalInputs = new HashSet<uint>();
+        private readonly List<string> m_waitingAlarms = new List<string>();
+        private readonly Dictionary<string, string> m_webConfig = new Dictionary<string, string>
+        {
+            { "IPAddr", "" }, { "Subnet", "255.255.255.0" }, { "Gateway", "0.0.0.0" }, { "VertXAddr", "Static" },
+            { "EncKey", "" }, { "ServerIP", "" }, { "EncComms", "No" }, { "Telnet", "no" }, { "Ftp", "no" }, { "Ssh", "no" }, { "Http", "yes" },
+        };
+        private HttpListener m_web;
         private TimeSpan m_clockOffset;
         private int m_sequence;
         private TcpListener m_listener;
@@ -66,9 +80,37 @@ namespace Devices
             lock (m_lock) return m_outputs[output - 1];
         }
 
+        /// <summary>The logical inputs of the IO linker that are set (maintenance modes).</summary>
+        public ISet<uint> LogicalInputs
+        {
+            get { lock (m_lock) return new HashSet<uint>(m_logicalInputs); }
+        }
+
+        public IDictionary<string, string> WebConfig
+        {
+            get { lock (m_lock) return new Dictionary<string, string>(m_webConfig); }
+        }
+
         public void Start(IPAddress address, int[] ports)
         {
             m_address = address;
+            lock (m_lock)
+            {
+                m_webConfig["IPAddr"] = address.ToString();
+                m_files["/mnt/flash/config/InternalId"] = Encoding.ASCII.GetBytes("Model=" + Model + "\nFirmware=" + Firmware + "\n");
+                m_files["/mnt/flash/config/CfgFile.ini"] = Encoding.ASCII.GetBytes("IdentDB=/mnt/data/config/IdentDB\nAccessDB=/mnt/data/config/AccessDB\n");
+                m_files["/mnt/flash/TaskConfig/CommHosts"] = Encoding.ASCII.GetBytes("Host1=1,5,6,*,*,0.0.0.0,1,*,\n");
+                m_files["/mnt/flash/TaskConfig/CommCfg"] = Encoding.ASCII.GetBytes("Encrypted=0\n");
+                m_files["/var/log/messages"] = Encoding.ASCII.GetBytes("controller started\n");
+            }
+            if (ports.Length > 2)
+            {
+                m_web = new HttpListener();
+                m_web.Prefixes.Add("http://" + address + ":" + ports[2] + "/setup/");
+                m_web.AuthenticationSchemes = AuthenticationSchemes.Basic;
+                m_web.Start();
+                new Thread(ServeWeb) { IsBackground = true, Name = "VertXController web" }.Start();
+            }
             m_listener = new TcpListener(address, ports[0]);
             m_listener.Start();
             new Thread(Accept) { IsBackground = true, Name = "VertXController" }.Start();
@@ -96,6 +138,8 @@ namespace Devices
             m_disposed = true;
             m_listener?.Stop();
             m_discovery?.Close();
+            if (m_web != null && m_web.IsListening)
+                m_web.Close();
             lock (m_lock)
             {
                 foreach (var session in m_sessions)
@@ -244,6 +288,51 @@ namespace Devices
                     return Reply(code, "00;" + value.ToString("X16") + ";");
                 case "0060":
                     return Reply("0062", "-1206;");
+                case "0066":
+                    // Fields: chain; - one board on chain 0.
+                    return Reply(code, fields[2] == "0" ? "0;V100,1,8,4,2;" : "0;;");
+                case "0090":
+                    // Fields: target;function;state.
+                    var target = int.Parse(fields[2]);
+                    var function = int.Parse(fields[3]);
+                    var state = int.Parse(fields[4]);
+                    if (target < 1 || target > m_outputs.Length || function < 1 || function > 3)
+                        return Reply(code, "-1;");
+                    bool before;
+                    lock (m_lock)
+                        before = m_outputs[target - 1];
+                    if (function == 1)
+                    {
+                        SetOutput(target, true);
+                        new Timer(_ => SetOutput(target, false), null, Math.Max(state, 1) * 1000, Timeout.Infinite);
+                        return Reply(code, "1;");
+                    }
+                    SetOutput(target, function == 2);
+                    return Reply(code, before == (function == 2) ? "2;" : "1;");
+                case "0041":
+                    // Fields: logical input;0|1.
+                    lock (m_lock)
+                    {
+                        if (fields[3] == "1")
+                            m_logicalInputs.Add(uint.Parse(fields[2]));
+                        else
+                            m_logicalInputs.Remove(uint.Parse(fields[2]));
+                    }
+                    return Reply(code, "0;");
+                case "0005":
+                    // Fields: interface;2;address;value.
+                    lock (m_lock)
+                        m_eeprom[ushort.Parse(fields[4], NumberStyles.HexNumber)] = ulong.Parse(fields[5], NumberStyles.HexNumber) << 48;
+                    return Reply(code, "0;");
+                case "0061":
+                    List<string> waiting;
+                    lock (m_lock)
+                    {
+                        waiting = m_waitingAlarms.ToList();
+                        m_waitingAlarms.Clear();
+                    }
+                    new Thread(() => waiting.ForEach(a => Push(a))) { IsBackground = true }.Start();
+                    return Reply(code, "0;");
                 case "0012":
                     var reply = Reply(code, "0;");
                     foreach (var task in new[] { 3, 4, 5, 6, 2, 9, 1, 7, 98 })
@@ -311,8 +400,20 @@ namespace Devices
             {
                 alarm = "1060;" + (++m_sequence).ToString("D6") + ";" + fields;
                 m_log.Add(alarm);
-                sessions = m_sessions.ToList();
+                if (m_sessions.Count == 0)
+                {
+                    m_waitingAlarms.Add(alarm);
+                    return;
+                }
             }
+            Push(alarm);
+        }
+
+        private void Push(string alarm)
+        {
+            List<Session> sessions;
+            lock (m_lock)
+                sessions = m_sessions.ToList();
             foreach (var session in sessions)
             {
                 try
@@ -323,6 +424,49 @@ namespace Devices
                 {
                     // That session is going away.
                 }
+            }
+        }
+
+        private void ServeWeb()
+        {
+            while (!m_disposed)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = m_web.GetContext();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                var identity = context.User?.Identity as HttpListenerBasicIdentity;
+                var response = context.Response;
+                string body = null;
+                if (identity == null || identity.Name != UserName || identity.Password != Password)
+                    response.StatusCode = 401;
+                else if (context.Request.Url.AbsolutePath == "/setup/config")
+                {
+                    lock (m_lock)
+                    {
+                        if (context.Request.HttpMethod == "POST")
+                        {
+                            var posted = new StreamReader(context.Request.InputStream).ReadToEnd();
+                            foreach (var pair in posted.Split('\n').Select(l => l.Split(new[] { '=' }, 2)).Where(p => p.Length == 2))
+                                m_webConfig[pair[0].Trim()] = pair[1].Trim();
+                        }
+                        body = string.Join("\n", m_webConfig.Select(p => p.Key + "=" + p.Value)) + "\n";
+                    }
+                }
+                else if (context.Request.Url.AbsolutePath == "/setup/addunconfigured")
+                    body = "OK\n";
+                else
+                    response.StatusCode = 404;
+                var bytes = Encoding.ASCII.GetBytes(body ?? string.Empty);
+                response.KeepAlive = false;
+                response.ContentLength64 = bytes.Length;
+                response.OutputStream.Write(bytes, 0, bytes.Length);
+                response.Close();
             }
         }
 

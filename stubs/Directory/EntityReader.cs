@@ -88,7 +88,7 @@ namespace Lantedor.Directory.StandIn
                         PrivateXml = InnerXml(element.Element("PrivateXml"))
                     };
                 default:
-                    return ParkingEntityReader.Create(server, id, type, element) ?? new BOEntity(server, id, type);
+                    return ParkingEntityReader.Create(server, id, type, element) ?? AccessControlEntityReader.Create(server, id, type, element) ?? new BOEntity(server, id, type);
             }
         }
 

@@ -48,8 +48,11 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.Secure.Api
             return VertXResponse.Parse(message);
         }
 
-        /// <summary>Starts the calls on a connected client: the unit is asked to send its events (message 0060).</summary>
-        public Task Init(string macAddress, IPEndPoint endPoint, VoidDelegate<bool, int, string[]> progress, ICommunicationClient client, CancellationToken token)
+        /// <summary>
+        /// Starts the calls on a connected client: the unit is asked to send its events (message
+        /// 0060), then the extension's initialization runs on it.
+        /// </summary>
+        public async Task Init(string macAddress, IPEndPoint endPoint, VoidDelegate<bool, int, string[]> progress, ICommunicationClient client, CancellationToken token)
         {
             token.ThrowIfCancellationRequested();
             m_client = client;
@@ -61,8 +64,9 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.Secure.Api
             {
                 m_connected = false;
                 ConnectionError?.Invoke(this, VertXManualEnrollmentErrors.Connection_Failure);
+                return;
             }
-            return Task.FromResult(true);
+            await Extension.OnVertXConnected(token);
         }
 
         public void Terminate()

@@ -7,6 +7,7 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.Common.Enumerations
         Interface,
         VertX100,
         VertX300,
+        V100,
         V1000,
         V2000,
         EH400,

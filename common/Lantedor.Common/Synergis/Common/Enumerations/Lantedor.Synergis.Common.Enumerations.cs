@@ -109,6 +109,9 @@ namespace Lantedor.Synergis.Common.Enumerations
         CashRegisterDoor,
         CameraUnit,
         AreaViewLayout,
+        // Named by 038 (an access-control unit and its interface boards).
+        Unit,
+        InterfaceModule,
     }
 
     /// <summary>

@@ -176,7 +176,7 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension.Device
 
         private static IEnumerable<System.Reflection.PropertyInfo> XmlProperties()
         {
-            return typeof(Descriptor).GetProperties().Where(p => p.CanWrite && p.GetSetMethod() != null && p.PropertyType != typeof(ReaderDescriptor[]));
+            return typeof(Descriptor).GetProperties().Where(p => p.CanWrite && p.GetSetMethod() != null && p.PropertyType != typeof(ReaderDescriptor[]) && p.Name != nameof(XmlData));
         }
     }
 }

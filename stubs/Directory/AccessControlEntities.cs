@@ -1,0 +1,92 @@
+// Part of the Directory server stand-in: the access-control entities a unit extension (038) reads,
+// as the Directory file gives them:
+//   <Unit Id=".." Name=".." Doors="DOOR..." Elevators="" InterfaceModules="MODULE..." />
+//   <Door Id=".." Name=".." />
+//   <InterfaceModule Id=".." Name=".." UniqueId="V100_1" />
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Xml.Linq;
+using Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject;
+using Lantedor.Sentinel.Common.XmlBusinessObjects.Unit;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.AccessManager;
+using Lantedor.Synergis.Common.Interfaces.Datastore;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+
+namespace Lantedor.Directory.StandIn
+{
+    internal static class AccessControlEntityReader
+    {
+        public static BOEntity Create(DirectoryServer server, Guid id, EntityType type, XElement element)
+        {
+            switch (type)
+            {
+                case EntityType.Unit:
+                    return new BOAccessControlUnit(server, id, Guids(element, "Doors"), Guids(element, "Elevators"), Guids(element, "InterfaceModules"));
+                case EntityType.Door:
+                    return new BODoor(server, id);
+                case EntityType.InterfaceModule:
+                    return new BOInterfaceModule(server, id) { UniqueId = (string)element.Attribute("UniqueId") ?? string.Empty };
+                default:
+                    return null;
+            }
+        }
+
+        private static List<Guid> Guids(XElement element, string name)
+        {
+            return ((string)element.Attribute(name) ?? string.Empty).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Guid.Parse).ToList();
+        }
+    }
+
+    /// <summary>A door controller; the statistics its extension sets are kept by number.</summary>
+    public class BOAccessControlUnit : BOEntity, IBOAccessControlUnit
+    {
+        public BOAccessControlUnit(DirectoryServer server, Guid id, List<Guid> doors, List<Guid> elevators, List<Guid> interfaceModules)
+            : base(server, id, EntityType.Unit)
+        {
+            Doors = doors;
+            Elevators = elevators;
+            InterfaceModules = interfaceModules;
+            Statistics = new Dictionary<int, UnitStatisticsEntry>();
+        }
+
+        public IEnumerable<Guid> Doors { get; private set; }
+        public IEnumerable<Guid> Elevators { get; private set; }
+        public IEnumerable<Guid> InterfaceModules { get; private set; }
+        public ReadOnlyCollection<IZoneLinkingMapping> ZoneLinkingMappings => new ReadOnlyCollection<IZoneLinkingMapping>(new List<IZoneLinkingMapping>());
+        public Dictionary<int, UnitStatisticsEntry> Statistics { get; private set; }
+
+        public void UpdateStats(int statistic, UnitStatisticsEntry entry)
+        {
+            Statistics[statistic] = entry;
+        }
+    }
+
+    public class BODoor : BOEntity, IBODoor
+    {
+        public BODoor(DirectoryServer server, Guid id)
+            : base(server, id, EntityType.Door)
+        {
+        }
+
+        public IDoorAutoUnlockOverride AutoUnlockOverride { get; set; }
+
+        public void FetchDoorSides(out IBOAccessPoint entrance, out IBOAccessPoint exit)
+        {
+            entrance = null;
+            exit = null;
+        }
+    }
+
+    public class BOInterfaceModule : BOEntity, IBOInterfaceModule
+    {
+        public BOInterfaceModule(DirectoryServer server, Guid id)
+            : base(server, id, EntityType.InterfaceModule)
+        {
+        }
+
+        public string UniqueId { get; set; }
+    }
+}
