@@ -1,5 +1,5 @@
-// Written from its callers: the report initializers of 040 and 054 (Discover, InsertColumn) and 039's search
-// providers (Merge).
+// Written from its callers: the report initializers of 040 and 054 (Discover, InsertColumn), 039's search
+// providers (Merge) and the report results of 049 (Merge with the report).
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -50,6 +50,22 @@ namespace Lantedor.Synergis.Reporting
             }
 
             merge(workspace.Proxy, null, dataTable, dataColumn);
+            return true;
+        }
+
+        /// <summary>Runs the merge method registered for the column's name on a report's result; false when none is.</summary>
+        public static bool Merge(IDatastoreProxy proxy, IReport report, DataTable dataTable, DataColumn dataColumn)
+        {
+            Action<IDatastoreProxy, IReport, DataTable, DataColumn> merge;
+            lock (s_methods)
+            {
+                if (!s_methods.TryGetValue(dataColumn.ColumnName, out merge))
+                {
+                    return false;
+                }
+            }
+
+            merge(proxy, report, dataTable, dataColumn);
             return true;
         }
 
