@@ -28,6 +28,20 @@ namespace Lantedor.Platform.Windows.Controls.Filters
     /// <summary>Picks entities in an entity browser; its value is an <see cref="EntityCriteria"/> of the entities chosen.</summary>
     public class EntityFilter : FilterBase
     {
+        /// <summary>How a report's entity filter behaves (named by 040's [ReportFilter] parameters).</summary>
+        [Flags]
+        public enum Flags
+        {
+            Standard = 0,
+            IncludeEntities = 1,
+            AllowsHierarchyEntities = 2,
+            Required = 4,
+            AllowsAllEntities = 8,
+            AllIfEmpty = 16,
+            DisableSetMode = 32,
+            ValidateLicenses = 64,
+        }
+
         /// <summary>The browser the entities are chosen in (its entity and role types can be widened by the caller).</summary>
         internal readonly EntityBrowser m_entityBrowser = new EntityBrowser();
 

@@ -21,6 +21,13 @@ namespace Lantedor.Synergis.Reporting
         {
         }
 
+        /// <summary>The same, with the resource ids written as unsigned numbers (one report of 040 does).</summary>
+        public ReportAttribute(string taskGuid, uint nameResourceId, string categoryGuid, Images.SmallImage smallImage, object largeImage,
+            uint descriptionResourceId, uint helpId, TechnologyType technology)
+            : this(taskGuid, (int)nameResourceId, categoryGuid, smallImage, largeImage, (int)descriptionResourceId, (int)helpId, technology)
+        {
+        }
+
         public ReportAttribute(string taskGuid, int nameResourceId, string categoryGuid, Images.SmallImage smallImage, object largeImage,
             int descriptionResourceId, int helpId, TechnologyType technology)
         {

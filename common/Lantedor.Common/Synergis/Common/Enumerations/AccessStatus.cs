@@ -9,6 +9,24 @@ namespace Lantedor.Synergis.Common.Enumerations
         Expired,
         Lost,
         Stolen,
-        Requested
+        Requested,
+        // Named by 040: a cardholder's state in the status filters, a rule member's access, a credential's download
+        // to its units.
+        Enabled = Active,
+        Void,
+        Deleted,
+        Granted,
+        Denied,
+        GrantedAnyway,
+        Unreferenced,
+        PendingActivation,
+        InactiveCardholder,
+        InactiveCredential,
+        Synchronized,
+        NotSynchronized,
+        PendingDownload,
+        Downloading,
+        FailedToDownload,
+        Trace,
     }
 }

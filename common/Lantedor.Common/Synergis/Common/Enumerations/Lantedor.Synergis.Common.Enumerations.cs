@@ -131,6 +131,19 @@ namespace Lantedor.Synergis.Common.Enumerations
         Void,
         // Named by 038 (an access-control unit's interface boards).
         InterfaceModule,
+        // Named by 040 (the access-control reports); OrgEntry, HIDUnit, Holder and HoldersGrp are the names some of
+        // its files give to areas, access-control units, cardholders and cardholder groups.
+        AccessControlUnit,
+        AccessPointGroup,
+        AccessRule,
+        Asset,
+        Turnstile,
+        Visitor,
+        OrgEntry = Area,
+        HIDUnit = AccessControlUnit,
+        Holder = Cardholder,
+        HoldersGrp = CardholderGroup,
+        ConfigurationCardholder = Cardholder,
     }
 
     /// <summary>
@@ -235,6 +248,12 @@ namespace Lantedor.Synergis.Common.Enumerations
         /// <summary>The names the client modules use for the configuration and monitoring applications.</summary>
         Config = SentinelWorkspace,
         Monitoring = SecurityDesk,
+        // Named by 040 (the applications a report task is offered in).
+        LantedorSynergis,
+        ClientSDK,
+        Administrator = SentinelWorkspace,
+        Sentinel = SentinelWorkspace,
+        MonitorConsole = SecurityDesk,
     }
 
     /// <summary>User activities that the audit trail can record, each switched on or off in the system configuration.</summary>
@@ -246,6 +265,10 @@ namespace Lantedor.Synergis.Common.Enumerations
         ResetRequested,
         /// <summary>An operator asked for the in-lot violations of a parking zone to be enforced (045).</summary>
         EnforceRequested,
+        // Named by 040 (the credential request history).
+        CardIssuance,
+        CardLost,
+        CardReturn,
     }
 
     /// <summary>Event types of the platform; NoEvent marks a trail entry that no event produced.</summary>
