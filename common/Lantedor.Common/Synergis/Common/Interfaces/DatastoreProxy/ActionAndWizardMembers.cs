@@ -21,6 +21,9 @@ namespace Lantedor.Synergis.Common
         /// <summary>The exception behind the error, when there is one.</summary>
         public Exception Origin { get; set; }
 
+        /// <summary>The message of the exception behind the error, or null (037 logs it).</summary>
+        public string ExceptionMessage => Origin?.Message;
+
         /// <summary>The entity the error is about, and a second one it names.</summary>
         public Guid Guid { get; set; }
         public Guid GuidParam { get; set; }
