@@ -44,11 +44,6 @@ namespace Lantedor.AccessControl.AccessManager
 			lifetime?.Stopping?.Task.ContinueWith(_ => m_stopping.Cancel(), TaskContinuationOptions.ExecuteSynchronously);
 		}
 
-		public void QueueWorkItem(string tag, Action work)
-		{
-			QueueWorkItem(tag, cancellation => work());
-		}
-
 		public void QueueWorkItem(string tag, Action<CancellationToken> work)
 		{
 			int count;

@@ -12,9 +12,7 @@ namespace Lantedor.AccessControl.DirectoryProxyBridge.Interfaces
     /// </summary>
     public interface IProxyEntityUpdaterService
     {
-        void QueueWorkItem(string tag, Action work);
-
-        /// <summary>The work is given a token cancelled when the role stops.</summary>
+        /// <summary>The work is given a token cancelled when the role stops (a plain delegate goes through the role's QueueWorkItem extension).</summary>
         void QueueWorkItem(string tag, Action<CancellationToken> work);
 
         /// <summary>Completes when the work item has run, or faults with what it threw.</summary>
