@@ -129,6 +129,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         Unit,
         Unknown,
         Void,
+        // Named by 038 (an access-control unit's interface boards).
+        InterfaceModule,
     }
 
     /// <summary>
