@@ -190,6 +190,12 @@ namespace Lantedor.Synergis.Tiles.Contents
             return data;
         }
 
+        /// <summary>The Directory connection of the workspace, once initialized (043's contents read their entity through it).</summary>
+        protected Lantedor.Synergis.Common.Interfaces.DatastoreProxy.IDatastoreProxy Proxy
+        {
+            get { return (Workspace as Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace)?.Proxy; }
+        }
+
         /// <summary>Sets up the group's state; called by Initialize.</summary>
         protected virtual void Initialize()
         {
@@ -266,13 +272,13 @@ namespace Lantedor.Synergis.Tiles.Contents
             return Clone(true);
         }
 
-        public void EvaluateCommand(IWorkspaceCommand command, EvaluateCommandEventArgs args)
+        public virtual void EvaluateCommand(IWorkspaceCommand command, EvaluateCommandEventArgs args)
         {
             if (command.Scope != CommandScope.Workspace && Current != null)
                 Current.EvaluateCommand(command, args);
         }
 
-        public void ExecuteCommand(IWorkspaceCommand command, ExecuteCommandEventArgs args)
+        public virtual void ExecuteCommand(IWorkspaceCommand command, ExecuteCommandEventArgs args)
         {
             if (command.Scope != CommandScope.Workspace && Current != null)
                 Current.ExecuteCommand(command, args);
