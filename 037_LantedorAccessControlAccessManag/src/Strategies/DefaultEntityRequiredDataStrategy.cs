@@ -1,5 +1,6 @@
 using System;
 using Lantedor.AccessControl.Domain.Entities;
+using Lantedor.AccessControl.Utils;
 using Lantedor.Synergis.Common.Enumerations;
 using System.Collections.Immutable;
 using System.Collections.Generic;
