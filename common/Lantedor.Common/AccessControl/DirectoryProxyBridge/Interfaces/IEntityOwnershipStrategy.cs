@@ -1,0 +1,14 @@
+// Written from its implementer and callers in 037 (which Directory entities the Access Manager role manages).
+using System;
+using Lantedor.Synergis.Common.Enumerations;
+
+namespace Lantedor.AccessControl.DirectoryProxyBridge.Interfaces
+{
+    /// <summary>Which Directory entities belong to a role, and what must be loaded of a type to know it.</summary>
+    public interface IEntityOwnershipStrategy
+    {
+        bool IsManagedEntity(Guid entityGuid);
+
+        ValidFlags GetFlagsToKnowIfManaged(EntityType entityType);
+    }
+}
