@@ -27,6 +27,7 @@ namespace Lantedor.AccessControl.AccessManager
     using Lantedor.Diagnostics.Logging;
     using Lantedor.HealthMonitoring;
     using Lantedor.Network;
+    using Lantedor.Platform.Diagnostics;
     using Lantedor.RoleManagement;
     using Lantedor.RoleManagement.Helpers;
     using Lantedor.RoleManagement.Services;
