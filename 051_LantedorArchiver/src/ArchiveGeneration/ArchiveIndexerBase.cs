@@ -293,7 +293,7 @@ namespace Lantedor.Archiver.ArchiveGeneration
         public bool IsArchiveExistent(DateTime startTime, DateTime endTime)
         {
             var source = GetSource(m_database);
-            var criteria = new SequenceSearchCriteria(m_videoEncoderId, null) { Encryption = SequenceSearchEncryptionFlags.Any, StartTime = startTime, EndTime = endTime };
+            var criteria = new SequenceSearchCriteria(m_videoEncoderId, null) { Encryption = SequenceSearchEncryptionFlags.All, StartTime = startTime, EndTime = endTime };
 
             var operationSequences = m_database.BeginGetSequences(source, criteria, dummy => { }, null);
             return m_database.EndGetSequences(operationSequences).Any();

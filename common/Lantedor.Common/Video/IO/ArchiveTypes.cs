@@ -15,6 +15,17 @@ namespace Lantedor.Video.IO
         RecordingState,
         /// <summary>Encrypted recording started (value 1) or stopped (value 0).</summary>
         RecordingStateEncrypted,
+        // Appended from 051's callers (archive generation and transfers).
+        RecordingEnded,
+        EventRecordingStartTime,
+        EventRecordingEndTime,
+        Bookmark,
+        MotionStart,
+        MotionStop,
+        VideoLossStart,
+        VideoLossStop,
+        ForcedStop,
+        UnchangedPeriod,
     }
 
     /// <summary>One event of an archive.</summary>

@@ -14,6 +14,13 @@ namespace Lantedor.VideoSurveillance.Common.Enumerations
         ArchiveTransfer,
         ArchiveTransferFam,
         RestoredArchive,
+        // Appended from 051's callers.
+        Camera,
+        Synthetic,
+        Archiver,
+        GxMediaRouter,
+        Recorded,
+        Unknown,
     }
 }
 
