@@ -17,6 +17,7 @@ namespace Lantedor.Archiver
     using Lantedor.Archiver.DataSets;
     using Lantedor.Archiver.Entities;
     using Lantedor.Archiver.Entities.Query;
+    using ArchiverEventType = Lantedor.Video.IO.ArchiverEventType;
     using Lantedor.Archiver.Overlay;
     using Lantedor.Concurrency;
     using Lantedor.Concurrency.Messages;

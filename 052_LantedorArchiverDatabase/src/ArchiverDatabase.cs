@@ -86,7 +86,7 @@ namespace Lantedor.Archiver.Database
         /// Reads the rows the criteria selects for the given sources (their numbers go to the
         /// criteria; sources not in the database are left out) into objects of type T.
         /// </summary>
-        public IAsyncResult BeginGetData<T>(QueryCriteria criteria, IList<UniqueSource> sources, AsyncCallback callback, object state = null)
+        public IAsyncResult BeginGetData<T>(QueryCriteria criteria, IList<UniqueSource> sources, AsyncCallback callback = null, object state = null)
         {
             return Run(callback, state, connection =>
             {

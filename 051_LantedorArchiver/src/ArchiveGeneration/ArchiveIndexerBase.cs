@@ -13,6 +13,7 @@ using Lantedor.StreamManagement.Provider.Playback.Searching;
 using Lantedor.Utils;
 using Lantedor.Video.IO;
 using Lantedor.Video.IO.Helpers;
+using Event = Lantedor.StreamManagement.Playback.Data.Event;
 using VideoFile = Lantedor.StreamManagement.Playback.Data.VideoFile;
 
 namespace Lantedor.Archiver.ArchiveGeneration

@@ -7,6 +7,7 @@ using Lantedor.Collections.Generic;
 using Lantedor.Sentinel.Common.Config.Enumerations;
 using Lantedor.StreamManagement.Playback;
 using Lantedor.StreamManagement.Playback.Data;
+using Event = Lantedor.StreamManagement.Playback.Data.Event;
 using Lantedor.StreamManagement.Provider.Data;
 using Lantedor.Video.IO;
 using Lantedor.VideoSurveillance.Common.Enumerations;

@@ -2,6 +2,7 @@ using Lantedor.Archiver.ArchiveTransfer.Common;
 using Lantedor.Archiver.ArchiveTransfer.Persistence;
 using Lantedor.Archiver.ArchiveTransfer.TransferController;
 using Lantedor.Archiver.Common;
+using Lantedor.Archiver.Common.HeathMonitoring;
 using Lantedor.Archiver.Common.Interfaces;
 using Lantedor.Archiver.Database;
 using Lantedor.Archiver.Database.Data;

@@ -39,6 +39,9 @@ namespace Lantedor.Archiver.Entities
         public class StreamOwner
         {
             public Guid OwnerId { get; set; }
+
+            /// <summary>Whether the owner is a federated system rather than an archiver of this one.</summary>
+            public bool IsFederated { get; set; }
         }
 
         /// <summary>One camera stream of the group.</summary>

@@ -37,6 +37,10 @@ namespace Lantedor.Archiver.Database.Data
         public string Notes { get; set; }
         public string Description { get; set; }
 
+        /// <summary>The names 051's readers of events use for the time and the description.</summary>
+        public DateTime Timestamp { get { return Time; } }
+        public string XmlData { get { return Description; } }
+
         public override bool IsValid()
         {
             return Source != null && Source.IsValid();

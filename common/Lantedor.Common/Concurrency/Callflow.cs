@@ -116,6 +116,9 @@ namespace Lantedor.Concurrency
         /// <summary>The child's result (its CallFlowReturn value) once it has ended.</summary>
         public object Result { get { return m_run.Result; } }
 
+        /// <summary>The exception that ended the child (null when it ended normally), without throwing it.</summary>
+        public Exception CallbackException { get { return m_run.Exception; } }
+
         /// <summary>Throws the exception that ended the child, if one did.</summary>
         public void EndContinuation()
         {

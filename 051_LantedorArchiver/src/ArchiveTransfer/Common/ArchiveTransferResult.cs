@@ -54,7 +54,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.Common
         /// <summary>
         /// Constructor
         /// </summary>
-        public ArchiveTransferResult(TransferResultCode code, string exception, bool ignoreSoftFailure = true)
+        public ArchiveTransferResult(TransferResultCode code, string exception = "", bool ignoreSoftFailure = true)
             : this(code, exception, DateTime.MinValue, ignoreSoftFailure)
         {
         }

@@ -49,7 +49,14 @@ namespace Lantedor.Archiver.ArchiveTransfer.TransferController
         public Guid TransferGroupId { get { return TransferGroupConfig.Id; } }
         public string TransferGroupName { get { return TransferGroupConfig.Name; } }
         public TransferGroup.Type ArchiveTransferType { get { return TransferGroupConfig.ArchiveTransferType; } }
-        public Guid RequestingUser { get { return TransferGroupConfig.RequestingUser; } }
+        /// <summary>The user who asked for the transfer (the configuration's until one is set).</summary>
+        public Guid RequestingUser
+        {
+            get { return m_requestingUser ?? TransferGroupConfig.RequestingUser; }
+            set { m_requestingUser = value; }
+        }
+
+        private Guid? m_requestingUser;
         public TransferStateStatus Status { get; private set; }
         public TransferStateStatus LastTransferResult { get; private set; }
         public DateTime LastTransferStart { get; private set; }

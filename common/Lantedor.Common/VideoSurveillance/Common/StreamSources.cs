@@ -66,6 +66,13 @@ namespace Lantedor.VideoSurveillance.Common
         public Guid MediaTypeGuid { get; private set; }
         public OriginType OriginType { get; private set; }
 
+        /// <summary>The same values under the names 051's archive importers read.</summary>
+        public Guid Collection { get { return SourceGuid; } }
+        public Guid Encoder { get { return EncoderGuid; } }
+        public Guid Usage { get { return UsageGuid; } }
+        public Guid Origin { get { return OriginGuid; } }
+        public Guid MediaType { get { return MediaTypeGuid; } }
+
         public bool Equals(UniqueSource other)
         {
             return other != null && SourceGuid == other.SourceGuid && EncoderGuid == other.EncoderGuid && UsageGuid == other.UsageGuid
