@@ -344,7 +344,7 @@ namespace Lantedor.Archiver
 
         private void OnMulticastAssigned(object sender, EventArgs<Tuple<Guid, IPEndPoint>> e)
         {
-            MulticastAssigned?.Invoke(this, new MulticastAssignationEventArgs(e.Data.Item1, e.Data.Item2.Address.ToString(), e.Data.Item2.Port));
+            MulticastAssigned?.Invoke(this, new MulticastAssignationEventArgs(e.Data.Item1, e.Data.Item1, Lantedor.Sentinel.Common.Config.Enumerations.StreamingType.Video, e.Data.Item2));
         }
 
         private void OnSetCameraName(object sender, EventArgs<Tuple<Guid, string>> e)
@@ -375,7 +375,7 @@ namespace Lantedor.Archiver
 
         private void OnStreamRequestFailed(object sender, StreamRequestEventArgs e)
         {
-            StreamRequestFailed?.Invoke(this, new StreamRequestFailedEventArgs(e.EntityId, e.MediaType, "The camera is not offered by this archiver."));
+            StreamRequestFailed?.Invoke(this, new StreamRequestFailedEventArgs(e.EntityId, e.Context.ToString(), "The camera is not offered by this archiver."));
         }
 
         private void OnEncryptionList(object sender, EventArgs<List<Guid>> e)

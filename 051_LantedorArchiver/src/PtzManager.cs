@@ -2,6 +2,7 @@ using System;
 using Lantedor.Archiver.Common.Interfaces;
 using Lantedor.Diagnostics;
 using Lantedor.ServiceModel.Publishing;
+using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Routables.Actions;
 using Lantedor.VideoSurveillance.Interfaces.Ptz;
 using Lantedor.VideoSurveillance.PtzManagement;

@@ -9,5 +9,34 @@ namespace Lantedor
         {
             return new List<T> { item };
         }
+
+        /// <summary>
+        /// Whether the two lists hold equal items (by the given comparison, else Equals), in the
+        /// same order unless the order is ignored. A null list equals an empty one unless told not to.
+        /// </summary>
+        public static bool ListEquals<T>(this IList<T> list, IList<T> other, bool ignoreOrder, bool nullEqualsEmpty = true, System.Func<T, System.Func<T, bool>> equals = null)
+        {
+            if (list == null || other == null)
+                return list == other || nullEqualsEmpty && (list == null || list.Count == 0) && (other == null || other.Count == 0);
+            if (list.Count != other.Count)
+                return false;
+            System.Func<T, T, bool> same = (a, b) => equals != null ? a != null && equals(a)(b) : Equals(a, b);
+            if (!ignoreOrder)
+            {
+                for (int i = 0; i < list.Count; i++)
+                    if (!same(list[i], other[i]))
+                        return false;
+                return true;
+            }
+            var remaining = new List<T>(other);
+            foreach (var item in list)
+            {
+                var index = remaining.FindIndex(o => same(item, o));
+                if (index < 0)
+                    return false;
+                remaining.RemoveAt(index);
+            }
+            return true;
+        }
     }
 }

@@ -42,6 +42,14 @@ namespace Tests.Archiver
             public string DatabasePassword => "secret";
             public string DatabaseFolder => null;
             public int DatabaseUsageAsPercentage => 0;
+            public bool EnableAutomaticBackup => false;
+            public int AutomaticBackupFileCount => 0;
+            public int AutomaticBackupFrequency => 0;
+            public DateTime AutomaticBackupTime => DateTime.MinValue;
+            public string BackupFolder => null;
+            public bool NotifyDatabaseUsage => false;
+            public bool NotifyDiskSpace => false;
+            public int RemainingGb => 0;
         }
 
         [Fact]

@@ -33,6 +33,27 @@ namespace Lantedor.Archiver.Common
             }
         }
 
+        /// <summary>A folder named by a Guid (braced) or a number, as the engine's settings number them.</summary>
+        public void AddFolder(Guid name)
+        {
+            AddFolder(name.ToString("B"));
+        }
+
+        public void AddFolder(int name)
+        {
+            AddFolder(name.ToString(CultureInfo.InvariantCulture));
+        }
+
+        public void EndFolder(Guid name)
+        {
+            EndFolder(name.ToString("B"));
+        }
+
+        public void EndFolder(int name)
+        {
+            EndFolder(name.ToString(CultureInfo.InvariantCulture));
+        }
+
         public void AddFolder(string name)
         {
             Writer.WriteStartElement(XmlConvert.EncodeLocalName(name));

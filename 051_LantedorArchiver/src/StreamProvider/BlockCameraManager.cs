@@ -46,7 +46,7 @@ namespace Lantedor.StreamManagement.Provider.BlockCamera
             }
             BlockCameraUpdated?.Invoke(this, block);
             if (wasBlocked != isBlocked)
-                BlockingStateChanged?.Invoke(this, new BlockingStateChangedArgs(block.CameraId, isBlocked, (byte)block.UserLevel));
+                BlockingStateChanged?.Invoke(this, new BlockingStateChangedArgs(AgentId, block.CameraId, isBlocked, (byte)block.UserLevel));
         }
 
         /// <summary>Whether the camera's video at that time is blocked for a user of that level.</summary>
