@@ -37,6 +37,21 @@ namespace Lantedor.Media.Export
         NoFootage,
         Locked,
         Unavailable,
+        Corrupt,
+        Error,
+        ImportFailedDiskFull,
+        ArchivalFailedDiskFull,
+        RestoreFailedDiskFull,
+        ImportFailedGuidExists,
+        ArchivalFailedGuidExists,
+        RestoreFailedGuidExists,
+        ImportFailedInputOutput,
+        ArchivalFailedInputOutput,
+        RestoreFailedInputOutput,
+        IncompleteImport,
+        NoWriteAccessOnDestination,
+        RestoreFailedDatabaseDestinationInServer,
+        ImportFailedNullSource,
     }
 
     /// <summary>A failed export, with its result.</summary>

@@ -22,6 +22,7 @@ namespace Lantedor.Archiver.Entities
     {
         None,
         Timeout,
+        Failed,
     }
 
     /// <summary>A query to the archiver: who asked (application and its context) and about which entity.</summary>

@@ -26,6 +26,8 @@ namespace Lantedor.Video.IO
         VideoLossStop,
         ForcedStop,
         UnchangedPeriod,
+        RecordingOnOff,
+        RecordingModeOnOff,
     }
 
     /// <summary>One event of an archive.</summary>
