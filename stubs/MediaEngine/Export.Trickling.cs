@@ -85,12 +85,43 @@ namespace Lantedor.Media.Export
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    /// <summary>How a transfer exports: the pause allowed between sequences and the export's limits.</summary>
+    /// <summary>Which archive sources an export reads: all of the camera's, or only those listed.</summary>
+    public enum ArchiveSourcesMode
+    {
+        ExportAllArchiveSources,
+        IncludeListedSources,
+    }
+
+    /// <summary>How a transfer exports a stream: its source, filter, sources, retention and options.</summary>
     public class ArchiverTransferConfiguration
     {
+        public ArchiverTransferConfiguration(string streamId, object sequenceFilter, string name, System.Net.NetworkInformation.PhysicalAddress network,
+            List<Guid> archiveSources, int retentionPeriod)
+        {
+            StreamId = streamId;
+            SequenceFilter = sequenceFilter;
+            Name = name;
+            Network = network;
+            ArchiveSources = archiveSources ?? new List<Guid>();
+            RetentionPeriod = retentionPeriod;
+        }
+
+        public string StreamId { get; }
+        public object SequenceFilter { get; }
+        public string Name { get; }
+        public System.Net.NetworkInformation.PhysicalAddress Network { get; }
+        public List<Guid> ArchiveSources { get; }
+        public int RetentionPeriod { get; }
         public int MinimumTimeBetweenSequencesSec { get; set; }
         public int ArchiveMinutesPerTransfer { get; set; }
-        public bool ExportAllArchiveSources { get; set; }
+        public IExportOutputPathProvider OutputPathProvider { get; set; }
+        public ArchiveSourcesMode ArchiveSourcesMode { get; set; }
+        public bool CreateDirectoryStructure { get; set; }
+        public bool CollapseSequences { get; set; }
+        public bool IsBackup { get; set; }
+        public bool IncludeWatermarks { get; set; }
+        public string OptionalSubfolder { get; set; }
+        public Dictionary<string, object> AdditionalParameters { get; } = new Dictionary<string, object>();
     }
 
     /// <summary>A file the exporter wrote into the archive, with the source it holds.</summary>
@@ -111,44 +142,65 @@ namespace Lantedor.Media.Export
 
     public class ExportFileCreatedEventArgs : EventArgs
     {
-        public ExportFileCreatedEventArgs(ExportFileInfo fileInfo) { FileInfo = fileInfo; }
+        public ExportFileCreatedEventArgs(ExportFileInfo fileInfo, DateTime startTime) { FileInfo = fileInfo; StartTime = startTime; }
         public ExportFileInfo FileInfo { get; }
+        public DateTime StartTime { get; }
     }
 
     public class ExportFileClosedEventArgs : EventArgs
     {
-        public ExportFileClosedEventArgs(ExportFileInfo fileInfo) { FileInfo = fileInfo; }
+        public ExportFileClosedEventArgs(ExportFileInfo fileInfo, Guid archiveSource) { FileInfo = fileInfo; ArchiveSource = archiveSource; }
         public ExportFileInfo FileInfo { get; }
+
+        /// <summary>The archiver the file's video came from.</summary>
+        public Guid ArchiveSource { get; }
     }
 
     public class ExportCollectionEventsEventArgs : EventArgs
     {
-        public ExportCollectionEventsEventArgs(UniqueSource source, List<Event> collectionEvents)
+        public ExportCollectionEventsEventArgs(UniqueSource source, List<Lantedor.Video.IO.IG64Event> collectionEvents)
         {
             Source = source;
             CollectionEvents = collectionEvents;
         }
 
         public UniqueSource Source { get; }
-        public List<Event> CollectionEvents { get; }
+        public List<Lantedor.Video.IO.IG64Event> CollectionEvents { get; }
     }
 
     public class ExportStatisticsEventArgs : EventArgs
     {
-        public ExportStatisticsEventArgs(long totalBytesTransfered, double exportPercentComplete)
+        public ExportStatisticsEventArgs(long totalBytesTransfered, double exportPercentComplete, double bitRate)
         {
             TotalBytesTransfered = totalBytesTransfered;
             ExportPercentComplete = exportPercentComplete;
+            BitRate = bitRate;
         }
 
         public long TotalBytesTransfered { get; }
         public double ExportPercentComplete { get; }
+
+        /// <summary>In bits a second.</summary>
+        public double BitRate { get; }
     }
 
     public class ExportFilesCompletedEventArgs : EventArgs
     {
-        public ExportFilesCompletedEventArgs(List<ExportFileInfo> files) { Files = files; }
+        public ExportFilesCompletedEventArgs(Guid archiveSource, List<ExportFileInfo> files, Dictionary<UniqueSource, DateTime> lastFileEndTimes, List<Lantedor.Video.IO.IG64Event> collectionEvents)
+        {
+            ArchiveSource = archiveSource;
+            Files = files;
+            LastFileEndTimes = lastFileEndTimes;
+            CollectionEvents = collectionEvents;
+        }
+
+        /// <summary>The archiver the files' video came from.</summary>
+        public Guid ArchiveSource { get; }
         public List<ExportFileInfo> Files { get; }
+
+        /// <summary>Per source, the end of the last file completed (MinValue: none).</summary>
+        public Dictionary<UniqueSource, DateTime> LastFileEndTimes { get; }
+        public List<Lantedor.Video.IO.IG64Event> CollectionEvents { get; }
     }
 
     /// <summary>The media session an export runs in, with the security it presents.</summary>
@@ -209,8 +261,9 @@ namespace Lantedor.Media.Export
             Dictionary<UniqueSource, HashSet<DateTimeRange>> lastOwnedSequenceEndTimePerSource = null)
         {
             var result = cancelToken.IsCancellationRequested ? ExportResult.Aborted : ranges.Any(r => r.Ranges.Count > 0) ? ExportResult.NoFootage : ExportResult.Success;
-            StatisticsCompleted?.Invoke(this, new ExportStatisticsEventArgs(0, 100));
-            FilesCompleted?.Invoke(this, new ExportFilesCompletedEventArgs(new List<ExportFileInfo>()));
+            StatisticsCompleted?.Invoke(this, new ExportStatisticsEventArgs(0, 100, 0));
+            FilesCompleted?.Invoke(this, new ExportFilesCompletedEventArgs(Guid.Empty, new List<ExportFileInfo>(),
+                ranges.ToDictionary(r => r.Source, r => DateTime.MinValue), new List<Lantedor.Video.IO.IG64Event>()));
             ExportEnded?.Invoke(this, new ExportEndedEventArgs(result));
             return result;
         }

@@ -54,10 +54,14 @@ namespace Lantedor.Archiver.ArchiveTransfer.Common
         /// <summary>
         /// Constructor
         /// </summary>
-        public ArchiveTransferResult(TransferResultCode code, string exception = "", bool ignoreSoftFailure = true)
+        public ArchiveTransferResult(TransferResultCode code, string exception = "", bool ignoreSoftFailure = true, bool retry = false)
             : this(code, exception, DateTime.MinValue, ignoreSoftFailure)
         {
+            Retry = retry;
         }
+
+        /// <summary>Whether the transfer is to be tried again (a restore's caller sets it).</summary>
+        public bool Retry { get; set; }
 
         /// <summary>
         /// Constructor
