@@ -59,3 +59,18 @@ namespace Lantedor.Media.TimeSlicing
         }
     }
 }
+
+namespace Lantedor.Media.TimeSlicing
+{
+    using Lantedor.Configuration;
+
+    /// <summary>The time slicer's settings (the archiver's settings file command writes them).</summary>
+    [ConfigurationClass(DefaultName = "TimeSlicing")]
+    public class TimeSlicingGConfig
+    {
+        public static TimeSlicingGConfig Default
+        {
+            get { return GlobalConfigurationManager.GetConfigurationSection<TimeSlicingGConfig>("Archiver"); }
+        }
+    }
+}

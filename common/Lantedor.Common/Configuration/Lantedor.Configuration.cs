@@ -85,6 +85,35 @@ namespace Lantedor.Configuration
             return section;
         }
 
+        /// <summary>
+        /// Writes the section's settings (their values now) to "{group}.gconfig" beside the
+        /// application, as appSettings entries "group/section/Property" that the application's
+        /// config file can take; a setting written before under the same key is replaced.
+        /// </summary>
+        public static void SetConfigurationSection(string groupName, object section)
+        {
+            if (section == null)
+                throw new ArgumentNullException(nameof(section));
+            var type = section.GetType();
+            var classAttribute = type.GetCustomAttribute<ConfigurationClassAttribute>();
+            var sectionName = classAttribute != null && classAttribute.DefaultName != null ? classAttribute.DefaultName : type.Name;
+            var file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, groupName + ".gconfig");
+            var document = File.Exists(file) ? XDocument.Load(file) : new XDocument(new XElement("configuration", new XElement("appSettings")));
+            var settings = document.Root.Element("appSettings");
+            foreach (var property in type.GetProperties(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+            {
+                var propertyAttribute = property.GetCustomAttribute<ConfigurationPropertyAttribute>();
+                if (propertyAttribute == null || !property.CanRead)
+                    continue;
+                var key = groupName + "/" + sectionName + "/" + (propertyAttribute.Name ?? property.Name);
+                settings.Elements("add").Where(e => (string)e.Attribute("key") == key).Remove();
+                var value = property.GetValue(section);
+                settings.Add(new XElement("add", new XAttribute("key", key),
+                    new XAttribute("value", Convert.ToString(value, CultureInfo.InvariantCulture) ?? string.Empty)));
+            }
+            document.Save(file);
+        }
+
         /// <summary>The value of an appSettings entry of the application's config file, or null.</summary>
         private static string ReadAppSetting(string key)
         {

@@ -29,4 +29,17 @@ namespace Lantedor.Archiver.Entities.Entities
         public Guid EncoderId { get; set; }
         public bool Start { get; set; }
     }
+
+    /// <summary>An edge transfer group's trickling, started or stopped (the agent's debug command sends it).</summary>
+    [Serializable]
+    public class EdgeTransferAction : TricklingAction
+    {
+        public Guid TransferGroupId { get; set; }
+
+        public bool RequestToStop
+        {
+            get { return !Start; }
+            set { Start = !value; }
+        }
+    }
 }
