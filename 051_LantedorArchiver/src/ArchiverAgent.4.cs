@@ -156,6 +156,25 @@ namespace Lantedor.Archiver
             ServiceLogger.TraceInformation("Archiver agent configuration now under agent {0}.", m_archiverConfig.AgentId);
         }
 
+        /// <summary>The entry an agent's services are published under: its agent id.</summary>
+        internal static Guid GetAgentDomain(Guid agentId)
+        {
+            return agentId;
+        }
+
+        /// <summary>The agent id a service address names: its "ArchiverAgent_{id}" domain, else the first Guid among its segments.</summary>
+        internal static bool TryGetAgentIdFromUri(string uri, out Guid agentId)
+        {
+            agentId = GetAgentIdFromUri(uri);
+            if (agentId != Guid.Empty)
+                return true;
+            foreach (var segment in (uri ?? string.Empty).Split('/'))
+                if (Guid.TryParse(segment, out agentId))
+                    return true;
+            agentId = Guid.Empty;
+            return false;
+        }
+
         #endregion
 
         #region Unit control

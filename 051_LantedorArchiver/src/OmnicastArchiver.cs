@@ -21,7 +21,7 @@ using Lantedor.VideoSurveillance.UnitControl.UnitControlAgentProxy;
 
 namespace Lantedor.Archiver
 {
-    public sealed class OmnicastArchiver : IOmnicastArchiver
+    public sealed class OmnicastArchiver : IOmnicastArchiver, Lantedor.Archiver.Entities.Interfaces.IQueryable
     {
         private readonly object m_lock = new object();
         private readonly ILogger m_logger;
@@ -393,6 +393,27 @@ namespace Lantedor.Archiver
         }
 
         public void SetSecurityToken(string token, DateTime tokenValidity, Guid context)
+        {
+        }
+
+        #endregion
+
+        #region Engine queries
+
+        public event EventHandler<ArchiverQueryCompletedEventArgs> QueryCompleted;
+
+        /// <summary>
+        /// A query the engine answers itself (the state of its own transfers): the engine
+        /// stand-in keeps none, so each is answered at once as failed.
+        /// </summary>
+        public void LaunchQuery(IArchiverQuery query)
+        {
+            if (query == null)
+                throw new ArgumentNullException("query");
+            QueryCompleted?.Invoke(this, new ArchiverQueryCompletedEventArgs(ArchiverQueryType.GetVideoTransferStates, query.SourceApplication, query.QueryContext, true, ArchiverQueryError.Failed));
+        }
+
+        public void CancelQuery(IArchiverQuery query)
         {
         }
 
