@@ -32,6 +32,8 @@ namespace Lantedor.Archiver
     using Microsoft.Ccr.Core.Arbiters;
     using IteratorHandler = System.Collections.Generic.IEnumerator<Microsoft.Ccr.Core.ITask>;
     using Event = Lantedor.Archiver.Database.Data.Event;
+    using EventSearchCriteria = Lantedor.Archiver.Database.Query.EventSearchCriteria;
+    using QueryCriteria = Lantedor.Archiver.Database.Query.QueryCriteria;
 
     #endregion
 
