@@ -17,6 +17,7 @@ namespace Lantedor.Archiver
     using Lantedor.Archiver.DataSets;
     using Lantedor.Archiver.Entities;
     using Lantedor.Archiver.Entities.Query;
+    using ArchiverEventType = Lantedor.Video.IO.ArchiverEventType;
     using Lantedor.Archiver.Overlay;
     using Lantedor.Concurrency;
     using Lantedor.Concurrency.Messages;
@@ -31,6 +32,8 @@ namespace Lantedor.Archiver
     using Microsoft.Ccr.Core.Arbiters;
     using IteratorHandler = System.Collections.Generic.IEnumerator<Microsoft.Ccr.Core.ITask>;
     using Event = Lantedor.Archiver.Database.Data.Event;
+    using EventSearchCriteria = Lantedor.Archiver.Database.Query.EventSearchCriteria;
+    using QueryCriteria = Lantedor.Archiver.Database.Query.QueryCriteria;
 
     #endregion
 
