@@ -210,7 +210,7 @@ namespace Tests.AccessManager
         }
 
         [Fact]
-        public void AUnitThatDoesNotAnswerFailsItsEnrolment()
+        public void EnrolmentFailsForAUnitThatDoesNotAnswerOrRefusesThePassword()
         {
             var output = new Lines();
             using (var host = new Host(Xml, output))
@@ -219,6 +219,17 @@ namespace Tests.AccessManager
                 host.Execute("connect " + Unit + " 127.0.0.1 " + VertXController.Password);
                 Assert.Equal("Failure: Connection_Failure", WaitFor(output, "Failure:"));
                 Assert.StartsWith("Error: connect", WaitFor(output, "Error:"));
+            }
+            var web = FreePort();
+            output = new Lines();
+            using (var controller = new VertXController())
+            using (var host = new Host(Xml, output))
+            {
+                controller.Start(IPAddress.Loopback, new[] { 4050, 4070, web });
+                host.Execute("web " + web);
+                host.Execute("connect " + Unit + " 127.0.0.1 wrong");
+                Assert.Equal("Failure: AuthenticationFailure", WaitFor(output, "Failure:"));
+                Assert.Empty(controller.Log);
             }
         }
     }

@@ -296,7 +296,7 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension
             if (message.Fields.Length > 4 && message.Fields[2] == "10")
             {
                 GatewayTask task;
-                if (Enum.TryParse(message.Fields[4], out task))
+                if (Enum.TryParse(message.Fields[4], out task) && Enum.IsDefined(typeof(GatewayTask), task))
                     OnTaskRestarted(task);
             }
             EventTarget?.OnUnitEvent(UnitGuid, message);
