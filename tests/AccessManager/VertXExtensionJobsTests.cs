@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Devices;
+using Lantedor.AccessControl.Extensions.HID.VertX.Interfaces.FS;
 using Xunit;
 using Host = VertXHost.Host;
 
@@ -194,6 +195,39 @@ namespace Tests.AccessManager
                 host.Execute("offlinelogs");
                 Assert.Equal("OfflineLogs: downloaded 0 entries 1 input states", WaitFor(output, "OfflineLogs:"));
                 Assert.DoesNotContain(output.All, l => l.Contains(";1001;1") && l.StartsWith("Event:"));
+            }
+        }
+
+        /// <summary>The controller's network file set to DHCP, as its web setup would leave it.</summary>
+        static void MakeDhcp()
+        {
+            using (var client = CommunicationClients.CreateCommunicationClient(new ConnectionParams(
+                new NetworkCredential(VertXController.UserName, VertXController.Password, "127.0.0.1"), null, new IPEndPoint(IPAddress.Loopback, 4050), null)))
+            {
+                client.ConnectVertXAsync(CancellationToken.None).Wait();
+                Assert.True(client.UploadFileStream("/etc/sysconfig/network", new MemoryStream(Encoding.ASCII.GetBytes("BOOTPROTO=dhcp\n"))));
+            }
+        }
+
+        [Fact]
+        public void ADhcpUnitConnectsOnlyWhenItAnswersDiscovery()
+        {
+            var web = FreePort();
+            foreach (var ports in new[] { new[] { 4050, 4070, web }, new[] { 4050, FreePort(), web } })
+            {
+                var output = new Lines();
+                using (var controller = new VertXController())
+                using (var host = new Host(Xml, output))
+                {
+                    controller.Start(IPAddress.Loopback, ports);
+                    MakeDhcp();
+                    host.Execute("web " + web);
+                    host.Execute("connect " + Unit + " 127.0.0.1 " + VertXController.Password);
+                    if (ports[1] == 4070)
+                        Assert.StartsWith("Connected: Connected", WaitFor(output, "Connected:"));
+                    else
+                        Assert.Equal("Failure: DhcpBroadcastMessageFailure", WaitFor(output, "Failure:"));
+                }
             }
         }
 
