@@ -1,8 +1,8 @@
-// Written from its callers in 048 (Tile, TileLayout) and the contents of 039, 043 and 054 (the content builders'
-// kinds, which 039 combines: Default | ID).
+// Written from its callers in 048 (Tile, TileLayout) and the content builders of 039, 043, 047 and 054 (the kinds they
+// make, which 039 combines: Default | ID). Every one of them imports this namespace, the tile content builder service's.
 using System;
 
-namespace Lantedor.Synergis.Common.Interfaces.Contents
+namespace Lantedor.Synergis.Common.Interfaces.Services
 {
     /// <summary>The kinds of content a tile content builder makes.</summary>
     [Flags]
