@@ -247,10 +247,23 @@ namespace ClientHost
             Window = window;
         }
 
+        private object m_activePage;
+
+        public Guid Id { get; } = Guid.NewGuid();
+        public event EventHandler<Lantedor.Workspace.Monitors.ActivePageChangedEventArgs> ActivePageChanged;
         public Window Window { get; private set; }
         public bool IsDirty { get; set; }
         public IEnumerable<object> Pages { get { return m_pages; } }
-        public object ActivePage { get; set; }
+        public object ActivePage
+        {
+            get { return m_activePage; }
+            set
+            {
+                object old = m_activePage;
+                m_activePage = value;
+                if (old != value && ActivePageChanged != null) ActivePageChanged(this, new Lantedor.Workspace.Monitors.ActivePageChangedEventArgs(old, value));
+            }
+        }
         public bool IsLoadingPages { get { return false; } }
         public ISharedComponentManager SharedComponents { get { return this; } }
 

@@ -29,6 +29,8 @@ namespace ClientHost
             var workspace = new ClientWorkspace(proxy, ApplicationType.SecurityDesk);
             workspace.RegisterPageCommands();
             FeatureAvailabilityManager.Instance.Initialize(workspace);
+            // The map library (047) reads the map licence through the logged-on connection.
+            Lantedor.Platform.Maps.Controls.MappingHelper.Instance.Initialize(proxy);
             if (!proxy.Logon(args[1], args[2]))
             {
                 Console.Error.WriteLine("logon refused");

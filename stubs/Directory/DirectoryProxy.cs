@@ -67,6 +67,9 @@ namespace Lantedor.Directory.StandIn
         public IVisitorManager VisitorManager { get { return null; } }
         public INetworkManager NetworkManager { get { return null; } }
         public IEntityManager EntityManager { get { return this; } }
+
+        /// <summary>The stand-in triggers no alarms.</summary>
+        public IAlarmManager AlarmManager { get { return null; } }
         public IEventManager EventManager { get { return this; } }
         public ISecurityManager SecurityManager { get { return this; } }
         public IBOSystemConfiguration SystemConfiguration { get { return m_server.SystemConfiguration; } }

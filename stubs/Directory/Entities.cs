@@ -15,6 +15,7 @@ using Lantedor.Sentinel.Common.Interfaces.CustomFields;
 using Lantedor.Sentinel.Common.Interfaces.License;
 using Lantedor.Synergis.Common.Config.Enumerations;
 using Lantedor.Synergis.Common.XmlBusinessObjects.SystemConfig;
+using Lantedor.VideoSurveillance.Common.Enumerations;
 
 namespace Lantedor.Directory.StandIn
 {
@@ -41,6 +42,19 @@ namespace Lantedor.Directory.StandIn
         }
 
         internal DirectoryServer Server { get; private set; }
+
+        /// <summary>The CustomIcon attribute of the entity's element; empty when it has none.</summary>
+        public Guid CustomIcon { get { return AttributeGuid("CustomIcon"); } }
+
+        /// <summary>False: the Directory file holds the entities of one system.</summary>
+        public bool IsFederated { get { return false; } }
+
+        internal Guid AttributeGuid(string name)
+        {
+            string value;
+            Guid id;
+            return Attributes.TryGetValue(name, out value) && Guid.TryParse(value, out id) ? id : Guid.Empty;
+        }
 
         /// <summary>The attributes of the entity's element in the Directory file.</summary>
         public Dictionary<string, string> Attributes { get; private set; }
@@ -170,6 +184,22 @@ namespace Lantedor.Directory.StandIn
         public int PtzIdleActionNumber { get; set; }
         public Guid VideoEncoderDevice { get; set; }
 
+        /// <summary>True when the camera's element says IsPtz="true".</summary>
+        public bool IsPtz { get { string value; return Attributes.TryGetValue("IsPtz", out value) && bool.Parse(value); } }
+        public bool IsMotionThresholdExceeded { get { return false; } }
+        public RecordingState RecordingState { get { return RecordingState.NotRecording; } }
+
+        public bool IsFeatureSupported(CameraFeatureCapabilties feature)
+        {
+            return feature == CameraFeatureCapabilties.PTZ && IsPtz;
+        }
+
+        /// <summary>The stand-in drives no camera: a preset is never reached.</summary>
+        public bool GotoPreset(int preset)
+        {
+            return false;
+        }
+
         protected override ValidFlags ChangedSince(BOEntity before)
         {
             var camera = (BOCamera)before;
@@ -206,6 +236,9 @@ namespace Lantedor.Directory.StandIn
     /// <summary>A user (or user group): password, PTZ priority, privileges granted and group membership.</summary>
     public partial class BOUser : BOEntity, IBOUser
     {
+        /// <summary>The DefaultMap attribute of the user's element; empty when it has none.</summary>
+        public Guid DefaultMapId { get { return AttributeGuid("DefaultMap"); } }
+
         public BOUser(DirectoryServer server, Guid id, EntityType type)
             : base(server, id, type)
         {
@@ -281,6 +314,9 @@ namespace Lantedor.Directory.StandIn
     /// <summary>The system's configuration. Its licence licenses nothing: every item's maximum is 0.</summary>
     public partial class BOSystemConfiguration : BOEntity, IBOSystemConfiguration
     {
+        /// <summary>The MapManager attribute of the system's element; empty when it has none.</summary>
+        public Guid MapManagerId { get { return AttributeGuid("MapManager"); } }
+
         private readonly Dictionary<SystemConfigurationType, List<SystemConfigData>> m_elements = new Dictionary<SystemConfigurationType, List<SystemConfigData>>();
 
         public BOSystemConfiguration(DirectoryServer server, Guid id)

@@ -25,6 +25,8 @@ namespace Tests.ClientLibraries
         public string Name { get; set; }
         public EntityType Type { get; }
         public bool Shared { get; set; }
+        public Guid CustomIcon => Guid.Empty;
+        bool IBOEntity.IsFederated => false;
         public bool Synchronised { get; set; }
         public List<Guid> Ancestors = new List<Guid>();
         public ICollection<Guid> Partitions { get; } = new List<Guid>();
@@ -50,6 +52,8 @@ namespace Tests.ClientLibraries
 
     class FakeArea : FakeEntity, IBOArea
     {
+        public Guid Map => Guid.Empty;
+
         public FakeArea() : base(EntityType.Area) { }
         public bool IsFederatedDirectory => false;
     }
@@ -75,6 +79,11 @@ namespace Tests.ClientLibraries
         public Guid FederationUserId => Guid.Empty;
         public Lantedor.VideoSurveillance.Common.CameraStreams GetStreams(Guid networkId, Lantedor.Media.StreamUsage usage) => new Lantedor.VideoSurveillance.Common.CameraStreams();
         public FakeCamera() : base(EntityType.Camera) { }
+        public bool IsPtz => false;
+        public bool IsMotionThresholdExceeded => false;
+        public RecordingState RecordingState => RecordingState.NotRecording;
+        public bool IsFeatureSupported(Lantedor.VideoSurveillance.Common.Enumerations.CameraFeatureCapabilties feature) => false;
+        public bool GotoPreset(int preset) => false;
         public PtzLockState LockState { get; set; }
         public Guid LockingUserId { get; set; }
         public Guid LockingUserAppId { get; set; }
@@ -88,6 +97,8 @@ namespace Tests.ClientLibraries
 
     class FakeAccessPoint : FakeEntity, IBOAccessPoint
     {
+        public Guid Device => Guid.Empty;
+
         public FakeAccessPoint() : base(EntityType.AccessPoint) { }
         public List<Guid> Cameras = new List<Guid>();
         public void AddCamera(Guid camera) { Cameras.Add(camera); }
@@ -101,10 +112,16 @@ namespace Tests.ClientLibraries
         public FakeAccessPoint Entrance = new FakeAccessPoint(), Exit = new FakeAccessPoint();
         public void FetchDoorSides(out IBOAccessPoint entrance, out IBOAccessPoint exit) { entrance = Entrance; exit = Exit; }
         public Lantedor.Synergis.Common.Interfaces.AccessManager.IDoorAutoUnlockOverride AutoUnlockOverride { get; set; }
+        public IBOAccessPoint DoorLock => null;
+        public bool IsLocked => false;
+        public bool DoorOpened => false;
+        public DoorBehavior GetBehavior(BehaviorType type) => null;
     }
 
     class FakeUser : FakeEntity, IBOUser
     {
+        public Guid DefaultMapId => Guid.Empty;
+
         public TimeSpan ArchiveViewingLimitation => TimeSpan.Zero;
         public FakeUser() : base(EntityType.User) { }
         public byte SecurityLevel => 0;
@@ -119,6 +136,8 @@ namespace Tests.ClientLibraries
 
     class FakeSystemConfiguration : FakeEntity, IBOSystemConfiguration
     {
+        public Guid MapManagerId => Guid.Empty;
+
         public Guid LocatorId => Guid.Empty;
         public FakeSystemConfiguration() : base(EntityType.SystemConfiguration) { }
         public TLicenseInfo License { get; set; }
@@ -136,6 +155,8 @@ namespace Tests.ClientLibraries
 
     class FakeProxy : IDatastoreProxy, IEntityManager, ISecurityManager
     {
+        public IAlarmManager AlarmManager => null;
+
         // Members the Media Gateway calls, which the client libraries' tests do not reach.
         public event EventHandler<RoutableReceivedEventArgs> RoutableReceived { add { } remove { } }
         public IReportManager ReportManager => null;

@@ -1,8 +1,8 @@
-// Written from its subclass (NotificationBubbleHost): what holds a map bubble.
-
+// Written from its subclasses (NotificationBubbleHost, TileBubbleHost): what holds a map bubble.
 namespace Lantedor.Platform.Maps.Controls
 {
     public abstract class BubbleHost
     {
+        public MapBubbleControl Bubble { get; protected set; }
     }
 }

@@ -1,13 +1,17 @@
-// Written from its callers (047's map items, clustering, smart-click): a geographic point. Built into
+// Written from its callers (047's map items, clustering, smart-click): a geographic point (null where the code has none yet). Built into
 // 047: a Lantedor.Geometry namespace in the shared assemblies would hide WPF's Geometry from Lantedor.* code.
 using System;
 using System.Globalization;
 
 namespace Lantedor.Geometry
 {
-    public struct Coordinate : IEquatable<Coordinate>
+    public class Coordinate : IEquatable<Coordinate>
     {
         public static readonly Coordinate Empty = new Coordinate();
+
+        public Coordinate()
+        {
+        }
 
         public Coordinate(double latitude, double longitude)
         {
@@ -21,12 +25,12 @@ namespace Lantedor.Geometry
 
         public bool Equals(Coordinate other)
         {
-            return Latitude.Equals(other.Latitude) && Longitude.Equals(other.Longitude);
+            return !ReferenceEquals(other, null) && Latitude.Equals(other.Latitude) && Longitude.Equals(other.Longitude);
         }
 
         public override bool Equals(object obj)
         {
-            return obj is Coordinate && Equals((Coordinate)obj);
+            return Equals(obj as Coordinate);
         }
 
         public override int GetHashCode()
@@ -36,12 +40,12 @@ namespace Lantedor.Geometry
 
         public static bool operator ==(Coordinate a, Coordinate b)
         {
-            return a.Equals(b);
+            return ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b);
         }
 
         public static bool operator !=(Coordinate a, Coordinate b)
         {
-            return !a.Equals(b);
+            return !(a == b);
         }
 
         public override string ToString()

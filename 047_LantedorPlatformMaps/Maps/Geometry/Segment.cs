@@ -40,6 +40,41 @@ namespace Lantedor.Geometry
         /// The heading from A to B in degrees, clockwise from the vertical axis (north): 0 up, 90 right,
         /// in the range 0..360.
         /// </summary>
+        public double GetLength()
+        {
+            return (PointB - PointA).Length;
+        }
+
+        /// <summary>Turns the segment around its first point by the angle, in degrees (clockwise on screen).</summary>
+        public void Rotate(double angle)
+        {
+            double radians = angle * Math.PI / 180;
+            double dx = PointB.X - PointA.X, dy = PointB.Y - PointA.Y;
+            PointB = new Point(PointA.X + dx * Math.Cos(radians) - dy * Math.Sin(radians), PointA.Y + dx * Math.Sin(radians) + dy * Math.Cos(radians));
+        }
+
+        /// <summary>The point where the two segments cross; false when they do not.</summary>
+        public bool GetIntersectionPoint(Segment other, out Point intersection)
+        {
+            intersection = new Point();
+            double rx = PointB.X - PointA.X, ry = PointB.Y - PointA.Y;
+            double sx = other.PointB.X - other.PointA.X, sy = other.PointB.Y - other.PointA.Y;
+            double denominator = rx * sy - ry * sx;
+            if (denominator == 0)
+            {
+                return false;
+            }
+            double qpx = other.PointA.X - PointA.X, qpy = other.PointA.Y - PointA.Y;
+            double t = (qpx * sy - qpy * sx) / denominator;
+            double u = (qpx * ry - qpy * rx) / denominator;
+            if (t < 0 || t > 1 || u < 0 || u > 1)
+            {
+                return false;
+            }
+            intersection = new Point(PointA.X + t * rx, PointA.Y + t * ry);
+            return true;
+        }
+
         public double GetRotationFromVerticalAxis()
         {
             double degrees = Math.Atan2(PointB.X - PointA.X, PointB.Y - PointA.Y) * 180 / Math.PI;

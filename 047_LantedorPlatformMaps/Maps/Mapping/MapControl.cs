@@ -70,6 +70,18 @@ namespace Lantedor.Mapping
             Provider = provider;
         }
 
+        /// <summary>Takes the registered tile provider of the id, none when it is not known.</summary>
+        public void SetProvider(Guid providerId)
+        {
+            SetProvider(GMapProviders.List.FirstOrDefault(p => p.Id == providerId));
+        }
+
+        /// <summary>Meters per pixel at the latitude.</summary>
+        public double GetScale(double latitude)
+        {
+            return MapEngine != null ? MapEngine.GetScale(latitude) : 0;
+        }
+
         public void SetLayersManager(LayerManager layersManager)
         {
             LayersManager = layersManager;

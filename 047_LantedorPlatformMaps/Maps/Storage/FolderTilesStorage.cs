@@ -21,9 +21,9 @@ namespace Lantedor.Platform.Maps.Storage
         public void Delete(string fileKey)
         {
             string path = GetPath(fileKey);
-            if (Directory.Exists(path))
+            if (System.IO.Directory.Exists(path))
             {
-                Directory.Delete(path, true);
+                System.IO.Directory.Delete(path, true);
             }
             else if (File.Exists(path))
             {
@@ -50,7 +50,7 @@ namespace Lantedor.Platform.Maps.Storage
                 return File.Exists(path) ? File.OpenRead(path) : null;
             }
 
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            System.IO.Directory.CreateDirectory(Path.GetDirectoryName(path));
             return new FileStream(path, access == FileAccess.Write ? FileMode.Create : FileMode.OpenOrCreate, access);
         }
 
@@ -59,7 +59,7 @@ namespace Lantedor.Platform.Maps.Storage
             errors = new List<DiagnosticLogItem>();
             try
             {
-                Directory.CreateDirectory(m_rootFolder);
+                System.IO.Directory.CreateDirectory(m_rootFolder);
                 return true;
             }
             catch (Exception ex)
@@ -73,9 +73,9 @@ namespace Lantedor.Platform.Maps.Storage
         {
             string path = GetPath(fileKey);
             string target = Path.Combine(Path.GetDirectoryName(path), name);
-            if (Directory.Exists(path))
+            if (System.IO.Directory.Exists(path))
             {
-                Directory.Move(path, target);
+                System.IO.Directory.Move(path, target);
             }
             else if (File.Exists(path))
             {

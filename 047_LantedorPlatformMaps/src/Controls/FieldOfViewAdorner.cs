@@ -25,6 +25,7 @@ using Lantedor.Geometry;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Platform.Maps.Utils;
 using Lantedor.Windows.Controls;
+using FeatureManager = Lantedor.Synergis.Windows.Data.FeatureManager;
 
 namespace Lantedor.Platform.Maps.Controls
 {

@@ -30,6 +30,7 @@ using Lantedor.Platform.Maps.Tiles;
 using Lantedor.Platform.Windows.Controls.Maps;
 using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Config.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;

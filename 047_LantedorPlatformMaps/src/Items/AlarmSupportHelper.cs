@@ -4,6 +4,7 @@ using Lantedor.Synergis.Windows.Data.FeatureManager;
 using System.Linq;
 using Lantedor.Sentinel.Common.Enumerations;
 using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.Contents;
 using Lantedor.Platform.Maps.MapObjects;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Epsilon.Common.Interfaces.Alarms;

@@ -12,6 +12,7 @@ using Lantedor.Epsilon.Common.Interfaces.Ctus;
 using Lantedor.Epsilon.Common.Interfaces.Pages;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Geometry;
+using Lantedor.IntrusionDetection.Common.Enumerations;
 using Lantedor.Media;
 using Lantedor.Platform.Controls.Menu;
 using Lantedor.Platform.Interfaces.Maps;

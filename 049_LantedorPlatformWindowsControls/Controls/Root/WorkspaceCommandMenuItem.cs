@@ -69,6 +69,29 @@ namespace Lantedor.Platform.Windows.Controls
             set { SetValue(ParameterProperty, value); }
         }
 
+        /// <summary>
+        /// Gets/sets whether the item shows the command's key gesture; while false the gesture text is hidden.
+        /// </summary>
+        public bool IsInputGestureTextDisplayed
+        {
+            get { return m_isInputGestureTextDisplayed; }
+            set
+            {
+                m_isInputGestureTextDisplayed = value;
+                if (!value)
+                {
+                    InputGestureText = string.Empty;
+                }
+            }
+        }
+
+        private bool m_isInputGestureTextDisplayed = true;
+
+        /// <summary>
+        /// Gets/sets who handles the command when the item runs it.
+        /// </summary>
+        public Lantedor.Workspace.Commands.CommandScope Scope { get; set; }
+
         #endregion
 
         #region Operations

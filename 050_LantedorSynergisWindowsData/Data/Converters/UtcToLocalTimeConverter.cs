@@ -8,6 +8,14 @@ namespace Lantedor.Synergis.Windows.Data.Converters
     /// <summary>Shows a time the Directory stores in UTC as local time.</summary>
     public sealed class UtcToLocalTimeConverter : IValueConverter
     {
+        /// <summary>The workspace's time zone service the converter was given; times show in the machine's zone.</summary>
+        public Lantedor.Synergis.Common.Interfaces.Services.ITimeZoneService TimeZoneService { get; private set; }
+
+        public void Initialize(Lantedor.Synergis.Common.Interfaces.Services.ITimeZoneService timeZoneService)
+        {
+            TimeZoneService = timeZoneService;
+        }
+
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             if (value is DateTime)

@@ -18,6 +18,28 @@ namespace Lantedor.Windows.Controls
             Child = m_bubble;
         }
 
+        /// <summary>Gets or sets where the bubble opens beside its target.</summary>
+        public BubblePosition DesiredPosition
+        {
+            get { return m_desiredPosition; }
+            set
+            {
+                m_desiredPosition = value;
+                Placement = value == BubblePosition.North || value == BubblePosition.TopCenter || value == BubblePosition.TopLeft || value == BubblePosition.TopRight ? PlacementMode.Top
+                    : value == BubblePosition.Left ? PlacementMode.Left
+                    : value == BubblePosition.Right || value == BubblePosition.RightBottom ? PlacementMode.Right
+                    : PlacementMode.Bottom;
+            }
+        }
+
+        private BubblePosition m_desiredPosition = BubblePosition.Bottom;
+
+        /// <summary>Gets or sets whether the bubble's arrow is drawn.</summary>
+        public bool IsArrowVisible { get; set; } = true;
+
+        /// <summary>Gets or sets whether the popup moves itself off the target's edge; when false it opens at its offsets only.</summary>
+        public bool IsAutoOffset { get; set; } = true;
+
         /// <summary>Gets or sets what the bubble shows.</summary>
         public UIElement BubbleContent
         {

@@ -23,6 +23,12 @@ namespace Lantedor.Sentinel.Resources
             return string.Format("pack://application:,,,/{0};component/Images/{1}/{2}.png", ResourceAssembly, size, image);
         }
 
+        /// <summary>An image element showing the image (a menu item's icon).</summary>
+        public static System.Windows.Controls.Image GetImageWPF(Enum image)
+        {
+            return new System.Windows.Controls.Image { Source = GetImageSource(image), Width = 16, Height = 16 };
+        }
+
         /// <summary>The image, or null when there is none or the resource assembly does not hold it.</summary>
         public static BitmapImage GetImageSource(Enum image)
         {

@@ -26,6 +26,12 @@ namespace Lantedor.Workspace
         Lantedor.Workspace.Components.IComponentManager Components { get; }
         /// <summary>The workspace's modules.</summary>
         Lantedor.Workspace.Modules.IModuleManager Modules { get; }
+        /// <summary>Gets or sets the monitor the user works in.</summary>
+        Lantedor.Epsilon.Common.Interfaces.Workspace.IMonitor ActiveMonitor { get; set; }
+        /// <summary>The monitors of the workspace.</summary>
+        IEnumerable<Lantedor.Epsilon.Common.Interfaces.Workspace.IMonitor> Monitors { get; }
+        /// <summary>True when the workspace spans several monitors.</summary>
+        bool IsMultipleMonitor { get; }
     }
 
     /// <summary>The workspace's services, found by their interface.</summary>
@@ -58,12 +64,6 @@ namespace Lantedor.Epsilon.Common.Interfaces.Workspace
         IDatastoreProxy Proxy { get; }
         ApplicationType ApplicationType { get; }
         IPrivileges Privileges { get; }
-        /// <summary>Gets or sets the monitor the user works in.</summary>
-        IMonitor ActiveMonitor { get; set; }
-        /// <summary>The monitors of the workspace.</summary>
-        IEnumerable<IMonitor> Monitors { get; }
-        /// <summary>True when the workspace spans several monitors.</summary>
-        bool IsMultipleMonitor { get; }
         event EventHandler IsMultipleMonitorPropertyChanged;
         /// <summary>Raised when the workspace has logged on to a Directory.</summary>
         event EventHandler<LoggedOnEventArgs> Connected;
@@ -82,6 +82,10 @@ namespace Lantedor.Epsilon.Common.Interfaces.Workspace
     /// <summary>One monitor of the workspace and its window.</summary>
     public interface IMonitor
     {
+        /// <summary>The monitor's id, the parent of the tasks opened in it.</summary>
+        Guid Id { get; }
+        /// <summary>Raised when the monitor shows another page.</summary>
+        event EventHandler<Lantedor.Workspace.Monitors.ActivePageChangedEventArgs> ActivePageChanged;
         Window Window { get; }
         /// <summary>Gets or sets whether the monitor's layout (its tasks and their state) changed since it was saved.</summary>
         bool IsDirty { get; set; }
@@ -115,6 +119,12 @@ namespace Lantedor.Synergis.Common.Interfaces.Services
         bool CanExecuteTask(Guid taskType);
         object CreateTask(Guid taskType, Guid parent, string name);
         object CreateTask(Guid taskType, Guid parent, string name, Lantedor.Epsilon.Common.Interfaces.Tasks.ISubTaskExtension subTask);
+        /// <summary>Opens a task of the type in the monitor (the parent).</summary>
+        object CreateTask(Guid taskType, Guid parent);
+        /// <summary>Shows the content in a tile of the monitoring task.</summary>
+        void DisplayContent(Lantedor.Synergis.Common.Interfaces.Tiles.ITileContentGroup content, bool displayOnMainDisplay, bool displayBorder);
+        /// <summary>Shows the entities in tiles of the monitoring task.</summary>
+        void DisplayEntities(IEnumerable<Guid> entities);
     }
 
     /// <summary>The home page: its groups of saved tasks.</summary>

@@ -13,6 +13,12 @@ namespace Lantedor
             return items == null ? string.Empty : string.Join(separator, items.Cast<object>());
         }
 
+        /// <summary>True when both strings are equal, case aside.</summary>
+        public static bool EqualsIgnoreCase(this string text, string other)
+        {
+            return string.Equals(text, other, System.StringComparison.OrdinalIgnoreCase);
+        }
+
         /// <summary>Appends a formatted line.</summary>
         public static StringBuilder AppendLine(this StringBuilder builder, string format, params object[] args)
         {

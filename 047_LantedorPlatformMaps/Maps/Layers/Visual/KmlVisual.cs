@@ -9,9 +9,15 @@ using Lantedor.Platform.Interfaces.Maps;
 
 namespace Lantedor.Platform.Maps.Layers.Visual
 {
-    public abstract class KmlVisual : DrawingVisual, IMapObjectView
+    public abstract class KmlVisual : DrawingVisual, IMapVisualObject
     {
         protected IMapEngine m_mapEngine;
+
+        /// <summary>Where the visual is drawn from (a symbol's point, a line's centre).</summary>
+        protected Coordinate m_coordinate;
+
+        /// <summary>The box of the visual's points.</summary>
+        protected LatLngRectangle m_boundingBox;
 
         protected KmlVisual(IMapObject mapObject)
         {
@@ -39,22 +45,6 @@ namespace Lantedor.Platform.Maps.Layers.Visual
         public Rect DesiredPosition { get; set; }
 
         public bool IsPositionValid { get; set; }
-
-        public double ActualHeight => DesiredPosition.Height;
-
-        public double ActualWidth => DesiredPosition.Width;
-
-        public bool UseDefaultBounds => false;
-
-        public Rect GetBounds()
-        {
-            return DesiredPosition;
-        }
-
-        public void Invalidate(MapObjectValidFlags flags, bool isLocalUpdate)
-        {
-            IsPositionValid = false;
-        }
 
         public virtual void Initialize(IMapEngine mapEngine)
         {

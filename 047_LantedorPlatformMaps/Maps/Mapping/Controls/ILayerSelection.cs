@@ -1,8 +1,11 @@
-// Written from its implementer (GeographicMapCanvas) and callers (MapHost, MapLayerSelectionCtl): what selects the layers shown.
-
+// Written from its implementer (GeographicMapCanvas) and callers (MapHost, MapLayerSelectionCtl): what
+// the layer selection acts on: whether empty layers hide and the layers to show again.
 namespace Lantedor.Mapping.Controls
 {
     public interface ILayerSelection
     {
+        bool GetHideEmptyLayers();
+
+        void InitializeLayers();
     }
 }

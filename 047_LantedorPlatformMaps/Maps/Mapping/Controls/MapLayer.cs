@@ -3,6 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
 using Lantedor.Mapping.Interface;
 using Lantedor.Mapping.Interface.Layers;
 using Lantedor.Platform.Interfaces.Maps;
@@ -20,6 +22,8 @@ namespace Lantedor.Mapping.Controls
         public int Priority { get; set; }
 
         public string DisplayName { get; set; }
+
+        public string Title { get; set; }
 
         public bool IsDisplayed
         {
@@ -40,6 +44,16 @@ namespace Lantedor.Mapping.Controls
             }
         }
 
+        public bool IsDisplayable { get; set; } = true;
+
+        public bool IsPrintable { get; set; } = true;
+
+        public Visibility Visibility => IsActive ? Visibility.Visible : Visibility.Collapsed;
+
+        public LayerVisibilityMode VisibilityMode { get; set; }
+
+        public Panel Panel { get; } = new Canvas();
+
         public IList<IMapObjectView> Views { get; } = new List<IMapObjectView>();
 
         public IMapEngine MapEngine { get; private set; }
@@ -51,6 +65,18 @@ namespace Lantedor.Mapping.Controls
 
         public virtual void Update(IMapContext context)
         {
+        }
+
+        public void MeasurePosition(IEnumerable<IMapObjectView> views)
+        {
+        }
+
+        public void Reposition(IEnumerable<IMapObjectView> views)
+        {
+            foreach (IMapObjectView view in views)
+            {
+                view.Reposition(MapEngine);
+            }
         }
     }
 }

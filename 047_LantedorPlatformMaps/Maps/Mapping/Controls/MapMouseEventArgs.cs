@@ -1,6 +1,8 @@
-// Written from its callers (KmlLayer): a mouse event of the map engine at a control pixel.
+// Written from its callers (KmlLayer, the map engine): a mouse event of the map engine at a control
+// pixel, with its button when it is a button's.
 using System;
 using System.Windows;
+using System.Windows.Input;
 using Lantedor.Geometry;
 
 namespace Lantedor.Mapping.Controls
@@ -16,6 +18,8 @@ namespace Lantedor.Mapping.Controls
         public Point Position { get; }
 
         public Coordinate Coordinate { get; }
+
+        public MouseButton? MouseButton { get; set; }
 
         public bool Handled { get; set; }
     }

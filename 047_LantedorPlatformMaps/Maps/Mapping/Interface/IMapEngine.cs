@@ -14,6 +14,28 @@ namespace Lantedor.Mapping.Interface
 
         event EventHandler EndZoom;
 
+        event EventHandler<PanningEventArgs> EndPan;
+
+        event EventHandler<System.ComponentModel.HandledEventArgs> MouseDown;
+
+        event EventHandler<Lantedor.Mapping.Controls.MapMouseEventArgs> MouseMove;
+
+        event EventHandler<Lantedor.Mapping.Controls.MapMouseEventArgs> MouseUp;
+
+        /// <summary>The points tying an image map to the earth; null for a geographic map.</summary>
+        GeoReference GeoReference { get; set; }
+
+        void SetMapInformation(Lantedor.Mapping.Controls.IMapInformation information);
+
+        /// <summary>A point of the image (0 to 1 on each side) as a control pixel.</summary>
+        Point LogicalToPixel(Point logical);
+
+        /// <summary>Hands a mouse event of an item to the map.</summary>
+        void ForwardEvent(System.Windows.Input.MouseButtonEventArgs e);
+
+        /// <summary>Raises the engine's mouse event for a mouse event on the map.</summary>
+        void RaiseEventOnMap(System.Windows.Input.MouseEventArgs e);
+
         bool IsMapLoaded { get; }
 
         bool IsGeoLocalized { get; }
@@ -47,6 +69,9 @@ namespace Lantedor.Mapping.Interface
 
         /// <summary>Meters per pixel at the current zoom.</summary>
         double GetScale();
+
+        /// <summary>Meters per pixel at the latitude.</summary>
+        double GetScale(double latitude);
 
         void SetBackgroundColor(Color color);
     }

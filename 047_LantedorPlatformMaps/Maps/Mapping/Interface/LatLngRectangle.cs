@@ -11,8 +11,8 @@ namespace Lantedor.Mapping.Interface
 
         public LatLngRectangle(Coordinate topLeft, Coordinate bottomRight)
         {
-            TopLeft = topLeft;
-            BottomRight = bottomRight;
+            m_topLeft = topLeft;
+            m_bottomRight = bottomRight;
         }
 
         public LatLngRectangle(double north, double west, double south, double east)
@@ -20,9 +20,20 @@ namespace Lantedor.Mapping.Interface
         {
         }
 
-        public Coordinate TopLeft { get; set; }
+        private Coordinate m_topLeft;
+        private Coordinate m_bottomRight;
 
-        public Coordinate BottomRight { get; set; }
+        public Coordinate TopLeft
+        {
+            get { return m_topLeft ?? Coordinate.Empty; }
+            set { m_topLeft = value; }
+        }
+
+        public Coordinate BottomRight
+        {
+            get { return m_bottomRight ?? Coordinate.Empty; }
+            set { m_bottomRight = value; }
+        }
 
         /// <summary>The span of longitudes.</summary>
         public double Width
@@ -34,6 +45,21 @@ namespace Lantedor.Mapping.Interface
         public double Height
         {
             get { return TopLeft.Latitude - BottomRight.Latitude; }
+        }
+
+        public bool Contains(double latitude, double longitude)
+        {
+            return Contains(new Coordinate(latitude, longitude));
+        }
+
+        public static bool operator ==(LatLngRectangle a, LatLngRectangle b)
+        {
+            return a.Equals(b);
+        }
+
+        public static bool operator !=(LatLngRectangle a, LatLngRectangle b)
+        {
+            return !a.Equals(b);
         }
 
         public bool Contains(Coordinate coordinate)

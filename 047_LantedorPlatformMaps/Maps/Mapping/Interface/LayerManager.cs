@@ -32,6 +32,18 @@ namespace Lantedor.Mapping.Interface
             }
         }
 
+        /// <summary>Adds a layer under the id and name the map's configuration gives it.</summary>
+        public void AddLayer(IMapLayer layer, Guid layerId, string name)
+        {
+            var visuals = layer as Lantedor.Mapping.Controls.MapVisualsLayer;
+            if (visuals != null)
+            {
+                visuals.Id = layerId;
+                visuals.DisplayName = visuals.Title = name;
+            }
+            AddLayer(layer);
+        }
+
         public bool ContainsLayer(Guid layerId)
         {
             return m_layers.Any(l => l.Id == layerId);

@@ -27,6 +27,14 @@ namespace Lantedor.Mapping.Layers
             }
         }
 
+        public void RemoveObject(object item, Guid layerId)
+        {
+            if (m_objects.TryGetValue(layerId, out List<object> objects))
+            {
+                objects.Remove(item);
+            }
+        }
+
         /// <summary>Marks a layer as holding content though its objects are elsewhere (in a cluster).</summary>
         public void IndicateHasContent(Guid layerId)
         {

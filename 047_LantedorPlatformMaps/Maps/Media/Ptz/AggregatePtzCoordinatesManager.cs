@@ -57,7 +57,7 @@ namespace Lantedor.Media.Ptz
         }
 
         /// <summary>Sends a camera's new position; it comes back through CoordinatesReceived.</summary>
-        public void SetCoordinates(CameraIdentity camera, PtzCoordinates.PtzCoordinatesType type, double pan, double tilt, double zoom)
+        public void SetCoordinates(CameraIdentity camera, Lantedor.Sentinel.Common.Config.Enumerations.PtzCoordinatesType type, double pan, double tilt, double zoom)
         {
             bool followed;
             lock (m_cameras)
@@ -66,7 +66,7 @@ namespace Lantedor.Media.Ptz
             }
             if (!IsDisposed && followed)
             {
-                var coordinates = new PtzCoordinates(type, pan, tilt, zoom, m_userGuid, Guid.Empty, null, camera.VideoEncoderId);
+                var coordinates = new PtzCoordinates((PtzCoordinates.PtzCoordinatesType)(int)type, pan, tilt, zoom, m_userGuid, Guid.Empty, null, camera.VideoEncoderId);
                 CoordinatesReceived?.Invoke(this, new PtzCoordinatesEventArgs(camera.CameraId, coordinates));
             }
         }

@@ -174,5 +174,11 @@ namespace Lantedor.Synergis.Common.Interfaces.Services
 
         /// <summary>The content of the given type for the fields (of an event), or null.</summary>
         Lantedor.Synergis.Common.Interfaces.Tiles.ITileContentGroup Build(Lantedor.Synergis.Common.Interfaces.Fields.FieldsCollection fields, ContentTypes type);
+
+        /// <summary>The content for the fields of an event, of the type the event calls for, or null.</summary>
+        Lantedor.Synergis.Common.Interfaces.Tiles.ITileContentGroup Build(Lantedor.Synergis.Common.Interfaces.Fields.FieldsCollection fields);
+
+        /// <summary>The content a text describes (an entity's id or a content's XML), or null.</summary>
+        Lantedor.Synergis.Common.Interfaces.Tiles.ITileContentGroup Build(string content);
     }
 }

@@ -1,8 +1,20 @@
-// Written from its callers (047's bubble hosts, 039 and 043's popups): where a bubble sits beside what it points at.
-
+// Written from its callers (047's bubble hosts and bubble control): where a bubble sits beside what it
+// points at.
 namespace Lantedor.Windows.Controls
 {
     public enum BubblePosition
     {
+        Right,
+        RightBottom,
+        Left,
+        Bottom,
+        BottomCenter,
+        BottomLeft,
+        BottomRight,
+        TopCenter,
+        TopLeft,
+        TopRight,
+        North,
+        CenterOnItem
     }
 }

@@ -11,6 +11,10 @@ namespace Lantedor.Workspace.Commands
         Workspace = 0,
         /// <summary>The current content of the target handles the command.</summary>
         Current,
+        /// <summary>The command runs on this workstation only (047).</summary>
+        LocalOnly,
+        /// <summary>The menu item that shows the command handles it (047).</summary>
+        MenuItem,
     }
 
     /// <summary>A command of the workspace, known by its id, that menus, toolbars and contextual actions run.</summary>

@@ -21,6 +21,9 @@ namespace Lantedor.Concurrency.Tasks
 
         public string Name { get; private set; }
 
+        /// <summary>True while someone holds the lock.</summary>
+        public bool IsLockTaken { get { return m_semaphore.CurrentCount == 0; } }
+
         public async Task<IDisposable> LockAsync()
         {
             await m_semaphore.WaitAsync().ConfigureAwait(false);

@@ -19,6 +19,15 @@ namespace Lantedor.Sentinel.Common.Config.Define
         /// <summary>The number of the translated plural title of the type ("Cameras").</summary>
         public int PluralNameUpperCaseResourceID { get; private set; }
 
+        /// <summary>The number of the translated plural name in a sentence ("cameras"); the title's number until set.</summary>
+        public int PluralNameLowerCaseResourceID
+        {
+            get { return m_pluralNameLowerCaseResourceId ?? PluralNameUpperCaseResourceID; }
+            set { m_pluralNameLowerCaseResourceId = value; }
+        }
+
+        private int? m_pluralNameLowerCaseResourceId;
+
         /// <summary>False for the types the user never sees listed (internal and placeholder types).</summary>
         public bool IsDisplayed { get; private set; }
     }

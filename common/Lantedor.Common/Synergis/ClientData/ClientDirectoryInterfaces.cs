@@ -161,7 +161,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         ExternalSystemType MasterRoleType { get; }
     }
 
-    public interface IBOArea : IBOEntity
+    public interface IBOArea : IBOSupportMaps
     {
         /// <summary>True for the root area of a federated Directory.</summary>
         bool IsFederatedDirectory { get; }
@@ -233,6 +233,8 @@ namespace Lantedor.Synergis.Common.Config.Enumerations
         None = 0,
         ActiveDirectoryExtension,
         FeaturesAvailability,
+        /// <summary>The map providers and KML layers (047).</summary>
+        MapProviders,
     }
 }
 
@@ -252,6 +254,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     // In this namespace, which 049's search provider, 040's reports and 050's relations all import.
     public interface IBOAccessPoint : IBOEntity
     {
+        /// <summary>The device (a lock output, a reader) the access point is wired to; empty when none.</summary>
+        Guid Device { get; }
         /// <summary>The access point group (door, elevator, area) the access point belongs to.</summary>
         Guid GetParentAPG();
         void AddCamera(Guid camera);
@@ -270,6 +274,12 @@ namespace Lantedor.Synergis.Common.Interfaces.Datastore
 
         /// <summary>The operator's override of the door's unlock schedule; null when none.</summary>
         Lantedor.Synergis.Common.Interfaces.AccessManager.IDoorAutoUnlockOverride AutoUnlockOverride { get; set; }
+        /// <summary>The door's lock output; null when the door has none.</summary>
+        IBOAccessPoint DoorLock { get; }
+        bool IsLocked { get; }
+        bool DoorOpened { get; }
+        /// <summary>The door's behavior of the kind (a lock override), or null.</summary>
+        Lantedor.Synergis.Common.Enumerations.DoorBehavior GetBehavior(Lantedor.Synergis.Common.Enumerations.BehaviorType type);
     }
 
     public interface IBONetwork : IBOEntity

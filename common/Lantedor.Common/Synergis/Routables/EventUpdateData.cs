@@ -17,6 +17,8 @@ namespace Lantedor.Synergis.Routables.Events
         public Guid EntityGuid { get; private set; }
         public EntityType EntityType { get; private set; }
         public ValidFlags ValidFlag { get; private set; }
+        /// <summary>A number the update carries beside its flags (the kind of configuration change).</summary>
+        public int ExtraData { get; set; }
 
         /// <summary>True when every group of the flag changed.</summary>
         public bool IsFlagSet(ValidFlags flag)

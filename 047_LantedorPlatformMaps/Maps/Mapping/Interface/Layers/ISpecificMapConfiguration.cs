@@ -9,5 +9,7 @@ namespace Lantedor.Mapping.Interface.Layers
         Guid Id { get; }
 
         List<EsriLayer> Layers { get; set; }
+
+        EsriLayerType Type { get; set; }
     }
 }

@@ -9,5 +9,7 @@ namespace Lantedor.Mapping.Interface.Layers
         public Guid Id { get; set; }
 
         public List<EsriLayer> Layers { get; set; }
+
+        public EsriLayerType Type { get; set; }
     }
 }

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media;
+using Lantedor.Mapping.Controls;
 
 namespace Lantedor.Mapping.WPF.Controls
 {
@@ -17,12 +18,37 @@ namespace Lantedor.Mapping.WPF.Controls
 
         public static readonly DependencyProperty OpacityProperty = DependencyProperty.Register("Opacity", typeof(int), typeof(MapTreeItem), new PropertyMetadata(100));
 
-        private readonly ObservableCollection<IMapTreeItem> m_items = new ObservableCollection<IMapTreeItem>();
+        private readonly List<IMapTreeItem> m_items = new List<IMapTreeItem>();
 
         public MapTreeItem(Guid configurer)
+            : this(configurer, null)
+        {
+        }
+
+        public MapTreeItem(Guid configurer, IMapTreeItem parent)
         {
             Configurer = configurer;
-            Children = CollectionViewSource.GetDefaultView(m_items);
+            Parent = parent;
+            Children = new ListCollectionView(m_items);
+        }
+
+        public bool IsExpanded { get; set; }
+
+        /// <summary>True for the placeholder shown while the children are fetched.</summary>
+        public bool IsFetchingChildren { get; set; }
+
+        /// <summary>The kind of the imported map the node stands for.</summary>
+        public Lantedor.Mapping.Interface.Layers.EsriLayerType MapType { get; set; }
+
+        /// <summary>The sub-layers the node shows, as the map's configuration keeps them.</summary>
+        public List<Lantedor.Mapping.Interface.Layers.VisibleLayer> VisibleLayers { get; set; }
+
+        public bool IsCheckedOrPartialChecked => IsChecked || IsPartialChecked;
+
+        public void Add(IMapTreeItem item)
+        {
+            m_items.Add(item);
+            Children.Refresh();
         }
 
         public Guid Configurer { get; }
@@ -63,10 +89,10 @@ namespace Lantedor.Mapping.WPF.Controls
 
         public IMapTreeItem Parent { get; set; }
 
-        public IList<IMapTreeItem> Items => m_items;
+        public List<IMapTreeItem> Items => m_items;
 
         /// <summary>The children as the tree shows them.</summary>
-        public ICollectionView Children { get; }
+        public ListCollectionView Children { get; }
 
         /// <summary>Checked when every child is, partly checked when some are.</summary>
         public void UpdateCheckState()

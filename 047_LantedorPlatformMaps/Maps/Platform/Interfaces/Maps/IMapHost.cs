@@ -12,7 +12,7 @@ using Lantedor.Synergis.Common.Interfaces.Tiles;
 
 namespace Lantedor.Platform.Interfaces.Maps
 {
-    public interface IMapHost
+    public interface IMapHost : IMapInstance
     {
         event EventHandler<GuidsEventArgs> SelectionChanged;
 
@@ -51,5 +51,23 @@ namespace Lantedor.Platform.Interfaces.Maps
         bool AreEventsHidden(IMapObjectView view);
 
         void ZoomOnEntity(Guid entityId, FieldsCollection fields);
+
+        IMapMonitoring Monitoring { get; }
+
+        void DisplayEntity(Guid entityId);
+
+        void DisplayEntities(IList<Guid> entities);
+
+        void DisplayNotification(IMapObjectView view, Guid id, bool force = false);
+
+        void DisplayContent(IMapObjectView view, System.Windows.FrameworkElement content, bool force = false);
+
+        bool HasTile(IMapObjectView view);
+
+        void HideEvents(IMapObjectView view);
+
+        void ShowEvents(IMapObjectView view);
+
+        void UpdateEntityMonitorFilter();
     }
 }

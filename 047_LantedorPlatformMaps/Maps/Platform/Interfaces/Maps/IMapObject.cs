@@ -36,6 +36,18 @@ namespace Lantedor.Platform.Interfaces.Maps
 
         IMapObjectProvider Owner { get; }
 
+        /// <summary>The object's serialized data, as the map keeps it.</summary>
+        string Data { get; set; }
+
+        bool IsSerializable { get; }
+
+        /// <summary>The fields of the last event shown on the object.</summary>
+        Lantedor.Synergis.Common.Interfaces.Fields.FieldsCollection Fields { get; set; }
+
+        System.Windows.Point Scale { get; set; }
+
+        IEnumerable<Lantedor.Epsilon.Common.Interfaces.Pages.PrefetchQueryData> Prefetch();
+
         IWorkspace Workspace { get; }
 
         void Initialize(IWorkspace workspace, IMapObjectProvider owner);

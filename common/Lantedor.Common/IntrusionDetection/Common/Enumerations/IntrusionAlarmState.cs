@@ -8,5 +8,7 @@ namespace Lantedor.IntrusionDetection.Common.Enumerations
         /// <summary>In alarm, the sounders silenced.</summary>
         Silenced,
         Disarmed,
+        /// <summary>In alarm, under the name the map library (047) uses.</summary>
+        Tripped = InAlarm,
     }
 }

@@ -20,6 +20,8 @@ namespace Lantedor.Sentinel.DSProxy.BO
         public abstract DateTime CreationTime { get; }
         public abstract bool Deleted { get; }
         public abstract bool Shared { get; }
+        public virtual Guid CustomIcon { get { return Guid.Empty; } }
+        public virtual bool IsFederated { get { return false; } }
         public abstract bool Synchronised { get; }
         public abstract IEntityOwners Owners { get; }
         public abstract ICollection<Guid> Partitions { get; }

@@ -20,5 +20,14 @@ namespace Lantedor.Synergis.Common.Enumerations
                 ? image
                 : Images.SmallImage.None;
         }
+
+        /// <summary>The large image of an entity type, named like the type, or None.</summary>
+        public static Images.LargeImage GetLargeImage(this EntityType type)
+        {
+            Images.LargeImage image;
+            return Enum.TryParse(type.ToString(), false, out image) && Enum.IsDefined(typeof(Images.LargeImage), image)
+                ? image
+                : Images.LargeImage.None;
+        }
     }
 }

@@ -204,6 +204,28 @@ namespace Lantedor.Synergis.Common.Enumerations
         AllProperties = FullValid,
         /// <summary>Every data group.</summary>
         FullValid = ~0L,
+        // Named by 047 (the map library).
+        AccessRight = 1L << 32,
+        Base = 1L << 33,
+        BaseProperties = 1L << 34,
+        Configuration = 1L << 35,
+        Configured = 1L << 36,
+        Core = 1L << 37,
+        CustomProperties = 1L << 38,
+        CustomizedIcon = 1L << 39,
+        DoorStates = 1L << 40,
+        EntityVisuals = 1L << 41,
+        ExtendedForXPDevice = 1L << 42,
+        Feedbacks = 1L << 43,
+        IsSynchronizingFlag = 1L << 44,
+        Name = 1L << 45,
+        NameFlag = 1L << 46,
+        NotificationScheduled = 1L << 47,
+        RecordingStates = 1L << 48,
+        ReferenceCount = 1L << 49,
+        ReferenceCountValue = 1L << 50,
+        Status = 1L << 51,
+        StatusFeature = 1L << 52,
     }
 
     /// <summary>Kinds of client or server applications connected to the Directory.</summary>
@@ -488,6 +510,12 @@ namespace Lantedor.Synergis.Common.Enumerations
         public static implicit operator Guid(Privilege privilege)
         {
             return privilege.Id;
+        }
+
+        /// <summary>The privilege of the id (047's callers pass privileges as ids).</summary>
+        public static implicit operator Privilege(Guid id)
+        {
+            return new Privilege(id);
         }
 
         public bool Equals(Privilege other) { return Id == other.Id; }

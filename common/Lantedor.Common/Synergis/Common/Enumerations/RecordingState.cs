@@ -22,5 +22,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         Stopped,
         Stopping,
         Undetermined,
+        /// <summary>Recording started by motion (047).</summary>
+        Motion,
     }
 }

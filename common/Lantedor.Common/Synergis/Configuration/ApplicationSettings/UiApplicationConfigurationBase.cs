@@ -7,8 +7,12 @@ namespace Lantedor.Synergis.Configuration.ApplicationSettings
         public UiApplicationConfigurationBase()
         {
             Tiles = new TilesConfiguration();
+            Maps = new Lantedor.Synergis.Configuration.Sections.MapsSection();
         }
 
         public TilesConfiguration Tiles { get; private set; }
+
+        /// <summary>The map settings (047).</summary>
+        public Lantedor.Synergis.Configuration.Sections.MapsSection Maps { get; private set; }
     }
 }

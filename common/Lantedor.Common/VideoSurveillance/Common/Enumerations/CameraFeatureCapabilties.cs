@@ -16,5 +16,7 @@ namespace Lantedor.VideoSurveillance.Common.Enumerations
         RemotePlayback,
         Storage,
         StorageBackup,
+        /// <summary>The camera is driven in pan, tilt and zoom (047).</summary>
+        PTZ,
     }
 }

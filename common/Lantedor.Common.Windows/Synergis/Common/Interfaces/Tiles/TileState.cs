@@ -18,6 +18,19 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
         private readonly List<ITileContentGroup> m_history = new List<ITileContentGroup>();
         private ITileContentGroup m_content;
         private bool m_isSelected;
+
+        public TileState()
+        {
+        }
+
+        /// <param name="canSelect">False for a tile that is never selected (a tile shown in a map bubble).</param>
+        public TileState(bool canSelect)
+        {
+            CanSelect = canSelect;
+        }
+
+        /// <summary>Gets or sets whether the tile can be selected; true by default.</summary>
+        public bool CanSelect { get; set; } = true;
         private bool m_isExpanded;
         private bool m_isTracking;
         private bool m_isAlarmArmed;
@@ -84,7 +97,14 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
         public bool IsSelected
         {
             get { return m_isSelected; }
-            set { Set(ref m_isSelected, value, IsSelectedChanged); }
+            set
+            {
+                if (value && !CanSelect)
+                {
+                    return;
+                }
+                Set(ref m_isSelected, value, IsSelectedChanged);
+            }
         }
 
         public bool IsExpanded

@@ -6,6 +6,10 @@ namespace Lantedor.Epsilon.Common.Interfaces.Commands
     /// <summary>The ids of the workspace's built-in commands (ICommandManager[id]).</summary>
     public static class WorkspaceCommands
     {
+        /// <summary>Unlocks a door (047's door menu).</summary>
+        public static readonly Guid UnlockDoor = new Guid("a1edbea7-2039-45f7-bfe4-28f87b3250a0");
+        /// <summary>Overrides a door's unlock schedule (047's door menu).</summary>
+        public static readonly Guid OverrideUnlockSchedule = new Guid("aded4d9b-1926-4bdc-9e06-46a668626eac");
         /// <summary>Adds the task to the user's favorites.</summary>
         public static readonly Guid AddTaskToFavorites = new Guid("911effe6-ed0a-495b-8c6a-75bd724d09d1");
         /// <summary>Removes the task from the user's favorites.</summary>

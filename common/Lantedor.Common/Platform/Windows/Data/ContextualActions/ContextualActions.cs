@@ -6,6 +6,8 @@ namespace Lantedor.Platform.Windows.Data.ContextualActions
     /// <summary>The ids of the contextual action contexts; an action lists those it supports.</summary>
     public static class ContextualActionContextGuids
     {
+        /// <summary>A map (047).</summary>
+        public static readonly Guid Map = new Guid("25e9162a-298b-4fe8-bfa7-0afe5829908d");
         /// <summary>The add entity page.</summary>
         public static readonly Guid AddEntity = new Guid("4248a8d9-462e-40e4-acc7-7d7731ba3ed8");
         /// <summary>A configuration page (the configuration task).</summary>

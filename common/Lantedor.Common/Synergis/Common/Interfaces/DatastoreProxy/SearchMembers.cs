@@ -127,6 +127,12 @@ namespace Lantedor.Directory.Proxy.Helpers
     /// <summary>Loads many entities in one query before they are read one by one.</summary>
     public static class PrefetchHelper
     {
+        /// <summary>Loads the base data of the entities.</summary>
+        public static void PrefetchEntitiesStandard(IDatastoreProxy proxy, IEnumerable<Guid> entities)
+        {
+            PrefetchEntitiesStandard(proxy, entities, ValidFlags.Base);
+        }
+
         /// <summary>Loads the data groups of the entities that are not known yet or lack them; the types are found by the Directory.</summary>
         public static void PrefetchEntitiesStandard(IDatastoreProxy proxy, IEnumerable<Guid> entities, ValidFlags flags)
         {

@@ -31,6 +31,9 @@ namespace Lantedor.Synergis.Common.Interfaces.Reporting
         bool IsVisible { get; set; }
 
         FieldSecurity Security { get; }
+
+        /// <summary>The field's value in an event's fields; null in a report's columns.</summary>
+        object Value { get; }
     }
 
     /// <summary>The ordered fields of a report or search result, found by index or by name.</summary>

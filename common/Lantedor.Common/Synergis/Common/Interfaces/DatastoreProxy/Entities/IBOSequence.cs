@@ -1,8 +1,26 @@
-// Written from its callers in 054 (sequence contents, drill-downs and the sequence wizard).
+// Written from its callers in 054 (sequence contents, drill-downs and the sequence wizard) and 047 (the
+// sequence map item, which runs each camera's preset).
+using System;
+using System.Collections.Generic;
+using Lantedor.Synergis.Common.Enumerations;
+
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 {
     /// <summary>A camera sequence, an entity of the Directory.</summary>
     public interface IBOSequence : IBOEntity
     {
+        /// <summary>The entities shown one after the other, each with the PTZ command run when it shows.</summary>
+        List<SequenceChild> SequenceChildList { get; }
+    }
+
+    /// <summary>One entity of a sequence and its PTZ command.</summary>
+    public class SequenceChild
+    {
+        public Guid Entity { get; set; }
+
+        public PatternPresetCommand Command { get; set; }
+
+        /// <summary>The preset or pattern number of the command.</summary>
+        public int CommandNumber { get; set; }
     }
 }

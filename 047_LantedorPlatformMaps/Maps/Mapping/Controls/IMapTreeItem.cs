@@ -3,7 +3,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Lantedor.Mapping.WPF.Controls
+namespace Lantedor.Mapping.Controls
 {
     public interface IMapTreeItem
     {
@@ -20,6 +20,8 @@ namespace Lantedor.Mapping.WPF.Controls
 
         bool IsPartialChecked { get; set; }
 
+        bool IsCheckedOrPartialChecked { get; }
+
         bool IsSelected { get; set; }
 
         bool IsEmpty { get; }
@@ -34,8 +36,8 @@ namespace Lantedor.Mapping.WPF.Controls
 
         MapTreeItemType Type { get; }
 
-        IMapTreeItem Parent { get; }
+        IMapTreeItem Parent { get; set; }
 
-        IList<IMapTreeItem> Items { get; }
+        List<IMapTreeItem> Items { get; }
     }
 }

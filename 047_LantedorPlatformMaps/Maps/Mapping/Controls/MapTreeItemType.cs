@@ -1,5 +1,5 @@
 // Written from its caller (MapLayerSelectionCtl): the kinds of node of the layer tree.
-namespace Lantedor.Mapping.WPF.Controls
+namespace Lantedor.Mapping.Controls
 {
     public enum MapTreeItemType
     {
@@ -7,6 +7,9 @@ namespace Lantedor.Mapping.WPF.Controls
         Section,
         Map,
         Layer,
-        SpecificLayer
+        SpecificLayer,
+        Group,
+        /// <summary>The placeholder of a node without children.</summary>
+        HasNoItem
     }
 }

@@ -1,0 +1,30 @@
+// Written from its caller (047's field-of-view monitoring): the network options of the workstation,
+// read from the workspace's options extension of that name.
+using System;
+
+namespace Lantedor.Platform.Interfaces.Options
+{
+    public static class OptionsHelper
+    {
+        /// <summary>The name of the options extension that holds the network settings.</summary>
+        public const string NetworkOptionsName = "Network";
+
+        /// <summary>The workstation's network options, or null when no module registered them.</summary>
+        public static NetworkOptions GetCurrentNetworkOptions(Lantedor.Workspace.IWorkspace workspace)
+        {
+            var extension = workspace?.Options?[NetworkOptionsName];
+            if (extension == null)
+            {
+                return null;
+            }
+            object network = extension["ClientNetwork"];
+            return new NetworkOptions { ClientNetwork = network is Guid ? (Guid)network : Guid.Empty };
+        }
+    }
+
+    /// <summary>The network the workstation streams through.</summary>
+    public class NetworkOptions
+    {
+        public Guid ClientNetwork { get; set; }
+    }
+}

@@ -1,0 +1,40 @@
+// Written from its caller (047's alarm helper): an active alarm of the workstation, as the alarm
+// monitoring shows it, and the event fields a tile of it is built from.
+using System;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.Fields;
+
+namespace Lantedor.Epsilon.Common.Interfaces.Alarms
+{
+    public class AlarmItem
+    {
+        public AlarmItem(Guid alarm, int instanceId, AlarmState state, DateTime triggerTime)
+        {
+            UniqueId = alarm;
+            InstanceId = instanceId;
+            State = state;
+            TriggerTime = triggerTime;
+        }
+
+        /// <summary>The alarm entity.</summary>
+        public Guid UniqueId { get; }
+
+        public int InstanceId { get; }
+
+        public AlarmState State { get; }
+
+        public DateTime TriggerTime { get; }
+
+        /// <summary>The fields of the alarm's event (AlarmGuid, AlarmInstanceID, AlarmState, AlarmTriggerTime).</summary>
+        public FieldsCollection ToFields()
+        {
+            return new FieldsCollection
+            {
+                new EventField("AlarmGuid", UniqueId),
+                new EventField("AlarmInstanceID", InstanceId),
+                new EventField("AlarmState", State),
+                new EventField("AlarmTriggerTime", TriggerTime),
+            };
+        }
+    }
+}

@@ -1,0 +1,9 @@
+// Written from its caller (047's door item): the kinds of behavior a door can be given.
+namespace Lantedor.Synergis.Common.Enumerations
+{
+    public enum BehaviorType
+    {
+        /// <summary>The door is kept unlocked (for maintenance).</summary>
+        LockOverride
+    }
+}
