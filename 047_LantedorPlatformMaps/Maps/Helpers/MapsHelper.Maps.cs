@@ -32,9 +32,11 @@ namespace Lantedor.Platform.Maps.Helpers
 {
     public static partial class MapsHelper
     {
-        /// <summary>The map items whose [MapLayer] gives the layer of an entity type.</summary>
-        private static readonly Dictionary<EntityType, Type> s_layerItems = new Dictionary<EntityType, Type>
+        /// <summary>The map items whose [MapLayer] gives the layer of an entity type (apart, so that the helper's other rules need no WPF).</summary>
+        private static class LayerItems
         {
+            internal static readonly Dictionary<EntityType, Type> ByEntityType = new Dictionary<EntityType, Type>
+            {
             { EntityType.Zone, typeof(Zone) },
             { EntityType.IntrusionDetectionArea, typeof(IntrusionArea) },
             { EntityType.ParkingZone, typeof(ParkingZone) },
@@ -42,13 +44,14 @@ namespace Lantedor.Platform.Maps.Helpers
             { EntityType.Door, typeof(Door) },
             { EntityType.Sequence, typeof(Sequence) },
             { EntityType.BaseAccessControlUnit, typeof(AccessControlUnit) },
-        };
+            };
+        }
 
         /// <summary>The layer the items of an entity type are drawn in: the [MapLayer] of their item, else the default layer.</summary>
         public static Guid GetLayerIdForEntityType(EntityType entityType)
         {
             Type itemType;
-            if (s_layerItems.TryGetValue(entityType, out itemType))
+            if (LayerItems.ByEntityType.TryGetValue(entityType, out itemType))
             {
                 var attribute = (MapLayerAttribute)Attribute.GetCustomAttribute(itemType, typeof(MapLayerAttribute));
                 if (attribute != null)

@@ -57,7 +57,10 @@ namespace Lantedor.Mapping
 
         public IMapInformation MapInformation { get; private set; }
 
-        public Color BackgroundColor { get; private set; }
+        // Kept untyped: the engine's view rules run where WPF's media types cannot be loaded.
+        private object m_backgroundColor;
+
+        public Color BackgroundColor => m_backgroundColor is Color ? (Color)m_backgroundColor : Colors.Transparent;
 
         /// <summary>The size of the control the map is drawn in.</summary>
         public Size ControlSize { get; set; }
@@ -180,7 +183,7 @@ namespace Lantedor.Mapping
 
         public void SetBackgroundColor(Color color)
         {
-            BackgroundColor = color;
+            m_backgroundColor = color;
         }
 
         public void SetMapInformation(IMapInformation information)
