@@ -47,6 +47,7 @@ namespace Lantedor.Media.Events
         StreamNotFound,
         ConnectionFailed,
         UnsupportedEncoding,
+        Error,
     }
 
     /// <summary>Why the player failed: a code and, when the player has one, a text of its own.</summary>
@@ -65,12 +66,13 @@ namespace Lantedor.Media.Events
         public override string ToString() => Code + (Details == null ? string.Empty : ": " + Details);
     }
 
+    /// <summary>The state of the player's connection to the camera's stream, each by its translated string (as a viewer shows it).</summary>
     public enum StreamingConnectionStatus
     {
-        Disconnected = 0,
-        Connecting,
-        Connected,
-        Blocked,
+        [Lantedor.Synergis.Common.Enumerations.Enumeration(13011)] Disconnected = 0,
+        [Lantedor.Synergis.Common.Enumerations.Enumeration(13012)] Connecting,
+        [Lantedor.Synergis.Common.Enumerations.Enumeration(13013)] Connected,
+        [Lantedor.Synergis.Common.Enumerations.Enumeration(13014)] Blocked,
     }
 
     public enum FrameKind
