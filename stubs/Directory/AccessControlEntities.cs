@@ -78,6 +78,21 @@ namespace Lantedor.Directory.StandIn
             entrance = null;
             exit = null;
         }
+
+        /// <summary>The stand-in's doors have no lock output.</summary>
+        public IBOAccessPoint DoorLock { get { return null; } }
+
+        /// <summary>The Locked attribute of the door's element.</summary>
+        public bool IsLocked { get { string value; return Attributes.TryGetValue("Locked", out value) && bool.Parse(value); } }
+
+        /// <summary>The Opened attribute of the door's element.</summary>
+        public bool DoorOpened { get { string value; return Attributes.TryGetValue("Opened", out value) && bool.Parse(value); } }
+
+        /// <summary>The stand-in's doors have no behaviors.</summary>
+        public DoorBehavior GetBehavior(BehaviorType type)
+        {
+            return null;
+        }
     }
 
     public class BOInterfaceModule : BOEntity, IBOInterfaceModule
