@@ -116,6 +116,40 @@ namespace Tests.ClientLibraries
         }
 
         [Fact]
+        public void TilesAreFetchedFromTheMapServerThatAnswersAndItIsKeptForTheNextTiles()
+        {
+            var map = new TileMap { Version = Guid.NewGuid() };
+            string cacheFolder = Path.Combine(MapsHelper.CacheFolder, map.EntityGuid.ToString("N"));
+            try
+            {
+                using (var server = new TileServerStandIn())
+                {
+                    string prefix = "/tiles/" + map.EntityGuid.ToString("N") + "/";
+                    server.Tiles[prefix + MapsHelper.TileXyToQuadKey(1, 2, 2) + ".png"] = new byte[] { 7, 8, 9 };
+                    server.Tiles[prefix + MapsHelper.TileXyToQuadKey(2, 2, 2) + ".png"] = new byte[] { 4 };
+                    var servers = new TileServers();
+                    servers.BaseUris.Add(server.Address);
+                    using (var provider = new TilesMapProvider(servers, "tiles", map, true, 0, 3))
+                    {
+                        Assert.Equal(new byte[] { 7, 8, 9 }, provider.GetTileImage(new GPoint(1, 2), 2).Data.ToArray());
+                        Assert.Equal("https://" + server.Address + prefix.TrimEnd('/'), provider.CurrentBaseUri);
+                        Assert.Equal(new byte[] { 4 }, provider.GetTileImage(new GPoint(2, 2), 2).Data.ToArray());
+                        // The server kept answers a missing tile with 404: the provider reports it.
+                        Assert.ThrowsAny<Exception>(() => provider.GetTileImage(new GPoint(0, 0), 2));
+                        Assert.Equal(3, server.Requests.Count);
+                    }
+                }
+            }
+            finally
+            {
+                if (Directory.Exists(cacheFolder))
+                {
+                    Directory.Delete(cacheFolder, true);
+                }
+            }
+        }
+
+        [Fact]
         public void GeographicTilesUseAnUnclampedMercatorAndImageTilesAPlainGrid()
         {
             NonRestrictedMercatorProjection mercator = NonRestrictedMercatorProjection.Instance;
