@@ -32,5 +32,13 @@ namespace Lantedor.Synergis.Tiles.Contents
 
         /// <summary>The fields the group was built from, or null.</summary>
         public FieldsCollection Fields { get; private set; }
+
+        /// <summary>Sets a field of the group's data (043's area content keeps its area id there), making the data when the group has none.</summary>
+        protected void EnsureFieldValue(string name, object value)
+        {
+            if (Fields == null)
+                Fields = new FieldsCollection();
+            Fields.SetValue(name, value);
+        }
     }
 }

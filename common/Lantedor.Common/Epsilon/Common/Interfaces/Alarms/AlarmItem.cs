@@ -28,13 +28,12 @@ namespace Lantedor.Epsilon.Common.Interfaces.Alarms
         /// <summary>The fields of the alarm's event (AlarmGuid, AlarmInstanceID, AlarmState, AlarmTriggerTime).</summary>
         public FieldsCollection ToFields()
         {
-            return new FieldsCollection
-            {
-                new EventField("AlarmGuid", UniqueId),
-                new EventField("AlarmInstanceID", InstanceId),
-                new EventField("AlarmState", State),
-                new EventField("AlarmTriggerTime", TriggerTime),
-            };
+            var fields = new FieldsCollection();
+            fields.SetValue("AlarmGuid", UniqueId);
+            fields.SetValue("AlarmInstanceID", InstanceId);
+            fields.SetValue("AlarmState", State);
+            fields.SetValue("AlarmTriggerTime", TriggerTime);
+            return fields;
         }
     }
 }
