@@ -11,6 +11,8 @@ using Lantedor.Mapping.Controls;
 using Lantedor.Mapping.Interface;
 using Lantedor.Mapping.Interface.Layers;
 using Lantedor.Platform.Interfaces.Maps;
+using Lantedor.Platform.Audit;
+using Lantedor.Platform.Maps.Audit;
 using Lantedor.Platform.Maps.Controls;
 using Lantedor.Platform.Maps.Helpers;
 using Lantedor.Platform.Maps.Interfaces;
@@ -22,6 +24,7 @@ using Lantedor.Synergis.Common.Config.Enumerations;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.XmlBusinessObjects.ExternalSystem;
+using Lantedor.Synergis.Common.XmlBusinessObjects.Map;
 using Xunit;
 
 namespace Tests.ClientLibraries
@@ -147,6 +150,27 @@ namespace Tests.ClientLibraries
                     Directory.Delete(cacheFolder, true);
                 }
             }
+        }
+
+        [Fact]
+        public void LayersAuditRecordsOnlyTheLayersWhoseVisibilityFlipped()
+        {
+            Guid a = Guid.NewGuid(), b = Guid.NewGuid(), c = Guid.NewGuid(), map = Guid.NewGuid();
+            var oldLayers = new[] { new LayerXml { Id = a, IsDisplayed = false }, new LayerXml { Id = b, IsDisplayed = true }, new LayerXml { Id = c, IsDisplayed = true } };
+            var newLayers = new[] { new LayerXml { Id = a, IsDisplayed = true }, new LayerXml { Id = b, IsDisplayed = false }, new LayerXml { Id = c, IsDisplayed = true } };
+            var attribute = new CustomAuditAttribute("ACC6522E-63D2-4613-A763-CF0A1FB69FCC", 4794, typeof(AuditFormatterMapLayers));
+
+            List<AuditData> records = new AuditFormatterMapLayers().GetAuditData(new AuditDataStorage(map, oldLayers, newLayers), attribute).ToList();
+
+            Assert.Equal(2, records.Count);
+            var added = AuditData.Deserialize<AuditDataListItemAddition>(records[0].ValueEx);
+            var removed = AuditData.Deserialize<AuditDataListItemAddition>(records[1].ValueEx);
+            Assert.Equal(ListItemAdditionType.Add, added.ChangeType);
+            Assert.Equal(a.ToString(), added.ItemName);
+            Assert.Equal(ListItemAdditionType.Remove, removed.ChangeType);
+            Assert.Equal(b.ToString(), removed.ItemName);
+            Assert.All(records, r => Assert.Equal(attribute.PropertyId, r.PropertyId));
+            Assert.Empty(new AuditFormatterMapLayers().GetAuditData(new AuditDataStorage(map, oldLayers, oldLayers), attribute));
         }
 
         [Fact]
