@@ -54,5 +54,14 @@ namespace Lantedor.Windows.Controls.Wizards
         public virtual void PopulateStepTree()
         {
         }
+
+        /// <summary>The wizard's pages, in the order of their steps.</summary>
+        public Collection<IWizardPage> WizardPages { get; } = new Collection<IWizardPage>();
+
+        /// <summary>The page the wizard opens on; the first of its pages unless the wizard says otherwise.</summary>
+        protected virtual IWizardPage InitialWizardPage
+        {
+            get { return WizardPages.Count > 0 ? WizardPages[0] : null; }
+        }
     }
 }

@@ -1,0 +1,5 @@
+// Written from its callers in 054 (the export dialog's presenter passes the copy's events on).
+namespace Lantedor.VideoSurveillance.Interfaces.Services
+{
+    public delegate void DirectoryCopyStartedEventHandler(object sender, DirectoryCopyStartedEventArgs e);
+}
