@@ -1,94 +1,103 @@
-using System.Collections.ObjectModel;
+using System;
 using System.Windows.Controls;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Windows.Controls.Wizards;
 
 namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
 {
-    /// <summary>A page of a wizard, shown as one step of the wizard's step tree.</summary>
+    /// <summary>
+    /// A page of a wizard (written from its callers in 049, 039 and 043): its step, the state machine it belongs to,
+    /// and the pages before and after it.
+    /// </summary>
     public class WizardPageBase : UserControl, IWizardPage
     {
         private readonly GetPageDelegate m_backPage;
         private readonly GetPageDelegate m_nextPage;
 
-        /// <summary>Gives the page before or after a page, as the wizard decides when it is asked.</summary>
-        public delegate IWizardPage GetPageDelegate();
-
-        /// <summary>For pages whose XAML creates them (054's initial configuration pages), outside a state machine.</summary>
         public WizardPageBase()
             : this(null, string.Empty)
         {
         }
 
         protected WizardPageBase(WizardStateMachine stateMachine, string title)
+            : this(stateMachine, title, null, null)
         {
-            Step = new WizardStep(title);
         }
 
-        /// <summary>A page of the state machine whose neighbours the delegates give.</summary>
         protected WizardPageBase(WizardStateMachine stateMachine, GetPageDelegate backPage, GetPageDelegate nextPage)
-            : this(stateMachine, string.Empty)
+            : this(stateMachine, string.Empty, backPage, nextPage)
         {
+        }
+
+        protected WizardPageBase(WizardStateMachine stateMachine, string title, GetPageDelegate backPage, GetPageDelegate nextPage)
+        {
+            StateMachine = stateMachine;
+            Step = new WizardStep(title);
             m_backPage = backPage;
             m_nextPage = nextPage;
+            AcceptPrevious = true;
         }
 
         public IWizardStep Step { get; private set; }
 
-        /// <summary>False when the user may not go back from this page.</summary>
-        public bool AcceptPrevious { get; set; } = true;
+        public WizardStateMachine StateMachine { get; private set; }
 
-        /// <summary>True for the page whose Next creates the entity.</summary>
-        public bool IsCreationPage { get; set; }
+        public Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace Workspace
+        {
+            get { return (StateMachine as WorkspaceDependantWizardStateMachine)?.Workspace; }
+        }
 
-        /// <summary>True for the last page, whose Next closes the wizard.</summary>
-        public bool IsFinishPage { get; set; }
+        public IDatastoreProxy Proxy
+        {
+            get { return Workspace?.Proxy; }
+        }
 
-        /// <summary>The title of the page's step; the step's title unless the page says otherwise.</summary>
         public virtual string StepTitle
         {
             get { return Step.Title; }
         }
 
-        /// <summary>False while the page's input cannot be taken (Next stays off).</summary>
         public virtual bool IsStateValid
         {
             get { return true; }
         }
 
-        /// <summary>Fills the page from the wizard's state, before it is first shown.</summary>
-        public virtual void Initialize()
-        {
-        }
+        /// <summary>False on a page the user may not go back from.</summary>
+        public bool AcceptPrevious { get; set; }
 
-        /// <summary>Puts the page's input into the wizard's state.</summary>
-        public virtual void Save()
-        {
-        }
+        /// <summary>True on the page whose Next creates the entity.</summary>
+        public bool IsCreationPage { get; set; }
 
-        /// <summary>Adds what the page set to the summary the wizard shows at its end.</summary>
-        public virtual void BuildSummary(ref Collection<TreeViewItem> summary)
-        {
-        }
+        /// <summary>True on the last page.</summary>
+        public bool IsFinishPage { get; set; }
 
-        /// <summary>Called each time before the page is shown.</summary>
+        /// <summary>Raised when what the page holds changes, so the wizard asks IsStateValid again.</summary>
+        public event EventHandler StateChanged;
+
         public virtual void BeforeShowing()
         {
+            if (StateMachine != null && StateMachine.WizardDialog != null)
+            {
+                StateMachine.WizardDialog.StepTitle = StepTitle;
+                StateMachine.WizardDialog.StepSubtitle = string.Empty;
+            }
         }
 
-        /// <summary>Called on Next; false keeps the wizard on the page.</summary>
-        public virtual bool BeforeProceeding()
+        public IWizardPage GetPreviousPage()
         {
-            return true;
-        }
-
-        public IWizardPage GetBackPage()
-        {
-            return m_backPage != null ? m_backPage() : null;
+            return AcceptPrevious && m_backPage != null ? m_backPage() : null;
         }
 
         public IWizardPage GetNextPage()
         {
             return m_nextPage != null ? m_nextPage() : null;
+        }
+
+        protected void RaiseStateChanged()
+        {
+            if (StateMachine != null && StateMachine.WizardDialog != null)
+                StateMachine.WizardDialog.IsNextEnabled = IsStateValid;
+            StateChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 }

@@ -1,16 +1,20 @@
-// Written from its callers: the wizards of 039 and 054 build their pages with the delegates that give the page
-// before and after each one, and start on their initial page.
+// Written from its callers in 039 and 043 (the pages of the add-entity wizards and their navigation).
 namespace Lantedor.Windows.Controls.Wizards
 {
-    /// <summary>A page of a wizard: its step in the step tree, and the pages before and after it.</summary>
+    /// <summary>A page of a wizard: its title, whether it may be left forward, and the pages before and after it.</summary>
     public interface IWizardPage
     {
-        IWizardStep Step { get; }
+        string StepTitle { get; }
 
-        /// <summary>The page Back goes to, or null when there is none.</summary>
-        IWizardPage GetBackPage();
+        bool IsStateValid { get; }
 
-        /// <summary>The page Next goes to, or null when this page ends the wizard.</summary>
+        /// <summary>Runs when the wizard is about to show the page.</summary>
+        void BeforeShowing();
+
+        /// <summary>The page the Back button leads to; null when there is none.</summary>
+        IWizardPage GetPreviousPage();
+
+        /// <summary>The page the Next button leads to; null when there is none.</summary>
         IWizardPage GetNextPage();
     }
 }
