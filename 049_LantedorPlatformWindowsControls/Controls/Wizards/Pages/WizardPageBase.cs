@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Windows.Controls;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Windows.Controls.Wizards;
@@ -81,6 +82,27 @@ namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
                 StateMachine.WizardDialog.StepTitle = StepTitle;
                 StateMachine.WizardDialog.StepSubtitle = string.Empty;
             }
+        }
+
+        /// <summary>Fills the page from the wizard's state, before it is first shown (054's initial configuration pages).</summary>
+        public virtual void Initialize()
+        {
+        }
+
+        /// <summary>Puts the page's input into the wizard's state.</summary>
+        public virtual void Save()
+        {
+        }
+
+        /// <summary>Adds what the page set to the summary the wizard shows at its end.</summary>
+        public virtual void BuildSummary(ref Collection<TreeViewItem> summary)
+        {
+        }
+
+        /// <summary>Called on Next; false keeps the wizard on the page.</summary>
+        public virtual bool BeforeProceeding()
+        {
+            return true;
         }
 
         public IWizardPage GetPreviousPage()
