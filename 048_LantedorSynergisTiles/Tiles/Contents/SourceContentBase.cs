@@ -1,5 +1,9 @@
-// Written from its caller in 054: the analog monitor's content derives from it (a group whose one entity is a
-// source of video, and whose contents it clears and rebuilds as the source changes).
+// Written from its callers in 054: the analog monitor's content derives from it (a group whose one entity is a
+// source of video, and whose contents it clears and rebuilds as the source changes); the analog monitor controller
+// passes commands on to the source's content and follows the content shown.
+using System;
+using Lantedor.Synergis.Common.Interfaces.Tiles;
+
 namespace Lantedor.Synergis.Tiles.Contents
 {
     /// <summary>The group of contents of a video source shown in a tile.</summary>
@@ -7,6 +11,18 @@ namespace Lantedor.Synergis.Tiles.Contents
     {
         protected SourceContentBase()
         {
+        }
+
+        /// <summary>Raised when another content is shown.</summary>
+        public event EventHandler CurrentChanged;
+
+        /// <summary>The content of the source shown, which commands are passed on to; null when none.</summary>
+        public ITileContent SourceContent { get; set; }
+
+        protected override void OnCurrentChanged()
+        {
+            base.OnCurrentChanged();
+            CurrentChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 }
