@@ -89,6 +89,22 @@ namespace Lantedor.Platform.Windows.Controls.Filters
             }
         }
 
+        /// <summary>Takes a <see cref="DateTimeFilterConfig"/> type among the parameters (040's reports pass one).</summary>
+        public override void SetParameters(params object[] objParams)
+        {
+            foreach (object parameter in objParams ?? new object[0])
+            {
+                foreach (object item in parameter as object[] ?? new[] { parameter })
+                {
+                    var configType = item as Type;
+                    if (configType != null && typeof(DateTimeFilterConfig).IsAssignableFrom(configType))
+                    {
+                        IsDateTimeInFuture = ((DateTimeFilterConfig)Activator.CreateInstance(configType)).IsInFuture;
+                    }
+                }
+            }
+        }
+
         public override void Reset()
         {
             base.Reset();

@@ -23,6 +23,24 @@ namespace Lantedor.Platform.Windows.Controls.Filters
         {
             get { return false; }
         }
+
+        /// <summary>Of the types shown, those that can be picked; null lets every shown type be picked.</summary>
+        public virtual System.Collections.Generic.IList<EntityType> SelectableEntityTypes
+        {
+            get { return null; }
+        }
+
+        /// <summary>False to leave out entities synchronized from another system.</summary>
+        public virtual bool AllowSynchronizedEntities
+        {
+            get { return true; }
+        }
+
+        /// <summary>Single to let only one entity be picked.</summary>
+        public virtual SelectionMode SelectionMode
+        {
+            get { return SelectionMode.Extended; }
+        }
     }
 
     /// <summary>Picks entities in an entity browser; its value is an <see cref="EntityCriteria"/> of the entities chosen.</summary>
@@ -92,7 +110,15 @@ namespace Lantedor.Platform.Windows.Controls.Filters
                     }
                 }
 
-                m_entityBrowser.IsAllowMultipleSelection = config.IsCheckable;
+                m_entityBrowser.IsAllowMultipleSelection = config.IsCheckable && config.SelectionMode != SelectionMode.Single;
+                m_entityBrowser.SelectableEntityTypes.Clear();
+                if (config.SelectableEntityTypes != null)
+                {
+                    foreach (EntityType selectable in config.SelectableEntityTypes)
+                    {
+                        m_entityBrowser.SelectableEntityTypes.Add(selectable);
+                    }
+                }
             }
             else if (objParams[0] is EntityType)
             {

@@ -189,8 +189,18 @@ namespace Lantedor.Platform.Windows.Controls.Filters
         /// <summary>Brings the warnings and state up to date.</summary>
         protected virtual void OnValueChanged()
         {
+            RefreshIsEmpty();
             UpdateWarnings();
             ValidateState();
+        }
+
+        /// <summary>True when the filter has no value to query (040's troubleshooter filter reads it).</summary>
+        public bool IsEmpty { get; protected set; }
+
+        /// <summary>Sets <see cref="IsEmpty"/> for the current value.</summary>
+        protected virtual void RefreshIsEmpty()
+        {
+            IsEmpty = m_value == null;
         }
 
         /// <summary>Raises <see cref="LaunchReport"/>.</summary>
