@@ -156,6 +156,25 @@ namespace Lantedor.Archiver
             ServiceLogger.TraceInformation("Archiver agent configuration now under agent {0}.", m_archiverConfig.AgentId);
         }
 
+        /// <summary>The entry an agent's services are published under: its agent id.</summary>
+        internal static Guid GetAgentDomain(Guid agentId)
+        {
+            return agentId;
+        }
+
+        /// <summary>The agent id a service address names: its "ArchiverAgent_{id}" domain, else the first Guid among its segments.</summary>
+        internal static bool TryGetAgentIdFromUri(string uri, out Guid agentId)
+        {
+            agentId = GetAgentIdFromUri(uri);
+            if (agentId != Guid.Empty)
+                return true;
+            foreach (var segment in (uri ?? string.Empty).Split('/'))
+                if (Guid.TryParse(segment, out agentId))
+                    return true;
+            agentId = Guid.Empty;
+            return false;
+        }
+
         #endregion
 
         #region Unit control
@@ -344,7 +363,7 @@ namespace Lantedor.Archiver
 
         private void OnMulticastAssigned(object sender, EventArgs<Tuple<Guid, IPEndPoint>> e)
         {
-            MulticastAssigned?.Invoke(this, new MulticastAssignationEventArgs(e.Data.Item1, e.Data.Item2.Address.ToString(), e.Data.Item2.Port));
+            MulticastAssigned?.Invoke(this, new MulticastAssignationEventArgs(e.Data.Item1, e.Data.Item1, Lantedor.Sentinel.Common.Config.Enumerations.StreamingType.Video, e.Data.Item2));
         }
 
         private void OnSetCameraName(object sender, EventArgs<Tuple<Guid, string>> e)
@@ -375,7 +394,7 @@ namespace Lantedor.Archiver
 
         private void OnStreamRequestFailed(object sender, StreamRequestEventArgs e)
         {
-            StreamRequestFailed?.Invoke(this, new StreamRequestFailedEventArgs(e.EntityId, e.MediaType, "The camera is not offered by this archiver."));
+            StreamRequestFailed?.Invoke(this, new StreamRequestFailedEventArgs(e.EntityId, e.Context.ToString(), "The camera is not offered by this archiver."));
         }
 
         private void OnEncryptionList(object sender, EventArgs<List<Guid>> e)

@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Devices;
+using Lantedor.AccessControl.Extensions.HID.VertX.Interfaces.FS;
 using Xunit;
 using Host = VertXHost.Host;
 
@@ -197,6 +198,39 @@ namespace Tests.AccessManager
             }
         }
 
+        /// <summary>The controller's network file set to DHCP, as its web setup would leave it.</summary>
+        static void MakeDhcp()
+        {
+            using (var client = CommunicationClients.CreateCommunicationClient(new ConnectionParams(
+                new NetworkCredential(VertXController.UserName, VertXController.Password, "127.0.0.1"), null, new IPEndPoint(IPAddress.Loopback, 4050), null)))
+            {
+                client.ConnectVertXAsync(CancellationToken.None).Wait();
+                Assert.True(client.UploadFileStream("/etc/sysconfig/network", new MemoryStream(Encoding.ASCII.GetBytes("BOOTPROTO=dhcp\n"))));
+            }
+        }
+
+        [Fact]
+        public void ADhcpUnitConnectsOnlyWhenItAnswersDiscovery()
+        {
+            var web = FreePort();
+            foreach (var ports in new[] { new[] { 4050, 4070, web }, new[] { 4050, FreePort(), web } })
+            {
+                var output = new Lines();
+                using (var controller = new VertXController())
+                using (var host = new Host(Xml, output))
+                {
+                    controller.Start(IPAddress.Loopback, ports);
+                    MakeDhcp();
+                    host.Execute("web " + web);
+                    host.Execute("connect " + Unit + " 127.0.0.1 " + VertXController.Password);
+                    if (ports[1] == 4070)
+                        Assert.StartsWith("Connected: Connected", WaitFor(output, "Connected:"));
+                    else
+                        Assert.Equal("Failure: DhcpBroadcastMessageFailure", WaitFor(output, "Failure:"));
+                }
+            }
+        }
+
         [Fact]
         public void AnUnknownDoorIsRefused()
         {
@@ -210,7 +244,7 @@ namespace Tests.AccessManager
         }
 
         [Fact]
-        public void AUnitThatDoesNotAnswerFailsItsEnrolment()
+        public void EnrolmentFailsForAUnitThatDoesNotAnswerOrRefusesThePassword()
         {
             var output = new Lines();
             using (var host = new Host(Xml, output))
@@ -219,6 +253,17 @@ namespace Tests.AccessManager
                 host.Execute("connect " + Unit + " 127.0.0.1 " + VertXController.Password);
                 Assert.Equal("Failure: Connection_Failure", WaitFor(output, "Failure:"));
                 Assert.StartsWith("Error: connect", WaitFor(output, "Error:"));
+            }
+            var web = FreePort();
+            output = new Lines();
+            using (var controller = new VertXController())
+            using (var host = new Host(Xml, output))
+            {
+                controller.Start(IPAddress.Loopback, new[] { 4050, 4070, web });
+                host.Execute("web " + web);
+                host.Execute("connect " + Unit + " 127.0.0.1 wrong");
+                Assert.Equal("Failure: AuthenticationFailure", WaitFor(output, "Failure:"));
+                Assert.Empty(controller.Log);
             }
         }
     }

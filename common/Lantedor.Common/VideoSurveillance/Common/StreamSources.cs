@@ -14,6 +14,13 @@ namespace Lantedor.VideoSurveillance.Common.Enumerations
         ArchiveTransfer,
         ArchiveTransferFam,
         RestoredArchive,
+        // Appended from 051's callers.
+        Camera,
+        Synthetic,
+        Archiver,
+        GxMediaRouter,
+        Recorded,
+        Unknown,
     }
 }
 
@@ -58,6 +65,13 @@ namespace Lantedor.VideoSurveillance.Common
         public Guid OriginGuid { get; private set; }
         public Guid MediaTypeGuid { get; private set; }
         public OriginType OriginType { get; private set; }
+
+        /// <summary>The same values under the names 051's archive importers read.</summary>
+        public Guid Collection { get { return SourceGuid; } }
+        public Guid Encoder { get { return EncoderGuid; } }
+        public Guid Usage { get { return UsageGuid; } }
+        public Guid Origin { get { return OriginGuid; } }
+        public Guid MediaType { get { return MediaTypeGuid; } }
 
         public bool Equals(UniqueSource other)
         {
