@@ -12,6 +12,7 @@ namespace Lantedor.Synergis.Reporting.AccessControl
     using Lantedor.Sentinel.Common.Interfaces.ReportQuery;
     using Lantedor.Sentinel.Credentials;
     using Lantedor.Synergis.Common.Enumerations;
+    using Lantedor.Synergis.Common.Config.Enumerations;
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.AsyncResults;
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
