@@ -4,8 +4,6 @@ namespace Lantedor.AccessControl.DataModel { }
 namespace Lantedor.AccessControl.DataModel.ReportQuery { }
 namespace Lantedor.AccessControl.DataModel.Reporting { }
 namespace Lantedor.AccessControl.Interfaces.Services { }
-namespace Lantedor.AccessControl.Resources { }
-namespace Lantedor.AccessControl.Resources.Images { }
 namespace Lantedor.AccessControl.Windows.Controls.CredentialManagement { }
 namespace Lantedor.AccessControl.Windows.Controls.Credentials { }
 namespace Lantedor.AccessControl.Windows.Controls.Filters { }
