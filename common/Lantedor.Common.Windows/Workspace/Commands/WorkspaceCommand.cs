@@ -15,6 +15,10 @@ namespace Lantedor.Workspace.Commands
         SecurityDesk,
         /// <summary>The command is evaluated again each time the selection changes (043's area commands).</summary>
         SelectionChanged,
+        /// <summary>The command runs on this workstation only (047).</summary>
+        LocalOnly,
+        /// <summary>The menu item that shows the command handles it (047).</summary>
+        MenuItem,
     }
 
     /// <summary>A command of the workspace, known by its id, that menus, toolbars and contextual actions run.</summary>

@@ -19,6 +19,12 @@ namespace Lantedor.Platform.Common.Core
             return entity == null ? null : ImageProvider.GetImageSource(entity.Type.GetSmallImage());
         }
 
+        /// <summary>The small image of the entity; its custom icon is not drawn here, so the type's image stands for it.</summary>
+        public static ImageSource GetSmallImage(IDatastoreProxy proxy, Guid entityGuid, bool isFederated, bool isGhost, Guid customIcon)
+        {
+            return GetSmallImage(proxy, entityGuid);
+        }
+
         /// <summary>
         /// The small image of the entity (043 asks again when an entity's icon changes); the entities here carry no
         /// icon of their own, so it is their type's image whether or not a custom one is asked for.
@@ -26,6 +32,13 @@ namespace Lantedor.Platform.Common.Core
         public static ImageSource GetSmallImage(IDatastoreProxy proxy, Guid entityGuid, bool useCustomIcon)
         {
             return GetSmallImage(proxy, entityGuid);
+        }
+
+        /// <summary>The large image of the entity's type; null for an entity the proxy does not know.</summary>
+        public static ImageSource GetLargeImage(IDatastoreProxy proxy, Guid entityGuid, bool isFederated, bool isGhost, Guid customIcon)
+        {
+            var entity = proxy.EntityManager.GetEntity<IBOEntity>(entityGuid);
+            return entity == null ? null : ImageProvider.GetImageSource(entity.Type.GetLargeImage());
         }
 
         /// <summary>
