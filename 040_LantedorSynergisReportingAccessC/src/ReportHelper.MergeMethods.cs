@@ -13,6 +13,7 @@ namespace Lantedor.Synergis.Reporting.AccessControl
     using Lantedor.Sentinel.Common.Interfaces.ReportQuery;
     using Lantedor.Sentinel.Common.Interfaces.Selection;
     using Lantedor.Sentinel.Common.Interfaces.Views;
+    using Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject;
     using Lantedor.Sentinel.Common.Matrix;
     using Lantedor.Sentinel.Credentials;
     using Lantedor.Sentinel.Interfaces;

@@ -1,0 +1,47 @@
+// Written from its callers: the column converters of 040's reports (weekday, total time, attendance date), which
+// show one field of the row they are bound to, and print it.
+using System;
+using System.Data;
+using System.Globalization;
+using System.Windows.Data;
+using Lantedor.Synergis.Windows.Data.Fields;
+
+namespace Lantedor.Synergis.Windows.Data.Converters
+{
+    /// <summary>Shows the value of one field of the bound row (a <see cref="DataRowView"/>) as its derived class converts it.</summary>
+    public abstract class FieldConverter : IValueConverter
+    {
+        protected FieldConverter(string fieldName)
+        {
+            FieldName = fieldName;
+        }
+
+        /// <summary>The column whose value is converted.</summary>
+        public string FieldName { get; private set; }
+
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            var row = value as DataRowView;
+            if (row != null)
+            {
+                value = row.Row.Table.Columns.Contains(FieldName) ? row[FieldName] : null;
+            }
+
+            return ConvertValue(value == DBNull.Value ? null : value, targetType, parameter, culture);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>The value as text for printing; by default as it is shown.</summary>
+        public virtual object ConvertForPrinting(object value, DataRow row, FieldConversionSettings settings)
+        {
+            return ConvertValue(value, typeof(string), null, settings != null ? settings.Culture : CultureInfo.CurrentCulture);
+        }
+
+        /// <summary>Converts the field's value (null for no value).</summary>
+        protected abstract object ConvertValue(object value, Type targetType, object parameter, CultureInfo culture);
+    }
+}
