@@ -6,6 +6,7 @@ using Lantedor.Sentinel.Common.DataSet.EntityQuery;
 using Lantedor.Sentinel.Common.Interfaces.Services.Persistences;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.Reporting;
 using Lantedor.Synergis.Reporting.AccessControl.Filters;
 using Lantedor.Synergis.Windows.Data.Converters;
 
