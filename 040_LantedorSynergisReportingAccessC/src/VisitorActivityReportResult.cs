@@ -4,6 +4,7 @@ using Lantedor.Platform.Common.Core;
 using Lantedor.Platform.Common.Core.CustomFields;
 using Lantedor.Sentinel.Common.DataSet;
 using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Directory.Proxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Windows.Data.Fields;
 

@@ -110,6 +110,18 @@ namespace Lantedor.Directory.Proxy
     public interface IVisitorInfo
     {
         string Name { get; }
+
+        // Read by 040's visitor reports and visitor filter.
+        Guid Guid { get; }
+
+        string FirstName { get; }
+
+        string LastName { get; }
+
+        bool IsArchived { get; }
+
+        /// <summary>The visitor's custom field values, by custom field guid.</summary>
+        IDictionary<Guid, object> CustomFields { get; }
     }
 
     /// <summary>The visitors of the system.</summary>
