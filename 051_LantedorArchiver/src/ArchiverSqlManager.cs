@@ -254,7 +254,7 @@ namespace Lantedor.Archiver
 
             try
             {
-                events = ArchiverDatabase.EndGetDataThrowingIfNotConnected<Event>(asyncResult);
+                events = Lantedor.Archiver.Database.ArchiverDatabase.EndGetDataThrowingIfNotConnected<Event>(asyncResult);
             }
             catch (Exception ex)
             {
@@ -346,7 +346,7 @@ namespace Lantedor.Archiver
                     new List<UniqueSource> { source },
                     null,
                     null);
-                var recordingEvents = ArchiverDatabase.EndGetDataThrowingIfNotConnected<Event>(asyncResult);
+                var recordingEvents = Lantedor.Archiver.Database.ArchiverDatabase.EndGetDataThrowingIfNotConnected<Event>(asyncResult);
 
                 // Value 1 marks recording on. Only then is the first range opened at the query
                 // start, so it is not missed because its start event lies outside the fetched

@@ -8,6 +8,7 @@ using Lantedor.Sentinel.Common.Config.Enumerations;
 using Lantedor.StreamManagement.Playback;
 using Lantedor.StreamManagement.Playback.Data;
 using Event = Lantedor.StreamManagement.Playback.Data.Event;
+using VideoFile = Lantedor.StreamManagement.Playback.Data.VideoFile;
 using Lantedor.StreamManagement.Provider.Data;
 using Lantedor.Video.IO;
 using Lantedor.VideoSurveillance.Common.Enumerations;
@@ -188,9 +189,9 @@ namespace Lantedor.Archiver.ArchiveGeneration
 			{
 				// The check runs after every file has been deleted. A folder is removed only when
 				// it has no files or subfolders left.
-				if (Directory.Exists(directory) && !Directory.EnumerateFileSystemEntries(directory).Any())
+				if (System.IO.Directory.Exists(directory) && !System.IO.Directory.EnumerateFileSystemEntries(directory).Any())
 				{
-					Directory.Delete(directory);
+					System.IO.Directory.Delete(directory);
 				}
 			}
 		}

@@ -45,6 +45,7 @@ using System.Text;
 using System.Timers;
 using System.Xml.Serialization;
 using Timer = System.Timers.Timer;
+using EdgeTransferStatus = Lantedor.Archiver.Database.Data.EdgeTransferStatus;
 
 namespace Lantedor.Archiver.ArchiveTransfer
 {

@@ -367,7 +367,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.ArchiveImporter
 					if (marker != null && marker.CompletionMarker < backupEndTime)
 					{
 						exportRanges.Set(owner.Key,
-										 new UniqueSource(source.SourceGuid, source.EncoderGuid, source.UsageGuid, source.OriginGuid, source.MediaTypeGuid, source.OriginType),
+										 new Lantedor.VideoSurveillance.Common.UniqueSource(source.SourceGuid, source.EncoderGuid, source.UsageGuid, source.OriginGuid, source.MediaTypeGuid, source.OriginType),
 										 new List<DateTimeRange> { new DateTimeRange(marker.CompletionMarker, backupEndTime) });
 					}
 				}

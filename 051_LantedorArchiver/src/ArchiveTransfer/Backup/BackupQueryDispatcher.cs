@@ -147,7 +147,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.Backup
 
             var results = new List<BackupSet>();
 
-            if (string.IsNullOrEmpty(path) || !Directory.Exists(path))
+            if (string.IsNullOrEmpty(path) || !System.IO.Directory.Exists(path))
             {
                 Logger.TraceError(string.Format("Query failed because path '{0}' does not exist (query: {1})", path, query));
                 return results;
@@ -176,7 +176,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.Backup
 
                 if (fCacheUpdate)
                 {
-                    var listFiles = Directory.GetFiles(path, "*.g64x", SearchOption.AllDirectories);
+                    var listFiles = System.IO.Directory.GetFiles(path, "*.g64x", SearchOption.AllDirectories);
                     var inCache = GetAllBackupSetsFromCache(fCustomLoc);
                     var listNotCached = listFiles.Except(inCache.Select(x => x.Path)).ToList();
                     var listCachedLost = inCache.Where(x => !listFiles.Contains(x.Path)).ToList();                   

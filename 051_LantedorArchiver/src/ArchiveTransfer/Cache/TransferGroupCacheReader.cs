@@ -83,7 +83,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.Cache
 
             try
             {
-                var cacheFiles = Directory.GetFiles(TransferGroupCachePath, "*.cache");
+                var cacheFiles = System.IO.Directory.GetFiles(TransferGroupCachePath, "*.cache");
 
                 if (!cacheFiles.Any())
                 {

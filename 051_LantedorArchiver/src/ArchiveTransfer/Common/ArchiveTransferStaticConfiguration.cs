@@ -16,7 +16,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.Common
         {
             // Every read fetches the section from the global configuration manager; nothing is
             // cached here.
-            get { return GlobalConfigurationManager.Instance.GetConfigurationSection<ArchiveTransferStaticConfiguration>("Archiver"); }
+            get { return GlobalConfigurationManager.GetConfigurationSection<ArchiveTransferStaticConfiguration>("Archiver"); }
         }
 
         /// <summary>

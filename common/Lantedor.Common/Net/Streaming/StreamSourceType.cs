@@ -7,6 +7,8 @@ namespace Lantedor.Net.Streaming
     public enum StreamSourceType
     {
         Source,
-        Filter
+        Filter,
+        // The name 051's stream connections use for a camera source.
+        Camera = Source
     }
 }

@@ -9,5 +9,6 @@ namespace Lantedor.VideoSurveillance.BusinessObjects
         bool TransferOnConnection { get; }
         bool TransferOnSchedule { get; }
         Guid Group { get; }
+        Guid Usage { get; }
     }
 }

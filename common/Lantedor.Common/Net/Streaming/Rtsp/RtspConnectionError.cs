@@ -6,6 +6,8 @@ namespace Lantedor.Net.Streaming.Rtsp
         Success,
         ConnectionFailed,
         Timeout,
-        ServerError
+        ServerError,
+        // The name 051's importers compare against: no error.
+        None = Success
     }
 }
