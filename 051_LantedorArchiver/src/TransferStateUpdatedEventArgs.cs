@@ -89,7 +89,7 @@ namespace Lantedor.Archiver
         /// <param name="queryCompleted">if set to <c>true</c> [query completed].</param>
         /// <param name="hasTimedOut">True if the query has timed out.</param>
         public TransferStateUpdatedEventArgs(Guid sourceApplication, uint queryContext, VideoTransferStateDataSet results, bool queryCompleted, bool hasTimedOut)
-            : base(Entities.ArchiverQueryType.GetVideoTransferStates, sourceApplication, queryContext, queryCompleted, hasTimedOut ? ArchiverQueryError.Timeout : ArchiverQueryError.None)
+            : base(Entities.ArchiverQueryType.GetVideoTransferStates, sourceApplication, queryContext, queryCompleted, hasTimedOut ? Entities.ArchiverQueryError.Timeout : Entities.ArchiverQueryError.None)
         {
             // A timed-out query is reported as ArchiverQueryError.Timeout; otherwise the error is
             // None.

@@ -166,6 +166,9 @@ namespace Lantedor.Media.Exporters
         }
 
         public ExportResult Result { get; }
+
+        /// <summary>The result's name when the export did not succeed; empty when it did.</summary>
+        public string ErrorMessage => Result == ExportResult.Success ? string.Empty : Result.ToString();
     }
 
     public class ExportStatistics : EventArgs

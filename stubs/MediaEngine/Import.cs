@@ -64,7 +64,7 @@ namespace Lantedor.Video.IO
         public RtpFrame Frame { get; }
         public DateTime FrameTime { get; set; }
         public bool KeyFrame { get; set; }
-        public int CompressionType { get; set; }
+        public VideoCompressionType CompressionType { get; set; }
 
         /// <summary>Drops what a database time cannot hold (below the millisecond).</summary>
         public void AdjustFrameTimeToSqlTime()
@@ -87,7 +87,7 @@ namespace Lantedor.Video.IO
     public interface IG64FileWriter : IDisposable
     {
         /// <summary>Writes the frame; answers the bytes written.</summary>
-        long AddFrame(G64FrameInfo frame);
+        uint AddFrame(G64FrameInfo frame);
         void Close();
     }
 
@@ -107,13 +107,13 @@ namespace Lantedor.Video.IO
         public string Path { get; }
         public G64FileInfo Info { get; }
 
-        public long AddFrame(G64FrameInfo frame)
+        public uint AddFrame(G64FrameInfo frame)
         {
             var payload = frame.Payload();
             m_writer.Write(frame.FrameTime.ToUniversalTime().Ticks);
             m_writer.Write(payload.Length);
             m_writer.Write(payload);
-            return payload.Length + 12;
+            return (uint)payload.Length + 12;
         }
 
         public void Close()

@@ -106,13 +106,13 @@ namespace Lantedor.Archiver.Entities
     {
         public ArchiverBackupQuery(IEnumerable<Guid> cameras, string customFolderPath, Guid destinationAgentId, DateTime creationTime)
         {
-            Cameras = (cameras ?? Enumerable.Empty<Guid>()).ToArray();
+            Cameras = (cameras ?? Enumerable.Empty<Guid>()).ToList();
             CustomFolderPath = customFolderPath;
             DestinationAgentId = destinationAgentId;
             CreationTime = creationTime;
         }
 
-        public Guid[] Cameras { get; private set; }
+        public List<Guid> Cameras { get; private set; }
         public string CustomFolderPath { get; private set; }
         public Guid DestinationAgentId { get; private set; }
         public DateTime CreationTime { get; private set; }

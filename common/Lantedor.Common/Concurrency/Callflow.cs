@@ -125,6 +125,13 @@ namespace Lantedor.Concurrency
             m_run.EndExecute();
         }
 
+        /// <summary>The ended child, its exception thrown if one ended it (read its Result).</summary>
+        public CallFlowContinuation GetCallflowResult()
+        {
+            EndContinuation();
+            return this;
+        }
+
         void IContinuation.Schedule(Action resume)
         {
             m_run.WhenCompleted(resume);
@@ -147,6 +154,15 @@ namespace Lantedor.Concurrency
 
         /// <summary>The IAsyncResult the asynchronous call completed with.</summary>
         public IAsyncResult CallbackValue { get; private set; }
+
+        /// <summary>Ends the wait, so that the continuation can wait for another call (CallbackValue stays).</summary>
+        public void EndContinuation()
+        {
+            lock (m_lock)
+            {
+                m_called = false;
+            }
+        }
 
         private void OnCallback(IAsyncResult asyncResult)
         {

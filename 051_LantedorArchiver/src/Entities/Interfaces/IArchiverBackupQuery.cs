@@ -1,12 +1,13 @@
 // Written from its callers (BackupQueryDispatcher, ArchiverSqlManager): the query of backup sets.
 using System;
+using System.Collections.Generic;
 
 namespace Lantedor.Archiver.Entities.Interfaces
 {
     /// <summary>The queries answered from the backup sets.</summary>
     public interface IArchiverBackupQuery : IArchiverQuery
     {
-        Guid[] Cameras { get; }
+        List<Guid> Cameras { get; }
         string CustomFolderPath { get; }
         Guid DestinationAgentId { get; }
         DateTime CreationTime { get; }

@@ -19,6 +19,13 @@ namespace Lantedor.Net.Streaming
             m_stopwatch.Restart();
         }
 
+        /// <summary>Starts again from no bytes and no rate.</summary>
+        public void Reset()
+        {
+            Start();
+            BitRate = BitRate.Zero;
+        }
+
         public void AddBytes(uint count)
         {
             Interlocked.Add(ref m_bytes, count);
