@@ -196,7 +196,7 @@ namespace Lantedor.Archiver
                         if (results.ErrorDetails != null)
                         {
                             // The result contains an optional error message
-                            query.AddResult(results.TimeRange.StartTime, null, ctx.Context);
+                            query.AddResult(results.TimeRange.StartTime, (byte[])null, ctx.Context);
                         }
                         else
                         {

@@ -445,7 +445,7 @@ namespace Lantedor.Archiver.ArchiveTransfer
                     if (m_listCurrentQueries.Any())
                     {
                         // Check if at least one group is in a state that isn't completed or idle.
-                        bool isActiveState = m_controllers.Values.Any(x => x.Status.IsActive()) || AnyActiveOrStateChangedEdgeTransfer();
+                        bool isActiveState = m_controllers.Values.Any(x => TransferStateHelper.IsActive(x.Status)) || AnyActiveOrStateChangedEdgeTransfer();
                         if (isActiveState)
                         {
                             Logger.Debug?.Trace("OnQueryTime: Sending TransferState update to {0} recipients", m_listCurrentQueries.Count);

@@ -86,11 +86,12 @@ namespace Lantedor.Archiver.Entities
     {
         public ArchiverThumbnailQuery()
         {
-            Timestamps = new List<DateTime>();
+            Timestamps = new List<Lantedor.StreamManagement.Provider.Interfaces.ThumbnailQueryItem>();
             UserLevel = byte.MaxValue;
         }
 
-        public List<DateTime> Timestamps { get; set; }
+        /// <summary>The times asked for: each a range, a thumbnail count and a width.</summary>
+        public List<Lantedor.StreamManagement.Provider.Interfaces.ThumbnailQueryItem> Timestamps { get; set; }
         public byte UserLevel { get; set; }
     }
 

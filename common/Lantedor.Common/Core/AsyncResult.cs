@@ -38,6 +38,9 @@ namespace Lantedor
             SetCompleted(completedSynchronously);
         }
 
+        /// <summary>The value it completed with (the default until then), without waiting or rethrowing.</summary>
+        public T Result { get { return m_result; } }
+
         /// <summary>Waits for completion, then returns the value or rethrows the error.</summary>
         public T EndInvoke()
         {

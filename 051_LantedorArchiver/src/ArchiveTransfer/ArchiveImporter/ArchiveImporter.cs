@@ -274,7 +274,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.ArchiveImporter
             if (Logger.IsPerformanceEnabled)
             {
                 Logger.TracePerformance("Received import stats: {0}% completed (bitrate: {1} kb/s, DataTransfered:{2}MB)",
-                percentComplete.ToString("F1"), bitrate.KBitsPerSecond.ToString("F2"), (totalBytesTransfered / 1048576.0).ToString("F2"));
+                percentComplete.ToString("F1"), bitrate.KilobitsPerSecond.ToString("F2"), (totalBytesTransfered / 1048576.0).ToString("F2"));
             }
 
             ImportStatisticsUpdated.Raise(this, new ImportStatisticsEventArgs(percentComplete, bitrate, totalBytesTransfered));
