@@ -22,7 +22,15 @@ namespace Lantedor.Sentinel.Common.DataSet
                 Columns.Add("Camera", typeof(Guid));
                 Columns.Add("Timestamp", typeof(DateTime));
                 Columns.Add("Thumbnail", typeof(byte[]));
+                Columns.Add("Context", typeof(Guid));
+                Columns.Add("LatestFrame", typeof(DateTime));
             }
+
+            public int Count => Rows.Count;
+
+            public ThumbnailsRow NewThumbnailsRow() => (ThumbnailsRow)NewRow();
+
+            public void AddThumbnailsRow(ThumbnailsRow row) => Rows.Add(row);
 
             public ThumbnailsRow AddThumbnailsRow(Guid camera, DateTime timestamp, byte[] thumbnail)
             {
@@ -63,7 +71,21 @@ namespace Lantedor.Sentinel.Common.DataSet
             public byte[] Thumbnail
             {
                 get { return (byte[])this["Thumbnail"]; }
-                set { this["Thumbnail"] = value; }
+                set { this["Thumbnail"] = (object)value ?? DBNull.Value; }
+            }
+
+            /// <summary>The query item's tag this picture answers.</summary>
+            public Guid Context
+            {
+                get { return (Guid)this["Context"]; }
+                set { this["Context"] = value; }
+            }
+
+            /// <summary>The time of the camera's latest recorded frame when the picture was taken.</summary>
+            public DateTime LatestFrame
+            {
+                get { return (DateTime)this["LatestFrame"]; }
+                set { this["LatestFrame"] = value; }
             }
 
             public bool IsThumbnailNull() => IsNull("Thumbnail");
