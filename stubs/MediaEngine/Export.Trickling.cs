@@ -138,6 +138,11 @@ namespace Lantedor.Media.Export
         public DateTime EndTime { get; set; }
         public long FileSize { get; set; }
         public List<Event> Events { get; set; } = new List<Event>();
+        // The file's protection and encryption, as the archive's file rows keep them (unprotected by default).
+        public int ProtectionStatus { get; set; } = 1;
+        public DateTime? ProtectionDateTime { get; set; }
+        public bool InfiniteProtection { get; set; }
+        public bool Encrypted { get; set; }
     }
 
     public class ExportFileCreatedEventArgs : EventArgs
