@@ -38,6 +38,16 @@ namespace Lantedor.Archiver.Entities
         [Serializable]
         public class StreamOwner
         {
+            public StreamOwner()
+            {
+            }
+
+            public StreamOwner(Guid ownerId, bool isFederated)
+            {
+                OwnerId = ownerId;
+                IsFederated = isFederated;
+            }
+
             public Guid OwnerId { get; set; }
 
             /// <summary>Whether the owner is a federated system rather than an archiver of this one.</summary>
