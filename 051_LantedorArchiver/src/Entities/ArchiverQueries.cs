@@ -86,11 +86,12 @@ namespace Lantedor.Archiver.Entities
     {
         public ArchiverThumbnailQuery()
         {
-            Timestamps = new List<DateTime>();
+            Timestamps = new List<Lantedor.StreamManagement.Provider.Interfaces.ThumbnailQueryItem>();
             UserLevel = byte.MaxValue;
         }
 
-        public List<DateTime> Timestamps { get; set; }
+        /// <summary>The times asked for: each a range, a thumbnail count and a width.</summary>
+        public List<Lantedor.StreamManagement.Provider.Interfaces.ThumbnailQueryItem> Timestamps { get; set; }
         public byte UserLevel { get; set; }
     }
 
@@ -106,13 +107,13 @@ namespace Lantedor.Archiver.Entities
     {
         public ArchiverBackupQuery(IEnumerable<Guid> cameras, string customFolderPath, Guid destinationAgentId, DateTime creationTime)
         {
-            Cameras = (cameras ?? Enumerable.Empty<Guid>()).ToArray();
+            Cameras = (cameras ?? Enumerable.Empty<Guid>()).ToList();
             CustomFolderPath = customFolderPath;
             DestinationAgentId = destinationAgentId;
             CreationTime = creationTime;
         }
 
-        public Guid[] Cameras { get; private set; }
+        public List<Guid> Cameras { get; private set; }
         public string CustomFolderPath { get; private set; }
         public Guid DestinationAgentId { get; private set; }
         public DateTime CreationTime { get; private set; }
