@@ -171,7 +171,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     public partial interface IBORole : IBOEntity
     {
         Guid RoleType { get; }
-        string SpecificXml { get; }
+        string SpecificXml { get; set; }
         /// <summary>True when the user administers the partition the role belongs to.</summary>
         bool UserIsPartitionAdmin(Guid userGuid);
     }
