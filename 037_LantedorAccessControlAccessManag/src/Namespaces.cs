@@ -34,7 +34,6 @@ namespace Lantedor.AccessControl.UnitManagement.Azure { }
 namespace Lantedor.AccessControl.UnitManagement.Data { }
 namespace Lantedor.AccessControl.UnitManagement.Model { }
 namespace Lantedor.AccessControl.UnitManagement.Monitoring { }
-namespace Lantedor.AccessControl.UnitManagement.Services.UnitOfflineSynchronizationSchedulerService { }
 namespace Lantedor.Diagnostics.Logging.EmailBehaviors { }
 namespace Lantedor.Diagnostics.Logging.EventLog { }
 namespace Lantedor.Diagnostics.Logging.Targets { }

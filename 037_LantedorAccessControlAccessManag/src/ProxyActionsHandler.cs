@@ -37,6 +37,7 @@ using Lantedor.Synergis.Routables.Actions;
 using Lantedor.Synergis.Routables.Actions.AccessManager;
 using Lantedor.Synergis.Routables.Actions.Unit;
 using Lantedor.Sentinel.DeviceExtension;
+using Lantedor.Synergis.Common.Interfaces.AccessManager;
 using Action = Lantedor.Synergis.Routables.Actions.Action;
 
 namespace Lantedor.AccessControl.AccessManager

@@ -20,7 +20,7 @@ using Lantedor.AccessControl.Reporting;
 using Lantedor.AccessControl.Reporting.Services;
 using Lantedor.AccessControl.Tools;
 using Lantedor.AccessControl.UnitManagement;
-using Lantedor.AccessControl.UnitManagement.Services.UnitOfflineSynchronizationSchedulerService;
+using static Lantedor.AccessControl.UnitManagement.Services.UnitOfflineSynchronizationSchedulerService;
 using Lantedor.AccessControl.UnitManagement.UnitConnection;
 using Lantedor.AccessControl.UnitManagement.UnitConnection.Scheduler;
 using Lantedor.AccessControl.Utils;

@@ -10,6 +10,7 @@ using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Sentinel.Common.XmlBusinessObjects.ExternalSystem;
 using Lantedor.Synergis.Common.XmlBusinessObjects.Role;
+using Platform.Interfaces.UI.Pages;
 
 namespace Lantedor.AccessControl.AccessManager.Controls
 {

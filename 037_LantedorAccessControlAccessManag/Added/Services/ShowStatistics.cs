@@ -1,0 +1,7 @@
+
+namespace Lantedor.AccessControl.AccessManager.Services
+{
+    internal class ShowStatistics
+    {
+    }
+}

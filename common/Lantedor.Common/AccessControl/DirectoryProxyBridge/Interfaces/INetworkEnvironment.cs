@@ -1,0 +1,8 @@
+
+namespace Lantedor.AccessControl.DirectoryProxyBridge.Interfaces
+{
+    /// <summary>Where the role stands in the system: which entities it owns.</summary>
+    public interface INetworkEnvironment
+    {
+    }
+}

@@ -1,0 +1,7 @@
+
+namespace Lantedor.AccessControl.DirectoryProxyBridge.Interfaces
+{
+    public interface IProxyActionSource
+    {
+    }
+}

@@ -1,0 +1,7 @@
+
+namespace Lantedor.AccessControl.Domain.Interfaces
+{
+    public interface IUnitConnectionAgent
+    {
+    }
+}

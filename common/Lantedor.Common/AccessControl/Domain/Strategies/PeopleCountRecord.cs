@@ -1,0 +1,7 @@
+
+namespace Lantedor.AccessControl.Domain.Strategies
+{
+    public class PeopleCountRecord
+    {
+    }
+}

@@ -1,0 +1,7 @@
+
+namespace Lantedor.AccessControl.Infrastructure.Interfaces
+{
+    public interface IUnitInitialSettingsStrategy
+    {
+    }
+}

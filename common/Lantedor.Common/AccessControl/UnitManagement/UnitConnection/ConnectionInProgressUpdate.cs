@@ -1,0 +1,7 @@
+
+namespace Lantedor.AccessControl.UnitManagement.UnitConnection
+{
+    public class ConnectionInProgressUpdate
+    {
+    }
+}

@@ -1,0 +1,7 @@
+
+namespace Lantedor.Diagnostics.Performance
+{
+    public class PerformanceCounterWrapper
+    {
+    }
+}

@@ -1,0 +1,7 @@
+
+namespace Lantedor.HealthMonitoring.Providers
+{
+    public class UnitStatusProvider
+    {
+    }
+}

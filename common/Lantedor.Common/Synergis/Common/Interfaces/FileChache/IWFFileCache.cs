@@ -1,0 +1,7 @@
+
+namespace Lantedor.Synergis.Common.Interfaces.FileChache
+{
+    public interface IWFFileCache
+    {
+    }
+}

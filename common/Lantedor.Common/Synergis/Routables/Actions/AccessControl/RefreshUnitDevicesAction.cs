@@ -1,0 +1,7 @@
+
+namespace Lantedor.Synergis.Routables.Actions.AccessControl
+{
+    public class RefreshUnitDevicesAction
+    {
+    }
+}
