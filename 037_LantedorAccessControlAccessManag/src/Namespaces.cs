@@ -28,7 +28,6 @@ namespace Lantedor.AccessControl.Logging { }
 namespace Lantedor.AccessControl.Reporting { }
 namespace Lantedor.AccessControl.ReportingServices { }
 namespace Lantedor.AccessControl.SedonaOneToNService { }
-namespace Lantedor.AccessControl.Sentinel { }
 namespace Lantedor.AccessControl.Services { }
 namespace Lantedor.AccessControl.UnitManagement.Azure { }
 namespace Lantedor.AccessControl.UnitManagement.Data { }
@@ -85,7 +84,6 @@ namespace Lantedor.AccessControl.Infrastructure.Interfaces { }
 namespace Lantedor.AccessControl.Reporting.Monitoring { }
 namespace Lantedor.AccessControl.Reporting.Services { }
 namespace Lantedor.AccessControl.SedonaOneToNService.Interfaces { }
-namespace Lantedor.AccessControl.Sentinel.BusinessObjects { }
 namespace Lantedor.Diagnostics.Logging.Targets.Core { }
 namespace Lantedor.RoleManagement.Interop.Protocol { }
 namespace Lantedor.ServiceModel.Reporting.Manager { }

@@ -10,6 +10,7 @@ using Lantedor.Diagnostics.Logging;
 using Lantedor.Diagnostics.Logging.EmailBehaviors;
 using Lantedor.Diagnostics.Performance;
 using Lantedor.Sentinel.Common.Config;
+using Lantedor.Sentinel.Common;
 
 namespace Lantedor.AccessControl.AccessManager
 {

@@ -12,6 +12,7 @@ using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.Unit;
 using Lantedor.Synergis.Routables.Notifications;
 using Window = System.Windows.Window;
+using AccessExtensionNotification = Lantedor.Synergis.Routables.Notifications.AccessExtensionNotification;
 
 namespace Lantedor.AccessControl.AccessManager.Controls
 {

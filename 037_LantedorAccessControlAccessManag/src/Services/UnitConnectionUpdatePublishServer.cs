@@ -12,12 +12,14 @@ using System.Linq;
 using System.Threading.Tasks;
 using Lantedor.AccessControl.DirectoryProxyBridge.Interfaces;
 using Lantedor.AccessControl.Utils;
-using Synergis = Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Routables.Actions.Unit;
 
 // UnitConnectionUpdatePublishServer relays unit connection progress updates to the subscribed applications.
 
 namespace Lantedor.AccessControl.AccessManager.Services
 {
+    // Inside the namespace, so that it is found before the Lantedor.Synergis namespace.
+    using Synergis = Lantedor.Synergis.Common.Enumerations;
     internal class UnitConnectionUpdatePublishServer :
         StatefulMessageBasedServiceAutoDispatch<UnitConnectionUpdateSubscriberMessage,
             bool, /* sm state: not used */
@@ -43,7 +45,7 @@ namespace Lantedor.AccessControl.AccessManager.Services
             public static bool IsDone(ConnectionInProgressUpdate evt)
             {
                 var progress = evt as CreationProgress;
-                if (progress != null && progress.State == Synergis.ManualUnitEnrollmentState.Done || // state indicates done
+                if (progress != null && progress.State == ManualUnitEnrollmentState.Done || // state indicates done
                     progress != null && progress.Percent == 100)
                     return true;
 

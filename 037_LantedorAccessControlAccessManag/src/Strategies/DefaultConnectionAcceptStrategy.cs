@@ -5,6 +5,7 @@ using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Routables.Notifications.AccessExtensionNotification;
+using Lantedor.Synergis.Routables.Actions.Unit;
 using Lantedor.AccessControl.DirectoryProxyBridge.Helpers;
 using Lantedor.Sentinel.Common.Interfaces.DeviceExtension;
 using System.Linq;

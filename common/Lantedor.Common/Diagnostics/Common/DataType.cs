@@ -6,5 +6,8 @@ namespace Lantedor.Diagnostics.Common
     {
         Log,
         Incidents,
+        // Named by 037 (the VertX units' file cache and temporary files).
+        VertxCacheFolder,
+        VertxTempFilesFolder,
     }
 }

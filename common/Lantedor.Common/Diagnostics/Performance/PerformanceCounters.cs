@@ -184,6 +184,13 @@ namespace Lantedor.Sentinel.Common.Config.Define
             public static readonly PerformanceCounterDefinition BitRateSentPlayback = new PerformanceCounterDefinition(CategoryName, "Bit rate sent playback", PerformanceCounterType.NumberOfItems64);
         }
 
+        public static class AccessManager
+        {
+            public const string CategoryName = "Lantedor.AccessControl.AccessManager";
+            public static readonly PerformanceCounterDefinition ActionsReceived = new PerformanceCounterDefinition(CategoryName, "Actions received", PerformanceCounterType.NumberOfItems64);
+            public static readonly PerformanceCounterDefinition ExceptionsEscapedCount = new PerformanceCounterDefinition(CategoryName, "Exceptions escaped", PerformanceCounterType.NumberOfItems64);
+        }
+
         /// <summary>
         /// Creates (or re-creates) the system category that <paramref name="categoryClass"/>
         /// describes, with all its counters. Needs the rights to create performance categories.

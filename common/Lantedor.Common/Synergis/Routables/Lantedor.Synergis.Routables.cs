@@ -85,6 +85,23 @@ namespace Lantedor.Synergis.Routables.Actions
 
         public Guid Recipient { get; set; }
 
+        /// <summary>The application (client or role) that sent the action.</summary>
+        public Guid SourceApplication { get; set; }
+        /// <summary>When the action was sent (UTC).</summary>
+        public DateTime Timestamp { get; set; } = DateTime.UtcNow;
+        public bool HandledByClient { get; set; }
+        public bool LocalServerAction { get; set; }
+        public bool HandleByServer { get; set; }
+        /// <summary>True while the recipient is a group still to be expanded to its members.</summary>
+        public bool NeedsExpansion { get; set; }
+        public Guid ConditionalEntity { get; set; }
+        public Guid ExternalEntity { get; set; }
+        public Guid ExternalSystem { get; set; }
+        /// <summary>The entity types the recipients may have; empty for any.</summary>
+        public System.Collections.Generic.List<Lantedor.Synergis.Common.Enumerations.EntityType> RecipientEntityTypes { get; } = new System.Collections.Generic.List<Lantedor.Synergis.Common.Enumerations.EntityType>();
+        /// <summary>The applications the action is sent to; empty for the recipient's owner.</summary>
+        public System.Collections.Generic.List<Guid> DestinationApplications { get; } = new System.Collections.Generic.List<Guid>();
+
         /// <summary>The kind of action; set by ActionBuilder, Unknown otherwise.</summary>
         public ActionType ActionType { get; protected internal set; }
 

@@ -7,5 +7,6 @@ namespace Lantedor.Sentinel.Common.Config.Enumerations
         ServerError,
         ReconciliationFailed,
         TooMuchData,
+        UnknownError,
     }
 }

@@ -144,6 +144,22 @@ namespace Lantedor.Synergis.Common.Enumerations
         Holder = Cardholder,
         HoldersGrp = CardholderGroup,
         ConfigurationCardholder = Cardholder,
+        // Named by 037 (the entities the Access Manager handles).
+        AccessControlCamera,
+        AccessControlSchedule,
+        AccessControlZone,
+        AlarmDefinition,
+        CardFormat,
+        CredentialDefinition,
+        CustomHardware,
+        DoorReader,
+        GeneralPurposeInput,
+        GeneralPurposeOutput,
+        LockDevice,
+        LockDeviceGroup,
+        Reader,
+        TemporaryCardholder,
+        ThreatLevel,
     }
 
     /// <summary>
@@ -241,6 +257,28 @@ namespace Lantedor.Synergis.Common.Enumerations
         ReferenceCountValue = 1L << 50,
         Status = 1L << 51,
         StatusFeature = 1L << 52,
+        // Named by 037 (the data the Access Manager asks of each entity type).
+        Basic = Entity,
+        CustomFields = ValidCustomFields,
+        Security = SecurityDescriptor,
+        Settings = Configuration,
+        AccessRights = AccessRight,
+        ModificationTime = DateTime,
+        Members = MyScope,
+        Relationships = ParentGuid,
+        Groups = Parents,
+        Schedules = NetworkValidScheduledLinks,
+        Actions = 1L << 53,
+        Devices = 1L << 54,
+        Events = 1L << 55,
+        FetchedNumbers = 1L << 56,
+        Formats = 1L << 57,
+        IPData = 1L << 58,
+        MigrationInformation = 1L << 59,
+        ModificationData = 1L << 60,
+        OfflinePolicyData = 1L << 61,
+        OnlyActive = 1L << 62,
+        Peripherals = 1L << 63,
     }
 
     /// <summary>Kinds of client or server applications connected to the Directory.</summary>

@@ -7,6 +7,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         Successful,
         Warning,
         Failure,
-        Error
+        Error,
+        Failed = Failure,
     }
 }

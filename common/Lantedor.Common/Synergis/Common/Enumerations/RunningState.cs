@@ -8,5 +8,11 @@ namespace Lantedor.Synergis.Common.Enumerations
     {
         NotRunning = 0,
         Running,
+        // Named by 037 (the role's state as its health makes it).
+        Started,
+        Stopped,
+        Success,
+        Warning,
+        RunningWithIssues,
     }
 }

@@ -34,6 +34,9 @@ namespace Lantedor.Synergis.Common.Enumerations
         /// <summary>The platform itself (an entity a role of the platform owns).</summary>
         SynergisSoftware,
         WebServerApplication,
+        // Named by 037: the platform (owner of shared units) and the Access Manager roles' own kind.
+        Synergis = SynergisSoftware,
+        XmlAccessManager,
     }
 
     /// <summary>Kinds of devices of a unit.</summary>
@@ -44,6 +47,10 @@ namespace Lantedor.Synergis.Common.Enumerations
         IntrusionOutput,
         /// <summary>An intrusion input that reports a sensor (detector).</summary>
         IntrusionSensor,
+        // Named by 037 (the devices of an access-control unit).
+        Input,
+        Output,
+        Reader,
     }
 
     /// <summary>Running states of an entity that an entity query can require on or off.</summary>

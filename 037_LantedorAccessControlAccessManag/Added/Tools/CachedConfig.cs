@@ -1,8 +1,9 @@
 // Written from its callers in 037 (the Access Manager role reads its configuration sections through it).
 using System;
 using System.Diagnostics;
+using Lantedor.Configuration;
 
-namespace Lantedor.Configuration
+namespace Lantedor.AccessControl.AccessManager.Tools
 {
     /// <summary>
     /// A configuration section of the running process, read once and read again when its group
