@@ -4,6 +4,7 @@ using Lantedor.Sentinel.Common.DataSet.EntityQuery;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject;
 using Unity; using Unity.Lifetime; using Unity.Injection; using Unity.Resolution;
 using System;
 using System.Linq;

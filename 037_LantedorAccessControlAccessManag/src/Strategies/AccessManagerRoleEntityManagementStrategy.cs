@@ -7,6 +7,7 @@ using Lantedor.Diagnostics.Logging;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject;
 using Unity; using Unity.Lifetime; using Unity.Injection; using Unity.Resolution;
 
 namespace Lantedor.AccessControl.AccessManager.Strategies

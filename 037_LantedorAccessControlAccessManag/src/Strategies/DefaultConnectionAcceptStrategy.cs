@@ -4,6 +4,7 @@ using Lantedor.AccessControl.UnitManagement.UnitConnection.Scheduler;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject;
 using Lantedor.Synergis.Routables.Notifications.AccessExtensionNotification;
 using Lantedor.Synergis.Routables.Actions.Unit;
 using Lantedor.AccessControl.DirectoryProxyBridge.Helpers;

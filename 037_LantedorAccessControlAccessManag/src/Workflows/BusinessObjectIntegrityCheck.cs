@@ -12,6 +12,7 @@ using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject;
 
 namespace Lantedor.AccessControl.AccessManager.Workflows
 {

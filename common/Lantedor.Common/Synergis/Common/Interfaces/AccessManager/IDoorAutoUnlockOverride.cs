@@ -2,13 +2,13 @@ using System;
 
 namespace Lantedor.Synergis.Common.Interfaces.AccessManager
 {
-    /// <summary>An operator's override of a door's unlock schedule: unlocked (or locked) from Start to End.</summary>
+    /// <summary>An operator's override of a door's unlock schedule: unlocked (or locked) from StartTime to EndTime (UTC).</summary>
     public interface IDoorAutoUnlockOverride
     {
-        bool IsUnlocked { get; set; }
+        bool IsUnlocking { get; set; }
 
-        DateTime Start { get; set; }
+        DateTime StartTime { get; set; }
 
-        DateTime End { get; set; }
+        DateTime EndTime { get; set; }
     }
 }

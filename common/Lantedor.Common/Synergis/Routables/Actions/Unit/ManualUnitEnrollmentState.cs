@@ -14,5 +14,9 @@ namespace Lantedor.Synergis.Routables.Actions.Unit
         Success = Succeeded,
         Warning = SucceededWithWarning,
         Fail = Failed,
+        // Named by 037: whether the role accepts a unit that asks to connect, and the end of an enrolment.
+        Accepted,
+        NotAccepted,
+        Done,
     }
 }
