@@ -10,7 +10,6 @@ namespace Lantedor.AccessControl.AccessManager.Tasks { }
 namespace Lantedor.AccessControl.AccessManager.WebService { }
 namespace Lantedor.AccessControl.CloudHost { }
 namespace Lantedor.AccessControl.Common.Configuration { }
-namespace Lantedor.AccessControl.DirectoryProxyBridge.Helpers { }
 namespace Lantedor.AccessControl.DirectoryProxyBridge.Properties { }
 namespace Lantedor.AccessControl.DirectoryProxyBridge.Provisioning { }
 namespace Lantedor.AccessControl.DirectoryProxyBridge.Services { }

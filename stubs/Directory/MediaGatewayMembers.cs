@@ -202,6 +202,10 @@ namespace Lantedor.Directory.StandIn
 
         /// <summary>The role's configuration XML (the role element's SpecificXml or first child in the Directory file); empty when it has none.</summary>
         public string SpecificXml { get; set; } = string.Empty;
+        /// <summary>The role's whole configuration document; empty when the file gives none.</summary>
+        public string XmlInfo { get; set; } = string.Empty;
+        /// <summary>The entities the role holds: its children in the file.</summary>
+        public IEnumerable<Guid> NetworkChildren => Children;
         public string PrivateXml { get; set; }
         /// <summary>The role's type, from the file's RoleType (or Type) attribute.</summary>
         public Guid RoleType { get; set; }

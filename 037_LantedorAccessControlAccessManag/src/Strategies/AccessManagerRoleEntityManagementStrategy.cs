@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Lantedor.AccessControl.DirectoryProxyBridge.Helpers;
+using static Lantedor.AccessControl.DirectoryProxyBridge.Helpers;
 using Lantedor.AccessControl.DirectoryProxyBridge.Interfaces;
 using Lantedor.Diagnostics.Logging;
 using Lantedor.Synergis.Common.Enumerations;

@@ -7,7 +7,7 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject;
 using Lantedor.Synergis.Routables.Notifications.AccessExtensionNotification;
 using Lantedor.Synergis.Routables.Actions.Unit;
-using Lantedor.AccessControl.DirectoryProxyBridge.Helpers;
+using static Lantedor.AccessControl.DirectoryProxyBridge.Helpers;
 using Lantedor.Sentinel.Common.Interfaces.DeviceExtension;
 using System.Linq;
 using System.Text;

@@ -35,8 +35,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         SynergisSoftware,
         WebServerApplication,
         // Named by 037: the platform (owner of shared units) and the Access Manager roles' own kind.
-        Synergis = SynergisSoftware,
         XmlAccessManager,
+        Synergis = SynergisSoftware,
     }
 
     /// <summary>Kinds of devices of a unit.</summary>

@@ -4,7 +4,7 @@ using System.Drawing;
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
 {
     /// <summary>The directory proxy's store of files kept with entities (cardholder pictures, ...).</summary>
-    public interface IFileCacheManager
+    public interface IFileCacheManager : Lantedor.Synergis.Common.Interfaces.FileChache.IWFFileCache
     {
         /// <summary>Stores the cardholder's picture; the image may be replaced by the one kept.</summary>
         void SetCardholderPicture(Guid cardholderGuid, ref Image picture);

@@ -1,0 +1,9 @@
+namespace Lantedor.Synergis.Common.Interfaces.FileChache
+{
+    /// <summary>What a file of the Directory's file cache is for.</summary>
+    public enum FileCacheCategories
+    {
+        Undefined = 0,
+        ModuleConfiguration,
+    }
+}
