@@ -1,4 +1,3 @@
-
 namespace Lantedor.AccessControl.Domain.Interfaces
 {
     /// <summary>One check of an entity's health and its result.</summary>
@@ -9,6 +8,12 @@ namespace Lantedor.AccessControl.Domain.Interfaces
             Success,
             Warning,
             Error,
+        }
+
+        /// <summary>Warning when the condition holds, else Success.</summary>
+        public static VerificationResult WarnIf(bool condition)
+        {
+            return condition ? VerificationResult.Warning : VerificationResult.Success;
         }
 
         public abstract VerificationResult Result { get; }

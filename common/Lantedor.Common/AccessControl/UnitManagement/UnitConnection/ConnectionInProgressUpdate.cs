@@ -1,7 +1,7 @@
-
 namespace Lantedor.AccessControl.UnitManagement.UnitConnection
 {
-    public class ConnectionInProgressUpdate
+    /// <summary>News of a unit's connection in progress, told to the clients that follow it.</summary>
+    public abstract class ConnectionInProgressUpdate
     {
     }
 }

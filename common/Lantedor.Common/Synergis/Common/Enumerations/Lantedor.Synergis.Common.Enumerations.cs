@@ -123,7 +123,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         IBOPublicMap,
         /// <summary>An intrusion area, under the name the map library uses.</summary>
         IntrusionDetectionArea = IntrusionPanelArea,
-        LPRCamera,
+        // Numbered apart: after the alias above, counting on would give these the values of members before it.
+        LPRCamera = 200,
         MapNavigationLinkItem,
         TilePlugin,
         Unit,

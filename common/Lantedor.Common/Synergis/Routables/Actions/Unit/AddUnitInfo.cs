@@ -20,6 +20,9 @@ namespace Lantedor.Synergis.Routables.Actions.Unit
         /// <summary>The server the unit is enrolled on.</summary>
         public Guid CurrentServer { get; set; }
 
+        /// <summary>The type number of the extension (the Access Manager's enrolment names it so).</summary>
+        public byte UnitType { get; set; }
+
         public string Manufacturer { get; set; }
         public string Product { get; set; }
     }
