@@ -91,7 +91,7 @@ namespace Lantedor.AccessControl.AccessManager
 
             // Everything below goes into a child container, so these registrations override the
             // root's only for this role. Disposing this object disposes only the child.
-            InstanceContainer = rootContainer.CreateChildContainer();
+            InstanceContainer = ((IUnityContainer)rootContainer).CreateChildContainer();
 
             // Order matters: the domain, then the bridge, then the host subsystem each initialize
             // against the container as filled so far. Later steps resolve types the earlier ones

@@ -197,7 +197,7 @@ namespace Lantedor.AccessControl.AccessManager
             // Wrapping access to container in using is good practice, but in-fact, in the current version of the
             //  container, does not release anything. This prepares for a change of the container provider that might
             //  have a Dispose impact.
-            using (var childUnityContainer = m_unityContainer.CreateChildContainer())
+            using (var childUnityContainer = ((IUnityContainer)m_unityContainer).CreateChildContainer())
             {
                 // Register the logger explicitly to the container since we cannot
                 // always consider the logger registration to be started before.

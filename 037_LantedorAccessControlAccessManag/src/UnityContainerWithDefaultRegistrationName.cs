@@ -91,11 +91,6 @@ namespace Lantedor.AccessControl.AccessManager
 			return m_wrapped.RegisterFactory(t, name ?? InstanceNameFor(t), factory, lifetimeManager);
 		}
 
-		public IUnityContainer RemoveAllExtensions()
-		{
-			return m_wrapped.RemoveAllExtensions();
-		}
-
 		public object Resolve(Type t, string name, params ResolverOverride[] resolverOverrides)
 		{
 			return m_wrapped.Resolve(t, name ?? InstanceNameFor(t), resolverOverrides);
@@ -105,11 +100,6 @@ namespace Lantedor.AccessControl.AccessManager
 		{
 			// ResolveAll takes no name, so it is passed straight through.
 			return m_wrapped.ResolveAll(t, resolverOverrides);
-		}
-
-		public void Teardown(object o)
-		{
-			m_wrapped.Teardown(o);
 		}
 	}
 }

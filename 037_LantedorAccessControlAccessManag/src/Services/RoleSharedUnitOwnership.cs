@@ -1,6 +1,7 @@
 using Lantedor.AccessControl.DirectoryProxyBridge.Interfaces;
 using Lantedor.AccessControl.UnitManagement.UnitConnection.Scheduler;
 using Lantedor.Sentinel.Common.DataSet.EntityQuery;
+using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;

@@ -11,7 +11,8 @@ namespace Lantedor.AccessControl.UnitManagement
     {
         public ManualUnitEnrollmentState State { get; set; }
         public int Percent { get; set; }
-        public string Error { get; set; }
+        /// <summary>The extension's own error code; 0 for none.</summary>
+        public int Error { get; set; }
         public object Format { get; set; }
         public object[] FormatParameters { get; set; }
     }

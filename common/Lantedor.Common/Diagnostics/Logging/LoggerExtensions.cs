@@ -19,5 +19,17 @@ namespace Lantedor.Diagnostics.Logging
         public static void TraceFatal(this ILogger logger, Exception exception, string format, params object[] args) { logger.Fatal?.Trace(exception, format, args); }
         public static void TraceFatal(this ILogger logger, string format, params object[] args) { logger.Fatal?.Trace(format, args); }
         public static void TraceFatal(this ILogger logger, TraceEntry entry) { logger.Fatal?.Trace(entry); }
+
+        /// <summary>Disposes the logger, if any, when its owner goes away; a failure to do so is not the owner's.</summary>
+        public static void SafeDispose(this ILogger logger)
+        {
+            try
+            {
+                logger?.Dispose();
+            }
+            catch (ObjectDisposedException)
+            {
+            }
+        }
     }
 }

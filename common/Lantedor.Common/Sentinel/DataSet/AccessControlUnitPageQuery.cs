@@ -7,6 +7,9 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
         /// <summary>The most units the Directory returns; 0 for no limit.</summary>
         public int MaxResultsCount { get; set; }
 
+        /// <summary>The serial numbers the units must have one of; empty for any.</summary>
+        public System.Collections.Generic.List<string> SerialNumbers { get; } = new System.Collections.Generic.List<string>();
+
         /// <summary>The kind of unit extension the units must have.</summary>
         public int ExtensionType { get; set; }
     }

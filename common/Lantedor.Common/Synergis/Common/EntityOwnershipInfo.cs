@@ -13,6 +13,15 @@ namespace Lantedor.Synergis.Common
             ApplicationGuid = applicationGuid;
         }
 
+        /// <summary>An owner that is, or is not, the entity's master (the one application that edits it).</summary>
+        public EntityOwnershipInfo(Guid roleGuid, ExternalSystemType type, Guid applicationGuid, bool isMaster)
+            : this(roleGuid, type, applicationGuid)
+        {
+            IsMaster = isMaster;
+        }
+
+        public bool IsMaster { get; private set; }
+
         public Guid RoleGuid { get; private set; }
         public ExternalSystemType Type { get; private set; }
         public Guid ApplicationGuid { get; private set; }

@@ -55,5 +55,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         TriggerOutput,
         UnlockDoorOnDoorOpening,
         UpdateCustomDevice,
+        /// <summary>A role's notice on a unit enrolment a client asked for.</summary>
+        AddUnitProgress,
     }
 }

@@ -280,6 +280,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         OfflinePolicyData = 1L << 61,
         OnlyActive = 1L << 62,
         Peripherals = 1L << 63,
+        /// <summary>An application's subscriptions (what it observes).</summary>
+        Observation = Status,
     }
 
     /// <summary>Kinds of client or server applications connected to the Directory.</summary>

@@ -18,6 +18,11 @@ namespace Lantedor.Synergis.Routables.Actions
                 return new Application.UpdateCurrentTileContextAction { ActionType = actionType };
             }
 
+            if (actionType == ActionType.AddUnitProgress)
+            {
+                return new Unit.AddUnitProgressAction { ActionType = actionType };
+            }
+
             return new ConfigurableAction { ActionType = actionType };
         }
 

@@ -14,6 +14,10 @@ namespace Lantedor.Synergis.Routables.Actions.Unit
         public object[] FormatParameters { get; set; }
         /// <summary>The extension's own error code (a <see cref="UnitEnrollmentError"/> for intrusion units).</summary>
         public int DeviceSpecificErrorCode { get; set; }
+        /// <summary>The type number of the unit's extension.</summary>
+        public byte UnitType { get; set; }
+        /// <summary>Where the unit was reached (its address), as the notice shows it.</summary>
+        public string EndPointDescription { get; set; }
         /// <summary>The role (agent) that sent the notice.</summary>
         public Guid SourceAgent { get; set; }
     }
