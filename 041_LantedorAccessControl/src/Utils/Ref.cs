@@ -33,5 +33,23 @@ namespace Lantedor.AccessControl.Utils
                     return old;
             }
         }
+
+        /// <summary>The value now (the same as <see cref="Value"/>).</summary>
+        public T deref() => Value;
+
+        /// <summary>
+        /// Replaces the value by the first item of what <paramref name="update"/> makes of it,
+        /// retrying while others swap in between, and returns what the successful attempt made.
+        /// </summary>
+        public Tuple<T, TResult> Swap2<TResult>(Func<T, Tuple<T, TResult>> update)
+        {
+            while (true)
+            {
+                var old = Value;
+                var result = update(old);
+                if (Interlocked.CompareExchange(ref m_value, result.Item1, old) == old)
+                    return result;
+            }
+        }
     }
 }

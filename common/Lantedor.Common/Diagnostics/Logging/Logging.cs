@@ -103,6 +103,7 @@ namespace Lantedor.Diagnostics.Logging
 
         public void Trace(string format, params object[] args) { m_logger.Write(Level, null, new TraceEntry(format, args)); }
         public void Trace(Exception exception, string format, params object[] args) { m_logger.Write(Level, exception, new TraceEntry(format, args)); }
+        public void Trace(Exception exception) { m_logger.Write(Level, exception, new TraceEntry(string.Empty)); }
         public void Trace(TraceEntry entry) { m_logger.Write(Level, entry.Exception, entry); }
         public void Trace(Exception exception, TraceEntry entry) { m_logger.Write(Level, exception, entry); }
     }

@@ -7,5 +7,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         string UniqueId { get; set; }
         /// <summary>The unit the device belongs to; empty when none.</summary>
         System.Guid PhysicalParent { get; }
+        /// <summary>Input, output or reader.</summary>
+        Lantedor.Synergis.Common.Enumerations.DeviceType DeviceType { get; }
+        /// <summary>The device as its unit's extension describes it.</summary>
+        string XmlData { get; }
     }
 }
