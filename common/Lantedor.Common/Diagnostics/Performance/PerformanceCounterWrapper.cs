@@ -1,7 +1,7 @@
-
 namespace Lantedor.Diagnostics.Performance
 {
-    public class PerformanceCounterWrapper
+    /// <summary>A performance counter as the code that writes measurements into it knows it (the base of the counter kinds).</summary>
+    public abstract class PerformanceCounterWrapper
     {
     }
 }

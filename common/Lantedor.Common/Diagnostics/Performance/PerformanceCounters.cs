@@ -17,10 +17,31 @@ namespace Lantedor.Diagnostics.Performance
             CounterHelp = help ?? counterName;
         }
 
-        public string CategoryName { get; private set; }
-        public string CounterName { get; private set; }
-        public PerformanceCounterType CounterType { get; private set; }
-        public string CounterHelp { get; private set; }
+        /// <summary>A definition whose names and kind are set one by one.</summary>
+        public PerformanceCounterDefinition()
+        {
+        }
+
+        public string CategoryName { get; set; }
+        public string CounterName { get; set; }
+        public PerformanceCounterType CounterType { get; set; }
+        public string CounterHelp { get; set; }
+        /// <summary>The same as <see cref="CounterHelp"/>.</summary>
+        public string HelpString { get { return CounterHelp; } set { CounterHelp = value; } }
+        /// <summary>The name of the base counter of an average or rate; null when it has none.</summary>
+        public string BaseCounterName { get; set; }
+
+        /// <summary>
+        /// Attaches to the instance <paramref name="instanceName"/> of the system counter of a
+        /// multi-instance category (writable unless <paramref name="writable"/> is false), or keeps
+        /// the value in this process when the system has no such counter.
+        /// </summary>
+        public T Open<T>(string instanceName, bool writable) where T : PerformanceCounterBase, new()
+        {
+            var counter = new T();
+            counter.Attach(this, instanceName, writable);
+            return counter;
+        }
 
         /// <summary>
         /// Attaches to the system counter (writable, this process's instance). When the system has
@@ -36,7 +57,7 @@ namespace Lantedor.Diagnostics.Performance
     }
 
     /// <summary>A writable counter: the system one when it could be opened, else an in-process value.</summary>
-    public abstract class PerformanceCounterBase : IDisposable
+    public abstract class PerformanceCounterBase : PerformanceCounterWrapper, IDisposable
     {
         private PerformanceCounter m_counter;
         private long m_localValue;
@@ -50,13 +71,20 @@ namespace Lantedor.Diagnostics.Performance
 
         internal void Attach(PerformanceCounterDefinition definition)
         {
+            Attach(definition, null, true);
+        }
+
+        internal void Attach(PerformanceCounterDefinition definition, string instanceName, bool writable)
+        {
             Definition = definition;
             try
             {
                 if (PerformanceCounterCategory.Exists(definition.CategoryName)
                     && PerformanceCounterCategory.CounterExists(definition.CounterName, definition.CategoryName))
                 {
-                    m_counter = new PerformanceCounter(definition.CategoryName, definition.CounterName, false);
+                    m_counter = string.IsNullOrEmpty(instanceName)
+                        ? new PerformanceCounter(definition.CategoryName, definition.CounterName, !writable)
+                        : new PerformanceCounter(definition.CategoryName, definition.CounterName, instanceName, !writable);
                 }
             }
             catch (Exception)
@@ -130,10 +158,44 @@ namespace Lantedor.Diagnostics.Performance
             Interlocked.Increment(ref m_count);
         }
 
+        /// <summary>Records one operation that the stopwatch timed.</summary>
+        public void Increment(Stopwatch stopwatch)
+        {
+            Increment(stopwatch.Elapsed);
+        }
+
         public void Reset()
         {
             RawValue = 0;
             Interlocked.Exchange(ref m_count, 0);
+        }
+    }
+
+    /// <summary>An average of reported values (AverageCount64): their sum, and their number in <see cref="Count"/>.</summary>
+    public class AverageCount64PerformanceCounter : PerformanceCounterBase
+    {
+        private long m_count;
+
+        public long Count
+        {
+            get { return Interlocked.Read(ref m_count); }
+        }
+
+        /// <summary>Records one value.</summary>
+        public new long IncrementBy(long value)
+        {
+            Interlocked.Increment(ref m_count);
+            return base.IncrementBy(value);
+        }
+    }
+
+    /// <summary>A rate of items per second (RateOfCountsPerSecond32): the count of items processed.</summary>
+    public class RateOfCountsPerSecondPerformanceCounter : PerformanceCounterBase
+    {
+        /// <summary>Counts the items processed since the last measurement.</summary>
+        public new long IncrementBy(long value)
+        {
+            return base.IncrementBy(value);
         }
     }
 }
@@ -189,6 +251,23 @@ namespace Lantedor.Sentinel.Common.Config.Define
             public const string CategoryName = "Lantedor.AccessControl.AccessManager";
             public static readonly PerformanceCounterDefinition ActionsReceived = new PerformanceCounterDefinition(CategoryName, "Actions received", PerformanceCounterType.NumberOfItems64);
             public static readonly PerformanceCounterDefinition ExceptionsEscapedCount = new PerformanceCounterDefinition(CategoryName, "Exceptions escaped", PerformanceCounterType.NumberOfItems64);
+        }
+
+        /// <summary>
+        /// Creates the system category of each nested class; an existing one is re-created only
+        /// when <paramref name="recreate"/>. Needs the rights to create performance categories.
+        /// </summary>
+        public static void CreateCounters(bool recreate)
+        {
+            foreach (var categoryClass in typeof(PerformanceCounters).GetNestedTypes(BindingFlags.Public))
+            {
+                var categoryName = categoryClass.GetField("CategoryName", BindingFlags.Public | BindingFlags.Static)?.GetValue(null) as string;
+                if (categoryName == null) continue;
+                if (recreate || !PerformanceCounterCategory.Exists(categoryName))
+                {
+                    CreateCounter(categoryClass);
+                }
+            }
         }
 
         /// <summary>
