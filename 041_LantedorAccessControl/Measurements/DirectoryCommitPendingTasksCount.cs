@@ -6,6 +6,7 @@ namespace Lantedor.AccessControl.DirectoryProxyBridge
     /// <summary>How many commits to the Directory were waiting.</summary>
     public sealed class DirectoryCommitPendingTasksCount : Measurement<int>
     {
+        public DirectoryCommitPendingTasksCount() { }
         public DirectoryCommitPendingTasksCount(int value) : base(value) { }
     }
 }

@@ -6,6 +6,7 @@ namespace Lantedor.AccessControl.DirectoryProxyBridge
     /// <summary>How long a commit of entity edits to the Directory took.</summary>
     public sealed class DirectoryCommitTimeMeasurement : Measurement<Stopwatch>
     {
+        public DirectoryCommitTimeMeasurement() { }
         public DirectoryCommitTimeMeasurement(Stopwatch value) : base(value) { }
     }
 }

@@ -12,5 +12,7 @@ namespace Lantedor.AccessControl.Domain.Entities
         /// <summary>When the unit was last synchronized (UTC); null when never.</summary>
         public DateTime? LastSyncUpdateUtc { get; set; }
         public bool IsSynchronizing { get; set; }
+        /// <summary>Whether the unit was last put in lockdown.</summary>
+        public bool IsLockedDown { get; set; }
     }
 }
