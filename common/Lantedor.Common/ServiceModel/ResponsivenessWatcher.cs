@@ -7,7 +7,7 @@ using System.Threading;
 
 namespace Lantedor.ServiceModel
 {
-    public sealed class ResponsivenessWatcher : IDisposable
+    public sealed class ResponsivenessWatcher : IResponsivenessWatcher, IDisposable
     {
         private readonly Dictionary<string, Tuple<int, DateTime>> m_watches = new Dictionary<string, Tuple<int, DateTime>>();
         private readonly Timer m_timer;

@@ -1,7 +1,8 @@
-
 namespace Lantedor.AccessControl.DirectoryProxyBridge.Interfaces
 {
+    /// <summary>The watch on the role's main Directory connection: long work keeps it alive.</summary>
     public interface IMainProxyWatch
     {
+        void KeepAlive();
     }
 }
