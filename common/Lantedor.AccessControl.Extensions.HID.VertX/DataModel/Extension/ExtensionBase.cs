@@ -495,9 +495,12 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension
             {
                 using (var udp = new UdpClient(new IPEndPoint(m_ipLocalAddress ?? IPAddress.Any, 0)))
                 {
-                    udp.Client.ReceiveTimeout = 2000;
                     var request = Encoding.ASCII.GetBytes("discover;" + CurrentDescriptor.PhysicalAddress);
                     udp.Send(request, request.Length, new IPEndPoint(CurrentDescriptor.StaticIPAddress, CurrentDescriptor.DiscoveryPort == 0 ? 4070 : CurrentDescriptor.DiscoveryPort));
+                    // Two seconds for the answer. Poll, not a receive timeout: under Mono a signal
+                    // (a collection's thread suspension) restarts a blocked receive with its whole timeout.
+                    if (!udp.Client.Poll(2000000, SelectMode.SelectRead))
+                        return false;
                     var from = new IPEndPoint(IPAddress.Any, 0);
                     return udp.Receive(ref from).Length > 0;
                 }
