@@ -74,6 +74,13 @@ namespace Lantedor.Media.Export
                 entry.Ranges.Add(range);
         }
 
+        /// <summary>The owner's ranges of the source; empty when it has none.</summary>
+        public List<DateTimeRange> Get(ExportArchiveOwner owner, UniqueSource source)
+        {
+            var entry = m_ranges.FirstOrDefault(r => Equals(r.Owner, owner) && Equals(r.Source, source));
+            return entry == null ? new List<DateTimeRange>() : entry.Ranges;
+        }
+
         public void Remove(ExportArchiveOwner owner, UniqueSource source)
         {
             m_ranges.RemoveAll(r => Equals(r.Owner, owner) && Equals(r.Source, source));
@@ -243,7 +250,9 @@ namespace Lantedor.Media.Export
         public event EventHandler<ExportFileClosedEventArgs> FileClosed;
         public event EventHandler<ExportCollectionEventsEventArgs> CollectionEventsReceived;
         public event EventHandler<ExportStatisticsEventArgs> StatisticsReceived;
-        public event EventHandler<ExportStatisticsEventArgs> StatisticsCompleted;
+
+        /// <summary>Whether the last statistics of the export were sent.</summary>
+        public bool StatisticsCompleted { get; private set; }
         public event EventHandler<ExportFilesCompletedEventArgs> FilesCompleted;
 
         /// <summary>A callflow whose result is the owners reached with their sources: none here.</summary>
@@ -266,7 +275,8 @@ namespace Lantedor.Media.Export
             Dictionary<UniqueSource, HashSet<DateTimeRange>> lastOwnedSequenceEndTimePerSource = null)
         {
             var result = cancelToken.IsCancellationRequested ? ExportResult.Aborted : ranges.Any(r => r.Ranges.Count > 0) ? ExportResult.NoFootage : ExportResult.Success;
-            StatisticsCompleted?.Invoke(this, new ExportStatisticsEventArgs(0, 100, 0));
+            StatisticsCompleted = true;
+            StatisticsReceived?.Invoke(this, new ExportStatisticsEventArgs(0, 100, 0));
             FilesCompleted?.Invoke(this, new ExportFilesCompletedEventArgs(Guid.Empty, new List<ExportFileInfo>(),
                 ranges.ToDictionary(r => r.Source, r => DateTime.MinValue), new List<Lantedor.Video.IO.IG64Event>()));
             ExportEnded?.Invoke(this, new ExportEndedEventArgs(result));
@@ -280,7 +290,6 @@ namespace Lantedor.Media.Export
             FileClosed = null;
             CollectionEventsReceived = null;
             StatisticsReceived = null;
-            StatisticsCompleted = null;
             FilesCompleted = null;
         }
     }

@@ -228,8 +228,14 @@ namespace Lantedor.Media.Packetizers
         {
             m_pool = pool;
             m_clock = new RtpTimeComputer(clockRate);
-            m_payloadType = mediaType == Lantedor.Sentinel.Common.Config.Enumerations.StreamingType.Mjpeg ? 26 : 96;
+            m_payloadType = Lantedor.Net.Streaming.Rtp.PayloadTypeHelper.GetPayloadType(mediaType);
             return true;
+        }
+
+        /// <summary>Opens the output for a stream that starts at the date, with its own buffers (051's media file import).</summary>
+        public bool OpenRTPOutput(Guid mediaType, DateTime startDate, long rtpClock, int width, int height, int pixelFormat)
+        {
+            return OpenRTPOutput(mediaType, (int)rtpClock, new MemoryBufferPool("RtpPacketizer"));
         }
 
         public void SetSDP(string sdp) => Sdp = sdp;
@@ -267,6 +273,12 @@ namespace Lantedor.Media.Packetizers
     }
 
     public class RtpPacketizer : RtpPacketizerBase
+    {
+        protected override int PacketPayloadSize(int frameSize) => MaximumPayload;
+    }
+
+    /// <summary>H.264 frames cut like the others (the stand-in does not split NAL units).</summary>
+    public class H264RtpPacketizer : RtpPacketizerBase
     {
         protected override int PacketPayloadSize(int frameSize) => MaximumPayload;
     }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using Lantedor.Archiver.Database.Data;
 using Lantedor.Collections.Generic;
+using Lantedor.Video.IO.Helpers;
 using Lantedor.Sentinel.Common.Config.Enumerations;
 using Lantedor.StreamManagement.Playback;
 using Lantedor.StreamManagement.Playback.Data;

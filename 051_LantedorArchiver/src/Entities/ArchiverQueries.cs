@@ -15,6 +15,8 @@ namespace Lantedor.Archiver.Entities
         GetBackups,
         GetMotion,
         GetVideoTransferStates,
+        GetEvents,
+        GetFiles,
     }
 
     /// <summary>How an archiver query ended.</summary>
@@ -78,6 +80,24 @@ namespace Lantedor.Archiver.Entities
     {
         /// <summary>Gaps of at most this many seconds join two sequences into one.</summary>
         public int Precision { get; set; }
+    }
+
+    /// <summary>The recorded events of a camera between two times, of the types listed (all when none is).</summary>
+    [Serializable]
+    public class ArchiverEventQuery : ArchiverQuery
+    {
+        public ArchiverEventQuery()
+        {
+            EventTypes = new List<int>();
+        }
+
+        public List<int> EventTypes { get; set; }
+    }
+
+    /// <summary>The video files of a camera that overlap two times.</summary>
+    [Serializable]
+    public class ArchiverFileQuery : ArchiverQuery
+    {
     }
 
     /// <summary>Thumbnails of a camera at given times.</summary>

@@ -41,6 +41,12 @@ namespace Lantedor.Archiver.Database.Data
         public DateTime Timestamp { get { return Time; } }
         public string XmlData { get { return Description; } }
 
+        /// <summary>Moves the event to another time (051's sequence building clips a recording start to the search start).</summary>
+        public void SetTimestamp(DateTime time)
+        {
+            Time = time;
+        }
+
         public override bool IsValid()
         {
             return Source != null && Source.IsValid();

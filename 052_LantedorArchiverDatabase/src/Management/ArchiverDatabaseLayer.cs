@@ -177,6 +177,22 @@ namespace Lantedor.Archiver.Database.Management
     }
 
     /// <summary>
+    /// Points the layer at a new state machine of the archiver (051's SqlManager after the layer
+    /// changed): its statistics are read from that database and its owner is the archiver.
+    /// </summary>
+    /// <param name="databaseStateMachine">The state machine</param>
+    /// <param name="archiverGuid">The archiver role's guid</param>
+    public void RegisterBackupStatusProvider(ArchiverDatabaseStateMachine databaseStateMachine, Guid archiverGuid)
+    {
+      this.m_databaseStateMachine = databaseStateMachine;
+      if (archiverGuid != Guid.Empty)
+      {
+        ArchiverDatabaseLayer.ArchiverGuid = archiverGuid;
+        databaseStateMachine.OwnerGuid = archiverGuid;
+      }
+    }
+
+    /// <summary>
     /// Get the database upgrade items.
     /// </summary>
     /// <returns>Enumerator of the database items</returns>

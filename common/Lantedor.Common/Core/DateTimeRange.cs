@@ -113,6 +113,12 @@ namespace Lantedor
             return m_startTime <= range.StartTime && range.EndTime <= m_endTime;
         }
 
+        /// <summary>Whether the two ranges share some time (ranges that only touch do not).</summary>
+        public bool IsOverlaping(IDateTimeRange range)
+        {
+            return m_startTime < range.EndTime && range.StartTime < m_endTime;
+        }
+
         public int CompareTo(IDateTimeRange other)
         {
             return StartTime.CompareTo(other.StartTime);
@@ -179,6 +185,59 @@ namespace Lantedor
         public static List<DateTimeRange> Complement(this IEnumerable<IDateTimeRange> covered, IEnumerable<IDateTimeRange> ranges)
         {
             return TrimListWithMasksInverted(ranges.ToList(), covered.ToList()).Select(r => new DateTimeRange(r.StartTime, r.EndTime)).ToList();
+        }
+
+        /// <summary>The gaps between the ranges (in time order): 10:00-10:30 and 11:00-11:30 give 10:30-11:00.</summary>
+        public static List<DateTimeRange> Complement(this IEnumerable<DateTimeRange> ranges)
+        {
+            var result = new List<DateTimeRange>();
+            DateTime? end = null;
+            foreach (var range in ranges.OrderBy(r => r.StartTime))
+            {
+                if (end.HasValue && range.StartTime > end.Value)
+                    result.Add(new DateTimeRange(end.Value, range.StartTime));
+                if (!end.HasValue || range.EndTime > end.Value)
+                    end = range.EndTime;
+            }
+            return result;
+        }
+
+        /// <summary>The time both lists cover: 10:00-11:00 and 10:30-12:00 give 10:30-11:00.</summary>
+        public static List<DateTimeRange> Intersection(this IEnumerable<DateTimeRange> ranges, IEnumerable<DateTimeRange> others)
+        {
+            var otherList = others.ToList();
+            var result = new List<DateTimeRange>();
+            foreach (var range in ranges.OrderBy(r => r.StartTime))
+            {
+                foreach (var other in otherList.OrderBy(r => r.StartTime))
+                {
+                    var start = range.StartTime > other.StartTime ? range.StartTime : other.StartTime;
+                    var end = range.EndTime < other.EndTime ? range.EndTime : other.EndTime;
+                    if (start < end)
+                        result.Add(new DateTimeRange(start, end));
+                }
+            }
+            return result;
+        }
+
+        /// <summary>Both lists in time order, ranges that overlap or touch made one.</summary>
+        public static List<DateTimeRange> Merge(this IEnumerable<DateTimeRange> ranges, IEnumerable<DateTimeRange> others)
+        {
+            var result = new List<DateTimeRange>();
+            foreach (var range in ranges.Concat(others).OrderBy(r => r.StartTime))
+            {
+                var last = result.Count == 0 ? null : result[result.Count - 1];
+                if (last != null && range.StartTime <= last.EndTime)
+                {
+                    if (range.EndTime > last.EndTime)
+                        last.EndTime = range.EndTime;
+                }
+                else
+                {
+                    result.Add(new DateTimeRange(range.StartTime, range.EndTime));
+                }
+            }
+            return result;
         }
 
         /// <summary>

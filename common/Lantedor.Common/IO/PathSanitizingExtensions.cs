@@ -11,7 +11,7 @@ namespace Lantedor.IO
         /// The text with each character a file name cannot hold (and, unless told otherwise, each
         /// space) replaced by the replacement; null gives an empty text.
         /// </summary>
-        public static string SanitizeAll(this string text, string replacement, bool replaceSpaces = true)
+        public static string SanitizeAll(this string text, string replacement = "_", bool replaceSpaces = true)
         {
             if (string.IsNullOrEmpty(text))
                 return string.Empty;

@@ -173,6 +173,59 @@ namespace Lantedor.ServiceModel
             }
         }
 
+        /// <summary>Calls a service operation on the thread pool, in the Begin/End pattern (051's file importer).</summary>
+        public static IAsyncResult BeginCall<T1>(Action<T1> operation, T1 arg1, AsyncCallback callback, object state)
+        {
+            return BeginCall<object>(() => { operation(arg1); return null; }, callback, state);
+        }
+
+        public static IAsyncResult BeginCall<T1, TResult>(Func<T1, TResult> operation, T1 arg1, AsyncCallback callback, object state)
+        {
+            return BeginCall(() => operation(arg1), callback, state);
+        }
+
+        public static IAsyncResult BeginCall<T1, T2, TResult>(Func<T1, T2, TResult> operation, T1 arg1, T2 arg2, AsyncCallback callback, object state)
+        {
+            return BeginCall(() => operation(arg1, arg2), callback, state);
+        }
+
+        public static IAsyncResult BeginCall<T1, T2, T3, TResult>(Func<T1, T2, T3, TResult> operation, T1 arg1, T2 arg2, T3 arg3, AsyncCallback callback, object state)
+        {
+            return BeginCall(() => operation(arg1, arg2, arg3), callback, state);
+        }
+
+        /// <summary>The operation's result; rethrows what the operation threw.</summary>
+        public static TResult EndCall<TResult>(IAsyncResult asyncResult)
+        {
+            return (TResult)((AsyncResult<object>)asyncResult).EndInvoke();
+        }
+
+        /// <summary>Waits for an operation with no result; rethrows what it threw.</summary>
+        public static void EndCall(IAsyncResult asyncResult)
+        {
+            ((AsyncResult<object>)asyncResult).EndInvoke();
+        }
+
+        private static IAsyncResult BeginCall<TResult>(Func<TResult> call, AsyncCallback callback, object state)
+        {
+            var result = new AsyncResult<object>(callback, state);
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                object value;
+                try
+                {
+                    value = call();
+                }
+                catch (Exception ex)
+                {
+                    result.Complete(ex);
+                    return;
+                }
+                result.Complete(value);
+            });
+            return result;
+        }
+
         internal static void RaiseServiceLost(object service, string uri)
         {
             EventHandler<ServiceLostEventArgs> handlers;

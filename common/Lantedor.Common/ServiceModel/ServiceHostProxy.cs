@@ -48,6 +48,12 @@ namespace Lantedor.ServiceModel
             Host.GetOrCreateServiceDomain(new ServiceDomainCreationInfo(assemblySetId, serviceDomainId, loadingStrategy, processName));
         }
 
+        /// <summary>The proxy of this host's service domain of that id.</summary>
+        public ServiceDomainProxy CreateServiceDomainProxy(string serviceDomainId)
+        {
+            return m_portal.CreateServiceDomainProxy(HostUri + serviceDomainId.Trim('/') + "/");
+        }
+
         public void DestroyServiceDomain(string serviceDomainId)
         {
             Host.DestroyServiceDomain(serviceDomainId);

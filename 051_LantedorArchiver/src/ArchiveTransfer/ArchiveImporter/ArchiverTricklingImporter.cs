@@ -25,6 +25,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.ArchiveImporter
     using UnitExportWrapper;
     using Lantedor.VideoSurveillance.Archiving.DiskManagement;
     using Net;
+    using Net.Streaming.Rtsp;
     using Net.Streaming.Rtsp.Client;
     using Network;
     using Archiver.Entities;
@@ -602,7 +603,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.ArchiveImporter
                         }
                         else if (seqs.Count == 0)
                         {
-                            Logger.Information?.Trace($"No owned sequence for UniqueSource: {sourceSql} in Range starting from: {rangeToSync.StartTime} To: {rangeToSync.EndTime}");
+                            Logger.Info?.Trace($"No owned sequence for UniqueSource: {sourceSql} in Range starting from: {rangeToSync.StartTime} To: {rangeToSync.EndTime}");
                         }
                         else
                         {

@@ -16,6 +16,7 @@ using Lantedor.Diagnostics;
 using Lantedor.Diagnostics.Logging;
 using static Lantedor.Extensions;
 using Lantedor.Media.Export;
+using Lantedor.Net.Streaming.Rtsp;
 using Lantedor.Net.Streaming.Rtsp.Client;
 using Lantedor.Network;
 using Lantedor.Platform.Common;

@@ -204,7 +204,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.ArchiveImporter
         {
             try
             {
-                m_rtpFrameBuilder.Add(e.RTPPacket);
+                m_rtpFrameBuilder.Add(e.RtpPacket);
             }
             catch (Exception)
             {

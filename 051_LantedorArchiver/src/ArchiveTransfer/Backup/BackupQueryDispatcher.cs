@@ -122,7 +122,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.Backup
 
         private List<BackupSet> GetAllBackupSetsFromCache(bool fCustomLoc)
         {
-            var search = new BackupSetSearchCriteria(DateTime.MinValue, DateTime.MaxValue, DateTime.MinValue, fCustomLoc, null, string.Empty, QueryCriteria.SearchComparison.GreaterThanOrEqual, QueryCriteria.SearchComparison.Contains);
+            var search = new BackupSetSearchCriteria(DateTime.MinValue, DateTime.MaxValue, DateTime.MinValue, fCustomLoc, null, string.Empty, QueryCriteria.SearchComparison.GreaterThanOrEqual, QueryCriteria.SearchComparison.LessOrEqual);
             var result = ArchiverDatabase.EndGetData<BackupSet>(m_database.BeginGetData<BackupSet>(search, new List<UniqueSource>(), null, null));
 
             return result;
@@ -276,7 +276,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.Backup
 
         private List<BackupSet> QueryBackupSets(DateTime startTime, DateTime endTime, DateTime creationTime, List<Guid> cameras, bool fCustomLoc, string filePath)
         {
-            var search = new BackupSetSearchCriteria(startTime, endTime, creationTime, fCustomLoc, cameras, filePath, QueryCriteria.SearchComparison.GreaterThanOrEqual, QueryCriteria.SearchComparison.Contains);
+            var search = new BackupSetSearchCriteria(startTime, endTime, creationTime, fCustomLoc, cameras, filePath, QueryCriteria.SearchComparison.GreaterThanOrEqual, QueryCriteria.SearchComparison.LessOrEqual);
             var result = ArchiverDatabase.EndGetData<BackupSet>(m_database.BeginGetData<BackupSet>(search, new List<UniqueSource>(), null, null));
 
             return result;

@@ -323,7 +323,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.Persistence
 		{
 			return
 				ArchiverDatabase.EndGetData<VideoFile>(m_archiverDatabase.BeginGetData<VideoFile>(
-					new VideoFileSearchCriteria(startTimeUtc, endTimeUtc, DateTime.MaxValue, QueryCriteria.SearchComparison.GreaterOrEqual, QueryCriteria.SearchComparison.LessOrEqual, QueryCriteria.SearchComparison.Inclusive),
+					new VideoFileSearchCriteria(startTimeUtc, endTimeUtc, DateTime.MaxValue, QueryCriteria.SearchComparison.GreaterOrEqual, QueryCriteria.SearchComparison.LessOrEqual, QueryCriteria.SearchComparison.LessOrEqual),
 					source.ObjectToList()));
 		}
 
@@ -356,7 +356,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.Persistence
 			}
 
 			var videoFilesResults = m_archiverDatabase.BeginGetData<VideoFile>(
-				new VideoFileSearchCriteria(endTime, startTime, DateTime.MinValue, QueryCriteria.SearchComparison.Inclusive, QueryCriteria.SearchComparison.Greater, QueryCriteria.SearchComparison.Inclusive), sourceSet);
+				new VideoFileSearchCriteria(endTime, startTime, DateTime.MinValue, QueryCriteria.SearchComparison.LessOrEqual, QueryCriteria.SearchComparison.Greater, QueryCriteria.SearchComparison.LessOrEqual), sourceSet);
 			
 			return ArchiverDatabase.EndGetData<VideoFile>(videoFilesResults).Any();
 		}
@@ -622,7 +622,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.Persistence
 			{
 				Logger.TraceInformation("Getting last recording event");
 				// Get the latest recording event prior to or at the Search StartTime
-				Event lastActiveRecordingEvent = GetLastRecordingEvent(source, sequenceSearchCriteria, QueryCriteria.SearchComparison.Inclusive);
+				Event lastActiveRecordingEvent = GetLastRecordingEvent(source, sequenceSearchCriteria, QueryCriteria.SearchComparison.LessOrEqual);
 				// The active recording start is before search start time.
 				if (lastActiveRecordingEvent != null && lastActiveRecordingEvent.Value == (int)StartStop.Start)
 				{
@@ -825,10 +825,10 @@ namespace Lantedor.Archiver.ArchiveTransfer.Persistence
 					0, QueryCriteria.SearchComparison.GreaterOrEqual, QueryCriteria.SearchComparison.LessOrEqual) 
 			{ 
 				// With Greater, the query runs ascending and excludes StartTime. Any other
-				// comparison runs descending with Inclusive. Either way only one event comes back.
+				// comparison runs descending with LessOrEqual. Either way only one event comes back.
 				DateTimeAscending = (comparison == QueryCriteria.SearchComparison.Greater)
 			};
-			startStopQuery.StartTimeSearchComparison = comparison == QueryCriteria.SearchComparison.Greater ? QueryCriteria.SearchComparison.Greater : QueryCriteria.SearchComparison.Inclusive;
+			startStopQuery.StartTimeSearchComparison = comparison == QueryCriteria.SearchComparison.Greater ? QueryCriteria.SearchComparison.Greater : QueryCriteria.SearchComparison.LessOrEqual;
 			// Only attempt to get a single result
 			startStopQuery.MaximumResultsCount = 1;
 			// Get the latest recording event prior to or at the Search StartTime

@@ -139,6 +139,33 @@ namespace Lantedor.Archiver.ArchiveTransfer.TransferController
         #endregion Public methods
 
         #region Protected methods
+        /// <summary>
+        /// Reads this controller's last stored result into LastPersistedTransferResult and the last
+        /// run's times and outcome; a failed read leaves both as they are.
+        /// </summary>
+        private IEnumerator<IContinuation> TryLoadLastResultFromDb()
+        {
+            var load = Callflow.CreateContinuation(GlobalArchiveTransferContext.TransferStatusPersistence.GetLastTransferResult(ArchiveTransferContext.TransferGroupConfig.Id, Id));
+            yield return load;
+            try
+            {
+                load.EndContinuation();
+            }
+            catch (Exception e)
+            {
+                Logger.TraceWarning(e, "TransferGroup Id {0}, Controller Id {1}: Exception loading the last transfer result", ArchiveTransferContext.TransferGroupConfig.Id, Id);
+                yield break;
+            }
+            LastPersistedTransferResult = load.Result as TransferResult;
+            if (LastPersistedTransferResult != null)
+            {
+                // The stored result is 1 for a success and 7 for a failure (PersistTransferResult).
+                RestoreLastResult(LastPersistedTransferResult.LastStartTime, LastPersistedTransferResult.LastEndTime,
+                                  LastPersistedTransferResult.LastResult == 1 ? TransferStateStatus.Success : TransferStateStatus.Failed,
+                                  (TransferResultCode)LastPersistedTransferResult.LastErrorCode, LastPersistedTransferResult.Details);
+            }
+        }
+
         protected override void DatabaseConnectionLost()
         {
             // Drops the cache so the next persist reloads from the database after the connection

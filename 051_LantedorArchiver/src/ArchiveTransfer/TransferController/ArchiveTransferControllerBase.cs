@@ -153,6 +153,16 @@ namespace Lantedor.Archiver.ArchiveTransfer.TransferController
             SetStatus(TransferStateStatus.Idle);
         }
 
+        /// <summary>The last run's times and outcome as the database kept them (a controller built after a restart).</summary>
+        protected void RestoreLastResult(DateTime start, DateTime end, TransferStateStatus result, TransferResultCode code, string details)
+        {
+            LastTransferStart = start;
+            LastTransferEnd = end;
+            LastTransferResult = result;
+            ErrorCode = code;
+            ErrorDetails = details;
+        }
+
         private void SetStatus(TransferStateStatus status)
         {
             ArchiveTransferContext.StateStatus = status;

@@ -148,6 +148,27 @@ namespace Lantedor.Archiver.ArchiveTransfer.TransferController
             return true;
         }
 
+        /// <summary>
+        /// Runs again only the streams whose last transfer did not succeed, under the same rules as
+        /// StartTransfer; false when nothing was started.
+        /// </summary>
+        public bool RetryFailedTransfer()
+        {
+            List<ArchiveTransferController> controllers;
+            lock (m_lock)
+            {
+                controllers = m_controllers.Values.Where(c => c.LastTransferResult != TransferStateStatus.Success).ToList();
+                if (!m_started || !m_enabled || Status == TransferStateStatus.Transferring || controllers.Count == 0)
+                    return false;
+                Status = TransferStateStatus.Transferring;
+                LastTransferStart = DateTime.UtcNow;
+                m_runs++;
+            }
+            TransferGroupStatusChanged?.Invoke(this, new TransferStateChangedEventArgs(TransferStateStatus.Transferring, TransferGroupId));
+            Callflow.BeginExecute(RunTransfers(controllers));
+            return true;
+        }
+
         private IEnumerator<IContinuation> RunTransfers(List<ArchiveTransferController> controllers)
         {
             var runs = new List<CallFlowContinuation>();

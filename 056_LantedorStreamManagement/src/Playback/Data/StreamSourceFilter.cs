@@ -25,7 +25,36 @@ namespace Lantedor.StreamManagement.Playback.Data
             {
                 OriginTypes.AddRange(copy.OriginTypes);
             }
+            if (copy != null)
+            {
+                Encoder = copy.Encoder;
+                Usage = copy.Usage;
+                Origin = copy.Origin;
+                MediaType = copy.MediaType;
+            }
         }
+
+        /// <summary>
+        /// The filter of one stream of the query's collection (051's archive indexer): its encoder,
+        /// usage, origin and media type; an undefined or unknown origin type keeps all origins.
+        /// </summary>
+        public StreamSourceFilter(Guid encoder, Guid usage, Guid origin, Guid mediaType, OriginType originType)
+            : this()
+        {
+            Encoder = encoder;
+            Usage = usage;
+            Origin = origin;
+            MediaType = mediaType;
+            if (originType != OriginType.Undefined && originType != OriginType.Unknown)
+            {
+                OriginTypes.Add(originType);
+            }
+        }
+
+        public Guid Encoder { get; set; }
+        public Guid Usage { get; set; }
+        public Guid Origin { get; set; }
+        public Guid MediaType { get; set; }
 
         /// <summary>Origin types to keep; empty keeps all.</summary>
         public List<OriginType> OriginTypes { get; set; }

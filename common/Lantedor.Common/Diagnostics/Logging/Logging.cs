@@ -49,6 +49,9 @@ namespace Lantedor.Diagnostics.Logging
         /// <summary>The exception the entry is about, written under it.</summary>
         public Exception Exception { get; set; }
 
+        /// <summary>What the entry was traced about (051's backup queries give the query), written after the message.</summary>
+        public string Context { get; set; }
+
         /// <summary>The arguments of the message's format.</summary>
         public object[] MessageArguments
         {
@@ -80,7 +83,8 @@ namespace Lantedor.Diagnostics.Logging
             var detail = DetailedMessage == null || DetailedMessageArguments == null || DetailedMessageArguments.Length == 0
                 ? DetailedMessage
                 : string.Format(CultureInfo.InvariantCulture, DetailedMessage, DetailedMessageArguments);
-            var text = detail == null ? Message : Message + Environment.NewLine + detail;
+            var message = string.IsNullOrEmpty(Context) ? Message : Message + " [" + Context + "]";
+            var text = detail == null ? message : message + Environment.NewLine + detail;
             return Exception == null ? text : text + Environment.NewLine + Exception;
         }
     }

@@ -18,6 +18,7 @@ namespace Lantedor.Net.Streaming
         private const string SourceTypeKey = "type";
         private const string LocatorsKey = "locators";
         private const string EndPointsKey = "ep";
+        private const string LocalKey = "local";
 
         public FusionUriQueryBuilder()
         {
@@ -31,6 +32,9 @@ namespace Lantedor.Net.Streaming
         public StreamSourceType SourceType { get; set; }
         public IEnumerable<Guid> StreamLocators { get; set; }
         public List<string> OtherEndPoints { get; set; }
+
+        /// <summary>Whether the consumer runs beside the router (051's stream provider), so the stream need not leave the machine.</summary>
+        public bool IsLocal { get; set; }
 
         internal void Parse(string query, UriPathBuilder path)
         {
@@ -54,6 +58,8 @@ namespace Lantedor.Net.Streaming
                     SourceType = type;
                 else if (Is(key, LocatorsKey))
                     StreamLocators = value.Split(',').Select(v => Guid.TryParse(v, out id) ? id : Guid.Empty).Where(g => g != Guid.Empty).ToList();
+                else if (Is(key, LocalKey))
+                    IsLocal = value == "1" || string.Equals(value, "true", StringComparison.OrdinalIgnoreCase);
                 else if (Is(key, EndPointsKey))
                     OtherEndPoints = value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
             }
@@ -68,6 +74,7 @@ namespace Lantedor.Net.Streaming
             if (ConsumerSubnet != Guid.Empty) query.Add(SubnetKey + "=" + ConsumerSubnet.ToString("N"));
             if (SourceType != StreamSourceType.Source) query.Add(SourceTypeKey + "=" + SourceType);
             if (StreamLocators != null && StreamLocators.Any()) query.Add(LocatorsKey + "=" + string.Join(",", StreamLocators.Select(g => g.ToString("N"))));
+            if (IsLocal) query.Add(LocalKey + "=1");
             if (OtherEndPoints != null && OtherEndPoints.Count > 0) query.Add(EndPointsKey + "=" + Uri.EscapeDataString(string.Join(",", OtherEndPoints)));
             return string.Join("&", query);
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Linq;
 using System.Text;
 
 namespace Lantedor.Net.Streaming.Sdp
@@ -73,6 +74,22 @@ namespace Lantedor.Net.Streaming.Sdp
         /// The description as a server hands it to a client of the given URL: without the transport
         /// and control attributes it was announced with, each media controlled as "trackID=N" of that URL.
         /// </summary>
+        /// <summary>
+        /// The rtpmap of the first media of that type (051's file importer); null when it has none,
+        /// or an exception when told to throw.
+        /// </summary>
+        public object GetRtpmap(Lantedor.Net.Streaming.Sdp.Media.MediaType media, bool throwIfMissing)
+        {
+            var descriptor = Media.FirstOrDefault(m => m.Media == media);
+            string value = null;
+            if (descriptor != null)
+                descriptor.Attributes.TryGetValue("rtpmap", out value);
+            var rtpmap = Lantedor.Net.Streaming.Sdp.Media.Rtpmap.Parse(value);
+            if (rtpmap == null && throwIfMissing)
+                throw new InvalidOperationException("The SDP has no rtpmap for " + media + ".");
+            return rtpmap;
+        }
+
         public string SanitizeTransportAndControl(string url)
         {
             var sanitized = Parse(ToString());
