@@ -14,16 +14,10 @@ using Lantedor.Media.Events;
 using Lantedor.Memory;
 using Lantedor.Net.Streaming.Rtp;
 using Lantedor.Video.IO;
+using Lantedor.Video.IO.Helpers;
 
 namespace Lantedor.Video.IO
 {
-    public class OCTimeZoneInfo
-    {
-        public ushort[] DaylightDate { get; set; }
-        public ushort[] StandardDate { get; set; }
-        public ulong TimezoneIndex { get; set; }
-    }
-
     /// <summary>What an archive file holds: its source and the time zone of its camera.</summary>
     public class G64FileInfo
     {
@@ -65,6 +59,9 @@ namespace Lantedor.Video.IO
         public DateTime FrameTime { get; set; }
         public bool KeyFrame { get; set; }
         public VideoCompressionType CompressionType { get; set; }
+
+        /// <summary>A frame that only marks a time (051's key files end with one): it has no picture.</summary>
+        public bool IsEmpty { get; set; }
 
         /// <summary>Drops what a database time cannot hold (below the millisecond).</summary>
         public void AdjustFrameTimeToSqlTime()
@@ -342,29 +339,35 @@ namespace Lantedor.Media.Packetizers
 
 namespace Lantedor.Media.Metadata
 {
-    /// <summary>A metadata frame (such as an encryption key frame) as bytes to packetize.</summary>
-    public class MetadataFrame
+    /// <summary>Cuts a metadata frame into RTP packets (payload type 98, at most 1400 bytes each, the last marked), numbered on from the index.</summary>
+    public sealed class MetadataFramePacketizer
     {
-        public MetadataFrame(byte[] data)
+        private readonly IBufferPool m_pool;
+        private ushort m_sequence;
+
+        public MetadataFramePacketizer(IBufferPool pool, string name, ushort sequenceIndex)
         {
-            Data = data;
+            m_pool = pool;
+            Name = name;
+            m_sequence = sequenceIndex;
         }
 
-        public byte[] Data { get; }
-    }
-}
+        public string Name { get; }
 
-namespace Lantedor.Video.IO.Metadata.EncryptionSpecificTypes
-{
-    /// <summary>An encryption key as stored in an archive: encrypted with the archive's certificate.</summary>
-    public class EncryptionKeyInfo
-    {
-        public EncryptionKeyInfo(byte[] encryptedKey)
+        public event EventHandler<RtpPacketReceivedEventArgs> DataPacketReady;
+
+        public void Packetize(MetadataFrame frame)
         {
-            EncryptedKey = encryptedKey;
+            var data = frame.Data ?? new byte[0];
+            for (int offset = 0; offset < data.Length || offset == 0; offset += Lantedor.Media.Packetizers.RtpPacketizerBase.MaximumPayload)
+            {
+                var count = Math.Min(Lantedor.Media.Packetizers.RtpPacketizerBase.MaximumPayload, data.Length - offset);
+                var last = offset + count >= data.Length;
+                DataPacketReady?.Invoke(this, new RtpPacketReceivedEventArgs(RtpPacket.Create(m_pool, 98, last, m_sequence++, frame.RtpTimestamp, 0, data, offset, count, frame.FrameTime)));
+                if (last)
+                    break;
+            }
         }
-
-        public byte[] EncryptedKey { get; }
     }
 }
 
@@ -488,6 +491,54 @@ namespace Lantedor.VideoGeneration
 
         public void Dispose()
         {
+        }
+    }
+}
+
+namespace Lantedor.VideoGeneration.Scenarios
+{
+    /// <summary>
+    /// The pictures of a generated camera: a clock face showing each frame's time, drawn at a size
+    /// that the bit rate and frame rate allow (at most one picture per frame of the duration).
+    /// </summary>
+    public sealed class AnalogClockScenario
+    {
+        private readonly int m_size;
+        private readonly long m_maximumFrames;
+        private long m_frames;
+
+        public AnalogClockScenario(int bitRate, int frameRate, TimeSpan duration)
+        {
+            // About one bit per pixel of JPEG: the side of a square picture of bitRate / frameRate bits.
+            m_size = Math.Max(64, Math.Min(640, (int)Math.Sqrt(Math.Max(1, bitRate / Math.Max(1, frameRate)))));
+            m_maximumFrames = Math.Max(1, (long)Math.Ceiling(duration.TotalSeconds * Math.Max(1, frameRate)));
+        }
+
+        public bool TryGetNextFrame(DateTime frameTime, out System.Drawing.Bitmap bitmap)
+        {
+            bitmap = null;
+            if (m_frames >= m_maximumFrames)
+                return false;
+            m_frames++;
+            bitmap = new System.Drawing.Bitmap(m_size, m_size);
+            using (var graphics = System.Drawing.Graphics.FromImage(bitmap))
+            {
+                graphics.Clear(System.Drawing.Color.White);
+                var centre = m_size / 2f;
+                graphics.DrawEllipse(System.Drawing.Pens.Black, 2, 2, m_size - 4, m_size - 4);
+                var time = frameTime.ToLocalTime().TimeOfDay;
+                Hand(graphics, centre, (time.TotalHours % 12) / 12, 0.5f);
+                Hand(graphics, centre, (time.TotalMinutes % 60) / 60, 0.75f);
+                Hand(graphics, centre, (time.TotalSeconds % 60) / 60, 0.9f);
+            }
+            return true;
+        }
+
+        private static void Hand(System.Drawing.Graphics graphics, float centre, double turn, float length)
+        {
+            var angle = turn * 2 * Math.PI;
+            graphics.DrawLine(System.Drawing.Pens.Black, centre, centre,
+                centre + (float)(Math.Sin(angle) * centre * length), centre - (float)(Math.Cos(angle) * centre * length));
         }
     }
 }

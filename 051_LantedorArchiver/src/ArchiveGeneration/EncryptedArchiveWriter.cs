@@ -232,7 +232,7 @@ namespace Lantedor.Archiver.ArchiveGeneration
                 UsageGuid = StreamingType.Archiving,
                 OriginGuid = m_originId,
                 MediaTypeGuid = StreamingType.Video,
-                IsStreamEncrypted = true,
+                Encrypted = true,
                 OcTimeZoneInfo = new OCTimeZoneInfo { DaylightDate = new ushort[4], StandardDate = new ushort[4], TimezoneIndex = 0x9B67289DD }
             };
 

@@ -238,7 +238,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.ArchiveImporter
 				{
 					//check if we could access the GDAC, what happen when it's locked
 					var status = connect.Result as RtspRequestStatus;
-					if (status != null && status.Status == 503)
+					if (status != null && (int)status.Status == 503)
 					{
 						//the DVR is locked
 						context.TransferResult = new ArchiveTransferResult(TransferResultCode.FailedToConnectArchiver, TLanguage.GetString(268435731), true);

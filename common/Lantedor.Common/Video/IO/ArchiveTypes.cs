@@ -105,6 +105,33 @@ namespace Lantedor.Video.IO.Metadata
             if (key == null) throw new ArgumentNullException(nameof(key));
             m_keys.Add(key);
         }
+
+        /// <summary>The frame's time and place in the stream (051's encrypted test archive sets them).</summary>
+        public MetadataFrameHeader Header { get; } = new MetadataFrameHeader();
+
+        /// <summary>
+        /// The frame as metadata to packetize: the key count (4 bytes, little-endian), then each
+        /// key's length (4 bytes) and serialized key.
+        /// </summary>
+        public Lantedor.Media.Metadata.MetadataFrame Create()
+        {
+            var data = new List<byte>(BitConverter.GetBytes(m_keys.Count));
+            foreach (var key in m_keys)
+            {
+                var bytes = key.Serialize();
+                data.AddRange(BitConverter.GetBytes(bytes.Length));
+                data.AddRange(bytes);
+            }
+            return new Lantedor.Media.Metadata.MetadataFrame(data.ToArray(), Header.FrameTime, Header.RtpTimestamp);
+        }
+    }
+
+    /// <summary>The header of a metadata frame.</summary>
+    public class MetadataFrameHeader
+    {
+        public DateTime FrameTime { get; set; }
+        public bool IsKeyFrame { get; set; }
+        public uint RtpTimestamp { get; set; }
     }
 
     /// <summary>
@@ -119,8 +146,27 @@ namespace Lantedor.Video.IO.Metadata
             EncryptedKey = encryptedKey ?? new byte[0];
         }
 
+        /// <summary>
+        /// A key of one kind for the certificates (thumbprints and GUIDs, in the same order) of an
+        /// encoder's stream, valid for a while; its certificate id is the first certificate's and
+        /// its bytes are the serialized specific key.
+        /// </summary>
+        public EncryptionKeyData(List<string> certificateThumbprints, List<Guid> certificateIds, Guid encoderId, Guid streamId,
+            Lantedor.Video.IO.Metadata.EncryptionSpecificTypes.SpecificEncryptionKeyData specificKey, TimeSpan validity)
+            : this(certificateIds != null && certificateIds.Count > 0 ? certificateIds[0] : Guid.Empty, specificKey?.Serialize())
+        {
+            CertificateThumbprints = certificateThumbprints ?? new List<string>();
+            EncoderId = encoderId;
+            StreamId = streamId;
+            Validity = validity;
+        }
+
         public Guid CertificateId { get; private set; }
         public byte[] EncryptedKey { get; private set; }
+        public List<string> CertificateThumbprints { get; private set; } = new List<string>();
+        public Guid EncoderId { get; private set; }
+        public Guid StreamId { get; private set; }
+        public TimeSpan Validity { get; private set; }
 
         public byte[] Serialize()
         {

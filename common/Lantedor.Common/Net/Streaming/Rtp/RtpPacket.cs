@@ -25,7 +25,15 @@ namespace Lantedor.Net.Streaming.Rtp
         public int PayloadType { get { return this[1] & 0x7F; } }
         public ushort SequenceNumber { get { return (ushort)(this[2] << 8 | this[3]); } }
         public uint Timestamp { get { return (uint)(this[4] << 24 | this[5] << 16 | this[6] << 8 | this[7]); } }
-        public uint Ssrc { get { return (uint)(this[8] << 24 | this[9] << 16 | this[10] << 8 | this[11]); } }
+        public uint Ssrc
+        {
+            get { return (uint)(this[8] << 24 | this[9] << 16 | this[10] << 8 | this[11]); }
+            set
+            {
+                for (int i = 0; i < 4; i++)
+                    Buffer.Data[Buffer.DataOffset + 8 + i] = (byte)(value >> (24 - 8 * i));
+            }
+        }
         public int PayloadOffset { get { return Buffer.DataOffset + HeaderSize + 4 * (this[0] & 0x0F); } }
         public int PayloadSize { get { return Buffer.DataOffset + Buffer.DataSize - PayloadOffset; } }
 
