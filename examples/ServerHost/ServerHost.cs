@@ -144,7 +144,12 @@ namespace ServerHost
                                 Print("Command", method.Name, string.Join(" ", method.GetParameters().Select(p => p.ParameterType.Name + " " + p.Name)));
                         break;
                     case "service":
-                        CreateService(args[0], args[1]);
+                        CreateService(args[0], args[1], args.Length > 2 ? args[2] : null, args.Length > 3 ? args[3] : null);
+                        break;
+                    case "assembly":
+                        // The services of a stand-in (a host's service that is not here) become typeable.
+                        m_assemblies.Add(Assembly.LoadFrom(Path.GetFullPath(args[0])));
+                        Print("Assembly", m_assemblies[m_assemblies.Count - 1].GetName().Name);
                         break;
                     case "action":
                         var routable = (Routable)Build(args[0], typeof(Routable), args.Skip(1));
@@ -211,7 +216,11 @@ namespace ServerHost
         /// Creates a service of a loaded type in the host's domain, once per id, giving its
         /// constructor the Directory connection and the portal where it asks for them.
         /// </summary>
-        private void CreateService(string typeName, string serviceId)
+        /// <summary>
+        /// Creates the service in the host's own domain, or in the named domain of a server (the
+        /// first one when none is named), as the program that owns that domain would.
+        /// </summary>
+        private void CreateService(string typeName, string serviceId, string domainId, string server)
         {
             var type = FindType(typeName, typeof(LantedorService));
             var constructor = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
@@ -220,8 +229,14 @@ namespace ServerHost
             if (constructor == null)
                 throw new MissingMethodException(type.Name + " has no constructor the host can call.");
             var arguments = constructor.GetParameters().Select(p => p.ParameterType == typeof(ServicePortal) ? (object)Portal : Connect()).ToArray();
-            var created = Domain.CreateServiceIfNotExist(type, serviceId, arguments);
-            Print("Service", serviceId, Domain.Uri + serviceId, created ? "created" : "already there");
+            var domain = Domain;
+            if (domainId != null)
+            {
+                var host = server == null ? Host : Portal.AddHost((Guid)UserCommands.Convert(server, typeof(Guid), ResolveEntity));
+                domain = host.GetOrCreateServiceDomain(new ServiceDomainCreationInfo(AssemblySet.DefaultId, domainId, LoadingStrategyType.Dynamic, null));
+            }
+            var created = domain.CreateServiceIfNotExist(type, serviceId, arguments);
+            Print("Service", serviceId, domain.Uri + serviceId, created ? "created" : "already there");
         }
 
         private void Diagnose(string[] args)

@@ -184,7 +184,7 @@ namespace Lantedor.Archiver.ArchivingAuthorizationAgent
                     Module.Register(agentId);
 
                     // The proxy URI comes from the agent's domain, for example
-                    // "/{domain-guid}/Archiver".
+                    // "gspot://{agent}/ArchiverAgent_{agent}/ArchiverAgent".
                     string uri = GetUri(agentId);
                     IArchiverAgent service = ServicePortal.CreateServiceProxy<IArchiverAgent>(uri);
                     // The subscription is what lets OnAgentLost clean up this agent; OnDispose and
@@ -352,7 +352,9 @@ namespace Lantedor.Archiver.ArchivingAuthorizationAgent
         private string GetUri(Guid agentId)
         {            
             Guid entryId = ArchiverAgent.GetAgentDomain(agentId);
-            return string.Format("/{0}/{1}", entryId, "Archiver");
+            // The agent is the service "ArchiverAgent" of the domain "ArchiverAgent_{agent}" on its
+            // own server (the agent's id), as the role creates it.
+            return Lantedor.ServiceModel.GSpot.GSpotProtocol.CreateUri(agentId, Role.ArchiverRole.AgentServiceId + "_" + entryId, Role.ArchiverRole.AgentServiceId);
         }
 
         /// <summary>
