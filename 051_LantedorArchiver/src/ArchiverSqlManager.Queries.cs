@@ -72,7 +72,8 @@ namespace Lantedor.Archiver
             try
             {
                 var sources = ArchiverDatabase.EndGetDataThrowingIfNotConnected<UniqueSource>(asyncResult);
-                events = ArchiverDatabase.EndGetDataThrowingIfNotConnected<Event>(ArchiverDatabase.BeginGetData<Event>(ToCriteria(query), sources, null, null));
+                // A camera with no source has recorded nothing (no source list would query them all).
+                events = sources.Count == 0 ? new List<Event>() : ArchiverDatabase.EndGetDataThrowingIfNotConnected<Event>(ArchiverDatabase.BeginGetData<Event>(ToCriteria(query), sources, null, null));
             }
             catch (Exception ex)
             {
@@ -103,7 +104,7 @@ namespace Lantedor.Archiver
             try
             {
                 var sources = ArchiverDatabase.EndGetDataThrowingIfNotConnected<UniqueSource>(asyncResult);
-                files = ArchiverDatabase.EndGetDataThrowingIfNotConnected<VideoFile>(ArchiverDatabase.BeginGetData<VideoFile>(ToCriteria(query), sources, null, null));
+                files = sources.Count == 0 ? new List<VideoFile>() : ArchiverDatabase.EndGetDataThrowingIfNotConnected<VideoFile>(ArchiverDatabase.BeginGetData<VideoFile>(ToCriteria(query), sources, null, null));
             }
             catch (Exception ex)
             {

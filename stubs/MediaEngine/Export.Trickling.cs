@@ -53,42 +53,54 @@ namespace Lantedor.Media.Export
     /// <summary>The ranges to export, one entry per owner and source.</summary>
     public class ExportRanges : IEnumerable<ExportRange>
     {
+        // The archiver's importer edits the ranges from several tasks while it enumerates them:
+        // every member locks, and enumeration runs over a copy.
         private readonly List<ExportRange> m_ranges = new List<ExportRange>();
 
-        public int Count => m_ranges.Count;
+        public int Count { get { lock (m_ranges) return m_ranges.Count; } }
 
         /// <summary>The owner's ranges of the source, replacing those it had.</summary>
         public void Set(ExportArchiveOwner owner, UniqueSource source, List<DateTimeRange> ranges)
         {
-            Remove(owner, source);
-            m_ranges.Add(new ExportRange(owner, source, ranges));
+            lock (m_ranges)
+            {
+                Remove(owner, source);
+                m_ranges.Add(new ExportRange(owner, source, ranges));
+            }
         }
 
         /// <summary>Adds a range (none when null) to the owner's ranges of the source.</summary>
         public void Add(ExportArchiveOwner owner, UniqueSource source, DateTimeRange range)
         {
-            var entry = m_ranges.FirstOrDefault(r => Equals(r.Owner, owner) && Equals(r.Source, source));
-            if (entry == null)
-                m_ranges.Add(entry = new ExportRange(owner, source, null));
-            if (range != null)
-                entry.Ranges.Add(range);
+            lock (m_ranges)
+            {
+                var entry = m_ranges.FirstOrDefault(r => Equals(r.Owner, owner) && Equals(r.Source, source));
+                if (entry == null)
+                    m_ranges.Add(entry = new ExportRange(owner, source, null));
+                if (range != null)
+                    entry.Ranges.Add(range);
+            }
         }
 
         /// <summary>The owner's ranges of the source; empty when it has none.</summary>
         public List<DateTimeRange> Get(ExportArchiveOwner owner, UniqueSource source)
         {
-            var entry = m_ranges.FirstOrDefault(r => Equals(r.Owner, owner) && Equals(r.Source, source));
-            return entry == null ? new List<DateTimeRange>() : entry.Ranges;
+            lock (m_ranges)
+            {
+                var entry = m_ranges.FirstOrDefault(r => Equals(r.Owner, owner) && Equals(r.Source, source));
+                return entry == null ? new List<DateTimeRange>() : entry.Ranges.ToList();
+            }
         }
 
         public void Remove(ExportArchiveOwner owner, UniqueSource source)
         {
-            m_ranges.RemoveAll(r => Equals(r.Owner, owner) && Equals(r.Source, source));
+            lock (m_ranges)
+                m_ranges.RemoveAll(r => Equals(r.Owner, owner) && Equals(r.Source, source));
         }
 
-        public int OwnersCount() => m_ranges.Select(r => r.Owner).Distinct().Count();
+        public int OwnersCount() { lock (m_ranges) return m_ranges.Select(r => r.Owner).Distinct().Count(); }
 
-        public IEnumerator<ExportRange> GetEnumerator() => m_ranges.ToList().GetEnumerator();
+        public IEnumerator<ExportRange> GetEnumerator() { lock (m_ranges) return m_ranges.ToList().GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
