@@ -130,9 +130,12 @@ namespace Lantedor.Media.Export
                     throw new InvalidDataException(path + " is not an exported video file.");
                 while (reader.BaseStream.Position < reader.BaseStream.Length)
                 {
-                    var time = new DateTime(reader.ReadInt64(), DateTimeKind.Utc);
+                    var ticks = reader.ReadInt64();
                     var length = reader.ReadInt32();
-                    frames.Add(new KeyValuePair<DateTime, byte[]>(time, reader.ReadBytes(length)));
+                    var data = reader.ReadBytes(length);
+                    // Negative ticks mark the header and events an archive file's writer adds (G64FileWriter).
+                    if (ticks >= 0)
+                        frames.Add(new KeyValuePair<DateTime, byte[]>(new DateTime(ticks, DateTimeKind.Utc), data));
                 }
             }
             return frames;

@@ -1,8 +1,9 @@
 // Part of the media engine stand-in: what 051's media file import and test archive generation
-// call of the engine — the archive file writer, the media file reader, the RTP packetizers and
-// frame builder, the video generators. The engine's codecs and its archive format are not
-// rebuilt: files here are the stand-in's G64 layout (see Export.cs: "G64S", then each frame's UTC
-// ticks, length and bytes), the reader reads that layout, a packetizer cuts a frame into RTP
+// call of the engine — the media file reader, the RTP packetizers and frame builder, the video
+// generators. The engine's codecs and its archive format are not rebuilt: files here are the
+// stand-in's G64 layout (see Export.cs: "G64S", then each frame's UTC ticks, length and bytes;
+// its writer with the file's header and its readers are in common/Lantedor.Common/Video/IO,
+// beside ArchiveFile, which 052 and 056 call too), the reader reads that layout, a packetizer cuts a frame into RTP
 // packets of at most 1400 bytes, the builder joins packets into frames at the marker bit, and the
 // generators write frames of a counter's bytes at the frame rate asked for.
 using System;
@@ -18,20 +19,6 @@ using Lantedor.Video.IO.Helpers;
 
 namespace Lantedor.Video.IO
 {
-    /// <summary>What an archive file holds: its source and the time zone of its camera.</summary>
-    public class G64FileInfo
-    {
-        public Guid CollectionGuid { get; set; }
-        public string CollectionName { get; set; }
-        public Guid EncoderGuid { get; set; }
-        public string EncoderName { get; set; }
-        public Guid UsageGuid { get; set; }
-        public Guid OriginGuid { get; set; }
-        public Guid MediaTypeGuid { get; set; }
-        public OCTimeZoneInfo OcTimeZoneInfo { get; set; }
-        public bool Encrypted { get; set; }
-    }
-
     public class VideoRotation
     {
         public VideoRotation(int angle)
@@ -40,89 +27,6 @@ namespace Lantedor.Video.IO
         }
 
         public int Angle { get; }
-    }
-
-    /// <summary>One frame to write: its RTP packets and time.</summary>
-    public sealed class G64FrameInfo : IDisposable
-    {
-        public G64FrameInfo(RtpFrame frame)
-        {
-            Frame = frame;
-            FrameTime = frame.Count > 0 ? frame[0].Buffer.FrameTime : DateTime.MinValue;
-        }
-
-        public G64FrameInfo(IEnumerable<RtpPacket> packets) : this(new RtpFrame(null, packets))
-        {
-        }
-
-        public RtpFrame Frame { get; }
-        public DateTime FrameTime { get; set; }
-        public bool KeyFrame { get; set; }
-        public VideoCompressionType CompressionType { get; set; }
-
-        /// <summary>A frame that only marks a time (051's key files end with one): it has no picture.</summary>
-        public bool IsEmpty { get; set; }
-
-        /// <summary>Drops what a database time cannot hold (below the millisecond).</summary>
-        public void AdjustFrameTimeToSqlTime()
-        {
-            FrameTime = new DateTime(FrameTime.Ticks - FrameTime.Ticks % TimeSpan.TicksPerMillisecond, FrameTime.Kind);
-        }
-
-        /// <summary>The frame's payload: the packets' payloads in order.</summary>
-        public byte[] Payload()
-        {
-            return Frame.SelectMany(p => p.Buffer.Data.Skip(p.PayloadOffset).Take(p.PayloadSize)).ToArray();
-        }
-
-        public void Dispose()
-        {
-            Frame.Dispose();
-        }
-    }
-
-    public interface IG64FileWriter : IDisposable
-    {
-        /// <summary>Writes the frame; answers the bytes written.</summary>
-        uint AddFrame(G64FrameInfo frame);
-        void Close();
-    }
-
-    public sealed class G64FileWriter : IG64FileWriter
-    {
-        private BinaryWriter m_writer;
-
-        public G64FileWriter(string path, G64FileInfo info)
-        {
-            Path = path;
-            Info = info;
-            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(path)));
-            m_writer = new BinaryWriter(File.Create(path));
-            m_writer.Write(new[] { (byte)'G', (byte)'6', (byte)'4', (byte)'S' });
-        }
-
-        public string Path { get; }
-        public G64FileInfo Info { get; }
-
-        public uint AddFrame(G64FrameInfo frame)
-        {
-            var payload = frame.Payload();
-            m_writer.Write(frame.FrameTime.ToUniversalTime().Ticks);
-            m_writer.Write(payload.Length);
-            m_writer.Write(payload);
-            return (uint)payload.Length + 12;
-        }
-
-        public void Close()
-        {
-            m_writer?.Dispose();
-            m_writer = null;
-        }
-
-        public void Dispose()
-        {
-            Close();
-        }
     }
 }
 

@@ -12,6 +12,7 @@ using Event = Lantedor.StreamManagement.Playback.Data.Event;
 using VideoFile = Lantedor.StreamManagement.Playback.Data.VideoFile;
 using Lantedor.StreamManagement.Provider.Data;
 using Lantedor.Video.IO;
+using Lantedor.Video.IO.Helpers;
 using Lantedor.VideoSurveillance.Common.Enumerations;
 using System.IO;
 using Lantedor;

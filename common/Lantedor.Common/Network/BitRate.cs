@@ -25,6 +25,7 @@ namespace Lantedor.Network
         public static BitRate FromBitsPerSecond(double value) { return new BitRate(value); }
         public static BitRate FromKilobitsPerSecond(double value) { return new BitRate(value * 1000d); }
         public static BitRate FromMegabitsPerSecond(double value) { return new BitRate(value * 1000000d); }
+        public static BitRate FromBytesPerSecond(double value) { return new BitRate(value * 8d); }
 
         /// <summary>The rate of <paramref name="bytes"/> transferred during <paramref name="elapsed"/>.</summary>
         public static BitRate FromBytes(long bytes, TimeSpan elapsed)

@@ -51,7 +51,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.Backup
                 {
                     foreach (var record in ProcessQuery(query.Cameras, query))
                     {
-                        dsBackup._VideoBackupDataSet.AddVideoBackupDataSetRow(record.CollectionId, Guid.Empty, record.StartTime, record.EndTime, record.Timezone, m_guidAgent, record.Path, record.RowNo, record.CollectionName);
+                        dsBackup._VideoBackupDataSet.AddVideoBackupDataSetRow(record.CollectionId, Guid.Empty, record.StartTime, record.EndTime, record.TimeZoneId, m_guidAgent, record.Path, record.RowNo, record.CollectionName);
                     }
                 }
                 catch(Exception ex)

@@ -20,6 +20,12 @@ namespace Lantedor.Archiver.ArchiveTransfer.Common
         /// <summary>Restores media from an external source</summary>
         [System.Runtime.Serialization.EnumMember]
         Restore,
+        /// <summary>Imports a G64x archive's files as they are (BeginImport)</summary>
+        [System.Runtime.Serialization.EnumMember]
+        MaintainStructure,
+        /// <summary>Imports another media file, rebuilt into archive files (BeginImport)</summary>
+        [System.Runtime.Serialization.EnumMember]
+        Rebuild,
     }
 
     /// <summary>

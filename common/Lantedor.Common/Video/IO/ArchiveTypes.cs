@@ -45,6 +45,10 @@ namespace Lantedor.Video.IO
     {
         string FilePath { get; }
         Stream Stream { get; }
+        /// <summary>The file's header (see G64FileWriter); empty for a file that has none.</summary>
+        G64FileHeader Header { get; }
+        /// <summary>The events the file records.</summary>
+        IEnumerable<IG64Event> GetEvents();
     }
 
     public static class ArchiveFile
@@ -65,18 +69,61 @@ namespace Lantedor.Video.IO
             return new G64ArchiveReader(filePath, bufferPool);
         }
 
+        /// <summary>Reads the archive file held in the stream (a file of a G64x archive).</summary>
+        internal static IG64ArchiveReader OpenG64Archive(string filePath, Stream stream, IBufferPool bufferPool)
+        {
+            return new G64ArchiveReader(filePath, stream, bufferPool);
+        }
+
+        /// <summary>Opens a G64x archive (see G64xArchive).</summary>
+        public static IG64xArchiveReader OpenG64xArchive(string filePath)
+        {
+            return new G64xArchive(filePath);
+        }
+
+        /// <summary>Creates an archive file with the header <paramref name="info"/> (see G64FileWriter).</summary>
+        public static IG64FileWriter CreateG64File(string filePath, G64FileInfo info, WriteMode mode = WriteMode.G64SingleFile, TimeSpan maximumFileLength = default(TimeSpan))
+        {
+            return new G64FileWriter(filePath, info);
+        }
+
         private sealed class G64ArchiveReader : IG64ArchiveReader
         {
+            private G64FileHeader m_header;
+
             public G64ArchiveReader(string filePath, IBufferPool bufferPool)
+                : this(filePath, new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete), bufferPool)
+            {
+            }
+
+            public G64ArchiveReader(string filePath, Stream stream, IBufferPool bufferPool)
             {
                 FilePath = filePath;
                 BufferPool = bufferPool;
-                Stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete);
+                Stream = stream;
             }
 
             public string FilePath { get; private set; }
             public Stream Stream { get; private set; }
             public IBufferPool BufferPool { get; private set; }
+
+            public G64FileHeader Header
+            {
+                get
+                {
+                    if (m_header == null)
+                    {
+                        var first = G64Records.Read(Stream, false).Take(1).ToList();
+                        m_header = first.Count == 1 && first[0].Key == G64Records.HeaderRecord ? G64Records.ReadHeader(first[0].Value) : new G64FileHeader();
+                    }
+                    return m_header;
+                }
+            }
+
+            public IEnumerable<IG64Event> GetEvents()
+            {
+                return G64Records.Read(Stream, false).Where(r => r.Key == G64Records.EventRecord).Select(r => G64Records.ReadEvent(r.Value)).ToList();
+            }
 
             public void Dispose()
             {

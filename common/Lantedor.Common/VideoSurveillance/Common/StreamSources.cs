@@ -59,6 +59,12 @@ namespace Lantedor.VideoSurveillance.Common
             OriginType = originType;
         }
 
+        /// <summary>A source of the default origin type (what a G64x archive's sources and the restore's collection events are).</summary>
+        public UniqueSource(Guid sourceGuid, Guid encoderGuid, Guid usageGuid, Guid originGuid, Guid mediaTypeGuid)
+            : this(sourceGuid, encoderGuid, usageGuid, originGuid, mediaTypeGuid, default(OriginType))
+        {
+        }
+
         public Guid SourceGuid { get; private set; }
         public Guid EncoderGuid { get; private set; }
         public Guid UsageGuid { get; private set; }

@@ -1,0 +1,58 @@
+// Moved from the media engine stand-in (stubs/MediaEngine) and given the file's header: the
+// stand-in's layout of the engine's archive file (the engine and its own format are not here).
+// The file is "G64S", then records, each an 8-byte tick count, a 4-byte length and that many
+// bytes, little-endian. A record of ticks 0 or more is a frame at that UTC time (what Export.cs's
+// G64File reads); ticks -1 is the header (the first and last frame times, 0 until the file is
+// closed, then G64FileInfo); ticks -2 an event (G64Records). ArchiveFile.OpenG64Archive reads it.
+using System.IO;
+
+namespace Lantedor.Video.IO
+{
+    public sealed class G64FileWriter : IG64FileWriter
+    {
+        private BinaryWriter m_writer;
+        private long m_firstFrame;
+        private long m_lastFrame;
+
+        public G64FileWriter(string path, G64FileInfo info)
+        {
+            Path = path;
+            Info = info;
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(path)));
+            m_writer = new BinaryWriter(File.Create(path));
+            m_writer.Write(G64Records.Signature);
+            G64Records.Write(m_writer, G64Records.HeaderRecord, G64Records.HeaderBytes(info));
+        }
+
+        public string Path { get; }
+        public G64FileInfo Info { get; }
+
+        public uint AddFrame(G64FrameInfo frame)
+        {
+            var payload = frame.IsEmpty ? new byte[0] : frame.Payload();
+            var ticks = frame.FrameTime.ToUniversalTime().Ticks;
+            if (m_firstFrame == 0)
+                m_firstFrame = ticks;
+            m_lastFrame = ticks;
+            G64Records.Write(m_writer, ticks, payload);
+            return (uint)payload.Length + 12;
+        }
+
+        /// <summary>Writes the first and last frame times into the header, then closes the file.</summary>
+        public void Close()
+        {
+            if (m_writer == null)
+                return;
+            m_writer.Seek(G64Records.HeaderTimesOffset, SeekOrigin.Begin);
+            m_writer.Write(m_firstFrame);
+            m_writer.Write(m_lastFrame);
+            m_writer.Dispose();
+            m_writer = null;
+        }
+
+        public void Dispose()
+        {
+            Close();
+        }
+    }
+}
