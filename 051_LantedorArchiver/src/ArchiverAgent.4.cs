@@ -87,6 +87,7 @@ namespace Lantedor.Archiver
                 WorkerThread = this,
                 IsPrimaryArchiver = config.IsPrimaryArchiver,
                 ArchivingPriority = config.ArchivingPriority,
+                ConnectToArchivingAuthorizationAgentFrequency = ArchivingAuthorizationConfig.Default.ConnectToArchivingAuthorizationAgentFrequency,
             };
             ArchivingAuthorizationProxy.ArchivingChanged += OnArchivingChanged;
             ArchivingAuthorizationProxy.ArchivingAuthorizationProxyConnected += OnArchivingAuthorizationProxyConnected;

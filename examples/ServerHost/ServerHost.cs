@@ -146,6 +146,17 @@ namespace ServerHost
                     case "service":
                         CreateService(args[0], args[1], args.Length > 2 ? args[2] : null, args.Length > 3 ? args[3] : null);
                         break;
+                    case "call":
+                        // What another part of the platform does through the portal: a public
+                        // method of the service at the URI, with typed arguments.
+                        var service = Portal.CreateServiceProxy<object>(args[0]);
+                        var operation = service.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+                            .FirstOrDefault(m => m.Name.Equals(args[1], StringComparison.OrdinalIgnoreCase) && m.GetParameters().Length == args.Length - 2)
+                            ?? throw new MissingMethodException(service.GetType().Name, args[1]);
+                        var answer = UserCommands.Call(service, operation, args.Skip(2).ToList(), ResolveEntity);
+                        Print(operation.Name, answer == null ? "(done)" : answer is System.Collections.IEnumerable && !(answer is string)
+                            ? string.Join(" ", ((System.Collections.IEnumerable)answer).Cast<object>()) : answer);
+                        break;
                     case "assembly":
                         // The services of a stand-in (a host's service that is not here) become typeable.
                         m_assemblies.Add(Assembly.LoadFrom(Path.GetFullPath(args[0])));

@@ -26,5 +26,9 @@ namespace Lantedor.Archiver.ArchivingAuthorizationAgent
             // not picked up by Default.
             Default = GlobalConfigurationManager.GetConfigurationSection<ArchivingAuthorizationConfig>("Archiver");
         }
+
+        /// <summary>Milliseconds between two attempts of an agent to reach the authorization agent (the agent's proxy reads it).</summary>
+        [ConfigurationProperty(DefaultValue = 5000, IsRequired = true)]
+        public int ConnectToArchivingAuthorizationAgentFrequency { get; set; }
     }
 }

@@ -68,7 +68,16 @@ namespace Lantedor.Archiver.Role
                 RoleId = RoleEntityGuid,
                 RoleName = role == null ? string.Empty : role.Name,
                 IsPrimaryArchiver = index == 0,
-                ArchivingPriority = index + 1
+                ArchivingPriority = index + 1,
+                // The archiver's own database on its server, reached with the service's Windows
+                // account (no SQL user): the agent compares these four values on each update.
+                DatabaseConfiguration = new Common.DatabaseConfigurationXml
+                {
+                    DatabaseInstance = @"(local)\sqlexpress",
+                    DatabaseName = "Archiver",
+                    DatabaseUser = string.Empty,
+                    DatabasePassword = string.Empty,
+                }
             };
             bridge.Initialize(config, cameras);
             bridge.AssociateWithRole(ServiceUri, RoleEntityGuid);

@@ -243,7 +243,7 @@ namespace Lantedor.ServiceModel
 namespace Lantedor.ServiceModel.Publishing
 {
     /// <summary>Base of the platform's hostable services: a service logger and disposal done once.</summary>
-    public abstract class LantedorService : IDisposable
+    public abstract class LantedorService : Lantedor.ServiceModel.ServiceInterfaces.ILantedorService, IDisposable
     {
         private IInstanceLogger m_serviceLogger;
 
