@@ -114,6 +114,7 @@ namespace Lantedor.Archiver
             }
             if (m_archiveGenerationManager != null)
                 m_omnicastArchiver.ArchiveGenerationManager = m_archiveGenerationManager;
+            m_omnicastArchiver.ArchiveTransferManager = m_archiveTransferManager;
         }
 
         /// <summary>Another process of this program serving the same domain is reported (the agent keeps running).</summary>

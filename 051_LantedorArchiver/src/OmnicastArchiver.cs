@@ -66,6 +66,9 @@ namespace Lantedor.Archiver
             set { m_archiveGenerationManager = value; }
         }
 
+        /// <summary>Runs the transfers the trickling actions ask for (restores, edge transfers); set by the agent once its transfers are there.</summary>
+        public Lantedor.Archiver.ArchiveTransfer.ArchiveTransferManager ArchiveTransferManager { get; set; }
+
         /// <summary>The cameras the archiver knows, and whether the engine records each.</summary>
         public IDictionary<Guid, bool> Cameras
         {
@@ -351,8 +354,22 @@ namespace Lantedor.Archiver
             TransferVideoError?.Invoke(this, new TransferVideoErrorEventArgs(default(TransferVideoErrorEventArgs.TransferVideoStatusCode), context));
         }
 
+        /// <summary>
+        /// Hands a restore to the transfers' BeginRestore (its camera as the collection restored to),
+        /// and an edge transfer's start or stop to its group.
+        /// </summary>
         public void StartTricklingAction(TricklingAction tricklingCommand)
         {
+            var transfers = ArchiveTransferManager;
+            var restore = tricklingCommand as VideoRestoreAction;
+            var edge = tricklingCommand as EdgeTransferAction;
+            if (transfers != null && restore != null)
+                transfers.BeginRestore(restore.FriendlyName, restore.TransferGroupId,
+                    new List<Lantedor.Archiver.Entities.Entities.Application.VideoRestoreAction.Restore>(restore.Restores), restore.Protection, restore.EncoderId, Guid.Empty);
+            else if (transfers != null && edge != null && edge.Start)
+                transfers.ForceStartTransfer(edge.TransferGroupId);
+            else if (transfers != null && edge != null)
+                transfers.CancelTransfer(edge.TransferGroupId);
             if (tricklingCommand != null)
                 OmnicastArchiverEventSent?.Invoke(this, new OmnicastEventArgs(tricklingCommand.EncoderId, tricklingCommand.Start ? "TricklingStarted" : "TricklingStopped"));
         }
