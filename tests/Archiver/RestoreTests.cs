@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using Lantedor.Archiver.ArchiveTransfer.ArchiveImporter;
+using Lantedor.Archiver.ArchiveTransfer.Common;
+using Lantedor.Archiver.Entities;
+using Lantedor.Concurrency;
+using Lantedor.Memory;
+using Lantedor.Net.Streaming.Rtp;
+using Lantedor.Video.IO;
+using Lantedor.Video.IO.Helpers;
+using Lantedor.VideoSurveillance.Common.Enumerations;
+using Xunit;
+using Restore = Lantedor.Archiver.Entities.Entities.Application.VideoRestoreAction.Restore;
+
+namespace Tests.Archiver
+{
+    /// <summary>
+    /// 051's restore of a G64x archive (RestoreArchiveImporter, as the transfers' importer builder
+    /// makes it for a restore group), up to the database it then writes to (none here).
+    /// </summary>
+    public class RestoreTests : IDisposable
+    {
+        private static readonly Guid Camera = new Guid("22222222-0000-0000-0000-000000000001");
+        private static readonly DateTime Start = new DateTime(2026, 1, 2, 10, 0, 0, DateTimeKind.Utc);
+        private readonly string m_folder = Path.Combine(Path.GetTempPath(), "RestoreTests_" + Guid.NewGuid().ToString("N"));
+
+        public RestoreTests()
+        {
+            Directory.CreateDirectory(m_folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(m_folder, true);
+        }
+
+        /// <summary>A G64x archive of that type holding one archive file of the camera: a frame a second for ten seconds.</summary>
+        private string WriteArchive(G64xArchive.ArchiveType type)
+        {
+            var file = Path.Combine(m_folder, "camera.g64");
+            var info = new G64FileInfo { CollectionGuid = Camera, EncoderGuid = Camera, CollectionName = "Lobby", EncoderName = "Lobby", MediaTypeGuid = Guid.NewGuid() };
+            using (var pool = new MemoryBufferPool("RestoreTests"))
+            using (var writer = ArchiveFile.CreateG64File(file, info))
+            {
+                for (int i = 0; i < 10; i++)
+                    using (var frame = new G64FrameInfo(new[] { RtpPacket.Create(pool, 26, true, (ushort)i, 0, 0, new byte[100], 0, 100, Start.AddSeconds(i)) }) { FrameTime = Start.AddSeconds(i) })
+                        writer.AddFrame(frame);
+            }
+            var archive = Path.Combine(m_folder, "backup.g64x");
+            G64xArchive.Write(archive, type, Camera, "Lobby", null, new[] { file });
+            return archive;
+        }
+
+        private static ArchiveTransferResult Restore(string archive, DateTime from, out IArchiveTransferContext context)
+        {
+            var stream = new TransferStreamConfig { TransferId = Guid.NewGuid(), StreamId = archive, RetentionPeriod = -1 };
+            var group = (ITransferGroupConfig)Activator.CreateInstance(typeof(ArchiveImporterBuilder).Assembly.GetType("Lantedor.Archiver.ArchiveTransfer.Common.RestoreGroupConfig"),
+                "Restore", Guid.NewGuid(), new List<TransferStreamConfig> { stream }, new List<Restore> { new Restore(archive, from, DateTime.MaxValue, -1) });
+            var importer = new ArchiveImporterBuilder().Build(stream.TransferId, stream, group, null, new LeakyBucket(0));
+            var ctx = context = new ArchiveTransferContext(stream, group, archive);
+            Callflow.Execute(Run(importer, ctx));
+            return ctx.TransferResult;
+        }
+
+        private static IEnumerator<IContinuation> Run(IArchiveImporter importer, IArchiveTransferContext context)
+        {
+            yield return importer.ImportArchive(CancellationToken.None, context);
+        }
+
+        [Fact]
+        public void An_archive_that_is_no_backup_nor_export_is_refused()
+        {
+            IArchiveTransferContext context;
+            var result = Restore(WriteArchive(G64xArchive.ArchiveType.Sequential), DateTime.MinValue, out context);
+            Assert.Equal(TransferResultCode.InvalidInputFile, result.Code);
+        }
+
+        [Fact]
+        public void An_archive_wholly_before_the_range_asked_ends_with_nothing_restored()
+        {
+            IArchiveTransferContext context;
+            var result = Restore(WriteArchive(G64xArchive.ArchiveType.Backup), Start.AddSeconds(10), out context);
+            Assert.Equal(TransferResultCode.Success, result.Code);
+            Assert.Equal(string.Empty, context.LastCreatedFiles);
+        }
+    }
+}
