@@ -95,10 +95,6 @@ namespace Lantedor.Archiver.Database.DataLayer
             }
         }
 
-        // Dbg_RepairUnclosedVideoFiles reads each unclosed file's end time from the header of the
-        // recording engine's archive format (IG64ArchiveReader.Header), which only the engine
-        // knows and this checkout does not describe; it stays out of the build.
-#if SQLMANAGER_ARCHIVE_HEADER
         [DebugMethod(DisplayName = "Repair unclosed video files")]
         [UserCommand("Archiver Database commands")]
         private void Dbg_RepairUnclosedVideoFiles()
@@ -166,7 +162,6 @@ namespace Lantedor.Archiver.Database.DataLayer
                 output.AppendLine("Database not connected.");
             }
         }
-#endif
 
         string ISqlManager.Name => Name;
     }

@@ -16,9 +16,9 @@ namespace Lantedor.Video.IO
         public Guid MediaTypeGuid { get; set; }
         public OCTimeZoneInfo TheOcTimeZoneInfo { get; set; }
         public bool Encrypted { get; set; }
-        /// <summary>The first frame's time; null until the file is closed.</summary>
+        /// <summary>The first frame's time; null before the first frame is written.</summary>
         public DateTime? StartTimeUtc { get; set; }
-        /// <summary>The last frame's time; null until the file is closed.</summary>
+        /// <summary>The last frame written's time (the file may have been cut since); null before the first frame.</summary>
         public DateTime? EndTimeUtc { get; set; }
     }
 }

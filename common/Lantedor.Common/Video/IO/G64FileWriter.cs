@@ -2,8 +2,9 @@
 // stand-in's layout of the engine's archive file (the engine and its own format are not here).
 // The file is "G64S", then records, each an 8-byte tick count, a 4-byte length and that many
 // bytes, little-endian. A record of ticks 0 or more is a frame at that UTC time (what Export.cs's
-// G64File reads); ticks -1 is the header (the first and last frame times, 0 until the file is
-// closed, then G64FileInfo); ticks -2 an event (G64Records). ArchiveFile.OpenG64Archive reads it.
+// G64File reads); ticks -1 is the header (the first and last frame times, 0 before the first
+// frame and kept up to date as frames are added, then G64FileInfo); ticks -2 an event
+// (G64Records). ArchiveFile.OpenG64Archive reads it.
 using System.IO;
 
 namespace Lantedor.Video.IO
@@ -35,18 +36,17 @@ namespace Lantedor.Video.IO
                 m_firstFrame = ticks;
             m_lastFrame = ticks;
             G64Records.Write(m_writer, ticks, payload);
-            return (uint)payload.Length + 12;
-        }
-
-        /// <summary>Writes the first and last frame times into the header, then closes the file.</summary>
-        public void Close()
-        {
-            if (m_writer == null)
-                return;
             m_writer.Seek(G64Records.HeaderTimesOffset, SeekOrigin.Begin);
             m_writer.Write(m_firstFrame);
             m_writer.Write(m_lastFrame);
-            m_writer.Dispose();
+            m_writer.Seek(0, SeekOrigin.End);
+            m_writer.Flush();
+            return (uint)payload.Length + 12;
+        }
+
+        public void Close()
+        {
+            m_writer?.Dispose();
             m_writer = null;
         }
 
