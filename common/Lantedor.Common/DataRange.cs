@@ -4,6 +4,7 @@ using System;
 namespace Lantedor
 {
     /// <summary>A range from <see cref="LowerBound"/> to <see cref="UpperBound"/>; unset while both stand at the type's default.</summary>
+    [Serializable]
     public class DataRange<T> where T : IComparable<T>
     {
         public DataRange()

@@ -150,10 +150,25 @@ namespace ServerHost
                         // What another part of the platform does through the portal: a public
                         // method of the service at the URI, with typed arguments.
                         var service = Portal.CreateServiceProxy<object>(args[0]);
-                        var operation = service.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
-                            .FirstOrDefault(m => m.Name.Equals(args[1], StringComparison.OrdinalIgnoreCase) && m.GetParameters().Length == args.Length - 2)
-                            ?? throw new MissingMethodException(service.GetType().Name, args[1]);
-                        var answer = UserCommands.Call(service, operation, args.Skip(2).ToList(), ResolveEntity);
+                        var operations = service.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+                            .Where(m => m.Name.Equals(args[1], StringComparison.OrdinalIgnoreCase)).ToList();
+                        var operation = operations.FirstOrDefault(m => m.GetParameters().Length == args.Length - 2);
+                        object answer;
+                        if (operation != null)
+                        {
+                            answer = UserCommands.Call(service, operation, args.Skip(2).ToList(), ResolveEntity);
+                        }
+                        else
+                        {
+                            // One object argument (a command), built by its constructor from the words.
+                            operation = operations.FirstOrDefault(m => m.GetParameters().Length == 1)
+                                ?? throw new MissingMethodException(service.GetType().Name, args[1]);
+                            var argumentType = operation.GetParameters()[0].ParameterType;
+                            var constructor = argumentType.GetConstructors().FirstOrDefault(c => c.GetParameters().Length == args.Length - 2)
+                                ?? throw new MissingMethodException(argumentType.Name, ".ctor");
+                            var argument = constructor.Invoke(constructor.GetParameters().Select((p, i) => UserCommands.Convert(args[i + 2], p.ParameterType, ResolveEntity)).ToArray());
+                            answer = operation.Invoke(service, new[] { argument });
+                        }
                         Print(operation.Name, answer == null ? "(done)" : answer is System.Collections.IEnumerable && !(answer is string)
                             ? string.Join(" ", ((System.Collections.IEnumerable)answer).Cast<object>()) : answer);
                         break;

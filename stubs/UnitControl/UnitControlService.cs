@@ -36,6 +36,9 @@ namespace Lantedor.VideoSurveillance.UnitControl.StandIn
         /// <summary>"address:port" of the StreamEncoder device stand-in.</summary>
         public string DeviceEndPoint { get; set; }
 
+        /// <summary>The agents that associated so far.</summary>
+        public IList<Guid> AssociatedAgents { get; } = new List<Guid>();
+
         public event EventHandler<UnitControlEntityEventArgs> EntityDiscovered;
         public event EventHandler<UnitControlEntityEventArgs> EntityLost;
         public event EventHandler<UnitControlEntityEventArgs> EntityRemoved;
@@ -53,6 +56,8 @@ namespace Lantedor.VideoSurveillance.UnitControl.StandIn
                 .Select(camera => camera.EntityGuid)
                 .ToList();
             ServiceLogger.TraceInformation("UnitControl stand-in: agent {0} associated, {1} camera(s)", agentId, cameras.Count);
+            lock (m_lock)
+                AssociatedAgents.Add(agentId);
             return cameras;
         }
 

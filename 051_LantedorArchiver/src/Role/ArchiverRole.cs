@@ -79,6 +79,11 @@ namespace Lantedor.Archiver.Role
                     DatabasePassword = string.Empty,
                 }
             };
+            // One disk group of one disk, the machine's temporary folder: the engine writes under
+            // its path ("LantedorArchives", then the role's name).
+            var disks = new OmnicastArchiverConfig.DiskList { Guid = RoleEntityGuid, Name = "Default" };
+            disks.Disks.Add(new OmnicastArchiverConfig.Disk(System.IO.Path.GetTempPath(), System.IO.Path.Combine(System.IO.Path.GetTempPath(), "LantedorArchives"), 0, true, true));
+            config.DiskGroups.Add(disks);
             bridge.Initialize(config, cameras);
             bridge.AssociateWithRole(ServiceUri, RoleEntityGuid);
             bridge.UpdateConfig(config);
