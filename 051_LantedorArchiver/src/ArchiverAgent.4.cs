@@ -73,6 +73,8 @@ namespace Lantedor.Archiver
             m_archiverPersistence = new ArchiverPersistence(config.AgentId);
             m_archiveGenerationManager = new ArchiveGenerationManager(GlobalLogManager.CreateInstanceLogger(this), config.AgentId, m_archiverPersistence);
 
+            // Temporary transfer groups (restores, imports) are kept in the archiver's cache folder (beside the program when relative).
+            GlobalArchiveTransferContext.TransferGroupCachePath = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ArchiverAgentConfiguration.Default.CachePath, "TransferGroups")).FullName;
             m_archiveTransferManager = new ArchiveTransferManager(config, m_sqlAdapter, this, TokenRequester, new LeakyBucket(config.TransferMaxBandwidth / 8));
             m_archiveTransferManager.UniqueSourcesImported += OnSourcesImportedByTricklingOrRestore;
             m_archiveTransferManager.HealthMessage += OnOmnicastArchiverHealthMessage;

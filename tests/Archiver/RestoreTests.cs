@@ -36,11 +36,16 @@ namespace Tests.Archiver
             Directory.Delete(m_folder, true);
         }
 
-        /// <summary>A G64x archive of that type holding one archive file of the camera: a frame a second for ten seconds.</summary>
         private string WriteArchive(G64xArchive.ArchiveType type)
         {
-            var file = Path.Combine(m_folder, "camera.g64");
-            var info = new G64FileInfo { CollectionGuid = Camera, EncoderGuid = Camera, CollectionName = "Lobby", EncoderName = "Lobby", MediaTypeGuid = Guid.NewGuid() };
+            return WriteArchive(m_folder, type, Camera);
+        }
+
+        /// <summary>A G64x archive of that type holding one archive file of the camera: a frame a second for ten seconds.</summary>
+        internal static string WriteArchive(string folder, G64xArchive.ArchiveType type, Guid camera)
+        {
+            var file = Path.Combine(folder, "camera.g64");
+            var info = new G64FileInfo { CollectionGuid = camera, EncoderGuid = camera, CollectionName = "Lobby", EncoderName = "Lobby", MediaTypeGuid = Guid.NewGuid() };
             using (var pool = new MemoryBufferPool("RestoreTests"))
             using (var writer = ArchiveFile.CreateG64File(file, info))
             {
@@ -48,8 +53,8 @@ namespace Tests.Archiver
                     using (var frame = new G64FrameInfo(new[] { RtpPacket.Create(pool, 26, true, (ushort)i, 0, 0, new byte[100], 0, 100, Start.AddSeconds(i)) }) { FrameTime = Start.AddSeconds(i) })
                         writer.AddFrame(frame);
             }
-            var archive = Path.Combine(m_folder, "backup.g64x");
-            G64xArchive.Write(archive, type, Camera, "Lobby", null, new[] { file });
+            var archive = Path.Combine(folder, "backup.g64x");
+            G64xArchive.Write(archive, type, camera, "Lobby", null, new[] { file });
             return archive;
         }
 
@@ -67,6 +72,35 @@ namespace Tests.Archiver
         private static IEnumerator<IContinuation> Run(IArchiveImporter importer, IArchiveTransferContext context)
         {
             yield return importer.ImportArchive(CancellationToken.None, context);
+        }
+
+        /// <summary>The agent's restore command, as the server host runs the archiver role of 051.xml: a backup becomes a restore group of the transfers.</summary>
+        [Fact]
+        public void A_backup_restored_by_the_agent_command_becomes_a_restore_group_of_the_transfers()
+        {
+            const string server = "6c2a1f0e-3d45-4b6a-9e01-0a1b2c3d4e51", lobby = "af6e5d4c-7b89-4fae-9d45-4e5f6a7b8c51";
+            var baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            var replies = new System.Collections.Concurrent.BlockingCollection<string>();
+            using (var host = new global::ServerHost.ServerHost(Path.Combine(baseDirectory, "LantedorArchiver.dll"), Path.Combine(baseDirectory, "directories", "051.xml"), TextWriter.Null))
+            {
+                host.Received += (name, values) => { if (name == "ArchiverRestoreBackupSetForSpecificCamera") replies.Add((string)values[0]); };
+                var agent = (Lantedor.Archiver.ArchiverAgent)host.Portal.CreateServiceProxy<object>("gspot://" + server + "/ArchiverAgent_" + server + "/ArchiverAgent");
+                for (int i = 0; i < 100 && agent.OmnicastArchiver?.ArchiveTransferManager == null; i++)
+                    Thread.Sleep(100);
+                string reply;
+
+                host.Execute("ArchiverRestoreBackupSetForSpecificCamera " + Path.Combine(m_folder, "none.g64x") + " 7 " + lobby);
+                Assert.True(replies.TryTake(out reply, 10000));
+                Assert.EndsWith("doesn't exist!", reply);
+
+                host.Execute("ArchiverRestoreBackupSetForSpecificCamera " + WriteArchive(m_folder, G64xArchive.ArchiveType.Backup, new Guid(lobby)) + " 7 " + lobby);
+                Assert.True(replies.TryTake(out reply, 10000));
+                Assert.StartsWith("Restore command sent", reply);
+                var groups = "";
+                for (int i = 0; i < 100 && groups == ""; i++, Thread.Sleep(100))
+                    groups = agent.ArchiveTransferManager.ShowCurrentTransferStatus();
+                Assert.Contains("ArchiveTransferGroupController", groups);
+            }
         }
 
         [Fact]
