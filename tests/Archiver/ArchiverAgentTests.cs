@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Lantedor.Archiver;
+using Lantedor.Archiver.Entities;
+using Lantedor.Archiver.Entities.Entities;
+using Lantedor.ServiceModel.GSpot;
+using Lantedor.VideoSurveillance.UnitControl.StandIn;
+using Xunit;
+using Host = global::ServerHost.ServerHost;
+
+namespace Tests.Archiver
+{
+    /// <summary>
+    /// 051's jobs from its own start: the server host loads the role of 051.xml, which starts an
+    /// agent on each of the two servers; the unit-control stand-in of the first server hands them
+    /// the StreamEncoder device stand-in's frames. SQL Server is not here: the database parts
+    /// run to the connection.
+    /// </summary>
+    public sealed class ArchiverAgentTests : IDisposable
+    {
+        private static readonly Guid Primary = new Guid("6c2a1f0e-3d45-4b6a-9e01-0a1b2c3d4e51");
+        private static readonly Guid Failover = new Guid("6c2a1f0e-3d45-4b6a-9e01-0a1b2c3d4e52");
+        private static readonly Guid Lobby = new Guid("af6e5d4c-7b89-4fae-9d45-4e5f6a7b8c51");
+        private static readonly Guid Dock = new Guid("af6e5d4c-7b89-4fae-9d45-4e5f6a7b8c52");
+
+        private readonly Devices.StreamEncoder m_device = new Devices.StreamEncoder();
+        private readonly StringWriter m_deviceLog = new StringWriter();
+        private readonly Host m_host;
+        private readonly BlockingCollection<Tuple<string, object[]>> m_printed = new BlockingCollection<Tuple<string, object[]>>();
+
+        public ArchiverAgentTests()
+        {
+            var port = FreePort();
+            m_device.Log = TextWriter.Synchronized(m_deviceLog);
+            m_device.Start(IPAddress.Loopback, new[] { port });
+            Environment.SetEnvironmentVariable("UNITCONTROL_DEVICE", "127.0.0.1:" + port);
+            var baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            m_host = new Host(Path.Combine(baseDirectory, "LantedorArchiver.dll"), Path.Combine(baseDirectory, "directories", "051.xml"), TextWriter.Null);
+            m_host.Received += (name, values) => m_printed.Add(Tuple.Create(name, values));
+            // The driver host's service, as the README publishes it, before the agent's first try (5 s).
+            m_host.Execute("assembly " + Path.Combine(baseDirectory, "UnitControl.StandIn.dll"));
+            m_host.Execute("service UnitControlService UnitControl UnitControl \"Archiver server\"");
+            UnitControl = m_host.Portal.CreateServiceProxy<UnitControlService>(GSpotProtocol.CreateUri(Primary, "UnitControl", "UnitControl"));
+        }
+
+        private UnitControlService UnitControl { get; }
+
+        public void Dispose()
+        {
+            m_host.Dispose();
+            m_device.Dispose();
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private static string AgentService(Guid server, string serviceId)
+        {
+            return GSpotProtocol.CreateUri(server, "ArchiverAgent_" + server, serviceId);
+        }
+
+        private static void WaitFor(Func<bool> condition, string what, int seconds = 30)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.Elapsed > TimeSpan.FromSeconds(seconds))
+                    throw new TimeoutException(what);
+                Thread.Sleep(100);
+            }
+        }
+
+        /// <summary>What the host printed next under that name (other lines skipped).</summary>
+        private object[] Next(string name, int seconds = 20)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(seconds);
+            Tuple<string, object[]> item;
+            while (m_printed.TryTake(out item, Math.Max(0, (int)(deadline - DateTime.UtcNow).TotalMilliseconds)))
+            {
+                if (item.Item1 == name)
+                    return item.Item2;
+            }
+            throw new TimeoutException("The host printed no " + name);
+        }
+
+        [Fact]
+        public void A_camera_is_recorded_on_the_engine_from_the_unit_control_stream_and_stopped_and_an_unknown_camera_is_refused()
+        {
+            WaitFor(() => UnitControl.AssociatedAgents.Contains(Primary), "the agent's link to the unit-control service");
+            var archiver = m_host.Portal.CreateServiceProxy<IArchiver>(AgentService(Primary, "Archiver"));
+            var folder = Path.Combine(Path.GetTempPath(), "LantedorArchives", "Archiver", Lobby.ToString());
+            var before = Directory.Exists(folder) ? Directory.GetFiles(folder).Length : 0;
+
+            archiver.StartRecording(Lobby, RecordingInitiator.Manual, TimeSpan.Zero);
+            Assert.Equal("Streaming", UnitControl.QueryStreamingState(Lobby, Guid.Empty));
+            string file = null;
+            WaitFor(() => Directory.Exists(folder) && Directory.GetFiles(folder).Length > before
+                          && (file = Directory.GetFiles(folder).OrderBy(File.GetCreationTimeUtc).Last()) != null
+                          && Encoding.ASCII.GetString(File.ReadAllBytes(file)).Contains("FRAME " + Lobby), "a frame of the camera in the engine's file");
+            archiver.StopRecording(Lobby, RecordingInitiator.Manual, TimeSpan.Zero);
+            Assert.Equal("Stopped", UnitControl.QueryStreamingState(Lobby, Guid.Empty));
+            Assert.StartsWith("G64S", Encoding.ASCII.GetString(File.ReadAllBytes(file), 0, 4));
+
+            // Dock is a camera of the failover server only.
+            var refused = Assert.Throws<ArgumentException>(() => archiver.StartRecording(Dock, RecordingInitiator.Manual, TimeSpan.Zero));
+            Assert.Contains("not archived by this archiver", refused.Message);
+        }
+
+        [Fact]
+        public void A_ptz_command_passes_the_arbitration_to_the_unit_control_service_and_one_under_another_users_lock_does_not()
+        {
+            WaitFor(() => UnitControl.AssociatedAgents.Contains(Primary), "the agent's link to the unit-control service");
+            m_host.Execute("assembly " + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LantedorVideoSurveillancePtzMana.dll"));
+            m_host.Execute("service RemotePtzDataProxy PtzDataProxy");
+            var ptz = AgentService(Primary, "PTZ");
+            m_host.Execute("call " + ptz + " SetPtzDataProxy " + GSpotProtocol.CreateUri(Primary, "ServerHost", "PtzDataProxy"));
+            var moves = 0;
+            UnitControl.PtzCoordinates += (sender, e) => Interlocked.Increment(ref moves);
+
+            // The arbitration answers once its bridge reached the data proxy: the lock is sent until then.
+            WaitFor(() =>
+            {
+                m_host.Execute("call " + ptz + " ControlPtz alice - LobbyPtz \"Lobby encoder\" SetExplicitLock 0 0 -");
+                Thread.Sleep(500);
+                return moves == 1;
+            }, "alice's lock at the device");
+            m_host.Execute("call " + ptz + " ControlPtz alice - LobbyPtz \"Lobby encoder\" GotoPreset 1 0 -");
+            WaitFor(() => moves == 2, "alice's two commands at the device");
+            m_host.Execute("call " + ptz + " ControlPtz bob - LobbyPtz \"Lobby encoder\" GotoPreset 2 0 -");
+            Thread.Sleep(1000);
+
+            Assert.Equal(2, moves);
+            var log = m_deviceLog.ToString();
+            Assert.Contains("command 16", log);
+            Assert.Contains("command 6 -> 1 0 0", log);
+            Assert.DoesNotContain("-> 3 0 0", log);
+        }
+
+        [Fact]
+        public void The_failover_archiver_takes_the_shared_camera_when_the_primary_loses_its_priority()
+        {
+            var authorization = GSpotProtocol.CreateUri(Primary, "ArchivingAuthorizationDomain", "ArchivingAuthorizationAgent");
+            string map = null;
+            WaitFor(() => m_host.Portal.IsPublished(authorization), "the authorization agent");
+            WaitFor(() =>
+            {
+                m_host.Execute("call " + authorization + " Configuration");
+                map = (string)Next("Configuration")[0];
+                return map.Contains(Failover.ToString());
+            }, "both agents registered with the authorization agent", 40);
+            Assert.Matches("AgentId:" + Primary + "\\s+Priority:1\\s+IsArchivingAllowed:True", map);
+            Assert.Matches("AgentId:" + Failover + "\\s+Priority:2\\s+IsArchivingAllowed:False", map);
+
+            m_host.Execute("call " + authorization + " SetPriority \"Archiver server\" 3");
+            Next("SetPriority");
+            m_host.Execute("call " + authorization + " Configuration");
+            map = (string)Next("Configuration")[0];
+            Assert.Matches("AgentId:" + Failover + "\\s+Priority:2\\s+IsArchivingAllowed:True", map);
+            Assert.Matches("AgentId:" + Primary + "\\s+Priority:3\\s+IsArchivingAllowed:False", map);
+        }
+
+        [Fact]
+        public void The_agents_user_commands_answer_from_the_host()
+        {
+            m_host.Execute("Configuration");
+            var configuration = (string)Next("Configuration")[0];
+            Assert.Contains("- Agent id: " + Primary, configuration);
+            Assert.Contains(@"DatabaseInstance: (local)\sqlexpress", configuration);
+            m_host.Execute("IsRunningCheck");
+            Assert.Equal(true, Next("IsRunningCheck")[0]);
+            m_host.Execute("QueryStreamState LobbyPtz x");
+            Assert.Equal("Error parsing supplied guids.", Next("QueryStreamState")[0]);
+        }
+    }
+}
