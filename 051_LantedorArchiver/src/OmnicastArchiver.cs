@@ -63,7 +63,11 @@ namespace Lantedor.Archiver
         public ArchiveGenerationManager ArchiveGenerationManager
         {
             get { return m_archiveGenerationManager; }
-            set { m_archiveGenerationManager = value; }
+            set
+            {
+                m_archiveGenerationManager = value;
+                ConfigureArchiveGeneration();
+            }
         }
 
         /// <summary>Runs the transfers the trickling actions ask for (restores, edge transfers); set by the agent once its transfers are there.</summary>
@@ -169,12 +173,21 @@ namespace Lantedor.Archiver
             lock (m_lock)
             {
                 OmnicastArchiverConfig = config;
+                ConfigureArchiveGeneration();
                 if (m_engine != null && m_state == ArchiverRunningState.Running && changes != ArchiverAgentConfigChanges.None)
                 {
                     m_engineConfig = new GxArchiverConfig(config);
                     m_engine.UpdateConfiguration(m_engineConfig);
                 }
             }
+        }
+
+        /// <summary>The test archives are written on the disks, in files of the length, that the configuration gives.</summary>
+        private void ConfigureArchiveGeneration()
+        {
+            var config = OmnicastArchiverConfig;
+            if (m_archiveGenerationManager != null && config != null)
+                m_archiveGenerationManager.SetFileConfiguration(config.DiskGroups, config.DefaultDiskGroup, config.ArchiveFileLength, config.RoleName);
         }
 
         /// <summary>A new configuration of the role: the engine takes the settings that changed.</summary>

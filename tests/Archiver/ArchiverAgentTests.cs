@@ -172,9 +172,76 @@ namespace Tests.Archiver
             Assert.Matches("AgentId:" + Primary + "\\s+Priority:3\\s+IsArchivingAllowed:False", map);
         }
 
+        /// <summary>The state of the transfer groups, as the agent's Queryable service answers a details query.</summary>
+        private Lantedor.VideoSurveillance.DataModel.DataSet.VideoTransferStateDataSet QueryTransferState()
+        {
+            var queryable = m_host.Portal.CreateServiceProxy<QueryManager>(AgentService(Primary, "Queryable"));
+            var answers = new BlockingCollection<TransferStateUpdatedEventArgs>();
+            EventHandler<ArchiverQueryCompletedEventArgs> handler = (sender, e) => { if (e is TransferStateUpdatedEventArgs) answers.Add((TransferStateUpdatedEventArgs)e); };
+            queryable.QueryCompleted += handler;
+            try
+            {
+                queryable.LaunchQuery(new ArchiverTransferStateQuery(true, TimeSpan.FromSeconds(5), false, null) { SourceApplication = Guid.NewGuid() });
+                TransferStateUpdatedEventArgs answer;
+                Assert.True(answers.TryTake(out answer, 20000), "no transfer state answer");
+                return answer.Results;
+            }
+            finally
+            {
+                queryable.QueryCompleted -= handler;
+            }
+        }
+
+        [Fact]
+        public void A_media_file_import_becomes_a_transfer_group_whose_state_is_queried_and_that_waits_for_the_database()
+        {
+            WaitFor(() => UnitControl.AssociatedAgents.Contains(Primary), "the agent's start");
+            var file = Path.Combine(Path.GetTempPath(), "ArchiverAgentTests_" + Guid.NewGuid().ToString("N") + ".g64");
+            File.WriteAllBytes(file, Encoding.ASCII.GetBytes("G64S"));
+            try
+            {
+                m_host.Execute("call " + AgentService(Primary, "VideoFileImporter") + " ImportVideoFile LobbyPtz " + file + " false LobbyPtz UTC false");
+                Next("ImportVideoFile");
+                System.Data.DataRow group = null;
+                WaitFor(() => (group = QueryTransferState().TransferGroupState.Rows.Cast<System.Data.DataRow>().FirstOrDefault(r => (string)r["Name"] == "Import_LobbyPtz")) != null, "the import group");
+
+                // The group is the camera's; no SQL Server answers, so its transfer never started.
+                Assert.Equal(Lobby, group["TransferGroupId"]);
+                Assert.Equal((int)Lantedor.VideoSurveillance.Common.Enumerations.TransferStateStatus.Idle, group["Status"]);
+                Assert.Equal((int)Lantedor.VideoSurveillance.Common.Enumerations.TransferStateStatus.None, group["LastTransferStatus"]);
+                Assert.True(File.Exists(file));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void A_test_archive_generation_is_set_up_on_the_roles_disks_and_runs_to_the_database()
+        {
+            WaitFor(() => UnitControl.AssociatedAgents.Contains(Primary), "the agent's start");
+            var archiver = m_host.Portal.CreateServiceProxy<IArchiver>(AgentService(Primary, "Archiver"));
+            var start = new DateTime(2026, 1, 5, 10, 0, 0, DateTimeKind.Utc);
+            var cameras = new System.Collections.Generic.List<Lantedor.Archiver.ArchiveGeneration.ArchiveGenerationCamera>
+            {
+                new Lantedor.Archiver.ArchiveGeneration.ArchiveGenerationCamera(Lobby, "LobbyPtz", Lobby, false, new System.Collections.Generic.List<string>(), 0)
+            };
+            var configuration = new Lantedor.Archiver.ArchiveGeneration.ArchiveGenerationConfiguration(start, start.AddMinutes(2),
+                TimeSpan.FromMinutes(1), TimeSpan.FromSeconds(10), TimeSpan.FromMinutes(1), DateTime.MinValue, false, 0);
+
+            // The disks are the role's (else DriveGroupNotFound); the archive already there is
+            // looked up in the database before anything is written, and no SQL Server answers.
+            var refused = Assert.Throws<InvalidOperationException>(() => archiver.GenerateArchive(cameras, configuration, 2, 8000));
+            Assert.Equal("The archiver database is not connected.", refused.Message);
+            var progress = archiver.GetArchiveGenerationProgress();
+            Assert.Equal(progress.TotalStepCount, progress.CurrentStepIndex);
+        }
+
         [Fact]
         public void The_agents_user_commands_answer_from_the_host()
         {
+            WaitFor(() => UnitControl.AssociatedAgents.Contains(Primary), "the agent's start");
             m_host.Execute("Configuration");
             var configuration = (string)Next("Configuration")[0];
             Assert.Contains("- Agent id: " + Primary, configuration);
