@@ -45,6 +45,10 @@ namespace Lantedor.Video.IO
     {
         string FilePath { get; }
         Stream Stream { get; }
+        /// <summary>The file's header (see G64FileWriter); empty for a file that has none.</summary>
+        G64FileHeader Header { get; }
+        /// <summary>The events the file records.</summary>
+        IEnumerable<IG64Event> GetEvents();
     }
 
     public static class ArchiveFile
@@ -65,18 +69,61 @@ namespace Lantedor.Video.IO
             return new G64ArchiveReader(filePath, bufferPool);
         }
 
+        /// <summary>Reads the archive file held in the stream (a file of a G64x archive).</summary>
+        internal static IG64ArchiveReader OpenG64Archive(string filePath, Stream stream, IBufferPool bufferPool)
+        {
+            return new G64ArchiveReader(filePath, stream, bufferPool);
+        }
+
+        /// <summary>Opens a G64x archive (see G64xArchive).</summary>
+        public static IG64xArchiveReader OpenG64xArchive(string filePath)
+        {
+            return new G64xArchive(filePath);
+        }
+
+        /// <summary>Creates an archive file with the header <paramref name="info"/> (see G64FileWriter).</summary>
+        public static IG64FileWriter CreateG64File(string filePath, G64FileInfo info, WriteMode mode = WriteMode.G64SingleFile, TimeSpan maximumFileLength = default(TimeSpan))
+        {
+            return new G64FileWriter(filePath, info);
+        }
+
         private sealed class G64ArchiveReader : IG64ArchiveReader
         {
+            private G64FileHeader m_header;
+
             public G64ArchiveReader(string filePath, IBufferPool bufferPool)
+                : this(filePath, new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete), bufferPool)
+            {
+            }
+
+            public G64ArchiveReader(string filePath, Stream stream, IBufferPool bufferPool)
             {
                 FilePath = filePath;
                 BufferPool = bufferPool;
-                Stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete);
+                Stream = stream;
             }
 
             public string FilePath { get; private set; }
             public Stream Stream { get; private set; }
             public IBufferPool BufferPool { get; private set; }
+
+            public G64FileHeader Header
+            {
+                get
+                {
+                    if (m_header == null)
+                    {
+                        var first = G64Records.Read(Stream, false).Take(1).ToList();
+                        m_header = first.Count == 1 && first[0].Key == G64Records.HeaderRecord ? G64Records.ReadHeader(first[0].Value) : new G64FileHeader();
+                    }
+                    return m_header;
+                }
+            }
+
+            public IEnumerable<IG64Event> GetEvents()
+            {
+                return G64Records.Read(Stream, false).Where(r => r.Key == G64Records.EventRecord).Select(r => G64Records.ReadEvent(r.Value)).ToList();
+            }
 
             public void Dispose()
             {
@@ -105,6 +152,33 @@ namespace Lantedor.Video.IO.Metadata
             if (key == null) throw new ArgumentNullException(nameof(key));
             m_keys.Add(key);
         }
+
+        /// <summary>The frame's time and place in the stream (051's encrypted test archive sets them).</summary>
+        public MetadataFrameHeader Header { get; } = new MetadataFrameHeader();
+
+        /// <summary>
+        /// The frame as metadata to packetize: the key count (4 bytes, little-endian), then each
+        /// key's length (4 bytes) and serialized key.
+        /// </summary>
+        public Lantedor.Media.Metadata.MetadataFrame Create()
+        {
+            var data = new List<byte>(BitConverter.GetBytes(m_keys.Count));
+            foreach (var key in m_keys)
+            {
+                var bytes = key.Serialize();
+                data.AddRange(BitConverter.GetBytes(bytes.Length));
+                data.AddRange(bytes);
+            }
+            return new Lantedor.Media.Metadata.MetadataFrame(data.ToArray(), Header.FrameTime, Header.RtpTimestamp);
+        }
+    }
+
+    /// <summary>The header of a metadata frame.</summary>
+    public class MetadataFrameHeader
+    {
+        public DateTime FrameTime { get; set; }
+        public bool IsKeyFrame { get; set; }
+        public uint RtpTimestamp { get; set; }
     }
 
     /// <summary>
@@ -119,8 +193,27 @@ namespace Lantedor.Video.IO.Metadata
             EncryptedKey = encryptedKey ?? new byte[0];
         }
 
+        /// <summary>
+        /// A key of one kind for the certificates (thumbprints and GUIDs, in the same order) of an
+        /// encoder's stream, valid for a while; its certificate id is the first certificate's and
+        /// its bytes are the serialized specific key.
+        /// </summary>
+        public EncryptionKeyData(List<string> certificateThumbprints, List<Guid> certificateIds, Guid encoderId, Guid streamId,
+            Lantedor.Video.IO.Metadata.EncryptionSpecificTypes.SpecificEncryptionKeyData specificKey, TimeSpan validity)
+            : this(certificateIds != null && certificateIds.Count > 0 ? certificateIds[0] : Guid.Empty, specificKey?.Serialize())
+        {
+            CertificateThumbprints = certificateThumbprints ?? new List<string>();
+            EncoderId = encoderId;
+            StreamId = streamId;
+            Validity = validity;
+        }
+
         public Guid CertificateId { get; private set; }
         public byte[] EncryptedKey { get; private set; }
+        public List<string> CertificateThumbprints { get; private set; } = new List<string>();
+        public Guid EncoderId { get; private set; }
+        public Guid StreamId { get; private set; }
+        public TimeSpan Validity { get; private set; }
 
         public byte[] Serialize()
         {
