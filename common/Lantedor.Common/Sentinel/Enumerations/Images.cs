@@ -358,6 +358,7 @@ namespace Lantedor.Sentinel.Common.Enumerations
             ThinClient,
             WebClient,
             IntrusionUnitStaging,
+            TaskActivityReports,
         }
 
         public enum LargeImage

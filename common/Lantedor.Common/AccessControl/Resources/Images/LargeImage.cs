@@ -23,5 +23,6 @@ namespace Lantedor.AccessControl.Resources.Images
         ReportsPersonDetails,
         TimeAttendanceReport,
         VisitorReport_32,
+        TaskActivityReports,
     }
 }

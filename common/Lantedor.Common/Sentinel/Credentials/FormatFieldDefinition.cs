@@ -1,0 +1,10 @@
+// Written from its callers (040's credential criteria, 039's card format editor): one named field of a card format.
+namespace Lantedor.Sentinel.Credentials
+{
+    public class FormatFieldDefinition
+    {
+        public string Name { get; set; }
+
+        public FormatFieldValue.ValueRepresentation Representation { get; set; }
+    }
+}
