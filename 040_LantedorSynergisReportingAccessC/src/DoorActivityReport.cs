@@ -22,6 +22,7 @@ using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Synergis.Common.Interfaces.Datastore;
 using Lantedor.Synergis.Common.Reporting;
 using Lantedor.Synergis.Reporting;
 using Lantedor.Synergis.ResourcesWPF;

@@ -6,6 +6,7 @@ using Lantedor.Sentinel.Common.Interfaces.ReportQuery;
 using Lantedor.Synergis.Common.Config.Enumerations;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject;
 using Lantedor.Synergis.Common.Interfaces.Reporting;
 using Lantedor.Synergis.PlatformInterface.Common.Enumerations;
 using Lantedor.Synergis.Reporting.Data;

@@ -10,6 +10,7 @@ using Lantedor.Synergis.Reporting.Managers;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.PlatformInterface.Common.Enumerations;

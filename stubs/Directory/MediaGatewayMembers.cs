@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 using Lantedor.Platform.Interfaces.Security;
+using Lantedor.Sentinel.Common.Config.Enumerations;
 using Lantedor.Platform.Security.Credentials;
 using Lantedor.Sentinel.Common.DataSet.EntityQuery;
 using Lantedor.Sentinel.Common.Interfaces.License;
@@ -69,6 +70,57 @@ namespace Lantedor.Directory.StandIn
             }
             token.ThrowIfCancellationRequested();
             return new ReportQueryAsyncResult(answers.Results);
+        }
+
+        private int m_lastCookie;
+
+        public event EventHandler<ReportQueryResultReceivedEventArgs> ReportQueryResultReceived;
+
+        public event EventHandler<ReportQueryCompletedEventArgs> ReportQueryCompleted;
+
+        /// <summary>Runs the query as QueryAsync does, then raises each answer and the end with the cookie returned here.</summary>
+        public int BeginReportQuery(Lantedor.Sentinel.Common.Interfaces.ReportQuery.IQuery query, TimeSpan timeout)
+        {
+            int cookie = Interlocked.Increment(ref m_lastCookie);
+            RunReportQuery(query, timeout).ContinueWith(task =>
+            {
+                var results = task.Status == TaskStatus.RanToCompletion ? task.Result.Results : new List<ReportQueryResultReceivedEventArgs>();
+                foreach (var result in results)
+                {
+                    result.MessageId = cookie;
+                    ReportQueryResultReceived?.Invoke(this, result);
+                }
+                ReportQueryCompleted?.Invoke(this, Completion(task, cookie));
+            });
+            return cookie;
+        }
+
+        public IAsyncResult BeginReportQuery(Lantedor.Sentinel.Common.Interfaces.ReportQuery.IQuery query)
+        {
+            var pending = new ReportQueryAsyncResult();
+            RunReportQuery(query, TimeSpan.FromMinutes(2)).ContinueWith(task =>
+                pending.Complete(task.Status == TaskStatus.RanToCompletion ? task.Result.Results : new List<ReportQueryResultReceivedEventArgs>(), Completion(task, 0)));
+            return pending;
+        }
+
+        /// <summary>A query no role can answer (not a report query) ends at once without answers.</summary>
+        private Task<ReportQueryAsyncResult> RunReportQuery(Lantedor.Sentinel.Common.Interfaces.ReportQuery.IQuery query, TimeSpan timeout)
+        {
+            var reportQuery = query as IReportQuery;
+            return reportQuery == null
+                ? Task.FromResult(new ReportQueryAsyncResult(new ReportQueryResultReceivedEventArgs[0]))
+                : QueryAsync(reportQuery, timeout, CancellationToken.None);
+        }
+
+        private static ReportQueryCompletedEventArgs Completion(Task task, int cookie)
+        {
+            return new ReportQueryCompletedEventArgs
+            {
+                MessageId = cookie,
+                Successful = task.Status == TaskStatus.RanToCompletion,
+                Error = task.Status == TaskStatus.RanToCompletion ? ReportError.Success : ReportError.QueryError,
+                ErrorSeverity = task.Status == TaskStatus.RanToCompletion ? Severity.Information : Severity.Error,
+            };
         }
 
         public Task<WFEntityQueryResult> EntityQueryAsync(EntityQuery query)

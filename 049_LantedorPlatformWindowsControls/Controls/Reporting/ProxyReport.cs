@@ -38,6 +38,12 @@ namespace Lantedor.Synergis.Reporting
         /// <summary>Raised when the report has all its rows.</summary>
         public event EventHandler Completed;
 
+        /// <summary>Raised when a batch of rows has been merged into the result.</summary>
+        public event EventHandler<DataReceivedEventArgs> DataReceived;
+
+        /// <summary>The user the report reads entities for (a system-status page impersonates one); Guid.Empty for the logged-on user.</summary>
+        public Guid UserToImpersonate { get; set; }
+
         public IWorkspace Workspace { get; private set; }
 
         public IDatastoreProxy Proxy { get; private set; }
@@ -155,9 +161,38 @@ namespace Lantedor.Synergis.Reporting
             }
         }
 
+        /// <summary>Adds a field that is not shown (an id the drill-downs and merge steps read).</summary>
+        protected void InsertField(string fieldName)
+        {
+            InsertField(fieldName, false, false);
+        }
+
         protected void InsertField(string fieldName, bool isVisible)
         {
             InsertField(fieldName, isVisible, false);
+        }
+
+        /// <summary>Adds a field; a null visibility keeps the field's own.</summary>
+        protected void InsertField(string fieldName, bool? isVisible)
+        {
+            IField field = GetField(fieldName);
+            if (field != null && isVisible.HasValue && field.IsDisplayable)
+            {
+                field.IsVisible = isVisible.Value;
+            }
+
+            InsertField(field);
+        }
+
+        /// <summary>Adds a field; a public one is shown to every user, whatever the field's security.</summary>
+        protected void InsertField(string fieldName, bool isVisible, bool isImage = false, bool isPublic = false)
+        {
+            InsertField(fieldName, isVisible, isImage);
+            var field = m_fields[fieldName] as Field;
+            if (field != null && isPublic)
+            {
+                field.Security = FieldSecurity.None;
+            }
         }
 
         protected void InsertField(string fieldName, bool isVisible, bool isImage)
@@ -210,23 +245,44 @@ namespace Lantedor.Synergis.Reporting
             return cookie != 0 && cookie == Cookie;
         }
 
+        /// <summary>Takes the replies of the report queries: each batch and the end of each query.</summary>
         protected virtual void SubscribeProxy()
         {
+            Proxy.ReportManager.ReportQueryResultReceived += OnProxyReportQueryResult;
+            Proxy.ReportManager.ReportQueryCompleted += OnProxyReportQueryCompleted;
         }
 
         protected virtual void UnsubscribeProxy()
         {
+            Proxy.ReportManager.ReportQueryResultReceived -= OnProxyReportQueryResult;
+            Proxy.ReportManager.ReportQueryCompleted -= OnProxyReportQueryCompleted;
         }
 
         /// <summary>Merges a batch of rows of the running query.</summary>
         protected virtual void OnProxyReportQueryResult(object sender, ReportQueryResultReceivedEventArgs e)
         {
+            if (!VerifyCookie(e.MessageId))
+            {
+                return;
+            }
+
             MergeQueryResult(e);
+            OnDataReceived(new DataReceivedEventArgs(e.Progress, e.QueryResultSource, e.ProgressState));
         }
 
         protected virtual void OnProxyReportQueryCompleted(object sender, ReportQueryCompletedEventArgs e)
         {
-            OnCompleted();
+            if (!VerifyCookie(e.MessageId))
+            {
+                return;
+            }
+
+            if (!e.Successful)
+            {
+                ThrowError(new ReportQueryError(e.ErrorSeverity, e.Error, string.Empty, e.SubResults));
+            }
+
+            OnCompleted(new ReportCompletedEventArg(e));
         }
 
         protected virtual void OnProxyEntityQueryCompleted(object sender, EntityQueryCompletedEventArgs args)
@@ -251,6 +307,34 @@ namespace Lantedor.Synergis.Reporting
         protected void ThrowError(ReportQueryError error)
         {
             Error?.Invoke(this, new ReportQueryErrorEventArgs(error));
+        }
+
+        /// <summary>The entity as the report's user sees it: null when that user cannot reach it.</summary>
+        protected T GetSecureEntity<T>(Guid entityId) where T : class, IBOEntity
+        {
+            return Proxy.GetSecureEntity<T>(entityId, UserToImpersonate == Guid.Empty ? Proxy.CurrentUserGuid : UserToImpersonate);
+        }
+
+        protected virtual void OnDataReceived(DataReceivedEventArgs e)
+        {
+            DataReceived?.Invoke(this, e);
+        }
+
+        /// <summary>Raises an event handler when one is set.</summary>
+        protected static void SafeInvoke(EventHandler handler, object sender, EventArgs e)
+        {
+            handler?.Invoke(sender, e);
+        }
+
+        /// <summary>Calls a delegate with its arguments when one is set.</summary>
+        protected static void SafeInvoke(Delegate handler, object[] args)
+        {
+            handler?.DynamicInvoke(args);
+        }
+
+        protected void OnCompleted(ReportCompletedEventArg e)
+        {
+            OnCompleted();
         }
 
         protected void OnCompleted()

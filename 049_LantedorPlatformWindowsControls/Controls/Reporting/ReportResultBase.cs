@@ -40,6 +40,24 @@ namespace Lantedor.Synergis.Reporting
         /// <summary>The report this result belongs to (set by the report).</summary>
         public IReport Report { get; set; }
 
+        /// <summary>The user the report reads entities for; Guid.Empty for the logged-on user.</summary>
+        public Guid UserToImpersonate
+        {
+            get { return Report is ProxyReport report ? report.UserToImpersonate : Guid.Empty; }
+        }
+
+        /// <summary>The entity as the report's user sees it: null when that user cannot reach it.</summary>
+        protected T GetSecureEntity<T>(Guid entityId) where T : class, IBOEntity
+        {
+            return Proxy.GetSecureEntity<T>(entityId, UserToImpersonate == Guid.Empty ? Proxy.CurrentUserGuid : UserToImpersonate);
+        }
+
+        /// <summary>The id when the report's user may read that entity, else Guid.Empty (the column's value is then hidden).</summary>
+        protected Guid ApplySecurity(string columnName, Guid entityId)
+        {
+            return entityId != Guid.Empty && GetSecureEntity<IBOEntity>(entityId) != null ? entityId : Guid.Empty;
+        }
+
         /// <summary>
         /// Merges a received table: each of its columns is renamed, given its associated readable columns and its
         /// custom field columns, then the rows are added to <see cref="Data"/>. False for an empty or missing table.

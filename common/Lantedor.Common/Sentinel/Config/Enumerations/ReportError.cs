@@ -7,5 +7,14 @@ namespace Lantedor.Sentinel.Common.Config.Enumerations
         ServerError,
         ReconciliationFailed,
         TooMuchData,
+        // Named by 040 (the report tasks).
+        EntityLimitReached,
+        Error_TimeOut,
+        NetworkError,
+        OutOfMemoryExceptionTruncatedData,
+        QueryConfigurationIssue,
+        QueryError,
+        QueryTimeout,
+        SpecificError,
     }
 }

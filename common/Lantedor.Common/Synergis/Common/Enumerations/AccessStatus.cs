@@ -28,5 +28,14 @@ namespace Lantedor.Synergis.Common.Enumerations
         Downloading,
         FailedToDownload,
         Trace,
+        // Named by 040 (the report tasks).
+        AccessDenied = Denied,
+        AccessGranted = Granted,
+        Always,
+        Blocked,
+        NotActivated,
+        NotYetActivated,
+        Overridden,
+        RoleOverridden,
     }
 }

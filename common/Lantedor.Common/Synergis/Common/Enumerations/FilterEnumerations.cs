@@ -38,5 +38,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         /// <summary>An intrusion panel: the enroller's units and the extensions that drive them.</summary>
         IntrusionDetectionPanel,
         IntrusionDetectionMasterBoard = IntrusionDetectionPanel,
+        // Named by 040 (the report tasks).
+        Hardware,
     }
 }

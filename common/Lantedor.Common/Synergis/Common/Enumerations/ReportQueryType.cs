@@ -18,5 +18,19 @@ namespace Lantedor.Synergis.Common.Enumerations
         Thumbnail = 100,
         /// <summary>The video events (bookmarks) of cameras.</summary>
         VideoEvent,
+        // The access-control report queries of 040 (the access manager answers them).
+        DoorActivity = 200,
+        ElevatorActivity,
+        AreaActivity,
+        CardholderActivity,
+        CredentialActivity,
+        UnitActivity,
+        AssetActivity,
+        AssetAreaPresence,
+        TimeAttendance,
+        IOConfiguration,
+        CardRequest,
+        UnusedCredentials,
+        UnusedCardholders,
     }
 }

@@ -44,6 +44,10 @@ namespace Lantedor.Synergis.Common.Enumerations
         IntrusionOutput,
         /// <summary>An intrusion input that reports a sensor (detector).</summary>
         IntrusionSensor,
+        // Named by 040 (the report tasks).
+        Input,
+        Output,
+        Reader,
     }
 
     /// <summary>Running states of an entity that an entity query can require on or off.</summary>
@@ -53,5 +57,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         None = 0,
         Offline = 1 << 1,
         Deleted = 1 << 3,
+        // Named by 040 (the report tasks' sharing filters).
+        Shared = 1 << 4,
+        SharedOverride = 1 << 5,
     }
 }

@@ -6,6 +6,8 @@ namespace Lantedor.Sentinel.Common.Interfaces.Credentials
         None,
         Keypad,
         UndecodedWiegand,
-        LicensePlate
+        LicensePlate,
+        // Named by 040 (the report tasks).
+        Undefined,
     }
 }

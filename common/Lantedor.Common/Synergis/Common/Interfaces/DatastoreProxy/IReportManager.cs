@@ -11,5 +11,18 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
     {
         /// <summary>The answers received within the timeout.</summary>
         Task<ReportQueryAsyncResult> QueryAsync(IReportQuery query, TimeSpan timeout, CancellationToken token);
+
+        /// <summary>
+        /// Starts a query and returns its cookie at once; each role's answer comes as ReportQueryResultReceived and the
+        /// end as ReportQueryCompleted, both carrying the cookie (040's reports).
+        /// </summary>
+        int BeginReportQuery(IQuery query, TimeSpan timeout);
+
+        /// <summary>Starts a query whose answers are gathered in the returned ReportQueryAsyncResult.</summary>
+        IAsyncResult BeginReportQuery(IQuery query);
+
+        event EventHandler<EventArgs.ReportQueryResultReceivedEventArgs> ReportQueryResultReceived;
+
+        event EventHandler<EventArgs.ReportQueryCompletedEventArgs> ReportQueryCompleted;
     }
 }

@@ -194,15 +194,3 @@ namespace Lantedor.Synergis.Common
         public int PageSize { get; set; }
     }
 }
-
-namespace Lantedor.Synergis.Common.Interfaces.Datastore
-{
-    using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
-
-    /// <summary>A person who holds credentials.</summary>
-    public interface IBOCardholder : IBOEntity
-    {
-        /// <summary>The cardholder's picture as stored (an encoded image), or null.</summary>
-        byte[] Picture { get; }
-    }
-}

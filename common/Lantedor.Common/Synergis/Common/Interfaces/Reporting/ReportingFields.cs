@@ -11,6 +11,11 @@ namespace Lantedor.Synergis.Common.Interfaces.Reporting
         None = 0,
         /// <summary>A value naming an entity is shown only when the user may read that entity.</summary>
         Read,
+        // Named by 040 (the report tasks).
+        Hidden,
+        Private,
+        RealOnly,
+        VisitorPII,
     }
 
     /// <summary>A column of a report or search result.</summary>

@@ -1,0 +1,22 @@
+using Lantedor.Synergis.Common.Enumerations;
+
+// Written from its callers (040's IO configuration report): the inputs, outputs and readers configured on the units,
+// by the kind of entity they are listed for.
+namespace Lantedor.Sentinel.Common.DataSet.ReportQuery
+{
+    public enum IOConfigurationQueryType
+    {
+        AccessPoints,
+    }
+
+    public class IOConfigReportQuery : ReportQueryBase
+    {
+        public IOConfigReportQuery(IOConfigurationQueryType queryType)
+            : base(ReportQueryType.IOConfiguration, false)
+        {
+            QueryType = queryType;
+        }
+
+        public IOConfigurationQueryType QueryType { get; private set; }
+    }
+}

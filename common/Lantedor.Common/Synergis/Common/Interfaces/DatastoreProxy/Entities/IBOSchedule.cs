@@ -1,0 +1,7 @@
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
+{
+    /// <summary>A schedule: the times a rule or a setting applies.</summary>
+    public interface IBOSchedule : IBOEntity
+    {
+    }
+}
