@@ -7,4 +7,7 @@ namespace Lantedor
     public delegate void VoidDelegate<T1, T2>(T1 arg1, T2 arg2);
 
     public delegate void VoidDelegate<T1, T2, T3>(T1 arg1, T2 arg2, T3 arg3);
+
+    /// <summary>A handler of four values (040's activity trail query completion: cookie, success, rows, error).</summary>
+    public delegate void VoidDelegate<T1, T2, T3, T4>(T1 arg1, T2 arg2, T3 arg3, T4 arg4);
 }

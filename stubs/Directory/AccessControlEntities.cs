@@ -58,6 +58,29 @@ namespace Lantedor.Directory.StandIn
         public ReadOnlyCollection<IZoneLinkingMapping> ZoneLinkingMappings => new ReadOnlyCollection<IZoneLinkingMapping>(new List<IZoneLinkingMapping>());
         public Dictionary<int, UnitStatisticsEntry> Statistics { get; private set; }
 
+        // What 040's reports read of a unit: the attributes of the unit's element.
+        public IEnumerable<Guid> Devices => new List<Guid>();
+        public int ExtensionType { get { int type; return int.TryParse(Attribute("ExtensionType"), out type) ? type : 0; } }
+        public string SpecificExtensionXml => Attribute("SpecificExtensionXml");
+        public string Manufacturer => Attribute("Manufacturer");
+        public string Model => Attribute("Model");
+        public string FirmwareVersion => Attribute("FirmwareVersion");
+        public string IPAddress => Attribute("IPAddress");
+        public string SerialNumber => Attribute("SerialNumber") ?? string.Empty;
+        public TimeZoneInfo TimeZone => TimeZoneInfo.Utc;
+        public string Username => Attribute("Username");
+        public System.Security.SecureString Password
+        {
+            get
+            {
+                var password = Attribute("Password");
+                if (password == null) return null;
+                var secure = new System.Security.SecureString();
+                foreach (char c in password) secure.AppendChar(c);
+                return secure;
+            }
+        }
+
         public void UpdateStats(int statistic, UnitStatisticsEntry entry)
         {
             Statistics[statistic] = entry;
@@ -103,5 +126,8 @@ namespace Lantedor.Directory.StandIn
         }
 
         public string UniqueId { get; set; }
+
+        /// <summary>The stand-in's modules list no devices.</summary>
+        public IEnumerable<Guid> Devices => new List<Guid>();
     }
 }

@@ -46,6 +46,16 @@ namespace Lantedor.Directory.StandIn
         /// <summary>The CustomIcon attribute of the entity's element; empty when it has none.</summary>
         public Guid CustomIcon { get { return AttributeGuid("CustomIcon"); } }
 
+        /// <summary>The NetworkParent attribute of the entity's element; empty when it has none.</summary>
+        public Guid NetworkParent { get { return AttributeGuid("NetworkParent"); } }
+
+        /// <summary>The attribute of that name of the entity's element; null when it has none.</summary>
+        internal string Attribute(string name)
+        {
+            string value;
+            return Attributes.TryGetValue(name, out value) ? value : null;
+        }
+
         /// <summary>False: the Directory file holds the entities of one system.</summary>
         public bool IsFederated { get { return false; } }
 
@@ -238,6 +248,12 @@ namespace Lantedor.Directory.StandIn
     {
         /// <summary>The DefaultMap attribute of the user's element; empty when it has none.</summary>
         public Guid DefaultMapId { get { return AttributeGuid("DefaultMap"); } }
+
+        /// <summary>The Email attribute of the user's element.</summary>
+        public string EmailAddress { get { return Attribute("Email"); } }
+
+        /// <summary>The QueryUsingDeviceTimeZones attribute of the user's element; false when it has none.</summary>
+        public bool QueryUsingDeviceTimeZones { get { return Attribute("QueryUsingDeviceTimeZones") == "true"; } }
 
         public BOUser(DirectoryServer server, Guid id, EntityType type)
             : base(server, id, type)

@@ -39,6 +39,7 @@ namespace Tests.ClientLibraries
         public bool Deleted => false;
         public virtual IEntityOwners Owners => null;
         public void GetAllParents(ref List<Guid> parents) { parents.AddRange(Parents); }
+        public Guid NetworkParent => Guid.Empty;
         public object GetCustomFieldValue(Guid customFieldGuid) => null;
         public void SetCustomFieldValue(Guid customFieldGuid, object value) { }
         public void BeginEdit() { }
@@ -104,6 +105,10 @@ namespace Tests.ClientLibraries
         public void AddCamera(Guid camera) { Cameras.Add(camera); }
         public void RemoveCamera(Guid camera) { Cameras.Remove(camera); }
         public Guid GetParentAPG() => Guid.Empty;
+        public AccessPointType AccessPointType => AccessPointType.Unknown;
+        public AccessPointSide AccessPointSide => AccessPointSide.None;
+        public Guid Area => Guid.Empty;
+        public EntityType ParentAccessPointType => EntityType.Door;
     }
 
     class FakeDoor : FakeEntity, IBODoor
@@ -132,6 +137,8 @@ namespace Tests.ClientLibraries
         public bool IsMemberOfGroup(Guid userGroup, bool recursive) => false;
         public bool IsPartitionAdmin() => false;
         public bool HasAccess(Guid entityGuid) => true;
+        public string EmailAddress => null;
+        public bool QueryUsingDeviceTimeZones => false;
     }
 
     class FakeSystemConfiguration : FakeEntity, IBOSystemConfiguration

@@ -93,7 +93,7 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
     }
 
     /// <summary>A custom field value that the entities found must have.</summary>
-    public class CustomFieldFilterValue
+    public class CustomFieldFilterValue : Lantedor.Sentinel.Common.Interfaces.CustomFields.ICustomFieldRange
     {
         public CustomFieldFilterValue(Guid customField, object value)
         {

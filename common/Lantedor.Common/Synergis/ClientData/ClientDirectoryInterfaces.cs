@@ -260,6 +260,13 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         Guid GetParentAPG();
         void AddCamera(Guid camera);
         void RemoveCamera(Guid camera);
+        // Read by 040's door activity and access rule reports.
+        Lantedor.Synergis.Common.Enumerations.AccessPointType AccessPointType { get; }
+        Lantedor.Synergis.Common.Enumerations.AccessPointSide AccessPointSide { get; }
+        /// <summary>The area the access point leads into.</summary>
+        Guid Area { get; }
+        /// <summary>The type of the entity the access point belongs to (a door, an elevator).</summary>
+        Lantedor.Synergis.Common.Enumerations.EntityType ParentAccessPointType { get; }
     }
 }
 

@@ -36,6 +36,7 @@ namespace Lantedor.Sentinel.DSProxy.BO
         public abstract void AddHierarchicalChildren(Guid child);
         public abstract void RemoveHierarchicalChildren(Guid child);
         public abstract void GetAllParents(ref List<Guid> parents);
+        public abstract Guid NetworkParent { get; }
         public abstract void GetAllHierarchicalParents(ref List<Guid> parents);
         public abstract object GetCustomFieldValue(Guid customFieldGuid);
         public abstract void SetCustomFieldValue(Guid customFieldGuid, object value);

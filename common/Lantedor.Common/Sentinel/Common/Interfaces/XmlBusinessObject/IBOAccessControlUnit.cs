@@ -18,6 +18,21 @@ namespace Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject
 
         ReadOnlyCollection<IZoneLinkingMapping> ZoneLinkingMappings { get; }
 
+        // Read by 040's reports.
+        IEnumerable<Guid> Devices { get; }
+        /// <summary>The kind of extension that drives the unit.</summary>
+        int ExtensionType { get; }
+        /// <summary>The extension's own settings of the unit.</summary>
+        string SpecificExtensionXml { get; }
+        string Manufacturer { get; }
+        string Model { get; }
+        string FirmwareVersion { get; }
+        string IPAddress { get; }
+        string SerialNumber { get; }
+        TimeZoneInfo TimeZone { get; }
+        string Username { get; }
+        System.Security.SecureString Password { get; }
+
         /// <summary>Sets the unit's statistic of that number.</summary>
         void UpdateStats(int statistic, UnitStatisticsEntry entry);
     }

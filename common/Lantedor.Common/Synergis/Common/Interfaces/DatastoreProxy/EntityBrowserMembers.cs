@@ -18,6 +18,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 
         /// <summary>Adds every ancestor of the entity through its parents to the list.</summary>
         void GetAllParents(ref List<Guid> parents);
+
+        /// <summary>The role or server the entity is reached through on the network (a unit's access manager); Guid.Empty for none (040).</summary>
+        Guid NetworkParent { get; }
     }
 
     public partial interface IBOPartition
@@ -61,5 +64,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 
     public partial interface IBOUser : IBOPrivilegedEntity
     {
+        // Read by 040's reports.
+        string EmailAddress { get; }
+        /// <summary>True when the user asked for report times in each device's own time zone.</summary>
+        bool QueryUsingDeviceTimeZones { get; }
     }
 }

@@ -106,23 +106,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
 
 namespace Lantedor.Directory.Proxy
 {
-    /// <summary>A visitor as the Directory knows it.</summary>
-    public interface IVisitorInfo
-    {
-        string Name { get; }
-
-        // Read by 040's visitor reports and visitor filter.
-        Guid Guid { get; }
-
-        string FirstName { get; }
-
-        string LastName { get; }
-
-        bool IsArchived { get; }
-
-        /// <summary>The visitor's custom field values, by custom field guid.</summary>
-        IDictionary<Guid, object> CustomFields { get; }
-    }
+    using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 
     /// <summary>The visitors of the system.</summary>
     public interface IVisitorManager

@@ -1,6 +1,7 @@
 // Written from its callers: 040's visitor report (the visitor manager's query completion).
 using System.Collections.Generic;
 using Lantedor.Directory.Proxy;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 
 namespace Lantedor.Sentinel.Common.Interfaces.DatastoreProxy.EventArgs
 {

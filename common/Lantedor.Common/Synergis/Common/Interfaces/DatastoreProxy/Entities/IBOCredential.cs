@@ -1,7 +1,16 @@
+using Lantedor.Synergis.Common.Enumerations;
+using System;
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 {
     /// <summary>A credential (card, PIN, plate) and the cardholder it is assigned to.</summary>
     public interface IBOCredential : IBOEntity
     {
+        /// <summary>The cardholder the credential is assigned to; Guid.Empty when none.</summary>
+        Guid Cardholder { get; }
+        Lantedor.AccessControl.Credentials.ICredential Credential { get; }
+        Lantedor.Sentinel.Common.Interfaces.Credentials.CredentialType CredentialType { get; }
+        AccessStatus AccessStatus { get; }
+        DateTime ActivationDate { get; }
+        DateTime? ExpirationDate { get; }
     }
 }

@@ -1,0 +1,20 @@
+using Lantedor.AccessControl.Credentials;
+
+// Written from its callers (040's credential status report, 039's manual credential entry): a keypad PIN credential.
+namespace Lantedor.Sentinel.Credentials
+{
+    public class TKeypad : ICredential
+    {
+        public TKeypad(string code)
+        {
+            Code = code;
+        }
+
+        public string Code { get; private set; }
+
+        public override string ToString()
+        {
+            return Code;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+// Written from its callers (040's door activity and access rule reports): the side of a door an access point is on.
+namespace Lantedor.Synergis.Common.Enumerations
+{
+    public enum AccessPointSide
+    {
+        None = 0,
+        In,
+        Out,
+    }
+}

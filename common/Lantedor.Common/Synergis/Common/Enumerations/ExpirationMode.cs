@@ -1,0 +1,8 @@
+// Written from its callers (040's cardholder status report: a cardholder that never expires).
+namespace Lantedor.Synergis.Common.Enumerations
+{
+    public enum ExpirationMode
+    {
+        None = 0,
+    }
+}
