@@ -18,6 +18,49 @@ namespace Lantedor.Platform.Windows.Controls.Filters
             Start = start;
             End = end;
             IsDateOnly = isDateOnly;
+            IsAbsolute = true;
+        }
+
+        /// <summary>A relative range: the last <paramref name="quanta"/> units up to now (040's status reports).</summary>
+        public DateTimeCriteria(int quanta, RelativeTimeUnit timeUnit)
+        {
+            Quanta = quanta;
+            TimeUnit = timeUnit;
+        }
+
+        /// <summary>For the XML serializer.</summary>
+        public DateTimeCriteria()
+        {
+            IsAbsolute = true;
+        }
+
+        /// <summary>True for a range between two dates; false for a relative one (<see cref="Quanta"/> units).</summary>
+        [XmlAttribute]
+        public bool IsAbsolute { get; set; }
+
+        [XmlAttribute]
+        public int Quanta { get; set; }
+
+        [XmlAttribute]
+        public RelativeTimeUnit TimeUnit { get; set; }
+
+        /// <summary>The last <paramref name="quanta"/> units up to now, in UTC; from the earliest time when the span does not fit.</summary>
+        public static DataRange<DateTime> FlattenRelativeTimeRange(int quanta, RelativeTimeUnit timeUnit)
+        {
+            DateTime now = DateTime.UtcNow;
+            DateTime start = DateTime.MinValue;
+            try
+            {
+                start = now.Subtract(new TimeSpan(checked(quanta * Lantedor.Utils.TimeHelper.GetTickCountPerTimeUnit(timeUnit))));
+            }
+            catch (ArgumentOutOfRangeException)
+            {
+            }
+            catch (OverflowException)
+            {
+            }
+
+            return new DataRange<DateTime>(start, now);
         }
 
         [XmlAttribute]

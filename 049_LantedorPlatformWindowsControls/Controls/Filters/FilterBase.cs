@@ -28,7 +28,7 @@ namespace Lantedor.Platform.Windows.Controls.Filters
         public static readonly DependencyProperty IsStateValidProperty =
             DependencyProperty.Register("IsStateValid", typeof(bool), typeof(FilterBase), new PropertyMetadata(true));
 
-        private readonly ObservableCollection<Warning> m_warnings = new ObservableCollection<Warning>();
+        private readonly ObservableCollection<Lantedor.Synergis.Common.Interfaces.Reporting.Warning> m_warnings = new ObservableCollection<Lantedor.Synergis.Common.Interfaces.Reporting.Warning>();
         private object m_value;
         private int m_setupCount;
         private bool m_isInitializingValue;
@@ -84,7 +84,7 @@ namespace Lantedor.Platform.Windows.Controls.Filters
         }
 
         /// <summary>The warnings the current value raises.</summary>
-        public ObservableCollection<Warning> Warnings
+        public ObservableCollection<Lantedor.Synergis.Common.Interfaces.Reporting.Warning> Warnings
         {
             get { return m_warnings; }
         }
@@ -122,6 +122,17 @@ namespace Lantedor.Platform.Windows.Controls.Filters
 
         /// <summary>The workspace given to <see cref="Initialize"/>.</summary>
         public IWorkspace Workspace { get; private set; }
+
+        /// <summary>The workspace's Directory connection; null before <see cref="Initialize"/>.</summary>
+        public Lantedor.Synergis.Common.Interfaces.DatastoreProxy.IDatastoreProxy Proxy
+        {
+            get { return Workspace != null ? Workspace.Proxy : null; }
+        }
+
+        /// <summary>Whether the filter shows its content, and whether the user may fold it (040's troubleshooter filter).</summary>
+        public bool IsExpanded { get; set; }
+
+        public bool IsCollapsable { get; set; }
 
         /// <summary>True between <see cref="BeginSetup"/> and the matching <see cref="EndSetup"/>.</summary>
         protected bool IsInSetup
@@ -260,22 +271,17 @@ namespace Lantedor.Platform.Windows.Controls.Filters
         }
     }
 
-    /// <summary>A warning a filter's value raises: the filter's title and the message.</summary>
-    public class Warning
+    /// <summary>A warning a filter's value raises: the filter's title and the message (the report warning, not blocking).</summary>
+    public class Warning : Lantedor.Synergis.Common.Interfaces.Reporting.Warning
     {
         public Warning(string source, string message)
+            : base(source, message, false)
         {
-            Source = source;
-            Message = message;
         }
 
-        public string Source { get; private set; }
-
-        public string Message { get; private set; }
-
-        public override string ToString()
+        public string Source
         {
-            return string.IsNullOrEmpty(Source) ? Message : Source + ": " + Message;
+            get { return Title; }
         }
     }
 }

@@ -12,6 +12,12 @@ namespace Lantedor.Platform.Windows.Controls.Filters
     [XmlRoot]
     public class StringCriteria : Criteria
     {
+        /// <summary>A value matched as the user's search parameters say by default: contained (040's visitor filter).</summary>
+        public StringCriteria(string value)
+            : this(value, StringSearchMode.Contains)
+        {
+        }
+
         public StringCriteria(string value, StringSearchMode searchMode)
         {
             Value = value ?? string.Empty;

@@ -81,6 +81,7 @@ namespace Lantedor.Synergis.Reporting
             Workspace = workspace;
             Proxy = workspace.Proxy;
             Filter = CreateReportFilter();
+            Filter.Proxy = Proxy;
             Result = CreateReportResult();
             Result.Proxy = Proxy;
             Result.Report = this;

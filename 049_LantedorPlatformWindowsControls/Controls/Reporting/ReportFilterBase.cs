@@ -11,6 +11,10 @@ namespace Lantedor.Synergis.Reporting
     [XmlRoot]
     public abstract class ReportFilterBase
     {
+        /// <summary>The Directory connection of the report the filter belongs to (set by the report).</summary>
+        [XmlIgnore]
+        public Lantedor.Synergis.Common.Interfaces.DatastoreProxy.IDatastoreProxy Proxy { get; set; }
+
         /// <summary>
         /// Sets the filter marked [DefaultFilter] from a drill-down value: an entity's guid becomes the only entity
         /// of that entity criteria. False when the filter has no such criteria or the value is no guid.

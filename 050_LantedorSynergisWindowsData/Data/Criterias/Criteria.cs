@@ -62,6 +62,15 @@ namespace Lantedor.Synergis.Windows.Data.Criterias
         {
         }
 
+        /// <summary>A summary of the lines given, each a label and its text (040's troubleshooter filter).</summary>
+        public CriteriaSummary(IList<KeyValuePair<string, string>> lines)
+        {
+            foreach (var line in lines)
+            {
+                Add(line.Key, line.Value);
+            }
+        }
+
         /// <summary>A summary of one line with no label.</summary>
         public CriteriaSummary(string text)
         {

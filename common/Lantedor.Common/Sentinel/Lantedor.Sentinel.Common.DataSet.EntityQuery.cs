@@ -12,12 +12,21 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
     /// <summary>Entities asked by id, each with its type and the data groups to load.</summary>
     public class EntityGuidQuery : EntityQuery
     {
-        private readonly List<Entry> m_entries = new List<Entry>();
+        private readonly EntryList m_entries = new EntryList();
 
         public IList<Entry> Entries { get { return m_entries; } }
 
         /// <summary>The entities asked for (the same list as Entries).</summary>
-        public IList<Entry> QueryData { get { return m_entries; } }
+        public EntryList QueryData { get { return m_entries; } }
+
+        /// <summary>The entries, looked up by entity (040's merge methods ask whether an entity is asked already).</summary>
+        public class EntryList : List<Entry>
+        {
+            public bool ContainsKey(Guid entityGuid)
+            {
+                return Exists(e => e.EntityGuid == entityGuid);
+            }
+        }
 
         /// <summary>Adds an entity; asking again for one already listed widens its data groups.</summary>
         public void AddQuery(Guid entityGuid, EntityType entityType)

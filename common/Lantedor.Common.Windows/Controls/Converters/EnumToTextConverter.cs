@@ -18,5 +18,11 @@ namespace Lantedor.Common.Controls.Converters
             EnumerationAttribute attribute = value.GetEnumerationAttribute();
             return attribute != null ? TLanguage.GetString(attribute.ResourceId) : value.ToString();
         }
+
+        /// <summary>The text of the value; with <paramref name="translate"/> false, its name (040's rule member report).</summary>
+        public static string ConvertEnumToText(Enum value, bool translate)
+        {
+            return translate ? ConvertEnumToText(value) : value == null ? string.Empty : value.ToString();
+        }
     }
 }

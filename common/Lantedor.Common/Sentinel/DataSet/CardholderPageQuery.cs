@@ -1,5 +1,8 @@
 // Written from its callers: 040's status and management reports, which page through the cardholders that match
 // their filters.
+using System;
+using System.Collections.Generic;
+using Lantedor.Synergis.Common.Config;
 using Lantedor.Synergis.Common.Enumerations;
 
 namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
@@ -11,5 +14,35 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
         {
             EntityTypes.Add(EntityType.Cardholder);
         }
+
+        public int MaxResultsCount { get; set; }
+
+        public string FirstName { get; set; }
+        public StringSearchMode FirstNameSearchMode { get; set; }
+        public string LastName { get; set; }
+        public StringSearchMode LastNameSearchMode { get; set; }
+        public string Email { get; set; }
+        public StringSearchMode EmailSearchMode { get; set; }
+        public string CredentialName { get; set; }
+        public StringSearchMode CredentialNameSearchMode { get; set; }
+
+        /// <summary>The access statuses the cardholders and their credentials must have; null for any.</summary>
+        public List<AccessStatus> AccessStatus { get; set; }
+        public List<AccessStatus> CredentialStatus { get; set; }
+
+        public DataRange<DateTime> CreationTime { get; set; }
+        public DataRange<DateTime> ActivationDate { get; set; }
+        public DataRange<DateTime> ExpirationDate { get; set; }
+
+        /// <summary>True for the cardholders with a picture, false for those without; null for both.</summary>
+        public bool? AssignedPicture { get; set; }
+        public List<Guid> CardholderGroups { get; set; }
+        public List<Guid> Escorts { get; } = new List<Guid>();
+        public bool? MandatoryEscort { get; set; }
+        public bool VisitorsOnly { get; set; }
+
+        /// <summary>Credential codes the cardholders' credentials match (SQL LIKE patterns), and their formats.</summary>
+        public List<string> CredentialUniqueID { get; } = new List<string>();
+        public List<Guid> CredentialFormatType { get; } = new List<Guid>();
     }
 }

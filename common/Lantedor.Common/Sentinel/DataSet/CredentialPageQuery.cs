@@ -1,5 +1,7 @@
 // Written from its callers: 040's status and management reports, which page through the credentials that match
 // their filters.
+using System;
+using System.Collections.Generic;
 using Lantedor.Synergis.Common.Enumerations;
 
 namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
@@ -11,5 +13,21 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
         {
             EntityTypes.Add(EntityType.Credential);
         }
+
+        public int MaxResultsCount { get; set; }
+
+        /// <summary>The credential types, as numbers; 0 for any.</summary>
+        public int CredentialType { get; set; }
+        public List<AccessStatus> AccessStatus { get; set; }
+        public DataRange<DateTime> ExpirationDate { get; set; }
+
+        /// <summary>True for the credentials assigned to a cardholder, false for the others; null for both.</summary>
+        public bool? Assigned { get; set; }
+        public List<Guid> Cardholders { get; set; }
+        public List<Guid> CardholderGroups { get; set; }
+
+        /// <summary>Credential codes matched (SQL LIKE patterns), and the formats they must be of.</summary>
+        public List<string> UniqueID { get; } = new List<string>();
+        public List<Guid> FormatType { get; } = new List<Guid>();
     }
 }

@@ -118,5 +118,12 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
         {
             MustBeOff |= state;
         }
+
+        public States MustBeOn { get; private set; }
+
+        public void StateMustBeOn(States state)
+        {
+            MustBeOn |= state;
+        }
     }
 }

@@ -21,5 +21,8 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
         /// Gets the number of entities found.
         /// </summary>
         public int ResultCount => Results.Count;
+
+        /// <summary>False when the query failed (040's access report then stops).</summary>
+        public bool Successful { get; set; } = true;
     }
 }

@@ -13,7 +13,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         // Named by 040: a cardholder's state in the status filters, a rule member's access, a credential's download
         // to its units.
         Enabled = Active,
-        Void,
+        // Numbered on from Requested: after the alias above they took Inactive's numbers on and collided with them.
+        Void = Requested + 1,
         Deleted,
         Granted,
         Denied,

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.ObjectModel;
 using Lantedor.Synergis.Common.Enumerations;
 
 // Written from its callers (040's IO configuration report): the inputs, outputs and readers configured on the units,
@@ -18,5 +20,11 @@ namespace Lantedor.Sentinel.Common.DataSet.ReportQuery
         }
 
         public IOConfigurationQueryType QueryType { get; private set; }
+
+        /// <summary>The devices (inputs, outputs, readers) listed.</summary>
+        public Collection<Guid> Devices { get; set; }
+
+        /// <summary>The access point groups whose devices are listed.</summary>
+        public Collection<Guid> AccessPointGroups { get; set; }
     }
 }

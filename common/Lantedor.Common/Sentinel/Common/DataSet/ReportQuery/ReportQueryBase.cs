@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using Lantedor.Sentinel.Common.DataSet.EntityQuery;
+using Lantedor.Synergis.Common.Config;
 using Lantedor.Sentinel.Common.Interfaces.ReportQuery;
 using Lantedor.Synergis.Common.Enumerations;
 
 // Written from the callers of the access-control report queries (040's reports): what every one of them carries,
-// the entities it is about, the time range, the result cap and whether times are the devices' own.
+// the entities it is about (or the groups to expand into them), the events, credentials and custom field values it
+// filters on, the roles that answer it, the time range, the result cap and whether times are the devices' own.
 namespace Lantedor.Sentinel.Common.DataSet.ReportQuery
 {
     public abstract class ReportQueryBase : IReportQuery, IQuery
@@ -32,6 +36,33 @@ namespace Lantedor.Sentinel.Common.DataSet.ReportQuery
         public void AddEntityToQuery(Guid entity, EntityType type)
         {
             QueryEntities[entity] = type;
+        }
+
+        /// <summary>The event types asked for; empty for all.</summary>
+        public Collection<EventTypeData> Events { get; set; } = new Collection<EventTypeData>();
+
+        public List<CustomFieldFilterValue> CustomFields { get; } = new List<CustomFieldFilterValue>();
+
+        /// <summary>The roles the query is sent to; empty for every role that answers it.</summary>
+        public List<Guid> TargetRoles { get; } = new List<Guid>();
+
+        /// <summary>Credential codes matched (SQL LIKE patterns).</summary>
+        public List<string> CredentialUniqueID { get; } = new List<string>();
+
+        /// <summary>Card formats the credentials must be of.</summary>
+        public List<Guid> CredentialFormatType { get; } = new List<Guid>();
+
+        /// <summary>Groups whose members the answering role expands into the query's entities, and those it leaves out.</summary>
+        public List<Guid> IncludedExpansionEntities { get; } = new List<Guid>();
+
+        public List<Guid> ExcludedExpansionEntities { get; } = new List<Guid>();
+
+        public void SetExpansion(IEnumerable<Guid> included, IEnumerable<Guid> excluded)
+        {
+            IncludedExpansionEntities.Clear();
+            IncludedExpansionEntities.AddRange(included ?? new Guid[0]);
+            ExcludedExpansionEntities.Clear();
+            ExcludedExpansionEntities.AddRange(excluded ?? new Guid[0]);
         }
     }
 }

@@ -28,8 +28,8 @@ namespace Lantedor.Synergis.Common
         public Guid Guid { get; set; }
         public Guid GuidParam { get; set; }
 
-        /// <summary>The kind of refusal (045 traces it).</summary>
-        public int ErrorType { get; set; }
+        /// <summary>The kind of refusal (045 traces it; 040 checks for a timeout).</summary>
+        public Lantedor.Synergis.Common.Enumerations.ErrorType ErrorType { get; set; }
     }
 }
 

@@ -90,6 +90,11 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
         public int UniqueId { get; private set; }
 
         public List<Guid> Result { get; private set; }
+
+        // Read by 040's reports: how the query ended.
+        public bool Success { get; set; } = true;
+
+        public SystemError Error { get; set; }
     }
 
     /// <summary>Raised with the query of a search before it is sent, so that it can still be changed.</summary>
@@ -113,6 +118,15 @@ namespace Lantedor.Directory.Proxy
     {
         /// <summary>The visitor, or null.</summary>
         IVisitorInfo GetVisitor(Guid visitorGuid);
+
+        // Called by 040's visitor reports.
+        /// <summary>The visitor as last read, without asking the Directory; null when it was not read yet.</summary>
+        IVisitorInfo GetCachedVisitor(Guid visitorGuid);
+
+        /// <summary>Starts a visitor query and returns its cookie; the visitors found come by VisitorQueryCompleted.</summary>
+        int BeginVisitorQuery(Lantedor.Sentinel.Common.DataSet.EntityQuery.VisitorPageQuery query);
+
+        event EventHandler<Lantedor.Sentinel.Common.Interfaces.DatastoreProxy.EventArgs.VisitorQueryCompletedEventArgs> VisitorQueryCompleted;
     }
 }
 
@@ -124,13 +138,31 @@ namespace Lantedor.Directory.Proxy.Helpers
     public static class PrefetchHelper
     {
         /// <summary>Loads the base data of the entities.</summary>
-        public static void PrefetchEntitiesStandard(IDatastoreProxy proxy, IEnumerable<Guid> entities)
+        public static void PrefetchEntitiesStandard(this IDatastoreProxy proxy, IEnumerable<Guid> entities)
         {
             PrefetchEntitiesStandard(proxy, entities, ValidFlags.Base);
         }
 
         /// <summary>Loads the data groups of the entities that are not known yet or lack them; the types are found by the Directory.</summary>
-        public static void PrefetchEntitiesStandard(IDatastoreProxy proxy, IEnumerable<Guid> entities, ValidFlags flags)
+        public static void PrefetchEntitiesStandard(this IDatastoreProxy proxy, IEnumerable<Guid> entities, ValidFlags pref)
+        {
+            PrefetchEntitiesStandard(proxy, entities, EntityType.None, pref);
+        }
+
+        /// <summary>Loads the base data of entities of that type (040's reports).</summary>
+        public static void PrefetchEntitiesStandard(this IDatastoreProxy proxy, IEnumerable<Guid> entities, EntityType type)
+        {
+            PrefetchEntitiesStandard(proxy, entities, type, ValidFlags.Base);
+        }
+
+        /// <summary>Loads the data groups of entities of that type, in the order the Directory sorts them (040's reports).</summary>
+        public static void PrefetchEntitiesStandard(this IDatastoreProxy proxy, IEnumerable<Guid> entities, EntityType type, ValidFlags pref, SortingOption sorting)
+        {
+            PrefetchEntitiesStandard(proxy, entities, type, pref);
+        }
+
+        /// <summary>Loads the data groups of entities of that type (EntityType.None: the Directory finds the types).</summary>
+        public static void PrefetchEntitiesStandard(this IDatastoreProxy proxy, IEnumerable<Guid> entities, EntityType type, ValidFlags pref)
         {
             if (proxy == null || entities == null)
             {
@@ -140,7 +172,7 @@ namespace Lantedor.Directory.Proxy.Helpers
             var query = new EntityGuidQuery();
             foreach (Guid entity in entities)
             {
-                query.AddQuery(entity, EntityType.None, flags);
+                query.AddQuery(entity, type, pref);
             }
 
             if (query.Entries.Count > 0)

@@ -1,4 +1,5 @@
-// Written from its callers (040's visitor filter warns of a visitor that no longer exists).
+// Written from its callers (040's visitor filter warns of a visitor that no longer exists; 049's filters hold their
+// warnings as these).
 namespace Lantedor.Synergis.Common.Interfaces.Reporting
 {
     /// <summary>A warning a report filter shows under its title.</summary>
@@ -17,5 +18,10 @@ namespace Lantedor.Synergis.Common.Interfaces.Reporting
 
         /// <summary>True when the report cannot run while the warning stands.</summary>
         public bool IsBlocking { get; private set; }
+
+        public override string ToString()
+        {
+            return string.IsNullOrEmpty(Title) ? Message : Title + ": " + Message;
+        }
     }
 }

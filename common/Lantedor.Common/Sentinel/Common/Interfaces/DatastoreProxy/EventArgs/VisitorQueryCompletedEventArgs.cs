@@ -20,6 +20,9 @@ namespace Lantedor.Sentinel.Common.Interfaces.DatastoreProxy.EventArgs
 
         public bool Success { get; private set; }
 
+        /// <summary>Why the query failed (040's visitor report shows it); null when it succeeded.</summary>
+        public Lantedor.Synergis.Common.SystemError Error { get; set; }
+
         public IList<IVisitorInfo> ReturnedVisitors { get; private set; }
     }
 }

@@ -1,4 +1,4 @@
-namespace Lantedor.Sentinel.Common.DataSet
+namespace Lantedor.Synergis.Common.Enumerations
 {
     /// <summary>The order of a report's rows.</summary>
     public enum SortingOption
@@ -6,5 +6,7 @@ namespace Lantedor.Sentinel.Common.DataSet
         Unsorted = 0,
         SortAscending,
         SortDescending,
+        // Named by 040 and 039.
+        None = Unsorted,
     }
 }

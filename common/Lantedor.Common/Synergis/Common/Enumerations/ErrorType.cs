@@ -1,0 +1,9 @@
+// Written from its callers (045 traces a refusal's kind; 040's credential request history report checks for a timeout).
+namespace Lantedor.Synergis.Common.Enumerations
+{
+    public enum ErrorType
+    {
+        None = 0,
+        Timeout,
+    }
+}

@@ -1,0 +1,15 @@
+// Written from its callers (040's reports and merge methods read entities with a second argument saying whether the
+// Directory is asked for one it has not sent yet; every entity of this proxy is read from the Directory).
+using System;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
+{
+    public static class EntityManagerExtensions
+    {
+        public static T GetEntity<T>(this IEntityManager entityManager, Guid entityGuid, bool queryIfNotLoaded) where T : class, IBOEntity
+        {
+            return entityManager.GetEntity<T>(entityGuid);
+        }
+    }
+}
