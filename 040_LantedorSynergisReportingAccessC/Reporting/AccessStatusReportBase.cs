@@ -4,5 +4,34 @@ namespace Lantedor.Synergis.Reporting.AccessControl
     /// <summary>A report listing cardholders or credentials with their access status.</summary>
     public abstract class AccessStatusReportBase : AccessControlReport
     {
+        /// <summary>
+        /// Ends the entity page query of that cookie: its rows (one entity a row) are merged into the result, or its error
+        /// is raised; either way the report completes. The answer of another query is left alone.
+        /// </summary>
+        protected void ArrangeDataTableFromEntityPageQuery(int cookie, bool success, Lantedor.Synergis.Common.SystemError error, System.Data.DataTable dataTable, bool disposeDataTable = true)
+        {
+            if (!VerifyCookie(cookie))
+            {
+                return;
+            }
+
+            if (success)
+            {
+                Result.MergeResult(dataTable);
+                OnDataReceived(new DataReceivedEventArgs());
+            }
+            else
+            {
+                ThrowError(new ReportQueryError(Lantedor.Sentinel.Common.Config.Enumerations.ReportError.QueryError,
+                    error == null ? string.Empty : error.ExceptionMessage ?? Lantedor.Sentinel.Resources.TLanguage.GetString(error.ResourceId)));
+            }
+
+            if (disposeDataTable)
+            {
+                dataTable.Dispose();
+            }
+
+            OnCompleted();
+        }
     }
 }

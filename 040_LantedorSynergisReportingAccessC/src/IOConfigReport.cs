@@ -2,6 +2,7 @@ using Lantedor.Epsilon.Common.Interfaces.Tasks;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Sentinel.Common.DataSet.ReportQuery;
 using Lantedor.Sentinel.Common.Enumerations;
+using Lantedor.Sentinel.Common.Config.Enumerations;
 using Lantedor.Sentinel.Common.Interfaces.ReportQuery;
 using Lantedor.Synergis.Common.Config.Enumerations;
 using Lantedor.Synergis.Common.Enumerations;

@@ -34,6 +34,7 @@ namespace Lantedor.Synergis.Reporting.AccessControl
     using System.ComponentModel;
     using System.Data;
     using System.Linq;
+    using System.Xml.Linq;
     using System.Security;
     using CardFormatProvider = Lantedor.Sentinel.Credentials.CardFormatProvider;
     public static class ReportInitializer

@@ -65,6 +65,9 @@ namespace Lantedor.Directory.StandIn
         public bool ObfuscateEntityNames { get { return false; } }
         public ILogin Login { get { return m_login ?? (m_login = new DirectoryLogin(this)); } }
         public IVisitorManager VisitorManager { get { return null; } }
+
+        /// <summary>No Access Manager role answers the IO configuration here.</summary>
+        public IIOConfigurationManager IOConfigurationManager { get { return null; } }
         public INetworkManager NetworkManager { get { return null; } }
         public IEntityManager EntityManager { get { return this; } }
 

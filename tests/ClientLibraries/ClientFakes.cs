@@ -109,6 +109,7 @@ namespace Tests.ClientLibraries
         public AccessPointSide AccessPointSide => AccessPointSide.None;
         public Guid Area => Guid.Empty;
         public EntityType ParentAccessPointType => EntityType.Door;
+        public int LogicalOrder => 0;
     }
 
     class FakeDoor : FakeEntity, IBODoor
@@ -218,6 +219,7 @@ namespace Tests.ClientLibraries
         public void Rollback() { }
         public bool IsAdministrator => User.IsAdministrator;
         public Lantedor.Directory.Proxy.IVisitorManager VisitorManager => null;
+        public IIOConfigurationManager IOConfigurationManager => null;
         public bool IsEntityTypeDisplayed(EntityType entityType) => true;
         public bool IsActionDisplayed(ActionType actionType) => true;
         public bool AreAccessLevelsOnLoggedOnUserSufficient(ActionType actionType) => true;

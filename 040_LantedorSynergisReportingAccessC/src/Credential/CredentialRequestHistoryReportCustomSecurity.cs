@@ -2,6 +2,7 @@ using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Synergis.Common.Interfaces.Tasks;
 using System.Diagnostics.CodeAnalysis;
 using Lantedor.Synergis.Windows.Data;
+using FeatureManager = Lantedor.Synergis.Windows.Data.FeatureManager;
 
 namespace Lantedor.Synergis.Reporting.AccessControl.Credential
 {

@@ -5,6 +5,7 @@ using System.Data;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces;
 using IBOUser = Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOUser;
 using IBOPrivilegedEntity = Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOPrivilegedEntity;
 using IBOEntity = Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOEntity;

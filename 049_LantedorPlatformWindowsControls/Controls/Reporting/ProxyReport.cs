@@ -316,6 +316,12 @@ namespace Lantedor.Synergis.Reporting
             return Proxy.GetSecureEntity<T>(entityId, UserToImpersonate == Guid.Empty ? Proxy.CurrentUserGuid : UserToImpersonate);
         }
 
+        /// <summary>The id when the report's user may read that entity, else Guid.Empty.</summary>
+        protected Guid ApplySecurity(string columnName, Guid entityId)
+        {
+            return entityId != Guid.Empty && GetSecureEntity<IBOEntity>(entityId) != null ? entityId : Guid.Empty;
+        }
+
         protected virtual void OnDataReceived(DataReceivedEventArgs e)
         {
             DataReceived?.Invoke(this, e);

@@ -149,6 +149,18 @@ namespace Lantedor.Synergis.Reporting
             return inserted;
         }
 
+        /// <summary>The column of a custom field of the entity type (040's visitor reports fill it row by row).</summary>
+        protected DataColumn InsertCustomFieldColumn(DataTable dataTable, ICustomField customField, EntityType entityType)
+        {
+            return InsertColumn(dataTable, SearchResultsHelper.GetCustomFieldUniqueColumnName(customField, entityType), typeof(CustomFieldValueWrapper));
+        }
+
+        /// <summary>The value of the entity's custom field, as the custom field columns hold it.</summary>
+        protected CustomFieldValueWrapper GetCustomFieldValueWrapper(ICustomField customField, Guid entityGuid)
+        {
+            return new CustomFieldValueWrapper(entityGuid, customField.Guid, CustomFieldHelper.GetCustomFieldValue(Proxy, customField, entityGuid, true, false));
+        }
+
         private static IEnumerable<DataColumn> EnumerateColumns(DataTable dataTable)
         {
             foreach (DataColumn column in dataTable.Columns)

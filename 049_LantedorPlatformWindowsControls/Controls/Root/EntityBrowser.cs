@@ -257,6 +257,21 @@ namespace Lantedor.Platform.Windows.Controls
             }
         }
 
+        /// <summary>False to leave out the entities a federation or a synchronisation role keeps (040's troubleshooter filter).</summary>
+        public bool AllowSynchronizedEntities { get; set; } = true;
+
+        /// <summary>Rebuilds the items with no filter.</summary>
+        public void ClearFilter()
+        {
+            Refresh();
+        }
+
+        /// <summary>Selects the item of that entity; Guid.Empty, or an entity not listed, selects none.</summary>
+        public void SelectEntity(Guid entityGuid)
+        {
+            m_listBox.SelectedItem = m_listBox.Items.OfType<BrowserItem>().FirstOrDefault(item => entityGuid != Guid.Empty && item.Guid == entityGuid);
+        }
+
         /// <summary>
         /// Rebuilds the items.
         /// </summary>

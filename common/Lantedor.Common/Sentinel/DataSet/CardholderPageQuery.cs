@@ -39,7 +39,8 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
         public List<Guid> CardholderGroups { get; set; }
         public List<Guid> Escorts { get; } = new List<Guid>();
         public bool? MandatoryEscort { get; set; }
-        public bool VisitorsOnly { get; set; }
+        /// <summary>True for visitors only, false for cardholders only; null for both.</summary>
+        public bool? VisitorsOnly { get; set; }
 
         /// <summary>Credential codes the cardholders' credentials match (SQL LIKE patterns), and their formats.</summary>
         public List<string> CredentialUniqueID { get; } = new List<string>();

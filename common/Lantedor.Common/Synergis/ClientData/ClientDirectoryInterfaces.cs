@@ -159,6 +159,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         Guid MasterRole { get; }
         /// <summary>The external system type of the master role (what kind of role owns the entity).</summary>
         ExternalSystemType MasterRoleType { get; }
+        /// <summary>The number of roles that own the entity (040's unit merge method).</summary>
+        int Count { get; }
     }
 
     public interface IBOArea : IBOSupportMaps
@@ -265,6 +267,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         Lantedor.Synergis.Common.Enumerations.AccessPointSide AccessPointSide { get; }
         /// <summary>The area the access point leads into.</summary>
         Guid Area { get; }
+        /// <summary>The access point's place among those of its group (040's troubleshooter filter lists them in it).</summary>
+        int LogicalOrder { get; }
         /// <summary>The type of the entity the access point belongs to (a door, an elevator).</summary>
         Lantedor.Synergis.Common.Enumerations.EntityType ParentAccessPointType { get; }
     }

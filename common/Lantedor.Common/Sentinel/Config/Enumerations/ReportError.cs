@@ -16,5 +16,6 @@ namespace Lantedor.Sentinel.Common.Config.Enumerations
         QueryError,
         QueryTimeout,
         SpecificError,
+        DataNotAvailable,
     }
 }

@@ -6,5 +6,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         None = 0,
         In,
         Out,
+        // Named by 040's troubleshooter filter.
+        Credential,
+        Exit,
     }
 }

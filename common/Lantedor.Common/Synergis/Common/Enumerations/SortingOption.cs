@@ -8,5 +8,6 @@ namespace Lantedor.Synergis.Common.Enumerations
         SortDescending,
         // Named by 040 and 039.
         None = Unsorted,
+        SortByEntityName,
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Xml.Linq;
 
 namespace Lantedor.Synergis.Common.Interfaces
@@ -16,6 +17,12 @@ namespace Lantedor.Synergis.Common.Interfaces
 
         public object Value { get; private set; }
         public bool KeepFormat { get; private set; }
+
+        /// <summary>The value as text (040's credential request history shows the request's reason by it).</summary>
+        public string ParameterValue
+        {
+            get { return System.Convert.ToString(Value, CultureInfo.InvariantCulture); }
+        }
     }
 
     /// <summary>A description made of a resource template number and its parameters, carried as XML and rendered by the reader in its own language.</summary>
@@ -40,6 +47,19 @@ namespace Lantedor.Synergis.Common.Interfaces
                     System.Convert.ToString(parameter.Value, CultureInfo.InvariantCulture)));
             }
             return root.ToString(SaveOptions.DisableFormatting);
+        }
+
+        /// <summary>The description <see cref="Serialize"/> wrote (its parameters read back as text); null for no text.</summary>
+        public static DescriptionHelper Deserialize(string text)
+        {
+            if (string.IsNullOrEmpty(text))
+            {
+                return null;
+            }
+
+            var root = XElement.Parse(text);
+            return new DescriptionHelper((int)root.Attribute("Template"),
+                root.Elements("Parameter").Select(p => new Parameter(p.Value, (bool)p.Attribute("KeepFormat"))));
         }
     }
 }

@@ -14,6 +14,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
     {
         /// <summary>The visitors known to the Directory; null when the system has no visitor management.</summary>
         IVisitorManager VisitorManager { get; }
+
+        /// <summary>The inputs, outputs and readers the access-control units have (040's IO configuration report); null when no role answers for them.</summary>
+        IIOConfigurationManager IOConfigurationManager { get; }
     }
 
     public partial interface IEntityManager

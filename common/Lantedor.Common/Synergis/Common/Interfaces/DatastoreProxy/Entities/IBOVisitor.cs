@@ -1,12 +1,17 @@
 using System;
+
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 {
-    /// <summary>A visitor: a cardholder checked in for a visit.</summary>
-    public interface IBOVisitor : IBOCardholder
+    /// <summary>A visitor: a cardholder checked in for a visit, read as the visitor reports read a visitor.</summary>
+    public interface IBOVisitor : IBOCardholder, IVisitorInfo
     {
-        DateTime CheckinDate { get; }
-        /// <summary>The cardholder who escorts the visitor; Guid.Empty for none.</summary>
-        Guid Escort { get; }
-        bool MandatoryEscort { get; }
+        // Named by both bases: the visitor's own.
+        new string Name { get; }
+        new string FirstName { get; }
+        new string LastName { get; }
+        new string EmailAddress { get; }
+        new DateTime ActivationDate { get; }
+        new DateTime ExpirationDate { get; }
+        new byte[] Picture { get; }
     }
 }

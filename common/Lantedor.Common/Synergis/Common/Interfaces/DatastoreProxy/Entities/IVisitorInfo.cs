@@ -19,5 +19,17 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 
         /// <summary>The visitor's custom field values, by custom field guid.</summary>
         IDictionary<Guid, object> CustomFields { get; }
+
+        // Read by 040's visitor reports and merge methods.
+        string EmailAddress { get; }
+        /// <summary>The visit's arrival and departure times.</summary>
+        DateTime ActivationDate { get; }
+        DateTime ExpirationDate { get; }
+        DateTime CheckinDate { get; }
+        DateTime CheckoutDate { get; }
+        byte[] Picture { get; }
+        /// <summary>The cardholder who escorts the visitor; Guid.Empty for none.</summary>
+        Guid Escort { get; }
+        bool MandatoryEscort { get; }
     }
 }

@@ -1,9 +1,9 @@
 // Written from its callers (040's reports and merge methods read entities with a second argument saying whether the
 // Directory is asked for one it has not sent yet; every entity of this proxy is read from the Directory).
 using System;
-using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 
-namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 {
     public static class EntityManagerExtensions
     {
