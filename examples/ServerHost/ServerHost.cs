@@ -144,7 +144,38 @@ namespace ServerHost
                                 Print("Command", method.Name, string.Join(" ", method.GetParameters().Select(p => p.ParameterType.Name + " " + p.Name)));
                         break;
                     case "service":
-                        CreateService(args[0], args[1]);
+                        CreateService(args[0], args[1], args.Length > 2 ? args[2] : null, args.Length > 3 ? args[3] : null);
+                        break;
+                    case "call":
+                        // What another part of the platform does through the portal: a public
+                        // method of the service at the URI, with typed arguments.
+                        var service = Portal.CreateServiceProxy<object>(args[0]);
+                        var operations = service.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+                            .Where(m => m.Name.Equals(args[1], StringComparison.OrdinalIgnoreCase)).ToList();
+                        var operation = operations.FirstOrDefault(m => m.GetParameters().Length == args.Length - 2);
+                        object answer;
+                        if (operation != null)
+                        {
+                            answer = UserCommands.Call(service, operation, args.Skip(2).ToList(), ResolveEntity);
+                        }
+                        else
+                        {
+                            // One object argument (a command), built by its constructor from the words.
+                            operation = operations.FirstOrDefault(m => m.GetParameters().Length == 1)
+                                ?? throw new MissingMethodException(service.GetType().Name, args[1]);
+                            var argumentType = operation.GetParameters()[0].ParameterType;
+                            var constructor = argumentType.GetConstructors().FirstOrDefault(c => c.GetParameters().Length == args.Length - 2)
+                                ?? throw new MissingMethodException(argumentType.Name, ".ctor");
+                            var argument = constructor.Invoke(constructor.GetParameters().Select((p, i) => UserCommands.Convert(args[i + 2], p.ParameterType, ResolveEntity)).ToArray());
+                            answer = operation.Invoke(service, new[] { argument });
+                        }
+                        Print(operation.Name, answer == null ? "(done)" : answer is System.Collections.IEnumerable && !(answer is string)
+                            ? string.Join(" ", ((System.Collections.IEnumerable)answer).Cast<object>()) : answer);
+                        break;
+                    case "assembly":
+                        // The services of a stand-in (a host's service that is not here) become typeable.
+                        m_assemblies.Add(Assembly.LoadFrom(Path.GetFullPath(args[0])));
+                        Print("Assembly", m_assemblies[m_assemblies.Count - 1].GetName().Name);
                         break;
                     case "action":
                         var routable = (Routable)Build(args[0], typeof(Routable), args.Skip(1));
@@ -211,7 +242,11 @@ namespace ServerHost
         /// Creates a service of a loaded type in the host's domain, once per id, giving its
         /// constructor the Directory connection and the portal where it asks for them.
         /// </summary>
-        private void CreateService(string typeName, string serviceId)
+        /// <summary>
+        /// Creates the service in the host's own domain, or in the named domain of a server (the
+        /// first one when none is named), as the program that owns that domain would.
+        /// </summary>
+        private void CreateService(string typeName, string serviceId, string domainId, string server)
         {
             var type = FindType(typeName, typeof(LantedorService));
             var constructor = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
@@ -220,8 +255,14 @@ namespace ServerHost
             if (constructor == null)
                 throw new MissingMethodException(type.Name + " has no constructor the host can call.");
             var arguments = constructor.GetParameters().Select(p => p.ParameterType == typeof(ServicePortal) ? (object)Portal : Connect()).ToArray();
-            var created = Domain.CreateServiceIfNotExist(type, serviceId, arguments);
-            Print("Service", serviceId, Domain.Uri + serviceId, created ? "created" : "already there");
+            var domain = Domain;
+            if (domainId != null)
+            {
+                var host = server == null ? Host : Portal.AddHost((Guid)UserCommands.Convert(server, typeof(Guid), ResolveEntity));
+                domain = host.GetOrCreateServiceDomain(new ServiceDomainCreationInfo(AssemblySet.DefaultId, domainId, LoadingStrategyType.Dynamic, null));
+            }
+            var created = domain.CreateServiceIfNotExist(type, serviceId, arguments);
+            Print("Service", serviceId, domain.Uri + serviceId, created ? "created" : "already there");
         }
 
         private void Diagnose(string[] args)

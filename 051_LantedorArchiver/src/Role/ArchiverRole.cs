@@ -68,8 +68,22 @@ namespace Lantedor.Archiver.Role
                 RoleId = RoleEntityGuid,
                 RoleName = role == null ? string.Empty : role.Name,
                 IsPrimaryArchiver = index == 0,
-                ArchivingPriority = index + 1
+                ArchivingPriority = index + 1,
+                // The archiver's own database on its server, reached with the service's Windows
+                // account (no SQL user): the agent compares these four values on each update.
+                DatabaseConfiguration = new Common.DatabaseConfigurationXml
+                {
+                    DatabaseInstance = @"(local)\sqlexpress",
+                    DatabaseName = "Archiver",
+                    DatabaseUser = string.Empty,
+                    DatabasePassword = string.Empty,
+                }
             };
+            // One disk group of one disk, the machine's temporary folder: the engine writes under
+            // its path ("LantedorArchives", then the role's name).
+            var disks = new OmnicastArchiverConfig.DiskList { Guid = RoleEntityGuid, Name = "Default" };
+            disks.Disks.Add(new OmnicastArchiverConfig.Disk(System.IO.Path.GetTempPath(), System.IO.Path.Combine(System.IO.Path.GetTempPath(), "LantedorArchives"), 0, true, true));
+            config.DiskGroups.Add(disks);
             bridge.Initialize(config, cameras);
             bridge.AssociateWithRole(ServiceUri, RoleEntityGuid);
             bridge.UpdateConfig(config);

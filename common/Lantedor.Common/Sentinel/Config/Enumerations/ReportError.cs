@@ -7,6 +7,19 @@ namespace Lantedor.Sentinel.Common.Config.Enumerations
         ServerError,
         ReconciliationFailed,
         TooMuchData,
+<<<<<<< HEAD
         UnknownError,
+=======
+        // Named by 040 (the report tasks).
+        EntityLimitReached,
+        Error_TimeOut,
+        NetworkError,
+        OutOfMemoryExceptionTruncatedData,
+        QueryConfigurationIssue,
+        QueryError,
+        QueryTimeout,
+        SpecificError,
+        DataNotAvailable,
+>>>>>>> main
     }
 }

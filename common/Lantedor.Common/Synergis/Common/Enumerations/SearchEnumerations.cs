@@ -47,7 +47,11 @@ namespace Lantedor.Synergis.Common.Enumerations
         IntrusionOutput,
         /// <summary>An intrusion input that reports a sensor (detector).</summary>
         IntrusionSensor,
+<<<<<<< HEAD
         // Named by 037 (the devices of an access-control unit).
+=======
+        // Named by 040 (the report tasks).
+>>>>>>> main
         Input,
         Output,
         Reader,
@@ -60,5 +64,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         None = 0,
         Offline = 1 << 1,
         Deleted = 1 << 3,
+        // Named by 040 (the report tasks' sharing filters).
+        Shared = 1 << 4,
+        SharedOverride = 1 << 5,
     }
 }

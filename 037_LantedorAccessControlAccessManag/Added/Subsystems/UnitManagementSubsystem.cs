@@ -1,0 +1,41 @@
+using System;
+using System.Reactive.Linq;
+using System.Threading.Tasks;
+using Lantedor.AccessControl.Utils;
+using Unity;
+
+namespace Lantedor.AccessControl.UnitManagement
+{
+    /// <summary>The on-premises unit management: the connections of the role's units through their extensions, at most Configuration.MaximumConnectionsAtATime connecting at once.</summary>
+    public class Subsystem
+    {
+        public class Configuration
+        {
+            public int MaximumConnectionsAtATime { get; set; }
+        }
+
+        private Subsystem(Configuration configuration, Guid role, IUnityContainer container)
+        {
+            Settings = configuration;
+            Role = role;
+            Container = container;
+        }
+
+        public Configuration Settings { get; }
+        public Guid Role { get; }
+        public IUnityContainer Container { get; }
+
+        public static Subsystem Initialize(Configuration configuration, Guid role, IUnityContainer container)
+        {
+            return new Subsystem(configuration, role, container);
+        }
+
+        public IObservable<IMeasurement> Measurements { get; } = Observable.Empty<IMeasurement>();
+        public bool Started { get; private set; }
+
+        public void Start()
+        {
+            Started = true;
+        }
+    }
+}
