@@ -86,13 +86,6 @@ namespace Lantedor.Directory.StandIn
             Statistics[statistic] = entry;
         }
 
-        /// <summary>The unit's devices: the file's Devices attribute.</summary>
-        public IEnumerable<Guid> Devices => Attributes.TryGetValue("Devices", out var devices)
-            ? devices.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Guid.Parse).ToList()
-            : new List<Guid>();
-        public byte ExtensionType => Attributes.TryGetValue("ExtensionType", out var type) ? byte.Parse(type) : (byte)0;
-        public string SpecificExtensionXml { get; set; } = string.Empty;
-        public string SerialNumber => Attributes.TryGetValue("SerialNumber", out var serial) ? serial : string.Empty;
         public bool Running => Attributes.TryGetValue("Running", out var running) && bool.Parse(running);
         /// <summary>The roles that own the unit, as edits set them.</summary>
         public List<Lantedor.Synergis.Common.EntityOwnershipInfo> OwnerList { get; } = new List<Lantedor.Synergis.Common.EntityOwnershipInfo>();

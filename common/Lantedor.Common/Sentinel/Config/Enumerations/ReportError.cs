@@ -7,9 +7,7 @@ namespace Lantedor.Sentinel.Common.Config.Enumerations
         ServerError,
         ReconciliationFailed,
         TooMuchData,
-<<<<<<< HEAD
         UnknownError,
-=======
         // Named by 040 (the report tasks).
         EntityLimitReached,
         Error_TimeOut,
@@ -20,6 +18,5 @@ namespace Lantedor.Sentinel.Common.Config.Enumerations
         QueryTimeout,
         SpecificError,
         DataNotAvailable,
->>>>>>> main
     }
 }

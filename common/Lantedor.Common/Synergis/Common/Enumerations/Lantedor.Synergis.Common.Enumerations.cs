@@ -145,7 +145,6 @@ namespace Lantedor.Synergis.Common.Enumerations
         Holder = Cardholder,
         HoldersGrp = CardholderGroup,
         ConfigurationCardholder = Cardholder,
-<<<<<<< HEAD
         // Named by 037 (the entities the Access Manager handles); numbered apart, after the aliases above.
         AccessControlCamera = 1001,
         AccessControlSchedule = 1002,
@@ -162,14 +161,12 @@ namespace Lantedor.Synergis.Common.Enumerations
         Reader = 1013,
         TemporaryCardholder = 1014,
         ThreatLevel = 1015,
-=======
         // Named by 040 (the report tasks).
         AccessPointRule,
         GuestCardholder,
         PhysicalAccessControl,
         PrimaryCard,
         VisitorInfo,
->>>>>>> main
     }
 
     /// <summary>
@@ -267,32 +264,6 @@ namespace Lantedor.Synergis.Common.Enumerations
         ReferenceCountValue = 1L << 50,
         Status = 1L << 51,
         StatusFeature = 1L << 52,
-<<<<<<< HEAD
-        // Named by 037 (the data the Access Manager asks of each entity type).
-        Basic = Entity,
-        CustomFields = ValidCustomFields,
-        Security = SecurityDescriptor,
-        Settings = Configuration,
-        AccessRights = AccessRight,
-        ModificationTime = DateTime,
-        Members = MyScope,
-        Relationships = ParentGuid,
-        Groups = Parents,
-        Schedules = NetworkValidScheduledLinks,
-        Actions = 1L << 53,
-        Devices = 1L << 54,
-        Events = 1L << 55,
-        FetchedNumbers = 1L << 56,
-        Formats = 1L << 57,
-        IPData = 1L << 58,
-        MigrationInformation = 1L << 59,
-        ModificationData = 1L << 60,
-        OfflinePolicyData = 1L << 61,
-        OnlyActive = 1L << 62,
-        Peripherals = 1L << 63,
-        /// <summary>An application's subscriptions (what it observes).</summary>
-        Observation = Status,
-=======
         // Named by 040 (the report tasks): the entity states the reports filter on, then the data groups they
         // load, pointed at the group above that holds that data.
         Real = 1L << 53,
@@ -334,7 +305,25 @@ namespace Lantedor.Synergis.Common.Enumerations
         Members = MyScope,
         Groups = MyScope,
         RelationshipInformation = MyScope,
->>>>>>> main
+        // Named by 037 (the data the Access Manager asks of each entity type), pointed at the groups above.
+        Security = SecurityDescriptor,
+        AccessRights = AccessRight,
+        ModificationTime = DateTime,
+        Relationships = ParentGuid,
+        Schedules = NetworkValidScheduledLinks,
+        Actions = Operation,
+        Devices = MyScope,
+        Events = ImVC,
+        FetchedNumbers = MyValid,
+        Formats = Configuration,
+        IPData = NetworkProperties,
+        MigrationInformation = MyValid,
+        ModificationData = MyValid,
+        OfflinePolicyData = Configuration,
+        OnlyActive = Real,
+        Peripherals = MyScope,
+        /// <summary>An application's subscriptions (what it observes).</summary>
+        Observation = Status,
     }
 
     /// <summary>Kinds of client or server applications connected to the Directory.</summary>

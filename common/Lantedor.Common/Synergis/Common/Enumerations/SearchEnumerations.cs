@@ -47,11 +47,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         IntrusionOutput,
         /// <summary>An intrusion input that reports a sensor (detector).</summary>
         IntrusionSensor,
-<<<<<<< HEAD
-        // Named by 037 (the devices of an access-control unit).
-=======
-        // Named by 040 (the report tasks).
->>>>>>> main
+        // Named by 037 (the devices of an access-control unit) and 040 (the report tasks).
         Input,
         Output,
         Reader,

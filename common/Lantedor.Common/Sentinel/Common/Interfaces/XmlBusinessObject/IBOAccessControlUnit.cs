@@ -37,13 +37,6 @@ namespace Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject
         void UpdateStats(int statistic, UnitStatisticsEntry entry);
 
         // Read and written by the Access Manager role (037).
-        /// <summary>The unit's devices (inputs, outputs, readers).</summary>
-        IEnumerable<Guid> Devices { get; }
-        /// <summary>The type number of the unit's extension.</summary>
-        byte ExtensionType { get; }
-        /// <summary>The extension's description of the unit (its descriptor's XML).</summary>
-        string SpecificExtensionXml { get; }
-        string SerialNumber { get; }
         /// <summary>Whether the unit's owner last told it was running.</summary>
         bool Running { get; }
         /// <summary>Starts an edit of the entity, committed when the returned object is disposed.</summary>

@@ -4,7 +4,6 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     /// <summary>A device entity of the directory (a unit's input, output or reader; an LPR unit's camera).</summary>
     public interface IBODevice : IBOEntity
     {
-<<<<<<< HEAD
         /// <summary>The device's id on its unit (the unit names it so).</summary>
         string UniqueId { get; set; }
         /// <summary>The unit the device belongs to; empty when none.</summary>
@@ -13,10 +12,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         Lantedor.Synergis.Common.Enumerations.DeviceType DeviceType { get; }
         /// <summary>The device as its unit's extension describes it.</summary>
         string XmlData { get; }
-=======
         // Read by 040's IO configuration report.
         string PhysicalName { get; }
         Guid InterfaceModule { get; }
->>>>>>> main
     }
 }

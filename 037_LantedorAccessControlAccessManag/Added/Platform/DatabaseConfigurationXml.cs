@@ -1,5 +1,5 @@
 // A role's database settings as its creation page builds them (037; 051 has the same settings
-// under its own namespace).
+// under its own namespace). In 037, so that 051, which imports both namespaces, sees one.
 using System;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 
