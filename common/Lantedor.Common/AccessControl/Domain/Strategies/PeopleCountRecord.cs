@@ -1,7 +1,0 @@
-
-namespace Lantedor.AccessControl.Domain.Strategies
-{
-    public class PeopleCountRecord
-    {
-    }
-}
