@@ -19,5 +19,11 @@ namespace Lantedor.Configuration
         {
             Changed?.Invoke(this, EventArgs.Empty);
         }
+
+        /// <summary>Tells the group's readers that its file may have changed, so they read it again.</summary>
+        public void Refresh()
+        {
+            RaiseChanged();
+        }
     }
 }

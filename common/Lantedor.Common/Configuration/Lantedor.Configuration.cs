@@ -42,6 +42,9 @@ namespace Lantedor.Configuration
         private readonly System.Collections.Generic.Dictionary<string, ConfigurationGroup> m_groups = new System.Collections.Generic.Dictionary<string, ConfigurationGroup>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>The configuration group of that name (one object a name), whose Changed tells of a new configuration.</summary>
+        /// <summary>The folder the configuration files are read from instead of the product's; null for the product's.</summary>
+        public string ConfigurationFolderOverride { get; set; }
+
         public ConfigurationGroup GetConfiguration(string groupName)
         {
             lock (m_groups)

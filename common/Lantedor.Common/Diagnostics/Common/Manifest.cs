@@ -12,6 +12,16 @@ namespace Lantedor.Diagnostics.Common
 
         public IReadOnlyList<IDataPoint> DataPoints => m_dataPoints;
 
+        /// <summary>Whose files the manifest lists.</summary>
+        public ManifestType Type { get; set; }
+
+        /// <summary>Adds the other manifest's data points to this one's.</summary>
+        public void MergeManifestFiles(Manifest other)
+        {
+            if (other != null && !ReferenceEquals(other, this))
+                m_dataPoints.AddRange(other.DataPoints);
+        }
+
         public void AddMany(IEnumerable<IDataPoint> dataPoints)
         {
             m_dataPoints.AddRange(dataPoints);

@@ -161,6 +161,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         ExternalSystemType MasterRoleType { get; }
         /// <summary>The number of roles that own the entity (040's unit merge method).</summary>
         int Count { get; }
+        /// <summary>The application (the role's process) that edits the entity (037's ownership strategy).</summary>
+        Guid MasterApplication { get; }
     }
 
     public interface IBOArea : IBOSupportMaps
