@@ -803,7 +803,7 @@ namespace Lantedor.AccessControl.AccessManager
                 ConnectToDiagnosticDomain();
 
                 // Push all the "illegal state" observables to a single "faked" message.
-                var sub = container.Resolve<Subsystem>().Events
+                var sub = container.Resolve<Reporting.Subsystem>().Events
                                             .Subscribe(
                                                 this.OnReportingSubsystemEvent,
                                                 _ => { }/*ignore crashes*/);

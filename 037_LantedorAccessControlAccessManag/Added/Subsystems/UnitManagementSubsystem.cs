@@ -22,6 +22,16 @@ namespace Lantedor.AccessControl.UnitManagement
         }
 
         public Configuration Settings { get; }
+
+        /// <summary>When the first unit of the process connected (UTC); null before any did.</summary>
+        public static DateTime? FirstUnitConnectionUtc { get; private set; }
+
+        /// <summary>Notes that a unit connected; only the first one is kept.</summary>
+        public static void UnitConnected(DateTime utc)
+        {
+            if (FirstUnitConnectionUtc == null)
+                FirstUnitConnectionUtc = utc;
+        }
         public Guid Role { get; }
         public IUnityContainer Container { get; }
 

@@ -9,5 +9,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         // Named by 040 and 039.
         None = Unsorted,
         SortByEntityName,
+        // Named by 037 (the roles it prefetches).
+        SortByName = SortByEntityName,
     }
 }

@@ -7,6 +7,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     {
         /// <summary>The cardholder the credential is assigned to; Guid.Empty when none.</summary>
         Guid Cardholder { get; }
+        /// <summary>The credential's id as units know it (its card number in text; 037's activity log keeps it).</summary>
+        string UniqueID { get; }
         Lantedor.AccessControl.Credentials.ICredential Credential { get; }
         Lantedor.Sentinel.Common.Interfaces.Credentials.CredentialType CredentialType { get; }
         AccessStatus AccessStatus { get; }
