@@ -77,7 +77,20 @@ namespace Lantedor.Directory.StandIn
         public string Name { get; set; }
         public string Description { get; set; }
         public DateTime CreationTime { get; private set; }
-        public IEntityOwners Owners { get { return null; } }
+        /// <summary>The role that owns the entity: the MasterRole attribute of the entity's element; none when it has none.</summary>
+        public IEntityOwners Owners { get { return new EntityOwners(AttributeGuid("MasterRole")); } }
+
+        private sealed class EntityOwners : IEntityOwners
+        {
+            public EntityOwners(Guid masterRole)
+            {
+                MasterRole = masterRole;
+            }
+
+            public Guid MasterRole { get; private set; }
+            public ExternalSystemType MasterRoleType { get { return ExternalSystemType.None; } }
+            public int Count { get { return MasterRole == Guid.Empty ? 0 : 1; } }
+        }
         public bool Shared { get { return false; } }
         public bool Synchronised { get { return false; } }
         public bool Deleted { get; internal set; }
