@@ -371,9 +371,9 @@ namespace Lantedor.Epsilon.ModuleIntrusionDetection.Configurations
 
         #region Private member
         private Guid m_roleGuid;
-        private readonly List<IO> m_inputs = new();
+        private readonly List<IntrusionDetection.Ddk.Controls.IO> m_inputs = new();
         private readonly List<IntrusionDetection.Ddk.Controls.IntrusionArea> m_instrusionAreas = new();
-        private readonly List<IO> m_outputs = new();
+        private readonly List<IntrusionDetection.Ddk.Controls.IO> m_outputs = new();
 
         private IUnitExtensionService UnitExtensionService
         {

@@ -1,0 +1,132 @@
+// Written from its callers (043's, 039's and 054's [EntityDrillDown] classes): the drill-down of one entity, its
+// categories (parents, units, cameras, ...) each filled by its own method when opened, and the entities the user
+// drops into a category or removes from it. Here, in 049, beside the tree nodes it builds.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Lantedor.Platform.Interfaces.DrillDown;
+using Lantedor.Platform.Windows.Controls.DrillDown;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
+
+namespace Lantedor.Synergis.Windows.Data.DrillsDown
+{
+    public class DrillDownBase
+    {
+        /// <summary>The categories under the entity, as registered.</summary>
+        public ObservableCollection<CategoryDrillDownTreeNode> Categories { get; } = new ObservableCollection<CategoryDrillDownTreeNode>();
+
+        public IDatastoreProxy Proxy { get; private set; }
+
+        /// <summary>The entity drilled into.</summary>
+        public IBOEntity CurrentEntity { get; private set; }
+
+        /// <summary>Drills into the entity: its categories are registered anew, and entity changes are followed.</summary>
+        public virtual void Initialize(IDatastoreProxy proxy, IBOEntity entity)
+        {
+            if (Proxy != null)
+                Proxy.EntityManager.EntityInvalidated -= OnEntityInvalidated;
+            Proxy = proxy;
+            CurrentEntity = entity;
+            Categories.Clear();
+            RegisterCustomCategoryNodes();
+            Proxy.EntityManager.EntityInvalidated += OnEntityInvalidated;
+        }
+
+        protected virtual void OnEntityInvalidated(object sender, EntityInvalidatedEventArgs e)
+        {
+        }
+
+        /// <summary>True when the node may be dropped here; none may unless a drill-down says so.</summary>
+        public virtual bool CanInsert(IDrillDownTreeNode node)
+        {
+            return false;
+        }
+
+        public virtual bool CanRemove(IDrillDownTreeNode node)
+        {
+            return false;
+        }
+
+        /// <summary>Adds the entities to the category when it may take them; true when the entity changed.</summary>
+        public bool Insert(CategoryDrillDownTreeNode category, List<Guid> entities)
+        {
+            if (!CanInsert(category) || !InsertSpecific(category, entities))
+                return false;
+            InsertInTree(entities, category.Category);
+            return true;
+        }
+
+        /// <summary>Takes the entity's node out of its category when it may be; true when the entity changed.</summary>
+        public bool Remove(EntityDrillDownTreeNode node)
+        {
+            if (!CanRemove(node) || !RemoveSpecific(node))
+                return false;
+            var category = node.Parent as CategoryDrillDownTreeNode;
+            if (category != null)
+                category.Items.Remove(node);
+            return true;
+        }
+
+        protected virtual bool InsertSpecific(CategoryDrillDownTreeNode category, List<Guid> entities)
+        {
+            return false;
+        }
+
+        protected virtual bool RemoveSpecific(EntityDrillDownTreeNode node)
+        {
+            return false;
+        }
+
+        /// <summary>Registers the drill-down's categories (RegisterCategory).</summary>
+        protected virtual void RegisterCustomCategoryNodes()
+        {
+        }
+
+        /// <summary>A category shown with an image; its populate method gets the category's id.</summary>
+        protected Guid RegisterCategory(string text, Lantedor.Sentinel.Common.Enumerations.Images.SmallImage image, Action<object> populate)
+        {
+            return Register(new CategoryDrillDownTreeNode(text, image, false), populate);
+        }
+
+        /// <summary>A category of entities of a type, which takes the entities of the filter's types.</summary>
+        protected Guid RegisterCategory(string text, EntityType type, Action<object> populate, params EntityType[] entityTypeFilter)
+        {
+            var category = new CategoryDrillDownTreeNode(text, type, true);
+            foreach (var filter in entityTypeFilter)
+                category.EntityTypeFilter.Add(filter);
+            return Register(category, populate);
+        }
+
+        private Guid Register(CategoryDrillDownTreeNode category, Action<object> populate)
+        {
+            category.ThreadProc = state => populate(state);
+            Categories.Add(category);
+            return category.Category;
+        }
+
+        /// <summary>Adds a node for each entity the Directory knows (and not listed yet) to the category.</summary>
+        protected void InsertInTree(IEnumerable<Guid> entities, Guid category)
+        {
+            var node = Categories.FirstOrDefault(c => c.Category == category);
+            if (node == null || entities == null)
+                return;
+            foreach (var entityGuid in entities)
+            {
+                var entity = Proxy.EntityManager.GetEntity<IBOEntity>(entityGuid);
+                if (entity == null || node.Items.OfType<EntityDrillDownTreeNode>().Any(n => n.EntityGuid == entityGuid))
+                    continue;
+                node.Items.Add(BuidEntityTreeNode(category, entity.Name, entity.Type, entityGuid, Proxy));
+            }
+        }
+
+        /// <summary>The node of an entity under the category (054's camera drill-down shows its owners its own way).</summary>
+        protected virtual EntityDrillDownTreeNode BuidEntityTreeNode(Guid category, string entityName, EntityType entityType, Guid entityGuid, IDatastoreProxy proxy)
+        {
+            return new EntityDrillDownTreeNode(entityGuid, entityType, entityName);
+        }
+    }
+}

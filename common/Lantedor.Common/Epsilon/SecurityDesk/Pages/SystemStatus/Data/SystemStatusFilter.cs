@@ -1,0 +1,19 @@
+using System;
+
+// Written from its callers (the system-status providers of 039, 043 and 054 set their filter's start): which entity
+// the page lists the entities under, and in which state.
+namespace Lantedor.Epsilon.SecurityDesk.Pages.SystemStatus.Data
+{
+    public class SystemStatusFilter
+    {
+        /// <summary>The entity (an area) whose entities are listed; Guid.Empty for all.</summary>
+        public Guid FilterEntity { get; set; }
+
+        public bool IsHierarchicalFilteringSupported { get; set; }
+
+        /// <summary>True to list the entities of the filter entity's sub-areas too.</summary>
+        public bool IncludeHierarchicalChildrenRecursive { get; set; }
+
+        public StatusFilter RunningStates { get; set; }
+    }
+}
