@@ -63,8 +63,15 @@ namespace Lantedor.Archiver
         public ArchiveGenerationManager ArchiveGenerationManager
         {
             get { return m_archiveGenerationManager; }
-            set { m_archiveGenerationManager = value; }
+            set
+            {
+                m_archiveGenerationManager = value;
+                ConfigureArchiveGeneration();
+            }
         }
+
+        /// <summary>Runs the transfers the trickling actions ask for (restores, edge transfers); set by the agent once its transfers are there.</summary>
+        public Lantedor.Archiver.ArchiveTransfer.ArchiveTransferManager ArchiveTransferManager { get; set; }
 
         /// <summary>The cameras the archiver knows, and whether the engine records each.</summary>
         public IDictionary<Guid, bool> Cameras
@@ -166,12 +173,21 @@ namespace Lantedor.Archiver
             lock (m_lock)
             {
                 OmnicastArchiverConfig = config;
+                ConfigureArchiveGeneration();
                 if (m_engine != null && m_state == ArchiverRunningState.Running && changes != ArchiverAgentConfigChanges.None)
                 {
                     m_engineConfig = new GxArchiverConfig(config);
                     m_engine.UpdateConfiguration(m_engineConfig);
                 }
             }
+        }
+
+        /// <summary>The test archives are written on the disks, in files of the length, that the configuration gives.</summary>
+        private void ConfigureArchiveGeneration()
+        {
+            var config = OmnicastArchiverConfig;
+            if (m_archiveGenerationManager != null && config != null)
+                m_archiveGenerationManager.SetFileConfiguration(config.DiskGroups, config.DefaultDiskGroup, config.ArchiveFileLength, config.RoleName);
         }
 
         /// <summary>A new configuration of the role: the engine takes the settings that changed.</summary>
@@ -351,8 +367,22 @@ namespace Lantedor.Archiver
             TransferVideoError?.Invoke(this, new TransferVideoErrorEventArgs(default(TransferVideoErrorEventArgs.TransferVideoStatusCode), context));
         }
 
+        /// <summary>
+        /// Hands a restore to the transfers' BeginRestore (its camera as the collection restored to),
+        /// and an edge transfer's start or stop to its group.
+        /// </summary>
         public void StartTricklingAction(TricklingAction tricklingCommand)
         {
+            var transfers = ArchiveTransferManager;
+            var restore = tricklingCommand as VideoRestoreAction;
+            var edge = tricklingCommand as EdgeTransferAction;
+            if (transfers != null && restore != null)
+                transfers.BeginRestore(restore.FriendlyName, restore.TransferGroupId,
+                    new List<Lantedor.Archiver.Entities.Entities.Application.VideoRestoreAction.Restore>(restore.Restores), restore.Protection, restore.EncoderId, Guid.Empty);
+            else if (transfers != null && edge != null && edge.Start)
+                transfers.ForceStartTransfer(edge.TransferGroupId);
+            else if (transfers != null && edge != null)
+                transfers.CancelTransfer(edge.TransferGroupId);
             if (tricklingCommand != null)
                 OmnicastArchiverEventSent?.Invoke(this, new OmnicastEventArgs(tricklingCommand.EncoderId, tricklingCommand.Start ? "TricklingStarted" : "TricklingStopped"));
         }

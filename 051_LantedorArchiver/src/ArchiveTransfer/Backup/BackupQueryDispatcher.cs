@@ -51,7 +51,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.Backup
                 {
                     foreach (var record in ProcessQuery(query.Cameras, query))
                     {
-                        dsBackup._VideoBackupDataSet.AddVideoBackupDataSetRow(record.CollectionId, Guid.Empty, record.StartTime, record.EndTime, record.Timezone, m_guidAgent, record.Path, record.RowNo, record.CollectionName);
+                        dsBackup._VideoBackupDataSet.AddVideoBackupDataSetRow(record.CollectionId, Guid.Empty, record.StartTime, record.EndTime, record.TimeZoneId, m_guidAgent, record.Path, record.RowNo, record.CollectionName);
                     }
                 }
                 catch(Exception ex)
@@ -122,7 +122,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.Backup
 
         private List<BackupSet> GetAllBackupSetsFromCache(bool fCustomLoc)
         {
-            var search = new BackupSetSearchCriteria(DateTime.MinValue, DateTime.MaxValue, DateTime.MinValue, fCustomLoc, null, string.Empty, QueryCriteria.SearchComparison.GreaterThanOrEqual, QueryCriteria.SearchComparison.Contains);
+            var search = new BackupSetSearchCriteria(DateTime.MinValue, DateTime.MaxValue, DateTime.MinValue, fCustomLoc, null, string.Empty, QueryCriteria.SearchComparison.GreaterThanOrEqual, QueryCriteria.SearchComparison.LessOrEqual);
             var result = ArchiverDatabase.EndGetData<BackupSet>(m_database.BeginGetData<BackupSet>(search, new List<UniqueSource>(), null, null));
 
             return result;
@@ -276,7 +276,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.Backup
 
         private List<BackupSet> QueryBackupSets(DateTime startTime, DateTime endTime, DateTime creationTime, List<Guid> cameras, bool fCustomLoc, string filePath)
         {
-            var search = new BackupSetSearchCriteria(startTime, endTime, creationTime, fCustomLoc, cameras, filePath, QueryCriteria.SearchComparison.GreaterThanOrEqual, QueryCriteria.SearchComparison.Contains);
+            var search = new BackupSetSearchCriteria(startTime, endTime, creationTime, fCustomLoc, cameras, filePath, QueryCriteria.SearchComparison.GreaterThanOrEqual, QueryCriteria.SearchComparison.LessOrEqual);
             var result = ArchiverDatabase.EndGetData<BackupSet>(m_database.BeginGetData<BackupSet>(search, new List<UniqueSource>(), null, null));
 
             return result;
