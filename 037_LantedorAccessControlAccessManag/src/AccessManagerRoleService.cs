@@ -274,7 +274,7 @@ namespace Lantedor.AccessControl.AccessManager
             enteringState.Dependencies.InstanceContainer.RegisterInstance(logConfiguration);
             // The running subsystem does not pick up the new instance from the container by
             // itself, so it is also given the configuration directly.
-            var activityLoggerSubsystem = enteringState.Dependencies.InstanceContainer.Resolve<Subsystem>();
+            var activityLoggerSubsystem = enteringState.Dependencies.InstanceContainer.Resolve<Reporting.Subsystem>();
             activityLoggerSubsystem.UpdateConfiguration(logConfiguration);
 
             return Task.FromResult(enteringState);

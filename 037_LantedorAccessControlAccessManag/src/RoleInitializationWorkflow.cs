@@ -220,7 +220,7 @@ namespace Lantedor.AccessControl.AccessManager
                 }
             }
 
-            var reportingServicesSubsystem = m_unityContainer.Resolve<Subsystem>();
+            var reportingServicesSubsystem = m_unityContainer.Resolve<Reporting.Subsystem>();
             reportingServicesSubsystem.Start();
             // The subsystem is started before its measurements are subscribed.
             measurementConsumerService.Subscribe(reportingServicesSubsystem.Measurements);

@@ -90,6 +90,8 @@ namespace Lantedor.Directory.StandIn
             public Guid MasterRole { get; private set; }
             public ExternalSystemType MasterRoleType { get { return ExternalSystemType.None; } }
             public int Count { get { return MasterRole == Guid.Empty ? 0 : 1; } }
+            /// <summary>The file names no applications: none edits the entity.</summary>
+            public Guid MasterApplication { get { return Guid.Empty; } }
         }
         public bool Shared { get { return false; } }
         public bool Synchronised { get { return false; } }

@@ -35,6 +35,23 @@ namespace Lantedor.HealthMonitoring
             get { lock (m_providers) return m_providers.ToList(); }
         }
 
+        /// <summary>Whether the session's id is an entity's (false for a session of its own, such as a role's units).</summary>
+        public bool SessionIdIsEntity { get; set; } = true;
+
+        /// <summary>Where the session's statuses go: its server, the kind of source and the source itself.</summary>
+        public Guid ServerGuid { get; private set; }
+        public Lantedor.Synergis.Common.Enumerations.EventSourceType SourceType { get; private set; }
+        public EventSourceInformation Source { get; private set; }
+
+        /// <summary>Sets where the session's statuses are reported (the session of sessionId on that server).</summary>
+        public void ApplyPolicy(Guid sessionId, Guid serverGuid, Lantedor.Synergis.Common.Enumerations.EventSourceType sourceType,
+            Lantedor.Synergis.Common.Interfaces.DatastoreProxy.IDatastoreProxy directoryProxy, Lantedor.ServiceModel.ServicePortal servicePortal, EventSourceInformation source)
+        {
+            ServerGuid = serverGuid;
+            SourceType = sourceType;
+            Source = source;
+        }
+
         public void Register(IStatusProvider provider)
         {
             lock (m_providers)

@@ -25,5 +25,26 @@ namespace Lantedor.Network
                 return fallback;
             }
         }
+
+        /// <summary>
+        /// The addresses of the interface of that MAC address, or of every interface that is up
+        /// when the MAC address is null or all zeros; none when no interface has it.
+        /// </summary>
+        public static System.Collections.Generic.IEnumerable<IPAddress> GetLocalIPAddresses(PhysicalAddress mac)
+        {
+            var any = mac == null || mac.GetAddressBytes().All(b => b == 0);
+            try
+            {
+                return NetworkInterface.GetAllNetworkInterfaces()
+                    .Where(n => any ? n.OperationalStatus == OperationalStatus.Up : n.GetPhysicalAddress().Equals(mac))
+                    .SelectMany(n => n.GetIPProperties().UnicastAddresses)
+                    .Select(a => a.Address)
+                    .ToList();
+            }
+            catch (NetworkInformationException)
+            {
+                return Enumerable.Empty<IPAddress>();
+            }
+        }
     }
 }
