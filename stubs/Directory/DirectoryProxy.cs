@@ -348,6 +348,12 @@ namespace Lantedor.Directory.StandIn
             m_server.Send(this, routable);
         }
 
+        /// <summary>The stand-in's transactions end at once: the routable is sent as it is added.</summary>
+        public void AddRoutable(int transaction, Routable routable)
+        {
+            SendRoutable(routable);
+        }
+
         public void SendAction(Lantedor.Synergis.Routables.Actions.Action action)
         {
             m_server.Send(this, action);

@@ -32,11 +32,5 @@ namespace Lantedor.AccessControl.DirectoryProxyBridge
                 yield return entity;
             }
         }
-
-        /// <summary>The ids of the Directory's entities of the type.</summary>
-        public static IEnumerable<Guid> AllEntitiesOfType(this IDatastoreProxy proxy, EntityType type)
-        {
-            return proxy.EntityManager.GetEntityList(type);
-        }
     }
 }

@@ -50,6 +50,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         DescriptionHelper BuildDescriptionHelper(List<Parameter> parameters, int template);
         void SendRoutable(Routable routable);
         void SendAction(Lantedor.Synergis.Routables.Actions.Action action);
+        /// <summary>Adds the routable to the event transaction, which sends it.</summary>
+        void AddRoutable(int transaction, Routable routable);
     }
 
     public partial interface ISecurityManager
