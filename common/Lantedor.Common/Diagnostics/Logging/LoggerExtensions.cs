@@ -20,6 +20,12 @@ namespace Lantedor.Diagnostics.Logging
         public static void TraceFatal(this ILogger logger, string format, params object[] args) { logger.Fatal?.Trace(format, args); }
         public static void TraceFatal(this ILogger logger, TraceEntry entry) { logger.Fatal?.Trace(entry); }
 
+        /// <summary>A logger of the owner's, under the name given (the same as <see cref="GlobalLogManager.CreateInstanceLogger"/>).</summary>
+        public static IInstanceLogger CreateInstanceLogger(this object owner, string name)
+        {
+            return GlobalLogManager.CreateInstanceLogger(owner, name);
+        }
+
         /// <summary>Disposes the logger, if any, when its owner goes away; a failure to do so is not the owner's.</summary>
         public static void SafeDispose(this ILogger logger)
         {
