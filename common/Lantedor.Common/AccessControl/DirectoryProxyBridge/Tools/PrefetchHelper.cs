@@ -8,9 +8,9 @@ using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 
-namespace Lantedor.AccessControl.DirectoryProxyBridge
+namespace Lantedor.AccessControl.DirectoryProxyBridge.Tools
 {
-    /// <summary>Loads the Directory entities a role works with before it starts.</summary>
+    /// <summary>Loads the Directory entities a role works with before it starts (the loading itself is Lantedor.Directory.Proxy.Helpers.PrefetchHelper's).</summary>
     public static class PrefetchHelper
     {
         /// <summary>
@@ -25,20 +25,11 @@ namespace Lantedor.AccessControl.DirectoryProxyBridge
                 if (!dataStrategy.FetchNewEntitiesOfType(type))
                     continue;
                 var ids = proxy.EntityManager.GetEntityList(type);
-                PrefetchEntitiesStandard(proxy, ids, type, dataStrategy.GetFlagsOfInterestBasedOnType(type, false), SortingOption.Unsorted);
+                Lantedor.Directory.Proxy.Helpers.PrefetchHelper.PrefetchEntitiesStandard(proxy, ids, type, dataStrategy.GetFlagsOfInterestBasedOnType(type, false), SortingOption.Unsorted);
                 managed.AddRange(ids.Where(ownership.IsManagedEntity));
             }
             logger?.Debug?.Trace("Role {0}: {1} managed entities prefetched", role, managed.Count);
             return managed;
-        }
-
-        /// <summary>Loads the entities of the ids (those of the type) with the data groups given.</summary>
-        public static void PrefetchEntitiesStandard(IDatastoreProxy proxy, IEnumerable<Guid> ids, EntityType type, ValidFlags flags, SortingOption sorting)
-        {
-            foreach (var id in ids)
-            {
-                proxy.EntityManager.GetEntity<IBOEntity>(id, type, flags);
-            }
         }
     }
 }
