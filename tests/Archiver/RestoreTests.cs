@@ -81,6 +81,10 @@ namespace Tests.Archiver
             const string server = "6c2a1f0e-3d45-4b6a-9e01-0a1b2c3d4e51", lobby = "af6e5d4c-7b89-4fae-9d45-4e5f6a7b8c51";
             var baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
             var replies = new System.Collections.Concurrent.BlockingCollection<string>();
+            // Restore groups cached by an earlier run would be loaded again at the agent's start.
+            var cache = Path.Combine(baseDirectory, "ArchiverCache", "TransferGroups");
+            if (Directory.Exists(cache))
+                Directory.Delete(cache, true);
             using (var host = new global::ServerHost.ServerHost(Path.Combine(baseDirectory, "LantedorArchiver.dll"), Path.Combine(baseDirectory, "directories", "051.xml"), TextWriter.Null))
             {
                 host.Received += (name, values) => { if (name == "ArchiverRestoreBackupSetForSpecificCamera") replies.Add((string)values[0]); };
@@ -101,6 +105,7 @@ namespace Tests.Archiver
                     groups = agent.ArchiveTransferManager.ShowCurrentTransferStatus();
                 Assert.Contains("ArchiveTransferGroupController", groups);
             }
+            Directory.Delete(cache, true);
         }
 
         [Fact]
