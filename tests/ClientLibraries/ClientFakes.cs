@@ -39,6 +39,7 @@ namespace Tests.ClientLibraries
         public bool Deleted => false;
         public virtual IEntityOwners Owners => null;
         public void GetAllParents(ref List<Guid> parents) { parents.AddRange(Parents); }
+        public Guid NetworkParent => Guid.Empty;
         public object GetCustomFieldValue(Guid customFieldGuid) => null;
         public void SetCustomFieldValue(Guid customFieldGuid, object value) { }
         public void BeginEdit() { }
@@ -104,6 +105,11 @@ namespace Tests.ClientLibraries
         public void AddCamera(Guid camera) { Cameras.Add(camera); }
         public void RemoveCamera(Guid camera) { Cameras.Remove(camera); }
         public Guid GetParentAPG() => Guid.Empty;
+        public AccessPointType AccessPointType => AccessPointType.Unknown;
+        public AccessPointSide AccessPointSide => AccessPointSide.None;
+        public Guid Area => Guid.Empty;
+        public EntityType ParentAccessPointType => EntityType.Door;
+        public int LogicalOrder => 0;
     }
 
     class FakeDoor : FakeEntity, IBODoor
@@ -132,6 +138,8 @@ namespace Tests.ClientLibraries
         public bool IsMemberOfGroup(Guid userGroup, bool recursive) => false;
         public bool IsPartitionAdmin() => false;
         public bool HasAccess(Guid entityGuid) => true;
+        public string EmailAddress => null;
+        public bool QueryUsingDeviceTimeZones => false;
     }
 
     class FakeSystemConfiguration : FakeEntity, IBOSystemConfiguration
@@ -211,6 +219,7 @@ namespace Tests.ClientLibraries
         public void Rollback() { }
         public bool IsAdministrator => User.IsAdministrator;
         public Lantedor.Directory.Proxy.IVisitorManager VisitorManager => null;
+        public IIOConfigurationManager IOConfigurationManager => null;
         public bool IsEntityTypeDisplayed(EntityType entityType) => true;
         public bool IsActionDisplayed(ActionType actionType) => true;
         public bool AreAccessLevelsOnLoggedOnUserSufficient(ActionType actionType) => true;

@@ -14,6 +14,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
     {
         /// <summary>The visitors known to the Directory; null when the system has no visitor management.</summary>
         IVisitorManager VisitorManager { get; }
+
+        /// <summary>The inputs, outputs and readers the access-control units have (040's IO configuration report); null when no role answers for them.</summary>
+        IIOConfigurationManager IOConfigurationManager { get; }
     }
 
     public partial interface IEntityManager
@@ -90,6 +93,11 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
         public int UniqueId { get; private set; }
 
         public List<Guid> Result { get; private set; }
+
+        // Read by 040's reports: how the query ended.
+        public bool Success { get; set; } = true;
+
+        public SystemError Error { get; set; }
     }
 
     /// <summary>Raised with the query of a search before it is sent, so that it can still be changed.</summary>
@@ -106,29 +114,22 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
 
 namespace Lantedor.Directory.Proxy
 {
-    /// <summary>A visitor as the Directory knows it.</summary>
-    public interface IVisitorInfo
-    {
-        string Name { get; }
-
-        // Read by 040's visitor reports and visitor filter.
-        Guid Guid { get; }
-
-        string FirstName { get; }
-
-        string LastName { get; }
-
-        bool IsArchived { get; }
-
-        /// <summary>The visitor's custom field values, by custom field guid.</summary>
-        IDictionary<Guid, object> CustomFields { get; }
-    }
+    using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 
     /// <summary>The visitors of the system.</summary>
     public interface IVisitorManager
     {
         /// <summary>The visitor, or null.</summary>
         IVisitorInfo GetVisitor(Guid visitorGuid);
+
+        // Called by 040's visitor reports.
+        /// <summary>The visitor as last read, without asking the Directory; null when it was not read yet.</summary>
+        IVisitorInfo GetCachedVisitor(Guid visitorGuid);
+
+        /// <summary>Starts a visitor query and returns its cookie; the visitors found come by VisitorQueryCompleted.</summary>
+        int BeginVisitorQuery(Lantedor.Sentinel.Common.DataSet.EntityQuery.VisitorPageQuery query);
+
+        event EventHandler<Lantedor.Sentinel.Common.Interfaces.DatastoreProxy.EventArgs.VisitorQueryCompletedEventArgs> VisitorQueryCompleted;
     }
 }
 
@@ -140,13 +141,31 @@ namespace Lantedor.Directory.Proxy.Helpers
     public static class PrefetchHelper
     {
         /// <summary>Loads the base data of the entities.</summary>
-        public static void PrefetchEntitiesStandard(IDatastoreProxy proxy, IEnumerable<Guid> entities)
+        public static void PrefetchEntitiesStandard(this IDatastoreProxy proxy, IEnumerable<Guid> entities)
         {
             PrefetchEntitiesStandard(proxy, entities, ValidFlags.Base);
         }
 
         /// <summary>Loads the data groups of the entities that are not known yet or lack them; the types are found by the Directory.</summary>
-        public static void PrefetchEntitiesStandard(IDatastoreProxy proxy, IEnumerable<Guid> entities, ValidFlags flags)
+        public static void PrefetchEntitiesStandard(this IDatastoreProxy proxy, IEnumerable<Guid> entities, ValidFlags pref)
+        {
+            PrefetchEntitiesStandard(proxy, entities, EntityType.None, pref);
+        }
+
+        /// <summary>Loads the base data of entities of that type (040's reports).</summary>
+        public static void PrefetchEntitiesStandard(this IDatastoreProxy proxy, IEnumerable<Guid> entities, EntityType type)
+        {
+            PrefetchEntitiesStandard(proxy, entities, type, ValidFlags.Base);
+        }
+
+        /// <summary>Loads the data groups of entities of that type, in the order the Directory sorts them (040's reports).</summary>
+        public static void PrefetchEntitiesStandard(this IDatastoreProxy proxy, IEnumerable<Guid> entities, EntityType type, ValidFlags pref, SortingOption sorting)
+        {
+            PrefetchEntitiesStandard(proxy, entities, type, pref);
+        }
+
+        /// <summary>Loads the data groups of entities of that type (EntityType.None: the Directory finds the types).</summary>
+        public static void PrefetchEntitiesStandard(this IDatastoreProxy proxy, IEnumerable<Guid> entities, EntityType type, ValidFlags pref)
         {
             if (proxy == null || entities == null)
             {
@@ -156,7 +175,7 @@ namespace Lantedor.Directory.Proxy.Helpers
             var query = new EntityGuidQuery();
             foreach (Guid entity in entities)
             {
-                query.AddQuery(entity, EntityType.None, flags);
+                query.AddQuery(entity, type, pref);
             }
 
             if (query.Entries.Count > 0)
@@ -192,17 +211,5 @@ namespace Lantedor.Synergis.Common
         public StringSearchMode SearchMode { get; set; }
 
         public int PageSize { get; set; }
-    }
-}
-
-namespace Lantedor.Synergis.Common.Interfaces.Datastore
-{
-    using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
-
-    /// <summary>A person who holds credentials.</summary>
-    public interface IBOCardholder : IBOEntity
-    {
-        /// <summary>The cardholder's picture as stored (an encoded image), or null.</summary>
-        byte[] Picture { get; }
     }
 }
