@@ -263,7 +263,14 @@ namespace Lantedor.Archiver
         {
             ServiceLogger.TraceInformation("Recording engine {0}.", e.RunningState);
             if (ArchivingAuthorizationProxy != null)
-                Push(() => ArchivingAuthorizationProxy.SetRunningState(new RunningStateChangeRequests { new RunningStateChangeRequest(AgentId, e.RunningState == ArchiverRunningState.Running) }));
+                Push(() =>
+                {
+                    // The engine's state is each of its cameras' (the authorization tracks encoders).
+                    var requests = new RunningStateChangeRequests();
+                    if (m_omnicastArchiver != null)
+                        requests.AddRange(m_omnicastArchiver.Cameras.Keys.Select(camera => new RunningStateChangeRequest(camera, e.RunningState == ArchiverRunningState.Running)));
+                    ArchivingAuthorizationProxy.SetRunningState(requests);
+                });
         }
 
         private void OnOmnicastArchiverThreadPing(object sender, EventArgs<Tuple<int, string>> e)

@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Lantedor.Archiver;
+using Lantedor.Archiver.ArchiveTransfer.TransferController;
+using Lantedor.Archiver.ArchivingAuthorizationAgent;
+using Lantedor.Archiver.Common;
+using Lantedor.Archiver.Entities;
+using Lantedor.VideoSurveillance.Common.Enumerations;
+using Xunit;
+
+namespace Tests.Archiver
+{
+    /// <summary>051's rules the jobs rest on: which archiver records a camera, the SQL of the archive queries, a transfer group's result.</summary>
+    public class ArchiverRulesTests
+    {
+        private static readonly Guid Primary = Guid.NewGuid();
+        private static readonly Guid Standby = Guid.NewGuid();
+        private static readonly Guid Camera = Guid.NewGuid();
+
+        private static AgentMap TwoArchiversOfOneCamera(out List<ArchivingChangeRequest> first)
+        {
+            var map = new AgentMap();
+            map.AddAgent(Primary);
+            map.AddAgent(Standby);
+            map.SetPriority(Standby, 2);
+            first = map.AddEncoders(Primary, new List<Guid> { Camera }).Concat(map.AddEncoders(Standby, new List<Guid> { Camera })).ToList();
+            return map;
+        }
+
+        private static bool Allowed(IEnumerable<ArchivingChangeRequest> changes, Guid agent)
+        {
+            return changes.Single(c => c.AgentId == agent && c.EntityId == Camera).CanArchive;
+        }
+
+        [Fact]
+        public void The_strongest_priority_records_and_the_standby_takes_over_when_the_primary_is_no_master_or_gone()
+        {
+            List<ArchivingChangeRequest> changes;
+            var map = TwoArchiversOfOneCamera(out changes);
+            Assert.True(Allowed(changes, Primary));
+            Assert.False(Allowed(changes, Standby));
+
+            // The primary is told it is not the camera's master: the standby records it.
+            changes = map.SetMastershipness(Primary, new[] { new MastershipChangeRequest(Camera, false) }).ToList();
+            Assert.False(Allowed(changes, Primary));
+            Assert.True(Allowed(changes, Standby));
+
+            // Master again: the primary takes it back.
+            changes = map.SetMastershipness(Primary, new[] { new MastershipChangeRequest(Camera, true) }).ToList();
+            Assert.True(Allowed(changes, Primary));
+            Assert.False(Allowed(changes, Standby));
+
+            // The primary's agent is lost: only the standby's change is sent.
+            changes = map.RemoveAgent(Primary).ToList();
+            Assert.True(Allowed(changes, Standby));
+            Assert.DoesNotContain(changes, c => c.AgentId == Primary);
+        }
+
+        [Fact]
+        public void An_archiver_whose_engine_stopped_hands_the_camera_to_the_standby()
+        {
+            List<ArchivingChangeRequest> changes;
+            var map = TwoArchiversOfOneCamera(out changes);
+            changes = map.SetRunningState(Primary, new[] { new RunningStateChangeRequest(Camera, false) }).ToList();
+            Assert.False(Allowed(changes, Primary));
+            Assert.True(Allowed(changes, Standby));
+            // A second, unchanged validation sends nothing.
+            Assert.Empty(map.SetPriority(Standby, 2));
+        }
+
+        [Fact]
+        public void A_file_query_selects_the_files_that_overlap_its_range_from_the_sources_partition()
+        {
+            var start = new DateTime(2026, 3, 1, 8, 0, 0, DateTimeKind.Utc);
+            var query = new ArchiverFileQuery { StartTime = start, EndTime = start.AddHours(1), MaxResults = 5 };
+            var sql = ArchiverSqlManager.ToCriteria(query).ToSelectCommand(null, new List<int> { 35 }).CommandText;
+
+            Assert.StartsWith("SELECT TOP 5 *  FROM VideoFile3 WHERE [SourceNo] IN (35) AND ", sql);
+            // A file that starts before the end and ends after the start.
+            Assert.Contains("[StartDateTime] <='2026-03-01T09:00:00.000' AND ", sql);
+            Assert.Contains("[EndDateTime] >='2026-03-01T08:00:00.000'", sql);
+        }
+
+        [Fact]
+        public void An_event_query_keeps_its_types_and_range_and_no_type_means_every_type()
+        {
+            var start = new DateTime(2026, 3, 1, 8, 0, 0, DateTimeKind.Utc);
+            var query = new ArchiverEventQuery { StartTime = start, EndTime = start.AddMinutes(30) };
+            query.EventTypes.AddRange(new[] { 7, 9 });
+            var sql = ArchiverSqlManager.ToCriteria(query).ToSelectCommand(null, new List<int> { 4 }).CommandText;
+            Assert.Contains("[Type] IN (7,9)", sql);
+            Assert.Contains("[DateTime] >='2026-03-01T08:00:00.000'", sql);
+            Assert.Contains("[DateTime] <='2026-03-01T08:30:00.000'", sql);
+            Assert.DoesNotContain("TOP", sql);
+
+            query.EventTypes.Clear();
+            Assert.DoesNotContain("[Type]", ArchiverSqlManager.ToCriteria(query).ToSelectCommand(null, new List<int> { 4 }).CommandText);
+        }
+
+        [Fact]
+        public void A_transfer_group_succeeds_only_when_every_stream_did_else_it_takes_the_worst_state()
+        {
+            Assert.Equal(TransferStateStatus.Success, ArchiveTransferGroupController.GroupResult(new TransferStateStatus[0]));
+            Assert.Equal(TransferStateStatus.Success, ArchiveTransferGroupController.GroupResult(new[] { TransferStateStatus.Success, TransferStateStatus.Success }));
+            Assert.Equal(TransferStateStatus.Failed, ArchiveTransferGroupController.GroupResult(new[] { TransferStateStatus.Success, TransferStateStatus.Failed, TransferStateStatus.Aborting }));
+            Assert.Equal(TransferStateStatus.Aborting, ArchiveTransferGroupController.GroupResult(new[] { TransferStateStatus.Aborting, TransferStateStatus.Success }));
+        }
+    }
+}
