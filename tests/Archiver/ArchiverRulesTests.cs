@@ -99,6 +99,43 @@ namespace Tests.Archiver
         }
 
         [Fact]
+        public void Sequences_are_built_from_recording_events_joining_near_gaps_dropping_short_runs_and_ending_an_open_one_at_the_query_end()
+        {
+            var source = new Lantedor.Archiver.Database.Data.UniqueSource(Camera, Camera, Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), 1);
+            var t = new DateTime(2026, 3, 1, 10, 0, 0, DateTimeKind.Utc);
+            Func<int, TimeSpan, int, Lantedor.Archiver.Database.Data.Event> at = (type, offset, value) => new Lantedor.Archiver.Database.Data.Event(source, type, t + offset, value, "", "");
+            var on = (int)Lantedor.Video.IO.ArchiverEventType.RecordingOnOff;
+            var events = new List<Lantedor.Archiver.Database.Data.Event>
+            {
+                at(on, TimeSpan.Zero, 1), at(on, TimeSpan.FromMinutes(1), 0),
+                // 4 s after the stop: within the query's precision, so the first sequence goes on.
+                at(on, TimeSpan.FromSeconds(64), 1), at(on, TimeSpan.FromMinutes(2), 0),
+                // Another event type and a repeated start are passed over.
+                at((int)Lantedor.Video.IO.ArchiverEventType.Bookmark, TimeSpan.FromMinutes(3), 1),
+                at(on, TimeSpan.FromMinutes(5), 1), at(on, TimeSpan.FromMinutes(5) + TimeSpan.FromSeconds(30), 1), at(on, TimeSpan.FromMinutes(5) + TimeSpan.FromSeconds(31), 0),
+                // A run of a second is left out.
+                at(on, TimeSpan.FromMinutes(7), 1), at(on, TimeSpan.FromMinutes(7) + TimeSpan.FromSeconds(1), 0),
+                // Recording still on: ends at the query's end, which lies in the past.
+                at(on, TimeSpan.FromMinutes(10), 1),
+            };
+            var query = new ArchiverSequenceQuery { EndTime = t.AddHours(1), Precision = 5 };
+            using (var queue = new Microsoft.Ccr.Core.DispatcherQueue("rules"))
+            using (var manager = new ArchiverSqlManager(Guid.NewGuid(), "Archiver", null, queue))
+            {
+                var build = typeof(ArchiverSqlManager).GetMethod("BuildSequences", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                var sequences = ((System.Collections.IEnumerable)build.Invoke(manager, new object[] { query, source, events, false }))
+                    .Cast<Lantedor.StreamManagement.Playback.Data.Sequence>().Select(x => Tuple.Create(x.StartTime, x.EndTime)).ToList();
+
+                Assert.Equal(new[]
+                {
+                    Tuple.Create(t, t.AddMinutes(2)),
+                    Tuple.Create(t.AddMinutes(5), t.AddMinutes(5).AddSeconds(31)),
+                    Tuple.Create(t.AddMinutes(10), t.AddHours(1)),
+                }, sequences);
+            }
+        }
+
+        [Fact]
         public void A_transfer_group_succeeds_only_when_every_stream_did_else_it_takes_the_worst_state()
         {
             Assert.Equal(TransferStateStatus.Success, ArchiveTransferGroupController.GroupResult(new TransferStateStatus[0]));
