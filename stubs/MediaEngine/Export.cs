@@ -2,7 +2,8 @@
 // camera's video of a time range to a file, and the converter, which turns such a file into
 // another format. The stand-in's exported file ("G64" here) holds the frames one after another:
 // the signature "G64S", then for each frame its time (8 bytes, UTC ticks), its length (4 bytes)
-// and its JPEG picture, little-endian. The real archive format is the engine's and is not
+// and its JPEG picture, little-endian; it is written by the archive file writer
+// (G64FileWriter in common/Lantedor.Common/Video/IO), whose header record G64File.Read skips. The real archive format is the engine's and is not
 // rebuilt; MP4 files are written as real MP4 (Mp4File in common).
 using System;
 using System.Collections.Generic;
@@ -108,15 +109,10 @@ namespace Lantedor.Media.Export
 
         public static void Write(string path, IEnumerable<KeyValuePair<DateTime, byte[]>> frames)
         {
-            using (var writer = new BinaryWriter(File.Create(path)))
+            using (var writer = new Lantedor.Video.IO.G64FileWriter(path, new Lantedor.Video.IO.G64FileInfo()))
             {
-                writer.Write(Signature);
                 foreach (var frame in frames)
-                {
-                    writer.Write(frame.Key.ToUniversalTime().Ticks);
-                    writer.Write(frame.Value.Length);
-                    writer.Write(frame.Value);
-                }
+                    writer.AddFrame(frame.Key, frame.Value);
             }
         }
 

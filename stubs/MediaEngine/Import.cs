@@ -5,7 +5,8 @@
 // its writer with the file's header and its readers are in common/Lantedor.Common/Video/IO,
 // beside ArchiveFile, which 052 and 056 call too), the reader reads that layout, a packetizer cuts a frame into RTP
 // packets of at most 1400 bytes, the builder joins packets into frames at the marker bit, and the
-// generators write frames of a counter's bytes at the frame rate asked for.
+// generators write frames of a counter's bytes at the frame rate asked for (through the
+// archive file writer, with the file's header).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -342,17 +343,13 @@ namespace Lantedor.VideoGeneration
             var frameSize = Math.Max(1, parameters.BitRate / 8 / Math.Max(1, parameters.FrameRate));
             foreach (var file in parameters.Sequences.GroupBy(s => s.Key))
             {
-                System.IO.Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(file.Key)));
-                using (var writer = new BinaryWriter(File.Create(file.Key)))
+                using (var writer = new G64FileWriter(file.Key, parameters.FileInfo))
                 {
-                    writer.Write(new[] { (byte)'G', (byte)'6', (byte)'4', (byte)'S' });
                     foreach (var sequence in file.Select(s => s.Value))
                     {
                         for (var time = sequence.StartTime; time < sequence.EndTime; time += step)
                         {
-                            writer.Write(time.ToUniversalTime().Ticks);
-                            writer.Write(frameSize);
-                            writer.Write(Enumerable.Repeat((byte)(frames & 0xFF), frameSize).ToArray());
+                            writer.AddFrame(time, Enumerable.Repeat((byte)(frames & 0xFF), frameSize).ToArray());
                             frames++;
                         }
                     }

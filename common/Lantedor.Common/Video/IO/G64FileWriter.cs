@@ -5,6 +5,7 @@
 // G64File reads); ticks -1 is the header (the first and last frame times, 0 before the first
 // frame and kept up to date as frames are added, then G64FileInfo); ticks -2 an event
 // (G64Records). ArchiveFile.OpenG64Archive reads it.
+using System;
 using System.IO;
 
 namespace Lantedor.Video.IO
@@ -30,8 +31,13 @@ namespace Lantedor.Video.IO
 
         public uint AddFrame(G64FrameInfo frame)
         {
-            var payload = frame.IsEmpty ? new byte[0] : frame.Payload();
-            var ticks = frame.FrameTime.ToUniversalTime().Ticks;
+            return AddFrame(frame.FrameTime, frame.IsEmpty ? new byte[0] : frame.Payload());
+        }
+
+        /// <summary>Writes a frame of these bytes at that time (the engine stand-in's exporter and generator write so); answers the bytes written.</summary>
+        public uint AddFrame(DateTime frameTime, byte[] payload)
+        {
+            var ticks = frameTime.ToUniversalTime().Ticks;
             if (m_firstFrame == 0)
                 m_firstFrame = ticks;
             m_lastFrame = ticks;
