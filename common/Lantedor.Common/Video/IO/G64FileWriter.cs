@@ -3,8 +3,8 @@
 // The file is "G64S", then records, each an 8-byte tick count, a 4-byte length and that many
 // bytes, little-endian. A record of ticks 0 or more is a frame at that UTC time (what Export.cs's
 // G64File reads); ticks -1 is the header (the first and last frame times, 0 before the first
-// frame and kept up to date as frames are added, then G64FileInfo); ticks -2 an event
-// (G64Records). ArchiveFile.OpenG64Archive reads it.
+// frame and kept up to date as frames are added, then G64FileInfo); ticks -2 an event the engine
+// records beside the video (G64Records; no stand-in writes one). ArchiveFile.OpenG64Archive reads it.
 using System;
 using System.IO;
 

@@ -100,15 +100,6 @@ namespace Lantedor.Video.IO
             return new G64Event(new DateTime(reader.ReadInt64(), DateTimeKind.Utc), (ArchiverEventType)reader.ReadInt32(), reader.ReadInt32(), reader.ReadString(), reader.ReadString());
         }
 
-        internal static void WriteEvent(BinaryWriter writer, IG64Event e)
-        {
-            writer.Write(e.Timestamp.ToUniversalTime().Ticks);
-            writer.Write((int)e.Type);
-            writer.Write(e.Value);
-            writer.Write(e.Note ?? string.Empty);
-            writer.Write(e.XmlData ?? string.Empty);
-        }
-
         private sealed class G64Event : IG64Event
         {
             public G64Event(DateTime timestamp, ArchiverEventType type, int value, string note, string xmlData)
