@@ -159,7 +159,7 @@ namespace Tests.Archiver
             {
                 m_host.Execute("call " + authorization + " Configuration");
                 map = (string)Next("Configuration")[0];
-                return map.Contains(Failover.ToString());
+                return map.Contains("AgentId:" + Failover) && map.Contains("AgentId:" + Primary);
             }, "both agents registered with the authorization agent", 40);
             Assert.Matches("AgentId:" + Primary + "\\s+Priority:1\\s+IsArchivingAllowed:True", map);
             Assert.Matches("AgentId:" + Failover + "\\s+Priority:2\\s+IsArchivingAllowed:False", map);

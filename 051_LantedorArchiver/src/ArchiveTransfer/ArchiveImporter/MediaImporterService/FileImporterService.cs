@@ -424,10 +424,10 @@ namespace Lantedor.Archiver.ArchiveTransfer.ArchiveImporter.MediaImporterService
         private static EncodingType GetEncodingType( Guid mediaType )
         {
             if ( mediaType == StreamingType.H264 ) return EncodingType.H264;
-            if ( mediaType == StreamingType.Mpeg4 ) return EncodingType.Mpeg4;
-            if ( mediaType == StreamingType.Mjpeg ) return EncodingType.MotionJpeg;
+            if ( mediaType == StreamingType.Mpeg4 ) return EncodingType.MPEG4Video;
+            if ( mediaType == StreamingType.Mjpeg ) return EncodingType.JPEG;
 
-            return EncodingType.Undefined;
+            return EncodingType.Unknown;
         }
     }
 }

@@ -8,9 +8,5 @@ namespace Lantedor.VideoSurveillance.Common.Enumerations
         MPEG4Video,
         H264,
         Jpeg = JPEG,
-        // The names 051's file importer uses for the same encodings.
-        Mpeg4 = MPEG4Video,
-        MotionJpeg = JPEG,
-        Undefined = Unknown,
     }
 }
