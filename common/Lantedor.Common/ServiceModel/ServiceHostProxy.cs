@@ -69,7 +69,13 @@ namespace Lantedor.ServiceModel
             where TIface : class
         {
             var created = CreateServiceIfNotExist(info, typeof(TImpl), serviceId);
-            service = m_portal.CreateServiceProxy<TIface>(Host.FindServiceDomain(info.ServiceDomainId).Uri + serviceId);
+            var uri = Host.FindServiceDomain(info.ServiceDomainId).Uri + serviceId;
+            // A service another caller is still creating is waited for (at most 10 s): the proxy
+            // is handed out once the service exists.
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!created && !m_portal.IsPublished(uri) && watch.Elapsed < TimeSpan.FromSeconds(10))
+                System.Threading.Thread.Sleep(20);
+            service = m_portal.CreateServiceProxy<TIface>(uri);
             return created;
         }
 
