@@ -1,13 +1,16 @@
 // Stand-in for the COM recording engine (not here): a plain engine that keeps the configuration
 // it is given, which encoders it is told to record, and answers its status. The frames it is
 // handed for an encoder it records go to one file per encoder and recording under the first
-// disk path of its settings XML (<Path>), else the temporary folder: the signature "G64S", then
-// each frame's time (8 bytes, UTC ticks), length (4 bytes) and data, little-endian.
+// disk path of its settings XML (<Path>), else the temporary folder, as archive files
+// (G64FileWriter in common/Lantedor.Common/Video/IO: "G64S", a header of the encoder, then each
+// frame's time, length and data).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml;
+using Lantedor.Sentinel.Common.Config.Enumerations;
+using Lantedor.Video.IO;
 
 namespace Lantedor.Archiver.Entities
 {
@@ -80,22 +83,16 @@ namespace Lantedor.Archiver.Entities
                 if (!m_currentFiles.TryGetValue(encoderId, out file))
                 {
                     var folder = Path.Combine(m_folder, encoderId.ToString());
-                    Directory.CreateDirectory(folder);
+                    System.IO.Directory.CreateDirectory(folder);
                     file = Path.Combine(folder, time.ToUniversalTime().Ticks + ".g64");
-                    File.WriteAllBytes(file, new[] { (byte)'G', (byte)'6', (byte)'4', (byte)'S' });
+                    new G64FileWriter(file, new G64FileInfo { CollectionGuid = encoderId, EncoderGuid = encoderId, UsageGuid = StreamingType.Archiving, MediaTypeGuid = StreamingType.Video }).Close();
                     m_currentFiles.Add(encoderId, file);
                     List<string> files;
                     if (!m_files.TryGetValue(encoderId, out files))
                         m_files.Add(encoderId, files = new List<string>());
                     files.Add(file);
                 }
-                using (var stream = new FileStream(file, FileMode.Append, FileAccess.Write))
-                using (var writer = new BinaryWriter(stream))
-                {
-                    writer.Write(time.ToUniversalTime().Ticks);
-                    writer.Write(data.Length);
-                    writer.Write(data);
-                }
+                G64FileWriter.Append(file, time, data);
             }
         }
 

@@ -50,6 +50,23 @@ namespace Lantedor.Video.IO
             return (uint)payload.Length + 12;
         }
 
+        /// <summary>Appends a frame to a file the writer made and closed (the recording engine stand-in writes so), keeping its header's frame times.</summary>
+        public static void Append(string path, DateTime frameTime, byte[] payload)
+        {
+            using (var stream = new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.Read))
+            using (var writer = new BinaryWriter(stream))
+            {
+                stream.Position = G64Records.HeaderTimesOffset;
+                var first = new BinaryReader(stream).ReadInt64();
+                var ticks = frameTime.ToUniversalTime().Ticks;
+                stream.Position = G64Records.HeaderTimesOffset;
+                writer.Write(first == 0 ? ticks : first);
+                writer.Write(ticks);
+                writer.Seek(0, SeekOrigin.End);
+                G64Records.Write(writer, ticks, payload);
+            }
+        }
+
         public void Close()
         {
             m_writer?.Dispose();
