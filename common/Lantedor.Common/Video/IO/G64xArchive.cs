@@ -1,9 +1,10 @@
 // Written from its callers in 051 (the restore, the backup set query, the transfer manager): the
 // stand-in's layout of the engine's G64x archive, several archive files (G64FileWriter) in one
-// (Write packs them: the engine's backups and exports are not written here). The file is "G64X", then the archive's type,
-// entity id and name, start and end ticks, its specific data (a flag, then the text), its sources
-// (5 Guids each: collection, encoder, usage, origin, media type), its files (name, source index,
-// start and end ticks, size), then the files' bytes one after another, little-endian.
+// (Write packs them: the engine's backups and exports are not written here). The file is "G64X",
+// then the archive's type, entity id and name, start and end ticks, its specific data (a flag,
+// then the text), its sources (5 Guids each: collection, encoder, usage, origin, media type), its
+// files (name, source index, start and end ticks, size), then the files' bytes one after another,
+// little-endian.
 using System;
 using System.Collections.Generic;
 using System.IO;
