@@ -3,8 +3,9 @@
 // The file is "G64S", then records, each an 8-byte tick count, a 4-byte length and that many
 // bytes, little-endian. A record of ticks 0 or more is a frame at that UTC time (what Export.cs's
 // G64File reads); ticks -1 is the header (the first and last frame times, 0 before the first
-// frame and kept up to date as frames are added, then G64FileInfo); ticks -2 an event
-// (G64Records). ArchiveFile.OpenG64Archive reads it.
+// frame and kept up to date as frames are added, then G64FileInfo); ticks -2 an event the engine
+// records beside the video (G64Records; no stand-in writes one). ArchiveFile.OpenG64Archive reads it.
+using System;
 using System.IO;
 
 namespace Lantedor.Video.IO
@@ -30,8 +31,13 @@ namespace Lantedor.Video.IO
 
         public uint AddFrame(G64FrameInfo frame)
         {
-            var payload = frame.IsEmpty ? new byte[0] : frame.Payload();
-            var ticks = frame.FrameTime.ToUniversalTime().Ticks;
+            return AddFrame(frame.FrameTime, frame.IsEmpty ? new byte[0] : frame.Payload());
+        }
+
+        /// <summary>Writes a frame of these bytes at that time (the engine stand-in's exporter and generator write so); answers the bytes written.</summary>
+        public uint AddFrame(DateTime frameTime, byte[] payload)
+        {
+            var ticks = frameTime.ToUniversalTime().Ticks;
             if (m_firstFrame == 0)
                 m_firstFrame = ticks;
             m_lastFrame = ticks;
@@ -42,6 +48,23 @@ namespace Lantedor.Video.IO
             m_writer.Seek(0, SeekOrigin.End);
             m_writer.Flush();
             return (uint)payload.Length + 12;
+        }
+
+        /// <summary>Appends a frame to a file the writer made and closed (the recording engine stand-in writes so), keeping its header's frame times.</summary>
+        public static void Append(string path, DateTime frameTime, byte[] payload)
+        {
+            using (var stream = new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.Read))
+            using (var writer = new BinaryWriter(stream))
+            {
+                stream.Position = G64Records.HeaderTimesOffset;
+                var first = new BinaryReader(stream).ReadInt64();
+                var ticks = frameTime.ToUniversalTime().Ticks;
+                stream.Position = G64Records.HeaderTimesOffset;
+                writer.Write(first == 0 ? ticks : first);
+                writer.Write(ticks);
+                writer.Seek(0, SeekOrigin.End);
+                G64Records.Write(writer, ticks, payload);
+            }
         }
 
         public void Close()
