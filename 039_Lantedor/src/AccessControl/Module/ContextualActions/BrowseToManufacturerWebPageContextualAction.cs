@@ -8,7 +8,7 @@ using Lantedor.Sentinel.Common.Enumerations;
 using Lantedor.Sentinel.DeviceExtension;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common;
-using Lantedor.Synergis.Common.Config.Define;
+using static Lantedor.Synergis.Common.Config.Define;
 using Lantedor.Synergis.Common.Config.Enumerations;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;

@@ -8,7 +8,7 @@ using Lantedor.Sentinel.Resources;
 using Lantedor.Epsilon.ModuleAccessControl.Properties;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Synergis.Common.Enumerations;
-using Lantedor.Synergis.Common.Guids;
+using static Lantedor.Synergis.Common.Guids;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 
 namespace Lantedor.Epsilon.ModuleAccessControl.Configurations

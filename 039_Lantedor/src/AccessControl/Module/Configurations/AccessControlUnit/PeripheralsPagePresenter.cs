@@ -18,7 +18,7 @@ using Lantedor.Platform.Windows.Controls.Configurations;
 using Lantedor.Sentinel.Common.Enumerations;
 using Lantedor.Sentinel.Common.Enumerations.DataModel;
 using Lantedor.Sentinel.Common.Enumerations.EntityForm;
-using Lantedor.Sentinel.Common.Enumerations.Images;
+using static Lantedor.Sentinel.Common.Enumerations.Images;
 using Lantedor.Sentinel.Common.Interfaces.Client;
 using Lantedor.Sentinel.Common.Interfaces.DataModel;
 using Lantedor.Sentinel.Common.Interfaces.DeviceExtension;

@@ -24,7 +24,7 @@ using Lantedor.Platform.Windows.Controls.Model;
 using Lantedor.Platform.Windows.Controls.TypedFields.TypedFieldItems;
 using Lantedor.Sentinel.Common.DataSet.EntityQuery;
 using Lantedor.Sentinel.Common.Enumerations;
-using Lantedor.Sentinel.Common.Enumerations.Images;
+using static Lantedor.Sentinel.Common.Enumerations.Images;
 using Lantedor.Sentinel.Common.Interfaces.Credentials;
 using Lantedor.Sentinel.DSProxy.Workflows;
 using Lantedor.Sentinel.Resources;

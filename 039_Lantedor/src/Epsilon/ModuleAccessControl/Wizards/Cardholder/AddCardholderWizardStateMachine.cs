@@ -4,7 +4,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Windows.Controls;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
-using Lantedor.Epsilon.ModuleAccessControl.Configurations.AutomaticCredentialCtl;
+using static Lantedor.Epsilon.ModuleAccessControl.Configurations.AutomaticCredentialCtl;
 using Lantedor.Platform.Windows.Controls.Wizards;
 using Lantedor.Platform.Windows.Controls.Wizards.Pages;
 using Lantedor.Sentinel.Common.Config.Define;

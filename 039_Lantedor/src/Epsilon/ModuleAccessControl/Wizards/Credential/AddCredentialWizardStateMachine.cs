@@ -1,5 +1,5 @@
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
-using Lantedor.Epsilon.ModuleAccessControl.Configurations.AutomaticCredentialCtl;
+using static Lantedor.Epsilon.ModuleAccessControl.Configurations.AutomaticCredentialCtl;
 using Lantedor.Epsilon.Properties;
 using Lantedor.Epsilon.Tiles.Common;
 using Lantedor.Epsilon.UserSettings.Common;
