@@ -26,7 +26,7 @@ namespace Lantedor.Platform.Maps.MapObjects
         /// <summary>The state an entity is in, by the states its kind has: a door's lock and sides, a camera's recording, else online.</summary>
         public static string GetState(IBOEntity entity)
         {
-            var door = entity as Lantedor.Synergis.Common.Interfaces.Datastore.IBODoor;
+            var door = entity as Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IBODoor;
             if (door != null)
             {
                 return door.DoorOpened ? "Open" : door.IsLocked ? "Locked" : "Unlocked";
