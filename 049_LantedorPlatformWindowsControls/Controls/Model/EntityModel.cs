@@ -1,0 +1,75 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Windows;
+
+namespace Lantedor.Platform.Windows.Controls.Model
+{
+    /// <summary>
+    /// The editable model of an entity in a creation or edit form (a cardholder, a visitor, a credential): its guid
+    /// (empty while it is new), name and partitions, whether it is valid and whether it changed. Written from the
+    /// access-control module's cardholder creator and credential pages.
+    /// </summary>
+    public abstract class EntityModel : DependencyObject
+    {
+        public static readonly DependencyProperty NameProperty =
+            DependencyProperty.Register(nameof(Name), typeof(string), typeof(EntityModel), new PropertyMetadata(string.Empty, OnModelPropertyChanged));
+
+        private bool m_isDirty;
+
+        protected EntityModel(Lantedor.Workspace.IWorkspace workspace)
+        {
+            Workspace = workspace;
+            Partitions.CollectionChanged += (s, e) => IsDirty = true;
+        }
+
+        /// <summary>True to keep the picture as taken next to its resized copy.</summary>
+        public static bool KeepRawImage { get; set; }
+
+        public event EventHandler IsDirtyChanged;
+
+        public Lantedor.Workspace.IWorkspace Workspace { get; }
+
+        /// <summary>The entity's guid; empty while the entity is not created.</summary>
+        public Guid Entity { get; protected set; }
+
+        public bool IsNew => Entity == Guid.Empty;
+
+        public string Name
+        {
+            get { return (string)GetValue(NameProperty); }
+            set { SetValue(NameProperty, value); }
+        }
+
+        /// <summary>The partitions the entity is (or will be) a member of.</summary>
+        public ObservableCollection<Guid> Partitions { get; } = new ObservableCollection<Guid>();
+
+        /// <summary>Why the model is not valid; empty when it is.</summary>
+        public virtual string ErrorMessage => string.IsNullOrWhiteSpace(Name) ? "The name is empty." : string.Empty;
+
+        public virtual bool IsValid => string.IsNullOrEmpty(ErrorMessage);
+
+        public bool IsDirty
+        {
+            get { return m_isDirty; }
+            protected set
+            {
+                if (m_isDirty == value)
+                    return;
+                m_isDirty = value;
+                IsDirtyChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>Loads the model from the entity; the model is then clean.</summary>
+        public virtual void Initialize(Guid entity)
+        {
+            Entity = entity;
+            IsDirty = false;
+        }
+
+        private static void OnModelPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((EntityModel)d).IsDirty = true;
+        }
+    }
+}

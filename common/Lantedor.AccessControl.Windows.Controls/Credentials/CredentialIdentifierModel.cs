@@ -1,0 +1,27 @@
+using Lantedor.AccessControl.Credentials;
+using Lantedor.AccessControl.Interfaces.Services;
+
+namespace Lantedor.AccessControl.Windows.Controls.Credentials
+{
+    /// <summary>The identifier part of a credential being created or edited: the credential read or typed.</summary>
+    public class CredentialIdentifierModel
+    {
+        public CredentialIdentifierModel(ICredential credential)
+        {
+            CardData = credential;
+        }
+
+        public CredentialIdentifierModel(CredentialEntry credentialEntry)
+            : this(credentialEntry?.Credential)
+        {
+        }
+
+        /// <summary>The credential the identifier holds; null when none was read or typed.</summary>
+        public ICredential CardData { get; }
+
+        public ICredential ToICredential()
+        {
+            return CardData;
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+using System.Windows;
+using Lantedor.AccessControl.Interfaces.Services;
+using Lantedor.AccessControl.Credentials;
+
+namespace Lantedor.AccessControl.Interfaces.Components
+{
+    /// <summary>A workspace component that reads credentials (a door's reader, a desktop reader) for the entry controls.</summary>
+    public interface ICredentialReader
+    {
+        event EventHandler<CredentialEntryEventArgs> CredentialRetrieved;
+
+        bool IsValid { get; }
+
+        CardEntryControlType OperationMode { get; set; }
+
+        int Priority { get; }
+
+        bool ReadOnlyMode { get; set; }
+
+        UIElement CreateView();
+
+        ICredential GetCredential();
+
+        bool SupportsOperationMode(CardEntryControlType operationMode);
+    }
+}
