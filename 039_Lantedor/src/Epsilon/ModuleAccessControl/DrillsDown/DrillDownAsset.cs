@@ -18,7 +18,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.DrillsDown
         /// </summary>
         /// <param name="node">The node to analyze</param>
         /// <returns>true if the node can be inserted and kept</returns>
-        public override bool CanInsert(Platform.Interfaces.DrillDown.IDrillDownTreeNode node)
+        public override bool CanInsert(Lantedor.Platform.Interfaces.DrillDown.IDrillDownTreeNode node)
         {
             // Assets cannot have anything inserted through this drill down.
             return false;
@@ -29,7 +29,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.DrillsDown
         /// </summary>
         /// <param name="node">The node to analyse</param>
         /// <returns>true if the node can be inserted and kept</returns>
-        public override bool CanRemove(Platform.Interfaces.DrillDown.IDrillDownTreeNode node)
+        public override bool CanRemove(Lantedor.Platform.Interfaces.DrillDown.IDrillDownTreeNode node)
         {
             // Existing nodes under an asset can never be removed either, making this panel
             // read-only.

@@ -55,5 +55,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         TriggerOutput,
         UnlockDoorOnDoorOpening,
         UpdateCustomDevice,
+        // Named by 039 (its action editors).
+        AntiPassback,
+        OpenDoor,
     }
 }

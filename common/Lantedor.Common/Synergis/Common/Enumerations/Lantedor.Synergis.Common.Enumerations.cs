@@ -144,6 +144,24 @@ namespace Lantedor.Synergis.Common.Enumerations
         Holder = Cardholder,
         HoldersGrp = CardholderGroup,
         ConfigurationCardholder = Cardholder,
+        // Named by 039 (the access-control module): badge designs and the access-control zones; AccessPointRule,
+        // BadgeDesign, EntityTypeIOZone, AccessUnit, AccessControlUnitEntity, EntityTypeAccessControlUnit, EntityTypeArea,
+        // EntityTypeAccessPoint, EntityTypeDevice, CardholderEntity and CredentialHolderGroup are the names some of its
+        // files give to access rules, badges, I/O zones, units, areas, access points, devices, cardholders and their groups.
+        Badge,
+        HardwareZone,
+        IOZone,
+        AccessPointRule = AccessRule,
+        BadgeDesign = Badge,
+        EntityTypeIOZone = IOZone,
+        AccessUnit = AccessControlUnit,
+        AccessControlUnitEntity = AccessControlUnit,
+        EntityTypeAccessControlUnit = AccessControlUnit,
+        EntityTypeArea = Area,
+        EntityTypeAccessPoint = AccessPoint,
+        EntityTypeDevice = Device,
+        CardholderEntity = Cardholder,
+        CredentialHolderGroup = CardholderGroup,
     }
 
     /// <summary>
@@ -276,6 +294,10 @@ namespace Lantedor.Synergis.Common.Enumerations
         Administrator = SentinelWorkspace,
         Sentinel = SentinelWorkspace,
         MonitorConsole = SecurityDesk,
+        // Named by 039 (the applications its tasks and commands are offered in).
+        Desktop,
+        SecurityCenterSynergis,
+        Server,
     }
 
     /// <summary>User activities that the audit trail can record, each switched on or off in the system configuration.</summary>

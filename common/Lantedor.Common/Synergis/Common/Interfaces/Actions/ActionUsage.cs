@@ -23,5 +23,11 @@ namespace Lantedor.Synergis.Common.Interfaces.Actions
         /// <summary>Every usage.</summary>
         All = Immediate | Wildcard | ThreatLevel | Standard | ActionHandler | Shortcut,
         Any = All,
+        // Named by 039 (its action editors): an action configured in an event-to-action, a scheduled task, a rule
+        // watcher, or offered on kiosks only.
+        TriggerFromEvent = 64,
+        TriggerFromTask = 128,
+        TriggerFromRuleWatcher = 256,
+        KiosksOnly = 512,
     }
 }

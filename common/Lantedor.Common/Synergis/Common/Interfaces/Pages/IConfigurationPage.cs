@@ -7,6 +7,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Pages
     /// <summary>A page of a configuration task (custom items are the pages of a sub-task that are not entity lists).</summary>
     public enum TaskCustomItem
     {
+        /// <summary>The access-control configuration task's own items (039).</summary>
+        AccessControl,
     }
 
     /// <summary>A Config Tool page: an entity browser on one side and the displayed entity's tab pages on the other.</summary>

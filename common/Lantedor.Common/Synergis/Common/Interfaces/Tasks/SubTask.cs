@@ -16,6 +16,11 @@ namespace Lantedor.Synergis.Common.Interfaces.Tasks
         /// <summary>The intrusion detection view of the configuration task: intrusion units and areas.</summary>
         [SubTaskEntities(EntityType.IntrusionUnit, EntityType.IntrusionArea)]
         Intrusions = 1,
+        /// <summary>The access-control task's general settings (039).</summary>
+        Enablers,
+        /// <summary>The access-control task's badge designs (039).</summary>
+        [SubTaskEntities(EntityType.Badge)]
+        Badging,
     }
 
     /// <summary>The entity types a sub-task lists in its entity browser.</summary>
