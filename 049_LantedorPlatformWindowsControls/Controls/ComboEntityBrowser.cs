@@ -82,6 +82,22 @@ namespace Lantedor.Platform.Windows.Controls
         {
             m_browser.AutoDetermineMode();
             m_browser.Refresh();
+            OnBrowserRefreshed(null);
+        }
+
+        /// <summary>Called when the browser's list was filled again.</summary>
+        protected virtual void OnBrowserRefreshed(IAsyncResult ar)
+        {
+        }
+
+        /// <summary>Called when the user cleared the browser's selection.</summary>
+        protected virtual void OnBrowserSelectionCleared(object sender, EventArgs e)
+        {
+        }
+
+        /// <summary>Called when the selected entity changed, before <see cref="SelectionChanged"/> is raised.</summary>
+        protected virtual void OnSelectionChanged()
+        {
         }
 
         public void SelectEntity(Guid entity)
@@ -110,6 +126,8 @@ namespace Lantedor.Platform.Windows.Controls
         private void OnBrowserSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             Guid chosen = m_browser.SelectedEntity;
+            if (chosen == Guid.Empty)
+                OnBrowserSelectionCleared(sender, EventArgs.Empty);
             if (chosen == Guid.Empty && !IsEmptyGuidAllowed)
                 return;
             SelectedEntity = chosen;
@@ -119,6 +137,7 @@ namespace Lantedor.Platform.Windows.Controls
         private void OnSelectedEntityChanged()
         {
             ShowSelection();
+            OnSelectionChanged();
             SelectionChanged?.Invoke(this, EventArgs.Empty);
         }
 

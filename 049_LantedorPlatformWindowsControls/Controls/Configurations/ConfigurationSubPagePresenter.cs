@@ -253,6 +253,20 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
         {
         }
 
+        /// <summary>Called with the change of the system configuration that the page watches.</summary>
+        protected virtual void OnSystemConfigurationInvalidated(Lantedor.Synergis.Routables.Events.EventUpdateData update, bool isLocalUpdate)
+        {
+            OnSystemConfigurationInvalidated();
+        }
+
+        /// <summary>True for a tab that belongs to access control (shown only where access control is licensed and used).</summary>
+        public virtual bool IsAccessControlRelated => false;
+
+        /// <summary>Shows or hides the view's parts that depend on the entity.</summary>
+        protected virtual void RefreshVisibility()
+        {
+        }
+
         public void Dispose()
         {
             Dispose(true);

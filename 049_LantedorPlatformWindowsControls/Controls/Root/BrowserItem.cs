@@ -173,6 +173,20 @@ namespace Lantedor.Platform.Windows.Controls
         /// </summary>
         public virtual ValidFlags MonitoredValidFlags => ValidFlags.Attributes;
 
+        /// <summary>Called when the entity changed in the flags the item watches (<see cref="MonitoredValidFlags"/>).</summary>
+        protected virtual void OnInvalidated(ValidFlags flags)
+        {
+            Update();
+        }
+
+        /// <summary>Shows the entity's name and icon again.</summary>
+        public virtual void Update()
+        {
+            if (m_boEntity != null)
+                Text = m_boEntity.Name;
+            UpdateIcon();
+        }
+
         /// <summary>
         /// Gets the key that orders the item among its siblings and tells it apart from them.
         /// </summary>

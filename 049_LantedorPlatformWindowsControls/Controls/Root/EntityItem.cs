@@ -61,8 +61,15 @@ namespace Lantedor.Platform.Windows.Controls
             if (entity != null)
             {
                 m_type = entity.Type;
-                Name = entity.Name;
+                Name = RetrieveName();
             }
+        }
+
+        /// <summary>The name the item shows for its entity.</summary>
+        protected virtual string RetrieveName()
+        {
+            var entity = Proxy != null && Proxy.EntityManager != null ? Proxy.EntityManager.GetEntity<IBOEntity>(m_guid) : null;
+            return entity != null ? entity.Name : string.Empty;
         }
 
         protected virtual void OnNameChanged()

@@ -18,10 +18,21 @@ namespace Lantedor.Platform.Windows.Controls
             get { return Workspace != null ? Workspace.Proxy : null; }
         }
 
-        public void Initialize(IWorkspace workspace)
+        public virtual void Initialize(IWorkspace workspace)
         {
             Guard.ArgumentNotNull(workspace, "workspace");
             Workspace = workspace;
+            SubscribeProxy();
+        }
+
+        /// <summary>Subscribes the dialog to the proxy's events once it has the workspace.</summary>
+        protected virtual void SubscribeProxy()
+        {
+        }
+
+        /// <summary>Unsubscribes the dialog from the proxy's events when it is disposed.</summary>
+        protected virtual void UnsubscribeProxy()
+        {
         }
 
         public void Dispose()
@@ -34,6 +45,8 @@ namespace Lantedor.Platform.Windows.Controls
         {
             if (disposing)
             {
+                if (Workspace != null)
+                    UnsubscribeProxy();
                 Workspace = null;
             }
         }

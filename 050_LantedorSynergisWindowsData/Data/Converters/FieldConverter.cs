@@ -19,7 +19,7 @@ namespace Lantedor.Synergis.Windows.Data.Converters
         /// <summary>The column whose value is converted.</summary>
         public string FieldName { get; private set; }
 
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        public virtual object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             var row = value as DataRowView;
             if (row != null)
@@ -30,7 +30,7 @@ namespace Lantedor.Synergis.Windows.Data.Converters
             return ConvertValue(value == DBNull.Value ? null : value, targetType, parameter, culture);
         }
 
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        public virtual object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             throw new NotSupportedException();
         }

@@ -76,6 +76,14 @@ namespace Lantedor.Synergis.Windows.Data.Layouts
         /// <summary>Gets whether the page's state is saved with the monitor's layout.</summary>
         public virtual bool IsSerializable => false;
 
+        /// <summary>True for a page the workspace may dispose when it is closed.</summary>
+        public virtual bool IsDisposable => false;
+
+        /// <summary>Called when the page is shown on the monitor.</summary>
+        public virtual void OnActivated(Lantedor.Epsilon.Common.Interfaces.Workspace.IMonitor monitor)
+        {
+        }
+
         /// <summary>Gets the page's view, created on first use.</summary>
         public UIElement View
         {

@@ -55,6 +55,11 @@ namespace Lantedor.Synergis.Tiles.Contents.Extensions
         }
 
         /// <summary>The type of a saved content by its type name, or null when the builder does not make it.</summary>
+        /// <summary>Adds to the query what the contents this extension builds for the entity will read, to load it ahead.</summary>
+        public virtual void FillPrefetchQuery(Lantedor.Sentinel.Common.Interfaces.ReportQuery.IEntityQuery query, Guid entity, int queryId)
+        {
+        }
+
         public virtual Type GetObjectType(string objectTypeName)
         {
             return null;

@@ -10,7 +10,7 @@ namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
     /// A page of a wizard (written from its callers in 049, 039 and 043): its step, the state machine it belongs to,
     /// and the pages before and after it.
     /// </summary>
-    public class WizardPageBase : UserControl, IWizardPage
+    public class WizardPageBase : UserControl, IWizardPage, IDisposable
     {
         private readonly GetPageDelegate m_backPage;
         private readonly GetPageDelegate m_nextPage;
@@ -85,7 +85,23 @@ namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
         }
 
         /// <summary>Fills the page from the wizard's state, before it is first shown (054's initial configuration pages).</summary>
+        /// <summary>Called when the wizard leaves the page.</summary>
+        public virtual void AfterHiding()
+        {
+        }
+
         public virtual void Initialize()
+        {
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        /// <summary>Releases what the page holds (its subscriptions, its controls).</summary>
+        protected virtual void Dispose(bool disposing)
         {
         }
 

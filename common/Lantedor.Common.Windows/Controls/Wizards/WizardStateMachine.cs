@@ -49,10 +49,10 @@ namespace Lantedor.Windows.Controls.Wizards
 
         public virtual IWizard WizardDialog { get; set; }
 
-        public bool ShowWizardDialog { get; set; }
+        public virtual bool ShowWizardDialog { get; set; }
 
         /// <summary>What the wizard was started with (e.g. the selected entity); may be null.</summary>
-        public object InputState { get; set; }
+        public virtual object InputState { get; set; }
 
         /// <summary>What the wizard produced; null until the creation has run.</summary>
         public object Output { get; protected set; }
