@@ -17,7 +17,8 @@ namespace Lantedor.Platform.Windows.Controls.DrillDown
     /// The base of an entity drill-down panel (the modules' [EntityDrillDown] classes for doors, cardholders, units,
     /// cameras, intrusion areas, ...): the entity drilled into, the categories the panel registers (parents, members,
     /// rules), each filled on a worker thread, the entities inserted under each, and the rules deciding what may be
-    /// inserted, removed, navigated to or modified. Here, in 049, beside the category node its overrides take.
+    /// inserted, removed, navigated to or modified. Here, in 049, beside the category node its overrides take (050
+    /// cannot name it); the steps 054's drill-downs override are among these.
     /// </summary>
     public class DrillDownBase
     {
@@ -149,6 +150,18 @@ namespace Lantedor.Platform.Windows.Controls.DrillDown
 
         /// <summary>Called when a directory entity changed; the panel refreshes what shows it.</summary>
         protected virtual void OnEntityInvalidated(object sender, EntityInvalidatedEventArgs e)
+        {
+        }
+
+        /// <summary>The partitions the logged-on user can view; none by default.</summary>
+        protected virtual IList<Guid> RetrieveAllowedPartitions() => new List<Guid>();
+
+        /// <summary>The node of an entity under a category.</summary>
+        protected virtual EntityDrillDownTreeNode BuidEntityTreeNode(Guid category, string entityName, EntityType entityType, Guid entityGuid, IDatastoreProxy proxy)
+            => new EntityDrillDownTreeNode();
+
+        /// <summary>Adds the external systems of the entity given.</summary>
+        protected virtual void PopulateExternalSystem(object o)
         {
         }
 

@@ -173,12 +173,6 @@ namespace Lantedor.Platform.Windows.Controls
         /// </summary>
         public virtual ValidFlags MonitoredValidFlags => ValidFlags.Attributes;
 
-        /// <summary>Called when the entity changed in the flags the item watches (<see cref="MonitoredValidFlags"/>).</summary>
-        protected virtual void OnInvalidated(ValidFlags flags)
-        {
-            Update();
-        }
-
         /// <summary>Shows the entity's name and icon again.</summary>
         public virtual void Update()
         {
@@ -317,7 +311,17 @@ namespace Lantedor.Platform.Windows.Controls
         /// <summary>
         /// Sets the icon from the item's entity type.
         /// </summary>
-        public virtual void UpdateIcon()
+        /// <summary>Called when the item is double-clicked.</summary>
+        public virtual void OnDoubleClick()
+        {
+        }
+
+        /// <summary>Called when fields of the entity the item monitors changed.</summary>
+        protected virtual void OnInvalidated(ValidFlags flags)
+        {
+        }
+
+        public override void UpdateIcon()
         {
             Icon = Type == EntityType.None ? null : ImageProvider.GetImageSource(Extension.GetSmallImage(Type));
         }

@@ -25,12 +25,15 @@ namespace Lantedor.Platform.Windows.Controls
             SubscribeProxy();
         }
 
-        /// <summary>Subscribes the dialog to the proxy's events once it has the workspace.</summary>
+        /// <summary>True when the window closes as the user logs off.</summary>
+        protected virtual bool AutoCloseOnLoggOff => true;
+
+        /// <summary>Attaches the window to the proxy's events; called once the workspace is given.</summary>
         protected virtual void SubscribeProxy()
         {
         }
 
-        /// <summary>Unsubscribes the dialog from the proxy's events when it is disposed.</summary>
+        /// <summary>Detaches the window from the proxy's events; called as the window is disposed.</summary>
         protected virtual void UnsubscribeProxy()
         {
         }
@@ -46,7 +49,9 @@ namespace Lantedor.Platform.Windows.Controls
             if (disposing)
             {
                 if (Workspace != null)
+                {
                     UnsubscribeProxy();
+                }
                 Workspace = null;
             }
         }

@@ -10,7 +10,7 @@ namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
     /// A page of a wizard (written from its callers in 049, 039 and 043): its step, the state machine it belongs to,
     /// and the pages before and after it.
     /// </summary>
-    public class WizardPageBase : UserControl, IWizardPage, IDisposable
+    public class WizardPageBase : UserControl, IWizardPage
     {
         private readonly GetPageDelegate m_backPage;
         private readonly GetPageDelegate m_nextPage;
@@ -94,17 +94,6 @@ namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
         {
         }
 
-        public void Dispose()
-        {
-            Dispose(true);
-            GC.SuppressFinalize(this);
-        }
-
-        /// <summary>Releases what the page holds (its subscriptions, its controls).</summary>
-        protected virtual void Dispose(bool disposing)
-        {
-        }
-
         /// <summary>Puts the page's input into the wizard's state.</summary>
         public virtual void Save()
         {
@@ -136,6 +125,11 @@ namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
             if (StateMachine != null && StateMachine.WizardDialog != null)
                 StateMachine.WizardDialog.IsNextEnabled = IsStateValid;
             StateChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>Releases what the page holds.</summary>
+        protected virtual void Dispose(bool disposing)
+        {
         }
     }
 }

@@ -144,14 +144,19 @@ namespace Lantedor.Synergis.Common.Enumerations
         Holder = Cardholder,
         HoldersGrp = CardholderGroup,
         ConfigurationCardholder = Cardholder,
-        // Named by 039 (the access-control module): badge designs and the access-control zones; AccessPointRule,
-        // BadgeDesign, EntityTypeIOZone, AccessUnit, AccessControlUnitEntity, EntityTypeAccessControlUnit, EntityTypeArea,
+        // Named by 040 (the report tasks).
+        AccessPointRule,
+        GuestCardholder,
+        PhysicalAccessControl,
+        PrimaryCard,
+        VisitorInfo,
+        // Named by 039 (the access-control module): badge designs and the access-control zones; BadgeDesign,
+        // EntityTypeIOZone, AccessUnit, AccessControlUnitEntity, EntityTypeAccessControlUnit, EntityTypeArea,
         // EntityTypeAccessPoint, EntityTypeDevice, CardholderEntity and CredentialHolderGroup are the names some of its
-        // files give to access rules, badges, I/O zones, units, areas, access points, devices, cardholders and their groups.
+        // files give to badges, I/O zones, units, areas, access points, devices, cardholders and their groups.
         Badge,
         HardwareZone,
         IOZone,
-        AccessPointRule = AccessRule,
         BadgeDesign = Badge,
         EntityTypeIOZone = IOZone,
         AccessUnit = AccessControlUnit,
@@ -259,6 +264,47 @@ namespace Lantedor.Synergis.Common.Enumerations
         ReferenceCountValue = 1L << 50,
         Status = 1L << 51,
         StatusFeature = 1L << 52,
+        // Named by 040 (the report tasks): the entity states the reports filter on, then the data groups they
+        // load, pointed at the group above that holds that data.
+        Real = 1L << 53,
+        IsValid = 1L << 54,
+        DisplayInEntityPicker = 1L << 55,
+        DisplayInVisitorTrace = 1L << 56,
+        CheckCredentialValidity = 1L << 57,
+        IDCardReport = 1L << 58,
+        IncludeClearanceInheritedFromCardholder = 1L << 59,
+        RevalidateOnCardholderDateChange = 1L << 60,
+        ShowActivityReport = 1L << 61,
+        ValidFlagIsCurrent = 1L << 62,
+        ValidFlagIsManualValid = 1L << 63,
+        ValidFlagShowInCardholderViews = DisplayInEntityPicker,
+        Minimum = Minimal,
+        Basic = Minimal,
+        Standard = Base,
+        Guid = Entity,
+        Type = Entity,
+        LocalName = Name,
+        Description = Attributes,
+        Parent = ParentGuid,
+        ParentIds = ParentGuid,
+        Partition = ValidPartitions,
+        CustomFields = ValidCustomFields,
+        Picture = VisualUpdated,
+        State = RunningState,
+        AgentStatus = Status,
+        AgentConfiguration = Config,
+        Role = ValidOwners,
+        Manager = ValidOwners,
+        Settings = Configuration,
+        ConfigLoaded = Configuration,
+        TimeProfileLoaded = Configuration,
+        DetailedDataLoaded = MyValid,
+        CredentialInformation = MyValid,
+        CredentialLoaded = MyValid,
+        Children = MyScope,
+        Members = MyScope,
+        Groups = MyScope,
+        RelationshipInformation = MyScope,
     }
 
     /// <summary>Kinds of client or server applications connected to the Directory.</summary>
@@ -313,6 +359,11 @@ namespace Lantedor.Synergis.Common.Enumerations
         CardIssuance,
         CardLost,
         CardReturn,
+        // Named by 040 (the report tasks).
+        CLPRequestApproved,
+        CLPRequestDenied,
+        CLPRequestExpired,
+        CLPRequestPending,
     }
 
     /// <summary>Event types of the platform; NoEvent marks a trail entry that no event produced.</summary>
@@ -444,6 +495,21 @@ namespace Lantedor.Synergis.Common.Enumerations
         BookmarkDeleted,
         BookmarkStarted,
         BookmarkStopped,
+        // Named by 040 (the report tasks).
+        AccessDeniedBecauseExpiredTime,
+        AccessDeniedBecauseNotActiveYet,
+        AccessDeniedOfflineMode,
+        AccessGrantedToMulticredentialInOfflineMode,
+        CardholderChange,
+        CommandStatusChanged,
+        CredentialDetected,
+        DownloadAccessPoint,
+        DownloadArea,
+        DownloadDoor,
+        Hello,
+        HoldDownStateChanged,
+        IdleEvent,
+        IncompleteRequest,
     }
 
     /// <summary>Lock held on a PTZ camera. Unlocked is the default: a camera nobody holds.</summary>

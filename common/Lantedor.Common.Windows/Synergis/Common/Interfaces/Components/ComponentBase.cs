@@ -26,7 +26,6 @@ namespace Lantedor.Synergis.Common.Interfaces.Components
             GC.SuppressFinalize(this);
         }
 
-        /// <summary>Releases what the component holds (its views, its subscriptions).</summary>
         protected virtual void Dispose(bool disposing)
         {
         }

@@ -1,16 +1,20 @@
-using System;
 using System.Collections.Generic;
-
+using System;
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 {
-    /// <summary>An access rule: the cardholders it grants or denies on its schedule.</summary>
+    /// <summary>An access rule: who may pass which access points, and when.</summary>
     public interface IBOAccessPointRule : IBOEntity
     {
-        /// <summary>True when the rule grants access, false when it denies it.</summary>
-        bool Positive { get; set; }
-
-        void AddCardholder(Guid cardholder);
-
-        void RemoveCardholder(Guid cardholder);
+        /// <summary>True for a rule that grants access, false for one that denies it.</summary>
+        bool Positive { get; }
+        /// <summary>The schedule the rule applies in.</summary>
+        Guid Schedule { get; }
+        List<Guid> AccessPoint { get; }
+        /// <summary>The cardholders and groups named by the rule.</summary>
+        List<Guid> Cardholders { get; }
+        /// <summary>The cardholders and groups the rule applies to (Guids.AllCardholders for everyone).</summary>
+        List<Guid> AllCardholders { get; }
+        /// <summary>The cardholders the rule applies to, groups expanded when asked.</summary>
+        IEnumerable<Guid> GetAllCardholder(bool expandGroups);
     }
 }

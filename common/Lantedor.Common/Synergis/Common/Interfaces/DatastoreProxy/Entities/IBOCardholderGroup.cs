@@ -1,13 +1,14 @@
-using System;
 using System.Collections.Generic;
-
+using System;
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 {
-    /// <summary>A cardholder group: its member cardholders and groups.</summary>
+    /// <summary>A group of cardholders.</summary>
     public interface IBOCardholderGroup : IBOEntity
     {
-        void AddChild(Guid child);
+        /// <summary>Adds the groups under this one, at every depth.</summary>
+        void GetAllChildren(ISet<Guid> children);
 
-        void RemoveChild(Guid child);
+        /// <summary>The permission level (threat levels let through only the levels up to theirs); int.MaxValue for none of its own.</summary>
+        int AccessPermissionLevel { get; }
     }
 }

@@ -1,21 +1,16 @@
-using System;
 using Lantedor.Synergis.Common.Enumerations;
-
+using System;
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 {
-    /// <summary>A credential entity (a card, a PIN, a plate) as the client modules read and change it.</summary>
+    /// <summary>A credential (card, PIN, plate) and the cardholder it is assigned to.</summary>
     public interface IBOCredential : IBOEntity
     {
-        /// <summary>The cardholder or visitor the credential is assigned to; empty when unassigned.</summary>
-        Guid Cardholder { get; set; }
-
-        AccessStatus AccessStatus { get; set; }
-
-        DateTime ActivationDate { get; set; }
-
-        DateTime ExpirationDate { get; set; }
-
-        /// <summary>The credential's encoded identifier as the directory stores it.</summary>
-        string XmlData { get; set; }
+        /// <summary>The cardholder the credential is assigned to; Guid.Empty when none.</summary>
+        Guid Cardholder { get; }
+        Lantedor.AccessControl.Credentials.ICredential Credential { get; }
+        Lantedor.Sentinel.Common.Interfaces.Credentials.CredentialType CredentialType { get; }
+        AccessStatus AccessStatus { get; }
+        DateTime ActivationDate { get; }
+        DateTime? ExpirationDate { get; }
     }
 }
