@@ -1,0 +1,56 @@
+using System.Linq;
+using System.Windows;
+using Lantedor.Epsilon.Common.Interfaces.Workspace;
+using Lantedor.Sentinel.Common.Interfaces.DeviceExtension;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+
+namespace Lantedor.Epsilon.ModuleAccessControl.DeviceStatus.DeviceConfigurationEditor
+{
+    /// <summary>
+    /// The base of the presenters of the device editors (VertX and SMC inputs, outputs and readers): the device edited,
+    /// the interface module and access-control unit it hangs under (read through its parents), the unit extension's
+    /// descriptor, whether the user may edit, and whether anything changed. Written from its six subclasses.
+    /// </summary>
+    public abstract class BaseDevicePresenter : DependencyObject
+    {
+        public IWorkspace Workspace { get; private set; }
+
+        public IDatastoreProxy Proxy => Workspace?.Proxy;
+
+        public IBODevice Device { get; private set; }
+
+        /// <summary>The interface module the device is on; null for a device of the unit itself.</summary>
+        public IBOInterfaceModule InterfaceModule { get; protected set; }
+
+        /// <summary>The access-control unit the device (or its interface module) belongs to.</summary>
+        public IBOAccessControlUnit AccessControlUnit { get; protected set; }
+
+        /// <summary>The unit extension's description of the unit, which the editors read their limits from.</summary>
+        public IDeviceExtensionDescriptor DeviceExtensionDescriptor { get; protected set; }
+
+        public bool HasPrivilegeToEdit { get; private set; }
+
+        /// <summary>True once a value of the editor changed; the editor saves only then.</summary>
+        public bool IsDirty { get; set; }
+
+        public virtual void Initialize(IWorkspace workspace, IBODevice device, bool hasPrivilegeToEdit)
+        {
+            Workspace = workspace;
+            Device = device;
+            HasPrivilegeToEdit = hasPrivilegeToEdit;
+            var manager = Proxy?.EntityManager;
+            if (manager == null || device == null)
+                return;
+            InterfaceModule = device.Parents.Select(p => manager.GetEntity<IBOInterfaceModule>(p)).FirstOrDefault(m => m != null);
+            IBOEntity owner = (IBOEntity)InterfaceModule ?? device;
+            AccessControlUnit = owner.Parents.Select(p => manager.GetEntity<IBOAccessControlUnit>(p)).FirstOrDefault(u => u != null);
+        }
+
+        /// <summary>Marks the editor as changed.</summary>
+        public void OnPropertyChanged()
+        {
+            IsDirty = true;
+        }
+    }
+}

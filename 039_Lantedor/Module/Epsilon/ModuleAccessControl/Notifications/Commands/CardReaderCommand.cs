@@ -1,0 +1,37 @@
+using System;
+using System.Windows.Media;
+using Lantedor.Epsilon.Common.Interfaces.Workspace;
+
+namespace Lantedor.Epsilon.ModuleAccessControl.Notifications.Commands
+{
+    /// <summary>
+    /// A task the card reader tray's popup offers for the credential just read (open the cardholder, check a visitor
+    /// out, return the card, ...): its image and text, the entity it acts on, and whether and how it runs.
+    /// </summary>
+    public abstract class CardReaderCommand
+    {
+        protected CardReaderCommand(IWorkspace workspace, Guid entity)
+        {
+            Workspace = workspace;
+            Entity = entity;
+        }
+
+        public IWorkspace Workspace { get; }
+
+        /// <summary>The cardholder, visitor or credential the task acts on; empty when it acts on none.</summary>
+        public Guid Entity { get; }
+
+        public ImageSource ImageSource { get; protected set; }
+
+        public string Text { get; protected set; }
+
+        public abstract bool CanExecute();
+
+        public abstract void Execute();
+
+        public override string ToString()
+        {
+            return Text;
+        }
+    }
+}
