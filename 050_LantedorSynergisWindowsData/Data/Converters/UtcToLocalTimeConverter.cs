@@ -6,7 +6,7 @@ using System.Windows.Data;
 namespace Lantedor.Synergis.Windows.Data.Converters
 {
     /// <summary>Shows a time the Directory stores in UTC as local time.</summary>
-    public sealed class UtcToLocalTimeConverter : IValueConverter
+    public class UtcToLocalTimeConverter : IValueConverter
     {
         /// <summary>The workspace's time zone service the converter was given; times show in the machine's zone.</summary>
         public Lantedor.Synergis.Common.Interfaces.Services.ITimeZoneService TimeZoneService { get; private set; }
@@ -16,7 +16,7 @@ namespace Lantedor.Synergis.Windows.Data.Converters
             TimeZoneService = timeZoneService;
         }
 
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        public virtual object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             if (value is DateTime)
             {
@@ -27,7 +27,7 @@ namespace Lantedor.Synergis.Windows.Data.Converters
             return value;
         }
 
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        public virtual object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             throw new NotSupportedException();
         }

@@ -1,0 +1,52 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Lantedor.Platform.Windows.Controls
+{
+    /// <summary>Two controls side by side with a splitter between them that the user drags.</summary>
+    public class VerticalSplitter : ContentControl
+    {
+        public static readonly DependencyProperty LeftControlProperty =
+            DependencyProperty.Register(nameof(LeftControl), typeof(UIElement), typeof(VerticalSplitter), new PropertyMetadata(null, OnPartChanged));
+
+        public static readonly DependencyProperty RightControlProperty =
+            DependencyProperty.Register(nameof(RightControl), typeof(UIElement), typeof(VerticalSplitter), new PropertyMetadata(null, OnPartChanged));
+
+        private readonly ContentPresenter m_left = new ContentPresenter();
+        private readonly ContentPresenter m_right = new ContentPresenter();
+
+        public VerticalSplitter()
+        {
+            var grid = new Grid();
+            grid.ColumnDefinitions.Add(new ColumnDefinition());
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            grid.ColumnDefinitions.Add(new ColumnDefinition());
+            var splitter = new GridSplitter { Width = 5, HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Stretch };
+            Grid.SetColumn(splitter, 1);
+            Grid.SetColumn(m_right, 2);
+            grid.Children.Add(m_left);
+            grid.Children.Add(splitter);
+            grid.Children.Add(m_right);
+            Content = grid;
+        }
+
+        public UIElement LeftControl
+        {
+            get { return (UIElement)GetValue(LeftControlProperty); }
+            set { SetValue(LeftControlProperty, value); }
+        }
+
+        public UIElement RightControl
+        {
+            get { return (UIElement)GetValue(RightControlProperty); }
+            set { SetValue(RightControlProperty, value); }
+        }
+
+        private static void OnPartChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var splitter = (VerticalSplitter)d;
+            splitter.m_left.Content = splitter.LeftControl;
+            splitter.m_right.Content = splitter.RightControl;
+        }
+    }
+}
