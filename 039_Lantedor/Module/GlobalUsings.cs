@@ -4,3 +4,5 @@ global using IBOAccessControlUnit = Lantedor.Sentinel.Common.Interfaces.XmlBusin
 // The credential its files name from Lantedor.Sentinel.Common.Interfaces.Credentials is the one credential interface
 // the readers' credentials (TUndecodedWiegand) implement.
 global using ICredential = Lantedor.AccessControl.Credentials.ICredential;
+// The event data of the search controls' query, which its files name without importing the directory's event namespace.
+global using BeforeQueryLaunchedEventArgs = Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs.BeforeQueryLaunchedEventArgs;

@@ -44,6 +44,12 @@ namespace Lantedor.Platform.Windows.Controls
         /// <summary>Raised when another entity is chosen.</summary>
         public event EventHandler SelectionChanged;
 
+        /// <summary>Raised after the browser's list was filled again.</summary>
+        public event EventHandler Refreshed;
+
+        /// <summary>Raised with the query of the browser's search before it is sent, so that it can be constrained.</summary>
+        public event EventHandler<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs.BeforeQueryLaunchedEventArgs> BeforeQueryLaunched;
+
         /// <summary>Gets the entity types browsed.</summary>
         public EntityTypeCollection EntityTypes => m_browser.EntityTypes;
 
@@ -88,6 +94,7 @@ namespace Lantedor.Platform.Windows.Controls
         /// <summary>Called when the browser's list was filled again.</summary>
         protected virtual void OnBrowserRefreshed(IAsyncResult ar)
         {
+            Refreshed?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>Called when the user cleared the browser's selection.</summary>

@@ -58,6 +58,16 @@ namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
             get { return Step.Title; }
         }
 
+        public static readonly System.Windows.DependencyProperty SpecificParentProperty =
+            System.Windows.DependencyProperty.Register(nameof(SpecificParent), typeof(Guid), typeof(WizardPageBase), new System.Windows.PropertyMetadata(Guid.Empty));
+
+        /// <summary>The entity the page's new entity goes under (a partition); empty for the default one.</summary>
+        public Guid SpecificParent
+        {
+            get { return (Guid)GetValue(SpecificParentProperty); }
+            set { SetValue(SpecificParentProperty, value); }
+        }
+
         public virtual bool IsStateValid
         {
             get { return true; }
