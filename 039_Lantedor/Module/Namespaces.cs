@@ -137,7 +137,6 @@ namespace Lantedor.Sentinel.Common.DataSet.Event2ActionQuery { }
 namespace Lantedor.Sentinel.Common.EntityDesigners { }
 namespace Lantedor.Sentinel.Common.Enumerations.DataModel { }
 namespace Lantedor.Sentinel.Common.Enumerations.EntityForm { }
-namespace Lantedor.Sentinel.Common.Enumerations.Images { }
 namespace Lantedor.Sentinel.Common.Enumerations.Resources { }
 namespace Lantedor.Sentinel.Common.Enums { }
 namespace Lantedor.Sentinel.Common.Interfaces.Client { }
@@ -185,7 +184,6 @@ namespace Lantedor.Synergis.Common.Base { }
 namespace Lantedor.Synergis.Common.Business.Entities.Extensions { }
 namespace Lantedor.Synergis.Common.Caching { }
 namespace Lantedor.Synergis.Common.Comparers { }
-namespace Lantedor.Synergis.Common.Config.Define { }
 namespace Lantedor.Synergis.Common.Config.Event { }
 namespace Lantedor.Synergis.Common.Config.Exceptions { }
 namespace Lantedor.Synergis.Common.DataSet.Entities { }

@@ -14,7 +14,7 @@ namespace Lantedor.Synergis.Tiles.Contents.Extensions
     /// A builder of tile contents, for one kind of entity or event: the workspace asks each builder, by priority,
     /// for the content of what is dropped on or sent to a tile; a builder that does not know it answers null.
     /// </summary>
-    public class ContentBuilderExtensionBase
+    public class ContentBuilderExtensionBase : Lantedor.Epsilon.Common.Interfaces.Extensibility.IContentBuilderExtension
     {
         public Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace Workspace { get; private set; }
 

@@ -1,0 +1,9 @@
+namespace Lantedor.AccessControl.Common.Enumerations
+{
+    /// <summary>How a Mercury reader's LED is driven (written from 039's SMC reader editor).</summary>
+    public enum LedDriveMode
+    {
+        AnsiWiegand,
+        SecureCustom,
+    }
+}
