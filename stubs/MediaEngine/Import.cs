@@ -1,8 +1,9 @@
 // Part of the media engine stand-in: what 051's media file import and test archive generation
-// call of the engine — the archive file writer, the media file reader, the RTP packetizers and
-// frame builder, the video generators. The engine's codecs and its archive format are not
-// rebuilt: files here are the stand-in's G64 layout (see Export.cs: "G64S", then each frame's UTC
-// ticks, length and bytes), the reader reads that layout, a packetizer cuts a frame into RTP
+// call of the engine — the media file reader, the RTP packetizers and frame builder, the video
+// generators. The engine's codecs and its archive format are not rebuilt: files here are the
+// stand-in's G64 layout (see Export.cs: "G64S", then each frame's UTC ticks, length and bytes;
+// its writer with the file's header and its readers are in common/Lantedor.Common/Video/IO,
+// beside ArchiveFile, which 052 and 056 call too), the reader reads that layout, a packetizer cuts a frame into RTP
 // packets of at most 1400 bytes, the builder joins packets into frames at the marker bit, and the
 // generators write frames of a counter's bytes at the frame rate asked for.
 using System;
@@ -14,30 +15,10 @@ using Lantedor.Media.Events;
 using Lantedor.Memory;
 using Lantedor.Net.Streaming.Rtp;
 using Lantedor.Video.IO;
+using Lantedor.Video.IO.Helpers;
 
 namespace Lantedor.Video.IO
 {
-    public class OCTimeZoneInfo
-    {
-        public ushort[] DaylightDate { get; set; }
-        public ushort[] StandardDate { get; set; }
-        public ulong TimezoneIndex { get; set; }
-    }
-
-    /// <summary>What an archive file holds: its source and the time zone of its camera.</summary>
-    public class G64FileInfo
-    {
-        public Guid CollectionGuid { get; set; }
-        public string CollectionName { get; set; }
-        public Guid EncoderGuid { get; set; }
-        public string EncoderName { get; set; }
-        public Guid UsageGuid { get; set; }
-        public Guid OriginGuid { get; set; }
-        public Guid MediaTypeGuid { get; set; }
-        public OCTimeZoneInfo OcTimeZoneInfo { get; set; }
-        public bool Encrypted { get; set; }
-    }
-
     public class VideoRotation
     {
         public VideoRotation(int angle)
@@ -46,86 +27,6 @@ namespace Lantedor.Video.IO
         }
 
         public int Angle { get; }
-    }
-
-    /// <summary>One frame to write: its RTP packets and time.</summary>
-    public sealed class G64FrameInfo : IDisposable
-    {
-        public G64FrameInfo(RtpFrame frame)
-        {
-            Frame = frame;
-            FrameTime = frame.Count > 0 ? frame[0].Buffer.FrameTime : DateTime.MinValue;
-        }
-
-        public G64FrameInfo(IEnumerable<RtpPacket> packets) : this(new RtpFrame(null, packets))
-        {
-        }
-
-        public RtpFrame Frame { get; }
-        public DateTime FrameTime { get; set; }
-        public bool KeyFrame { get; set; }
-        public VideoCompressionType CompressionType { get; set; }
-
-        /// <summary>Drops what a database time cannot hold (below the millisecond).</summary>
-        public void AdjustFrameTimeToSqlTime()
-        {
-            FrameTime = new DateTime(FrameTime.Ticks - FrameTime.Ticks % TimeSpan.TicksPerMillisecond, FrameTime.Kind);
-        }
-
-        /// <summary>The frame's payload: the packets' payloads in order.</summary>
-        public byte[] Payload()
-        {
-            return Frame.SelectMany(p => p.Buffer.Data.Skip(p.PayloadOffset).Take(p.PayloadSize)).ToArray();
-        }
-
-        public void Dispose()
-        {
-            Frame.Dispose();
-        }
-    }
-
-    public interface IG64FileWriter : IDisposable
-    {
-        /// <summary>Writes the frame; answers the bytes written.</summary>
-        uint AddFrame(G64FrameInfo frame);
-        void Close();
-    }
-
-    public sealed class G64FileWriter : IG64FileWriter
-    {
-        private BinaryWriter m_writer;
-
-        public G64FileWriter(string path, G64FileInfo info)
-        {
-            Path = path;
-            Info = info;
-            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(path)));
-            m_writer = new BinaryWriter(File.Create(path));
-            m_writer.Write(new[] { (byte)'G', (byte)'6', (byte)'4', (byte)'S' });
-        }
-
-        public string Path { get; }
-        public G64FileInfo Info { get; }
-
-        public uint AddFrame(G64FrameInfo frame)
-        {
-            var payload = frame.Payload();
-            m_writer.Write(frame.FrameTime.ToUniversalTime().Ticks);
-            m_writer.Write(payload.Length);
-            m_writer.Write(payload);
-            return (uint)payload.Length + 12;
-        }
-
-        public void Close()
-        {
-            m_writer?.Dispose();
-            m_writer = null;
-        }
-
-        public void Dispose()
-        {
-            Close();
-        }
     }
 }
 
@@ -228,8 +129,14 @@ namespace Lantedor.Media.Packetizers
         {
             m_pool = pool;
             m_clock = new RtpTimeComputer(clockRate);
-            m_payloadType = mediaType == Lantedor.Sentinel.Common.Config.Enumerations.StreamingType.Mjpeg ? 26 : 96;
+            m_payloadType = Lantedor.Net.Streaming.Rtp.PayloadTypeHelper.GetPayloadType(mediaType);
             return true;
+        }
+
+        /// <summary>Opens the output for a stream that starts at the date, with its own buffers (051's media file import).</summary>
+        public bool OpenRTPOutput(Guid mediaType, DateTime startDate, long rtpClock, int width, int height, int pixelFormat)
+        {
+            return OpenRTPOutput(mediaType, (int)rtpClock, new MemoryBufferPool("RtpPacketizer"));
         }
 
         public void SetSDP(string sdp) => Sdp = sdp;
@@ -267,6 +174,12 @@ namespace Lantedor.Media.Packetizers
     }
 
     public class RtpPacketizer : RtpPacketizerBase
+    {
+        protected override int PacketPayloadSize(int frameSize) => MaximumPayload;
+    }
+
+    /// <summary>H.264 frames cut like the others (the stand-in does not split NAL units).</summary>
+    public class H264RtpPacketizer : RtpPacketizerBase
     {
         protected override int PacketPayloadSize(int frameSize) => MaximumPayload;
     }
@@ -330,29 +243,35 @@ namespace Lantedor.Media.Packetizers
 
 namespace Lantedor.Media.Metadata
 {
-    /// <summary>A metadata frame (such as an encryption key frame) as bytes to packetize.</summary>
-    public class MetadataFrame
+    /// <summary>Cuts a metadata frame into RTP packets (payload type 98, at most 1400 bytes each, the last marked), numbered on from the index.</summary>
+    public sealed class MetadataFramePacketizer
     {
-        public MetadataFrame(byte[] data)
+        private readonly IBufferPool m_pool;
+        private ushort m_sequence;
+
+        public MetadataFramePacketizer(IBufferPool pool, string name, ushort sequenceIndex)
         {
-            Data = data;
+            m_pool = pool;
+            Name = name;
+            m_sequence = sequenceIndex;
         }
 
-        public byte[] Data { get; }
-    }
-}
+        public string Name { get; }
 
-namespace Lantedor.Video.IO.Metadata.EncryptionSpecificTypes
-{
-    /// <summary>An encryption key as stored in an archive: encrypted with the archive's certificate.</summary>
-    public class EncryptionKeyInfo
-    {
-        public EncryptionKeyInfo(byte[] encryptedKey)
+        public event EventHandler<RtpPacketReceivedEventArgs> DataPacketReady;
+
+        public void Packetize(MetadataFrame frame)
         {
-            EncryptedKey = encryptedKey;
+            var data = frame.Data ?? new byte[0];
+            for (int offset = 0; offset < data.Length || offset == 0; offset += Lantedor.Media.Packetizers.RtpPacketizerBase.MaximumPayload)
+            {
+                var count = Math.Min(Lantedor.Media.Packetizers.RtpPacketizerBase.MaximumPayload, data.Length - offset);
+                var last = offset + count >= data.Length;
+                DataPacketReady?.Invoke(this, new RtpPacketReceivedEventArgs(RtpPacket.Create(m_pool, 98, last, m_sequence++, frame.RtpTimestamp, 0, data, offset, count, frame.FrameTime)));
+                if (last)
+                    break;
+            }
         }
-
-        public byte[] EncryptedKey { get; }
     }
 }
 
@@ -476,6 +395,54 @@ namespace Lantedor.VideoGeneration
 
         public void Dispose()
         {
+        }
+    }
+}
+
+namespace Lantedor.VideoGeneration.Scenarios
+{
+    /// <summary>
+    /// The pictures of a generated camera: a clock face showing each frame's time, drawn at a size
+    /// that the bit rate and frame rate allow (at most one picture per frame of the duration).
+    /// </summary>
+    public sealed class AnalogClockScenario
+    {
+        private readonly int m_size;
+        private readonly long m_maximumFrames;
+        private long m_frames;
+
+        public AnalogClockScenario(int bitRate, int frameRate, TimeSpan duration)
+        {
+            // About one bit per pixel of JPEG: the side of a square picture of bitRate / frameRate bits.
+            m_size = Math.Max(64, Math.Min(640, (int)Math.Sqrt(Math.Max(1, bitRate / Math.Max(1, frameRate)))));
+            m_maximumFrames = Math.Max(1, (long)Math.Ceiling(duration.TotalSeconds * Math.Max(1, frameRate)));
+        }
+
+        public bool TryGetNextFrame(DateTime frameTime, out System.Drawing.Bitmap bitmap)
+        {
+            bitmap = null;
+            if (m_frames >= m_maximumFrames)
+                return false;
+            m_frames++;
+            bitmap = new System.Drawing.Bitmap(m_size, m_size);
+            using (var graphics = System.Drawing.Graphics.FromImage(bitmap))
+            {
+                graphics.Clear(System.Drawing.Color.White);
+                var centre = m_size / 2f;
+                graphics.DrawEllipse(System.Drawing.Pens.Black, 2, 2, m_size - 4, m_size - 4);
+                var time = frameTime.ToLocalTime().TimeOfDay;
+                Hand(graphics, centre, (time.TotalHours % 12) / 12, 0.5f);
+                Hand(graphics, centre, (time.TotalMinutes % 60) / 60, 0.75f);
+                Hand(graphics, centre, (time.TotalSeconds % 60) / 60, 0.9f);
+            }
+            return true;
+        }
+
+        private static void Hand(System.Drawing.Graphics graphics, float centre, double turn, float length)
+        {
+            var angle = turn * 2 * Math.PI;
+            graphics.DrawLine(System.Drawing.Pens.Black, centre, centre,
+                centre + (float)(Math.Sin(angle) * centre * length), centre - (float)(Math.Cos(angle) * centre * length));
         }
     }
 }

@@ -202,7 +202,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Wizards.AccessControlUnit
 		/// <param name="nextPage">Method returning the reference to the next page in the wizard.</param>
 		/// <param name="deviceExtensionManager">The device extension manager.</param>
 		// ReSharper disable once TooManyDependencies
-		public UnitInfoPage(Lantedor.Windows.Controls.Wizards.WizardStateMachine wizardStateMachine, Lantedor.Windows.Controls.Wizards.WizardPageBase.GetPageDelegate backPage, Lantedor.Windows.Controls.Wizards.WizardPageBase.GetPageDelegate nextPage, IDeviceExtensionManager deviceExtensionManager)
+		public UnitInfoPage(Lantedor.Windows.Controls.Wizards.WizardStateMachine wizardStateMachine, Lantedor.Windows.Controls.Wizards.GetPageDelegate backPage, Lantedor.Windows.Controls.Wizards.GetPageDelegate nextPage, IDeviceExtensionManager deviceExtensionManager)
             : base(wizardStateMachine, backPage, nextPage)
 		{
 			m_deviceExtensionManager = deviceExtensionManager;
