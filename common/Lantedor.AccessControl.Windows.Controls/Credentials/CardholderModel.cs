@@ -1,7 +1,11 @@
 using System;
+using System.Linq;
 using System.Windows;
+using Lantedor.Sentinel.DSProxy.BO;
 using Lantedor.Platform.Windows.Controls.Model;
 using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.Entities.Models;
 
 namespace Lantedor.AccessControl.Windows.Controls.Credentials
@@ -41,6 +45,18 @@ namespace Lantedor.AccessControl.Windows.Controls.Credentials
         public DateTime ExpirationDate { get; set; }
 
         public byte[] Picture { get; set; }
+
+        /// <summary>"Area (time)" of the area the cardholder last entered, from the areas' people counts; empty when none counts the cardholder (040's cardholder status report).</summary>
+        public static string GetLastAccessInformation(IDatastoreProxy proxy, IBOCardholder cardholder)
+        {
+            var last = proxy.EntityManager.GetEntityList(EntityType.Area)
+                .Select(id => proxy.EntityManager.GetEntity<TBOArea>(id))
+                .Where(area => area != null && area.PeopleCount != null)
+                .SelectMany(area => area.PeopleCount.Where(record => record.Cardholder == cardholder.EntityGuid).Select(record => new { area, record }))
+                .OrderByDescending(entry => entry.record.LastAccess)
+                .FirstOrDefault();
+            return last == null ? string.Empty : string.Format("{0} ({1})", last.area.Name, last.record.LastAccess.ToLocalTime());
+        }
 
         /// <summary>True when the cardholder's activation comes before its expiration (or it has none).</summary>
         public bool IsRangeValid()
