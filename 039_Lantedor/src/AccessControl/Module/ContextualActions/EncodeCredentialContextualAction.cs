@@ -15,6 +15,7 @@ namespace Lantedor.AccessControl.Module.ContextualActions
     using Lantedor.Synergis.Common.Enumerations;
     using Lantedor.Synergis.Common.Interfaces.Components;
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+    using IWorkspace = Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
 
     /// <summary>
     /// Contextual action to encode a credential.

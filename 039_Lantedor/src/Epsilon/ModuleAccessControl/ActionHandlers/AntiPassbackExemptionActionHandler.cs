@@ -3,6 +3,7 @@ using Lantedor.Epsilon.ModuleAccessControl.ActionHandlers;
 using Lantedor.Epsilon.ModuleGeneral.ActionHandlers;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Routables.Actions;
+using Action = Lantedor.Synergis.Routables.Actions.Action;
 
 namespace Lantedor.Epsilon.ModuleAccessControl.ActionHandlers
 {

@@ -3,6 +3,7 @@ using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Routables.Actions;
 using System;
 using Lantedor.Synergis.Windows.Data;
+using Action = Lantedor.Synergis.Routables.Actions.Action;
 
 namespace Lantedor.Epsilon.ModuleAccessControl.ActionHandlers
 {

@@ -11,6 +11,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Services
     using Lantedor.Workspace;
     using Lantedor.Workspace.Services;
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+    using IWorkspace = Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
 
     public sealed class BadgeService : IBadgeService
     {

@@ -21,6 +21,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Services
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+    using IWorkspace = Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
     using Lantedor.Synergis.Routables;
     using Lantedor.Synergis.Routables.Events;
     using Lantedor.Windows.Data.Diagnostics;

@@ -14,6 +14,12 @@ namespace Lantedor.Synergis.Common.Interfaces.Actions
             Usage = usage;
         }
 
+        /// <summary>The editor of the action type in every usage.</summary>
+        public ActionControlAttribute(ActionType actionType)
+            : this(actionType, ActionUsage.All)
+        {
+        }
+
         public ActionType ActionType { get; private set; }
 
         public ActionUsage Usage { get; private set; }

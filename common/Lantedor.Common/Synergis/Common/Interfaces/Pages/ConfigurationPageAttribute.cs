@@ -1,6 +1,7 @@
 // Written from its callers in 049 (ConfigurationPage builds its navigation bar and entity support from it).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Lantedor.Synergis.Common.Config;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
@@ -38,6 +39,15 @@ namespace Lantedor.Synergis.Common.Interfaces.Pages
                         m_supportedRoleTypes.AddRange(roles.RoleTypes);
                 }
             }
+        }
+
+        /// <summary>A page of the given sub-tasks and entity types (039's access-control task names both).</summary>
+        public ConfigurationPageAttribute(params object[] subTasksAndEntityTypes)
+            : this((subTasksAndEntityTypes ?? new object[0]).OfType<SubTask>().ToArray())
+        {
+            foreach (EntityType entityType in (subTasksAndEntityTypes ?? new object[0]).OfType<EntityType>())
+                if (!m_supportedEntityTypes.Contains(entityType))
+                    m_supportedEntityTypes.Add(entityType);
         }
 
         /// <summary>Gets the entity types the page configures.</summary>
