@@ -33,5 +33,31 @@ namespace Lantedor.Sentinel.Credentials
         {
             return Name;
         }
+
+        /// <summary>A parity bit of the format as the format holds it (the editor's <see cref="Credentials.ParityCheck"/> frozen).</summary>
+        public sealed class ParityCheck
+        {
+            public ParityCheck(int parityPosition, Credentials.ParityCheck.Type parityType, int priority, string mask)
+            {
+                ParityPosition = parityPosition;
+                ParityType = parityType;
+                Priority = priority;
+                Mask = mask;
+            }
+
+            public int ParityPosition { get; }
+
+            public Credentials.ParityCheck.Type ParityType { get; }
+
+            public int Priority { get; }
+
+            public string Mask { get; }
+
+            /// <summary>The format's parity bit of the editor's one.</summary>
+            public static ParityCheck ofMutable(Credentials.ParityCheck parityCheck)
+            {
+                return new ParityCheck(parityCheck.ParityPosition, parityCheck.ParityType, parityCheck.Priority, parityCheck.Mask);
+            }
+        }
     }
 }
