@@ -16,7 +16,7 @@ namespace Lantedor.Platform.Interfaces.Maps
 
         bool IsAlarmNotification { get; }
 
-        void Initialize(IWorkspace workspace, IMapObjectView view, IMapHost mapHost);
+        void Initialize(Lantedor.Workspace.IWorkspace workspace, IMapObjectView view, IMapHost mapHost);
 
         /// <summary>Shows an event's fields.</summary>
         void Update(FieldsCollection content, IMapObjectView view);
