@@ -61,6 +61,9 @@ namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
         public static readonly System.Windows.DependencyProperty SpecificParentProperty =
             System.Windows.DependencyProperty.Register(nameof(SpecificParent), typeof(Guid), typeof(WizardPageBase), new System.Windows.PropertyMetadata(Guid.Empty));
 
+        /// <summary>The item the page works on (a door being defined); null when the page works on none.</summary>
+        public virtual IFlyweight Flyweight { get; set; }
+
         /// <summary>The entity the page's new entity goes under (a partition); empty for the default one.</summary>
         public Guid SpecificParent
         {
