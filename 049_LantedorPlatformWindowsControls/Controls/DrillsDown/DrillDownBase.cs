@@ -87,13 +87,13 @@ namespace Lantedor.Synergis.Windows.Data.DrillsDown
         }
 
         /// <summary>A category shown with an image; its populate method gets the category's id.</summary>
-        protected Guid RegisterCategory(string text, Lantedor.Sentinel.Common.Enumerations.Images.SmallImage image, Action<object> populate)
+        protected Guid RegisterCategory(string text, Lantedor.Sentinel.Common.Enumerations.Images.SmallImage image, System.Threading.WaitCallback populate)
         {
             return Register(new CategoryDrillDownTreeNode(text, image, false), populate);
         }
 
         /// <summary>A category of entities of a type, which takes the entities of the filter's types.</summary>
-        protected Guid RegisterCategory(string text, EntityType type, Action<object> populate, params EntityType[] entityTypeFilter)
+        protected Guid RegisterCategory(string text, EntityType type, System.Threading.WaitCallback populate, params EntityType[] entityTypeFilter)
         {
             var category = new CategoryDrillDownTreeNode(text, type, true);
             foreach (var filter in entityTypeFilter)
@@ -101,9 +101,9 @@ namespace Lantedor.Synergis.Windows.Data.DrillsDown
             return Register(category, populate);
         }
 
-        private Guid Register(CategoryDrillDownTreeNode category, Action<object> populate)
+        private Guid Register(CategoryDrillDownTreeNode category, System.Threading.WaitCallback populate)
         {
-            category.ThreadProc = state => populate(state);
+            category.ThreadProc = populate;
             Categories.Add(category);
             return category.Category;
         }
@@ -121,6 +121,55 @@ namespace Lantedor.Synergis.Windows.Data.DrillsDown
                     continue;
                 node.Items.Add(BuidEntityTreeNode(category, entity.Name, entity.Type, entityGuid, Proxy));
             }
+        }
+
+        /// <summary>The entities listed under the category.</summary>
+        protected virtual List<Guid> GetInsertedEntities(CategoryDrillDownTreeNode oCatNode)
+        {
+            return oCatNode.Items.OfType<EntityDrillDownTreeNode>().Select(n => n.EntityGuid).ToList();
+        }
+
+        /// <summary>Adds what the search for entities to insert into the category must not offer (those listed there).</summary>
+        public virtual void AddExcludedItem(CategoryDrillDownTreeNode oCatNode, List<Guid> excludedItems)
+        {
+            foreach (Guid guid in GetInsertedEntities(oCatNode))
+            {
+                if (!excludedItems.Contains(guid))
+                    excludedItems.Add(guid);
+            }
+        }
+
+        /// <summary>Adds the entities of the nodes given to the exclusion list.</summary>
+        public virtual void ExcludePresentItems(System.Windows.Controls.ItemCollection nodes, List<Guid> excludedGuids)
+        {
+            foreach (var node in nodes.OfType<EntityDrillDownTreeNode>())
+            {
+                if (!excludedGuids.Contains(node.EntityGuid))
+                    excludedGuids.Add(node.EntityGuid);
+            }
+        }
+
+        /// <summary>Lets the drill-down constrain the search that picks entities to insert into the category.</summary>
+        protected virtual void BeforeInsertQueryLaunched(Lantedor.Sentinel.Common.Interfaces.ReportQuery.IEntityQuery query, CategoryDrillDownTreeNode oCatNode)
+        {
+        }
+
+        public virtual bool CanNavigateTo(IDrillDownTreeNode node)
+        {
+            return node is EntityDrillDownTreeNode;
+        }
+
+        public virtual bool CanModifyEntity(IBOEntity entity, IDrillDownTreeNode node)
+        {
+            return entity != null;
+        }
+
+        /// <summary>The partitions the logged-on user can view; none by default.</summary>
+        protected virtual IList<Guid> RetrieveAllowedPartitions() => new List<Guid>();
+
+        /// <summary>Adds the external systems of the entity given.</summary>
+        protected virtual void PopulateExternalSystem(object o)
+        {
         }
 
         /// <summary>The node of an entity under the category (054's camera drill-down shows its owners its own way).</summary>

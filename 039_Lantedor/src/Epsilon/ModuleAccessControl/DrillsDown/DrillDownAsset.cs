@@ -7,7 +7,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.DrillsDown
     /// Drill down implementation for the Asset
     /// </summary>
     [EntityDrillDown(EntityType.Asset)]
-    public sealed class DrillDownAsset : Lantedor.Platform.Windows.Controls.DrillDown.DrillDownBase
+    public sealed class DrillDownAsset : Lantedor.Synergis.Windows.Data.DrillsDown.DrillDownBase
     {
 
         /// <summary>

@@ -7,7 +7,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.DrillsDown
     /// Drill down implementation for the badge
     /// </summary>
     [EntityDrillDown(EntityType.Badge)]
-    public sealed class DrillDownBadge : Lantedor.Platform.Windows.Controls.DrillDown.DrillDownBase
+    public sealed class DrillDownBadge : Lantedor.Synergis.Windows.Data.DrillsDown.DrillDownBase
     {
         
     }
