@@ -18,10 +18,24 @@ namespace Lantedor.Platform.Windows.Controls
             get { return Workspace != null ? Workspace.Proxy : null; }
         }
 
-        public void Initialize(IWorkspace workspace)
+        public virtual void Initialize(IWorkspace workspace)
         {
             Guard.ArgumentNotNull(workspace, "workspace");
             Workspace = workspace;
+            SubscribeProxy();
+        }
+
+        /// <summary>True when the window closes as the user logs off.</summary>
+        protected virtual bool AutoCloseOnLoggOff => true;
+
+        /// <summary>Attaches the window to the proxy's events; called once the workspace is given.</summary>
+        protected virtual void SubscribeProxy()
+        {
+        }
+
+        /// <summary>Detaches the window from the proxy's events; called as the window is disposed.</summary>
+        protected virtual void UnsubscribeProxy()
+        {
         }
 
         public void Dispose()
@@ -34,6 +48,10 @@ namespace Lantedor.Platform.Windows.Controls
         {
             if (disposing)
             {
+                if (Workspace != null)
+                {
+                    UnsubscribeProxy();
+                }
                 Workspace = null;
             }
         }

@@ -57,5 +57,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         UpdateCustomDevice,
         /// <summary>A role's notice on a unit enrolment a client asked for.</summary>
         AddUnitProgress,
+        // Named by 039 (its action editors).
+        AntiPassback,
+        OpenDoor,
     }
 }
