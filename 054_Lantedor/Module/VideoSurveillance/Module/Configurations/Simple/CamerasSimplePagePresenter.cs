@@ -1,0 +1,7 @@
+// Written from its callers in 054.
+namespace Lantedor.VideoSurveillance.Module.Configurations.Simple
+{
+    public class CamerasSimplePagePresenter
+    {
+    }
+}

@@ -1,0 +1,194 @@
+// Stand-in for the media engine (see MediaPlayerProxy.cs): the player's event arguments, settings and
+// helper types that 054's video viewer names, written from its callers.
+namespace Lantedor.Media
+{
+    public class PtzCoordinatesManager
+    {
+    }
+}
+
+namespace Lantedor.Media.Encryption
+{
+    public class ProgressUpdateEventArgs : System.EventArgs
+    {
+    }
+}
+
+namespace Lantedor.Media.Readers
+{
+    public class MediaReader
+    {
+    }
+}
+
+namespace Lantedor.Media.Audio
+{
+    public class StandAloneAudioPlayerProxy
+    {
+    }
+}
+
+namespace Lantedor.Media.Events
+{
+    public class MotionMapEventArgs : System.EventArgs
+    {
+    }
+
+    public class BitRateRefreshedEventArgs : System.EventArgs
+    {
+    }
+
+    public class BlockCameraUpdatedEventArgs : System.EventArgs
+    {
+    }
+
+    public class EncodingTypeChangedEventArgs : System.EventArgs
+    {
+    }
+
+    public class FrameRateRefreshedEventArgs : System.EventArgs
+    {
+    }
+
+    public class ImageTransformationInfoEventArgs : System.EventArgs
+    {
+    }
+
+    public class IpSourceConflictDetectedEventArgs : System.EventArgs
+    {
+    }
+
+    public class IpSourceRefreshedEventArgs : System.EventArgs
+    {
+    }
+
+    public class LensDiscoveredEventArgs : System.EventArgs
+    {
+    }
+
+    public class LivePlaybackToggleEventArgs : System.EventArgs
+    {
+    }
+
+    public class LoopingModeChangeEventArgs : System.EventArgs
+    {
+    }
+
+    public class PlaybackBufferEventArgs : System.EventArgs
+    {
+    }
+
+    public class QualityChangeEventArgs : System.EventArgs
+    {
+    }
+
+    public class RtpPacketsLostRefreshedEventArgs : System.EventArgs
+    {
+    }
+
+    public class TimelineRangeChangeEventArgs : System.EventArgs
+    {
+    }
+
+    public class UsageWarningEventArgs : System.EventArgs
+    {
+    }
+
+    public class VideoDimensionRefreshedEventArgs : System.EventArgs
+    {
+    }
+
+    public class EncryptionStateChangedEventArgs : System.EventArgs
+    {
+    }
+}
+
+namespace Lantedor.Media.Core
+{
+    public class MediaCore
+    {
+    }
+
+    public class PlaybackRangeInfo
+    {
+    }
+
+    public interface IViewWindow
+    {
+    }
+
+    public class StreamCollection
+    {
+    }
+
+    public enum FeatureCapabilities
+    {
+    }
+
+    public enum PlaybackCapabilities
+    {
+    }
+
+    public class MotionDetectionConfiguration
+    {
+    }
+
+    public enum OverlayDisplayMode
+    {
+    }
+
+    public interface IRtpPacketStatusProvider
+    {
+    }
+}
+
+namespace Lantedor.Media.BlockingCamera
+{
+    public class MediaBlockingConfiguration
+    {
+    }
+
+    public class CameraBlockingRange
+    {
+    }
+}
+
+namespace Lantedor.Media.Rendering.Engine
+{
+    public class ViewboxCompositor
+    {
+    }
+}
+
+namespace Lantedor.Codec
+{
+    public enum VideoEncodingType
+    {
+    }
+}
+
+namespace Lantedor.Video.IO.FileVersions
+{
+    public class UnsupportedVersionException : System.Exception
+    {
+    }
+}
+
+namespace Lantedor.Media.Video.Decoding
+{
+    public class DigitalPtzCoordinates
+    {
+    }
+}
+
+namespace Lantedor.Codec.Dewarping.LensProperties
+{
+    public interface ILensConfiguration
+    {
+    }
+
+    public enum ViewingMode
+    {
+    }
+}
+
