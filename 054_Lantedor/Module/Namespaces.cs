@@ -448,3 +448,4 @@ namespace Lantedor.Workspace.PropertyVerification { }
 namespace Lantedor.Workspace.Tools.Timeline { }
 namespace Lantedor.Xml.Serialization { }
 namespace System.Printing { }
+namespace Lantedor.Synergis.Windows.Data.Entity { }

@@ -71,6 +71,8 @@ using MediaMotionMapEventArgs = Lantedor.Media.Events.MotionMapEventArgs;
 using MessageBoxIcon = System.Windows.Forms.MessageBoxIcon;
 using MotionMapEventArgs = Lantedor.Sentinel.Common.Interfaces.Video.MotionMapEventArgs;
 using Size = System.Windows.Size;
+using StreamUsage = Lantedor.Synergis.Common.Enumerations.StreamUsage;
+using VideoState = Lantedor.Synergis.Common.Enumerations.VideoState;
 
 /// <summary>
 /// Displays the live or playback video of a camera or of a video file.

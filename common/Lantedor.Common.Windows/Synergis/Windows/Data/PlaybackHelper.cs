@@ -1,7 +1,67 @@
-// Written from its callers in 054.
+// Written from its callers in 054 (the tile's playback commands, the jog wheel, the speed converters).
+// The speeds table behind the values (which speed each stands for) is not in the checkout yet.
 namespace Lantedor.Synergis.Windows.Data
 {
     public static class PlaybackHelper
     {
+        /// <summary>The playback speeds, by the names the callers use.</summary>
+        public enum ePlaybackSpeed
+        {
+            Backward2X,
+            Forward1X,
+            Forward1x,
+            Forward32X,
+            Forward_Normal,
+            HALF,
+            HighSlowMotion,
+            Invalid,
+            NORMAL,
+            Normal,
+            Pause,
+            Play1X,
+            PlayM1X,
+            PlayNormalFrame,
+            PlayNormalFrameReverse,
+            Play_0_1X,
+            Play_0_5X,
+            REALTIME_MINUS_ONE,
+            ReverseSmooth1,
+            ReverseSmooth2,
+            ReverseSmooth3,
+            Rewind_Normal,
+            SlowMotion,
+            SlowMotion1XForward,
+            SlowMotion2XForward,
+            SlowMotion4XForward,
+            SlowMotionNormalForward,
+            TrickPlay,
+            Unknown,
+            __0_12x,
+            __0_16x,
+            __0_20x,
+            __0_24x,
+            __0_36x,
+            __0_50x,
+            __0_75x,
+            __12_00x,
+            __16_00x,
+            __1_00x,
+            __1_12x,
+            __1_16x,
+            __1_24x,
+            __1_32x,
+            __1_48x,
+            __1_4x,
+            __1_50x,
+            __1_6x,
+            __1_8x,
+            __1x,
+            __24_00x,
+            __32_00x,
+            __3_00x,
+            __4_00x,
+            __6_00x,
+            __8_00x,
+        }
     }
 }

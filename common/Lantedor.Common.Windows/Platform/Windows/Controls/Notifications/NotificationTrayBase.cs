@@ -1,7 +1,32 @@
-// Written from its callers in 054.
+// Written from its subclasses in 054: a notification of the workspace's tray, with the view it shows.
+using System;
+using System.Windows;
+using Lantedor.Workspace;
+
 namespace Lantedor.Platform.Windows.Controls.Notifications
 {
-    public abstract class NotificationTrayBase
+    public abstract class NotificationTrayBase : IDisposable
     {
+        /// <summary>True when the tray has something to show.</summary>
+        public virtual bool HasNotifications => false;
+
+        public virtual string Name => null;
+
+        /// <summary>True when the tray shows before anyone has logged on.</summary>
+        public virtual bool ShowIfUserNotLoggedOn => false;
+
+        public virtual Guid UniqueId => Guid.Empty;
+
+        public virtual void Dispose()
+        {
+        }
+
+        /// <summary>Called once the workspace has loaded its modules and services.</summary>
+        protected virtual void OnWorkspaceInitialized(InitializedEventArgs e)
+        {
+        }
+
+        /// <summary>The view the tray shows.</summary>
+        protected virtual UIElement CreateView() => null;
     }
 }

@@ -3,5 +3,9 @@ namespace Lantedor.Synergis.Routables.Actions.VideoManagement
 {
     public class TransferVideoProgressAction
     {
+        /// <summary>The progress of one transfer.</summary>
+        public class Progress
+        {
+        }
     }
 }
