@@ -14,7 +14,7 @@ namespace Lantedor.Synergis.Tiles.Contents
     /// The base of a tile content: its title and icon, the commands it registered handlers for, and the state a
     /// layout saves of it. A dependency object, so that contents hold their state in dependency properties.
     /// </summary>
-    public abstract class TileContent : DependencyObject, ITileContent, IContent
+    public abstract class TileContent : DependencyObject, ITileContent, IContent, ICloneable
     {
         private readonly Dictionary<Guid, CommandHandler> m_commandHandlers = new Dictionary<Guid, CommandHandler>();
 
@@ -55,7 +55,7 @@ namespace Lantedor.Synergis.Tiles.Contents
             DetermineImage();
         }
 
-        public void UpdateParentGroup(ITileContentGroup group)
+        public virtual void UpdateParentGroup(ITileContentGroup group)
         {
             ParentGroup = group;
         }
@@ -67,6 +67,8 @@ namespace Lantedor.Synergis.Tiles.Contents
             CloneCore(clone);
             return clone;
         }
+
+        object ICloneable.Clone() => Clone();
 
         public virtual ICollection<PrefetchQueryData> Prefetch()
         {

@@ -18,7 +18,7 @@ namespace Lantedor.Platform.Windows.Controls
             get { return Workspace != null ? Workspace.Proxy : null; }
         }
 
-        public void Initialize(IWorkspace workspace)
+        public virtual void Initialize(IWorkspace workspace)
         {
             Guard.ArgumentNotNull(workspace, "workspace");
             Workspace = workspace;

@@ -49,7 +49,7 @@ namespace Lantedor.Windows.Controls.Wizards
 
         public virtual IWizard WizardDialog { get; set; }
 
-        public bool ShowWizardDialog { get; set; }
+        public virtual bool ShowWizardDialog { get; set; }
 
         /// <summary>What the wizard was started with (e.g. the selected entity); may be null.</summary>
         public object InputState { get; set; }

@@ -1,5 +1,6 @@
-// Written from its callers in 048 (Tile, TilePluginContentPresenter).
+// Written from its callers in 048 (Tile, TilePluginContentPresenter) and its implementations in 054 and 039.
 using System.Collections.Generic;
+using System.Windows;
 using System.Windows.Controls;
 
 namespace Lantedor.Synergis.Common.Interfaces.Tiles
@@ -8,7 +9,10 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
     public interface ITileViewerView
     {
         /// <summary>Gets the entries the view adds to the tile's context menu, or null.</summary>
-        IEnumerable<MenuItem> ContextMenuItems { get; }
+        IList<Control> ContextMenuItems { get; }
+
+        /// <summary>Whether the view shows.</summary>
+        Visibility Visibility { get; set; }
 
         /// <summary>Shows the content of the context (nothing with an empty context).</summary>
         void Update(ITilePluginContext context);
