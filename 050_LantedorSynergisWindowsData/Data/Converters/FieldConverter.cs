@@ -16,13 +16,18 @@ namespace Lantedor.Synergis.Windows.Data.Converters
             FieldName = fieldName;
         }
 
+        /// <summary>A converter of the bound value itself (054's converters, which override Convert).</summary>
+        protected FieldConverter()
+        {
+        }
+
         /// <summary>The column whose value is converted.</summary>
         public string FieldName { get; private set; }
 
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        public virtual object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             var row = value as DataRowView;
-            if (row != null)
+            if (row != null && FieldName != null)
             {
                 value = row.Row.Table.Columns.Contains(FieldName) ? row[FieldName] : null;
             }
@@ -30,7 +35,7 @@ namespace Lantedor.Synergis.Windows.Data.Converters
             return ConvertValue(value == DBNull.Value ? null : value, targetType, parameter, culture);
         }
 
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        public virtual object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             throw new NotSupportedException();
         }
@@ -41,7 +46,10 @@ namespace Lantedor.Synergis.Windows.Data.Converters
             return ConvertValue(value, typeof(string), null, settings != null ? settings.Culture : CultureInfo.CurrentCulture);
         }
 
-        /// <summary>Converts the field's value (null for no value).</summary>
-        protected abstract object ConvertValue(object value, Type targetType, object parameter, CultureInfo culture);
+        /// <summary>Converts the field's value (null for no value); by default as Convert converts it.</summary>
+        protected virtual object ConvertValue(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value;
+        }
     }
 }

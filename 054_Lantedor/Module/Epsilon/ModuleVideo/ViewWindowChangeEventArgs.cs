@@ -1,0 +1,7 @@
+// Written from its callers in 054.
+namespace Lantedor.Epsilon.ModuleVideo
+{
+    public class ViewWindowChangeEventArgs : System.EventArgs
+    {
+    }
+}
