@@ -70,6 +70,18 @@ namespace Lantedor.Synergis.Tiles.Contents
 
         object ICloneable.Clone() => Clone();
 
+        /// <summary>Applies a value of the property given that a remote context sent; false when the content has no such property.</summary>
+        public virtual bool ApplyRemoteValueOverride(Guid propertyId, object value) => false;
+
+        /// <summary>The drill-downs the content offers; none by default.</summary>
+        public virtual System.Collections.Generic.List<Lantedor.Epsilon.Common.Interfaces.Reporting.DrillDownDescriptor> ExtractDrillDowns()
+            => new System.Collections.Generic.List<Lantedor.Epsilon.Common.Interfaces.Reporting.DrillDownDescriptor>();
+
+        /// <summary>Finishes the setup of a content queued in a sequence.</summary>
+        public virtual void SetupSequencing()
+        {
+        }
+
         public virtual ICollection<PrefetchQueryData> Prefetch()
         {
             return new List<PrefetchQueryData>();

@@ -151,5 +151,10 @@ namespace Lantedor.Synergis.Tiles.Plugins
                     Proxy.LoggedOff -= OnProxyLoggedOff;
             }
         }
+
+        /// <summary>Draws what the plug-in shows into an image of the tile (a snapshot of it); nothing by default.</summary>
+        public virtual void DrawToImage(System.Windows.Media.DrawingContext dc, System.Windows.Size size)
+        {
+        }
     }
 }

@@ -303,7 +303,17 @@ namespace Lantedor.Platform.Windows.Controls
         /// <summary>
         /// Sets the icon from the item's entity type.
         /// </summary>
-        public virtual void UpdateIcon()
+        /// <summary>Called when the item is double-clicked.</summary>
+        public virtual void OnDoubleClick()
+        {
+        }
+
+        /// <summary>Called when fields of the entity the item monitors changed.</summary>
+        protected virtual void OnInvalidated(ValidFlags flags)
+        {
+        }
+
+        public override void UpdateIcon()
         {
             Icon = Type == EntityType.None ? null : ImageProvider.GetImageSource(Extension.GetSmallImage(Type));
         }

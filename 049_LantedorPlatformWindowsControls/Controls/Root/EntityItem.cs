@@ -68,5 +68,15 @@ namespace Lantedor.Platform.Windows.Controls
         protected virtual void OnNameChanged()
         {
         }
+
+        /// <summary>Shows the entity's image again (its state changed).</summary>
+        public virtual void UpdateIcon()
+        {
+        }
+
+        /// <summary>Called when the entity goes offline or comes back.</summary>
+        protected virtual void OnIsOfflineChanged()
+        {
+        }
     }
 }

@@ -22,6 +22,20 @@ namespace Lantedor.Platform.Windows.Controls
         {
             Guard.ArgumentNotNull(workspace, "workspace");
             Workspace = workspace;
+            SubscribeProxy();
+        }
+
+        /// <summary>True when the window closes as the user logs off.</summary>
+        protected virtual bool AutoCloseOnLoggOff => true;
+
+        /// <summary>Attaches the window to the proxy's events; called once the workspace is given.</summary>
+        protected virtual void SubscribeProxy()
+        {
+        }
+
+        /// <summary>Detaches the window from the proxy's events; called as the window is disposed.</summary>
+        protected virtual void UnsubscribeProxy()
+        {
         }
 
         public void Dispose()
@@ -34,6 +48,10 @@ namespace Lantedor.Platform.Windows.Controls
         {
             if (disposing)
             {
+                if (Workspace != null)
+                {
+                    UnsubscribeProxy();
+                }
                 Workspace = null;
             }
         }

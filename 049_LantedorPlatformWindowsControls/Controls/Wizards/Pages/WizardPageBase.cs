@@ -121,5 +121,10 @@ namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
                 StateMachine.WizardDialog.IsNextEnabled = IsStateValid;
             StateChanged?.Invoke(this, EventArgs.Empty);
         }
+
+        /// <summary>Releases what the page holds.</summary>
+        protected virtual void Dispose(bool disposing)
+        {
+        }
     }
 }

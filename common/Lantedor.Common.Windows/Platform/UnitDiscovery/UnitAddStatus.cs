@@ -54,5 +54,11 @@ namespace Lantedor.Platform.UnitDiscovery
             string endPoint = EndPointType == UnitEndPointType.Serial ? SerialPort : UnitAddress == null ? null : UnitAddress + ":" + UnitPort;
             DescriptionName = string.IsNullOrEmpty(endPoint) ? name : string.IsNullOrEmpty(name) ? endPoint : name + " (" + endPoint + ")";
         }
+
+        /// <summary>True when the other status is about the same unit; by default only the same status is.</summary>
+        public virtual bool Equals(IUnitAddStatus other)
+        {
+            return ReferenceEquals(this, other);
+        }
     }
 }

@@ -34,6 +34,11 @@ namespace Lantedor.Windows.Data.Options
         /// <summary>Adds the extension's pages to the options dialog.</summary>
         protected abstract void AddPages(Lantedor.Workspace.Options.IDependencyPropertyContainer container);
 
+        /// <summary>Reads the settings the extension keeps beside the workspace's ones.</summary>
+        protected virtual void LoadOptions()
+        {
+        }
+
         /// <summary>Sets <see cref="InternalName"/> and <see cref="Priority"/>.</summary>
         protected abstract void SetProperties();
     }

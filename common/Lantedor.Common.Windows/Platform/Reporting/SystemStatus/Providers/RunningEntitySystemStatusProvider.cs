@@ -45,5 +45,15 @@ namespace Lantedor.Platform.Reporting.SystemStatus.Providers
         protected virtual void UpdateRow(DataRow row, DataRow newRow)
         {
         }
+
+        /// <summary>Queries the rows of the provider's entities.</summary>
+        public virtual void LaunchQuery()
+        {
+        }
+
+        /// <summary>Evaluates the page's commands again.</summary>
+        protected virtual void InvalidateCommands()
+        {
+        }
     }
 }

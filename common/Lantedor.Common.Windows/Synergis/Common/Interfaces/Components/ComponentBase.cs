@@ -4,7 +4,7 @@ using System;
 namespace Lantedor.Synergis.Common.Interfaces.Components
 {
     /// <summary>A workspace component; the module that finds it registers it and hands it the workspace.</summary>
-    public abstract class ComponentBase : Lantedor.Workspace.Components.IComponent
+    public abstract class ComponentBase : Lantedor.Workspace.Components.IComponent, IDisposable
     {
         public abstract string Name { get; }
 
@@ -18,6 +18,16 @@ namespace Lantedor.Synergis.Common.Interfaces.Components
         public virtual void Initialize(Lantedor.Workspace.IWorkspace workspace)
         {
             Workspace = workspace as Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
         }
     }
 }

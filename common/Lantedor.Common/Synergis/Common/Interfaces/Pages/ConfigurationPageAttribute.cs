@@ -78,5 +78,11 @@ namespace Lantedor.Synergis.Common.Interfaces.Pages
         {
             return entity != null && m_supportedEntityTypes.Contains(entity.Type);
         }
+
+        /// <summary>Indicates whether the page configures the entity; an explicit support asks for the page itself.</summary>
+        public virtual bool Supports(IBOEntity entity, bool isExplicitSupport)
+        {
+            return Supports(entity);
+        }
     }
 }
