@@ -54,6 +54,9 @@ namespace Lantedor.Platform.Windows.Controls
         /// <summary>Gets the drawing tools of the surface, as the XAML lists them.</summary>
         public System.Collections.ObjectModel.ObservableCollection<DesignerTool> Tools { get; } = new System.Collections.ObjectModel.ObservableCollection<DesignerTool>();
 
+        /// <summary>Gets the widgets that edit the selected element, as the XAML lists them.</summary>
+        public System.Collections.ObjectModel.ObservableCollection<object> Widgets { get; } = new System.Collections.ObjectModel.ObservableCollection<object>();
+
         public ContentControl SurfaceEditor
         {
             get { return m_surfaceEditorPart ?? this; }

@@ -77,6 +77,14 @@ namespace Lantedor.Platform.Windows.Controls
         /// </summary>
         public EntityBrowser()
         {
+            // An item's check box was clicked: its IsChecked binding has changed the checked items.
+            AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler((sender, e) =>
+            {
+                if (e.OriginalSource is CheckBox)
+                {
+                    CheckedItemsChanged?.Invoke(this, EventArgs.Empty);
+                }
+            }));
             m_listBox = new ListBox
             {
                 ItemsSource = m_presenter.VisibleItems,
@@ -133,6 +141,11 @@ namespace Lantedor.Platform.Windows.Controls
         /// Raised when the selection changes.
         /// </summary>
         public event SelectionChangedEventHandler SelectionChanged;
+
+        /// <summary>
+        /// Raised when the user checks or unchecks an item.
+        /// </summary>
+        public event EventHandler CheckedItemsChanged;
 
         #endregion
 
