@@ -15,6 +15,12 @@ namespace Lantedor.Synergis.Windows.Data.Converters
             Workspace = workspace;
         }
 
+        /// <summary>Gives the converter the workspace with its Directory connection (what 054's converters take).</summary>
+        public virtual void Initialize(Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace workspace)
+        {
+            Initialize((Lantedor.Workspace.IWorkspace)workspace);
+        }
+
         public abstract object Convert(object value, Type targetType, object parameter, CultureInfo culture);
 
         public virtual object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -2,6 +2,7 @@
 // (the interfaces it implements and the OnProperty...Changed callbacks of VideoContent.cs). Only the properties
 // the declarations name so far are here; the others follow from the member errors of the method bodies.
 using System.Windows;
+using Lantedor.Synergis.Windows.Data.FeatureManager;
 
 namespace Lantedor.Synergis.Tiles.Contents
 {
@@ -46,5 +47,14 @@ namespace Lantedor.Synergis.Tiles.Contents
             get { return (bool)GetValue(IsPartOfASequentialPlaybackProperty); }
             set { SetValue(IsPartOfASequentialPlaybackProperty, value); }
         }
+
+        /// <summary>True when the system's licence allows playing recorded video back (the playback licence check).</summary>
+        public virtual bool IsPlaybackAvailable => FeatureAvailabilityManager.Instance.IsAvailable(FeatureAvailabilityGuids.HasLicenseAllowVideoPlayback);
+
+        /// <summary>True when the content can be sent to a remote workspace; a camera can.</summary>
+        public virtual bool IsRemotable => true;
+
+        /// <summary>True when the content's video can be exported: recorded video, so only where playback is.</summary>
+        public virtual bool CanExportVideo => IsPlaybackAvailable;
     }
 }

@@ -23,6 +23,7 @@ using Lantedor.VideoSurveillance.Windows.Controls.Bookmarks;
 using Lantedor.Video;
 
 using Lantedor.Workspace;
+using IWorkspace = Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
 using Lantedor.Workspace.Commands;
 
 using Lantedor.Epsilon.ModuleVideo.Helpers;

@@ -7,6 +7,7 @@ using Lantedor.Sentinel.Resources;
 using Lantedor.Windows.Data.Input;
 using Lantedor.VideoSurveillance.Windows.Controls.Bookmarks;
 using Lantedor.Workspace;
+using IWorkspace = Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
 using Lantedor.Workspace.Commands;
 
 namespace Lantedor.Epsilon.ModuleVideo.Commands

@@ -10,6 +10,7 @@ using Lantedor.Synergis.Common.Interfaces.Convert;
 using Lantedor.Synergis.Common.Interfaces.Services;
 using Lantedor.VideoSurveillance.Interfaces.Services;
 using Lantedor.Workspace;
+using IWorkspace = Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
 using Lantedor.Workspace.Options;
 
 namespace Lantedor.Epsilon.ModuleVideo.Conversion

@@ -9,6 +9,7 @@ using Lantedor.Media.Conversion.Asf;
 using Lantedor.Synergis.Common.Interfaces.Convert;
 using Lantedor.Synergis.Windows.Data.FeatureManager;
 using Lantedor.Workspace;
+using IWorkspace = Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
 using Lantedor.Workspace.Options;
 
 namespace Lantedor.Epsilon.ModuleVideo.Conversion

@@ -35,6 +35,7 @@ using Lantedor.VideoSurveillance.Common.Enumerations;
 using Lantedor.VideoSurveillance.Common.Resource;
 using Lantedor.VideoSurveillance.Tiles.Contents.ContentData;
 using Lantedor.Workspace;
+using IWorkspace = Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
 using Lantedor.Workspace.Commands;
 using Lantedor.VideoSurveillance.Bll;
 using Lantedor.Synergis.Common.Interfaces;

@@ -6,6 +6,7 @@ namespace Lantedor.VideoSurveillance.Module.InputListener
     using Lantedor.VideoSurveillance.Module.Services;
     using Lantedor.Workspace;
     using Lantedor.Workspace.Commands.InputManagers;
+    using IWorkspace = Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
     using System;
     using System.Windows.Input;
 
