@@ -16,4 +16,3 @@ global using ImageSource = System.Windows.Media.ImageSource;
 // which 054 names in full): 054's callers are pointed at the fullest.
 global using StreamUsage = Lantedor.Synergis.Common.Enumerations.StreamUsage;
 global using ApplicationType = Lantedor.Synergis.Common.Enumerations.ApplicationType;
-global using OptionsExtensionBase = Lantedor.Windows.Data.Options.OptionsExtensionBase;

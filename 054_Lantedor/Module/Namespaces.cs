@@ -104,7 +104,6 @@ namespace Lantedor.Framework.LogServer.Common.Publisher { }
 namespace Lantedor.GWT { }
 namespace Lantedor.HealthMonitoring.Client { }
 namespace Lantedor.HealthMonitoring.Common.DataModel { }
-namespace Lantedor.Interop.PInvoke { }
 namespace Lantedor.Media.Audio { }
 namespace Lantedor.Media.BlockingCamera { }
 namespace Lantedor.Media.Core { }

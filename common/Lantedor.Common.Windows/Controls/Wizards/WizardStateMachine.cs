@@ -57,8 +57,8 @@ namespace Lantedor.Windows.Controls.Wizards
         /// <summary>What the wizard produced; null until the creation has run.</summary>
         public object Output { get; protected set; }
 
-        /// <summary>Creates what the wizard collected; true on success.</summary>
-        public abstract bool CreateEntity();
+        /// <summary>Creates what the wizard collected; true on success. A wizard that creates nothing (a restore) creates nothing.</summary>
+        public virtual bool CreateEntity() => false;
 
         /// <summary>Fills the dialog's step tree; the base has no steps of its own.</summary>
         public virtual void PopulateStepTree()

@@ -72,7 +72,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Commands
             }
         }
 
-        public override Workspace.Commands.CommandScope Scope
+        public override Lantedor.Workspace.Commands.CommandScope Scope
         {
             get 
             { 

@@ -24,7 +24,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Commands
         //-----------------------------------------------------------------------------------
         #region Properties
 
-        public override Lantedor.Epsilon.Common.Interfaces.Commands.ICommandInfoGroup Group
+        public override Lantedor.Workspace.Commands.ICommandInfoGroup Group
         {
             get
             {

@@ -19,7 +19,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Configurations
    using Lantedor.Synergis.Common.Interfaces.Framework;
    using Lantedor.Synergis.Common.Interfaces.Pages;
    using Lantedor.Synergis.Common.Interfaces.Tasks;
-   using Lantedor.Synergis.Windows.Data.Layouts.PageLayoutBase;
+   using static Lantedor.Synergis.Windows.Data.Layouts.PageLayoutBase;
    using Lantedor.Synergis.Windows.KeyEvents.Specialized;
 
    /// <summary>

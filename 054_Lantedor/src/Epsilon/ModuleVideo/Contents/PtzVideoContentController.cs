@@ -4,7 +4,7 @@ using Lantedor.Epsilon.ModuleVideo.PTZ;
 using Lantedor.Sentinel;
 using Lantedor.Sentinel.Common.Config.Enumerations;
 using Lantedor.Sentinel.Common.Enumerations;
-using Lantedor.Sentinel.Common.Enumerations.Images;
+using static Lantedor.Sentinel.Common.Enumerations.Images;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;

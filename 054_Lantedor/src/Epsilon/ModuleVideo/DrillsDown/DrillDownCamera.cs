@@ -10,7 +10,7 @@ using Lantedor.Synergis.Windows.Data.DrillsDown;
 using Lantedor.VideoSurveillance.Common.Interfaces.Entities;
 using Lantedor.Workspace.Extensions;
 
-using Lantedor.Sentinel.Common.Enumerations.Images;
+using static Lantedor.Sentinel.Common.Enumerations.Images;
 
 namespace Lantedor.Epsilon.ModuleVideo.DrillsDown {
     /// <summary>

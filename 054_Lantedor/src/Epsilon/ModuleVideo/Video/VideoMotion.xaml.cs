@@ -15,6 +15,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
+using MotionMapEventArgs = Lantedor.Sentinel.Common.Interfaces.Video.MotionMapEventArgs;
 
 namespace Lantedor.Epsilon.ModuleVideo.Video
 {

@@ -7,7 +7,6 @@ using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Epsilon.ModuleVideo.Services;
 using Lantedor.HealthMonitoring;
 using Lantedor.HealthMonitoring.Providers;
-using Lantedor.Interop.PInvoke;
 using Lantedor.Media;
 using Lantedor.Media.BlockingCamera;
 using Lantedor.Media.Core;

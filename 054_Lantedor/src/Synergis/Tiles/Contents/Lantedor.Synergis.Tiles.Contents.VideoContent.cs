@@ -63,7 +63,7 @@ namespace Lantedor.Synergis.Tiles.Contents
             base.ExtractGenericTitle("CameraGuid");
         }
 
-        protected override void FillDragDropSerializationData(Content.ContentSerializationDragDropData data)
+        protected override void FillDragDropSerializationData(Lantedor.Epsilon.Common.Interfaces.Serialization.ContentSerializationDragDropData data)
         {
             base.FillDragDropSerializationData(data);
 
@@ -83,7 +83,7 @@ namespace Lantedor.Synergis.Tiles.Contents
             }
         }
 
-        protected override void FillSerializationData(Content.ContentSerializationData data)
+        protected override void FillSerializationData(Lantedor.Epsilon.Common.Interfaces.Serialization.ContentSerializationData data)
         {
             base.FillSerializationData(data);
 

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using Microsoft.Win32;
 using Lantedor.Codec;
-using Lantedor.EventArgs;
 using Lantedor.Platform.UnitDiscovery;
 using Lantedor.Platform.UnitDiscovery.Enumerations;
 using Lantedor.Sentinel.Common.Config.Enumerations;

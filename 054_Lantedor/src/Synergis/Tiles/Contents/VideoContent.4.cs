@@ -19,7 +19,6 @@ using Lantedor.Epsilon.Common.Interfaces.Serialization;
 using Lantedor.Epsilon.Interfaces.VideoProcessing;
 using Lantedor.Epsilon.Interfaces.VideoProcessing.Recordings;
 using Lantedor.Epsilon.ModuleVideo.Controls;
-using Lantedor.Geometry;
 using Lantedor.ServiceModel;
 using Lantedor.Sentinel.Common.Config.Enumerations;
 using Lantedor.Sentinel.Common.Interfaces;

@@ -10,7 +10,6 @@ using Lantedor.Epsilon.Common.Interfaces.Serialization;
 using Lantedor.Epsilon.Media.Common.Interfaces;
 using Lantedor.Epsilon.ModuleVideo.Helpers;
 using Lantedor.GWT;
-using Lantedor.Interop.PInvoke;
 using Lantedor.Media.Video.Decoding;
 using Lantedor.ServiceModel.Publishing;
 using Lantedor.Synergis.Common.Core.ClientServerAgreement;

@@ -260,7 +260,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileViewers
         /// The base initialization comes first so that Workspace and Proxy are available to the
         /// controller and the drag handlers.
         /// </summary>
-        public override void Initialize(Workspace.IWorkspace workspace)
+        public override void Initialize(Lantedor.Workspace.IWorkspace workspace)
         {
             base.Initialize(workspace);
             m_controller.Initialize(workspace);

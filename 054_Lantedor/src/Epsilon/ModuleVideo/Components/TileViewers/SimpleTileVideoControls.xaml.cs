@@ -62,6 +62,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using System.Runtime.CompilerServices;
+using ExceptionEventArgs = Lantedor.Threading.ExceptionEventArgs;
 
 namespace Lantedor.Epsilon.ModuleVideo.Components.TileViewers
 {

@@ -18,7 +18,7 @@ using Lantedor.Platform.Resources.Provider;
 using Lantedor.Platform.Windows.Controls;
 using Lantedor.Sentinel.Common.Config.Enumerations;
 using Lantedor.Sentinel.Common.Enumerations;
-using Lantedor.Sentinel.Common.Enumerations.Images;
+using static Lantedor.Sentinel.Common.Enumerations.Images;
 using Lantedor.Sentinel.Common.Interfaces.Video;
 using Lantedor.Sentinel.Common.XmlBusinessObjects.User;
 using Lantedor.Sentinel.Resources;

@@ -34,7 +34,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Wizards.Sequence
             get { return HasCustomFields || !CanAddToPartition; }
         }
 
-        public override Windows.Controls.Wizards.IWizard WizardDialog
+        public override Lantedor.Windows.Controls.Wizards.IWizard WizardDialog
         {
             get => base.WizardDialog;
             set

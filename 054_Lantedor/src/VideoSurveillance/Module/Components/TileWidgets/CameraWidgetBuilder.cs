@@ -1,5 +1,5 @@
 using System;
-using Lantedor.Sentinel.Common.Enumerations.Images;
+using static Lantedor.Sentinel.Common.Enumerations.Images;
 using Lantedor.Sentinel.Common.Enumerations.Tiles;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Enumerations.Tile;

@@ -16,7 +16,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using WizardPageBase = Lantedor.Windows.Controls.Wizards.WizardPageBase;
+using WizardPageBase = Lantedor.Platform.Windows.Controls.Wizards.Pages.WizardPageBase;
 
 namespace Lantedor.VideoSurveillance.Module.Wizards.RestoreArchives
 {
@@ -182,7 +182,7 @@ namespace Lantedor.VideoSurveillance.Module.Wizards.RestoreArchives
             set => SetValue(MaximumEndTimeProperty, value);
         }
 
-        public RestoreFilterPage(RestoreArchivesWizardStateMachine stateMachine, WizardPageBase.GetPageDelegate backPage, WizardPageBase.GetPageDelegate nextPage) : base(stateMachine, backPage, nextPage)
+        public RestoreFilterPage(RestoreArchivesWizardStateMachine stateMachine, GetPageDelegate backPage, GetPageDelegate nextPage) : base(stateMachine, backPage, nextPage)
         {
             m_isInitialized = false;
             // The finally block sets the flag even if initialization throws. Later changes to the

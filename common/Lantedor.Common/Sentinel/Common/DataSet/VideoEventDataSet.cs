@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 
-namespace Lantedor.Sentinel.Common.DataSet.Video
+namespace Lantedor.Sentinel.Common.DataSet
 {
     /// <summary>The answer to a video event query (bookmarks): one row per event.</summary>
     public class VideoEventDataSet : System.Data.DataSet
