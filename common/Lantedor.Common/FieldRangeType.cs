@@ -11,5 +11,10 @@ namespace Lantedor
         LessThanOrEqual = Inclusive,
         GreaterThan = Exclusive,
         LessThan = Exclusive,
+        // Named by 054.
+        ExclusiveEndTime,
+        ExclusiveMaximum,
+        InclusiveMinimum,
+        InclusiveStartTime,
     }
 }

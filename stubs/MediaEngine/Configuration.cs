@@ -107,6 +107,9 @@ namespace Lantedor.Media
     {
         AvSecurityCenter,
         VideoSdkServer,
+        // Named by 054.
+        LocalWindow,
+        None,
     }
 
     public enum NetworkTransport

@@ -19,6 +19,19 @@ namespace Lantedor.Media.Events
         MissingCertificate,
         EncryptionFailed,
         UnhandledError,
+        // Named by 054.
+        Closed,
+        Closing,
+        Debug,
+        EndOfStream,
+        Error,
+        Finished,
+        NoData,
+        NoMoreData,
+        PlaybackReachedBegin,
+        PlaybackReachedEnd,
+        Stalled,
+        Waiting,
     }
 
     public static class PlayerStateExtensions
@@ -73,6 +86,12 @@ namespace Lantedor.Media.Events
         [Lantedor.Synergis.Common.Enumerations.Enumeration(13012)] Connecting,
         [Lantedor.Synergis.Common.Enumerations.Enumeration(13013)] Connected,
         [Lantedor.Synergis.Common.Enumerations.Enumeration(13014)] Blocked,
+        // Named by 054.
+        Idle,
+        IsImpossibleToPlay,
+        IsStatusInProgress,
+        StatusRequestReceived,
+        VideoBlocked,
     }
 
     public enum FrameKind

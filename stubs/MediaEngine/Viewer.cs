@@ -123,10 +123,20 @@ namespace Lantedor.Media.Core
 
     public enum FeatureCapabilities
     {
+        // Named by 054.
+        ErrorDescription,
+        LiveCaching,
+        SetViewWindow,
+        Snapshot,
     }
 
     public enum PlaybackCapabilities
     {
+        // Named by 054.
+        PlayNextFrame,
+        PlayPositiveSmoothReverse,
+        PlayPreviousFrame,
+        Synchronizable,
     }
 
     public class MotionDetectionConfiguration
@@ -135,6 +145,11 @@ namespace Lantedor.Media.Core
 
     public enum OverlayDisplayMode
     {
+        // Named by 054.
+        EventHighlight,
+        FadeIn,
+        FadeOut,
+        Grid,
     }
 
     public interface IRtpPacketStatusProvider
@@ -164,6 +179,8 @@ namespace Lantedor.Codec
 {
     public enum VideoEncodingType
     {
+        // Named by 054.
+        Default,
     }
 }
 

@@ -27,7 +27,15 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
             Populating,
             Refreshing,
             Refreshed,
-            Error
+            Error,
+            // Named by 054.
+            Done,
+            Faulted,
+            LastError,
+            LoadingError,
+            LoadingFailed,
+            NeedsLoading,
+            Normal,
         }
 
         public static readonly DependencyProperty EntityGuidProperty =

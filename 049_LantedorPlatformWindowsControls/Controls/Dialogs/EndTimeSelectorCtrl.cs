@@ -23,6 +23,10 @@ namespace Lantedor.Platform.Windows.Controls.Dialogs
             Forever,
             Relative,
             Absolute,
+            // Named by 054.
+            AbsoluteTime,
+            Infinite,
+            NDays,
         }
 
         public EndTimeType SelectedEndTimeType

@@ -15,6 +15,9 @@ namespace Lantedor.Windows.Controls
         TopLeft,
         TopRight,
         North,
-        CenterOnItem
+        CenterOnItem,
+        // Named by 054.
+        East,
+        Top,
     }
 }

@@ -19,6 +19,30 @@ namespace Lantedor.Workspace.Commands
         LocalOnly,
         /// <summary>The menu item that shows the command handles it (047).</summary>
         MenuItem,
+        // Named by 054.
+        Active,
+        ActivePage,
+        ActiveTile,
+        AllTiles,
+        Application,
+        Area,
+        ContextMenu,
+        Entities,
+        Entity,
+        Global,
+        Local,
+        Monitor,
+        MonitorAndTiles,
+        None,
+        Parameter,
+        Record,
+        Remote,
+        Ribbon,
+        SelectedEntities,
+        SelectedTile,
+        ShortCut,
+        Tile,
+        Wall,
     }
 
     /// <summary>A command of the workspace, known by its id, that menus, toolbars and contextual actions run.</summary>

@@ -108,6 +108,13 @@ namespace Lantedor.Synergis.Common.Enumerations
         RemoteServer,
         /// <summary>Sent to one receiver.</summary>
         Unicast,
+        // Named by 054.
+        Archive,
+        Client,
+        Default,
+        DirectOptimized,
+        ProxiedOnly,
+        Proxy,
     }
 }
 

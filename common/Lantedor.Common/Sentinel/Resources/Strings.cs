@@ -37,5 +37,7 @@ namespace Lantedor.Sentinel.Resources
         HealthMessageUnitTrickledArchiveFailed,
         HealthMessageUnitTrickledArchiveOk,
         NoName,
+        // Named by 054.
+        Cancel,
     }
 }

@@ -235,6 +235,8 @@ namespace Lantedor.Synergis.Common.Config.Enumerations
         FeaturesAvailability,
         /// <summary>The map providers and KML layers (047).</summary>
         MapProviders,
+        // Named by 054.
+        VideoQualityPreset,
     }
 }
 

@@ -9,6 +9,8 @@ namespace Lantedor.Synergis.Routables
     {
         Event,
         Action,
+        // Named by 054.
+        ResponseAction,
     }
 
     /// <summary>A message routed through the Directory's event bus: an event that happened or an action to carry out.</summary>

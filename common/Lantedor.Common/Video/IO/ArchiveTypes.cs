@@ -28,6 +28,10 @@ namespace Lantedor.Video.IO
         UnchangedPeriod,
         RecordingOnOff,
         RecordingModeOnOff,
+        // Named by 054.
+        StreamingActivity,
+        UserAddBookmark,
+        UserBookmark,
     }
 
     /// <summary>One event of an archive.</summary>

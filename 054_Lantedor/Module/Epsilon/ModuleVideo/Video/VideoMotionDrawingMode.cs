@@ -3,5 +3,10 @@ namespace Lantedor.Epsilon.ModuleVideo.Video
 {
     public enum VideoMotionDrawingMode
     {
+        // Named by 054.
+        Draw,
+        Erase,
+        None,
+        Rectangle,
     }
 }

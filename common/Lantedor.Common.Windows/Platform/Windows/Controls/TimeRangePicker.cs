@@ -7,11 +7,22 @@ namespace Lantedor.Platform.Windows.Controls
         /// <summary>How the range is given.</summary>
         public enum RangeMode
         {
+        // Named by 054.
+        Marker,
+        Period,
+        Range,
+        Time,
         }
 
         /// <summary>The unit of a relative range.</summary>
         public enum TimeUnit
         {
+        // Named by 054.
+        Days,
+        Hour,
+        Hours,
+        Minutes,
+        Months,
         }
     }
 }

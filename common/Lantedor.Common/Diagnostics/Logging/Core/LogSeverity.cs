@@ -16,5 +16,8 @@ namespace Lantedor.Diagnostics.Logging.Core
         // The names a trace's own severity is chosen by.
         Debug = DEBUG,
         Error = ERROR,
+        // Named by 054.
+        Information,
+        Performance,
     }
 }

@@ -6,5 +6,8 @@ namespace Lantedor.Sentinel.Common.DataSet
         Unsorted = 0,
         SortAscending,
         SortDescending,
+        // Named by 054.
+        SortByDateDescending,
+        SortByOldest,
     }
 }

@@ -7,5 +7,8 @@ namespace Lantedor.Sentinel.Common.Config.Enumerations
         ServerError,
         ReconciliationFailed,
         TooMuchData,
+        // Named by 054.
+        NoMatch,
+        Timeout,
     }
 }

@@ -6,5 +6,7 @@ namespace Lantedor.Sentinel.Common.Config.Enumerations
         Information = 0,
         Warning,
         Error,
+        // Named by 054.
+        Info,
     }
 }

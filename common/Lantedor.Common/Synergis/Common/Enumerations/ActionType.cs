@@ -55,5 +55,17 @@ namespace Lantedor.Synergis.Common.Enumerations
         TriggerOutput,
         UnlockDoorOnDoorOpening,
         UpdateCustomDevice,
+        // Named by 054.
+        AnswerCameraList,
+        ExecuteMacro,
+        IdentifyUnit,
+        MatrixCommand,
+        RefreshRoleStatistics,
+        RequestListeningCamera,
+        RevokeCertificate,
+        SubscribeToCurrentTileContext,
+        TriggerAlarm,
+        UnsubscribeToCurrentTileContext,
+        UpdateCurrentTileContextOnServerAdmin,
     }
 }

@@ -11,7 +11,9 @@ namespace Lantedor.Synergis.Common.Enumerations
         Video,
         Face,
         License,
-        Text
+        Text,
+        // Named by 054.
+        Unspecified,
     }
 
     public static class AlarmStateExtensions

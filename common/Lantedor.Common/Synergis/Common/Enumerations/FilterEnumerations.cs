@@ -19,6 +19,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         Buzzer,
         PullStation,
         Input,
+        // Named by 054.
+        HID,
     }
 
     /// <summary>Kinds of archiver roles (an ArchiverRole entity's sub type in entity queries).</summary>
@@ -38,5 +40,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         /// <summary>An intrusion panel: the enroller's units and the extensions that drive them.</summary>
         IntrusionDetectionPanel,
         IntrusionDetectionMasterBoard = IntrusionDetectionPanel,
+        // Named by 054.
+        Camera,
+        Video,
     }
 }

@@ -8,5 +8,7 @@ namespace Lantedor.Synergis.Common.Enumerations
     {
         NotRunning = 0,
         Running,
+        // Named by 054.
+        Warning,
     }
 }

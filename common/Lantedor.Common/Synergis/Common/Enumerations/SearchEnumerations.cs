@@ -34,6 +34,26 @@ namespace Lantedor.Synergis.Common.Enumerations
         /// <summary>The platform itself (an entity a role of the platform owns).</summary>
         SynergisSoftware,
         WebServerApplication,
+        // Named by 054.
+        DVR,
+        Federation,
+        FederationBinding,
+        Hid,
+        IpCamerasManagerFailover,
+        Lantedor,
+        LantedorSynergis,
+        LantedorVideoSurveillance,
+        MediaOptimizerFailover,
+        PSIM,
+        SharedGatewayArchiver,
+        SharedGatewayArchiverFailover,
+        SharedRecorderArchiver,
+        SharedRecorderArchiverFailover,
+        StreamingArchiver,
+        StreamingPlayback,
+        Teleo,
+        VideoSurveillanceRoutingBridge,
+        unit,
     }
 
     /// <summary>Kinds of devices of a unit.</summary>
@@ -44,6 +64,16 @@ namespace Lantedor.Synergis.Common.Enumerations
         IntrusionOutput,
         /// <summary>An intrusion input that reports a sensor (detector).</summary>
         IntrusionSensor,
+        // Named by 054.
+        AudioDecoder,
+        AudioEncoder,
+        Camera,
+        InputUnit,
+        Loop,
+        Serial,
+        VideoEncoder,
+        VideoInput,
+        VideoOutput,
     }
 
     /// <summary>Running states of an entity that an entity query can require on or off.</summary>

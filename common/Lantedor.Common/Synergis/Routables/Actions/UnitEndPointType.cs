@@ -7,6 +7,8 @@ namespace Lantedor.Synergis.Routables.Actions
         Tcp,
         Serial,
         /// <summary>The SIA protocol over IP.</summary>
-        SIA_IP
+        SIA_IP,
+        // Named by 054.
+        Ip,
     }
 }

@@ -3,5 +3,11 @@ namespace Lantedor.VideoSurveillance.Module.Configurations.Camera
 {
     public enum RecordingMode
     {
+        // Named by 054.
+        AlwaysNoVideoAnalytics,
+        AlwaysVideoAnalyticsOnly,
+        None,
+        RemoteEvent,
+        Scheduled,
     }
 }

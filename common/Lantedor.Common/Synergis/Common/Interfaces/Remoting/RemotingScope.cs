@@ -6,5 +6,9 @@ namespace Lantedor.Synergis.Common.Interfaces.Remoting
     {
         SelfOnly = 0,
         All,
+        // Named by 054.
+        CurrentAndSynchronizedSessions,
+        Linked,
+        SelectedTile,
     }
 }

@@ -16,6 +16,9 @@ namespace Lantedor.Synergis.Common.Interfaces.Tasks
         /// <summary>The intrusion detection view of the configuration task: intrusion units and areas.</summary>
         [SubTaskEntities(EntityType.IntrusionUnit, EntityType.IntrusionArea)]
         Intrusions = 1,
+        // Named by 054.
+        Preview,
+        PrimaryExtension,
     }
 
     /// <summary>The entity types a sub-task lists in its entity browser.</summary>

@@ -14,5 +14,12 @@ namespace Lantedor.Synergis.Routables.Actions.Unit
         Success = Succeeded,
         Warning = SucceededWithWarning,
         Fail = Failed,
+        // Named by 054.
+        Adding,
+        Complete,
+        Manual,
+        NotSetup,
+        Rebooting,
+        Running,
     }
 }

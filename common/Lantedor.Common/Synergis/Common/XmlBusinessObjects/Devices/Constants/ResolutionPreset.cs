@@ -3,5 +3,7 @@ namespace Lantedor.Synergis.Common.XmlBusinessObjects.Devices.Constants
 {
     public enum ResolutionPreset
     {
+        // Named by 054.
+        FourCif,
     }
 }
