@@ -12,7 +12,7 @@ namespace Lantedor
         GreaterThan = Exclusive,
         LessThan = Exclusive,
         // Named by 054.
-        ExclusiveEndTime,
+        ExclusiveEndTime = 1000,
         ExclusiveMaximum,
         InclusiveMinimum,
         InclusiveStartTime,

@@ -20,7 +20,7 @@ namespace Lantedor.Media.Events
         EncryptionFailed,
         UnhandledError,
         // Named by 054.
-        Closed,
+        Closed = 1000,
         Closing,
         Debug,
         EndOfStream,
@@ -87,7 +87,7 @@ namespace Lantedor.Media.Events
         [Lantedor.Synergis.Common.Enumerations.Enumeration(13013)] Connected,
         [Lantedor.Synergis.Common.Enumerations.Enumeration(13014)] Blocked,
         // Named by 054.
-        Idle,
+        Idle = 1000,
         IsImpossibleToPlay,
         IsStatusInProgress,
         StatusRequestReceived,

@@ -159,10 +159,6 @@ namespace Lantedor.Media.Core
 
 namespace Lantedor.Media.BlockingCamera
 {
-    public class MediaBlockingConfiguration
-    {
-    }
-
     public class CameraBlockingRange
     {
     }

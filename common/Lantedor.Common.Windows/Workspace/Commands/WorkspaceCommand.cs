@@ -20,7 +20,7 @@ namespace Lantedor.Workspace.Commands
         /// <summary>The menu item that shows the command handles it (047).</summary>
         MenuItem,
         // Named by 054.
-        Active,
+        Active = 1000,
         ActivePage,
         ActiveTile,
         AllTiles,

@@ -109,7 +109,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         /// <summary>Sent to one receiver.</summary>
         Unicast,
         // Named by 054.
-        Archive,
+        Archive = 1000,
         Client,
         Default,
         DirectOptimized,

@@ -12,7 +12,7 @@ namespace Lantedor.Sentinel.Common.Enumerations
             None = 0,
             Application,
             // Named by 054.
-            AddBookmark,
+            AddBookmark = 1000,
             AddBookmark1,
             Backward1,
             Bookmark,
@@ -388,6 +388,7 @@ namespace Lantedor.Sentinel.Common.Enumerations
             ThinClient,
             WebClient,
             IntrusionUnitStaging,
+            TaskActivityReports,
         }
 
         public enum LargeImage

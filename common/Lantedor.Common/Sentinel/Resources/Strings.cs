@@ -38,6 +38,6 @@ namespace Lantedor.Sentinel.Resources
         HealthMessageUnitTrickledArchiveOk,
         NoName,
         // Named by 054.
-        Cancel,
+        Cancel = 1000,
     }
 }

@@ -159,6 +159,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         Guid MasterRole { get; }
         /// <summary>The external system type of the master role (what kind of role owns the entity).</summary>
         ExternalSystemType MasterRoleType { get; }
+        /// <summary>The number of roles that own the entity (040's unit merge method).</summary>
+        int Count { get; }
     }
 
     public interface IBOArea : IBOSupportMaps
@@ -236,7 +238,7 @@ namespace Lantedor.Synergis.Common.Config.Enumerations
         /// <summary>The map providers and KML layers (047).</summary>
         MapProviders,
         // Named by 054.
-        VideoQualityPreset,
+        VideoQualityPreset = 1000,
     }
 }
 
@@ -262,6 +264,15 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         Guid GetParentAPG();
         void AddCamera(Guid camera);
         void RemoveCamera(Guid camera);
+        // Read by 040's door activity and access rule reports.
+        Lantedor.Synergis.Common.Enumerations.AccessPointType AccessPointType { get; }
+        Lantedor.Synergis.Common.Enumerations.AccessPointSide AccessPointSide { get; }
+        /// <summary>The area the access point leads into.</summary>
+        Guid Area { get; }
+        /// <summary>The access point's place among those of its group (040's troubleshooter filter lists them in it).</summary>
+        int LogicalOrder { get; }
+        /// <summary>The type of the entity the access point belongs to (a door, an elevator).</summary>
+        Lantedor.Synergis.Common.Enumerations.EntityType ParentAccessPointType { get; }
     }
 }
 

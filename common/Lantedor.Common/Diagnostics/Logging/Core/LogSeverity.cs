@@ -17,7 +17,7 @@ namespace Lantedor.Diagnostics.Logging.Core
         Debug = DEBUG,
         Error = ERROR,
         // Named by 054.
-        Information,
-        Performance,
+        Information = INFORMATION,
+        Performance = PERFORMANCE,
     }
 }

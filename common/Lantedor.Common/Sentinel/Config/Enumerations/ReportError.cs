@@ -7,8 +7,18 @@ namespace Lantedor.Sentinel.Common.Config.Enumerations
         ServerError,
         ReconciliationFailed,
         TooMuchData,
+        // Named by 040 (the report tasks).
+        EntityLimitReached,
+        Error_TimeOut,
+        NetworkError,
+        OutOfMemoryExceptionTruncatedData,
+        QueryConfigurationIssue,
+        QueryError,
+        QueryTimeout,
+        SpecificError,
+        DataNotAvailable,
         // Named by 054.
-        NoMatch,
+        NoMatch = 1000,
         Timeout,
     }
 }

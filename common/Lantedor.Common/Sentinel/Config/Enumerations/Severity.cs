@@ -6,7 +6,9 @@ namespace Lantedor.Sentinel.Common.Config.Enumerations
         Information = 0,
         Warning,
         Error,
+        // Named by 040 (the report tasks).
+        WARNING = Warning,
         // Named by 054.
-        Info,
+        Info = Information,
     }
 }

@@ -56,7 +56,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         UnlockDoorOnDoorOpening,
         UpdateCustomDevice,
         // Named by 054.
-        AnswerCameraList,
+        AnswerCameraList = 1000,
         ExecuteMacro,
         IdentifyUnit,
         MatrixCommand,

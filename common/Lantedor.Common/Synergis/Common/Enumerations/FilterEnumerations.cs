@@ -20,7 +20,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         PullStation,
         Input,
         // Named by 054.
-        HID,
+        HID = 200,
     }
 
     /// <summary>Kinds of archiver roles (an ArchiverRole entity's sub type in entity queries).</summary>
@@ -40,8 +40,10 @@ namespace Lantedor.Synergis.Common.Enumerations
         /// <summary>An intrusion panel: the enroller's units and the extensions that drive them.</summary>
         IntrusionDetectionPanel,
         IntrusionDetectionMasterBoard = IntrusionDetectionPanel,
+        // Named by 040 (the report tasks).
+        Hardware,
         // Named by 054.
-        Camera,
+        Camera = 1000,
         Video,
     }
 }

@@ -9,6 +9,6 @@ namespace Lantedor.Synergis.Common.Enumerations
         NotRunning = 0,
         Running,
         // Named by 054.
-        Warning,
+        Warning = 1000,
     }
 }

@@ -35,7 +35,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         SynergisSoftware,
         WebServerApplication,
         // Named by 054.
-        DVR,
+        DVR = 200,
         Federation,
         FederationBinding,
         Hid,
@@ -64,8 +64,12 @@ namespace Lantedor.Synergis.Common.Enumerations
         IntrusionOutput,
         /// <summary>An intrusion input that reports a sensor (detector).</summary>
         IntrusionSensor,
+        // Named by 040 (the report tasks).
+        Input,
+        Output,
+        Reader,
         // Named by 054.
-        AudioDecoder,
+        AudioDecoder = 1000,
         AudioEncoder,
         Camera,
         InputUnit,
@@ -83,5 +87,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         None = 0,
         Offline = 1 << 1,
         Deleted = 1 << 3,
+        // Named by 040 (the report tasks' sharing filters).
+        Shared = 1 << 4,
+        SharedOverride = 1 << 5,
     }
 }

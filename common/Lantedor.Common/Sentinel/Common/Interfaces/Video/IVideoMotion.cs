@@ -1,7 +1,45 @@
 // Written from its callers in 054.
+using Lantedor.Sentinel.Common.Enumerations;
+using Lantedor.Sentinel.Common.Interfaces.Video;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Synergis.Common.Interfaces.Video;
+using Lantedor.Synergis.Common.Interfaces.Video.EventArgs;
+using Lantedor.VideoSurveillance.Common.Definitions;
+using Lantedor.VideoSurveillance.Common.Enumerations;
+using Lantedor.Workspace;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Threading;
 namespace Lantedor.Sentinel.Common.Interfaces.Video
 {
     public interface IVideoMotion
     {
+
+        // As its implementation in 054 declares it:
+        bool AlwaysHideMotionMask { get; set; }
+        bool AreIrregularShapesSupported { get; set; }
+        bool CanDraw { get; }
+        void ClearMask();
+        void Dispose();
+        void FillMask();
+        void InitializeVideo(IBOCamera camera);
+        void InvertMask();
+        bool IsEditing { get; set; }
+        bool IsLearningMode { get; set; }
+        bool IsMotionDetectionEnabled { get; }
+        bool IsMotionTestMode { get; set; }
+        bool IsMotionViewMode { get; set; }
+        bool IsVideoReady { get; set; }
+        void PlayLive();
+        void ResetMask();
+        void SetH264MotionCoefficient(uint lumaWeight, uint chromaWeight, uint vectorWeight, uint intraWeight);
+        void SetMask(int width, int height, System.Collections.BitArray values);
+        void Stop();
+        void StopMotionDetection();
+        event EventHandler<EventArgs> VideoReadyChanged;
     }
 }

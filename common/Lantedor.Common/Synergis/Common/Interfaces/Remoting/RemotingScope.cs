@@ -7,7 +7,7 @@ namespace Lantedor.Synergis.Common.Interfaces.Remoting
         SelfOnly = 0,
         All,
         // Named by 054.
-        CurrentAndSynchronizedSessions,
+        CurrentAndSynchronizedSessions = 1000,
         Linked,
         SelectedTile,
     }

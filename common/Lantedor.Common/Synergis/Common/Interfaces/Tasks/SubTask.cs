@@ -17,7 +17,7 @@ namespace Lantedor.Synergis.Common.Interfaces.Tasks
         [SubTaskEntities(EntityType.IntrusionUnit, EntityType.IntrusionArea)]
         Intrusions = 1,
         // Named by 054.
-        Preview,
+        Preview = 1000,
         PrimaryExtension,
     }
 

@@ -15,7 +15,7 @@ namespace Lantedor.Synergis.Routables.Actions.Unit
         Warning = SucceededWithWarning,
         Fail = Failed,
         // Named by 054.
-        Adding,
+        Adding = 1000,
         Complete,
         Manual,
         NotSetup,

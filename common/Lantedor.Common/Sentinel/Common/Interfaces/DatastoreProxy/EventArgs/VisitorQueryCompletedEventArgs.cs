@@ -1,6 +1,7 @@
 // Written from its callers: 040's visitor report (the visitor manager's query completion).
 using System.Collections.Generic;
 using Lantedor.Directory.Proxy;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 
 namespace Lantedor.Sentinel.Common.Interfaces.DatastoreProxy.EventArgs
 {
@@ -18,6 +19,9 @@ namespace Lantedor.Sentinel.Common.Interfaces.DatastoreProxy.EventArgs
         public int UniqueId { get; private set; }
 
         public bool Success { get; private set; }
+
+        /// <summary>Why the query failed (040's visitor report shows it); null when it succeeded.</summary>
+        public Lantedor.Synergis.Common.SystemError Error { get; set; }
 
         public IList<IVisitorInfo> ReturnedVisitors { get; private set; }
     }

@@ -1,4 +1,4 @@
-namespace Lantedor.Sentinel.Common.DataSet
+namespace Lantedor.Synergis.Common.Enumerations
 {
     /// <summary>The order of a report's rows.</summary>
     public enum SortingOption
@@ -7,7 +7,10 @@ namespace Lantedor.Sentinel.Common.DataSet
         SortAscending,
         SortDescending,
         // Named by 054.
-        SortByDateDescending,
+        SortByDateDescending = 1000,
         SortByOldest,
+        // Named by 040 and 039.
+        None = Unsorted,
+        SortByEntityName,
     }
 }
