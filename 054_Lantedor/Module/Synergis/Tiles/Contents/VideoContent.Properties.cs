@@ -3,6 +3,10 @@
 // has the callback VideoContent.cs holds for it; the events are the ones its handlers raise.
 using System;
 using System.Windows;
+using Lantedor.Diagnostics.Logging;
+using Lantedor.Epsilon.ModuleVideo.Contents;
+using Lantedor.Sentinel.Common.Interfaces.Video;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Codec.Dewarping.LensProperties;
 using Lantedor.Media.Core;
 using Lantedor.Sentinel.Common.Config.Enumerations;
@@ -385,5 +389,45 @@ namespace Lantedor.Synergis.Tiles.Contents
         public event EventHandler<PTZCommandEventArgs> DigitalPtzCommand;
 
         public event EventHandler<ViewWindowChangedEventArgs> ViewWindowChanged;
+
+        public static readonly DependencyProperty CameraProperty =
+            DependencyProperty.Register(nameof(Camera), typeof(Guid), typeof(VideoContent), new PropertyMetadata(Guid.Empty));
+
+        public static readonly DependencyProperty IsPausedProperty =
+            DependencyProperty.Register(nameof(IsPaused), typeof(bool), typeof(VideoContent), new PropertyMetadata(false));
+
+        private IInstanceLogger m_loggerInstance;
+
+        /// <summary>Set while values sent by the synchronization master are applied, so that no event goes out.</summary>
+        private bool m_bSuspendEvents;
+
+        /// <summary>The view window kept relative to the rendering size (null for none).</summary>
+        private Rect? m_savedViewWindow;
+
+        /// <summary>The PTZ commands of the content's camera.</summary>
+        private PtzVideoContentController m_ptzController;
+
+        /// <summary>The content's logger, created with the content.</summary>
+        private IInstanceLogger m_logger => m_loggerInstance ?? (m_loggerInstance = GlobalLogManager.CreateInstanceLogger(this));
+
+        /// <summary>The camera the content shows.</summary>
+        public Guid Camera
+        {
+            get { return (Guid)GetValue(CameraProperty); }
+            set { SetValue(CameraProperty, value); }
+        }
+
+        /// <summary>True while playback is paused.</summary>
+        public bool IsPaused
+        {
+            get { return (bool)GetValue(IsPausedProperty); }
+            set { SetValue(IsPausedProperty, value); }
+        }
+
+        /// <summary>The viewer that shows the content, once a tile shows it.</summary>
+        public IVideoViewer VideoViewer { get; set; }
+
+        /// <summary>The Directory connection of the workspace the content is in.</summary>
+        public IDatastoreProxy Proxy => (Workspace as Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace)?.Proxy;
     }
 }

@@ -1,6 +1,10 @@
 // Written from its callers in 048 (Tile, TileLayout) and the contents of 039 and 054; the members 054's tile viewers,
 // widgets and commands call on it, as VideoContent declares them.
 using System;
+using System.Collections.Generic;
+using System.Windows.Controls;
+using Lantedor.Sentinel.Common.Interfaces.Video;
+using Lantedor.VideoSurveillance.Windows.Data;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -107,5 +111,10 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
         DateTime VideoTime { get; set; }
         Rect ViewWindow { get; set; }
         event EventHandler<ViewWindowChangedEventArgs> ViewWindowChanged;
+        Guid Camera { get; set; }
+        List<IDateTimeRange> EndGetVideoCache(IAsyncResult asyncResult);
+        bool IsPaused { get; set; }
+        void RegisterAdditionnalRenderingSurface(Canvas renderingSurface);
+        IVideoViewer VideoViewer { get; set; }
     }
 }
