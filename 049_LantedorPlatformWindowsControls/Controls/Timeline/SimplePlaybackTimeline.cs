@@ -3,5 +3,10 @@ namespace Lantedor.Platform.Windows.Controls.Timeline
 {
     public class SimplePlaybackTimeline : PlaybackTimeline
     {
+        /// <summary>Fits the timeline's height to what it shows.</summary>
+        public void RefreshHeight()
+        {
+            InvalidateMeasure();
+        }
     }
 }
