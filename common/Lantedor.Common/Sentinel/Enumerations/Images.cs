@@ -389,6 +389,10 @@ namespace Lantedor.Sentinel.Common.Enumerations
             WebClient,
             IntrusionUnitStaging,
             TaskActivityReports,
+            // Named by 054.
+            File16x16,
+            Folder16x16,
+            NewPicture16x16,
         }
 
         public enum LargeImage

@@ -7,6 +7,21 @@ namespace Lantedor.Sentinel.Resources
     /// </summary>
     public static class TID
     {
+        // Named by 054 (its texts are not in the checkout).
+        public const int Disabled = 54001;
+        public const int Enabled = 54002;
+        public const int EnrollmentMessageUnitsFailed = 54003;
+        public const int Entity_Error = 54004;
+        public const int Entity_Finished = 54005;
+        public const int Hardware = 54006;
+        public const int LabelNone = 54007;
+        public const int Monitors = 54008;
+        public const int SelectDialogTitle = 54009;
+        public const int TransferUpload_View = 54010;
+        public const int Video_ConversionNotificationToolTip = 54011;
+        public const int Video_ConversionRemainingCountTooltip = 54012;
+        public const int Warning = 54013;
+
         /// <summary>
         /// Strings shared by every module (edit commands).
         /// </summary>

@@ -6,5 +6,11 @@ namespace Lantedor.VideoSurveillance.Resources.Images
         None,
         G64File16x16,
         NewMovie16x16,
+        // Named by 054.
+        PtzFocusFar,
+        PtzFocusNear,
+        PtzIrisClose,
+        PtzIrisOpen,
+        VideoExport,
     }
 }

@@ -35,6 +35,12 @@ namespace Lantedor.Synergis.Windows.Data.Options
         /// <summary>Adds the extension's pages to the options dialog.</summary>
         protected abstract void AddPages(Lantedor.Workspace.Options.IDependencyPropertyContainer container);
 
+        /// <summary>Declares a setting of the extension type and its default (OptionsExtension.RegisterDependency).</summary>
+        protected static void RegisterDependency(string name, Type valueType, Type ownerType, object defaultValue)
+        {
+            OptionsExtension.RegisterDependency(name, valueType, ownerType, defaultValue);
+        }
+
         /// <summary>Reads the settings the extension keeps beside the workspace's ones.</summary>
         protected virtual void LoadOptions()
         {
