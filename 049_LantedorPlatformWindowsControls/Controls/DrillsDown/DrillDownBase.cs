@@ -128,5 +128,16 @@ namespace Lantedor.Synergis.Windows.Data.DrillsDown
         {
             return new EntityDrillDownTreeNode(entityGuid, entityType, entityName);
         }
+
+        /// <summary>The partitions the logged-on user can view (054's camera and analog monitor drill-downs ask); none by default.</summary>
+        protected virtual IList<Guid> RetrieveAllowedPartitions()
+        {
+            return new List<Guid>();
+        }
+
+        /// <summary>Adds the external systems of the entity given (054's camera drill-down shows the camera's owners).</summary>
+        protected virtual void PopulateExternalSystem(object o)
+        {
+        }
     }
 }

@@ -140,6 +140,26 @@ namespace Lantedor.Platform.Reporting.SystemStatus.Providers
                 }
             });
         }
+
+        /// <summary>Queries the rows of the provider's entities again (054's archiver provider asks).</summary>
+        public virtual void LaunchQuery()
+        {
+        }
+
+        /// <summary>Evaluates the page's commands again.</summary>
+        protected virtual void InvalidateCommands()
+        {
+        }
+
+        /// <summary>Called when the page shows the provider or stops showing it.</summary>
+        protected virtual void OnIsActiveChanged()
+        {
+        }
+
+        /// <summary>Releases what the provider follows.</summary>
+        public virtual void Dispose()
+        {
+        }
     }
 
     /// <summary>A provider whose entities sit in areas (the page lists them under the area the filter names).</summary>
