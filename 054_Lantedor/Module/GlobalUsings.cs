@@ -16,3 +16,27 @@ global using ImageSource = System.Windows.Media.ImageSource;
 // which 054 names in full): 054's callers are pointed at the fullest.
 global using StreamUsage = Lantedor.Synergis.Common.Enumerations.StreamUsage;
 global using ApplicationType = Lantedor.Synergis.Common.Enumerations.ApplicationType;
+// Types that stand in one namespace and that 054's method bodies use from files that do not import it.
+global using AddVideoUnitInfo = Lantedor.VideoSurveillance.UnitDiscovery.AddVideoUnitInfo;
+global using AppFilter = Lantedor.Synergis.Common.Interfaces.DatastoreProxy.AppFilter;
+global using AutoHideMode = Lantedor.Platform.Windows.Controls.Timeline.AutoHideMode;
+global using DigitalPtzCoordinates = Lantedor.Media.Video.Decoding.DigitalPtzCoordinates;
+global using G64xAuditMetadata = Lantedor.Synergis.Common.Interfaces.Reporting.Video.G64xAuditMetadata;
+global using IAlarmContent = Lantedor.Synergis.Common.Interfaces.Contents.IAlarmContent;
+global using IAlarmPage = Lantedor.Epsilon.Common.Interfaces.Pages.IAlarmPage;
+global using IBOArchivedStream = Lantedor.VideoSurveillance.BusinessObjects.IBOArchivedStream;
+global using IBackgroundProcessNotificationService = Lantedor.Workspace.Interfaces.IBackgroundProcessNotificationService;
+global using ICctvKeyboardService = Lantedor.VideoSurveillance.Interfaces.Cctv.ICctvKeyboardService;
+global using IMonitorContext = Lantedor.Synergis.Common.Interfaces.Monitors.IMonitorContext;
+global using ISequentialPlaybackContent = Lantedor.Synergis.Windows.Data.IncidentPlugins.ISequentialPlaybackContent;
+global using IUnitEnroller = Lantedor.Platform.Interfaces.UnitDiscovery.IUnitEnroller;
+global using IVideoSnapshotContent = Lantedor.Epsilon.Common.Interfaces.Contents.IVideoSnapshotContent;
+global using IVideoUnitExtension = Lantedor.Epsilon.ModuleVideo.Views.IVideoUnitExtension;
+global using IWorkspaceExtension = Lantedor.Workspace.IWorkspaceExtension;
+global using MatrixCommandAction = Lantedor.Epsilon.Common.Interfaces.Routables.MatrixCommandAction;
+global using PlaybackSourceSelection = Lantedor.Media.PlaybackSourceSelection;
+global using ReportQueryBase = Lantedor.Sentinel.Common.DataSet.ReportQuery.ReportQueryBase;
+global using SnapshotFormat = Lantedor.VideoSurveillance.Interfaces.Export.SnapshotFormat;
+global using StreamCollection = Lantedor.Media.Core.StreamCollection;
+global using VideoContentSerializationData = Lantedor.Epsilon.Common.Interfaces.Serialization.VideoContentSerializationData;
+global using VideoContentSerializationDragDropData = Lantedor.Epsilon.Common.Interfaces.Serialization.VideoContentSerializationDragDropData;
