@@ -44,6 +44,12 @@ namespace Lantedor.Platform.Windows.Controls
         /// <summary>Raised when another entity is chosen.</summary>
         public event EventHandler SelectionChanged;
 
+        /// <summary>Raised after the browser's list was filled again.</summary>
+        public event EventHandler Refreshed;
+
+        /// <summary>Raised with the query of the browser's search before it is sent, so that it can be constrained.</summary>
+        public event EventHandler<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs.BeforeQueryLaunchedEventArgs> BeforeQueryLaunched;
+
         /// <summary>Gets the entity types browsed.</summary>
         public EntityTypeCollection EntityTypes => m_browser.EntityTypes;
 
@@ -82,6 +88,23 @@ namespace Lantedor.Platform.Windows.Controls
         {
             m_browser.AutoDetermineMode();
             m_browser.Refresh();
+            OnBrowserRefreshed(null);
+        }
+
+        /// <summary>Called when the browser's list was filled again.</summary>
+        protected virtual void OnBrowserRefreshed(IAsyncResult ar)
+        {
+            Refreshed?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>Called when the user cleared the browser's selection.</summary>
+        protected virtual void OnBrowserSelectionCleared(object sender, EventArgs e)
+        {
+        }
+
+        /// <summary>Called when the selected entity changed, before <see cref="SelectionChanged"/> is raised.</summary>
+        protected virtual void OnSelectionChanged()
+        {
         }
 
         public void SelectEntity(Guid entity)
@@ -110,6 +133,8 @@ namespace Lantedor.Platform.Windows.Controls
         private void OnBrowserSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             Guid chosen = m_browser.SelectedEntity;
+            if (chosen == Guid.Empty)
+                OnBrowserSelectionCleared(sender, EventArgs.Empty);
             if (chosen == Guid.Empty && !IsEmptyGuidAllowed)
                 return;
             SelectedEntity = chosen;
@@ -119,6 +144,7 @@ namespace Lantedor.Platform.Windows.Controls
         private void OnSelectedEntityChanged()
         {
             ShowSelection();
+            OnSelectionChanged();
             SelectionChanged?.Invoke(this, EventArgs.Empty);
         }
 

@@ -14,7 +14,7 @@ namespace Lantedor.Synergis.Tiles.Contents.Extensions
     /// A builder of tile contents, for one kind of entity or event: the workspace asks each builder, by priority,
     /// for the content of what is dropped on or sent to a tile; a builder that does not know it answers null.
     /// </summary>
-    public class ContentBuilderExtensionBase
+    public class ContentBuilderExtensionBase : Lantedor.Epsilon.Common.Interfaces.Extensibility.IContentBuilderExtension
     {
         public Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace Workspace { get; private set; }
 
@@ -55,6 +55,11 @@ namespace Lantedor.Synergis.Tiles.Contents.Extensions
         }
 
         /// <summary>The type of a saved content by its type name, or null when the builder does not make it.</summary>
+        /// <summary>Adds to the query what the contents this extension builds for the entity will read, to load it ahead.</summary>
+        public virtual void FillPrefetchQuery(Lantedor.Sentinel.Common.Interfaces.ReportQuery.IEntityQuery query, Guid entity, int queryId)
+        {
+        }
+
         public virtual Type GetObjectType(string objectTypeName)
         {
             return null;

@@ -165,5 +165,8 @@ namespace Lantedor.Workspace.Commands
 
         /// <summary>Gets or sets what the command gave back, or null.</summary>
         public object Result { get; set; }
+
+        /// <summary>Gets or sets the input that ran the command (a key, a joystick or a remote command), or null.</summary>
+        public EventArgs InputEvent { get; set; }
     }
 }

@@ -55,6 +55,9 @@ namespace Lantedor.Synergis.Common.Enumerations
         TriggerOutput,
         UnlockDoorOnDoorOpening,
         UpdateCustomDevice,
+        // Named by 039 (its action editors).
+        AntiPassback,
+        OpenDoor,
         // Named by 054.
         AnswerCameraList = 1000,
         ExecuteMacro,

@@ -150,6 +150,23 @@ namespace Lantedor.Synergis.Common.Enumerations
         PhysicalAccessControl,
         PrimaryCard,
         VisitorInfo,
+        // Named by 039 (the access-control module): badge designs and the access-control zones; BadgeDesign,
+        // EntityTypeIOZone, AccessUnit, AccessControlUnitEntity, EntityTypeAccessControlUnit, EntityTypeArea,
+        // EntityTypeAccessPoint, EntityTypeDevice, CardholderEntity and CredentialHolderGroup are the names some of its
+        // files give to badges, I/O zones, units, areas, access points, devices, cardholders and their groups.
+        Badge,
+        HardwareZone,
+        IOZone,
+        BadgeDesign = Badge,
+        EntityTypeIOZone = IOZone,
+        AccessUnit = AccessControlUnit,
+        AccessControlUnitEntity = AccessControlUnit,
+        EntityTypeAccessControlUnit = AccessControlUnit,
+        EntityTypeArea = Area,
+        EntityTypeAccessPoint = AccessPoint,
+        EntityTypeDevice = Device,
+        CardholderEntity = Cardholder,
+        CredentialHolderGroup = CardholderGroup,
         // Named by 054.
         Agent = 1000,
         AlarmInstance,
@@ -432,6 +449,10 @@ namespace Lantedor.Synergis.Common.Enumerations
         Administrator = SentinelWorkspace,
         Sentinel = SentinelWorkspace,
         MonitorConsole = SecurityDesk,
+        // Named by 039 (the applications its tasks and commands are offered in).
+        Desktop,
+        SecurityCenterSynergis,
+        Server,
         // Named by 054.
         ClientSecurityDesk = 1000,
         LogicalMonitor,
