@@ -14,7 +14,7 @@ namespace Lantedor.Synergis.Tiles.Contents
     /// The base of a tile content: its title and icon, the commands it registered handlers for, and the state a
     /// layout saves of it. A dependency object, so that contents hold their state in dependency properties.
     /// </summary>
-    public abstract class TileContent : DependencyObject, ITileContent, IContent
+    public abstract class TileContent : DependencyObject, ITileContent, IContent, ICloneable
     {
         private readonly Dictionary<Guid, CommandHandler> m_commandHandlers = new Dictionary<Guid, CommandHandler>();
 
@@ -55,7 +55,7 @@ namespace Lantedor.Synergis.Tiles.Contents
             DetermineImage();
         }
 
-        public void UpdateParentGroup(ITileContentGroup group)
+        public virtual void UpdateParentGroup(ITileContentGroup group)
         {
             ParentGroup = group;
         }
@@ -66,6 +66,20 @@ namespace Lantedor.Synergis.Tiles.Contents
             var clone = (TileContent)Activator.CreateInstance(GetType(), true);
             CloneCore(clone);
             return clone;
+        }
+
+        object ICloneable.Clone() => Clone();
+
+        /// <summary>Applies a value of the property given that a remote context sent; false when the content has no such property.</summary>
+        public virtual bool ApplyRemoteValueOverride(Guid propertyId, object value) => false;
+
+        /// <summary>The drill-downs the content offers; none by default.</summary>
+        public virtual System.Collections.Generic.List<Lantedor.Epsilon.Common.Interfaces.Reporting.DrillDownDescriptor> ExtractDrillDowns()
+            => new System.Collections.Generic.List<Lantedor.Epsilon.Common.Interfaces.Reporting.DrillDownDescriptor>();
+
+        /// <summary>Finishes the setup of a content queued in a sequence.</summary>
+        public virtual void SetupSequencing()
+        {
         }
 
         public virtual ICollection<PrefetchQueryData> Prefetch()

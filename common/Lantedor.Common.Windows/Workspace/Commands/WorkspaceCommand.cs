@@ -19,6 +19,30 @@ namespace Lantedor.Workspace.Commands
         LocalOnly,
         /// <summary>The menu item that shows the command handles it (047).</summary>
         MenuItem,
+        // Named by 054.
+        Active = 1000,
+        ActivePage,
+        ActiveTile,
+        AllTiles,
+        Application,
+        Area,
+        ContextMenu,
+        Entities,
+        Entity,
+        Global,
+        Local,
+        Monitor,
+        MonitorAndTiles,
+        None,
+        Parameter,
+        Record,
+        Remote,
+        Ribbon,
+        SelectedEntities,
+        SelectedTile,
+        ShortCut,
+        Tile,
+        Wall,
     }
 
     /// <summary>A command of the workspace, known by its id, that menus, toolbars and contextual actions run.</summary>
@@ -141,5 +165,8 @@ namespace Lantedor.Workspace.Commands
 
         /// <summary>Gets or sets what the command gave back, or null.</summary>
         public object Result { get; set; }
+
+        /// <summary>Gets or sets the input that ran the command (a key, a joystick or a remote command), or null.</summary>
+        public EventArgs InputEvent { get; set; }
     }
 }

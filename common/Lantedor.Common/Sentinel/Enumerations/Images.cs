@@ -11,6 +11,36 @@ namespace Lantedor.Sentinel.Common.Enumerations
         {
             None = 0,
             Application,
+            // Named by 054.
+            AddBookmark = 1000,
+            AddBookmark1,
+            Backward1,
+            Bookmark,
+            ChangeTypeInterval,
+            Delete,
+            DownArrow,
+            Export,
+            FocusFar,
+            FocusNear,
+            Forward1,
+            IrisClose,
+            IrisOpen,
+            LayoutSwitcher,
+            LeftArrow,
+            PtzPanLeftTiltDown,
+            PtzPanLeftTiltUp,
+            PtzPanRightTiltDown,
+            PtzPanRightTiltUp,
+            RecordCamera,
+            RecordCameraSlash,
+            RightArrow,
+            SkipBackward_16,
+            SkipForward_16,
+            ToggleDigitalZoom,
+            ToggleLoop,
+            ToggleSlowMotion,
+            UpArrow,
+            VideoTile,
         }
 
         /// <summary>The intrusion unit staging task's images.</summary>
@@ -359,6 +389,10 @@ namespace Lantedor.Sentinel.Common.Enumerations
             WebClient,
             IntrusionUnitStaging,
             TaskActivityReports,
+            // Named by 054.
+            File16x16,
+            Folder16x16,
+            NewPicture16x16,
         }
 
         public enum LargeImage

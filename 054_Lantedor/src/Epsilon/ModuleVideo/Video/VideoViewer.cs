@@ -7,7 +7,6 @@ using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Epsilon.ModuleVideo.Services;
 using Lantedor.HealthMonitoring;
 using Lantedor.HealthMonitoring.Providers;
-using Lantedor.Interop.PInvoke;
 using Lantedor.Media;
 using Lantedor.Media.BlockingCamera;
 using Lantedor.Media.Core;
@@ -71,6 +70,8 @@ using MediaMotionMapEventArgs = Lantedor.Media.Events.MotionMapEventArgs;
 using MessageBoxIcon = System.Windows.Forms.MessageBoxIcon;
 using MotionMapEventArgs = Lantedor.Sentinel.Common.Interfaces.Video.MotionMapEventArgs;
 using Size = System.Windows.Size;
+using StreamUsage = Lantedor.Synergis.Common.Enumerations.StreamUsage;
+using VideoState = Lantedor.Synergis.Common.Enumerations.VideoState;
 
 /// <summary>
 /// Displays the live or playback video of a camera or of a video file.

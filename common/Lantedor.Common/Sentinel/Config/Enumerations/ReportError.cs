@@ -18,5 +18,8 @@ namespace Lantedor.Sentinel.Common.Config.Enumerations
         QueryTimeout,
         SpecificError,
         DataNotAvailable,
+        // Named by 054.
+        NoMatch = 1000,
+        Timeout,
     }
 }

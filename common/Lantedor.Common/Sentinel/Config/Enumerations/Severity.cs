@@ -8,5 +8,7 @@ namespace Lantedor.Sentinel.Common.Config.Enumerations
         Error,
         // Named by 040 (the report tasks).
         WARNING = Warning,
+        // Named by 054.
+        Info = Information,
     }
 }

@@ -60,5 +60,17 @@ namespace Lantedor.Synergis.Common.Enumerations
         // Named by 039 (its action editors).
         AntiPassback,
         OpenDoor,
+        // Named by 054.
+        AnswerCameraList = 1000,
+        ExecuteMacro,
+        IdentifyUnit,
+        MatrixCommand,
+        RefreshRoleStatistics,
+        RequestListeningCamera,
+        RevokeCertificate,
+        SubscribeToCurrentTileContext,
+        TriggerAlarm,
+        UnsubscribeToCurrentTileContext,
+        UpdateCurrentTileContextOnServerAdmin,
     }
 }

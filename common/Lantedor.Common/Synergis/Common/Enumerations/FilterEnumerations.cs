@@ -19,6 +19,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         Buzzer,
         PullStation,
         Input,
+        // Named by 054.
+        HID = 200,
     }
 
     /// <summary>Kinds of archiver roles (an ArchiverRole entity's sub type in entity queries).</summary>
@@ -40,5 +42,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         IntrusionDetectionMasterBoard = IntrusionDetectionPanel,
         // Named by 040 (the report tasks).
         Hardware,
+        // Named by 054.
+        Camera = 1000,
+        Video,
     }
 }

@@ -37,6 +37,26 @@ namespace Lantedor.Synergis.Common.Enumerations
         // Named by 037: the platform (owner of shared units) and the Access Manager roles' own kind.
         XmlAccessManager,
         Synergis = SynergisSoftware,
+        // Named by 054.
+        DVR = 200,
+        Federation,
+        FederationBinding,
+        Hid,
+        IpCamerasManagerFailover,
+        Lantedor,
+        LantedorSynergis,
+        LantedorVideoSurveillance,
+        MediaOptimizerFailover,
+        PSIM,
+        SharedGatewayArchiver,
+        SharedGatewayArchiverFailover,
+        SharedRecorderArchiver,
+        SharedRecorderArchiverFailover,
+        StreamingArchiver,
+        StreamingPlayback,
+        Teleo,
+        VideoSurveillanceRoutingBridge,
+        unit,
     }
 
     /// <summary>Kinds of devices of a unit.</summary>
@@ -51,6 +71,16 @@ namespace Lantedor.Synergis.Common.Enumerations
         Input,
         Output,
         Reader,
+        // Named by 054.
+        AudioDecoder = 1000,
+        AudioEncoder,
+        Camera,
+        InputUnit,
+        Loop,
+        Serial,
+        VideoEncoder,
+        VideoInput,
+        VideoOutput,
     }
 
     /// <summary>Running states of an entity that an entity query can require on or off.</summary>

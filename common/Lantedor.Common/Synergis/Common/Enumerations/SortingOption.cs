@@ -6,6 +6,9 @@ namespace Lantedor.Synergis.Common.Enumerations
         Unsorted = 0,
         SortAscending,
         SortDescending,
+        // Named by 054.
+        SortByDateDescending = 1000,
+        SortByOldest,
         // Named by 040 and 039.
         None = Unsorted,
         SortByEntityName,

@@ -21,6 +21,9 @@ namespace Lantedor.Synergis.Common.Interfaces.Tasks
         /// <summary>The access-control task's badge designs (039).</summary>
         [SubTaskEntities(EntityType.Badge)]
         Badging,
+        // Named by 054.
+        Preview = 1000,
+        PrimaryExtension,
     }
 
     /// <summary>The entity types a sub-task lists in its entity browser.</summary>

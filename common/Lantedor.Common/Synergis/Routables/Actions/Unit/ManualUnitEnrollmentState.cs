@@ -18,5 +18,12 @@ namespace Lantedor.Synergis.Routables.Actions.Unit
         Accepted,
         NotAccepted,
         Done,
+        // Named by 054.
+        Adding = 1000,
+        Complete,
+        Manual,
+        NotSetup,
+        Rebooting,
+        Running,
     }
 }
