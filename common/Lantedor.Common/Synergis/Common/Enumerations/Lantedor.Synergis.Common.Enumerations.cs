@@ -437,7 +437,6 @@ namespace Lantedor.Synergis.Common.Enumerations
         RunTimeState,
         Running,
         Runtime,
-        Security,
         SentinelServerLink,
         Session,
         Shares,
