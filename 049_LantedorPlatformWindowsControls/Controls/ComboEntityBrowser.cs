@@ -56,6 +56,20 @@ namespace Lantedor.Platform.Windows.Controls
             set { m_browser.ViewType = value; }
         }
 
+        /// <summary>Gets the sub-types (device kinds, input functions) that may be chosen among the selectable types.</summary>
+        public ObservableCollection<byte> SelectableEntitySubTypes => m_browser.SelectableEntitySubTypes;
+
+        /// <summary>Gets the view the browser shows its entities in.</summary>
+        public EntityBrowserView Provider => m_browser.Provider;
+
+        /// <summary>Gets or sets whether the user may search the entities by name.</summary>
+        public bool IsSearchAllowed { get; set; } = true;
+
+        public void ClearFilter()
+        {
+            m_browser.ClearFilter();
+        }
+
         public Guid SelectedEntity
         {
             get { return (Guid)GetValue(SelectedEntityProperty); }

@@ -11,7 +11,7 @@ namespace Lantedor.Platform.Windows.Controls
     /// runs it; given a start and a stop command, pressing runs the first and releasing the second (PTZ moves);
     /// given a command and its "all tiles" form, a click with Ctrl held runs the second.
     /// </summary>
-    public class WorkspaceCommandButton : Button
+    public class WorkspaceCommandButton : Button, IDisposable
     {
         private Lantedor.Workspace.IWorkspace m_workspace;
         private Guid m_command;
@@ -81,6 +81,20 @@ namespace Lantedor.Platform.Windows.Controls
             var args = new EvaluateCommandEventArgs(null);
             command.Evaluate(args);
             IsEnabled = args.CanExecute;
+        }
+
+        /// <summary>Re-evaluates the button's command (043's widgets call it when their area changes).</summary>
+        public void Invalidate()
+        {
+            Evaluate();
+        }
+
+        /// <summary>Stops following the workspace's command invalidations.</summary>
+        public void Dispose()
+        {
+            if (m_workspace != null && m_workspace.CommandManager != null)
+                m_workspace.CommandManager.CommandInvalidated -= OnCommandInvalidated;
+            m_workspace = null;
         }
 
         private void Run(Guid command)

@@ -90,6 +90,9 @@ namespace Lantedor.Directory.StandIn
             public Guid MasterRole { get; private set; }
             public ExternalSystemType MasterRoleType { get { return ExternalSystemType.None; } }
             public int Count { get { return MasterRole == Guid.Empty ? 0 : 1; } }
+            public Guid MasterApplication { get { return MasterRole; } }
+            /// <summary>The file's entities are the Directory's own: none has an external id.</summary>
+            public Guid MasterExternalEntity { get { return Guid.Empty; } }
         }
         public bool Shared { get { return false; } }
         public bool Synchronised { get { return false; } }

@@ -241,6 +241,7 @@ namespace Lantedor.Directory.StandIn
         public int WebPort => int.Parse(Attribute("WebPort", "80"));
         public int SecureWebPort => int.Parse(Attribute("SecureWebPort", "443"));
         public Version MajorVersion => new Version(Attribute("Version", "5.6"));
+        public Version ExactVersion => new Version(Attribute("Version", "5.6"));
     }
 
     /// <summary>A role of the file: its type (Type), servers (Servers), running state, and the SpecificXml and PrivateXml child elements.</summary>

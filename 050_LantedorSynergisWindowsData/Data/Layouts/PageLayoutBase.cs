@@ -134,10 +134,16 @@ namespace Lantedor.Synergis.Windows.Data.Layouts
         {
             if (!m_isDisposed)
             {
-                m_isDisposed = true;
                 Dispose(true);
+                m_isDisposed = true;
                 GC.SuppressFinalize(this);
             }
+        }
+
+        /// <summary>Whether the page was disposed (a subclass's Dispose(bool) returns at once when it was).</summary>
+        protected bool IsDisposed
+        {
+            get { return m_isDisposed; }
         }
 
         /// <summary>Drops the command handlers; subclasses release their own resources and call the base.</summary>

@@ -161,6 +161,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         ExternalSystemType MasterRoleType { get; }
         /// <summary>The number of roles that own the entity (040's unit merge method).</summary>
         int Count { get; }
+        /// <summary>The application (role) that owns the entity, and the entity's id in its external system (043's manual actions).</summary>
+        Guid MasterApplication { get; }
+        Guid MasterExternalEntity { get; }
     }
 
     public interface IBOArea : IBOSupportMaps

@@ -85,6 +85,19 @@ namespace Lantedor.Synergis.Routables.Actions
 
         public Guid Recipient { get; set; }
 
+        // The routing fields 043 fills on an action sent by hand.
+        public DateTime Timestamp { get; set; }
+        public Guid SourceApplication { get; set; }
+        /// <summary>The recipient's entity and system when an external system owns it.</summary>
+        public Guid ExternalEntity { get; set; }
+        public Guid ExternalSystem { get; set; }
+        /// <summary>The applications (roles) the action is routed to.</summary>
+        public List<Guid> DestinationApplications { get; } = new List<Guid>();
+        public Guid Schedule { get; set; }
+        /// <summary>Whether a server role carries the action out; one that no server handles is handled by the client.</summary>
+        public virtual bool HandleByServer { get { return true; } }
+        public bool HandledByClient { get; set; }
+
         /// <summary>The kind of action; set by ActionBuilder, Unknown otherwise.</summary>
         public ActionType ActionType { get; protected internal set; }
 

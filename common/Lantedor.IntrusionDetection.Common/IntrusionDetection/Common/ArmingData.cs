@@ -16,6 +16,11 @@ namespace Lantedor.IntrusionDetection.Common
             Perimeter,
             /// <summary>The whole area: master.</summary>
             Away = Master,
+            // Named by 043's commands and arming control.
+            MasterArm = Master,
+            PerimeterArm = Perimeter,
+            /// <summary>No area scope chosen yet (the arming control's starting value).</summary>
+            Sensor = Perimeter + 1,
         }
 
         public enum ArmTiming
@@ -23,6 +28,10 @@ namespace Lantedor.IntrusionDetection.Common
             Immediate,
             OnExit,
             OnExitWithDelay,
+            /// <summary>Armed at once (043's contents name it so).</summary>
+            Instant = Immediate,
+            /// <summary>No timing: never one of the ordered armings.</summary>
+            None = OnExitWithDelay + 1,
         }
 
         public enum ArmType

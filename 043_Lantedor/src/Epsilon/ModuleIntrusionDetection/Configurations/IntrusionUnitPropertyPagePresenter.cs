@@ -225,7 +225,7 @@ namespace Lantedor.Epsilon.ModuleIntrusionDetection.Configurations
             {
                 UnitExtensionInfo unitExtensionInfo = IntrusionExtensionLoader.FindExtension(intrusionUnit.ExtensionId);
                 // The page is shown only for legacy extensions; an unknown extension id hides it.
-                IsVisible = unitExtensionInfo?.IsLegacyExtension ?? false;
+                IsTabVisible = unitExtensionInfo?.IsLegacyExtension ?? false;
             }
         }
 

@@ -34,6 +34,9 @@ namespace Lantedor.Epsilon.ModuleIntrusionDetection.Contents
     [SerializationServiceSurrogate(typeof (IntrusionAreaContentSerializationData))]
     public class IntrusionAreaContent : EntityContentGroup
     {
+        // The workspace the content was initialized on is the client's full workspace (proxy, privileges) that the checks read.
+        private new IWorkspace Workspace => base.Workspace as IWorkspace;
+
         /// <summary>
         /// Not read anywhere in this class; delays come from the ArmingData factories and the
         /// arming dialog instead.

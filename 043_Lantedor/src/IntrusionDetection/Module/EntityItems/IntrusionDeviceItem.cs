@@ -8,6 +8,8 @@ using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using DirectoryBO = Lantedor.Directory.Proxy.BO;
+using InputState = Lantedor.IntrusionDetection.Ddk.InputState;
+using OutputState = Lantedor.IntrusionDetection.Ddk.OutputState;
 namespace Lantedor.IntrusionDetection.Module.EntityItems
 {
   /// <summary>

@@ -10,6 +10,7 @@ using Lantedor.Synergis.Common.Interfaces.Datastore;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.EntityBrowser;
 using Lantedor.Synergis.Windows.Data.EntityBrowser;
+using IBOIntrusionArea = Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOIntrusionArea;
 
 namespace Lantedor.Synergis.Windows.Controls
 {

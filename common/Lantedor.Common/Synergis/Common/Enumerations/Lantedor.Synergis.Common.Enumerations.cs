@@ -288,6 +288,23 @@ namespace Lantedor.Synergis.Common.Enumerations
         Members = MyScope,
         Groups = MyScope,
         RelationshipInformation = MyScope,
+        // Named by 043 (the intrusion module), each the group that holds that data.
+        FlagsOverride = Attributes,
+        InMemoryAttributes = Attributes,
+        LogicalId = Attributes,
+        Icon = CustomizedIcon,
+        CurrentMaintenance = Status,
+        InputState = Status,
+        Local = MyValid,
+        Relations = MyScope,
+        Valid = Base,
+        All = FullValid,
+        RolesAndExternalSystems = ExternalOwnershipInfo,
+        SdkData = Private,
+        Rule = Configuration,
+        RuleCollection = Configuration,
+        SiteDefaults = Configuration,
+        ReportTroubleInputToZoning = Configuration,
     }
 
     /// <summary>Kinds of client or server applications connected to the Directory.</summary>
@@ -343,6 +360,9 @@ namespace Lantedor.Synergis.Common.Enumerations
         CLPRequestDenied,
         CLPRequestExpired,
         CLPRequestPending,
+        // Named by 043 (an area armed from the client).
+        IntrusionAreaArmMaster,
+        IntrusionAreaArmPerimeter,
     }
 
     /// <summary>Event types of the platform; NoEvent marks a trail entry that no event produced.</summary>

@@ -8,5 +8,7 @@ namespace Lantedor.Synergis.Common.Enumerations
     {
         NotRunning = 0,
         Running,
+        /// <summary>The entity has no running state (043's status pages show it blank).</summary>
+        NotApplicable,
     }
 }

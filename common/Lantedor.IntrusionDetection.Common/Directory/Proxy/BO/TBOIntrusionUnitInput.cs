@@ -12,5 +12,8 @@ namespace Lantedor.Directory.Proxy.BO
         public abstract BypassedState BypassedState { get; }
         public abstract IntrusionInputCapabilities Capabilities { get; }
         public abstract bool Running { get; }
+        public abstract InputAlarmState AlarmState { get; }
+        /// <summary>The intrusion unit the input is on.</summary>
+        public abstract Guid PhysicalParent { get; }
     }
 }

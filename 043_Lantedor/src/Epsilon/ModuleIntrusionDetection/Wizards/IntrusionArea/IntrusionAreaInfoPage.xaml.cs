@@ -84,8 +84,8 @@ namespace Lantedor.Epsilon.ModuleIntrusionDetection.Wizards.IntrusionArea
                 ApplicationGuid = intrusionUnitEntity.Owners.MasterApplication;
 
                 // Synchronized Entity
-                if ((intrusionUnitEntity.Capabilities & IntrusionUnitCapability.Synchronized) ==
-                    IntrusionUnitCapability.Synchronized)
+                if ((intrusionUnitEntity.Capabilities & IntrusionUnitCapabilities.Synchronized) ==
+                    IntrusionUnitCapabilities.Synchronized)
                 {
                     // Clearing the extension id here means that selecting a non-synchronized unit
                     // of the same extension afterwards reloads its control.

@@ -1,4 +1,5 @@
 using Lantedor.Platform.Windows.Controls.Actions;
+using Lantedor.IntrusionDetection.Common;
 using Lantedor.Synergis.Common.Config;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.Actions;

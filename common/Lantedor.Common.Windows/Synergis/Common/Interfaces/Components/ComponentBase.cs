@@ -15,6 +15,12 @@ namespace Lantedor.Synergis.Common.Interfaces.Components
         /// <summary>Gets the workspace the component works in; null until it is registered.</summary>
         public Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace Workspace { get; private set; }
 
+        /// <summary>Gets the workspace's Directory connection; null until the component is registered.</summary>
+        protected Lantedor.Synergis.Common.Interfaces.DatastoreProxy.IDatastoreProxy Proxy
+        {
+            get { return Workspace?.Proxy; }
+        }
+
         public virtual void Initialize(Lantedor.Workspace.IWorkspace workspace)
         {
             Workspace = workspace as Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;

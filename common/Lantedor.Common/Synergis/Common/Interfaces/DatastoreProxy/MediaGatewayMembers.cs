@@ -129,6 +129,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         int WebPort { get; }
         int SecureWebPort { get; }
         Version MajorVersion { get; }
+        /// <summary>The server's full version (043's enroller checks it).</summary>
+        Version ExactVersion { get; }
     }
 
     public partial interface IBORole

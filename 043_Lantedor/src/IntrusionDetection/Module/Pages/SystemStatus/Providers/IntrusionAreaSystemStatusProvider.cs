@@ -12,6 +12,7 @@ using Lantedor.Sentinel.Common.Config;
 using Lantedor.Sentinel.Common.Enumerations;
 using Lantedor.Sentinel.DSProxy.BO;
 using Lantedor.Sentinel.Resources;
+using Lantedor.IntrusionDetection.Common.Enumerations;
 using Lantedor.Synergis.Common.Config.Enumerations;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;

@@ -18,6 +18,10 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         IntrusionAlarmState AlarmState { get; }
         IntrusionAreaCapabilities Capabilities { get; }
         bool Running { get; }
+        Lantedor.Synergis.Common.Enumerations.RunningState RunningState { get; }
+        /// <summary>Whether an input of the area is bypassed, or in trouble (043's status page).</summary>
+        bool IsBypassed { get; }
+        bool InputTrouble { get; }
         bool IsFederated { get; }
         /// <summary>The area's name on its panel.</summary>
         string PhysicalName { get; set; }

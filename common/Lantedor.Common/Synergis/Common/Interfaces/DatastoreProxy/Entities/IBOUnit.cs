@@ -1,0 +1,10 @@
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
+{
+    /// <summary>A unit entity of the directory (a panel, a controller): what any unit page reads of it.</summary>
+    public interface IBOUnit : IBOEntity
+    {
+        bool Running { get; }
+        string Manufacturer { get; }
+        string Model { get; }
+    }
+}
