@@ -56,6 +56,12 @@ namespace Lantedor.Platform.Windows.Controls.Dialogs
             HasChanges = false;
         }
 
+        /// <summary>The dialog's Close button: the dialog is accepted, and its caller saves the settings.</summary>
+        protected void OnButtonCloseClicked(object sender, System.Windows.RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
+
         /// <summary>Reads the devices into the dialog.</summary>
         protected virtual void RefreshData()
         {

@@ -18,7 +18,7 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
 
 namespace Lantedor.Platform.Reporting.SystemStatus.Providers
 {
-    public abstract class RunningEntitySystemStatusProvider
+    public abstract class RunningEntitySystemStatusProvider : Lantedor.Platform.Interfaces.SystemStatus.Providers.ISystemStatusProvider
     {
         public abstract ImageSource Image { get; }
 

@@ -27,7 +27,7 @@ namespace Lantedor.Windows.Controls
                 m_desiredPosition = value;
                 Placement = value == BubblePosition.North || value == BubblePosition.TopCenter || value == BubblePosition.TopLeft || value == BubblePosition.TopRight ? PlacementMode.Top
                     : value == BubblePosition.Left ? PlacementMode.Left
-                    : value == BubblePosition.Right || value == BubblePosition.RightBottom ? PlacementMode.Right
+                    : value == BubblePosition.Right || value == BubblePosition.RightBottom || value == BubblePosition.RightTop ? PlacementMode.Right
                     : PlacementMode.Bottom;
             }
         }

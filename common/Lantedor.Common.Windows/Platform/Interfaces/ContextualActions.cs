@@ -134,6 +134,8 @@ namespace Lantedor.Platform.Interfaces.SystemStatus.Providers
     /// <summary>Provides the rows of one kind of entity to the system status page; actions tell providers apart by type.</summary>
     public interface ISystemStatusProvider
     {
+        /// <summary>The user whose rights the page's rows and actions are read with; empty for the logged-on user.</summary>
+        System.Guid UserToImpersonate { get; }
     }
 }
 

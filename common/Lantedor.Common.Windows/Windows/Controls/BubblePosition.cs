@@ -15,6 +15,8 @@ namespace Lantedor.Windows.Controls
         TopLeft,
         TopRight,
         North,
-        CenterOnItem
+        CenterOnItem,
+        /// <summary>On the right, its top at the target's top (043's area widget).</summary>
+        RightTop
     }
 }

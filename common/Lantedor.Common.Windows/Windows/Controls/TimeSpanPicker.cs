@@ -14,6 +14,11 @@ namespace Lantedor.Windows.Controls
 
         public static readonly DependencyProperty MinValueProperty = DependencyProperty.Register("MinValue", typeof(TimeSpan), typeof(TimeSpanPicker), new PropertyMetadata(TimeSpan.MinValue));
 
+        public static readonly DependencyProperty MaxValueProperty = DependencyProperty.Register("MaxValue", typeof(TimeSpan), typeof(TimeSpanPicker), new PropertyMetadata(TimeSpan.MaxValue));
+
+        private bool m_showDays = true;
+        private bool m_showHours = true;
+
         public TimeSpanPicker()
         {
             ShowValue();
@@ -31,21 +36,46 @@ namespace Lantedor.Windows.Controls
             set { SetValue(MinValueProperty, value); }
         }
 
+        /// <summary>The longest duration (043's arming delay stays under an hour).</summary>
+        public TimeSpan MaxValue
+        {
+            get { return (TimeSpan)GetValue(MaxValueProperty); }
+            set { SetValue(MaxValueProperty, value); }
+        }
+
+        /// <summary>Whether the duration is shown with its days; without, its hours count on past 24.</summary>
+        public bool ShowDays
+        {
+            get { return m_showDays; }
+            set { m_showDays = value; ShowValue(); }
+        }
+
+        /// <summary>Whether the duration is shown with its hours; without, it is typed and shown as minutes:seconds.</summary>
+        public bool ShowHours
+        {
+            get { return m_showHours; }
+            set { m_showHours = value; ShowValue(); }
+        }
+
         private object Clamp(TimeSpan value)
         {
-            return value < MinValue ? MinValue : value;
+            return value < MinValue ? MinValue : value > MaxValue ? MaxValue : value;
         }
 
         private void ShowValue()
         {
-            Text = Value.ToString("c", CultureInfo.InvariantCulture);
+            TimeSpan value = Value;
+            Text = !m_showHours ? string.Format(CultureInfo.InvariantCulture, "{0:00}:{1:00}", (int)value.TotalMinutes, value.Seconds)
+                : !m_showDays ? string.Format(CultureInfo.InvariantCulture, "{0:00}:{1:00}:{2:00}", (int)value.TotalHours, value.Minutes, value.Seconds)
+                : value.ToString("c", CultureInfo.InvariantCulture);
         }
 
         protected override void OnLostFocus(RoutedEventArgs e)
         {
             base.OnLostFocus(e);
             TimeSpan typed;
-            if (TimeSpan.TryParse(Text, CultureInfo.InvariantCulture, out typed))
+            // Without hours, "mm:ss" is minutes and seconds, not hours and minutes.
+            if (TimeSpan.TryParse(m_showHours ? Text : "00:" + Text, CultureInfo.InvariantCulture, out typed))
                 Value = typed;
             ShowValue();
         }

@@ -34,6 +34,9 @@ namespace Lantedor.Synergis.Common.Enumerations
         /// <summary>The platform itself (an entity a role of the platform owns).</summary>
         SynergisSoftware,
         WebServerApplication,
+        // Named by 043: the platform (its own name there), and the owner recorded on an area added by hand.
+        SynPath,
+        Synergis = SynergisSoftware,
     }
 
     /// <summary>Kinds of devices of a unit.</summary>

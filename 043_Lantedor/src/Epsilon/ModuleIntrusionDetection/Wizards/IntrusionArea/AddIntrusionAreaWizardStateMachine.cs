@@ -18,6 +18,7 @@ using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Config.Enumerations;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using EntityOwnershipInfo = Lantedor.Synergis.Common.EntityOwnershipInfo;
 using Lantedor.Synergis.Common.Properties;
 using Lantedor.Synergis.Resources;
 using Lantedor.Synergis.Server.Commands;

@@ -26,5 +26,8 @@ namespace Lantedor.Synergis.Routables.Actions.Unit
         }
 
         public UnitResult UnitAddResult { get; set; }
+
+        /// <summary>The request the result answers (the id the enroller sent its enrolment under).</summary>
+        public Guid SourceAgent { get; set; }
     }
 }
