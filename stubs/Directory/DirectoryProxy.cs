@@ -348,9 +348,11 @@ namespace Lantedor.Directory.StandIn
             m_server.Send(this, routable);
         }
 
-        public void SendAction(Lantedor.Synergis.Routables.Actions.Action action)
+        /// <summary>Routes the action to the file's other connections; it is always sent.</summary>
+        public bool SendAction(Lantedor.Synergis.Routables.Actions.Action action)
         {
             m_server.Send(this, action);
+            return true;
         }
 
         // ISecurityManager: privileges as the Directory file grants them.

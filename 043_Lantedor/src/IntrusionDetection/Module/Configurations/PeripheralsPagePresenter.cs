@@ -135,7 +135,7 @@ namespace Lantedor.IntrusionDetection.Module.Configurations
                 var item = m_devicesMap[update.EntityGuid];
                 if (item != null)
                 {
-                    item.Update();
+                    item.UpdateStatus();
                 }
             }
         }

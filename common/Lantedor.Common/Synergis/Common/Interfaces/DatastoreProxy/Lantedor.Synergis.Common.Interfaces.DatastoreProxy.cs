@@ -49,7 +49,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
     {
         DescriptionHelper BuildDescriptionHelper(List<Parameter> parameters, int template);
         void SendRoutable(Routable routable);
-        void SendAction(Lantedor.Synergis.Routables.Actions.Action action);
+        /// <summary>Routes the action to its recipient; false when it could not be sent (043's callers report it).</summary>
+        bool SendAction(Lantedor.Synergis.Routables.Actions.Action action);
     }
 
     public partial interface ISecurityManager
