@@ -14,6 +14,7 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.Unit;
 using Lantedor.Workspace;
 using System.Windows;
+using Lantedor.Synergis.Common.Interfaces.Services;
 using IWorkspace = Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
 namespace Lantedor.IntrusionDetection.Module.Dialogs
 {

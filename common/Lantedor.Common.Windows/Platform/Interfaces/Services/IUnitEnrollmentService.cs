@@ -15,6 +15,8 @@ namespace Lantedor.Platform.Interfaces.Services
     public interface IUnitEnrollmentService
     {
         IEnumerable<DiscoveredUnit> DiscoveredUnits { get; }
+        /// <summary>The enrollers the modules registered, one a unit type.</summary>
+        IEnumerable<Lantedor.Platform.Interfaces.UnitDiscovery.IUnitEnroller> UnitEnrollers { get; }
         event NotifyCollectionChangedEventHandler DiscoveredUnitsChanged;
         /// <summary>The extensions of the unit type that implement T.</summary>
         IEnumerable<T> GetExtensions<T>(UnitType unitType) where T : class;
