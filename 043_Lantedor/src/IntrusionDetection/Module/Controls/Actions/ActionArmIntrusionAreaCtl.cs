@@ -186,7 +186,7 @@ namespace Lantedor.IntrusionDetection.Module.Controls.Actions
             m_entityBrowser.EntityTypes.Clear();
 
             m_entityBrowser.ViewType =
-                typeof(EntityBrowserLogicalView);
+                typeof(EntityBrowserHierarchicalView);
             m_entityBrowser.EntityTypes.Add(EntityType.IntrusionArea);
 
             m_entityBrowser.ClearFilter();

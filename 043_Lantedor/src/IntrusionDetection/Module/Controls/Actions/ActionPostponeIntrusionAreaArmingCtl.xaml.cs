@@ -247,7 +247,7 @@ public partial class ActionPostponeIntrusionAreaArmingCtl : ActionConfigCtlBase
         // Each collection is cleared before being filled, so repeated initialization does not add
         // duplicate types.
         m_entityBrowser.EntityTypes.Clear();
-        m_entityBrowser.ViewType = typeof(EntityBrowserLogicalView);
+        m_entityBrowser.ViewType = typeof(EntityBrowserHierarchicalView);
         m_entityBrowser.EntityTypes.Add(EntityType.IntrusionArea);
         m_entityBrowser.ClearFilter();
         m_entityBrowser.SelectableEntityTypes.Clear();

@@ -135,7 +135,7 @@ namespace Lantedor.IntrusionDetection.Module.Controls.Actions
             // Any type other than IntrusionArea falls back to sensor input functions.
             if (RecipientEntitytype == EntityType.IntrusionArea)
             {
-                m_entityBrowser.ViewType = typeof(EntityBrowserLogicalView);
+                m_entityBrowser.ViewType = typeof(EntityBrowserHierarchicalView);
                 m_entityBrowser.EntityTypes.Add(EntityType.IntrusionArea);
                 m_entityBrowser.SelectableEntityTypes.Add(EntityType.IntrusionArea);
             }
