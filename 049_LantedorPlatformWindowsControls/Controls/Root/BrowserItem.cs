@@ -173,6 +173,14 @@ namespace Lantedor.Platform.Windows.Controls
         /// </summary>
         public virtual ValidFlags MonitoredValidFlags => ValidFlags.Attributes;
 
+        /// <summary>Shows the entity's name and icon again.</summary>
+        public virtual void Update()
+        {
+            if (m_boEntity != null)
+                Text = m_boEntity.Name;
+            UpdateIcon();
+        }
+
         /// <summary>
         /// Gets the key that orders the item among its siblings and tells it apart from them.
         /// </summary>
@@ -303,7 +311,17 @@ namespace Lantedor.Platform.Windows.Controls
         /// <summary>
         /// Sets the icon from the item's entity type.
         /// </summary>
-        public virtual void UpdateIcon()
+        /// <summary>Called when the item is double-clicked.</summary>
+        public virtual void OnDoubleClick()
+        {
+        }
+
+        /// <summary>Called when fields of the entity the item monitors changed.</summary>
+        protected virtual void OnInvalidated(ValidFlags flags)
+        {
+        }
+
+        public override void UpdateIcon()
         {
             Icon = Type == EntityType.None ? null : ImageProvider.GetImageSource(Extension.GetSmallImage(Type));
         }

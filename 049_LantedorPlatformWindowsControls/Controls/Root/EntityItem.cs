@@ -61,11 +61,28 @@ namespace Lantedor.Platform.Windows.Controls
             if (entity != null)
             {
                 m_type = entity.Type;
-                Name = entity.Name;
+                Name = RetrieveName();
             }
         }
 
+        /// <summary>The name the item shows for its entity.</summary>
+        protected virtual string RetrieveName()
+        {
+            var entity = Proxy != null && Proxy.EntityManager != null ? Proxy.EntityManager.GetEntity<IBOEntity>(m_guid) : null;
+            return entity != null ? entity.Name : string.Empty;
+        }
+
         protected virtual void OnNameChanged()
+        {
+        }
+
+        /// <summary>Shows the entity's image again (its state changed).</summary>
+        public virtual void UpdateIcon()
+        {
+        }
+
+        /// <summary>Called when the entity goes offline or comes back.</summary>
+        protected virtual void OnIsOfflineChanged()
         {
         }
     }

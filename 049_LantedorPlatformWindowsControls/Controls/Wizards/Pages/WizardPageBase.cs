@@ -58,6 +58,19 @@ namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
             get { return Step.Title; }
         }
 
+        public static readonly System.Windows.DependencyProperty SpecificParentProperty =
+            System.Windows.DependencyProperty.Register(nameof(SpecificParent), typeof(Guid), typeof(WizardPageBase), new System.Windows.PropertyMetadata(Guid.Empty));
+
+        /// <summary>The item the page works on (a door being defined); null when the page works on none.</summary>
+        public virtual IFlyweight Flyweight { get; set; }
+
+        /// <summary>The entity the page's new entity goes under (a partition); empty for the default one.</summary>
+        public Guid SpecificParent
+        {
+            get { return (Guid)GetValue(SpecificParentProperty); }
+            set { SetValue(SpecificParentProperty, value); }
+        }
+
         public virtual bool IsStateValid
         {
             get { return true; }
@@ -85,6 +98,11 @@ namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
         }
 
         /// <summary>Fills the page from the wizard's state, before it is first shown (054's initial configuration pages).</summary>
+        /// <summary>Called when the wizard leaves the page.</summary>
+        public virtual void AfterHiding()
+        {
+        }
+
         public virtual void Initialize()
         {
         }
@@ -120,6 +138,11 @@ namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
             if (StateMachine != null && StateMachine.WizardDialog != null)
                 StateMachine.WizardDialog.IsNextEnabled = IsStateValid;
             StateChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>Releases what the page holds.</summary>
+        protected virtual void Dispose(bool disposing)
+        {
         }
     }
 }

@@ -150,6 +150,23 @@ namespace Lantedor.Synergis.Common.Enumerations
         PhysicalAccessControl,
         PrimaryCard,
         VisitorInfo,
+        // Named by 039 (the access-control module): badge designs and the access-control zones; BadgeDesign,
+        // EntityTypeIOZone, AccessUnit, AccessControlUnitEntity, EntityTypeAccessControlUnit, EntityTypeArea,
+        // EntityTypeAccessPoint, EntityTypeDevice, CardholderEntity and CredentialHolderGroup are the names some of its
+        // files give to badges, I/O zones, units, areas, access points, devices, cardholders and their groups.
+        Badge,
+        HardwareZone,
+        IOZone,
+        BadgeDesign = Badge,
+        EntityTypeIOZone = IOZone,
+        AccessUnit = AccessControlUnit,
+        AccessControlUnitEntity = AccessControlUnit,
+        EntityTypeAccessControlUnit = AccessControlUnit,
+        EntityTypeArea = Area,
+        EntityTypeAccessPoint = AccessPoint,
+        EntityTypeDevice = Device,
+        CardholderEntity = Cardholder,
+        CredentialHolderGroup = CardholderGroup,
     }
 
     /// <summary>
@@ -340,6 +357,10 @@ namespace Lantedor.Synergis.Common.Enumerations
         Administrator = SentinelWorkspace,
         Sentinel = SentinelWorkspace,
         MonitorConsole = SecurityDesk,
+        // Named by 039 (the applications its tasks and commands are offered in).
+        Desktop,
+        SecurityCenterSynergis,
+        Server,
     }
 
     /// <summary>User activities that the audit trail can record, each switched on or off in the system configuration.</summary>
