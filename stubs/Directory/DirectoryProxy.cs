@@ -354,9 +354,11 @@ namespace Lantedor.Directory.StandIn
             SendRoutable(routable);
         }
 
-        public void SendAction(Lantedor.Synergis.Routables.Actions.Action action)
+        /// <summary>Routes the action to the file's other connections; it is always sent.</summary>
+        public bool SendAction(Lantedor.Synergis.Routables.Actions.Action action)
         {
             m_server.Send(this, action);
+            return true;
         }
 
         // ISecurityManager: privileges as the Directory file grants them.

@@ -92,6 +92,8 @@ namespace Lantedor.Directory.StandIn
             public int Count { get { return MasterRole == Guid.Empty ? 0 : 1; } }
             /// <summary>The file names no applications: none edits the entity.</summary>
             public Guid MasterApplication { get { return Guid.Empty; } }
+            /// <summary>The file's entities are the Directory's own: none has an external id.</summary>
+            public Guid MasterExternalEntity { get { return Guid.Empty; } }
         }
         public bool Shared { get { return false; } }
         public bool Synchronised { get { return false; } }

@@ -19,5 +19,7 @@ namespace Lantedor.Windows.Controls
         // Named by 054.
         East,
         Top,
+        /// <summary>On the right, its top at the target's top (043's area widget).</summary>
+        RightTop
     }
 }

@@ -93,7 +93,7 @@ namespace Lantedor.Synergis.Routables.Actions
         public DateTime Timestamp { get; set; } = DateTime.UtcNow;
         public bool HandledByClient { get; set; }
         public bool LocalServerAction { get; set; }
-        public bool HandleByServer { get; set; }
+        public bool HandleByServer { get; set; } = true;
         /// <summary>True while the recipient is a group still to be expanded to its members.</summary>
         public bool NeedsExpansion { get; set; }
         public Guid ConditionalEntity { get; set; }
@@ -103,6 +103,8 @@ namespace Lantedor.Synergis.Routables.Actions
         public System.Collections.Generic.List<Lantedor.Synergis.Common.Enumerations.EntityType> RecipientEntityTypes { get; } = new System.Collections.Generic.List<Lantedor.Synergis.Common.Enumerations.EntityType>();
         /// <summary>The applications the action is sent to; empty for the recipient's owner.</summary>
         public System.Collections.Generic.List<Guid> DestinationApplications { get; } = new System.Collections.Generic.List<Guid>();
+        /// <summary>The schedule during which the action applies (043's enroller sets it).</summary>
+        public Guid Schedule { get; set; }
 
         /// <summary>The kind of action; set by ActionBuilder, Unknown otherwise.</summary>
         public ActionType ActionType { get; protected internal set; }

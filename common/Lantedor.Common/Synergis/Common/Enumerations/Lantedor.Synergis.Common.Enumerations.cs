@@ -409,7 +409,6 @@ namespace Lantedor.Synergis.Common.Enumerations
         Image,
         InvalidatedByEdit,
         InvalidatedByNone,
-        Local,
         LocalizedName,
         Location,
         Locking,
@@ -444,11 +443,25 @@ namespace Lantedor.Synergis.Common.Enumerations
         SupportedEncoderCommands,
         Timestamp,
         Update,
-        Valid,
         WindowsConfigurationTask,
         ZOrder,
-        /// <summary>Every field (named by 054).</summary>
-        All = ~0L,
+        // Named by 043 (the intrusion module), each the group that holds that data.
+        FlagsOverride = Attributes,
+        InMemoryAttributes = Attributes,
+        LogicalId = Attributes,
+        Icon = CustomizedIcon,
+        CurrentMaintenance = Status,
+        InputState = Status,
+        Local = MyValid,
+        Relations = MyScope,
+        Valid = Base,
+        All = FullValid,
+        RolesAndExternalSystems = ExternalOwnershipInfo,
+        SdkData = Private,
+        Rule = Configuration,
+        RuleCollection = Configuration,
+        SiteDefaults = Configuration,
+        ReportTroubleInputToZoning = Configuration,
     }
 
     /// <summary>Kinds of client or server applications connected to the Directory.</summary>
@@ -523,6 +536,9 @@ namespace Lantedor.Synergis.Common.Enumerations
         PrintingStation,
         RemoveFromMonitor,
         Snapshot,
+        // Named by 043 (an area armed from the client).
+        IntrusionAreaArmMaster,
+        IntrusionAreaArmPerimeter,
     }
 
     /// <summary>Event types of the platform; NoEvent marks a trail entry that no event produced.</summary>

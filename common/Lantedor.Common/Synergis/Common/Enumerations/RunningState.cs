@@ -14,5 +14,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         Success,
         Warning,
         RunningWithIssues,
+        /// <summary>The entity has no running state (043's status pages show it blank).</summary>
+        NotApplicable,
     }
 }

@@ -57,6 +57,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         Teleo,
         VideoSurveillanceRoutingBridge,
         unit,
+        // Named by 043: the platform (its own name there), and the owner recorded on an area added by hand.
+        SynPath,
     }
 
     /// <summary>Kinds of devices of a unit.</summary>
