@@ -177,7 +177,7 @@ namespace Tests.MediaGateway
                     while (traces.TryTake(out var line, 10000) && !(trace = line).Contains("PTZ "))
                         trace = null;
                     Assert.NotNull(trace);
-                    Assert.Contains($"PTZ GotoPreset 3 0 to camera {MediaGatewaySession.Camera}", trace);
+                    Assert.Contains($"PTZ {Lantedor.Synergis.Common.Enumerations.PtzCommandType.GotoPreset} 3 0 to camera {MediaGatewaySession.Camera}", trace);
                 }
             }
             finally

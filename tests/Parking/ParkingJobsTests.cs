@@ -120,7 +120,7 @@ namespace Tests.Parking
             var (host, output) = Start(Folder());
             using (host)
             {
-                WaitFor(output, "Diagnostic: ConnectionStatus Failure");
+                WaitFor(output, $"Diagnostic: ConnectionStatus {Lantedor.Synergis.Common.Enumerations.Result.Failure}");
                 host.Execute($"read {SouthCamera} PAID42 Motion=Approaching");
                 WaitFor(output, "for vehicle PAID42 transition from ConvenienceTime to ValidatingPaidTime");
                 WaitFor(output, "for vehicle PAID42 transition from ValidatingPaidTime to PaidTime triggered by ValidationError");
