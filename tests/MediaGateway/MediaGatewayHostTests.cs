@@ -233,6 +233,21 @@ namespace Tests.MediaGateway
         }
 
         [Fact]
+        public void A_web_client_is_sent_to_the_agent_that_streams_the_camera()
+        {
+            var token = m_session.WebToken();
+            using (var first = new WebClient(m_session, 18080, token))
+            using (var second = new WebClient(m_session, MediaGatewaySession.SecondWebPort, token))
+            {
+                var path = $"cameras/{MediaGatewaySession.Camera}/availableServer";
+                Assert.Contains("\"server\":\"http://127.0.0.1:18080/Media/\"", first.Send(System.Net.Http.HttpMethod.Post, path).Item2);
+
+                Assert.Equal(System.Net.HttpStatusCode.Created, second.PostStream());
+                Assert.Contains("\"server\":\"http://127.0.0.1:18081/Media/\"", first.Send(System.Net.Http.HttpMethod.Post, path).Item2);
+            }
+        }
+
+        [Fact]
         public void A_thumbnail_asked_from_the_web_goes_to_the_archive_through_the_directory_and_none_answers()
         {
             using (var web = new WebClient(m_session, MediaGatewaySession.SecondWebPort, m_session.WebToken()))
