@@ -7,6 +7,7 @@ using Lantedor.Platform.Windows.Controls.UnitExtensions.Model;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.Unit;
 using Platform.Interfaces.UI.Pages;
+using Lantedor.Synergis.Common.Interfaces.Services;
 
 namespace Lantedor.RoleManagement.Utilities.Controls
 {

@@ -4,6 +4,7 @@
 using Lantedor.IntrusionDetection.Interfaces;
 using Lantedor.Platform.Interfaces.UnitDiscovery;
 using Lantedor.Synergis.Common.Interfaces.Services;
+using Lantedor.Synergis.Common.Interfaces.Unit;
 
 namespace Lantedor.IntrusionDetection.UnitExtensions
 {

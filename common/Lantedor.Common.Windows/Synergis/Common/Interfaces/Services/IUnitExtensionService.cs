@@ -1,5 +1,6 @@
 // Written from its callers in 039, 043 and 054 (the unit extensions the client knows, by id).
 using System;
+using Lantedor.Synergis.Common.Interfaces.Unit;
 
 namespace Lantedor.Synergis.Common.Interfaces.Services
 {
