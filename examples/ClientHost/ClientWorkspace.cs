@@ -138,6 +138,24 @@ namespace ClientHost
             }
         }
 
+        /// <summary>The workspace's handlers (the active page and its tiles) decide which targets the scope reaches.</summary>
+        public void ExecuteCommand(Guid commandId, object parameter, CommandScope scope)
+        {
+            ExecuteCommand(commandId, parameter);
+        }
+
+        public EvaluateCommandEventArgs EvaluateCommand(Guid commandId, object parameter, object context = null)
+        {
+            var args = new EvaluateCommandEventArgs(parameter);
+            foreach (IWorkspaceCommand command in CommandsOf(commandId))
+            {
+                command.Evaluate(args);
+                if (args.Handled)
+                    break;
+            }
+            return args;
+        }
+
         public void InvalidateCommand(Guid commandId, object parameter = null)
         {
             CommandInvalidated?.Invoke(this, new CommandInvalidatedEventArgs(commandId, parameter));

@@ -30,7 +30,7 @@ using UnitDriverCommon;
 
 namespace Lantedor.Media
 {
-    public class MediaPlayerProxy
+    public partial class MediaPlayerProxy
     {
         /// <summary>Pictures a second of every clip.</summary>
         public const int FramesPerSecond = 10;
@@ -193,7 +193,7 @@ namespace Lantedor.Media
 
         public void Pause()
         {
-            Stop();
+            StopTimer();
             SetState(PlayerState.Paused);
         }
 
@@ -255,7 +255,7 @@ namespace Lantedor.Media
 
         public Task DisposeAsync()
         {
-            Stop();
+            StopTimer();
             IsDisposed = true;
             m_packetizer?.Dispose();
             SetState(PlayerState.Stopped);
@@ -285,7 +285,7 @@ namespace Lantedor.Media
             SetState(PlayerState.Playing);
         }
 
-        private void Stop()
+        private void StopTimer()
         {
             lock (m_lock)
             {
@@ -339,7 +339,7 @@ namespace Lantedor.Media
             {
                 if (m_encodingParameters != null && !m_encodingParameters.SupportedEncodings.Any(e => e.EncodingType == EncodingType.JPEG))
                 {
-                    Stop();
+                    StopTimer();
                     ErrorDetails = new ErrorDetails(ErrorCode.UnsupportedEncoding, "The stream is JPEG and no JPEG output was asked for.");
                     SetState(PlayerState.UnhandledError);
                     return;

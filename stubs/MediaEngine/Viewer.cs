@@ -101,12 +101,45 @@ namespace Lantedor.Media.Events
     public class EncryptionStateChangedEventArgs : System.EventArgs
     {
     }
+
+    /// <summary>The next prepared video renders its first picture.</summary>
+    public class InitializedComponentReadyEventArgs : System.EventArgs
+    {
+    }
+
+    /// <summary>A playback source (an archiver or a redundant archive) came or went.</summary>
+    public class PlaybackSourceChangeEventArgs : System.EventArgs
+    {
+    }
 }
 
 namespace Lantedor.Media.Core
 {
-    public class MediaCore
+    /// <summary>A playback clock players share to play in step: nothing to hold here (see MediaPlayerProxy.Player.cs).</summary>
+    public class MediaCore : System.IDisposable
     {
+        public void MediaCoreStatus()
+        {
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    /// <summary>The engine's diagnostic overlay on the video.</summary>
+    public enum DebugOverlayType
+    {
+        None,
+        Statistics,
+        PlaybackTimeLine,
+    }
+
+    /// <summary>How the player moves through the recorded sequences.</summary>
+    public enum SequencePositioning
+    {
+        Archive,
+        PlaybackFiles,
     }
 
     public class PlaybackRangeInfo

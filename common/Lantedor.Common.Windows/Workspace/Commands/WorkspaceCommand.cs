@@ -91,6 +91,12 @@ namespace Lantedor.Workspace.Commands
 
         /// <summary>Raised by InvalidateCommand.</summary>
         event EventHandler<CommandInvalidatedEventArgs> CommandInvalidated;
+
+        /// <summary>Runs the command with the given id for the targets the scope names (054's playback controls).</summary>
+        void ExecuteCommand(Guid commandId, object parameter, CommandScope scope);
+
+        /// <summary>Asks the command's handlers whether it can run; the answer is in the arguments returned.</summary>
+        EvaluateCommandEventArgs EvaluateCommand(Guid commandId, object parameter, object context = null);
     }
 
     /// <summary>Data of the ICommandManager.CommandInvalidated event.</summary>
