@@ -220,13 +220,6 @@ namespace Lantedor.Video.IO.FileVersions
     }
 }
 
-namespace Lantedor.Media.Video.Decoding
-{
-    public class DigitalPtzCoordinates
-    {
-    }
-}
-
 namespace Lantedor.Codec.Dewarping.LensProperties
 {
     public interface ILensConfiguration

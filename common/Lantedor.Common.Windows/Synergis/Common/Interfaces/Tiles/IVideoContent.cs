@@ -11,11 +11,13 @@ using System.Windows.Media.Imaging;
 using Lantedor.Sentinel.Common.Config.Enumerations;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Epsilon.ModuleVideo;
+using Lantedor.Media.Video.Decoding;
 
 namespace Lantedor.Synergis.Common.Interfaces.Tiles
 {
     /// <summary>A content that shows a camera's video.</summary>
-    public interface IVideoContent : ITileContent
+    public interface IVideoContent : ITileContent, IPlaybackContent
     {
         /// <summary>Gets the size of the video's frames (empty until known).</summary>
         Size RenderingDimension { get; }
@@ -29,12 +31,9 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
 
         event EventHandler AuxiliaryRecordingContextMenuRequested;
         IAsyncResult BeginGetVideoCache(AsyncCallback callback, object state);
-        DateTime BeginTime { get; set; }
         event EventHandler BlockCameraUpdated;
         bool CanExportVideo { get; }
         void ControlPTZ(Synergis.Common.Enumerations.VideoPTZCommand command, int arg1, int arg2);
-        DateTime CurrentTime { get; set; }
-        event EventHandler CurrentTimeChanged;
         event EventHandler<Lantedor.EventArgs<EllipseGeometry>> DewarpableZoneChanged;
         event EventHandler<DigitalPtzCoordinatesChangedEventArgs> DewarpedPositionChanged;
         event EventHandler<Lantedor.EventArgs<PathGeometry>> DewarpedZoneChanged;
@@ -42,7 +41,6 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
         event EventHandler<PTZCommandEventArgs> DigitalPtzCommand;
         event EventHandler DigitalZoomChanged;
         event EventHandler<Lantedor.EventArgs<Rect>> DigitalZoomToRegionCommand;
-        DateTime EndTime { get; set; }
         Visibility EvaluateDigitalPtzVisibility();
         Visibility EvaluateDigitalZoomVisibility();
         BitmapSource GetSnapshot(bool writeInfo, bool writeAdditionalInfo);
@@ -81,7 +79,6 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
         void RestoreViewWindow();
         void Resume();
         event EventHandler RunningStateChanged;
-        void Seek(DateTime dt);
         event EventHandler SeekNextEvent;
         event EventHandler SeekPreviousEvent;
         event EventHandler SelectionChanged;
@@ -116,5 +113,38 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
         bool IsPaused { get; set; }
         void RegisterAdditionnalRenderingSurface(Canvas renderingSurface);
         IVideoViewer VideoViewer { get; set; }
+
+        // Named by 054's tile viewers, widgets and commands:
+        /// <summary>The recorded sequences of the camera in the content's range; setting it raises PlaybackSequenceListReceived.</summary>
+        List<IDateTimeRange> PlaybackSequenceList { get; set; }
+        event EventHandler<PlaybackSequenceListEventArgs> PlaybackSequenceListReceived;
+        /// <summary>True while the video plays backwards.</summary>
+        bool IsRewind { get; }
+        /// <summary>The range the content plays back and stops at, or null.</summary>
+        IDateTimeRange SpecificPlaybackRange { get; set; }
+        DigitalPtzCoordinates DigitalPtzCoordinates { get; set; }
+        bool IsSmoothReverseSupported { get; }
+        bool IsFrameByFrameSupported { get; }
+        /// <summary>False where the content's video is shown elsewhere (an analog monitor's sequence).</summary>
+        bool CanDisplayVideo { get; set; }
+        /// <summary>True when the content can listen or talk.</summary>
+        bool CanUseAudio { get; }
+        event EventHandler<ViewWindowRestoredEventArgs> ViewVindowRestored;
+        bool IsFixedZoom { get; set; }
+        bool IsFixedZoomManipulationAllowed { get; set; }
+        RecordingState Recording { get; set; }
+        Guid PtzLockOwnerApp { get; set; }
+        bool IsPtzLocked { get; set; }
+        Size TransformedDimension { get; set; }
+        event EventHandler ShowVideoInformationChanged;
+        bool CanShowStreamStatistics { get; set; }
+        bool CanAccessAdvancedArchiving { get; set; }
+        object SequenceData { get; set; }
+        bool IsThumbnailActivated { get; set; }
+        bool IsRunning { get; set; }
+        bool HasStoredViewWindow { get; }
+        Guid AttachedIncident { get; set; }
+        string PlaybackSourceUri { get; set; }
+        Guid EntityGuid { get; }
     }
 }
