@@ -78,20 +78,63 @@ namespace Lantedor.Directory.StandIn
         public string Description { get; set; }
         public DateTime CreationTime { get; private set; }
         /// <summary>The role that owns the entity: the MasterRole attribute of the entity's element; none when it has none.</summary>
-        public IEntityOwners Owners { get { return new EntityOwners(AttributeGuid("MasterRole")); } }
+        public IEntityOwners Owners { get { return new EntityOwners(AttributeGuid("MasterRole"), AttributeGuid("MasterApplication")); } }
+
+        /// <summary>Makes the role (and its application) the entity's master: its MasterRole and MasterApplication attributes.</summary>
+        public void UpdateOwner(Guid role, Guid application, bool master)
+        {
+            if (!master) return;
+            Attributes["MasterRole"] = role.ToString();
+            Attributes["MasterApplication"] = application.ToString();
+            ChangedFlags |= ValidFlags.Entity;
+            Server.NoteChanged(this);
+        }
+
+        /// <summary>The roles named by the entity's InformationProviders attribute, less those removed.</summary>
+        public ICollection<Guid> InformationProviders
+        {
+            get
+            {
+                return m_informationProviders ?? (m_informationProviders = (Attribute("InformationProviders") ?? string.Empty)
+                    .Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Guid.Parse).ToList());
+            }
+        }
+
+        private List<Guid> m_informationProviders;
+
+        public void RemoveInformationProvider(Guid role)
+        {
+            InformationProviders.Remove(role);
+        }
+
+        public virtual RunningState RunningState { get; protected set; } = RunningState.NotRunning;
+
+        public virtual void SetRunningState(DateTime timestampUtc, RunningState state)
+        {
+            RunningState = state;
+            ChangedFlags |= ValidFlags.RunningState;
+        }
+
+        /// <summary>True when the element's UniqueId attribute is a guid.</summary>
+        public bool KnowsUniqueId { get { return UniqueId != Guid.Empty; } }
+
+        public Guid UniqueId { get { return AttributeGuid("UniqueId"); } }
+
+        public EntitySnapshot Snapshot { get { return new EntitySnapshot(EntityGuid, UniqueId, RunningState); } }
 
         private sealed class EntityOwners : IEntityOwners
         {
-            public EntityOwners(Guid masterRole)
+            public EntityOwners(Guid masterRole, Guid masterApplication)
             {
                 MasterRole = masterRole;
+                MasterApplication = masterApplication;
             }
 
             public Guid MasterRole { get; private set; }
             public ExternalSystemType MasterRoleType { get { return ExternalSystemType.None; } }
             public int Count { get { return MasterRole == Guid.Empty ? 0 : 1; } }
-            /// <summary>The file names no applications: none edits the entity.</summary>
-            public Guid MasterApplication { get { return Guid.Empty; } }
+            /// <summary>The application that edits the entity (none unless an owner update named one).</summary>
+            public Guid MasterApplication { get; private set; }
             /// <summary>The file's entities are the Directory's own: none has an external id.</summary>
             public Guid MasterExternalEntity { get { return Guid.Empty; } }
         }
@@ -258,6 +301,14 @@ namespace Lantedor.Directory.StandIn
         public string ApplicationVersion { get; set; }
         public string MachineName { get; set; }
         public Guid LoggedUser { get; set; }
+
+        /// <summary>The manual actions the application raised: type and payload, in order.</summary>
+        public List<KeyValuePair<ActionType, string>> ManualActions { get; } = new List<KeyValuePair<ActionType, string>>();
+
+        public void ThrowManualAction(int transactionId, ActionType actionType, string payload)
+        {
+            lock (ManualActions) ManualActions.Add(new KeyValuePair<ActionType, string>(actionType, payload));
+        }
     }
 
     /// <summary>A user (or user group): password, PTZ priority, privileges granted and group membership.</summary>

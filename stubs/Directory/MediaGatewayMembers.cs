@@ -263,20 +263,20 @@ namespace Lantedor.Directory.StandIn
         /// <summary>The role's type, from the file's RoleType (or Type) attribute.</summary>
         public Guid RoleType { get; set; }
 
-        public IDictionary<Guid, int> RoleServers => (Attributes.TryGetValue("Servers", out var servers) ? servers : string.Empty)
-            .Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select((s, i) => new { Server = Guid.Parse(s), Order = i }).ToDictionary(s => s.Server, s => s.Order);
+        /// <summary>The file's Servers attribute, in failover order; the NetworkBinding attribute (a MAC address) is the first server's.</summary>
+        public IDictionary<Guid, ServerInfo> RoleServers => (Attributes.TryGetValue("Servers", out var servers) ? servers : string.Empty)
+            .Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select((s, i) => new { Server = Guid.Parse(s), Order = i })
+            .ToDictionary(s => s.Server, s => new ServerInfo(s.Order, s.Order == 0 ? Attribute("NetworkBinding") : null));
 
-        public Guid CurrentServer => RoleServers.OrderBy(s => s.Value).Select(s => s.Key).FirstOrDefault();
+        public Guid CurrentServer => RoleServers.OrderBy(s => s.Value.Priority).Select(s => s.Key).FirstOrDefault();
 
-        public RunningState RunningState { get; private set; } = RunningState.NotRunning;
         public bool Running => Attributes.TryGetValue("Running", out var running) ? bool.Parse(running) : RunningState == RunningState.Running;
 
         public bool UserIsPartitionAdmin(Guid userGuid) => false;
 
-        public void SetRunningState(DateTime time, RunningState state)
+        public override void SetRunningState(DateTime time, RunningState state)
         {
-            RunningState = state;
-            ChangedFlags |= ValidFlags.RunningState;
+            base.SetRunningState(time, state);
             Server.NoteChanged(this);
         }
 
@@ -379,12 +379,25 @@ namespace Lantedor.Directory.StandIn
                 get { lock (m_results) return m_results.ToList(); }
             }
 
+            private int m_finished;
+
             public void Add(ReportQueryResultReceivedEventArgs result)
             {
                 lock (m_results)
                 {
                     m_results.Add(result);
-                    if (m_results.Count >= m_expected)
+                    if (m_results.Count + m_finished >= m_expected)
+                        m_completion.TrySetResult(true);
+                }
+            }
+
+            /// <summary>A role that ends its part of the query without (more) results.</summary>
+            public void Finish()
+            {
+                lock (m_results)
+                {
+                    m_finished++;
+                    if (m_results.Count + m_finished >= m_expected)
                         m_completion.TrySetResult(true);
                 }
             }

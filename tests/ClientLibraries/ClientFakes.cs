@@ -49,6 +49,14 @@ namespace Tests.ClientLibraries
         public bool RemoveChild(Guid child) { return Children.Remove(child); }
         public void AddHierarchicalChildren(Guid child) { HierarchicalChildren.Add(child); }
         public void RemoveHierarchicalChildren(Guid child) { HierarchicalChildren.Remove(child); }
+        public ICollection<Guid> InformationProviders { get; } = new List<Guid>();
+        public void RemoveInformationProvider(Guid role) { InformationProviders.Remove(role); }
+        public RunningState RunningState { get; private set; }
+        public void SetRunningState(DateTime timestampUtc, RunningState state) { RunningState = state; }
+        public bool KnowsUniqueId => false;
+        public Guid UniqueId => Guid.Empty;
+        public EntitySnapshot Snapshot => new EntitySnapshot(EntityGuid, UniqueId, RunningState);
+        public void UpdateOwner(Guid role, Guid application, bool master) { }
     }
 
     class FakeArea : FakeEntity, IBOArea
@@ -57,6 +65,7 @@ namespace Tests.ClientLibraries
 
         public FakeArea() : base(EntityType.Area) { }
         public bool IsFederatedDirectory => false;
+        public IEnumerable<PeopleCountRecord> PeopleCount { get; } = new List<PeopleCountRecord>();
     }
 
     class FakePartition : FakeEntity, IBOPartition
@@ -168,6 +177,7 @@ namespace Tests.ClientLibraries
         // Members the Media Gateway calls, which the client libraries' tests do not reach.
         public event EventHandler<RoutableReceivedEventArgs> RoutableReceived { add { } remove { } }
         public IReportManager ReportManager => null;
+        public IRequestManager RequestManager => null;
         public ILicenseManager LicenseManager => null;
         public void LogOff() { }
         public void Dispose() { }

@@ -171,6 +171,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// <summary>True for the root area of a federated Directory.</summary>
         bool IsFederatedDirectory { get; }
         IEntityOwners Owners { get; }
+        /// <summary>The cardholders counted present in the area (037's position tracking).</summary>
+        IEnumerable<PeopleCountRecord> PeopleCount { get; }
     }
 
     public partial interface IBORole : IBOEntity

@@ -1,5 +1,6 @@
 // Written from its implementer and callers in 037 (which Directory entities the Access Manager role manages).
 using System;
+using System.Collections.Generic;
 using Lantedor.Synergis.Common.Enumerations;
 
 namespace Lantedor.AccessControl.DirectoryProxyBridge.Interfaces
@@ -10,5 +11,11 @@ namespace Lantedor.AccessControl.DirectoryProxyBridge.Interfaces
         bool IsManagedEntity(Guid entityGuid);
 
         ValidFlags GetFlagsToKnowIfManaged(EntityType entityType);
+
+        /// <summary>The managed entities whose hardware unique id is known: entity guid to unique id (filled by the prefetch).</summary>
+        IDictionary<Guid, Guid> Residents { get; }
+
+        /// <summary>The hardware unique ids of the managed entities.</summary>
+        ISet<Guid> KnownUniqueIds { get; }
     }
 }

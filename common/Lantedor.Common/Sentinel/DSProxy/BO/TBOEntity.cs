@@ -38,6 +38,15 @@ namespace Lantedor.Sentinel.DSProxy.BO
         public abstract void GetAllParents(ref List<Guid> parents);
         public abstract Guid NetworkParent { get; }
         public abstract void GetAllHierarchicalParents(ref List<Guid> parents);
+        public abstract ICollection<Guid> InformationProviders { get; }
+        public abstract void RemoveInformationProvider(Guid role);
+        public abstract RunningState RunningState { get; }
+        public abstract void SetRunningState(DateTime timestampUtc, RunningState state);
+        // Virtual, not abstract: a credential's business object declares its own (string) UniqueId.
+        public virtual bool KnowsUniqueId { get { return false; } }
+        public virtual Guid UniqueId { get { return Guid.Empty; } }
+        public abstract EntitySnapshot Snapshot { get; }
+        public abstract void UpdateOwner(Guid role, Guid application, bool master);
         public abstract object GetCustomFieldValue(Guid customFieldGuid);
         public abstract void SetCustomFieldValue(Guid customFieldGuid, object value);
     }

@@ -176,7 +176,39 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension.Device
 
         private static IEnumerable<System.Reflection.PropertyInfo> XmlProperties()
         {
-            return typeof(Descriptor).GetProperties().Where(p => p.CanWrite && p.GetSetMethod() != null && p.PropertyType != typeof(ReaderDescriptor[]) && p.Name != nameof(XmlData));
+            return typeof(Descriptor).GetProperties().Where(p => p.CanWrite && p.GetSetMethod() != null && p.PropertyType != typeof(ReaderDescriptor[])
+                && p.Name != nameof(XmlData) && p.Name != nameof(ExtensionType));
+        }
+
+        /// <summary>The type number the Access Manager registered the extension under (not part of XmlData).</summary>
+        public byte ExtensionType { get; set; }
+
+        /// <summary>The unit's address, control port and credentials as this descriptor holds them.</summary>
+        public IUnitConnectionInfo ExtractConnectionInfoFromUnitInfo(Lantedor.Synergis.Routables.Actions.Unit.AddUnitInfo info)
+        {
+            return new Lantedor.Synergis.DeviceExtension.VertX.VertXExtensionConnectionInfo(new IPEndPoint(StaticIPAddress, ControlPort), Username, Password,
+                SharedSeed, TranslatedHostAddress, SecureMode);
+        }
+
+        /// <summary>
+        /// The input, output or reader whose UniqueID (attribute or element of the device's XML) is
+        /// "Kind_interface_index": the interface board and index on it.
+        /// </summary>
+        public IDeviceExtensionDevice BuildDeviceFromXml(string xmlData, Type deviceType)
+        {
+            var root = XElement.Parse(xmlData);
+            var parts = ((string)root.Attribute("UniqueID") ?? (string)root.Element("UniqueID") ?? string.Empty).Split('_');
+            if (parts.Length != 3)
+                throw new FormatException("The device XML names no UniqueID of the form Kind_interface_index.");
+            var interfaceId = byte.Parse(parts[1], CultureInfo.InvariantCulture);
+            var index = int.Parse(parts[2], CultureInfo.InvariantCulture);
+            if (deviceType == typeof(IInput))
+                return new InputDescriptor(SerialNumber, interfaceId, index);
+            if (deviceType == typeof(IOutput))
+                return new OutputDescriptor(SerialNumber, interfaceId, index);
+            if (deviceType == typeof(IReader))
+                return new ReaderDescriptor(PhysicalAddress, interfaceId, index, (BoardType)Enum.Parse(typeof(BoardType), parts[0]));
+            throw new ArgumentException("A VertX unit has no device of type " + deviceType.Name + ".", nameof(deviceType));
         }
     }
 }

@@ -11,5 +11,13 @@ namespace Lantedor.Sentinel.Common.Interfaces.DeviceExtension
         string SerialNumber { get; }
         /// <summary>The port the unit answers discovery on; 0 when it is not discovered.</summary>
         int DiscoveryPort { get; }
+
+        // Read by the Access Manager's unit management and integrity check (037).
+        /// <summary>The type number the extension is registered under.</summary>
+        byte ExtensionType { get; }
+        /// <summary>How to reach the unit that the enrolment request names.</summary>
+        IUnitConnectionInfo ExtractConnectionInfoFromUnitInfo(Lantedor.Synergis.Routables.Actions.Unit.AddUnitInfo info);
+        /// <summary>The unit's device (of the type asked: input, reader or output) that the device's XML describes.</summary>
+        IDeviceExtensionDevice BuildDeviceFromXml(string xmlData, System.Type deviceType);
     }
 }

@@ -24,5 +24,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         event EventHandler<EventArgs.ReportQueryResultReceivedEventArgs> ReportQueryResultReceived;
 
         event EventHandler<EventArgs.ReportQueryCompletedEventArgs> ReportQueryCompleted;
+
+        /// <summary>A role tells the query's source it has sent all it will for the query (its result count; -1 when it failed).</summary>
+        void SendQueryCompleted(int uniqueId, Guid querySource, Guid role, bool success, Lantedor.Sentinel.Common.Config.Enumerations.ReportError error, string message, int resultCount);
     }
 }

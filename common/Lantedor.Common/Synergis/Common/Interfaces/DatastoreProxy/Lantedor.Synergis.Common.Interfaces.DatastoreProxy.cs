@@ -182,6 +182,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         string MachineName { get; }
         /// <summary>The user logged on in the application, or Guid.Empty.</summary>
         Guid LoggedUser { get; }
+        /// <summary>Raises the manual action of that type from the application, in the event transaction (037's door-forced behavior).</summary>
+        void ThrowManualAction(int transactionId, ActionType actionType, string payload);
     }
 
     public partial interface IBOSystemConfiguration : IBOEntity

@@ -135,8 +135,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 
     public partial interface IBORole
     {
-        /// <summary>The servers the role runs on, with their failover order.</summary>
-        IDictionary<Guid, int> RoleServers { get; }
+        /// <summary>The servers the role runs on, with their failover order and network binding.</summary>
+        IDictionary<Guid, ServerInfo> RoleServers { get; }
         /// <summary>The server the role runs on now (the first of its servers); empty when it has none.</summary>
         Guid CurrentServer { get; }
         RunningState RunningState { get; }
