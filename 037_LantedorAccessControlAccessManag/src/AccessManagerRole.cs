@@ -779,7 +779,10 @@ namespace Lantedor.AccessControl.AccessManager
                     .RegisterInstance<Guid>("Role", RoleEntityGuid)
                     .RegisterInstance<IPingDiagnosticsConfig>(retentionSettings)
                     .RegisterType<IRepositoryStartupDiagnostics, Services.RepositoryStartupDiagnostics>(new ExternallyControlledLifetimeManager())
-                    .RegisterType<ISubSystemDiagnostics, Services.SubSystemDiagnostics>(new ExternallyControlledLifetimeManager());
+                    .RegisterType<ISubSystemDiagnostics, Services.SubSystemDiagnostics>(new ExternallyControlledLifetimeManager())
+                    .RegisterType<IMeasurementConsumerService, SystemMeasurementsConsumerService>(new ContainerControlledLifetimeManager())
+                    .RegisterInstance<string>("InstanceName", InstanceName)
+                    .RegisterType<IEntityOwnershipStrategy, AccessManagerRoleEntityManagementStrategy>(new ContainerControlledLifetimeManager());
 
                 var workflow = new RoleInitializationWorkflow(container, Service, ServiceLogger, RoleEntityGuid, SharedProxy, this,
                                                             MainProxyWatch, ServiceDomain, GetSpecificData(),

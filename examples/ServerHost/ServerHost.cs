@@ -100,9 +100,25 @@ namespace ServerHost
             return proxy;
         }
 
+        /// <summary>
+        /// The assembly's types that load here: a role's config-tool pages (WPF, which Mono does not
+        /// have) are left out.
+        /// </summary>
+        private static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException ex)
+            {
+                return ex.Types.Where(t => t != null);
+            }
+        }
+
         private void LoadRole(Assembly assembly)
         {
-            var roleType = assembly.GetTypes().FirstOrDefault(t => typeof(RoleService).IsAssignableFrom(t) && !t.IsAbstract && t.GetCustomAttribute<RoleServicePropertyAttribute>() != null);
+            var roleType = LoadableTypes(assembly).FirstOrDefault(t => typeof(RoleService).IsAssignableFrom(t) && !t.IsAbstract && t.GetCustomAttribute<RoleServicePropertyAttribute>() != null);
             if (roleType == null)
             {
                 Print("Role", "(none in " + assembly.GetName().Name + ")");
@@ -302,7 +318,7 @@ namespace ServerHost
 
         private Type FindType(string name, Type baseType)
         {
-            var type = m_assemblies.SelectMany(a => a.GetTypes())
+            var type = m_assemblies.SelectMany(LoadableTypes)
                 .FirstOrDefault(t => baseType.IsAssignableFrom(t) && !t.IsAbstract && (t.FullName == name || t.Name == name));
             if (type == null)
                 throw new TypeLoadException("No " + baseType.Name + " type is named " + name + ".");

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject;
+using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 
 namespace Lantedor.AccessControl.AccessManager.Strategies
@@ -31,7 +32,7 @@ namespace Lantedor.AccessControl.AccessManager.Strategies
             if (throughRelation && (bo is IBORole || bo is IBOApplication))
                 return false;
 
-            var holders = m_proxy.EntityManager.GetEntityList(Lantedor.Synergis.Common.Enumerations.EntityType.AccessControlUnit)
+            var holders = m_proxy.EntityManager.GetEntityList(EntityType.AccessControlUnit).Concat(m_proxy.EntityManager.GetEntityList(EntityType.Unit))
                 .Select(g => m_proxy.EntityManager.GetEntity<IBOAccessControlUnit>(g))
                 .Where(unit => unit != null && unit.EntityGuid != bo.EntityGuid
                     && unit.Doors.Concat(unit.Elevators).Concat(unit.InterfaceModules).Concat(unit.Devices ?? Enumerable.Empty<Guid>()).Contains(bo.EntityGuid));
