@@ -6,3 +6,12 @@ global using IBOAccessControlUnit = Lantedor.Sentinel.Common.Interfaces.XmlBusin
 global using ICredential = Lantedor.AccessControl.Credentials.ICredential;
 // The event data of the search controls' query, which its files name without importing the directory's event namespace.
 global using BeforeQueryLaunchedEventArgs = Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs.BeforeQueryLaunchedEventArgs;
+// Types its files name from namespaces they do not import, declared once for their other callers: each name points
+// 039's callers at that one type.
+global using IInitialConfigurationWizardPage = Lantedor.Sentinel.Common.XmlBusinessObjects.Coverage.IInitialConfigurationWizardPage;
+global using IEventLauncherSynchronize = Lantedor.Sentinel.Common.DataSet.Video.IEventLauncherSynchronize;
+global using IUnitSwapper = Lantedor.Synergis.Routables.Actions.VideoManagement.IUnitSwapper;
+global using SwapUnitResult = Lantedor.Synergis.Routables.Actions.VideoManagement.SwapUnitResult;
+global using DrillDownDescriptor = Lantedor.Epsilon.Common.Interfaces.Reporting.DrillDownDescriptor;
+global using EventUpdateData = Lantedor.Synergis.Routables.Events.EventUpdateData;
+global using CopyConfigProviderAttribute = Lantedor.Synergis.Windows.Data.CopyConfig.CopyConfigProviderAttribute;

@@ -243,3 +243,4 @@ namespace Lantedor.Windows.Reporting { }
 namespace Lantedor.Workspace.Extensions { }
 namespace Lantedor.Workspace.Monitors.Notifications { }
 namespace Lantedor.Workspace.Windows.Commands { }
+namespace UnitDiscovery.Common.Service { }

@@ -12,6 +12,7 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Windows.Data.Application;
 using Lantedor.Windows.Controls;
 using Lantedor.Workspace.Options;
+using Lantedor.Workspace.Commands;
 using OverrideDoorDlg = Lantedor.AccessControl.Windows.Controls.Doors.OverrideDoorDlg;
 
 namespace Lantedor.Epsilon.ModuleAccessControl.Commands

@@ -1,5 +1,6 @@
 using Lantedor.AccessControl;
 using Lantedor.AccessControl.DataModel;
+using Lantedor.AccessControl.Utils;
 using Lantedor.Epsilon.ModuleAccessControl.Dialogs;
 using Lantedor.Sdk;
 using Lantedor.Sentinel.Credentials;

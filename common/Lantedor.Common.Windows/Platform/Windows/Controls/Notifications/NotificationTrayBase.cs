@@ -1,5 +1,6 @@
 // Written from its subclasses in 054: a notification of the workspace's tray, with the view it shows.
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using Lantedor.Workspace;
 
@@ -16,6 +17,9 @@ namespace Lantedor.Platform.Windows.Controls.Notifications
         public virtual bool ShowIfUserNotLoggedOn => false;
 
         public virtual Guid UniqueId => Guid.Empty;
+
+        /// <summary>What the tray supports beside its icon; nothing by default.</summary>
+        public virtual IList<NotificationTrayBehavior> SupportedBehaviors => new List<NotificationTrayBehavior>();
 
         public virtual void Dispose()
         {

@@ -168,7 +168,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Pages.Cardholder.Management
             args.Handled = true;
         }
 
-        void OnToggleSelectorCommandEvaluated(IWorkspaceCommand command, Workspace.Commands.EvaluateCommandEventArgs args)
+        void OnToggleSelectorCommandEvaluated(IWorkspaceCommand command, Lantedor.Workspace.Commands.EvaluateCommandEventArgs args)
         {
             // Unlike the select-columns handlers, these leave the event unhandled, so an outer
             // handler may still act on it.
@@ -178,7 +178,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Pages.Cardholder.Management
             }
         }
 
-        void OnToggleSelectorCommandExecuted(IWorkspaceCommand command, Workspace.Commands.ExecuteCommandEventArgs args)
+        void OnToggleSelectorCommandExecuted(IWorkspaceCommand command, Lantedor.Workspace.Commands.ExecuteCommandEventArgs args)
         {
             if (m_view != null)
             {

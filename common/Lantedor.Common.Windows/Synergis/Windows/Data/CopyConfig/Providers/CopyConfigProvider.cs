@@ -1,7 +1,30 @@
-// Written from its callers in 054.
+// Written from its callers in 054 and 039 (the copy configuration providers of cameras, cardholders and credentials).
+using System;
+using System.Collections.Generic;
+using Lantedor.Synergis.Common.Config;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+
 namespace Lantedor.Synergis.Windows.Data.CopyConfig.Providers
 {
+    /// <summary>Copies the configuration of one entity onto others of the types the provider names.</summary>
     public abstract class CopyConfigProvider
     {
+        /// <summary>True when synchronized entities (from another system) may be copied to; false by default.</summary>
+        public virtual bool AllowsSynchronizedEntities
+        {
+            get { return false; }
+        }
+
+        /// <summary>The entity types (and subtypes) a configuration may be copied to.</summary>
+        public EntityTypeCollection DestinationTypes { get; protected set; }
+
+        /// <summary>The entities never offered as destinations.</summary>
+        public IList<Guid> DestinationExcludeEntities { get; protected set; } = new List<Guid>();
+
+        /// <summary>The entities a copy to the given ones reaches (their members); none beside them by default.</summary>
+        protected virtual IList<Guid> GetChildren(IDatastoreProxy proxy, IList<Guid> entities)
+        {
+            return new List<Guid>();
+        }
     }
 }

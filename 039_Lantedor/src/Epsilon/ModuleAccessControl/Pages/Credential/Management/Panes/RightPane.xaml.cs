@@ -181,7 +181,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Pages.Credential.Management.Panes
         /// <summary>
         /// Select column command executed
         /// </summary>
-        public void OnCommandSelectColumnsCanExecute(Workspace.Commands.EvaluateCommandEventArgs args)
+        public void OnCommandSelectColumnsCanExecute(Lantedor.Workspace.Commands.EvaluateCommandEventArgs args)
         {
             args.CanExecute = true;
             args.Handled = true;
@@ -190,7 +190,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Pages.Credential.Management.Panes
         /// <summary>
         /// Select column command execution
         /// </summary>
-        public void OnCommandSelectColumnsExecuted(Workspace.Commands.ExecuteCommandEventArgs args)
+        public void OnCommandSelectColumnsExecuted(Lantedor.Workspace.Commands.ExecuteCommandEventArgs args)
         {
             m_detailsView.SelectColumns();
             args.Handled = true;

@@ -1,3 +1,4 @@
+// Moved from 041 (which wrote it for its callers) so that 039's card format editor uses the same type.
 using System;
 using System.Threading;
 

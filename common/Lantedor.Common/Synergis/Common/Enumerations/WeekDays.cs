@@ -1,0 +1,16 @@
+// Written from 039's callers (an access-control unit's offline synchronization page): the day of the week a unit
+// synchronizes offline, or every day. Only distinct values are needed; the numbers are not known.
+namespace Lantedor.Synergis.Common.Enumerations
+{
+    public enum WeekDays
+    {
+        ALL = 0,
+        SUN,
+        MON,
+        TUE,
+        WED,
+        THU,
+        FRI,
+        SAT,
+    }
+}
