@@ -58,6 +58,8 @@ namespace ClientHost
         public IModuleManager Modules { get { return this; } }
         public IPrivileges Privileges { get { return this; } }
         public IMonitor ActiveMonitor { get; set; }
+        /// <summary>The monitoring page's tile menu, the one menu this host shows.</summary>
+        public CommandMenuCollection Menus { get; } = new CommandMenuCollection("Tile");
         public IEnumerable<IMonitor> Monitors { get { return m_monitors; } }
         public bool IsMultipleMonitor { get { return m_monitors.Count > 1; } }
         public ICommandManagerContext Context { get { return this; } }

@@ -157,7 +157,7 @@ namespace Lantedor.Directory.StandIn
                 m_entities.Remove(id);
             }
             entity.Deleted = true;
-            var updates = new[] { new EntityUpdate(id, entity.Type, ValidFlags.Entity) };
+            var updates = new[] { new EventInsertData(id, entity.Type) };
             foreach (var connection in Connections)
                 connection.RaiseEntityRemoved(new EntityRemovedEventArgs(updates));
             return true;

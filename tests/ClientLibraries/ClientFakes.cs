@@ -57,6 +57,9 @@ namespace Tests.ClientLibraries
 
         public FakeArea() : base(EntityType.Area) { }
         public bool IsFederatedDirectory => false;
+        public void ArmIntrusionAreas<TArming>(TArming arming) { }
+        public void DisarmIntrusionAreas() { }
+        public void TriggerIntrusionAlarm() { }
     }
 
     class FakePartition : FakeEntity, IBOPartition

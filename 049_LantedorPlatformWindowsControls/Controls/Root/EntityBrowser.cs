@@ -285,6 +285,17 @@ namespace Lantedor.Platform.Windows.Controls
             m_listBox.SelectedItem = m_listBox.Items.OfType<BrowserItem>().FirstOrDefault(item => entityGuid != Guid.Empty && item.Guid == entityGuid);
         }
 
+        /// <summary>Lists these entities (those the Directory knows) instead of what a query finds.</summary>
+        public void InsertEntities(IEnumerable<Guid> entities)
+        {
+            IWorkspace workspace = m_presenter.Workspace;
+            m_presenter.SetRootItems(entities
+                .Select(guid => workspace.Proxy.EntityManager.GetEntity<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOEntity>(guid))
+                .Where(entity => entity != null)
+                .Select(entity => new BrowserItem(workspace, m_presenter, entity)));
+            m_presenter.InvalidateVisibleItems();
+        }
+
         /// <summary>
         /// Rebuilds the items.
         /// </summary>

@@ -182,5 +182,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Services
 
         /// <summary>The content a text describes (an entity's id or a content's XML), or null.</summary>
         Lantedor.Synergis.Common.Interfaces.Tiles.ITileContentGroup Build(string content);
+
+        /// <summary>The contents shown with an event's content for another entity of the event (an area's cameras), or null.</summary>
+        System.Collections.Generic.IList<Lantedor.Synergis.Common.Interfaces.Tiles.ITileContent> BuildSubContents(Guid source, Lantedor.Synergis.Common.Interfaces.Fields.FieldsCollection fields);
     }
 }

@@ -89,6 +89,9 @@ namespace Lantedor.Workspace.Commands
         /// <summary>Adds a command that a module found.</summary>
         void Register(IWorkspaceCommand command);
 
+        /// <summary>The menus the host defines ("Tile": the commands a tile's menu shows), by name.</summary>
+        CommandMenuCollection Menus { get; }
+
         /// <summary>Raised by InvalidateCommand.</summary>
         event EventHandler<CommandInvalidatedEventArgs> CommandInvalidated;
     }

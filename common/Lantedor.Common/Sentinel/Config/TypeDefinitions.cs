@@ -43,10 +43,23 @@ namespace Lantedor.Sentinel.Common.Config.Define
         /// <summary>The number of the translated name.</summary>
         public int NameResourceID { get; private set; }
     }
+
+    /// <summary>How the client names a kind of external system (the system a role connects to).</summary>
+    public class ExternalSystemTypeDefinition
+    {
+        public ExternalSystemTypeDefinition(int nameResourceId)
+        {
+            NameResourceID = nameResourceId;
+        }
+
+        /// <summary>The number of the translated name.</summary>
+        public int NameResourceID { get; private set; }
+    }
 }
 
 namespace Lantedor.Synergis.Routables.Events
 {
+    using System;
     using Lantedor.Synergis.Common.Config;
 
     /// <summary>Describes events by their type.</summary>
@@ -62,6 +75,17 @@ namespace Lantedor.Synergis.Routables.Events
 
             EnumerationAttribute attribute = eventTypeData.EventType.GetEnumerationAttribute();
             return attribute != null ? attribute.ResourceId : 0;
+        }
+
+        /// <summary>A new event of the type, with no source yet; stamped now when <paramref name="timestamped"/>.</summary>
+        public static Event Build(EventType eventType, bool timestamped)
+        {
+            return new TypedEvent { Type = eventType, Timestamp = timestamped ? DateTime.UtcNow : default(DateTime) };
+        }
+
+        /// <summary>An event known only by its type (the source of a manual action).</summary>
+        private sealed class TypedEvent : Event
+        {
         }
     }
 }

@@ -171,6 +171,12 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// <summary>True for the root area of a federated Directory.</summary>
         bool IsFederatedDirectory { get; }
         IEntityOwners Owners { get; }
+
+        // The commands of 043's tile menu that act on every intrusion area under the area.
+        /// <summary>Arms every intrusion area of the area with the arming given (an intrusion ArmingData, in a library above this one).</summary>
+        void ArmIntrusionAreas<TArming>(TArming arming);
+        void DisarmIntrusionAreas();
+        void TriggerIntrusionAlarm();
     }
 
     public partial interface IBORole : IBOEntity

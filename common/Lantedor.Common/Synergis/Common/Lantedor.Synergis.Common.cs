@@ -10,5 +10,8 @@ namespace Lantedor.Synergis.Common
 
         /// <summary>The built-in administrator user.</summary>
         public static readonly Guid Administrator = new Guid("00000000-0000-0000-0000-000000000002");
+
+        /// <summary>The built-in schedule that covers all times.</summary>
+        public static readonly Guid AlwaysSchedule = new Guid("00000000-0000-0000-0000-000000000006");
     }
 }

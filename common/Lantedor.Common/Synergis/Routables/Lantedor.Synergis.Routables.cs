@@ -28,6 +28,8 @@ namespace Lantedor.Synergis.Routables.Events
         public override RoutableType RoutableType { get { return RoutableType.Event; } }
 
         public Guid SourceEntity { get; set; }
+        /// <summary>The application the event came from.</summary>
+        public Guid SourceApplication { get; set; }
         public DateTime Timestamp { get; set; }
 
         /// <summary>The type of the event.</summary>

@@ -181,7 +181,7 @@ namespace Lantedor.Epsilon.ModuleIntrusionDetection.Contents
             string entityName = TLanguage.GetString(GlobalTypes.GetEntityDefinition(entityType).PluralNameLowerCaseResourceID);
             var message = string.Format(TLanguage.GetString(6716),
                 entityName, area.Name);
-            var result = Platform.Windows.Controls.WorkspaceMessageBox.Show(TLanguage.GetString(220), message, TLanguage.GetString(6717), TLanguage.GetString(18));
+            var result = Lantedor.Platform.Windows.Controls.WorkspaceMessageBox.Show(TLanguage.GetString(220), message, TLanguage.GetString(6717), TLanguage.GetString(18));
             // Closing the box without choosing does not count as Yes.
             return result.Input == Windows.Controls.EmoMessageBoxInput.Yes;
         }

@@ -10,6 +10,24 @@ namespace Lantedor.Sentinel.DSProxy.BO
     /// <summary>The directory proxy's business object of an entity; the proxy makes the concrete ones.</summary>
     public abstract class TBOEntity : IBOEntity
     {
+        /// <summary>
+        /// Makes the action one the operator sends by hand: its source is a manual-action event of the application and
+        /// user, stamped like the action; it applies at all times, and one the server does not handle is the client's.
+        /// </summary>
+        public static void InitializeManualAction(Lantedor.Synergis.Routables.Actions.Action action, Guid application, Guid user)
+        {
+            var sourceEvent = Lantedor.Synergis.Routables.Events.EventBuilder.Build(EventType.ManualAction, true);
+            sourceEvent.SourceApplication = application;
+            sourceEvent.SourceEntity = user;
+            sourceEvent.Timestamp = action.Timestamp;
+            action.SourceEvent = sourceEvent;
+            action.Schedule = Guids.AlwaysSchedule;
+            if (!action.HandleByServer)
+            {
+                action.HandledByClient = true;
+            }
+        }
+
         /// <summary>Makes the role (of the given kind, in the given application) an owner of the entity.</summary>
         public abstract void AddOwner(EntityOwnershipInfo owner);
 

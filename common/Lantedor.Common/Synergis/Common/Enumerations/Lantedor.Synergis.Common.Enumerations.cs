@@ -66,6 +66,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         /// <summary>An intrusion unit's input or output device: the names the client modules use for <see cref="IntrusionPanelZone"/>.</summary>
         IntrusionDevice = IntrusionPanelZone,
         IntrusionUnitInput = IntrusionPanelZone,
+        Input = IntrusionPanelZone,
         /// <summary>An input's function (sensor, ...), its sub type telling which.</summary>
         InputFunction,
         Iso,

@@ -26,6 +26,12 @@ namespace Lantedor.Synergis.Routables.Actions
             return new ConfigurableAction { ActionType = actionType };
         }
 
+        /// <summary>A new action of the class, of the given type, with no recipient.</summary>
+        public static T Build<T>(ActionType actionType) where T : Action, new()
+        {
+            return new T { ActionType = actionType };
+        }
+
         /// <summary>An action known only by its type, its settings still to be made.</summary>
         private sealed class ConfigurableAction : Action
         {

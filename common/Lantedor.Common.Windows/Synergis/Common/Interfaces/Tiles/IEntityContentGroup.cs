@@ -7,5 +7,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
     public interface IEntityContentGroup : ITileContentGroup
     {
         Guid EntityGuid { get; }
+
+        /// <summary>The fields the group was built from, or null.</summary>
+        Lantedor.Synergis.Common.Interfaces.Fields.FieldsCollection Fields { get; }
     }
 }

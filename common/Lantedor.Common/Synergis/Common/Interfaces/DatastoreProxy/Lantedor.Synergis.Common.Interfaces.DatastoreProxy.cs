@@ -95,12 +95,13 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
 
     public class EntityRemovedEventArgs : UpdateEventArgs
     {
-        public EntityRemovedEventArgs(IEnumerable<EntityUpdate> updates)
+        public EntityRemovedEventArgs(IEnumerable<EventInsertData> updates)
         {
-            Updates = new List<EntityUpdate>(updates);
+            Updates = new List<EventInsertData>(updates);
         }
 
-        public new IList<EntityUpdate> Updates { get; private set; }
+        /// <summary>The entities removed (the handlers read each as the entity's insert data).</summary>
+        public new IList<EventInsertData> Updates { get; private set; }
 
         protected override IEnumerable<EntityUpdate> GetUpdates() => Updates;
 

@@ -15,5 +15,7 @@ namespace Lantedor.Synergis.Routables.Actions.Unit
 
         public object UnitInfo { get; set; }
         public Guid RequestId { get; set; }
+        /// <summary>The partition the enrolled unit goes into.</summary>
+        public Guid Partition { get; set; }
     }
 }

@@ -24,5 +24,14 @@ namespace Lantedor.IntrusionDetection.Ddk.Controls
         {
             Modified?.Invoke(this, EventArgs.Empty);
         }
+
+        /// <summary>Raised when the user launches one of the panel's custom actions; 043's unit page sends it to the panel.</summary>
+        public event EventHandler<CustomActionEventArgs> CustomActionLaunched;
+
+        /// <summary>Launches the custom action the payload configures.</summary>
+        protected void OnCustomActionLaunched(XElement actionPayload)
+        {
+            CustomActionLaunched?.Invoke(this, new CustomActionEventArgs(actionPayload));
+        }
     }
 }

@@ -1,0 +1,15 @@
+// Written from its callers in 043 (and 054): the platform's message box, shown over the workspace.
+using Lantedor.Windows.Controls;
+
+namespace Lantedor.Platform.Windows.Controls
+{
+    /// <summary>The message boxes a module shows over the workspace.</summary>
+    public static class WorkspaceMessageBox
+    {
+        /// <summary>Shows a question with two buttons, answered Yes or No (No has the focus).</summary>
+        public static EmoMessageBoxResult Show(string message, string details, string yesText, string noText)
+        {
+            return EmoMessageBox.Show(message, details, yesText, noText, EmoMessageBoxImage.Question, EmoMessageBoxInput.No);
+        }
+    }
+}
