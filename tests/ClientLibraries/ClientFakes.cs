@@ -66,6 +66,9 @@ namespace Tests.ClientLibraries
         public FakeArea() : base(EntityType.Area) { }
         public bool IsFederatedDirectory => false;
         public IEnumerable<PeopleCountRecord> PeopleCount { get; } = new List<PeopleCountRecord>();
+        public void ArmIntrusionAreas<TArming>(TArming arming) { }
+        public void DisarmIntrusionAreas() { }
+        public void TriggerIntrusionAlarm() { }
     }
 
     class FakePartition : FakeEntity, IBOPartition
