@@ -20,7 +20,7 @@ using Lantedor.VideoSurveillance.Common.Enumerations;
 namespace Lantedor.Directory.StandIn
 {
     /// <summary>An entity of any type: its name, relations, custom fields, and the XML attributes it was read with.</summary>
-    public class BOEntity : IBOEntity
+    public partial class BOEntity : IBOEntity
     {
         private readonly Dictionary<Guid, object> m_customFields = new Dictionary<Guid, object>();
         private BOEntity m_snapshot;
@@ -237,7 +237,7 @@ namespace Lantedor.Directory.StandIn
         }
     }
 
-    public class BOVideoEncoderDevice : BOEntity, IBOVideoEncoderDevice
+    public partial class BOVideoEncoderDevice : BOEntity, IBOVideoEncoderDevice
     {
         public BOVideoEncoderDevice(DirectoryServer server, Guid id)
             : base(server, id, EntityType.VideoEncoderDevice)

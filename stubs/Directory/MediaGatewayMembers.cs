@@ -245,7 +245,7 @@ namespace Lantedor.Directory.StandIn
     }
 
     /// <summary>A role of the file: its type (Type), servers (Servers), running state, and the SpecificXml and PrivateXml child elements.</summary>
-    public class BORole : BOEntity, IBORole
+    public partial class BORole : BOEntity, IBORole
     {
         private readonly Dictionary<string, SecureString> m_privateValues = new Dictionary<string, SecureString>();
 

@@ -49,6 +49,11 @@ namespace Tests.ClientLibraries
         public bool RemoveChild(Guid child) { return Children.Remove(child); }
         public void AddHierarchicalChildren(Guid child) { HierarchicalChildren.Add(child); }
         public void RemoveHierarchicalChildren(Guid child) { HierarchicalChildren.Remove(child); }
+        public bool Running => true;
+        public RunningState RunningState => RunningState.Running;
+        public int? LogicalID => null;
+        public int SubType => 0;
+        public bool IsReadOnly => false;
     }
 
     class FakeArea : FakeEntity, IBOArea
@@ -94,6 +99,49 @@ namespace Tests.ClientLibraries
         public PtzIdleActionType PtzIdleAction => PtzIdleActionType.NoAction;
         public int PtzIdleActionNumber => 0;
         public Guid VideoEncoderDevice => Guid.Empty;
+        public Guid Unit => Guid.Empty;
+        public CameraType CameraSubType { get; set; }
+        public bool IsSequence => false;
+        public bool IsWearableCamera => false;
+        public bool IsNative => true;
+        public bool IsPluginCamera => false;
+        public ExternalSystemType OriginalExternalSystemType => ExternalSystemType.None;
+        public Guid OmnicastCameraGuid => Guid.Empty;
+        public TimeZoneInfo TimeZone => null;
+        public double Latitude => 0;
+        public double Longitude => 0;
+        public TimeSpan FederationUserViewingLimitation => TimeSpan.Zero;
+        public SignalState SignalState => SignalState.SignalPresent;
+        public IDictionary<StreamUsage, Guid> StreamUsages { get; } = new Dictionary<StreamUsage, Guid>();
+        public List<Guid> ArchivedStreams { get; } = new List<Guid>();
+        public IList<MetadataStreamInfo> MetadataStreams { get; } = new List<MetadataStreamInfo>();
+        public IDictionary<Guid, RecordingState> OwnersRecordingStates { get; } = new Dictionary<Guid, RecordingState>();
+        public Guid AudioStreamIn => Guid.Empty;
+        public Guid AudioStreamOut => Guid.Empty;
+        public bool IsPlaybackCapabilitiesSupported(Lantedor.VideoSurveillance.Common.Enumerations.CameraPlaybackCapabilties capabilities) => false;
+        public void StartRecording() { }
+        public void StopRecording() { }
+        public void AddBookmark(string message, DateTime time, bool isPlayback) { }
+        public IBlockCameraInfo BlockCameraInfo => null;
+        public void Unblock(DateTime start, DateTime end, int userBlockingLevel) { }
+        public List<IDigitalZoomPreset> DigitalZoomPresets { get; set; }
+        public Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance.PTZCapabilitiesXml PTZCapabilities { get; set; }
+        public int PtzProtocol { get; set; }
+        public int PtzAddress { get; set; }
+        public Guid PtzSerialPortId { get; set; }
+        public bool IsPtzDisabledByUser { get; set; }
+        public string PtzSpecificConfig { get; set; }
+        public string PtzGetPresetName(int preset) => null;
+        public string PtzGetPatternName(int pattern) => null;
+        public string PtzGetPresetTourName(int presetTour) => null;
+        public string PtzGetAuxName(int aux) => null;
+        public void PtzSetPresetName(int preset, string name) { }
+        public void PtzSetPatternName(int pattern, string name) { }
+        public void PtzSetPresetTourName(int presetTour, string name) { }
+        public void PtzSetAuxName(int aux, string name) { }
+        public void StartPattern(int pattern) { }
+        public void StartPresetTour(int presetTour) { }
+        public void StopPresetTour() { }
     }
 
     class FakeAccessPoint : FakeEntity, IBOAccessPoint
@@ -140,6 +188,9 @@ namespace Tests.ClientLibraries
         public bool HasAccess(Guid entityGuid) => true;
         public string EmailAddress => null;
         public bool QueryUsingDeviceTimeZones => false;
+        public string XmlData => null;
+        public Guid LastSelectedCameraForSnapshot { get; set; }
+        public byte GetSecurityLevelForCamera(Guid camera) => 0;
     }
 
     class FakeSystemConfiguration : FakeEntity, IBOSystemConfiguration
@@ -147,6 +198,7 @@ namespace Tests.ClientLibraries
         public Guid MapManagerId => Guid.Empty;
 
         public Guid LocatorId => Guid.Empty;
+        public Guid ReservedAlarmMonitoringTaskId => Guid.Empty;
         public FakeSystemConfiguration() : base(EntityType.SystemConfiguration) { }
         public TLicenseInfo License { get; set; }
         public bool IsEnabledAuditLog(ActivityType activity) => false;

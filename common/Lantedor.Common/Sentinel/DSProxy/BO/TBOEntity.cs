@@ -40,5 +40,12 @@ namespace Lantedor.Sentinel.DSProxy.BO
         public abstract void GetAllHierarchicalParents(ref List<Guid> parents);
         public abstract object GetCustomFieldValue(Guid customFieldGuid);
         public abstract void SetCustomFieldValue(Guid customFieldGuid, object value);
+
+        // Read by 054 on any entity; the concrete business objects that have them override these.
+        public virtual RunningState RunningState { get { return RunningState.Running; } }
+        public virtual bool Running { get { return RunningState == RunningState.Running; } }
+        public virtual int? LogicalID { get { return null; } }
+        public virtual int SubType { get { return 0; } }
+        public virtual bool IsReadOnly { get { return false; } }
     }
 }

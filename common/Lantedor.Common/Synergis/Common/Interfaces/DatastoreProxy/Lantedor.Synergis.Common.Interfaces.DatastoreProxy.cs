@@ -170,7 +170,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         IEnumerable<IPtzPriority> PtzPrioritiesRecursive { get; }
     }
 
-    public interface IBOVideoEncoderDevice : IBOEntity
+    public partial interface IBOVideoEncoderDevice : IBOEntity
     {
         Guid CameraId { get; }
     }

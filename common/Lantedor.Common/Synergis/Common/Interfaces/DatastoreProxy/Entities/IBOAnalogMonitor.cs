@@ -2,7 +2,7 @@
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 {
     /// <summary>An analog monitor, an entity of the Directory.</summary>
-    public interface IBOAnalogMonitor : IBOEntity
+    public partial interface IBOAnalogMonitor : IBOEntity
     {
     }
 }

@@ -2,7 +2,7 @@
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 {
     /// <summary>An archiver agent, an entity of the Directory.</summary>
-    public interface IBOArchiverAgent : IBOEntity
+    public partial interface IBOArchiverAgent : IBOEntity
     {
     }
 }

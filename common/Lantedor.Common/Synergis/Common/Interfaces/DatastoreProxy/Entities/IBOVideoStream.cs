@@ -2,7 +2,7 @@
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 {
     /// <summary>A video stream of a camera, an entity of the Directory.</summary>
-    public interface IBOVideoStream : IBOEntity
+    public partial interface IBOVideoStream : IBOEntity
     {
     }
 }

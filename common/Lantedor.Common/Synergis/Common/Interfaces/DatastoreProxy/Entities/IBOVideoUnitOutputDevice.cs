@@ -1,7 +1,7 @@
 // Written from its callers in 054.
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 {
-    public interface IBOVideoUnitOutputDevice
+    public partial interface IBOVideoUnitOutputDevice
     {
     }
 }

@@ -1,0 +1,285 @@
+// Members of the directory interfaces that the video client module (054) calls, written from those callers.
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Security;
+using Lantedor.Sentinel.Common.Interfaces.Video;
+using Lantedor.Sentinel.Common.XmlBusinessObjects.Video;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance;
+using Lantedor.VideoSurveillance.Common.Enumerations;
+
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
+{
+    public partial interface IBOEntity
+    {
+        /// <summary>True when the entity (a role, a unit, a camera) is online.</summary>
+        bool Running { get; }
+
+        RunningState RunningState { get; }
+
+        /// <summary>The number users give the entity (keyboards and monitors call it by it); null when it has none.</summary>
+        int? LogicalID { get; }
+
+        /// <summary>The kind of entity within its type (a camera's <see cref="CameraType"/> as a number).</summary>
+        int SubType { get; }
+
+        /// <summary>True when the user may not change the entity (it belongs to another system).</summary>
+        bool IsReadOnly { get; }
+    }
+
+    public partial interface IBOCamera
+    {
+        Guid Unit { get; }
+        CameraType CameraSubType { get; set; }
+        bool IsSequence { get; }
+        bool IsWearableCamera { get; }
+        bool IsNative { get; }
+        bool IsPluginCamera { get; }
+        ExternalSystemType OriginalExternalSystemType { get; }
+        Guid OmnicastCameraGuid { get; }
+        TimeZoneInfo TimeZone { get; }
+        double Latitude { get; }
+        double Longitude { get; }
+        TimeSpan FederationUserViewingLimitation { get; }
+        SignalState SignalState { get; }
+
+        /// <summary>The camera's streams by their usage (live, recording, ...).</summary>
+        IDictionary<StreamUsage, Guid> StreamUsages { get; }
+        /// <summary>The camera's archived streams (one per archiver recording it).</summary>
+        List<Guid> ArchivedStreams { get; }
+        IList<MetadataStreamInfo> MetadataStreams { get; }
+        /// <summary>The recording state of the camera on each role (archiver, auxiliary archiver) that records it.</summary>
+        IDictionary<Guid, RecordingState> OwnersRecordingStates { get; }
+        Guid AudioStreamIn { get; }
+        Guid AudioStreamOut { get; }
+
+        bool IsPlaybackCapabilitiesSupported(CameraPlaybackCapabilties capabilities);
+        void StartRecording();
+        void StopRecording();
+        void AddBookmark(string message, DateTime time, bool isPlayback);
+        IBlockCameraInfo BlockCameraInfo { get; }
+        /// <summary>Lifts the blocking of the camera's video between the two times, at the user's blocking level.</summary>
+        void Unblock(DateTime start, DateTime end, int userBlockingLevel);
+        List<IDigitalZoomPreset> DigitalZoomPresets { get; set; }
+
+        PTZCapabilitiesXml PTZCapabilities { get; set; }
+        /// <summary>The analog PTZ protocol (its legacy id) of the camera.</summary>
+        int PtzProtocol { get; set; }
+        int PtzAddress { get; set; }
+        Guid PtzSerialPortId { get; set; }
+        bool IsPtzDisabledByUser { get; set; }
+        /// <summary>The PTZ coordinates' calibration, as XML.</summary>
+        string PtzSpecificConfig { get; set; }
+        string PtzGetPresetName(int preset);
+        string PtzGetPatternName(int pattern);
+        string PtzGetPresetTourName(int presetTour);
+        string PtzGetAuxName(int aux);
+        void PtzSetPresetName(int preset, string name);
+        void PtzSetPatternName(int pattern, string name);
+        void PtzSetPresetTourName(int presetTour, string name);
+        void PtzSetAuxName(int aux, string name);
+        void StartPattern(int pattern);
+        void StartPresetTour(int presetTour);
+        void StopPresetTour();
+    }
+
+    public partial interface IBOVideoUnit
+    {
+        Guid ExtensionId { get; }
+        string Manufacturer { get; }
+        string Model { get; }
+        string FirmwareVersion { get; }
+        string SerialNumber { get; }
+        PhysicalAddress PhysicalAddress { get; }
+        string IPAddress { get; }
+        IPAddress SubnetMask { get; }
+        IPAddress Gateway { get; }
+        string HostName { get; }
+        bool Dhcp { get; }
+        int CommandPort { get; }
+        int SecureCommandPort { get; }
+        int DiscoveryPort { get; }
+        bool SecureConnection { get; }
+        string Username { get; }
+        SecureString Password { get; }
+        bool UseDefaultCredentials { get; }
+        string WebPage { get; }
+        string XmlConfig { get; }
+        string XmlCapabilities { get; }
+        VideoUnitCapabilities VideoUnitCapabilities { get; }
+        bool SupportsSSL { get; }
+        bool SupportsAudio { get; }
+        bool SupportsReboot { get; }
+        bool SupportsIdentify { get; }
+        bool SupportsFirmwareUpgrade { get; }
+        bool SupportsChangeIP { get; }
+        bool SupportsChangeCommandPort { get; }
+        bool SupportsChangeDiscoveryPort { get; }
+        /// <summary>The unit's cameras.</summary>
+        List<Guid> Cameras { get; }
+        /// <summary>The unit's devices (encoders, inputs, outputs, serial ports).</summary>
+        List<Guid> Devices { get; }
+        /// <summary>The entities reached through the unit on the network.</summary>
+        IEnumerable<Guid> NetworkChildren { get; }
+    }
+
+    public partial interface IBOVideoEncoderDevice
+    {
+        VideoEncoderCapabilities Capabilities { get; }
+        VideoEncoderImagingCapabilities ImagingCapabilities { get; }
+        int InputNumber { get; }
+        bool EncryptionEnabled { get; }
+        VideoSignalRate VideoSignalRate { get; set; }
+        string XmlConfig { get; }
+        string XmlCapabilities { get; }
+        /// <summary>The encoder's video streams.</summary>
+        List<Guid> Streams { get; }
+        int DefaultBrightness { get; }
+        int DefaultContrast { get; }
+        int DefaultHue { get; }
+        int DefaultSaturation { get; }
+        SettingMode ImageStabilizationMode { get; set; }
+        int ImageStabilizationLevel { get; set; }
+        SettingMode SupportedBacklightCompensationModes { get; }
+        SettingMode SupportedImageStabilizationModes { get; }
+        SettingMode SupportedIrCutFilterModes { get; }
+        SettingMode SupportedWhiteBalanceModes { get; }
+        SettingMode SupportedWideDynamicRangeModes { get; }
+        /// <summary>The motion detection settings of the encoder, by the schedule they apply in.</summary>
+        IDictionary<Guid, IMotionDetection> MotionDetections { get; }
+        void UpdateMotionDetectionSchedule(Guid schedule, IMotionDetection motionDetection);
+        void RemoveMotionDetectionSchedule(Guid schedule);
+    }
+
+    public partial interface IBOVideoStream
+    {
+        bool IsPresent { get; }
+        VideoCompressionAlgorithm VideoCompressionAlgorithm { get; }
+        MotionDetectionCapabilities MotionDetectionCapabilities { get; }
+        int MotionDetectionDefaultSensitivity { get; }
+        int MotionDetectionMaximumZoneNumber { get; }
+        MotionDetectionAnalyticsCapabilities CameraApplicationAnalyticsCapabilities { get; }
+    }
+
+    public partial interface IBOAnalogMonitor
+    {
+        /// <summary>The analog monitor device (a decoder output) the monitor shows on.</summary>
+        Guid Device { get; }
+        Guid Unit { get; }
+        Guid AudioStreamIn { get; }
+        Guid AudioStreamOut { get; }
+        StreamUsage StreamUsageConnection { get; }
+        /// <summary>The entity shown on the monitor (a camera, a sequence).</summary>
+        Guid ConnectedEntity { get; }
+        /// <summary>The alarm shown on the monitor; empty when none.</summary>
+        Guid ConnectedAlarmId { get; }
+        uint ConnectedAlarmInstance { get; }
+        AlarmState ConnectedAlarmState { get; }
+        /// <summary>The camera the sequence shown on the monitor is at.</summary>
+        Guid ConnectedSequenceCurrentEntity { get; }
+        bool IsSequenceRunning { get; }
+        void DisplayOnMonitor(Guid entity);
+        void RemoveFromMonitor();
+        void PlaySequenceOnMonitor();
+        void PauseSequenceOnMonitor();
+        void NextCameraSequenceOnMonitor();
+        void PreviousCameraSequenceOnMonitor();
+        void SelectCameraFromSequenceOnMonitor(Guid camera);
+    }
+
+    public partial interface IBOAnalogMonitorDevice : IBOEntity
+    {
+        StreamConnectionType SupportedConnection { get; }
+        StreamConnectionType ConfiguredConnection { get; set; }
+        VideoSignalRate VideoSignalRate { get; set; }
+        int UdpPort { get; set; }
+        bool DisplayCameraName { get; set; }
+        int StarveMode { get; set; }
+        /// <summary>The device's capabilities (an <see cref="AnalogMonitorCapabilities"/> value).</summary>
+        int Capabilities { get; }
+    }
+
+    public partial interface IBOVideoUnitOutputDevice : IBOEntity
+    {
+        IODefaultState DefaultState { get; set; }
+    }
+
+    public partial interface IBOArchiverAgent
+    {
+        /// <summary>The archiver role the agent works for.</summary>
+        Guid RoleId { get; }
+        /// <summary>The agent's drive groups, each serialized as XML.</summary>
+        List<string> DriveGroups { get; }
+    }
+
+    public partial interface IBORole
+    {
+        /// <summary>The role's agents (one per server it runs on).</summary>
+        List<Guid> Agents { get; }
+        bool Disabled { get; set; }
+        /// <summary>The role's statistics, as XML; empty when it has none.</summary>
+        string XmlStatistics { get; }
+        void SendAction(Lantedor.Synergis.Routables.Actions.Action action);
+    }
+
+    public partial interface IBOTransferGroup : IBOEntity
+    {
+        TransferGroupType TransferGroupType { get; set; }
+        /// <summary>The group's configuration (a serialized TransferGroupXml).</summary>
+        string Config { get; set; }
+        /// <summary>The entities (cameras, areas, units) the group transfers the archives of.</summary>
+        List<Guid> Sources { get; }
+        void AddSource(Guid source);
+        void RemoveSource(Guid source);
+    }
+
+    public partial interface IBOSupportCameras : IBOEntity
+    {
+        List<Guid> Cameras { get; }
+    }
+
+    public partial interface IBOSchedule
+    {
+        bool IsArchiverFriendly { get; }
+    }
+
+    public partial interface IBOUser
+    {
+        /// <summary>The user's own settings, as XML.</summary>
+        string XmlData { get; }
+        Guid LastSelectedCameraForSnapshot { get; set; }
+        /// <summary>The user's PTZ and blocking level on the camera.</summary>
+        byte GetSecurityLevelForCamera(Guid camera);
+    }
+
+    public partial interface IBOSystemConfiguration
+    {
+        /// <summary>The task the system keeps for alarm monitoring.</summary>
+        Guid ReservedAlarmMonitoringTaskId { get; }
+    }
+
+    /// <summary>How a camera's video is blocked: whether it is, and at which level (users under it see none).</summary>
+    public interface IBlockCameraInfo
+    {
+        bool IsBlocked { get; }
+        int BlockLevel { get; }
+        /// <summary>The level of the user who blocked the video.</summary>
+        int UserLevel { get; }
+    }
+
+    /// <summary>A saved digital zoom of a camera (a name and the zoomed view).</summary>
+    public interface IDigitalZoomPreset
+    {
+    }
+
+    /// <summary>A metadata stream of a camera (an overlay, analytics).</summary>
+    public class MetadataStreamInfo
+    {
+        public Guid StreamId { get; set; }
+        public string Name { get; set; }
+        /// <summary>The stream's media type (a <see cref="Lantedor.Sentinel.Common.Config.Enumerations.StreamingType"/> id).</summary>
+        public Guid MediaType { get; set; }
+    }
+}
