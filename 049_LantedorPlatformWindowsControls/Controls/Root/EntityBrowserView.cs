@@ -142,17 +142,21 @@ namespace Lantedor.Platform.Windows.Controls
 
         /// <summary>
         /// Tells whether an entity passes the browser's role types: entities other than roles
-        /// always do, roles when no role type is set or theirs is one of them.
+        /// always do, roles when no role type is set (by the view, else the browser) or theirs is one of them.
         /// </summary>
         protected bool IsAllowedRole(IBOEntity entity)
         {
-            if (entity == null || entity.Type != EntityType.Role || Presenter == null || Presenter.RoleTypes.Count == 0)
+            var roleTypes = RoleTypes.Count > 0 ? RoleTypes : Presenter?.RoleTypes;
+            if (entity == null || entity.Type != EntityType.Role || roleTypes == null || roleTypes.Count == 0)
             {
                 return true;
             }
 
-            return entity is IBORole role && Presenter.RoleTypes.Contains(role.RoleType);
+            return entity is IBORole role && roleTypes.Contains(role.RoleType);
         }
+
+        /// <summary>The role types the view itself walks (054's views set them when created); the browser's when empty.</summary>
+        public List<Guid> RoleTypes { get; } = new List<Guid>();
 
         /// <summary>
         /// Gives the ids of an entity's children as this view shows them.

@@ -18,5 +18,8 @@ namespace Lantedor.Workspace.Options
     {
         /// <summary>Gets the extension with the given name, or null when no module registered it.</summary>
         IOptionsExtension this[string name] { get; }
+
+        /// <summary>Gets the extension of the given type (054's option pages and services), or null when no module registered it.</summary>
+        T Get<T>() where T : class, IOptionsExtension;
     }
 }

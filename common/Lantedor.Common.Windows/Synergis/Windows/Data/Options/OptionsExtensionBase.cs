@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Lantedor.Windows.Data.Options;
+using Lantedor.Workspace.Options;
 
 namespace Lantedor.Synergis.Windows.Data.Options
 {

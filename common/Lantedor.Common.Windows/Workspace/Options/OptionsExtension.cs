@@ -1,7 +1,8 @@
+// In Lantedor.Workspace.Options, where 054 names it in full and 043 imports it.
 using System;
 using System.Collections.Generic;
 
-namespace Lantedor.Windows.Data.Options
+namespace Lantedor.Workspace.Options
 {
     /// <summary>The settings the option extensions declare: each one's type and default value, per extension type.</summary>
     public static class OptionsExtension
