@@ -35,7 +35,7 @@ namespace Lantedor.Synergis.Tiles
     using System.Windows.Media;
     using Lantedor.Synergis.Common.Enumerations;
 
-    public class TileLayout : FieldLayout, ITileLayout, ICloneable
+    public class TileLayout : FieldLayout, ITileLayout, ITileLayoutHost, ICloneable
     {
         #region Constants
 

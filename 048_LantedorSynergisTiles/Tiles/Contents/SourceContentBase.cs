@@ -13,16 +13,7 @@ namespace Lantedor.Synergis.Tiles.Contents
         {
         }
 
-        /// <summary>Raised when another content is shown.</summary>
-        public event EventHandler CurrentChanged;
-
         /// <summary>The content of the source shown, which commands are passed on to; null when none.</summary>
         public ITileContent SourceContent { get; set; }
-
-        protected override void OnCurrentChanged()
-        {
-            base.OnCurrentChanged();
-            CurrentChanged?.Invoke(this, EventArgs.Empty);
-        }
     }
 }

@@ -76,11 +76,32 @@ namespace Lantedor.Synergis.Tiles.Contents
                 {
                     m_current = value;
                     OnCurrentChanged();
+                    CurrentChanged?.Invoke(this, EventArgs.Empty);
                 }
             }
         }
 
         public IList<ITileContent> Contents { get { return m_contents; } }
+
+        public bool IsMultipleContent { get { return m_contents.Count > 1; } }
+
+        /// <summary>The content shown in place of the current one (a clip of a playback), or null.</summary>
+        public ITileContent CurrentOverride { get; set; }
+
+        /// <summary>The contents the tile's viewers have readied to show next.</summary>
+        public IList<ITileContent> PreparedContents { get; } = new List<ITileContent>();
+
+        /// <summary>The contents the group last asked the tile's viewers to ready, or null.</summary>
+        public IList<ITileContent> ContentsToPrepare { get; private set; }
+
+        /// <summary>Raised when another content is shown.</summary>
+        public event EventHandler CurrentChanged;
+
+        /// <summary>Keeps the contents the tile's viewers are to ready (none with an empty list).</summary>
+        public void Prepare(IList<ITileContent> contents)
+        {
+            ContentsToPrepare = contents;
+        }
 
         public bool IsUnpacked { get; set; }
 

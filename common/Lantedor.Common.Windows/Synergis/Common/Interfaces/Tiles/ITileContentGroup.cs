@@ -40,5 +40,20 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
 
         /// <summary>A copy of the group; with deep, a copy of each content too.</summary>
         ITileContentGroup Clone(bool deep);
+
+        /// <summary>Gets whether the group holds more than one content.</summary>
+        bool IsMultipleContent { get; }
+
+        /// <summary>Gets or sets the content shown in place of the current one (a clip of a playback), or null.</summary>
+        ITileContent CurrentOverride { get; set; }
+
+        /// <summary>Gets the contents the tile's viewers have readied to show next.</summary>
+        IList<ITileContent> PreparedContents { get; }
+
+        /// <summary>Asks the tile's viewers to ready the contents (none with an empty list).</summary>
+        void Prepare(IList<ITileContent> contents);
+
+        /// <summary>Raised when another content is shown.</summary>
+        event System.EventHandler CurrentChanged;
     }
 }

@@ -16,5 +16,20 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
         ITilePattern Pattern { get; set; }
 
         bool IsSelectorPaneVisible { get; set; }
+
+        /// <summary>Gets the content group of the selected tile, or null.</summary>
+        ITileContentGroup SelectedContent { get; }
+
+        /// <summary>Gets the page of the unpacked group's tiles while a group is unpacked, else null.</summary>
+        ITileLayout UnpackedLayout { get; }
+
+        /// <summary>Shows the content in the selected tile.</summary>
+        bool ShowInActiveTile(ITileContentGroup content);
+
+        /// <summary>Selects the tile of that index.</summary>
+        void SelectTile(int tileNumber);
+
+        /// <summary>The action that tells other workstations what the selected tile shows.</summary>
+        Lantedor.Synergis.Routables.Actions.Application.UpdateCurrentTileContextAction GetCurrentTileContext();
     }
 }

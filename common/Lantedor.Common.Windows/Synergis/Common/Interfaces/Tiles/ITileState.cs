@@ -89,5 +89,18 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
         void ToggleStartStopTileCycling();
 
         ITileState Clone();
+
+        /// <summary>Gets or sets whether the tile follows the live end of its video.</summary>
+        bool IsTailing { get; set; }
+
+        /// <summary>Gets whether the tile stands alone, outside of a page of tiles.</summary>
+        bool IsStandalone { get; }
+
+        /// <summary>Gets the size the tile was last drawn at.</summary>
+        System.Windows.Size Size { get; }
+
+        event EventHandler SizeChanged;
+
+        event EventHandler IsContentCyclingChanged;
     }
 }

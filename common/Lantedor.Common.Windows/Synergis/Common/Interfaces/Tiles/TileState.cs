@@ -35,6 +35,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
         private bool m_isTracking;
         private bool m_isAlarmArmed;
         private bool m_isContentCycling;
+        private bool m_isTailing;
+        private Size m_size;
 
         public event EventHandler<CoerceContentEventArgs> CoerceContent;
 
@@ -53,6 +55,10 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
         public event EventHandler IsAlarmArmedChanged;
 
         public event EventHandler IsTailingChanged;
+
+        public event EventHandler SizeChanged;
+
+        public event EventHandler IsContentCyclingChanged;
 
         public Lantedor.Workspace.IWorkspace Workspace { get; private set; }
 
@@ -141,6 +147,7 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
                 if (m_isContentCycling == value)
                     return;
                 m_isContentCycling = value;
+                IsContentCyclingChanged?.Invoke(this, EventArgs.Empty);
                 OnModified();
             }
         }
@@ -148,7 +155,27 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
         public bool IsSerializable { get { return true; } }
 
         /// <summary>Gets or sets the size the tile was last drawn at.</summary>
-        public Size Size { get; set; }
+        public Size Size
+        {
+            get { return m_size; }
+            set
+            {
+                if (m_size == value)
+                    return;
+                m_size = value;
+                SizeChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>Gets or sets whether the tile follows the live end of its video.</summary>
+        public bool IsTailing
+        {
+            get { return m_isTailing; }
+            set { Set(ref m_isTailing, value, IsTailingChanged); }
+        }
+
+        /// <summary>Gets or sets whether the tile stands alone, outside of a page of tiles.</summary>
+        public bool IsStandalone { get; set; }
 
         /// <summary>Gets the plug-in context the tile last applied.</summary>
         public ITilePluginContext Context { get; private set; }
@@ -235,6 +262,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
             clone.IsTrackingChanged = null;
             clone.IsAlarmArmedChanged = null;
             clone.IsTailingChanged = null;
+            clone.SizeChanged = null;
+            clone.IsContentCyclingChanged = null;
             return clone;
         }
 
