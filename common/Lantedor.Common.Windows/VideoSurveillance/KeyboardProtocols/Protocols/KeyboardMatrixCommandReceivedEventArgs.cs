@@ -1,6 +1,6 @@
 // Written from its callers in 054 (CctvExternalKeyboard raises it, CctvKeyboardService runs the command).
 using System;
-using Lantedor.VideoSurveillance.Interfaces.Services;
+using Lantedor.Synergis.Common.Enumerations;
 
 namespace Lantedor.VideoSurveillance.KeyboardProtocols.Protocols
 {

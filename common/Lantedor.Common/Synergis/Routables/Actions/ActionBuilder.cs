@@ -18,6 +18,11 @@ namespace Lantedor.Synergis.Routables.Actions
                 return new Application.UpdateCurrentTileContextAction { ActionType = actionType };
             }
 
+            if (actionType == ActionType.MatrixCommand)
+            {
+                return new Lantedor.Epsilon.Common.Interfaces.Routables.MatrixCommandAction { ActionType = actionType };
+            }
+
             if (actionType == ActionType.AddUnitProgress)
             {
                 return new Unit.AddUnitProgressAction { ActionType = actionType };

@@ -1,6 +1,6 @@
-// Written from its callers in 054.
+// Written from its callers in 054: the codes of a matrix (CCTV keyboard) command, in the namespace the keyboard service and the matrix command action handler both import.
 
-namespace Lantedor.VideoSurveillance.Interfaces.Services
+namespace Lantedor.Synergis.Common.Enumerations
 {
     public enum MatrixCommand
     {
