@@ -24,5 +24,16 @@ namespace Lantedor.VideoSurveillance.BusinessObjects
         public bool Thursday { get; set; }
         public bool Friday { get; set; }
         public bool Saturday { get; set; }
+
+        public TransferGroupScheduleXml()
+        {
+        }
+
+        /// <summary>A copy of <paramref name="other"/>.</summary>
+        public TransferGroupScheduleXml(TransferGroupScheduleXml other)
+        {
+            foreach (var property in typeof(TransferGroupScheduleXml).GetProperties())
+                property.SetValue(this, property.GetValue(other));
+        }
     }
 }

@@ -32,5 +32,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         CardRequest,
         UnusedCredentials,
         UnusedCardholders,
+        // The video archive transfer queries of 054 (the archivers answer them).
+        VideoTransferState = 300,
+        VideoBackup,
     }
 }

@@ -31,11 +31,11 @@ namespace Lantedor.Sentinel.Common.DataSet.ReportQuery
         public DataRange<DateTime> TimeRange { get; set; }
 
         /// <summary>The entities the query is about, by id.</summary>
-        public Dictionary<Guid, EntityType> QueryEntities { get; } = new Dictionary<Guid, EntityType>();
+        public Dictionary<Guid, ReportQueryData> QueryEntities { get; } = new Dictionary<Guid, ReportQueryData>();
 
         public void AddEntityToQuery(Guid entity, EntityType type)
         {
-            QueryEntities[entity] = type;
+            QueryEntities[entity] = new ReportQueryData(entity, type);
         }
 
         /// <summary>The event types asked for; empty for all.</summary>
@@ -63,6 +63,19 @@ namespace Lantedor.Sentinel.Common.DataSet.ReportQuery
             IncludedExpansionEntities.AddRange(included ?? new Guid[0]);
             ExcludedExpansionEntities.Clear();
             ExcludedExpansionEntities.AddRange(excluded ?? new Guid[0]);
+        }
+
+        /// <summary>An entity the query is about (054's archive transfer queries name them so).</summary>
+        public class ReportQueryData
+        {
+            public ReportQueryData(Guid entityGuid, EntityType entityType)
+            {
+                EntityGuid = entityGuid;
+                EntityType = entityType;
+            }
+
+            public Guid EntityGuid { get; }
+            public EntityType EntityType { get; }
         }
     }
 }
