@@ -14,10 +14,8 @@ namespace Lantedor.Directory.StandIn
 {
     public partial class BOEntity
     {
-        /// <summary>The Running attribute of the entity's element; running when it has none.</summary>
+        /// <summary>True while the entity's running state is Running.</summary>
         public bool Running { get { return RunningState == RunningState.Running; } }
-
-        public RunningState RunningState { get { return Attribute("Running") == "false" ? RunningState.NotRunning : RunningState.Running; } }
 
         /// <summary>The LogicalId attribute of the entity's element; null when it has none.</summary>
         public int? LogicalID { get { int id; return int.TryParse(Attribute("LogicalId"), out id) ? id : (int?)null; } }

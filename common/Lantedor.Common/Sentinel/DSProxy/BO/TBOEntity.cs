@@ -69,7 +69,6 @@ namespace Lantedor.Sentinel.DSProxy.BO
         public abstract void SetCustomFieldValue(Guid customFieldGuid, object value);
 
         // Read by 054 on any entity; the concrete business objects that have them override these.
-        public virtual RunningState RunningState { get { return RunningState.Running; } }
         public virtual bool Running { get { return RunningState == RunningState.Running; } }
         public virtual int? LogicalID { get { return null; } }
         public virtual int SubType { get { return 0; } }

@@ -17,8 +17,6 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// <summary>True when the entity (a role, a unit, a camera) is online.</summary>
         bool Running { get; }
 
-        RunningState RunningState { get; }
-
         /// <summary>The number users give the entity (keyboards and monitors call it by it); null when it has none.</summary>
         int? LogicalID { get; }
 
