@@ -58,8 +58,10 @@ namespace ClientHost
         public IModuleManager Modules { get { return this; } }
         public IPrivileges Privileges { get { return this; } }
         public IMonitor ActiveMonitor { get; set; }
-        /// <summary>The monitoring page's tile menu, the one menu this host shows.</summary>
-        public CommandMenuCollection Menus { get; } = new CommandMenuCollection("Tile");
+        /// <summary>The monitoring page's tile menu, the one menu this host shows (made when first asked: its menus
+        /// name WPF image types, which Mono cannot load).</summary>
+        public CommandMenuCollection Menus { get { return m_menus ?? (m_menus = new CommandMenuCollection("Tile")); } }
+        private CommandMenuCollection m_menus;
         public IEnumerable<IMonitor> Monitors { get { return m_monitors; } }
         public bool IsMultipleMonitor { get { return m_monitors.Count > 1; } }
         public ICommandManagerContext Context { get { return this; } }
