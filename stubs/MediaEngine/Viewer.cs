@@ -30,8 +30,15 @@ namespace Lantedor.Media.Audio
 
 namespace Lantedor.Media.Events
 {
+    /// <summary>The motion blocks the engine's detector found in a picture.</summary>
     public class MotionMapEventArgs : System.EventArgs
     {
+        public MotionMapEventArgs(Lantedor.Synergis.Common.Interfaces.Video.EventArgs.MotionMap motionMap)
+        {
+            MotionMap = motionMap;
+        }
+
+        public Lantedor.Synergis.Common.Interfaces.Video.EventArgs.MotionMap MotionMap { get; }
     }
 
     public class BitRateRefreshedEventArgs : System.EventArgs

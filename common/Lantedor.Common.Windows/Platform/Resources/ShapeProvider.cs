@@ -18,12 +18,33 @@ namespace Lantedor.Platform.Resources
         /// </summary>
         public static ImageSource GetImageSource(Shape shape, int size, Brush brush)
         {
-            if (shape == Shape.None || size <= 0 || brush == null || Application.Current == null)
+            if (shape == Shape.None)
             {
                 return null;
             }
 
-            var geometry = Application.Current.TryFindResource(shape.ToString()) as Geometry;
+            return GetImageSource(GetGeometry(shape), size, brush);
+        }
+
+        /// <summary>The shape's outline: the Geometry resource keyed by its name, or null (None, no such resource).</summary>
+        public static Geometry GetGeometry(Shape shape)
+        {
+            if (shape == Shape.None || Application.Current == null)
+            {
+                return null;
+            }
+
+            return Application.Current.TryFindResource(shape.ToString()) as Geometry;
+        }
+
+        /// <summary>The outline drawn with the brush in a square of <paramref name="size"/> pixels, or null without one.</summary>
+        public static ImageSource GetImageSource(Geometry geometry, int size, Brush brush)
+        {
+            if (size <= 0 || brush == null)
+            {
+                return null;
+            }
+
             if (geometry == null || geometry.Bounds.IsEmpty || geometry.Bounds.Width <= 0 || geometry.Bounds.Height <= 0)
             {
                 return null;

@@ -1,5 +1,10 @@
 // Written from its callers in 054 (the tile's playback commands, the jog wheel, the speed converters).
-// The speeds table behind the values (which speed each stands for) is not in the checkout yet.
+// The speeds table behind the values (which speed each stands for) is not in the checkout: only the speeds whose
+// names state them (pause, normal, half, 0.1x, 1x back, 2x back, 32x) are known; the others (the slow motion, smooth
+// reverse and numbered speeds) are refused by ConvertEnumValueToSpeed rather than given a value of our own.
+using System;
+using System.Collections.Generic;
+
 namespace Lantedor.Synergis.Windows.Data
 {
     public static class PlaybackHelper
@@ -62,6 +67,74 @@ namespace Lantedor.Synergis.Windows.Data
             __4_00x,
             __6_00x,
             __8_00x,
+        }
+
+        /// <summary>The speeds the names state, in the order the names are listed.</summary>
+        private static readonly Dictionary<ePlaybackSpeed, double> KnownSpeeds = new Dictionary<ePlaybackSpeed, double>
+        {
+            { ePlaybackSpeed.Pause, 0 },
+            { ePlaybackSpeed.NORMAL, 1 },
+            { ePlaybackSpeed.Normal, 1 },
+            { ePlaybackSpeed.Forward_Normal, 1 },
+            { ePlaybackSpeed.Forward1X, 1 },
+            { ePlaybackSpeed.Forward1x, 1 },
+            { ePlaybackSpeed.Play1X, 1 },
+            { ePlaybackSpeed.HALF, 0.5 },
+            { ePlaybackSpeed.Play_0_5X, 0.5 },
+            { ePlaybackSpeed.Play_0_1X, 0.1 },
+            { ePlaybackSpeed.PlayM1X, -1 },
+            { ePlaybackSpeed.Rewind_Normal, -1 },
+            { ePlaybackSpeed.Backward2X, -2 },
+            { ePlaybackSpeed.Forward32X, 32 },
+        };
+
+        /// <summary>The speed (times real time, negative backwards) a speed name stands for.</summary>
+        /// <exception cref="ArgumentOutOfRangeException">The name's speed is not known (see the top of this file).</exception>
+        public static double ConvertEnumValueToSpeed(ePlaybackSpeed value)
+        {
+            if (KnownSpeeds.TryGetValue(value, out double speed))
+                return speed;
+            throw new ArgumentOutOfRangeException(nameof(value), value, "The speed this name stands for is not known.");
+        }
+
+        /// <summary>The first name standing for the speed, or Unknown.</summary>
+        public static ePlaybackSpeed ConvertSpeedToEnumValue(double speed)
+        {
+            foreach (var pair in KnownSpeeds)
+            {
+                if (pair.Value == speed)
+                    return pair.Key;
+            }
+            return ePlaybackSpeed.Unknown;
+        }
+
+        /// <summary>True for a speed a name stands for.</summary>
+        public static bool IsSupportedSpeed(double speed)
+        {
+            return ConvertSpeedToEnumValue(speed) != ePlaybackSpeed.Unknown;
+        }
+
+        /// <summary>Slower than real time, either way (not paused).</summary>
+        public static bool IsSlowMotion(double speed)
+        {
+            return speed != 0 && Math.Abs(speed) < 1;
+        }
+
+        public static bool IsRewind(double speed)
+        {
+            return speed < 0;
+        }
+
+        /// <summary>Faster than real time, forwards.</summary>
+        public static bool IsFastForward(double speed)
+        {
+            return speed > 1;
+        }
+
+        /// <summary>Real time, forwards.</summary>
+        public static bool IsPlayingNormally(double speed)
+        {
+            return speed == 1;
         }
     }
 }
