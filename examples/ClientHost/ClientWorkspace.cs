@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Windows;
 using Lantedor.Epsilon.Common.Interfaces.Commands;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
+using Lantedor.Platform.Interfaces.Commands;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
@@ -31,6 +32,10 @@ namespace ClientHost
         private readonly List<IComponent> m_components = new List<IComponent>();
         private readonly Dictionary<Guid, List<IWorkspaceCommand>> m_commands = new Dictionary<Guid, List<IWorkspaceCommand>>();
         private readonly List<IMonitor> m_monitors = new List<IMonitor>();
+        private readonly List<ICommandManagerHandler> m_handlers = new List<ICommandManagerHandler>();
+        private readonly List<object> m_inputManagers = new List<object>();
+        private int m_entity;
+        private EntityType m_entityType;
 
         public ClientWorkspace(IDatastoreProxy proxy, ApplicationType applicationType)
         {
@@ -141,7 +146,73 @@ namespace ClientHost
                 if (args.Handled)
                     break;
             }
+            // What no registered command ran goes to the handlers a module added (an analog monitor controller).
+            IWorkspaceCommand first = ((ICommandManager)this)[commandId];
+            foreach (ICommandManagerHandler handler in m_handlers.ToList())
+            {
+                if (args.Handled || first == null)
+                    break;
+                handler.ExecuteCommand(first, args);
+            }
         }
+
+        public IReadOnlyDictionary<Guid, IWorkspaceCommand> Commands
+        {
+            get { return m_commands.ToDictionary(pair => pair.Key, pair => pair.Value[0]); }
+        }
+
+        public void AddCommandHandler(ICommandManagerHandler handler)
+        {
+            if (!m_handlers.Contains(handler))
+                m_handlers.Add(handler);
+        }
+
+        public void RemoveCommandHandler(ICommandManagerHandler handler)
+        {
+            m_handlers.Remove(handler);
+        }
+
+        /// <summary>The host has no gesture input of its own: the inputs are kept, their gestures run commands by id.</summary>
+        public void RegisterInputManager(object inputManager)
+        {
+            if (!m_inputManagers.Contains(inputManager))
+                m_inputManagers.Add(inputManager);
+        }
+
+        public void UnregisterInputManager(object inputManager)
+        {
+            m_inputManagers.Remove(inputManager);
+        }
+
+        public int Entity
+        {
+            get { return m_entity; }
+            set
+            {
+                if (m_entity == value)
+                    return;
+                m_entity = value;
+                EntityChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public EntityType EntityType
+        {
+            get { return m_entityType; }
+            set
+            {
+                if (m_entityType == value)
+                    return;
+                m_entityType = value;
+                EntityTypeChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public Guid Monitor { get; set; }
+
+        public event EventHandler EntityChanged;
+
+        public event EventHandler EntityTypeChanged;
 
         /// <summary>The workspace's handlers (the active page and its tiles) decide which targets the scope reaches.</summary>
         public void ExecuteCommand(Guid commandId, object parameter, CommandScope scope)
@@ -168,6 +239,8 @@ namespace ClientHost
 
         public void UpdateContext()
         {
+            foreach (ICommandManagerHandler handler in m_handlers.ToList())
+                handler.UpdateCommandContext(this);
             foreach (Guid id in m_commands.Keys.ToList())
                 InvalidateCommand(id);
         }

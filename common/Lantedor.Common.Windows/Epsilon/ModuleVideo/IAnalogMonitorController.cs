@@ -46,5 +46,7 @@ namespace Lantedor.Epsilon.ModuleVideo
         void Dispose();
         void Initialize(Lantedor.Workspace.IWorkspace workspace);
         event EventHandler Updated;
+        /// <summary>The analog monitor the controller drives (Guid.Empty for none); named by the CCTV keyboard service.</summary>
+        Guid AnalogMonitor { get; set; }
     }
 }

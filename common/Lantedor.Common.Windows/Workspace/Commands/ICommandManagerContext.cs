@@ -1,4 +1,7 @@
 // Written from its callers in 048 (TileLayout) and 054.
+using System;
+using Lantedor.Synergis.Common.Enumerations;
+
 namespace Lantedor.Workspace.Commands
 {
     /// <summary>Where the workspace's commands run and what they act on.</summary>
@@ -9,5 +12,19 @@ namespace Lantedor.Workspace.Commands
 
         /// <summary>Takes the active page and its selection again as what the commands act on.</summary>
         void UpdateContext();
+
+        // Named by 054 (the CCTV keyboard and the analog monitor controller):
+        /// <summary>The logical id of the entity the commands act on (0 for none).</summary>
+        int Entity { get; set; }
+
+        /// <summary>The type of that entity.</summary>
+        EntityType EntityType { get; set; }
+
+        /// <summary>The analog monitor the commands act on (Guid.Empty for none).</summary>
+        Guid Monitor { get; set; }
+
+        event EventHandler EntityChanged;
+
+        event EventHandler EntityTypeChanged;
     }
 }

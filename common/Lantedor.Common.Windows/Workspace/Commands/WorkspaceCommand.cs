@@ -1,5 +1,7 @@
 // The workspace's commands, written from their callers in 049 (contextual actions, task menus, configuration pages).
 using System;
+using System.Collections.Generic;
+using Lantedor.Platform.Interfaces.Commands;
 using System.Windows.Media;
 
 namespace Lantedor.Workspace.Commands
@@ -100,6 +102,19 @@ namespace Lantedor.Workspace.Commands
 
         /// <summary>Asks the command's handlers whether it can run; the answer is in the arguments returned.</summary>
         EvaluateCommandEventArgs EvaluateCommand(Guid commandId, object parameter, object context = null);
+
+        /// <summary>The registered commands by id (the first of each id).</summary>
+        IReadOnlyDictionary<Guid, IWorkspaceCommand> Commands { get; }
+
+        /// <summary>Adds a part that runs the commands no registered command ran and keeps the context up to date.</summary>
+        void AddCommandHandler(ICommandManagerHandler handler);
+
+        void RemoveCommandHandler(ICommandManagerHandler handler);
+
+        /// <summary>Adds an input (a CCTV keyboard) whose gestures run commands.</summary>
+        void RegisterInputManager(object inputManager);
+
+        void UnregisterInputManager(object inputManager);
     }
 
     /// <summary>Data of the ICommandManager.CommandInvalidated event.</summary>
