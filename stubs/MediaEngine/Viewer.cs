@@ -232,9 +232,5 @@ namespace Lantedor.Codec.Dewarping.LensProperties
     public interface ILensConfiguration
     {
     }
-
-    public enum ViewingMode
-    {
-    }
 }
 

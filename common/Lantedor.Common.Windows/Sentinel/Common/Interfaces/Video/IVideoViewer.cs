@@ -99,5 +99,29 @@ namespace Lantedor.Sentinel.Common.Interfaces.Video
         void InitializeVideoFile(IVideoFile videoFile, string playbackSourceUri);
         void InitializeVideoFile(IVideoFile videoFile, string playbackSourceUri, DateTime beginTime, DateTime endTime);
         void Pause();
+
+        // Named by 054's tiles, dialogs and configuration pages, as VideoViewer declares them:
+        void Stop();
+        void Resume();
+        void Rewind();
+        void Seek(DateTime time);
+        void SwitchToLive();
+        void PlayNextFrame();
+        void PlayPreviousFrame();
+        void SetTimelineRange(DateTime begin, DateTime end);
+        System.Drawing.Image GetSnapshot();
+        System.Drawing.Image GetSnapshot(bool writeDateTime, string additionalData);
+        System.Drawing.Image GetSnapshot(int width, int height);
+        IAsyncResult BeginGetVideoCache(AsyncCallback callback, object state);
+        List<IDateTimeRange> EndGetVideoCache(IAsyncResult asyncResult);
+        void RegisterAdditionnalRenderingSurface(System.Windows.Controls.Canvas renderingSurface);
+        event EventHandler<MotionMapEventArgs> MotionDetected;
+        void ShowException(Exception exception);
+        void DisplayNoPrivilegeMessage();
+        void ShowStatusOverlay();
+        void ToggleStatusOverlay();
+        void ToggleRedirectionStatusOverlay();
+        void ToggleDiagnosticTimeline();
+        void TriggerEasterEgg();
     }
 }

@@ -146,5 +146,6 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
         Guid AttachedIncident { get; set; }
         string PlaybackSourceUri { get; set; }
         Guid EntityGuid { get; }
+        Lantedor.Codec.Dewarping.LensProperties.ViewingMode ViewingMode { get; set; }
     }
 }
