@@ -257,25 +257,27 @@ namespace Lantedor.Media
         {
         }
 
-        /// <summary>Playing in step with other players through a shared core: each clip plays on its own clock here.</summary>
+        /// <summary>Joins a shared core (its players' capabilities are read together); each clip still plays on its own clock here.</summary>
         public void UseCore(MediaCore core)
         {
+            core?.Add(this);
         }
 
         public void StopUsingCore(MediaCore core)
         {
+            core?.Remove(this);
         }
 
         public void DegradeQuality()
         {
             IsQualityDegraded = true;
-            QualityChanged?.Invoke(this, new QualityChangeEventArgs());
+            QualityChanged?.Invoke(this, new QualityChangeEventArgs(IsQualityDegraded));
         }
 
         public void RestoreQuality()
         {
             IsQualityDegraded = false;
-            QualityChanged?.Invoke(this, new QualityChangeEventArgs());
+            QualityChanged?.Invoke(this, new QualityChangeEventArgs(IsQualityDegraded));
         }
 
         private static IAsyncResult Complete(Task task, AsyncCallback callback, object state)

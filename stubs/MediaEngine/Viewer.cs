@@ -2,8 +2,65 @@
 // helper types that 054's video viewer names, written from its callers.
 namespace Lantedor.Media
 {
-    public class PtzCoordinatesManager
+    /// <summary>
+    /// Stand-in for the engine's PTZ coordinates manager: it would send a camera's PTZ commands and positions through
+    /// the camera's PTZ stream and receive the positions the camera reports. Here it keeps the camera, the parameters
+    /// and the last command given; no camera answers, so no position is received and the PTZ never moves.
+    /// </summary>
+    public class PtzCoordinatesManager : System.IDisposable
     {
+        private readonly System.Collections.Generic.Dictionary<string, object> m_parameters = new System.Collections.Generic.Dictionary<string, object>();
+
+        public PtzCoordinatesManager(System.Windows.Threading.Dispatcher dispatcher)
+        {
+            Dispatcher = dispatcher;
+        }
+
+        public event System.EventHandler<Events.PtzCoordinatesEventArgs> CoordinatesReceived;
+        public event System.EventHandler<Events.PtzCoordinatesEventArgs> PtzStarted;
+        public event System.EventHandler<Events.PtzCoordinatesEventArgs> PtzStopped;
+
+        /// <summary>The dispatcher the events would be raised on (null: any thread).</summary>
+        public System.Windows.Threading.Dispatcher Dispatcher { get; }
+
+        public System.Guid Camera { get; private set; }
+
+        public string StreamUrl { get; private set; }
+
+        public Events.ReceivingMode ReceivingMode { get; private set; }
+
+        /// <summary>True while the camera is not moving (always, here).</summary>
+        public bool IsPtzStopped => true;
+
+        /// <summary>The last command given (absolute or relative coordinates, or a PTZ command and its arguments).</summary>
+        public object LastCommand { get; private set; }
+
+        public void Initialize(System.Guid camera, string streamUrl, Events.ReceivingMode receivingMode, string cameraName, Lantedor.Synergis.Common.Interfaces.DatastoreProxy.IDatastoreProxy proxy)
+        {
+            Camera = camera;
+            StreamUrl = streamUrl;
+            ReceivingMode = receivingMode;
+        }
+
+        public void ConfigureAdditionalParameter(string name, object value)
+        {
+            m_parameters[name] = value;
+        }
+
+        public void SetCoordinates(Lantedor.Sentinel.Common.Config.Enumerations.PtzCoordinatesType type, double pan, double tilt, double zoom)
+        {
+            LastCommand = System.Tuple.Create(type, pan, tilt, zoom);
+        }
+
+        public void ControlPtz(Lantedor.Synergis.Common.Enumerations.PtzCommandType command, int arg1, int arg2)
+        {
+            LastCommand = System.Tuple.Create(command, arg1, arg2);
+        }
+
+        public void Dispose()
+        {
+            CoordinatesReceived = PtzStarted = PtzStopped = null;
+        }
     }
 }
 
@@ -23,8 +80,19 @@ namespace Lantedor.Media.Readers
 
 namespace Lantedor.Media.Audio
 {
-    public class StandAloneAudioPlayerProxy
+    /// <summary>Plays a camera's audio without its video (an analog monitor's camera); the stand-in decodes no audio.</summary>
+    public class StandAloneAudioPlayerProxy : System.IDisposable
     {
+        public StandAloneAudioPlayerProxy(MediaPlayerConfiguration configuration)
+        {
+            Configuration = configuration;
+        }
+
+        public MediaPlayerConfiguration Configuration { get; }
+
+        public void Dispose()
+        {
+        }
     }
 }
 
@@ -43,18 +111,42 @@ namespace Lantedor.Media.Events
 
     public class BitRateRefreshedEventArgs : System.EventArgs
     {
+        public BitRateRefreshedEventArgs(Lantedor.Network.BitRate bitRate)
+        {
+            BitRate = bitRate;
+        }
+
+        public Lantedor.Network.BitRate BitRate { get; }
     }
 
     public class BlockCameraUpdatedEventArgs : System.EventArgs
     {
+        public BlockCameraUpdatedEventArgs(Lantedor.Media.BlockingCamera.MediaBlockingConfiguration configuration)
+        {
+            Configuration = configuration;
+        }
+
+        public Lantedor.Media.BlockingCamera.MediaBlockingConfiguration Configuration { get; }
     }
 
     public class EncodingTypeChangedEventArgs : System.EventArgs
     {
+        public EncodingTypeChangedEventArgs(Lantedor.VideoSurveillance.Common.Enumerations.EncodingType encodingType)
+        {
+            EncodingType = encodingType;
+        }
+
+        public Lantedor.VideoSurveillance.Common.Enumerations.EncodingType EncodingType { get; }
     }
 
     public class FrameRateRefreshedEventArgs : System.EventArgs
     {
+        public FrameRateRefreshedEventArgs(double renderingRate)
+        {
+            RenderingRate = renderingRate;
+        }
+
+        public double RenderingRate { get; }
     }
 
     public class ImageTransformationInfoEventArgs : System.EventArgs
@@ -63,22 +155,55 @@ namespace Lantedor.Media.Events
 
     public class IpSourceConflictDetectedEventArgs : System.EventArgs
     {
+        public IpSourceConflictDetectedEventArgs(System.Collections.Generic.IEnumerable<System.Net.IPEndPoint> streamSources)
+        {
+            StreamSources = streamSources;
+        }
+
+        public System.Collections.Generic.IEnumerable<System.Net.IPEndPoint> StreamSources { get; }
     }
 
     public class IpSourceRefreshedEventArgs : System.EventArgs
     {
+        public IpSourceRefreshedEventArgs(System.Net.IPEndPoint ipSource)
+        {
+            IpSource = ipSource;
+        }
+
+        public System.Net.IPEndPoint IpSource { get; }
     }
 
     public class LensDiscoveredEventArgs : System.EventArgs
     {
+        public LensDiscoveredEventArgs(Lantedor.VideoSurveillance.Common.ILens lens)
+        {
+            Lens = lens;
+        }
+
+        public Lantedor.VideoSurveillance.Common.ILens Lens { get; }
     }
 
     public class LivePlaybackToggleEventArgs : System.EventArgs
     {
+        public LivePlaybackToggleEventArgs(bool isPlayingLiveStream)
+        {
+            IsPlayingLiveStream = isPlayingLiveStream;
+        }
+
+        public bool IsPlayingLiveStream { get; }
     }
 
     public class LoopingModeChangeEventArgs : System.EventArgs
     {
+        public LoopingModeChangeEventArgs(bool isLoopActive, Lantedor.IDateTimeRange range)
+        {
+            IsLoopActive = isLoopActive;
+            Range = range;
+        }
+
+        public bool IsLoopActive { get; }
+
+        public Lantedor.IDateTimeRange Range { get; }
     }
 
     public class PlaybackBufferEventArgs : System.EventArgs
@@ -87,26 +212,91 @@ namespace Lantedor.Media.Events
 
     public class QualityChangeEventArgs : System.EventArgs
     {
+        public QualityChangeEventArgs(bool isQualityDegraded)
+        {
+            IsQualityDegraded = isQualityDegraded;
+        }
+
+        public bool IsQualityDegraded { get; }
     }
 
     public class RtpPacketsLostRefreshedEventArgs : System.EventArgs
     {
+        public RtpPacketsLostRefreshedEventArgs(long rtpPacketsLost)
+        {
+            RtpPacketsLost = rtpPacketsLost;
+        }
+
+        public long RtpPacketsLost { get; }
     }
 
     public class TimelineRangeChangeEventArgs : System.EventArgs
     {
+        public TimelineRangeChangeEventArgs(Lantedor.IDateTimeRange range)
+        {
+            Range = range;
+        }
+
+        public Lantedor.IDateTimeRange Range { get; }
     }
 
     public class UsageWarningEventArgs : System.EventArgs
     {
+        public UsageWarningEventArgs(WarningType warning)
+        {
+            Warning = warning;
+        }
+
+        public WarningType Warning { get; }
     }
 
     public class VideoDimensionRefreshedEventArgs : System.EventArgs
     {
+        public VideoDimensionRefreshedEventArgs(Lantedor.VideoSurveillance.Common.Resolution renderingDimensions, Lantedor.VideoSurveillance.Common.Resolution streamDimensions, Lantedor.VideoSurveillance.Common.Resolution transformedDimensions)
+        {
+            RenderingDimensions = renderingDimensions;
+            StreamDimensions = streamDimensions;
+            TransformedDimensions = transformedDimensions;
+        }
+
+        public Lantedor.VideoSurveillance.Common.Resolution RenderingDimensions { get; }
+
+        public Lantedor.VideoSurveillance.Common.Resolution StreamDimensions { get; }
+
+        public Lantedor.VideoSurveillance.Common.Resolution TransformedDimensions { get; }
     }
 
     public class EncryptionStateChangedEventArgs : System.EventArgs
     {
+        public EncryptionStateChangedEventArgs(bool isEncrypted, bool isEncryptedOnUnit)
+        {
+            IsEncrypted = isEncrypted;
+            IsEncryptedOnUnit = isEncryptedOnUnit;
+        }
+
+        public bool IsEncrypted { get; }
+
+        public bool IsEncryptedOnUnit { get; }
+    }
+
+    /// <summary>How a PTZ coordinates manager receives the camera's positions.</summary>
+    public enum ReceivingMode
+    {
+        None,
+        ViaProbe,
+        QueryFromArchiver,
+        Multiplex,
+    }
+
+    /// <summary>Why the engine warns that a stream's usage could not be met.</summary>
+    public enum WarningType
+    {
+        NoPrioritization,
+        NotEnoughCompression,
+        NotEnoughCompressionStream,
+        ConflictWithOtherClient,
+        NotEnoughArchiverResource,
+        LowBandwidth,
     }
 
     /// <summary>The next prepared video renders its first picture.</summary>
@@ -117,6 +307,12 @@ namespace Lantedor.Media.Events
     /// <summary>A playback source (an archiver or a redundant archive) came or went.</summary>
     public class PlaybackSourceChangeEventArgs : System.EventArgs
     {
+        public PlaybackSourceChangeEventArgs(System.Collections.Generic.List<Lantedor.Media.PlaybackSourceSelection> playbackSources)
+        {
+            PlaybackSources = playbackSources;
+        }
+
+        public System.Collections.Generic.List<Lantedor.Media.PlaybackSourceSelection> PlaybackSources { get; }
     }
 }
 
@@ -125,6 +321,31 @@ namespace Lantedor.Media.Core
     /// <summary>A playback clock players share to play in step: nothing to hold here (see MediaPlayerProxy.Player.cs).</summary>
     public class MediaCore : System.IDisposable
     {
+        private readonly System.Collections.Generic.List<MediaPlayerProxy> m_players = new System.Collections.Generic.List<MediaPlayerProxy>();
+
+        /// <summary>A player plays in step with the core's others from now on.</summary>
+        internal void Add(MediaPlayerProxy player)
+        {
+            lock (m_players)
+            {
+                if (!m_players.Contains(player))
+                    m_players.Add(player);
+            }
+        }
+
+        internal void Remove(MediaPlayerProxy player)
+        {
+            lock (m_players)
+                m_players.Remove(player);
+        }
+
+        /// <summary>True when every player of the core can do it (a core with no player can do nothing).</summary>
+        public bool IsCapabilitySupportedByAll(PlaybackCapabilities capability)
+        {
+            lock (m_players)
+                return m_players.Count > 0 && m_players.TrueForAll(player => (player.PlaybackCapabilities & capability) == capability);
+        }
+
         public void MediaCoreStatus()
         {
         }

@@ -97,6 +97,7 @@ using Lantedor.Epsilon.ModuleVideo.Components.ConfigurationTool;
 using Lantedor.Epsilon.ModuleVideo.Components.Services;
 using CameraSecurityConfiguration = Lantedor.VideoSurveillance.Common.Events.AddEntities.CameraSecurityConfiguration;
 using ExceptionFactory = Lantedor.Platform.Common.ExceptionFactory;
+using IComponent = Lantedor.Workspace.Components.IComponent;
 
 namespace Lantedor.Epsilon.ModuleVideo
 {
