@@ -104,6 +104,19 @@ namespace ServerHost
         /// The assembly's types that load here: a role's config-tool pages (WPF, which Mono does not
         /// have) are left out.
         /// </summary>
+        /// <summary>A concrete type deriving from the base; false for a type that does not load here (a WPF field).</summary>
+        private static bool Derives(Type type, Type baseType)
+        {
+            try
+            {
+                return baseType.IsAssignableFrom(type) && !type.IsAbstract;
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
+        }
+
         private static IEnumerable<Type> LoadableTypes(Assembly assembly)
         {
             try
@@ -303,15 +316,25 @@ namespace ServerHost
         }
 
         /// <summary>An object of a loaded type deriving from the base, its properties set from Name=Value words.</summary>
+        /// <remarks>
+        /// An action type's name (ActionType) gives the platform's action of that type, as the
+        /// action builder makes it; a value of a class type is a new object of the type named.
+        /// </remarks>
         private object Build(string typeName, Type baseType, IEnumerable<string> pairs)
         {
-            var instance = Activator.CreateInstance(FindType(typeName, baseType));
+            ActionType actionType;
+            var instance = baseType == typeof(Routable) && Enum.TryParse(typeName, out actionType)
+                ? Lantedor.Synergis.Routables.Actions.ActionBuilder.Build(actionType)
+                : Activator.CreateInstance(FindType(typeName, baseType));
             foreach (var pair in pairs.Select(p => p.Split(new[] { '=' }, 2)))
             {
                 var property = instance.GetType().GetProperty(pair[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.IgnoreCase);
                 if (property == null || !property.CanWrite)
                     throw new ArgumentException(instance.GetType().Name + " has no property " + pair[0] + ".");
-                property.SetValue(instance, UserCommands.Convert(pair.Length > 1 ? pair[1] : string.Empty, property.PropertyType, ResolveEntity));
+                var word = pair.Length > 1 ? pair[1] : string.Empty;
+                property.SetValue(instance, property.PropertyType.IsClass && property.PropertyType != typeof(string)
+                    ? Build(word, property.PropertyType, new string[0])
+                    : UserCommands.Convert(word, property.PropertyType, ResolveEntity));
             }
             return instance;
         }
@@ -319,7 +342,7 @@ namespace ServerHost
         private Type FindType(string name, Type baseType)
         {
             var type = m_assemblies.SelectMany(LoadableTypes)
-                .FirstOrDefault(t => baseType.IsAssignableFrom(t) && !t.IsAbstract && (t.FullName == name || t.Name == name));
+                .FirstOrDefault(t => (t.FullName == name || t.Name == name) && Derives(t, baseType));
             if (type == null)
                 throw new TypeLoadException("No " + baseType.Name + " type is named " + name + ".");
             return type;

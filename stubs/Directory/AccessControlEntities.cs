@@ -3,6 +3,7 @@
 //   <Unit Id=".." Name=".." Doors="DOOR..." Elevators="" InterfaceModules="MODULE..." />
 //   <Door Id=".." Name=".." />
 //   <InterfaceModule Id=".." Name=".." UniqueId="V100_1" />
+//   <Credential Id=".." Cardholder=".." UniqueID="12:1001" />
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -29,6 +30,8 @@ namespace Lantedor.Directory.StandIn
                     return new BODoor(server, id);
                 case EntityType.InterfaceModule:
                     return new BOInterfaceModule(server, id) { UniqueId = (string)element.Attribute("UniqueId") ?? string.Empty };
+                case EntityType.Credential:
+                    return new BOCredential(server, id);
                 default:
                     return null;
             }
@@ -105,6 +108,22 @@ namespace Lantedor.Directory.StandIn
             public EditScope(BOEntity entity) { m_entity = entity; }
             public void Dispose() => m_entity.EndEdit();
         }
+    }
+
+    /// <summary>A card: its cardholder (Cardholder), its card as units know it (UniqueID, "facility:card") and its status (AccessStatus, Active by default).</summary>
+    public class BOCredential : BOEntity, IBOCredential
+    {
+        public BOCredential(DirectoryServer server, Guid id) : base(server, id, EntityType.Credential)
+        {
+        }
+
+        public Guid Cardholder => AttributeGuid("Cardholder");
+        public string UniqueID => Attribute("UniqueID");
+        public Lantedor.AccessControl.Credentials.ICredential Credential => null;
+        public Lantedor.Sentinel.Common.Interfaces.Credentials.CredentialType CredentialType => default(Lantedor.Sentinel.Common.Interfaces.Credentials.CredentialType);
+        public AccessStatus AccessStatus => Attribute("AccessStatus") == null ? AccessStatus.Active : (AccessStatus)Enum.Parse(typeof(AccessStatus), Attribute("AccessStatus"));
+        public DateTime ActivationDate => CreationTime;
+        public DateTime? ExpirationDate => null;
     }
 
     public class BODoor : BOEntity, IBODoor

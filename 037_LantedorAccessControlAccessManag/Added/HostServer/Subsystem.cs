@@ -3,6 +3,7 @@ using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Lantedor.AccessControl.Utils;
 using Unity;
+using Unity.Lifetime;
 
 namespace Lantedor.AccessControl.AccessManager.HostServer
 {
@@ -19,8 +20,10 @@ namespace Lantedor.AccessControl.AccessManager.HostServer
         public bool Started { get; private set; }
         public bool CollectsMeasurements { get; private set; }
 
+        /// <summary>Registers the daylight-saving change notice the action handler re-synchronizes the units on.</summary>
         public static Subsystem Initialize(IUnityContainer container)
         {
+            container.RegisterType<IDaylightSavingsTime, Services.DaylightSavingsTimeFromLantedor>(new ContainerControlledLifetimeManager());
             return new Subsystem(container);
         }
 

@@ -3,6 +3,7 @@ using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Lantedor.AccessControl.Utils;
 using Unity;
+using Unity.Lifetime;
 
 namespace Lantedor.AccessControl.DirectoryProxyBridge
 {
@@ -18,8 +19,11 @@ namespace Lantedor.AccessControl.DirectoryProxyBridge
         public Guid Role { get; }
         public IUnityContainer Container { get; }
 
+        /// <summary>Registers the entity health service and the source of the actions the Directory routes to the role.</summary>
         public static Subsystem Initialize(Guid role, IUnityContainer container)
         {
+            container.RegisterType<Services.EntityHealthService>(new ContainerControlledLifetimeManager());
+            container.RegisterType<Interfaces.IProxyActionSource, ProxyActionSource>(new ContainerControlledLifetimeManager());
             return new Subsystem(role, container);
         }
 

@@ -2,7 +2,9 @@ using System;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Lantedor.AccessControl.Utils;
+using Lantedor.AccessControl.Domain.Interfaces;
 using Unity;
+using Unity.Lifetime;
 
 namespace Lantedor.AccessControl.Domain
 {
@@ -16,8 +18,20 @@ namespace Lantedor.AccessControl.Domain
 
         public IUnityContainer Container { get; }
 
+        /// <summary>Registers the role's repositories (read from the Directory) and its command processors (carried out on the units' extensions).</summary>
         public static Subsystem Initialize(IUnityContainer container)
         {
+            container.RegisterType<DirectoryRepositories>(new ContainerControlledLifetimeManager());
+            container.RegisterFactory<IUnitRepository>(c => c.Resolve<DirectoryRepositories>());
+            container.RegisterFactory<IDoorRepository>(c => c.Resolve<DirectoryRepositories>());
+            container.RegisterFactory<IElevatorRepository>(c => c.Resolve<DirectoryRepositories>());
+            container.RegisterFactory<IAreaRepository>(c => c.Resolve<DirectoryRepositories>());
+            container.RegisterFactory<IZoneRepository>(c => c.Resolve<DirectoryRepositories>());
+            container.RegisterType<ExtensionCommandProcessor>(new ContainerControlledLifetimeManager());
+            container.RegisterFactory<IDoorCommandProcessor>(c => c.Resolve<ExtensionCommandProcessor>());
+            container.RegisterFactory<IUnitCommandProcessor>(c => c.Resolve<ExtensionCommandProcessor>());
+            container.RegisterFactory<IAreaCommandProcessor>(c => c.Resolve<ExtensionCommandProcessor>());
+            container.RegisterFactory<IZoneCommandProcessor>(c => c.Resolve<ExtensionCommandProcessor>());
             return new Subsystem(container);
         }
 

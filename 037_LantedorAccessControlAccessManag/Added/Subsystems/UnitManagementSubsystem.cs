@@ -2,7 +2,9 @@ using System;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Lantedor.AccessControl.Utils;
+using Lantedor.AccessControl.Domain.Interfaces;
 using Unity;
+using Unity.Lifetime;
 
 namespace Lantedor.AccessControl.UnitManagement
 {
@@ -35,17 +37,27 @@ namespace Lantedor.AccessControl.UnitManagement
         public Guid Role { get; }
         public IUnityContainer Container { get; }
 
+        /// <summary>
+        /// Registers the units' extensions and, under the container's tag, the agent factory, the
+        /// add server and the discovery manager they serve as.
+        /// </summary>
         public static Subsystem Initialize(Configuration configuration, Guid role, IUnityContainer container)
         {
+            container.RegisterType<UnitExtensions>(new ContainerControlledLifetimeManager());
+            container.RegisterFactory<IUnitConnectionAgentFactory>(c => c.Resolve<UnitExtensions>());
+            container.RegisterFactory<IUnitAddServer>(c => c.Resolve<UnitExtensions>());
+            container.RegisterFactory<Lantedor.AccessControl.AccessManager.Services.IUnitDiscoveryManager>(c => c.Resolve<UnitExtensions>());
             return new Subsystem(configuration, role, container);
         }
 
         public IObservable<IMeasurement> Measurements { get; } = Observable.Empty<IMeasurement>();
         public bool Started { get; private set; }
 
+        /// <summary>Connects the role's units.</summary>
         public void Start()
         {
             Started = true;
+            Container.Resolve<UnitExtensions>().Start();
         }
     }
 }
