@@ -17,7 +17,7 @@ namespace Lantedor.Synergis.Reporting
         {
         }
 
-        public void Initialize(IWorkspace workspace)
+        public override void Initialize(IWorkspace workspace)
         {
             m_workspace = workspace;
         }

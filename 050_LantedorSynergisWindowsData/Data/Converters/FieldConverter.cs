@@ -40,6 +40,11 @@ namespace Lantedor.Synergis.Windows.Data.Converters
             throw new NotSupportedException();
         }
 
+        /// <summary>Gives the converter the workspace (the converters that show an entity read it through it); nothing by default.</summary>
+        public virtual void Initialize(Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace workspace)
+        {
+        }
+
         /// <summary>The value as text for printing; by default as it is shown.</summary>
         public virtual object ConvertForPrinting(object value, DataRow row, FieldConversionSettings settings)
         {

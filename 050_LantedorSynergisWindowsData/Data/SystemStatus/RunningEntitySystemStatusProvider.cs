@@ -141,6 +141,16 @@ namespace Lantedor.Platform.Reporting.SystemStatus.Providers
             });
         }
 
+        /// <summary>
+        /// Shows the status history report given on the provider's entities; true when one was shown. The workspace's
+        /// report pages are not part of this checkout (039's unit provider asks for the health report): none is
+        /// shown, and the caller is told so.
+        /// </summary>
+        public virtual bool CreateAndShowStatusHistoryReport(Guid reportGuid)
+        {
+            return false;
+        }
+
         /// <summary>Queries the rows of the provider's entities again (054's archiver provider asks).</summary>
         public virtual void LaunchQuery()
         {

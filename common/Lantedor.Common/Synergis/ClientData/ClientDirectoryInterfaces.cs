@@ -333,6 +333,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         public Lantedor.Sentinel.Common.Enumerations.Images.LargeImage LargeImage { get; set; }
         /// <summary>The small image of the value (its icon in lists and trees), or None.</summary>
         public Lantedor.Sentinel.Common.Enumerations.Images.SmallImage SmallImage { get; set; }
+        /// <summary>False for a value the lists of the enumeration do not offer (039's OSDP baud rates hide Auto).</summary>
+        public bool Visible { get; set; } = true;
     }
 
     public static class EnumerationAttributeExtensions

@@ -485,7 +485,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Contents
             return true;
         }
 
-        protected override void ApplyDragDropSerializationData(IWorkspace workspace, Content.ContentSerializationDragDropData data)
+        protected override void ApplyDragDropSerializationData(IWorkspace workspace, ContentSerializationDragDropData data)
         {
             base.ApplyDragDropSerializationData(workspace, data);
 
@@ -497,7 +497,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Contents
             }
         }
 
-        protected override void ApplySerializationData(Content.ContentSerializationData data)
+        protected override void ApplySerializationData(ContentSerializationData data)
         {
             base.ApplySerializationData(data);
 
@@ -518,7 +518,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Contents
             }
         }
 
-        protected override void FillDragDropSerializationData(Content.ContentSerializationDragDropData data)
+        protected override void FillDragDropSerializationData(ContentSerializationDragDropData data)
         {
             base.FillDragDropSerializationData(data);
 
@@ -528,7 +528,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Contents
             }
         }
 
-        protected override void FillSerializationData(Content.ContentSerializationData data)
+        protected override void FillSerializationData(ContentSerializationData data)
         {
             base.FillSerializationData(data);
 
@@ -562,7 +562,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Contents
         /// </summary>
         [DataContract(Name = nameof(DoorContent), Namespace = "Lantedor.Epsilon.ModuleAccessControl.Contents")]
         [SerializationServiceSurrogate(typeof(DoorContent))]
-        protected class DoorContentSerializationData : TileContentGroup.TileContentGroupSerializationData
+        protected class DoorContentSerializationData : TileContentGroupSerializationData
         {
             [DataMember(Name = nameof(Door))]
             public Guid Door { get; set; }

@@ -8,7 +8,7 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 namespace Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject
 {
     /// <summary>An access-control unit entity (a door controller) as its extension reads and updates it.</summary>
-    public interface IBOAccessControlUnit : IBOEntity
+    public interface IBOAccessControlUnit : IBOEntity, IBOSupportDevices
     {
         IEnumerable<Guid> Doors { get; }
 

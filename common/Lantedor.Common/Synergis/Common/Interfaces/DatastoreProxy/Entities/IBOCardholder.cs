@@ -10,10 +10,10 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         string FirstName { get; }
         string LastName { get; }
         string EmailAddress { get; }
-        AccessStatus AccessStatus { get; }
-        DateTime ActivationDate { get; }
-        DateTime ExpirationDate { get; }
-        ExpirationMode ExpirationMode { get; }
+        AccessStatus AccessStatus { get; set; }
+        DateTime ActivationDate { get; set; }
+        DateTime ExpirationDate { get; set; }
+        ExpirationMode ExpirationMode { get; set; }
         bool IsVisitor { get; }
         /// <summary>The credentials assigned to the cardholder.</summary>
         List<Guid> Credentials { get; }
@@ -22,6 +22,20 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         byte[] Picture { get; }
 
         /// <summary>The permission level (threat levels let through only the levels up to theirs); int.MaxValue for none of its own.</summary>
-        int AccessPermissionLevel { get; }
+        int AccessPermissionLevel { get; set; }
+
+        // Written by 039's cardholder pages (the status and expiration, the inherited security clearance and
+        // antipassback exemption).
+        /// <summary>The days the cardholder stays active after a first use (ExpirationMode of a duration).</summary>
+        int ExpirationDuration { get; set; }
+
+        bool InheritAccessPermissionLevelFromParentGroup { get; set; }
+
+        bool AntipassbackExemption { get; set; }
+
+        bool AntipassbackExemptionIsInherited { get; set; }
+
+        /// <summary>The permission level the cardholder's groups give it; null when they give none.</summary>
+        int? GetParentAccessPermission();
     }
 }
