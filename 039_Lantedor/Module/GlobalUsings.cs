@@ -15,3 +15,5 @@ global using SwapUnitResult = Lantedor.Synergis.Routables.Actions.VideoManagemen
 global using DrillDownDescriptor = Lantedor.Epsilon.Common.Interfaces.Reporting.DrillDownDescriptor;
 global using EventUpdateData = Lantedor.Synergis.Routables.Events.EventUpdateData;
 global using CopyConfigProviderAttribute = Lantedor.Synergis.Windows.Data.CopyConfig.CopyConfigProviderAttribute;
+global using AppFilter = Lantedor.Synergis.Common.Interfaces.DatastoreProxy.AppFilter;
+global using TEventFilter = Lantedor.Synergis.Common.Interfaces.DatastoreProxy.TEventFilter;

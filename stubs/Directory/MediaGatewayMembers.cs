@@ -156,6 +156,12 @@ namespace Lantedor.Directory.StandIn
             }
         }
 
+        public void AddFilter(TEventFilter filter)
+        {
+            lock (m_filter)
+                m_filter.InternalEventFilter.UnionWith(filter);
+        }
+
         public bool IsPrivilegeGranted(Guid privilege, Guid userId)
         {
             var user = m_server.Find(userId) as BOUser;

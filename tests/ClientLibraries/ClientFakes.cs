@@ -175,6 +175,7 @@ namespace Tests.ClientLibraries
         public AppFilter GetFilter() => new AppFilter();
         public void SetFilter(AppFilter filter) { }
         public void AddFilter(AppFilter filter) { }
+        public void AddFilter(TEventFilter filter) { }
         public bool IsPrivilegeGranted(Guid privilege, Guid userId) => false;
         public readonly Dictionary<Guid, IBOEntity> Entities = new Dictionary<Guid, IBOEntity>();
         public readonly FakeUser User = new FakeUser();

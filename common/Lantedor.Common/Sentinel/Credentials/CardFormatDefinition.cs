@@ -10,6 +10,7 @@ namespace Lantedor.Sentinel.Credentials
         public CardFormatDefinition()
         {
             Fields = new List<FormatFieldDefinition>();
+            ParityChecks = new List<ParityCheck>();
         }
 
         public CardFormatDefinition(Guid formatId, string name, int length, IEnumerable<FormatFieldDefinition> fields)
@@ -18,6 +19,25 @@ namespace Lantedor.Sentinel.Credentials
             Name = name;
             Length = length;
             Fields = new List<FormatFieldDefinition>(fields);
+            ParityChecks = new List<ParityCheck>();
+        }
+
+        /// <summary>A format as the custom card format editor builds it (039).</summary>
+        public CardFormatDefinition(Guid formatId, string name, string description, string formatString, int length, CardFormatType type,
+            IEnumerable<FormatFieldDefinition> fields, IEnumerable<ParityCheck> parityChecks)
+            : this(formatId, name, length, fields)
+        {
+            Description = description;
+            FormatString = formatString;
+            Type = type;
+            ParityChecks = new List<ParityCheck>(parityChecks);
+        }
+
+        /// <summary>The format a <see cref="CardFormat"/> (an imported or stored one) describes.</summary>
+        public CardFormatDefinition(CardFormat format)
+            : this(format.FormatID, format.Name, format.Description, format.FormatString, format.Length, format.Type, format.Fields,
+                format.ParityChecks.ConvertAll(ParityCheck.ofMutable))
+        {
         }
 
         public Guid FormatID { get; set; }
@@ -28,6 +48,34 @@ namespace Lantedor.Sentinel.Credentials
         public int Length { get; set; }
 
         public IList<FormatFieldDefinition> Fields { get; private set; }
+
+        public string Description { get; set; }
+
+        /// <summary>How the card's identifier is written from the fields' values.</summary>
+        public string FormatString { get; set; }
+
+        public CardFormatType Type { get; set; }
+
+        /// <summary>The parity bits of a Wiegand format.</summary>
+        public IList<ParityCheck> ParityChecks { get; private set; }
+
+        /// <summary>The format in the form that is exported and imported as XML.</summary>
+        public CardFormat ToMutableFormat()
+        {
+            var format = new CardFormat
+            {
+                FormatID = FormatID,
+                Name = Name,
+                Description = Description,
+                FormatString = FormatString,
+                Length = Length,
+                Type = Type,
+            };
+            format.Fields.AddRange(Fields);
+            foreach (var parityCheck in ParityChecks)
+                format.ParityChecks.Add(new Credentials.ParityCheck(parityCheck.ParityPosition, parityCheck.ParityType, parityCheck.Priority, parityCheck.Mask));
+            return format;
+        }
 
         public override string ToString()
         {

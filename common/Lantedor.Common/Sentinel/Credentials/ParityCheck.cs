@@ -14,6 +14,11 @@ namespace Lantedor.Sentinel.Credentials
             Odd
         }
 
+        /// <summary>An empty parity bit, which XML import fills.</summary>
+        public ParityCheck()
+        {
+        }
+
         public ParityCheck(int parityPosition, Type parityType, int priority, string mask)
         {
             ParityPosition = parityPosition;

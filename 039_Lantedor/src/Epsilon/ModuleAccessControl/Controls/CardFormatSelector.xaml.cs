@@ -20,7 +20,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Controls
 
         #region Properties
 
-        public Lantedor.Sentinel.Common.Interfaces.Credentials.ICredential Credential;
+        public ICredential Credential;
         public CardFormatDefinition CardFormat;
 
         #endregion

@@ -69,7 +69,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
     {
         public Dictionary<Guid, ValidFlags> InternalEntityFilter { get; } = new Dictionary<Guid, ValidFlags>();
         public Dictionary<EntityType, ValidFlags> InternalEntityTypeFilter { get; } = new Dictionary<EntityType, ValidFlags>();
-        public HashSet<EventType> InternalEventFilter { get; } = new HashSet<EventType>();
+        public TEventFilter InternalEventFilter { get; } = new TEventFilter();
     }
 
     public partial interface IEntityManager
@@ -84,6 +84,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
 
         /// <summary>Adds the filter's entries to the connection's.</summary>
         void AddFilter(AppFilter filter);
+
+        /// <summary>Adds the event types to the connection's filter (039's door credential reader).</summary>
+        void AddFilter(TEventFilter filter);
     }
 
     public partial interface ISecurityManager
