@@ -179,6 +179,12 @@ namespace ClientHost
             return user != null && user.IsAdministrator;
         }
 
+        /// <summary>The Directory file names no privilege per entity: the action type's decides.</summary>
+        public bool HasPrivilege(Guid entityGuid, ActionType actionType)
+        {
+            return HasPrivilege(actionType);
+        }
+
         public void GetAccessLevelOnEntityType(EntityAccessLevel accessLevel, EntityType entityType, out Guid privilege)
         {
             privilege = Guid.Empty;

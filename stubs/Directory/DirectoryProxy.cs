@@ -251,6 +251,14 @@ namespace Lantedor.Directory.StandIn
             BeginEntityQuery(query);
         }
 
+        public bool EntityQuery(EntityQuery query, ref List<Guid> results, ref SystemError error, ref int count)
+        {
+            WFEntityQueryResult result = ExecuteEntityQuery(query);
+            results = result.Results;
+            count = result.ResultCount;
+            return result.Successful;
+        }
+
         public T CreateEntity<T>(EntityType type) where T : class, IBOEntity
         {
             BOEntity entity;

@@ -214,6 +214,7 @@ namespace Tests.ClientLibraries
         public event EventHandler<EntityQueryCompletedEventArgs> EntityQueryCompleted { add { } remove { } }
         public int BeginEntityQuery(EntityQuery query) => throw new NotSupportedException();
         public void EntityQuery(EntityQuery query) => throw new NotSupportedException();
+        public bool EntityQuery(EntityQuery query, ref List<Guid> results, ref Lantedor.Synergis.Common.SystemError error, ref int count) => throw new NotSupportedException();
         public int Updates;
         public bool SafeUpdateDS() { Updates++; return true; }
         public bool UpdateDS() => SafeUpdateDS();
@@ -279,6 +280,7 @@ namespace Tests.ClientLibraries
         public bool HasPrivilege(Guid entityGuid, Privilege privilege) => true;
         public bool HasPrivilege(Guid entityGuid, EntityAccessLevel accessLevel) => true;
         public bool HasPrivilege(ActionType actionType) => true;
+        public bool HasPrivilege(Guid entityGuid, ActionType actionType) => true;
         public void GetAccessLevelOnEntityType(EntityAccessLevel accessLevel, EntityType entityType, out Guid privilege) { privilege = Guid.Empty; }
         public void GetPartitionsWithPrivilege(Guid privilege, out ICollection<Guid> partitions) { partitions = new List<Guid>(); }
         public Lantedor.Workspace.Commands.ICommandManager CommandManager => null;

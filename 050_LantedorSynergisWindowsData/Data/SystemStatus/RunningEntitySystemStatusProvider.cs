@@ -165,5 +165,23 @@ namespace Lantedor.Platform.Reporting.SystemStatus.Providers
     /// <summary>A provider whose entities sit in areas (the page lists them under the area the filter names).</summary>
     public abstract class AreaRunningEntitySystemStatusProvider : RunningEntitySystemStatusProvider
     {
+        /// <summary>The areas above the entity, from the top one down, as the page's LogicalPath column shows them.</summary>
+        protected string ExtractFullPath(Guid entity)
+        {
+            var names = new List<string>();
+            var visited = new HashSet<Guid> { entity };
+            IBOEntity current = Proxy.EntityManager.GetEntity<IBOEntity>(entity);
+            while (current != null && current.HierarchicalParents != null && current.HierarchicalParents.Count > 0)
+            {
+                Guid parentGuid = current.HierarchicalParents[0];
+                current = visited.Add(parentGuid) ? Proxy.EntityManager.GetEntity<IBOEntity>(parentGuid) : null;
+                if (current != null)
+                {
+                    names.Insert(0, current.Name);
+                }
+            }
+
+            return string.Join("/", names);
+        }
     }
 }

@@ -16,6 +16,9 @@ namespace Lantedor.Epsilon.Common.Interfaces.Workspace
         /// <summary>Indicates whether the logged-on user may run actions of the type.</summary>
         bool HasPrivilege(ActionType actionType);
 
+        /// <summary>Indicates whether the logged-on user may run actions of the type on the entity (043's action editors).</summary>
+        bool HasPrivilege(Guid entityGuid, ActionType actionType);
+
         /// <summary>Gives the privilege that grants the access level on entities of the type.</summary>
         void GetAccessLevelOnEntityType(EntityAccessLevel accessLevel, EntityType entityType, out Guid privilege);
 

@@ -88,6 +88,9 @@ namespace Lantedor.Platform.Interfaces.ContextualActions
     /// <summary>The context of a configuration page (the configuration task).</summary>
     public interface IConfigurationContextualActionContext : IContextualActionContext
     {
+        /// <summary>Gets the configuration page the action is run from.</summary>
+        Lantedor.Synergis.Common.Interfaces.Pages.IConfigurationPage Page { get; }
+
         /// <summary>Gets the entities selected in the page.</summary>
         IList<Guid> SelectedEntities { get; }
     }

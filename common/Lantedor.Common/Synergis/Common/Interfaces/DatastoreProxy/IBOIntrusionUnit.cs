@@ -5,7 +5,7 @@ using Lantedor.Synergis.Common.Enumerations;
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 {
     /// <summary>An intrusion unit (alarm panel) entity of the directory.</summary>
-    public partial interface IBOIntrusionUnit : IBOUnit
+    public partial interface IBOIntrusionUnit : IBOUnit, IBOSupportDevices
     {
         // What 043 (the intrusion module: pages, enroller, status, drill-down) reads and writes.
         Guid ExtensionId { get; }
@@ -22,8 +22,6 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         bool ACFailure { get; }
         bool BatteryFailure { get; }
         bool Tamper { get; }
-        /// <summary>The unit's devices (inputs and outputs).</summary>
-        IList<Guid> Devices { get; }
         IList<Guid> IntrusionAreas { get; }
         /// <summary>The entities under the unit in the network view.</summary>
         IEnumerable<Guid> NetworkChildren { get; }

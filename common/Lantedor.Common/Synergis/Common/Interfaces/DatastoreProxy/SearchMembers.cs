@@ -29,6 +29,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
 
         /// <summary>Runs the query and waits for it, so that the entities it asks for are in the cache.</summary>
         void EntityQuery(Lantedor.Sentinel.Common.DataSet.EntityQuery.EntityQuery query);
+
+        /// <summary>Runs the query and waits for it: the ids found and their count; false, with the error, when it fails.</summary>
+        bool EntityQuery(Lantedor.Sentinel.Common.DataSet.EntityQuery.EntityQuery query, ref List<Guid> results, ref SystemError error, ref int count);
     }
 
     public partial interface ISecurityManager

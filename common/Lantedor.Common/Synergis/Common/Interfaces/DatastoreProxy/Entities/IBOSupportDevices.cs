@@ -1,0 +1,13 @@
+// Written from its callers in 043 (and 039, 054): the peripherals page lists the devices of a unit.
+using System;
+using System.Collections.Generic;
+
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
+{
+    /// <summary>An entity that has devices (inputs, outputs, readers): a unit.</summary>
+    public interface IBOSupportDevices : IBOEntity
+    {
+        /// <summary>The unit's devices (inputs and outputs).</summary>
+        IList<Guid> Devices { get; }
+    }
+}
