@@ -58,8 +58,10 @@ namespace ClientHost
         public IModuleManager Modules { get { return this; } }
         public IPrivileges Privileges { get { return this; } }
         public IMonitor ActiveMonitor { get; set; }
-        /// <summary>The monitoring page's tile menu, the one menu this host shows.</summary>
-        public CommandMenuCollection Menus { get; } = new CommandMenuCollection("Tile");
+        /// <summary>The monitoring page's tile menu, the one menu this host shows (made when first asked: its menus
+        /// name WPF image types, which Mono cannot load).</summary>
+        public CommandMenuCollection Menus { get { return m_menus ?? (m_menus = new CommandMenuCollection("Tile")); } }
+        private CommandMenuCollection m_menus;
         public IEnumerable<IMonitor> Monitors { get { return m_monitors; } }
         public bool IsMultipleMonitor { get { return m_monitors.Count > 1; } }
         public ICommandManagerContext Context { get { return this; } }
@@ -67,6 +69,7 @@ namespace ClientHost
 
         /// <summary>Options extensions by name; modules add none here.</summary>
         public IOptionsExtension this[string name] { get { return null; } }
+        T IWorkspaceOptions.Get<T>() { return null; }
 
         /// <summary>Registers the workspace's own commands (WorkspaceCommands): each is run by the active page.</summary>
         public void RegisterPageCommands()
@@ -138,6 +141,24 @@ namespace ClientHost
                 if (args.Handled)
                     break;
             }
+        }
+
+        /// <summary>The workspace's handlers (the active page and its tiles) decide which targets the scope reaches.</summary>
+        public void ExecuteCommand(Guid commandId, object parameter, CommandScope scope)
+        {
+            ExecuteCommand(commandId, parameter);
+        }
+
+        public EvaluateCommandEventArgs EvaluateCommand(Guid commandId, object parameter, object context = null)
+        {
+            var args = new EvaluateCommandEventArgs(parameter);
+            foreach (IWorkspaceCommand command in CommandsOf(commandId))
+            {
+                command.Evaluate(args);
+                if (args.Handled)
+                    break;
+            }
+            return args;
         }
 
         public void InvalidateCommand(Guid commandId, object parameter = null)
