@@ -1,12 +1,13 @@
-// Written from its callers in 039 (the VertX to SMC unit swap reads a unit's devices through it): an entity that has
-// devices (inputs, outputs, readers) under it.
+// Written from its callers in 039, 043 and 054: the unit swap and the peripherals pages list the devices of a unit.
 using System;
 using System.Collections.Generic;
 
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 {
-    public interface IBOSupportDevices
+    /// <summary>An entity that has devices (inputs, outputs, readers): a unit.</summary>
+    public interface IBOSupportDevices : IBOEntity
     {
-        IEnumerable<Guid> Devices { get; }
+        /// <summary>The unit's devices (inputs and outputs).</summary>
+        IList<Guid> Devices { get; }
     }
 }
