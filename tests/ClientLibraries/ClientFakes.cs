@@ -50,10 +50,17 @@ namespace Tests.ClientLibraries
         public void AddHierarchicalChildren(Guid child) { HierarchicalChildren.Add(child); }
         public void RemoveHierarchicalChildren(Guid child) { HierarchicalChildren.Remove(child); }
         public bool Running => true;
-        public RunningState RunningState => RunningState.Running;
         public int? LogicalID => null;
         public int SubType => 0;
         public bool IsReadOnly => false;
+        public ICollection<Guid> InformationProviders { get; } = new List<Guid>();
+        public void RemoveInformationProvider(Guid role) { InformationProviders.Remove(role); }
+        public RunningState RunningState { get; private set; }
+        public void SetRunningState(DateTime timestampUtc, RunningState state) { RunningState = state; }
+        public bool KnowsUniqueId => false;
+        public Guid UniqueId => Guid.Empty;
+        public EntitySnapshot Snapshot => new EntitySnapshot(EntityGuid, UniqueId, RunningState);
+        public void UpdateOwner(Guid role, Guid application, bool master) { }
     }
 
     class FakeArea : FakeEntity, IBOArea
@@ -62,6 +69,10 @@ namespace Tests.ClientLibraries
 
         public FakeArea() : base(EntityType.Area) { }
         public bool IsFederatedDirectory => false;
+        public IEnumerable<PeopleCountRecord> PeopleCount { get; } = new List<PeopleCountRecord>();
+        public void ArmIntrusionAreas<TArming>(TArming arming) { }
+        public void DisarmIntrusionAreas() { }
+        public void TriggerIntrusionAlarm() { }
     }
 
     class FakePartition : FakeEntity, IBOPartition
@@ -220,6 +231,7 @@ namespace Tests.ClientLibraries
         // Members the Media Gateway calls, which the client libraries' tests do not reach.
         public event EventHandler<RoutableReceivedEventArgs> RoutableReceived { add { } remove { } }
         public IReportManager ReportManager => null;
+        public IRequestManager RequestManager => null;
         public ILicenseManager LicenseManager => null;
         public void LogOff() { }
         public void Dispose() { }

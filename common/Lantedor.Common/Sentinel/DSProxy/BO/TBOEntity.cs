@@ -10,6 +10,24 @@ namespace Lantedor.Sentinel.DSProxy.BO
     /// <summary>The directory proxy's business object of an entity; the proxy makes the concrete ones.</summary>
     public abstract class TBOEntity : IBOEntity
     {
+        /// <summary>
+        /// Makes the action one the operator sends by hand: its source is a manual-action event of the application and
+        /// user, stamped like the action; it applies at all times, and one the server does not handle is the client's.
+        /// </summary>
+        public static void InitializeManualAction(Lantedor.Synergis.Routables.Actions.Action action, Guid application, Guid user)
+        {
+            var sourceEvent = Lantedor.Synergis.Routables.Events.EventBuilder.Build(EventType.ManualAction, true);
+            sourceEvent.SourceApplication = application;
+            sourceEvent.SourceEntity = user;
+            sourceEvent.Timestamp = action.Timestamp;
+            action.SourceEvent = sourceEvent;
+            action.Schedule = Guids.AlwaysSchedule;
+            if (!action.HandleByServer)
+            {
+                action.HandledByClient = true;
+            }
+        }
+
         /// <summary>Makes the role (of the given kind, in the given application) an owner of the entity.</summary>
         public abstract void AddOwner(EntityOwnershipInfo owner);
 
@@ -38,11 +56,19 @@ namespace Lantedor.Sentinel.DSProxy.BO
         public abstract void GetAllParents(ref List<Guid> parents);
         public abstract Guid NetworkParent { get; }
         public abstract void GetAllHierarchicalParents(ref List<Guid> parents);
+        public abstract ICollection<Guid> InformationProviders { get; }
+        public abstract void RemoveInformationProvider(Guid role);
+        public abstract RunningState RunningState { get; }
+        public abstract void SetRunningState(DateTime timestampUtc, RunningState state);
+        // Virtual, not abstract: a credential's business object declares its own (string) UniqueId.
+        public virtual bool KnowsUniqueId { get { return false; } }
+        public virtual Guid UniqueId { get { return Guid.Empty; } }
+        public abstract EntitySnapshot Snapshot { get; }
+        public abstract void UpdateOwner(Guid role, Guid application, bool master);
         public abstract object GetCustomFieldValue(Guid customFieldGuid);
         public abstract void SetCustomFieldValue(Guid customFieldGuid, object value);
 
         // Read by 054 on any entity; the concrete business objects that have them override these.
-        public virtual RunningState RunningState { get { return RunningState.Running; } }
         public virtual bool Running { get { return RunningState == RunningState.Running; } }
         public virtual int? LogicalID { get { return null; } }
         public virtual int SubType { get { return 0; } }
