@@ -14,10 +14,7 @@ namespace Lantedor.Directory.StandIn
 {
     public partial class BOEntity
     {
-<<<<<<< HEAD
-=======
         /// <summary>True while the entity's running state is Running.</summary>
->>>>>>> main
         public bool Running { get { return RunningState == RunningState.Running; } }
 
         /// <summary>The LogicalId attribute of the entity's element; null when it has none.</summary>

@@ -49,13 +49,6 @@ namespace Tests.ClientLibraries
         public bool RemoveChild(Guid child) { return Children.Remove(child); }
         public void AddHierarchicalChildren(Guid child) { HierarchicalChildren.Add(child); }
         public void RemoveHierarchicalChildren(Guid child) { HierarchicalChildren.Remove(child); }
-<<<<<<< HEAD
-        public bool Running => true;
-        public int? LogicalID => null;
-        public int SubType => 0;
-        public bool IsReadOnly => false;
-=======
->>>>>>> main
         public ICollection<Guid> InformationProviders { get; } = new List<Guid>();
         public void RemoveInformationProvider(Guid role) { InformationProviders.Remove(role); }
         public RunningState RunningState { get; private set; }
@@ -64,13 +57,10 @@ namespace Tests.ClientLibraries
         public Guid UniqueId => Guid.Empty;
         public EntitySnapshot Snapshot => new EntitySnapshot(EntityGuid, UniqueId, RunningState);
         public void UpdateOwner(Guid role, Guid application, bool master) { }
-<<<<<<< HEAD
-=======
         public bool Running => true;
         public int? LogicalID => null;
         public int SubType => 0;
         public bool IsReadOnly => false;
->>>>>>> main
     }
 
     class FakeArea : FakeEntity, IBOArea
