@@ -362,6 +362,18 @@ namespace Lantedor.Directory.StandIn
             SendRoutable(routable);
         }
 
+        private int m_lastTransaction;
+
+        /// <summary>A new transaction number; the routables added to it are sent at once.</summary>
+        public int BeginEventTransaction()
+        {
+            return System.Threading.Interlocked.Increment(ref m_lastTransaction);
+        }
+
+        public void EndEventTransaction(int transaction)
+        {
+        }
+
         /// <summary>Routes the action to the file's other connections; it is always sent.</summary>
         public bool SendAction(Lantedor.Synergis.Routables.Actions.Action action)
         {

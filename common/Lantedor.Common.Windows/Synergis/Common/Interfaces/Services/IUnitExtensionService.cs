@@ -9,5 +9,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Services
     {
         /// <summary>The extension with this id; null when none is installed.</summary>
         IUnitExtension GetExtension(Guid extensionId);
+
+        /// <summary>The icon of the maker's units (054's enroller shows it beside each unit).</summary>
+        System.Windows.Media.ImageSource GetIcon(string manufacturer);
     }
 }

@@ -53,6 +53,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         bool SendAction(Lantedor.Synergis.Routables.Actions.Action action);
         /// <summary>Adds the routable to the event transaction, which sends it.</summary>
         void AddRoutable(int transaction, Routable routable);
+        /// <summary>Opens an event transaction: the routables added to it go out together when it ends (054's enroller).</summary>
+        int BeginEventTransaction();
+        void EndEventTransaction(int transaction);
     }
 
     public partial interface ISecurityManager
