@@ -6,12 +6,20 @@ using System.Collections.Generic;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
 using Lantedor.Synergis.Common.Interfaces.PlaybackTimeline;
+using Lantedor.Synergis.Common.Interfaces.Tiles;
 
 namespace Lantedor.Platform.Windows.Controls.Timeline
 {
-    /// <summary>The base of a timeline provider: its workspace, proxy and timeout, its queries, and its events.</summary>
+    /// <summary>
+    /// The base of a timeline provider: its workspace, proxy and timeout, its queries, and its events. It keeps the
+    /// events found and the time ranges whose events are all found (covered), so that a range inside them is
+    /// answered from the kept events with no query.
+    /// </summary>
     public abstract class TimelineProviderBase : ITimelineProvider
     {
+        private readonly List<KeyValuePair<DateTime, ITimelineEvent>> m_events = new List<KeyValuePair<DateTime, ITimelineEvent>>();
+        private readonly List<KeyValuePair<DateTime, DateTime>> m_coveredTimes = new List<KeyValuePair<DateTime, DateTime>>();
+
         public Guid Identifier { get; } = Guid.NewGuid();
 
         public Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace Workspace { get; private set; }
@@ -42,9 +50,66 @@ namespace Lantedor.Platform.Windows.Controls.Timeline
             SubscribeProxy();
         }
 
+        /// <summary>Gets or sets whether the timeline asks the provider for the events to seek to (next or previous event).</summary>
+        public bool IsSeekingEvents { get; set; }
+
+        /// <summary>The start of the range the provider works on.</summary>
+        protected DateTime StartTime { get; set; }
+
+        /// <summary>The end of the range the provider works on.</summary>
+        protected DateTime EndTime { get; set; }
+
+        /// <summary>The ids of the report queries launched and not completed yet.</summary>
+        protected ICollection<int> LaunchedQueries { get; } = new HashSet<int>();
+
+        /// <summary>The ids of the report queries that failed since the provider's last launch.</summary>
+        protected ICollection<int> FailedQueries { get; } = new HashSet<int>();
+
+        /// <summary>The events kept, by their time.</summary>
+        protected IEnumerable<KeyValuePair<DateTime, ITimelineEvent>> Events => m_events;
+
         /// <summary>Drops what the provider found.</summary>
         public virtual void Reset()
         {
+            ClearCache();
+        }
+
+        /// <summary>The camera whose video the contents show now; empty when they show none.</summary>
+        protected static Guid ExtractCameraId(ITileContentGroup content)
+        {
+            var videoContent = (content?.CurrentOverride ?? content?.Current) as IVideoContent;
+            return videoContent != null && !(videoContent is IVideoFileContent) ? videoContent.Camera : Guid.Empty;
+        }
+
+        /// <summary>Keeps an event found.</summary>
+        protected void AddEvent(ITimelineEvent timelineEvent)
+        {
+            m_events.Add(new KeyValuePair<DateTime, ITimelineEvent>(timelineEvent.EventTime, timelineEvent));
+        }
+
+        /// <summary>Notes that every event of the range StartTime-EndTime is kept.</summary>
+        protected void AddCoveredTime()
+        {
+            m_coveredTimes.Add(new KeyValuePair<DateTime, DateTime>(StartTime, EndTime));
+        }
+
+        /// <summary>True when the range StartTime-EndTime is not inside a range whose events are all kept.</summary>
+        protected bool IsQueryNeeded()
+        {
+            foreach (var covered in m_coveredTimes)
+            {
+                if (covered.Key <= StartTime && covered.Value >= EndTime)
+                    return false;
+            }
+
+            return true;
+        }
+
+        /// <summary>Drops the events kept and the ranges they cover.</summary>
+        protected void ClearCache()
+        {
+            m_events.Clear();
+            m_coveredTimes.Clear();
         }
 
         /// <summary>True when the provider answers this query.</summary>

@@ -514,7 +514,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TimelineProviders
             }
         }
 
-        private static void OnProxyLogOn(object sender, LoggedOnEventArgs args)
+        private void OnProxyLogOn(object sender, LoggedOnEventArgs args)
         {
             ForceRefresh = true;
         }

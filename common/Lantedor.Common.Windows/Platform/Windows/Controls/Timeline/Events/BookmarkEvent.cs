@@ -7,9 +7,9 @@ using Lantedor.Synergis.Common.Interfaces.PlaybackTimeline;
 
 namespace Lantedor.Platform.Windows.Controls.Timeline.Events
 {
-    public abstract class BookmarkEvent : ITimelineEvent
+    public class BookmarkEvent : ITimelineEvent
     {
-        protected BookmarkEvent(Guid source, Guid camera, DateTime eventTime, string notes)
+        public BookmarkEvent(Guid source, Guid camera, DateTime eventTime, string notes)
         {
             Source = source;
             Camera = camera;
