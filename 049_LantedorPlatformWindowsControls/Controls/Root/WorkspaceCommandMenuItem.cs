@@ -27,6 +27,10 @@ namespace Lantedor.Platform.Windows.Controls
         public static readonly DependencyProperty ParameterProperty =
             DependencyProperty.Register("Parameter", typeof(object), typeof(WorkspaceCommandMenuItem), new PropertyMetadata(null, OnCommandPropertyChanged));
 
+        /// <summary>What the command runs for (a tile's content), or null for what is selected.</summary>
+        public static readonly DependencyProperty ContextProperty =
+            DependencyProperty.Register("Context", typeof(object), typeof(WorkspaceCommandMenuItem), new PropertyMetadata(null, OnCommandPropertyChanged));
+
         private ICommandManager m_commandManager;
 
         #endregion
@@ -67,6 +71,15 @@ namespace Lantedor.Platform.Windows.Controls
         {
             get { return GetValue(ParameterProperty); }
             set { SetValue(ParameterProperty, value); }
+        }
+
+        /// <summary>
+        /// Gets/sets what the command runs for (a tile's content); null for what is selected.
+        /// </summary>
+        public object Context
+        {
+            get { return GetValue(ContextProperty); }
+            set { SetValue(ContextProperty, value); }
         }
 
         /// <summary>
@@ -136,7 +149,11 @@ namespace Lantedor.Platform.Windows.Controls
         {
             base.OnClick();
             IWorkspaceCommand command = GetCommand();
-            if (command != null)
+            if (command != null && Context != null)
+            {
+                command.Execute(new ExecuteCommandEventArgs(Parameter, Context));
+            }
+            else if (command != null)
             {
                 m_commandManager.ExecuteCommand(command.Id, Parameter);
             }

@@ -13,5 +13,11 @@ namespace Lantedor.Workspace.Commands
 
         /// <summary>Gets or sets the page the command acts on; null for the active page.</summary>
         public object TargetPage { get; set; }
+
+        /// <summary>A context with no parameter (054's tile controls).</summary>
+        public CommandContext()
+            : this(null)
+        {
+        }
     }
 }

@@ -1,6 +1,7 @@
 // Written from its callers in 054 (ArchiveSource implements it; the export sequence finds a camera's archive source by
-// its owner or by one of its playback sources). Here rather than in common/: it names the media engine's playback
-// source, which only 054 references.
+// its owner or by one of its playback sources; the thumbnail strip reads from one). In the video controls library,
+// which references the media engine whose playback source it names; not in common/Lantedor.Common(.Windows), which
+// do not.
 using System;
 using System.Collections.Generic;
 using Lantedor.Media;
