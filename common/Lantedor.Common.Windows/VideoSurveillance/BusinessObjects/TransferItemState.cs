@@ -5,21 +5,16 @@ using Lantedor.VideoSurveillance.Common.Enumerations;
 
 namespace Lantedor.VideoSurveillance.BusinessObjects
 {
-    public class TransferItemState
+    public class TransferItemState : Lantedor.VideoSurveillance.DataModel.EventQuery.TransferState
     {
-        public Guid ArchiveSourceId { get; set; }
-        public Guid TransferGroupId { get; set; }
         public Guid TransferGuid { get; set; }
         public Guid RoleId { get; set; }
         public Guid CameraId { get; set; }
         public string CameraName { get; set; }
-        public TransferStateStatus Status { get; set; }
-        public TransferStateStatus LastTransferStatus { get; set; }
         public DateTime LastTransferStart { get; set; }
         public DateTime LastTransferEnd { get; set; }
         public int ErrorCode { get; set; }
         public string ErrorDetails { get; set; }
-        public float Progress { get; set; }
         public float Bitrate { get; set; }
         public long TransferredDataSize { get; set; }
     }

@@ -62,6 +62,11 @@ namespace Lantedor.Sentinel.Common.Config.Enumerations
             string name;
             return s_names.TryGetValue(type, out name) ? name : type.ToString("B");
         }
+
+        public static bool IsVideo(Guid mediaType)
+        {
+            return mediaType == Video;
+        }
     }
 
     /// <summary>How media travels from a sender to a receiver.</summary>

@@ -17,6 +17,9 @@ using Lantedor.VideoSurveillance.Windows.Controls;
 
 namespace Lantedor.Epsilon.ModuleVideo.Conversion
 {
+    // System.IO's Directory, not the namespace Lantedor.Directory that the enclosing namespace finds first.
+    using Directory = System.IO.Directory;
+
     /// <summary>
     /// Interaction logic for VideoConversionSettingsDialog.xaml
     /// </summary>

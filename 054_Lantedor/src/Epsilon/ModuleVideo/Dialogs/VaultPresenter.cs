@@ -51,6 +51,9 @@ using Lantedor.Threading.Tasks;
 
 namespace Lantedor.Epsilon.ModuleVideo.Dialogs
 {
+    // System.IO's Directory, not the namespace Lantedor.Directory that the enclosing namespace finds first.
+    using Directory = System.IO.Directory;
+
     /// <summary>
     /// <see cref="VaultPresenter"/> manages the library of snapshots that users have taken during the monitoring session.
     /// It is based on the .Net class <see cref="DependencyObject"/> to be bindable and to use dependency property in a

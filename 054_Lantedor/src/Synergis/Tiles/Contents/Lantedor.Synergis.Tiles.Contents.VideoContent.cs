@@ -33,6 +33,9 @@ using ImageFormat = System.Drawing.Imaging.ImageFormat;
 
 namespace Lantedor.Synergis.Tiles.Contents
 {
+    // System.IO's Directory, not the namespace Lantedor.Directory that the enclosing namespace finds first.
+    using Directory = System.IO.Directory;
+
 	public partial class VideoContent : EntityContent, IVideoContent, IEntityContent, ITileContent, IContent, ICloneable, IRemotable, ICommandThunk, IPlaybackContent, IAudioContent, IDegradableContent
     {
         protected override void CloneCore(IContent clone)

@@ -22,5 +22,16 @@ namespace Lantedor.Synergis.Routables.Actions
 
             public DateTime EndTime { get; }
         }
+
+        /// <summary>The restore's transfer group (one restore, one id, whatever the agents).</summary>
+        public Guid TransferGroupId { get; set; }
+        public string FriendlyName { get; set; }
+        public System.Collections.Generic.List<Restore> Restores { get; } = new System.Collections.Generic.List<Restore>();
+        /// <summary>How long the restored video stays protected.</summary>
+        public TimeSpan ProtectionPeriod { get; set; }
+        /// <summary>The archiver agent that restores.</summary>
+        public Guid DestinationAgentId { get; set; }
+        /// <summary>Stops the restore instead of starting it.</summary>
+        public bool RequestToStop { get; set; }
     }
 }

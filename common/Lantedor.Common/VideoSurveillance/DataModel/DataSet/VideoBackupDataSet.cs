@@ -30,6 +30,8 @@ namespace Lantedor.VideoSurveillance.DataModel.DataSet
                 Columns.Add("Path", typeof(string));
                 Columns.Add("RowNo", typeof(int));
                 Columns.Add("CollectionName", typeof(string));
+                // Read by 054's restore: the archive source (role) the agent backs up for; the agents here leave it empty.
+                Columns.Add("ArchiveSourceGuid", typeof(Guid)).DefaultValue = Guid.Empty;
             }
 
             public VideoBackupDataSetRow AddVideoBackupDataSetRow(Guid cameraGuid, Guid streamGuid, DateTime startTime, DateTime endTime, object timezone,
@@ -61,6 +63,10 @@ namespace Lantedor.VideoSurveillance.DataModel.DataSet
             public string Path => (string)this["Path"];
             public int RowNo => (int)this["RowNo"];
             public string CollectionName => (string)this["CollectionName"];
+            // The names 054's restore reads them under.
+            public string TimeZone => Timezone;
+            public Guid ArchiverAgentGuid => ArchiverGuid;
+            public Guid ArchiveSourceGuid => (Guid)this["ArchiveSourceGuid"];
         }
     }
 }

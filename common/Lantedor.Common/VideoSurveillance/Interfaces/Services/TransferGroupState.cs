@@ -5,21 +5,16 @@ using Lantedor.VideoSurveillance.Common.Enumerations;
 
 namespace Lantedor.VideoSurveillance.Interfaces.Services
 {
-    public class TransferGroupState
+    public class TransferGroupState : Lantedor.VideoSurveillance.DataModel.EventQuery.TransferState
     {
-        public Guid ArchiveSourceId { get; set; }
-        public Guid TransferGroupId { get; set; }
         public Guid RoleId { get; set; }
         public string Name { get; set; }
         public TransferGroupType Type { get; set; }
         public bool IsActive { get; set; }
-        public TransferStateStatus Status { get; set; }
-        public TransferStateStatus LastTransferStatus { get; set; }
         public DateTime LastTransferStart { get; set; }
         public DateTime LastTransferEnd { get; set; }
         public DateTime NextTransferStart { get; set; }
         public Guid RequestingUser { get; set; }
-        public float Progress { get; set; }
         public float Bitrate { get; set; }
         public long TransferredDataSize { get; set; }
     }
