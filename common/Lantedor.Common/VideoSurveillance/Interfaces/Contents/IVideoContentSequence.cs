@@ -1,4 +1,4 @@
-// Written from its callers in 054: a camera's range of video chosen from a tile (export, temporary permission).
+// Written from its callers in 054: a camera's range of video chosen from a tile (export, temporary permission; VideoExportSequence implements it).
 using System;
 
 namespace Lantedor.VideoSurveillance.Interfaces.Contents
