@@ -24,7 +24,7 @@ namespace Lantedor.VideoSurveillance.Module.Granting
 
         /// <summary>Tells the item apart (the thumbnail retrieval is matched back by it).</summary>
         public Guid Id { get; } = Guid.NewGuid();
-        public Guid CameraGuid { get; }
+        public Guid CameraGuid { get; set; }
         public Guid ArchiveSourceGuid { get; set; }
         public DateTime BeginTime { get; set; }
         public DateTime EndTime { get; set; }
