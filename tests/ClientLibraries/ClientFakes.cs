@@ -239,6 +239,7 @@ namespace Tests.ClientLibraries
         public AppFilter GetFilter() => new AppFilter();
         public void SetFilter(AppFilter filter) { }
         public void AddFilter(AppFilter filter) { }
+        public void AddFilter(TEventFilter filter) { }
         public bool IsPrivilegeGranted(Guid privilege, Guid userId) => false;
         public readonly Dictionary<Guid, IBOEntity> Entities = new Dictionary<Guid, IBOEntity>();
         public readonly FakeUser User = new FakeUser();
@@ -275,6 +276,7 @@ namespace Tests.ClientLibraries
         public event EventHandler<EntityQueryCompletedEventArgs> EntityQueryCompleted { add { } remove { } }
         public int BeginEntityQuery(EntityQuery query) => throw new NotSupportedException();
         public void EntityQuery(EntityQuery query) => throw new NotSupportedException();
+        public bool EntityQuery(EntityQuery query, ref List<Guid> results, ref Lantedor.Synergis.Common.SystemError error, ref int count) => throw new NotSupportedException();
         public int Updates;
         public bool SafeUpdateDS() { Updates++; return true; }
         public bool UpdateDS() => SafeUpdateDS();
@@ -340,6 +342,7 @@ namespace Tests.ClientLibraries
         public bool HasPrivilege(Guid entityGuid, Privilege privilege) => true;
         public bool HasPrivilege(Guid entityGuid, EntityAccessLevel accessLevel) => true;
         public bool HasPrivilege(ActionType actionType) => true;
+        public bool HasPrivilege(Guid entityGuid, ActionType actionType) => true;
         public void GetAccessLevelOnEntityType(EntityAccessLevel accessLevel, EntityType entityType, out Guid privilege) { privilege = Guid.Empty; }
         public void GetPartitionsWithPrivilege(Guid privilege, out ICollection<Guid> partitions) { partitions = new List<Guid>(); }
         public Lantedor.Workspace.Commands.ICommandManager CommandManager => null;

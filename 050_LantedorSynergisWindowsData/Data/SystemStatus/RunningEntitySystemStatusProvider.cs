@@ -141,6 +141,16 @@ namespace Lantedor.Platform.Reporting.SystemStatus.Providers
             });
         }
 
+        /// <summary>
+        /// Shows the status history report given on the provider's entities; true when one was shown. The workspace's
+        /// report pages are not part of this checkout (039's unit provider asks for the health report): none is
+        /// shown, and the caller is told so.
+        /// </summary>
+        public virtual bool CreateAndShowStatusHistoryReport(Guid reportGuid)
+        {
+            return false;
+        }
+
         /// <summary>Queries the rows of the provider's entities again (054's archiver provider asks).</summary>
         public virtual void LaunchQuery()
         {
@@ -165,5 +175,23 @@ namespace Lantedor.Platform.Reporting.SystemStatus.Providers
     /// <summary>A provider whose entities sit in areas (the page lists them under the area the filter names).</summary>
     public abstract class AreaRunningEntitySystemStatusProvider : RunningEntitySystemStatusProvider
     {
+        /// <summary>The areas above the entity, from the top one down, as the page's LogicalPath column shows them.</summary>
+        protected string ExtractFullPath(Guid entity)
+        {
+            var names = new List<string>();
+            var visited = new HashSet<Guid> { entity };
+            IBOEntity current = Proxy.EntityManager.GetEntity<IBOEntity>(entity);
+            while (current != null && current.HierarchicalParents != null && current.HierarchicalParents.Count > 0)
+            {
+                Guid parentGuid = current.HierarchicalParents[0];
+                current = visited.Add(parentGuid) ? Proxy.EntityManager.GetEntity<IBOEntity>(parentGuid) : null;
+                if (current != null)
+                {
+                    names.Insert(0, current.Name);
+                }
+            }
+
+            return string.Join("/", names);
+        }
     }
 }

@@ -42,5 +42,15 @@ namespace Lantedor.Platform.UnitDiscovery
         public bool SupportsAudio { get; set; }
         public bool RebootSupported { get; set; }
         public bool FirmwareUpgradeSupported { get; set; }
+        // Read and written by 054's enroller and camera list.
+        public string SerialNumber { get; set; }
+        public string SoftwareVersion { get; set; }
+        public string MacAddress { get; set; }
+        /// <summary>Whether the unit takes secure connections, as the list shows it (enabled, disabled).</summary>
+        public string SSLSupport { get; set; }
+        public bool IsUsingSSL { get; set; }
+        public int SecureCommandPort { get; set; }
+        /// <summary>True when the unit asks for the least authentication it supports.</summary>
+        public bool UnitSupportMinAuthentication { get; set; }
     }
 }

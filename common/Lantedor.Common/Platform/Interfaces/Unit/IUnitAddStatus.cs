@@ -17,5 +17,10 @@ namespace Lantedor.Platform.Interfaces.Unit
         bool IsFinished { get; }
         bool IsSuccess { get; }
         bool HasWarning { get; }
+        /// <summary>The id the unit gave (054 compares statuses by it).</summary>
+        Guid UnitId { get; }
+        /// <summary>Where the unit is reached: its address and port.</summary>
+        string UnitAddress { get; }
+        ushort UnitPort { get; }
     }
 }

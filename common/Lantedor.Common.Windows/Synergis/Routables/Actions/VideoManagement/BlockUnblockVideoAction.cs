@@ -1,23 +1,19 @@
-// Written from its callers in 054 (the block/unblock action editor and the video service): the action that blocks
-// (or unblocks) a camera's video, its recipient, for users whose level is weaker than the blocking level.
+// Written from its callers in 054 (the block/unblock video action's control): blocks a camera's video
+// for users under a level, from a time until an end time, for a duration, or for ever.
 using System;
 
 namespace Lantedor.Synergis.Routables.Actions.VideoManagement
 {
     public class BlockUnblockVideoAction : Action
     {
-        public DateTime StartTime { get; set; }
-
-        public DateTime EndTime { get; set; }
-
-        /// <summary>How long the block lasts from its start, when it has no end time.</summary>
-        public TimeSpan Duration { get; set; }
-
-        public int BlockingLevel { get; set; }
-
-        /// <summary>The level of the user who blocks or unblocks.</summary>
-        public int UserLevel { get; set; }
-
         public bool IsUnblocking { get; set; }
+        public DateTime StartTime { get; set; }
+        /// <summary>DateTime.MaxValue for a block with no end; DateTime.MinValue when the duration sets it.</summary>
+        public DateTime EndTime { get; set; }
+        public TimeSpan Duration { get; set; }
+        /// <summary>Users whose blocking level is under this one no longer see the video.</summary>
+        public int BlockingLevel { get; set; }
+        /// <summary>The level of the user who sets the block.</summary>
+        public int UserLevel { get; set; }
     }
 }
