@@ -81,12 +81,15 @@ namespace Lantedor.Directory.StandIn
                 case EntityType.Server:
                     return new BOServer(server, id);
                 case EntityType.Role:
-                    return new BORole(server, id)
+                    var role = new BORole(server, id)
                     {
                         RoleType = GuidOf(element, element.Attribute("RoleType") != null ? "RoleType" : "Type"),
                         SpecificXml = element.Element("SpecificXml") != null ? InnerXml(element.Element("SpecificXml")) : element.Elements().Select(e => e.ToString()).FirstOrDefault() ?? string.Empty,
                         PrivateXml = InnerXml(element.Element("PrivateXml"))
                     };
+                    // The role's whole configuration document holds its specific XML.
+                    role.XmlInfo = new Lantedor.Synergis.Common.XmlBusinessObjects.Role.XmlRole { XmlInfo = role.SpecificXml }.Serialize();
+                    return role;
                 default:
                     return ParkingEntityReader.Create(server, id, type, element) ?? AccessControlEntityReader.Create(server, id, type, element) ?? new BOEntity(server, id, type);
             }
