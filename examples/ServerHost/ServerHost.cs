@@ -317,15 +317,22 @@ namespace ServerHost
 
         /// <summary>An object of a loaded type deriving from the base, its properties set from Name=Value words.</summary>
         /// <remarks>
-        /// An action type's name (ActionType) gives the platform's action of that type, as the
-        /// action builder makes it; a value of a class type is a new object of the type named.
+        /// An action type's name (ActionType) that no routable class bears gives the platform's
+        /// action of that type, as the action builder makes it; a value of a class type is a new
+        /// object of the type named.
         /// </remarks>
         private object Build(string typeName, Type baseType, IEnumerable<string> pairs)
         {
             ActionType actionType;
-            var instance = baseType == typeof(Routable) && Enum.TryParse(typeName, out actionType)
-                ? Lantedor.Synergis.Routables.Actions.ActionBuilder.Build(actionType)
-                : Activator.CreateInstance(FindType(typeName, baseType));
+            object instance;
+            try
+            {
+                instance = Activator.CreateInstance(FindType(typeName, baseType));
+            }
+            catch (TypeLoadException) when (baseType == typeof(Routable) && Enum.TryParse(typeName, out actionType))
+            {
+                instance = Lantedor.Synergis.Routables.Actions.ActionBuilder.Build(actionType);
+            }
             foreach (var pair in pairs.Select(p => p.Split(new[] { '=' }, 2)))
             {
                 var property = instance.GetType().GetProperty(pair[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.IgnoreCase);

@@ -137,7 +137,8 @@ namespace Lantedor.AccessControl.UnitManagement
                 IPAddress address;
                 if (bo == null || !IPAddress.TryParse(bo.IPAddress ?? string.Empty, out address))
                     continue;
-                using (var udp = new UdpClient(new IPEndPoint(IPAddress.Any, 0)))
+                // From the address the discovery configuration binds (the role's network card).
+                using (var udp = new UdpClient(new IPEndPoint(m_discovery?.LocalBindAddress ?? IPAddress.Any, 0)))
                 {
                     var request = Encoding.ASCII.GetBytes("discover;");
                     udp.Send(request, request.Length, new IPEndPoint(address, 4070));
