@@ -27,7 +27,7 @@ namespace Lantedor.Platform.UnitDiscovery
         public AddUnitInfo UnitInfo { get; set; }
         public ImageSource Image { get; set; }
         public UnitEndPointType EndPointType { get; set; }
-        public IPAddress UnitAddress { get; set; }
+        public string UnitAddress { get; set; }
         public ushort UnitPort { get; set; }
         public string SerialPort { get; set; }
         public ManualUnitEnrollmentState ProgressState { get; set; }
@@ -36,6 +36,10 @@ namespace Lantedor.Platform.UnitDiscovery
         public bool IsFinished { get; set; }
         public bool IsSuccess { get; set; }
         public bool HasWarning { get; set; }
+        /// <summary>True when the unit already belongs to another role.</summary>
+        public bool DifferentOwner { get; set; }
+        /// <summary>The results of the unit's children; a warning when one failed.</summary>
+        public System.Collections.Generic.List<EntityAddResult> ChildrenAddResults { get; set; } = new System.Collections.Generic.List<EntityAddResult>();
 
         /// <summary>The unit as the list names it: its name and where it is reached.</summary>
         public string DescriptionName { get; private set; }
@@ -51,7 +55,7 @@ namespace Lantedor.Platform.UnitDiscovery
             if (entity != null)
                 name = entity.Name;
 
-            string endPoint = EndPointType == UnitEndPointType.Serial ? SerialPort : UnitAddress == null ? null : UnitAddress + ":" + UnitPort;
+            string endPoint = EndPointType == UnitEndPointType.Serial ? SerialPort : string.IsNullOrEmpty(UnitAddress) ? null : UnitAddress + ":" + UnitPort;
             DescriptionName = string.IsNullOrEmpty(endPoint) ? name : string.IsNullOrEmpty(name) ? endPoint : name + " (" + endPoint + ")";
         }
 

@@ -42,15 +42,16 @@ namespace Lantedor.Synergis.Routables.Actions.Unit
             UnknownHardwareType,
         }
 
-        /// <summary>One unit's result: the unit created (when it was) and its kind.</summary>
-        public class UnitResult
-        {
-            public Guid Guid { get; set; }
-            public Lantedor.Synergis.Common.Enumerations.EntityType Type { get; set; }
-            public AddResult Result { get; set; }
-        }
+        /// <summary>The unit's result: the unit created (when it was) and its kind.</summary>
+        public EntityAddResult UnitAddResult { get; set; }
 
-        public UnitResult UnitAddResult { get; set; }
+        /// <summary>The results of the unit's children (cameras, inputs, ...).</summary>
+        public System.Collections.Generic.List<EntityAddResult> ChildrenAddResults { get; set; } = new System.Collections.Generic.List<EntityAddResult>();
+
+        /// <summary>Where the unit was reached (its address and port) and the id it gave.</summary>
+        public string UnitAddress { get; set; }
+        public ushort UnitPort { get; set; }
+        public Guid UnitId { get; set; }
 
         /// <summary>The request the result answers (the id the enroller sent its enrolment under).</summary>
         public Guid SourceAgent { get; set; }
