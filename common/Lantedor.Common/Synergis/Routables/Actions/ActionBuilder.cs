@@ -18,12 +18,23 @@ namespace Lantedor.Synergis.Routables.Actions
                 return new Application.UpdateCurrentTileContextAction { ActionType = actionType };
             }
 
+            if (actionType == ActionType.MatrixCommand)
+            {
+                return new Lantedor.Epsilon.Common.Interfaces.Routables.MatrixCommandAction { ActionType = actionType };
+            }
+
             if (actionType == ActionType.AddUnitProgress)
             {
                 return new Unit.AddUnitProgressAction { ActionType = actionType };
             }
 
             return new ConfigurableAction { ActionType = actionType };
+        }
+
+        /// <summary>A new action of the class, of the given type, with no recipient.</summary>
+        public static T Build<T>(ActionType actionType) where T : Action, new()
+        {
+            return new T { ActionType = actionType };
         }
 
         /// <summary>An action known only by its type, its settings still to be made.</summary>

@@ -95,12 +95,13 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
 
     public class EntityRemovedEventArgs : UpdateEventArgs
     {
-        public EntityRemovedEventArgs(IEnumerable<EntityUpdate> updates)
+        public EntityRemovedEventArgs(IEnumerable<EventInsertData> updates)
         {
-            Updates = new List<EntityUpdate>(updates);
+            Updates = new List<EventInsertData>(updates);
         }
 
-        public new IList<EntityUpdate> Updates { get; private set; }
+        /// <summary>The entities removed (the handlers read each as the entity's insert data).</summary>
+        public new IList<EventInsertData> Updates { get; private set; }
 
         protected override IEnumerable<EntityUpdate> GetUpdates() => Updates;
 
@@ -170,7 +171,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         IEnumerable<IPtzPriority> PtzPrioritiesRecursive { get; }
     }
 
-    public interface IBOVideoEncoderDevice : IBOEntity
+    public partial interface IBOVideoEncoderDevice : IBOEntity
     {
         Guid CameraId { get; }
     }
@@ -182,6 +183,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         string MachineName { get; }
         /// <summary>The user logged on in the application, or Guid.Empty.</summary>
         Guid LoggedUser { get; }
+        /// <summary>Raises the manual action of that type from the application, in the event transaction (037's door-forced behavior).</summary>
+        void ThrowManualAction(int transactionId, ActionType actionType, string payload);
     }
 
     public partial interface IBOSystemConfiguration : IBOEntity
