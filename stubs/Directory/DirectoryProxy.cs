@@ -251,6 +251,14 @@ namespace Lantedor.Directory.StandIn
             BeginEntityQuery(query);
         }
 
+        public bool EntityQuery(EntityQuery query, ref List<Guid> results, ref SystemError error, ref int count)
+        {
+            WFEntityQueryResult result = ExecuteEntityQuery(query);
+            results = result.Results;
+            count = result.ResultCount;
+            return result.Successful;
+        }
+
         public T CreateEntity<T>(EntityType type) where T : class, IBOEntity
         {
             BOEntity entity;
@@ -352,6 +360,18 @@ namespace Lantedor.Directory.StandIn
         public void AddRoutable(int transaction, Routable routable)
         {
             SendRoutable(routable);
+        }
+
+        private int m_lastTransaction;
+
+        /// <summary>A new transaction number; the routables added to it are sent at once.</summary>
+        public int BeginEventTransaction()
+        {
+            return System.Threading.Interlocked.Increment(ref m_lastTransaction);
+        }
+
+        public void EndEventTransaction(int transaction)
+        {
         }
 
         /// <summary>Routes the action to the file's other connections; it is always sent.</summary>

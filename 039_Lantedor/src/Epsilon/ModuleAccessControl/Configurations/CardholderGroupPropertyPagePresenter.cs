@@ -919,7 +919,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
         /// Returns false when either argument is null.
         /// </summary>
         private bool CanModifyCardholderGroupValue(IBOCardholderGroup cardholderGroup, Guid loggedOnUser,
-            Lantedor.Sentinel.Common.Interfaces.DatastoreProxy.Workflows.ISecurityManager securityManager)
+            Lantedor.Synergis.Common.Interfaces.DatastoreProxy.ISecurityManager securityManager)
         {
             bool result = false;
 
