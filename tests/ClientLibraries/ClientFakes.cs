@@ -338,7 +338,7 @@ namespace Tests.ClientLibraries
         public HashSet<Guid> Denied = new HashSet<Guid>();
         public bool HasPrivilege(Guid privilege) => !Denied.Contains(privilege);
         public T Get<T>() where T : class => null;
-        public bool HasPrivilege(Guid entityGuid, Privilege privilege) => true;
+        public bool HasPrivilege(Guid entityGuid, Privilege privilege) => !Denied.Contains(privilege.Id);
         public bool HasPrivilege(Guid entityGuid, EntityAccessLevel accessLevel) => true;
         public bool HasPrivilege(ActionType actionType) => true;
         public bool HasPrivilege(Guid entityGuid, ActionType actionType) => true;

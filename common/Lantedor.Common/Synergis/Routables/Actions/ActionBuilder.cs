@@ -28,6 +28,21 @@ namespace Lantedor.Synergis.Routables.Actions
                 return new Unit.AddUnitProgressAction { ActionType = actionType };
             }
 
+            if (actionType == ActionType.TriggerIntrusionAlarm)
+            {
+                return new TriggerIntrusionAlarmAction();
+            }
+
+            // The arm action carries an arming of the intrusion library, which stands above this one: made by its name.
+            if (actionType == ActionType.IntrusionArm)
+            {
+                var type = System.Type.GetType("Lantedor.Synergis.Routables.Actions.ArmIntrusionAreaAction, Lantedor.IntrusionDetection.Common");
+                if (type != null)
+                {
+                    return (Action)System.Activator.CreateInstance(type);
+                }
+            }
+
             return new ConfigurableAction { ActionType = actionType };
         }
 
