@@ -1,4 +1,4 @@
-// Written from its callers in 043 (and 039, 054): the peripherals page lists the devices of a unit.
+// Written from its callers in 039, 043 and 054: the unit swap and the peripherals pages list the devices of a unit.
 using System;
 using System.Collections.Generic;
 
