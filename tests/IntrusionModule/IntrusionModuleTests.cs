@@ -77,6 +77,8 @@ namespace Tests.IntrusionModule
         public bool SendAction(Lantedor.Synergis.Routables.Actions.Action action) { Actions.Add(action); return true; }
         public void SendRoutable(Routable routable) { }
         public void AddRoutable(int transaction, Routable routable) { }
+        public int BeginEventTransaction() => 0;
+        public void EndEventTransaction(int transaction) { }
         public Lantedor.Synergis.Common.Interfaces.DescriptionHelper BuildDescriptionHelper(List<Lantedor.Synergis.Common.Interfaces.Parameter> parameters, int template) => null;
     }
 

@@ -9,7 +9,7 @@ using Lantedor.Synergis.Common.Interfaces.Tiles;
 namespace Lantedor.Synergis.Tiles.Contents
 {
     /// <summary>The contents built for one entity, shown together in a tile.</summary>
-    public class EntityContentGroup : TileContentGroup, IEntityContentGroup, ISourceContent
+    public class EntityContentGroup : TileContentGroup, IEntityContentGroup
     {
         public EntityContentGroup(Guid entityGuid, IEnumerable<ITileContent> contents)
             : base(contents)
@@ -29,12 +29,6 @@ namespace Lantedor.Synergis.Tiles.Contents
         }
 
         public Guid EntityGuid { get; protected set; }
-
-        /// <summary>The entity the group shows.</summary>
-        Guid ISourceContent.Source
-        {
-            get { return EntityGuid; }
-        }
 
         /// <summary>The fields the group was built from, or null.</summary>
         public FieldsCollection Fields { get; private set; }

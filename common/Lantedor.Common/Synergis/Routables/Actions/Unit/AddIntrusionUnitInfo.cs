@@ -17,7 +17,7 @@ namespace Lantedor.Synergis.Routables.Actions.Unit
 
         public AddIntrusionUnitInfo(Guid extension, IPAddress address, int port) : base(extension)
         {
-            Address = address;
+            Address = address == null ? null : address.ToString();
             Port = port;
             EndPointType = UnitEndPointType.Tcp;
         }
@@ -34,7 +34,8 @@ namespace Lantedor.Synergis.Routables.Actions.Unit
         }
 
         public UnitEndPointType EndPointType { get; set; }
-        public IPAddress Address { get; set; }
+        /// <summary>The unit's IP address, as text (as the enrolment status shows it).</summary>
+        public string Address { get; set; }
         public int Port { get; set; }
         /// <summary>The serial port's name (COM1, ...).</summary>
         public string SerialPort { get; set; }

@@ -8,6 +8,6 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     public interface IBOSupportDevices : IBOEntity
     {
         /// <summary>The unit's devices (inputs and outputs).</summary>
-        IList<Guid> Devices { get; }
+        IEnumerable<Guid> Devices { get; }
     }
 }
