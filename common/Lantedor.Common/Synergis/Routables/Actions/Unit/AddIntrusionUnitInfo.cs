@@ -17,11 +17,7 @@ namespace Lantedor.Synergis.Routables.Actions.Unit
 
         public AddIntrusionUnitInfo(Guid extension, IPAddress address, int port) : base(extension)
         {
-<<<<<<< HEAD
-            Address = address == null ? null : address.ToString();
-=======
             Address = address?.ToString();
->>>>>>> main
             Port = port;
             EndPointType = UnitEndPointType.Tcp;
         }
@@ -38,11 +34,7 @@ namespace Lantedor.Synergis.Routables.Actions.Unit
         }
 
         public UnitEndPointType EndPointType { get; set; }
-<<<<<<< HEAD
-        /// <summary>The unit's IP address, as text (as the enrolment status shows it).</summary>
-=======
         /// <summary>The unit's IP address as text (the add status and the other modules read it so).</summary>
->>>>>>> main
         public string Address { get; set; }
         public int Port { get; set; }
         /// <summary>The serial port's name (COM1, ...).</summary>
