@@ -257,27 +257,4 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// <summary>The task the system keeps for alarm monitoring.</summary>
         Guid ReservedAlarmMonitoringTaskId { get; }
     }
-
-    /// <summary>How a camera's video is blocked: whether it is, and at which level (users under it see none).</summary>
-    public interface IBlockCameraInfo
-    {
-        bool IsBlocked { get; }
-        int BlockLevel { get; }
-        /// <summary>The level of the user who blocked the video.</summary>
-        int UserLevel { get; }
-    }
-
-    /// <summary>A saved digital zoom of a camera (a name and the zoomed view).</summary>
-    public interface IDigitalZoomPreset
-    {
-    }
-
-    /// <summary>A metadata stream of a camera (an overlay, analytics).</summary>
-    public class MetadataStreamInfo
-    {
-        public Guid StreamId { get; set; }
-        public string Name { get; set; }
-        /// <summary>The stream's media type (a <see cref="Lantedor.Sentinel.Common.Config.Enumerations.StreamingType"/> id).</summary>
-        public Guid MediaType { get; set; }
-    }
 }

@@ -1,4 +1,4 @@
-// Written from its callers in 054.
+// Written from its callers in 054. In the WPF common library: its members name the video viewer and the motion events.
 using Lantedor.Sentinel.Common.Enumerations;
 using Lantedor.Sentinel.Common.Interfaces.Video;
 using Lantedor.Synergis.Common.Enumerations;
@@ -41,5 +41,14 @@ namespace Lantedor.Sentinel.Common.Interfaces.Video
         void Stop();
         void StopMotionDetection();
         event EventHandler<EventArgs> VideoReadyChanged;
+
+        // Called by 054's motion detection page and zone configuration.
+        VideoMotionDrawingMode DrawingMode { get; set; }
+        IVideoViewer VideoViewer { get; }
+        IMotionMask Mask { get; }
+        void Initialize(Lantedor.Workspace.IWorkspace workspace);
+        void StartMotionDetection(uint sensitivity, uint consecutiveFrames, CameraMotionDetectionMode mode);
+        event EventHandler<MotionDetectedEventArgs> MotionDetected;
+        event EventHandler<MotionMaskChangedEventArgs> MotionMaskChanged;
     }
 }
