@@ -410,7 +410,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileViewers
         /// <summary>
         /// Viewwindow changed handler
         /// </summary>
-        private void OnViewWindowChanged(object sender, Epsilon.ModuleVideo.ViewWindowChangeEventArgs e)
+        private void OnViewWindowChanged(object sender, ViewWindowChangeEventArgs e)
         {
             if (_content != null)
             {
