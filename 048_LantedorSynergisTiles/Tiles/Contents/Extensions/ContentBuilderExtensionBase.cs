@@ -83,5 +83,11 @@ namespace Lantedor.Synergis.Tiles.Contents.Extensions
         {
             return null;
         }
+
+        /// <summary>True when the field of this name holds an id (not the empty one).</summary>
+        protected static bool IsValidGuidField(FieldsCollection data, string name)
+        {
+            return data != null && data.GetValueOrDefault<System.Guid>(name) != System.Guid.Empty;
+        }
     }
 }

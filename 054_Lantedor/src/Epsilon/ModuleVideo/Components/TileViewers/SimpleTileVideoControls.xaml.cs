@@ -36,6 +36,7 @@ using Lantedor.Synergis.Common.Interfaces.Tiles;
 using Lantedor.Synergis.Tiles;
 using Lantedor.Synergis.Tiles.Helpers;
 using Lantedor.Synergis.Tiles.Plugins;
+using Lantedor.Platform.Common.Configuration;
 using Lantedor.Synergis.Windows.Controls.Commands;
 using Lantedor.Synergis.Windows.Data;
 using Lantedor.Synergis.Windows.Data.Converters;

@@ -36,6 +36,7 @@ using Lantedor.Synergis.Routables.Events;
 using Lantedor.Synergis.Tiles;
 using Lantedor.Synergis.Tiles.Contents;
 using Lantedor.Synergis.Tiles.Plugins;
+using Lantedor.Platform.Common.Configuration;
 using Lantedor.Synergis.Windows.Data.FeatureManager;
 using Lantedor.Utils;
 using Lantedor.VideoSurveillance.Common;

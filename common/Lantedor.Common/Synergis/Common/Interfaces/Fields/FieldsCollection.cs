@@ -55,5 +55,17 @@ namespace Lantedor.Synergis.Common.Interfaces.Fields
                 return null;
             }
         }
+
+        /// <summary>True when the field of this name has a value (054's content builders).</summary>
+        public bool Contains(string name)
+        {
+            return m_values.ContainsKey(name);
+        }
+
+        /// <summary>Gives the field of this name a value (054's content builders).</summary>
+        public void Add(string name, object value)
+        {
+            SetValue(name, value);
+        }
     }
 }
