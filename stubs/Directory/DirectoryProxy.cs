@@ -116,7 +116,7 @@ namespace Lantedor.Directory.StandIn
 
         public void Logoff()
         {
-            if (!IsLoggedOn) return;
+            if (!IsLoggedOn || !MayLogOff()) return;
             IsLoggedOn = false;
             m_user = null;
             LoggedOff?.Invoke(this, new LoggedOffEventArgs());

@@ -84,6 +84,8 @@ namespace Lantedor.Directory.StandIn
             int cookie = Interlocked.Increment(ref m_lastCookie);
             RunReportQuery(query, timeout).ContinueWith(task =>
             {
+                if (IsCancelled(cookie))
+                    return;
                 var results = task.Status == TaskStatus.RanToCompletion ? task.Result.Results : new List<ReportQueryResultReceivedEventArgs>();
                 foreach (var result in results)
                 {

@@ -251,6 +251,7 @@ namespace Tests.ClientLibraries
 
         public event EventHandler<LoggedOnEventArgs> LoggedOn { add { } remove { } }
         public event EventHandler<LoggedOffEventArgs> LoggedOff { add { } remove { } }
+        public event EventHandler<LoggingOffEventArgs> LoggingOff { add { } remove { } }
         public event EventHandler<LoggedOnEventArgs> BeforeLoggedOn { add { } remove { } }
         public bool IsLoggedOn => LoggedOnValue;
         public IEntityManager EntityManager => this;

@@ -53,6 +53,10 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         bool SendAction(Lantedor.Synergis.Routables.Actions.Action action);
         /// <summary>Adds the routable to the event transaction, which sends it.</summary>
         void AddRoutable(int transaction, Routable routable);
+        /// <summary>Opens a transaction the routables added to it are sent in; its id.</summary>
+        int BeginEventTransaction();
+        /// <summary>Sends what the transaction holds and closes it.</summary>
+        void EndEventTransaction(int transaction);
     }
 
     public partial interface ISecurityManager

@@ -48,5 +48,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.AsyncResults
             CompletionResult = completion;
             m_done.Set();
         }
+
+        /// <summary>The query's cookie (BeginReportQuery with a callback sets it); 0 when none.</summary>
+        public int Cookie { get; set; }
     }
 }
