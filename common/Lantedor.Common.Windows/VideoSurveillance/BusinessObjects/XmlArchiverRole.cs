@@ -17,10 +17,21 @@ namespace Lantedor.VideoSurveillance.BusinessObjects
         /// <summary>The role's default recording settings.</summary>
         public VideoRecordingXml Recording { get; set; }
 
+        /// <summary>Whether the role encrypts what it records, and for which certificates.</summary>
+        public EncryptionXml Encryption { get; set; } = new EncryptionXml();
+
         /// <summary>The role's specific XML read; null when it is empty or is not one.</summary>
         public static XmlArchiverRole Deserialize(string xml)
         {
             return (XmlArchiverRole)Deserialize(xml, typeof(XmlArchiverRole));
+        }
+
+        public class EncryptionXml
+        {
+            public bool Enabled { get; set; }
+
+            /// <summary>The certificates (as text) the recordings are encrypted for.</summary>
+            public System.Collections.Generic.List<string> EncryptionCertificates { get; set; } = new System.Collections.Generic.List<string>();
         }
     }
 }

@@ -28,6 +28,22 @@ namespace Lantedor.Synergis.Routables.Actions
                 return new Unit.AddUnitProgressAction { ActionType = actionType };
             }
 
+            // The video protection and blocking actions 054's action controls configure.
+            if (actionType == ActionType.StartFileProtection)
+            {
+                return new StartFileProtectionAction { ActionType = actionType };
+            }
+
+            if (actionType == ActionType.StopFileProtection)
+            {
+                return new StopFileProtectionAction { ActionType = actionType };
+            }
+
+            if (actionType == ActionType.BlockUnblockVideo)
+            {
+                return new VideoManagement.BlockUnblockVideoAction { ActionType = actionType };
+            }
+
             return new ConfigurableAction { ActionType = actionType };
         }
 

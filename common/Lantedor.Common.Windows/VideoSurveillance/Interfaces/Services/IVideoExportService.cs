@@ -3,7 +3,9 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Windows.Media.Imaging;
 using Lantedor.Synergis.Common.Interfaces.Export;
+using Lantedor.Synergis.Common.Interfaces.Tiles;
 
 namespace Lantedor.VideoSurveillance.Interfaces.Services
 {
@@ -31,5 +33,19 @@ namespace Lantedor.VideoSurveillance.Interfaces.Services
 
         /// <summary>Removes ended exports from Sequences.</summary>
         void ClearExports(IList<IVideoExportSequence> sequences);
+
+        /// <summary>An export of what the tile shows (its camera and time), the snapshot as its preview; null when the tile cannot be exported.</summary>
+        IVideoExportSequence BuildVideoExportSequence(IVideoContent content, BitmapSource snapshot);
+
+        /// <summary>An export of the camera's video between the times from the archive source (empty for any).</summary>
+        IVideoExportSequence BuildVideoExportSequence(Guid camera, Guid archiveSource, DateTime startTime, DateTime endTime);
+
+        /// <summary>Asks how to export the sequences, then exports them.</summary>
+        void ShowVideoExportDialog(IList<IVideoExportSequence> sequences);
+
+        void ShowVideoExportDialog(IList<IVideoExportSequence> sequences, string title);
+
+        /// <summary>As an incident's export calls it: its title, true and an empty text.</summary>
+        void ShowVideoExportDialog(IList<IVideoExportSequence> sequences, string title, bool isIncident, string description);
     }
 }
