@@ -7,7 +7,7 @@ namespace Lantedor
 {
     public static class SecureStringUtilities
     {
-        public static string ToUnsecureString(SecureString value)
+        public static string ToUnsecureString(this SecureString value)
         {
             if (value == null)
                 return null;

@@ -1,6 +1,5 @@
 // The Directory stand-in's members 054's archive transfer service calls: report queries ended through a
-// callback, their cancel, the report events under the names it subscribes by, event transactions (the
-// stand-in sends each routable as it is added) and the logoff's warning.
+// callback, their cancel, the report events under the names it subscribes by and the logoff's warning.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -14,7 +13,6 @@ namespace Lantedor.Directory.StandIn
     public partial class DirectoryProxy
     {
         private readonly HashSet<int> m_cancelledQueries = new HashSet<int>();
-        private int m_lastTransaction;
 
         /// <summary>Raised before the proxy logs off; a handler may cancel the logoff.</summary>
         public event EventHandler<LoggingOffEventArgs> LoggingOff;
@@ -64,16 +62,6 @@ namespace Lantedor.Directory.StandIn
         {
             add { ReportQueryCompleted += value; }
             remove { ReportQueryCompleted -= value; }
-        }
-
-        public int BeginEventTransaction()
-        {
-            return Interlocked.Increment(ref m_lastTransaction);
-        }
-
-        /// <summary>The routables were sent as they were added.</summary>
-        public void EndEventTransaction(int transaction)
-        {
         }
 
         /// <summary>Whether the handlers of LoggingOff let the proxy log off.</summary>

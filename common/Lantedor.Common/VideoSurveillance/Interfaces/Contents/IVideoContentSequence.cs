@@ -1,14 +1,16 @@
-// Written from its callers in 054 (VideoExportSequence implements it; the time range selector edits it).
+// Written from its callers in 054: a camera's range of video chosen from a tile (export, temporary permission; VideoExportSequence implements it).
 using System;
 
 namespace Lantedor.VideoSurveillance.Interfaces.Contents
 {
-    /// <summary>A camera's video between two times, from one archive source.</summary>
     public interface IVideoContentSequence
     {
+        Guid CameraGuid { get; set; }
+
         DateTime BeginTime { get; set; }
+
         DateTime EndTime { get; set; }
-        Guid CameraGuid { get; }
-        Guid ArchiveSourceGuid { get; }
+
+        Guid ArchiveSourceGuid { get; set; }
     }
 }

@@ -53,9 +53,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         bool SendAction(Lantedor.Synergis.Routables.Actions.Action action);
         /// <summary>Adds the routable to the event transaction, which sends it.</summary>
         void AddRoutable(int transaction, Routable routable);
-        /// <summary>Opens a transaction the routables added to it are sent in; its id.</summary>
+        /// <summary>Opens an event transaction: the routables added to it go out together when it ends (054's enroller).</summary>
         int BeginEventTransaction();
-        /// <summary>Sends what the transaction holds and closes it.</summary>
         void EndEventTransaction(int transaction);
     }
 
