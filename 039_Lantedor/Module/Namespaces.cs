@@ -87,7 +87,6 @@ namespace Lantedor.Platform.BusinessObjects.Routable { }
 namespace Lantedor.Platform.Common.Content { }
 namespace Lantedor.Platform.Common.Core.ComponentModel { }
 namespace Lantedor.Platform.Common.Core.Critical { }
-namespace Lantedor.Platform.Common.Core.Troubleshooter.TroubleshooterLogic { }
 namespace Lantedor.Platform.Common.Enumerations { }
 namespace Lantedor.Platform.Common.Exceptions { }
 namespace Lantedor.Platform.Common.Interfaces { }

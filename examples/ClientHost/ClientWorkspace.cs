@@ -139,7 +139,12 @@ namespace ClientHost
 
         public void ExecuteCommand(Guid commandId, object parameter = null)
         {
-            var args = new ExecuteCommandEventArgs(parameter);
+            ExecuteCommand(commandId, parameter, (object)null);
+        }
+
+        public void ExecuteCommand(Guid commandId, object parameter, object context)
+        {
+            var args = new ExecuteCommandEventArgs(parameter, context);
             foreach (IWorkspaceCommand command in CommandsOf(commandId))
             {
                 command.Execute(args);

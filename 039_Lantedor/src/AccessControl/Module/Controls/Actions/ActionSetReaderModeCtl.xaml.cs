@@ -170,7 +170,7 @@ namespace Lantedor.AccessControl.Module.Controls.Actions
         }
 
         /// <inheritdoc/>
-        public override void Initialize(Epsilon.Common.Interfaces.Workspace.IWorkspace workspace, Action action, ActionUsage actionUsage)
+        public override void Initialize(Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace workspace, Action action, ActionUsage actionUsage)
         {
             base.Initialize(workspace, action, actionUsage);
 
