@@ -129,6 +129,22 @@ namespace Tests.IntrusionModule
         }
 
         [Fact]
+        public void Event_to_action_trigger_alarm_is_built_as_its_editor_reads_it_and_refused_without_the_privilege()
+        {
+            var proxy = new FakeProxy();
+            var area = proxy.Add(new FakeIntrusionArea());
+            var workspace = new FakeWorkspace(proxy);
+            var action = Assert.IsType<TriggerIntrusionAlarmAction>(ActionBuilder.Build(ActionType.TriggerIntrusionAlarm));
+            action.Recipient = area.EntityGuid;
+            var handler = new Lantedor.Epsilon.ModuleIntrusionDetection.ActionHandlers.TriggerIntrusionAlarmActionHandler();
+            handler.Initialize(workspace);
+
+            Assert.True(handler.CanExecute(action));
+            workspace.Denied.Add(Privilege.TriggerIntrusionAlarm.Id);
+            Assert.False(handler.CanExecute(action));
+        }
+
+        [Fact]
         public void Enrolment_from_an_ip_range_gives_one_unit_an_address_of_the_range()
         {
             var extension = Guid.NewGuid();
