@@ -9,6 +9,35 @@ namespace Lantedor.Platform.Common.Core.Troubleshooter
 {
     public static class TroubleshooterLogic
     {
+        /// <summary>How a line of a troubleshooting result reads (039's access diagnostic colours it so).</summary>
+        public enum State
+        {
+            Success,
+            Warning,
+            Error,
+
+            // The names 039's result converter gives the same states.
+            PASS = Success,
+            ADVISORY = Warning,
+            FAIL = Error,
+        }
+
+        /// <summary>A line of a troubleshooting result: what was found, and how it reads.</summary>
+        public sealed class ResultAudit
+        {
+            public ResultAudit(string message, State state)
+            {
+                Message = message;
+                ResultState = state;
+            }
+
+            public string Message { get; private set; }
+
+            public State ResultState { get; private set; }
+
+            public override string ToString() => Message;
+        }
+
         public const int NoLevel = int.MaxValue;
 
         public static int GetCardholderPermissionLevel(IDatastoreProxy proxy, IBOCardholder cardholder)

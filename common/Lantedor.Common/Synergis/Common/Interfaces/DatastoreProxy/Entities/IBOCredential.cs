@@ -3,7 +3,7 @@ using System;
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 {
     /// <summary>A credential (card, PIN, plate) and the cardholder it is assigned to.</summary>
-    public interface IBOCredential : IBOEntity
+    public interface IBOCredential : IBOEntity, ICustomFieldEntity
     {
         /// <summary>The cardholder the credential is assigned to; Guid.Empty when none.</summary>
         Guid Cardholder { get; }

@@ -1,4 +1,4 @@
-// Written from its callers in 054 (the block/unblock video action's control): blocks a camera's video
+// Written from its callers in 054 (the block/unblock action editor and the video service): blocks a camera's video
 // for users under a level, from a time until an end time, for a duration, or for ever.
 using System;
 
