@@ -88,10 +88,31 @@ namespace Lantedor.Media.Events
         [Lantedor.Synergis.Common.Enumerations.Enumeration(13014)] Blocked,
         // Named by 054.
         Idle = 1000,
-        IsImpossibleToPlay,
-        IsStatusInProgress,
-        StatusRequestReceived,
+        // 1001 and 1002 stood for two names 054 calls as methods (see StreamingStatusExtensions).
+        StatusRequestReceived = 1003,
         VideoBlocked,
+    }
+
+    /// <summary>What a player's states mean to a viewer (054's video viewer asks).</summary>
+    public static class StreamingStatusExtensions
+    {
+        /// <summary>The connection is being made.</summary>
+        public static bool IsStatusInProgress(this StreamingConnectionStatus status)
+        {
+            return status == StreamingConnectionStatus.Connecting;
+        }
+
+        /// <summary>The stream is refused: no waiting brings the video.</summary>
+        public static bool IsImpossibleToPlay(this StreamingConnectionStatus status)
+        {
+            return status == StreamingConnectionStatus.Blocked || status == StreamingConnectionStatus.VideoBlocked;
+        }
+
+        /// <summary>The player shows pictures: playing, paused, or stopped at either end.</summary>
+        public static bool IsPlayable(this PlayerState state)
+        {
+            return state == PlayerState.Playing || state == PlayerState.Paused || state == PlayerState.EndReached || state == PlayerState.BeginReached;
+        }
     }
 
     public enum FrameKind

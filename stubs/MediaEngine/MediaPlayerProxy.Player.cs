@@ -116,7 +116,7 @@ namespace Lantedor.Media
         }
 
         /// <summary>Plays a prepared configuration: live, or the archive from its switch time.</summary>
-        public IAsyncResult BeginSwitchToPreparedVideo(MediaPlayerConfiguration configuration, AsyncCallback callback)
+        public IAsyncResult BeginSwitchToPreparedVideo(MediaPlayerConfiguration configuration, AsyncCallback callback, object state)
         {
             m_prepared.TryGetValue(configuration, out var switchTime);
             m_prepared.Remove(configuration);
@@ -129,7 +129,7 @@ namespace Lantedor.Media
                     PlayLive();
                 return true;
             });
-            return Complete(task, callback, null);
+            return Complete(task, callback, state);
         }
 
         public void EndSwitchToPreparedVideo(IAsyncResult asyncResult)

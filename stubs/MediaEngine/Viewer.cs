@@ -149,8 +149,41 @@ namespace Lantedor.Media.Events
         public double RenderingRate { get; }
     }
 
+    /// <summary>What the dewarper changed in the picture: one of the three kinds below.</summary>
     public class ImageTransformationInfoEventArgs : System.EventArgs
     {
+    }
+
+    /// <summary>The outline of the dewarped zone, as vertices in picture pixels.</summary>
+    public class DewarpedZoneChangedEventArgs : ImageTransformationInfoEventArgs
+    {
+        public int DewarpedZoneVertexNumber { get; set; }
+
+        public int[] DewarpedZoneVertexX { get; set; }
+
+        public int[] DewarpedZoneVertexY { get; set; }
+    }
+
+    /// <summary>The fisheye circle that can be dewarped, as ratios of the picture.</summary>
+    public class DewarpableZoneChangedEventArgs : ImageTransformationInfoEventArgs
+    {
+        public double DewarpableZoneCenterRatioX { get; set; }
+
+        public double DewarpableZoneCenterRatioY { get; set; }
+
+        public double DewarpableZoneRadiusRatioX { get; set; }
+
+        public double DewarpableZoneRadiusRatioY { get; set; }
+    }
+
+    /// <summary>Where the dewarped view looks.</summary>
+    public class DewarpedPositionChangedEventArgs : ImageTransformationInfoEventArgs
+    {
+        public double Pan { get; set; }
+
+        public double Tilt { get; set; }
+
+        public double Zoom { get; set; }
     }
 
     public class IpSourceConflictDetectedEventArgs : System.EventArgs
@@ -400,8 +433,34 @@ namespace Lantedor.Media.Core
         Synchronizable,
     }
 
+    /// <summary>The engine's motion detector settings for a player (the stand-in detects no motion).</summary>
     public class MotionDetectionConfiguration
     {
+        public MotionDetectionConfiguration()
+        {
+        }
+
+        public MotionDetectionConfiguration(MotionDetectionConfiguration other)
+        {
+            Sensitivity = other.Sensitivity;
+            MotionDetectorMode = other.MotionDetectorMode;
+            H264ChromaWeight = other.H264ChromaWeight;
+            H264IntraWeight = other.H264IntraWeight;
+            H264LumaWeight = other.H264LumaWeight;
+            H264VectorWeight = other.H264VectorWeight;
+        }
+
+        public uint Sensitivity { get; set; }
+
+        public Lantedor.VideoSurveillance.Common.Definitions.CameraMotionDetectionMode MotionDetectorMode { get; set; }
+
+        public uint H264ChromaWeight { get; set; }
+
+        public uint H264IntraWeight { get; set; }
+
+        public uint H264LumaWeight { get; set; }
+
+        public uint H264VectorWeight { get; set; }
     }
 
     public enum OverlayDisplayMode
