@@ -5,5 +5,8 @@ namespace Lantedor.Synergis.Common.Interfaces.FileChache
     {
         Undefined = 0,
         ModuleConfiguration,
+
+        /// <summary>A picture (a cardholder's).</summary>
+        Photo,
     }
 }

@@ -18,8 +18,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// <summary>The credentials assigned to the cardholder.</summary>
         List<Guid> Credentials { get; }
 
-        /// <summary>The cardholder's picture as stored (an encoded image), or null.</summary>
-        byte[] Picture { get; }
+        /// <summary>The id of the cardholder's picture in the Directory's file cache (category Photo); empty for none.
+        /// Most callers (039's pages, 040's report columns) read it so; the picture itself is read from the cache.</summary>
+        Guid Picture { get; }
 
         /// <summary>The permission level (threat levels let through only the levels up to theirs); int.MaxValue for none of its own.</summary>
         int AccessPermissionLevel { get; set; }
