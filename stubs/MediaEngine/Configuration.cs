@@ -128,6 +128,11 @@ namespace Lantedor.Media
     public class DecodingPipelineConfiguration : PipelineConfiguration
     {
         public bool IsLiveRetransmission { get; set; }
+
+        // Named by 054's video viewer: how its frames are decoded and on which screen.
+        public bool IsDeinterlacingEnabled { get; set; }
+
+        public IntPtr Hwnd { get; set; }
     }
 
     /// <summary>Frames are handed on encoded as the parameters say.</summary>
@@ -172,9 +177,45 @@ namespace Lantedor.Media
         public override string ToString() => string.Join(", ", (object[])SupportedEncodings) + " every " + MinimumFrameUpdateRate;
     }
 
+    /// <summary>A source recorded video can be played back from: the role or unit that holds it, and its kind.</summary>
     public class PlaybackSourceSelection
     {
-        public Guid SourceId { get; set; }
+        public PlaybackSourceSelection()
+        {
+        }
+
+        public PlaybackSourceSelection(Guid sourceGuid, PlaybackSourceType sourceType)
+        {
+            SourceGuid = sourceGuid;
+            SourceType = sourceType;
+        }
+
+        public Guid SourceGuid { get; set; }
+
+        /// <summary>The same source, under the name the engine's first callers used.</summary>
+        public Guid SourceId
+        {
+            get { return SourceGuid; }
+            set { SourceGuid = value; }
+        }
+
+        public PlaybackSourceType SourceType { get; set; }
+    }
+
+    /// <summary>The kinds of playback sources (the names 054 gives them; their order is the stand-in's).</summary>
+    public enum PlaybackSourceType
+    {
+        Primary,
+        Camera,
+        Archiver,
+        ArchiverIn,
+        ArchiverOut,
+        SecondaryArchiver,
+        Auxiliary,
+        Redirector,
+        Federation,
+        FederationOut,
+        Database,
     }
 
     /// <summary>Plays a recorded file instead of the camera's streams.</summary>
@@ -213,6 +254,13 @@ namespace Lantedor.Media
         public CameraStreams Streams { get; } = new CameraStreams();
         public Dictionary<string, object> AdditionalParameters { get; } = new Dictionary<string, object>();
         public G64FileFilter FileFilter { get; set; }
+
+        // Named by 054's video viewer: how the player's video is laid out in its tile.
+        public bool IsPartOfSequence { get; set; }
+
+        public bool StretchVideoToTile { get; set; }
+
+        public Lantedor.Media.Rendering.Engine.ViewboxCompositor Compositor { get; set; }
     }
 
     /// <summary>The media engine could not be set up, or was used before it was.</summary>
