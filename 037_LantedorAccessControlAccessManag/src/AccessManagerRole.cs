@@ -782,7 +782,8 @@ namespace Lantedor.AccessControl.AccessManager
                     .RegisterType<ISubSystemDiagnostics, Services.SubSystemDiagnostics>(new ExternallyControlledLifetimeManager())
                     .RegisterType<IMeasurementConsumerService, SystemMeasurementsConsumerService>(new ContainerControlledLifetimeManager())
                     .RegisterInstance<string>("InstanceName", InstanceName)
-                    .RegisterType<IEntityOwnershipStrategy, AccessManagerRoleEntityManagementStrategy>(new ContainerControlledLifetimeManager());
+                    .RegisterType<IEntityOwnershipStrategy, AccessManagerRoleEntityManagementStrategy>(new ContainerControlledLifetimeManager())
+                    .RegisterType<Reporting.Subsystem>(new ContainerControlledLifetimeManager());
 
                 var workflow = new RoleInitializationWorkflow(container, Service, ServiceLogger, RoleEntityGuid, SharedProxy, this,
                                                             MainProxyWatch, ServiceDomain, GetSpecificData(),

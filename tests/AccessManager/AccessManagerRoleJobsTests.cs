@@ -208,11 +208,14 @@ namespace Tests.AccessManager
             m_role.Host.Execute("diagnose \"VertX lobby\"");
             lock (m_role.Printed)
             {
+                // The role's one issue: its activity-log database, which does not answer here.
                 var diagnoses = m_role.Printed.Where(l => l.StartsWith("Diagnose: ")).ToList();
-                Assert.Equal(new[] { "Diagnose: 0 item(s)", "Diagnose: 1 item(s)" }, diagnoses.Skip(diagnoses.Count - 2));
-                Assert.Contains("The unit's extension is set", m_role.Printed.Last(l => l.StartsWith("Diagnostic: ")));
+                Assert.Equal(new[] { "Diagnose: 1 item(s)", "Diagnose: 1 item(s)" }, diagnoses.Skip(diagnoses.Count - 2));
+                var items = m_role.Printed.Where(l => l.StartsWith("Diagnostic: ")).ToList();
+                Assert.Equal("Diagnostic: Error: The activity logging database AccessManager on 127.0.0.1,1433 is Disconnected", items[items.Count - 2]);
+                Assert.Contains("The unit's extension is set", items.Last());
             }
-            Assert.Equal(Lantedor.Synergis.Common.Enumerations.RunningState.Running, m_role.Host.Directory.Find(m_role.Role.RoleEntityGuid).RunningState);
+            Assert.Equal(Lantedor.Synergis.Common.Enumerations.RunningState.RunningWithIssues, m_role.Host.Directory.Find(m_role.Role.RoleEntityGuid).RunningState);
         }
 
         [Fact]

@@ -50,16 +50,17 @@ namespace Lantedor.AccessControl.Reporting
             return builder.ConnectionString;
         }
 
-        /// <summary>Reaches the database and tells the role: up with a writer, or down with the database's state.</summary>
+        /// <summary>Reaches the database and tells the role: up with a writer, or the database's state when it is not reached.</summary>
         public void Start()
         {
             var role = m_proxy.EntityManager.GetEntity<IBORole>(m_role);
             var database = role?.GetSpecificPrivateXml<DatabaseConfigurationXml>();
             var connectionString = ConnectionString(database);
+            // A database that is not named or not reached is reported; the subsystem stays down
+            // (it never came up, so no Down is sent: the role's Down tears down what Up built).
             if (connectionString == null)
             {
                 Report(RoutablesDatabaseState.Disconnected, database);
-                m_events.OnNext(new ReportingSubsystemEvent.Down());
                 return;
             }
             try
@@ -72,7 +73,6 @@ namespace Lantedor.AccessControl.Reporting
             catch (Exception)
             {
                 Report(RoutablesDatabaseState.Disconnected, database);
-                m_events.OnNext(new ReportingSubsystemEvent.Down());
                 return;
             }
             Report(RoutablesDatabaseState.Connected, database);
