@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Lantedor.Platform.Common.Core.Troubleshooter.TroubleshooterLogic;
+using static Lantedor.Platform.Common.Core.Troubleshooter.TroubleshooterLogic;
 using Lantedor.Sentinel.Common.Enumerations;
 using Lantedor.Sentinel.Resources;
 using System.Text;
