@@ -21,6 +21,15 @@ namespace Lantedor.Synergis.Windows.Data.DrillsDown
 
         public IDatastoreProxy Proxy { get; private set; }
 
+        /// <summary>The workspace the drill-down is shown in; null until Initialize(workspace).</summary>
+        public Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace Workspace { get; private set; }
+
+        /// <summary>Takes the workspace the drill-down is shown in.</summary>
+        public void Initialize(Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace workspace)
+        {
+            Workspace = workspace;
+        }
+
         /// <summary>The entity drilled into.</summary>
         public IBOEntity CurrentEntity { get; private set; }
 

@@ -107,6 +107,9 @@ namespace Lantedor.Platform.Windows.Controls
         {
         }
 
+        /// <summary>The workspace, as 054's browser items read it.</summary>
+        protected readonly IWorkspace m_workspace;
+
         /// <summary>
         /// Initializes a new instance of the <see cref="BrowserItem"/> class.
         /// </summary>
@@ -116,6 +119,7 @@ namespace Lantedor.Platform.Windows.Controls
         public BrowserItem(IWorkspace workspace, EntityBrowserPresenter presenter, IBOEntity boEntity)
         {
             Workspace = workspace;
+            m_workspace = workspace;
             Presenter = presenter;
             m_boEntity = boEntity;
             m_children.CollectionChanged += (sender, e) => Presenter?.InvalidateVisibleItems();

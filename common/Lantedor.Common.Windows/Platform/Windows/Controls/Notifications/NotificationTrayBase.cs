@@ -32,5 +32,23 @@ namespace Lantedor.Platform.Windows.Controls.Notifications
 
         /// <summary>The view the tray shows.</summary>
         protected virtual UIElement CreateView() => null;
+
+        /// <summary>The workspace the tray belongs to; null until Initialize.</summary>
+        public Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace Workspace { get; private set; }
+
+        /// <summary>The number of notifications the tray counts.</summary>
+        public int NotificationsCount { get; protected set; }
+
+        /// <summary>Takes the workspace; OnWorkspaceInitialized runs once the workspace has loaded (at once when it has).</summary>
+        public void Initialize(Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace workspace)
+        {
+            Workspace = workspace;
+            if (workspace == null)
+                return;
+            if (workspace.IsInitialized)
+                OnWorkspaceInitialized(null);
+            else
+                workspace.Initialized += (sender, e) => OnWorkspaceInitialized(e);
+        }
     }
 }
