@@ -3,7 +3,9 @@
 // queries are the platform's timeline control, which the checkout does not hold: the range and times are kept,
 // and seeking moves the current time.
 using System;
+using System.Collections.Generic;
 using System.Windows;
+using Lantedor.Synergis.Common.Interfaces.PlaybackTimeline;
 using System.Windows.Controls;
 using Lantedor.Synergis.Common.Interfaces.Tiles;
 
@@ -140,6 +142,29 @@ namespace Lantedor.Platform.Windows.Controls.Timeline
         /// <summary>Queries the events of the range shown (the platform's event query; nothing here).</summary>
         public void LaunchQuery()
         {
+        }
+
+        /// <summary>The camera whose recorded sequences the timeline shows; Guid.Empty for a video file's.</summary>
+        public Guid SequencesCamera { get; private set; }
+
+        /// <summary>The recorded sequences the timeline shows.</summary>
+        public IList<IDateTimeRange> Sequences { get; private set; } = new List<IDateTimeRange>();
+
+        /// <summary>The events added to the timeline besides its providers' (a video file's new bookmarks).</summary>
+        public IList<ITimelineEvent> InsertedEvents { get; } = new List<ITimelineEvent>();
+
+        /// <summary>Shows the recorded sequences a video content received for the camera and range.</summary>
+        public void AcceptSequences(Guid camera, DateTime start, DateTime end, IList<IDateTimeRange> sequences)
+        {
+            SequencesCamera = camera;
+            Sequences = sequences ?? new List<IDateTimeRange>();
+        }
+
+        /// <summary>Shows an event of a video file (a bookmark just added), which no provider reports yet.</summary>
+        public void InsertVideoFileEvent(ITimelineEvent timelineEvent)
+        {
+            if (timelineEvent != null)
+                InsertedEvents.Add(timelineEvent);
         }
 
         /// <summary>Tells the selection's users it changed.</summary>

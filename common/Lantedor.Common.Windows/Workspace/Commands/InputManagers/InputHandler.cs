@@ -1,5 +1,6 @@
-// Written from its callers in 054.
+// Written from its callers in 054 (the CCTV keyboard service raises its input with it; the keyboard's input listener
+// takes it).
 namespace Lantedor.Workspace.Commands.InputManagers
 {
-    public delegate void InputHandler(object sender, System.EventArgs e);
+    public delegate void InputHandler(object sender, System.Windows.Input.InputEventArgs e);
 }
