@@ -1,11 +1,10 @@
-// Written from its callers in 054 (the stream information popup shows the control the video service builds;
-// VideoInfosCtl implements it).
+// Written from its callers in 054 (the stream information popup): the control that shows a video content's
+// stream information.
 using System;
 using Lantedor.Synergis.Common.Interfaces.Tiles;
 
 namespace Lantedor.Epsilon.ModuleVideo
 {
-    /// <summary>A control that shows the stream information of a video content.</summary>
     public interface IVideoInfosCtl : IDisposable
     {
         IVideoContent VideoContent { get; set; }
