@@ -121,6 +121,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         List<Guid> Devices { get; }
         /// <summary>The entities reached through the unit on the network.</summary>
         IEnumerable<Guid> NetworkChildren { get; }
+        /// <summary>The unit's devices as the unit lists them (with those that have no entity).</summary>
+        List<Lantedor.Synergis.Common.Interfaces.Unit.IUnitDeviceInfo> UnitDeviceInfos { get; set; }
     }
 
     public partial interface IBOVideoEncoderDevice
