@@ -252,6 +252,7 @@ namespace Tests.ClientLibraries
 
         public event EventHandler<LoggedOnEventArgs> LoggedOn { add { } remove { } }
         public event EventHandler<LoggedOffEventArgs> LoggedOff { add { } remove { } }
+        public event EventHandler<LoggingOffEventArgs> LoggingOff { add { } remove { } }
         public event EventHandler<LoggedOnEventArgs> BeforeLoggedOn { add { } remove { } }
         public bool IsLoggedOn => LoggedOnValue;
         public IEntityManager EntityManager => this;
@@ -339,7 +340,7 @@ namespace Tests.ClientLibraries
         public HashSet<Guid> Denied = new HashSet<Guid>();
         public bool HasPrivilege(Guid privilege) => !Denied.Contains(privilege);
         public T Get<T>() where T : class => null;
-        public bool HasPrivilege(Guid entityGuid, Privilege privilege) => true;
+        public bool HasPrivilege(Guid entityGuid, Privilege privilege) => !Denied.Contains(privilege.Id);
         public bool HasPrivilege(Guid entityGuid, EntityAccessLevel accessLevel) => true;
         public bool HasPrivilege(ActionType actionType) => true;
         public bool HasPrivilege(Guid entityGuid, ActionType actionType) => true;
