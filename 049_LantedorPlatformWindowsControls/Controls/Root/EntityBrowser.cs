@@ -190,6 +190,20 @@ namespace Lantedor.Platform.Windows.Controls
         /// </summary>
         public List<BrowserItem> SelectedItems => m_listBox.SelectedItems.OfType<BrowserItem>().ToList();
 
+        /// <summary>The entities whose items are checked, at any depth (054's restore wizard picks cameras and archivers so).</summary>
+        public List<Guid> CheckedItems => CheckedBrowserItems(m_presenter.RootItems).Select(item => item.Guid).Distinct().ToList();
+
+        private static IEnumerable<BrowserItem> CheckedBrowserItems(IEnumerable<BrowserItem> items)
+        {
+            foreach (var item in items)
+            {
+                if (item.IsChecked)
+                    yield return item;
+                foreach (var child in CheckedBrowserItems(item.Children))
+                    yield return child;
+            }
+        }
+
         /// <summary>
         /// Gets the entity of the first selected item, or Guid.Empty.
         /// </summary>

@@ -33,7 +33,7 @@ namespace Lantedor.Platform.Windows.Controls
             foreach (Guid roleId in Proxy.EntityManager.GetEntityList(EntityType.Role))
             {
                 IBOEntity role = Proxy.EntityManager.GetEntity<IBOEntity>(roleId);
-                if (role != null && IsAllowedRole(role))
+                if (role != null && IsAllowedRole(role) && (SpecificRoles.Count == 0 || SpecificRoles.Contains(roleId)))
                 {
                     BrowserItem item = CreateBrowserItem(role);
                     if (item != null)
@@ -45,6 +45,9 @@ namespace Lantedor.Platform.Windows.Controls
 
             return items;
         }
+
+        /// <summary>The roles listed (054's device pickers list one archiver's devices); every allowed role when empty.</summary>
+        public List<Guid> SpecificRoles { get; } = new List<Guid>();
 
         /// <inheritdoc />
         public override bool CanInsertEntity(IBOEntity entity)

@@ -343,6 +343,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         public Lantedor.Sentinel.Common.Enumerations.Images.SmallImage SmallImage { get; set; }
         /// <summary>False for a value the lists of the enumeration do not offer (039's OSDP baud rates hide Auto).</summary>
         public bool Visible { get; set; } = true;
+        /// <summary>The value's place when the values are listed (054's analog monitor connection types).</summary>
+        public int Priority { get; set; }
     }
 
     public static class EnumerationAttributeExtensions
