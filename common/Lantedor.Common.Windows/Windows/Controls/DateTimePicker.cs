@@ -42,7 +42,7 @@ namespace Lantedor.Windows.Controls
             base.OnLostFocus(e);
             DateTime typed;
             if (DateTime.TryParse(Text, CultureInfo.CurrentCulture, DateTimeStyles.None, out typed))
-                Value = typed;
+                Value = typed < MinDate ? MinDate : typed > MaxDate ? MaxDate : typed;
             ShowValue();
         }
 
@@ -50,5 +50,11 @@ namespace Lantedor.Windows.Controls
         {
             ValueChanged = null;
         }
+
+        /// <summary>The earliest moment a typed value may be (054's permission dialog); an earlier one is taken as it.</summary>
+        public DateTime MinDate { get; set; } = DateTime.MinValue;
+
+        /// <summary>The latest moment a typed value may be; a later one is taken as it.</summary>
+        public DateTime MaxDate { get; set; } = DateTime.MaxValue;
     }
 }

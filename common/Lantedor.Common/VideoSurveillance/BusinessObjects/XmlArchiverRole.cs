@@ -24,5 +24,21 @@ namespace Lantedor.VideoSurveillance.BusinessObjects
             using (var reader = new StringReader(xml))
                 return (XmlArchiverRole)new XmlSerializer(typeof(XmlArchiverRole)).Deserialize(reader);
         }
+
+        // Read and written by 054's recording settings pages.
+
+        /// <summary>The role's default recording settings.</summary>
+        public VideoRecordingXml Recording { get; set; }
+
+        /// <summary>Whether the role encrypts what it records, and for which certificates.</summary>
+        public EncryptionXml Encryption { get; set; } = new EncryptionXml();
+
+        public class EncryptionXml
+        {
+            public bool Enabled { get; set; }
+
+            /// <summary>The certificates (as text) the recordings are encrypted for.</summary>
+            public System.Collections.Generic.List<string> EncryptionCertificates { get; set; } = new System.Collections.Generic.List<string>();
+        }
     }
 }

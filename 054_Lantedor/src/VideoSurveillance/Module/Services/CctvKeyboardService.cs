@@ -37,6 +37,8 @@ using Lantedor.Synergis.Common.Interfaces.Services;
 using Lantedor.Synergis.Configuration.ApplicationSettings;
 using Lantedor.Synergis.Routables;
 using Lantedor.Synergis.Routables.Actions;
+// The file's Action is the delegate; the routable Action of the namespace above would make it ambiguous.
+using Action = System.Action;
 using Lantedor.Synergis.Routables.Actions.Application;
 using Lantedor.Synergis.Routables.Events;
 using Lantedor.Synergis.Windows.Data.Application;
