@@ -1,15 +1,12 @@
 // Written from its callers in 054: a transfer group's configuration (its entity's Config text), as the
 // Config Tool, the manual transfer and the archive transfer service write and read it.
 using System;
-using System.IO;
-using System.Xml.Serialization;
+using Lantedor.Serialization;
 
 namespace Lantedor.VideoSurveillance.BusinessObjects
 {
     public class TransferGroupXml
     {
-        private static readonly XmlSerializer Serializer = new XmlSerializer(typeof(TransferGroupXml));
-
         public TransferGroupXml()
         {
         }
@@ -41,20 +38,9 @@ namespace Lantedor.VideoSurveillance.BusinessObjects
 
         public DateTime LastTouchedTime { get; set; }
 
-        public string Serialize()
-        {
-            using (var writer = new StringWriter())
-            {
-                Serializer.Serialize(writer, this);
-                return writer.ToString();
-            }
-        }
+        public string Serialize() => XmlHelpers.Serialize(this, false, true);
 
         /// <exception cref="InvalidOperationException">The text is not a transfer group's configuration.</exception>
-        public static TransferGroupXml Deserialize(string xml)
-        {
-            using (var reader = new StringReader(xml))
-                return (TransferGroupXml)Serializer.Deserialize(reader);
-        }
+        public static TransferGroupXml Deserialize(string xml) => XmlHelpers.Deserialize<TransferGroupXml>(xml);
     }
 }

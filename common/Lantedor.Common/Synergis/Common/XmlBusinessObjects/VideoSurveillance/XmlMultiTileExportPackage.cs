@@ -2,8 +2,8 @@
 // specific data): the tiles a multi-tile export packed, each with the source and time range it played.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Xml.Serialization;
+using Lantedor.Serialization;
 
 namespace Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance
 {
@@ -21,8 +21,7 @@ namespace Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance
                 return null;
             try
             {
-                using (var reader = new StringReader(xml))
-                    return (XmlMultiTileExportPackage)new XmlSerializer(typeof(XmlMultiTileExportPackage)).Deserialize(reader);
+                return XmlHelpers.Deserialize<XmlMultiTileExportPackage>(xml);
             }
             catch (InvalidOperationException)
             {
@@ -30,14 +29,7 @@ namespace Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance
             }
         }
 
-        public string Serialize()
-        {
-            using (var writer = new StringWriter())
-            {
-                new XmlSerializer(typeof(XmlMultiTileExportPackage)).Serialize(writer, this);
-                return writer.ToString();
-            }
-        }
+        public string Serialize() => XmlHelpers.Serialize(this, false, true);
 
         /// <summary>One tile of the package: where it stood, the source it played and the time range.</summary>
         public class XmlExportSequence

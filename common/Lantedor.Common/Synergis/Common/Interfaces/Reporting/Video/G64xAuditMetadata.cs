@@ -1,33 +1,19 @@
 // Written from its callers in 054: who exported or snapped video, where and when (kept in an export or a
 // snapshot's user comment, shown by the vault's audit view).
-using System.IO;
-using System.Xml.Serialization;
+using Lantedor.Serialization;
 
 namespace Lantedor.Synergis.Common.Interfaces.Reporting.Video
 {
     public class G64xAuditMetadata
     {
-        private static readonly XmlSerializer Serializer = new XmlSerializer(typeof(G64xAuditMetadata));
-
         public string WorkstationName { get; set; }
         /// <summary>The export's local time and zone, as text.</summary>
         public string ExportTime { get; set; }
         public string OperatorName { get; set; }
 
-        public string Serialize()
-        {
-            using (var writer = new StringWriter())
-            {
-                Serializer.Serialize(writer, this);
-                return writer.ToString();
-            }
-        }
+        public string Serialize() => XmlHelpers.Serialize(this, false, true);
 
         /// <exception cref="System.InvalidOperationException">The text is not audit metadata.</exception>
-        public static G64xAuditMetadata Deserialize(string xml)
-        {
-            using (var reader = new StringReader(xml))
-                return (G64xAuditMetadata)Serializer.Deserialize(reader);
-        }
+        public static G64xAuditMetadata Deserialize(string xml) => XmlHelpers.Deserialize<G64xAuditMetadata>(xml);
     }
 }
