@@ -14,5 +14,8 @@ namespace Lantedor.Synergis.Configuration.ApplicationSettings
 
         /// <summary>The map settings (047).</summary>
         public Lantedor.Synergis.Configuration.Sections.MapsSection Maps { get; private set; }
+
+        /// <summary>The thumbnail settings (054's thumbnail service).</summary>
+        public ThumbnailsConfiguration Thumbnails { get; private set; } = new ThumbnailsConfiguration();
     }
 }

@@ -73,5 +73,14 @@ namespace Lantedor.Epsilon.Common.Interfaces.Commands
         public virtual void Execute(ExecuteCommandEventArgs args)
         {
         }
+
+        /// <summary>The translated strings, by resource number, under the short name 054's commands use (TLanguage's).</summary>
+        protected static class T
+        {
+            public static string GetString(int id)
+            {
+                return Lantedor.Sentinel.Resources.TLanguage.GetString(id);
+            }
+        }
     }
 }
