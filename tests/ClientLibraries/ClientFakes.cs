@@ -73,6 +73,9 @@ namespace Tests.ClientLibraries
         public void ArmIntrusionAreas<TArming>(TArming arming) { }
         public void DisarmIntrusionAreas() { }
         public void TriggerIntrusionAlarm() { }
+        public IEnumerable<Guid> GetCameras(bool recursive) => Children;
+        public void TriggerRecordingCameras(bool recursive, TimeSpan duration) { }
+        public void AddBookmark(string message, DateTime time) { }
     }
 
     class FakePartition : FakeEntity, IBOPartition
@@ -160,7 +163,7 @@ namespace Tests.ClientLibraries
         public Guid Device => Guid.Empty;
 
         public FakeAccessPoint() : base(EntityType.AccessPoint) { }
-        public List<Guid> Cameras = new List<Guid>();
+        public List<Guid> Cameras { get; } = new List<Guid>();
         public void AddCamera(Guid camera) { Cameras.Add(camera); }
         public void RemoveCamera(Guid camera) { Cameras.Remove(camera); }
         public Guid GetParentAPG() => Guid.Empty;

@@ -166,7 +166,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         Guid MasterExternalEntity { get; }
     }
 
-    public interface IBOArea : IBOSupportMaps
+    public partial interface IBOArea : IBOSupportMaps
     {
         /// <summary>True for the root area of a federated Directory.</summary>
         bool IsFederatedDirectory { get; }
@@ -267,7 +267,7 @@ namespace Lantedor.Synergis.Common.Enumerations
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 {
     // In this namespace, which 049's search provider, 040's reports and 050's relations all import.
-    public interface IBOAccessPoint : IBOEntity
+    public partial interface IBOAccessPoint : IBOEntity
     {
         /// <summary>The device (a lock output, a reader) the access point is wired to; empty when none.</summary>
         Guid Device { get; }

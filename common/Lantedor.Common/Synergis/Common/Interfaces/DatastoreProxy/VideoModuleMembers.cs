@@ -240,6 +240,21 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         List<Guid> Cameras { get; }
     }
 
+    public partial interface IBOAccessPoint
+    {
+        /// <summary>The cameras that film the access point.</summary>
+        List<Guid> Cameras { get; }
+    }
+
+    public partial interface IBOArea
+    {
+        /// <summary>The area's cameras; with <paramref name="recursive"/>, those of the areas below it too.</summary>
+        IEnumerable<Guid> GetCameras(bool recursive);
+        /// <summary>Starts recording on the area's cameras (for the time given; zero for their default).</summary>
+        void TriggerRecordingCameras(bool recursive, TimeSpan duration);
+        void AddBookmark(string message, DateTime time);
+    }
+
     public partial interface IBOSchedule
     {
         bool IsArchiverFriendly { get; }
