@@ -783,7 +783,8 @@ namespace Lantedor.AccessControl.AccessManager
                     .RegisterType<IMeasurementConsumerService, SystemMeasurementsConsumerService>(new ContainerControlledLifetimeManager())
                     .RegisterInstance<string>("InstanceName", InstanceName)
                     .RegisterType<IEntityOwnershipStrategy, AccessManagerRoleEntityManagementStrategy>(new ContainerControlledLifetimeManager())
-                    .RegisterType<Reporting.Subsystem>(new ContainerControlledLifetimeManager());
+                    .RegisterType<Reporting.Subsystem>(new ContainerControlledLifetimeManager())
+                    .RegisterFactory<Logging.IReportingEventWriter>(c => c.Resolve<Reporting.Subsystem>().Writer());
 
                 var workflow = new RoleInitializationWorkflow(container, Service, ServiceLogger, RoleEntityGuid, SharedProxy, this,
                                                             MainProxyWatch, ServiceDomain, GetSpecificData(),

@@ -109,13 +109,12 @@ namespace Lantedor.AccessControl.AccessManager
 
         protected override async Task<AccessManagerRoleServiceState> Handle(AccessManagerRoleServiceState enteringState, RoleCommand.ReportingSubsystemIsDown message)
         {
-            // Assumes the subsystem was up and initialization had completed. If ApplicationService
-            // or Dependencies is still null here, this throws.
-            enteringState.ApplicationService.Dispose();
+            // The subsystem may not have come up (or finished starting): what is not there is not disposed.
+            enteringState.ApplicationService?.Dispose();
             // The state is cleared right after each dispose so no later handler reaches a disposed
             // service through the state.
             enteringState = enteringState.WithApplicationService(null);
-            enteringState.Dependencies.Dispose();
+            enteringState.Dependencies?.Dispose();
             enteringState = enteringState.WithDependencies(null);
             var logic = new RoleLogicReadModel();
             // The read model records that the subsystem is down. The reevaluation posted next then

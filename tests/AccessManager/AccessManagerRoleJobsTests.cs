@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using Devices;
 using Lantedor.AccessControl.AccessManager;
 using Lantedor.AccessControl.Domain;
-using Lantedor.AccessControl.Reporting;
 using Lantedor.AccessControl.UnitManagement;
 using Lantedor.AccessControl.Domain.Entities;
 using Lantedor.Diagnostics.Logging;
@@ -21,9 +20,9 @@ namespace Tests.AccessManager
 {
     /// <summary>
     /// The Access Manager role (037) loaded by the server host with examples/ServerHost/directories/037.xml,
-    /// its VertX unit answered by the controller stand-in. SQL Server is not here: the role's
-    /// activity log is told up (as the role's own reporting on/off debug loop does) with the writer of
-    /// a database that does not answer, which starts the role's unit management.
+    /// its VertX unit answered by the controller stand-in. SQL Server is not here: the role's own
+    /// reporting on/off debug command tells it its activity log went down and up, with the writer of
+    /// the database its settings name (which does not answer), which starts the role's unit management.
     /// </summary>
     public sealed class AccessManagerRoleFixture : IDisposable
     {
@@ -68,10 +67,8 @@ namespace Tests.AccessManager
             Host = new Host(Path.Combine(baseDirectory, "LantedorAccessControlAccessManag.dll"), Path.Combine(baseDirectory, "directories", "037.xml"), TextWriter.Null);
             Host.Received += (name, values) => { lock (Printed) Printed.Add(name + ": " + string.Join(" ", values)); };
             Role = (AccessManagerRole)Host.Role;
-            var writer = new SqlReportingEventWriter("Data Source=127.0.0.1,1;Initial Catalog=AccessManager;Connect Timeout=1");
-            var up = new RoleCommand.ReportingSubsystemIsUp { ConnectionString = "Data Source=127.0.0.1,1", ReportingSubsystem = writer };
-            typeof(RoleCommand.ReportingSubsystemIsUp).GetProperty("CoordinationService").SetValue(up, writer);
-            Role.Service.Post(up);
+            // The role's own debug command, as the host's script runs it.
+            Host.Execute("ReportingOnOffLoop 1 300");
             Units = Locate<UnitExtensions>();
             Commands = Locate<ExtensionCommandProcessor>();
             Until(() => { try { return Units.Connected(Lobby) != null; } catch (InvalidOperationException) { return false; } }, 60);

@@ -80,6 +80,12 @@ namespace Lantedor.AccessControl.Reporting
             m_events.OnNext(new ReportingSubsystemEvent.Up(connectionString, writer, writer));
         }
 
+        /// <summary>A writer to the database the role's settings name, which the role's container hands out while the subsystem is down (its reporting on/off debug command asks for it).</summary>
+        public SqlReportingEventWriter Writer()
+        {
+            return new SqlReportingEventWriter(ConnectionString(m_proxy.EntityManager.GetEntity<IBORole>(m_role)?.GetSpecificPrivateXml<DatabaseConfigurationXml>()));
+        }
+
         public void UpdateConfiguration(ActivityLoggerConfiguration configuration)
         {
             Configuration = configuration;
