@@ -59,6 +59,11 @@ namespace Lantedor.Synergis.Routables.Actions
                 return new VideoManagement.BlockUnblockVideoAction { ActionType = actionType };
             }
 
+            if (actionType == ActionType.RefreshRoleStatistics)
+            {
+                return new RefreshRoleStatisticsAction { ActionType = actionType };
+            }
+
             return new ConfigurableAction { ActionType = actionType };
         }
 
