@@ -376,5 +376,21 @@ namespace ClientHost
             m_pages.Add(page);
             ActivePage = page;
         }
+
+        private int m_logicalId;
+
+        /// <summary>The number the workstation's configuration gives the monitor; 0 (none) until it is set.</summary>
+        public int LogicalId
+        {
+            get { return m_logicalId; }
+            set
+            {
+                if (m_logicalId == value) return;
+                m_logicalId = value;
+                LogicalIdChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public event EventHandler LogicalIdChanged;
     }
 }

@@ -97,6 +97,10 @@ namespace Lantedor.Epsilon.Common.Interfaces.Workspace
         bool IsLoadingPages { get; }
         /// <summary>The components the monitor shares between its pages, by type.</summary>
         Lantedor.Workspace.SharedComponents.ISharedComponentManager SharedComponents { get; }
+        /// <summary>The number the monitor is selected by (a CCTV keyboard's or a matrix command's); 0 when it has none.</summary>
+        int LogicalId { get; }
+        /// <summary>Raised when the monitor's logical id changes.</summary>
+        event EventHandler LogicalIdChanged;
     }
 }
 
