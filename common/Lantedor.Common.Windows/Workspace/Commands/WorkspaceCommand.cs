@@ -100,6 +100,9 @@ namespace Lantedor.Workspace.Commands
         /// <summary>Runs the command with the given id for the targets the scope names (054's playback controls).</summary>
         void ExecuteCommand(Guid commandId, object parameter, CommandScope scope);
 
+        /// <summary>Runs the command for the given data (a tile's content), which its handlers get as the context.</summary>
+        void ExecuteCommand(Guid commandId, object parameter, object context);
+
         /// <summary>Asks the command's handlers whether it can run; the answer is in the arguments returned.</summary>
         EvaluateCommandEventArgs EvaluateCommand(Guid commandId, object parameter, object context = null);
 

@@ -8,7 +8,10 @@ using System.Windows;
 using Lantedor.Epsilon.ModuleVideo;
 using Lantedor.Media.Video.Decoding;
 using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.Fields;
 using Lantedor.Synergis.Common.Interfaces.Tiles;
+using Lantedor.Synergis.Windows.Data;
+using Lantedor.VideoSurveillance.Common;
 
 namespace Lantedor.Synergis.Tiles.Contents
 {
@@ -155,5 +158,46 @@ namespace Lantedor.Synergis.Tiles.Contents
         public Guid AttachedIncident { get; set; }
 
         public string PlaybackSourceUri { get; set; }
+
+        /// <summary>The content's own fields: what it was built from and what it keeps (selection, archive source).</summary>
+        public FieldsCollection Fields { get; } = new FieldsCollection();
+
+        public T GetValueOrDefault<T>(string name)
+        {
+            return Fields.GetValueOrDefault<T>(name);
+        }
+
+        protected void EnsureFieldValue(string name, object value)
+        {
+            Fields.SetValue(name, value);
+        }
+
+        /// <summary>The lens of the camera (a dewarping lens), once the viewer discovered it.</summary>
+        public ILens VideoLens { get; set; }
+
+        /// <summary>The view window kept by StoreViewWindow, as ratios of the rendering size (null for none).</summary>
+        public Rect? SavedViewWindow => m_savedViewWindow;
+
+        public DigitalPtzCoordinates SavedDigitalPtzCoordinates => m_savedDigitalPtzCoordinates;
+
+        /// <summary>The PTZ auxiliary, pattern, preset and preset tour the widget last chose (-1 for none).</summary>
+        public int PtzAuxiliaryId { get; set; } = -1;
+
+        public int PtzPatternId { get; set; } = -1;
+
+        public int PtzPresetId { get; set; } = -1;
+
+        public int PtzPresetTourId { get; set; } = -1;
+
+        public bool IsSlowMotion => PlaybackSpeed.IsSlowMotion();
+
+        public bool IsForward => PlaybackSpeed.IsForward();
+
+        public bool IsFastForward => PlaybackSpeed.IsFastForward();
+
+        public bool IsFastRewind => PlaybackSpeed.IsFastReverse();
+
+        /// <summary>Whether slow motion can be asked for now (smooth reverse, or not playing backwards).</summary>
+        public bool IsSlowMotionAllowed { get; set; }
     }
 }

@@ -115,24 +115,45 @@ namespace Lantedor.Synergis.Windows.Data
         }
 
         /// <summary>Slower than real time, either way (not paused).</summary>
-        public static bool IsSlowMotion(double speed)
+        public static bool IsSlowMotion(this double speed)
         {
             return speed != 0 && Math.Abs(speed) < 1;
         }
 
-        public static bool IsRewind(double speed)
+        public static bool IsRewind(this double speed)
         {
             return speed < 0;
         }
 
         /// <summary>Faster than real time, forwards.</summary>
-        public static bool IsFastForward(double speed)
+        public static bool IsFastForward(this double speed)
         {
             return speed > 1;
         }
 
+        public static bool IsForward(this double speed)
+        {
+            return speed > 0;
+        }
+
+        /// <summary>Faster than real time, backwards.</summary>
+        public static bool IsFastReverse(this double speed)
+        {
+            return speed < -1;
+        }
+
+        public static bool IsForwardSlowMotion(this double speed)
+        {
+            return speed > 0 && speed < 1;
+        }
+
+        public static bool IsReverseSlowMotion(this double speed)
+        {
+            return speed < 0 && speed > -1;
+        }
+
         /// <summary>Real time, forwards.</summary>
-        public static bool IsPlayingNormally(double speed)
+        public static bool IsPlayingNormally(this double speed)
         {
             return speed == 1;
         }

@@ -20,7 +20,7 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
     public interface IVideoContent : ITileContent, IPlaybackContent
     {
         /// <summary>Gets the size of the video's frames (empty until known).</summary>
-        Size RenderingDimension { get; }
+        Size RenderingDimension { get; set; }
 
         /// <summary>Gets or sets whether the video plays in step with the page's other videos.</summary>
         bool SynchronizeVideo { get; set; }
@@ -147,5 +147,9 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
         string PlaybackSourceUri { get; set; }
         Guid EntityGuid { get; }
         Lantedor.Codec.Dewarping.LensProperties.ViewingMode ViewingMode { get; set; }
+        /// <summary>A field of the content (what it was built from and keeps), or the type's default.</summary>
+        T GetValueOrDefault<T>(string name);
+        bool CanAddBookmark { get; set; }
+        Lantedor.VideoSurveillance.Common.ILens VideoLens { get; set; }
     }
 }

@@ -10,8 +10,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Video
     {
         /// <summary>The blocks the zone covers, row by row (MapWidth blocks a row).</summary>
         BitArray Map { get; set; }
-        uint MapWidth { get; }
-        uint MapHeight { get; }
+        uint MapWidth { get; set; }
+        uint MapHeight { get; set; }
         uint MacroBlockWidth { get; set; }
         uint MacroBlockHeight { get; set; }
         /// <summary>The share of the zone's blocks with motion from which motion is on, and under which it is off.</summary>
