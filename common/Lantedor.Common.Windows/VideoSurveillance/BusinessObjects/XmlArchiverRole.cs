@@ -25,13 +25,5 @@ namespace Lantedor.VideoSurveillance.BusinessObjects
         {
             return (XmlArchiverRole)Deserialize(xml, typeof(XmlArchiverRole));
         }
-
-        public class EncryptionXml
-        {
-            public bool Enabled { get; set; }
-
-            /// <summary>The certificates (as text) the recordings are encrypted for.</summary>
-            public System.Collections.Generic.List<string> EncryptionCertificates { get; set; } = new System.Collections.Generic.List<string>();
-        }
     }
 }
