@@ -4,6 +4,8 @@
 //   <Door Id=".." Name=".." />
 //   <InterfaceModule Id=".." Name=".." UniqueId="V100_1" />
 //   <Credential Id=".." Cardholder=".." UniqueID="12:1001" />
+//   <Device Id=".." Name=".." DeviceType="Output" UniqueId="Output_1_4" />   (listed by its unit's Devices)
+//   <OutputBehavior Id=".." Name=".."><XmlOutputBehavior>..</XmlOutputBehavior></OutputBehavior>
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -32,6 +34,10 @@ namespace Lantedor.Directory.StandIn
                     return new BOInterfaceModule(server, id) { UniqueId = (string)element.Attribute("UniqueId") ?? string.Empty };
                 case EntityType.Credential:
                     return new BOCredential(server, id);
+                case EntityType.Device:
+                    return new BODevice(server, id) { UniqueId = (string)element.Attribute("UniqueId") ?? string.Empty };
+                case EntityType.OutputBehavior:
+                    return new BOOutputBehavior(server, id) { XmlData = element.Elements().Select(e => e.ToString()).FirstOrDefault() };
                 default:
                     return null;
             }
@@ -62,7 +68,7 @@ namespace Lantedor.Directory.StandIn
         public Dictionary<int, UnitStatisticsEntry> Statistics { get; private set; }
 
         // What 040's reports read of a unit: the attributes of the unit's element.
-        public IEnumerable<Guid> Devices => new List<Guid>();
+        public IEnumerable<Guid> Devices => (Attribute("Devices") ?? string.Empty).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Guid.Parse).ToList();
         public int ExtensionType { get { int type; return int.TryParse(Attribute("ExtensionType"), out type) ? type : 0; } }
         public string SpecificExtensionXml => Attribute("SpecificExtensionXml");
         public string Manufacturer => Attribute("Manufacturer");
@@ -167,6 +173,47 @@ namespace Lantedor.Directory.StandIn
         public string UniqueId { get; set; }
 
         /// <summary>The stand-in's modules list no devices.</summary>
-        public IEnumerable<Guid> Devices => new List<Guid>();
+        public IEnumerable<Guid> Devices => (Attribute("Devices") ?? string.Empty).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Guid.Parse).ToList();
+    }
+
+    /// <summary>An input, output or reader of a unit (the unit that lists it in its Devices), as its element gives it.</summary>
+    public class BODevice : BOEntity, IBODevice
+    {
+        private XElement m_extensionXml;
+
+        public BODevice(DirectoryServer server, Guid id)
+            : base(server, id, EntityType.Device)
+        {
+        }
+
+        public new string UniqueId { get; set; }
+
+        public Guid PhysicalParent => Server.FindAll(EntityType.Unit).OfType<BOAccessControlUnit>().FirstOrDefault(u => u.Devices.Contains(EntityGuid))?.EntityGuid ?? Guid.Empty;
+        public DeviceType DeviceType => Attribute("DeviceType") == null ? DeviceType.None : (DeviceType)Enum.Parse(typeof(DeviceType), Attribute("DeviceType"));
+        public string XmlData => Attribute("XmlData");
+        public string PhysicalName => Attribute("PhysicalName") ?? UniqueId;
+        public Guid InterfaceModule => AttributeGuid("InterfaceModule");
+        public bool IsInput => DeviceType == DeviceType.Input;
+        public bool IsOutput => DeviceType == DeviceType.Output;
+        public bool Running => RunningState != RunningState.NotRunning;
+        public Lantedor.IntrusionDetection.Ddk.InputState InputState => Lantedor.IntrusionDetection.Ddk.InputState.Unknown;
+        public Lantedor.IntrusionDetection.Ddk.OutputState OutputState => Lantedor.IntrusionDetection.Ddk.OutputState.Unknown;
+        public int? LogicalID { get { int id; return int.TryParse(Attribute("LogicalID"), out id) ? id : (int?)null; } }
+        public bool IsReadOnly => false;
+
+        public XElement GetExtensionXml() => m_extensionXml;
+
+        public void SetExtensionXml(XElement settings) => m_extensionXml = settings;
+    }
+
+    /// <summary>An output behavior: its XmlOutputBehavior, the element inside the entity's element.</summary>
+    public class BOOutputBehavior : BOEntity, IBOOutputBehavior
+    {
+        public BOOutputBehavior(DirectoryServer server, Guid id)
+            : base(server, id, EntityType.OutputBehavior)
+        {
+        }
+
+        public string XmlData { get; set; }
     }
 }

@@ -159,6 +159,13 @@ namespace Tests.AccessManager
         }
 
         [Fact]
+        public void ATriggerOutputActionPulsesTheUnitsOutputWithTheBehavior()
+        {
+            m_role.Host.Execute("action TriggerOutput Recipient=\"Lobby relay\" GuidPayload=\"Relay pulse\" SourceEvent=CustomEvent");
+            AccessManagerRoleFixture.Until(() => m_role.Controller.Output(4));
+        }
+
+        [Fact]
         public void LockdownOfAllUnitsIsPushedToTheUnitBySynchronization()
         {
             m_role.Host.Execute("LockdownAllUnits true " + AccessManagerRoleFixture.Lobby);

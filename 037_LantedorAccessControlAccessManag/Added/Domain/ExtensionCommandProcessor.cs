@@ -96,7 +96,9 @@ namespace Lantedor.AccessControl.Domain
                     break;
                 case UnitCommand.RunOutputBehavior run:
                     var output = run.Behavior.PulseDuration > TimeSpan.Zero ? Pulse : On;
-                    m_extensions.Connected(unitGuid).SetCommandOutputFunction(OutputIndex(run.Output), output, (int)Math.Ceiling(run.Behavior.PulseDuration.TotalSeconds));
+                    var outputIndex = OutputIndex(run.Output);
+                    var ran = m_extensions.Connected(unitGuid).SetCommandOutputFunction(outputIndex, output, (int)Math.Ceiling(run.Behavior.PulseDuration.TotalSeconds));
+                    m_logger.TraceInformation("Unit {0}: output {1} run with behavior {2} -> {3}", unitGuid, outputIndex, run.Behavior.Name, ran);
                     break;
                 case UnitCommand.FirmwareUpgrade upgrade when upgrade.Firmware != null:
                     using (var firmware = new MemoryStream(upgrade.Firmware))

@@ -216,6 +216,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         VideoStream,
         VirtualCamera,
         VirtualGroup,
+        // Named by 037: the output behavior an output is triggered with (IBOOutputBehavior).
+        OutputBehavior,
     }
 
     /// <summary>

@@ -59,6 +59,12 @@ namespace Lantedor.Synergis.Routables.Actions
                 return new VideoManagement.BlockUnblockVideoAction { ActionType = actionType };
             }
 
+            // The output behavior to trigger an output with is its entity (037 reads it as a GuidAction).
+            if (actionType == ActionType.TriggerOutput)
+            {
+                return new GuidAction { ActionType = actionType };
+            }
+
             if (actionType == ActionType.RefreshRoleStatistics)
             {
                 return new RefreshRoleStatisticsAction { ActionType = actionType };
