@@ -12,6 +12,7 @@ using Lantedor.Platform.Windows.Controls;
 using Lantedor.Synergis.Windows.Data.Layouts;
 using Lantedor.Workspace.Commands;
 using Lantedor.Workspace.Options;
+using RightPane = Lantedor.Epsilon.ModuleAccessControl.Pages.Credential.Management.Panes.RightPane;
 
 namespace Lantedor.Epsilon.ModuleAccessControl.Pages.Credential.Management
 {
