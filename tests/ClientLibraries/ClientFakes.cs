@@ -160,18 +160,24 @@ namespace Tests.ClientLibraries
 
     class FakeAccessPoint : FakeEntity, IBOAccessPoint
     {
-        public Guid Device => Guid.Empty;
+        public Guid Device { get; set; }
 
         public FakeAccessPoint() : base(EntityType.AccessPoint) { }
         public List<Guid> Cameras { get; } = new List<Guid>();
         public void AddCamera(Guid camera) { Cameras.Add(camera); }
         public void RemoveCamera(Guid camera) { Cameras.Remove(camera); }
         public Guid GetParentAPG() => Guid.Empty;
-        public AccessPointType AccessPointType => AccessPointType.Unknown;
-        public AccessPointSide AccessPointSide => AccessPointSide.None;
+        public AccessPointType AccessPointType { get; set; } = AccessPointType.Unknown;
+        public AccessPointSide AccessPointSide { get; set; } = AccessPointSide.None;
         public Guid Area => Guid.Empty;
         public EntityType ParentAccessPointType => EntityType.Door;
-        public int LogicalOrder => 0;
+        public int LogicalOrder { get; set; }
+        public DeviceState DeviceState => DeviceState.Normal;
+        public Guid Door => Guid.Empty;
+        public Guid Elevator => Guid.Empty;
+        public Guid Zone => Guid.Empty;
+        public string XmlData { get; set; }
+        public bool TwoManRuleEnabled { get; set; }
     }
 
     class FakeDoor : FakeEntity, IBODoor

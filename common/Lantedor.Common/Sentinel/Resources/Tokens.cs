@@ -29,5 +29,9 @@ namespace Lantedor.Sentinel.Resources
         TID5303,
         TID5304,
         TID6910,
+        // Named by 039.
+        IDS_DisableSoftwireEngineeringLogsCommandText,
+        IDS_SynergisSupportLogsGroupName,
+        IDS_TaskCardholderAddCredential,
     }
 }

@@ -270,20 +270,31 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     public partial interface IBOAccessPoint : IBOEntity
     {
         /// <summary>The device (a lock output, a reader) the access point is wired to; empty when none.</summary>
-        Guid Device { get; }
+        Guid Device { get; set; }
         /// <summary>The access point group (door, elevator, area) the access point belongs to.</summary>
         Guid GetParentAPG();
         void AddCamera(Guid camera);
         void RemoveCamera(Guid camera);
         // Read by 040's door activity and access rule reports.
-        Lantedor.Synergis.Common.Enumerations.AccessPointType AccessPointType { get; }
-        Lantedor.Synergis.Common.Enumerations.AccessPointSide AccessPointSide { get; }
+        Lantedor.Synergis.Common.Enumerations.AccessPointType AccessPointType { get; set; }
+        Lantedor.Synergis.Common.Enumerations.AccessPointSide AccessPointSide { get; set; }
         /// <summary>The area the access point leads into.</summary>
         Guid Area { get; }
         /// <summary>The access point's place among those of its group (040's troubleshooter filter lists them in it).</summary>
-        int LogicalOrder { get; }
+        int LogicalOrder { get; set; }
         /// <summary>The type of the entity the access point belongs to (a door, an elevator).</summary>
         Lantedor.Synergis.Common.Enumerations.EntityType ParentAccessPointType { get; }
+        // Read and set by 039's door, elevator and zone pages, wizards and contextual actions.
+        /// <summary>The state of the device the access point is wired to.</summary>
+        DeviceState DeviceState { get; }
+        /// <summary>The door, elevator or zone the access point belongs to; empty for the other two.</summary>
+        Guid Door { get; }
+        Guid Elevator { get; }
+        Guid Zone { get; }
+        /// <summary>The access point's settings, as the unit's extension serializes them.</summary>
+        string XmlData { get; set; }
+        /// <summary>Whether two credentials are needed to pass through the access point.</summary>
+        bool TwoManRuleEnabled { get; set; }
     }
 }
 

@@ -31,6 +31,9 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Controls
 
         public event EventHandler FieldValueChanged;
 
+        /// <summary>A typed credential is read through <see cref="CardFormat"/>: this control reads none, so it never raises this.</summary>
+        public event EventHandler<CredentialEntryEventArgs> CredentialRetrieved { add { } remove { } }
+
         public CardEntryControlType OperationMode { get; set; }
 
         public bool ReadOnlyMode { get; set; }

@@ -2,8 +2,12 @@
 // entered or chosen, in the mode its caller sets.
 namespace Lantedor.AccessControl.Interfaces.Services
 {
-    public interface ICredentialEntryControl
+    public interface ICredentialEntryControl : System.IDisposable
     {
         CardEntryControlType OperationMode { get; set; }
+
+        // Named by 039 (the card reader tray, the credential enrolment and the visitor search subscribe to it).
+        /// <summary>Raised with the credential the control read.</summary>
+        event System.EventHandler<CredentialEntryEventArgs> CredentialRetrieved;
     }
 }

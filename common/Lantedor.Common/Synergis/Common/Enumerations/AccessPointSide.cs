@@ -9,5 +9,14 @@ namespace Lantedor.Synergis.Common.Enumerations
         // Named by 040's troubleshooter filter.
         Credential,
         Exit,
+        // Named by 039.
+        A,
+        Alpha,
+        B,
+        Entry,
+        Inside,
+        Omega,
+        Outside,
+        Undefined,
     }
 }

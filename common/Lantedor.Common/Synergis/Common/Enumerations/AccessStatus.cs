@@ -38,5 +38,13 @@ namespace Lantedor.Synergis.Common.Enumerations
         NotYetActivated,
         Overridden,
         RoleOverridden,
+        // Named by 039.
+        Allowed,
+        Block,
+        ExtendedUnlock,
+        Grant,
+        None,
+        RequestToCard,
+        Valid,
     }
 }

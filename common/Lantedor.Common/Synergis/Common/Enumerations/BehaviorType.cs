@@ -4,6 +4,11 @@ namespace Lantedor.Synergis.Common.Enumerations
     public enum BehaviorType
     {
         /// <summary>The door is kept unlocked (for maintenance).</summary>
-        LockOverride
+        LockOverride,
+        // Named by 039.
+        ForceOpenDoor,
+        InterlockArea,
+        UnlockDoorSubject,
+        UnlockForMaintenance,
     }
 }

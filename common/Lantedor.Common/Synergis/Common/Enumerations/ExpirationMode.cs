@@ -4,5 +4,13 @@ namespace Lantedor.Synergis.Common.Enumerations
     public enum ExpirationMode
     {
         None = 0,
+        // Named by 039.
+        Date,
+        Infinite,
+        Never,
+        Period,
+        SelectedDuration,
+        SpecifiedDate,
+        Undefined,
     }
 }

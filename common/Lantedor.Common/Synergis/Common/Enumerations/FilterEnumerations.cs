@@ -21,6 +21,19 @@ namespace Lantedor.Synergis.Common.Enumerations
         Input,
         // Named by 054.
         HID = 200,
+        // Named by 039.
+        AccessPointTypeIO,
+        CabinFloor,
+        DoorPositionSensor,
+        DoorSide,
+        ElevatorPanel,
+        Entry,
+        Exit,
+        InputReader,
+        RequestToExit,
+        RequestToTurnstile,
+        SetPoint,
+        UnlockIntrusionDetection,
     }
 
     /// <summary>Kinds of archiver roles (an ArchiverRole entity's sub type in entity queries).</summary>

@@ -509,6 +509,14 @@ namespace Lantedor.Synergis.Common.Enumerations
         LogicalMonitor,
         VideoServiceExtension,
         WebClientConfiguration,
+        // Named by 039.
+        AccessControlManager,
+        AccessControlUnit,
+        AlarmManager,
+        HID_ASURE_ID,
+        OmnicastExtensionHID,
+        PlanManager,
+        RemoteArea,
     }
 
     /// <summary>User activities that the audit trail can record, each switched on or off in the system configuration.</summary>
@@ -695,6 +703,17 @@ namespace Lantedor.Synergis.Common.Enumerations
         StreamStarted,
         StreamStopped,
         VideoFeedEnded,
+        // Named by 039.
+        AccessDenied,
+        AccessGranted,
+        CustomDoorUnlockedForMaintenanceInitiatedByUser,
+        ExplicitDoorUnlocked,
+        ForcedUnlock,
+        IOZoneActiveOnDisarmedTrouble,
+        IOZoneActiveWithOnInput,
+        ManuallySetToNormal,
+        ManuallySetToSecured,
+        SoftwareEvent,
     }
 
     /// <summary>Lock held on a PTZ camera. Unlocked is the default: a camera nobody holds.</summary>

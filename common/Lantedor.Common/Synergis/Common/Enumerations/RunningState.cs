@@ -16,5 +16,12 @@ namespace Lantedor.Synergis.Common.Enumerations
         RunningWithIssues,
         /// <summary>The entity has no running state (043's status pages show it blank).</summary>
         NotApplicable,
+        // Named by 039.
+        Disabled,
+        Down,
+        Failover,
+        Idle,
+        None,
+        NotActivated,
     }
 }

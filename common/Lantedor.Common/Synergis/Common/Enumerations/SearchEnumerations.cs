@@ -59,6 +59,14 @@ namespace Lantedor.Synergis.Common.Enumerations
         unit,
         // Named by 043: the platform (its own name there), and the owner recorded on an area added by hand.
         SynPath,
+        // Named by 039.
+        Alpha,
+        AutomaticControl,
+        HIDVertX,
+        Softwire,
+        SynergisIPVA,
+        Universal,
+        VertXBadging,
     }
 
     /// <summary>Kinds of devices of a unit.</summary>
@@ -83,6 +91,22 @@ namespace Lantedor.Synergis.Common.Enumerations
         VideoEncoder,
         VideoInput,
         VideoOutput,
+        // Named by 039.
+        DiscretePointLockControl,
+        Door,
+        DoorController,
+        ElevatorRelay,
+        General,
+        InterfaceInput,
+        InterfaceOutput,
+        LocalInput,
+        LocalOutput,
+        Locker,
+        Sensor,
+        Strike,
+        Supervised,
+        VirtualInput,
+        VirtualOutput,
     }
 
     /// <summary>Running states of an entity that an entity query can require on or off.</summary>

@@ -222,5 +222,15 @@ namespace Lantedor.Epsilon.Common.Interfaces.Commands
         public static readonly Guid UnblockVideoRecursive = new Guid("48f5befc-fcb0-4828-bb38-c64d093c1a89");
         public static readonly Guid UnprotectVideoFile = new Guid("d858a9f8-b17a-43d7-964f-db63175289e3");
         public static readonly Guid VideoInformation = new Guid("84de0c6d-4595-42d0-8c85-3a8f814fecc5");
+        // Named by 039 (the access-control module's commands and contextual actions).
+        public static readonly Guid LaunchAccessTroubleshooterTool = new Guid("437574bf-a9e4-4f56-90df-a03ff4a525ec");
+        public static readonly Guid LaunchImportTool = new Guid("c2331e31-69ed-4f0a-ab26-ac69f7c387b2");
+        public static readonly Guid LaunchUnitDiscoveryTool = new Guid("9b2fe7a5-0450-48a3-bed9-c88894613322");
+        public static readonly Guid RemoveShuntDoorReaderIn = new Guid("248ce9ae-82af-4017-b93f-7e96df6b0d10");
+        public static readonly Guid RemoveShuntDoorReaderOut = new Guid("21f250ba-2b5f-4d71-a90a-960c23b25a5d");
+        public static readonly Guid SelectColumns = new Guid("1bc8d8c5-44d1-44e3-99df-0aad45c87a56");
+        public static readonly Guid ShuntDoorReaderIn = new Guid("d7d764f8-8139-4e85-89eb-a19a2584e492");
+        public static readonly Guid ShuntDoorReaderOut = new Guid("186357ac-c6e5-45e9-a289-2e3a9d942514");
+        public static readonly Guid ToggleSelector = new Guid("d7826037-4c5c-429f-af53-b16ae6f946fd");
     }
 }

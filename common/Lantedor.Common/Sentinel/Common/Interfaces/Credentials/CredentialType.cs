@@ -9,5 +9,18 @@ namespace Lantedor.Sentinel.Common.Interfaces.Credentials
         LicensePlate,
         // Named by 040 (the report tasks).
         Undefined,
+        // Named by 039.
+        Card,
+        Password,
+        Pin,
+        Pin_UserName_Password,
+        RandomPin,
+        RequestToCard,
+        Standard,
+        Unknown,
+        UserName_Password,
+        VisitorPin,
+        Wiegand,
+        Yabadge,
     }
 }

@@ -40,6 +40,9 @@ namespace Lantedor.AccessControl.Module.Pages.Neat.EntityConfigBrowser
         /// <summary>The item's entity as the directory holds it; null when it is not loaded.</summary>
         public IBOEntity Entity => Proxy?.EntityManager?.GetEntity<IBOEntity>(Guid);
 
+        /// <summary>The item's entity, under the name the items read it by.</summary>
+        protected IBOEntity m_boEntity => Entity;
+
         public bool IsSelected
         {
             get { return (bool)GetValue(IsSelectedProperty); }

@@ -62,6 +62,90 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Pages.Common.Management
         /// <summary>The commands the page registered, with when they may run.</summary>
         public IEnumerable<CommandBinding> CommandBindings => m_commands.Values;
 
+        /// <summary>Raised when the results were searched again, so that the panes show them anew.</summary>
+        public event EventHandler DataViewRefreshed;
+
+        /// <summary>Raised when the page asks for its editor on an entity (empty for a new one), with the entities it may move to.</summary>
+        public event EventHandler<DetailViewRequestArgs> CreationViewRequested;
+
+        /// <summary>True when the page runs its search again once its editor closes.</summary>
+        public bool ForceFilter { get; set; }
+
+        /// <summary>Searches from the first results on.</summary>
+        public void Search()
+        {
+            Search(true);
+        }
+
+        /// <summary>Lists the one entity alone.</summary>
+        public void Search(Guid entity)
+        {
+            EntityGuidFilter = entity;
+            Search(true);
+        }
+
+        /// <summary>
+        /// Runs the page's report: its query is made, constrained by the page (<see cref="OnReportQuerying"/>), and sent
+        /// for at most the current result count (from <see cref="MaximumResultCount"/> again when <paramref name="restart"/>).
+        /// </summary>
+        public void Search(bool restart)
+        {
+            if (restart)
+                CurrentMaximumResultCount = MaximumResultCount;
+            if (Report == null || Proxy == null)
+                return;
+            Report.Completed -= OnReportCompleted;
+            Report.Completed += OnReportCompleted;
+            Report.MaximumResultCount = CurrentMaximumResultCount;
+            Report.Execute();
+            OnReportQuerying(this, EventArgs.Empty);
+            if (Report.ReportQuery != null)
+                Proxy.ReportManager.BeginReportQuery(Report.ReportQuery, Report.Timeout);
+        }
+
+        /// <summary>Searches again with what is set, keeping the result count.</summary>
+        public void RefreshSearch()
+        {
+            Search(false);
+        }
+
+        /// <summary>Drops the quick search and the single entity, and searches again.</summary>
+        public void ClearSearch()
+        {
+            SearchText = string.Empty;
+            EntityGuidFilter = Guid.Empty;
+            Search(true);
+        }
+
+        /// <summary>Called when the text of the quick search changed.</summary>
+        public virtual void FilterChanged()
+        {
+        }
+
+        /// <summary>Asks the page's commands whether they may run again.</summary>
+        public void UpdateCommandAvailability()
+        {
+            CommandManager.InvalidateRequerySuggested();
+        }
+
+        /// <summary>Drops the entities from the selection (entities deleted from the page).</summary>
+        protected void RemoveEntities(List<Guid> entityGuids)
+        {
+            foreach (Guid guid in entityGuids.ToArray())
+                SelectedEntities.Remove(guid);
+        }
+
+        /// <summary>Asks for the page's editor on the entity, with the entities it may move to.</summary>
+        protected void GoToCreationView(Guid entity, List<Guid> entities)
+        {
+            CreationViewRequested?.Invoke(this, new DetailViewRequestArgs(entity, entities));
+        }
+
+        private void OnReportCompleted(object sender, EventArgs e)
+        {
+            DataViewRefreshed?.Invoke(this, EventArgs.Empty);
+        }
+
         public virtual void Initialize(IWorkspace workspace)
         {
             Workspace = workspace as Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
