@@ -10,7 +10,7 @@ namespace Lantedor.Sentinel.DeviceExtension
     /// new descriptor, which reads the unit's extension XML. An extension registers itself under the
     /// type number its host names (the Directory's units name it).
     /// </summary>
-    public sealed class DeviceExtensionManager
+    public sealed class DeviceExtensionManager : IDeviceExtensionManager
     {
         private readonly Dictionary<int, Func<IDeviceExtensionDescriptor>> m_extensions = new Dictionary<int, Func<IDeviceExtensionDescriptor>>();
 
@@ -48,6 +48,30 @@ namespace Lantedor.Sentinel.DeviceExtension
             if (descriptor == null)
                 throw new ArgumentException("No device extension has type " + extensionType + ".", nameof(extensionType));
             return descriptor;
+        }
+
+        // Written from 039's callers (the manual unit enrolment dialog and wizard page).
+        private readonly Dictionary<int, Func<IManualEnrollmentControl>> m_manualEnrollmentControls = new Dictionary<int, Func<IManualEnrollmentControl>>();
+
+        /// <summary>Registers the control in which a unit of the extension's type is enrolled by hand.</summary>
+        public void RegisterManualEnrollmentControl(int extensionType, Func<IManualEnrollmentControl> createControl)
+        {
+            lock (m_manualEnrollmentControls)
+                m_manualEnrollmentControls[extensionType] = createControl;
+        }
+
+        public IDeviceExtensionDescriptor GetUnitDescriptor(byte unitType)
+        {
+            return GetDescriptor(unitType);
+        }
+
+        public IManualEnrollmentControl GetManualEnrollmentControl(IDeviceExtensionDescriptor descriptor)
+        {
+            Func<IManualEnrollmentControl> create = null;
+            if (descriptor != null)
+                lock (m_manualEnrollmentControls)
+                    m_manualEnrollmentControls.TryGetValue(descriptor.ExtensionType, out create);
+            return create == null ? null : create();
         }
     }
 }
