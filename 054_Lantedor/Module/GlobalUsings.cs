@@ -40,3 +40,5 @@ global using SnapshotFormat = Lantedor.VideoSurveillance.Interfaces.Export.Snaps
 global using StreamCollection = Lantedor.Media.Core.StreamCollection;
 global using VideoContentSerializationData = Lantedor.Epsilon.Common.Interfaces.Serialization.VideoContentSerializationData;
 global using VideoContentSerializationDragDropData = Lantedor.Epsilon.Common.Interfaces.Serialization.VideoContentSerializationDragDropData;
+// The engine's overlay display mode, which the tile content and its controls name from files that do not import it.
+global using OverlayDisplayMode = Lantedor.Media.Core.OverlayDisplayMode;

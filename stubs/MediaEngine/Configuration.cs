@@ -177,47 +177,6 @@ namespace Lantedor.Media
         public override string ToString() => string.Join(", ", (object[])SupportedEncodings) + " every " + MinimumFrameUpdateRate;
     }
 
-    /// <summary>A source recorded video can be played back from: the role or unit that holds it, and its kind.</summary>
-    public class PlaybackSourceSelection
-    {
-        public PlaybackSourceSelection()
-        {
-        }
-
-        public PlaybackSourceSelection(Guid sourceGuid, PlaybackSourceType sourceType)
-        {
-            SourceGuid = sourceGuid;
-            SourceType = sourceType;
-        }
-
-        public Guid SourceGuid { get; set; }
-
-        /// <summary>The same source, under the name the engine's first callers used.</summary>
-        public Guid SourceId
-        {
-            get { return SourceGuid; }
-            set { SourceGuid = value; }
-        }
-
-        public PlaybackSourceType SourceType { get; set; }
-    }
-
-    /// <summary>The kinds of playback sources (the names 054 gives them; their order is the stand-in's).</summary>
-    public enum PlaybackSourceType
-    {
-        Primary,
-        Camera,
-        Archiver,
-        ArchiverIn,
-        ArchiverOut,
-        SecondaryArchiver,
-        Auxiliary,
-        Redirector,
-        Federation,
-        FederationOut,
-        Database,
-    }
-
     /// <summary>Plays a recorded file instead of the camera's streams.</summary>
     public class G64FileFilter
     {

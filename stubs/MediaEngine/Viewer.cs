@@ -463,23 +463,7 @@ namespace Lantedor.Media.Core
         public uint H264VectorWeight { get; set; }
     }
 
-    public enum OverlayDisplayMode
-    {
-        // Named by 054.
-        EventHighlight,
-        FadeIn,
-        FadeOut,
-        Grid,
-    }
-
     public interface IRtpPacketStatusProvider
-    {
-    }
-}
-
-namespace Lantedor.Media.BlockingCamera
-{
-    public class CameraBlockingRange
     {
     }
 }

@@ -27,5 +27,8 @@ namespace Lantedor.Workspace.Interfaces
 
         /// <summary>Processes were added or removed (the user cleared them).</summary>
         event EventHandler<CollectionChangedEventArgs> CollectionChanged;
+
+        /// <summary>Slides a notification in (a snapshot saved: 054's video content).</summary>
+        void Notify(Lantedor.Windows.Controls.SlidingNotificationBase notification);
     }
 }

@@ -396,7 +396,8 @@ namespace Lantedor.Synergis.Tiles.Contents
         public static readonly DependencyProperty IsPausedProperty =
             DependencyProperty.Register(nameof(IsPaused), typeof(bool), typeof(VideoContent), new PropertyMetadata(false));
 
-        private IInstanceLogger m_loggerInstance;
+        /// <summary>The content's logger, created by each constructor.</summary>
+        private IInstanceLogger m_logger;
 
         /// <summary>Set while values sent by the synchronization master are applied, so that no event goes out.</summary>
         private bool m_bSuspendEvents;
@@ -406,9 +407,6 @@ namespace Lantedor.Synergis.Tiles.Contents
 
         /// <summary>The PTZ commands of the content's camera.</summary>
         private PtzVideoContentController m_ptzController;
-
-        /// <summary>The content's logger, created with the content.</summary>
-        private IInstanceLogger m_logger => m_loggerInstance ?? (m_loggerInstance = GlobalLogManager.CreateInstanceLogger(this));
 
         /// <summary>The camera the content shows.</summary>
         public Guid Camera

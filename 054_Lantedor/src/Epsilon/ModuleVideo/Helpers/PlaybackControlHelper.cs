@@ -119,5 +119,10 @@ namespace Lantedor.Epsilon.ModuleVideo.Helpers
                     return PlaybackControlStatesHelper.Stopped;
             }
         }
+
+        /// <summary>
+        /// The speed a key-frame-only playback is raised to before looping: 1x, as the content's own loop command does.
+        /// </summary>
+        public const PlaybackHelper.ePlaybackSpeed KeyFrameSpeed = PlaybackHelper.ePlaybackSpeed.Play1X;
     }
 }

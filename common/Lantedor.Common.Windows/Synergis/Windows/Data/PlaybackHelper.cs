@@ -157,5 +157,82 @@ namespace Lantedor.Synergis.Windows.Data
         {
             return speed == 1;
         }
+
+        // The extremes and steps below are taken among the speeds this helper knows (KnownSpeeds): the callers need only
+        // their order. With the product's table they would be taken among its speeds.
+
+        /// <summary>The next faster known forward speed than the one given (the fastest known when none is faster).</summary>
+        public static ePlaybackSpeed GetNextForwardSpeed(double speed)
+        {
+            return NextKnownSpeed(speed, s => s > 0, (a, b) => a < b);
+        }
+
+        /// <summary>The next faster known backward speed than the one given (the fastest known backward when none is faster).</summary>
+        public static ePlaybackSpeed GetNextReverseSpeed(double speed)
+        {
+            return NextKnownSpeed(speed, s => s < 0, (a, b) => a > b);
+        }
+
+        /// <summary>
+        /// True at a speed where the player shows key frames only. The media engine stand-in plays every frame at every
+        /// speed, so none is key-frame-only; the product's threshold is not in the checkout.
+        /// </summary>
+        public static bool IsKeyFrameOnly(this double speed)
+        {
+            return false;
+        }
+
+        /// <summary>Playing forwards at the fastest known speed.</summary>
+        public static bool IsPlayingForwardMaxSpeed(this double speed)
+        {
+            return speed > 0 && speed == ExtremeKnownSpeed(s => s > 0, Math.Max);
+        }
+
+        /// <summary>Backwards at the fastest known backward speed.</summary>
+        public static bool IsReverseMaxSpeed(this double speed)
+        {
+            return speed < 0 && speed == ExtremeKnownSpeed(s => s < 0, Math.Min);
+        }
+
+        /// <summary>Forwards at the slowest known slow motion.</summary>
+        public static bool IsSlowMotionMaxSpeed(this double speed)
+        {
+            return speed.IsForwardSlowMotion() && speed == ExtremeKnownSpeed(s => s.IsForwardSlowMotion(), Math.Min);
+        }
+
+        /// <summary>Backwards at the slowest known slow motion (no backward slow motion is known: never).</summary>
+        public static bool IsSlowMotionReverseMaxSpeed(this double speed)
+        {
+            return speed.IsReverseSlowMotion() && speed == ExtremeKnownSpeed(s => s.IsReverseSlowMotion(), Math.Max);
+        }
+
+        private static double ExtremeKnownSpeed(Func<double, bool> filter, Func<double, double, double> pick)
+        {
+            double? extreme = null;
+            foreach (double known in KnownSpeeds.Values)
+            {
+                if (filter(known))
+                    extreme = extreme.HasValue ? pick(extreme.Value, known) : known;
+            }
+            return extreme ?? double.NaN;
+        }
+
+        /// <summary>The known speed of the direction closest past the one given, or the farthest one when none is past it.</summary>
+        private static ePlaybackSpeed NextKnownSpeed(double speed, Func<double, bool> direction, Func<double, double, bool> isSlower)
+        {
+            double? next = null;
+            double? farthest = null;
+            foreach (double known in KnownSpeeds.Values)
+            {
+                if (!direction(known))
+                    continue;
+                if (isSlower(speed, known) && (!next.HasValue || isSlower(known, next.Value)))
+                    next = known;
+                if (!farthest.HasValue || isSlower(farthest.Value, known))
+                    farthest = known;
+            }
+            double? result = next ?? farthest;
+            return result.HasValue ? ConvertSpeedToEnumValue(result.Value) : ePlaybackSpeed.Unknown;
+        }
     }
 }

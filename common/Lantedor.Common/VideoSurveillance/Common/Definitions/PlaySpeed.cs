@@ -32,6 +32,17 @@ namespace Lantedor.VideoSurveillance.Common.Definitions
 
         public bool IsForward => RealSpeedValue > 0;
 
+        public bool IsReverse => RealSpeedValue < 0;
+
+        /// <summary>The speed asked for; the stand-in engine plays at the speed asked, so it is the real speed.</summary>
+        public double NominalSpeedValue => RealSpeedValue;
+
+        /// <summary>Slower than real time, either way.</summary>
+        public bool IsSlowMotion => Math.Abs(RealSpeedValue) < 1;
+
+        /// <summary>True when only key frames are shown; the stand-in engine plays every frame at every speed (see PlaybackHelper.IsKeyFrameOnly).</summary>
+        public bool IsKeyFrameOnly => false;
+
         public bool Equals(PlaySpeed other) => !ReferenceEquals(other, null) && other.RealSpeedValue == RealSpeedValue && other.m_isLive == m_isLive;
 
         public override bool Equals(object obj) => Equals(obj as PlaySpeed);

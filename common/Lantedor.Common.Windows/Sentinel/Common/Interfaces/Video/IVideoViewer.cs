@@ -123,5 +123,8 @@ namespace Lantedor.Sentinel.Common.Interfaces.Video
         void ToggleRedirectionStatusOverlay();
         void ToggleDiagnosticTimeline();
         void TriggerEasterEgg();
+
+        /// <summary>The blocked ranges of the camera's video the user may not see (a new list on each read).</summary>
+        List<CameraBlockingRange> BlockCameraRanges { get; }
     }
 }

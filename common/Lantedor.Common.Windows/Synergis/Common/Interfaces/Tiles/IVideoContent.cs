@@ -151,5 +151,23 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
         T GetValueOrDefault<T>(string name);
         bool CanAddBookmark { get; set; }
         Lantedor.VideoSurveillance.Common.ILens VideoLens { get; set; }
+
+        /// <summary>Where the content's recorded video is played back from, or null for the camera's default.</summary>
+        Lantedor.Synergis.Common.Interfaces.Export.IArchiveSource PlaybackSource { get; set; }
+        /// <summary>True when the content's camera is a plug-in's camera.</summary>
+        bool IsPluginCamera { get; }
+        Lantedor.Media.Core.OverlayDisplayMode OverlayDisplayMode { get; set; }
+        /// <summary>The blocked ranges of the camera the user may not see (none while no viewer shows the content).</summary>
+        List<Lantedor.Sentinel.Common.Interfaces.Video.CameraBlockingRange> BlockCameraRanges { get; }
+        /// <summary>Takes the time of the frame shown, and the generation of the stream it came from.</summary>
+        void SetVideoTime(DateTime frameTime, Lantedor.VideoSurveillance.Common.Definitions.Generation generation);
+        /// <summary>True when recording can be started and stopped by hand on the content's camera.</summary>
+        bool CanRecordManually { get; }
+        /// <summary>A snapshot of the video at the size given (the thumbnail size when null).</summary>
+        BitmapSource GetSnapshot(Size? size);
+        /// <summary>Takes the workspace and initializes the content.</summary>
+        void Initialize(Lantedor.Workspace.IWorkspace workspace);
+        /// <summary>The sequential playback the content is a clip of, or null.</summary>
+        ITileContent SequentialPlaybackContent { get; set; }
     }
 }

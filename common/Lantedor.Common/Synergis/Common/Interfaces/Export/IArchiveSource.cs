@@ -1,7 +1,5 @@
 // Written from its callers in 054 (ArchiveSource implements it; the export sequence finds a camera's archive source by
-// its owner or by one of its playback sources; the thumbnail strip reads from one). In the video controls library,
-// which references the media engine whose playback source it names; not in common/Lantedor.Common(.Windows), which
-// do not.
+// its owner or by one of its playback sources; the thumbnail strip reads from one; the video content holds one).
 using System;
 using System.Collections.Generic;
 using Lantedor.Media;
