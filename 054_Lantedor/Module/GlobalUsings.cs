@@ -42,3 +42,5 @@ global using VideoContentSerializationData = Lantedor.Epsilon.Common.Interfaces.
 global using VideoContentSerializationDragDropData = Lantedor.Epsilon.Common.Interfaces.Serialization.VideoContentSerializationDragDropData;
 // The engine's overlay display mode, which the tile content and its controls name from files that do not import it.
 global using OverlayDisplayMode = Lantedor.Media.Core.OverlayDisplayMode;
+// The engine's helper on recorded files' addresses, which 054 names from files that do not import its namespace.
+global using MediaFileHelper = Lantedor.Media.MediaFileHelper;

@@ -177,15 +177,42 @@ namespace Lantedor.Media
         public override string ToString() => string.Join(", ", (object[])SupportedEncodings) + " every " + MinimumFrameUpdateRate;
     }
 
-    /// <summary>Plays a recorded file instead of the camera's streams.</summary>
+    /// <summary>Plays a recorded file instead of the camera's streams (all its collections, or the one given).</summary>
     public class G64FileFilter
     {
-        public G64FileFilter(Lantedor.VideoSurveillance.Interfaces.Video.VideoFile file)
+        public G64FileFilter(Lantedor.Platform.Interfaces.Video.IVideoFile file)
         {
             File = file;
         }
 
-        public Lantedor.VideoSurveillance.Interfaces.Video.VideoFile File { get; }
+        /// <summary>
+        /// The first commit also passes the file with what the engine's own filter takes besides (null and empty
+        /// values at each call: decryption and source choices, which the stand-in does not read).
+        /// </summary>
+        public G64FileFilter(Lantedor.Platform.Interfaces.Video.IVideoFile file, object decryption)
+            : this(file)
+        {
+        }
+
+        public G64FileFilter(Lantedor.Platform.Interfaces.Video.IVideoFile file, object decryption, Guid collection, object source, Guid encoder)
+            : this(file)
+        {
+            Collection = collection;
+        }
+
+        public Lantedor.Platform.Interfaces.Video.IVideoFile File { get; }
+
+        /// <summary>The collection (camera) of a multi-camera archive to play; Guid.Empty for all.</summary>
+        public Guid Collection { get; private set; }
+
+        /// <summary>The stand-in engine decodes no audio, so a file never offers it.</summary>
+        public bool HasAudio => false;
+
+        /// <summary>The same file, narrowed to one collection.</summary>
+        public G64FileFilter WithCollection(Guid collection)
+        {
+            return new G64FileFilter(File) { Collection = collection };
+        }
     }
 
     public class MediaPlayerConfiguration

@@ -104,7 +104,7 @@ namespace Lantedor.Media
         {
             m_configuration = configuration;
             var address = configuration.FileFilter != null
-                ? configuration.FileFilter.File.Path
+                ? configuration.FileFilter.File.FilePath
                 : configuration.Streams.Get(StreamingType.Video, StreamingMode.Unknown).FirstOrDefault();
             try
             {

@@ -68,13 +68,12 @@ namespace Lantedor.Media.Encryption
 {
     public class ProgressUpdateEventArgs : System.EventArgs
     {
-    }
-}
+        public ProgressUpdateEventArgs(int progressPercentage)
+        {
+            ProgressPercentage = progressPercentage;
+        }
 
-namespace Lantedor.Media.Readers
-{
-    public class MediaReader
-    {
+        public int ProgressPercentage { get; }
     }
 }
 
