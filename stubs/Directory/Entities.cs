@@ -137,6 +137,7 @@ namespace Lantedor.Directory.StandIn
             public Guid MasterApplication { get; private set; }
             /// <summary>The file's entities are the Directory's own: none has an external id.</summary>
             public Guid MasterExternalEntity { get { return Guid.Empty; } }
+            public ICollection<Guid> Roles { get { return MasterRole == Guid.Empty ? new List<Guid>() : new List<Guid> { MasterRole }; } }
         }
         public bool Shared { get { return false; } }
         public bool Synchronised { get { return false; } }

@@ -100,6 +100,8 @@ namespace Lantedor.Directory.StandIn
         }
 
         public List<IDigitalZoomPreset> DigitalZoomPresets { get; set; } = new List<IDigitalZoomPreset>();
+        /// <summary>Kept as set (the file names no lens).</summary>
+        public Lantedor.VideoSurveillance.Common.ILens Lens { get; set; }
 
         public PTZCapabilitiesXml PTZCapabilities { get; set; }
         public int PtzProtocol { get; set; }
@@ -168,6 +170,18 @@ namespace Lantedor.Directory.StandIn
         public void RemoveMotionDetectionSchedule(Guid schedule)
         {
             MotionDetections.Remove(schedule);
+        }
+
+        public IDictionary<Guid, Lantedor.Sentinel.Common.XmlBusinessObjects.Video.VideoAttributes> VideoAttributesSchedules { get; } = new Dictionary<Guid, Lantedor.Sentinel.Common.XmlBusinessObjects.Video.VideoAttributes>();
+
+        public void UpdateVideoAttributesSchedule(Guid schedule, Lantedor.Sentinel.Common.XmlBusinessObjects.Video.VideoAttributes attributes)
+        {
+            VideoAttributesSchedules[schedule] = attributes.Clone();
+        }
+
+        public void RemoveVideoAttributesSchedule(Guid schedule)
+        {
+            VideoAttributesSchedules.Remove(schedule);
         }
     }
 

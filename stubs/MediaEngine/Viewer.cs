@@ -506,11 +506,3 @@ namespace Lantedor.Video.IO.FileVersions
     {
     }
 }
-
-namespace Lantedor.Codec.Dewarping.LensProperties
-{
-    public interface ILensConfiguration
-    {
-    }
-}
-

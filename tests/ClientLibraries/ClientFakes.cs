@@ -139,6 +139,7 @@ namespace Tests.ClientLibraries
         public IBlockCameraInfo BlockCameraInfo => null;
         public void Unblock(DateTime start, DateTime end, int userBlockingLevel) { }
         public List<IDigitalZoomPreset> DigitalZoomPresets { get; set; }
+        public Lantedor.VideoSurveillance.Common.ILens Lens { get; set; }
         public Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance.PTZCapabilitiesXml PTZCapabilities { get; set; }
         public int PtzProtocol { get; set; }
         public int PtzAddress { get; set; }

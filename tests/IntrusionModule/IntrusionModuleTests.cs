@@ -67,6 +67,7 @@ namespace Tests.IntrusionModule
         public int Count => 1;
         public Guid MasterApplication => Guid.Empty;
         public Guid MasterExternalEntity => Guid.Empty;
+        public ICollection<Guid> Roles => new List<Guid> { MasterRole };
     }
 
     // A Directory connection that keeps the actions sent through it.

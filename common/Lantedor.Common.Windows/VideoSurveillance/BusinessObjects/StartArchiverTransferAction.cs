@@ -12,5 +12,13 @@ namespace Lantedor.VideoSurveillance.BusinessObjects
         public ArchiverTransferType TransferType { get; set; }
         /// <summary>The roles the action is sent to.</summary>
         public List<Guid> Recipients { get; } = new List<Guid>();
+        /// <summary>The entities the transfer concerns (the sources for a backup, the destination archiver for trickling).</summary>
+        public List<Guid> Entities { get; } = new List<Guid>();
+        /// <summary>The cameras whose video is transferred.</summary>
+        public List<Guid> Sources { get; } = new List<Guid>();
+        /// <summary>The transfer group's configuration XML.</summary>
+        public string Config { get; set; }
+        /// <summary>The name the transfer is shown under.</summary>
+        public string FriendlyName { get; set; }
     }
 }

@@ -164,6 +164,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// <summary>The application (role) that owns the entity, and the entity's id in its external system (043's manual actions).</summary>
         Guid MasterApplication { get; }
         Guid MasterExternalEntity { get; }
+        /// <summary>The roles that own the entity, its master role among them.</summary>
+        System.Collections.Generic.ICollection<Guid> Roles { get; }
     }
 
     public partial interface IBOArea : IBOSupportMaps

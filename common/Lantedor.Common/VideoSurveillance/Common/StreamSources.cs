@@ -43,6 +43,10 @@ namespace Lantedor.VideoSurveillance.Common
 
         /// <summary>The version this platform speaks.</summary>
         public static readonly Version Current = new Version(5, 8, 0, 0);
+
+        /// <summary>Archive transfer between archivers. The version that brought it is not in the checkout: this
+        /// platform's own version, so only a server of this version takes part.</summary>
+        public static readonly Version ArchiveTransfer = Current;
     }
 
     /// <summary>The identity of one recorded stream: collection, encoder, usage, origin, media type and origin type.</summary>

@@ -8,6 +8,17 @@ namespace Lantedor.Synergis.Common.XmlBusinessObjects
     [Serializable]
     public class LensType
     {
+        public LensType()
+        {
+        }
+
+        public LensType(Guid id, string manufacturer, bool onlyAvailableWhenSpecified)
+        {
+            Id = id;
+            Manufacturer = manufacturer;
+            OnlyAvailableWhenSpecified = onlyAvailableWhenSpecified;
+        }
+
         public Guid Id { get; set; }
 
         /// <summary>The lens's maker, as the hardware page shows it.</summary>

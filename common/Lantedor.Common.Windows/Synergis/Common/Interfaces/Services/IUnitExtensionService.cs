@@ -12,5 +12,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Services
 
         /// <summary>The icon of the maker's units (054's enroller shows it beside each unit).</summary>
         System.Windows.Media.ImageSource GetIcon(string manufacturer);
+
+        /// <summary>The extension of this lens type; null when none is installed.</summary>
+        Lantedor.Epsilon.ModuleVideo.Views.ICameraLensExtension GetLensExtension(Guid lensTypeId);
     }
 }

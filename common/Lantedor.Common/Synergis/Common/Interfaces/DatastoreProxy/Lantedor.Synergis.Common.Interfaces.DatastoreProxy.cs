@@ -32,8 +32,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         /// <summary>The cached entity, or null.</summary>
         T GetEntity<T>(Guid entityId) where T : class, IBOEntity;
 
-        /// <summary>The entity with the given data groups loaded, queried when missing; null when it does not exist.</summary>
-        T GetEntity<T>(Guid entityId, EntityType type, ValidFlags flags) where T : class, IBOEntity;
+        /// <summary>The entity with the given data groups loaded (none named: those it has), queried when missing; null
+        /// when it does not exist or is of another type.</summary>
+        T GetEntity<T>(Guid entityId, EntityType type, ValidFlags flags = default(ValidFlags)) where T : class, IBOEntity;
 
         List<Guid> GetEntityList(EntityType type);
 

@@ -81,6 +81,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         void StartPattern(int pattern);
         void StartPresetTour(int presetTour);
         void StopPresetTour();
+        /// <summary>The camera's lens (a dewarped fisheye or panomorph lens); null for a plain lens.</summary>
+        Lantedor.VideoSurveillance.Common.ILens Lens { get; set; }
     }
 
     public partial interface IBOVideoUnit
@@ -151,6 +153,10 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         IDictionary<Guid, IMotionDetection> MotionDetections { get; }
         void UpdateMotionDetectionSchedule(Guid schedule, IMotionDetection motionDetection);
         void RemoveMotionDetectionSchedule(Guid schedule);
+        /// <summary>The picture settings of the encoder, by the schedule they apply in.</summary>
+        IDictionary<Guid, VideoAttributes> VideoAttributesSchedules { get; }
+        void UpdateVideoAttributesSchedule(Guid schedule, VideoAttributes attributes);
+        void RemoveVideoAttributesSchedule(Guid schedule);
     }
 
     public partial interface IBOVideoStream

@@ -1,0 +1,8 @@
+// Written from its callers in 054 (moved here from the media engine stand-in, so that the camera's lens, a Directory
+// entity's member, can hold it).
+namespace Lantedor.Codec.Dewarping.LensProperties
+{
+    public interface ILensConfiguration
+    {
+    }
+}
