@@ -489,11 +489,3 @@ namespace Lantedor.Video.IO.FileVersions
     {
     }
 }
-
-namespace Lantedor.Codec.Dewarping.LensProperties
-{
-    public interface ILensConfiguration
-    {
-    }
-}
-
