@@ -186,5 +186,20 @@ namespace Lantedor.Synergis.Windows.Data.DrillsDown
         {
             return new EntityDrillDownTreeNode(entityGuid, entityType, entityName);
         }
+
+        /// <summary>The category of the roles that own the entity (054's camera drill-down builds its owner nodes there); empty while none is registered.</summary>
+        protected Guid m_guidRoleCategory;
+
+        /// <summary>Text shown beside an entity's node, by entity (054's camera drill-down marks the master owner role).</summary>
+        protected Dictionary<Guid, string> m_nodesAditionnalText = new Dictionary<Guid, string>();
+
+        /// <summary>The partitions in which the logged-on user holds the privilege; none without a workspace.</summary>
+        protected IList<Guid> GetAllowedPartitions(Guid privilege)
+        {
+            ICollection<Guid> partitions = null;
+            if (Workspace != null)
+                Workspace.Privileges.GetPartitionsWithPrivilege(privilege, out partitions);
+            return partitions == null ? new List<Guid>() : new List<Guid>(partitions);
+        }
     }
 }

@@ -19,5 +19,11 @@ namespace Lantedor.Synergis.Windows.Data.DrillsDown
         public Guid EntityGuid { get; private set; }
 
         public EntityType EntityType { get; private set; }
+
+        /// <summary>The node of an entity as 054's drill-downs build it (text first); the proxy is the one the drill-down reads the entity from.</summary>
+        public EntityDrillDownTreeNode(string text, EntityType entityType, Guid entityGuid, Lantedor.Synergis.Common.Interfaces.DatastoreProxy.IDatastoreProxy proxy)
+            : this(entityGuid, entityType, text)
+        {
+        }
     }
 }

@@ -85,5 +85,15 @@ namespace Lantedor.Platform.Windows.Controls
         protected virtual void OnIsOfflineChanged()
         {
         }
+
+        /// <summary>An item that shows the entity's image in the size given (054's tiles and lists).</summary>
+        public EntityItem(IDatastoreProxy proxy, Guid entityGuid, ImageSize imageSize)
+            : this(proxy, entityGuid)
+        {
+            ImageSize = imageSize;
+        }
+
+        /// <summary>The size of the image the item shows.</summary>
+        public ImageSize ImageSize { get; private set; }
     }
 }

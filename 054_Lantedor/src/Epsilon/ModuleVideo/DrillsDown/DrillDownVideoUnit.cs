@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Lantedor.Sentinel.Common.Enumerations;
+using static Lantedor.Sentinel.Common.Enumerations.Images;
 using Lantedor.Platform.Windows.Controls.DrillDown;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Enumerations;

@@ -29,5 +29,11 @@ namespace Lantedor.Synergis.Common.Enumerations
                 ? image
                 : Images.LargeImage.None;
         }
+
+        /// <summary>The [Enumeration] attribute of the enum value, or null (054 calls it on this class, not as an extension).</summary>
+        public static EnumerationAttribute GetEnumerationAttribute(Enum value)
+        {
+            return EnumerationAttributeExtensions.GetEnumerationAttribute(value);
+        }
     }
 }

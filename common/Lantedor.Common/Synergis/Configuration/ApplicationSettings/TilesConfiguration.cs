@@ -6,5 +6,8 @@ namespace Lantedor.Synergis.Configuration.ApplicationSettings
     {
         /// <summary>Gets or sets whether a tile whose content is swapped into another is emptied (else it takes the other's).</summary>
         public bool ClearSwappedTile { get; set; }
+
+        /// <summary>Gets or sets whether an analog monitor tile connects again to the entity it showed (054's analog monitor viewer; on, as the viewer's own default).</summary>
+        public bool ReconnectAnalogMonitor { get; set; } = true;
     }
 }

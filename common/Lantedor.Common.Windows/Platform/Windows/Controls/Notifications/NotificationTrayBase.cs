@@ -6,7 +6,7 @@ using Lantedor.Workspace;
 
 namespace Lantedor.Platform.Windows.Controls.Notifications
 {
-    public abstract class NotificationTrayBase : IDisposable
+    public abstract class NotificationTrayBase : DependencyObject, IDisposable
     {
         /// <summary>True when the tray has something to show.</summary>
         public virtual bool HasNotifications => false;
@@ -49,6 +49,15 @@ namespace Lantedor.Platform.Windows.Controls.Notifications
                 OnWorkspaceInitialized(null);
             else
                 workspace.Initialized += (sender, e) => OnWorkspaceInitialized(e);
+        }
+
+        /// <summary>Raised when the tray's notifications or count changed, so that the tray shows or hides as HasNotifications says.</summary>
+        public event EventHandler VisibilityChanged;
+
+        /// <summary>Tells the tray's host that HasNotifications and the count are to be read again.</summary>
+        protected void RefreshVisibility()
+        {
+            VisibilityChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 }

@@ -7,5 +7,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Contents
     {
         /// <summary>Gets the state of the alarm instance.</summary>
         AlarmContentState State { get; }
+
+        /// <summary>Gets the alarm entity the content shows.</summary>
+        System.Guid EntityGuid { get; }
     }
 }

@@ -4,7 +4,7 @@ using System;
 namespace Lantedor.Synergis.Common.Interfaces.Contents
 {
     /// <summary>A content that shows one entity.</summary>
-    public interface IEntityContent : Lantedor.Synergis.Common.Interfaces.Tiles.ITileContent
+    public interface IEntityContent : Lantedor.Synergis.Common.Interfaces.Tiles.ITileContent, IContent
     {
         Guid EntityGuid { get; }
     }

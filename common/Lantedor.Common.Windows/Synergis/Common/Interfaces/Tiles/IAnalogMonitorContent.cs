@@ -28,5 +28,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
         void ClearSubContents();
 
         void AddEmptySubContent();
+
+        /// <summary>The entity the monitor was last connected to, kept with the tile to connect it again.</summary>
+        Guid ConnectedEntity { get; set; }
     }
 }

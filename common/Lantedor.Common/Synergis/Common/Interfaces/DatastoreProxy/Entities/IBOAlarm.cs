@@ -13,6 +13,11 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         List<Guid> AttachedEntities { get; }
 
         List<AlarmRecipient> Recipients { get; }
+
+        /// <summary>How the alarm's video shows when it comes in (054's tile video preview).</summary>
+        Lantedor.Synergis.Common.Config.Enumerations.AlarmVideoMode DefaultVideoMode { get; }
+
+        Lantedor.Synergis.Common.Config.Enumerations.TileVideoPreviewInfo TileVideoPreviewInfo { get; }
     }
 
     /// <summary>A user or user group the alarm is sent to.</summary>
