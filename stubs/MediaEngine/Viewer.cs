@@ -477,13 +477,6 @@ namespace Lantedor.Media.Core
     }
 }
 
-namespace Lantedor.Media.BlockingCamera
-{
-    public class CameraBlockingRange
-    {
-    }
-}
-
 namespace Lantedor.Media.Rendering.Engine
 {
     public class ViewboxCompositor

@@ -20,6 +20,12 @@ namespace Lantedor.Synergis.Tiles.Contents
 
         public Lantedor.Workspace.IWorkspace Workspace { get; private set; }
 
+        /// <summary>The Directory connection of the workspace, once initialized (054's sequential playback reads the incident through it).</summary>
+        protected Lantedor.Synergis.Common.Interfaces.DatastoreProxy.IDatastoreProxy Proxy
+        {
+            get { return (Workspace as Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace)?.Proxy; }
+        }
+
         public string Title { get; set; }
 
         public string FullPathTitle { get; set; }

@@ -184,7 +184,16 @@ namespace Lantedor.Synergis.Tiles.Contents
             int index = m_contents.IndexOf(Current);
             clone.Current = index >= 0 ? clone.m_contents[index] : clone.m_contents.FirstOrDefault();
             CloneCore(clone);
-            clone.Initialize(Workspace);
+            // The clone keeps the title CloneCore gave it while it initializes (IsCloning).
+            clone.IsCloning = true;
+            try
+            {
+                clone.Initialize(Workspace);
+            }
+            finally
+            {
+                clone.IsCloning = false;
+            }
             return clone;
         }
 
@@ -215,6 +224,20 @@ namespace Lantedor.Synergis.Tiles.Contents
         protected Lantedor.Synergis.Common.Interfaces.DatastoreProxy.IDatastoreProxy Proxy
         {
             get { return (Workspace as Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace)?.Proxy; }
+        }
+
+        /// <summary>True while the group is initialized as the clone of another (Clone).</summary>
+        protected bool IsCloning { get; private set; }
+
+        /// <summary>Takes the name of the entity as the group's title (054's and 039's groups); the title stays without a Directory or entity.</summary>
+        protected void ExtractGenericTitle(Guid entityGuid)
+        {
+            var entity = Proxy != null && Proxy.EntityManager != null && entityGuid != Guid.Empty ? Proxy.EntityManager.GetEntity<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOEntity>(entityGuid) : null;
+            if (entity != null)
+            {
+                Title = entity.Name;
+                FullPathTitle = entity.Name;
+            }
         }
 
         /// <summary>Sets up the group's state; called by Initialize.</summary>

@@ -44,6 +44,9 @@ namespace Lantedor.Platform.Reporting.SystemStatus.Providers
 
         public SystemStatusFilter Filter { get; } = new SystemStatusFilter();
 
+        /// <summary>The rows the user selected on the page (the page keeps them); 054's contextual actions act on them.</summary>
+        public List<DataRow> SelectedEntities { get; } = new List<DataRow>();
+
         /// <summary>The entity changes the page asks the Directory to tell of.</summary>
         public List<AppFilter> AppFilters { get; } = new List<AppFilter>();
 

@@ -59,10 +59,10 @@ namespace Lantedor.Workspace
 namespace Lantedor.Epsilon.Common.Interfaces.Workspace
 {
     /// <summary>The workspace with its Directory connection, user privileges and monitors.</summary>
-    public interface IWorkspace : Lantedor.Workspace.IWorkspace
+    public interface IWorkspace : Lantedor.Workspace.IWorkspace, Lantedor.Synergis.Common.Interfaces.IApplicationAware
     {
         IDatastoreProxy Proxy { get; }
-        ApplicationType ApplicationType { get; }
+        new ApplicationType ApplicationType { get; }
         IPrivileges Privileges { get; }
         event EventHandler IsMultipleMonitorPropertyChanged;
         /// <summary>Raised when the workspace has logged on to a Directory.</summary>

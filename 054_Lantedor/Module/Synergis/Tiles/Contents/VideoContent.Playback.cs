@@ -199,5 +199,97 @@ namespace Lantedor.Synergis.Tiles.Contents
 
         /// <summary>Whether slow motion can be asked for now (smooth reverse, or not playing backwards).</summary>
         public bool IsSlowMotionAllowed { get; set; }
+
+        // Appended for the first commit's VideoContent files (Synergis/Tiles/Contents), which read them.
+
+        /// <summary>The snapshot file extension when the vault options name no format (JPEG).</summary>
+        private const string DefaultExtension = ".jpg";
+
+        /// <summary>A snapshot's width when no size is asked for: the thumbnail service's default thumbnail width.</summary>
+        private const int MaxThumbnailWidth = 320;
+
+        /// <summary>The view window of no zoom.</summary>
+        private static readonly Rect ZeroRect = new Rect(0, 0, 0, 0);
+
+        /// <summary>The id under which a linked tile sends its video time (ApplyRemoteValueOverride). The product's id is
+        /// not in the checkout: this one only has to differ from the other property ids.</summary>
+        private static readonly Guid VideoTimePropertyId = new Guid("5d0f4c1e-7a3b-4e52-9c61-2b8d7e0a4f13");
+
+        /// <summary>The workspace with its Directory connection and privileges (the workspace a content is initialized with).</summary>
+        public new Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace Workspace => base.Workspace as Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
+
+        /// <summary>The archive (role, agent or camera) the saved content played back from; Guid.Empty for none.</summary>
+        private Guid m_archiveSourceId;
+
+        /// <summary>Whether the content listened before it stopped listening (restored when it may listen again).</summary>
+        private bool m_wasListening;
+
+        /// <summary>True while StreamDimensionChanged runs.</summary>
+        private bool m_isDuringStreamDimensionChanged;
+
+        /// <summary>True while the video time is set from a frame of another generation than the last one (SetVideoTime).</summary>
+        private bool m_generationChanged;
+
+        private Lantedor.VideoSurveillance.Common.Definitions.Generation m_previousGeneration;
+
+        /// <summary>The background process notifications (snapshot saved), from the workspace's services.</summary>
+        private IBackgroundProcessNotificationService m_notificationService;
+
+        /// <summary>The playback sequences the viewer found (HasVideo).</summary>
+        private List<IDateTimeRange> m_sequenceList => PlaybackSequenceList;
+
+        /// <summary>The position playback was at when the content went live (playback resumes there).</summary>
+        private DateTime LastPlaybackTime { get; set; }
+
+        /// <summary>How long the content shows in a sequence.</summary>
+        public TimeSpan DwellTime { get; set; }
+
+        /// <summary>The network the workstation streams through (the network options').</summary>
+        public Guid ClientNetwork { get; set; }
+
+        /// <summary>True when the user may see the stream status (privilege, or a content without a camera).</summary>
+        public bool CanShowStreamStatus { get; set; }
+
+        /// <summary>True while the workspace is logged on to a Directory.</summary>
+        public bool IsConnected => Workspace != null && Workspace.IsConnected;
+
+        /// <summary>The ranges of blocked video the user may not see, as the viewer has them; none without a viewer.</summary>
+        public List<Lantedor.Sentinel.Common.Interfaces.Video.CameraBlockingRange> BlockCameraRanges
+            => VideoViewer != null ? VideoViewer.BlockCameraRanges : new List<Lantedor.Sentinel.Common.Interfaces.Video.CameraBlockingRange>();
+
+        /// <summary>Raised when a command ran on the content, for linked tiles to repeat it.</summary>
+        public event EventHandler<Lantedor.Synergis.Common.Interfaces.Remoting.CommandExecutedEventArgs> CommandExecuted;
+
+        protected void OnCommandExecuted(object sender, Lantedor.Synergis.Common.Interfaces.Remoting.CommandExecutedEventArgs args)
+        {
+            CommandExecuted?.Invoke(sender, args);
+        }
+
+        /// <summary>The sequential playback of an incident the content plays a clip of, or null.</summary>
+        public SequentialPlaybackContent SequentialPlaybackContent { get; set; }
+
+        ITileContent IVideoContent.SequentialPlaybackContent
+        {
+            get { return SequentialPlaybackContent; }
+            set { SequentialPlaybackContent = value as SequentialPlaybackContent; }
+        }
+
+        /// <summary>True when the content keeps a field of this name (Fields).</summary>
+        public bool Contains(string name)
+        {
+            return Fields.Contains(name);
+        }
+
+        /// <summary>The value of the content's field of this name (Fields), or null.</summary>
+        public object this[string name]
+        {
+            get { return Fields.GetValueOrDefault<object>(name); }
+        }
+
+        /// <summary>The value of the content's field of this name (Fields), or the default given when it has none.</summary>
+        public T GetValueOrDefault<T>(string name, T defaultValue)
+        {
+            return Fields.GetValueOrDefault(name, defaultValue);
+        }
     }
 }

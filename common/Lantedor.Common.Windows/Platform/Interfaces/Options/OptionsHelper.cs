@@ -10,7 +10,7 @@ namespace Lantedor.Platform.Interfaces.Options
         public const string NetworkOptionsName = "Network";
 
         /// <summary>The workstation's network options, or null when no module registered them.</summary>
-        public static NetworkOptions GetCurrentNetworkOptions(Lantedor.Workspace.IWorkspace workspace)
+        public static NetworkOption GetCurrentNetworkOptions(Lantedor.Workspace.IWorkspace workspace)
         {
             var extension = workspace?.Options?[NetworkOptionsName];
             if (extension == null)
@@ -18,12 +18,12 @@ namespace Lantedor.Platform.Interfaces.Options
                 return null;
             }
             object network = extension["ClientNetwork"];
-            return new NetworkOptions { ClientNetwork = network is Guid ? (Guid)network : Guid.Empty };
+            return new NetworkOption { ClientNetwork = network is Guid ? (Guid)network : Guid.Empty };
         }
     }
 
-    /// <summary>The network the workstation streams through.</summary>
-    public class NetworkOptions
+    /// <summary>The network the workstation streams through (named NetworkOption where 054 declares its variables).</summary>
+    public class NetworkOption
     {
         public Guid ClientNetwork { get; set; }
     }

@@ -19,5 +19,8 @@ namespace Lantedor.VideoSurveillance.Interfaces.Cctv
         void DisconnectKeyboard();
 
         bool SendDataToProtocol(string dataInHexa);
+
+        /// <summary>Takes what the tile of a monitor shows (a workstation's current tile context) as the keyboard's context.</summary>
+        void UpdateTileContext(Guid applicationGuid, int monitorId, int tileId, int contentId, Lantedor.Synergis.Common.Enumerations.EntityType contentEntityType, int numberOfTiles, Lantedor.Sentinel.Common.Config.Enumerations.VideoMode videoMode);
     }
 }

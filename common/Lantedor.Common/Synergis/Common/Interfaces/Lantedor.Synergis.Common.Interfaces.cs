@@ -15,8 +15,16 @@ namespace Lantedor.Synergis.Common.Interfaces
             KeepFormat = keepFormat;
         }
 
+        /// <summary>A time value shown in the time zone of this id (054's snapshot audit, in the camera's zone).</summary>
+        public Parameter(object value, bool keepFormat, string timeZoneId)
+            : this(value, keepFormat)
+        {
+            TimeZoneId = timeZoneId;
+        }
+
         public object Value { get; private set; }
         public bool KeepFormat { get; private set; }
+        public string TimeZoneId { get; private set; }
 
         /// <summary>The value as text (040's credential request history shows the request's reason by it).</summary>
         public string ParameterValue

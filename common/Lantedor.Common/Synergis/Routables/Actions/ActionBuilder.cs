@@ -13,9 +13,14 @@ namespace Lantedor.Synergis.Routables.Actions
                 return null;
             }
 
-            if (actionType == ActionType.UpdateCurrentTileContext)
+            if (actionType == ActionType.UpdateCurrentTileContext || actionType == ActionType.UpdateCurrentTileContextOnServerAdmin)
             {
                 return new Application.UpdateCurrentTileContextAction { ActionType = actionType };
+            }
+
+            if (actionType == ActionType.AnswerCameraList)
+            {
+                return new Application.AnswerCameraListAction { ActionType = actionType };
             }
 
             if (actionType == ActionType.MatrixCommand)

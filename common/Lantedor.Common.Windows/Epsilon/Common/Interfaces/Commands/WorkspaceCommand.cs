@@ -82,5 +82,12 @@ namespace Lantedor.Epsilon.Common.Interfaces.Commands
                 return Lantedor.Sentinel.Resources.TLanguage.GetString(id);
             }
         }
+
+        /// <summary>A command of a workspace given as the client workspace (054's commands); the workspace the host
+        /// creates commands with is the connected one, which it keeps.</summary>
+        protected WorkspaceCommand(Lantedor.Workspace.IWorkspace workspace)
+            : this(workspace as Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace)
+        {
+        }
     }
 }

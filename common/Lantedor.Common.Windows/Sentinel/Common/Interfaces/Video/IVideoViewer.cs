@@ -123,5 +123,8 @@ namespace Lantedor.Sentinel.Common.Interfaces.Video
         void ToggleRedirectionStatusOverlay();
         void ToggleDiagnosticTimeline();
         void TriggerEasterEgg();
+
+        /// <summary>The ranges of the camera's blocked video that the user may not see (054's video content checks them).</summary>
+        List<CameraBlockingRange> BlockCameraRanges { get; }
     }
 }

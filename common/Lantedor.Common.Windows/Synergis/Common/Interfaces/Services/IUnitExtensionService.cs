@@ -1,5 +1,6 @@
 // Written from its callers in 039, 043 and 054 (the unit extensions the client knows, by id).
 using System;
+using System.Collections.Generic;
 using Lantedor.Synergis.Common.Interfaces.Unit;
 
 namespace Lantedor.Synergis.Common.Interfaces.Services
@@ -12,5 +13,11 @@ namespace Lantedor.Synergis.Common.Interfaces.Services
 
         /// <summary>The icon of the maker's units (054's enroller shows it beside each unit).</summary>
         System.Windows.Media.ImageSource GetIcon(string manufacturer);
+
+        /// <summary>Pings the units (054's ping contextual action).</summary>
+        void Ping(List<Guid> units);
+
+        /// <summary>Runs a network trace to the units (054's network trace contextual action).</summary>
+        void NetworkTrace(List<Guid> units);
     }
 }

@@ -151,5 +151,9 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
         T GetValueOrDefault<T>(string name);
         bool CanAddBookmark { get; set; }
         Lantedor.VideoSurveillance.Common.ILens VideoLens { get; set; }
+        /// <summary>Initializes the content with the workspace (054's sequential playback prepares its clips so).</summary>
+        void Initialize(Lantedor.Workspace.IWorkspace workspace);
+        /// <summary>The sequential playback of an incident the content plays a clip of, or null.</summary>
+        ITileContent SequentialPlaybackContent { get; set; }
     }
 }

@@ -39,5 +39,18 @@ namespace Lantedor.Platform.Common.Core.Actions
             action.InsertList.Add(activityTrailInfo);
             return action;
         }
+
+        /// <summary>The trail entry of an activity of the proxy's user on the entity (054's snapshot and unit audits).</summary>
+        public static ActivityTrailInfo BuildActivityTrailInfo(IDatastoreProxy proxy, ActivityType activityType, Guid impactedEntityId, IDescriptionHelper description)
+        {
+            return BuildActivityTrailInfo(proxy, activityType, proxy.CurrentUserGuid, impactedEntityId, description as DescriptionHelper);
+        }
+
+        public static InsertActivityTrailsAction CreateActionInsertActivityTrails(IDatastoreProxy proxy, System.Collections.Generic.IEnumerable<ActivityTrailInfo> activityTrailInfos)
+        {
+            var action = new InsertActivityTrailsAction();
+            action.InsertList.AddRange(activityTrailInfos);
+            return action;
+        }
     }
 }

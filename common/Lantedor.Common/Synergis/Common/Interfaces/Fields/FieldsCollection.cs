@@ -67,5 +67,11 @@ namespace Lantedor.Synergis.Common.Interfaces.Fields
         {
             SetValue(name, value);
         }
+
+        /// <summary>The value of the field of this name converted to T; the default given when it has none (054's video contents).</summary>
+        public T GetValueOrDefault<T>(string name, T defaultValue)
+        {
+            return Contains(name) && m_values[name] != null ? GetValueOrDefault<T>(name) : defaultValue;
+        }
     }
 }

@@ -22,5 +22,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 
         /// <summary>The preset or pattern number of the command.</summary>
         public int CommandNumber { get; set; }
+
+        /// <summary>The seconds the entity shows before the next (054's sequence content).</summary>
+        public int Dwell { get; set; }
     }
 }
