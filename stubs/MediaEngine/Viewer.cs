@@ -463,15 +463,6 @@ namespace Lantedor.Media.Core
         public uint H264VectorWeight { get; set; }
     }
 
-    public enum OverlayDisplayMode
-    {
-        // Named by 054.
-        EventHighlight,
-        FadeIn,
-        FadeOut,
-        Grid,
-    }
-
     public interface IRtpPacketStatusProvider
     {
     }

@@ -124,7 +124,7 @@ namespace Lantedor.Sentinel.Common.Interfaces.Video
         void ToggleDiagnosticTimeline();
         void TriggerEasterEgg();
 
-        /// <summary>The ranges of the camera's blocked video that the user may not see (054's video content checks them).</summary>
+        /// <summary>The blocked ranges of the camera's video the user may not see (a new list on each read).</summary>
         List<CameraBlockingRange> BlockCameraRanges { get; }
     }
 }
