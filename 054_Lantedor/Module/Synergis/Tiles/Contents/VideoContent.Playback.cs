@@ -199,5 +199,28 @@ namespace Lantedor.Synergis.Tiles.Contents
 
         /// <summary>Whether slow motion can be asked for now (smooth reverse, or not playing backwards).</summary>
         public bool IsSlowMotionAllowed { get; set; }
+
+        // Appended for the first commit's VideoContent files (Synergis/Tiles/Contents), which read them.
+
+        /// <summary>The network the workstation streams through (the network options').</summary>
+        public Guid ClientNetwork { get; set; }
+
+        /// <summary>True when the content keeps a field of this name (Fields).</summary>
+        public bool Contains(string name)
+        {
+            return Fields.Contains(name);
+        }
+
+        /// <summary>The value of the content's field of this name (Fields), or null.</summary>
+        public object this[string name]
+        {
+            get { return Fields.GetValueOrDefault<object>(name); }
+        }
+
+        /// <summary>The value of the content's field of this name (Fields), or the default given when it has none.</summary>
+        public T GetValueOrDefault<T>(string name, T defaultValue)
+        {
+            return Fields.GetValueOrDefault(name, defaultValue);
+        }
     }
 }
