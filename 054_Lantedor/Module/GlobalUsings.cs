@@ -40,3 +40,7 @@ global using SnapshotFormat = Lantedor.VideoSurveillance.Interfaces.Export.Snaps
 global using StreamCollection = Lantedor.Media.Core.StreamCollection;
 global using VideoContentSerializationData = Lantedor.Epsilon.Common.Interfaces.Serialization.VideoContentSerializationData;
 global using VideoContentSerializationDragDropData = Lantedor.Epsilon.Common.Interfaces.Serialization.VideoContentSerializationDragDropData;
+// IPTZCapabilities is what the cameras' PTZ capabilities are read as: the one type that holds them is the XML business object.
+global using IPTZCapabilities = Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance.PTZCapabilitiesXml;
+global using WorkspaceMessageBox = Lantedor.Platform.Windows.Controls.WorkspaceMessageBox;
+global using NetworkOption = Lantedor.Platform.Interfaces.Options.NetworkOptions;

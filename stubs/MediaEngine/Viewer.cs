@@ -68,13 +68,63 @@ namespace Lantedor.Media.Encryption
 {
     public class ProgressUpdateEventArgs : System.EventArgs
     {
+        public ProgressUpdateEventArgs(int progressPercentage)
+        {
+            ProgressPercentage = progressPercentage;
+        }
+
+        public int ProgressPercentage { get; }
     }
 }
 
 namespace Lantedor.Media.Readers
 {
-    public class MediaReader
+    /// <summary>
+    /// Stand-in for the engine's reader of a recorded file. A file's watermark is checked by the engine against the
+    /// signature the archiver wrote; the file formats here keep no watermark (see Lantedor.Video.IO), so the
+    /// validation ends in an error, which the vault shows as a failed validation.
+    /// </summary>
+    public class MediaReader : System.IDisposable
     {
+        public MediaReader(Lantedor.Media.G64FileFilter filter)
+        {
+            Filter = filter;
+        }
+
+        public Lantedor.Media.G64FileFilter Filter { get; }
+
+        /// <summary>The validation's progress; never raised, no validation runs here.</summary>
+        public event System.EventHandler<Lantedor.Media.Encryption.ProgressUpdateEventArgs> WatermarkValidationProgressUpdated;
+
+        public System.IAsyncResult BeginWatermarkValidation(System.AsyncCallback callback, object state, int timeout)
+        {
+            var validation = new System.Threading.Tasks.TaskCompletionSource<WatermarkValidationResults>(state);
+            validation.SetException(new System.NotSupportedException("The media engine that validates watermarks is not part of this build."));
+            callback?.Invoke(validation.Task);
+            return validation.Task;
+        }
+
+        /// <summary>The validation's result; throws the error that ended it.</summary>
+        public WatermarkValidationResults EndWatermarkValidation(System.IAsyncResult result)
+        {
+            return ((System.Threading.Tasks.Task<WatermarkValidationResults>)result).GetAwaiter().GetResult();
+        }
+
+        public void AbortWatermarkValidation()
+        {
+        }
+
+        public void Dispose()
+        {
+            WatermarkValidationProgressUpdated = null;
+        }
+    }
+
+    /// <summary>A watermark validation's result: whether the whole file is valid, else up to when (UTC).</summary>
+    public class WatermarkValidationResults
+    {
+        public bool ValidationSuccess { get; set; }
+        public System.DateTime ValidUpTo { get; set; }
     }
 }
 

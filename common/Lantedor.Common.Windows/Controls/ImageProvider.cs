@@ -50,5 +50,28 @@ namespace Lantedor.Sentinel.Resources
                 return null;
             }
         }
+
+        /// <summary>The image as a WPF image source (as GetImageSource).</summary>
+        public static BitmapSource GetImageSourceWPF(Enum image)
+        {
+            return GetImageSource(image);
+        }
+
+        /// <summary>The image as a drawing image (the vault's item pictures), or null when there is none.</summary>
+        public static System.Drawing.Image GetImage(Enum image)
+        {
+            string uri = GetImageUriString(image);
+            if (uri == null)
+                return null;
+            try
+            {
+                var resource = System.Windows.Application.GetResourceStream(new Uri(uri, UriKind.Absolute));
+                return resource == null ? null : new System.Drawing.Bitmap(resource.Stream);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
     }
 }

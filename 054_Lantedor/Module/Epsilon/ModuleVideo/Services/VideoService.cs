@@ -292,5 +292,11 @@ namespace Lantedor.Epsilon.ModuleVideo.Services
             }
             return true;
         }
+
+        /// <summary>An encryption status's text: the texts are not in the checkout (no resource id names them), so the status's own name.</summary>
+        public static string GetVideoEncryptionStatusString(VideoEncryptionStatus status)
+        {
+            return status.ToString();
+        }
     }
 }

@@ -267,7 +267,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Conversion
         /// <summary>
         /// Maps each state to its localized text.
         /// </summary>
-        private static string GetVideoConversionStateString(VideoConversionState state)
+        internal static string GetVideoConversionStateString(VideoConversionState state)
         {
             string converionStateString;
             switch (state)

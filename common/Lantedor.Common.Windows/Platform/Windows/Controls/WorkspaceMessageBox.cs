@@ -11,5 +11,11 @@ namespace Lantedor.Platform.Windows.Controls
         {
             return EmoMessageBox.Show(message, details, yesText, noText, EmoMessageBoxImage.Question, EmoMessageBoxInput.No);
         }
+
+        /// <summary>Shows a message with a single close button, titled by the caption (054's vault).</summary>
+        public static EmoMessageBoxResult Show(string message, string details, string caption, EmoMessageBoxImage image)
+        {
+            return EmoMessageBox.Show(message, details, caption, image);
+        }
     }
 }

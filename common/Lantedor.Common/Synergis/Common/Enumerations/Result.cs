@@ -9,5 +9,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         Failure,
         Error,
         Failed = Failure,
+        // Named by 054 (archive transfer, export notification).
+        Fail = Failure,
+        PartialSuccess = Error + 1,
     }
 }

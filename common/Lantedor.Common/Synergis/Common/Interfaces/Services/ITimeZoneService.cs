@@ -21,5 +21,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Services
 
         /// <summary>The UTC time in the zone.</summary>
         DateTime ConvertTimeToLocal(DateTime dateTime, TimeZoneInfo timeZone);
+
+        /// <summary>The time of the zone in UTC.</summary>
+        DateTime ConvertTimeToUTC(DateTime dateTime, TimeZoneInfo timeZone);
     }
 }

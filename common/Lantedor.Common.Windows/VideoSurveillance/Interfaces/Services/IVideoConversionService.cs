@@ -40,5 +40,8 @@ namespace Lantedor.VideoSurveillance.Interfaces.Services
 
         /// <summary>Shows the conversions of the session.</summary>
         void ShowConversionDialog();
+
+        /// <summary>A new control choosing the conversion's format and options.</summary>
+        Lantedor.Epsilon.ModuleVideo.Conversion.IVideoConversionSettingsCtl GetConversionSettingsCtl();
     }
 }
