@@ -17,3 +17,5 @@ global using EventUpdateData = Lantedor.Synergis.Routables.Events.EventUpdateDat
 global using CopyConfigProviderAttribute = Lantedor.Synergis.Windows.Data.CopyConfig.CopyConfigProviderAttribute;
 global using AppFilter = Lantedor.Synergis.Common.Interfaces.DatastoreProxy.AppFilter;
 global using TEventFilter = Lantedor.Synergis.Common.Interfaces.DatastoreProxy.TEventFilter;
+// The cardholder picture converter the management panes name without importing its namespace (050 declares it).
+global using CardholderRowToImageConverter = Lantedor.Synergis.Windows.Data.Converters.CardholderRowToImageConverter;

@@ -25,6 +25,12 @@ namespace Lantedor.Synergis.Reporting
         /// <summary>The rows received so far.</summary>
         public DataTable Data { get; private set; }
 
+        /// <summary>The view the rows are shown through (the one a list bound to the rows moves its current row in).</summary>
+        public ICollectionView DataView
+        {
+            get { return System.Windows.Data.CollectionViewSource.GetDefaultView(Data.DefaultView); }
+        }
+
         /// <summary>The number of rows received so far.</summary>
         public int Count
         {

@@ -25,9 +25,15 @@ namespace Lantedor.Synergis.Reporting.Controls
         public event EventHandler ColumnsSelectionChanged;
         public event EventHandler ListSorted;
 
-        /// <summary>Shows one column per displayable, visible field of the report, in the fields' order.</summary>
+        /// <summary>The fields the list was given, the shown ones and the others.</summary>
+        public IFieldCollection AvailableFields { get; private set; }
+
+        /// <summary>Shows one column per displayable, visible field of the report, in the order and visibility the page was saved with.</summary>
         public void InitializeFields(FieldLayout page, IFieldCollection fields)
         {
+            if (page != null && page.ResultFields != null)
+                fields.Synchronize(page.ResultFields);
+            AvailableFields = fields;
             var view = new GridView();
             foreach (IField field in fields)
             {

@@ -1,9 +1,11 @@
 // Written from its subclass in 048 (TileLayout).
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Windows;
 using Lantedor.Epsilon.Common.Interfaces.Pages;
 using Lantedor.Synergis.Common.Interfaces.Remoting;
+using Lantedor.Synergis.Common.Interfaces.Reporting;
 using Lantedor.Synergis.Common.Interfaces.Tiles;
 
 namespace Lantedor.Synergis.Windows.Data.Layouts
@@ -36,6 +38,20 @@ namespace Lantedor.Synergis.Windows.Data.Layouts
         {
             get { return (double)GetValue(SelectorPaneWidthProperty); }
             set { SetValue(SelectorPaneWidthProperty, value); }
+        }
+
+        /// <summary>The result columns the page was last laid out with, in their order and visibility (039's management pages); null until set.</summary>
+        public IList<IField> ResultFields { get; private set; }
+
+        /// <summary>The sort of the page's result, with <see cref="ResultFields"/>.</summary>
+        public IList<SortDescription> ResultSortDescriptions { get; private set; }
+
+        /// <summary>Keeps the result columns and sort the user set, for the page to be saved with.</summary>
+        public void UpdateFields(IEnumerable<IField> fields, IEnumerable<SortDescription> sortDescriptions)
+        {
+            ResultFields = fields == null ? null : new List<IField>(fields);
+            ResultSortDescriptions = sortDescriptions == null ? null : new List<SortDescription>(sortDescriptions);
+            IsDirty = true;
         }
 
         /// <summary>The entities the page's fields will show, to load ahead.</summary>

@@ -98,7 +98,7 @@ namespace Lantedor.AccessControl.Module.ContextualActions
                         if ((door.Running || door.SupportsOfflineOpenDoor) &&
                             door.IsLocked &&
                             DoorCanManageManualUnlock(door) &&
-                            Epsilon.ModuleAccessControl.Helpers.DoorHasDoorLockWithDevice(Workspace.Proxy, door))
+                            Lantedor.Epsilon.ModuleAccessControl.Helpers.DoorHasDoorLockWithDevice(Workspace.Proxy, door))
                         {
                             result = true;
                         }
@@ -134,7 +134,7 @@ namespace Lantedor.AccessControl.Module.ContextualActions
                         if ((door.Running || door.SupportsOfflineOpenDoor) &&
                             door.IsLocked &&
                             DoorCanManageManualUnlock(door) &&
-                            Epsilon.ModuleAccessControl.Helpers.DoorHasDoorLockWithDevice(Workspace.Proxy, door))
+                            Lantedor.Epsilon.ModuleAccessControl.Helpers.DoorHasDoorLockWithDevice(Workspace.Proxy, door))
                         {
                             // The unlock command is sent inside an event transaction, and the
                             // transaction is always ended after the call returns.
@@ -184,7 +184,7 @@ namespace Lantedor.AccessControl.Module.ContextualActions
             {
                 // Only V1000 units are inspected further; every other unit type falls through to
                 // allowed.
-                if (mainUnit.ExtensionType == (byte)Epsilon.ModuleAccessControl.HID.VertX.HIDVertXBoardType.V1000)
+                if (mainUnit.ExtensionType == (byte)Lantedor.Epsilon.ModuleAccessControl.HID.VertX.HIDVertXBoardType.V1000)
                 {
                     IBOAccessPoint accessPoint = null;
                     // Only the first set point child is used, even if the door has several.
@@ -204,7 +204,7 @@ namespace Lantedor.AccessControl.Module.ContextualActions
                         {
                             // The generic output descriptor, loaded with the set point device
                             // data, says whether this output supports manual unlock.
-                            var descriptor = Sentinel.DeviceExtension.DeviceExtensionManager.Instance.GetDescriptor((byte)Epsilon.Common.Enumerations.SensorType.EtcGenericOutputPin, mainUnit.SpecificExtensionXml);
+                            var descriptor = Sentinel.DeviceExtension.DeviceExtensionManager.Instance.GetDescriptor((byte)Lantedor.Epsilon.Common.Enumerations.SensorType.EtcGenericOutputPin, mainUnit.SpecificExtensionXml);
                             if (descriptor != null)
                             {
                                 var genericOutput = descriptor.CreateEmptyOutput();
