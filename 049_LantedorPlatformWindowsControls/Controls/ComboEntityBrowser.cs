@@ -1,5 +1,6 @@
 // Written from its users in 054 (the camera, monitor, archiver, server and device pickers of its dialogs and tabs).
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
@@ -70,6 +71,9 @@ namespace Lantedor.Platform.Windows.Controls
 
         /// <summary>Gets or sets whether the user may search the entities by name.</summary>
         public bool IsSearchAllowed { get; set; } = true;
+
+        /// <summary>Entities the browser lists that may not be chosen (039's unit enroller excludes the roles that cannot take a unit).</summary>
+        public List<Guid> ExcludedEntities { get; } = new List<Guid>();
 
         public void ClearFilter()
         {
@@ -150,6 +154,8 @@ namespace Lantedor.Platform.Windows.Controls
             if (chosen == Guid.Empty)
                 OnBrowserSelectionCleared(sender, EventArgs.Empty);
             if (chosen == Guid.Empty && !IsEmptyGuidAllowed)
+                return;
+            if (ExcludedEntities.Contains(chosen))
                 return;
             SelectedEntity = chosen;
             m_popup.IsOpen = false;

@@ -70,7 +70,8 @@ namespace Lantedor.Directory.StandIn
         // What 040's reports read of a unit: the attributes of the unit's element.
         public IEnumerable<Guid> Devices => (Attribute("Devices") ?? string.Empty).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Guid.Parse).ToList();
         public int ExtensionType { get { int type; return int.TryParse(Attribute("ExtensionType"), out type) ? type : 0; } }
-        public string SpecificExtensionXml => Attribute("SpecificExtensionXml");
+        public string SpecificExtensionXml { get { return Attribute("SpecificExtensionXml"); } set { Attributes["SpecificExtensionXml"] = value; } }
+        public string GenericXml { get { return Attribute("GenericXml"); } set { Attributes["GenericXml"] = value; } }
         public string Manufacturer => Attribute("Manufacturer");
         public string Model => Attribute("Model");
         public string FirmwareVersion => Attribute("FirmwareVersion");

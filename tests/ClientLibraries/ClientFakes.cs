@@ -226,6 +226,7 @@ namespace Tests.ClientLibraries
         public List<SystemConfigData> GetSystemConfigElements(SystemConfigurationType type) => new List<SystemConfigData>();
         public void AddOrUpdateSystemConfigElement(SystemConfigurationType type, Guid elementId, Guid ownerId, string data, int version) { }
         public ICustomField GetCustomField(Guid customFieldGuid) => null;
+        public bool ForceIncidentToOverrideDoor { get; set; }
         public List<Guid> RootPartitions { get; } = new List<Guid>();
         public Guid DefaultNetwork => Guid.Empty;
         public IList<ICustomField> CustomFields { get; } = new List<ICustomField>();

@@ -28,6 +28,8 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
             Refreshing,
             Refreshed,
             Error,
+            // Named by 039 (the I/O zone page checks its sub-pages are refreshed): the state above.
+            IsRefreshed = Refreshed,
             // Named by 054.
             Done,
             Faulted,

@@ -25,7 +25,8 @@ namespace Lantedor.Platform.Windows.Controls.Model
         /// <summary>True to keep the picture as taken next to its resized copy.</summary>
         public static bool KeepRawImage { get; set; }
 
-        public event EventHandler IsDirtyChanged;
+        /// <summary>Raised with the new value when the model becomes dirty or clean.</summary>
+        public event EventHandler<Lantedor.EventArgs<bool>> IsDirtyChanged;
 
         public Lantedor.Workspace.IWorkspace Workspace { get; }
 
@@ -51,12 +52,12 @@ namespace Lantedor.Platform.Windows.Controls.Model
         public bool IsDirty
         {
             get { return m_isDirty; }
-            protected set
+            set
             {
                 if (m_isDirty == value)
                     return;
                 m_isDirty = value;
-                IsDirtyChanged?.Invoke(this, EventArgs.Empty);
+                IsDirtyChanged?.Invoke(this, new Lantedor.EventArgs<bool>(value));
             }
         }
 

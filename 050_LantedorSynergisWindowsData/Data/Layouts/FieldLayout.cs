@@ -13,9 +13,6 @@ namespace Lantedor.Synergis.Windows.Data.Layouts
     /// <summary>A page laid out in fields (the tiles of a monitoring page), with its selector pane; it reports changes.</summary>
     public abstract class FieldLayout : PageLayoutBase
     {
-        public static readonly DependencyProperty IsSelectorPaneVisibleProperty =
-            DependencyProperty.Register("IsSelectorPaneVisible", typeof(bool), typeof(FieldLayout), new PropertyMetadata(true));
-
         public static readonly DependencyProperty SelectorPaneWidthProperty =
             DependencyProperty.Register("SelectorPaneWidth", typeof(double), typeof(FieldLayout), new PropertyMetadata(250d));
 
@@ -27,12 +24,6 @@ namespace Lantedor.Synergis.Windows.Data.Layouts
 
         /// <summary>Gets or sets whether the page changed since it was saved.</summary>
         public bool IsDirty { get; set; }
-
-        public bool IsSelectorPaneVisible
-        {
-            get { return (bool)GetValue(IsSelectorPaneVisibleProperty); }
-            set { SetValue(IsSelectorPaneVisibleProperty, value); }
-        }
 
         public double SelectorPaneWidth
         {

@@ -30,6 +30,16 @@ namespace Lantedor.Synergis.Windows.Data.Layouts
     /// </summary>
     public abstract class PageLayoutBase : DependencyObject, Lantedor.Workspace.IWorkspaceExtension, ICommandThunk, IDisposable
     {
+        // Moved here from FieldLayout: 039's management pages show and hide the selector pane of any page layout.
+        public static readonly DependencyProperty IsSelectorPaneVisibleProperty =
+            DependencyProperty.Register("IsSelectorPaneVisible", typeof(bool), typeof(PageLayoutBase), new PropertyMetadata(true));
+
+        public bool IsSelectorPaneVisible
+        {
+            get { return (bool)GetValue(IsSelectorPaneVisibleProperty); }
+            set { SetValue(IsSelectorPaneVisibleProperty, value); }
+        }
+
         public static readonly DependencyProperty NameProperty =
             DependencyProperty.Register("Name", typeof(string), typeof(PageLayoutBase), new PropertyMetadata(string.Empty, null, OnPropertyNameCoerceValue));
 

@@ -23,7 +23,7 @@ namespace Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject
         /// <summary>The kind of extension that drives the unit.</summary>
         int ExtensionType { get; }
         /// <summary>The extension's own settings of the unit.</summary>
-        string SpecificExtensionXml { get; }
+        string SpecificExtensionXml { get; set; }
         string Manufacturer { get; }
         string Model { get; }
         string FirmwareVersion { get; }
@@ -43,5 +43,9 @@ namespace Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject
         IDisposable Edit();
         void AddOwner(Lantedor.Synergis.Common.EntityOwnershipInfo owner);
         void RemoveOwnerOfType(Lantedor.Synergis.Common.Enumerations.ExternalSystemType type);
+
+        // Read and swapped by 039's unit swappers.
+        /// <summary>The unit's settings common to every extension, as XML.</summary>
+        string GenericXml { get; set; }
     }
 }
