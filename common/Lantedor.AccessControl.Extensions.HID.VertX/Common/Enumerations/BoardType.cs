@@ -17,5 +17,10 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.Common.Enumerations
         SIO,
         RM,
         R2,
+        // Named by 039 (the VertX device editors).
+        V200,
+        V300,
+        Edge,
+        V100_3_1,
     }
 }

@@ -9,5 +9,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         // Named by 040's troubleshooter filter.
         Credential,
         Exit,
+        // Named by 039 (a door's two sides), pointed at the sides above.
+        Alpha = In,
+        Omega = Out,
     }
 }

@@ -4,6 +4,12 @@ namespace Lantedor.Synergis.Common.Enumerations
     public enum BehaviorType
     {
         /// <summary>The door is kept unlocked (for maintenance).</summary>
-        LockOverride
+        LockOverride,
+        // Named by 039 (the door pages and commands).
+        DoorMaintenance = LockOverride,
+        AutoUnlockOverridable,
+        DoorForced,
+        DoorOpenTooLong,
+        DoorRex,
     }
 }

@@ -465,6 +465,19 @@ namespace Lantedor.Synergis.Common.Enumerations
         RuleCollection = Configuration,
         SiteDefaults = Configuration,
         ReportTroubleInputToZoning = Configuration,
+        // Named by 039 (the access-control pages), each the group that holds that data.
+        NetworkParent = ParentGuid,
+        PhysicalParent = ParentGuid,
+        AttachedCameras = MyScope,
+        AccessPointType = Configuration,
+        AccessPointSide = Configuration,
+        AccessRules = AccessRight,
+        AccessRule = AccessRight,
+        AccessPointRules = AccessRight,
+        InterfaceModules = MyScope,
+        Links = MyScope,
+        Badge = Configuration,
+        CustomCardFormats = Configuration,
     }
 
     /// <summary>Kinds of client or server applications connected to the Directory.</summary>
@@ -695,6 +708,22 @@ namespace Lantedor.Synergis.Common.Enumerations
         StreamStarted,
         StreamStopped,
         VideoFeedEnded,
+        // Named by 039 (the access-control module's contents and services).
+        AccessGranted,
+        AccessDenied,
+        DoorUnlocked,
+        DoorLocked,
+        DoorOverride,
+        CredentialRequestEntryNew,
+        CredentialRequestEntryCanceled,
+        CredentialRequestEntryDone,
+        AccessPointGroupAntipassBackForgiven,
+        DoorUnlockedOverrideScheduleRecursive,
+        DoorCycledOverrideScheduleRecursive,
+        AssetAlarm,
+        AssetCheckedOut,
+        AssetMissingFromSnibAlarm,
+        AssetTamperAlarm,
     }
 
     /// <summary>Lock held on a PTZ camera. Unlocked is the default: a camera nobody holds.</summary>

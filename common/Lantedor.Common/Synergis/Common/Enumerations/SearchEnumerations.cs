@@ -83,6 +83,9 @@ namespace Lantedor.Synergis.Common.Enumerations
         VideoEncoder,
         VideoInput,
         VideoOutput,
+        // Named by 039 (a door's sensors and locks).
+        Sensor,
+        DoorLock,
     }
 
     /// <summary>Running states of an entity that an entity query can require on or off.</summary>

@@ -222,5 +222,15 @@ namespace Lantedor.Epsilon.Common.Interfaces.Commands
         public static readonly Guid UnblockVideoRecursive = new Guid("48f5befc-fcb0-4828-bb38-c64d093c1a89");
         public static readonly Guid UnprotectVideoFile = new Guid("d858a9f8-b17a-43d7-964f-db63175289e3");
         public static readonly Guid VideoInformation = new Guid("84de0c6d-4595-42d0-8c85-3a8f814fecc5");
-    }
+            // Named by 039 (the access-control module's door and badge commands).
+        public static readonly Guid UnlockDoorAll = new Guid("f0677408-bbd8-4bcd-847a-5632dd2d0fd4");
+        public static readonly Guid ShuntDoorReaderIn = new Guid("d9ee5029-6ebc-49bb-b62a-55b14f7cbbf4");
+        public static readonly Guid ShuntDoorReaderOut = new Guid("d4282138-8a8a-4e72-86d2-846c8dec7d74");
+        public static readonly Guid RemoveShuntDoorReaderIn = new Guid("6a143ad8-6220-49f5-a115-0fc2ad604541");
+        public static readonly Guid RemoveShuntDoorReaderOut = new Guid("c7ed4b01-9916-4cf3-b7da-79d7ed823c00");
+        public static readonly Guid OverrideUnlockScheduleRecursive = new Guid("1be4bf92-9aeb-4eaf-ba4c-a36712cc97f0");
+        public static readonly Guid CancelOverrideUnlockScheduleRecursive = new Guid("39bec608-e101-45e0-ac08-16f20800bcab");
+        public static readonly Guid ForgiveAntipassback = new Guid("4c972995-20b3-4daa-ab4c-ea84b9cda7d4");
+        public static readonly Guid LaunchBadgePrintingTool = new Guid("5f9f95c2-d55a-412c-882f-e3b89570d785");
+}
 }
