@@ -68,13 +68,12 @@ namespace Lantedor.Media.Encryption
 {
     public class ProgressUpdateEventArgs : System.EventArgs
     {
-    }
-}
+        public ProgressUpdateEventArgs(int progressPercentage)
+        {
+            ProgressPercentage = progressPercentage;
+        }
 
-namespace Lantedor.Media.Readers
-{
-    public class MediaReader
-    {
+        public int ProgressPercentage { get; }
     }
 }
 
@@ -463,23 +462,7 @@ namespace Lantedor.Media.Core
         public uint H264VectorWeight { get; set; }
     }
 
-    public enum OverlayDisplayMode
-    {
-        // Named by 054.
-        EventHighlight,
-        FadeIn,
-        FadeOut,
-        Grid,
-    }
-
     public interface IRtpPacketStatusProvider
-    {
-    }
-}
-
-namespace Lantedor.Media.BlockingCamera
-{
-    public class CameraBlockingRange
     {
     }
 }
@@ -506,11 +489,3 @@ namespace Lantedor.Video.IO.FileVersions
     {
     }
 }
-
-namespace Lantedor.Codec.Dewarping.LensProperties
-{
-    public interface ILensConfiguration
-    {
-    }
-}
-
