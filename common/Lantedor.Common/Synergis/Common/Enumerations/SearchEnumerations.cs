@@ -107,6 +107,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         Supervised,
         VirtualInput,
         VirtualOutput,
+        // Named by 039 (a door's sensors and locks).
+        DoorLock,
     }
 
     /// <summary>Running states of an entity that an entity query can require on or off.</summary>
