@@ -37,7 +37,7 @@ global using MatrixCommandAction = Lantedor.Epsilon.Common.Interfaces.Routables.
 global using PlaybackSourceSelection = Lantedor.Media.PlaybackSourceSelection;
 global using ReportQueryBase = Lantedor.Sentinel.Common.DataSet.ReportQuery.ReportQueryBase;
 global using SnapshotFormat = Lantedor.VideoSurveillance.Interfaces.Export.SnapshotFormat;
-global using StreamCollection = Lantedor.Media.Core.StreamCollection;
+global using StreamCollection = Lantedor.VideoSurveillance.Common.CameraStreams;
 global using VideoContentSerializationData = Lantedor.Epsilon.Common.Interfaces.Serialization.VideoContentSerializationData;
 global using VideoContentSerializationDragDropData = Lantedor.Epsilon.Common.Interfaces.Serialization.VideoContentSerializationDragDropData;
 // The engine's overlay display mode, which the tile content and its controls name from files that do not import it.

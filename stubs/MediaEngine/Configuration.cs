@@ -112,13 +112,6 @@ namespace Lantedor.Media
         None,
     }
 
-    public enum NetworkTransport
-    {
-        UdpUnicast,
-        UdpMulticast,
-        Tcp,
-    }
-
     /// <summary>What the player does with the frames it receives.</summary>
     public abstract class PipelineConfiguration
     {
@@ -229,7 +222,7 @@ namespace Lantedor.Media
         public IDatastoreProxy Proxy { get; }
         public bool AllowSharedPlayback { get; set; }
         public bool IsSmoothReversePlaybackEnabled { get; set; }
-        public NetworkTransport NetworkTransport { get; set; }
+        public Events.NetworkTransport NetworkTransport { get; set; }
         public PhysicalAddress NetworkAdapterBinding { get; set; }
         public List<PlaybackSourceSelection> PlaybackVideoSources { get; set; }
         public StreamUsage StreamUsage { get; set; }
@@ -255,5 +248,19 @@ namespace Lantedor.Media
         public MediaComponentInitializationException(string message) : base(message)
         {
         }
+    }
+}
+
+namespace Lantedor.Media.Events
+{
+    /// <summary>How the player receives the streams (the names 044 and 054 use; their order is the stand-in's).</summary>
+    public enum NetworkTransport
+    {
+        UdpUnicast,
+        UdpMulticast,
+        Tcp,
+        // Named by 054.
+        AnyUnicast,
+        TCP,
     }
 }

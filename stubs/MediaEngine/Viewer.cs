@@ -410,10 +410,6 @@ namespace Lantedor.Media.Core
     {
     }
 
-    public class StreamCollection
-    {
-    }
-
     public enum FeatureCapabilities
     {
         // Named by 054.
