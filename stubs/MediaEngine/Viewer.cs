@@ -485,11 +485,3 @@ namespace Lantedor.Video.IO.FileVersions
     {
     }
 }
-
-namespace Lantedor.Codec.Dewarping.LensProperties
-{
-    public interface ILensConfiguration
-    {
-    }
-}
-
