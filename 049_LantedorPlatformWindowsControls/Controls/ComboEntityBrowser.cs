@@ -121,6 +121,19 @@ namespace Lantedor.Platform.Windows.Controls
         {
         }
 
+        /// <summary>Lists these entities (those the Directory knows) instead of what a query finds.</summary>
+        public void InsertEntities(System.Collections.Generic.IEnumerable<Guid> entities)
+        {
+            m_browser.InsertEntities(entities);
+        }
+
+        /// <summary>Fills the list again and selects this entity.</summary>
+        public void Refresh(Guid entity)
+        {
+            Refresh();
+            SelectEntity(entity);
+        }
+
         public void SelectEntity(Guid entity)
         {
             SelectedEntity = entity;

@@ -62,6 +62,23 @@ namespace Lantedor.Platform.Windows.Controls
             get { return m_surfaceEditorPart ?? this; }
         }
 
+        /// <summary>Initializes the designer's tools and toolbar items for it.</summary>
+        public void Initialize(Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace workspace)
+        {
+            foreach (DesignerTool tool in Tools)
+                tool.Initialize(workspace, this);
+            foreach (object item in ToolbarItems)
+                (item as DesignerTool)?.Initialize(workspace, this);
+        }
+
+        /// <summary>Releases the tools that hold resources and unselects the selected one.</summary>
+        public void Dispose()
+        {
+            SelectedTool = null;
+            foreach (DesignerTool tool in Tools)
+                (tool as System.IDisposable)?.Dispose();
+        }
+
         /// <inheritdoc />
         public override void OnApplyTemplate()
         {

@@ -204,6 +204,35 @@ namespace Lantedor.Platform.Windows.Controls
             }
         }
 
+        /// <summary>True when the items show check boxes; whether checking an item checks its children, and whether
+        /// checking all of an item's children checks it (the browser's host reads them).</summary>
+        public bool IsCheckable { get; set; }
+        public bool AutoCheckChildren { get; set; }
+        public bool AutoCheckParent { get; set; }
+
+        /// <summary>The entities of the unchecked items under a checked one (left out of what the checked item stands for).</summary>
+        public List<Guid> ExcludedCheckedItems => CheckedBrowserItems(m_presenter.RootItems)
+            .SelectMany(item => AllBrowserItems(item.Children)).Where(item => !item.IsChecked).Select(item => item.Guid).Distinct().ToList();
+
+        private static IEnumerable<BrowserItem> AllBrowserItems(IEnumerable<BrowserItem> items)
+        {
+            foreach (var item in items)
+            {
+                yield return item;
+                foreach (var child in AllBrowserItems(item.Children))
+                    yield return child;
+            }
+        }
+
+        /// <summary>Checks the items of these entities among those listed.</summary>
+        public void BeginCheckItems(IEnumerable<Guid> entities)
+        {
+            var checkedEntities = new HashSet<Guid>(entities);
+            foreach (var item in AllBrowserItems(m_presenter.RootItems))
+                if (checkedEntities.Contains(item.Guid))
+                    item.IsChecked = true;
+        }
+
         /// <summary>
         /// Gets the entity of the first selected item, or Guid.Empty.
         /// </summary>

@@ -75,5 +75,19 @@ namespace Lantedor.Platform.Windows.Controls.Tools
             Designer = designer;
             Initialize();
         }
+
+        /// <summary>Initializes this tool for a designer and the surface editor it works on.</summary>
+        public void Initialize(IWorkspace workspace, Designer designer, Lantedor.Windows.Controls.SurfaceEditor.SurfaceEditor surfaceEditor)
+        {
+            SurfaceEditor = surfaceEditor;
+            Initialize(workspace, designer);
+        }
+
+        /// <summary>Initializes this tool (a toolbar item) for the surface editor it works on.</summary>
+        public void Initialize(Lantedor.Windows.Controls.SurfaceEditor.SurfaceEditor surfaceEditor)
+        {
+            SurfaceEditor = surfaceEditor;
+            Initialize();
+        }
     }
 }

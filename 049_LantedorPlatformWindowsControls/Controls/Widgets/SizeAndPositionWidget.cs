@@ -10,5 +10,14 @@ namespace Lantedor.Platform.Windows.Controls.Widgets
         public event EventHandler<EventArgs> ConfigurationChanged;
 
         protected virtual void OnConfigurationChanged() => ConfigurationChanged?.Invoke(this, EventArgs.Empty);
+
+        /// <summary>Surface units per on-screen pixel: what the widget shows is the element's size and position times it.</summary>
+        public double ConversionFactor { get; set; } = 1;
+
+        /// <summary>Reads the selected element's size and position again (it was moved on the surface). This plain form
+        /// shows none, so there is nothing to read.</summary>
+        public void UpdateElementProperties()
+        {
+        }
     }
 }

@@ -11,6 +11,9 @@ namespace Lantedor.Workspace.Options
     /// <summary>The settings a module adds to the workspace's options, known by a name ("Diagnostic", "UserInteraction", ...).</summary>
     public interface IOptionsExtension : IDependencyPropertyContainer
     {
+        /// <summary>Calls back when the named setting takes another value (the sender is null: an extension is no
+        /// dependency object).</summary>
+        void RegisterPropertyChangedCallback(string name, System.Windows.PropertyChangedCallback callback);
     }
 
     /// <summary>The workspace's options: its extensions, by name.</summary>

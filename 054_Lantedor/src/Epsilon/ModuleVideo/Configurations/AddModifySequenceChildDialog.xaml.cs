@@ -6,7 +6,6 @@ using Lantedor.Platform.Windows.Controls;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance;
-using PatternPresetCommand = Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance.PatternPresetCommand;
 
 namespace Lantedor.Epsilon.ModuleVideo.Configurations
 {

@@ -7,6 +7,11 @@ namespace Lantedor.Synergis.Common.Enumerations
         /// <summary>Goes to the preset.</summary>
         Goto,
         /// <summary>Runs the pattern.</summary>
-        RunPattern
+        RunPattern,
+        // The names 054's sequence dialog and tile viewer give the commands (a copy of this enum under another
+        // namespace held them before).
+        GoPresetNumber,
+        Pattern,
+        Preset
     }
 }

@@ -59,6 +59,11 @@ namespace Lantedor.Synergis.Routables.Actions
                 return new StopFileProtectionAction { ActionType = actionType };
             }
 
+            if (actionType == ActionType.RevokeCertificate)
+            {
+                return new RevokeCertificateAction { ActionType = actionType };
+            }
+
             if (actionType == ActionType.BlockUnblockVideo)
             {
                 return new VideoManagement.BlockUnblockVideoAction { ActionType = actionType };

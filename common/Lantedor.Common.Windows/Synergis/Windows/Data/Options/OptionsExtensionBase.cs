@@ -10,9 +10,10 @@ namespace Lantedor.Synergis.Windows.Data.Options
     /// type declared through <see cref="OptionsExtension.RegisterDependency"/>; it names itself and adds its pages.
     /// </summary>
     [Serializable]
-    public abstract class OptionsExtensionBase : Lantedor.Workspace.Options.IOptionsExtension
+    public abstract class OptionsExtensionBase : Lantedor.Workspace.Options.IOptionsExtension, Lantedor.Workspace.IWorkspaceExtension
     {
         private readonly Dictionary<string, object> m_values;
+        private Dictionary<string, System.Windows.PropertyChangedCallback> m_callbacks = new Dictionary<string, System.Windows.PropertyChangedCallback>();
 
         protected OptionsExtensionBase()
         {
@@ -30,7 +31,13 @@ namespace Lantedor.Synergis.Windows.Data.Options
         public object this[string name]
         {
             get { return m_values.TryGetValue(name, out object value) ? value : null; }
-            set { m_values[name] = value; }
+            set
+            {
+                object old = this[name];
+                m_values[name] = value;
+                if (!Equals(old, value) && m_callbacks.TryGetValue(name, out var callback))
+                    callback(null, new System.Windows.DependencyPropertyChangedEventArgs(null, old, value));
+            }
         }
 
         /// <summary>Adds the extension's pages to the options dialog.</summary>
@@ -49,5 +56,38 @@ namespace Lantedor.Synergis.Windows.Data.Options
 
         /// <summary>Sets <see cref="InternalName"/> and <see cref="Priority"/>.</summary>
         protected abstract void SetProperties();
+
+        /// <summary>The name of the extension and of its page in the options dialog, and its icon.</summary>
+        public string Title { get; protected set; }
+        public string PageTitle { get; protected set; }
+        public System.Windows.Media.ImageSource Icon { get; protected set; }
+
+        /// <summary>The workspace the extension was initialized with, and its Directory connection.</summary>
+        public Lantedor.Workspace.IWorkspace Workspace { get; private set; }
+        public Lantedor.Synergis.Common.Interfaces.DatastoreProxy.IDatastoreProxy Proxy => (Workspace as Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace)?.Proxy;
+
+        /// <summary>The pages <see cref="AddPages"/> added, by the name each was added under.</summary>
+        protected IDictionary<string, Lantedor.Workspace.Options.IOptionsPage> OwnedPages { get; } = new Dictionary<string, Lantedor.Workspace.Options.IOptionsPage>();
+
+        /// <summary>The pages the options dialog shows, in the order they were added.</summary>
+        protected IList<Lantedor.Workspace.Options.IOptionsPage> DisplayedPages { get; } = new List<Lantedor.Workspace.Options.IOptionsPage>();
+
+        public void Initialize(Lantedor.Workspace.IWorkspace workspace)
+        {
+            Workspace = workspace;
+        }
+
+        public void RegisterPropertyChangedCallback(string name, System.Windows.PropertyChangedCallback callback)
+        {
+            m_callbacks.TryGetValue(name, out var callbacks);
+            m_callbacks[name] = callbacks + callback;
+        }
+
+        /// <summary>Adds a page under a name (the extension's own name when none is given).</summary>
+        protected void AddPage(Lantedor.Workspace.Options.IOptionsPage page, string name = null)
+        {
+            OwnedPages[name ?? InternalName] = page;
+            DisplayedPages.Add(page);
+        }
     }
 }

@@ -93,20 +93,20 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         string FirmwareVersion { get; }
         string SerialNumber { get; }
         PhysicalAddress PhysicalAddress { get; }
-        string IPAddress { get; }
-        IPAddress SubnetMask { get; }
-        IPAddress Gateway { get; }
-        string HostName { get; }
-        bool Dhcp { get; }
-        int CommandPort { get; }
-        int SecureCommandPort { get; }
-        int DiscoveryPort { get; }
-        bool SecureConnection { get; }
-        string Username { get; }
-        SecureString Password { get; }
-        bool UseDefaultCredentials { get; }
+        string IPAddress { get; set; }
+        IPAddress SubnetMask { get; set; }
+        IPAddress Gateway { get; set; }
+        string HostName { get; set; }
+        bool Dhcp { get; set; }
+        int CommandPort { get; set; }
+        int SecureCommandPort { get; set; }
+        int DiscoveryPort { get; set; }
+        bool SecureConnection { get; set; }
+        string Username { get; set; }
+        SecureString Password { get; set; }
+        bool UseDefaultCredentials { get; set; }
         string WebPage { get; }
-        string XmlConfig { get; }
+        string XmlConfig { get; set; }
         string XmlCapabilities { get; }
         VideoUnitCapabilities VideoUnitCapabilities { get; }
         bool SupportsSSL { get; }
@@ -174,9 +174,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// <summary>The analog monitor device (a decoder output) the monitor shows on.</summary>
         Guid Device { get; }
         Guid Unit { get; }
-        Guid AudioStreamIn { get; }
-        Guid AudioStreamOut { get; }
-        StreamUsage StreamUsageConnection { get; }
+        Guid AudioStreamIn { get; set; }
+        Guid AudioStreamOut { get; set; }
+        StreamUsage StreamUsageConnection { get; set; }
         /// <summary>The entity shown on the monitor (a camera, a sequence).</summary>
         Guid ConnectedEntity { get; }
         /// <summary>The alarm shown on the monitor; empty when none.</summary>
@@ -202,7 +202,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         VideoSignalRate VideoSignalRate { get; set; }
         int UdpPort { get; set; }
         bool DisplayCameraName { get; set; }
-        int StarveMode { get; set; }
+        uint StarveMode { get; set; }
         /// <summary>The device's capabilities (an <see cref="AnalogMonitorCapabilities"/> value).</summary>
         int Capabilities { get; }
     }

@@ -14,8 +14,22 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     }
 
     /// <summary>One entity of a sequence and its PTZ command.</summary>
-    public class SequenceChild
+    public class SequenceChild : ISequenceChild
     {
+        public SequenceChild()
+        {
+        }
+
+        public SequenceChild(Guid entity, int dwell, PatternPresetCommand command, Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance.AuxiliaryCommand auxiliary, int commandNumber, int auxiliaryNumber)
+        {
+            Entity = entity;
+            Dwell = dwell;
+            Command = command;
+            Auxiliary = auxiliary;
+            CommandNumber = commandNumber;
+            AuxiliaryNumber = auxiliaryNumber;
+        }
+
         public Guid Entity { get; set; }
 
         public PatternPresetCommand Command { get; set; }
@@ -25,5 +39,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 
         /// <summary>The seconds the entity shows before the next (054's sequence content).</summary>
         public int Dwell { get; set; }
+
+        /// <summary>The auxiliary switched when the entity shows, and its number.</summary>
+        public Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance.AuxiliaryCommand Auxiliary { get; set; }
+        public int AuxiliaryNumber { get; set; }
     }
 }
