@@ -8,7 +8,7 @@ namespace Lantedor.Windows.Controls
     public static class DependencyObjectHelper
     {
         /// <summary>The element itself or its nearest ancestor of type T, or null.</summary>
-        public static T FindAncestor<T>(DependencyObject element) where T : DependencyObject
+        public static T FindAncestor<T>(this DependencyObject element) where T : DependencyObject
         {
             while (element != null && !(element is T))
                 element = element is Visual ? VisualTreeHelper.GetParent(element) ?? LogicalTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element);

@@ -47,5 +47,36 @@ namespace Lantedor.Windows.Controls
 
             return null;
         }
+
+        /// <summary>
+        /// The first descendant of the given type in the logical tree, breadth first (054's tile controls find the
+        /// button a content control holds), or null when there is none.
+        /// </summary>
+        public static T FindFirstLogicalChildOfType<T>(this DependencyObject element) where T : DependencyObject
+        {
+            var pending = new Queue<DependencyObject>();
+            if (element != null)
+            {
+                pending.Enqueue(element);
+            }
+
+            while (pending.Count > 0)
+            {
+                foreach (object child in LogicalTreeHelper.GetChildren(pending.Dequeue()))
+                {
+                    if (child is T found)
+                    {
+                        return found;
+                    }
+
+                    if (child is DependencyObject next)
+                    {
+                        pending.Enqueue(next);
+                    }
+                }
+            }
+
+            return null;
+        }
     }
 }

@@ -16,5 +16,11 @@ namespace Lantedor.Drawing
         {
             return (color.A << 24) | (color.R << 16) | (color.G << 8) | color.B;
         }
+
+        /// <summary>A colour that shows nothing but is not transparent (the lowest alpha above none), so that a brush of it is hit by the mouse (054's PTZ control).</summary>
+        public static Color GetAlmostTransparent()
+        {
+            return Color.FromArgb(1, 0, 0, 0);
+        }
     }
 }

@@ -20,8 +20,14 @@ namespace Lantedor.Windows.Controls
             PreviewMouseDown += OnPreviewMouseDown;
         }
 
-        /// <summary>Gets the element the popup belongs to: its placement target, else its parent.</summary>
-        public UIElement DirectParentElement => PlacementTarget ?? Parent as UIElement;
+        private UIElement m_directParentElement;
+
+        /// <summary>Gets or sets the element the popup belongs to: the one set (054's live/playback popup), else its placement target, else its parent.</summary>
+        public UIElement DirectParentElement
+        {
+            get { return m_directParentElement ?? PlacementTarget ?? Parent as UIElement; }
+            set { m_directParentElement = value; }
+        }
 
         protected virtual void OnPreviewMouseDown(object sender, MouseButtonEventArgs e)
         {

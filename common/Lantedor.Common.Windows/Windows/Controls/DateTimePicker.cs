@@ -56,5 +56,8 @@ namespace Lantedor.Windows.Controls
 
         /// <summary>The latest moment a typed value may be; a later one is taken as it.</summary>
         public DateTime MaxDate { get; set; } = DateTime.MaxValue;
+
+        /// <summary>Whether the picker shows its calendar and clock icons beside the text (054's tile "go to time" popup hides them).</summary>
+        public bool AreIconsVisible { get; set; } = true;
     }
 }

@@ -518,7 +518,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Contents
                 {
                     // A package that cannot be read is reported to the user and the method returns
                     // null.
-                    Windows.Controls.EmoMessageBox.ShowException(ex);
+                    Lantedor.Windows.Controls.EmoMessageBox.ShowException(ex);
                 }
             }
             else

@@ -14,5 +14,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         SortByEntityName,
         // Named by 037 (the roles it prefetches).
         SortByName = SortByEntityName,
+        // Named by 054 (its content builder prefetches entities in their id order).
+        SortByGuid = SortByOldest + 1,
     }
 }

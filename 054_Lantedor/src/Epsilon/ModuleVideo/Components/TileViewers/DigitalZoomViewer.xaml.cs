@@ -51,7 +51,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileViewers
         /// Tile overlay host.
         /// </summary>
         public static readonly DependencyProperty HostProperty =
-            DependencyProperty.Register("Host", typeof(Platform.Tiles.Overlay.TileOverlayHost), typeof(DigitalZoomViewer));
+            DependencyProperty.Register("Host", typeof(Lantedor.Platform.Tiles.Overlay.TileOverlayHost), typeof(DigitalZoomViewer));
 
         /// <summary>
         /// Information is available dependency property.

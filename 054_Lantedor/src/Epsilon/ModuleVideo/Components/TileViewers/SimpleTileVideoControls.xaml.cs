@@ -1144,7 +1144,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileViewers
         {
             base.OnVisualParentChanged(oldParent);
 
-            Tile parentTile = Tile.RetrieveTileFromVisualTree(this);
+            Lantedor.Synergis.Tiles.Tile parentTile = Lantedor.Synergis.Tiles.Tile.RetrieveTileFromVisualTree(this);
             if (parentTile != null)
             {
                 // The binding follows the parent tile's DisplayAutoHideControls. The controls are

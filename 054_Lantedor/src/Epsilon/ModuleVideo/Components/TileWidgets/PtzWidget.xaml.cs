@@ -620,7 +620,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileWidgets
         {
             if (m_boCamera != null)
             {
-                var renameWindow = new Platform.Windows.Controls.Rename.RenameWindow
+                var renameWindow = new Lantedor.Platform.Windows.Controls.Rename.RenameWindow
                 {
                     Owner = Workspace.ActiveMonitor.Window,
                     ShowInTaskbar = false,
@@ -809,7 +809,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileWidgets
         {
             if (m_boCamera != null)
             {
-                var renameWindow = new Platform.Windows.Controls.Rename.RenameWindow
+                var renameWindow = new Lantedor.Platform.Windows.Controls.Rename.RenameWindow
                 {
                     Owner = Workspace.ActiveMonitor.Window,
                     ShowInTaskbar = false,
@@ -835,7 +835,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileWidgets
         {
             if (m_boCamera != null)
             {
-                var renameWindow = new Platform.Windows.Controls.Rename.RenameWindow
+                var renameWindow = new Lantedor.Platform.Windows.Controls.Rename.RenameWindow
                 {
                     Owner = Workspace.ActiveMonitor.Window,
                     ShowInTaskbar = false,
@@ -930,7 +930,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileWidgets
 
             if (RenamePresetSupported)
             {
-                using (var renameWindow = new Platform.Windows.Controls.Rename.RenameWindow())
+                using (var renameWindow = new Lantedor.Platform.Windows.Controls.Rename.RenameWindow())
                 {
                     renameWindow.Initialize(Workspace);
                     renameWindow.Owner = Workspace.ActiveMonitor.Window;
