@@ -26,7 +26,7 @@ namespace ClientHost
     /// the order registered; a command id has the commands the modules registered, asked from the highest priority,
     /// after the active page (which handles the tile commands itself).
     /// </summary>
-    public class ClientWorkspace : IWorkspace, IServiceRegistry, IComponentManager, IModuleManager, ICommandManager, ICommandManagerContext, IPrivileges, IWorkspaceOptions, Lantedor.Synergis.Common.Interfaces.IApplicationAware
+    public class ClientWorkspace : IWorkspace, IServiceRegistry, IComponentManager, IModuleManager, ICommandManager, ICommandManagerContext, IPrivileges, IWorkspaceOptions
     {
         private readonly List<object> m_services = new List<object>();
         private readonly List<IComponent> m_components = new List<IComponent>();

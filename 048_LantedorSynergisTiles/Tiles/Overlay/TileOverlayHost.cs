@@ -41,5 +41,15 @@ namespace Lantedor.Platform.Tiles.Overlay
             m_presenters.Clear();
             Children.Clear();
         }
+
+        /// <summary>The height the tile's command menu takes over the viewers (054's digital PTZ keeps clear of it); 0 while no menu shows.</summary>
+        public static readonly System.Windows.DependencyProperty TileCommandMenuActualHeightProperty =
+            System.Windows.DependencyProperty.Register("TileCommandMenuActualHeight", typeof(double), typeof(TileOverlayHost), new System.Windows.PropertyMetadata(0d));
+
+        public double TileCommandMenuActualHeight
+        {
+            get { return (double)GetValue(TileCommandMenuActualHeightProperty); }
+            set { SetValue(TileCommandMenuActualHeightProperty, value); }
+        }
     }
 }

@@ -10,7 +10,7 @@ namespace Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance
 {
     /// <summary>What a camera's PTZ can do: its commands, the numbering of its items, and the settings users may change.</summary>
     [Serializable]
-    public class PTZCapabilitiesXml : XmlBusinessObjectBase, Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IPTZCapabilities
+    public class PTZCapabilitiesXml : XmlBusinessObjectBase
     {
         public List<PtzCommandType> SupportedCommands { get; set; } = new List<PtzCommandType>();
 
