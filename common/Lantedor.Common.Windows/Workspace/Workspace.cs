@@ -129,6 +129,9 @@ namespace Lantedor.Synergis.Common.Interfaces.Services
         void DisplayContent(Lantedor.Synergis.Common.Interfaces.Tiles.ITileContentGroup content, bool displayOnMainDisplay, bool displayBorder);
         /// <summary>Shows the entities in tiles of the monitoring task.</summary>
         void DisplayEntities(IEnumerable<Guid> entities);
+
+        /// <summary>Tells the other workstations which tile of the monitoring task is selected and what it shows (054's video content, when its mode changes).</summary>
+        void UpdateCurrentTileContext();
     }
 
     /// <summary>The home page: its groups of saved tasks.</summary>
