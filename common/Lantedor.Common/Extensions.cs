@@ -38,5 +38,18 @@ namespace Lantedor
             }
             return true;
         }
+
+        /// <summary>The assembly's types; when some cannot be loaded, the ones that could (054's plug-in lookups).</summary>
+        public static IEnumerable<System.Type> SafeGetTypes(this System.Reflection.Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (System.Reflection.ReflectionTypeLoadException e)
+            {
+                return System.Linq.Enumerable.Where(e.Types, t => t != null);
+            }
+        }
     }
 }

@@ -31,8 +31,8 @@ namespace Lantedor.Synergis.Tiles.Contents
         private readonly ObservableCollection<ITileContent> m_contents = new ObservableCollection<ITileContent>();
         private ITileContent m_current;
 
-        /// <summary>An empty group, which a derived group fills.</summary>
-        protected TileContentGroup()
+        /// <summary>An empty group, which a derived group, or its caller with Merge, fills (054's video dialogs).</summary>
+        public TileContentGroup()
             : this(Enumerable.Empty<ITileContent>())
         {
         }

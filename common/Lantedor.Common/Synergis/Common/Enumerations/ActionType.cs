@@ -72,5 +72,6 @@ namespace Lantedor.Synergis.Common.Enumerations
         TriggerAlarm,
         UnsubscribeToCurrentTileContext,
         UpdateCurrentTileContextOnServerAdmin,
+        PtzCommand,
     }
 }

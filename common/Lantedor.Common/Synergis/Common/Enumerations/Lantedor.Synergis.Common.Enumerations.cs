@@ -834,6 +834,9 @@ namespace Lantedor.Synergis.Common.Enumerations
         ptzMove,
         ptzPresetMove,
         ptzZoomToPosition,
+        // Named by 054 (the CCTV keyboard's frame steps).
+        PreviousFrame,
+        NextFrame,
     }
 
     /// <summary>

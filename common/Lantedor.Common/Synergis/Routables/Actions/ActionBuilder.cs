@@ -75,6 +75,32 @@ namespace Lantedor.Synergis.Routables.Actions
                 return new RefreshRoleStatisticsAction { ActionType = actionType };
             }
 
+            // The actions 054's CCTV keyboard sends.
+            if (actionType == ActionType.PtzCommand)
+            {
+                return new PtzCommandAction { ActionType = actionType };
+            }
+
+            if (actionType == ActionType.TriggerAlarm)
+            {
+                return new TriggerAlarmAction { ActionType = actionType };
+            }
+
+            if (actionType == ActionType.ExecuteMacro)
+            {
+                return new ExecuteMacroAction { ActionType = actionType };
+            }
+
+            if (actionType == ActionType.SubscribeToCurrentTileContext)
+            {
+                return new Application.SubscribeToCurrentTileContextAction { ActionType = actionType };
+            }
+
+            if (actionType == ActionType.UnsubscribeToCurrentTileContext)
+            {
+                return new Application.UnsubscribeToCurrentTileContextAction { ActionType = actionType };
+            }
+
             return new ConfigurableAction { ActionType = actionType };
         }
 

@@ -1,6 +1,7 @@
 // Written from its callers (040's reports and merge methods read entities with a second argument saying whether the
 // Directory is asked for one it has not sent yet; every entity of this proxy is read from the Directory).
 using System;
+using System.Linq;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 
@@ -17,6 +18,19 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         public static T GetEntity<T>(this IEntityManager entityManager, Guid entityGuid, EntityType type) where T : class, IBOEntity
         {
             return entityManager.GetEntity<T>(entityGuid, type, ValidFlags.None);
+        }
+
+        /// <summary>The entity of the type that users call by that number (its logical id: keyboards name monitors,
+        /// cameras, alarms and macros so); null when none of the type has it.</summary>
+        public static T GetEntity<T>(this IEntityManager entityManager, int logicalId, EntityType type) where T : class, IBOEntity
+        {
+            return entityManager.GetEntityList(type).Select(g => entityManager.GetEntity<T>(g)).FirstOrDefault(e => e != null && e.LogicalID == logicalId);
+        }
+
+        /// <summary>As above; every entity of this proxy is read from the Directory.</summary>
+        public static T GetEntity<T>(this IEntityManager entityManager, int logicalId, EntityType type, bool queryIfNotLoaded) where T : class, IBOEntity
+        {
+            return entityManager.GetEntity<T>(logicalId, type);
         }
     }
 }
