@@ -31,7 +31,7 @@ namespace Lantedor.Synergis.Tiles.Contents
         private readonly ObservableCollection<ITileContent> m_contents = new ObservableCollection<ITileContent>();
         private ITileContent m_current;
 
-        /// <summary>An empty group, which a derived group, or its builder (054's video file contents), fills.</summary>
+        /// <summary>An empty group, which a derived group, its builder (054's video file contents) or its caller with Merge (054's video dialogs) fills.</summary>
         public TileContentGroup()
             : this(Enumerable.Empty<ITileContent>())
         {
