@@ -37,14 +37,12 @@ global using MatrixCommandAction = Lantedor.Epsilon.Common.Interfaces.Routables.
 global using PlaybackSourceSelection = Lantedor.Media.PlaybackSourceSelection;
 global using ReportQueryBase = Lantedor.Sentinel.Common.DataSet.ReportQuery.ReportQueryBase;
 global using SnapshotFormat = Lantedor.VideoSurveillance.Interfaces.Export.SnapshotFormat;
-global using StreamCollection = Lantedor.Media.Core.StreamCollection;
+global using StreamCollection = Lantedor.VideoSurveillance.Common.CameraStreams;
 global using VideoContentSerializationData = Lantedor.Epsilon.Common.Interfaces.Serialization.VideoContentSerializationData;
 global using VideoContentSerializationDragDropData = Lantedor.Epsilon.Common.Interfaces.Serialization.VideoContentSerializationDragDropData;
 // The engine's overlay display mode, which the tile content and its controls name from files that do not import it.
 global using OverlayDisplayMode = Lantedor.Media.Core.OverlayDisplayMode;
 // The engine's helper on recorded files' addresses, which 054 names from files that do not import its namespace.
 global using MediaFileHelper = Lantedor.Media.MediaFileHelper;
-// IPTZCapabilities is what the cameras' PTZ capabilities are read as: the one type that holds them is the XML business object.
-global using IPTZCapabilities = Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance.PTZCapabilitiesXml;
+// The platform's workspace message box, which the vault names from a file that does not import its namespace.
 global using WorkspaceMessageBox = Lantedor.Platform.Windows.Controls.WorkspaceMessageBox;
-global using NetworkOption = Lantedor.Platform.Interfaces.Options.NetworkOptions;

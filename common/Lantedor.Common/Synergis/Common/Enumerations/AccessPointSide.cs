@@ -10,13 +10,14 @@ namespace Lantedor.Synergis.Common.Enumerations
         Credential,
         Exit,
         // Named by 039.
-        A,
-        Alpha,
-        B,
         Entry,
         Inside,
-        Omega,
         Outside,
-        Undefined,
+        // Named by 039 (a door's two sides and an unset side), pointed at the members above.
+        Alpha = In,
+        Omega = Out,
+        A = Alpha,
+        B = Omega,
+        Undefined = None,
     }
 }

@@ -10,5 +10,11 @@ namespace Lantedor.Synergis.Common.Enumerations
         InterlockArea,
         UnlockDoorSubject,
         UnlockForMaintenance,
+        // Named by 039 (the door pages and commands).
+        AutoUnlockOverridable,
+        DoorForced,
+        DoorOpenTooLong,
+        DoorRex,
+        DoorMaintenance = LockOverride,
     }
 }

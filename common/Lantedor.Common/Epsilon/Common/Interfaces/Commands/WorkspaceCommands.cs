@@ -232,5 +232,11 @@ namespace Lantedor.Epsilon.Common.Interfaces.Commands
         public static readonly Guid ShuntDoorReaderIn = new Guid("d7d764f8-8139-4e85-89eb-a19a2584e492");
         public static readonly Guid ShuntDoorReaderOut = new Guid("186357ac-c6e5-45e9-a289-2e3a9d942514");
         public static readonly Guid ToggleSelector = new Guid("d7826037-4c5c-429f-af53-b16ae6f946fd");
+        // Named by 039 (the access-control module's door and badge commands).
+        public static readonly Guid UnlockDoorAll = new Guid("f0677408-bbd8-4bcd-847a-5632dd2d0fd4");
+        public static readonly Guid OverrideUnlockScheduleRecursive = new Guid("1be4bf92-9aeb-4eaf-ba4c-a36712cc97f0");
+        public static readonly Guid CancelOverrideUnlockScheduleRecursive = new Guid("39bec608-e101-45e0-ac08-16f20800bcab");
+        public static readonly Guid ForgiveAntipassback = new Guid("4c972995-20b3-4daa-ab4c-ea84b9cda7d4");
+        public static readonly Guid LaunchBadgePrintingTool = new Guid("5f9f95c2-d55a-412c-882f-e3b89570d785");
     }
 }
