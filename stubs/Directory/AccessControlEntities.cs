@@ -132,7 +132,7 @@ namespace Lantedor.Directory.StandIn
         public DateTime? ExpirationDate => null;
     }
 
-    public class BODoor : BOEntity, IBODoor
+    public partial class BODoor : BOEntity, IBODoor
     {
         public BODoor(DirectoryServer server, Guid id)
             : base(server, id, EntityType.Door)
@@ -156,10 +156,11 @@ namespace Lantedor.Directory.StandIn
         /// <summary>The Opened attribute of the door's element.</summary>
         public bool DoorOpened { get { string value; return Attributes.TryGetValue("Opened", out value) && bool.Parse(value); } }
 
-        /// <summary>The stand-in's doors have no behaviors.</summary>
+        /// <summary>The behavior of that type the door was given (UpdateBehavior); null when it has none.</summary>
         public DoorBehavior GetBehavior(BehaviorType type)
         {
-            return null;
+            DoorBehavior behavior;
+            return m_behaviors.TryGetValue(type, out behavior) ? behavior : null;
         }
     }
 

@@ -65,6 +65,7 @@ namespace Tests.ClientLibraries
 
     class FakeArea : FakeEntity, IBOArea
     {
+        public void OverrideDoorSchedule(Lantedor.Synergis.Common.Interfaces.AccessManager.IDoorAutoUnlockOverride schedule) { }
         public Guid Map => Guid.Empty;
 
         public FakeArea() : base(EntityType.Area) { }
@@ -185,6 +186,10 @@ namespace Tests.ClientLibraries
         public bool IsLocked => false;
         public bool DoorOpened => false;
         public DoorBehavior GetBehavior(BehaviorType type) => null;
+        public Guid MainUnit { get; set; }
+        public bool SupportsOfflineOpenDoor => false;
+        public void ForceOpenDoor(int transaction) { }
+        public void UpdateBehavior(DoorBehavior behavior) { }
     }
 
     class FakeUser : FakeEntity, IBOUser
@@ -210,6 +215,7 @@ namespace Tests.ClientLibraries
 
     class FakeSystemConfiguration : FakeEntity, IBOSystemConfiguration
     {
+        public bool ForceIncidentToOverrideDoor => false;
         public Guid MapManagerId => Guid.Empty;
 
         public Guid LocatorId => Guid.Empty;

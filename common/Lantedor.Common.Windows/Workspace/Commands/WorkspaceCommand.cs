@@ -45,6 +45,9 @@ namespace Lantedor.Workspace.Commands
         ShortCut,
         Tile,
         Wall,
+        // Named by 039 (its door commands: any target handles them, or the command is never offered from a scope).
+        Generic,
+        Never,
     }
 
     /// <summary>A command of the workspace, known by its id, that menus, toolbars and contextual actions run.</summary>

@@ -11,6 +11,6 @@ namespace Lantedor.Synergis.Common.Enumerations
 
         public BehaviorType Type { get; }
 
-        public bool Active { get; }
+        public bool Active { get; set; }
     }
 }

@@ -21,6 +21,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         Input,
         // Named by 054.
         HID = 200,
+        // Named by 039 (the output access point of a door on a peripheral-support unit).
+        OutputPoint,
     }
 
     /// <summary>Kinds of archiver roles (an ArchiverRole entity's sub type in entity queries).</summary>

@@ -59,6 +59,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         unit,
         // Named by 043: the platform (its own name there), and the owner recorded on an area added by hand.
         SynPath,
+        // Named by 039 (a door a plugin owns), pointed at the plugin kind above.
+        GenericPlugin = Plugin,
     }
 
     /// <summary>Kinds of devices of a unit.</summary>

@@ -4,7 +4,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 {
     // In this namespace, which every caller (039's and 040's door pages and reports, 047, 050, 038 and the
     // Directory stand-in) imports.
-    public interface IBODoor : IBOEntity
+    public partial interface IBODoor : IBOEntity
     {
         void FetchDoorSides(out IBOAccessPoint entrance, out IBOAccessPoint exit);
 

@@ -1,0 +1,35 @@
+// Members of the Directory's entities that the access-control client module (039) reads and writes: its door
+// commands (unlock, override of the unlock schedule) and the door and area contents.
+using System;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.AccessManager;
+
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
+{
+    public partial interface IBODoor
+    {
+        /// <summary>The access-control unit that controls the door; empty for none.</summary>
+        Guid MainUnit { get; set; }
+
+        /// <summary>True when the door's unit opens it even while the unit is offline.</summary>
+        bool SupportsOfflineOpenDoor { get; }
+
+        /// <summary>Asks the door's owner to unlock it once (a manual unlock), in the event transaction given.</summary>
+        void ForceOpenDoor(int transaction);
+
+        /// <summary>Replaces the door's behavior of that type.</summary>
+        void UpdateBehavior(DoorBehavior behavior);
+    }
+
+    public partial interface IBOArea
+    {
+        /// <summary>Overrides the unlock schedule of every door of the area; null ends the override.</summary>
+        void OverrideDoorSchedule(IDoorAutoUnlockOverride schedule);
+    }
+
+    public partial interface IBOSystemConfiguration
+    {
+        /// <summary>True when an operator who overrides a door must write an incident report.</summary>
+        bool ForceIncidentToOverrideDoor { get; }
+    }
+}
