@@ -5,11 +5,16 @@ namespace Lantedor.Synergis.Common.Enumerations
     {
         /// <summary>The door is kept unlocked (for maintenance).</summary>
         LockOverride,
+        // Named by 039.
+        ForceOpenDoor,
+        InterlockArea,
+        UnlockDoorSubject,
+        UnlockForMaintenance,
         // Named by 039 (the door pages and commands).
-        DoorMaintenance = LockOverride,
         AutoUnlockOverridable,
         DoorForced,
         DoorOpenTooLong,
         DoorRex,
+        DoorMaintenance = LockOverride,
     }
 }

@@ -23,6 +23,19 @@ namespace Lantedor.Synergis.Common.Enumerations
         HID = 200,
         // Named by 039 (the output access point of a door on a peripheral-support unit).
         OutputPoint,
+        // Named by 039.
+        AccessPointTypeIO,
+        CabinFloor,
+        DoorPositionSensor,
+        DoorSide,
+        ElevatorPanel,
+        Entry,
+        Exit,
+        InputReader,
+        RequestToExit,
+        RequestToTurnstile,
+        SetPoint,
+        UnlockIntrusionDetection,
     }
 
     /// <summary>Kinds of archiver roles (an ArchiverRole entity's sub type in entity queries).</summary>

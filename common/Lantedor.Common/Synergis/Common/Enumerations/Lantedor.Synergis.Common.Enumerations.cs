@@ -522,6 +522,14 @@ namespace Lantedor.Synergis.Common.Enumerations
         LogicalMonitor,
         VideoServiceExtension,
         WebClientConfiguration,
+        // Named by 039.
+        AccessControlManager,
+        AccessControlUnit,
+        AlarmManager,
+        HID_ASURE_ID,
+        OmnicastExtensionHID,
+        PlanManager,
+        RemoteArea,
     }
 
     /// <summary>User activities that the audit trail can record, each switched on or off in the system configuration.</summary>
@@ -708,9 +716,18 @@ namespace Lantedor.Synergis.Common.Enumerations
         StreamStarted,
         StreamStopped,
         VideoFeedEnded,
-        // Named by 039 (the access-control module's contents and services).
-        AccessGranted,
+        // Named by 039.
         AccessDenied,
+        AccessGranted,
+        CustomDoorUnlockedForMaintenanceInitiatedByUser,
+        ExplicitDoorUnlocked,
+        ForcedUnlock,
+        IOZoneActiveOnDisarmedTrouble,
+        IOZoneActiveWithOnInput,
+        ManuallySetToNormal,
+        ManuallySetToSecured,
+        SoftwareEvent,
+        // Named by 039 (the access-control module's contents and services).
         DoorUnlocked,
         DoorLocked,
         DoorOverride,
@@ -863,6 +880,9 @@ namespace Lantedor.Synergis.Common.Enumerations
         ptzMove,
         ptzPresetMove,
         ptzZoomToPosition,
+        // Named by 054 (the CCTV keyboard's frame steps).
+        PreviousFrame,
+        NextFrame,
     }
 
     /// <summary>

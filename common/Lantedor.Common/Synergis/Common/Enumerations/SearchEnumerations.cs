@@ -61,6 +61,14 @@ namespace Lantedor.Synergis.Common.Enumerations
         SynPath,
         // Named by 039 (a door a plugin owns), pointed at the plugin kind above.
         GenericPlugin = Plugin,
+        // Named by 039.
+        Alpha,
+        AutomaticControl,
+        HIDVertX,
+        Softwire,
+        SynergisIPVA,
+        Universal,
+        VertXBadging,
     }
 
     /// <summary>Kinds of devices of a unit.</summary>
@@ -85,8 +93,23 @@ namespace Lantedor.Synergis.Common.Enumerations
         VideoEncoder,
         VideoInput,
         VideoOutput,
-        // Named by 039 (a door's sensors and locks).
+        // Named by 039.
+        DiscretePointLockControl,
+        Door,
+        DoorController,
+        ElevatorRelay,
+        General,
+        InterfaceInput,
+        InterfaceOutput,
+        LocalInput,
+        LocalOutput,
+        Locker,
         Sensor,
+        Strike,
+        Supervised,
+        VirtualInput,
+        VirtualOutput,
+        // Named by 039 (a door's sensors and locks).
         DoorLock,
     }
 
