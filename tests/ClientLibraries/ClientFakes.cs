@@ -171,6 +171,11 @@ namespace Tests.ClientLibraries
         public Guid GetParentAPG() => Guid.Empty;
         public AccessPointType AccessPointType { get; set; } = AccessPointType.Unknown;
         public AccessPointSide AccessPointSide { get; set; } = AccessPointSide.None;
+        public bool AddRule(Guid rule) => false;
+        public bool RemoveRule(Guid rule) => false;
+        public bool AddCardholder(Guid cardholder) => false;
+        public bool RemoveCardholder(Guid cardholder) => false;
+        public List<ICameraPtzCommand> AttachedCameras { get; set; }
         public Guid Area => Guid.Empty;
         public EntityType ParentAccessPointType => EntityType.Door;
         public int LogicalOrder { get; set; }

@@ -32,4 +32,15 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// <summary>True when an operator who overrides a door must write an incident report.</summary>
         bool ForceIncidentToOverrideDoor { get; }
     }
+    public partial interface IBOAccessPoint
+    {
+        /// <summary>Grants the access rule (or the cardholder) on the access point; false when it already was.</summary>
+        bool AddRule(Guid rule);
+        bool RemoveRule(Guid rule);
+        bool AddCardholder(Guid cardholder);
+        bool RemoveCardholder(Guid cardholder);
+
+        /// <summary>The cameras attached to the access point, with the PTZ command each runs on an event there.</summary>
+        System.Collections.Generic.List<ICameraPtzCommand> AttachedCameras { get; set; }
+    }
 }
