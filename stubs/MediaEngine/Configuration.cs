@@ -217,6 +217,12 @@ namespace Lantedor.Media
             Proxy = proxy;
         }
 
+        /// <summary>A player of a file (FileFilter), with no camera.</summary>
+        public MediaPlayerConfiguration(PipelineConfiguration pipelineConfiguration)
+            : this(pipelineConfiguration, Guid.Empty, null)
+        {
+        }
+
         public PipelineConfiguration PipelineConfiguration { get; }
         public Guid CameraId { get; }
         public IDatastoreProxy Proxy { get; }
@@ -240,6 +246,40 @@ namespace Lantedor.Media
         public bool StretchVideoToTile { get; set; }
 
         public Lantedor.Media.Rendering.Engine.ViewboxCompositor Compositor { get; set; }
+
+        /// <summary>The entity the player shows (054's viewer tells prepared videos apart by it): the camera.</summary>
+        public Guid EntityGuid => CameraId;
+
+        /// <summary>The part of the picture the player must show whatever the user does (a user without digital zoom); null for none.</summary>
+        public RelativeViewWindow EnforcedViewWindow { get; set; }
+    }
+
+    /// <summary>A part of the picture in fractions of it, or a digital PTZ position, with the lens's viewing mode.</summary>
+    public class RelativeViewWindow
+    {
+        public RelativeViewWindow(System.Windows.Rect? viewWindow, Lantedor.Codec.Dewarping.LensProperties.ViewingMode viewingMode, Lantedor.Media.Video.Decoding.DigitalPtzCoordinates digitalPtz, bool isCausedByUserInput)
+        {
+            ViewWindow = viewWindow;
+            ViewingMode = viewingMode;
+            DigitalPtz = digitalPtz;
+            IsCausedByUserInput = isCausedByUserInput;
+        }
+
+        public System.Windows.Rect? ViewWindow { get; }
+
+        public Lantedor.Codec.Dewarping.LensProperties.ViewingMode ViewingMode { get; }
+
+        public Lantedor.Media.Video.Decoding.DigitalPtzCoordinates DigitalPtz { get; }
+
+        public bool IsCausedByUserInput { get; }
+    }
+
+    /// <summary>The media router that relays the camera's streams could not be reached.</summary>
+    public class MediaRouterUnAvailableException : Exception
+    {
+        public MediaRouterUnAvailableException(string message) : base(message)
+        {
+        }
     }
 
     /// <summary>The media engine could not be set up, or was used before it was.</summary>

@@ -61,6 +61,9 @@ namespace Lantedor.Media.Events
         ConnectionFailed,
         UnsupportedEncoding,
         Error,
+        // Named by 054.
+        FilterNotFound,
+        GatewayProxyGatewayError,
     }
 
     /// <summary>Why the player failed: a code and, when the player has one, a text of its own.</summary>

@@ -331,9 +331,36 @@ namespace Lantedor.Media.Events
         LowBandwidth,
     }
 
-    /// <summary>The next prepared video renders its first picture.</summary>
+    /// <summary>The next prepared video renders its first picture (or failed to).</summary>
     public class InitializedComponentReadyEventArgs : System.EventArgs
     {
+        public InitializedComponentReadyEventArgs(MediaComponentConfiguration configuration, bool success)
+        {
+            Configuration = configuration;
+            Success = success;
+        }
+
+        /// <summary>The configuration the prepared video was initialized with.</summary>
+        public MediaComponentConfiguration Configuration { get; }
+
+        public bool Success { get; }
+    }
+
+    /// <summary>A media component's configuration, as a prepared video hands it back: the player's own configuration inside.</summary>
+    public class MediaComponentConfiguration
+    {
+        private readonly object m_contextSpecific;
+
+        public MediaComponentConfiguration(object contextSpecific)
+        {
+            m_contextSpecific = contextSpecific;
+        }
+
+        /// <summary>The configuration of the component's kind (a player's MediaPlayerConfiguration); null when it is of another.</summary>
+        public T ContextSpecificAs<T>() where T : class
+        {
+            return m_contextSpecific as T;
+        }
     }
 
     /// <summary>A playback source (an archiver or a redundant archive) came or went.</summary>
@@ -465,8 +492,23 @@ namespace Lantedor.Media.Core
 
 namespace Lantedor.Media.Rendering.Engine
 {
-    public class ViewboxCompositor
+    /// <summary>
+    /// Stand-in for the engine's compositor of the views a viewer shows: it would render the player's pictures into the
+    /// element given. The stand-in renders nothing (see MediaPlayerProxy.cs); it keeps the element.
+    /// </summary>
+    public class ViewboxCompositor : System.IDisposable
     {
+        public ViewboxCompositor(object container)
+        {
+            Container = container;
+        }
+
+        public object Container { get; private set; }
+
+        public void Dispose()
+        {
+            Container = null;
+        }
     }
 }
 
@@ -481,7 +523,21 @@ namespace Lantedor.Codec
 
 namespace Lantedor.Video.IO.FileVersions
 {
+    /// <summary>A file of a format version the reader does not read (Unknown when the version could not be read).</summary>
     public class UnsupportedVersionException : System.Exception
     {
+        public UnsupportedVersionException(ArchiveFileVersion version)
+            : base("Unsupported archive file version " + version)
+        {
+            Version = version;
+        }
+
+        public ArchiveFileVersion Version { get; }
+    }
+
+    /// <summary>The format versions of archive files (the names 054 uses; the stand-in's numbers).</summary>
+    public enum ArchiveFileVersion
+    {
+        Unknown,
     }
 }

@@ -59,6 +59,12 @@ namespace Lantedor
             m_completed.Set();
             m_callback?.Invoke(this);
         }
+
+        /// <summary>Completes with the value (054 completes at once with null: no value, no error).</summary>
+        public void Complete(T result)
+        {
+            Complete(result, false);
+        }
     }
 
     /// <summary>

@@ -20,8 +20,12 @@ namespace Lantedor.Windows.Controls
             PreviewMouseDown += OnPreviewMouseDown;
         }
 
-        /// <summary>Gets the element the popup belongs to: its placement target, else its parent.</summary>
-        public UIElement DirectParentElement => PlacementTarget ?? Parent as UIElement;
+        /// <summary>Gets or sets the element the popup belongs to (054's handlers set it): its placement target, else its parent.</summary>
+        public UIElement DirectParentElement
+        {
+            get { return PlacementTarget ?? Parent as UIElement; }
+            set { PlacementTarget = value; }
+        }
 
         protected virtual void OnPreviewMouseDown(object sender, MouseButtonEventArgs e)
         {

@@ -42,5 +42,18 @@ namespace Lantedor.Media.BlockingCamera
 
         /// <summary>The ranges in time order; the last one has no end while its blocking goes on.</summary>
         public List<BlockingRange> BlockingRanges { get; private set; }
+
+        /// <summary>The blocking security level of the user who views the video (054's viewer; 0 until it is given).</summary>
+        public byte UserSecurityLevel { get; set; }
+
+        /// <summary>
+        /// Whether the user may block or unblock the video at the time: as for a camera's live blocking (054's viewer),
+        /// when the video is not blocked then or its block level is at least the user's, and the user's level is below 254.
+        /// </summary>
+        public bool CanBlockUnblock(DateTime time)
+        {
+            var range = BlockingRanges.LastOrDefault(r => r.Start <= time && time <= r.End && r.BlockLevel < byte.MaxValue);
+            return UserSecurityLevel < 254 && (range == null || range.BlockLevel >= UserSecurityLevel);
+        }
     }
 }

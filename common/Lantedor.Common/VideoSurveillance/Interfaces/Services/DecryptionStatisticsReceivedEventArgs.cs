@@ -3,5 +3,7 @@ namespace Lantedor.VideoSurveillance.Interfaces.Services
 {
     public class DecryptionStatisticsReceivedEventArgs : System.EventArgs
     {
+        /// <summary>How far the current file is, from 0 to 100.</summary>
+        public double DecryptionPercentComplete { get; set; }
     }
 }

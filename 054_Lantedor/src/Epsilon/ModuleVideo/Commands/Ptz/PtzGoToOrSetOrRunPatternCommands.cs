@@ -364,7 +364,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Commands.Ptz
 
 		// Zoom in and zoom out supply a shape geometry as well as an icon. Forward1 and Backward1
 		// are paired here and should change together.
-		public override System.Windows.Media.Geometry ShapeGeometry => Platform.Resources.ShapeProvider.GetGeometry(Sentinel.Common.Enumerations.Images.Shape.Forward1);
+		public override System.Windows.Media.Geometry ShapeGeometry => Lantedor.Platform.Resources.ShapeProvider.GetGeometry(Sentinel.Common.Enumerations.Images.Shape.Forward1);
 
 		public override Guid Id
 		{
@@ -414,7 +414,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Commands.Ptz
 			get { return ImageProvider.GetImageSource(Sentinel.Common.Enumerations.Images.SmallImage.PtzZoomOut); }
 		}
 
-		public override System.Windows.Media.Geometry ShapeGeometry => Platform.Resources.ShapeProvider.GetGeometry(Sentinel.Common.Enumerations.Images.Shape.Backward1);
+		public override System.Windows.Media.Geometry ShapeGeometry => Lantedor.Platform.Resources.ShapeProvider.GetGeometry(Sentinel.Common.Enumerations.Images.Shape.Backward1);
 
 		public override Guid Id
 		{
@@ -581,7 +581,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Commands.Ptz
 
 		// Iris close pairs the IrisClose shape with the icon from the VideoSurveillance image set,
 		// not the Sentinel set used by the stop and zoom commands.
-		public override System.Windows.Media.Geometry ShapeGeometry => Platform.Resources.ShapeProvider.GetGeometry(Sentinel.Common.Enumerations.Images.Shape.IrisClose);
+		public override System.Windows.Media.Geometry ShapeGeometry => Lantedor.Platform.Resources.ShapeProvider.GetGeometry(Sentinel.Common.Enumerations.Images.Shape.IrisClose);
 
 		public override Guid Id
 		{
@@ -633,7 +633,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Commands.Ptz
 			get { return ImageProvider.GetImageSource(VideoSurveillance.Resources.Images.SmallImage.PtzIrisOpen); }
 		}
 
-		public override System.Windows.Media.Geometry ShapeGeometry => Platform.Resources.ShapeProvider.GetGeometry(Sentinel.Common.Enumerations.Images.Shape.IrisOpen);
+		public override System.Windows.Media.Geometry ShapeGeometry => Lantedor.Platform.Resources.ShapeProvider.GetGeometry(Sentinel.Common.Enumerations.Images.Shape.IrisOpen);
 
 		public override Guid Id
 		{
@@ -686,7 +686,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Commands.Ptz
 
 		// Focus far and near use icons from the VideoSurveillance image set, with matching
 		// FocusFar and FocusNear shapes.
-		public override System.Windows.Media.Geometry ShapeGeometry => Platform.Resources.ShapeProvider.GetGeometry(Sentinel.Common.Enumerations.Images.Shape.FocusFar);
+		public override System.Windows.Media.Geometry ShapeGeometry => Lantedor.Platform.Resources.ShapeProvider.GetGeometry(Sentinel.Common.Enumerations.Images.Shape.FocusFar);
 
 		public override Guid Id
 		{
@@ -738,7 +738,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Commands.Ptz
 			get { return ImageProvider.GetImageSource(VideoSurveillance.Resources.Images.SmallImage.PtzFocusNear); }
 		}
 
-		public override System.Windows.Media.Geometry ShapeGeometry => Platform.Resources.ShapeProvider.GetGeometry(Sentinel.Common.Enumerations.Images.Shape.FocusNear);
+		public override System.Windows.Media.Geometry ShapeGeometry => Lantedor.Platform.Resources.ShapeProvider.GetGeometry(Sentinel.Common.Enumerations.Images.Shape.FocusNear);
 
 		public override Guid Id
 		{
