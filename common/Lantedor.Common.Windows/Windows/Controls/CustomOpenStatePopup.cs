@@ -20,11 +20,13 @@ namespace Lantedor.Windows.Controls
             PreviewMouseDown += OnPreviewMouseDown;
         }
 
-        /// <summary>Gets or sets the element the popup belongs to (054's handlers set it): its placement target, else its parent.</summary>
+        private UIElement m_directParentElement;
+
+        /// <summary>Gets or sets the element the popup belongs to: the one set (054's live/playback popup), else its placement target, else its parent.</summary>
         public UIElement DirectParentElement
         {
-            get { return PlacementTarget ?? Parent as UIElement; }
-            set { PlacementTarget = value; }
+            get { return m_directParentElement ?? PlacementTarget ?? Parent as UIElement; }
+            set { m_directParentElement = value; }
         }
 
         protected virtual void OnPreviewMouseDown(object sender, MouseButtonEventArgs e)

@@ -465,6 +465,19 @@ namespace Lantedor.Synergis.Common.Enumerations
         RuleCollection = Configuration,
         SiteDefaults = Configuration,
         ReportTroubleInputToZoning = Configuration,
+        // Named by 039 (the access-control pages), each the group that holds that data.
+        NetworkParent = ParentGuid,
+        PhysicalParent = ParentGuid,
+        AttachedCameras = MyScope,
+        AccessPointType = Configuration,
+        AccessPointSide = Configuration,
+        AccessRules = AccessRight,
+        AccessRule = AccessRight,
+        AccessPointRules = AccessRight,
+        InterfaceModules = MyScope,
+        Links = MyScope,
+        Badge = Configuration,
+        CustomCardFormats = Configuration,
     }
 
     /// <summary>Kinds of client or server applications connected to the Directory.</summary>
@@ -509,6 +522,14 @@ namespace Lantedor.Synergis.Common.Enumerations
         LogicalMonitor,
         VideoServiceExtension,
         WebClientConfiguration,
+        // Named by 039.
+        AccessControlManager,
+        AccessControlUnit,
+        AlarmManager,
+        HID_ASURE_ID,
+        OmnicastExtensionHID,
+        PlanManager,
+        RemoteArea,
     }
 
     /// <summary>User activities that the audit trail can record, each switched on or off in the system configuration.</summary>
@@ -695,6 +716,31 @@ namespace Lantedor.Synergis.Common.Enumerations
         StreamStarted,
         StreamStopped,
         VideoFeedEnded,
+        // Named by 039.
+        AccessDenied,
+        AccessGranted,
+        CustomDoorUnlockedForMaintenanceInitiatedByUser,
+        ExplicitDoorUnlocked,
+        ForcedUnlock,
+        IOZoneActiveOnDisarmedTrouble,
+        IOZoneActiveWithOnInput,
+        ManuallySetToNormal,
+        ManuallySetToSecured,
+        SoftwareEvent,
+        // Named by 039 (the access-control module's contents and services).
+        DoorUnlocked,
+        DoorLocked,
+        DoorOverride,
+        CredentialRequestEntryNew,
+        CredentialRequestEntryCanceled,
+        CredentialRequestEntryDone,
+        AccessPointGroupAntipassBackForgiven,
+        DoorUnlockedOverrideScheduleRecursive,
+        DoorCycledOverrideScheduleRecursive,
+        AssetAlarm,
+        AssetCheckedOut,
+        AssetMissingFromSnibAlarm,
+        AssetTamperAlarm,
     }
 
     /// <summary>Lock held on a PTZ camera. Unlocked is the default: a camera nobody holds.</summary>
@@ -834,6 +880,9 @@ namespace Lantedor.Synergis.Common.Enumerations
         ptzMove,
         ptzPresetMove,
         ptzZoomToPosition,
+        // Named by 054 (the CCTV keyboard's frame steps).
+        PreviousFrame,
+        NextFrame,
     }
 
     /// <summary>

@@ -1,42 +1,29 @@
-// Written from its callers in 054 (the PTZ calibration, the field-of-view dialog and the PTZ control read and write a
-// camera's PTZ-specific configuration as this XML): the camera's PTZ limits, field of view and axis settings.
+// Written from its callers in 054 (the PTZ calibration, field of view dialog and PTZ control read and write a
+// camera's PTZ specific configuration through it).
 using Lantedor.Sentinel.Common.XmlBusinessObjects;
 
 namespace Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance
 {
+    /// <summary>A camera's PTZ coordinates calibration (its PtzSpecificConfig XML).</summary>
     public class XmlPtzCoordinates : XmlBusinessObjectBase
     {
         public float MaxZoomFactor { get; set; }
-
-        /// <summary>The field of view at the widest zoom, in degrees.</summary>
         public float HorizontalFieldOfView { get; set; }
-
         public float VerticalFieldOfView { get; set; }
 
-        public float MinimumPanAngle { get; set; }
-
-        public float MaximumPanAngle { get; set; }
-
-        public float MinimumTiltAngle { get; set; }
-
-        public float MaximumTiltAngle { get; set; }
-
-        /// <summary>What the camera's absolute pan reads where the calibration's zero is.</summary>
+        /// <summary>Where the camera's absolute pan and tilt start, and whether they run the other way.</summary>
         public int AbsolutePanOffset { get; set; }
-
         public int AbsoluteTiltOffset { get; set; }
-
         public bool AbsolutePanInverted { get; set; }
-
         public bool AbsoluteTiltInverted { get; set; }
 
         public bool InvertPanAxis { get; set; }
-
         public bool InvertTiltAxis { get; set; }
-
+        public float MinimumPanAngle { get; set; }
+        public float MaximumPanAngle { get; set; }
+        public float MinimumTiltAngle { get; set; }
+        public float MaximumTiltAngle { get; set; }
         public FlipMode TiltFlipMode { get; set; }
-
-        /// <summary>Whether the PTZ control moves the camera by coordinates.</summary>
         public bool UseCoordinatesControls { get; set; }
     }
 }
