@@ -563,6 +563,9 @@ namespace Lantedor.Synergis.Common.Enumerations
         // Named by 043 (an area armed from the client).
         IntrusionAreaArmMaster,
         IntrusionAreaArmPerimeter,
+        // Named by 054 (tailing turned on or off in the tiles).
+        TailingOn,
+        TailingOff,
     }
 
     /// <summary>Event types of the platform; NoEvent marks a trail entry that no event produced.</summary>

@@ -42,11 +42,11 @@ namespace Lantedor.Epsilon.Common.Interfaces.Commands
         /// <summary>The type of the parameter the command takes, or null.</summary>
         public virtual Type ArgumentType { get { return null; } }
 
-        /// <summary>The gestures that start the command.</summary>
-        protected readonly InputGestureCollection m_inputGestureCollection = new InputGestureCollection();
+        /// <summary>The gestures that start the command (a typed list: 054's command groups read each as a gesture).</summary>
+        protected readonly System.Collections.Generic.List<InputGesture> m_inputGestureCollection = new System.Collections.Generic.List<InputGesture>();
 
         /// <summary>The key gestures that start the command.</summary>
-        public InputGestureCollection InputGestures { get { return m_inputGestureCollection; } }
+        public System.Collections.Generic.List<InputGesture> InputGestures { get { return m_inputGestureCollection; } }
 
         public virtual bool IsInputGestureTypeSupported(CommandGesturesType gestureType)
         {
