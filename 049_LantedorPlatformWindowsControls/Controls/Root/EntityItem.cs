@@ -95,5 +95,22 @@ namespace Lantedor.Platform.Windows.Controls
 
         /// <summary>The size of the image the item shows.</summary>
         public ImageSize ImageSize { get; private set; }
+
+        public static readonly DependencyProperty IconProperty =
+            DependencyProperty.Register("Icon", typeof(System.Windows.Media.ImageSource), typeof(EntityItem));
+
+        /// <summary>The image the item shows for its entity.</summary>
+        public System.Windows.Media.ImageSource Icon
+        {
+            get { return (System.Windows.Media.ImageSource)GetValue(IconProperty); }
+            set { SetValue(IconProperty, value); }
+        }
+
+        /// <summary>Reads the entity's name, type and image again.</summary>
+        public virtual void Update()
+        {
+            UpdateStatus();
+            UpdateIcon();
+        }
     }
 }

@@ -173,6 +173,39 @@ namespace Lantedor.Platform.Reporting.SystemStatus.Providers
         public virtual void Dispose()
         {
         }
+
+        /// <summary>The id of the entity query whose result the provider waits for (054's camera provider starts its own).</summary>
+        protected int m_queryId;
+        private bool m_isActive;
+
+        /// <summary>True from a query's start until its result is in.</summary>
+        public bool IsWaitingResult { get; protected set; }
+
+        /// <summary>The most rows a query asks for; no limit unless the page sets one.</summary>
+        public int MaximumResultCount { get; set; } = int.MaxValue;
+
+        /// <summary>True when the last query stopped at <see cref="MaximumResultCount"/>.</summary>
+        public bool IsMaxResultReached { get; protected set; }
+
+        /// <summary>The rows the last query gave.</summary>
+        public int RowCount { get; protected set; }
+
+        /// <summary>True while the page shows the provider.</summary>
+        public bool IsActive
+        {
+            get { return m_isActive; }
+            set
+            {
+                if (m_isActive != value)
+                {
+                    m_isActive = value;
+                    OnIsActiveChanged();
+                }
+            }
+        }
+
+        /// <summary>The dispatcher of the thread the provider was made on (the page's), which its rows are changed on.</summary>
+        protected System.Windows.Threading.Dispatcher Dispatcher { get; } = System.Windows.Threading.Dispatcher.CurrentDispatcher;
     }
 
     /// <summary>A provider whose entities sit in areas (the page lists them under the area the filter names).</summary>

@@ -26,6 +26,23 @@ namespace Lantedor.Platform.UnitDiscovery
         public string XmlConfiguration { get; set; }
         public UnitEndPointType EndPointType { get; set; }
         public IPAddress Ip { get; set; }
+
+        /// <summary>The address as one number, for sorting units by address.</summary>
+        public long IpToLong => GetIpToLong(Ip);
+
+        /// <summary>The address's bytes read as one big-endian number (all of an IPv4 address, the first eight of an IPv6
+        /// one), so that 10.0.0.2 comes after 10.0.0.1 and before 10.0.1.0; 0 for no address.</summary>
+        public static long GetIpToLong(IPAddress address)
+        {
+            long value = 0;
+            if (address != null)
+            {
+                byte[] bytes = address.GetAddressBytes();
+                for (int i = 0; i < bytes.Length && i < 8; i++)
+                    value = (value << 8) | bytes[i];
+            }
+            return value;
+        }
         public int CommandPort { get; set; }
         public int DiscoveryPort { get; set; }
         /// <summary>The serial port's name (COM1, ...).</summary>

@@ -57,7 +57,13 @@ namespace Lantedor.Platform.UnitDiscovery
 
             string endPoint = EndPointType == UnitEndPointType.Serial ? SerialPort : string.IsNullOrEmpty(UnitAddress) ? null : UnitAddress + ":" + UnitPort;
             DescriptionName = string.IsNullOrEmpty(endPoint) ? name : string.IsNullOrEmpty(name) ? endPoint : name + " (" + endPoint + ")";
+            Description = name;
+            DescriptionAddress = endPoint;
         }
+
+        /// <summary>The two parts of <see cref="DescriptionName"/>: the unit's name, and where it is reached.</summary>
+        public string Description { get; private set; }
+        public string DescriptionAddress { get; private set; }
 
         /// <summary>True when the other status is about the same unit; by default only the same status is.</summary>
         public virtual bool Equals(IUnitAddStatus other)

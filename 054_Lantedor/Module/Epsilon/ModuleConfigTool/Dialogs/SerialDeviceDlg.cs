@@ -4,11 +4,11 @@ using Lantedor.Platform.Windows.Controls;
 
 namespace Lantedor.Epsilon.ModuleConfigTool.Dialogs
 {
-    public partial class SerialDeviceDlg : WorkspaceWindow
+    public partial class SerialDeviceDlg : Lantedor.Platform.Windows.Controls.Dialogs.DeviceWorkspaceWindow
     {
         public SerialDeviceDlg(IWorkspace workspace)
+            : base(workspace)
         {
-            Initialize(workspace);
         }
     }
 }

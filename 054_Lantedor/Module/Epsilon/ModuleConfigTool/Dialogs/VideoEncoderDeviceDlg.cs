@@ -4,11 +4,11 @@ using Lantedor.Platform.Windows.Controls;
 
 namespace Lantedor.Epsilon.ModuleConfigTool.Dialogs
 {
-    public partial class VideoEncoderDeviceDlg : WorkspaceWindow
+    public partial class VideoEncoderDeviceDlg : Lantedor.Platform.Windows.Controls.Dialogs.DeviceWorkspaceWindow
     {
         public VideoEncoderDeviceDlg(IWorkspace workspace)
+            : base(workspace)
         {
-            Initialize(workspace);
         }
     }
 }

@@ -22,5 +22,14 @@ namespace Lantedor.Platform.Interfaces.Services
         IEnumerable<T> GetExtensions<T>(UnitType unitType) where T : class;
         /// <summary>Tells the service an enroller sent the role an enrolment (to show it among the pending ones).</summary>
         void NotifyAddUnitAction(IBORole role, AddUnitInfo unitInfo, Guid partition, Guid user, Guid application, bool isManualAdd);
+
+        /// <summary>The maker whose extension this is; null when none is installed.</summary>
+        string GetManufacturerName(Guid extensionId);
+
+        /// <summary>Whether the unit's firmware may be upgraded from here (its extension, address and port, and whether it says it can).</summary>
+        bool CanUpgrade(Guid unitId, Guid extensionId, System.Net.IPAddress address, int commandPort, bool firmwareUpgradeSupported);
+
+        /// <summary>Whether the discovered unit may be restarted from here.</summary>
+        bool CanRebootUnit(DiscoveredUnit unit);
     }
 }

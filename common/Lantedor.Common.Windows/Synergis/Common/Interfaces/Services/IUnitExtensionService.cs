@@ -16,6 +16,12 @@ namespace Lantedor.Synergis.Common.Interfaces.Services
 
         /// <summary>The extension of this lens type; null when none is installed.</summary>
         Lantedor.Epsilon.ModuleVideo.Views.ICameraLensExtension GetLensExtension(Guid lensTypeId);
+
+        /// <summary>Asks each unit's extension to ping the unit and shows the answers.</summary>
+        void Ping(System.Collections.Generic.IList<Guid> units);
+
+        /// <summary>Shows the extensions' simple settings (which makers' units discovery looks for).</summary>
+        void ShowSimpleExtensionSettingsControl();
         /// <summary>Pings the units (054's ping contextual action).</summary>
         void Ping(List<Guid> units);
 

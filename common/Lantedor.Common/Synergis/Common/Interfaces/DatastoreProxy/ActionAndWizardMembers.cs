@@ -30,6 +30,9 @@ namespace Lantedor.Synergis.Common
 
         /// <summary>The kind of refusal (045 traces it; 040 checks for a timeout).</summary>
         public Lantedor.Synergis.Common.Enumerations.ErrorType ErrorType { get; set; }
+
+        /// <summary>The values the translated message is formatted with; null when it takes none.</summary>
+        public object[] ResourceArguments { get; set; }
     }
 }
 

@@ -15,5 +15,8 @@ namespace Lantedor.Epsilon.SecurityDesk.Pages.SystemStatus.Data
         public bool IncludeHierarchicalChildrenRecursive { get; set; }
 
         public StatusFilter RunningStates { get; set; }
+
+        /// <summary>True when the page offers its camera commands on the entities listed (the camera provider's).</summary>
+        public bool IsSupportCamerasEnabled { get; set; }
     }
 }
