@@ -50,6 +50,7 @@ namespace ClientHost
         public event EventHandler<LoggedOffEventArgs> Disconnected;
         public event EventHandler IsMultipleMonitorPropertyChanged { add { } remove { } }
         public event EventHandler Loaded;
+        public bool IsLoaded { get; private set; }
         public event EventHandler<CommandInvalidatedEventArgs> CommandInvalidated;
 
         public IDatastoreProxy Proxy { get; private set; }
@@ -93,6 +94,7 @@ namespace ClientHost
         /// <summary>Tells the modules that every one of them is loaded, then that the workspace is up.</summary>
         public void CompleteInitialization()
         {
+            IsLoaded = true;
             Loaded?.Invoke(this, EventArgs.Empty);
             IsInitialized = true;
             Initialized?.Invoke(this, new InitializedEventArgs());

@@ -164,12 +164,16 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
         /// <summary>Writes the view's changes to the entity and the Directory; false when they were not written.</summary>
         public bool Save()
         {
-            return SaveState(false);
+            bool saved = SaveState(false);
+            if (saved)
+                HasConfigurationChanged = false;
+            return saved;
         }
 
         /// <summary>Drops the view's changes.</summary>
         public bool Reset()
         {
+            HasConfigurationChanged = false;
             return ResetState(false);
         }
 
@@ -188,8 +192,12 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
 
         public void FireConfigurationChanged()
         {
+            HasConfigurationChanged = true;
             ConfigurationChanged?.Invoke(this, System.EventArgs.Empty);
         }
+
+        /// <summary>True once the view's values changed, until they are saved or dropped.</summary>
+        public bool HasConfigurationChanged { get; private set; }
 
         protected virtual void SetReadOnly(bool isReadOnly)
         {

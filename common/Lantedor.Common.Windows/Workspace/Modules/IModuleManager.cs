@@ -8,5 +8,8 @@ namespace Lantedor.Workspace.Modules
     {
         /// <summary>Raised once every module of the workspace has been loaded.</summary>
         event EventHandler Loaded;
+
+        /// <summary>True once <see cref="Loaded"/> was raised.</summary>
+        bool IsLoaded { get; }
     }
 }

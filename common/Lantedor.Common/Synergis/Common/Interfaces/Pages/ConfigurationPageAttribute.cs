@@ -94,5 +94,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Pages
         {
             return Supports(entity);
         }
+
+        /// <summary>The sub-tasks (views of the entity's pages) the page is shown in, as the page's attribute adds them.</summary>
+        public IList<SubTask> SubTasks { get; } = new List<SubTask>();
     }
 }

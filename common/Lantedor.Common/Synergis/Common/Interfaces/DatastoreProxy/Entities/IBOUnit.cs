@@ -6,5 +6,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         bool Running { get; }
         string Manufacturer { get; }
         string Model { get; }
+
+        /// <summary>Asks the unit's role to restart the unit.</summary>
+        void Reboot();
     }
 }
