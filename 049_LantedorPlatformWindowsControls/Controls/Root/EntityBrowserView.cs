@@ -18,7 +18,7 @@ namespace Lantedor.Platform.Windows.Controls
     /// A way of showing entities in the entity browser: which entities are roots, which are the
     /// children of an entity, and which item shows an entity. The presenter creates one by type.
     /// </summary>
-    public abstract class EntityBrowserView : DispatcherObject
+    public abstract class EntityBrowserView : EntityBrowserProvider
     {
         private EntityBrowserFilter m_filter;
 
@@ -155,8 +155,6 @@ namespace Lantedor.Platform.Windows.Controls
             return entity is IBORole role && roleTypes.Contains(role.RoleType);
         }
 
-        /// <summary>The role types the view itself walks (054's views set them when created); the browser's when empty.</summary>
-        public List<Guid> RoleTypes { get; } = new List<Guid>();
 
         /// <summary>
         /// Gives the ids of an entity's children as this view shows them.
