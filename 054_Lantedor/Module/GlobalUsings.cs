@@ -44,5 +44,9 @@ global using VideoContentSerializationDragDropData = Lantedor.Epsilon.Common.Int
 global using OverlayDisplayMode = Lantedor.Media.Core.OverlayDisplayMode;
 // The engine's helper on recorded files' addresses, which 054 names from files that do not import its namespace.
 global using MediaFileHelper = Lantedor.Media.MediaFileHelper;
+// IPTZCapabilities is what the cameras' PTZ capabilities are read as: the one type that holds them is the XML business object.
+global using IPTZCapabilities = Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance.PTZCapabilitiesXml;
+// A sequence entry's auxiliary command, which the tile viewer names from a file that does not import its namespace.
+global using AuxiliaryCommand = Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance.AuxiliaryCommand;
 // The platform's workspace message box, which the vault names from a file that does not import its namespace.
 global using WorkspaceMessageBox = Lantedor.Platform.Windows.Controls.WorkspaceMessageBox;

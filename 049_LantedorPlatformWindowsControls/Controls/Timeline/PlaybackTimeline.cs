@@ -116,6 +116,11 @@ namespace Lantedor.Platform.Windows.Controls.Timeline
             Workspace = workspace;
         }
 
+        private TimelineDataProvider m_dataProvider;
+
+        /// <summary>The video cache and blocked ranges the timeline shows beside its events.</summary>
+        public TimelineDataProvider DataProvider => m_dataProvider ?? (m_dataProvider = new TimelineDataProvider(this));
+
         /// <summary>Moves the current time to the time given, as the user asked.</summary>
         public void Seek(DateTime time)
         {

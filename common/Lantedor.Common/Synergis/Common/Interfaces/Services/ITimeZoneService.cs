@@ -24,5 +24,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Services
 
         /// <summary>The time of the zone in UTC.</summary>
         DateTime ConvertTimeToUTC(DateTime dateTime, TimeZoneInfo timeZone);
+
+        /// <summary>The UTC time as text in the zone the entity's times are shown in, with the parts asked for.</summary>
+        string ConvertDateTimeToLocalString(DateTime dateTime, Guid entity, DateTimeType type);
     }
 }
