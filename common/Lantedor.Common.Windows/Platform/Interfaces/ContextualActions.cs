@@ -164,6 +164,9 @@ namespace Lantedor.Synergis.Common.Interfaces.Contents
     {
         /// <summary>The entities the content will need, to load ahead; null when it needs none.</summary>
         System.Collections.Generic.ICollection<Lantedor.Epsilon.Common.Interfaces.Pages.PrefetchQueryData> Prefetch();
+
+        /// <summary>Takes the workspace the content is shown in (054's analog monitor content builder).</summary>
+        void Initialize(Lantedor.Workspace.IWorkspace workspace);
     }
 }
 

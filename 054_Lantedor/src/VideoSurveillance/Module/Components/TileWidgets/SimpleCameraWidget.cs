@@ -1033,7 +1033,7 @@ namespace Lantedor.VideoSurveillance.Module.Components.TileWidgets
             ICommandMenu tileMenu = this.Workspace.CommandManager.Menus["Tile"];
             if (tileMenu != null)
             {
-                tileMenu.AddCommandCategory("Camera", 5, ImageProvider.GetImageSource(Sentinel.Common.Enumerations.Images.SmallImage.CameraMenu));
+                tileMenu.AddCommandCategory("Camera", 5, ImageProvider.GetImageSource(Lantedor.Sentinel.Common.Enumerations.Images.SmallImage.CameraMenu));
                 tileMenu.AddCommand("Camera", WorkspaceCommands.AddBookmark);
                 tileMenu.AddCommand("Camera", WorkspaceCommands.SaveSnapshot);
                 tileMenu.AddCommand("Camera", WorkspaceCommands.PrintSnapshot);
