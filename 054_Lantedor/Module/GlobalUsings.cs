@@ -47,4 +47,5 @@ global using MediaFileHelper = Lantedor.Media.MediaFileHelper;
 // IPTZCapabilities is what the cameras' PTZ capabilities are read as: the one type that holds them is the XML business object.
 global using IPTZCapabilities = Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance.PTZCapabilitiesXml;
 global using WorkspaceMessageBox = Lantedor.Platform.Windows.Controls.WorkspaceMessageBox;
-global using NetworkOption = Lantedor.Platform.Interfaces.Options.NetworkOptions;
+global using NetworkOption = Lantedor.Platform.Interfaces.Options.NetworkOption;
+global using PlaybackSourceType = Lantedor.Media.PlaybackSourceType;

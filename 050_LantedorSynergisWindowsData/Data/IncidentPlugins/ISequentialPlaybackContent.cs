@@ -31,5 +31,7 @@ namespace Lantedor.Synergis.Windows.Data.IncidentPlugins
         void PreviousSequence();
         DateTime VideoTime { get; }
         event EventHandler VideoTimeChanged;
+        /// <summary>True when the last clip in the play direction ended (and the clip does not loop).</summary>
+        bool EndReached { get; }
     }
 }

@@ -132,6 +132,12 @@ namespace Lantedor.Synergis.Common.Interfaces.Services
 
         /// <summary>Tells the other workstations which tile of the monitoring task is selected and what it shows (054's video content, when its mode changes).</summary>
         void UpdateCurrentTileContext();
+
+        /// <summary>Brings forward the open task of this id; false when no such task is open (054's matrix commands).</summary>
+        bool DisplayTask(Guid taskId);
+
+        /// <summary>Opens the saved task of this id.</summary>
+        void OpenTask(Guid taskId);
     }
 
     /// <summary>The home page: its groups of saved tasks.</summary>

@@ -7,5 +7,8 @@ namespace Lantedor.Epsilon.Common.Interfaces.Alarms
     public interface IAlarmService
     {
         IEnumerable<AlarmItem> ActiveAlarms { get; }
+
+        /// <summary>Opens the alarm monitoring task (054's matrix command for the reserved alarm task id).</summary>
+        void ShowAlarmPage();
     }
 }
