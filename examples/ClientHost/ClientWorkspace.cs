@@ -62,7 +62,19 @@ namespace ClientHost
         public IComponentManager Components { get { return this; } }
         public IModuleManager Modules { get { return this; } }
         public IPrivileges Privileges { get { return this; } }
-        public IMonitor ActiveMonitor { get; set; }
+        public IMonitor ActiveMonitor
+        {
+            get { return m_activeMonitor; }
+            set
+            {
+                var old = m_activeMonitor as ClientMonitor;
+                if (old != null) old.IsActive = false;
+                m_activeMonitor = value;
+                var now = value as ClientMonitor;
+                if (now != null) now.IsActive = true;
+            }
+        }
+        private IMonitor m_activeMonitor;
         /// <summary>The monitoring page's tile menu, the one menu this host shows (made when first asked: its menus
         /// name WPF image types, which Mono cannot load).</summary>
         public CommandMenuCollection Menus { get { return m_menus ?? (m_menus = new CommandMenuCollection("Tile")); } }
@@ -397,5 +409,8 @@ namespace ClientHost
         }
 
         public event EventHandler LogicalIdChanged;
+
+        /// <summary>True while the workspace shows this monitor as its active one.</summary>
+        public bool IsActive { get; internal set; }
     }
 }

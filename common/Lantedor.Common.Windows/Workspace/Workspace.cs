@@ -101,6 +101,8 @@ namespace Lantedor.Epsilon.Common.Interfaces.Workspace
         int LogicalId { get; }
         /// <summary>Raised when the monitor's logical id changes.</summary>
         event EventHandler LogicalIdChanged;
+        /// <summary>True for the workspace's active monitor (054's matrix commands look in the others' pages after it).</summary>
+        bool IsActive { get; }
     }
 }
 
