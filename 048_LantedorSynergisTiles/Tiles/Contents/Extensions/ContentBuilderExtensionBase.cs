@@ -84,6 +84,15 @@ namespace Lantedor.Synergis.Tiles.Contents.Extensions
             return null;
         }
 
+        /// <summary>The group of the entity an event came from (its SourceEntityGuid field), initialized with the
+        /// workspace; the event's content shows it beside the event (054's and 039's event content builders).</summary>
+        protected IEntityContentGroup BuildSourceEntityContent(FieldsCollection fields)
+        {
+            var group = new EntityContentGroup(fields.GetValueOrDefault<Guid>("SourceEntityGuid"), new ITileContent[0]);
+            group.Initialize(Workspace);
+            return group;
+        }
+
         /// <summary>True when the field of this name holds an id (not the empty one).</summary>
         protected static bool IsValidGuidField(FieldsCollection data, string name)
         {
