@@ -9,5 +9,15 @@ namespace Lantedor.Synergis.Common.Enumerations
         // Named by 040's troubleshooter filter.
         Credential,
         Exit,
+        // Named by 039.
+        Entry,
+        Inside,
+        Outside,
+        // Named by 039 (a door's two sides and an unset side), pointed at the members above.
+        Alpha = In,
+        Omega = Out,
+        A = Alpha,
+        B = Omega,
+        Undefined = None,
     }
 }
