@@ -50,3 +50,4 @@ global using IPTZCapabilities = Lantedor.Synergis.Common.XmlBusinessObjects.Vide
 global using AuxiliaryCommand = Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance.AuxiliaryCommand;
 // The platform's workspace message box, which the vault names from a file that does not import its namespace.
 global using WorkspaceMessageBox = Lantedor.Platform.Windows.Controls.WorkspaceMessageBox;
+global using PlaybackSourceType = Lantedor.Media.PlaybackSourceType;
