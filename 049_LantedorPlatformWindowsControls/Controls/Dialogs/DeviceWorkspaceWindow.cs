@@ -80,5 +80,14 @@ namespace Lantedor.Platform.Windows.Controls.Dialogs
             }
             HasChanges = false;
         }
+
+        /// <summary>The change callback of a dialog's dependency properties (054's output device dialog): a value
+        /// changed while the devices are not being read is the user's change.</summary>
+        protected static void OnPropertyValueChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            var window = d as DeviceWorkspaceWindow;
+            if (window != null && !window.IsLoading)
+                window.HasChanges = true;
+        }
     }
 }

@@ -37,5 +37,11 @@ namespace Lantedor.Platform.Windows.Controls.Wizards
         protected virtual void Dispose(bool fDisposing)
         {
         }
+
+        /// <summary>Asks the wizard whether it may be cancelled (its dialog closing unfinished); false keeps it open.</summary>
+        public bool Cancel()
+        {
+            return BeforeCancel();
+        }
     }
 }

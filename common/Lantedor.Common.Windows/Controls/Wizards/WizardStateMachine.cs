@@ -34,6 +34,9 @@ namespace Lantedor.Windows.Controls.Wizards
         string StepSubtitle { get; set; }
 
         bool IsNextEnabled { get; set; }
+
+        /// <summary>Whether the dialog lists the wizard's steps (054's restore wizard hides them).</summary>
+        bool AreStepsVisible { get; set; }
     }
 
     /// <summary>
