@@ -237,6 +237,7 @@ namespace Tests.ClientLibraries
     class FakeProxy : IDatastoreProxy, IEntityManager, ISecurityManager
     {
         public IAlarmManager AlarmManager => null;
+        public Lantedor.Synergis.Common.Interfaces.Incident.IIncidentManager IncidentManager => null;
 
         // Members the Media Gateway calls, which the client libraries' tests do not reach.
         public event EventHandler<RoutableReceivedEventArgs> RoutableReceived { add { } remove { } }
