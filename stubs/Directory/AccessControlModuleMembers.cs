@@ -39,9 +39,4 @@ namespace Lantedor.Directory.StandIn
             m_behaviors[behavior.Type] = behavior;
         }
     }
-
-    public partial class BOSystemConfiguration
-    {
-        public bool ForceIncidentToOverrideDoor => string.Equals(Attribute("ForceIncidentToOverrideDoor"), "true", StringComparison.OrdinalIgnoreCase);
-    }
 }

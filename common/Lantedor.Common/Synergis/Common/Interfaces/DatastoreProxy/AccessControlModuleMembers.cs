@@ -27,11 +27,6 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         void OverrideDoorSchedule(IDoorAutoUnlockOverride schedule);
     }
 
-    public partial interface IBOSystemConfiguration
-    {
-        /// <summary>True when an operator who overrides a door must write an incident report.</summary>
-        bool ForceIncidentToOverrideDoor { get; }
-    }
     public partial interface IBOAccessPoint
     {
         /// <summary>Grants the access rule (or the cardholder) on the access point; false when it already was.</summary>
