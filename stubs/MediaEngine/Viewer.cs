@@ -61,6 +61,12 @@ namespace Lantedor.Media
         {
             CoordinatesReceived = PtzStarted = PtzStopped = null;
         }
+
+        /// <summary>A manager whose events are raised on any thread (054's CCTV keyboard service).</summary>
+        public PtzCoordinatesManager()
+            : this(null)
+        {
+        }
     }
 }
 
