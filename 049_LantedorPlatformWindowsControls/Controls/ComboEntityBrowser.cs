@@ -73,7 +73,7 @@ namespace Lantedor.Platform.Windows.Controls
         public bool IsSearchAllowed { get; set; } = true;
 
         /// <summary>Entities the browser lists that may not be chosen (039's unit enroller excludes the roles that cannot take a unit).</summary>
-        public List<Guid> ExcludedEntities { get; } = new List<Guid>();
+        public List<Guid> ExcludedEntities { get; set; } = new List<Guid>();
 
         public void ClearFilter()
         {
@@ -168,7 +168,7 @@ namespace Lantedor.Platform.Windows.Controls
                 OnBrowserSelectionCleared(sender, EventArgs.Empty);
             if (chosen == Guid.Empty && !IsEmptyGuidAllowed)
                 return;
-            if (ExcludedEntities.Contains(chosen))
+            if (ExcludedEntities != null && ExcludedEntities.Contains(chosen))
                 return;
             SelectedEntity = chosen;
             m_popup.IsOpen = false;

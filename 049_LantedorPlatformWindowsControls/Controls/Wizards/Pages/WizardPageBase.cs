@@ -41,6 +41,9 @@ namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
 
         public IWizardStep Step { get; private set; }
 
+        /// <summary>The page's identity, which it reports its state changes under (039's wizard pages).</summary>
+        public Guid Identifier { get; } = Guid.NewGuid();
+
         public WizardStateMachine StateMachine { get; private set; }
 
         public Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace Workspace

@@ -77,6 +77,13 @@ namespace Lantedor.Windows.Controls.Wizards
         /// <summary>The page shown; null before Start.</summary>
         public IWizardPage CurrentPage { get; private set; }
 
+        /// <summary>Called by a page (by its identifier) whose state changed: the dialog asks the shown page whether it may go on.</summary>
+        public void StateChanged(System.Guid page)
+        {
+            if (WizardDialog != null && CurrentPage != null)
+                WizardDialog.IsNextEnabled = CurrentPage.IsStateValid;
+        }
+
         /// <summary>Shows the initial page.</summary>
         public void Start()
         {

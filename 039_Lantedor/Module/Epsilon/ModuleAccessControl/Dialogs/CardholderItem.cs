@@ -15,7 +15,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
 
         public CardholderItem(IDatastoreProxy proxy, IBOCardholder cardholder)
         {
-            Guid = cardholder.Guid;
+            Guid = cardholder.EntityGuid;
             Name = cardholder.Name;
         }
 
