@@ -50,6 +50,7 @@ namespace ClientHost
         public event EventHandler<LoggedOffEventArgs> Disconnected;
         public event EventHandler IsMultipleMonitorPropertyChanged { add { } remove { } }
         public event EventHandler Loaded;
+        public bool IsLoaded { get; private set; }
         public event EventHandler<CommandInvalidatedEventArgs> CommandInvalidated;
 
         public IDatastoreProxy Proxy { get; private set; }
@@ -62,7 +63,19 @@ namespace ClientHost
         public IComponentManager Components { get { return this; } }
         public IModuleManager Modules { get { return this; } }
         public IPrivileges Privileges { get { return this; } }
-        public IMonitor ActiveMonitor { get; set; }
+        public IMonitor ActiveMonitor
+        {
+            get { return m_activeMonitor; }
+            set
+            {
+                var old = m_activeMonitor as ClientMonitor;
+                if (old != null) old.IsActive = false;
+                m_activeMonitor = value;
+                var now = value as ClientMonitor;
+                if (now != null) now.IsActive = true;
+            }
+        }
+        private IMonitor m_activeMonitor;
         /// <summary>The monitoring page's tile menu, the one menu this host shows (made when first asked: its menus
         /// name WPF image types, which Mono cannot load).</summary>
         public CommandMenuCollection Menus { get { return m_menus ?? (m_menus = new CommandMenuCollection("Tile")); } }
@@ -93,6 +106,7 @@ namespace ClientHost
         /// <summary>Tells the modules that every one of them is loaded, then that the workspace is up.</summary>
         public void CompleteInitialization()
         {
+            IsLoaded = true;
             Loaded?.Invoke(this, EventArgs.Empty);
             IsInitialized = true;
             Initialized?.Invoke(this, new InitializedEventArgs());
@@ -397,5 +411,8 @@ namespace ClientHost
         }
 
         public event EventHandler LogicalIdChanged;
+
+        /// <summary>True while the workspace shows this monitor as its active one.</summary>
+        public bool IsActive { get; internal set; }
     }
 }

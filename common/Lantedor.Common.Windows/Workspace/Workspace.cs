@@ -101,6 +101,8 @@ namespace Lantedor.Epsilon.Common.Interfaces.Workspace
         int LogicalId { get; }
         /// <summary>Raised when the monitor's logical id changes.</summary>
         event EventHandler LogicalIdChanged;
+        /// <summary>True for the workspace's active monitor (054's matrix commands look in the others' pages after it).</summary>
+        bool IsActive { get; }
     }
 }
 
@@ -132,6 +134,12 @@ namespace Lantedor.Synergis.Common.Interfaces.Services
 
         /// <summary>Tells the other workstations which tile of the monitoring task is selected and what it shows (054's video content, when its mode changes).</summary>
         void UpdateCurrentTileContext();
+
+        /// <summary>Brings forward the open task of this id; false when no such task is open (054's matrix commands).</summary>
+        bool DisplayTask(Guid taskId);
+
+        /// <summary>Opens the saved task of this id.</summary>
+        void OpenTask(Guid taskId);
     }
 
     /// <summary>The home page: its groups of saved tasks.</summary>
