@@ -165,7 +165,7 @@ namespace Lantedor.Directory.StandIn
         }
     }
 
-    public class BOInterfaceModule : BOEntity, IBOInterfaceModule
+    public partial class BOInterfaceModule : BOEntity, IBOInterfaceModule
     {
         public BOInterfaceModule(DirectoryServer server, Guid id)
             : base(server, id, EntityType.InterfaceModule)
@@ -179,7 +179,7 @@ namespace Lantedor.Directory.StandIn
     }
 
     /// <summary>An input, output or reader of a unit (the unit that lists it in its Devices), as its element gives it.</summary>
-    public class BODevice : BOEntity, IBODevice
+    public partial class BODevice : BOEntity, IBODevice
     {
         private XElement m_extensionXml;
 

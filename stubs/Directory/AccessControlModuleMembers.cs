@@ -1,7 +1,7 @@
 // The Directory stand-in's side of the members the access-control client module (039) calls: a door asked to open
 // sends the Access Manager the manual unlock action (as a client's unlock reaches the role), and keeps the behaviors
-// and unit it is given; an area's override reaches each of its doors; the system tells whether a door override
-// needs an incident report (its element's attribute).
+// and unit it is given, its forced/held behaviors, a module's kind and parent, a device's disabling (their
+// element's attributes).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,10 +38,48 @@ namespace Lantedor.Directory.StandIn
         {
             m_behaviors[behavior.Type] = behavior;
         }
+
+        /// <summary>The DoorForcedBehavior and DoorHeldBehavior attributes of the door's element (their flags by name).</summary>
+        public DoorForcedBehavior DoorForcedBehavior
+        {
+            get { return EnumAttribute<DoorForcedBehavior>("DoorForcedBehavior"); }
+            set { Attributes["DoorForcedBehavior"] = value.ToString(); }
+        }
+
+        public DoorHeldBehavior DoorHeldBehavior
+        {
+            get { return EnumAttribute<DoorHeldBehavior>("DoorHeldBehavior"); }
+            set { Attributes["DoorHeldBehavior"] = value.ToString(); }
+        }
+
+        private T EnumAttribute<T>(string name) where T : struct
+        {
+            T value;
+            return Enum.TryParse(Attribute(name), out value) ? value : default(T);
+        }
     }
 
-    public partial class BOSystemConfiguration
+    public partial class BOInterfaceModule
     {
-        public bool ForceIncidentToOverrideDoor => string.Equals(Attribute("ForceIncidentToOverrideDoor"), "true", StringComparison.OrdinalIgnoreCase);
+        public Lantedor.Synergis.Common.Config.Enumerations.AccessControlInterfaceType InterfaceType
+        {
+            get
+            {
+                Lantedor.Synergis.Common.Config.Enumerations.AccessControlInterfaceType value;
+                return Enum.TryParse(Attribute("InterfaceType"), out value) ? value : default(Lantedor.Synergis.Common.Config.Enumerations.AccessControlInterfaceType);
+            }
+            set { Attributes["InterfaceType"] = value.ToString(); }
+        }
+
+        public Guid ParentInterfaceModule => AttributeGuid("ParentInterfaceModule");
+    }
+
+    public partial class BODevice
+    {
+        public bool IsDisabled
+        {
+            get { return string.Equals(Attribute("IsDisabled"), "true", StringComparison.OrdinalIgnoreCase); }
+            set { Attributes["IsDisabled"] = value ? "true" : "false"; }
+        }
     }
 }

@@ -201,6 +201,8 @@ namespace Tests.ClientLibraries
         public bool SupportsOfflineOpenDoor => false;
         public void ForceOpenDoor(int transaction) { }
         public void UpdateBehavior(DoorBehavior behavior) { }
+        public DoorForcedBehavior DoorForcedBehavior { get; set; }
+        public DoorHeldBehavior DoorHeldBehavior { get; set; }
     }
 
     class FakeUser : FakeEntity, IBOUser
@@ -226,7 +228,6 @@ namespace Tests.ClientLibraries
 
     class FakeSystemConfiguration : FakeEntity, IBOSystemConfiguration
     {
-        public bool ForceIncidentToOverrideDoor => false;
         public Guid MapManagerId => Guid.Empty;
 
         public Guid LocatorId => Guid.Empty;

@@ -41,9 +41,6 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Controls
 
         public CardEntryControlType OperationMode { get; set; }
 
-        /// <summary>A request reads no credential: the card is printed once the request is done.</summary>
-        public event EventHandler<CredentialEntryEventArgs> CredentialRetrieved { add { } remove { } }
-
         public IWorkspace Workspace { get; private set; }
 
         /// <summary>True when there is a request, with a date when its activation is on a date the user gives.</summary>

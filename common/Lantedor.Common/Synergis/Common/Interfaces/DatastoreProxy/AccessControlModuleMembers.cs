@@ -19,6 +19,25 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 
         /// <summary>Replaces the door's behavior of that type.</summary>
         void UpdateBehavior(DoorBehavior behavior);
+
+        /// <summary>What the door does when it is forced open, or held open too long (events, reader buzzer).</summary>
+        DoorForcedBehavior DoorForcedBehavior { get; set; }
+        DoorHeldBehavior DoorHeldBehavior { get; set; }
+    }
+
+    public partial interface IBOInterfaceModule
+    {
+        /// <summary>The kind of the module (as 037's directory object has it).</summary>
+        Lantedor.Synergis.Common.Config.Enumerations.AccessControlInterfaceType InterfaceType { get; set; }
+
+        /// <summary>The module this one is chained under; empty for a module on the unit itself.</summary>
+        Guid ParentInterfaceModule { get; }
+    }
+
+    public partial interface IBODevice
+    {
+        /// <summary>True when the device is kept out of the unit's configuration.</summary>
+        bool IsDisabled { get; set; }
     }
 
     public partial interface IBOArea
@@ -27,11 +46,6 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         void OverrideDoorSchedule(IDoorAutoUnlockOverride schedule);
     }
 
-    public partial interface IBOSystemConfiguration
-    {
-        /// <summary>True when an operator who overrides a door must write an incident report.</summary>
-        bool ForceIncidentToOverrideDoor { get; }
-    }
     public partial interface IBOAccessPoint
     {
         /// <summary>Grants the access rule (or the cardholder) on the access point; false when it already was.</summary>

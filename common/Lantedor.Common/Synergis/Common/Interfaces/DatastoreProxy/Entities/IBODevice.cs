@@ -5,7 +5,7 @@ using Lantedor.Synergis.Common.Enumerations;
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 {
     /// <summary>A device entity of the directory (a unit's input, output or reader; an LPR unit's camera).</summary>
-    public interface IBODevice : IBOEntity
+    public partial interface IBODevice : IBOEntity
     {
         /// <summary>The device's id on its unit (the unit names it so).</summary>
         string UniqueId { get; set; }

@@ -3,7 +3,7 @@ using System;
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 {
     /// <summary>An interface module (board) of an access-control unit; UniqueId is "BoardType_interface".</summary>
-    public interface IBOInterfaceModule : IBOEntity
+    public partial interface IBOInterfaceModule : IBOEntity
     {
         /// <summary>The devices (inputs, outputs, readers) of the module.</summary>
         IEnumerable<Guid> Devices { get; }
