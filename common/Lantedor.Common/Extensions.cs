@@ -51,5 +51,11 @@ namespace Lantedor
                 return System.Linq.Enumerable.Where(e.Types, t => t != null);
             }
         }
+
+        /// <summary>True when the type implements the interface or derives from the class given (054's PTZ protocol builders found by reflection).</summary>
+        public static bool IsImplementationOf(this System.Type type, System.Type baseOrInterface)
+        {
+            return type != null && baseOrInterface != null && baseOrInterface.IsAssignableFrom(type);
+        }
     }
 }

@@ -52,5 +52,27 @@ namespace Lantedor.Platform.Common.Core.Actions
             action.InsertList.AddRange(activityTrailInfos);
             return action;
         }
+
+        /// <summary>
+        /// The trail entry of an activity of the proxy's user (054's tailing turned on or off), on the entity given or on
+        /// none (Guid.Empty), with no description.
+        /// </summary>
+        public static ActivityTrailInfo BuildActivityTrailInfo(IDatastoreProxy proxy, ActivityType activityType, Guid impactedEntityId)
+        {
+            if (impactedEntityId != Guid.Empty)
+                return BuildActivityTrailInfo(proxy, activityType, proxy.CurrentUserGuid, impactedEntityId, null);
+            var initiator = proxy.EntityManager.GetEntity<IBOEntity>(proxy.CurrentUserGuid);
+            return new ActivityTrailInfo
+            {
+                Activity = activityType,
+                InitiatorEntityId = proxy.CurrentUserGuid,
+                InitiatorEntityName = initiator?.Name,
+                InitiatorEntityType = initiator?.Type ?? EntityType.None,
+                ImpactedEntityId = Guid.Empty,
+                ImpactedEntityType = EntityType.None,
+                Machine = Environment.MachineName,
+                ApplicationType = proxy.ApplicationType,
+            };
+        }
     }
 }
