@@ -70,7 +70,8 @@ namespace Lantedor.Directory.StandIn
         // What 040's reports read of a unit: the attributes of the unit's element.
         public IEnumerable<Guid> Devices => (Attribute("Devices") ?? string.Empty).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Guid.Parse).ToList();
         public int ExtensionType { get { int type; return int.TryParse(Attribute("ExtensionType"), out type) ? type : 0; } }
-        public string SpecificExtensionXml => Attribute("SpecificExtensionXml");
+        public string SpecificExtensionXml { get { return Attribute("SpecificExtensionXml"); } set { Attributes["SpecificExtensionXml"] = value; } }
+        public string GenericXml { get { return Attribute("GenericXml"); } set { Attributes["GenericXml"] = value; } }
         public string Manufacturer => Attribute("Manufacturer");
         public string Model => Attribute("Model");
         public string FirmwareVersion => Attribute("FirmwareVersion");
@@ -132,7 +133,7 @@ namespace Lantedor.Directory.StandIn
         public DateTime? ExpirationDate => null;
     }
 
-    public class BODoor : BOEntity, IBODoor
+    public partial class BODoor : BOEntity, IBODoor
     {
         public BODoor(DirectoryServer server, Guid id)
             : base(server, id, EntityType.Door)
@@ -156,10 +157,11 @@ namespace Lantedor.Directory.StandIn
         /// <summary>The Opened attribute of the door's element.</summary>
         public bool DoorOpened { get { string value; return Attributes.TryGetValue("Opened", out value) && bool.Parse(value); } }
 
-        /// <summary>The stand-in's doors have no behaviors.</summary>
+        /// <summary>The behavior of that type the door was given (UpdateBehavior); null when it has none.</summary>
         public DoorBehavior GetBehavior(BehaviorType type)
         {
-            return null;
+            DoorBehavior behavior;
+            return m_behaviors.TryGetValue(type, out behavior) ? behavior : null;
         }
     }
 

@@ -65,6 +65,7 @@ namespace Tests.ClientLibraries
 
     class FakeArea : FakeEntity, IBOArea
     {
+        public void OverrideDoorSchedule(Lantedor.Synergis.Common.Interfaces.AccessManager.IDoorAutoUnlockOverride schedule) { }
         public Guid Map => Guid.Empty;
 
         public FakeArea() : base(EntityType.Area) { }
@@ -170,6 +171,11 @@ namespace Tests.ClientLibraries
         public Guid GetParentAPG() => Guid.Empty;
         public AccessPointType AccessPointType { get; set; } = AccessPointType.Unknown;
         public AccessPointSide AccessPointSide { get; set; } = AccessPointSide.None;
+        public bool AddRule(Guid rule) => false;
+        public bool RemoveRule(Guid rule) => false;
+        public bool AddCardholder(Guid cardholder) => false;
+        public bool RemoveCardholder(Guid cardholder) => false;
+        public List<ICameraPtzCommand> AttachedCameras { get; set; }
         public Guid Area => Guid.Empty;
         public EntityType ParentAccessPointType => EntityType.Door;
         public int LogicalOrder { get; set; }
@@ -191,6 +197,10 @@ namespace Tests.ClientLibraries
         public bool IsLocked => false;
         public bool DoorOpened => false;
         public DoorBehavior GetBehavior(BehaviorType type) => null;
+        public Guid MainUnit { get; set; }
+        public bool SupportsOfflineOpenDoor => false;
+        public void ForceOpenDoor(int transaction) { }
+        public void UpdateBehavior(DoorBehavior behavior) { }
     }
 
     class FakeUser : FakeEntity, IBOUser
@@ -226,6 +236,7 @@ namespace Tests.ClientLibraries
         public List<SystemConfigData> GetSystemConfigElements(SystemConfigurationType type) => new List<SystemConfigData>();
         public void AddOrUpdateSystemConfigElement(SystemConfigurationType type, Guid elementId, Guid ownerId, string data, int version) { }
         public ICustomField GetCustomField(Guid customFieldGuid) => null;
+        public bool ForceIncidentToOverrideDoor { get; set; }
         public List<Guid> RootPartitions { get; } = new List<Guid>();
         public Guid DefaultNetwork => Guid.Empty;
         public IList<ICustomField> CustomFields { get; } = new List<ICustomField>();

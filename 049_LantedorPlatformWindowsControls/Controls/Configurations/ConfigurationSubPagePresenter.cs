@@ -28,6 +28,8 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
             Refreshing,
             Refreshed,
             Error,
+            // Named by 039 (the I/O zone page checks its sub-pages are refreshed): the state above.
+            IsRefreshed = Refreshed,
             // Named by 054.
             Done,
             Faulted,
@@ -164,12 +166,16 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
         /// <summary>Writes the view's changes to the entity and the Directory; false when they were not written.</summary>
         public bool Save()
         {
-            return SaveState(false);
+            bool saved = SaveState(false);
+            if (saved)
+                HasConfigurationChanged = false;
+            return saved;
         }
 
         /// <summary>Drops the view's changes.</summary>
         public bool Reset()
         {
+            HasConfigurationChanged = false;
             return ResetState(false);
         }
 
@@ -188,8 +194,12 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
 
         public void FireConfigurationChanged()
         {
+            HasConfigurationChanged = true;
             ConfigurationChanged?.Invoke(this, System.EventArgs.Empty);
         }
+
+        /// <summary>True once the view's values changed, until they are saved or dropped.</summary>
+        public bool HasConfigurationChanged { get; private set; }
 
         protected virtual void SetReadOnly(bool isReadOnly)
         {

@@ -1,9 +1,11 @@
 // Written from its subclass in 048 (TileLayout).
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Windows;
 using Lantedor.Epsilon.Common.Interfaces.Pages;
 using Lantedor.Synergis.Common.Interfaces.Remoting;
+using Lantedor.Synergis.Common.Interfaces.Reporting;
 using Lantedor.Synergis.Common.Interfaces.Tiles;
 
 namespace Lantedor.Synergis.Windows.Data.Layouts
@@ -11,9 +13,6 @@ namespace Lantedor.Synergis.Windows.Data.Layouts
     /// <summary>A page laid out in fields (the tiles of a monitoring page), with its selector pane; it reports changes.</summary>
     public abstract class FieldLayout : PageLayoutBase
     {
-        public static readonly DependencyProperty IsSelectorPaneVisibleProperty =
-            DependencyProperty.Register("IsSelectorPaneVisible", typeof(bool), typeof(FieldLayout), new PropertyMetadata(true));
-
         public static readonly DependencyProperty SelectorPaneWidthProperty =
             DependencyProperty.Register("SelectorPaneWidth", typeof(double), typeof(FieldLayout), new PropertyMetadata(250d));
 
@@ -26,16 +25,24 @@ namespace Lantedor.Synergis.Windows.Data.Layouts
         /// <summary>Gets or sets whether the page changed since it was saved.</summary>
         public bool IsDirty { get; set; }
 
-        public bool IsSelectorPaneVisible
-        {
-            get { return (bool)GetValue(IsSelectorPaneVisibleProperty); }
-            set { SetValue(IsSelectorPaneVisibleProperty, value); }
-        }
-
         public double SelectorPaneWidth
         {
             get { return (double)GetValue(SelectorPaneWidthProperty); }
             set { SetValue(SelectorPaneWidthProperty, value); }
+        }
+
+        /// <summary>The result columns the page was last laid out with, in their order and visibility (039's management pages); null until set.</summary>
+        public IList<IField> ResultFields { get; private set; }
+
+        /// <summary>The sort of the page's result, with <see cref="ResultFields"/>.</summary>
+        public IList<SortDescription> ResultSortDescriptions { get; private set; }
+
+        /// <summary>Keeps the result columns and sort the user set, for the page to be saved with.</summary>
+        public void UpdateFields(IEnumerable<IField> fields, IEnumerable<SortDescription> sortDescriptions)
+        {
+            ResultFields = fields == null ? null : new List<IField>(fields);
+            ResultSortDescriptions = sortDescriptions == null ? null : new List<SortDescription>(sortDescriptions);
+            IsDirty = true;
         }
 
         /// <summary>The entities the page's fields will show, to load ahead.</summary>
