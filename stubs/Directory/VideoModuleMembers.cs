@@ -67,8 +67,10 @@ namespace Lantedor.Directory.StandIn
         public List<Guid> ArchivedStreams { get; } = new List<Guid>();
         public IList<MetadataStreamInfo> MetadataStreams { get; } = new List<MetadataStreamInfo>();
         public IDictionary<Guid, RecordingState> OwnersRecordingStates { get; } = new Dictionary<Guid, RecordingState>();
-        public Guid AudioStreamIn { get { return AttributeGuid("AudioStreamIn"); } }
-        public Guid AudioStreamOut { get { return AttributeGuid("AudioStreamOut"); } }
+        private Guid? m_audioStreamIn, m_audioStreamOut;
+        /// <summary>The AudioStreamIn and AudioStreamOut attributes until set.</summary>
+        public Guid AudioStreamIn { get { return m_audioStreamIn ?? AttributeGuid("AudioStreamIn"); } set { m_audioStreamIn = value; } }
+        public Guid AudioStreamOut { get { return m_audioStreamOut ?? AttributeGuid("AudioStreamOut"); } set { m_audioStreamOut = value; } }
 
         /// <summary>The stand-in has no archive: nothing is played back.</summary>
         public bool IsPlaybackCapabilitiesSupported(CameraPlaybackCapabilties capabilities)

@@ -108,10 +108,10 @@ namespace Tests.ClientLibraries
         public Guid LockingUserId { get; set; }
         public Guid LockingUserAppId { get; set; }
         public DateTime PtzLockStateTimeUp { get; set; }
-        public long PtzLockDelay => 0;
-        public long PtzIdleDelay => 0;
-        public PtzIdleActionType PtzIdleAction => PtzIdleActionType.NoAction;
-        public int PtzIdleActionNumber => 0;
+        public long PtzLockDelay { get; set; }
+        public long PtzIdleDelay { get; set; }
+        public PtzIdleActionType PtzIdleAction { get; set; }
+        public int PtzIdleActionNumber { get; set; }
         public Guid VideoEncoderDevice => Guid.Empty;
         public Guid Unit => Guid.Empty;
         public CameraType CameraSubType { get; set; }
@@ -130,8 +130,8 @@ namespace Tests.ClientLibraries
         public List<Guid> ArchivedStreams { get; } = new List<Guid>();
         public IList<MetadataStreamInfo> MetadataStreams { get; } = new List<MetadataStreamInfo>();
         public IDictionary<Guid, RecordingState> OwnersRecordingStates { get; } = new Dictionary<Guid, RecordingState>();
-        public Guid AudioStreamIn => Guid.Empty;
-        public Guid AudioStreamOut => Guid.Empty;
+        public Guid AudioStreamIn { get; set; }
+        public Guid AudioStreamOut { get; set; }
         public bool IsPlaybackCapabilitiesSupported(Lantedor.VideoSurveillance.Common.Enumerations.CameraPlaybackCapabilties capabilities) => false;
         public void StartRecording() { }
         public void StopRecording() { }

@@ -9,6 +9,9 @@ namespace Lantedor.VideoSurveillance.BusinessObjects
         /// <summary>The role's default recording settings.</summary>
         public VideoRecordingXml Recording { get; set; }
 
+        /// <summary>The stream of its cameras the role records unless a camera says otherwise.</summary>
+        public Lantedor.Synergis.Common.Enumerations.StreamUsage DefaultStreamUsage { get; set; }
+
         /// <summary>The role's specific XML read; null when it is empty or is not one.</summary>
         public static AuxiliaryArchiverRoleConfiguration Deserialize(string xml)
         {

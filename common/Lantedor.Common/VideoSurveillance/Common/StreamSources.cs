@@ -47,6 +47,9 @@ namespace Lantedor.VideoSurveillance.Common
         /// <summary>Archive transfer between archivers. The version that brought it is not in the checkout: this
         /// platform's own version, so only a server of this version takes part.</summary>
         public static readonly Version ArchiveTransfer = Current;
+
+        /// <summary>Archive consolidation (an archive transfer group type), as above: this platform's own version.</summary>
+        public static readonly Version ArchiveConsolidation = Current;
     }
 
     /// <summary>The identity of one recorded stream: collection, encoder, usage, origin, media type and origin type.</summary>

@@ -158,11 +158,11 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         Guid LockingUserAppId { get; set; }
         DateTime PtzLockStateTimeUp { get; set; }
         /// <summary>Seconds.</summary>
-        long PtzLockDelay { get; }
+        long PtzLockDelay { get; set; }
         /// <summary>Seconds.</summary>
-        long PtzIdleDelay { get; }
-        PtzIdleActionType PtzIdleAction { get; }
-        int PtzIdleActionNumber { get; }
+        long PtzIdleDelay { get; set; }
+        PtzIdleActionType PtzIdleAction { get; set; }
+        int PtzIdleActionNumber { get; set; }
         Guid VideoEncoderDevice { get; }
     }
 

@@ -50,8 +50,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         IList<MetadataStreamInfo> MetadataStreams { get; }
         /// <summary>The recording state of the camera on each role (archiver, auxiliary archiver) that records it.</summary>
         IDictionary<Guid, RecordingState> OwnersRecordingStates { get; }
-        Guid AudioStreamIn { get; }
-        Guid AudioStreamOut { get; }
+        Guid AudioStreamIn { get; set; }
+        Guid AudioStreamOut { get; set; }
 
         bool IsPlaybackCapabilitiesSupported(CameraPlaybackCapabilties capabilities);
         void StartRecording();
@@ -134,7 +134,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         int InputNumber { get; }
         bool EncryptionEnabled { get; }
         VideoSignalRate VideoSignalRate { get; set; }
-        string XmlConfig { get; }
+        string XmlConfig { get; set; }
         string XmlCapabilities { get; }
         /// <summary>The encoder's video streams.</summary>
         List<Guid> Streams { get; }
@@ -243,7 +243,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 
     public partial interface IBOSupportCameras : IBOEntity
     {
-        List<Guid> Cameras { get; }
+        List<Guid> Cameras { get; set; }
     }
 
     public partial interface IBOAccessPoint

@@ -9,7 +9,7 @@ namespace Lantedor.Synergis.Common.Interfaces.Unit
     public interface IUnitDeviceInfo : ICloneable
     {
         Guid Id { get; }
-        string Name { get; }
+        string Name { get; set; }
         DeviceType Type { get; }
         bool IsEnabled { get; set; }
         /// <summary>True when the user may enable or disable the device.</summary>
