@@ -48,6 +48,20 @@ namespace Lantedor.Epsilon.ModuleVideo.Configurations
             Save();
         }
 
+        /// <summary>Edits the child in the sequence child dialog; the dialog's child replaces it when accepted.</summary>
+        public void EditChild(SequenceChildModel child)
+        {
+            int index = Children.IndexOf(child);
+            if (index < 0)
+                return;
+            var dialog = new AddModifySequenceChildDialog();
+            dialog.Initialize(Workspace, child.Child);
+            if (dialog.ShowDialog() != true || !(dialog.SequenceChildData is SequenceChild edited))
+                return;
+            Children[index] = new SequenceChildModel(edited, Proxy?.EntityManager.GetEntity<IBOEntity>(edited.Entity)?.Name);
+            Save();
+        }
+
         public void DeleteChild(SequenceChildModel child)
         {
             if (Children.Remove(child))
