@@ -418,7 +418,6 @@ namespace Lantedor.Directory.StandIn
         public List<Guid> RootPartitions { get; private set; }
         public Guid DefaultNetwork { get; set; }
         public IList<ICustomField> CustomFields { get; private set; }
-        public bool ForceIncidentToOverrideDoor { get { return Attribute("ForceIncidentToOverrideDoor") == "true"; } }
 
         public bool IsEnabledAuditLog(ActivityType activity)
         {

@@ -226,7 +226,6 @@ namespace Tests.ClientLibraries
 
     class FakeSystemConfiguration : FakeEntity, IBOSystemConfiguration
     {
-        public bool ForceIncidentToOverrideDoor => false;
         public Guid MapManagerId => Guid.Empty;
 
         public Guid LocatorId => Guid.Empty;

@@ -147,8 +147,6 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         List<SystemConfigData> GetSystemConfigElements(SystemConfigurationType type);
         void AddOrUpdateSystemConfigElement(SystemConfigurationType type, Guid elementId, Guid ownerId, string data, int version);
         ICustomField GetCustomField(Guid customFieldGuid);
-        // Read by 039's door commands (unlock, maintenance, override): an incident must be filed with them.
-        bool ForceIncidentToOverrideDoor { get; }
     }
 
     public interface IBOUserTask : IBOEntity, Lantedor.Synergis.Common.Interfaces.IUserTask

@@ -110,5 +110,8 @@ namespace Lantedor.Synergis.Configuration.Sections
 
         /// <summary>Gets or sets whether tiles are drawn without borders.</summary>
         public bool BorderlessMode { get; set; }
+
+        /// <summary>Gets or sets whether the camera widget shows its automatic seek control (off, as the widget's own default).</summary>
+        public bool DisplayAutoSeek { get; set; }
     }
 }

@@ -17,5 +17,8 @@ namespace Lantedor.Synergis.Configuration.ApplicationSettings
 
         /// <summary>The thumbnail settings (054's thumbnail service).</summary>
         public ThumbnailsConfiguration Thumbnails { get; private set; } = new ThumbnailsConfiguration();
+
+        /// <summary>How the application presents itself (054's camera widget reads whether it seeks by itself).</summary>
+        public Lantedor.Synergis.Configuration.Sections.PresentationSection Presentation { get; private set; } = new Lantedor.Synergis.Configuration.Sections.PresentationSection();
     }
 }

@@ -15,7 +15,7 @@ namespace Lantedor.VideoSurveillance.Module.Components.TileWidgets
         }
 
         /// <summary>The browser the window shows.</summary>
-        public SimpleQuickArchiveBrowser Browser { get; } = new SimpleQuickArchiveBrowser();
+        public QuickArchiveBrowser Browser { get; } = new QuickArchiveBrowser();
 
         public void Initialize(Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace workspace)
         {

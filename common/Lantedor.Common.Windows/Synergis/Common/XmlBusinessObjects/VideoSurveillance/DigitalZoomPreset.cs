@@ -7,7 +7,7 @@ namespace Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance
 {
     /// <summary>A named region of a camera's picture to zoom to, relative to the picture (0 to 1 on each side).</summary>
     [Serializable]
-    public class DigitalZoomPreset
+    public class DigitalZoomPreset : Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IDigitalZoomPreset
     {
         public string Name { get; set; }
 
