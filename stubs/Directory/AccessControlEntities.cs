@@ -176,6 +176,18 @@ namespace Lantedor.Directory.StandIn
 
         /// <summary>The stand-in's modules list no devices.</summary>
         public IEnumerable<Guid> Devices => (Attribute("Devices") ?? string.Empty).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Guid.Parse).ToList();
+
+        public Lantedor.Synergis.Common.Config.Enumerations.AccessControlInterfaceType InterfaceType
+        {
+            get { int type; return (Lantedor.Synergis.Common.Config.Enumerations.AccessControlInterfaceType)(int.TryParse(Attribute("InterfaceType"), out type) ? type : 0); }
+            set { Attributes["InterfaceType"] = ((int)value).ToString(); }
+        }
+        public string PhysicalName { get { return Attribute("PhysicalName"); } set { Attributes["PhysicalName"] = value; } }
+        public string XmlInfo { get { return Attribute("XmlInfo"); } set { Attributes["XmlInfo"] = value; } }
+        public Guid Unit { get { return AttributeGuid("Unit"); } set { Attributes["Unit"] = value.ToString(); } }
+        public Guid ParentInterfaceModule { get { return AttributeGuid("ParentInterfaceModule"); } set { Attributes["ParentInterfaceModule"] = value.ToString(); } }
+        /// <summary>The modules of the stand-in that name this one as their parent.</summary>
+        public IList<Guid> ChildInterfaceModules => Server.FindAll(EntityType.InterfaceModule).OfType<BOInterfaceModule>().Where(m => m.ParentInterfaceModule == EntityGuid).Select(m => m.EntityGuid).ToList();
     }
 
     /// <summary>An input, output or reader of a unit (the unit that lists it in its Devices), as its element gives it.</summary>

@@ -66,8 +66,5 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Controls
         {
             Workspace = null;
         }
-
-        /// <summary>A request asks for a card and reads none, so this is never raised.</summary>
-        public event EventHandler<CredentialEntryEventArgs> CredentialRetrieved { add { } remove { } }
     }
 }

@@ -21,6 +21,14 @@ namespace Lantedor.Directory.Proxy.BO
         public abstract IInterfaceModuleSpecificXml SpecificXmlObject { get; set; }
 
         /// <summary>The module this one hangs under; empty for none.</summary>
-        public abstract Guid ParentInterfaceModule { get; }
+        public abstract Guid ParentInterfaceModule { get; set; }
+
+        public abstract string PhysicalName { get; set; }
+
+        public abstract string XmlInfo { get; set; }
+
+        public abstract Guid Unit { get; set; }
+
+        public abstract IList<Guid> ChildInterfaceModules { get; }
     }
 }

@@ -9,5 +9,19 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         IEnumerable<Guid> Devices { get; }
 
         string UniqueId { get; }
+
+        // Read and set by 039's peripherals page (the unit's interface module tree).
+        /// <summary>The kind of module.</summary>
+        Lantedor.Synergis.Common.Config.Enumerations.AccessControlInterfaceType InterfaceType { get; set; }
+        /// <summary>The name the module shows, made from its kind and address.</summary>
+        string PhysicalName { get; set; }
+        /// <summary>The module's settings, as XML.</summary>
+        string XmlInfo { get; set; }
+        /// <summary>The unit the module belongs to.</summary>
+        Guid Unit { get; set; }
+        /// <summary>The module this one hangs under; empty for none.</summary>
+        Guid ParentInterfaceModule { get; set; }
+        /// <summary>The modules that hang under this one.</summary>
+        IList<Guid> ChildInterfaceModules { get; }
     }
 }
