@@ -59,21 +59,6 @@ namespace Lantedor.Directory.StandIn
         }
     }
 
-    public partial class BOInterfaceModule
-    {
-        public Lantedor.Synergis.Common.Config.Enumerations.AccessControlInterfaceType InterfaceType
-        {
-            get
-            {
-                Lantedor.Synergis.Common.Config.Enumerations.AccessControlInterfaceType value;
-                return Enum.TryParse(Attribute("InterfaceType"), out value) ? value : default(Lantedor.Synergis.Common.Config.Enumerations.AccessControlInterfaceType);
-            }
-            set { Attributes["InterfaceType"] = value.ToString(); }
-        }
-
-        public Guid ParentInterfaceModule => AttributeGuid("ParentInterfaceModule");
-    }
-
     public partial class BODevice
     {
         public bool IsDisabled

@@ -25,15 +25,6 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         DoorHeldBehavior DoorHeldBehavior { get; set; }
     }
 
-    public partial interface IBOInterfaceModule
-    {
-        /// <summary>The kind of the module (as 037's directory object has it).</summary>
-        Lantedor.Synergis.Common.Config.Enumerations.AccessControlInterfaceType InterfaceType { get; set; }
-
-        /// <summary>The module this one is chained under; empty for a module on the unit itself.</summary>
-        Guid ParentInterfaceModule { get; }
-    }
-
     public partial interface IBODevice
     {
         /// <summary>True when the device is kept out of the unit's configuration.</summary>
