@@ -1,6 +1,6 @@
 // The Directory stand-in's side of the members the access-control client module (039) calls: a door asked to open
 // sends the Access Manager the manual unlock action (as a client's unlock reaches the role), and keeps the behaviors
-// and unit it is given, its forced/held behaviors, a module's kind and parent, a device's disabling (their
+// and unit it is given, its forced/held behaviors, timings and masks, a module's kind and parent, a device's disabling (their
 // element's attributes).
 using System;
 using System.Collections.Generic;
@@ -50,6 +50,26 @@ namespace Lantedor.Directory.StandIn
         {
             get { return EnumAttribute<DoorHeldBehavior>("DoorHeldBehavior"); }
             set { Attributes["DoorHeldBehavior"] = value.ToString(); }
+        }
+
+        /// <summary>The door's timing and masking settings: attributes of its element of those names.</summary>
+        public uint NormalGrantTime { get { return UIntAttribute("NormalGrantTime"); } set { Attributes["NormalGrantTime"] = value.ToString(); } }
+        public uint ExtendedGrantTime { get { return UIntAttribute("ExtendedGrantTime"); } set { Attributes["ExtendedGrantTime"] = value.ToString(); } }
+        public uint EntrySensorStandardGrantTime { get { return UIntAttribute("EntrySensorStandardGrantTime"); } set { Attributes["EntrySensorStandardGrantTime"] = value.ToString(); } }
+        public uint EntrySensorExtendedGrantTime { get { return UIntAttribute("EntrySensorExtendedGrantTime"); } set { Attributes["EntrySensorExtendedGrantTime"] = value.ToString(); } }
+        public uint RexHoldOffAfterClosedDelay { get { return UIntAttribute("RexHoldOffAfterClosedDelay"); } set { Attributes["RexHoldOffAfterClosedDelay"] = value.ToString(); } }
+        public uint RexHoldOffAfterGrantDelay { get { return UIntAttribute("RexHoldOffAfterGrantDelay"); } set { Attributes["RexHoldOffAfterGrantDelay"] = value.ToString(); } }
+        public uint MaximumDelayBetweenSwipes { get { return UIntAttribute("MaximumDelayBetweenSwipes"); } set { Attributes["MaximumDelayBetweenSwipes"] = value.ToString(); } }
+        public uint DoorRelockDelay { get { return UIntAttribute("DoorRelockDelay"); } set { Attributes["DoorRelockDelay"] = value.ToString(); } }
+        public bool RexHoldoffWhileOpened { get { return string.Equals(Attribute("RexHoldoffWhileOpened"), "true", StringComparison.OrdinalIgnoreCase); } set { Attributes["RexHoldoffWhileOpened"] = value ? "true" : "false"; } }
+        public bool DoorRelockOnClose { get { return string.Equals(Attribute("DoorRelockOnClose"), "true", StringComparison.OrdinalIgnoreCase); } set { Attributes["DoorRelockOnClose"] = value ? "true" : "false"; } }
+        public bool MaskAccessWhenUnlockedBySchedule { get { return string.Equals(Attribute("MaskAccessWhenUnlockedBySchedule"), "true", StringComparison.OrdinalIgnoreCase); } set { Attributes["MaskAccessWhenUnlockedBySchedule"] = value ? "true" : "false"; } }
+        public bool MaskDoorOpenTooLongWhenUnlockedBySchedule { get { return string.Equals(Attribute("MaskDoorOpenTooLongWhenUnlockedBySchedule"), "true", StringComparison.OrdinalIgnoreCase); } set { Attributes["MaskDoorOpenTooLongWhenUnlockedBySchedule"] = value ? "true" : "false"; } }
+
+        private uint UIntAttribute(string name)
+        {
+            uint value;
+            return uint.TryParse(Attribute(name), out value) ? value : 0;
         }
 
         private T EnumAttribute<T>(string name) where T : struct

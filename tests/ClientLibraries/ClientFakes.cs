@@ -203,6 +203,18 @@ namespace Tests.ClientLibraries
         public void UpdateBehavior(DoorBehavior behavior) { }
         public DoorForcedBehavior DoorForcedBehavior { get; set; }
         public DoorHeldBehavior DoorHeldBehavior { get; set; }
+        public uint NormalGrantTime { get; set; }
+        public uint ExtendedGrantTime { get; set; }
+        public uint EntrySensorStandardGrantTime { get; set; }
+        public uint EntrySensorExtendedGrantTime { get; set; }
+        public uint RexHoldOffAfterClosedDelay { get; set; }
+        public uint RexHoldOffAfterGrantDelay { get; set; }
+        public uint MaximumDelayBetweenSwipes { get; set; }
+        public uint DoorRelockDelay { get; set; }
+        public bool RexHoldoffWhileOpened { get; set; }
+        public bool DoorRelockOnClose { get; set; }
+        public bool MaskAccessWhenUnlockedBySchedule { get; set; }
+        public bool MaskDoorOpenTooLongWhenUnlockedBySchedule { get; set; }
     }
 
     class FakeUser : FakeEntity, IBOUser

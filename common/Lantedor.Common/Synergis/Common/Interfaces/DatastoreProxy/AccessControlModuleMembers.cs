@@ -23,6 +23,20 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// <summary>What the door does when it is forced open, or held open too long (events, reader buzzer).</summary>
         DoorForcedBehavior DoorForcedBehavior { get; set; }
         DoorHeldBehavior DoorHeldBehavior { get; set; }
+
+        // The door's timing (seconds) and masking settings, as its property page edits them.
+        uint NormalGrantTime { get; set; }
+        uint ExtendedGrantTime { get; set; }
+        uint EntrySensorStandardGrantTime { get; set; }
+        uint EntrySensorExtendedGrantTime { get; set; }
+        uint RexHoldOffAfterClosedDelay { get; set; }
+        uint RexHoldOffAfterGrantDelay { get; set; }
+        uint MaximumDelayBetweenSwipes { get; set; }
+        uint DoorRelockDelay { get; set; }
+        bool RexHoldoffWhileOpened { get; set; }
+        bool DoorRelockOnClose { get; set; }
+        bool MaskAccessWhenUnlockedBySchedule { get; set; }
+        bool MaskDoorOpenTooLongWhenUnlockedBySchedule { get; set; }
     }
 
     public partial interface IBOInterfaceModule
