@@ -51,3 +51,5 @@ global using AuxiliaryCommand = Lantedor.Synergis.Common.XmlBusinessObjects.Vide
 // The platform's workspace message box, which the vault names from a file that does not import its namespace.
 global using WorkspaceMessageBox = Lantedor.Platform.Windows.Controls.WorkspaceMessageBox;
 global using PlaybackSourceType = Lantedor.Media.PlaybackSourceType;
+// Who asks a camera to record, which the tile content names from a file that does not import the archiver's namespace.
+global using RecordingInitiator = Lantedor.Archiver.Entities.Entities.RecordingInitiator;

@@ -138,6 +138,8 @@ namespace Lantedor.Directory.StandIn
             /// <summary>The file's entities are the Directory's own: none has an external id.</summary>
             public Guid MasterExternalEntity { get { return Guid.Empty; } }
             public ICollection<Guid> Roles { get { return MasterRole == Guid.Empty ? new List<Guid>() : new List<Guid> { MasterRole }; } }
+            /// <summary>The master role is the only owner the file names.</summary>
+            public bool HasOwnerOfType(ExternalSystemType type) { return Count > 0 && MasterRoleType == type; }
         }
         public bool Shared { get { return false; } }
         public bool Synchronised { get { return false; } }

@@ -1,6 +1,7 @@
 // Stand-in for the Directory server's entities (continued): the members the video client module (054) reads
 // and writes. Values come from the entity's attributes in the Directory file; what the module edits is kept.
-// The stand-in drives no camera and records nothing: PTZ moves, recordings and blocking go nowhere.
+// The stand-in drives no camera and records nothing: PTZ moves, recordings and blocking go nowhere (recording requests
+// are kept, by who asked).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -84,6 +85,21 @@ namespace Lantedor.Directory.StandIn
 
         public void StopRecording()
         {
+        }
+
+        /// <summary>The recording requests taken, by the target that asked (none: Guid.Empty), and who asked.</summary>
+        public Dictionary<Guid, Lantedor.Archiver.Entities.Entities.RecordingInitiator> RecordingRequests { get; } = new Dictionary<Guid, Lantedor.Archiver.Entities.Entities.RecordingInitiator>();
+
+        /// <summary>Takes the request; the stand-in has no archiver, so nothing is recorded.</summary>
+        public bool StartRecording(TimeSpan length, Lantedor.Archiver.Entities.Entities.RecordingInitiator initiator, Guid target)
+        {
+            RecordingRequests[target] = initiator;
+            return true;
+        }
+
+        public void StopRecording(Guid target)
+        {
+            RecordingRequests.Remove(target);
         }
 
         /// <summary>The bookmarks added to the camera: message and time.</summary>
@@ -214,6 +230,6 @@ namespace Lantedor.Directory.StandIn
 
     public partial class BOSystemConfiguration
     {
-        public Guid ReservedAlarmMonitoringTaskId { get { return AttributeGuid("ReservedAlarmMonitoringTask"); } }
+        public int? ReservedAlarmMonitoringTaskId { get { int id; return int.TryParse(Attribute("ReservedAlarmMonitoringTask"), out id) ? id : (int?)null; } }
     }
 }

@@ -136,6 +136,8 @@ namespace Tests.ClientLibraries
         public bool IsPlaybackCapabilitiesSupported(Lantedor.VideoSurveillance.Common.Enumerations.CameraPlaybackCapabilties capabilities) => false;
         public void StartRecording() { }
         public void StopRecording() { }
+        public bool StartRecording(TimeSpan length, Lantedor.Archiver.Entities.Entities.RecordingInitiator initiator, Guid target) => false;
+        public void StopRecording(Guid target) { }
         public void AddBookmark(string message, DateTime time, bool isPlayback) { }
         public IBlockCameraInfo BlockCameraInfo => null;
         public void Unblock(DateTime start, DateTime end, int userBlockingLevel) { }
@@ -243,7 +245,7 @@ namespace Tests.ClientLibraries
         public Guid MapManagerId => Guid.Empty;
 
         public Guid LocatorId => Guid.Empty;
-        public Guid ReservedAlarmMonitoringTaskId => Guid.Empty;
+        public int? ReservedAlarmMonitoringTaskId => null;
         public FakeSystemConfiguration() : base(EntityType.SystemConfiguration) { }
         public TLicenseInfo License { get; set; }
         public bool IsEnabledAuditLog(ActivityType activity) => false;

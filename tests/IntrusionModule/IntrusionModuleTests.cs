@@ -68,6 +68,7 @@ namespace Tests.IntrusionModule
         public Guid MasterApplication => Guid.Empty;
         public Guid MasterExternalEntity => Guid.Empty;
         public ICollection<Guid> Roles => new List<Guid> { MasterRole };
+        public bool HasOwnerOfType(ExternalSystemType type) => type == MasterRoleType;
     }
 
     // A Directory connection that keeps the actions sent through it.

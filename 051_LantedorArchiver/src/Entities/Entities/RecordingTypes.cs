@@ -1,19 +1,9 @@
-// The recording request types IArchiver takes, written from IArchiver and ArchiverManager.
+// The recording request types IArchiver takes, written from IArchiver and ArchiverManager (RecordingInitiator, which
+// 054's client names too, is in common/Lantedor.Common).
 using System;
 
 namespace Lantedor.Archiver.Entities.Entities
 {
-    /// <summary>Who asks a camera to record or stop.</summary>
-    public enum RecordingInitiator
-    {
-        None,
-        Manual,
-        Schedule,
-        Alarm,
-        Motion,
-        Action,
-    }
-
     /// <summary>A quality boost of a camera's recording: on or off, for how long.</summary>
     [Serializable]
     public class BoostQuality

@@ -166,6 +166,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         Guid MasterExternalEntity { get; }
         /// <summary>The roles that own the entity, its master role among them.</summary>
         System.Collections.Generic.ICollection<Guid> Roles { get; }
+        /// <summary>True when one of the roles that own the entity is of the kind given (054: federated cameras' stream usage).</summary>
+        bool HasOwnerOfType(ExternalSystemType type);
     }
 
     public partial interface IBOArea : IBOSupportMaps

@@ -56,6 +56,11 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         bool IsPlaybackCapabilitiesSupported(CameraPlaybackCapabilties capabilities);
         void StartRecording();
         void StopRecording();
+        /// <summary>Asks the camera's archivers to record for the length given (zero: until stopped) on behalf of the
+        /// target (a user or device, or none); true when the request was taken.</summary>
+        bool StartRecording(TimeSpan length, Lantedor.Archiver.Entities.Entities.RecordingInitiator initiator, Guid target);
+        /// <summary>Withdraws the target's recording request.</summary>
+        void StopRecording(Guid target);
         void AddBookmark(string message, DateTime time, bool isPlayback);
         IBlockCameraInfo BlockCameraInfo { get; }
         /// <summary>Lifts the blocking of the camera's video between the two times, at the user's blocking level.</summary>
@@ -277,7 +282,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 
     public partial interface IBOSystemConfiguration
     {
-        /// <summary>The task the system keeps for alarm monitoring.</summary>
-        Guid ReservedAlarmMonitoringTaskId { get; }
+        /// <summary>The number (logical id) of the task the system keeps for alarm monitoring, which keyboards select
+        /// as a task; null when the system keeps none.</summary>
+        int? ReservedAlarmMonitoringTaskId { get; }
     }
 }

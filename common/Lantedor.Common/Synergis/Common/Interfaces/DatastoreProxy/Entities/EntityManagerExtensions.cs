@@ -32,5 +32,19 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         {
             return entityManager.GetEntity<T>(logicalId, type);
         }
+
+        /// <summary>The entity that users call by that number when the caller names no type (054's matrix and keyboard
+        /// commands check the type of what comes back): the first type, in EntityType's order, that has an entity with
+        /// that logical id; null when none has.</summary>
+        public static T GetEntity<T>(this IEntityManager entityManager, int logicalId) where T : class, IBOEntity
+        {
+            return Enum.GetValues(typeof(EntityType)).Cast<EntityType>().Distinct().Select(t => entityManager.GetEntity<T>(logicalId, t)).FirstOrDefault(e => e != null);
+        }
+
+        /// <summary>As above; every entity of this proxy is read from the Directory.</summary>
+        public static T GetEntity<T>(this IEntityManager entityManager, int logicalId, bool queryIfNotLoaded) where T : class, IBOEntity
+        {
+            return entityManager.GetEntity<T>(logicalId);
+        }
     }
 }
