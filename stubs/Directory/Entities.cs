@@ -441,6 +441,9 @@ namespace Lantedor.Directory.StandIn
             return null;
         }
 
+        /// <summary>The Directory file defines no custom event.</summary>
+        public IEnumerable<ICustomEvent> CustomEvents { get { return new List<ICustomEvent>(); } }
+
         public ICustomField GetCustomField(Guid customFieldGuid)
         {
             return null;

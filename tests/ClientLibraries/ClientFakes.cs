@@ -257,6 +257,7 @@ namespace Tests.ClientLibraries
         public Guid DefaultNetwork => Guid.Empty;
         public IList<ICustomField> CustomFields { get; } = new List<ICustomField>();
         public ICustomEvent GetCustomEvent(int eventType) => null;
+        public IEnumerable<ICustomEvent> CustomEvents => new List<ICustomEvent>();
         public int GetLicenseItemUsage(TLicenseInfo.LicenseItem item) => -1;
         public int GetLicenseItemMaxUsage(TLicenseInfo.LicenseItem item) => -1;
     }

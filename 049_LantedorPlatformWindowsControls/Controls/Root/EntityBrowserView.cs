@@ -80,7 +80,12 @@ namespace Lantedor.Platform.Windows.Controls
         {
             Workspace = workspace;
             Presenter = presenter;
+            AllowSynchronizedEntities = false;
         }
+
+        /// <summary>False (as Initialize leaves it; 054's transfer and restore views set it after) to leave out the
+        /// entities a synchronisation role keeps.</summary>
+        public bool AllowSynchronizedEntities { get; set; }
 
         /// <summary>
         /// Creates the item that shows an entity.
@@ -130,7 +135,7 @@ namespace Lantedor.Platform.Windows.Controls
                 return false;
             }
 
-            if (!IsAllowedRole(entity))
+            if (!IsAllowedRole(entity) || (!AllowSynchronizedEntities && entity.Synchronised))
             {
                 return false;
             }

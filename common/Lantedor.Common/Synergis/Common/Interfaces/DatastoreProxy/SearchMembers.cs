@@ -72,12 +72,16 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 
         /// <summary>The custom event with this (negative) event type, or null.</summary>
         ICustomEvent GetCustomEvent(int eventType);
+        /// <summary>The custom events defined on the system (054's motion zones raise them).</summary>
+        IEnumerable<ICustomEvent> CustomEvents { get; }
     }
 
     /// <summary>An event type defined by the users of a system; custom event types are negative.</summary>
     public interface ICustomEvent
     {
         string EventName { get; }
+        /// <summary>The event type the custom event is raised as.</summary>
+        int EventID { get; }
     }
 }
 
