@@ -525,12 +525,12 @@ namespace Lantedor.VideoSurveillance.Module.Configurations.ArchiveTransfer
 		private void InitializeConverters()
 		{
 			var transferEntityDateTimeToStringConverter =
-				Resources["TransferEntityDateTimeToStringConverter"] as Module.Configurations.ArchiveTransfer.Converters.TransferEntityDateTimeToStringConverter;
+				Resources["TransferEntityDateTimeToStringConverter"] as Lantedor.VideoSurveillance.Module.Configurations.ArchiveTransfer.Converters.TransferEntityDateTimeToStringConverter;
 
 			transferEntityDateTimeToStringConverter?.Initialize(Workspace);
 
 			var entityGuidToImageConverter =
-				Resources["EntityGuidToImageConverter"] as Module.Configurations.ArchiveTransfer.Converters.EntityGuidToImageConverter;
+				Resources["EntityGuidToImageConverter"] as Lantedor.VideoSurveillance.Module.Configurations.ArchiveTransfer.Converters.EntityGuidToImageConverter;
 
 			entityGuidToImageConverter?.Initialize(Workspace);
 		}
