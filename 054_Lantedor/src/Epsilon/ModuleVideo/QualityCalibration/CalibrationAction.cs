@@ -8,5 +8,7 @@ namespace Lantedor.Epsilon.ModuleVideo.QualityCalibration
         None,
         DiminishQuality,
         RecoverQuality,
+        // The service names the strategy's "no step" Keep (the quality is kept as it is).
+        Keep = None,
     }
 }
