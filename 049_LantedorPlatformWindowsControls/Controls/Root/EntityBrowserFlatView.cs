@@ -46,7 +46,8 @@ namespace Lantedor.Platform.Windows.Controls
         /// <inheritdoc />
         public override bool CanInsertEntity(IBOEntity entity)
         {
-            return entity != null && EntityTypes.Contains(entity.Type) && IsAllowedRole(entity) && (Filter == null || Filter.Matches(entity));
+            return entity != null && EntityTypes.Contains(entity.Type) && IsAllowedRole(entity) && (Filter == null || Filter.Matches(entity))
+                && (AllowSynchronizedEntities || !entity.Synchronised);
         }
     }
 }
