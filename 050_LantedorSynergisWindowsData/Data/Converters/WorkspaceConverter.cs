@@ -27,5 +27,8 @@ namespace Lantedor.Synergis.Windows.Data.Converters
         {
             throw new NotSupportedException();
         }
+
+        /// <summary>The workspace's Directory connection (054's entity image converter); null without one.</summary>
+        public Lantedor.Synergis.Common.Interfaces.DatastoreProxy.IDatastoreProxy Proxy => (Workspace as Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace)?.Proxy;
     }
 }

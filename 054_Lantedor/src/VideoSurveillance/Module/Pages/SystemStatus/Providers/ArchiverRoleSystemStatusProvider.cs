@@ -259,7 +259,7 @@ namespace Lantedor.VideoSurveillance.Module.Pages.SystemStatus.Providers
             m_FastQueryTimer.Stop();
             // Timer events come on a thread-pool thread; the refresh is moved to the UI dispatcher
             // at background priority.
-            this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() =>
+            this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new System.Action(() =>
             {
                 // Checked again on the dispatcher because the page may have been deactivated after
                 // the tick was queued.
