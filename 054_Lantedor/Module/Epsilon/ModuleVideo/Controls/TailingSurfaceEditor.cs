@@ -2,6 +2,9 @@
 // on. A click with a shape type chosen (CreateElementType) drags out a new shape of that type; a click on a shape
 // selects it and drags it; Delete removes the selected shape and Ctrl+V hands the clipboard's text to the panel
 // (ItemPasting), which checks and loads it. SetSizeRatio scales the shapes when the panel's width changes.
+// It is the platform's surface editor that the tailing page's toolbar items and select tool take: its selection is
+// the editor's, so delete, cut, copy, paste and z-order act on the selected zone; a zone the toolbar removes is
+// handed to the panel as a deleted one. Drawing and moving stay this canvas's own (the editor's mouse rules not run).
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -12,7 +15,7 @@ using Lantedor.VideoSurveillance.Common.Macros;
 
 namespace Lantedor.Epsilon.ModuleVideo.Controls
 {
-    public class TailingSurfaceEditor : Canvas, IDisposable
+    public class TailingSurfaceEditor : Lantedor.Windows.Controls.SurfaceEditor.SurfaceEditor, IDisposable
     {
         public static readonly DependencyProperty CreateElementTypeProperty = DependencyProperty.Register(
             "CreateElementType", typeof(Type), typeof(TailingSurfaceEditor), new PropertyMetadata(null, OnCreateElementTypeChanged));
@@ -26,6 +29,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Controls
         private bool m_moved;
         private double m_width;
         private bool m_isSelectionChangedSuppressed;
+        private bool m_isDeleting;
 
         public TailingSurfaceEditor()
         {
@@ -44,7 +48,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Controls
         public event EventHandler<StringEventArgs> ItemPasting;
 
         /// <summary>The type of shape the next click draws (a Shape type); null to select and move instead.</summary>
-        public Type CreateElementType
+        public new Type CreateElementType
         {
             get { return (Type)GetValue(CreateElementTypeProperty); }
             set { SetValue(CreateElementTypeProperty, value); }
@@ -134,7 +138,6 @@ namespace Lantedor.Epsilon.ModuleVideo.Controls
 
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
         {
-            base.OnMouseLeftButtonDown(e);
             Focus();
             m_dragOrigin = e.GetPosition(this);
             m_moved = false;
@@ -168,7 +171,6 @@ namespace Lantedor.Epsilon.ModuleVideo.Controls
 
         protected override void OnMouseMove(MouseEventArgs e)
         {
-            base.OnMouseMove(e);
             var element = ElementBeingDragged;
             if (element == null || e.LeftButton != MouseButtonState.Pressed)
                 return;
@@ -190,7 +192,6 @@ namespace Lantedor.Epsilon.ModuleVideo.Controls
 
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
         {
-            base.OnMouseLeftButtonUp(e);
             var element = ElementBeingDragged;
             ElementBeingDragged = null;
             if (IsMouseCaptured)
@@ -217,8 +218,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Controls
                 return;
             if (e.Key == Key.Delete && SelectedItem != null)
             {
-                var element = SelectedItem;
-                SelectedItemDeleted?.Invoke(this, new ElementEventArgs(element));
+                OnSelectedItemDeleted(SelectedItem);
                 e.Handled = true;
             }
             else if (e.Key == Key.V && Keyboard.Modifiers == ModifierKeys.Control && Clipboard.ContainsText())
@@ -237,8 +237,33 @@ namespace Lantedor.Epsilon.ModuleVideo.Controls
         private static void OnSelectedItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var editor = (TailingSurfaceEditor)d;
+            editor.ClearSelections();
+            if (e.NewValue != null)
+                editor.SelectItem((UIElement)e.NewValue);
             if (!editor.m_isSelectionChangedSuppressed)
                 editor.SelectionChanged?.Invoke(editor, EventArgs.Empty);
+        }
+
+        /// <summary>The selected zone removed by the editor's delete or cut is handed on as deleted.</summary>
+        protected override void OnVisualChildrenChanged(DependencyObject visualAdded, DependencyObject visualRemoved)
+        {
+            base.OnVisualChildrenChanged(visualAdded, visualRemoved);
+            if (visualRemoved != null && visualRemoved == SelectedItem && !m_isDeleting)
+                OnSelectedItemDeleted(SelectedItem);
+        }
+
+        /// <summary>Hands the deleted zone on once (the panel's own removal of it comes back here).</summary>
+        private void OnSelectedItemDeleted(FrameworkElement element)
+        {
+            m_isDeleting = true;
+            try
+            {
+                SelectedItemDeleted?.Invoke(this, new ElementEventArgs(element));
+            }
+            finally
+            {
+                m_isDeleting = false;
+            }
         }
     }
 }

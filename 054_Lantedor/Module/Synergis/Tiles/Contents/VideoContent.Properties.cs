@@ -406,7 +406,7 @@ namespace Lantedor.Synergis.Tiles.Contents
         private Rect? m_savedViewWindow;
 
         /// <summary>The PTZ commands of the content's camera.</summary>
-        private PtzVideoContentController m_ptzController;
+        protected PtzVideoContentController m_ptzController;
 
         /// <summary>The camera the content shows.</summary>
         public Guid Camera

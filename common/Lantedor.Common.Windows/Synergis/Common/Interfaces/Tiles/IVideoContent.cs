@@ -149,6 +149,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
         Lantedor.Codec.Dewarping.LensProperties.ViewingMode ViewingMode { get; set; }
         /// <summary>A field of the content (what it was built from and keeps), or the type's default.</summary>
         T GetValueOrDefault<T>(string name);
+        /// <summary>The content's field of this name, or null.</summary>
+        object this[string name] { get; }
         bool CanAddBookmark { get; set; }
         Lantedor.VideoSurveillance.Common.ILens VideoLens { get; set; }
 
