@@ -4,6 +4,7 @@ using System.Windows.Media;
 using Lantedor.Epsilon.Common.Interfaces.Commands;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Epsilon.ModuleVideo.PTZ;
+using Lantedor.Sentinel.Common.Enumerations;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Config.Enumerations;
 using Lantedor.Workspace.Commands;

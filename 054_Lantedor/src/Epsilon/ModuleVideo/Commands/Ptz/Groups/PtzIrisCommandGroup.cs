@@ -3,6 +3,7 @@ using System.Windows.Media;
 using Lantedor.Epsilon.ModuleVideo.PTZ;
 using Lantedor.Epsilon.Common.Interfaces.Commands;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
+using Lantedor.Sentinel.Common.Enumerations;
 using Lantedor.Sentinel.Resources;
 using Lantedor.VideoSurveillance.Resources;
 using Lantedor.Windows.Data.Commands;
