@@ -191,5 +191,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Services
 
         /// <summary>The contents shown with an event's content for another entity of the event (an area's cameras), or null.</summary>
         System.Collections.Generic.IList<Lantedor.Synergis.Common.Interfaces.Tiles.ITileContent> BuildSubContents(Guid source, Lantedor.Synergis.Common.Interfaces.Fields.FieldsCollection fields);
+
+        /// <summary>The content of the given type for the entity (054's analog monitor and tailing contents), or null.</summary>
+        Lantedor.Synergis.Common.Interfaces.Tiles.ITileContentGroup Build(Guid entityGuid, ContentTypes type);
     }
 }

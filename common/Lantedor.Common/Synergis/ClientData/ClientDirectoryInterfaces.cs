@@ -358,6 +358,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         public bool Visible { get; set; } = true;
         /// <summary>The value's place when the values are listed (054's analog monitor connection types).</summary>
         public int Priority { get; set; }
+        /// <summary>The number of the value's translated details text; -1 for none (054's video error messages).</summary>
+        public int ResourceIdDetails { get; set; } = -1;
     }
 
     public static class EnumerationAttributeExtensions

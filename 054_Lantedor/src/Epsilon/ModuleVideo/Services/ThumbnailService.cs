@@ -83,7 +83,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Services
             {
                 // Does nothing if the folder already exists. A failure is only logged, and
                 // initialization goes on.
-                Directory.CreateDirectory(CacheFolder);
+                System.IO.Directory.CreateDirectory(CacheFolder);
             }
             catch (Exception ex)
             {
@@ -783,7 +783,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Services
 
                 try
                 {
-                    files = Directory.GetFiles(folder, string.Format("*.{0}", FileType));
+                    files = System.IO.Directory.GetFiles(folder, string.Format("*.{0}", FileType));
                 }
                 catch (Exception ex)
                 {

@@ -73,5 +73,17 @@ namespace Lantedor.Synergis.Common.Interfaces.Fields
         {
             return Contains(name) && m_values[name] != null ? GetValueOrDefault<T>(name) : defaultValue;
         }
+
+        /// <summary>Moves the value of the field of one name to another name (054's event fields, standardized); nothing
+        /// when the field has no value.</summary>
+        public void Rename(string name, string newName)
+        {
+            object value;
+            if (m_values.TryGetValue(name, out value))
+            {
+                m_values.Remove(name);
+                m_values[newName] = value;
+            }
+        }
     }
 }
