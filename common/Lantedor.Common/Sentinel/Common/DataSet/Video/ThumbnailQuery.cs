@@ -5,7 +5,7 @@ using Lantedor.Sentinel.Common.Interfaces.ReportQuery;
 namespace Lantedor.Sentinel.Common.DataSet.Video
 {
     /// <summary>Asks the archivers for pictures of cameras: at instants, or spread over ranges; each of the width asked.</summary>
-    public class ThumbnailQuery : IReportQuery
+    public class ThumbnailQuery : IReportQuery, IQuery
     {
         public ThumbnailQuery(bool includeEncrypted)
         {
@@ -44,6 +44,18 @@ namespace Lantedor.Sentinel.Common.DataSet.Video
             public DateTimeRange Range { get; }
             public int Count { get; }
             public int Width { get; }
+
+            /// <summary>The id the reply's thumbnail rows carry back for this request (054's thumbnail service).</summary>
+            public Guid Context { get; set; }
+        }
+
+        /// <summary>The requests, as 054's thumbnail service counts them.</summary>
+        public List<Request> Timestamps => Requests;
+
+        /// <summary>A picture at an instant whose reply rows carry the context given (054's thumbnail service).</summary>
+        public void AddTimestamp(Guid camera, DateTime time, int width, Guid context)
+        {
+            Requests.Add(new Request(camera, new DateTimeRange(time, time), 1, width) { Context = context });
         }
     }
 }
