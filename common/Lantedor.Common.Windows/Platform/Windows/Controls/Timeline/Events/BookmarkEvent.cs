@@ -28,5 +28,8 @@ namespace Lantedor.Platform.Windows.Controls.Timeline.Events
 
         /// <summary>What the bookmark's popup shows; null for none.</summary>
         public virtual UIElement GetPopupContent(IWorkspace workspace) => null;
+
+        /// <summary>The popup a bookmark of a video file's timeline creates once and shows again.</summary>
+        protected BookmarkPopupCtl m_popup;
     }
 }
