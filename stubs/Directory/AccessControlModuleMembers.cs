@@ -39,6 +39,11 @@ namespace Lantedor.Directory.StandIn
             m_behaviors[behavior.Type] = behavior;
         }
 
+        public void UpdateBehavior(IBehavior behavior)
+        {
+            UpdateBehavior(behavior as DoorBehavior ?? new DoorBehavior(behavior.Type, behavior.Active) { XmlData = behavior.XmlData });
+        }
+
         /// <summary>The DoorForcedBehavior and DoorHeldBehavior attributes of the door's element (their flags by name).</summary>
         public DoorForcedBehavior DoorForcedBehavior
         {

@@ -77,6 +77,24 @@ namespace Tests.ClientLibraries
         public IEnumerable<Guid> GetCameras(bool recursive) => Children;
         public void TriggerRecordingCameras(bool recursive, TimeSpan duration) { }
         public void AddBookmark(string message, DateTime time) { }
+        public bool AccessControlSupport => false;
+        public bool PeopleCountEnabled => false;
+        public bool IsImportedFromExternalSystem => false;
+        public IBehavior GetBehavior(BehaviorType type) => null;
+        public void UpdateBehavior(IBehavior behavior) { }
+        public AntipassbackMode AntipassbackMode { get; set; }
+        public bool AntipassbackStrict { get; set; }
+        public int AntipassbackTimeout { get; set; }
+        public Guid AntipassbackSchedule { get; set; }
+        public TimeSpan FirstInRuleUnlockScheduleOffset { get; set; }
+        public bool FirstInRuleForAccessRulesEnabled { get; set; }
+        public bool FirstInRuleForUnlockSchedulesEnabled { get; set; }
+        public Guid FirstInRuleForAccessRulesApplySchedule { get; set; }
+        public List<Guid> FirstInRuleBypassList { get; set; }
+        public List<Guid> FirstInRuleSupervisors { get; set; }
+        public bool EnforceVisitorEscortRules { get; set; }
+        public bool InheritEnforceVisitorEscortRules { get; set; }
+        public bool? GetEnforceVisitorEscortInherited() => null;
     }
 
     class FakePartition : FakeEntity, IBOPartition
@@ -201,6 +219,7 @@ namespace Tests.ClientLibraries
         public bool SupportsOfflineOpenDoor => false;
         public void ForceOpenDoor(int transaction) { }
         public void UpdateBehavior(DoorBehavior behavior) { }
+        public void UpdateBehavior(IBehavior behavior) { }
         public DoorForcedBehavior DoorForcedBehavior { get; set; }
         public DoorHeldBehavior DoorHeldBehavior { get; set; }
         public uint NormalGrantTime { get; set; }

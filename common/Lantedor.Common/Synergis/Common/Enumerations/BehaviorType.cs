@@ -16,5 +16,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         DoorOpenTooLong,
         DoorRex,
         DoorMaintenance = LockOverride,
+        // Named by 039's area page: the interlock behavior, whose XML is an XmlSas.
+        XmlSas = InterlockArea,
     }
 }

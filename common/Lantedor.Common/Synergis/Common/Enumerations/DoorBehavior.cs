@@ -12,5 +12,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         public BehaviorType Type { get; }
 
         public bool Active { get; set; }
+
+        public string XmlData { get; set; }
     }
 }

@@ -19,6 +19,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 
         /// <summary>Replaces the door's behavior of that type.</summary>
         void UpdateBehavior(DoorBehavior behavior);
+        /// <summary>The same, for a behavior its callers hold as an IBehavior (039's contextual actions and door page).</summary>
+        void UpdateBehavior(IBehavior behavior);
 
         /// <summary>What the door does when it is forced open, or held open too long (events, reader buzzer).</summary>
         DoorForcedBehavior DoorForcedBehavior { get; set; }
@@ -49,6 +51,36 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     {
         /// <summary>Overrides the unlock schedule of every door of the area; null ends the override.</summary>
         void OverrideDoorSchedule(IDoorAutoUnlockOverride schedule);
+
+        // Read and written by 039's area pages and the unit swapper.
+        /// <summary>True when the area is an access-controlled area (it has doors or counts people).</summary>
+        bool AccessControlSupport { get; }
+        bool PeopleCountEnabled { get; }
+        bool IsImportedFromExternalSystem { get; }
+
+        /// <summary>The area's behavior of that type (its interlock); null when it has none.</summary>
+        IBehavior GetBehavior(BehaviorType type);
+        /// <summary>Replaces the area's behavior of that type.</summary>
+        void UpdateBehavior(IBehavior behavior);
+
+        AntipassbackMode AntipassbackMode { get; set; }
+        bool AntipassbackStrict { get; set; }
+        /// <summary>In seconds.</summary>
+        int AntipassbackTimeout { get; set; }
+        Guid AntipassbackSchedule { get; set; }
+
+        TimeSpan FirstInRuleUnlockScheduleOffset { get; set; }
+        bool FirstInRuleForAccessRulesEnabled { get; set; }
+        bool FirstInRuleForUnlockSchedulesEnabled { get; set; }
+        Guid FirstInRuleForAccessRulesApplySchedule { get; set; }
+        /// <summary>The cardholders and groups whose access does not wait for the first supervisor.</summary>
+        System.Collections.Generic.List<Guid> FirstInRuleBypassList { get; set; }
+        System.Collections.Generic.List<Guid> FirstInRuleSupervisors { get; set; }
+
+        bool EnforceVisitorEscortRules { get; set; }
+        bool InheritEnforceVisitorEscortRules { get; set; }
+        /// <summary>The rule in force when the area inherits it: the nearest parent's that does not; null at the top.</summary>
+        bool? GetEnforceVisitorEscortInherited();
     }
 
     public partial interface IBOAccessPoint

@@ -7,6 +7,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     {
         BehaviorType Type { get; }
 
-        bool Active { get; }
+        bool Active { get; set; }
+
+        /// <summary>The behavior's own settings (an area's interlock keeps an XmlSas); null for none.</summary>
+        string XmlData { get; set; }
     }
 }
