@@ -124,13 +124,38 @@ namespace Lantedor.Directory.StandIn
         {
         }
 
-        public Guid Cardholder => AttributeGuid("Cardholder");
-        public string UniqueID => Attribute("UniqueID");
+        public Guid Cardholder { get { return AttributeGuid("Cardholder"); } set { Attributes["Cardholder"] = value.ToString(); } }
+        public string UniqueID { get { return Attribute("UniqueID"); } set { Attributes["UniqueID"] = value; } }
         public Lantedor.AccessControl.Credentials.ICredential Credential => null;
-        public Lantedor.Sentinel.Common.Interfaces.Credentials.CredentialType CredentialType => default(Lantedor.Sentinel.Common.Interfaces.Credentials.CredentialType);
-        public AccessStatus AccessStatus => Attribute("AccessStatus") == null ? AccessStatus.Active : (AccessStatus)Enum.Parse(typeof(AccessStatus), Attribute("AccessStatus"));
-        public DateTime ActivationDate => CreationTime;
-        public DateTime? ExpirationDate => null;
+        public Lantedor.Sentinel.Common.Interfaces.Credentials.CredentialType CredentialType
+        {
+            get { return EnumAttribute<Lantedor.Sentinel.Common.Interfaces.Credentials.CredentialType>("CredentialType"); }
+            set { Attributes["CredentialType"] = value.ToString(); }
+        }
+        public AccessStatus AccessStatus
+        {
+            get { return Attribute("AccessStatus") == null ? AccessStatus.Active : (AccessStatus)Enum.Parse(typeof(AccessStatus), Attribute("AccessStatus")); }
+            set { Attributes["AccessStatus"] = value.ToString(); }
+        }
+        /// <summary>The ActivationDate and ExpirationDate attributes (round-trip form); activation defaults to the creation, expiration to none.</summary>
+        public DateTime ActivationDate
+        {
+            get { return Attribute("ActivationDate") == null ? CreationTime : DateTime.Parse(Attribute("ActivationDate"), null, System.Globalization.DateTimeStyles.RoundtripKind); }
+            set { Attributes["ActivationDate"] = value.ToString("o"); }
+        }
+        public DateTime? ExpirationDate
+        {
+            get { return Attribute("ExpirationDate") == null ? (DateTime?)null : DateTime.Parse(Attribute("ExpirationDate"), null, System.Globalization.DateTimeStyles.RoundtripKind); }
+            set { if (value == null) Attributes.Remove("ExpirationDate"); else Attributes["ExpirationDate"] = value.Value.ToString("o"); }
+        }
+        public ExpirationMode ExpirationMode { get { return EnumAttribute<ExpirationMode>("ExpirationMode"); } set { Attributes["ExpirationMode"] = value.ToString(); } }
+        public string XmlData { get { return Attribute("XmlData"); } set { Attributes["XmlData"] = value; } }
+
+        private T EnumAttribute<T>(string name) where T : struct
+        {
+            T value;
+            return Enum.TryParse(Attribute(name), out value) ? value : default(T);
+        }
     }
 
     public partial class BODoor : BOEntity, IBODoor
@@ -204,7 +229,7 @@ namespace Lantedor.Directory.StandIn
 
         public Guid PhysicalParent => Server.FindAll(EntityType.Unit).OfType<BOAccessControlUnit>().FirstOrDefault(u => u.Devices.Contains(EntityGuid))?.EntityGuid ?? Guid.Empty;
         public DeviceType DeviceType => Attribute("DeviceType") == null ? DeviceType.None : (DeviceType)Enum.Parse(typeof(DeviceType), Attribute("DeviceType"));
-        public string XmlData => Attribute("XmlData");
+        public string XmlData { get { return Attribute("XmlData"); } set { Attributes["XmlData"] = value; } }
         public string PhysicalName => Attribute("PhysicalName") ?? UniqueId;
         public Guid InterfaceModule => AttributeGuid("InterfaceModule");
         public bool IsInput => DeviceType == DeviceType.Input;

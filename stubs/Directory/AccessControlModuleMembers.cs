@@ -91,5 +91,14 @@ namespace Lantedor.Directory.StandIn
             get { return string.Equals(Attribute("IsDisabled"), "true", StringComparison.OrdinalIgnoreCase); }
             set { Attributes["IsDisabled"] = value ? "true" : "false"; }
         }
+
+        /// <summary>The ReaderType attribute of the device's element (by name).</summary>
+        public Lantedor.Sentinel.Common.Config.Enumerations.DeviceReaderType ReaderType
+        {
+            get { Lantedor.Sentinel.Common.Config.Enumerations.DeviceReaderType value; return Enum.TryParse(Attribute("ReaderType"), out value) ? value : default(Lantedor.Sentinel.Common.Config.Enumerations.DeviceReaderType); }
+            set { Attributes["ReaderType"] = value.ToString(); }
+        }
+
+        public IEnumerable<Guid> AccessPoint => Server.FindAll(EntityType.AccessPoint).OfType<IBOAccessPoint>().Where(ap => ap.Device == EntityGuid).Select(ap => ap.EntityGuid);
     }
 }

@@ -3,5 +3,7 @@ namespace Lantedor.AccessControl.Credentials
     /// <summary>A credential presented at a reader.</summary>
     public interface ICredential
     {
+        /// <summary>The credential's id as units know it, in text (039's pages find a credential's duplicates by it).</summary>
+        string UniqueID { get; }
     }
 }

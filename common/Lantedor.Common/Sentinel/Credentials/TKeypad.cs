@@ -12,6 +12,9 @@ namespace Lantedor.Sentinel.Credentials
 
         public string Code { get; private set; }
 
+        /// <summary>A PIN is known by its code.</summary>
+        public string UniqueID => Code;
+
         public override string ToString()
         {
             return Code;

@@ -24,5 +24,8 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
 
         /// <summary>The units the devices must be under; empty for any.</summary>
         public List<Guid> Units { get; } = new List<Guid>();
+
+        /// <summary>The kinds of device let through (doors, outputs, ...); empty for any.</summary>
+        public List<Lantedor.Synergis.Common.Enumerations.DeviceType> DeviceType { get; } = new List<Lantedor.Synergis.Common.Enumerations.DeviceType>();
     }
 }

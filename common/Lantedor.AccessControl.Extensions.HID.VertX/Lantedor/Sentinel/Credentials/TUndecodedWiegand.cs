@@ -14,5 +14,8 @@ namespace Lantedor.Sentinel.Credentials
         public byte[] RawData { get; private set; }
 
         public uint BitLength { get; private set; }
+
+        /// <summary>The bit count and the raw bytes in hexadecimal ("26:0A1B2C3D").</summary>
+        public string UniqueID => BitLength + ":" + System.BitConverter.ToString(RawData ?? new byte[0]).Replace("-", string.Empty);
     }
 }

@@ -21,5 +21,9 @@ namespace Lantedor.Sentinel.DSProxy.BO
 
         /// <summary>The credential's format and data, as the format serializes itself.</summary>
         public abstract string Format { get; set; }
+
+        // The names 039 gives the two above.
+        public string UniqueID { get { return UniqueId; } set { UniqueId = value; } }
+        public string XmlData { get { return Format; } set { Format = value; } }
     }
 }

@@ -5,5 +5,7 @@ namespace Lantedor.Synergis.Common.Enumerations
     {
         ServerManaged = 0,
         Autonomous,
+        // Named by 039's zone page (the compiler's value; the platform's is not known): armed by schedule alone.
+        ScheduleOnly,
     }
 }

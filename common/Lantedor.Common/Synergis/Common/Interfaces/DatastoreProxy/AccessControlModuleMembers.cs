@@ -45,6 +45,11 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     {
         /// <summary>True when the device is kept out of the unit's configuration.</summary>
         bool IsDisabled { get; set; }
+
+        // Read and written by 039's reader settings, door hardware page and unit swappers.
+        Lantedor.Sentinel.Common.Config.Enumerations.DeviceReaderType ReaderType { get; set; }
+        /// <summary>The access points the device is the device of.</summary>
+        System.Collections.Generic.IEnumerable<Guid> AccessPoint { get; }
     }
 
     public partial interface IBOArea

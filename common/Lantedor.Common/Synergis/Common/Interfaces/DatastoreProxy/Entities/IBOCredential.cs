@@ -6,13 +6,16 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     public interface IBOCredential : IBOEntity, ICustomFieldEntity
     {
         /// <summary>The cardholder the credential is assigned to; Guid.Empty when none.</summary>
-        Guid Cardholder { get; }
+        Guid Cardholder { get; set; }
         /// <summary>The credential's id as units know it (its card number in text; 037's activity log keeps it).</summary>
-        string UniqueID { get; }
+        string UniqueID { get; set; }
         Lantedor.AccessControl.Credentials.ICredential Credential { get; }
-        Lantedor.Sentinel.Common.Interfaces.Credentials.CredentialType CredentialType { get; }
-        AccessStatus AccessStatus { get; }
-        DateTime ActivationDate { get; }
-        DateTime? ExpirationDate { get; }
+        Lantedor.Sentinel.Common.Interfaces.Credentials.CredentialType CredentialType { get; set; }
+        AccessStatus AccessStatus { get; set; }
+        DateTime ActivationDate { get; set; }
+        DateTime? ExpirationDate { get; set; }
+        ExpirationMode ExpirationMode { get; set; }
+        /// <summary>The credential's card data in its XML form (TCredentialUtils.GetXml).</summary>
+        string XmlData { get; set; }
     }
 }

@@ -14,7 +14,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// <summary>Input, output or reader.</summary>
         Lantedor.Synergis.Common.Enumerations.DeviceType DeviceType { get; }
         /// <summary>The device as its unit's extension describes it.</summary>
-        string XmlData { get; }
+        string XmlData { get; set; }
         // Read by 040's IO configuration report.
         string PhysicalName { get; }
         Guid InterfaceModule { get; }
