@@ -185,7 +185,7 @@ namespace Lantedor.Platform.Windows.Controls
         {
             var manager = m_workspace?.Proxy?.EntityManager;
             IBOEntity entity = manager != null && SelectedEntity != Guid.Empty ? manager.GetEntity<IBOEntity>(SelectedEntity) : null;
-            m_button.Content = entity != null ? entity.Name : EmptySelectionMessage;
+            m_button.Content = entity != null ? entity.Name + ExtraTextTag : EmptySelectionMessage;
         }
 
         public void Dispose()
@@ -195,6 +195,15 @@ namespace Lantedor.Platform.Windows.Controls
             m_isDisposed = true;
             m_browser.SelectionChanged -= OnBrowserSelectionChanged;
             m_browser.Dispose();
+        }
+
+        private string m_extraTextTag = string.Empty;
+
+        /// <summary>Text shown after the selected entity's name (039 names a camera's PTZ preset there).</summary>
+        public string ExtraTextTag
+        {
+            get { return m_extraTextTag; }
+            set { m_extraTextTag = value ?? string.Empty; ShowSelection(); }
         }
     }
 }

@@ -16,5 +16,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         SortByName = SortByEntityName,
         // Named by 054 (its content builder prefetches entities in their id order).
         SortByGuid = SortByOldest + 1,
+        // Named by 039 (its door hardware page lists interface modules and devices by name).
+        Name = SortByEntityName,
     }
 }
