@@ -34,6 +34,18 @@ namespace Lantedor.Epsilon.ModuleAccessControl.DeviceStatus.DeviceConfigurationE
         /// <summary>True once a value of the editor changed; the editor saves only then.</summary>
         public bool IsDirty { get; set; }
 
+        /// <summary>The maker of the device, as the unit extension's descriptor names it.</summary>
+        public string Manufacturer { get; set; }
+
+        /// <summary>The device's description, as the unit extension's descriptor gives it.</summary>
+        public string Description { get; set; }
+
+        /// <summary>Set once the editor is filled; changes made before do not count as the user's edits.</summary>
+        public bool InitializationCompleted { get; set; }
+
+        /// <summary>Whether the device is disabled: read from the device, written back to it when the editor saves.</summary>
+        public bool IsDisabled { get; set; }
+
         public virtual void Initialize(IWorkspace workspace, IBODevice device, bool hasPrivilegeToEdit)
         {
             Workspace = workspace;
@@ -47,10 +59,17 @@ namespace Lantedor.Epsilon.ModuleAccessControl.DeviceStatus.DeviceConfigurationE
             AccessControlUnit = owner.Parents.Select(p => manager.GetEntity<IBOAccessControlUnit>(p)).FirstOrDefault(u => u != null);
         }
 
+        /// <summary>The change callback of the editors' dependency properties: a changed value marks the editor as changed.</summary>
+        protected static void PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((BaseDevicePresenter)d).OnPropertyChanged();
+        }
+
         /// <summary>Marks the editor as changed.</summary>
         public void OnPropertyChanged()
         {
-            IsDirty = true;
+            if (InitializationCompleted)
+                IsDirty = true;
         }
     }
 }
