@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Media;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
+using Lantedor.Synergis.Common.Interfaces.Services;
 
 namespace Lantedor.Epsilon.ModuleAccessControl.Notifications.Commands
 {
@@ -25,7 +26,14 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Notifications.Commands
 
         public string Text { get; protected set; }
 
-        public abstract bool CanExecute();
+        /// <summary>The workspace's page service, which opens the task pages the commands lead to; null when none is registered.</summary>
+        protected IPageService PageService => Workspace?.Services?.Get<IPageService>();
+
+        /// <summary>Whether the task may run; a task runs only where its command allows it.</summary>
+        public virtual bool CanExecute()
+        {
+            return false;
+        }
 
         public abstract void Execute();
 
