@@ -12,6 +12,7 @@ using Lantedor.Epsilon.Common.Interfaces.Commands;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 
 using Lantedor.Synergis.Common.Config.Enumerations;
+using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.Tiles;
 using Lantedor.Synergis.Tiles.Helpers;
