@@ -101,4 +101,10 @@ namespace Lantedor.Directory.StandIn
 
         public IEnumerable<Guid> AccessPoint => Server.FindAll(EntityType.AccessPoint).OfType<IBOAccessPoint>().Where(ap => ap.Device == EntityGuid).Select(ap => ap.EntityGuid);
     }
+
+    public partial class BOSystemConfiguration
+    {
+        /// <summary>The ForceIncidentToOverrideDoor attribute of the system configuration's element.</summary>
+        public bool ForceIncidentToOverrideDoor => string.Equals(Attribute("ForceIncidentToOverrideDoor"), "true", StringComparison.OrdinalIgnoreCase);
+    }
 }

@@ -232,6 +232,9 @@ namespace Lantedor.Directory.StandIn
     /// <summary>A server of the file: its addresses (Addresses), web ports (WebPort, SecureWebPort), public end point and networks.</summary>
     public class BOServer : BOEntity, IBOServer
     {
+        /// <summary>The IsInBackwardCompatibilityMode attribute of the server's element.</summary>
+        public bool IsInBackwardCompatibilityMode => string.Equals(Attribute("IsInBackwardCompatibilityMode"), "true", StringComparison.OrdinalIgnoreCase);
+
         public BOServer(DirectoryServer server, Guid id) : base(server, id, EntityType.Server)
         {
         }

@@ -20,5 +20,7 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension.Device
         public int Address { get; private set; }
 
         public BoardType BoardType { get; private set; }
+
+        public string SpecificXmlInfo { get; set; }
     }
 }

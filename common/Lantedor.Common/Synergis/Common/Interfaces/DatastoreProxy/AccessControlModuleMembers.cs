@@ -99,4 +99,16 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// <summary>The cameras attached to the access point, with the PTZ command each runs on an event there.</summary>
         System.Collections.Generic.List<ICameraPtzCommand> AttachedCameras { get; set; }
     }
+
+    public partial interface IBOSystemConfiguration
+    {
+        /// <summary>True when an operator who overrides a door must write an incident report (039's door actions).</summary>
+        bool ForceIncidentToOverrideDoor { get; }
+    }
+
+    public partial interface IBOServer
+    {
+        /// <summary>True when the server runs an earlier version than the Directory's (039 does not send it the newer commands).</summary>
+        bool IsInBackwardCompatibilityMode { get; }
+    }
 }
