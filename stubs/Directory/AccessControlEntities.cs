@@ -124,7 +124,7 @@ namespace Lantedor.Directory.StandIn
         {
         }
 
-        public Guid Cardholder => AttributeGuid("Cardholder");
+        public Guid Cardholder { get { return AttributeGuid("Cardholder"); } set { Attributes["Cardholder"] = value.ToString(); } }
         public string UniqueID => Attribute("UniqueID");
         public Lantedor.AccessControl.Credentials.ICredential Credential => null;
         public Lantedor.Sentinel.Common.Interfaces.Credentials.CredentialType CredentialType => default(Lantedor.Sentinel.Common.Interfaces.Credentials.CredentialType);
