@@ -77,6 +77,24 @@ namespace Tests.ClientLibraries
         public IEnumerable<Guid> GetCameras(bool recursive) => Children;
         public void TriggerRecordingCameras(bool recursive, TimeSpan duration) { }
         public void AddBookmark(string message, DateTime time) { }
+        public bool AccessControlSupport => false;
+        public bool PeopleCountEnabled => false;
+        public bool IsImportedFromExternalSystem => false;
+        public IBehavior GetBehavior(BehaviorType type) => null;
+        public void UpdateBehavior(IBehavior behavior) { }
+        public AntipassbackMode AntipassbackMode { get; set; }
+        public bool AntipassbackStrict { get; set; }
+        public int AntipassbackTimeout { get; set; }
+        public Guid AntipassbackSchedule { get; set; }
+        public TimeSpan FirstInRuleUnlockScheduleOffset { get; set; }
+        public bool FirstInRuleForAccessRulesEnabled { get; set; }
+        public bool FirstInRuleForUnlockSchedulesEnabled { get; set; }
+        public Guid FirstInRuleForAccessRulesApplySchedule { get; set; }
+        public List<Guid> FirstInRuleBypassList { get; set; }
+        public List<Guid> FirstInRuleSupervisors { get; set; }
+        public bool EnforceVisitorEscortRules { get; set; }
+        public bool InheritEnforceVisitorEscortRules { get; set; }
+        public bool? GetEnforceVisitorEscortInherited() => null;
     }
 
     class FakePartition : FakeEntity, IBOPartition
@@ -136,6 +154,8 @@ namespace Tests.ClientLibraries
         public bool IsPlaybackCapabilitiesSupported(Lantedor.VideoSurveillance.Common.Enumerations.CameraPlaybackCapabilties capabilities) => false;
         public void StartRecording() { }
         public void StopRecording() { }
+        public bool StartRecording(TimeSpan length, Lantedor.Archiver.Entities.Entities.RecordingInitiator initiator, Guid target) => false;
+        public void StopRecording(Guid target) { }
         public void AddBookmark(string message, DateTime time, bool isPlayback) { }
         public IBlockCameraInfo BlockCameraInfo => null;
         public void Unblock(DateTime start, DateTime end, int userBlockingLevel) { }
@@ -201,6 +221,7 @@ namespace Tests.ClientLibraries
         public bool SupportsOfflineOpenDoor => false;
         public void ForceOpenDoor(int transaction) { }
         public void UpdateBehavior(DoorBehavior behavior) { }
+        public void UpdateBehavior(IBehavior behavior) { }
         public DoorForcedBehavior DoorForcedBehavior { get; set; }
         public DoorHeldBehavior DoorHeldBehavior { get; set; }
         public uint NormalGrantTime { get; set; }
@@ -243,7 +264,7 @@ namespace Tests.ClientLibraries
         public Guid MapManagerId => Guid.Empty;
 
         public Guid LocatorId => Guid.Empty;
-        public Guid ReservedAlarmMonitoringTaskId => Guid.Empty;
+        public int? ReservedAlarmMonitoringTaskId => null;
         public FakeSystemConfiguration() : base(EntityType.SystemConfiguration) { }
         public TLicenseInfo License { get; set; }
         public bool IsEnabledAuditLog(ActivityType activity) => false;
@@ -255,6 +276,7 @@ namespace Tests.ClientLibraries
         public Guid DefaultNetwork => Guid.Empty;
         public IList<ICustomField> CustomFields { get; } = new List<ICustomField>();
         public ICustomEvent GetCustomEvent(int eventType) => null;
+        public IEnumerable<ICustomEvent> CustomEvents => new List<ICustomEvent>();
         public int GetLicenseItemUsage(TLicenseInfo.LicenseItem item) => -1;
         public int GetLicenseItemMaxUsage(TLicenseInfo.LicenseItem item) => -1;
     }

@@ -166,6 +166,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         Guid MasterExternalEntity { get; }
         /// <summary>The roles that own the entity, its master role among them.</summary>
         System.Collections.Generic.ICollection<Guid> Roles { get; }
+        /// <summary>True when one of the roles that own the entity is of the kind given (054: federated cameras' stream usage).</summary>
+        bool HasOwnerOfType(ExternalSystemType type);
     }
 
     public partial interface IBOArea : IBOSupportMaps
@@ -358,6 +360,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         public bool Visible { get; set; } = true;
         /// <summary>The value's place when the values are listed (054's analog monitor connection types).</summary>
         public int Priority { get; set; }
+        /// <summary>The number of the value's translated details text; -1 for none (054's video error messages).</summary>
+        public int ResourceIdDetails { get; set; } = -1;
     }
 
     public static class EnumerationAttributeExtensions
