@@ -53,3 +53,5 @@ global using WorkspaceMessageBox = Lantedor.Platform.Windows.Controls.WorkspaceM
 global using PlaybackSourceType = Lantedor.Media.PlaybackSourceType;
 // Who asks a camera to record, which the tile content names from a file that does not import the archiver's namespace.
 global using RecordingInitiator = Lantedor.Archiver.Entities.Entities.RecordingInitiator;
+// The workstation's network options, which the video viewer names from a file that does not import their namespace.
+global using NetworkOption = Lantedor.Platform.Interfaces.Options.NetworkOption;

@@ -10,6 +10,12 @@ namespace Lantedor
             return new List<T> { item };
         }
 
+        /// <summary>The items' text joined by the separator (StringExtensions.StringJoin, called through this class by 054).</summary>
+        public static string StringJoin(System.Collections.IEnumerable items, string separator)
+        {
+            return StringExtensions.StringJoin(items, separator);
+        }
+
         /// <summary>
         /// Whether the two lists hold equal items (by the given comparison, else Equals), in the
         /// same order unless the order is ignored. A null list equals an empty one unless told not to.

@@ -414,5 +414,10 @@ namespace ClientHost
 
         /// <summary>True while the workspace shows this monitor as its active one.</summary>
         public bool IsActive { get; internal set; }
+
+        private static int s_monitorCount;
+
+        /// <summary>The monitor's number in this client: 1 for the first monitor created.</summary>
+        public int UniqueId { get; } = System.Threading.Interlocked.Increment(ref s_monitorCount);
     }
 }

@@ -51,6 +51,9 @@ namespace Lantedor.Directory.StandIn
         public bool IsLoggedOn { get; private set; }
         public Guid ApplicationGuid { get; } = Guid.NewGuid();
 
+        /// <summary>The Directory stand-in's id: one per proxy, as each proxy runs a Directory of its own.</summary>
+        public Guid DirectoryGuid { get; } = Guid.NewGuid();
+
         /// <summary>The Directory stand-in keeps no file cache.</summary>
         public IFileCacheManager FileCacheManager { get { return null; } }
         public object SyncRoot { get; } = new object();

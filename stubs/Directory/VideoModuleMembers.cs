@@ -154,6 +154,17 @@ namespace Lantedor.Directory.StandIn
         public void StopPresetTour()
         {
         }
+
+        /// <summary>The stand-in's units report no encoder commands of their own.</summary>
+        public IEnumerable<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IEncoderCommandInfo> SupportedEncoderCommands
+        {
+            get { return new Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IEncoderCommandInfo[0]; }
+        }
+
+        /// <summary>No unit is behind the stand-in's cameras: the command goes nowhere.</summary>
+        public void LaunchEncoderCommand(uint commandIdentifier)
+        {
+        }
     }
 
     public partial class BOVideoEncoderDevice

@@ -33,6 +33,8 @@ namespace Lantedor.Media
         }
         public static bool ClearCacheAtStartup { get; set; }
         public static bool DisplayOverlaysAtDiscovery { get; set; } = true;
+        /// <summary>The kind of source a player asks for recorded video first (the archiver that records the camera, unless set).</summary>
+        public static PlaybackSourceType PrioritizedPlaybackSourceType { get; set; } = PlaybackSourceType.ArchiverIn;
         /// <summary>Megabytes.</summary>
         public static long MaximumCacheSize { get; set; }
     }
@@ -208,13 +210,28 @@ namespace Lantedor.Media
         }
     }
 
-    public class MediaPlayerConfiguration
+    /// <summary>What a prepared video's configuration tells of the player it was made for (054's viewer matches prepared contents by it).</summary>
+    public interface IMediaPlayerConfiguration
+    {
+        Guid EntityGuid { get; }
+        G64FileFilter FileFilter { get; }
+    }
+
+    public class MediaPlayerConfiguration : IMediaPlayerConfiguration
     {
         public MediaPlayerConfiguration(PipelineConfiguration pipelineConfiguration, Guid cameraId, IDatastoreProxy proxy)
         {
             PipelineConfiguration = pipelineConfiguration;
             CameraId = cameraId;
             Proxy = proxy;
+        }
+
+        /// <summary>A player that renders through the given engine factory (null: the default one).</summary>
+        public MediaPlayerConfiguration(PipelineConfiguration pipelineConfiguration, Guid cameraId, IDatastoreProxy proxy,
+            Lantedor.Media.Rendering.Engine.Factory.IRenderingEngineFactory specificRenderingEngineFactory)
+            : this(pipelineConfiguration, cameraId, proxy)
+        {
+            SpecificRenderingEngineFactory = specificRenderingEngineFactory;
         }
 
         /// <summary>A player of a file (FileFilter), with no camera.</summary>
@@ -230,7 +247,7 @@ namespace Lantedor.Media
         public bool IsSmoothReversePlaybackEnabled { get; set; }
         public Events.NetworkTransport NetworkTransport { get; set; }
         public PhysicalAddress NetworkAdapterBinding { get; set; }
-        public List<PlaybackSourceSelection> PlaybackVideoSources { get; set; }
+        public IEnumerable<PlaybackSourceSelection> PlaybackVideoSources { get; set; }
         public StreamUsage StreamUsage { get; set; }
         public MediaComponentUsage Usage { get; set; }
         public Lantedor.Media.Rendering.Engine.Factory.IRenderingEngineFactory SpecificRenderingEngineFactory { get; set; }
@@ -274,6 +291,33 @@ namespace Lantedor.Media
         public bool IsCausedByUserInput { get; }
     }
 
+    /// <summary>A part of the picture in its pixels (the picture's width and height given), or a digital PTZ position, with the lens's viewing mode.</summary>
+    public class AbsoluteViewWindow : Lantedor.Media.Core.IViewWindow
+    {
+        public AbsoluteViewWindow(System.Windows.Rect viewWindow, int width, int height, Lantedor.Codec.Dewarping.LensProperties.ViewingMode viewingMode,
+            Lantedor.Media.Video.Decoding.DigitalPtzCoordinates digitalPtz, bool isCausedByUserInput)
+        {
+            ViewWindow = viewWindow;
+            Width = width;
+            Height = height;
+            ViewingMode = viewingMode;
+            DigitalPtz = digitalPtz;
+            IsCausedByUserInput = isCausedByUserInput;
+        }
+
+        public System.Windows.Rect ViewWindow { get; }
+
+        public int Width { get; }
+
+        public int Height { get; }
+
+        public Lantedor.Codec.Dewarping.LensProperties.ViewingMode ViewingMode { get; }
+
+        public Lantedor.Media.Video.Decoding.DigitalPtzCoordinates DigitalPtz { get; }
+
+        public bool IsCausedByUserInput { get; }
+    }
+
     /// <summary>The media router that relays the camera's streams could not be reached.</summary>
     public class MediaRouterUnAvailableException : Exception
     {
@@ -302,5 +346,17 @@ namespace Lantedor.Media.Events
         // Named by 054.
         AnyUnicast,
         TCP,
+    }
+}
+
+namespace Lantedor.Media
+{
+    /// <summary>The names of the additional parameters a player or PTZ coordinates manager takes (ConfigureAdditionalParameter).</summary>
+    public enum MediaPlayerConfigurationParam
+    {
+        /// <summary>The application the requests are made for.</summary>
+        ApplicationGuid,
+        /// <summary>The user's application the requests are made from.</summary>
+        UserApplicationGuid,
     }
 }

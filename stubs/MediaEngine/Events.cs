@@ -142,6 +142,8 @@ namespace Lantedor.Media.Events
         public IReferencableData Data { get; }
         public FrameKind FrameKind { get; }
         public DateTime FrameTime { get; }
+        /// <summary>The generation of the stream the frame belongs to (null: the stand-in's players start none).</summary>
+        public Lantedor.VideoSurveillance.Common.Definitions.Generation Generation { get; set; }
     }
 
     public class SdpChangeEventArgs : EventArgs

@@ -178,6 +178,8 @@ namespace Tests.ClientLibraries
         public void StartPattern(int pattern) { }
         public void StartPresetTour(int presetTour) { }
         public void StopPresetTour() { }
+        public IEnumerable<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IEncoderCommandInfo> SupportedEncoderCommands => new Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IEncoderCommandInfo[0];
+        public void LaunchEncoderCommand(uint commandIdentifier) { }
     }
 
     class FakeAccessPoint : FakeEntity, IBOAccessPoint
@@ -366,6 +368,7 @@ namespace Tests.ClientLibraries
         // The intrusion kit's entity manager (042): not used by the client libraries.
         public event EventHandler<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs.LogonFailedEventArgs> LogonFailed { add { } remove { } }
         public Guid ApplicationGuid => Guid.Empty;
+        public Guid DirectoryGuid => Guid.Empty;
         public IFileCacheManager FileCacheManager => null;
         public event EventHandler<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs.EntityAddedEventArgs> EntityAdded { add { } remove { } }
         public object SyncRoot => this;

@@ -103,6 +103,8 @@ namespace Lantedor.Epsilon.Common.Interfaces.Workspace
         event EventHandler LogicalIdChanged;
         /// <summary>True for the workspace's active monitor (054's matrix commands look in the others' pages after it).</summary>
         bool IsActive { get; }
+        /// <summary>The monitor's number in this client, which names its video synchronizer (054).</summary>
+        int UniqueId { get; }
     }
 }
 

@@ -272,5 +272,28 @@ namespace Lantedor
             }
             return result;
         }
+
+        /// <summary>
+        /// Returns the parts of <paramref name="ranges"/> that the <paramref name="masks"/> cover: each range cut to each
+        /// mask it overlaps, in the ranges' order.
+        /// </summary>
+        public static List<IDateTimeRange> TrimListWithMasks(List<IDateTimeRange> ranges, List<IDateTimeRange> masks)
+        {
+            var orderedMasks = masks.Where(m => m.EndTime > m.StartTime).OrderBy(m => m.StartTime).ToList();
+            var result = new List<IDateTimeRange>();
+            foreach (var range in ranges.OrderBy(r => r.StartTime))
+            {
+                foreach (var mask in orderedMasks)
+                {
+                    var start = mask.StartTime > range.StartTime ? mask.StartTime : range.StartTime;
+                    var end = mask.EndTime < range.EndTime ? mask.EndTime : range.EndTime;
+                    if (start < end)
+                    {
+                        result.Add(new DateTimeRange(start, end));
+                    }
+                }
+            }
+            return result;
+        }
     }
 }

@@ -70,5 +70,29 @@ namespace Lantedor.HealthMonitoring
                 m_providers.Remove(provider);
             }
         }
-    }
+
+        private readonly List<Providers.IHealthStatusProvider> m_healthProviders = new List<Providers.IHealthStatusProvider>();
+
+        /// <summary>The client process's own session (054's video viewers join it while they show video).</summary>
+        public static HealthMonitoringSession SingleInstance => Open(Guid.Empty);
+
+        public void Register(Providers.IHealthStatusProvider provider)
+        {
+            lock (m_healthProviders)
+            {
+                if (provider != null && !m_healthProviders.Contains(provider))
+                {
+                    m_healthProviders.Add(provider);
+                }
+            }
+        }
+
+        public void Unregister(Providers.IHealthStatusProvider provider)
+        {
+            lock (m_healthProviders)
+            {
+                m_healthProviders.Remove(provider);
+            }
+        }
+}
 }

@@ -29,6 +29,9 @@ namespace Lantedor.Windows.Controls
             set { m_directParentElement = value; }
         }
 
+        /// <summary>Gets or sets the application window whose clicks close the popup (054's tailing box sets the monitor's); null for the window of the element it belongs to.</summary>
+        public Window ApplicationWindow { get; set; }
+
         protected virtual void OnPreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
         }
@@ -44,7 +47,7 @@ namespace Lantedor.Windows.Controls
         {
             base.OnOpened(e);
             Unsubscribe();
-            m_window = DirectParentElement != null ? Window.GetWindow(DirectParentElement) : null;
+            m_window = ApplicationWindow ?? (DirectParentElement != null ? Window.GetWindow(DirectParentElement) : null);
             if (m_window != null)
                 m_window.PreviewMouseDown += OnApplicationWindowPreviewMouseDown;
         }

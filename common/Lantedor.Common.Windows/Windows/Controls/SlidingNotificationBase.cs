@@ -8,5 +8,15 @@ namespace Lantedor.Windows.Controls
     {
         /// <summary>Gets how long the notification is shown, in milliseconds (0: until it is closed).</summary>
         public virtual double Lifetime => 0;
+
+        /// <summary>Raised when the notification is closed before its lifetime ends, so that its host removes it.</summary>
+        public event System.EventHandler Killed;
+
+        /// <summary>Closes the notification now: hides it and tells its host.</summary>
+        public void Kill()
+        {
+            Visibility = System.Windows.Visibility.Collapsed;
+            Killed?.Invoke(this, System.EventArgs.Empty);
+        }
     }
 }

@@ -12,6 +12,15 @@ namespace Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance
         /// <summary>True when the federation redirects the federated video through its own server.</summary>
         public bool VideoRedirectionMode { get; set; }
 
+        /// <summary>The redirectors the federated video goes through in redirection mode, in the order they are tried.</summary>
+        public System.Collections.Generic.List<XmlOmnicastRedirector> Redirectors { get; set; } = new System.Collections.Generic.List<XmlOmnicastRedirector>();
+
+        /// <summary>One redirector of the federation.</summary>
+        public class XmlOmnicastRedirector
+        {
+            public System.Guid RedirectorId { get; set; }
+        }
+
         /// <summary>The settings in the XML; defaults for an empty text.</summary>
         public static XmlOmnicast Deserialize(string xml)
         {

@@ -86,6 +86,9 @@ namespace Lantedor.VideoSurveillance.Common
         public Guid Origin { get { return OriginGuid; } }
         public Guid MediaType { get { return MediaTypeGuid; } }
 
+        /// <summary>The name of the stream's encoder as the file keeps it (054 lists a file's overlays by it); not part of the identity.</summary>
+        public string EncoderName { get; set; }
+
         public bool Equals(UniqueSource other)
         {
             return other != null && SourceGuid == other.SourceGuid && EncoderGuid == other.EncoderGuid && UsageGuid == other.UsageGuid

@@ -9,5 +9,10 @@ namespace Lantedor.VideoSurveillance.Common
         /// <summary>The state of a virtual key: the low bit is its toggle state, the high bit whether it is down.</summary>
         [DllImport("user32.dll")]
         public static extern short GetKeyState(int virtualKey);
+
+        /// <summary>The client area of a window, in its device pixels.</summary>
+        [DllImport("user32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool GetClientRect(System.IntPtr hwnd, ref RECT rect);
     }
 }

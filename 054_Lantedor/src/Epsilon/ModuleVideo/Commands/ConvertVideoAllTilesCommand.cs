@@ -28,7 +28,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Commands
         {
             get
             {
-                return Lantedor.Epsilon.Common.Interfaces.Commands.WorkspaceCommandGroups.Cameras;
+                return Lantedor.Workspace.Commands.WorkspaceCommandGroups.Cameras;
             }
         }
 

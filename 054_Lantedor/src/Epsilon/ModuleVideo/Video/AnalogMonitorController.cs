@@ -474,7 +474,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Video
             if (e.Routable != null && e.Routable.RoutableType == Synergis.Routables.RoutableType.ResponseAction)
             {
                 Synergis.Routables.Actions.Action actionToPerform = e.Routable as Synergis.Routables.Actions.Action;
-                if (actionToPerform != null && actionToPerform.ActionType == (uint)ActionTypes.DisplayOnAnalogMonitorResponse)
+                if (actionToPerform != null && actionToPerform.ActionType == ActionType.DisplayOnAnalogMonitorResponse)
                 {
                     DisplayOnAnalogMonitorResponseAction response = actionToPerform as DisplayOnAnalogMonitorResponseAction;
                     // Responses for other monitors are also received here, so only those whose
@@ -891,7 +891,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Video
                 //Setup sequence content
                 if (boSequence != null)
                 {
-                    CameraSequenceContent content = SequenceContent.Build(Workspace, boSequence.EntityGuid);
+                    ISequenceContent content = SequenceContent.Build(Workspace, boSequence.EntityGuid);
                     foreach (ITileContent subContent in content.Contents)
                     {
                         IVideoContent camera = subContent as IVideoContent;
@@ -1294,7 +1294,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Video
                 if (boCamera != null)
                 {
                     //Update the ptz lock state
-                    m_videoContent.IsPtzLocked = boCamera.LockState != Synergis.Common.Enumerations.LockState.Unlocked;
+                    m_videoContent.IsPtzLocked = boCamera.LockState != Synergis.Common.Enumerations.PtzLockState.Unlocked;
                     m_videoContent.PtzLockOwner = boCamera.LockingUserId;
                     m_videoContent.PtzLockOwnerApp = boCamera.LockingUserAppId;
                 }
@@ -1333,7 +1333,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Video
                 // guid as the user application guid; Dispose relies on the manager so that no PTZ
                 // control made under these ids is left active.
                 m_ptzManager = new PtzCoordinatesManager(null);
-                m_ptzManager.Initialize(camera, ptzStream, Media.Events.ReceivingMode.None, boCamera.Name, Proxy);
+                m_ptzManager.Initialize(camera, ptzStream, Lantedor.Media.Events.ReceivingMode.None, boCamera.Name, Proxy);
                 m_ptzManager.ConfigureAdditionalParameter(MediaPlayerConfigurationParam.ApplicationGuid.ToString(), Proxy.CurrentUserGuid);
                 m_ptzManager.ConfigureAdditionalParameter(MediaPlayerConfigurationParam.UserApplicationGuid.ToString(), Proxy.ApplicationGuid);
             }

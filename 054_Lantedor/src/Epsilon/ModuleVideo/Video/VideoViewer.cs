@@ -369,7 +369,7 @@ public partial class VideoViewer : UserControl, IVideoViewer, IDisposable, IWork
                 if (video != null)
                 {
                     IBlockCameraInfo blockCameraInfo = m_boCamera.BlockCameraInfo;
-                    byte userLevel = video.GetUserBlockingSecurityLevel(m_guidCamera);
+                    byte userLevel = (byte)video.GetUserBlockingSecurityLevel(m_guidCamera);
 
                     // Allowed when the camera is not blocked or its block level is at least the
                     // user's level. Never allowed for a user level of 254 or more.
@@ -2335,7 +2335,7 @@ public partial class VideoViewer : UserControl, IVideoViewer, IDisposable, IWork
     /// Clears the view window.
     /// </summary>
     /// <param name="leavingDigitalZoom">if set to <c>true</c> [leaving digital zoom].</param>
-    public void ClearViewWindow(bool leavingDigitalZoom)
+    public void ClearViewWindow(bool leavingDigitalZoom = false)
     {
         Logger.Debug?.Trace($"Clear view window, leave digital zoom is {leavingDigitalZoom}");
         if (m_mediaPlayer == null || !m_initializeVideoCalled || !m_digitalZoomEnabled)
@@ -4165,7 +4165,7 @@ public partial class VideoViewer : UserControl, IVideoViewer, IDisposable, IWork
 
     private static VideoState ToVideoState(PlayerState state)
     {
-        return VideoStateConverter.Convert(typeof(PlayerState), state);
+        return (VideoState)Enum.Parse(typeof(VideoState), VideoStateConverter.Convert(typeof(PlayerState), state).ToString());
     }
 
     private bool IsLiveCachingAllowedOnCamera()

@@ -26,5 +26,17 @@ namespace Lantedor.Platform.Interfaces.Options
     public class NetworkOption
     {
         public Guid ClientNetwork { get; set; }
+
+        /// <summary>The options of a workstation that set none: the default network, any port, any network card.</summary>
+        public static NetworkOption Default => new NetworkOption();
+
+        /// <summary>The Directory these options are kept for.</summary>
+        public Guid DirectoryId { get; set; }
+
+        /// <summary>The ports the workstation's firewall lets unicast video in through; null for any.</summary>
+        public Lantedor.DataRange<int> ClientFirewallPorts { get; set; }
+
+        /// <summary>The physical address of the network card the video is received on; empty for any.</summary>
+        public string NetworkCard { get; set; } = string.Empty;
     }
 }

@@ -17,5 +17,17 @@ namespace Lantedor.Platform.Windows.Controls
         {
             return EmoMessageBox.Show(message, details, caption, image);
         }
+
+        /// <summary>Shows a question with three buttons, answered Yes, No or Cancel (054's area content).</summary>
+        public static EmoMessageBoxResult Show(string message, string details, string yesText, string noText, string cancelText, EmoMessageBoxImage image, EmoMessageBoxInput defaultInput)
+        {
+            return EmoMessageBox.Show(message, details, yesText, noText, cancelText, image, defaultInput);
+        }
+
+        /// <summary>Shows a message titled by the caption with a primary and a secondary action and an optional check box (054's video viewer).</summary>
+        public static EmoMessageBoxResult Show(string message, string details, string caption, string primaryText, string secondaryText, string optionalText, EmoMessageBoxImage image, EmoMessageBoxInput defaultInput)
+        {
+            return EmoMessageBox.Show(message, details, caption, primaryText, secondaryText, optionalText, image, defaultInput);
+        }
     }
 }

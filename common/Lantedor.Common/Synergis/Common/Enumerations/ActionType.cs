@@ -73,5 +73,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         UnsubscribeToCurrentTileContext,
         UpdateCurrentTileContextOnServerAdmin,
         PtzCommand,
+        /// <summary>An analog monitor's answer to a DisplayOnAnalogMonitor action.</summary>
+        DisplayOnAnalogMonitorResponse,
     }
 }

@@ -35,5 +35,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         // The video archive transfer queries of 054 (the archivers answer them).
         VideoTransferState = 300,
         VideoBackup,
+        // The camera timeline's queries of 054 (the archivers answer them).
+        MotionEvent = 400,
+        VideoSequence,
     }
 }

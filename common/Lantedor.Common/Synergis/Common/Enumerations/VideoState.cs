@@ -41,5 +41,12 @@ namespace Lantedor.Synergis.Common.Enumerations
         WaitForTime,
         WaitingForRecordedVideo,
         Zero,
+        // The media engine's viewer states (Lantedor.Media.Diagnostics.VideoState) the others do not name, by the
+        // same names: 054's viewer takes the engine's state by its name.
+        EndOfVideo,
+        NoVideo,
+        InsufficientPrivilege,
+        CannotDecrypt,
+        Error,
     }
 }

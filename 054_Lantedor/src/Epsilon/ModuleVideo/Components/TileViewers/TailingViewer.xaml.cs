@@ -172,7 +172,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileViewers
                 {
                     // Only a name change on this tile's camera re-evaluates visibility. One match
                     // is enough, so the loop stops there.
-                    if (entityData.EntityGuid == m_videoContent.Camera && (entityData.ValidFlag & ((int)ValidFlags.Name)) == ((int)ValidFlags.Name))
+                    if (entityData.EntityGuid == m_videoContent.Camera && (entityData.ValidFlag & ValidFlags.Name) == ValidFlags.Name)
                     {
                         EvaluateVisibility();
                         break;

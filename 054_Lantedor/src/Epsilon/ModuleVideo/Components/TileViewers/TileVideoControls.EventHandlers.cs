@@ -721,9 +721,9 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileViewers
                 // "&&" binds tighter than "||": this rebuilds on a name change of either an
                 // auxiliary recording profile or an area.
                 if (eventUpdateData.EntityType == Lantedor.Synergis.Common.Enumerations.EntityType.AuxiliaryRecordingProfile &&
-                    (eventUpdateData.ValidFlag & (Int64)Lantedor.Synergis.Routables.EntityFields.AuxiliaryRecordingProfileValid.Name) == (Int64)Lantedor.Synergis.Routables.EntityFields.AuxiliaryRecordingProfileValid.Name ||
+                    ((Int64)eventUpdateData.ValidFlag & (Int64)Lantedor.Synergis.Routables.EntityFields.AuxiliaryRecordingProfileValid.Name) == (Int64)Lantedor.Synergis.Routables.EntityFields.AuxiliaryRecordingProfileValid.Name ||
                     eventUpdateData.EntityType == Lantedor.Synergis.Common.Enumerations.EntityType.Area &&
-                    (eventUpdateData.ValidFlag & (Int64)VFEntityBase.Name) == (Int64)VFEntityBase.Name)
+                    ((Int64)eventUpdateData.ValidFlag & (Int64)VFEntityBase.Name) == (Int64)VFEntityBase.Name)
                 {
                     BuildAuxiliaryRecordingMenuItems();
                 }
@@ -816,7 +816,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileViewers
                         // active page when the tile cannot be found.
                         var tileEngine = Workspace?.ActiveMonitor?.SharedComponents[SharedComponents.TileCanvas].FirstOrDefault() as ITileEngine;
                         int? tileId = (Workspace?.ActiveMonitor?.ActivePage as ITileLayout)?.GetCurrentTileContext().TileId;
-                        UIElement placementTarget = Workspace?.ActiveMonitor?.ActivePage?.View;
+                        UIElement placementTarget = Workspace?.ActiveMonitor?.ActivePage as UIElement;
 
                         if (tileEngine != null && tileId != null)
                         {

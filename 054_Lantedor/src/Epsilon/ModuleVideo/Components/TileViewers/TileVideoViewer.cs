@@ -845,7 +845,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileViewers
 		        {
 			        if (!m_content.HasStoredViewWindow)
 			        {
-				        m_videoViewer.ClearViewWindow(isLooping: true);
+				        m_videoViewer.ClearViewWindow(leavingDigitalZoom: false);
 			        }
 
 			        return;

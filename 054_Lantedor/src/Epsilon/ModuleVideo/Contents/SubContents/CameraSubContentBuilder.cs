@@ -36,7 +36,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Contents.SubContents
                     }
                     else if (fields.Contains(FieldKeys.CameraGuid) && fields.GetValueOrDefault<Guid>(FieldKeys.CameraGuid) != source.EntityGuid)
                     {
-                        fields[FieldKeys.CameraGuid] = source.EntityGuid;
+                        fields.SetValue(FieldKeys.CameraGuid, source.EntityGuid);
                     }
 
                     contents.Add(new VideoContent(fields));

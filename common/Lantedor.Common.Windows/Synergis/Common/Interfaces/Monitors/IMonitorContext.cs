@@ -5,5 +5,7 @@ namespace Lantedor.Synergis.Common.Interfaces.Monitors
     public interface IMonitorContext
     {
         Lantedor.Epsilon.Common.Interfaces.Workspace.IMonitor Monitor { get; }
+        /// <summary>The monitor's named parts the element may look at ("canvas": the tile canvas's context); null for a name it lacks.</summary>
+        object this[string name] { get; }
     }
 }

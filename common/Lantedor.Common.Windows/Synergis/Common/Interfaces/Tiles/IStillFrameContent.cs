@@ -29,5 +29,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
 
         /// <summary>The slot of each picture received.</summary>
         IList<int> ImageIndices { get; }
+
+        /// <summary>The content's name (the camera's), as traces show it.</summary>
+        string Name { get; }
     }
 }

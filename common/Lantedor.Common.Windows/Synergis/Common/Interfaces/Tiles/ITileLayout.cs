@@ -31,5 +31,11 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
 
         /// <summary>The action that tells other workstations what the selected tile shows.</summary>
         Lantedor.Synergis.Routables.Actions.Application.UpdateCurrentTileContextAction GetCurrentTileContext();
+
+        /// <summary>Empties the tile's history of contents (054's tailing starts it anew).</summary>
+        void ResetTileHistory(ITileState state);
+
+        /// <summary>Gets or sets whether the page changed since it was saved.</summary>
+        bool IsDirty { get; set; }
     }
 }

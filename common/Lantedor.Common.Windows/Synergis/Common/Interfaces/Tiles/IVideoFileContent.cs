@@ -33,7 +33,7 @@ using System.Windows.Media.Imaging;
 using System.Xml.Serialization;
 namespace Lantedor.Synergis.Common.Interfaces.Tiles
 {
-    public interface IVideoFileContent
+    public interface IVideoFileContent : IVideoContent
     {
 
         // As its implementation in 054 declares it:

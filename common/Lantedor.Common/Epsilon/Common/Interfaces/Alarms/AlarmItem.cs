@@ -16,6 +16,22 @@ namespace Lantedor.Epsilon.Common.Interfaces.Alarms
             TriggerTime = triggerTime;
         }
 
+        /// <summary>An alarm instance to acknowledge for the reason given (054's analog monitor shows the alarm it plays).</summary>
+        public AlarmItem(int instanceId, Guid alarm, AckReason reason, AlarmState state)
+            : this(alarm, instanceId, state, DateTime.MinValue)
+        {
+            Reason = reason;
+        }
+
+        /// <summary>Why the alarm is acknowledged.</summary>
+        public AckReason Reason { get; }
+
+        /// <summary>The alarm's event fields (ToFields), where a content builder takes fields.</summary>
+        public static implicit operator FieldsCollection(AlarmItem item)
+        {
+            return item == null ? null : item.ToFields();
+        }
+
         /// <summary>The alarm entity.</summary>
         public Guid UniqueId { get; }
 

@@ -6,7 +6,7 @@ using Lantedor.Synergis.Common.Enumerations;
 namespace Lantedor.Sentinel.Common.DataSet.Video
 {
     /// <summary>Asks the archivers for the bookmarks of entities over a time range.</summary>
-    public class BookmarkEventQuery : IReportQuery
+    public class BookmarkEventQuery : IReportQuery, IQuery
     {
         public BookmarkEventQuery(bool includeEncrypted)
         {
@@ -29,5 +29,8 @@ namespace Lantedor.Sentinel.Common.DataSet.Video
         {
             Entities[entity] = type;
         }
+
+        /// <summary>The step, in seconds, the bookmarks are grouped by (one per step at most).</summary>
+        public int Precision { get; set; }
     }
 }

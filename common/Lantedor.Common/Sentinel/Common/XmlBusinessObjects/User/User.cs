@@ -10,6 +10,9 @@ namespace Lantedor.Sentinel.Common.XmlBusinessObjects.User
         /// <summary>Whether the files the user saves (snapshots, exports) are tagged with who saved them and when.</summary>
         public bool IncludeAuditMetadata { get; set; }
 
+        /// <summary>The user's keyboard shortcuts, as the XML of a shortcut list (UserKeyboardShortcut).</summary>
+        public string KeyboardShortcuts { get; set; }
+
         /// <summary>The user's document the XML holds; null when the XML is empty or is not one.</summary>
         public static User Deserialize(string xml)
         {

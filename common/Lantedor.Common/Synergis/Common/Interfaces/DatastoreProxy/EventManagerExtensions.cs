@@ -10,5 +10,11 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         {
             return eventManager.BuildDescriptionHelper(new List<Parameter>(), resourceId);
         }
+
+        /// <summary>A description of the resource string filled with the texts, in order (054's analog monitor audit entries).</summary>
+        public static DescriptionHelper BuildDescriptionHelper(this IEventManager eventManager, List<string> texts, int resourceId)
+        {
+            return eventManager.BuildDescriptionHelper(texts.ConvertAll(text => new Parameter(text, false)), resourceId);
+        }
     }
 }

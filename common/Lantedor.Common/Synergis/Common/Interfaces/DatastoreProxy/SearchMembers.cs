@@ -190,6 +190,12 @@ namespace Lantedor.Directory.Proxy.Helpers
                 proxy.EntityManager.ExecuteEntityQuery(query);
             }
         }
+
+        /// <summary>Loads the data groups of one entity (054's tile loads a camera's owner).</summary>
+        public static void PrefetchEntitiesStandard(this IDatastoreProxy proxy, Guid entity, ValidFlags pref)
+        {
+            PrefetchEntitiesStandard(proxy, new[] { entity }, pref);
+        }
     }
 }
 

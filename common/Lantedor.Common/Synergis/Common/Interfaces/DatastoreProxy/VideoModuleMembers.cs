@@ -88,6 +88,10 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         void StopPresetTour();
         /// <summary>The camera's lens (a dewarped fisheye or panomorph lens); null for a plain lens.</summary>
         Lantedor.VideoSurveillance.Common.ILens Lens { get; set; }
+        /// <summary>The commands the camera's encoder supports beside the standard ones (054's tile menu); empty when none.</summary>
+        System.Collections.Generic.IEnumerable<IEncoderCommandInfo> SupportedEncoderCommands { get; }
+        /// <summary>Sends one of the encoder's own commands to the camera.</summary>
+        void LaunchEncoderCommand(uint commandIdentifier);
     }
 
     public partial interface IBOVideoUnit
@@ -285,5 +289,14 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// <summary>The number (logical id) of the task the system keeps for alarm monitoring, which keyboards select
         /// as a task; null when the system keeps none.</summary>
         int? ReservedAlarmMonitoringTaskId { get; }
+    }
+}
+
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
+{
+    public partial interface IDatastoreProxy
+    {
+        /// <summary>The id of the Directory the proxy is connected to (054's viewer picks the network options kept for it).</summary>
+        System.Guid DirectoryGuid { get; }
     }
 }

@@ -1,7 +1,0 @@
-// Written from its callers in 054.
-namespace Lantedor.Epsilon.ModuleVideo.Video
-{
-    public interface IEncoderCommandInfo
-    {
-    }
-}
