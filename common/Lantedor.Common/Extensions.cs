@@ -57,5 +57,14 @@ namespace Lantedor
         {
             return type != null && baseOrInterface != null && baseOrInterface.IsAssignableFrom(type);
         }
+
+        /// <summary>Adds the items to the collection, in order (054's vault options add the export formats to an observable list).</summary>
+        public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
+        {
+            foreach (var item in items)
+            {
+                collection.Add(item);
+            }
+        }
     }
 }

@@ -48,6 +48,13 @@ namespace ClientHost
         public event EventHandler<InitializedEventArgs> Initialized;
         public event EventHandler<LoggedOnEventArgs> Connected;
         public event EventHandler<LoggedOffEventArgs> Disconnected;
+
+        /// <summary>Raised when the workspace's main window closes.</summary>
+        public event EventHandler Closing;
+
+        /// <summary>Tells the workspace's listeners that it closes.</summary>
+        public void Close() => Closing?.Invoke(this, EventArgs.Empty);
+
         public event EventHandler IsMultipleMonitorPropertyChanged { add { } remove { } }
         public event EventHandler Loaded;
         public bool IsLoaded { get; private set; }
@@ -414,5 +421,8 @@ namespace ClientHost
 
         /// <summary>True while the workspace shows this monitor as its active one.</summary>
         public bool IsActive { get; internal set; }
+
+        /// <summary>Gets or sets the content a popup of the monitor shows, or null.</summary>
+        public Lantedor.Synergis.Common.Interfaces.Tiles.ITileContent CurrentPopupContent { get; set; }
     }
 }

@@ -39,6 +39,7 @@ namespace ClientHost
 
             var app = new Application();
             var window = new Window { Title = "Monitoring", Width = 1024, Height = 768 };
+            window.Closing += (s, e) => workspace.Close();
             var monitor = new ClientMonitor(window);
             workspace.AddMonitor(monitor);
 

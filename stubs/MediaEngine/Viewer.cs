@@ -67,6 +67,12 @@ namespace Lantedor.Media
             : this(null)
         {
         }
+
+        /// <summary>Moves the camera to the coordinates whose kind 056's type names (054's PTZ coordinates dialog): the kinds alike by number.</summary>
+        public void SetCoordinates(Lantedor.StreamManagement.PtzCoordinates.PtzCoordinatesType type, double pan, double tilt, double zoom)
+        {
+            SetCoordinates((Lantedor.Sentinel.Common.Config.Enumerations.PtzCoordinatesType)(int)type, pan, tilt, zoom);
+        }
     }
 }
 

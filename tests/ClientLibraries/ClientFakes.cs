@@ -395,6 +395,7 @@ namespace Tests.ClientLibraries
         public bool HasPrivileges(params Privilege[] privileges) => System.Linq.Enumerable.All(privileges, p => !Denied.Contains(p.Id));
         public event EventHandler<LoggedOffEventArgs> Disconnected;
         public void Disconnect() => Disconnected?.Invoke(this, new LoggedOffEventArgs());
+        public event EventHandler Closing { add { } remove { } }
         public HashSet<Guid> Denied = new HashSet<Guid>();
         public bool HasPrivilege(Guid privilege) => !Denied.Contains(privilege);
         public T Get<T>() where T : class => null;

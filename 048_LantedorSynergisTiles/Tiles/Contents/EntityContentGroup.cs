@@ -40,5 +40,17 @@ namespace Lantedor.Synergis.Tiles.Contents
                 Fields = new FieldsCollection();
             Fields.SetValue(name, value);
         }
+
+        /// <summary>True when the fields the group was built from (or given) hold a value of this name.</summary>
+        public override bool Contains(string name)
+        {
+            return Fields != null && Fields.Contains(name);
+        }
+
+        /// <summary>The value of the group's field of this name, or null.</summary>
+        public override object this[string name]
+        {
+            get { return Fields != null ? Fields.GetValueOrDefault<object>(name) : null; }
+        }
     }
 }

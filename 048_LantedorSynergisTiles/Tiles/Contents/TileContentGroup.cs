@@ -327,5 +327,17 @@ namespace Lantedor.Synergis.Tiles.Contents
             if (command.Scope != CommandScope.Workspace && Current != null)
                 Current.ExecuteCommand(command, args);
         }
+
+        /// <summary>True when the group's fields hold a value of this name; a group of no entity holds none.</summary>
+        public virtual bool Contains(string name)
+        {
+            return false;
+        }
+
+        /// <summary>The value of the group's field of this name, or null.</summary>
+        public virtual object this[string name]
+        {
+            get { return null; }
+        }
     }
 }

@@ -296,5 +296,21 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
             if (disposing)
                 UnsubscribeProxy();
         }
+
+        /// <summary>Whether the page shows its entity read-only (054's tailing page).</summary>
+        protected bool GetReadOnly()
+        {
+            return IsReadOnly;
+        }
+
+        /// <summary>Records that an update of the entity's data (of these flags) was read again by the page: the page is
+        /// refreshed when the update came from another client (039's and 054's pages, on the proxy's invalidations).</summary>
+        protected void SetState(ValidFlags flags, bool isLocalUpdate)
+        {
+            if (!isLocalUpdate && (flags & MonitoredValidFlags) != 0)
+            {
+                State = ModelState.Refreshed;
+            }
+        }
     }
 }

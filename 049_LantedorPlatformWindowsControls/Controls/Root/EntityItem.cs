@@ -112,5 +112,14 @@ namespace Lantedor.Platform.Windows.Controls
             UpdateStatus();
             UpdateIcon();
         }
+
+        /// <summary>The Directory connection the item reads its entity from (054's peripheral items).</summary>
+        protected IDatastoreProxy m_proxy
+        {
+            get { return Proxy; }
+        }
+
+        /// <summary>Gets or sets whether the item's image shows its entity's state.</summary>
+        public bool ShowStatus { get; set; }
     }
 }

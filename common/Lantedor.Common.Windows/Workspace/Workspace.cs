@@ -32,6 +32,9 @@ namespace Lantedor.Workspace
         IEnumerable<Lantedor.Epsilon.Common.Interfaces.Workspace.IMonitor> Monitors { get; }
         /// <summary>True when the workspace spans several monitors.</summary>
         bool IsMultipleMonitor { get; }
+
+        /// <summary>Raised when the workspace closes (054's export and encryption dialogs close with it).</summary>
+        event EventHandler Closing;
     }
 
     /// <summary>The workspace's services, found by their interface.</summary>
@@ -103,6 +106,9 @@ namespace Lantedor.Epsilon.Common.Interfaces.Workspace
         event EventHandler LogicalIdChanged;
         /// <summary>True for the workspace's active monitor (054's matrix commands look in the others' pages after it).</summary>
         bool IsActive { get; }
+
+        /// <summary>Gets or sets the content a popup of the monitor shows (054's video viewer dialog), or null.</summary>
+        Lantedor.Synergis.Common.Interfaces.Tiles.ITileContent CurrentPopupContent { get; set; }
     }
 }
 
@@ -140,6 +146,12 @@ namespace Lantedor.Synergis.Common.Interfaces.Services
 
         /// <summary>Opens the saved task of this id.</summary>
         void OpenTask(Guid taskId);
+
+        /// <summary>Opens a new task of the type in the active monitor (054's vault opens a monitoring task for a file).</summary>
+        Lantedor.Workspace.Pages.IPage CreateTask(Guid taskType);
+
+        /// <summary>Opens the file as the system opens files of its kind (054's vault, when no task can show it).</summary>
+        void OpenFile(string path);
     }
 
     /// <summary>The home page: its groups of saved tasks.</summary>

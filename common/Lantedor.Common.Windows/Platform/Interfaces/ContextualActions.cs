@@ -194,5 +194,11 @@ namespace Lantedor.Synergis.Common.Interfaces.Services
 
         /// <summary>The content of the given type for the entity (054's analog monitor and tailing contents), or null.</summary>
         Lantedor.Synergis.Common.Interfaces.Tiles.ITileContentGroup Build(Guid entityGuid, ContentTypes type);
+
+        /// <summary>The content for any input a content builder takes (054's vault: a video file by its path), or null.</summary>
+        Lantedor.Synergis.Common.Interfaces.Tiles.ITileContentGroup Build(object input);
+
+        /// <summary>The content of the given type for the entity (054's matrix commands: a camera or a sequence), or null.</summary>
+        Lantedor.Synergis.Common.Interfaces.Tiles.ITileContentGroup Build(Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOEntity entity, ContentTypes type);
     }
 }

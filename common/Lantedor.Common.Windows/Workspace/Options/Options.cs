@@ -14,6 +14,9 @@ namespace Lantedor.Workspace.Options
         /// <summary>Calls back when the named setting takes another value (the sender is null: an extension is no
         /// dependency object).</summary>
         void RegisterPropertyChangedCallback(string name, System.Windows.PropertyChangedCallback callback);
+
+        /// <summary>Stores the settings for the current user (054's conversion dialog keeps its column widths).</summary>
+        void Save();
     }
 
     /// <summary>The workspace's options: its extensions, by name.</summary>

@@ -167,7 +167,7 @@ namespace Lantedor.Epsilon.ModuleGeneral.ActionHandlers
 
             if (base.Workspace != null && base.Workspace.ActiveMonitor != null)
             {
-                IPage active = base.Workspace.ActiveMonitor.ActivePage;
+                IPage active = base.Workspace.ActiveMonitor.ActivePage as IPage;
                 if (active != null)
                 {
                     if (active is ITileLayoutHost host)

@@ -401,7 +401,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Configurations
             // The collections are created once here and only cleared and refilled on each refresh,
             // so views bound to these instances keep their bindings.
             SupportedConnectionTypes = new ObservableCollection<ConnectionTypeItem>();
-            SupportedVideoSignalRates = new ObservableCollection<Lantedor.Sentinel.Common.Config.Enumerations.VideoSignalRate>();
+            SupportedVideoSignalRates = new ObservableCollection<VideoSignalRate>();
             StreamUsages = new ObservableCollection<StreamUsage>();
             StarveModes = new ObservableCollection<AnalogMonitorStarveMode>();
         }

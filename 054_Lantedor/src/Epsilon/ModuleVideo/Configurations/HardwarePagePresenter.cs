@@ -994,10 +994,10 @@ namespace Lantedor.Epsilon.ModuleVideo.Configurations
                 // into Camera and calls FireConfigurationChanged.
                 PtzAddress = Camera.PtzAddress;
                 PtzSerialPort = Camera.PtzSerialPortId;
-                PtzIdleDelay = Camera.PtzIdleDelay;
+                PtzIdleDelay = (int)Camera.PtzIdleDelay;
                 PtzIdleCommand = Camera.PtzIdleAction;
                 PtzIdleCommandNumber = Camera.PtzIdleActionNumber;
-                PtzLockDelay = Camera.PtzLockDelay;
+                PtzLockDelay = (int)Camera.PtzLockDelay;
                 Speaker = Camera.AudioStreamOut;
                 Microphone = Camera.AudioStreamIn;
 

@@ -24,6 +24,7 @@ using Lantedor.Workspace;
 using DeviceType = Lantedor.Synergis.Common.Enumerations.DeviceType;
 using EncoderDevice = Lantedor.Epsilon.ModuleConfigTool.Dialogs.VideoEncoderDeviceDlg;
 using SerialDevice = Lantedor.Epsilon.ModuleConfigTool.Dialogs.SerialDeviceDlg;
+using InputState = Lantedor.IntrusionDetection.Ddk.InputState;
 
 namespace Lantedor.Epsilon.ModuleVideo.Configurations
 {

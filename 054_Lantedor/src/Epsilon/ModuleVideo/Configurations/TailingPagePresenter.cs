@@ -153,7 +153,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Configurations
         {
             if (m_videoViewer != null)
             {
-                m_videoViewer.InitializeVideo(m_camera);
+                m_videoViewer.InitializeVideo(m_camera as Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOCamera);
                 m_videoViewer.SwitchToLive();
             }
         }

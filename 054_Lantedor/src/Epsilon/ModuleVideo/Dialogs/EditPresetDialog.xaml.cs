@@ -3,6 +3,7 @@ using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Epsilon.ModuleVideo.PTZ;
 using Lantedor.Platform.Windows.Controls;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Sentinel.Resources;
 
 namespace Lantedor.Epsilon.ModuleVideo.Dialogs
 {

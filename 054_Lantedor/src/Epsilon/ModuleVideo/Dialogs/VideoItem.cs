@@ -371,7 +371,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Dialogs
                     //If there is a valid page, return that page and monitor that should be used.
                     if (page is IMonitorPage)
                     {
-                        monitorPage = page;
+                        monitorPage = page as IPage;
                         monitoringMonitor = monitor;
                         return;
                     }
@@ -425,7 +425,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Dialogs
                             // cannot take a 3-tile group.
                             if (numberOfEmptyTiles >= numberOfRequiredTiles)
                             {
-                                monitorPage = page;
+                                monitorPage = page as IPage;
                                 monitoringMonitor = monitor;
                                 return;
                             }

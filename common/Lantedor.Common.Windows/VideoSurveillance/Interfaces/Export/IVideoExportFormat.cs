@@ -16,5 +16,8 @@ namespace Lantedor.VideoSurveillance.Interfaces.Export
 
         /// <summary>The control that edits the format's options.</summary>
         IVideoExportFormatOptionsCtl OptionsControl { get; }
+
+        /// <summary>Where the format stands in the list of formats (lowest first).</summary>
+        int DisplayPriority { get; }
     }
 }

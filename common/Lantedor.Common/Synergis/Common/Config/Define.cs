@@ -13,6 +13,12 @@ namespace Lantedor.Synergis.Common.Config
             {
                 get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Lantedor"); }
             }
+
+            /// <summary>The product's folder name under a user's application data (054's vault); the streaming version is not in the checkout.</summary>
+            public static string ProductNameWithStreamingVersion
+            {
+                get { return "Lantedor"; }
+            }
         }
     }
 }

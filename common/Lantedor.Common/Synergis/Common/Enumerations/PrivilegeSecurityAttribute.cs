@@ -13,5 +13,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         }
 
         public Guid[] Privileges { get; private set; }
+
+        /// <summary>The privileges listed (054's vault options: a user needs all of them to export to the format).</summary>
+        public Guid[] RequiredPrivileges => Privileges;
     }
 }

@@ -9,5 +9,17 @@ namespace Lantedor.Epsilon.Common.Interfaces.Pages
 
         /// <summary>Counts one more event the user did not see on the page (shown on its tab until it is active).</summary>
         void IncrementMissedEventCount();
+
+        /// <summary>Gets the content group of the selected tile, or null (054's matrix sequence command).</summary>
+        Lantedor.Synergis.Common.Interfaces.Tiles.ITileContentGroup SelectedContent { get; }
+
+        /// <summary>Gets or sets the page's tile pattern (054's vault sets a new page's pattern to the files opened).</summary>
+        Lantedor.Synergis.Common.Interfaces.Tiles.ITilePattern Pattern { get; set; }
+
+        /// <summary>Gets the states of the page's tiles, in tile order.</summary>
+        System.Collections.Generic.IList<Lantedor.Synergis.Common.Interfaces.Tiles.ITileState> States { get; }
+
+        /// <summary>Shows the content in the page's tiles (054's vault: a file opened from it, in free tiles); false when it could not.</summary>
+        bool Show(Lantedor.Synergis.Common.Interfaces.Tiles.ITileContentGroup content, bool inFreeTiles = false, bool select = false);
     }
 }

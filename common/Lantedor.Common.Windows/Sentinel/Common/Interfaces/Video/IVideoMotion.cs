@@ -50,5 +50,9 @@ namespace Lantedor.Sentinel.Common.Interfaces.Video
         void StartMotionDetection(uint sensitivity, uint consecutiveFrames, CameraMotionDetectionMode mode);
         event EventHandler<MotionDetectedEventArgs> MotionDetected;
         event EventHandler<MotionMaskChangedEventArgs> MotionMaskChanged;
+
+        // Called by 054's motion zone configuration (as its implementation in 054 declares them).
+        void SetMask(Lantedor.Synergis.Common.Interfaces.Video.IMotionDetectionZone zone);
+        void SetMask(System.Collections.Generic.IList<Lantedor.Synergis.Common.Interfaces.Video.IMotionDetectionZone> zones);
     }
 }

@@ -55,5 +55,11 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
 
         /// <summary>Raised when another content is shown.</summary>
         event System.EventHandler CurrentChanged;
+
+        /// <summary>True when the group's fields hold a value of this name (054's matrix commands: a sequence's id).</summary>
+        bool Contains(string name);
+
+        /// <summary>The value of the group's field of this name, or null.</summary>
+        object this[string name] { get; }
     }
 }

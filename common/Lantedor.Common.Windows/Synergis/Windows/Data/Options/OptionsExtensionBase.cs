@@ -49,10 +49,37 @@ namespace Lantedor.Synergis.Windows.Data.Options
             OptionsExtension.RegisterDependency(name, valueType, ownerType, defaultValue);
         }
 
-        /// <summary>Reads the settings the extension keeps beside the workspace's ones.</summary>
+        /// <summary>Reads the settings the extension keeps beside the workspace's ones: those <see cref="Save"/> stored.</summary>
         protected virtual void LoadOptions()
         {
+            if (InternalName == null || !System.IO.File.Exists(StorePath))
+                return;
+            foreach (var element in System.Xml.Linq.XElement.Load(StorePath).Elements("Option"))
+            {
+                string name = (string)element.Attribute("Name");
+                object current = this[name];
+                var converter = System.ComponentModel.TypeDescriptor.GetConverter(current != null ? current.GetType() : typeof(string));
+                this[name] = converter.ConvertFromInvariantString(element.Value);
+            }
         }
+
+        /// <summary>Stores the settings for the current user on this machine (read back by <see cref="LoadOptions"/>).</summary>
+        public virtual void Save()
+        {
+            var root = new System.Xml.Linq.XElement("Options");
+            foreach (var pair in m_values)
+            {
+                if (pair.Value != null)
+                {
+                    var converter = System.ComponentModel.TypeDescriptor.GetConverter(pair.Value.GetType());
+                    root.Add(new System.Xml.Linq.XElement("Option", new System.Xml.Linq.XAttribute("Name", pair.Key), converter.ConvertToInvariantString(pair.Value)));
+                }
+            }
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(StorePath));
+            root.Save(StorePath);
+        }
+
+        private string StorePath => System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Lantedor", "Options", InternalName + ".xml");
 
         /// <summary>Sets <see cref="InternalName"/> and <see cref="Priority"/>.</summary>
         protected abstract void SetProperties();

@@ -26,5 +26,14 @@ namespace Lantedor.Synergis.Windows.Data.CopyConfig.Providers
         {
             return new List<Guid>();
         }
+
+        /// <summary>The entity types (and subtypes) a configuration may be copied from (054's cameras).</summary>
+        public EntityTypeCollection SourceType { get; protected set; }
+
+        /// <summary>The subtypes of the source's entity type a configuration may be copied from.</summary>
+        public IList<byte> SourceSubType { get; protected set; }
+
+        /// <summary>The subtypes of the destinations' entity type a configuration may be copied to.</summary>
+        public IList<byte> DestinationSubType { get; protected set; }
     }
 }
