@@ -411,7 +411,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Dialogs
         }
         #endregion
         #region Private member
-        private readonly IMultiValueConverter m_converter = new Platform.Windows.Controls.RemoteBrowser.IsFirstToSegmentConverter();
+        private readonly IMultiValueConverter m_converter = new Lantedor.Platform.Windows.Controls.RemoteBrowser.IsFirstToSegmentConverter();
         #endregion
     }
 
