@@ -27,5 +27,8 @@ namespace Lantedor.Synergis.Configuration.ApplicationSettings
         public int Width { get; set; } = 320;
 
         public int UpdateAllInterval { get; set; }
+
+        /// <summary>Whether the monitoring tasks show event thumbnails (054's event extender).</summary>
+        public bool SupportsMonitoring { get; set; } = true;
     }
 }

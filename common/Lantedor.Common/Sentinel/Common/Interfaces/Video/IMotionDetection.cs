@@ -23,5 +23,9 @@ namespace Lantedor.Sentinel.Common.Interfaces.Video
         uint H264VectorWeight { get; }
         uint H264MacroBlockWeight { get; }
         IList<IMotionDetectionZone> Zones { get; }
+        /// <summary>Whether an application on the camera detects motion (054's motion zone configuration).</summary>
+        Lantedor.VideoSurveillance.Common.Enumerations.CameraApplicationHardwareDetection CameraApplicationHardwareDetection { get; }
+        /// <summary>The settings of the camera application's motion analytics.</summary>
+        Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance.MotionAnalyticsConfig MotionAnalyticsConfig { get; }
     }
 }
