@@ -15,7 +15,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using StreamUsage = Lantedor.Media.StreamUsage;
+using StreamUsage = Lantedor.Synergis.Common.Enumerations.StreamUsage;
 using Timer = System.Timers.Timer;
 
 namespace Lantedor.Archiver

@@ -104,7 +104,7 @@ using Lantedor.VideoSurveillance.UnitControl.AgentToUnitControlInterface.Server;
 using Lantedor.VideoSurveillance.UnitControl.UnitControlAgentProxy;
 using Lantedor.VideoSurveillance.UnitControl.UnitControlAgentProxy.Proxies;
 using Microsoft.Ccr.Core;
-using StreamUsage = Lantedor.Media.StreamUsage;
+using StreamUsage = Lantedor.Synergis.Common.Enumerations.StreamUsage;
 using Timer = System.Timers.Timer;
 
 namespace Lantedor.Archiver

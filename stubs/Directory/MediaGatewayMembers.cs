@@ -205,11 +205,11 @@ namespace Lantedor.Directory.StandIn
         public string Stream => Attributes.TryGetValue("Stream", out var stream) ? stream : null;
         public bool IsGhostCamera => Attributes.TryGetValue("Ghost", out var ghost) && bool.Parse(ghost);
         public bool IsFederated => false;
-        public Lantedor.Media.StreamUsage FederationStreamUsage => Lantedor.Media.StreamUsage.Live;
+        public Lantedor.Synergis.Common.Enumerations.StreamUsage FederationStreamUsage => Lantedor.Synergis.Common.Enumerations.StreamUsage.Live;
         public Guid FederationUserId => Guid.Empty;
 
         /// <summary>The camera's one video stream, whatever the network and usage.</summary>
-        public CameraStreams GetStreams(Guid networkId, Lantedor.Media.StreamUsage usage)
+        public CameraStreams GetStreams(Guid networkId, Lantedor.Synergis.Common.Enumerations.StreamUsage usage)
         {
             var streams = new CameraStreams();
             if (Stream != null)

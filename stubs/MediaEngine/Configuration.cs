@@ -231,7 +231,7 @@ namespace Lantedor.Media
         public Events.NetworkTransport NetworkTransport { get; set; }
         public PhysicalAddress NetworkAdapterBinding { get; set; }
         public List<PlaybackSourceSelection> PlaybackVideoSources { get; set; }
-        public StreamUsage StreamUsage { get; set; }
+        public Lantedor.Synergis.Common.Enumerations.StreamUsage StreamUsage { get; set; }
         public MediaComponentUsage Usage { get; set; }
         public Lantedor.Media.Rendering.Engine.Factory.IRenderingEngineFactory SpecificRenderingEngineFactory { get; set; }
         public TimeSpan ArchiveViewingLimitation { get; set; }

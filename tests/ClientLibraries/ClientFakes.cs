@@ -114,9 +114,9 @@ namespace Tests.ClientLibraries
     {
         public bool IsGhostCamera => false;
         public bool IsFederated => false;
-        public Lantedor.Media.StreamUsage FederationStreamUsage => Lantedor.Media.StreamUsage.Live;
+        public Lantedor.Synergis.Common.Enumerations.StreamUsage FederationStreamUsage => Lantedor.Synergis.Common.Enumerations.StreamUsage.Live;
         public Guid FederationUserId => Guid.Empty;
-        public Lantedor.VideoSurveillance.Common.CameraStreams GetStreams(Guid networkId, Lantedor.Media.StreamUsage usage) => new Lantedor.VideoSurveillance.Common.CameraStreams();
+        public Lantedor.VideoSurveillance.Common.CameraStreams GetStreams(Guid networkId, Lantedor.Synergis.Common.Enumerations.StreamUsage usage) => new Lantedor.VideoSurveillance.Common.CameraStreams();
         public FakeCamera() : base(EntityType.Camera) { }
         public bool IsPtz => false;
         public bool IsMotionThresholdExceeded => false;

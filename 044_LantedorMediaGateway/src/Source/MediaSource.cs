@@ -30,6 +30,7 @@ using Lantedor.VideoSurveillance.Common.Crypto;
 using Lantedor.VideoSurveillance.Common.Definitions;
 using Lantedor.VideoSurveillance.Common.Enumerations;
 using Lantedor.VideoSurveillance.Interfaces.Video;
+using StreamUsage = Lantedor.Synergis.Common.Enumerations.StreamUsage;
 
 namespace Lantedor.Media.Gateway.Source
 {

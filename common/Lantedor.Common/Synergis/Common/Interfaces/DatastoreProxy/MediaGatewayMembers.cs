@@ -159,10 +159,10 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// <summary>A camera whose unit is gone: its archive stays, it has no live stream.</summary>
         bool IsGhostCamera { get; }
         bool IsFederated { get; }
-        Lantedor.Media.StreamUsage FederationStreamUsage { get; }
+        Lantedor.Synergis.Common.Enumerations.StreamUsage FederationStreamUsage { get; }
         Guid FederationUserId { get; }
         /// <summary>The camera's streams for the usage, as reached from the network.</summary>
-        CameraStreams GetStreams(Guid networkId, Lantedor.Media.StreamUsage usage);
+        CameraStreams GetStreams(Guid networkId, Lantedor.Synergis.Common.Enumerations.StreamUsage usage);
     }
 
     public partial interface IBOSystemConfiguration
