@@ -227,7 +227,9 @@ namespace ClientHost
             }
         }
 
-        public Guid Monitor { get; set; }
+        public int Monitor { get; set; }
+
+        public int Tile { get; set; }
 
         public event EventHandler EntityChanged;
 
@@ -336,6 +338,7 @@ namespace ClientHost
             public string Name { get; private set; }
             public System.Windows.Media.ImageSource Icon { get { return null; } }
             public CommandScope Scope { get { return CommandScope.Workspace; } }
+            public List<System.Windows.Input.InputGesture> InputGestures { get; } = new List<System.Windows.Input.InputGesture>();
 
             public void Evaluate(EvaluateCommandEventArgs args)
             {

@@ -253,6 +253,9 @@ namespace Lantedor.Directory.StandIn
         public int SecureWebPort => int.Parse(Attribute("SecureWebPort", "443"));
         public Version MajorVersion => new Version(Attribute("Version", "5.6"));
         public Version ExactVersion => new Version(Attribute("Version", "5.6"));
+
+        /// <summary>The stand-in runs no server process, so no server's information service answers.</summary>
+        public Lantedor.Synergis.Common.Interfaces.Services.IServerInformationService GetServerInformationService() => null;
     }
 
     /// <summary>A role of the file: its type (Type), servers (Servers), running state, and the SpecificXml and PrivateXml child elements.</summary>

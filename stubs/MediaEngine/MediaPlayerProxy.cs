@@ -150,7 +150,7 @@ namespace Lantedor.Media
                 return;
             SetStreamingStatus(StreamingConnectionStatus.Connected);
             var sdp = SessionDescriptor.Build(m_name, IPAddress.Loopback);
-            var media = new MediaDescriptor { Media = MediaType.Video, Port = 0, Protocol = "RTP/AVP" };
+            var media = new MediaDescriptor { Media = Lantedor.Net.Streaming.Sdp.Media.MediaType.Video, Port = 0, Protocol = "RTP/AVP" };
             media.PayloadFormats.Add(26);
             media.Attributes["rtpmap"] = "26 JPEG/90000";
             media.Attributes["control"] = "trackID=1";

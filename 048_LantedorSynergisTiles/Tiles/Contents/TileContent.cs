@@ -32,7 +32,7 @@ namespace Lantedor.Synergis.Tiles.Contents
 
         public System.Windows.Media.ImageSource ImageSource { get; set; }
 
-        public int LogicalId { get; set; }
+        public int? LogicalId { get; set; }
 
         /// <summary>Gets the group the content belongs to (the group of an unpacked tile), or null.</summary>
         public ITileContentGroup ParentGroup { get; private set; }

@@ -125,7 +125,7 @@ namespace Lantedor.Synergis.Tiles.Contents
 
         public ImageSource ImageSource { get; set; }
 
-        public int LogicalId { get; set; }
+        public int? LogicalId { get; set; }
 
         public bool IsMemberOfUnpackedGroup { get; set; }
 
@@ -151,12 +151,22 @@ namespace Lantedor.Synergis.Tiles.Contents
             DetermineImage();
         }
 
+        /// <summary>Adds the content to the group (054's callers merge each camera of a sequence, clearing the group
+        /// first where they replace it); the first content merged into an empty group becomes the current one.</summary>
         public void Merge(ITileContent content)
         {
-            m_contents.Clear();
-            if (content != null)
-                m_contents.Add(content);
-            Current = content;
+            if (content == null || m_contents.Contains(content))
+                return;
+            m_contents.Add(content);
+            if (Current == null)
+                Current = content;
+        }
+
+        /// <summary>Adds each of the contents to the group (054's sub-contents of an event's source).</summary>
+        public void Merge(IEnumerable<ITileContent> contents)
+        {
+            foreach (var content in contents)
+                Merge(content);
         }
 
         /// <summary>The entities the contents of the group will need.</summary>

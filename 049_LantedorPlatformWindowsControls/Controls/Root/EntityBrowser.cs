@@ -644,5 +644,11 @@ namespace Lantedor.Platform.Windows.Controls
         }
 
         #endregion
+
+        /// <summary>Rebuilds the items (054's restore wizard); the presenter builds them on the caller's thread either way.</summary>
+        public void Refresh(bool async)
+        {
+            Refresh();
+        }
     }
 }

@@ -135,5 +135,12 @@ namespace Lantedor.Configuration
                 return null;
             }
         }
+
+        /// <summary>The section of the running program's own group (named after the program), as GetConfigurationSection reads it.</summary>
+        public static T GetExeConfigurationSection<T>() where T : new()
+        {
+            var entry = Assembly.GetEntryAssembly();
+            return GetConfigurationSection<T>(entry != null ? entry.GetName().Name : AppDomain.CurrentDomain.FriendlyName);
+        }
     }
 }

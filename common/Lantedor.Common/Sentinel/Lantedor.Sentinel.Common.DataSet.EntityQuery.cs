@@ -26,6 +26,12 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
             {
                 return Exists(e => e.EntityGuid == entityGuid);
             }
+
+            /// <summary>Adds the entry of an entity (054's and 039's callers key it by the entity's id).</summary>
+            public void Add(Guid entityGuid, Entry entry)
+            {
+                Add(entry);
+            }
         }
 
         /// <summary>Adds an entity; asking again for one already listed widens its data groups.</summary>

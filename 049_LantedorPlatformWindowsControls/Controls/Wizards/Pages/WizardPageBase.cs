@@ -147,5 +147,8 @@ namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
         protected virtual void Dispose(bool disposing)
         {
         }
+
+        /// <summary>The text of the Next button on this page; null for the wizard's own.</summary>
+        public string NextCaption { get; set; }
     }
 }

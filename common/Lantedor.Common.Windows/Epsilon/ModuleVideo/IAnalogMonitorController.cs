@@ -48,5 +48,7 @@ namespace Lantedor.Epsilon.ModuleVideo
         event EventHandler Updated;
         /// <summary>The analog monitor the controller drives (Guid.Empty for none); named by the CCTV keyboard service.</summary>
         Guid AnalogMonitor { get; set; }
+        /// <summary>Runs a workspace command on the monitor (the CCTV keyboard's commands).</summary>
+        void ExecuteCommand(IWorkspaceCommand command, ExecuteCommandEventArgs args);
     }
 }

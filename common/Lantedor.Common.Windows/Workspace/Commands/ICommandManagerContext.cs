@@ -20,8 +20,11 @@ namespace Lantedor.Workspace.Commands
         /// <summary>The type of that entity.</summary>
         EntityType EntityType { get; set; }
 
-        /// <summary>The analog monitor the commands act on (Guid.Empty for none).</summary>
-        Guid Monitor { get; set; }
+        /// <summary>The logical id of the monitor the commands act on (0 for none).</summary>
+        int Monitor { get; set; }
+
+        /// <summary>The tile of that monitor the commands act on.</summary>
+        int Tile { get; set; }
 
         event EventHandler EntityChanged;
 

@@ -70,6 +70,9 @@ namespace Lantedor.Workspace.Commands
 
         /// <summary>Runs the command through its handlers; a handler that ran it sets Handled.</summary>
         void Execute(ExecuteCommandEventArgs args);
+
+        /// <summary>The gestures (keys, keyboard buttons) that run the command (054's CCTV keyboard keeps its buttons').</summary>
+        System.Collections.Generic.List<System.Windows.Input.InputGesture> InputGestures { get; }
     }
 
     /// <summary>The workspace's commands, by id.</summary>

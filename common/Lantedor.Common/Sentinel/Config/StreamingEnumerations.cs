@@ -34,6 +34,8 @@ namespace Lantedor.Sentinel.Common.Config.Enumerations
         public static readonly Guid AAC = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a10011");
         public static readonly Guid L16 = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a10012");
         public static readonly Guid ADPCM_MS = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a10013");
+        /// <summary>The stream of a camera's bitrate (054's CCTV keyboard reads it for its PTZ coordinates).</summary>
+        public static readonly Guid Bitrate = new Guid("5a0f3c21-7d64-4c0e-9b1a-2e8f40a10014");
 
         private static readonly Dictionary<Guid, string> s_names = typeof(StreamingType)
             .GetFields(BindingFlags.Public | BindingFlags.Static)

@@ -15,7 +15,7 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
     public class EntityPageQuery : EntityQuery, IQuery
     {
         private readonly EntityTypeCollection m_entityTypes = new EntityTypeCollection();
-        private readonly List<ExternalSystemType> m_entityExternalSystemTypes = new List<ExternalSystemType>();
+        private List<ExternalSystemType> m_entityExternalSystemTypes = new List<ExternalSystemType>();
         private readonly List<CustomFieldFilterValue> m_customFields = new List<CustomFieldFilterValue>();
         private readonly List<Guid> m_excludedGuids = new List<Guid>();
         private readonly List<Guid> m_entityGuids = new List<Guid>();
@@ -62,7 +62,7 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
         public bool ExternalSystemMasterOnly { get; set; }
 
         /// <summary>The kinds of owner roles the entities may come from; empty for any.</summary>
-        public List<ExternalSystemType> EntityExternalSystemTypes { get { return m_entityExternalSystemTypes; } }
+        public List<ExternalSystemType> EntityExternalSystemTypes { get { return m_entityExternalSystemTypes; } set { m_entityExternalSystemTypes = value ?? new List<ExternalSystemType>(); } }
 
         /// <summary>The custom field values the entities must have.</summary>
         public List<CustomFieldFilterValue> CustomFields { get { return m_customFields; } }

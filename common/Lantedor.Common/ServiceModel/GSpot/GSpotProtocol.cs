@@ -33,5 +33,11 @@ namespace Lantedor.ServiceModel.GSpot
             int slash = rest.IndexOf('/');
             return slash < 0 ? rest : rest.Substring(0, slash);
         }
+
+        /// <summary>The address of a service of a domain on the host reached at that address and port.</summary>
+        public static string CreateUri(string address, int port, string serviceDomainId, string serviceId)
+        {
+            return CreateUri(address + ":" + port, serviceDomainId, serviceId);
+        }
     }
 }

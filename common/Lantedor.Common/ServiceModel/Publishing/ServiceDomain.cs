@@ -187,5 +187,14 @@ namespace Lantedor.ServiceModel.Publishing
             foreach (var id in ids)
                 DestroyService(id);
         }
+
+        /// <summary>Whether a service of that id stands in the domain (054's CCTV keyboard publishes its client service once).</summary>
+        public bool ServiceExists(string serviceId)
+        {
+            lock (m_services)
+            {
+                return m_services.ContainsKey(serviceId);
+            }
+        }
     }
 }

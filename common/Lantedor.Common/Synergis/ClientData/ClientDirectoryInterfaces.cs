@@ -145,7 +145,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// <summary>The top-level partitions of the system.</summary>
         List<Guid> RootPartitions { get; }
         List<SystemConfigData> GetSystemConfigElements(SystemConfigurationType type);
-        void AddOrUpdateSystemConfigElement(SystemConfigurationType type, Guid elementId, Guid ownerId, string data, int version);
+        /// <summary>Keeps an element of the system configuration; version -1 (054's wizard gives none) as 050's feature availability writes it.</summary>
+        void AddOrUpdateSystemConfigElement(SystemConfigurationType type, Guid elementId, Guid ownerId, string data, int version = -1);
         ICustomField GetCustomField(Guid customFieldGuid);
     }
 

@@ -85,6 +85,13 @@ namespace Lantedor.Video.IO
             return new G64xArchive(filePath);
         }
 
+        /// <summary>Adds a user's bookmark (its message as the event's note) to the file of the collection in a G64x
+        /// archive (054's video file tile); see G64xArchive.AddEvent.</summary>
+        public static void AddBookmarkToG64x(string filePath, Guid collection, DateTime time, string message)
+        {
+            G64xArchive.AddEvent(filePath, collection, time, ArchiverEventType.UserBookmark, 0, message);
+        }
+
         /// <summary>Creates an archive file with the header <paramref name="info"/> (see G64FileWriter).</summary>
         public static IG64FileWriter CreateG64File(string filePath, G64FileInfo info, WriteMode mode = WriteMode.G64SingleFile, TimeSpan maximumFileLength = default(TimeSpan))
         {

@@ -1,6 +1,7 @@
 // Written from its callers in 051 (the restore, the backup set query, the transfer manager): the
 // stand-in's layout of the engine's G64x archive, several archive files (G64FileWriter) in one
-// (Write packs them: the engine's backups and exports are not written here). The file is "G64X",
+// (Write packs them: the engine's backups and exports are not written here; AddEvent adds an event to one of
+// them). The file is "G64X",
 // then the archive's type, entity id and name, start and end ticks, its specific data (a flag,
 // then the text), its sources (5 Guids each: collection, encoder, usage, origin, media type), its
 // files (name, source index, start and end ticks, size), then the files' bytes one after another,
@@ -185,6 +186,69 @@ namespace Lantedor.Video.IO
                     });
                 }
             }
+            WriteArchive(path, type, entityId, entityName, specificData, sources, infos, files.Select(File.ReadAllBytes).ToList());
+        }
+
+        /// <summary>
+        /// Adds an event to the archive file of that collection which covers the time (else to the collection's first
+        /// file), as the engine records events beside the video (G64Records); the archive is written again.
+        /// </summary>
+        /// <exception cref="InvalidDataException">The archive holds no file of that collection.</exception>
+        internal static void AddEvent(string path, Guid collection, DateTime time, ArchiverEventType type, int value, string note)
+        {
+            ArchiveType archiveType;
+            Guid entityId;
+            string entityName, specificData;
+            List<UniqueSource> sources;
+            List<ArchiveFileInfo> infos;
+            var contents = new List<byte[]>();
+            int target;
+            using (var archive = new G64xArchive(path))
+            {
+                archiveType = archive.m_type;
+                entityId = archive.EntityId;
+                entityName = archive.EntityName;
+                specificData = archive.SpecificData;
+                sources = archive.Sources;
+                infos = archive.Files;
+                var candidates = infos.Where(f => sources[f.SourceId].Collection == collection).ToList();
+                var file = candidates.FirstOrDefault(f => f.StartTime <= time && time <= f.EndTime) ?? candidates.FirstOrDefault();
+                if (file == null)
+                    throw new InvalidDataException(path + " holds no file of " + collection + ".");
+                target = infos.IndexOf(file);
+                foreach (var info in infos)
+                {
+                    var data = new byte[info.FileSize];
+                    archive.m_stream.Position = archive.m_offsets[info.FileName];
+                    archive.m_stream.Read(data, 0, data.Length);
+                    contents.Add(data);
+                }
+            }
+            using (var stream = new MemoryStream())
+            using (var writer = new BinaryWriter(stream))
+            {
+                writer.Write(contents[target]);
+                using (var eventStream = new MemoryStream())
+                using (var eventWriter = new BinaryWriter(eventStream))
+                {
+                    eventWriter.Write(time.ToUniversalTime().Ticks);
+                    eventWriter.Write((int)type);
+                    eventWriter.Write(value);
+                    eventWriter.Write(note ?? string.Empty);
+                    eventWriter.Write(string.Empty);
+                    eventWriter.Flush();
+                    G64Records.Write(writer, G64Records.EventRecord, eventStream.ToArray());
+                }
+                writer.Flush();
+                contents[target] = stream.ToArray();
+            }
+            infos[target].FileSize = contents[target].Length;
+            WriteArchive(path, archiveType, entityId, entityName, specificData, sources, infos, contents);
+        }
+
+        private static void WriteArchive(string path, ArchiveType type, Guid entityId, string entityName, string specificData,
+            List<UniqueSource> sources, List<ArchiveFileInfo> infos, List<byte[]> contents)
+        {
             using (var writer = new BinaryWriter(File.Create(path)))
             {
                 writer.Write(Signature);
@@ -209,8 +273,8 @@ namespace Lantedor.Video.IO
                     writer.Write(info.EndTime.Ticks);
                     writer.Write(info.FileSize);
                 }
-                foreach (var file in files)
-                    writer.Write(File.ReadAllBytes(file));
+                foreach (var content in contents)
+                    writer.Write(content);
             }
         }
 

@@ -124,7 +124,7 @@ namespace Lantedor.Synergis.Windows.Controls
                 }
                 // The command is evaluated first so that a preview is never opened where the
                 // command manager reports it cannot run.
-                IWorkspaceCommand activateMonitorCommand = m_workspace.CommandManager.EvaluateCommand(WorkspaceCommands.ShowVideoPreview, cameraGuid);
+                EvaluateCommandEventArgs activateMonitorCommand = m_workspace.CommandManager.EvaluateCommand(WorkspaceCommands.ShowVideoPreview, cameraGuid);
                 if (activateMonitorCommand.CanExecute)
                 {
                     m_workspace.CommandManager.ExecuteCommand(WorkspaceCommands.ShowVideoPreview, cameraGuid);

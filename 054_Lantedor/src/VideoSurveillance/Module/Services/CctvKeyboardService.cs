@@ -596,7 +596,7 @@ namespace Lantedor.VideoSurveillance.Module.Services
 
                     case MatrixCommand.PlaybackSpeed:
                         {
-                            Lantedor.Epsilon.Common.Interfaces.Commands.ICommandManager commandManager = m_workspace.CommandManager;
+                            Lantedor.Workspace.Commands.ICommandManager commandManager = m_workspace.CommandManager;
                             if (commandManager != null)
                             {
                                 // Integer division drops the fraction. For example, 250 gives 2,
@@ -667,7 +667,7 @@ namespace Lantedor.VideoSurveillance.Module.Services
                     case PtzCommandType.PreviousFrame:
                     case PtzCommandType.NextFrame:
                         {
-                            Lantedor.Epsilon.Common.Interfaces.Commands.ICommandManager commandManager = m_workspace.CommandManager;
+                            Lantedor.Workspace.Commands.ICommandManager commandManager = m_workspace.CommandManager;
                             if (commandManager != null)
                             {
                                 Guid command = commandCode == PtzCommandType.PreviousFrame ? WorkspaceCommands.PreviousFrame : WorkspaceCommands.NextFrame;

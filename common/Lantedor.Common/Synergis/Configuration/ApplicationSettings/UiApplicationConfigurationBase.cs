@@ -20,5 +20,8 @@ namespace Lantedor.Synergis.Configuration.ApplicationSettings
 
         /// <summary>How the application presents itself (054's camera widget reads whether it seeks by itself).</summary>
         public Lantedor.Synergis.Configuration.Sections.PresentationSection Presentation { get; private set; } = new Lantedor.Synergis.Configuration.Sections.PresentationSection();
+
+        /// <summary>The PTZ settings (054's CCTV keyboard).</summary>
+        public PtzConfiguration Ptz { get; private set; } = new PtzConfiguration();
     }
 }

@@ -76,14 +76,14 @@ namespace Lantedor.VideoSurveillance.Module.Wizards.RestoreArchives
             SubscribeArchiveTransferService();
 
             // Create pages.
-            m_filterPage = new RestoreFilterPage(this, new WizardPageBase.GetPageDelegate(BackFromFilter), new WizardPageBase.GetPageDelegate(NextFromFilter))
+            m_filterPage = new RestoreFilterPage(this, new GetPageDelegate(BackFromFilter), new GetPageDelegate(NextFromFilter))
             {
                 IsCreationPage = true
             };
 
             m_filterPage.NextCaption = TLanguage.GetString(268435471);
 
-            m_archivesFoundPage = new RestoreArchivesFoundPage(this, new WizardPageBase.GetPageDelegate(BackFromArchivesFound), new WizardPageBase.GetPageDelegate(NextFromArchivesFound))
+            m_archivesFoundPage = new RestoreArchivesFoundPage(this, new GetPageDelegate(BackFromArchivesFound), new GetPageDelegate(NextFromArchivesFound))
             {
                 NextCaption = TLanguage.GetString(887)
             };

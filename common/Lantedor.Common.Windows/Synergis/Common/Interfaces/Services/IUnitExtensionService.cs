@@ -27,5 +27,11 @@ namespace Lantedor.Synergis.Common.Interfaces.Services
 
         /// <summary>Runs a network trace to the units (054's network trace contextual action).</summary>
         void NetworkTrace(List<Guid> units);
+
+        /// <summary>The makers whose unit extensions are installed (the initial configuration wizards).</summary>
+        IEnumerable<Lantedor.Platform.Interfaces.UnitDiscovery.IManufacturer> Manufacturers { get; }
+
+        /// <summary>Keeps the makers' settings (active makers, discovery credentials).</summary>
+        void SaveExtensionSettings();
     }
 }

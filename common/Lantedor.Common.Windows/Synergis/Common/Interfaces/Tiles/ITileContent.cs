@@ -16,8 +16,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
         /// <summary>Gets the title with the path of the entity shown.</summary>
         string FullPathTitle { get; }
 
-        /// <summary>Gets the logical id of what the content shows (the number operators type), 0 when none.</summary>
-        int LogicalId { get; }
+        /// <summary>Gets the logical id of what the content shows (the number operators type), null when none.</summary>
+        int? LogicalId { get; }
 
         /// <summary>Makes the content a member of the group (the group of an unpacked tile).</summary>
         void UpdateParentGroup(ITileContentGroup group);

@@ -16,7 +16,7 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
         new System.Windows.Media.ImageSource ImageSource { get; set; }
 
         /// <summary>Gets or sets the logical id of what the group shows.</summary>
-        new int LogicalId { get; set; }
+        new int? LogicalId { get; set; }
 
         /// <summary>Gets or sets whether the group is one of the tiles of an unpacked group.</summary>
         bool IsMemberOfUnpackedGroup { get; set; }

@@ -74,5 +74,12 @@ namespace Lantedor.Platform.Common.Core.Actions
                 ApplicationType = proxy.ApplicationType,
             };
         }
+
+        /// <summary>Whether the user may act on another application remotely (054's CCTV keyboard sends matrix commands
+        /// to the application showing a monitor): the remote Security Desk privilege on that application.</summary>
+        public static bool HasRemoteAccess(IDatastoreProxy proxy, Guid userGuid, Guid applicationGuid)
+        {
+            return proxy.SecurityManager.IsPrivilegeGranted(Privilege.RemoteSecurityDeskTask, userGuid, applicationGuid);
+        }
     }
 }

@@ -39,21 +39,30 @@ namespace Lantedor.Synergis.Common.Interfaces.Fields
             }
         }
 
-        /// <summary>The field with this name, or null.</summary>
-        public IField this[string name]
+        /// <summary>The value of the field with this name (null when it has none); set, it gives the field that value
+        /// (039's and 054's event contents and builders read and write the fields' values by name).</summary>
+        public object this[string name]
         {
             get
             {
-                foreach (IField field in this)
-                {
-                    if (field.Name == name)
-                    {
-                        return field;
-                    }
-                }
-
-                return null;
+                object value;
+                return m_values.TryGetValue(name, out value) ? value : null;
             }
+            set { SetValue(name, value); }
+        }
+
+        /// <summary>The field with this name, or null.</summary>
+        public IField GetField(string name)
+        {
+            foreach (IField field in this)
+            {
+                if (field.Name == name)
+                {
+                    return field;
+                }
+            }
+
+            return null;
         }
 
         /// <summary>True when the field of this name has a value (054's content builders).</summary>

@@ -7,5 +7,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     {
         /// <summary>The server's addresses on its own networks.</summary>
         IList<ServerPrivateAddress> PrivateAddresses { get; }
+
+        /// <summary>The server's information service (054's restore wizard browses its folders); null when the server does not answer.</summary>
+        Lantedor.Synergis.Common.Interfaces.Services.IServerInformationService GetServerInformationService();
     }
 }
