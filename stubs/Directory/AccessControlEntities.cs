@@ -96,6 +96,52 @@ namespace Lantedor.Directory.StandIn
             Statistics[statistic] = entry;
         }
 
+        /// <summary>The unit's offline synchronization settings: attributes of its element of those names (the times in "c" form, space separated).</summary>
+        public OfflineSynchronizationMode OfflineSyncMode
+        {
+            get { OfflineSynchronizationMode mode; return Enum.TryParse(Attribute("OfflineSyncMode"), out mode) ? mode : OfflineSynchronizationMode.None; }
+            set { Attributes["OfflineSyncMode"] = value.ToString(); }
+        }
+        public WeekDays OfflineSyncFrequency
+        {
+            get { WeekDays days; return Enum.TryParse(Attribute("OfflineSyncFrequency"), out days) ? days : default(WeekDays); }
+            set { Attributes["OfflineSyncFrequency"] = value.ToString(); }
+        }
+        public TimeSpan OfflineSyncScheduleTime
+        {
+            get { TimeSpan time; return TimeSpan.TryParse(Attribute("OfflineSyncScheduleTime"), out time) ? time : TimeSpan.Zero; }
+            set { Attributes["OfflineSyncScheduleTime"] = value.ToString("c"); }
+        }
+        public List<TimeSpan> OfflineSyncScheduleTimes
+        {
+            get { return (Attribute("OfflineSyncScheduleTimes") ?? string.Empty).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(TimeSpan.Parse).ToList(); }
+            set { Attributes["OfflineSyncScheduleTimes"] = string.Join(" ", value.Select(t => t.ToString("c"))); }
+        }
+        public DateTime OfflineSyncLastUpdate
+        {
+            get { DateTime time; return DateTime.TryParse(Attribute("OfflineSyncLastUpdate"), null, System.Globalization.DateTimeStyles.RoundtripKind, out time) ? time : DateTime.MinValue; }
+            set { Attributes["OfflineSyncLastUpdate"] = value.ToString("o"); }
+        }
+        public DateTime OfflineSyncExpiration
+        {
+            get { DateTime time; return DateTime.TryParse(Attribute("OfflineSyncExpiration"), null, System.Globalization.DateTimeStyles.RoundtripKind, out time) ? time : DateTime.MinValue; }
+            set { Attributes["OfflineSyncExpiration"] = value.ToString("o"); }
+        }
+        /// <summary>The stand-in's units report no synchronization errors.</summary>
+        public IList<string> OfflineSyncErrors { get; } = new List<string>();
+
+        public UnitStatisticsEntry GetStats(int statistic)
+        {
+            UnitStatisticsEntry entry;
+            return Statistics.TryGetValue(statistic, out entry) ? entry : null;
+        }
+
+        /// <summary>Sends the Access Manager the action that synchronizes this unit, the unit its recipient.</summary>
+        public void ThrowOfflineSyncAction(int eventTransaction, bool forceReset)
+        {
+            Server.Send(new Lantedor.Synergis.Routables.Actions.TriggerOfflineSynchronizationAction { GuidPayload = EntityGuid, Recipient = EntityGuid });
+        }
+
         public bool Running => Attributes.TryGetValue("Running", out var running) && bool.Parse(running);
         /// <summary>The roles that own the unit, as edits set them.</summary>
         public List<Lantedor.Synergis.Common.EntityOwnershipInfo> OwnerList { get; } = new List<Lantedor.Synergis.Common.EntityOwnershipInfo>();
@@ -150,6 +196,11 @@ namespace Lantedor.Directory.StandIn
         }
         public ExpirationMode ExpirationMode { get { return EnumAttribute<ExpirationMode>("ExpirationMode"); } set { Attributes["ExpirationMode"] = value.ToString(); } }
         public string XmlData { get { return Attribute("XmlData"); } set { Attributes["XmlData"] = value; } }
+        /// <summary>The LastSelectedBadgeTemplate, ExpirationDuration, IsActiveDirectoryEntity and ActiveDirectoryOverride attributes.</summary>
+        public Guid LastSelectedBadgeTemplate { get { return AttributeGuid("LastSelectedBadgeTemplate"); } set { Attributes["LastSelectedBadgeTemplate"] = value.ToString(); } }
+        public int ExpirationDuration { get { int days; return int.TryParse(Attribute("ExpirationDuration"), out days) ? days : 0; } set { Attributes["ExpirationDuration"] = value.ToString(); } }
+        public bool IsActiveDirectoryEntity => string.Equals(Attribute("IsActiveDirectoryEntity"), "true", StringComparison.OrdinalIgnoreCase);
+        public bool ActiveDirectoryOverride { get { return string.Equals(Attribute("ActiveDirectoryOverride"), "true", StringComparison.OrdinalIgnoreCase); } set { Attributes["ActiveDirectoryOverride"] = value ? "true" : "false"; } }
 
         private T EnumAttribute<T>(string name) where T : struct
         {

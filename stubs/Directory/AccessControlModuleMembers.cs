@@ -82,6 +82,43 @@ namespace Lantedor.Directory.StandIn
             T value;
             return Enum.TryParse(Attribute(name), out value) ? value : default(T);
         }
+
+        /// <summary>The InterfaceModule attribute of the door's element.</summary>
+        public Guid InterfaceModule
+        {
+            get { return AttributeGuid("InterfaceModule"); }
+            set { Attributes["InterfaceModule"] = value.ToString(); }
+        }
+
+        /// <summary>The stand-in's door is wired to its main unit alone.</summary>
+        public List<Guid> Units => MainUnit == Guid.Empty ? new List<Guid>() : new List<Guid> { MainUnit };
+
+        public bool GetChildren(List<Guid> children)
+        {
+            children.AddRange(Children);
+            return true;
+        }
+
+        /// <summary>The UnlockingCoverages and UnlockingExceptionsCoverages attributes (guids, space separated).</summary>
+        public List<Guid> UnlockingCoverages
+        {
+            get { return GuidList("UnlockingCoverages"); }
+            set { Attributes["UnlockingCoverages"] = string.Join(" ", value); }
+        }
+
+        public List<Guid> UnlockingExceptionsCoverages
+        {
+            get { return GuidList("UnlockingExceptionsCoverages"); }
+            set { Attributes["UnlockingExceptionsCoverages"] = string.Join(" ", value); }
+        }
+
+        /// <summary>The devices the Readers attribute lists (guids, space separated).</summary>
+        public IEnumerable<IBODevice> Readers => GuidList("Readers").Select(id => Server.FindAll(EntityType.Device).OfType<BODevice>().FirstOrDefault(d => d.EntityGuid == id)).Where(d => d != null).ToList();
+
+        private List<Guid> GuidList(string name)
+        {
+            return (Attribute(name) ?? string.Empty).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(Guid.Parse).ToList();
+        }
     }
 
     public partial class BODevice

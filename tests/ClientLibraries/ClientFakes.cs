@@ -199,12 +199,17 @@ namespace Tests.ClientLibraries
         public Guid Area => Guid.Empty;
         public EntityType ParentAccessPointType => EntityType.Door;
         public int LogicalOrder { get; set; }
-        public DeviceState DeviceState => DeviceState.Normal;
+        public DeviceState DeviceState { get; set; } = DeviceState.Normal;
         public Guid Door => Guid.Empty;
         public Guid Elevator => Guid.Empty;
         public Guid Zone => Guid.Empty;
         public string XmlData { get; set; }
         public bool TwoManRuleEnabled { get; set; }
+        public List<Guid> UnlockingCoverages { get; set; } = new List<Guid>();
+        public List<Guid> UnlockingExceptionsCoverages { get; set; } = new List<Guid>();
+        public List<Guid> AccessPointRule { get; } = new List<Guid>();
+        public Guid InputAccessPoint { get; set; }
+        public Guid OutputAccessPoint { get; set; }
     }
 
     class FakeDoor : FakeEntity, IBODoor
@@ -236,6 +241,12 @@ namespace Tests.ClientLibraries
         public bool DoorRelockOnClose { get; set; }
         public bool MaskAccessWhenUnlockedBySchedule { get; set; }
         public bool MaskDoorOpenTooLongWhenUnlockedBySchedule { get; set; }
+        public Guid InterfaceModule { get; set; }
+        public List<Guid> Units => new List<Guid>();
+        public bool GetChildren(List<Guid> children) => true;
+        public List<Guid> UnlockingCoverages { get; set; } = new List<Guid>();
+        public List<Guid> UnlockingExceptionsCoverages { get; set; } = new List<Guid>();
+        public IEnumerable<IBODevice> Readers => new IBODevice[0];
     }
 
     class FakeUser : FakeEntity, IBOUser

@@ -296,5 +296,31 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
             if (disposing)
                 UnsubscribeProxy();
         }
+
+        // Named by 039's tabs (door, elevator, badge, cardholder group, unit synchronization, access control).
+        /// <summary>True when the tab shows its entity read-only (the page made it so with SetReadOnly).</summary>
+        protected bool GetReadOnly()
+        {
+            return IsReadOnly;
+        }
+
+        /// <summary>A change of the entity in that flag came from elsewhere: the view's pending values are dropped and it reads the entity again.</summary>
+        protected virtual void SetState(ValidFlags validFlag, bool isLocalUpdate)
+        {
+            HasConfigurationChanged = false;
+            RefreshData();
+        }
+
+        /// <summary>Drops the view's changes (the entity's values are read again).</summary>
+        protected void RollbackConfiguration()
+        {
+            Reset();
+        }
+
+        /// <summary>Reads the entity into the view again.</summary>
+        protected void RefreshPage()
+        {
+            RefreshData();
+        }
     }
 }

@@ -5,5 +5,8 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
     public interface IConfigurationSubPageView
     {
         void SetPresenter(ConfigurationSubPagePresenter presenter);
+
+        /// <summary>False greys the whole view out (039's unit synchronization tab for a federated unit).</summary>
+        bool IsEnabled { get; set; }
     }
 }

@@ -19,14 +19,29 @@ namespace Lantedor.Platform.Windows.Controls
 
         public static readonly RoutedCommand GoToPageCommand = new RoutedCommand(nameof(GoToPageCommand), typeof(EditableListToolbar));
 
-        /// <summary>One button for each command the view that holds the toolbar binds (the others stay disabled).</summary>
+        /// <summary>One button for each command the view that holds the toolbar binds (the others stay disabled); each passes the toolbar.</summary>
         public EditableListToolbar()
         {
-            Items.Add(new Button { Content = "+", Command = AddCommand });
-            Items.Add(new Button { Content = "Edit", Command = EditCommand });
-            Items.Add(new Button { Content = "-", Command = DeleteCommand });
-            Items.Add(new Button { Content = "Up", Command = MoveUpCommand });
-            Items.Add(new Button { Content = "Down", Command = MoveDownCommand });
+            Items.Add(new Button { Content = "+", Command = AddCommand, CommandParameter = this });
+            Items.Add(new Button { Content = "Edit", Command = EditCommand, CommandParameter = this });
+            Items.Add(new Button { Content = "-", Command = DeleteCommand, CommandParameter = this });
+            Items.Add(new Button { Content = "Up", Command = MoveUpCommand, CommandParameter = this });
+            Items.Add(new Button { Content = "Down", Command = MoveDownCommand, CommandParameter = this });
+        }
+
+        /// <summary>
+        /// The list the toolbar edits: what the view put inside it besides the buttons (039's lists); null when none.
+        /// The buttons pass the toolbar as their command's parameter, so a view's handler finds the list it acts on.
+        /// </summary>
+        public object Content
+        {
+            get
+            {
+                foreach (object item in Items)
+                    if (!(item is Button))
+                        return item;
+                return null;
+            }
         }
     }
 }

@@ -21,5 +21,13 @@ namespace Lantedor.Themes
         {
             element.SetValue(IsReadOnlyProperty, value);
         }
+
+        /// <summary>The same for a page its callers hold by an interface (039's tabs pass their view): a view that is no element is left alone.</summary>
+        public static void SetIsReadOnly(object element, bool value)
+        {
+            var dependencyObject = element as DependencyObject;
+            if (dependencyObject != null)
+                SetIsReadOnly(dependencyObject, value);
+        }
     }
 }

@@ -18,6 +18,21 @@ namespace Lantedor.Sentinel.Credentials
             return root.Name.LocalName == "Keypad" ? new TKeypad((string)root.Attribute("Code")) : null;
         }
 
+        /// <summary>
+        /// The XML data a credential entity keeps of the credential (039's credential controls and card dialogs): a
+        /// keypad PIN is &lt;Keypad Code="..."/&gt;, as BuildFromXml reads it; another credential keeps its unique id.
+        /// </summary>
+        public static string GetXml(ICredential credential)
+        {
+            if (credential == null)
+                return string.Empty;
+            var keypad = credential as TKeypad;
+            var element = keypad != null
+                ? new System.Xml.Linq.XElement("Keypad", new System.Xml.Linq.XAttribute("Code", keypad.Code ?? string.Empty))
+                : new System.Xml.Linq.XElement("Credential", new System.Xml.Linq.XAttribute("UniqueID", credential.UniqueID ?? string.Empty));
+            return element.ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
+        }
+
         public static string GetCredentialFormatName(ICredential credential, CardFormatProvider provider)
         {
             return credential is TKeypad ? CardIdentifierBuilder.PinCardFormatDefinition.Name : string.Empty;

@@ -290,7 +290,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         Lantedor.Synergis.Common.Enumerations.EntityType ParentAccessPointType { get; }
         // Read and set by 039's door, elevator and zone pages, wizards and contextual actions.
         /// <summary>The state of the device the access point is wired to.</summary>
-        DeviceState DeviceState { get; }
+        DeviceState DeviceState { get; set; }
         /// <summary>The door, elevator or zone the access point belongs to; empty for the other two.</summary>
         Guid Door { get; }
         Guid Elevator { get; }

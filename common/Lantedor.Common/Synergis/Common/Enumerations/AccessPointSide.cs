@@ -19,5 +19,9 @@ namespace Lantedor.Synergis.Common.Enumerations
         A = Alpha,
         B = Omega,
         Undefined = None,
+        // Named by 039's door hardware tab (a reader on both sides: its first and its second access point): distinct
+        // members only, the compiler's values.
+        Both = Outside + 1,
+        Both2,
     }
 }

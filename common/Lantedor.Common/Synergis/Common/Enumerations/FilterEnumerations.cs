@@ -36,6 +36,18 @@ namespace Lantedor.Synergis.Common.Enumerations
         RequestToTurnstile,
         SetPoint,
         UnlockIntrusionDetection,
+        // Named by 039's door and elevator tabs, pointed at the members above: a door's lock and its sensor, an
+        // elevator's floor (stop), a door's intercom buzzer, its request-to-exit and emergency push buttons.
+        Lock = DoorLock,
+        Sensor = DoorSensor,
+        Stop = Floor,
+        IntercomBuzzer = Buzzer,
+        ExitPush = Rex,
+        EmergencyPush = PullStation,
+        // Named by 039 (an elevator floor's relay output, the first push button of a cabin): distinct members only,
+        // the compiler's values.
+        Strike = UnlockIntrusionDetection + 1,
+        ElevatorPush1,
     }
 
     /// <summary>Kinds of archiver roles (an ArchiverRole entity's sub type in entity queries).</summary>

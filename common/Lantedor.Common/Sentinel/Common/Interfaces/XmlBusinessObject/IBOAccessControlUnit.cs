@@ -47,5 +47,22 @@ namespace Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject
         // Read and swapped by 039's unit swappers.
         /// <summary>The unit's settings common to every extension, as XML.</summary>
         string GenericXml { get; set; }
+
+        // Read and written by 039's unit synchronization tab: when the unit's offline card database is synchronized.
+        Lantedor.Synergis.Common.Enumerations.OfflineSynchronizationMode OfflineSyncMode { get; set; }
+        /// <summary>The day (or days) of a scheduled synchronization.</summary>
+        Lantedor.Synergis.Common.Enumerations.WeekDays OfflineSyncFrequency { get; set; }
+        /// <summary>The time of day of a weekly scheduled synchronization.</summary>
+        TimeSpan OfflineSyncScheduleTime { get; set; }
+        /// <summary>The times of day of a daily scheduled synchronization.</summary>
+        List<TimeSpan> OfflineSyncScheduleTimes { get; set; }
+        DateTime OfflineSyncLastUpdate { get; set; }
+        DateTime OfflineSyncExpiration { get; set; }
+        /// <summary>What the last synchronization reported as failed.</summary>
+        IList<string> OfflineSyncErrors { get; }
+        /// <summary>The unit's statistic of that number (as UpdateStats set it); null when it has none.</summary>
+        UnitStatisticsEntry GetStats(int statistic);
+        /// <summary>Asks the unit's owner to synchronize the unit now, in the event transaction given.</summary>
+        void ThrowOfflineSyncAction(int eventTransaction, bool forceReset);
     }
 }

@@ -6,7 +6,8 @@ using Lantedor.Synergis.Common.Interfaces.AccessManager;
 
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 {
-    public partial interface IBODoor
+    // A door is a group of access points (its sides, lock and sensors), as 039's door tabs and wizard hold it.
+    public partial interface IBODoor : IBOAccessPointGroup
     {
         /// <summary>The access-control unit that controls the door; empty for none.</summary>
         Guid MainUnit { get; set; }
@@ -39,6 +40,14 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         bool DoorRelockOnClose { get; set; }
         bool MaskAccessWhenUnlockedBySchedule { get; set; }
         bool MaskDoorOpenTooLongWhenUnlockedBySchedule { get; set; }
+
+        // Read and written by 039's door tabs.
+        /// <summary>The schedules during which the door is unlocked.</summary>
+        System.Collections.Generic.List<Guid> UnlockingCoverages { get; set; }
+        /// <summary>The schedules during which it stays locked whatever its unlock schedules say.</summary>
+        System.Collections.Generic.List<Guid> UnlockingExceptionsCoverages { get; set; }
+        /// <summary>The reader devices of the door's access points.</summary>
+        System.Collections.Generic.IEnumerable<IBODevice> Readers { get; }
     }
 
     public partial interface IBODevice
@@ -98,6 +107,18 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 
         /// <summary>The cameras attached to the access point, with the PTZ command each runs on an event there.</summary>
         System.Collections.Generic.List<ICameraPtzCommand> AttachedCameras { get; set; }
+
+        // Read and written by 039's elevator tabs (a floor's schedules and rules, its tracking input and push button).
+        /// <summary>The schedules during which the access point is unlocked.</summary>
+        System.Collections.Generic.List<Guid> UnlockingCoverages { get; set; }
+        /// <summary>The schedules during which it stays locked whatever its unlock schedules say.</summary>
+        System.Collections.Generic.List<Guid> UnlockingExceptionsCoverages { get; set; }
+        /// <summary>The access rules granted on the access point.</summary>
+        System.Collections.Generic.List<Guid> AccessPointRule { get; }
+        /// <summary>The input access point tied to this one (a floor's tracking input); empty for none.</summary>
+        Guid InputAccessPoint { get; set; }
+        /// <summary>The output access point tied to this one (a floor's push button); empty for none.</summary>
+        Guid OutputAccessPoint { get; set; }
     }
 
     public partial interface IBOSystemConfiguration

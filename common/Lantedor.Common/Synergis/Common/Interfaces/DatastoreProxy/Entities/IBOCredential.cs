@@ -17,5 +17,15 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         ExpirationMode ExpirationMode { get; set; }
         /// <summary>The credential's card data in its XML form (TCredentialUtils.GetXml).</summary>
         string XmlData { get; set; }
+
+        // Read and written by 039's credential tabs, badge tab and card dialogs.
+        /// <summary>The badge template last printed or shown for the credential; empty for none.</summary>
+        Guid LastSelectedBadgeTemplate { get; set; }
+        /// <summary>The expiration's length in days, for a credential that expires a number of days after its first use.</summary>
+        int ExpirationDuration { get; set; }
+        /// <summary>True for a credential that an Active Directory synchronization created.</summary>
+        bool IsActiveDirectoryEntity { get; }
+        /// <summary>True when the credential's status is set here, not by the Active Directory it comes from.</summary>
+        bool ActiveDirectoryOverride { get; set; }
     }
 }

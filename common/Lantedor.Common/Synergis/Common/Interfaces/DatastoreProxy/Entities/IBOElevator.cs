@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 {
     /// <summary>An elevator: its floors, cabin reader and cameras.</summary>
-    public interface IBOElevator : IBOEntity, IBOSupportCameras
+    public interface IBOElevator : IBOEntity, IBOSupportCameras, IBOAccessPointGroup
     {
         void AddChild(Guid child);
 
