@@ -208,6 +208,10 @@ namespace Lantedor.Directory.StandIn
         public string XmlData { get { return Attribute("XmlData"); } }
         public Guid LastSelectedCameraForSnapshot { get; set; }
 
+        /// <summary>The access-control module's last manual credential entry (kept in memory).</summary>
+        public Guid LastSelectedCredentialFormat { get; set; }
+        public IDictionary<string, string> LastSelectedFieldValues { get; } = new Dictionary<string, string>();
+
         /// <summary>The user's own security level, whatever the camera.</summary>
         public byte GetSecurityLevelForCamera(Guid camera)
         {

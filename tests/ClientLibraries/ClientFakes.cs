@@ -267,6 +267,8 @@ namespace Tests.ClientLibraries
         public bool QueryUsingDeviceTimeZones => false;
         public string XmlData => null;
         public Guid LastSelectedCameraForSnapshot { get; set; }
+        public Guid LastSelectedCredentialFormat { get; set; }
+        public IDictionary<string, string> LastSelectedFieldValues { get; } = new Dictionary<string, string>();
         public byte GetSecurityLevelForCamera(Guid camera) => 0;
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 // Written from its callers (040's credential filters and queries, 039's credential pages): a card format, known by
 // its id, with its length in bits and its fields.
@@ -80,6 +81,56 @@ namespace Lantedor.Sentinel.Credentials
         public override string ToString()
         {
             return Name;
+        }
+
+        /// <summary>The fields a value is given to (an ABA delimiter holds none), in the format's order.</summary>
+        public IEnumerable<FormatFieldDefinition> GetDisplayableFields()
+        {
+            foreach (var field in Fields)
+                if (!(field is ABADelimiterDefinition))
+                    yield return field;
+        }
+
+        /// <summary>
+        /// The values of the Wiegand format's fields on the card's bits (the first bit first); null when the card has
+        /// another length than the format or a parity bit of the format does not hold.
+        /// </summary>
+        public static IDictionary<string, FormatFieldValue> Decode(CardFormatDefinition format, System.Collections.BitArray bits)
+        {
+            if (format == null || bits == null || format.Length <= 0 || bits.Length != format.Length)
+                return null;
+            foreach (var parityCheck in format.ParityChecks)
+            {
+                if (parityCheck.ParityPosition < 1 || parityCheck.ParityPosition > bits.Length)
+                    return null;
+                int ones = bits[parityCheck.ParityPosition - 1] ? 1 : 0;
+                string mask = parityCheck.Mask ?? string.Empty;
+                for (int i = 0; i < mask.Length && i < bits.Length; i++)
+                    if (mask[i] == '1' && bits[i])
+                        ones++;
+                if ((ones % 2 == 0) != (parityCheck.ParityType == Credentials.ParityCheck.Type.Even))
+                    return null;
+            }
+            var values = new Dictionary<string, FormatFieldValue>();
+            foreach (var field in format.Fields)
+            {
+                var wiegand = field as WiegandFieldDefinition;
+                if (wiegand == null)
+                    continue;
+                var positions = wiegand.FieldMask.Positions;
+                if (positions.Count == 0 || positions[positions.Count - 1] >= bits.Length || positions.Any(p => p >= bits.Length))
+                    return null;
+                var number = System.Numerics.BigInteger.Zero;
+                var text = new System.Text.StringBuilder();
+                foreach (int position in positions)
+                {
+                    number = number * 2 + (bits[position] ? 1 : 0);
+                    text.Append(bits[position] ? '1' : '0');
+                }
+                values[field.Name] = new FormatFieldValue(field.Representation,
+                    field.Representation == FormatFieldValue.ValueRepresentation.DisplayableBits ? text.ToString() : FormatFieldValue.Format(field.Representation, number));
+            }
+            return values;
         }
 
         /// <summary>A parity bit of the format as the format holds it (the editor's <see cref="Credentials.ParityCheck"/> frozen).</summary>

@@ -27,5 +27,18 @@ namespace Lantedor.Sentinel.Credentials
         {
             return m_items.FirstOrDefault(format => format.FormatID == formatId);
         }
+
+        /// <summary>The formats that decode the card's bits (Wiegand formats of its length whose parity bits hold).</summary>
+        public List<CardFormatDefinition> FindCardFormat(System.Collections.BitArray bits)
+        {
+            return m_items.Where(format => CardFormatDefinition.Decode(format, bits) != null).ToList();
+        }
+
+        /// <summary>The one format that decodes the card's bits; null when none or several do.</summary>
+        public CardFormatDefinition FindNonAmbiguousCardFormat(System.Collections.BitArray bits)
+        {
+            var formats = FindCardFormat(bits);
+            return formats.Count == 1 ? formats[0] : null;
+        }
     }
 }

@@ -10,7 +10,7 @@ using System.Xml.Linq;
 // definitions below, which the reports compare by reference.
 namespace Lantedor.Sentinel.Credentials
 {
-    public class CardIdentifierBuilder : ICloneable
+    public class CardIdentifierBuilder : ICloneable, Lantedor.AccessControl.Credentials.ICredential
     {
         public static readonly CardFormatDefinition PinCardFormatDefinition = new CardFormatDefinition(
             new Guid("5c1f0a9e-7d44-4c55-9a3b-0f6c2d8e41a1"), "PIN", 0,
@@ -75,6 +75,46 @@ namespace Lantedor.Sentinel.Credentials
             var definition = new[] { PinCardFormatDefinition, PlateCardFormatDefinition }.FirstOrDefault(known => known.FormatID == formatId)
                 ?? new CardFormatDefinition(formatId, (string)card.Attribute("Name"), int.Parse((string)card.Attribute("Length"), CultureInfo.InvariantCulture), fields);
             return new CardIdentifierBuilder(definition, values);
+        }
+
+        /// <summary>Gives the field its value (039's manual entry, as the user types it).</summary>
+        public void SetField(string fieldName, FormatFieldValue value)
+        {
+            Values[fieldName] = value;
+        }
+
+        /// <summary>
+        /// The card's id as units know it: the values of the format's fields in their order, separated by ':'
+        /// ("facility:card"), a number in decimal; a field with no value yet gives an empty part.
+        /// </summary>
+        public string GetUniqueId()
+        {
+            return string.Join(":", Definition.GetDisplayableFields().Select(field =>
+            {
+                FormatFieldValue value;
+                if (!Values.TryGetValue(field.Name, out value))
+                    return string.Empty;
+                return FormatFieldValue.IsNumericalRepresentation(value.Representation)
+                    ? FormatFieldValue.Parse(value.Representation, value.Text).ToString(CultureInfo.InvariantCulture)
+                    : value.Text;
+            }));
+        }
+
+        public string UniqueID => GetUniqueId();
+
+        /// <summary>The card's id (what a credential's code is shown as).</summary>
+        public override string ToString()
+        {
+            return GetUniqueId();
+        }
+
+        /// <summary>The card credential of the format and values (a copy); InvalidFieldValueException when a field has no value.</summary>
+        public Lantedor.AccessControl.Credentials.ICredential GetCredential()
+        {
+            foreach (var field in Definition.GetDisplayableFields())
+                if (!Values.ContainsKey(field.Name))
+                    throw new InvalidFieldValueException(field.Name, null);
+            return (CardIdentifierBuilder)Clone();
         }
 
         private static FormatFieldValue.ValueRepresentation ParseRepresentation(string text)

@@ -6,5 +6,8 @@ namespace Lantedor.Sentinel.Credentials
         public string Name { get; set; }
 
         public FormatFieldValue.ValueRepresentation Representation { get; set; }
+
+        /// <summary>True for a field whose value runs through a range of cards (the next card's is one more; 039's manual entry).</summary>
+        public bool AcceptsRange { get; set; }
     }
 }

@@ -12,5 +12,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         SelectedDuration,
         SpecifiedDate,
         Undefined,
+        // Named by 039's credential tab, pointed at the member above.
+        NoExpiration = Never,
     }
 }

@@ -127,6 +127,13 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         bool ForceIncidentToOverrideDoor { get; }
     }
 
+    public partial interface IBOUser
+    {
+        // Kept for the user by 039's manual credential entry: the card format last entered and its fields' last values.
+        Guid LastSelectedCredentialFormat { get; set; }
+        System.Collections.Generic.IDictionary<string, string> LastSelectedFieldValues { get; }
+    }
+
     public partial interface IBOServer
     {
         /// <summary>True when the server runs an earlier version than the Directory's (039 does not send it the newer commands).</summary>
