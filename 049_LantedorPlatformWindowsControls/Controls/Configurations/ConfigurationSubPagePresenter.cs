@@ -312,5 +312,17 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
                 State = ModelState.Refreshed;
             }
         }
+
+        /// <summary>Drops the view's changes (the entity's values are read again).</summary>
+        protected void RollbackConfiguration()
+        {
+            Reset();
+        }
+
+        /// <summary>Reads the entity into the view again.</summary>
+        protected void RefreshPage()
+        {
+            RefreshData();
+        }
     }
 }
