@@ -19,3 +19,6 @@ global using AppFilter = Lantedor.Synergis.Common.Interfaces.DatastoreProxy.AppF
 global using TEventFilter = Lantedor.Synergis.Common.Interfaces.DatastoreProxy.TEventFilter;
 // The cardholder picture converter the management panes name without importing its namespace (050 declares it).
 global using CardholderRowToImageConverter = Lantedor.Synergis.Windows.Data.Converters.CardholderRowToImageConverter;
+// The unit kind its files name from Lantedor.Synergis.Common.Config.Enumerations (in full in some), where many also
+// import Lantedor.Sentinel.Common.Enumerations, which holds 040's list of the same name: the name is the first.
+global using AccessControlUnitType = Lantedor.Synergis.Common.Config.Enumerations.AccessControlUnitType;

@@ -115,6 +115,10 @@ namespace Lantedor.Directory.StandIn
             public EditScope(BOEntity entity) { m_entity = entity; }
             public void Dispose() => m_entity.EndEdit();
         }
+
+        /// <summary>The AccessControlUnitType attribute (a member's name); Unknown when not set.</summary>
+        public Lantedor.Synergis.Common.Config.Enumerations.AccessControlUnitType AccessControlUnitType =>
+            Enum.TryParse(Attribute("AccessControlUnitType"), out Lantedor.Synergis.Common.Config.Enumerations.AccessControlUnitType type) ? type : default;
     }
 
     /// <summary>A card: its cardholder (Cardholder), its card as units know it (UniqueID, "facility:card") and its status (AccessStatus, Active by default).</summary>

@@ -47,5 +47,9 @@ namespace Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject
         // Read and swapped by 039's unit swappers.
         /// <summary>The unit's settings common to every extension, as XML.</summary>
         string GenericXml { get; set; }
+
+        // Read by 039's pages and actions.
+        /// <summary>The unit's kind.</summary>
+        Lantedor.Synergis.Common.Config.Enumerations.AccessControlUnitType AccessControlUnitType { get; }
     }
 }
