@@ -312,6 +312,8 @@ namespace Lantedor.Directory.StandIn
         {
             lock (ManualActions) ManualActions.Add(new KeyValuePair<ActionType, string>(actionType, payload));
         }
+
+        public Version Version => System.Version.TryParse(ApplicationVersion, out var version) ? version : new Version(0, 0);
     }
 
     /// <summary>A user (or user group): password, PTZ priority, privileges granted and group membership.</summary>

@@ -565,5 +565,15 @@ namespace Lantedor.Platform.Windows.Controls
         }
 
         #endregion
+
+        // Named by 039's credential, door and rule browser items.
+        /// <summary>False for an entity shown as inactive (a credential that is not active).</summary>
+        public bool IsActive { get; set; } = true;
+
+        /// <summary>Shows the entity's icon again, after a change of what it depends on.</summary>
+        protected void RebuildEntityIcon()
+        {
+            UpdateIcon();
+        }
     }
 }

@@ -69,5 +69,10 @@ namespace Lantedor.Platform.UnitDiscovery
         public int SecureCommandPort { get; set; }
         /// <summary>True when the unit asks for the least authentication it supports.</summary>
         public bool UnitSupportMinAuthentication { get; set; }
+        // Set by 039's enroller for the units already in the system.
+        /// <summary>The unit's key in the enrolment list (address and discovery port).</summary>
+        public string UniqueId { get; set; }
+        /// <summary>False to keep the unit out of the list.</summary>
+        public bool ShowUnit { get; set; }
     }
 }

@@ -70,5 +70,32 @@ namespace Lantedor.Platform.UnitDiscovery
         {
             return ReferenceEquals(this, other);
         }
+
+        // Used by 039's enroller: one row per warning of a unit, each a copy of the unit's row.
+        /// <summary>A copy of the other status (its end point, progress, result and description), of the same proxy.</summary>
+        public UnitAddStatus(UnitAddStatus other)
+            : this(other.m_proxy)
+        {
+            Guid = other.Guid;
+            UnitId = other.UnitId;
+            Type = other.Type;
+            Name = other.Name;
+            UnitInfo = other.UnitInfo;
+            Image = other.Image;
+            EndPointType = other.EndPointType;
+            UnitAddress = other.UnitAddress;
+            UnitPort = other.UnitPort;
+            SerialPort = other.SerialPort;
+            ProgressState = other.ProgressState;
+            Status = other.Status;
+            Result = other.Result;
+            IsFinished = other.IsFinished;
+            IsSuccess = other.IsSuccess;
+            HasWarning = other.HasWarning;
+            DifferentOwner = other.DifferentOwner;
+            ChildrenAddResults = new System.Collections.Generic.List<EntityAddResult>(other.ChildrenAddResults);
+            DescriptionEntityName = other.DescriptionEntityName;
+            UpdateDescription();
+        }
     }
 }

@@ -65,6 +65,13 @@ namespace Lantedor.Sentinel.DeviceExtension
             return GetDescriptor(unitType);
         }
 
+        /// <summary>The text of an extension's own error code (039's enroller shows it after a failed enrolment): the
+        /// number itself, empty for none (0); the extensions here give their codes no texts.</summary>
+        public string GetDeviceSpecificErrorCode(byte unitType, int errorCode)
+        {
+            return errorCode == 0 ? string.Empty : errorCode.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        }
+
         public IManualEnrollmentControl GetManualEnrollmentControl(IDeviceExtensionDescriptor descriptor)
         {
             Func<IManualEnrollmentControl> create = null;

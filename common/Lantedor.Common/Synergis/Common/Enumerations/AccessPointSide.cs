@@ -19,5 +19,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         A = Alpha,
         B = Omega,
         Undefined = None,
+        // Named by 039's area door list: the side a door is entered by.
+        Entrance = In,
     }
 }

@@ -73,5 +73,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         UnsubscribeToCurrentTileContext,
         UpdateCurrentTileContextOnServerAdmin,
         PtzCommand,
+        // Named by 039's unit enroller: the enrolment action (EnrollUnitAction) that 037 carries out.
+        EnrollUnitAction = DiscoverUnits,
     }
 }

@@ -218,6 +218,22 @@ namespace Lantedor.Synergis.Common.Enumerations
         VirtualGroup,
         // Named by 037: the output behavior an output is triggered with (IBOOutputBehavior).
         OutputBehavior,
+        // Named by 039's entity browser items, I/O zone, area and search pages: other names of the types above.
+        CardholderType = Cardholder,
+        CardholderGroupType = CardholderGroup,
+        CredentialType = Credential,
+        DoorType = Door,
+        Rule = AccessRule,
+        EntityTypeIOUnit = AccessControlUnit,
+        EntityTypeIORole = Role,
+        Empty = None,
+        // Named by 039's area and zone pages (the folders and kinds their entity combos browse) and its cardholder
+        // search: types of their own.
+        SecurityDesk,
+        Function,
+        UnitFolder,
+        AccessManagerFolder,
+        VisitorGroup,
     }
 
     /// <summary>

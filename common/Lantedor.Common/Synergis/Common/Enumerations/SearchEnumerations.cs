@@ -69,6 +69,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         SynergisIPVA,
         Universal,
         VertXBadging,
+        // Named by 039's area page (an area federated from another system), pointed at the federation kind above.
+        Security = SecurityCenterFederation,
     }
 
     /// <summary>Kinds of devices of a unit.</summary>

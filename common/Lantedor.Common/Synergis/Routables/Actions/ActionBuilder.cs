@@ -28,6 +28,12 @@ namespace Lantedor.Synergis.Routables.Actions
                 return new Lantedor.Epsilon.Common.Interfaces.Routables.MatrixCommandAction { ActionType = actionType };
             }
 
+            // The enrolment a client asks a role for (039's enroller builds it by type).
+            if (actionType == ActionType.DiscoverUnits)
+            {
+                return new Unit.EnrollUnitAction();
+            }
+
             if (actionType == ActionType.AddUnitProgress)
             {
                 return new Unit.AddUnitProgressAction { ActionType = actionType };

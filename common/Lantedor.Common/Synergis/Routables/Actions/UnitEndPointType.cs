@@ -10,5 +10,7 @@ namespace Lantedor.Synergis.Routables.Actions
         SIA_IP,
         // Named by 054.
         Ip,
+        // Named by 039's unit enroller: a unit reached at an IP address and port.
+        IpEndPoint = Tcp,
     }
 }

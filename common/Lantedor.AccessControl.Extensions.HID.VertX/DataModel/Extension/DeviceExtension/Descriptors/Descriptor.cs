@@ -183,6 +183,17 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension.Device
         /// <summary>The type number the Access Manager registered the extension under (not part of XmlData).</summary>
         public byte ExtensionType { get; set; }
 
+        public string ExtensionName => "VertX";
+
+        /// <summary>No picture ships with this extension.</summary>
+        public System.Drawing.Image Image => null;
+
+        /// <summary>A unit of this extension at that address, on this descriptor's control port.</summary>
+        public Lantedor.Synergis.Routables.Actions.Unit.AddUnitInfo GetAddUnitInfo(IPAddress address, string username, string password)
+        {
+            return new Lantedor.Synergis.Routables.Actions.Unit.AddUnitInfo { UnitType = ExtensionType, Address = address?.ToString(), Port = ControlPort };
+        }
+
         /// <summary>The unit's address, control port and credentials as this descriptor holds them.</summary>
         public IUnitConnectionInfo ExtractConnectionInfoFromUnitInfo(Lantedor.Synergis.Routables.Actions.Unit.AddUnitInfo info)
         {

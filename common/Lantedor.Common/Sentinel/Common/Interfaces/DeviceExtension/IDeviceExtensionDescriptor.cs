@@ -19,5 +19,18 @@ namespace Lantedor.Sentinel.Common.Interfaces.DeviceExtension
         IUnitConnectionInfo ExtractConnectionInfoFromUnitInfo(Lantedor.Synergis.Routables.Actions.Unit.AddUnitInfo info);
         /// <summary>The unit's device (of the type asked: input, reader or output) that the device's XML describes.</summary>
         IDeviceExtensionDevice BuildDeviceFromXml(string xmlData, System.Type deviceType);
+
+        // Read by 039's unit enroller, add-unit dialog and peripherals page.
+        /// <summary>The port the unit takes commands on.</summary>
+        int ControlPort { get; }
+        string Username { get; }
+        string Password { get; }
+        string FirmwareVersion { get; }
+        /// <summary>The extension's name, as the add-unit dialog lists it.</summary>
+        string ExtensionName { get; }
+        /// <summary>The extension's picture; null for none.</summary>
+        System.Drawing.Image Image { get; }
+        /// <summary>The enrolment request of a unit of this extension at that address, with those credentials.</summary>
+        Lantedor.Synergis.Routables.Actions.Unit.AddUnitInfo GetAddUnitInfo(System.Net.IPAddress address, string username, string password);
     }
 }

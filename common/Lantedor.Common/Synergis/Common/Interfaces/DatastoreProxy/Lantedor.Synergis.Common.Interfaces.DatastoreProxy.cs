@@ -189,6 +189,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         Guid LoggedUser { get; }
         /// <summary>Raises the manual action of that type from the application, in the event transaction (037's door-forced behavior).</summary>
         void ThrowManualAction(int transactionId, ActionType actionType, string payload);
+        // Read by 039's unit enroller (it offers only the Access Managers whose server has the application's version).
+        /// <summary>The application's version (its ApplicationVersion read as a version).</summary>
+        Version Version { get; }
     }
 
     public partial interface IBOSystemConfiguration : IBOEntity

@@ -34,9 +34,6 @@ namespace Lantedor.Synergis.Routables.Actions.Unit
         }
 
         public UnitEndPointType EndPointType { get; set; }
-        /// <summary>The unit's IP address as text (the add status and the other modules read it so).</summary>
-        public string Address { get; set; }
-        public int Port { get; set; }
         /// <summary>The serial port's name (COM1, ...).</summary>
         public string SerialPort { get; set; }
 

@@ -25,5 +25,9 @@ namespace Lantedor.Synergis.Routables.Actions.Unit
 
         public string Manufacturer { get; set; }
         public string Product { get; set; }
+
+        /// <summary>The unit's IP address as text, and its port (the add status, 039's enroller and 043's read them so).</summary>
+        public string Address { get; set; }
+        public int Port { get; set; }
     }
 }

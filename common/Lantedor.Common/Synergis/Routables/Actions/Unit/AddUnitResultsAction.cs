@@ -40,6 +40,9 @@ namespace Lantedor.Synergis.Routables.Actions.Unit
             Unknown,
             UnknownFailure,
             UnknownHardwareType,
+            // Named by 039's unit enroller (a unit enrolled, a unit that failed), pointed at the members above.
+            Succes = Success,
+            GenericError = Failed,
         }
 
         /// <summary>The unit's result: the unit created (when it was) and its kind.</summary>

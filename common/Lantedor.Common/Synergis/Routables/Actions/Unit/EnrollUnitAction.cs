@@ -17,5 +17,7 @@ namespace Lantedor.Synergis.Routables.Actions.Unit
         public Guid RequestId { get; set; }
         /// <summary>The partition the enrolled unit goes into.</summary>
         public Guid Partition { get; set; }
+        /// <summary>The area the enrolled unit goes into (039's enroller); empty for none.</summary>
+        public Guid Area { get; set; }
     }
 }

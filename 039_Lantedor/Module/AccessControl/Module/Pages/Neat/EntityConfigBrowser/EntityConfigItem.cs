@@ -19,6 +19,9 @@ namespace Lantedor.AccessControl.Module.Pages.Neat.EntityConfigBrowser
         public static readonly DependencyProperty IsSelectedProperty =
             DependencyProperty.Register(nameof(IsSelected), typeof(bool), typeof(EntityConfigItem), new PropertyMetadata(false));
 
+        public static readonly DependencyProperty CanDeleteProperty =
+            DependencyProperty.Register(nameof(CanDelete), typeof(bool), typeof(EntityConfigItem), new PropertyMetadata(false));
+
         public static readonly DependencyProperty IsOfflineProperty =
             DependencyProperty.Register(nameof(IsOffline), typeof(bool), typeof(EntityConfigItem), new PropertyMetadata(false));
 
@@ -58,10 +61,28 @@ namespace Lantedor.AccessControl.Module.Pages.Neat.EntityConfigBrowser
         /// <summary>Another text the browser's search matches besides the name; null for none.</summary>
         public virtual string AdditionalSearchField => null;
 
-        /// <summary>Hands on a change of an entity in the flags given (called by the browser for every item).</summary>
+        /// <summary>Whether the item's entity may be deleted (its commands menu offers it); see <see cref="RefreshCanDelete"/>.</summary>
+        public bool CanDelete
+        {
+            get { return (bool)GetValue(CanDeleteProperty); }
+            set { SetValue(CanDeleteProperty, value); }
+        }
+
+        /// <summary>The types of the other entities whose changes the item follows, once it has loaded them; null for none.</summary>
+        protected Lantedor.Synergis.Common.Config.EntityTypeCollection MonitoredEntityTypes { get; set; }
+
+        /// <summary>Works out again whether the item's entity may be deleted, as the browser's deleter rules.</summary>
+        public void RefreshCanDelete()
+        {
+            CanDelete = EntityDeleter != null && EntityDeleter.CanDeleteEntities(new System.Collections.Generic.List<EntityItem> { this }, false);
+        }
+
+        /// <summary>Hands on a change of an entity in the flags given (called by the browser for every item): a change of
+        /// the item's own entity, or of an entity of a type it follows.</summary>
         public void RaiseInvalidated(Guid entity, EntityType type, ValidFlags flags)
         {
-            OnInvalidated(entity, type, flags);
+            if (entity == Guid || (MonitoredEntityTypes != null && MonitoredEntityTypes.Contains(type)))
+                OnInvalidated(entity, type, flags);
         }
 
         /// <summary>Hands on the removal of an entity (called by the browser for every item).</summary>

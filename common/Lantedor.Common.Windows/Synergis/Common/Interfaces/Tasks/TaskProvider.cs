@@ -1,0 +1,55 @@
+// Written from 039's callers (the card reader tray's commands ask whether the workspace's page service may start the
+// credential, cardholder or visitor management task): the descriptor of a task page, read from its [Task] attribute.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Windows.Media;
+using Lantedor.Epsilon.Common.Interfaces.Tasks;
+using Lantedor.Sentinel.Resources;
+
+namespace Lantedor.Synergis.Common.Interfaces.Tasks
+{
+    /// <summary>The task descriptors of the page types the modules register with [Task].</summary>
+    public static class TaskProvider
+    {
+        private static readonly ConcurrentDictionary<Type, ITaskDescriptor> s_descriptors = new ConcurrentDictionary<Type, ITaskDescriptor>();
+
+        /// <summary>The descriptor of the task page of that type; null when the type is not marked [Task].</summary>
+        public static ITaskDescriptor GetTaskDescriptor(Type pageType)
+        {
+            if (pageType == null)
+            {
+                return null;
+            }
+            return s_descriptors.GetOrAdd(pageType, type =>
+            {
+                var task = (TaskAttribute)Attribute.GetCustomAttribute(type, typeof(TaskAttribute), false);
+                return task == null ? null : new TaskDescriptor(task);
+            });
+        }
+
+        private sealed class TaskDescriptor : ITaskDescriptor
+        {
+            public TaskDescriptor(TaskAttribute task)
+            {
+                Identifier = task.Id;
+                Category = task.Category.ToString();
+                Order = task.Order;
+                Name = TLanguage.GetString(task.NameResourceId);
+                Description = task.DescriptionResourceId == 0 ? string.Empty : TLanguage.GetString(task.DescriptionResourceId);
+                Technology = task.Technology is TechnologyType technology ? technology : default(TechnologyType);
+            }
+
+            public Guid Identifier { get; }
+            public string Category { get; }
+            public int Order { get; }
+            public string Name { get; }
+            public string Description { get; }
+            public ImageSource Thumbnail => null;
+            public TechnologyType Technology { get; }
+            public IList<string> SupportedEntityNames { get; } = new List<string>();
+            public IList<string> SupportedRoleNames { get; } = new List<string>();
+            public IConfigurationPageDescriptor ConfigurationPageAttribute => null;
+        }
+    }
+}
