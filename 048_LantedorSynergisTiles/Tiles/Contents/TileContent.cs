@@ -18,7 +18,8 @@ namespace Lantedor.Synergis.Tiles.Contents
     {
         private readonly Dictionary<Guid, CommandHandler> m_commandHandlers = new Dictionary<Guid, CommandHandler>();
 
-        public Lantedor.Workspace.IWorkspace Workspace { get; private set; }
+        /// <summary>The workspace the content was initialized with, as the contents use it (its Directory connection and privileges).</summary>
+        public Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace Workspace { get; private set; }
 
         /// <summary>The Directory connection of the workspace, once initialized (054's sequential playback reads the incident through it).</summary>
         protected Lantedor.Synergis.Common.Interfaces.DatastoreProxy.IDatastoreProxy Proxy
@@ -55,7 +56,7 @@ namespace Lantedor.Synergis.Tiles.Contents
         /// <summary>Takes the workspace, then initializes the content (its handlers, title and image).</summary>
         public virtual void Initialize(Lantedor.Workspace.IWorkspace workspace)
         {
-            Workspace = workspace;
+            Workspace = workspace as Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
             Initialize();
             DetermineTitle();
             DetermineImage();

@@ -64,7 +64,8 @@ namespace Lantedor.Synergis.Tiles.Contents
             set { SetValue(ForegroundProperty, value); }
         }
 
-        public Lantedor.Workspace.IWorkspace Workspace { get; private set; }
+        /// <summary>The workspace the content was initialized with, as the contents use it (its Directory connection and privileges).</summary>
+        public Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace Workspace { get; private set; }
 
         /// <summary>The content shown; a change calls OnCurrentChanged.</summary>
         public ITileContent Current
@@ -145,7 +146,7 @@ namespace Lantedor.Synergis.Tiles.Contents
 
         public void Initialize(Lantedor.Workspace.IWorkspace workspace)
         {
-            Workspace = workspace;
+            Workspace = workspace as Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
             Initialize();
             DetermineTitle();
             DetermineImage();

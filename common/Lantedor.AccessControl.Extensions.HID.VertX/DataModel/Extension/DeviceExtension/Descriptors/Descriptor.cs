@@ -210,5 +210,15 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension.Device
                 return new ReaderDescriptor(PhysicalAddress, interfaceId, index, (BoardType)Enum.Parse(typeof(BoardType), parts[0]));
             throw new ArgumentException("A VertX unit has no device of type " + deviceType.Name + ".", nameof(deviceType));
         }
+
+        /// <summary>The kind of VertX unit: an Edge EVO controller is an EH400, the others V1000s (not part of XmlData).</summary>
+        public byte ExtensionSubType
+        {
+            get
+            {
+                return (byte)(IsEdgeEvo ? Lantedor.Synergis.Common.XmlBusinessObjects.MiscAttributes.WiegandExtensionSubType.EH400
+                    : Lantedor.Synergis.Common.XmlBusinessObjects.MiscAttributes.WiegandExtensionSubType.V1000);
+            }
+        }
     }
 }

@@ -19,5 +19,8 @@ namespace Lantedor.Sentinel.Common.Interfaces.DeviceExtension
         IUnitConnectionInfo ExtractConnectionInfoFromUnitInfo(Lantedor.Synergis.Routables.Actions.Unit.AddUnitInfo info);
         /// <summary>The unit's device (of the type asked: input, reader or output) that the device's XML describes.</summary>
         IDeviceExtensionDevice BuildDeviceFromXml(string xmlData, System.Type deviceType);
+        // Read by 039's unit swappers.
+        /// <summary>The kind of unit of the extension (a MiscAttributes sub type).</summary>
+        byte ExtensionSubType { get; }
     }
 }
