@@ -38,6 +38,34 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
             LoadingFailed,
             NeedsLoading,
             Normal,
+            // Named by 039's pages, each setting and checking its own states (the base sets none): distinct members,
+            // the compiler's values.
+            Changing,
+            Configuring,
+            Failed,
+            Idle,
+            InSync,
+            Initializing,
+            Invalid,
+            LOADING,
+            LoadedKo,
+            LoadedOk,
+            NotAvailable,
+            NotLoaded,
+            READY,
+            READ_ONLY,
+            ReadIssues,
+            ReadOnlyMode,
+            ReadSuccess,
+            ReadWrite,
+            Saving,
+            UnLoaded,
+            Uninitialized,
+            Unloaded,
+            Unmodified,
+            UpdateInProgress,
+            Updating,
+            ValidState,
         }
 
         public static readonly DependencyProperty EntityGuidProperty =
@@ -295,6 +323,34 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
         {
             if (disposing)
                 UnsubscribeProxy();
+        }
+
+        /// <summary>Whether the page shows its entity read-only (054's tailing page).</summary>
+        protected bool GetReadOnly()
+        {
+            return IsReadOnly;
+        }
+
+        /// <summary>Records that an update of the entity's data (of these flags) was read again by the page: the page is
+        /// refreshed when the update came from another client (039's and 054's pages, on the proxy's invalidations).</summary>
+        protected void SetState(ValidFlags flags, bool isLocalUpdate)
+        {
+            if (!isLocalUpdate && (flags & MonitoredValidFlags) != 0)
+            {
+                State = ModelState.Refreshed;
+            }
+        }
+
+        /// <summary>Drops the view's changes (the entity's values are read again).</summary>
+        protected void RollbackConfiguration()
+        {
+            Reset();
+        }
+
+        /// <summary>Reads the entity into the view again.</summary>
+        protected void RefreshPage()
+        {
+            RefreshData();
         }
     }
 }
