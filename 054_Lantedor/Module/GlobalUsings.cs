@@ -55,3 +55,9 @@ global using PlaybackSourceType = Lantedor.Media.PlaybackSourceType;
 global using RecordingInitiator = Lantedor.Archiver.Entities.Entities.RecordingInitiator;
 // The workstation's network options, which the video viewer names from a file that does not import their namespace.
 global using NetworkOption = Lantedor.Platform.Interfaces.Options.NetworkOption;
+// The description of a logged activity, which the video content builder names from a file that imports 039's helper
+// namespace and not the one that declares it.
+global using DescriptionHelper = Lantedor.Synergis.Common.Interfaces.DescriptionHelper;
+// The entity manager's lookups by logical id, which the bookmark command calls from a file that names the entity types
+// in full and does not import their namespace.
+global using static Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.EntityManagerExtensions;

@@ -117,13 +117,6 @@ namespace Lantedor.Configuration
             document.Save(file);
         }
 
-        /// <summary>The section of the running program's own group (its entry assembly's name), read as GetConfigurationSection reads one.</summary>
-        public static T GetExeConfigurationSection<T>() where T : new()
-        {
-            var entry = Assembly.GetEntryAssembly();
-            return GetConfigurationSection<T>(entry != null ? entry.GetName().Name : AppDomain.CurrentDomain.FriendlyName);
-        }
-
         /// <summary>The value of an appSettings entry of the application's config file, or null.</summary>
         private static string ReadAppSetting(string key)
         {

@@ -94,5 +94,5 @@ namespace Lantedor.HealthMonitoring
                 m_healthProviders.Remove(provider);
             }
         }
-}
+    }
 }

@@ -49,6 +49,12 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
                 m_entries.Add(new Entry { EntityGuid = entityGuid, EntityType = entityType, Flags = flags });
         }
 
+        /// <summary>Adds an entity of a type the Directory finds (EntityType.None), for its base data (054's tailing panel).</summary>
+        public void AddQuery(Guid entityGuid)
+        {
+            AddQuery(entityGuid, EntityType.None);
+        }
+
         public class Entry
         {
             public Guid EntityGuid { get; set; }

@@ -200,5 +200,11 @@ namespace Lantedor.Synergis.Common.Interfaces.Services
 
         /// <summary>The content of the given type for the entity (054's matrix commands: a camera or a sequence), or null.</summary>
         Lantedor.Synergis.Common.Interfaces.Tiles.ITileContentGroup Build(Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOEntity entity, ContentTypes type);
+
+        /// <summary>What a drag of the entity from the source element carries (its content, for a tile to show), or null when it cannot be shown.</summary>
+        object BuildDraggableObject(Guid entityGuid, object source);
+
+        /// <summary>What a drag of the entity from the source element carries, its content of the given type, or null.</summary>
+        object BuildDraggableObject(Guid entityGuid, object source, ContentTypes type);
     }
 }

@@ -17,6 +17,13 @@ namespace Lantedor.Workspace.Options
 
         /// <summary>Stores the settings for the current user (054's conversion dialog keeps its column widths).</summary>
         void Save();
+
+        /// <summary>Stops calling back the callback when the named setting changes (054's video tile).</summary>
+        void UnregisterPropertyChangedCallback(string name, System.Windows.PropertyChangedCallback callback);
+
+        /// <summary>The settings as the store keeps them, as XML; null when nothing is stored (054's video tile reads the
+        /// user's keyboard shortcuts).</summary>
+        string GetXmlData(PersistenceStoreType store);
     }
 
     /// <summary>The workspace's options: its extensions, by name.</summary>

@@ -31,6 +31,15 @@ namespace Lantedor.Synergis.Common.Interfaces
         {
             get { return System.Convert.ToString(Value, CultureInfo.InvariantCulture); }
         }
+
+        private string m_parameterTypeName;
+
+        /// <summary>The name of the value's type (its Type.Name); a description read back from text keeps the name it was written with (054's playback activity reads its two times by it).</summary>
+        public string ParameterTypeName
+        {
+            get { return m_parameterTypeName ?? (Value == null ? null : Value.GetType().Name); }
+            set { m_parameterTypeName = value; }
+        }
     }
 
     /// <summary>A description made of a resource template number and its parameters, carried as XML and rendered by the reader in its own language.</summary>
@@ -52,6 +61,7 @@ namespace Lantedor.Synergis.Common.Interfaces
             {
                 root.Add(new XElement("Parameter",
                     new XAttribute("KeepFormat", parameter.KeepFormat),
+                    new XAttribute("Type", parameter.ParameterTypeName ?? string.Empty),
                     System.Convert.ToString(parameter.Value, CultureInfo.InvariantCulture)));
             }
             return root.ToString(SaveOptions.DisableFormatting);
@@ -67,7 +77,7 @@ namespace Lantedor.Synergis.Common.Interfaces
 
             var root = XElement.Parse(text);
             return new DescriptionHelper((int)root.Attribute("Template"),
-                root.Elements("Parameter").Select(p => new Parameter(p.Value, (bool)p.Attribute("KeepFormat"))));
+                root.Elements("Parameter").Select(p => new Parameter(p.Value, (bool)p.Attribute("KeepFormat")) { ParameterTypeName = (string)p.Attribute("Type") }));
         }
     }
 }

@@ -10,5 +10,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Entities
     {
         /// <summary>Gets the id of the entity.</summary>
         Guid Guid { get; }
+
+        /// <summary>Gets the type of the entity (054's tailing panel takes the types it tails).</summary>
+        Lantedor.Synergis.Common.Enumerations.EntityType Type { get; }
     }
 }

@@ -79,6 +79,24 @@ namespace Lantedor.Synergis.Windows.Data.Options
             root.Save(StorePath);
         }
 
+        public void UnregisterPropertyChangedCallback(string name, System.Windows.PropertyChangedCallback callback)
+        {
+            if (m_callbacks.TryGetValue(name, out var callbacks))
+            {
+                callbacks -= callback;
+                if (callbacks == null)
+                    m_callbacks.Remove(name);
+                else
+                    m_callbacks[name] = callbacks;
+            }
+        }
+
+        /// <summary>The XML <see cref="Save"/> wrote; this platform keeps every store in that one file on the machine.</summary>
+        public string GetXmlData(Lantedor.Workspace.Options.PersistenceStoreType store)
+        {
+            return InternalName != null && System.IO.File.Exists(StorePath) ? System.IO.File.ReadAllText(StorePath) : null;
+        }
+
         private string StorePath => System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Lantedor", "Options", InternalName + ".xml");
 
         /// <summary>Sets <see cref="InternalName"/> and <see cref="Priority"/>.</summary>

@@ -57,5 +57,11 @@ namespace Lantedor.Sentinel.Common.DataSet.Video
         {
             Requests.Add(new Request(camera, new DateTimeRange(time, time), 1, width) { Context = context });
         }
+
+        /// <summary>A picture at an instant at the picture's own size (a width of 0: no scaling asked; 054's still frames).</summary>
+        public void AddTimestamp(Guid camera, DateTime time)
+        {
+            AddTimestamp(camera, time, 0);
+        }
     }
 }

@@ -34,5 +34,7 @@ namespace Lantedor.Synergis.Common.Interfaces.Export
         VideoConversionState VideoConversionState { get; set; }
         VideoEncryptionStatus VideoEncryptionStatus { get; set; }
         VideoExportState VideoExportState { get; set; }
+        /// <summary>The tile the sequence was exported from, counted from 0 (054's export of all tiles).</summary>
+        int TileId { get; set; }
     }
 }
