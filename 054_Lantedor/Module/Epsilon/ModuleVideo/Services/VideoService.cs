@@ -182,6 +182,12 @@ namespace Lantedor.Epsilon.ModuleVideo.Services
         /// <summary>Blocks each camera's video for users weaker than the current user, through a block action to the Directory.</summary>
         public void BlockVideo(List<Guid> cameras, DateTime start, DateTime end, TimeSpan duration)
         {
+            BlockVideo(cameras, start, end, duration, -1);
+        }
+
+        /// <summary>Blocks each camera's video at the level given (a negative level: the current user's), through a block action to the Directory.</summary>
+        public void BlockVideo(List<Guid> cameras, DateTime start, DateTime end, TimeSpan duration, int blockLevel)
+        {
             if (m_workspace == null || cameras == null)
                 return;
             foreach (Guid camera in cameras)
@@ -193,7 +199,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Services
                 action.StartTime = start;
                 action.EndTime = end;
                 action.Duration = duration;
-                action.BlockingLevel = level;
+                action.BlockingLevel = blockLevel < 0 ? level : blockLevel;
                 action.UserLevel = level;
                 action.IsUnblocking = false;
                 m_workspace.Proxy.EventManager.SendAction(action);

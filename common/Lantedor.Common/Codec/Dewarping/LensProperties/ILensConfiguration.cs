@@ -4,5 +4,7 @@ namespace Lantedor.Codec.Dewarping.LensProperties
 {
     public interface ILensConfiguration
     {
+        /// <summary>The viewing modes the lens's configuration offers (054's camera widget lists them).</summary>
+        System.Collections.Generic.IEnumerable<ViewingMode> GetSupportedViewingModes();
     }
 }
