@@ -222,5 +222,11 @@ namespace Lantedor.Synergis.Tiles.Contents
         {
             return Fields.GetValueOrDefault(name, defaultValue);
         }
+
+        /// <summary>The player of the viewer showing the content, whose quality the calibration lowers; null while no viewer shows it.</summary>
+        public Lantedor.Sentinel.Common.Interfaces.Video.IQualityDegradable Degradable
+        {
+            get { return VideoViewer?.DegradablePlayer; }
+        }
     }
 }

@@ -126,5 +126,8 @@ namespace Lantedor.Sentinel.Common.Interfaces.Video
 
         /// <summary>The blocked ranges of the camera's video the user may not see (a new list on each read).</summary>
         List<CameraBlockingRange> BlockCameraRanges { get; }
+
+        /// <summary>The viewer's player, whose quality the quality calibration lowers and restores; null without one.</summary>
+        IQualityDegradable DegradablePlayer { get; }
     }
 }
