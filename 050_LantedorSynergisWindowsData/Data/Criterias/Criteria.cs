@@ -35,7 +35,7 @@ namespace Lantedor.Synergis.Windows.Data.Criterias
         /// <param name="fields">The fields of the report, which give the field's title</param>
         public virtual void InitializeFromFields(IDatastoreProxy proxy, string fieldName, object value, FieldsCollection fields)
         {
-            IField field = fields != null ? fields[fieldName] : null;
+            IField field = fields != null ? fields.GetField(fieldName) : null;
             FieldTitle = field != null ? field.Title : fieldName;
             ValueText = value == null || value is DBNull ? null : Convert.ToString(value, CultureInfo.CurrentCulture);
         }

@@ -39,21 +39,33 @@ namespace Lantedor.Synergis.Common.Interfaces.Fields
             }
         }
 
-        /// <summary>The field with this name, or null.</summary>
-        public IField this[string name]
+        /// <summary>Gets or sets the value of the field of this name; null when it has none (054's event extender and
+        /// content builders, 039's event contents).</summary>
+        public object this[string name]
         {
             get
             {
-                foreach (IField field in this)
-                {
-                    if (field.Name == name)
-                    {
-                        return field;
-                    }
-                }
-
-                return null;
+                object value;
+                return m_values.TryGetValue(name, out value) ? value : null;
             }
+            set
+            {
+                SetValue(name, value);
+            }
+        }
+
+        /// <summary>The field with this name, or null.</summary>
+        public IField GetField(string name)
+        {
+            foreach (IField field in this)
+            {
+                if (field.Name == name)
+                {
+                    return field;
+                }
+            }
+
+            return null;
         }
 
         /// <summary>True when the field of this name has a value (054's content builders).</summary>
