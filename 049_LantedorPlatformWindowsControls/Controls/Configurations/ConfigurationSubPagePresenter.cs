@@ -38,6 +38,34 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
             LoadingFailed,
             NeedsLoading,
             Normal,
+            // Named by 039's pages, each setting and checking its own states (the base sets none): distinct members,
+            // the compiler's values.
+            Changing,
+            Configuring,
+            Failed,
+            Idle,
+            InSync,
+            Initializing,
+            Invalid,
+            LOADING,
+            LoadedKo,
+            LoadedOk,
+            NotAvailable,
+            NotLoaded,
+            READY,
+            READ_ONLY,
+            ReadIssues,
+            ReadOnlyMode,
+            ReadSuccess,
+            ReadWrite,
+            Saving,
+            UnLoaded,
+            Uninitialized,
+            Unloaded,
+            Unmodified,
+            UpdateInProgress,
+            Updating,
+            ValidState,
         }
 
         public static readonly DependencyProperty EntityGuidProperty =
@@ -311,6 +339,18 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
             {
                 State = ModelState.Refreshed;
             }
+        }
+
+        /// <summary>Drops the view's changes (the entity's values are read again).</summary>
+        protected void RollbackConfiguration()
+        {
+            Reset();
+        }
+
+        /// <summary>Reads the entity into the view again.</summary>
+        protected void RefreshPage()
+        {
+            RefreshData();
         }
     }
 }

@@ -145,7 +145,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// <summary>The top-level partitions of the system.</summary>
         List<Guid> RootPartitions { get; }
         List<SystemConfigData> GetSystemConfigElements(SystemConfigurationType type);
-        void AddOrUpdateSystemConfigElement(SystemConfigurationType type, Guid elementId, Guid ownerId, string data, int version);
+        /// <summary>Keeps an element of the system configuration; version -1 (054's wizard gives none) as 050's feature availability writes it.</summary>
+        void AddOrUpdateSystemConfigElement(SystemConfigurationType type, Guid elementId, Guid ownerId, string data, int version = -1);
         ICustomField GetCustomField(Guid customFieldGuid);
     }
 
@@ -290,7 +291,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         Lantedor.Synergis.Common.Enumerations.EntityType ParentAccessPointType { get; }
         // Read and set by 039's door, elevator and zone pages, wizards and contextual actions.
         /// <summary>The state of the device the access point is wired to.</summary>
-        DeviceState DeviceState { get; }
+        DeviceState DeviceState { get; set; }
         /// <summary>The door, elevator or zone the access point belongs to; empty for the other two.</summary>
         Guid Door { get; }
         Guid Elevator { get; }

@@ -1,6 +1,7 @@
-// Written from its callers (047's tile cache): the product's machine-wide folders.
+// Written from its callers (047's tile cache, 054's vault and restore wizard): the product's folders and definitions.
 using System;
 using System.IO;
+using Lantedor.Synergis.Common.Enumerations;
 
 namespace Lantedor.Synergis.Common.Config
 {
@@ -20,5 +21,16 @@ namespace Lantedor.Synergis.Common.Config
                 get { return "Lantedor"; }
             }
         }
+
+        /// <summary>The role types of <see cref="global::Lantedor.Sentinel.Common.Config.Define.RoleGuids"/>, reached as <c>Define.RoleGuids</c>.</summary>
+        public sealed class RoleGuids : global::Lantedor.Sentinel.Common.Config.Define.RoleGuids
+        {
+            private RoleGuids()
+            {
+            }
+        }
+
+        /// <summary>Every data group of an entity, for a query that loads all of it.</summary>
+        public const ValidFlags AllFields = ValidFlags.All;
     }
 }

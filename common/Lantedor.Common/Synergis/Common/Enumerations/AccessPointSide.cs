@@ -19,5 +19,11 @@ namespace Lantedor.Synergis.Common.Enumerations
         A = Alpha,
         B = Omega,
         Undefined = None,
+        // Named by 039's door hardware tab (a reader on both sides: its first and its second access point): distinct
+        // members only, the compiler's values.
+        Both = Outside + 1,
+        Both2,
+        // Named by 039's area door list: the side a door is entered by.
+        Entrance = In,
     }
 }

@@ -39,8 +39,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Fields
             }
         }
 
-        /// <summary>Gets or sets the value of the field of this name; null when it has none (054's event extender and
-        /// content builders, 039's event contents).</summary>
+        /// <summary>The value of the field with this name (null when it has none); set, it gives the field that value
+        /// (039's and 054's event contents and builders read and write the fields' values by name).</summary>
         public object this[string name]
         {
             get
@@ -48,10 +48,7 @@ namespace Lantedor.Synergis.Common.Interfaces.Fields
                 object value;
                 return m_values.TryGetValue(name, out value) ? value : null;
             }
-            set
-            {
-                SetValue(name, value);
-            }
+            set { SetValue(name, value); }
         }
 
         /// <summary>The field with this name, or null.</summary>
