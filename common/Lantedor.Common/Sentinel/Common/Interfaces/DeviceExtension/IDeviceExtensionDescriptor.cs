@@ -32,5 +32,8 @@ namespace Lantedor.Sentinel.Common.Interfaces.DeviceExtension
         System.Drawing.Image Image { get; }
         /// <summary>The enrolment request of a unit of this extension at that address, with those credentials.</summary>
         Lantedor.Synergis.Routables.Actions.Unit.AddUnitInfo GetAddUnitInfo(System.Net.IPAddress address, string username, string password);
+        // Read by 039's unit swappers.
+        /// <summary>The kind of unit of the extension (a MiscAttributes sub type).</summary>
+        byte ExtensionSubType { get; }
     }
 }
