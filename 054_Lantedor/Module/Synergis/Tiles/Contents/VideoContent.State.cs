@@ -105,5 +105,8 @@ namespace Lantedor.Synergis.Tiles.Contents
 
         /// <summary>The blocked ranges of the camera the user may not see, as the viewer has them (none while no viewer shows the content).</summary>
         public List<CameraBlockingRange> BlockCameraRanges => VideoViewer != null ? VideoViewer.BlockCameraRanges : new List<CameraBlockingRange>();
+
+        /// <summary>The player of the viewer showing the content, whose quality the quality calibration lowers; null while no viewer shows it.</summary>
+        public Lantedor.Sentinel.Common.Interfaces.Video.IQualityDegradable Degradable => VideoViewer != null ? VideoViewer.DegradablePlayer : null;
     }
 }

@@ -126,5 +126,8 @@ namespace Lantedor.Sentinel.Common.Interfaces.Video
 
         /// <summary>The blocked ranges of the camera's video the user may not see (a new list on each read).</summary>
         List<CameraBlockingRange> BlockCameraRanges { get; }
+
+        /// <summary>The player whose quality the viewer lets be lowered when the machine is overloaded (054's quality calibration).</summary>
+        IQualityDegradable DegradablePlayer { get; }
     }
 }
