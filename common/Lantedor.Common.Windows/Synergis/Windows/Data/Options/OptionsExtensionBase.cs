@@ -52,7 +52,7 @@ namespace Lantedor.Synergis.Windows.Data.Options
         /// <summary>Reads the settings the extension keeps beside the workspace's ones: those <see cref="Save"/> stored.</summary>
         protected virtual void LoadOptions()
         {
-            if (InternalName == null || !System.IO.File.Exists(StorePath))
+            if (!System.IO.File.Exists(StorePath))
                 return;
             foreach (var element in System.Xml.Linq.XElement.Load(StorePath).Elements("Option"))
             {
@@ -79,7 +79,16 @@ namespace Lantedor.Synergis.Windows.Data.Options
             root.Save(StorePath);
         }
 
-        private string StorePath => System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Lantedor", "Options", InternalName + ".xml");
+        /// <summary>The file the settings are stored in: the one the extension's [OptionExtension] names, else one named after the extension.</summary>
+        private string StorePath
+        {
+            get
+            {
+                var attribute = (OptionExtensionAttribute)Attribute.GetCustomAttribute(GetType(), typeof(OptionExtensionAttribute));
+                string fileName = attribute != null ? attribute.FileName : InternalName + ".xml";
+                return System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Lantedor", "Options", fileName);
+            }
+        }
 
         /// <summary>Sets <see cref="InternalName"/> and <see cref="Priority"/>.</summary>
         protected abstract void SetProperties();
