@@ -19,7 +19,8 @@ namespace Lantedor.Epsilon.Common.Interfaces.Pages
         /// <summary>Gets the states of the page's tiles, in tile order.</summary>
         System.Collections.Generic.IList<Lantedor.Synergis.Common.Interfaces.Tiles.ITileState> States { get; }
 
-        /// <summary>Shows the content in the page's tiles (054's vault: a file opened from it, in free tiles); false when it could not.</summary>
+        /// <summary>Shows the content in the page's tiles (054's vault opens a file so, both flags set); false when it could not.
+        /// What the two flags ask is not in the checkout: their names are this checkout's.</summary>
         bool Show(Lantedor.Synergis.Common.Interfaces.Tiles.ITileContentGroup content, bool inFreeTiles = false, bool select = false);
     }
 }
