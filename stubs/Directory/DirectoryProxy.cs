@@ -51,6 +51,9 @@ namespace Lantedor.Directory.StandIn
         public bool IsLoggedOn { get; private set; }
         public Guid ApplicationGuid { get; } = Guid.NewGuid();
 
+        /// <summary>The stand-in's connection has no application entity: it is named after the machine.</summary>
+        public string ApplicationName { get { return Environment.MachineName; } }
+
         /// <summary>The Directory stand-in keeps no file cache.</summary>
         public IFileCacheManager FileCacheManager { get { return null; } }
         public object SyncRoot { get; } = new object();

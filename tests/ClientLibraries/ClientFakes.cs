@@ -379,6 +379,7 @@ namespace Tests.ClientLibraries
         // The intrusion kit's entity manager (042): not used by the client libraries.
         public event EventHandler<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs.LogonFailedEventArgs> LogonFailed { add { } remove { } }
         public Guid ApplicationGuid => Guid.Empty;
+        public string ApplicationName => string.Empty;
         public IFileCacheManager FileCacheManager => null;
         public event EventHandler<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs.EntityAddedEventArgs> EntityAdded { add { } remove { } }
         public object SyncRoot => this;

@@ -61,6 +61,8 @@ namespace Lantedor.VideoSurveillance.Interfaces.Services
 
         /// <summary>Video blocking: the cameras' video is hidden from users under the given level for the range.</summary>
         void BlockVideo(List<Guid> cameras, DateTime start, DateTime end, TimeSpan duration);
+        /// <summary>Video blocking at the level given (054's video content keeps the level of a block it extends).</summary>
+        void BlockVideo(List<Guid> cameras, DateTime start, DateTime end, TimeSpan duration, int blockLevel);
         void UnblockVideo(List<Guid> cameras, DateTime start, DateTime end);
         /// <summary>The current user's blocking level on the entity (at and over 254 nothing blocks the user).</summary>
         int GetUserBlockingSecurityLevel(Guid entity);

@@ -298,5 +298,26 @@ namespace Lantedor.Epsilon.ModuleVideo.Services
         {
             return status.ToString();
         }
+
+        /// <summary>Blocks each camera's video for users under the level given (the video content extends a block at its
+        /// own level), through a block action to the Directory.</summary>
+        public void BlockVideo(List<Guid> cameras, DateTime start, DateTime end, TimeSpan duration, int blockLevel)
+        {
+            if (m_workspace == null || cameras == null)
+                return;
+            foreach (Guid camera in cameras)
+            {
+                var action = ActionBuilder.Build<BlockUnblockVideoAction>(ActionType.BlockUnblockVideo);
+                action.Recipient = camera;
+                action.SourceApplication = m_workspace.Proxy.ApplicationGuid;
+                action.StartTime = start;
+                action.EndTime = end;
+                action.Duration = duration;
+                action.BlockingLevel = blockLevel;
+                action.UserLevel = GetUserBlockingSecurityLevel(camera);
+                action.IsUnblocking = false;
+                m_workspace.Proxy.EventManager.SendAction(action);
+            }
+        }
     }
 }

@@ -10,5 +10,11 @@ namespace Lantedor.Epsilon.Common.Interfaces.Reporting
     {
         /// <summary>The menu entries that open the reports about what the content shows.</summary>
         IEnumerable<MenuItem> GetDrillDownMenuItems(ITileContentGroup content, bool includeSubContents);
+
+        /// <summary>Whether the user may run the report of that id (054's protected video drill-down).</summary>
+        bool HasPrivilege(System.Guid reportId);
+
+        /// <summary>The drill-down entry that opens the report of that id on the entity; null when there is none.</summary>
+        DrillDownDescriptor CreateReportDrillDownDescriptor(System.Guid reportId, System.Guid entity);
     }
 }

@@ -19,6 +19,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         IEntityManager EntityManager { get; }
         IEventManager EventManager { get; }
         ISecurityManager SecurityManager { get; }
+
+        /// <summary>The name of the application this connection logged on for (054's snapshot audit names its workstation so).</summary>
+        string ApplicationName { get; }
     }
 
     /// <summary>The proxy's cache of Directory entities.</summary>

@@ -9,5 +9,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Incident
     {
         /// <summary>The data attached under this name (a tile recording is attached as "tileRecording"); null when none.</summary>
         List<IncidentDataEntry> GetAttachedData(string name);
+
+        /// <summary>The incident's title (054 names the export of its video after it).</summary>
+        string Title { get; }
     }
 }

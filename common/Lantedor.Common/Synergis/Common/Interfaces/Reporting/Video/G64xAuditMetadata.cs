@@ -11,6 +11,12 @@ namespace Lantedor.Synergis.Common.Interfaces.Reporting.Video
         public string ExportTime { get; set; }
         public string OperatorName { get; set; }
 
+        /// <summary>What the metadata holds (054's snapshots: the standard data with locations).</summary>
+        public MetadataType MetadataType { get; set; }
+
+        /// <summary>The sequences of video the metadata tells of.</summary>
+        public System.Collections.Generic.List<G64xSequence> Sequences { get; set; } = new System.Collections.Generic.List<G64xSequence>();
+
         public string Serialize() => XmlHelpers.Serialize(this, false, true);
 
         /// <exception cref="System.InvalidOperationException">The text is not audit metadata.</exception>
