@@ -64,5 +64,8 @@ namespace Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject
         UnitStatisticsEntry GetStats(int statistic);
         /// <summary>Asks the unit's owner to synchronize the unit now, in the event transaction given.</summary>
         void ThrowOfflineSyncAction(int eventTransaction, bool forceReset);
+        // Read by 039's pages and actions.
+        /// <summary>The unit's kind.</summary>
+        Lantedor.Synergis.Common.Config.Enumerations.AccessControlUnitType AccessControlUnitType { get; }
     }
 }
