@@ -68,6 +68,55 @@ namespace Tests.VideoModule
         }
     }
 
+    // A bookmark added on a video file's tile (054's VideoFileContent) is written into the exported archive, beside the
+    // collection's video, and read back from that source; the video stays as it was.
+    public class VideoFileBookmarkTests : IDisposable
+    {
+        private static readonly Guid Camera = new Guid("33333333-0000-0000-0000-000000000002");
+        private static readonly DateTime Start = new DateTime(2026, 1, 2, 10, 0, 0, DateTimeKind.Utc);
+        private readonly string m_folder = Path.Combine(Path.GetTempPath(), "VideoFileBookmarkTests_" + Guid.NewGuid().ToString("N"));
+
+        public VideoFileBookmarkTests()
+        {
+            Directory.CreateDirectory(m_folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(m_folder, true);
+        }
+
+        [Fact]
+        public void A_bookmark_is_read_back_from_its_collection_and_the_video_is_kept()
+        {
+            var path = Tests.Archiver.RestoreTests.WriteArchive(m_folder, G64xArchive.ArchiveType.Export, Camera);
+
+            ArchiveFile.AddBookmarkToG64x(path, Camera, Start.AddSeconds(5), "Door forced");
+
+            using (var archive = new G64xArchive(path))
+            {
+                var bookmark = archive.GetEventsFromSource(archive.Sources.Single()).Single(e => e.Type == ArchiverEventType.UserBookmark);
+                Assert.Equal(Start.AddSeconds(5), bookmark.Timestamp);
+                Assert.Equal("Door forced", bookmark.Note);
+            }
+            var video = new VideoFile(path);
+            Assert.True(video.IsValid());
+            Assert.Equal(Start, video.StartTime);
+            Assert.Equal(Start.AddSeconds(9), video.EndTime);
+        }
+
+        [Fact]
+        public void A_bookmark_of_another_collection_is_refused_and_the_archive_left_as_it_was()
+        {
+            var path = Tests.Archiver.RestoreTests.WriteArchive(m_folder, G64xArchive.ArchiveType.Export, Camera);
+            var before = File.ReadAllBytes(path);
+
+            Assert.Throws<InvalidDataException>(() => ArchiveFile.AddBookmarkToG64x(path, Guid.NewGuid(), Start, "Elsewhere"));
+
+            Assert.Equal(before, File.ReadAllBytes(path));
+        }
+    }
+
     // A transfer group's configuration (054's transfer group dialogs and manual transfer write it into the
     // entity's Config, the archive transfer service reads it back).
     public class TransferGroupXmlTests
