@@ -5,8 +5,9 @@ using System.Collections.Generic;
 
 namespace Lantedor.VideoSurveillance.Interfaces.Cctv
 {
-    /// <summary>The workstation's CCTV keyboard: its protocols, and connecting it (which takes a licence seat).</summary>
-    public interface ICctvKeyboardService
+    /// <summary>The workstation's CCTV keyboard: its protocols, and connecting it (which takes a licence seat). A workspace
+    /// service: the video module creates and registers it (ModuleBase.Load), as its callers find it there.</summary>
+    public interface ICctvKeyboardService : Lantedor.Workspace.Services.IService
     {
         bool IsConnected { get; }
 

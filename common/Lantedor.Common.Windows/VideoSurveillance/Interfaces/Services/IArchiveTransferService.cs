@@ -6,8 +6,9 @@ using Lantedor.VideoSurveillance.Common.Enumerations;
 
 namespace Lantedor.VideoSurveillance.Interfaces.Services
 {
-    /// <summary>Archive transfer groups (backup, duplication, restore) of the system: their states, and starting and stopping them.</summary>
-    public interface IArchiveTransferService
+    /// <summary>Archive transfer groups (backup, duplication, restore) of the system: their states, and starting and stopping them.
+    /// A workspace service: the video module creates and registers it (ModuleBase.Load), as its callers find it there.</summary>
+    public interface IArchiveTransferService : Lantedor.Workspace.Services.IService
     {
         event BackupResultsEventHandler BackupResultsReceived;
 
