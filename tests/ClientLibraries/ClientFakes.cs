@@ -382,6 +382,7 @@ namespace Tests.ClientLibraries
         public event EventHandler<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs.LogonFailedEventArgs> LogonFailed { add { } remove { } }
         public Guid ApplicationGuid => Guid.Empty;
         public Guid DirectoryGuid => Guid.Empty;
+        public string ApplicationName => string.Empty;
         public IFileCacheManager FileCacheManager => null;
         public event EventHandler<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs.EntityAddedEventArgs> EntityAdded { add { } remove { } }
         public object SyncRoot => this;
