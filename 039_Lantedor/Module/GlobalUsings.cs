@@ -15,7 +15,7 @@ global using SwapUnitResult = Lantedor.Synergis.Routables.Actions.VideoManagemen
 global using DrillDownDescriptor = Lantedor.Epsilon.Common.Interfaces.Reporting.DrillDownDescriptor;
 global using EventUpdateData = Lantedor.Synergis.Routables.Events.EventUpdateData;
 global using CopyConfigProviderAttribute = Lantedor.Synergis.Windows.Data.CopyConfig.CopyConfigProviderAttribute;
-global using AppFilter = Lantedor.Synergis.Common.Interfaces.DatastoreProxy.AppFilter;
+global using AppFilter = Lantedor.Sentinel.Common.Config.AppFilter;
 global using TEventFilter = Lantedor.Synergis.Common.Interfaces.DatastoreProxy.TEventFilter;
 // The cardholder picture converter the management panes name without importing its namespace (050 declares it).
 global using CardholderRowToImageConverter = Lantedor.Synergis.Windows.Data.Converters.CardholderRowToImageConverter;

@@ -18,7 +18,7 @@ global using StreamUsage = Lantedor.Synergis.Common.Enumerations.StreamUsage;
 global using ApplicationType = Lantedor.Synergis.Common.Enumerations.ApplicationType;
 // Types that stand in one namespace and that 054's method bodies use from files that do not import it.
 global using AddVideoUnitInfo = Lantedor.VideoSurveillance.UnitDiscovery.AddVideoUnitInfo;
-global using AppFilter = Lantedor.Synergis.Common.Interfaces.DatastoreProxy.AppFilter;
+global using AppFilter = Lantedor.Sentinel.Common.Config.AppFilter;
 global using AutoHideMode = Lantedor.Platform.Windows.Controls.Timeline.AutoHideMode;
 global using DigitalPtzCoordinates = Lantedor.Media.Video.Decoding.DigitalPtzCoordinates;
 global using G64xAuditMetadata = Lantedor.Synergis.Common.Interfaces.Reporting.Video.G64xAuditMetadata;

@@ -50,6 +50,13 @@ namespace ClientHost
         public event EventHandler<LoggedOffEventArgs> Disconnected;
         public event EventHandler IsMultipleMonitorPropertyChanged { add { } remove { } }
         public event EventHandler Loaded;
+        public event EventHandler Closing;
+
+        /// <summary>Tells the modules' windows that the workspace closes.</summary>
+        public void Close()
+        {
+            Closing?.Invoke(this, EventArgs.Empty);
+        }
         public bool IsLoaded { get; private set; }
         public event EventHandler<CommandInvalidatedEventArgs> CommandInvalidated;
 

@@ -47,6 +47,7 @@ namespace ClientHost
             var layout = new TileLayout();
             layout.Initialize(workspace);
             monitor.Open(layout);
+            window.Closing += (s, e) => workspace.Close();
             window.Content = CreateTiles(workspace, layout);
             return app.Run(window);
         }

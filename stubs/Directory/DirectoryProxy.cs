@@ -17,6 +17,7 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
 using Lantedor.Synergis.Routables;
+using DescriptionHelper = Lantedor.Directory.Proxy.Helpers.DescriptionHelper;
 
 namespace Lantedor.Directory.StandIn
 {

@@ -26,6 +26,7 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
 using Lantedor.Synergis.Routables;
 using Lantedor.VideoSurveillance.Common;
+using AppFilter = Lantedor.Sentinel.Common.Config.AppFilter;
 
 namespace Lantedor.Directory.StandIn
 {

@@ -13,6 +13,7 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
 using Lantedor.Synergis.Common.XmlBusinessObjects.SystemConfig;
 using Lantedor.Workspace;
+using AppFilter = Lantedor.Sentinel.Common.Config.AppFilter;
 
 namespace Tests.ClientLibraries
 {
@@ -391,6 +392,7 @@ namespace Tests.ClientLibraries
         public IEnumerable<IMonitor> Monitors => new IMonitor[0];
         public bool IsMultipleMonitor => false;
         public event EventHandler IsMultipleMonitorPropertyChanged { add { } remove { } }
+        public event EventHandler Closing { add { } remove { } }
         public event EventHandler<LoggedOnEventArgs> Connected { add { } remove { } }
         public bool HasPrivileges(params Privilege[] privileges) => System.Linq.Enumerable.All(privileges, p => !Denied.Contains(p.Id));
         public event EventHandler<LoggedOffEventArgs> Disconnected;

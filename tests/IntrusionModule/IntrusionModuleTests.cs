@@ -81,7 +81,7 @@ namespace Tests.IntrusionModule
         public void AddRoutable(int transaction, Routable routable) { }
         public int BeginEventTransaction() => 0;
         public void EndEventTransaction(int transaction) { }
-        public Lantedor.Synergis.Common.Interfaces.DescriptionHelper BuildDescriptionHelper(List<Lantedor.Synergis.Common.Interfaces.Parameter> parameters, int template) => null;
+        public Lantedor.Directory.Proxy.Helpers.DescriptionHelper BuildDescriptionHelper(List<Lantedor.Synergis.Common.Interfaces.Parameter> parameters, int template) => null;
     }
 
     [Collection("FeatureAvailabilityManager")]

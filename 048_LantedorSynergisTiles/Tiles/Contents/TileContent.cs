@@ -208,5 +208,9 @@ namespace Lantedor.Synergis.Tiles.Contents
 
             public Action<IWorkspaceCommand, ExecuteCommandEventArgs> Executed { get; private set; }
         }
+
+        /// <summary>The value of the content's field of this name; a content that keeps no fields by name (all but the video
+        /// content) has none.</summary>
+        public virtual object this[string name] => null;
     }
 }

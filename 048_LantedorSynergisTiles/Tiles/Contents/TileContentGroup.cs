@@ -327,5 +327,8 @@ namespace Lantedor.Synergis.Tiles.Contents
             if (command.Scope != CommandScope.Workspace && Current != null)
                 Current.ExecuteCommand(command, args);
         }
+
+        /// <summary>The value of the current content's field of this name, or null.</summary>
+        public virtual object this[string name] => (Current as IContent)?[name];
     }
 }

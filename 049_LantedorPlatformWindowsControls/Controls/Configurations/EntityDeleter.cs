@@ -124,5 +124,11 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
             }
             return Proxy.SecurityManager.AreAccessLevelsOnLoggedOnUserSufficient(EntityAccessLevel.Delete, guid);
         }
+
+        /// <summary>Deletes the entities, as DeleteEntities does their items, with the partitions hidden (054's simple cameras page).</summary>
+        public bool DeleteEntities(List<Guid> entities)
+        {
+            return DeleteEntities(entities.ConvertAll(guid => new EntityItem(Proxy, guid)), false);
+        }
     }
 }

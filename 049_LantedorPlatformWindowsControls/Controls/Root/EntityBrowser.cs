@@ -644,5 +644,9 @@ namespace Lantedor.Platform.Windows.Controls
         }
 
         #endregion
+
+        /// <summary>The entity type 039's and 054's pickers name as the browser's default; kept only (what the browser does
+        /// with it is not in the checkout).</summary>
+        public EntityType DefaultEntityType { get; set; }
     }
 }

@@ -112,5 +112,15 @@ namespace Lantedor.Platform.Windows.Controls
             UpdateStatus();
             UpdateIcon();
         }
+
+        /// <summary>True when the entity is not running (its running state in the Directory).</summary>
+        public bool IsOffline
+        {
+            get
+            {
+                var entity = Proxy != null && Proxy.EntityManager != null ? Proxy.EntityManager.GetEntity<IBOEntity>(m_guid) : null;
+                return entity != null && entity.RunningState == RunningState.NotRunning;
+            }
+        }
     }
 }

@@ -55,5 +55,11 @@ namespace Lantedor.Platform.Windows.Controls
                 Workspace = null;
             }
         }
+
+        /// <summary>Initialize with the workspace as every extension sees it (054's transfer group dialog).</summary>
+        public void Initialize(Lantedor.Workspace.IWorkspace workspace)
+        {
+            Initialize(workspace as IWorkspace);
+        }
     }
 }

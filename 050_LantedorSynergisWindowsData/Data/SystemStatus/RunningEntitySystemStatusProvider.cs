@@ -15,6 +15,7 @@ using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
+using AppFilter = Lantedor.Sentinel.Common.Config.AppFilter;
 
 namespace Lantedor.Platform.Reporting.SystemStatus.Providers
 {

@@ -46,5 +46,12 @@ namespace Lantedor.Windows.Controls
             get { return m_bubble.Child; }
             set { m_bubble.Child = value; }
         }
+
+        /// <summary>Gets or sets the brush the bubble's border is highlighted with.</summary>
+        public Brush Highlight
+        {
+            get { return m_bubble.BorderBrush; }
+            set { m_bubble.BorderBrush = value; }
+        }
     }
 }

@@ -160,6 +160,21 @@ namespace Lantedor.Windows.Controls
             if (binding != null && binding.Path != null) return binding.Path.Path;
             return column.Header as string;
         }
+
+        /// <summary>Sorts by the property in the direction given (054's transfer details open sorted by file name).</summary>
+        public void Sort(string property, ListSortDirection direction)
+        {
+            m_sortProperty = property;
+            m_sortDirection = direction;
+            try
+            {
+                SortItems(property, false);
+            }
+            finally
+            {
+                ListSortingChange?.Invoke(this, new SortingEventArgs(property, m_sortDirection));
+            }
+        }
     }
     /// <summary>Orders items by a property, texts with their digit runs compared as numbers (file2 before file10).</summary>
     internal sealed class NaturalPropertyComparer : IComparer

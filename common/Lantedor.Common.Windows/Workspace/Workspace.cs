@@ -32,6 +32,8 @@ namespace Lantedor.Workspace
         IEnumerable<Lantedor.Epsilon.Common.Interfaces.Workspace.IMonitor> Monitors { get; }
         /// <summary>True when the workspace spans several monitors.</summary>
         bool IsMultipleMonitor { get; }
+        /// <summary>Raised as the workspace closes (054's export and encryption dialogs close with it).</summary>
+        event EventHandler Closing;
     }
 
     /// <summary>The workspace's services, found by their interface.</summary>

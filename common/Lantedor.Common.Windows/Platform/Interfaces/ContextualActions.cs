@@ -167,6 +167,9 @@ namespace Lantedor.Synergis.Common.Interfaces.Contents
 
         /// <summary>Takes the workspace the content is shown in (054's analog monitor content builder).</summary>
         void Initialize(Lantedor.Workspace.IWorkspace workspace);
+
+        /// <summary>The value of the content's field of this name (054's camera widget reads a video's archive source so), or null.</summary>
+        object this[string name] { get; }
     }
 }
 

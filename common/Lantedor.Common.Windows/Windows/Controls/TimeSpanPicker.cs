@@ -68,6 +68,8 @@ namespace Lantedor.Windows.Controls
             Text = !m_showHours ? string.Format(CultureInfo.InvariantCulture, "{0:00}:{1:00}", (int)value.TotalMinutes, value.Seconds)
                 : !m_showDays ? string.Format(CultureInfo.InvariantCulture, "{0:00}:{1:00}:{2:00}", (int)value.TotalHours, value.Minutes, value.Seconds)
                 : value.ToString("c", CultureInfo.InvariantCulture);
+            if (!m_showSeconds)
+                Text = Text.Substring(0, Text.LastIndexOf(':'));
         }
 
         protected override void OnLostFocus(RoutedEventArgs e)
@@ -78,6 +80,24 @@ namespace Lantedor.Windows.Controls
             if (TimeSpan.TryParse(m_showHours ? Text : "00:" + Text, CultureInfo.InvariantCulture, out typed))
                 Value = typed;
             ShowValue();
+        }
+
+        private bool m_showMinutes = true;
+        private bool m_showSeconds = true;
+
+        /// <summary>Whether the duration is shown with its minutes (054's protect video action sets it with the maximum); the
+        /// forms this picker shows all hold the minutes, so it keeps the setting only.</summary>
+        public bool ShowMinutes
+        {
+            get { return m_showMinutes; }
+            set { m_showMinutes = value; ShowValue(); }
+        }
+
+        /// <summary>Whether the duration is shown with its seconds; without, it is typed and shown to the minute.</summary>
+        public bool ShowSeconds
+        {
+            get { return m_showSeconds; }
+            set { m_showSeconds = value; ShowValue(); }
         }
     }
 }

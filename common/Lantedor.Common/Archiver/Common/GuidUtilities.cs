@@ -22,5 +22,22 @@ namespace Lantedor.Archiver.Common
                 return new Guid(md5.ComputeHash(guid.ToByteArray()));
             }
         }
+
+        /// <summary>
+        /// Whether the GUID has the form the unit drivers give a video unit's root
+        /// (00000000-0000-0000-&lt;disambiguator&gt;-&lt;identifier&gt;: the first eight bytes zero, the rest not all zero).
+        /// </summary>
+        public static bool IsVideoUnitGuid(Guid guid)
+        {
+            var bytes = guid.ToByteArray();
+            for (int i = 0; i < 8; i++)
+            {
+                if (bytes[i] != 0)
+                {
+                    return false;
+                }
+            }
+            return guid != Guid.Empty;
+        }
     }
 }

@@ -28,5 +28,28 @@ namespace Lantedor.VideoSurveillance.Common
             if (other != null)
                 m_streams.AddRange(other.m_streams);
         }
+
+        public CameraStreams()
+        {
+        }
+
+        /// <summary>The streams of a camera whose addresses the builder reads from the proxy.</summary>
+        public CameraStreams(Guid cameraGuid, Lantedor.Directory.Proxy.Helpers.StreamUriFromProxyBuilder uriBuilder)
+        {
+            CameraGuid = cameraGuid;
+            m_uriBuilder = uriBuilder;
+        }
+
+        private readonly Lantedor.Directory.Proxy.Helpers.StreamUriFromProxyBuilder m_uriBuilder;
+
+        public Guid CameraGuid { get; }
+
+        /// <summary>Adds the camera's stream of that type and mode for that use, when the builder finds its address.</summary>
+        public void Add(Guid cameraGuid, Guid type, StreamingMode mode, StreamUsage usage)
+        {
+            string address = m_uriBuilder?.GetStreamUri(cameraGuid, type, mode, usage);
+            if (address != null)
+                Add(type, mode, address);
+        }
     }
 }

@@ -9,6 +9,8 @@ using Lantedor.Synergis.Common.Interfaces.Tiles;
 using Lantedor.Synergis.Tiles.Contents;
 using Lantedor.VideoSurveillance.Interfaces.Services;
 using IWorkspace = Lantedor.Workspace.IWorkspace;
+// What a tile shows, a content or a group of them (the base both share here).
+using Content = Lantedor.Synergis.Common.Interfaces.Contents.IContent;
 
 namespace Lantedor.VideoSurveillance.Module.Dialogs
 {

@@ -185,8 +185,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         EntityTypeDevice = Device,
         CardholderEntity = Cardholder,
         CredentialHolderGroup = CardholderGroup,
-        // Named by 054.
-        Agent = 1000,
+        // Named by 054; numbered from 1100, past the 037, 040 and 039 members above (from 1000 they took the same values).
+        Agent = 1100,
         AlarmInstance,
         All,
         ArchivedStream,
@@ -204,14 +204,16 @@ namespace Lantedor.Synergis.Common.Enumerations
         Folder,
         HybridCamera,
         MessageBoard,
-        Microphone,
-        Monitor,
+        // Microphone, SerialPort and Speaker are also sub types of a Directory's devices (054's hardware page names them
+        // as bytes): they take free values under 256, and the members after each keep their numbers.
+        Microphone = 215,
+        Monitor = 1119,
         PageConfigurationObject,
         RootFolder,
         SafetyArea,
-        SerialPort,
-        Speaker,
-        TransferGroup,
+        SerialPort = 216,
+        Speaker = 217,
+        TransferGroup = 1125,
         VideoCamSequenceObject,
         VideoStream,
         VirtualCamera,

@@ -26,48 +26,20 @@ namespace Lantedor.Synergis.Common.Interfaces
         public bool KeepFormat { get; private set; }
         public string TimeZoneId { get; private set; }
 
-        /// <summary>The value as text (040's credential request history shows the request's reason by it).</summary>
+        /// <summary>The value as text (040's credential request history shows the request's reason by it); a time to the
+        /// millisecond, as 054's video content reads a description's times back.</summary>
         public string ParameterValue
         {
-            get { return System.Convert.ToString(Value, CultureInfo.InvariantCulture); }
-        }
-    }
-
-    /// <summary>A description made of a resource template number and its parameters, carried as XML and rendered by the reader in its own language.</summary>
-    public class DescriptionHelper : IDescriptionHelper
-    {
-        public DescriptionHelper(int template, IEnumerable<Parameter> parameters)
-        {
-            Template = template;
-            Parameters = new List<Parameter>(parameters ?? new Parameter[0]);
+            get { return Value is DateTime ? ((DateTime)Value).ToString("MM/dd/yyyy HH:mm:ss.fff", CultureInfo.InvariantCulture) : System.Convert.ToString(Value, CultureInfo.InvariantCulture); }
         }
 
-        public int Template { get; private set; }
-        public IList<Parameter> Parameters { get; private set; }
+        private string m_typeName;
 
-        public string Serialize()
+        /// <summary>The name of the value's type (DateTime, String, ...), kept through a description's text form.</summary>
+        public string ParameterTypeName
         {
-            var root = new XElement("Description", new XAttribute("Template", Template));
-            foreach (var parameter in Parameters)
-            {
-                root.Add(new XElement("Parameter",
-                    new XAttribute("KeepFormat", parameter.KeepFormat),
-                    System.Convert.ToString(parameter.Value, CultureInfo.InvariantCulture)));
-            }
-            return root.ToString(SaveOptions.DisableFormatting);
-        }
-
-        /// <summary>The description <see cref="Serialize"/> wrote (its parameters read back as text); null for no text.</summary>
-        public static DescriptionHelper Deserialize(string text)
-        {
-            if (string.IsNullOrEmpty(text))
-            {
-                return null;
-            }
-
-            var root = XElement.Parse(text);
-            return new DescriptionHelper((int)root.Attribute("Template"),
-                root.Elements("Parameter").Select(p => new Parameter(p.Value, (bool)p.Attribute("KeepFormat"))));
+            get { return m_typeName ?? Value?.GetType().Name; }
+            internal set { m_typeName = value; }
         }
     }
 }

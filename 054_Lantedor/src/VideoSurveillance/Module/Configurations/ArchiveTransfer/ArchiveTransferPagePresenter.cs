@@ -313,7 +313,7 @@ namespace Lantedor.VideoSurveillance.Module.Configurations.ArchiveTransfer
         /// </summary>
         private void OnUpdateDSCompleted(IAsyncResult ar)
         {
-            var result = Proxy.EntityManager.EndUpdateDS(ar);
+            EntityUpdateResult result = Proxy.EntityManager.EndUpdateDS(ar);
 
             var beforeUnloading = (bool)ar.AsyncState;
 
@@ -543,7 +543,7 @@ namespace Lantedor.VideoSurveillance.Module.Configurations.ArchiveTransfer
         /// </summary>
         /// <param name="transferGroupItems">The transfer group items.</param>
         /// <param name="isRemoveInternal">Whether it is removing from the collection of Synergis entities.</param>
-        public void RemoveTransferGroupItems(List<TransferGroupItem> transferGroupItems, bool isRemoveInternal)
+        public void RemoveTransferGroupItems(List<TransferGroupItem> transferGroupItems, bool isRemoveInternal = false)
         {
             var saveState = false;
             var toStop = new List<TransferGroupItem>();

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Media;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Platform.Interfaces.UnitDiscovery;
+using Lantedor.Platform.UnitDiscovery;
 using Lantedor.Platform.Windows.Controls;
 using Lantedor.Sentinel.Common.Config.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.CommandParsing;

@@ -32,7 +32,8 @@ namespace Lantedor.VideoSurveillance.Module.ContextualActions.SystemStatus
         /// </summary>
         public UnblockCamerasContextualAction()
         {
-            Icon = ImageProvider.GetImageSource(Images.SmallImage);
+            // The image's name is missing in the first commit: the action shows none.
+            Icon = ImageProvider.GetImageSource(Images.SmallImage.None);
             Name = TLanguage.GetString(8724);
         }
 

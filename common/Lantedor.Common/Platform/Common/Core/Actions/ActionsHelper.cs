@@ -6,6 +6,7 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Routables.Actions;
 using Lantedor.Synergis.Routables.Actions.AuditTrail.ActivityTrailInfo;
+using DescriptionHelper = Lantedor.Directory.Proxy.Helpers.DescriptionHelper;
 
 namespace Lantedor.Platform.Common.Core.Actions
 {

@@ -7,5 +7,14 @@ namespace Lantedor.Sentinel.Common.Config.Define
     {
         /// <summary>The extensions (lower case, with the dot) of the files a video tile plays: the platform's video files and media archives.</summary>
         public static readonly ICollection<string> PlayableMediaExtensions = new HashSet<string> { ".g64", ".g64x" };
+
+        /// <summary>
+        /// The application's help file in the culture: Help/&lt;culture&gt;/&lt;application&gt;.chm in the program's folder (the
+        /// help files are not in the checkout).
+        /// </summary>
+        public static string RetrieveHelpFilePath(Lantedor.Synergis.Common.Enumerations.ApplicationType application, System.Globalization.CultureInfo culture)
+        {
+            return System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Help", culture.Name, application + ".chm");
+        }
     }
 }

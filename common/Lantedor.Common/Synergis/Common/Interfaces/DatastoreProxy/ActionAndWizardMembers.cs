@@ -33,6 +33,12 @@ namespace Lantedor.Synergis.Common
 
         /// <summary>The values the translated message is formatted with; null when it takes none.</summary>
         public object[] ResourceArguments { get; set; }
+
+        /// <summary>The error's message number and the message of the exception behind it (044 logs it so).</summary>
+        public override string ToString()
+        {
+            return "Error #" + ResourceId + (Origin == null ? string.Empty : ": " + Origin.Message);
+        }
     }
 }
 

@@ -1,6 +1,7 @@
 // Written from its callers in 045 (a description made of one resource string, with no parameters).
 using System.Collections.Generic;
 using Lantedor.Synergis.Common.Interfaces;
+using DescriptionHelper = Lantedor.Directory.Proxy.Helpers.DescriptionHelper;
 
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
 {

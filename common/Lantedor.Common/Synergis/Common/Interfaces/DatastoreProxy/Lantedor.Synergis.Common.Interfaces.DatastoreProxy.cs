@@ -6,6 +6,7 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Workflows;
 using Lantedor.Synergis.Routables;
+using DescriptionHelper = Lantedor.Directory.Proxy.Helpers.DescriptionHelper;
 
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
 {

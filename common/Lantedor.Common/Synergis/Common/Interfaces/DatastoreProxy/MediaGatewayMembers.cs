@@ -11,6 +11,7 @@ using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
 using Lantedor.VideoSurveillance.Common;
+using AppFilter = Lantedor.Sentinel.Common.Config.AppFilter;
 
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
 {
@@ -45,31 +46,22 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         void DecrementLicense(TLicenseInfo.LicenseItem item, int count);
     }
 
-    /// <summary>How writing the entity edits to the Directory went.</summary>
+    /// <summary>How writing the entity edits to the Directory went: the error it ended with, or none.</summary>
     public class EntityUpdateResult
     {
-        public EntityUpdateResult(bool success, string error = null)
+        public EntityUpdateResult(SystemError error)
         {
-            Success = success;
             Error = error;
         }
 
-        public bool Success { get; private set; }
-        public string Error { get; private set; }
+        public bool Success => Error == null;
+        public SystemError Error { get; private set; }
 
         /// <summary>The result of an update that ended with the error, or with none (null).</summary>
         public static implicit operator EntityUpdateResult(SystemError error)
         {
-            return error == null ? new EntityUpdateResult(true) : new EntityUpdateResult(false, "Error #" + error.ResourceId + (error.Origin == null ? string.Empty : ": " + error.Origin.Message));
+            return new EntityUpdateResult(error);
         }
-    }
-
-    /// <summary>What a connection asks the Directory to keep it informed of: entities (with their data groups), entity types, events.</summary>
-    public class AppFilter
-    {
-        public Dictionary<Guid, ValidFlags> InternalEntityFilter { get; } = new Dictionary<Guid, ValidFlags>();
-        public Dictionary<EntityType, ValidFlags> InternalEntityTypeFilter { get; } = new Dictionary<EntityType, ValidFlags>();
-        public TEventFilter InternalEventFilter { get; } = new TEventFilter();
     }
 
     public partial interface IEntityManager

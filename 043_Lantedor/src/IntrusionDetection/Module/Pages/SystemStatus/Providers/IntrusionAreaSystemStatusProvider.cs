@@ -6,7 +6,7 @@ using System.Windows.Media;
 using Lantedor.Directory.Proxy.BO;
 using Lantedor.Directory.Proxy.Helpers;
 using Lantedor.Epsilon.SecurityDesk.Pages.SystemStatus.Data;
-using AppFilter = Lantedor.Synergis.Common.Interfaces.DatastoreProxy.AppFilter;
+using AppFilter = Lantedor.Sentinel.Common.Config.AppFilter;
 using Lantedor.IntrusionDetection.Module.Options;
 using Lantedor.Platform.Reporting.SystemStatus.Providers;
 using Lantedor.Sentinel.Common.Config;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Windows.Media;
 using Lantedor.Epsilon.SecurityDesk.Pages.SystemStatus.Data;
-using AppFilter = Lantedor.Synergis.Common.Interfaces.DatastoreProxy.AppFilter;
+using AppFilter = Lantedor.Sentinel.Common.Config.AppFilter;
 using Lantedor.IntrusionDetection.Module.Options;
 using Lantedor.Platform.Reporting.SystemStatus.Providers;
 using Lantedor.Sentinel.Common.Config;

@@ -1,7 +1,9 @@
 // Written from its callers (040's reports and merge methods read entities with a second argument saying whether the
 // Directory is asked for one it has not sent yet; every entity of this proxy is read from the Directory).
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using Lantedor.Synergis.Common.Config;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 
@@ -45,6 +47,37 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         public static T GetEntity<T>(this IEntityManager entityManager, int logicalId, bool queryIfNotLoaded) where T : class, IBOEntity
         {
             return entityManager.GetEntity<T>(logicalId);
+        }
+
+        /// <summary>The entities of the given types under the roots (054's video permission grant: the cameras of the
+        /// areas and units picked), each once, found down the entities' children; the excluded ones and what stands
+        /// under them are skipped.</summary>
+        public static IList<Guid> ExpandHierarchy(this IEntityManager entityManager, IList<Guid> roots, IList<Guid> excluded, EntityTypeCollection types)
+        {
+            var found = new List<Guid>();
+            var seen = new HashSet<Guid>(excluded);
+            var pending = new Queue<Guid>(roots);
+            while (pending.Count > 0)
+            {
+                Guid id = pending.Dequeue();
+                if (!seen.Add(id))
+                    continue;
+                var entity = entityManager.GetEntity<IBOEntity>(id);
+                if (entity == null)
+                    continue;
+                if (types.Contains(entity.Type))
+                    found.Add(id);
+                foreach (Guid child in entity.Children ?? new List<Guid>())
+                    pending.Enqueue(child);
+            }
+            return found;
+        }
+
+        /// <summary>As 039 and 054 call it, with a flag after the type; what the flag asks is not in the checkout, and
+        /// every entity this proxy creates is new and written by the next update.</summary>
+        public static T CreateEntity<T>(this IEntityManager entityManager, EntityType type, bool flag) where T : class, IBOEntity
+        {
+            return entityManager.CreateEntity<T>(type);
         }
     }
 }
