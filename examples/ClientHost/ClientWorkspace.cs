@@ -48,15 +48,15 @@ namespace ClientHost
         public event EventHandler<InitializedEventArgs> Initialized;
         public event EventHandler<LoggedOnEventArgs> Connected;
         public event EventHandler<LoggedOffEventArgs> Disconnected;
-        public event EventHandler IsMultipleMonitorPropertyChanged { add { } remove { } }
-        public event EventHandler Loaded;
+
+        /// <summary>Raised when the workspace's main window closes.</summary>
         public event EventHandler Closing;
 
-        /// <summary>Tells the modules' windows that the workspace closes.</summary>
-        public void Close()
-        {
-            Closing?.Invoke(this, EventArgs.Empty);
-        }
+        /// <summary>Tells the workspace's listeners that it closes.</summary>
+        public void Close() => Closing?.Invoke(this, EventArgs.Empty);
+
+        public event EventHandler IsMultipleMonitorPropertyChanged { add { } remove { } }
+        public event EventHandler Loaded;
         public bool IsLoaded { get; private set; }
         public event EventHandler<CommandInvalidatedEventArgs> CommandInvalidated;
 
@@ -234,7 +234,9 @@ namespace ClientHost
             }
         }
 
-        public Guid Monitor { get; set; }
+        public int Monitor { get; set; }
+
+        public int Tile { get; set; }
 
         public event EventHandler EntityChanged;
 
@@ -343,6 +345,7 @@ namespace ClientHost
             public string Name { get; private set; }
             public System.Windows.Media.ImageSource Icon { get { return null; } }
             public CommandScope Scope { get { return CommandScope.Workspace; } }
+            public List<System.Windows.Input.InputGesture> InputGestures { get; } = new List<System.Windows.Input.InputGesture>();
 
             public void Evaluate(EvaluateCommandEventArgs args)
             {
@@ -421,5 +424,8 @@ namespace ClientHost
 
         /// <summary>True while the workspace shows this monitor as its active one.</summary>
         public bool IsActive { get; internal set; }
+
+        /// <summary>Gets or sets the content a popup of the monitor shows, or null.</summary>
+        public Lantedor.Synergis.Common.Interfaces.Tiles.ITileContent CurrentPopupContent { get; set; }
     }
 }

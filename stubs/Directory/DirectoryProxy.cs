@@ -78,6 +78,9 @@ namespace Lantedor.Directory.StandIn
         public ISecurityManager SecurityManager { get { return this; } }
         public IBOSystemConfiguration SystemConfiguration { get { return m_server.SystemConfiguration; } }
 
+        /// <summary>The file's first server: the stand-in runs the Directory on none, so the first listed is the main one.</summary>
+        public IBOServer MainServer { get { return m_server.FindAll(EntityType.Server).OfType<IBOServer>().FirstOrDefault(); } }
+
         /// <summary>Logs on as a user of the Directory file; false for an unknown user or a wrong password.</summary>
         public bool Logon(string userName, string password)
         {

@@ -115,9 +115,9 @@ namespace Tests.ClientLibraries
     {
         public bool IsGhostCamera => false;
         public bool IsFederated => false;
-        public Lantedor.Media.StreamUsage FederationStreamUsage => Lantedor.Media.StreamUsage.Live;
+        public Lantedor.Synergis.Common.Enumerations.StreamUsage FederationStreamUsage => Lantedor.Synergis.Common.Enumerations.StreamUsage.Live;
         public Guid FederationUserId => Guid.Empty;
-        public Lantedor.VideoSurveillance.Common.CameraStreams GetStreams(Guid networkId, Lantedor.Media.StreamUsage usage) => new Lantedor.VideoSurveillance.Common.CameraStreams();
+        public Lantedor.VideoSurveillance.Common.CameraStreams GetStreams(Guid networkId, Lantedor.Synergis.Common.Enumerations.StreamUsage usage) => new Lantedor.VideoSurveillance.Common.CameraStreams();
         public FakeCamera() : base(EntityType.Camera) { }
         public bool IsPtz => false;
         public bool IsMotionThresholdExceeded => false;
@@ -200,12 +200,17 @@ namespace Tests.ClientLibraries
         public Guid Area => Guid.Empty;
         public EntityType ParentAccessPointType => EntityType.Door;
         public int LogicalOrder { get; set; }
-        public DeviceState DeviceState => DeviceState.Normal;
+        public DeviceState DeviceState { get; set; } = DeviceState.Normal;
         public Guid Door => Guid.Empty;
         public Guid Elevator => Guid.Empty;
         public Guid Zone => Guid.Empty;
         public string XmlData { get; set; }
         public bool TwoManRuleEnabled { get; set; }
+        public List<Guid> UnlockingCoverages { get; set; } = new List<Guid>();
+        public List<Guid> UnlockingExceptionsCoverages { get; set; } = new List<Guid>();
+        public List<Guid> AccessPointRule { get; } = new List<Guid>();
+        public Guid InputAccessPoint { get; set; }
+        public Guid OutputAccessPoint { get; set; }
     }
 
     class FakeDoor : FakeEntity, IBODoor
@@ -237,6 +242,12 @@ namespace Tests.ClientLibraries
         public bool DoorRelockOnClose { get; set; }
         public bool MaskAccessWhenUnlockedBySchedule { get; set; }
         public bool MaskDoorOpenTooLongWhenUnlockedBySchedule { get; set; }
+        public Guid InterfaceModule { get; set; }
+        public List<Guid> Units => new List<Guid>();
+        public bool GetChildren(List<Guid> children) => true;
+        public List<Guid> UnlockingCoverages { get; set; } = new List<Guid>();
+        public List<Guid> UnlockingExceptionsCoverages { get; set; } = new List<Guid>();
+        public IEnumerable<IBODevice> Readers => new IBODevice[0];
     }
 
     class FakeUser : FakeEntity, IBOUser
@@ -257,6 +268,8 @@ namespace Tests.ClientLibraries
         public bool QueryUsingDeviceTimeZones => false;
         public string XmlData => null;
         public Guid LastSelectedCameraForSnapshot { get; set; }
+        public Guid LastSelectedCredentialFormat { get; set; }
+        public IDictionary<string, string> LastSelectedFieldValues { get; } = new Dictionary<string, string>();
         public byte GetSecurityLevelForCamera(Guid camera) => 0;
     }
 
@@ -325,6 +338,7 @@ namespace Tests.ClientLibraries
         public event EventHandler<EntityRemovedEventArgs> EntityRemoved { add { } remove { } }
         public event EventHandler<EntityInvalidatedEventArgs> EntityInvalidated { add { } remove { } }
         public IBOSystemConfiguration SystemConfiguration => Configuration;
+        public IBOServer MainServer => null;
         public IBOUser CurrentUser => User;
         public T GetEntity<T>(Guid entityId) where T : class, IBOEntity => Entities.TryGetValue(entityId, out var e) ? e as T : null;
         public T GetSecureEntity<T>(Guid entityId, Guid userId) where T : class, IBOEntity => GetEntity<T>(entityId);
@@ -392,11 +406,11 @@ namespace Tests.ClientLibraries
         public IEnumerable<IMonitor> Monitors => new IMonitor[0];
         public bool IsMultipleMonitor => false;
         public event EventHandler IsMultipleMonitorPropertyChanged { add { } remove { } }
-        public event EventHandler Closing { add { } remove { } }
         public event EventHandler<LoggedOnEventArgs> Connected { add { } remove { } }
         public bool HasPrivileges(params Privilege[] privileges) => System.Linq.Enumerable.All(privileges, p => !Denied.Contains(p.Id));
         public event EventHandler<LoggedOffEventArgs> Disconnected;
         public void Disconnect() => Disconnected?.Invoke(this, new LoggedOffEventArgs());
+        public event EventHandler Closing { add { } remove { } }
         public HashSet<Guid> Denied = new HashSet<Guid>();
         public bool HasPrivilege(Guid privilege) => !Denied.Contains(privilege);
         public T Get<T>() where T : class => null;

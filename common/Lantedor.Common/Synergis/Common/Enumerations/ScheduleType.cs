@@ -10,5 +10,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         DayType,
         Dynamic,
         Logical,
+        // Named by 054 (the recording schedules its initial configuration makes).
+        Recording,
     }
 }

@@ -16,6 +16,7 @@ using Lantedor.Windows.Controls;
 using Workspace = Lantedor.Epsilon.Common.Interfaces.Workspace;
 using TimeRangeMode = Lantedor.Platform.Windows.Controls.TimeRangePicker.RangeMode;
 using TimeRangeUnit = Lantedor.Platform.Windows.Controls.TimeRangePicker.TimeUnit;
+using Define = Lantedor.Synergis.Common.Config.Define;
 using System.Windows.Input;
 
 namespace Lantedor.VideoSurveillance.Module.Configurations.ArchiveTransfer
