@@ -13,6 +13,7 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
 using Lantedor.Synergis.Common.XmlBusinessObjects.SystemConfig;
 using Lantedor.Workspace;
+using AppFilter = Lantedor.Sentinel.Common.Config.AppFilter;
 
 namespace Tests.ClientLibraries
 {
@@ -339,6 +340,7 @@ namespace Tests.ClientLibraries
         public event EventHandler<EntityRemovedEventArgs> EntityRemoved { add { } remove { } }
         public event EventHandler<EntityInvalidatedEventArgs> EntityInvalidated { add { } remove { } }
         public IBOSystemConfiguration SystemConfiguration => Configuration;
+        public IBOServer MainServer => null;
         public IBOUser CurrentUser => User;
         public T GetEntity<T>(Guid entityId) where T : class, IBOEntity => Entities.TryGetValue(entityId, out var e) ? e as T : null;
         public T GetSecureEntity<T>(Guid entityId, Guid userId) where T : class, IBOEntity => GetEntity<T>(entityId);
