@@ -57,7 +57,7 @@ global using RecordingInitiator = Lantedor.Archiver.Entities.Entities.RecordingI
 global using NetworkOption = Lantedor.Platform.Interfaces.Options.NetworkOption;
 // The description of a logged activity, which the video content builder names from a file that imports 039's helper
 // namespace and not the one that declares it.
-global using DescriptionHelper = Lantedor.Synergis.Common.Interfaces.DescriptionHelper;
+global using DescriptionHelper = Lantedor.Directory.Proxy.Helpers.DescriptionHelper;
 // The entity manager's lookups by logical id, which the bookmark command calls from a file that names the entity types
 // in full and does not import their namespace.
 global using static Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.EntityManagerExtensions;
