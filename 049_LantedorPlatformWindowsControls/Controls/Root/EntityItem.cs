@@ -112,5 +112,8 @@ namespace Lantedor.Platform.Windows.Controls
             UpdateStatus();
             UpdateIcon();
         }
+
+        /// <summary>The entity from the Directory's cache; null when it is not found (039's lists leave such items out).</summary>
+        public IBOEntity Entity => Proxy != null && Proxy.EntityManager != null ? Proxy.EntityManager.GetEntity<IBOEntity>(Guid) : null;
     }
 }

@@ -82,6 +82,12 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         string EventName { get; }
         /// <summary>The event type the custom event is raised as.</summary>
         int EventID { get; }
+
+        // Read by 039's I/O zone tab (the custom events an I/O zone may raise, by their full name).
+        /// <summary>The kind of entity the event is raised on.</summary>
+        Lantedor.Synergis.Common.Enumerations.EntityType SupportedEntityType { get; }
+        /// <summary>The name the event is listed by (its name and the kind of entity it is raised on).</summary>
+        string FullEventName { get; }
     }
 }
 
