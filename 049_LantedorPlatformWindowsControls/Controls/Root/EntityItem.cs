@@ -115,5 +115,14 @@ namespace Lantedor.Platform.Windows.Controls
 
         /// <summary>The entity from the Directory's cache; null when it is not found (039's lists leave such items out).</summary>
         public IBOEntity Entity => Proxy != null && Proxy.EntityManager != null ? Proxy.EntityManager.GetEntity<IBOEntity>(Guid) : null;
+
+        /// <summary>The Directory connection the item reads its entity from (054's peripheral items).</summary>
+        protected IDatastoreProxy m_proxy
+        {
+            get { return Proxy; }
+        }
+
+        /// <summary>Gets or sets whether the item's image shows its entity's state.</summary>
+        public bool ShowStatus { get; set; }
     }
 }

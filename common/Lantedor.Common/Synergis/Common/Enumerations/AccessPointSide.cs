@@ -23,5 +23,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         // members only, the compiler's values.
         Both = Outside + 1,
         Both2,
+        // Named by 039's area door list: the side a door is entered by.
+        Entrance = In,
     }
 }
