@@ -63,7 +63,7 @@ namespace Lantedor.Directory.StandIn
 
         public IEnumerable<Guid> Doors { get; private set; }
         public IEnumerable<Guid> Elevators { get; private set; }
-        public IEnumerable<Guid> InterfaceModules { get; private set; }
+        public IList<Guid> InterfaceModules { get; private set; }
         public ReadOnlyCollection<IZoneLinkingMapping> ZoneLinkingMappings => new ReadOnlyCollection<IZoneLinkingMapping>(new List<IZoneLinkingMapping>());
         public Dictionary<int, UnitStatisticsEntry> Statistics { get; private set; }
 

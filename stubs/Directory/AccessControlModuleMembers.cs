@@ -129,6 +129,25 @@ namespace Lantedor.Directory.StandIn
             set { Attributes["IsDisabled"] = value ? "true" : "false"; }
         }
 
+        /// <summary>The ReaderMode, CardKeypadCoverage and CardKeypadTimeout attributes of the device's element.</summary>
+        public Lantedor.Sentinel.Common.Config.Enumerations.DeviceReaderMode ReaderMode
+        {
+            get { Lantedor.Sentinel.Common.Config.Enumerations.DeviceReaderMode value; return Enum.TryParse(Attribute("ReaderMode"), out value) ? value : default(Lantedor.Sentinel.Common.Config.Enumerations.DeviceReaderMode); }
+            set { Attributes["ReaderMode"] = value.ToString(); }
+        }
+
+        public Guid CardKeypadCoverage
+        {
+            get { return AttributeGuid("CardKeypadCoverage"); }
+            set { Attributes["CardKeypadCoverage"] = value.ToString(); }
+        }
+
+        public int CardKeypadTimeout
+        {
+            get { int seconds; return int.TryParse(Attribute("CardKeypadTimeout"), out seconds) ? seconds : 0; }
+            set { Attributes["CardKeypadTimeout"] = value.ToString(); }
+        }
+
         /// <summary>The ReaderType attribute of the device's element (by name).</summary>
         public Lantedor.Sentinel.Common.Config.Enumerations.DeviceReaderType ReaderType
         {
@@ -143,5 +162,8 @@ namespace Lantedor.Directory.StandIn
     {
         /// <summary>The ForceIncidentToOverrideDoor attribute of the system configuration's element.</summary>
         public bool ForceIncidentToOverrideDoor => string.Equals(Attribute("ForceIncidentToOverrideDoor"), "true", StringComparison.OrdinalIgnoreCase);
+
+        /// <summary>The MaxImageFileSizeInKB attribute of the system configuration's element; 0 when it has none.</summary>
+        public int MaxImageFileSizeInKB { get { int size; return int.TryParse(Attribute("MaxImageFileSizeInKB"), out size) ? size : 0; } }
     }
 }

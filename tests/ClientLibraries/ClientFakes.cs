@@ -292,6 +292,7 @@ namespace Tests.ClientLibraries
         public IEnumerable<ICustomEvent> CustomEvents => new List<ICustomEvent>();
         public int GetLicenseItemUsage(TLicenseInfo.LicenseItem item) => -1;
         public int GetLicenseItemMaxUsage(TLicenseInfo.LicenseItem item) => -1;
+        public int MaxImageFileSizeInKB => 0;
     }
 
     class FakeProxy : IDatastoreProxy, IEntityManager, ISecurityManager

@@ -14,7 +14,7 @@ using Lantedor.Platform.Windows.Controls;
 using Lantedor.Platform.Windows.Controls.Configurations;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Synergis.Common.Enumerations;
-using static Lantedor.Synergis.Common.Guids;
+using Guids = Lantedor.Synergis.Common.Guids;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Windows.Data.Configurations;
 

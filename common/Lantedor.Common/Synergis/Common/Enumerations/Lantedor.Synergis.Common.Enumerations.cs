@@ -246,6 +246,16 @@ namespace Lantedor.Synergis.Common.Enumerations
         Empty = None,
         // Named by 039's drill-downs: Roles is the name one file gives to roles.
         Roles = Role,
+        // Named by 039's door and elevator tabs, pointed at the types above: the units, devices, access points and
+        // roles they list or prefetch.
+        NetworkUnit = Unit,
+        DeviceList = Device,
+        AccessPointConfiguration = AccessPoint,
+        AccessControlRole = Role,
+        // Named by 039: the devices an interface module combo lists (its own key) and the entity of a kind not known
+        // yet that a query reads the type of: names only, numbered on from the block above.
+        InterfaceModuleOnUnit = Tenant + 1,
+        UserBase,
     }
 
     /// <summary>
@@ -729,6 +739,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         // Named by 054 (tailing turned on or off in the tiles).
         TailingOn,
         TailingOff,
+        // Named by 039 (an operator asked for a unit's offline synchronization).
+        AccessSynchronizationRequest,
     }
 
     /// <summary>Event types of the platform; NoEvent marks a trail entry that no event produced.</summary>

@@ -61,8 +61,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         SynPath,
         // Named by 039 (a door a plugin owns), pointed at the plugin kind above.
         GenericPlugin = Plugin,
-        // Named by 039.
-        Alpha,
+        // Named by 039 (after the plugin alias above: numbered on from the last member, not from the plugin kind).
+        Alpha = SynPath + 1,
         AutomaticControl,
         HIDVertX,
         Softwire,
@@ -71,6 +71,15 @@ namespace Lantedor.Synergis.Common.Enumerations
         VertXBadging,
         // Named by 039's area page (an area federated from another system), pointed at the federation kind above.
         Security = SecurityCenterFederation,
+        // Named by 039's door, elevator, badge and cardholder group tabs (the kinds of system whose synchronized
+        // entities they still show or keep read-only): distinct members only, the compiler's values.
+        Local = VertXBadging + 1,
+        Acm,
+        Directory,
+        Interlock,
+        Synper,
+        GenericSynchronized,
+        AccessControl,
     }
 
     /// <summary>Kinds of devices of a unit.</summary>

@@ -14,7 +14,8 @@ namespace Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject
 
         IEnumerable<Guid> Elevators { get; }
 
-        IEnumerable<Guid> InterfaceModules { get; }
+        // A list: 039's door hardware tab counts it.
+        IList<Guid> InterfaceModules { get; }
 
         ReadOnlyCollection<IZoneLinkingMapping> ZoneLinkingMappings { get; }
 

@@ -59,6 +59,14 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         Lantedor.Sentinel.Common.Config.Enumerations.DeviceReaderType ReaderType { get; set; }
         /// <summary>The access points the device is the device of.</summary>
         System.Collections.Generic.IEnumerable<Guid> AccessPoint { get; }
+
+        // A reader's settings, as 039's door tabs edit them.
+        /// <summary>What the reader asks for (a card, a PIN, or both).</summary>
+        Lantedor.Sentinel.Common.Config.Enumerations.DeviceReaderMode ReaderMode { get; set; }
+        /// <summary>The schedule during which the reader asks for a card and a PIN; empty for none.</summary>
+        Guid CardKeypadCoverage { get; set; }
+        /// <summary>The seconds the reader waits for the PIN after the card.</summary>
+        int CardKeypadTimeout { get; set; }
     }
 
     public partial interface IBOArea
@@ -125,6 +133,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     {
         /// <summary>True when an operator who overrides a door must write an incident report (039's door actions).</summary>
         bool ForceIncidentToOverrideDoor { get; }
+
+        /// <summary>The largest cardholder picture accepted, in KB (039's picture tab resizes a larger one).</summary>
+        int MaxImageFileSizeInKB { get; }
     }
 
     public partial interface IBOUser

@@ -6,9 +6,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     public interface IBOAccessPointRule : IBOEntity
     {
         /// <summary>True for a rule that grants access, false for one that denies it.</summary>
-        bool Positive { get; }
+        bool Positive { get; set; }
         /// <summary>The schedule the rule applies in.</summary>
-        Guid Schedule { get; }
+        Guid Schedule { get; set; }
         List<Guid> AccessPoint { get; }
         /// <summary>The cardholders and groups named by the rule.</summary>
         List<Guid> Cardholders { get; }
@@ -16,5 +16,10 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         List<Guid> AllCardholders { get; }
         /// <summary>The cardholders the rule applies to, groups expanded when asked.</summary>
         IEnumerable<Guid> GetAllCardholder(bool expandGroups);
+
+        // Written by 039's access rule tab.
+        /// <summary>Names the cardholder (or group) in the rule; false when it already was.</summary>
+        bool AddCardholder(Guid cardholder);
+        bool RemoveCardholder(Guid cardholder);
     }
 }

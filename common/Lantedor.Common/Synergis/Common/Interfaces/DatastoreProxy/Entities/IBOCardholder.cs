@@ -38,5 +38,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 
         /// <summary>The permission level the cardholder's groups give it; null when they give none.</summary>
         int? GetParentAccessPermission();
+
+        /// <summary>True for a cardholder that an Active Directory synchronization created (039's picture tab lets its picture be changed).</summary>
+        bool IsActiveDirectoryEntity { get; }
     }
 }
