@@ -580,7 +580,7 @@ public sealed class AccessControlUnitSynchronizationPagePresenter : Configuratio
     /// <summary>
     /// Synchronize the unit offline.
     /// </summary>
-    public void SynchronizeUnit(bool forceReset = false)
+    public void SynchronizeUnit(bool resetFirmware = false)
     {
         // The button is disabled right away. Only RefreshData, through
         // UpdateSyncButtonAvailability or the Running state, enables it again.
@@ -588,7 +588,7 @@ public sealed class AccessControlUnitSynchronizationPagePresenter : Configuratio
         // The sync action is sent inside an event transaction, and the transaction is ended once
         // the action is issued.
         var eventTransaction = Proxy.EventManager.BeginEventTransaction();
-        AccessControlUnit.ThrowOfflineSyncAction(eventTransaction, forceReset);
+        AccessControlUnit.ThrowOfflineSyncAction(eventTransaction, resetFirmware);
         Proxy.EventManager.EndEventTransaction(eventTransaction);
 
         var sysConfig = Workspace.Proxy.EntityManager.SystemConfiguration;
