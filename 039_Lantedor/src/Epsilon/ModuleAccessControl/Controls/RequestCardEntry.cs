@@ -62,6 +62,23 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Controls
             Workspace = workspace;
         }
 
+        public bool ReadOnlyMode { get; set; }
+
+        public bool IsBatchEntryEnabled { get; set; }
+
+        public int BatchCreationMaximum { get; set; }
+
+        public Lantedor.Synergis.Common.Interfaces.Entities.Models.ICardholderModel Cardholder { get; set; }
+
+        /// <summary>The control keeps no choices between uses.</summary>
+        public void LoadUserSettings()
+        {
+        }
+
+        public void SaveUserSettings()
+        {
+        }
+
         public void Dispose()
         {
             Workspace = null;

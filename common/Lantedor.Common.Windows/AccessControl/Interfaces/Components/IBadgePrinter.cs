@@ -18,5 +18,11 @@ namespace Lantedor.AccessControl.Interfaces.Components
 
         /// <summary>Prints the document and returns the credential the printer's encoder read from the card.</summary>
         ICredential PrintAndEnroll(FixedDocument document);
+
+        /// <summary>The printer's own id, under which the user's choice of printer is saved.</summary>
+        Guid UniqueId { get; }
+
+        /// <summary>Prints the document and encodes the credential on the card; false when it was not done.</summary>
+        bool PrintAndEncode(FixedDocument document, ICredential credential);
     }
 }

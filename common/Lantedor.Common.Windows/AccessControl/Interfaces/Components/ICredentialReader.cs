@@ -23,5 +23,17 @@ namespace Lantedor.AccessControl.Interfaces.Components
         ICredential GetCredential();
 
         bool SupportsOperationMode(CardEntryControlType operationMode);
+
+        /// <summary>The reader's own id, under which the user's choice of reader is saved.</summary>
+        Guid UniqueId { get; }
+
+        /// <summary>True when the reader can be used on this workstation.</summary>
+        bool IsAvailable { get; }
+
+        /// <summary>Starts reading: <see cref="CredentialRetrieved"/> is raised for each credential read.</summary>
+        void Activate();
+
+        /// <summary>Stops reading.</summary>
+        void Deactivate();
     }
 }

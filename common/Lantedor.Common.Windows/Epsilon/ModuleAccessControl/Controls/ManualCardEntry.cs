@@ -90,6 +90,26 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Controls
             return m_values.Where(pair => string.IsNullOrEmpty(pair.Value.Text)).Select(pair => pair.Key).ToList();
         }
 
+        public bool IsBatchEntryEnabled { get; set; }
+
+        public int BatchCreationMaximum { get; set; }
+
+        public Lantedor.Synergis.Common.Interfaces.Entities.Models.ICardholderModel Cardholder { get; set; }
+
+        /// <summary>The formats come from the card format provider: the control needs nothing of the workspace.</summary>
+        public void Initialize(Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace workspace)
+        {
+        }
+
+        /// <summary>The control keeps no choices between uses.</summary>
+        public void LoadUserSettings()
+        {
+        }
+
+        public void SaveUserSettings()
+        {
+        }
+
         public void Dispose()
         {
             CardFormatChanged = null;

@@ -12,5 +12,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         SelectedDuration,
         SpecifiedDate,
         Undefined,
+        // Named by 039's cardholder creator for the modes above (a date the user gives, a duration from the first use).
+        InputDate = SpecifiedDate,
+        UseDuration = SelectedDuration,
     }
 }

@@ -50,6 +50,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.DeviceStatus.DeviceConfigurationE
         {
             Workspace = workspace;
             Device = device;
+            DeviceName = device?.Name;
             HasPrivilegeToEdit = hasPrivilegeToEdit;
             var manager = Proxy?.EntityManager;
             if (manager == null || device == null)
@@ -57,6 +58,35 @@ namespace Lantedor.Epsilon.ModuleAccessControl.DeviceStatus.DeviceConfigurationE
             InterfaceModule = device.Parents.Select(p => manager.GetEntity<IBOInterfaceModule>(p)).FirstOrDefault(m => m != null);
             IBOEntity owner = (IBOEntity)InterfaceModule ?? device;
             AccessControlUnit = owner.Parents.Select(p => manager.GetEntity<IBOAccessControlUnit>(p)).FirstOrDefault(u => u != null);
+        }
+
+        /// <summary>The name the device is saved under; the device's own until changed.</summary>
+        public string DeviceName { get; set; }
+
+        /// <summary>
+        /// The logical id step of the save. The editors show no logical id field (their XAML names none) and the
+        /// Directory gives a device's logical id to read only here, so the device keeps its own.
+        /// </summary>
+        protected bool SetLogicalId()
+        {
+            return Device != null;
+        }
+
+        /// <summary>The name step of the save: a blank name is refused and the dialog stays open; a changed one is put on the device.</summary>
+        protected bool SetDeviceName()
+        {
+            if (Device == null || string.IsNullOrWhiteSpace(DeviceName))
+                return false;
+            if (Device.Name != DeviceName)
+                Device.Name = DeviceName;
+            return true;
+        }
+
+        /// <summary>The values are on the device: the proxy sends them to the Directory; false when they were not written.</summary>
+        protected bool SaveState()
+        {
+            var manager = Proxy?.EntityManager;
+            return manager != null && manager.UpdateDS();
         }
 
         /// <summary>The change callback of the editors' dependency properties: a changed value marks the editor as changed.</summary>

@@ -12,6 +12,12 @@ namespace Lantedor.Synergis.Common.Interfaces.Components
 
         public abstract Guid UniqueId { get; }
 
+        /// <summary>True when the component can be used on this workstation (a reader or printer whose device is there).</summary>
+        public virtual bool IsAvailable
+        {
+            get { return true; }
+        }
+
         /// <summary>Gets the workspace the component works in; null until it is registered.</summary>
         public Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace Workspace { get; private set; }
 

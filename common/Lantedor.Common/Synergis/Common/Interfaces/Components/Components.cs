@@ -20,5 +20,7 @@ namespace Lantedor.Synergis.Common.Interfaces.Components
         /// <summary>Tile widgets (the side panel of the monitoring page).</summary>
         public static readonly Guid TileWidgetBuilder = new Guid("a7f0c1d2-5b3e-4f60-8a91-2c3d4e5f607b");
         public static readonly Guid CredentialReader = new Guid("a7f0c1d2-5b3e-4f60-8a91-2c3d4e5f607a");
+        /// <summary>Cardholder field extractors (039's cardholder creator imports with them); a new guid, the product's is not in the checkout.</summary>
+        public static readonly Guid CardholderFieldsExtractor = new Guid("3d5bb240-7e8a-4ed9-a73c-8fa59fb3fe53");
     }
 }
