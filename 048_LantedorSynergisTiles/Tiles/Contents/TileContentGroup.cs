@@ -64,7 +64,8 @@ namespace Lantedor.Synergis.Tiles.Contents
             set { SetValue(ForegroundProperty, value); }
         }
 
-        public Lantedor.Workspace.IWorkspace Workspace { get; private set; }
+        /// <summary>The workspace the content was initialized with, as the contents use it (its Directory connection and privileges).</summary>
+        public Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace Workspace { get; private set; }
 
         /// <summary>The content shown; a change calls OnCurrentChanged.</summary>
         public ITileContent Current
@@ -125,7 +126,7 @@ namespace Lantedor.Synergis.Tiles.Contents
 
         public ImageSource ImageSource { get; set; }
 
-        public int LogicalId { get; set; }
+        public int? LogicalId { get; set; }
 
         public bool IsMemberOfUnpackedGroup { get; set; }
 
@@ -145,18 +146,28 @@ namespace Lantedor.Synergis.Tiles.Contents
 
         public void Initialize(Lantedor.Workspace.IWorkspace workspace)
         {
-            Workspace = workspace;
+            Workspace = workspace as Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
             Initialize();
             DetermineTitle();
             DetermineImage();
         }
 
+        /// <summary>Adds the content to the group (054's callers merge each camera of a sequence, clearing the group
+        /// first where they replace it); the first content merged into an empty group becomes the current one.</summary>
         public void Merge(ITileContent content)
         {
-            m_contents.Clear();
-            if (content != null)
-                m_contents.Add(content);
-            Current = content;
+            if (content == null || m_contents.Contains(content))
+                return;
+            m_contents.Add(content);
+            if (Current == null)
+                Current = content;
+        }
+
+        /// <summary>Adds each of the contents to the group (054's sub-contents of an event's source).</summary>
+        public void Merge(IEnumerable<ITileContent> contents)
+        {
+            foreach (var content in contents)
+                Merge(content);
         }
 
         /// <summary>The entities the contents of the group will need.</summary>
@@ -326,6 +337,18 @@ namespace Lantedor.Synergis.Tiles.Contents
         {
             if (command.Scope != CommandScope.Workspace && Current != null)
                 Current.ExecuteCommand(command, args);
+        }
+
+        /// <summary>True when the group's fields hold a value of this name; a group of no entity holds none.</summary>
+        public virtual bool Contains(string name)
+        {
+            return false;
+        }
+
+        /// <summary>The value of the group's field of this name, or null.</summary>
+        public virtual object this[string name]
+        {
+            get { return null; }
         }
     }
 }

@@ -183,6 +183,17 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension.Device
         /// <summary>The type number the Access Manager registered the extension under (not part of XmlData).</summary>
         public byte ExtensionType { get; set; }
 
+        public string ExtensionName => "VertX";
+
+        /// <summary>No picture ships with this extension.</summary>
+        public System.Drawing.Image Image => null;
+
+        /// <summary>A unit of this extension at that address, on this descriptor's control port.</summary>
+        public Lantedor.Synergis.Routables.Actions.Unit.AddUnitInfo GetAddUnitInfo(IPAddress address, string username, string password)
+        {
+            return new Lantedor.Synergis.Routables.Actions.Unit.AddUnitInfo { UnitType = ExtensionType, Address = address?.ToString(), Port = ControlPort };
+        }
+
         /// <summary>The unit's address, control port and credentials as this descriptor holds them.</summary>
         public IUnitConnectionInfo ExtractConnectionInfoFromUnitInfo(Lantedor.Synergis.Routables.Actions.Unit.AddUnitInfo info)
         {
@@ -209,6 +220,16 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension.Device
             if (deviceType == typeof(IReader))
                 return new ReaderDescriptor(PhysicalAddress, interfaceId, index, (BoardType)Enum.Parse(typeof(BoardType), parts[0]));
             throw new ArgumentException("A VertX unit has no device of type " + deviceType.Name + ".", nameof(deviceType));
+        }
+
+        /// <summary>The kind of VertX unit: an Edge EVO controller is an EH400, the others V1000s (not part of XmlData).</summary>
+        public byte ExtensionSubType
+        {
+            get
+            {
+                return (byte)(IsEdgeEvo ? Lantedor.Synergis.Common.XmlBusinessObjects.MiscAttributes.WiegandExtensionSubType.EH400
+                    : Lantedor.Synergis.Common.XmlBusinessObjects.MiscAttributes.WiegandExtensionSubType.V1000);
+            }
         }
     }
 }
