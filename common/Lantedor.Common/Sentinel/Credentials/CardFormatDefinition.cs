@@ -152,6 +152,12 @@ namespace Lantedor.Sentinel.Credentials
 
             public string Mask { get; }
 
+            /// <summary>The editor's parity bit of this one (039's card format editor).</summary>
+            public Credentials.ParityCheck toMutable()
+            {
+                return new Credentials.ParityCheck(ParityPosition, ParityType, Priority, Mask);
+            }
+
             /// <summary>The format's parity bit of the editor's one.</summary>
             public static ParityCheck ofMutable(Credentials.ParityCheck parityCheck)
             {

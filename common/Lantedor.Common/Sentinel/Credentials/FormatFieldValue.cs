@@ -47,6 +47,26 @@ namespace Lantedor.Sentinel.Credentials
             }
         }
 
+        /// <summary>The largest value a field of that many bits holds, written in the representation (decimal, or hexadecimal in capitals).</summary>
+        public static string GetMaximumNumberFromBits(ValueRepresentation representation, int bits)
+        {
+            var maximum = (BigInteger.One << bits) - 1;
+            if (representation != ValueRepresentation.Hexadecimal)
+                return maximum.ToString(CultureInfo.InvariantCulture);
+            var hex = maximum.ToString("X", CultureInfo.InvariantCulture).TrimStart('0');
+            return hex.Length == 0 ? "0" : hex;
+        }
+
+        /// <summary>The text without its blanks and leading zeros; a text of zeros only gives "0".</summary>
+        public static string TrimAndRemoveLeadingZeros(string text)
+        {
+            var trimmed = (text ?? string.Empty).Trim();
+            if (trimmed.Length == 0)
+                return trimmed;
+            var digits = trimmed.TrimStart('0');
+            return digits.Length == 0 ? "0" : digits;
+        }
+
         public override string ToString()
         {
             return Text;
