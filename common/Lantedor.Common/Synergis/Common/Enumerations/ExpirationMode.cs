@@ -14,5 +14,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         Undefined,
         // Named by 039's credential tab, pointed at the member above.
         NoExpiration = Never,
+        // Named by 039's cardholder creator for the modes above (a date the user gives, a duration from the first use).
+        InputDate = SpecifiedDate,
+        UseDuration = SelectedDuration,
     }
 }
