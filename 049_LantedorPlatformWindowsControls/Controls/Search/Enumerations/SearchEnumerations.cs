@@ -14,6 +14,9 @@ namespace Lantedor.Platform.Windows.Controls.Search.Enumerations
         All = 0,
         Assigned,
         Unassigned,
+        // Named by 039's cardholder search, pointed at the members above.
+        Yes = Assigned,
+        No = Unassigned,
     }
 
     /// <summary>The kinds of devices a device search looks for.</summary>

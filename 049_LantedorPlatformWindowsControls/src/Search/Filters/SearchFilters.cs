@@ -137,7 +137,8 @@ namespace Lantedor.Platform.Windows.Controls.Search.Filters
         /// <param name="title">Title of the filter.</param>
         /// <param name="name">Name of the filter.</param>
         /// <returns>The instance of the filter.</returns>
-        public static DateTimeFilter GetDateTimeFilter(string title, string name, IWorkspace workspace, bool isDateTimeInFuture = false)
+        /// <param name="allowTime">Named by 039's visitor search (false there): the filter picks whole days either way.</param>
+        public static DateTimeFilter GetDateTimeFilter(string title, string name, IWorkspace workspace, bool isDateTimeInFuture = false, bool allowTime = false)
         {
             DateTimeFilter filter = new DateTimeFilter();
             filter.Initialize(workspace);

@@ -81,6 +81,13 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
 
         /// <summary>True to find nothing for an empty searched text instead of every entity.</summary>
         public bool StrictResults { get; set; }
+
+        // Set by 039's entity browser (a count of the matches first, then the pages ordered by name).
+        /// <summary>True to ask the Directory for the number of matches only.</summary>
+        public bool CountOnly { get; set; }
+
+        /// <summary>The order of the entities found, by name.</summary>
+        public SortingOption NameOrder { get; set; }
     }
 
     /// <summary>A page query of applications, restricted to some kinds of applications.</summary>

@@ -9,6 +9,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         BeginsWith = 0,
         Contains,
         Exact,
+        // Named by 039 (its entity browser's search), pointed at the member above.
+        Substring = Contains,
     }
 
     /// <summary>The kind of system a role brings its entities from; a role's sub type in entity queries.</summary>
@@ -125,5 +127,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         // Named by 040 (the report tasks' sharing filters).
         Shared = 1 << 4,
         SharedOverride = 1 << 5,
+        // Named by 039 (the I/O zone page's unit selector): a flag of its own.
+        Online = 1 << 6,
     }
 }

@@ -18,5 +18,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         SortByGuid = SortByOldest + 1,
         // Named by 039 (its door hardware page lists interface modules and devices by name).
         Name = SortByEntityName,
+        // Named by 039 (its entity browser lists entities by name, ascending).
+        Ascending = SortAscending,
     }
 }

@@ -6,7 +6,7 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
     /// <summary>Asks for the roles of the given external system types.</summary>
     public class ExternalSystemPageQuery : EntityQuery
     {
-        public List<ExternalSystemType> ExternalSystemTypes { get; } = new List<ExternalSystemType>();
+        public List<ExternalSystemType> ExternalSystemTypes { get; set; } = new List<ExternalSystemType>();
 
         public ValidFlags ValidFlag { get; set; }
     }
