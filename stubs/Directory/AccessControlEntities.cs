@@ -142,6 +142,30 @@ namespace Lantedor.Directory.StandIn
             Server.Send(new Lantedor.Synergis.Routables.Actions.TriggerOfflineSynchronizationAction { GuidPayload = EntityGuid, Recipient = EntityGuid });
         }
 
+        // The unit's troubles and firmware upgrade: the attributes of those names (AcFail, ... "true" or "false").
+        public bool? AcFail => NullableBool("AcFail");
+        public bool? BatteryFail => NullableBool("BatteryFail");
+        public bool? HardwareTamper => NullableBool("HardwareTamper");
+        public bool IsFirmwareUpgradeInProgress => NullableBool("IsFirmwareUpgradeInProgress") == true;
+        public int FirmwareUpgradeProgressPercent => int.TryParse(Attribute("FirmwareUpgradeProgressPercent"), out var percent) ? percent : 0;
+        /// <summary>The PhysicalAddress attribute (hexadecimal digits, dashes allowed); null when not set.</summary>
+        public System.Net.NetworkInformation.PhysicalAddress PhysicalAddress =>
+            Attribute("PhysicalAddress") == null ? null : System.Net.NetworkInformation.PhysicalAddress.Parse(Attribute("PhysicalAddress").Replace(":", "-").ToUpperInvariant());
+        /// <summary>The UnitOnlyDevices attribute (ids); none when not set.</summary>
+        public IEnumerable<Guid> UnitOnlyDevices => (Attribute("UnitOnlyDevices") ?? string.Empty).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Guid.Parse).ToList();
+
+        /// <summary>Sends the reset (ResetDevice) to the unit, which its Access Manager carries out.</summary>
+        public void Reboot()
+        {
+            var reset = Lantedor.Synergis.Routables.Actions.ActionBuilder.Build(ActionType.ResetDevice);
+            reset.Recipient = EntityGuid;
+            Server.Send(reset);
+        }
+
+        public void ThrowResetAction(int eventTransaction) => Reboot();
+
+        private bool? NullableBool(string name) => bool.TryParse(Attribute(name), out var value) ? value : (bool?)null;
+
         public bool Running => Attributes.TryGetValue("Running", out var running) && bool.Parse(running);
         /// <summary>The roles that own the unit, as edits set them.</summary>
         public List<Lantedor.Synergis.Common.EntityOwnershipInfo> OwnerList { get; } = new List<Lantedor.Synergis.Common.EntityOwnershipInfo>();

@@ -206,6 +206,9 @@ namespace Lantedor.Platform.Reporting.SystemStatus.Providers
 
         /// <summary>The dispatcher of the thread the provider was made on (the page's), which its rows are changed on.</summary>
         protected System.Windows.Threading.Dispatcher Dispatcher { get; } = System.Windows.Threading.Dispatcher.CurrentDispatcher;
+
+        /// <summary>The views of the page's entity selector the provider's entities are chosen in (039's unit page).</summary>
+        public List<SystemStatusSelectorView> SystemStatusSelectorViews { get; } = new List<SystemStatusSelectorView>();
     }
 
     /// <summary>A provider whose entities sit in areas (the page lists them under the area the filter names).</summary>

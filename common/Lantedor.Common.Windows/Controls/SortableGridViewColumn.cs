@@ -54,5 +54,16 @@ namespace Lantedor.Windows.Controls
                 column.Width = 0;
             }
         }
+
+        // Named by 039's sortable tree list (the peripherals page): the width a dragged header keeps to, and the
+        // column the list is first sorted by.
+        public double MinWidth { get; set; }
+
+        public double MaxWidth { get; set; } = double.PositiveInfinity;
+
+        /// <summary>True for the column the list sorts by when it is first shown, in <see cref="DefaultSortDirection"/>.</summary>
+        public bool IsDefaultSortColumn { get; set; }
+
+        public System.ComponentModel.ListSortDirection DefaultSortDirection { get; set; }
     }
 }

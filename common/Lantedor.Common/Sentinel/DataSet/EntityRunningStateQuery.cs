@@ -1,4 +1,5 @@
 // Written from its callers in 049 (EntityBrowserLoggedOnUsersView).
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Lantedor.Synergis.Common.Enumerations;
@@ -21,12 +22,19 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
         }
 
         /// <summary>Gets the types of the entities searched.</summary>
-        public List<EntityType> EntityTypes { get; } = new List<EntityType>();
+        public Collection<EntityType> EntityTypes { get; set; } = new Collection<EntityType>();
 
         /// <summary>Gets or sets the running states searched.</summary>
         public Collection<RunningState> RunningStates { get; set; }
 
         /// <summary>Gets or sets the application types the applications are limited to; empty for all.</summary>
         public Collection<ApplicationType> ApplicationTypesFilter { get; set; }
+
+        // Set by 039's unit status page.
+        /// <summary>The entities searched (the units of an area or role); empty for any.</summary>
+        public Collection<Guid> IncludedEntities { get; set; } = new Collection<Guid>();
+
+        /// <summary>The most entities the Directory answers with.</summary>
+        public int MaxResultsCount { get; set; } = int.MaxValue;
     }
 }

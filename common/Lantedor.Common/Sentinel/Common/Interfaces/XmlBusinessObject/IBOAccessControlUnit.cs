@@ -67,5 +67,19 @@ namespace Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject
         // Read by 039's pages and actions.
         /// <summary>The unit's kind.</summary>
         Lantedor.Synergis.Common.Config.Enumerations.AccessControlUnitType AccessControlUnitType { get; }
+        /// <summary>Whether the unit reports its AC power, battery or enclosure in trouble; null when it does not watch it.</summary>
+        bool? AcFail { get; }
+        bool? BatteryFail { get; }
+        bool? HardwareTamper { get; }
+        bool IsFirmwareUpgradeInProgress { get; }
+        int FirmwareUpgradeProgressPercent { get; }
+        /// <summary>The unit's MAC address.</summary>
+        System.Net.NetworkInformation.PhysicalAddress PhysicalAddress { get; }
+        /// <summary>The devices of the unit itself, not of its interface modules.</summary>
+        IEnumerable<Guid> UnitOnlyDevices { get; }
+        /// <summary>Asks the unit's owner to restart the unit.</summary>
+        void Reboot();
+        /// <summary>Asks the unit's owner to restart the unit, in the event transaction given.</summary>
+        void ThrowResetAction(int eventTransaction);
     }
 }

@@ -190,7 +190,7 @@ namespace Lantedor.AccessControl.Module.Pages.SystemStatus.Providers
             // Add types that can be updated.
             foreach (EntityType type in EntityTypes)
             {
-                var filter = new Lantedor.Sentinel.Common.Config.AppFilter();
+                var filter = new AppFilter();
                 filter.InternalEntityTypeFilter.Add(type, ValidFlags.DoorsAndSubjectsFlag);
                 AppFilters.Add(filter);
             }

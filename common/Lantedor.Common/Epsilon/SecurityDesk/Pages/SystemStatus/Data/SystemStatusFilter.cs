@@ -18,5 +18,13 @@ namespace Lantedor.Epsilon.SecurityDesk.Pages.SystemStatus.Data
 
         /// <summary>True when the page offers its camera commands on the entities listed (the camera provider's).</summary>
         public bool IsSupportCamerasEnabled { get; set; }
+
+        // Set by 039's unit status page.
+        /// <summary>The entity types each view of the page's entity selector lists.</summary>
+        public System.Collections.Generic.Dictionary<SystemStatusSelectorView, Lantedor.Synergis.Common.Config.EntityTypeCollection> SelectorViewEntityTypes { get; } =
+            new System.Collections.Generic.Dictionary<SystemStatusSelectorView, Lantedor.Synergis.Common.Config.EntityTypeCollection>();
+
+        /// <summary>The view the entity selector shows.</summary>
+        public SystemStatusSelectorView SystemStatusSelectorView { get; set; }
     }
 }
