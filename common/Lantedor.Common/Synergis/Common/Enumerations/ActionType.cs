@@ -73,6 +73,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         UnsubscribeToCurrentTileContext,
         UpdateCurrentTileContextOnServerAdmin,
         PtzCommand,
+        /// <summary>An analog monitor's answer to a DisplayOnAnalogMonitor action.</summary>
+        DisplayOnAnalogMonitorResponse,
         // Named by 039's unit enroller: the enrolment action (EnrollUnitAction) that 037 carries out.
         EnrollUnitAction = DiscoverUnits,
     }
