@@ -1,15 +1,15 @@
+// Written from 039's callers (the unit status page's history, the cardholder creator's activity reports): the task id
+// of a report, read from its [Report] attribute.
 using System;
 
-// Written from its callers (039's cardholder creator and unit status provider): finds a report task's id from its
-// class, as its [Report] attribute gives it.
 namespace Lantedor.Synergis.Reporting
 {
     public static class ReportsProvider
     {
-        /// <summary>The task guid of the report class; empty when the class carries no [Report].</summary>
+        /// <summary>The task id of the report of that type; Guid.Empty when the type is not marked [Report].</summary>
         public static Guid GetReportGuid(Type reportType)
         {
-            var report = (ReportAttribute)Attribute.GetCustomAttribute(reportType, typeof(ReportAttribute), false);
+            var report = reportType == null ? null : (ReportAttribute)Attribute.GetCustomAttribute(reportType, typeof(ReportAttribute), true);
             return report == null ? Guid.Empty : report.TaskGuid;
         }
     }
