@@ -61,22 +61,22 @@ namespace Lantedor.Directory.StandIn
             Statistics = new Dictionary<int, UnitStatisticsEntry>();
         }
 
-        public IEnumerable<Guid> Doors { get; private set; }
-        public IEnumerable<Guid> Elevators { get; private set; }
-        public IEnumerable<Guid> InterfaceModules { get; private set; }
+        public IList<Guid> Doors { get; private set; }
+        public IList<Guid> Elevators { get; private set; }
+        public IList<Guid> InterfaceModules { get; private set; }
         public ReadOnlyCollection<IZoneLinkingMapping> ZoneLinkingMappings => new ReadOnlyCollection<IZoneLinkingMapping>(new List<IZoneLinkingMapping>());
         public Dictionary<int, UnitStatisticsEntry> Statistics { get; private set; }
 
         // What 040's reports read of a unit: the attributes of the unit's element.
-        public IEnumerable<Guid> Devices => (Attribute("Devices") ?? string.Empty).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Guid.Parse).ToList();
+        public IList<Guid> Devices => (Attribute("Devices") ?? string.Empty).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Guid.Parse).ToList();
         public int ExtensionType { get { int type; return int.TryParse(Attribute("ExtensionType"), out type) ? type : 0; } }
         public string SpecificExtensionXml { get { return Attribute("SpecificExtensionXml"); } set { Attributes["SpecificExtensionXml"] = value; } }
         public string GenericXml { get { return Attribute("GenericXml"); } set { Attributes["GenericXml"] = value; } }
         public string Manufacturer => Attribute("Manufacturer");
         public string Model => Attribute("Model");
-        public string FirmwareVersion => Attribute("FirmwareVersion");
-        public string IPAddress => Attribute("IPAddress");
-        public string SerialNumber => Attribute("SerialNumber") ?? string.Empty;
+        public string FirmwareVersion { get { return Attribute("FirmwareVersion"); } set { Attributes["FirmwareVersion"] = value; } }
+        public string IPAddress { get { return Attribute("IPAddress"); } set { Attributes["IPAddress"] = value; } }
+        public string SerialNumber { get { return Attribute("SerialNumber") ?? string.Empty; } set { Attributes["SerialNumber"] = value; } }
         public TimeZoneInfo TimeZone => TimeZoneInfo.Utc;
         public string Username => Attribute("Username");
         public System.Security.SecureString Password
@@ -89,6 +89,7 @@ namespace Lantedor.Directory.StandIn
                 foreach (char c in password) secure.AppendChar(c);
                 return secure;
             }
+            set { Attributes["Password"] = value == null ? null : new System.Net.NetworkCredential(string.Empty, value).Password; }
         }
 
         public void UpdateStats(int statistic, UnitStatisticsEntry entry)
@@ -105,6 +106,13 @@ namespace Lantedor.Directory.StandIn
             BeginEdit();
             return new EditScope(this);
         }
+
+        // What 039's unit swappers and unit browser item read: the Areas and Zones attributes, the interface modules and
+        // devices below the unit.
+        public IList<Guid> Areas => AttributeGuids("Areas");
+        public IList<Guid> Zones => AttributeGuids("Zones");
+        public bool PushRegisterValuesOnNextConnect { get; set; }
+        public IEnumerable<Guid> NetworkChildren => InterfaceModules.Concat(Devices);
 
         public void AddOwner(Lantedor.Synergis.Common.EntityOwnershipInfo owner) => OwnerList.Add(owner);
         public void RemoveOwnerOfType(ExternalSystemType type) => OwnerList.RemoveAll(o => o.Type == type);
@@ -156,6 +164,9 @@ namespace Lantedor.Directory.StandIn
             T value;
             return Enum.TryParse(Attribute(name), out value) ? value : default(T);
         }
+
+        public bool CanActivate => AccessStatus != AccessStatus.Active;
+        public bool CanDeactivate => AccessStatus == AccessStatus.Active;
     }
 
     public partial class BODoor : BOEntity, IBODoor

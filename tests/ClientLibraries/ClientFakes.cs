@@ -61,6 +61,8 @@ namespace Tests.ClientLibraries
         public int? LogicalID => null;
         public int SubType => 0;
         public bool IsReadOnly => false;
+        public bool IsImportedFromExternalSystem => false;
+        public bool IsDeletable => true;
     }
 
     class FakeArea : FakeEntity, IBOArea
@@ -236,6 +238,10 @@ namespace Tests.ClientLibraries
         public bool DoorRelockOnClose { get; set; }
         public bool MaskAccessWhenUnlockedBySchedule { get; set; }
         public bool MaskDoorOpenTooLongWhenUnlockedBySchedule { get; set; }
+        public Guid InterfaceModule { get; set; }
+        public List<Guid> Cameras { get; } = new List<Guid>();
+        public bool AddCardholder(Guid cardholder) => false;
+        public bool RemoveCardholder(Guid cardholder) => false;
     }
 
     class FakeUser : FakeEntity, IBOUser

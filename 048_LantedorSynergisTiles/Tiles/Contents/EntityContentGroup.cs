@@ -40,5 +40,11 @@ namespace Lantedor.Synergis.Tiles.Contents
                 Fields = new FieldsCollection();
             Fields.SetValue(name, value);
         }
+
+        /// <summary>The fields the group was built from, under the name 039's asset event content reads them by.</summary>
+        public FieldsCollection Data
+        {
+            get { return Fields; }
+        }
     }
 }

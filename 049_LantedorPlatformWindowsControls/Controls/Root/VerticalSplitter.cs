@@ -48,5 +48,25 @@ namespace Lantedor.Platform.Windows.Controls
             splitter.m_left.Content = splitter.LeftControl;
             splitter.m_right.Content = splitter.RightControl;
         }
+
+        public static readonly DependencyProperty IsCollapsedProperty =
+            DependencyProperty.Register(nameof(IsCollapsed), typeof(bool), typeof(VerticalSplitter), new PropertyMetadata(false, OnIsCollapsedChanged));
+
+        /// <summary>True while the left control and the splitter are hidden, the right control taking the whole width (039's management pages start with their search pane so).</summary>
+        public bool IsCollapsed
+        {
+            get { return (bool)GetValue(IsCollapsedProperty); }
+            set { SetValue(IsCollapsedProperty, value); }
+        }
+
+        private static void OnIsCollapsedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var splitter = (VerticalSplitter)d;
+            var grid = (Grid)splitter.Content;
+            var collapsed = (bool)e.NewValue;
+            splitter.m_left.Visibility = collapsed ? Visibility.Collapsed : Visibility.Visible;
+            grid.Children[1].Visibility = collapsed ? Visibility.Collapsed : Visibility.Visible;
+            grid.ColumnDefinitions[0].Width = collapsed ? new GridLength(0) : new GridLength(1, GridUnitType.Star);
+        }
     }
 }

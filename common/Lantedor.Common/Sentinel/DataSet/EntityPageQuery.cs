@@ -31,7 +31,16 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
         public EntityTypeCollection EntityTypes { get { return m_entityTypes; } }
 
         /// <summary>The entities searched; empty for any entity.</summary>
-        public List<Guid> EntityGuids { get { return m_entityGuids; } }
+        public List<Guid> EntityGuids
+        {
+            get { return m_entityGuids; }
+            set
+            {
+                m_entityGuids.Clear();
+                if (value != null)
+                    m_entityGuids.AddRange(value);
+            }
+        }
 
         /// <summary>The data groups loaded for the entities found.</summary>
         public ValidFlags ValidFlag { get; set; }

@@ -73,5 +73,7 @@ namespace Lantedor.Sentinel.DSProxy.BO
         public virtual int? LogicalID { get { return null; } }
         public virtual int SubType { get { return 0; } }
         public virtual bool IsReadOnly { get { return false; } }
+        public abstract bool IsImportedFromExternalSystem { get; }
+        public abstract bool IsDeletable { get; }
     }
 }

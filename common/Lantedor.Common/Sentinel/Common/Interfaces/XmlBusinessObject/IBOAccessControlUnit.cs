@@ -10,28 +10,28 @@ namespace Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject
     /// <summary>An access-control unit entity (a door controller) as its extension reads and updates it.</summary>
     public interface IBOAccessControlUnit : IBOEntity
     {
-        IEnumerable<Guid> Doors { get; }
+        IList<Guid> Doors { get; }
 
-        IEnumerable<Guid> Elevators { get; }
+        IList<Guid> Elevators { get; }
 
-        IEnumerable<Guid> InterfaceModules { get; }
+        IList<Guid> InterfaceModules { get; }
 
         ReadOnlyCollection<IZoneLinkingMapping> ZoneLinkingMappings { get; }
 
         // Read by 040's reports.
-        IEnumerable<Guid> Devices { get; }
+        IList<Guid> Devices { get; }
         /// <summary>The kind of extension that drives the unit.</summary>
         int ExtensionType { get; }
         /// <summary>The extension's own settings of the unit.</summary>
         string SpecificExtensionXml { get; set; }
         string Manufacturer { get; }
         string Model { get; }
-        string FirmwareVersion { get; }
-        string IPAddress { get; }
-        string SerialNumber { get; }
+        string FirmwareVersion { get; set; }
+        string IPAddress { get; set; }
+        string SerialNumber { get; set; }
         TimeZoneInfo TimeZone { get; }
         string Username { get; }
-        System.Security.SecureString Password { get; }
+        System.Security.SecureString Password { get; set; }
 
         /// <summary>Sets the unit's statistic of that number.</summary>
         void UpdateStats(int statistic, UnitStatisticsEntry entry);
@@ -47,5 +47,12 @@ namespace Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject
         // Read and swapped by 039's unit swappers.
         /// <summary>The unit's settings common to every extension, as XML.</summary>
         string GenericXml { get; set; }
+        // Read and written by 039's unit swappers (a unit already configured is no destination; the swap pushes the
+        // registers on the next connection) and its unit browser item.
+        IList<Guid> Areas { get; }
+        IList<Guid> Zones { get; }
+        bool PushRegisterValuesOnNextConnect { get; set; }
+        /// <summary>The entities below the unit in the network view (its interface modules and devices).</summary>
+        IEnumerable<Guid> NetworkChildren { get; }
     }
 }

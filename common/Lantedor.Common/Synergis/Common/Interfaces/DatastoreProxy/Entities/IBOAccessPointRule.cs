@@ -16,5 +16,10 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         List<Guid> AllCardholders { get; }
         /// <summary>The cardholders the rule applies to, groups expanded when asked.</summary>
         IEnumerable<Guid> GetAllCardholder(bool expandGroups);
+        // Written by 039's drill-downs.
+        /// <summary>Adds the cardholder (or group) to the rule; false when it was there already.</summary>
+        bool AddCardholder(Guid cardholder);
+        /// <summary>Removes the cardholder from the rule; false when it was not there.</summary>
+        bool RemoveCardholder(Guid cardholder);
     }
 }

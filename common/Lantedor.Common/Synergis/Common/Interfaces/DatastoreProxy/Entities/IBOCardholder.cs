@@ -38,5 +38,11 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 
         /// <summary>The permission level the cardholder's groups give it; null when they give none.</summary>
         int? GetParentAccessPermission();
+
+        // Read by 039's management pages.
+        /// <summary>True when the cardholder's status may be set to active (it is not active).</summary>
+        bool CanActivate { get; }
+        /// <summary>True when the cardholder's status may be set to inactive (it is active).</summary>
+        bool CanDeactivate { get; }
     }
 }

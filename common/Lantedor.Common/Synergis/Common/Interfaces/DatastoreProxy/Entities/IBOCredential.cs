@@ -17,5 +17,11 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         ExpirationMode ExpirationMode { get; set; }
         /// <summary>The credential's card data in its XML form (TCredentialUtils.GetXml).</summary>
         string XmlData { get; set; }
+
+        // Read by 039's credential management page.
+        /// <summary>True when the credential's status may be set to active (it is not active).</summary>
+        bool CanActivate { get; }
+        /// <summary>True when the credential's status may be set to inactive (it is active).</summary>
+        bool CanDeactivate { get; }
     }
 }

@@ -1,0 +1,23 @@
+// Members of the Directory's entities that the access-control client module's (039) management pages,
+// drill-downs, tile contents and wizards call: whether an entity came from another system and may be deleted, a
+// door seen as the access point group it is, what an access point group holds (its unit and interface module,
+// cameras and the cardholders of its default rule).
+using System;
+using System.Collections.Generic;
+
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
+{
+    public partial interface IBOEntity
+    {
+        /// <summary>True when an external system (a federated or synchronized directory) owns the entity.</summary>
+        bool IsImportedFromExternalSystem { get; }
+
+        /// <summary>True when the user may delete the entity (one another system owns is not).</summary>
+        bool IsDeletable { get; }
+    }
+
+    /// <summary>A door is the access point group of its two sides.</summary>
+    public partial interface IBODoor : IBOAccessPointGroup
+    {
+    }
+}
