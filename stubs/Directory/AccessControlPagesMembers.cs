@@ -1,6 +1,6 @@
 // The Directory stand-in's side of the members the access-control client module's (039) pages, drill-downs and
 // contents call: an entity is imported when an external system is its master owner, and deletable when it is not;
-// a door keeps its interface module, cameras and the cardholders of its default rule (its element's attributes,
+// a door keeps its cameras and the cardholders of its default rule (its element's attributes,
 // ids separated by spaces).
 using System;
 using System.Collections.Generic;
@@ -24,12 +24,6 @@ namespace Lantedor.Directory.StandIn
 
     public partial class BODoor
     {
-        public Guid InterfaceModule
-        {
-            get { return AttributeGuid("InterfaceModule"); }
-            set { Attributes["InterfaceModule"] = value.ToString(); }
-        }
-
         public List<Guid> Cameras => AttributeGuids("Cameras");
 
         public bool AddCardholder(Guid cardholder)

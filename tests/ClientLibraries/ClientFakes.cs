@@ -116,9 +116,9 @@ namespace Tests.ClientLibraries
     {
         public bool IsGhostCamera => false;
         public bool IsFederated => false;
-        public Lantedor.Media.StreamUsage FederationStreamUsage => Lantedor.Media.StreamUsage.Live;
+        public Lantedor.Synergis.Common.Enumerations.StreamUsage FederationStreamUsage => Lantedor.Synergis.Common.Enumerations.StreamUsage.Live;
         public Guid FederationUserId => Guid.Empty;
-        public Lantedor.VideoSurveillance.Common.CameraStreams GetStreams(Guid networkId, Lantedor.Media.StreamUsage usage) => new Lantedor.VideoSurveillance.Common.CameraStreams();
+        public Lantedor.VideoSurveillance.Common.CameraStreams GetStreams(Guid networkId, Lantedor.Synergis.Common.Enumerations.StreamUsage usage) => new Lantedor.VideoSurveillance.Common.CameraStreams();
         public FakeCamera() : base(EntityType.Camera) { }
         public bool IsPtz => false;
         public bool IsMotionThresholdExceeded => false;
@@ -201,12 +201,17 @@ namespace Tests.ClientLibraries
         public Guid Area => Guid.Empty;
         public EntityType ParentAccessPointType => EntityType.Door;
         public int LogicalOrder { get; set; }
-        public DeviceState DeviceState => DeviceState.Normal;
+        public DeviceState DeviceState { get; set; } = DeviceState.Normal;
         public Guid Door => Guid.Empty;
         public Guid Elevator => Guid.Empty;
         public Guid Zone => Guid.Empty;
         public string XmlData { get; set; }
         public bool TwoManRuleEnabled { get; set; }
+        public List<Guid> UnlockingCoverages { get; set; } = new List<Guid>();
+        public List<Guid> UnlockingExceptionsCoverages { get; set; } = new List<Guid>();
+        public List<Guid> AccessPointRule { get; } = new List<Guid>();
+        public Guid InputAccessPoint { get; set; }
+        public Guid OutputAccessPoint { get; set; }
     }
 
     class FakeDoor : FakeEntity, IBODoor
@@ -242,6 +247,11 @@ namespace Tests.ClientLibraries
         public List<Guid> Cameras { get; } = new List<Guid>();
         public bool AddCardholder(Guid cardholder) => false;
         public bool RemoveCardholder(Guid cardholder) => false;
+        public List<Guid> Units => new List<Guid>();
+        public bool GetChildren(List<Guid> children) => true;
+        public List<Guid> UnlockingCoverages { get; set; } = new List<Guid>();
+        public List<Guid> UnlockingExceptionsCoverages { get; set; } = new List<Guid>();
+        public IEnumerable<IBODevice> Readers => new IBODevice[0];
     }
 
     class FakeUser : FakeEntity, IBOUser
@@ -262,6 +272,8 @@ namespace Tests.ClientLibraries
         public bool QueryUsingDeviceTimeZones => false;
         public string XmlData => null;
         public Guid LastSelectedCameraForSnapshot { get; set; }
+        public Guid LastSelectedCredentialFormat { get; set; }
+        public IDictionary<string, string> LastSelectedFieldValues { get; } = new Dictionary<string, string>();
         public byte GetSecurityLevelForCamera(Guid camera) => 0;
     }
 
@@ -401,6 +413,7 @@ namespace Tests.ClientLibraries
         public bool HasPrivileges(params Privilege[] privileges) => System.Linq.Enumerable.All(privileges, p => !Denied.Contains(p.Id));
         public event EventHandler<LoggedOffEventArgs> Disconnected;
         public void Disconnect() => Disconnected?.Invoke(this, new LoggedOffEventArgs());
+        public event EventHandler Closing { add { } remove { } }
         public HashSet<Guid> Denied = new HashSet<Guid>();
         public bool HasPrivilege(Guid privilege) => !Denied.Contains(privilege);
         public T Get<T>() where T : class => null;

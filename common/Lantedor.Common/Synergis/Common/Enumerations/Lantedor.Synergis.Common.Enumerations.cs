@@ -218,9 +218,15 @@ namespace Lantedor.Synergis.Common.Enumerations
         VirtualGroup,
         // Named by 037: the output behavior an output is triggered with (IBOOutputBehavior).
         OutputBehavior,
-        // Named by 039's drill-downs, wizards and unit swappers: Roles is the name one file gives to roles; the others are
-        // names only (their numbers are not in the checkout), numbered apart from the blocks above.
-        Roles = Role,
+        // Named by 039's area and zone pages (the folders and kinds their entity combos browse) and its cardholder
+        // search: types of their own.
+        SecurityDesk,
+        Function,
+        UnitFolder,
+        AccessManagerFolder,
+        VisitorGroup,
+        // Named by 039's drill-downs, wizards and unit swappers: names only (their numbers are not in the checkout),
+        // numbered apart from the blocks above.
         DoorInput = 2000,
         Holiday,
         Output,
@@ -229,6 +235,17 @@ namespace Lantedor.Synergis.Common.Enumerations
         CardholderReader,
         MacroRule,
         Tenant,
+        // Named by 039's entity browser items, I/O zone, area and search pages: other names of the types above.
+        CardholderType = Cardholder,
+        CardholderGroupType = CardholderGroup,
+        CredentialType = Credential,
+        DoorType = Door,
+        Rule = AccessRule,
+        EntityTypeIOUnit = AccessControlUnit,
+        EntityTypeIORole = Role,
+        Empty = None,
+        // Named by 039's drill-downs: Roles is the name one file gives to roles.
+        Roles = Role,
     }
 
     /// <summary>

@@ -16,7 +16,7 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
         new System.Windows.Media.ImageSource ImageSource { get; set; }
 
         /// <summary>Gets or sets the logical id of what the group shows.</summary>
-        new int LogicalId { get; set; }
+        new int? LogicalId { get; set; }
 
         /// <summary>Gets or sets whether the group is one of the tiles of an unpacked group.</summary>
         bool IsMemberOfUnpackedGroup { get; set; }
@@ -55,5 +55,11 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
 
         /// <summary>Raised when another content is shown.</summary>
         event System.EventHandler CurrentChanged;
+
+        /// <summary>True when the group's fields hold a value of this name (054's matrix commands: a sequence's id).</summary>
+        bool Contains(string name);
+
+        /// <summary>The value of the group's field of this name, or null.</summary>
+        object this[string name] { get; }
     }
 }

@@ -23,5 +23,15 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         bool CanActivate { get; }
         /// <summary>True when the credential's status may be set to inactive (it is active).</summary>
         bool CanDeactivate { get; }
+
+        // Read and written by 039's credential tabs, badge tab and card dialogs.
+        /// <summary>The badge template last printed or shown for the credential; empty for none.</summary>
+        Guid LastSelectedBadgeTemplate { get; set; }
+        /// <summary>The expiration's length in days, for a credential that expires a number of days after its first use.</summary>
+        int ExpirationDuration { get; set; }
+        /// <summary>True for a credential that an Active Directory synchronization created.</summary>
+        bool IsActiveDirectoryEntity { get; }
+        /// <summary>True when the credential's status is set here, not by the Active Directory it comes from.</summary>
+        bool ActiveDirectoryOverride { get; set; }
     }
 }
