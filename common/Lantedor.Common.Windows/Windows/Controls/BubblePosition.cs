@@ -20,6 +20,8 @@ namespace Lantedor.Windows.Controls
         East,
         Top,
         /// <summary>On the right, its top at the target's top (043's area widget).</summary>
-        RightTop
+        RightTop,
+        // Named by 039's card reader tray (a name only).
+        InsideTop,
     }
 }

@@ -45,5 +45,9 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
         /// <summary>Credential codes the cardholders' credentials match (SQL LIKE patterns), and their formats.</summary>
         public List<string> CredentialUniqueID { get; } = new List<string>();
         public List<Guid> CredentialFormatType { get; } = new List<Guid>();
+
+        // Written by 039's management pages: the searched full name (first and last names together).
+        public string FullName { get; set; }
+        public StringSearchMode FullNameSearchMode { get; set; }
     }
 }

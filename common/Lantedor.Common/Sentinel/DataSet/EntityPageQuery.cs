@@ -116,6 +116,9 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
 
         /// <summary>How a text value is matched.</summary>
         public StringSearchMode SearchMode { get; set; }
+
+        /// <summary>True when only the ids of the entities found are wanted (039's drill-downs).</summary>
+        public bool GuidsOnly { get; set; }
     }
 
     /// <summary>The states an entity must have off.</summary>

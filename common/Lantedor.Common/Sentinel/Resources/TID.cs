@@ -58,5 +58,20 @@ namespace Lantedor.Sentinel.Resources
                 }
             }
         }
+
+        // Named by 039's credential wizard (its texts are not in the checkout).
+        public const int MainFrame_NewCredentialCommand = 39001;
+        public const int _0NewCredential = 39002;
+        public const int CreationSummary_BasicInformation = 39003;
+        public const int Name = 39004;
+        public const int CreationSummary_Type = 39005;
+        public const int Partition = 39006;
+        public const int CreationSummary_AutomaticCreation = 39007;
+        public const int CreationSummary_AutomaticCtxDesc = 39008;
+        public const int Cardholder = 39009;
+        public const int Done = 39010;
+        public const int Error = 39011;
+        public const int NewCredentialDesc = 39012;
+        public const int CardFormatPassedMSG = 39013;
     }
 }

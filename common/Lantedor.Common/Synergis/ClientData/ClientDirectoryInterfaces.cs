@@ -70,6 +70,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         Administration = 16,
         /// <summary>Operating the entity (configuring it, moving it between partitions).</summary>
         Operate = 32,
+        // Named by 039's cardholder wizard: the right to add the entity to a partition (its own bit).
+        AddToPartition = 64,
     }
 }
 

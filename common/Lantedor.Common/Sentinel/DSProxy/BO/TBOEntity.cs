@@ -75,5 +75,11 @@ namespace Lantedor.Sentinel.DSProxy.BO
         public virtual bool IsReadOnly { get { return false; } }
         public abstract bool IsImportedFromExternalSystem { get; }
         public abstract bool IsDeletable { get; }
+        /// <summary>The entity's event-to-action of that id: its event type and sub type and its action; false when it has none.</summary>
+        public abstract bool GetEvent2Action(Guid uniqueId, out int eventType, out int eventSubType, out Lantedor.Synergis.Routables.Actions.Action action);
+        /// <summary>Replaces the event and action of the entity's event-to-action of that id.</summary>
+        public abstract void UpdateEvent2Action(Guid uniqueId, Lantedor.Synergis.Common.Config.EventTypeData eventType, Lantedor.Synergis.Routables.Actions.Action action);
+        /// <summary>Removes the entity's event-to-action of that id.</summary>
+        public abstract void RemoveEvent2Action(Guid uniqueId);
     }
 }

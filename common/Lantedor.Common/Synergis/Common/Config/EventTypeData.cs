@@ -19,6 +19,11 @@ namespace Lantedor.Synergis.Common.Config
         {
         }
 
+        /// <summary>The event type of that number and sub type, as an entity's event-to-actions keep them (039's unit swap).</summary>
+        public EventTypeData(int eventType, int subType) : this((EventType)eventType, subType)
+        {
+        }
+
         public EventTypeData(EventType eventType, int subType)
         {
             Type = (int)eventType;

@@ -25,5 +25,9 @@ namespace Lantedor.Synergis.Common.Enumerations
         Both2,
         // Named by 039's area door list: the side a door is entered by.
         Entrance = In,
+        // Named by 039's door content builder and access rule drill-down.
+        EntrySide = Entry,
+        ExitSide = Exit,
+        Enter = Entry,
     }
 }

@@ -46,5 +46,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         None,
         RequestToCard,
         Valid,
+        // Named by 039's cardholder browser item: a cardholder in the normal state is active.
+        Normal = Active,
     }
 }

@@ -48,6 +48,9 @@ namespace Lantedor.Synergis.Common.Enumerations
         // the compiler's values.
         Strike = UnlockIntrusionDetection + 1,
         ElevatorPush1,
+        // Named by 039's elevator and door contents (names only).
+        ElevatorProxy = ElevatorPush1 + 1,
+        ElevatorExit,
     }
 
     /// <summary>Kinds of archiver roles (an ArchiverRole entity's sub type in entity queries).</summary>

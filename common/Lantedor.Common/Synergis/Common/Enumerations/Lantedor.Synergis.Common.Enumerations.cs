@@ -907,6 +907,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         AssetCheckedOut,
         AssetMissingFromSnibAlarm,
         AssetTamperAlarm,
+        // Named by 039's door content builder (a name only).
+        AccessEvent = 39001,
     }
 
     /// <summary>Lock held on a PTZ camera. Unlocked is the default: a camera nobody holds.</summary>

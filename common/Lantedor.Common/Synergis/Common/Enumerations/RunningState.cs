@@ -23,5 +23,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         Idle,
         None,
         NotActivated,
+        // Named by 039's door content: a door that is off is not running.
+        Off = NotRunning,
     }
 }

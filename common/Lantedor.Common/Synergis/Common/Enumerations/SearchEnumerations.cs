@@ -71,6 +71,11 @@ namespace Lantedor.Synergis.Common.Enumerations
         VertXBadging,
         // Named by 039's area page (an area federated from another system), pointed at the federation kind above.
         Security = SecurityCenterFederation,
+        // Named by 039's contents and drill-downs: Omnicast is the name one file gives to the federation of that kind;
+        // the others are names only (their numbers are not in the checkout).
+        Omnicast = OmnicastFederation,
+        Vsdk = VertXBadging + 1,
+        VISOnIP,
     }
 
     /// <summary>Kinds of devices of a unit.</summary>
@@ -125,5 +130,9 @@ namespace Lantedor.Synergis.Common.Enumerations
         // Named by 040 (the report tasks' sharing filters).
         Shared = 1 << 4,
         SharedOverride = 1 << 5,
+        // Named by 039's drill-downs (names only, each its own bit).
+        DoorBypassed = 1 << 6,
+        ReportError = 1 << 7,
+        Invalid = 1 << 8,
     }
 }
