@@ -62,6 +62,8 @@ namespace Tests.ClientLibraries
         public int? LogicalID => null;
         public int SubType => 0;
         public bool IsReadOnly => false;
+        public bool IsImportedFromExternalSystem => false;
+        public bool IsDeletable => true;
     }
 
     class FakeArea : FakeEntity, IBOArea
@@ -245,6 +247,9 @@ namespace Tests.ClientLibraries
         public bool MaskAccessWhenUnlockedBySchedule { get; set; }
         public bool MaskDoorOpenTooLongWhenUnlockedBySchedule { get; set; }
         public Guid InterfaceModule { get; set; }
+        public List<Guid> Cameras { get; } = new List<Guid>();
+        public bool AddCardholder(Guid cardholder) => false;
+        public bool RemoveCardholder(Guid cardholder) => false;
         public List<Guid> Units => new List<Guid>();
         public bool GetChildren(List<Guid> children) => true;
         public List<Guid> UnlockingCoverages { get; set; } = new List<Guid>();

@@ -82,6 +82,11 @@ namespace Lantedor.Synergis.Common.Enumerations
         Synper,
         GenericSynchronized,
         AccessControl,
+        // Named by 039's contents and drill-downs: names only (their numbers are not in the checkout).
+        Vsdk,
+        VISOnIP,
+        // Named by 039's contents: Omnicast is the name one file gives to the federation of that kind.
+        Omnicast = OmnicastFederation,
     }
 
     /// <summary>Kinds of devices of a unit.</summary>
@@ -138,5 +143,9 @@ namespace Lantedor.Synergis.Common.Enumerations
         SharedOverride = 1 << 5,
         // Named by 039 (the I/O zone page's unit selector): a flag of its own.
         Online = 1 << 6,
+        // Named by 039's drill-downs (names only, each its own bit).
+        DoorBypassed = 1 << 7,
+        ReportError = 1 << 8,
+        Invalid = 1 << 9,
     }
 }

@@ -1,0 +1,26 @@
+// Members of the Directory's entities that the access-control client module's (039) management pages,
+// drill-downs, tile contents and wizards call: whether an entity came from another system and may be deleted.
+using System;
+using System.Collections.Generic;
+
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
+{
+    public partial interface IBOEntity
+    {
+        /// <summary>True when an external system (a federated or synchronized directory) owns the entity.</summary>
+        bool IsImportedFromExternalSystem { get; }
+
+        /// <summary>True when the user may delete the entity (one another system owns is not).</summary>
+        bool IsDeletable { get; }
+    }
+
+    public partial interface IBODevice
+    {
+        // A reader's settings, as 039's reader configuration and the VertX to smart controller swap copy them.
+        Lantedor.Sentinel.Common.Config.Enumerations.DeviceReaderMode ReaderMode { get; set; }
+        /// <summary>The schedule during which a card and a keypad entry are both asked for.</summary>
+        Guid CardKeypadCoverage { get; set; }
+        /// <summary>The seconds allowed for the keypad entry after the card.</summary>
+        int CardKeypadTimeout { get; set; }
+    }
+}
