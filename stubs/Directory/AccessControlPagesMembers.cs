@@ -45,26 +45,4 @@ namespace Lantedor.Directory.StandIn
             return true;
         }
     }
-
-    public partial class BODevice
-    {
-        /// <summary>The ReaderMode attribute of the device's element (by name).</summary>
-        public Lantedor.Sentinel.Common.Config.Enumerations.DeviceReaderMode ReaderMode
-        {
-            get { Lantedor.Sentinel.Common.Config.Enumerations.DeviceReaderMode value; return Enum.TryParse(Attribute("ReaderMode"), out value) ? value : default(Lantedor.Sentinel.Common.Config.Enumerations.DeviceReaderMode); }
-            set { Attributes["ReaderMode"] = value.ToString(); }
-        }
-
-        public Guid CardKeypadCoverage
-        {
-            get { return AttributeGuid("CardKeypadCoverage"); }
-            set { Attributes["CardKeypadCoverage"] = value.ToString(); }
-        }
-
-        public int CardKeypadTimeout
-        {
-            get { int value; return int.TryParse(Attribute("CardKeypadTimeout"), out value) ? value : 0; }
-            set { Attributes["CardKeypadTimeout"] = value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
-        }
-    }
 }

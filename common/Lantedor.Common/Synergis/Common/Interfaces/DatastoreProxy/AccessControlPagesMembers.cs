@@ -13,14 +13,4 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// <summary>True when the user may delete the entity (one another system owns is not).</summary>
         bool IsDeletable { get; }
     }
-
-    public partial interface IBODevice
-    {
-        // A reader's settings, as 039's reader configuration and the VertX to smart controller swap copy them.
-        Lantedor.Sentinel.Common.Config.Enumerations.DeviceReaderMode ReaderMode { get; set; }
-        /// <summary>The schedule during which a card and a keypad entry are both asked for.</summary>
-        Guid CardKeypadCoverage { get; set; }
-        /// <summary>The seconds allowed for the keypad entry after the card.</summary>
-        int CardKeypadTimeout { get; set; }
-    }
 }
