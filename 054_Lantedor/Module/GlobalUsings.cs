@@ -18,7 +18,7 @@ global using StreamUsage = Lantedor.Synergis.Common.Enumerations.StreamUsage;
 global using ApplicationType = Lantedor.Synergis.Common.Enumerations.ApplicationType;
 // Types that stand in one namespace and that 054's method bodies use from files that do not import it.
 global using AddVideoUnitInfo = Lantedor.VideoSurveillance.UnitDiscovery.AddVideoUnitInfo;
-global using AppFilter = Lantedor.Synergis.Common.Interfaces.DatastoreProxy.AppFilter;
+global using AppFilter = Lantedor.Sentinel.Common.Config.AppFilter;
 global using AutoHideMode = Lantedor.Platform.Windows.Controls.Timeline.AutoHideMode;
 global using DigitalPtzCoordinates = Lantedor.Media.Video.Decoding.DigitalPtzCoordinates;
 global using G64xAuditMetadata = Lantedor.Synergis.Common.Interfaces.Reporting.Video.G64xAuditMetadata;
@@ -57,7 +57,7 @@ global using RecordingInitiator = Lantedor.Archiver.Entities.Entities.RecordingI
 global using NetworkOption = Lantedor.Platform.Interfaces.Options.NetworkOption;
 // The description of a logged activity, which the video content builder names from a file that imports 039's helper
 // namespace and not the one that declares it.
-global using DescriptionHelper = Lantedor.Synergis.Common.Interfaces.DescriptionHelper;
+global using DescriptionHelper = Lantedor.Directory.Proxy.Helpers.DescriptionHelper;
 // The entity manager's lookups by logical id, which the bookmark command calls from a file that names the entity types
 // in full and does not import their namespace.
 global using static Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.EntityManagerExtensions;

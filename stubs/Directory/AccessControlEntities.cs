@@ -61,22 +61,22 @@ namespace Lantedor.Directory.StandIn
             Statistics = new Dictionary<int, UnitStatisticsEntry>();
         }
 
-        public IEnumerable<Guid> Doors { get; private set; }
-        public IEnumerable<Guid> Elevators { get; private set; }
-        public IEnumerable<Guid> InterfaceModules { get; private set; }
+        public IList<Guid> Doors { get; private set; }
+        public IList<Guid> Elevators { get; private set; }
+        public IList<Guid> InterfaceModules { get; private set; }
         public ReadOnlyCollection<IZoneLinkingMapping> ZoneLinkingMappings => new ReadOnlyCollection<IZoneLinkingMapping>(new List<IZoneLinkingMapping>());
         public Dictionary<int, UnitStatisticsEntry> Statistics { get; private set; }
 
         // What 040's reports read of a unit: the attributes of the unit's element.
-        public IEnumerable<Guid> Devices => (Attribute("Devices") ?? string.Empty).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Guid.Parse).ToList();
+        public IList<Guid> Devices => (Attribute("Devices") ?? string.Empty).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Guid.Parse).ToList();
         public int ExtensionType { get { int type; return int.TryParse(Attribute("ExtensionType"), out type) ? type : 0; } }
         public string SpecificExtensionXml { get { return Attribute("SpecificExtensionXml"); } set { Attributes["SpecificExtensionXml"] = value; } }
         public string GenericXml { get { return Attribute("GenericXml"); } set { Attributes["GenericXml"] = value; } }
         public string Manufacturer => Attribute("Manufacturer");
         public string Model => Attribute("Model");
-        public string FirmwareVersion => Attribute("FirmwareVersion");
-        public string IPAddress => Attribute("IPAddress");
-        public string SerialNumber => Attribute("SerialNumber") ?? string.Empty;
+        public string FirmwareVersion { get { return Attribute("FirmwareVersion"); } set { Attributes["FirmwareVersion"] = value; } }
+        public string IPAddress { get { return Attribute("IPAddress"); } set { Attributes["IPAddress"] = value; } }
+        public string SerialNumber { get { return Attribute("SerialNumber") ?? string.Empty; } set { Attributes["SerialNumber"] = value; } }
         public TimeZoneInfo TimeZone => TimeZoneInfo.Utc;
         public string Username => Attribute("Username");
         public System.Security.SecureString Password
@@ -89,6 +89,7 @@ namespace Lantedor.Directory.StandIn
                 foreach (char c in password) secure.AppendChar(c);
                 return secure;
             }
+            set { Attributes["Password"] = value == null ? null : new System.Net.NetworkCredential(string.Empty, value).Password; }
         }
 
         public void UpdateStats(int statistic, UnitStatisticsEntry entry)
@@ -142,6 +143,30 @@ namespace Lantedor.Directory.StandIn
             Server.Send(new Lantedor.Synergis.Routables.Actions.TriggerOfflineSynchronizationAction { GuidPayload = EntityGuid, Recipient = EntityGuid });
         }
 
+        // The unit's troubles and firmware upgrade: the attributes of those names (AcFail, ... "true" or "false").
+        public bool? AcFail => NullableBool("AcFail");
+        public bool? BatteryFail => NullableBool("BatteryFail");
+        public bool? HardwareTamper => NullableBool("HardwareTamper");
+        public bool IsFirmwareUpgradeInProgress => NullableBool("IsFirmwareUpgradeInProgress") == true;
+        public int FirmwareUpgradeProgressPercent => int.TryParse(Attribute("FirmwareUpgradeProgressPercent"), out var percent) ? percent : 0;
+        /// <summary>The PhysicalAddress attribute (hexadecimal digits, dashes allowed); null when not set.</summary>
+        public System.Net.NetworkInformation.PhysicalAddress PhysicalAddress =>
+            Attribute("PhysicalAddress") == null ? null : System.Net.NetworkInformation.PhysicalAddress.Parse(Attribute("PhysicalAddress").Replace(":", "-").ToUpperInvariant());
+        /// <summary>The UnitOnlyDevices attribute (ids); none when not set.</summary>
+        public IEnumerable<Guid> UnitOnlyDevices => (Attribute("UnitOnlyDevices") ?? string.Empty).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Guid.Parse).ToList();
+
+        /// <summary>Sends the reset (ResetDevice) to the unit, which its Access Manager carries out.</summary>
+        public void Reboot()
+        {
+            var reset = Lantedor.Synergis.Routables.Actions.ActionBuilder.Build(ActionType.ResetDevice);
+            reset.Recipient = EntityGuid;
+            Server.Send(reset);
+        }
+
+        public void ThrowResetAction(int eventTransaction) => Reboot();
+
+        private bool? NullableBool(string name) => bool.TryParse(Attribute(name), out var value) ? value : (bool?)null;
+
         public bool Running => Attributes.TryGetValue("Running", out var running) && bool.Parse(running);
         /// <summary>The roles that own the unit, as edits set them.</summary>
         public List<Lantedor.Synergis.Common.EntityOwnershipInfo> OwnerList { get; } = new List<Lantedor.Synergis.Common.EntityOwnershipInfo>();
@@ -151,6 +176,13 @@ namespace Lantedor.Directory.StandIn
             BeginEdit();
             return new EditScope(this);
         }
+
+        // What 039's unit swappers and unit browser item read: the Areas and Zones attributes, the interface modules and
+        // devices below the unit.
+        public IList<Guid> Areas => AttributeGuids("Areas");
+        public IList<Guid> Zones => AttributeGuids("Zones");
+        public bool PushRegisterValuesOnNextConnect { get; set; }
+        public IEnumerable<Guid> NetworkChildren => InterfaceModules.Concat(Devices);
 
         public void AddOwner(Lantedor.Synergis.Common.EntityOwnershipInfo owner) => OwnerList.Add(owner);
         public void RemoveOwnerOfType(ExternalSystemType type) => OwnerList.RemoveAll(o => o.Type == type);
@@ -211,6 +243,9 @@ namespace Lantedor.Directory.StandIn
             T value;
             return Enum.TryParse(Attribute(name), out value) ? value : default(T);
         }
+
+        public bool CanActivate => AccessStatus != AccessStatus.Active;
+        public bool CanDeactivate => AccessStatus == AccessStatus.Active;
     }
 
     public partial class BODoor : BOEntity, IBODoor

@@ -26,6 +26,7 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
 using Lantedor.Synergis.Routables;
 using Lantedor.VideoSurveillance.Common;
+using AppFilter = Lantedor.Sentinel.Common.Config.AppFilter;
 
 namespace Lantedor.Directory.StandIn
 {
@@ -256,6 +257,9 @@ namespace Lantedor.Directory.StandIn
 
         /// <summary>The stand-in runs no server process, so no server's information service answers.</summary>
         public Lantedor.Synergis.Common.Interfaces.Services.IServerInformationService GetServerInformationService() => null;
+
+        /// <summary>The roles of the file whose Servers attribute lists this server.</summary>
+        public IList<Guid> Roles => Server.FindAll(EntityType.Role).OfType<BORole>().Where(role => role.RoleServers.ContainsKey(EntityGuid)).Select(role => role.EntityGuid).ToList();
     }
 
     /// <summary>A role of the file: its type (Type), servers (Servers), running state, and the SpecificXml and PrivateXml child elements.</summary>

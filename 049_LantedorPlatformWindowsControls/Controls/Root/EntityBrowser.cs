@@ -645,6 +645,10 @@ namespace Lantedor.Platform.Windows.Controls
 
         #endregion
 
+        /// <summary>The entity type 039's and 054's pickers name as the browser's default; kept only (what the browser does
+        /// with it is not in the checkout).</summary>
+        public EntityType DefaultEntityType { get; set; }
+
         /// <summary>Rebuilds the items (054's restore wizard); the presenter builds them on the caller's thread either way.</summary>
         public void Refresh(bool async)
         {

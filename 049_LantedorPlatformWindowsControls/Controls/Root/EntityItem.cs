@@ -113,6 +113,19 @@ namespace Lantedor.Platform.Windows.Controls
             UpdateIcon();
         }
 
+        /// <summary>True when the entity is not running (its running state in the Directory).</summary>
+        public bool IsOffline
+        {
+            get
+            {
+                var entity = Proxy != null && Proxy.EntityManager != null ? Proxy.EntityManager.GetEntity<IBOEntity>(m_guid) : null;
+                return entity != null && entity.RunningState == RunningState.NotRunning;
+            }
+        }
+
+        /// <summary>The entity from the Directory's cache; null when it is not found (039's lists leave such items out).</summary>
+        public IBOEntity Entity => Proxy != null && Proxy.EntityManager != null ? Proxy.EntityManager.GetEntity<IBOEntity>(Guid) : null;
+
         /// <summary>The Directory connection the item reads its entity from (054's peripheral items).</summary>
         protected IDatastoreProxy m_proxy
         {

@@ -31,7 +31,16 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
         public EntityTypeCollection EntityTypes { get { return m_entityTypes; } }
 
         /// <summary>The entities searched; empty for any entity.</summary>
-        public List<Guid> EntityGuids { get { return m_entityGuids; } }
+        public List<Guid> EntityGuids
+        {
+            get { return m_entityGuids; }
+            set
+            {
+                m_entityGuids.Clear();
+                if (value != null)
+                    m_entityGuids.AddRange(value);
+            }
+        }
 
         /// <summary>The data groups loaded for the entities found.</summary>
         public ValidFlags ValidFlag { get; set; }
@@ -81,6 +90,13 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
 
         /// <summary>True to find nothing for an empty searched text instead of every entity.</summary>
         public bool StrictResults { get; set; }
+
+        // Set by 039's entity browser (a count of the matches first, then the pages ordered by name).
+        /// <summary>True to ask the Directory for the number of matches only.</summary>
+        public bool CountOnly { get; set; }
+
+        /// <summary>The order of the entities found, by name.</summary>
+        public SortingOption NameOrder { get; set; }
     }
 
     /// <summary>A page query of applications, restricted to some kinds of applications.</summary>
@@ -107,6 +123,9 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
 
         /// <summary>How a text value is matched.</summary>
         public StringSearchMode SearchMode { get; set; }
+
+        /// <summary>True when only the ids of the entities found are wanted (039's drill-downs).</summary>
+        public bool GuidsOnly { get; set; }
     }
 
     /// <summary>The states an entity must have off.</summary>

@@ -9,6 +9,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         BeginsWith = 0,
         Contains,
         Exact,
+        // Named by 039 (its entity browser's search), pointed at the member above.
+        Substring = Contains,
     }
 
     /// <summary>The kind of system a role brings its entities from; a role's sub type in entity queries.</summary>
@@ -61,8 +63,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         SynPath,
         // Named by 039 (a door a plugin owns), pointed at the plugin kind above.
         GenericPlugin = Plugin,
-        // Named by 039.
-        Alpha,
+        // Named by 039 (after the plugin alias above: numbered on from the last member, not from the plugin kind).
+        Alpha = SynPath + 1,
         AutomaticControl,
         HIDVertX,
         Softwire,
@@ -71,6 +73,20 @@ namespace Lantedor.Synergis.Common.Enumerations
         VertXBadging,
         // Named by 039's area page (an area federated from another system), pointed at the federation kind above.
         Security = SecurityCenterFederation,
+        // Named by 039's door, elevator, badge and cardholder group tabs (the kinds of system whose synchronized
+        // entities they still show or keep read-only): distinct members only, the compiler's values.
+        Local = VertXBadging + 1,
+        Acm,
+        Directory,
+        Interlock,
+        Synper,
+        GenericSynchronized,
+        AccessControl,
+        // Named by 039's contents and drill-downs: names only (their numbers are not in the checkout).
+        Vsdk,
+        VISOnIP,
+        // Named by 039's contents: Omnicast is the name one file gives to the federation of that kind.
+        Omnicast = OmnicastFederation,
     }
 
     /// <summary>Kinds of devices of a unit.</summary>
@@ -125,5 +141,11 @@ namespace Lantedor.Synergis.Common.Enumerations
         // Named by 040 (the report tasks' sharing filters).
         Shared = 1 << 4,
         SharedOverride = 1 << 5,
+        // Named by 039 (the I/O zone page's unit selector): a flag of its own.
+        Online = 1 << 6,
+        // Named by 039's drill-downs (names only, each its own bit).
+        DoorBypassed = 1 << 7,
+        ReportError = 1 << 8,
+        Invalid = 1 << 9,
     }
 }

@@ -10,5 +10,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 
         /// <summary>The server's information service (054's restore wizard browses its folders); null when the server does not answer.</summary>
         Lantedor.Synergis.Common.Interfaces.Services.IServerInformationService GetServerInformationService();
+
+        /// <summary>The roles the server runs (054's initial configuration finds the main server's archiver).</summary>
+        IList<System.Guid> Roles { get; }
     }
 }
