@@ -1,16 +1,14 @@
-// Written from its caller in 054 (the PTZ action's camera picker lists cameras with these filters): the filters an
-// entity browser's types are listed with. Distinct bits; the numbers are not the product's.
-using System;
-
+// Written from its caller in 054 (the PTZ action's camera picker lists cameras with these, where the entity type
+// collection takes sub types): the sub types that filter an entity browser's entities. The numbers are not the
+// product's: two values no entity sub type here takes.
 namespace Lantedor.Synergis.Common.Enumerations
 {
-    [Flags]
-    public enum EntityFilters
+    public static class EntityFilters
     {
-        None = 0,
         /// <summary>The entities are filtered by the name typed in the browser's search box.</summary>
-        NameFilter = 1,
+        public const byte NameFilter = 254;
+
         /// <summary>The entities hidden from the user are left out.</summary>
-        HiddenFilter = 2,
+        public const byte HiddenFilter = 255;
     }
 }
