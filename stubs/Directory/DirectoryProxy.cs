@@ -52,6 +52,11 @@ namespace Lantedor.Directory.StandIn
         public bool IsLoggedOn { get; private set; }
         public Guid ApplicationGuid { get; } = Guid.NewGuid();
 
+        /// <summary>The Directory stand-in's id: one per proxy, as each proxy runs a Directory of its own.</summary>
+        public Guid DirectoryGuid { get; } = Guid.NewGuid();
+        /// <summary>The stand-in's connection has no application entity: it is named after the machine.</summary>
+        public string ApplicationName { get { return Environment.MachineName; } }
+
         /// <summary>The Directory stand-in keeps no file cache.</summary>
         public IFileCacheManager FileCacheManager { get { return null; } }
         public object SyncRoot { get; } = new object();

@@ -62,6 +62,8 @@ namespace Tests.ClientLibraries
         public int? LogicalID => null;
         public int SubType => 0;
         public bool IsReadOnly => false;
+        public bool IsImportedFromExternalSystem => false;
+        public bool IsDeletable => true;
     }
 
     class FakeArea : FakeEntity, IBOArea
@@ -179,6 +181,8 @@ namespace Tests.ClientLibraries
         public void StartPattern(int pattern) { }
         public void StartPresetTour(int presetTour) { }
         public void StopPresetTour() { }
+        public IEnumerable<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IEncoderCommandInfo> SupportedEncoderCommands => new Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IEncoderCommandInfo[0];
+        public void LaunchEncoderCommand(uint commandIdentifier) { }
     }
 
     class FakeAccessPoint : FakeEntity, IBOAccessPoint
@@ -243,6 +247,9 @@ namespace Tests.ClientLibraries
         public bool MaskAccessWhenUnlockedBySchedule { get; set; }
         public bool MaskDoorOpenTooLongWhenUnlockedBySchedule { get; set; }
         public Guid InterfaceModule { get; set; }
+        public List<Guid> Cameras { get; } = new List<Guid>();
+        public bool AddCardholder(Guid cardholder) => false;
+        public bool RemoveCardholder(Guid cardholder) => false;
         public List<Guid> Units => new List<Guid>();
         public bool GetChildren(List<Guid> children) => true;
         public List<Guid> UnlockingCoverages { get; set; } = new List<Guid>();
@@ -293,6 +300,7 @@ namespace Tests.ClientLibraries
         public IEnumerable<ICustomEvent> CustomEvents => new List<ICustomEvent>();
         public int GetLicenseItemUsage(TLicenseInfo.LicenseItem item) => -1;
         public int GetLicenseItemMaxUsage(TLicenseInfo.LicenseItem item) => -1;
+        public int MaxImageFileSizeInKB => 0;
     }
 
     class FakeProxy : IDatastoreProxy, IEntityManager, ISecurityManager
@@ -381,6 +389,8 @@ namespace Tests.ClientLibraries
         // The intrusion kit's entity manager (042): not used by the client libraries.
         public event EventHandler<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs.LogonFailedEventArgs> LogonFailed { add { } remove { } }
         public Guid ApplicationGuid => Guid.Empty;
+        public Guid DirectoryGuid => Guid.Empty;
+        public string ApplicationName => string.Empty;
         public IFileCacheManager FileCacheManager => null;
         public event EventHandler<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs.EntityAddedEventArgs> EntityAdded { add { } remove { } }
         public object SyncRoot => this;

@@ -123,6 +123,9 @@ namespace Lantedor.Platform.Windows.Controls
             }
         }
 
+        /// <summary>The entity from the Directory's cache; null when it is not found (039's lists leave such items out).</summary>
+        public IBOEntity Entity => Proxy != null && Proxy.EntityManager != null ? Proxy.EntityManager.GetEntity<IBOEntity>(Guid) : null;
+
         /// <summary>The Directory connection the item reads its entity from (054's peripheral items).</summary>
         protected IDatastoreProxy m_proxy
         {

@@ -9,8 +9,8 @@ namespace Lantedor.Sentinel.Common.Config.Define
         public static readonly ICollection<string> PlayableMediaExtensions = new HashSet<string> { ".g64", ".g64x" };
 
         /// <summary>
-        /// The application's help file in the culture: Help/&lt;culture&gt;/&lt;application&gt;.chm in the program's folder (the
-        /// help files are not in the checkout).
+        /// The help file of the application in the culture: "Help\{culture}\{application}.chm" beside the program (this
+        /// platform's own layout; the product's is not in the checkout).
         /// </summary>
         public static string RetrieveHelpFilePath(Lantedor.Synergis.Common.Enumerations.ApplicationType application, System.Globalization.CultureInfo culture)
         {

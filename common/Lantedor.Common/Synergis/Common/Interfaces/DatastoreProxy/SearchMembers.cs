@@ -82,6 +82,12 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         string EventName { get; }
         /// <summary>The event type the custom event is raised as.</summary>
         int EventID { get; }
+
+        // Read by 039's I/O zone tab (the custom events an I/O zone may raise, by their full name).
+        /// <summary>The kind of entity the event is raised on.</summary>
+        Lantedor.Synergis.Common.Enumerations.EntityType SupportedEntityType { get; }
+        /// <summary>The name the event is listed by (its name and the kind of entity it is raised on).</summary>
+        string FullEventName { get; }
     }
 }
 
@@ -189,6 +195,12 @@ namespace Lantedor.Directory.Proxy.Helpers
             {
                 proxy.EntityManager.ExecuteEntityQuery(query);
             }
+        }
+
+        /// <summary>Loads the data groups of one entity (054's tile loads a camera's owner).</summary>
+        public static void PrefetchEntitiesStandard(this IDatastoreProxy proxy, Guid entity, ValidFlags pref)
+        {
+            PrefetchEntitiesStandard(proxy, new[] { entity }, pref);
         }
     }
 }
