@@ -225,8 +225,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     {
         /// <summary>The archiver role the agent works for.</summary>
         Guid RoleId { get; }
-        /// <summary>The agent's drive groups, each serialized as XML.</summary>
-        List<string> DriveGroups { get; }
+        /// <summary>The agent's drive groups, each serialized as XML (054's initial configuration writes them).</summary>
+        List<string> DriveGroups { get; set; }
     }
 
     public partial interface IBORole

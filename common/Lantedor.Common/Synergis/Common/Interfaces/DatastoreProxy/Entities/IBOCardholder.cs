@@ -41,5 +41,10 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 
         /// <summary>True for a cardholder that an Active Directory synchronization created (039's picture tab lets its picture be changed).</summary>
         bool IsActiveDirectoryEntity { get; }
+        // Read by 039's management pages.
+        /// <summary>True when the cardholder's status may be set to active (it is not active).</summary>
+        bool CanActivate { get; }
+        /// <summary>True when the cardholder's status may be set to inactive (it is active).</summary>
+        bool CanDeactivate { get; }
     }
 }

@@ -18,6 +18,12 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// <summary>The credential's card data in its XML form (TCredentialUtils.GetXml).</summary>
         string XmlData { get; set; }
 
+        // Read by 039's credential management page.
+        /// <summary>True when the credential's status may be set to active (it is not active).</summary>
+        bool CanActivate { get; }
+        /// <summary>True when the credential's status may be set to inactive (it is active).</summary>
+        bool CanDeactivate { get; }
+
         // Read and written by 039's credential tabs, badge tab and card dialogs.
         /// <summary>The badge template last printed or shown for the credential; empty for none.</summary>
         Guid LastSelectedBadgeTemplate { get; set; }
