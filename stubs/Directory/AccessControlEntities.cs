@@ -206,6 +206,12 @@ namespace Lantedor.Directory.StandIn
         public bool IsActiveDirectoryEntity => string.Equals(Attribute("IsActiveDirectoryEntity"), "true", StringComparison.OrdinalIgnoreCase);
         public bool ActiveDirectoryOverride { get { return string.Equals(Attribute("ActiveDirectoryOverride"), "true", StringComparison.OrdinalIgnoreCase); } set { Attributes["ActiveDirectoryOverride"] = value ? "true" : "false"; } }
 
+        /// <summary>The pending card request is kept in the CredentialRequest attribute (its XML) until completed or cancelled.</summary>
+        public void RequestCredential(Lantedor.Synergis.Common.Interfaces.Credentials.CredentialRequest request) { Attributes["CredentialRequest"] = request.ToXml(); }
+        public Lantedor.Synergis.Common.Interfaces.Credentials.CredentialRequest GetCredentialRequest() { return Lantedor.Synergis.Common.Interfaces.Credentials.CredentialRequest.FromXml(Attribute("CredentialRequest")); }
+        public void CancelCredentialRequest() { Attributes.Remove("CredentialRequest"); }
+        public void CompleteCredentialRequest(Lantedor.Synergis.Common.Interfaces.Credentials.CredentialRequest request = null) { Attributes.Remove("CredentialRequest"); }
+
         private T EnumAttribute<T>(string name) where T : struct
         {
             T value;

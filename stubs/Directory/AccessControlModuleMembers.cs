@@ -137,6 +137,12 @@ namespace Lantedor.Directory.StandIn
         }
 
         public IEnumerable<Guid> AccessPoint => Server.FindAll(EntityType.AccessPoint).OfType<IBOAccessPoint>().Where(ap => ap.Device == EntityGuid).Select(ap => ap.EntityGuid);
+
+        /// <summary>The stand-in has no unit to send the state to: the device keeps it (IsDisabled).</summary>
+        public void SetDeviceState(bool isDisabled)
+        {
+            IsDisabled = isDisabled;
+        }
     }
 
     public partial class BOSystemConfiguration

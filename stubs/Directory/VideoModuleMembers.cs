@@ -211,6 +211,7 @@ namespace Lantedor.Directory.StandIn
         /// <summary>The access-control module's last manual credential entry (kept in memory).</summary>
         public Guid LastSelectedCredentialFormat { get; set; }
         public IDictionary<string, string> LastSelectedFieldValues { get; } = new Dictionary<string, string>();
+        public int LastSelectedTemporaryCardExpiration { get; set; }
 
         /// <summary>The user's own security level, whatever the camera.</summary>
         public byte GetSecurityLevelForCamera(Guid camera)

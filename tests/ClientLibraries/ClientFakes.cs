@@ -210,6 +210,7 @@ namespace Tests.ClientLibraries
         public List<Guid> AccessPointRule { get; } = new List<Guid>();
         public Guid InputAccessPoint { get; set; }
         public Guid OutputAccessPoint { get; set; }
+        public TimeZoneInfo TimeZone => null;
     }
 
     class FakeDoor : FakeEntity, IBODoor
@@ -269,6 +270,7 @@ namespace Tests.ClientLibraries
         public Guid LastSelectedCameraForSnapshot { get; set; }
         public Guid LastSelectedCredentialFormat { get; set; }
         public IDictionary<string, string> LastSelectedFieldValues { get; } = new Dictionary<string, string>();
+        public int LastSelectedTemporaryCardExpiration { get; set; }
         public byte GetSecurityLevelForCamera(Guid camera) => 0;
     }
 

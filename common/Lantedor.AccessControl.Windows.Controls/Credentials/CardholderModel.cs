@@ -45,7 +45,7 @@ namespace Lantedor.AccessControl.Windows.Controls.Credentials
 
         public DateTime ExpirationDate { get; set; }
 
-        public byte[] Picture { get; set; }
+        public System.Windows.Media.Imaging.BitmapSource Picture { get; set; }
 
         /// <summary>"Area (time)" of the area the cardholder last entered, from the areas' people counts; empty when none counts the cardholder (040's cardholder status report).</summary>
         public static string GetLastAccessInformation(IDatastoreProxy proxy, IBOCardholder cardholder)

@@ -57,6 +57,19 @@ namespace Lantedor.AccessControl.Windows.Controls.Credentials
             set { SetValue(SendEmailWhenReadyProperty, value); }
         }
 
+        /// <summary>The request as a credential keeps it.</summary>
+        public Lantedor.Synergis.Common.Interfaces.Credentials.CredentialRequest ToBusinessObject()
+        {
+            return new Lantedor.Synergis.Common.Interfaces.Credentials.CredentialRequest
+            {
+                Reason = Reason,
+                ActivationDate = ActivationDate,
+                ActivationPeriod = ActivationPeriod,
+                BadgeTemplate = SelectedBadge,
+                SendEmailWhenReady = SendEmailWhenReady,
+            };
+        }
+
         protected virtual void OnSelectedBadgeChanged()
         {
         }

@@ -9,6 +9,7 @@ using Lantedor.Synergis.Windows.Data;
 using Lantedor.Synergis.Windows.Data.Interfaces;
 using System.Collections.Generic;
 using Lantedor.Platform.Interfaces.Services.UnitEnrollment;
+using Lantedor.Platform.Interfaces.UnitDiscovery;
 using Lantedor.Workspace;
 using Lantedor.Workspace.Interfaces;
 

@@ -17,6 +17,13 @@ namespace Lantedor.Sentinel.Credentials
         {
         }
 
+        /// <summary>A credential of the format the user or the system settled on (039's card format selector), with the bits read, if any.</summary>
+        public TUndecodedWiegand(CardFormatDefinition format, byte[] rawData = null)
+            : this(rawData ?? new byte[0], (uint)format.Length)
+        {
+            FormatType = format.FormatID;
+        }
+
         public byte[] RawData { get; private set; }
 
         public uint BitLength { get; private set; }

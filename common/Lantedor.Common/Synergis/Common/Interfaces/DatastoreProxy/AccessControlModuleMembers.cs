@@ -59,6 +59,10 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         Lantedor.Sentinel.Common.Config.Enumerations.DeviceReaderType ReaderType { get; set; }
         /// <summary>The access points the device is the device of.</summary>
         System.Collections.Generic.IEnumerable<Guid> AccessPoint { get; }
+
+        // Called by 039's device editors.
+        /// <summary>Sends the device's enabled or disabled state to its unit.</summary>
+        void SetDeviceState(bool isDisabled);
     }
 
     public partial interface IBOArea
@@ -119,6 +123,10 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         Guid InputAccessPoint { get; set; }
         /// <summary>The output access point tied to this one (a floor's push button); empty for none.</summary>
         Guid OutputAccessPoint { get; set; }
+
+        // Read by 039's access diagnostics and authorized cardholder and location pages.
+        /// <summary>The time zone of the unit the access point is on; null when it is not known.</summary>
+        TimeZoneInfo TimeZone { get; }
     }
 
     public partial interface IBOSystemConfiguration
@@ -132,6 +140,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         // Kept for the user by 039's manual credential entry: the card format last entered and its fields' last values.
         Guid LastSelectedCredentialFormat { get; set; }
         System.Collections.Generic.IDictionary<string, string> LastSelectedFieldValues { get; }
+        /// <summary>The days of validity the user last gave a temporary card (039's assign temporary card dialog); 0 for none.</summary>
+        int LastSelectedTemporaryCardExpiration { get; set; }
     }
 
     public partial interface IBOServer

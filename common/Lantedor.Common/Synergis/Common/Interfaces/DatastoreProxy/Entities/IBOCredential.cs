@@ -27,5 +27,15 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         bool IsActiveDirectoryEntity { get; }
         /// <summary>True when the credential's status is set here, not by the Active Directory it comes from.</summary>
         bool ActiveDirectoryOverride { get; set; }
+
+        // Called by 039's card request dialogs.
+        /// <summary>Files a request for the credential's card to be printed; it stays pending until completed or cancelled.</summary>
+        void RequestCredential(Lantedor.Synergis.Common.Interfaces.Credentials.CredentialRequest request);
+        /// <summary>The pending request of the credential; null when it has none.</summary>
+        Lantedor.Synergis.Common.Interfaces.Credentials.CredentialRequest GetCredentialRequest();
+        /// <summary>Drops the pending request.</summary>
+        void CancelCredentialRequest();
+        /// <summary>Marks the credential's card as done: its pending request, or the one given (moved from another credential), is closed.</summary>
+        void CompleteCredentialRequest(Lantedor.Synergis.Common.Interfaces.Credentials.CredentialRequest request = null);
     }
 }
