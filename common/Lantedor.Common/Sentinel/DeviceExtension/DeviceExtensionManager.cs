@@ -72,6 +72,30 @@ namespace Lantedor.Sentinel.DeviceExtension
             return errorCode == 0 ? string.Empty : errorCode.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
 
+        // Called by 039's device helper, device editors and door pages.
+        /// <summary>The input the device's XML describes, as the extension of that type reads it; null when the type has
+        /// no extension here or the XML describes no input.</summary>
+        public IInput GetInput(int extensionType, string xmlData) => GetDevice<IInput>(extensionType, xmlData);
+
+        public IReader GetReader(int extensionType, string xmlData) => GetDevice<IReader>(extensionType, xmlData);
+
+        public IOutput GetOutput(int extensionType, string xmlData) => GetDevice<IOutput>(extensionType, xmlData);
+
+        private T GetDevice<T>(int extensionType, string xmlData) where T : class
+        {
+            var descriptor = GetDescriptor(extensionType);
+            if (descriptor == null || string.IsNullOrWhiteSpace(xmlData))
+                return null;
+            try
+            {
+                return descriptor.BuildDeviceFromXml(xmlData, typeof(T)) as T;
+            }
+            catch (Exception e) when (e is FormatException || e is ArgumentException || e is System.Xml.XmlException || e is OverflowException)
+            {
+                return null;
+            }
+        }
+
         public IManualEnrollmentControl GetManualEnrollmentControl(IDeviceExtensionDescriptor descriptor)
         {
             Func<IManualEnrollmentControl> create = null;

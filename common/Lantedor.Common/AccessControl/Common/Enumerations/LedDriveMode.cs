@@ -5,5 +5,7 @@ namespace Lantedor.AccessControl.Common.Enumerations
     {
         AnsiWiegand,
         SecureCustom,
+        // Named by 039's OSDP reader preset: a mode of its own.
+        custom,
     }
 }

@@ -214,7 +214,14 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension.Device
             var interfaceId = byte.Parse(parts[1], CultureInfo.InvariantCulture);
             var index = int.Parse(parts[2], CultureInfo.InvariantCulture);
             if (deviceType == typeof(IInput))
-                return new InputDescriptor(SerialNumber, interfaceId, index);
+            {
+                var input = new InputDescriptor(SerialNumber, interfaceId, index);
+                input.NormallyOpen = (bool?)root.Attribute("NormallyOpen") ?? false;
+                ESupervisedInput supervised;
+                if (Enum.TryParse((string)root.Attribute("Supervised"), out supervised))
+                    input.Supervised = supervised;
+                return input;
+            }
             if (deviceType == typeof(IOutput))
                 return new OutputDescriptor(SerialNumber, interfaceId, index);
             if (deviceType == typeof(IReader))

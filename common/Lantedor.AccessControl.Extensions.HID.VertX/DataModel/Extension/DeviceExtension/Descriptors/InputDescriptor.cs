@@ -16,5 +16,10 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension.Device
         public byte InterfaceID { get; private set; }
 
         public int Index { get; private set; }
+
+        /// <summary>As the device's XML gives it (its NormallyOpen attribute); false when it does not.</summary>
+        public bool NormallyOpen { get; set; }
+
+        public ESupervisedInput Supervised { get; set; }
     }
 }

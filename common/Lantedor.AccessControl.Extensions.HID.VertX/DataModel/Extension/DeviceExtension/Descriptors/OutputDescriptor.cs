@@ -16,5 +16,8 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension.Device
         public byte InterfaceID { get; private set; }
 
         public int Index { get; private set; }
+
+        /// <summary>A VertX output has no maker-specific settings: null unless set.</summary>
+        public string SpecificXmlInfo { get; set; }
     }
 }
