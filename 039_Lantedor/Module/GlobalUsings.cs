@@ -15,10 +15,12 @@ global using SwapUnitResult = Lantedor.Synergis.Routables.Actions.VideoManagemen
 global using DrillDownDescriptor = Lantedor.Epsilon.Common.Interfaces.Reporting.DrillDownDescriptor;
 global using EventUpdateData = Lantedor.Synergis.Routables.Events.EventUpdateData;
 global using CopyConfigProviderAttribute = Lantedor.Synergis.Windows.Data.CopyConfig.CopyConfigProviderAttribute;
-global using AppFilter = Lantedor.Synergis.Common.Interfaces.DatastoreProxy.AppFilter;
+global using AppFilter = Lantedor.Sentinel.Common.Config.AppFilter;
 global using TEventFilter = Lantedor.Synergis.Common.Interfaces.DatastoreProxy.TEventFilter;
 // The cardholder picture converter the management panes name without importing its namespace (050 declares it).
 global using CardholderRowToImageConverter = Lantedor.Synergis.Windows.Data.Converters.CardholderRowToImageConverter;
 // The unit kind its files name from Lantedor.Synergis.Common.Config.Enumerations (in full in some), where many also
 // import Lantedor.Sentinel.Common.Enumerations, which holds 040's list of the same name: the name is the first.
 global using AccessControlUnitType = Lantedor.Synergis.Common.Config.Enumerations.AccessControlUnitType;
+// The cardholder group loop check its cardholder configuration and identity tab name without importing its namespace.
+global using CardholderGroupParentHelper = Lantedor.Synergis.Common.CardholderGroupParentHelper;

@@ -17,6 +17,7 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
 using Lantedor.Synergis.Routables;
+using DescriptionHelper = Lantedor.Directory.Proxy.Helpers.DescriptionHelper;
 
 namespace Lantedor.Directory.StandIn
 {
@@ -53,6 +54,8 @@ namespace Lantedor.Directory.StandIn
 
         /// <summary>The Directory stand-in's id: one per proxy, as each proxy runs a Directory of its own.</summary>
         public Guid DirectoryGuid { get; } = Guid.NewGuid();
+        /// <summary>The stand-in's connection has no application entity: it is named after the machine.</summary>
+        public string ApplicationName { get { return Environment.MachineName; } }
 
         /// <summary>The Directory stand-in keeps no file cache.</summary>
         public IFileCacheManager FileCacheManager { get { return null; } }
@@ -79,6 +82,9 @@ namespace Lantedor.Directory.StandIn
         public IEventManager EventManager { get { return this; } }
         public ISecurityManager SecurityManager { get { return this; } }
         public IBOSystemConfiguration SystemConfiguration { get { return m_server.SystemConfiguration; } }
+
+        /// <summary>The file's first server: the stand-in runs the Directory on none, so the first listed is the main one.</summary>
+        public IBOServer MainServer { get { return m_server.FindAll(EntityType.Server).OfType<IBOServer>().FirstOrDefault(); } }
 
         /// <summary>Logs on as a user of the Directory file; false for an unknown user or a wrong password.</summary>
         public bool Logon(string userName, string password)

@@ -13,6 +13,7 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
 using Lantedor.Synergis.Common.XmlBusinessObjects.SystemConfig;
 using Lantedor.Workspace;
+using AppFilter = Lantedor.Sentinel.Common.Config.AppFilter;
 
 namespace Tests.ClientLibraries
 {
@@ -61,6 +62,8 @@ namespace Tests.ClientLibraries
         public int? LogicalID => null;
         public int SubType => 0;
         public bool IsReadOnly => false;
+        public bool IsImportedFromExternalSystem => false;
+        public bool IsDeletable => true;
     }
 
     class FakeArea : FakeEntity, IBOArea
@@ -244,6 +247,9 @@ namespace Tests.ClientLibraries
         public bool MaskAccessWhenUnlockedBySchedule { get; set; }
         public bool MaskDoorOpenTooLongWhenUnlockedBySchedule { get; set; }
         public Guid InterfaceModule { get; set; }
+        public List<Guid> Cameras { get; } = new List<Guid>();
+        public bool AddCardholder(Guid cardholder) => false;
+        public bool RemoveCardholder(Guid cardholder) => false;
         public List<Guid> Units => new List<Guid>();
         public bool GetChildren(List<Guid> children) => true;
         public List<Guid> UnlockingCoverages { get; set; } = new List<Guid>();
@@ -294,6 +300,7 @@ namespace Tests.ClientLibraries
         public IEnumerable<ICustomEvent> CustomEvents => new List<ICustomEvent>();
         public int GetLicenseItemUsage(TLicenseInfo.LicenseItem item) => -1;
         public int GetLicenseItemMaxUsage(TLicenseInfo.LicenseItem item) => -1;
+        public int MaxImageFileSizeInKB => 0;
     }
 
     class FakeProxy : IDatastoreProxy, IEntityManager, ISecurityManager
@@ -339,6 +346,7 @@ namespace Tests.ClientLibraries
         public event EventHandler<EntityRemovedEventArgs> EntityRemoved { add { } remove { } }
         public event EventHandler<EntityInvalidatedEventArgs> EntityInvalidated { add { } remove { } }
         public IBOSystemConfiguration SystemConfiguration => Configuration;
+        public IBOServer MainServer => null;
         public IBOUser CurrentUser => User;
         public T GetEntity<T>(Guid entityId) where T : class, IBOEntity => Entities.TryGetValue(entityId, out var e) ? e as T : null;
         public T GetSecureEntity<T>(Guid entityId, Guid userId) where T : class, IBOEntity => GetEntity<T>(entityId);
@@ -382,6 +390,7 @@ namespace Tests.ClientLibraries
         public event EventHandler<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs.LogonFailedEventArgs> LogonFailed { add { } remove { } }
         public Guid ApplicationGuid => Guid.Empty;
         public Guid DirectoryGuid => Guid.Empty;
+        public string ApplicationName => string.Empty;
         public IFileCacheManager FileCacheManager => null;
         public event EventHandler<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs.EntityAddedEventArgs> EntityAdded { add { } remove { } }
         public object SyncRoot => this;

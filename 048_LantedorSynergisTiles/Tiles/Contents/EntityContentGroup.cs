@@ -41,6 +41,12 @@ namespace Lantedor.Synergis.Tiles.Contents
             Fields.SetValue(name, value);
         }
 
+        /// <summary>The fields the group was built from, under the name 039's asset event content reads them by.</summary>
+        public FieldsCollection Data
+        {
+            get { return Fields; }
+        }
+
         /// <summary>True when the fields the group was built from (or given) hold a value of this name.</summary>
         public override bool Contains(string name)
         {

@@ -10,5 +10,9 @@ namespace Lantedor.AccessControl.Interfaces.Components
         int Priority { get; }
 
         void Encode(ICredential credential);
+
+        // Read by 039's encode action, which keeps the encoder last chosen in the workspace's options by it.
+        /// <summary>The encoder's id, the same from one session to the next.</summary>
+        string UniqueId { get; }
     }
 }

@@ -185,8 +185,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         EntityTypeDevice = Device,
         CardholderEntity = Cardholder,
         CredentialHolderGroup = CardholderGroup,
-        // Named by 054.
-        Agent = 1000,
+        // Named by 054; numbered from 1100, past the 037, 040 and 039 members above (from 1000 they took the same values).
+        Agent = 1100,
         AlarmInstance,
         All,
         ArchivedStream,
@@ -204,14 +204,16 @@ namespace Lantedor.Synergis.Common.Enumerations
         Folder,
         HybridCamera,
         MessageBoard,
-        Microphone,
-        Monitor,
+        // Microphone, SerialPort and Speaker are also sub types of a Directory's devices (054's hardware page names them
+        // as bytes): they take free values under 256, and the members after each keep their numbers.
+        Microphone = 215,
+        Monitor = 1119,
         PageConfigurationObject,
         RootFolder,
         SafetyArea,
-        SerialPort,
-        Speaker,
-        TransferGroup,
+        SerialPort = 216,
+        Speaker = 217,
+        TransferGroup = 1125,
         VideoCamSequenceObject,
         VideoStream,
         VirtualCamera,
@@ -246,6 +248,16 @@ namespace Lantedor.Synergis.Common.Enumerations
         Empty = None,
         // Named by 039's drill-downs: Roles is the name one file gives to roles.
         Roles = Role,
+        // Named by 039's door and elevator tabs, pointed at the types above: the units, devices, access points and
+        // roles they list or prefetch.
+        NetworkUnit = Unit,
+        DeviceList = Device,
+        AccessPointConfiguration = AccessPoint,
+        AccessControlRole = Role,
+        // Named by 039: the devices an interface module combo lists (its own key) and the entity of a kind not known
+        // yet that a query reads the type of: names only, numbered on from the block above.
+        InterfaceModuleOnUnit = Tenant + 1,
+        UserBase,
     }
 
     /// <summary>
@@ -729,6 +741,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         // Named by 054 (tailing turned on or off in the tiles).
         TailingOn,
         TailingOff,
+        // Named by 039 (an operator asked for a unit's offline synchronization).
+        AccessSynchronizationRequest,
     }
 
     /// <summary>Event types of the platform; NoEvent marks a trail entry that no event produced.</summary>
@@ -907,6 +921,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         AssetCheckedOut,
         AssetMissingFromSnibAlarm,
         AssetTamperAlarm,
+        // Named by 039's door content builder (a name only).
+        AccessEvent = 39001,
     }
 
     /// <summary>Lock held on a PTZ camera. Unlocked is the default: a camera nobody holds.</summary>

@@ -6,6 +6,7 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Workflows;
 using Lantedor.Synergis.Routables;
+using DescriptionHelper = Lantedor.Directory.Proxy.Helpers.DescriptionHelper;
 
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
 {
@@ -19,6 +20,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         IEntityManager EntityManager { get; }
         IEventManager EventManager { get; }
         ISecurityManager SecurityManager { get; }
+
+        /// <summary>The name of the application this connection logged on for (054's snapshot audit names its workstation so).</summary>
+        string ApplicationName { get; }
     }
 
     /// <summary>The proxy's cache of Directory entities.</summary>
@@ -28,6 +32,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         event EventHandler<EntityInvalidatedEventArgs> EntityInvalidated;
 
         IBOSystemConfiguration SystemConfiguration { get; }
+
+        /// <summary>The system's main server (the one the Directory runs on); null when none is known.</summary>
+        IBOServer MainServer { get; }
 
         /// <summary>The cached entity, or null.</summary>
         T GetEntity<T>(Guid entityId) where T : class, IBOEntity;

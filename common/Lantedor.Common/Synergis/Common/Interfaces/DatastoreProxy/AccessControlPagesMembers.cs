@@ -1,0 +1,16 @@
+// Members of the Directory's entities that the access-control client module's (039) management pages,
+// drill-downs, tile contents and wizards call: whether an entity came from another system and may be deleted.
+using System;
+using System.Collections.Generic;
+
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
+{
+    public partial interface IBOEntity
+    {
+        /// <summary>True when an external system (a federated or synchronized directory) owns the entity.</summary>
+        bool IsImportedFromExternalSystem { get; }
+
+        /// <summary>True when the user may delete the entity (one another system owns is not).</summary>
+        bool IsDeletable { get; }
+    }
+}
