@@ -6,5 +6,11 @@ namespace Lantedor.AccessControl.Interfaces.UnitDiscovery
     {
         /// <summary>The module this one hangs under; null for the top one.</summary>
         IInterfaceModuleConfiguration ParentInterfaceModule { get; set; }
+
+        // Read by 039's peripherals page (a module's parent: its entity and kind).
+        /// <summary>The module's entity; empty until it is created.</summary>
+        System.Guid EntityGuid { get; set; }
+
+        Lantedor.Synergis.Common.Config.Enumerations.AccessControlInterfaceType InterfaceType { get; set; }
     }
 }

@@ -28,6 +28,12 @@ namespace Lantedor.Synergis.Routables.Actions
                 return new Lantedor.Epsilon.Common.Interfaces.Routables.MatrixCommandAction { ActionType = actionType };
             }
 
+            // A task the Access Manager runs by its contract (039's support log actions build it by type).
+            if (actionType == ActionType.CustomTask)
+            {
+                return new AccessManager.AccessManagerCustomTask();
+            }
+
             // The enrolment a client asks a role for (039's enroller builds it by type).
             if (actionType == ActionType.DiscoverUnits)
             {
