@@ -1,7 +1,0 @@
-// Written from its callers in 054.
-namespace Lantedor.Sentinel.Common.XmlBusinessObjects.Coverage
-{
-    public class WeeklyCoverage
-    {
-    }
-}
