@@ -137,24 +137,6 @@ namespace Lantedor.Media.Export
             return frames;
         }
     }
-
-    /// <summary>The texts an export or a snapshot is tagged with: who made it, and a time in the camera's zone.</summary>
-    public static class ExportHelper
-    {
-        /// <summary>The user's name as an export's operator is shown; empty without a user.</summary>
-        public static string GetUserName(Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOUser user)
-        {
-            return user == null ? string.Empty : user.Name;
-        }
-
-        /// <summary>The UTC time in the camera's time zone (the machine's when the camera is unknown), as general date and time text.</summary>
-        public static string ConvertTimeToLocal(IDatastoreProxy proxy, DateTime utcTime, Guid camera)
-        {
-            var entity = proxy != null && camera != Guid.Empty ? proxy.EntityManager.GetEntity<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOCamera>(camera) : null;
-            var zone = entity != null && entity.TimeZone != null ? entity.TimeZone : TimeZoneInfo.Local;
-            return TimeZoneInfo.ConvertTimeFromUtc(DateTime.SpecifyKind(utcTime, DateTimeKind.Utc), zone).ToString("G");
-        }
-    }
 }
 
 namespace Lantedor.Media
