@@ -72,6 +72,30 @@ namespace Lantedor.Sentinel.DeviceExtension
             return errorCode == 0 ? string.Empty : errorCode.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
 
+        // Called by 039's device helper, device editors and door pages.
+        /// <summary>The input the device's XML describes, as the extension of that type reads it; null when the type has
+        /// no extension here or the XML describes no input.</summary>
+        public IInput GetInput(int extensionType, string xmlData) => GetDevice<IInput>(extensionType, xmlData);
+
+        public IReader GetReader(int extensionType, string xmlData) => GetDevice<IReader>(extensionType, xmlData);
+
+        public IOutput GetOutput(int extensionType, string xmlData) => GetDevice<IOutput>(extensionType, xmlData);
+
+        private T GetDevice<T>(int extensionType, string xmlData) where T : class
+        {
+            var descriptor = GetDescriptor(extensionType);
+            if (descriptor == null || string.IsNullOrWhiteSpace(xmlData))
+                return null;
+            try
+            {
+                return descriptor.BuildDeviceFromXml(xmlData, typeof(T)) as T;
+            }
+            catch (Exception e) when (e is FormatException || e is ArgumentException || e is System.Xml.XmlException || e is OverflowException)
+            {
+                return null;
+            }
+        }
+
         public IManualEnrollmentControl GetManualEnrollmentControl(IDeviceExtensionDescriptor descriptor)
         {
             Func<IManualEnrollmentControl> create = null;
@@ -79,6 +103,32 @@ namespace Lantedor.Sentinel.DeviceExtension
                 lock (m_manualEnrollmentControls)
                     m_manualEnrollmentControls.TryGetValue(descriptor.ExtensionType, out create);
             return create == null ? null : create();
+        }
+
+        // Written from 039's device editors and door commands: a device of a unit, read from the device's XML by the
+        // unit's extension.
+        /// <summary>The input the device XML describes; null when no extension has that type or the XML is empty.</summary>
+        public IInput GetInput(int extensionType, string xmlData)
+        {
+            return GetDevice(extensionType, xmlData, typeof(IInput)) as IInput;
+        }
+
+        /// <summary>The output the device XML describes; null when no extension has that type or the XML is empty.</summary>
+        public IOutput GetOutput(int extensionType, string xmlData)
+        {
+            return GetDevice(extensionType, xmlData, typeof(IOutput)) as IOutput;
+        }
+
+        /// <summary>The reader the device XML describes; null when no extension has that type or the XML is empty.</summary>
+        public IReader GetReader(int extensionType, string xmlData)
+        {
+            return GetDevice(extensionType, xmlData, typeof(IReader)) as IReader;
+        }
+
+        private IDeviceExtensionDevice GetDevice(int extensionType, string xmlData, Type deviceType)
+        {
+            var descriptor = GetDescriptor(extensionType);
+            return descriptor == null || string.IsNullOrEmpty(xmlData) ? null : descriptor.BuildDeviceFromXml(xmlData, deviceType);
         }
     }
 }
