@@ -21,5 +21,17 @@ namespace Lantedor
                 Marshal.ZeroFreeGlobalAllocUnicode(text);
             }
         }
+
+        /// <summary>The text as a read-only secure string (039's unit swap gives a unit the other's password); null for null.</summary>
+        public static SecureString ToSecureString(this string value)
+        {
+            if (value == null)
+                return null;
+            var secure = new SecureString();
+            foreach (char c in value)
+                secure.AppendChar(c);
+            secure.MakeReadOnly();
+            return secure;
+        }
     }
 }

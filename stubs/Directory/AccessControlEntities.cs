@@ -61,14 +61,14 @@ namespace Lantedor.Directory.StandIn
             Statistics = new Dictionary<int, UnitStatisticsEntry>();
         }
 
-        public IList<Guid> Doors { get; private set; }
-        public IList<Guid> Elevators { get; private set; }
-        public IList<Guid> InterfaceModules { get; private set; }
+        public List<Guid> Doors { get; private set; }
+        public List<Guid> Elevators { get; private set; }
+        public List<Guid> InterfaceModules { get; private set; }
         public ReadOnlyCollection<IZoneLinkingMapping> ZoneLinkingMappings => new ReadOnlyCollection<IZoneLinkingMapping>(new List<IZoneLinkingMapping>());
         public Dictionary<int, UnitStatisticsEntry> Statistics { get; private set; }
 
         // What 040's reports read of a unit: the attributes of the unit's element.
-        public IList<Guid> Devices => (Attribute("Devices") ?? string.Empty).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Guid.Parse).ToList();
+        public List<Guid> Devices => (Attribute("Devices") ?? string.Empty).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Guid.Parse).ToList();
         public int ExtensionType { get { int type; return int.TryParse(Attribute("ExtensionType"), out type) ? type : 0; } }
         public string SpecificExtensionXml { get { return Attribute("SpecificExtensionXml"); } set { Attributes["SpecificExtensionXml"] = value; } }
         public string GenericXml { get { return Attribute("GenericXml"); } set { Attributes["GenericXml"] = value; } }
@@ -179,8 +179,8 @@ namespace Lantedor.Directory.StandIn
 
         // What 039's unit swappers and unit browser item read: the Areas and Zones attributes, the interface modules and
         // devices below the unit.
-        public IList<Guid> Areas => AttributeGuids("Areas");
-        public IList<Guid> Zones => AttributeGuids("Zones");
+        public List<Guid> Areas => AttributeGuids("Areas");
+        public List<Guid> Zones => AttributeGuids("Zones");
         public bool PushRegisterValuesOnNextConnect { get; set; }
         public IEnumerable<Guid> NetworkChildren => InterfaceModules.Concat(Devices);
 
@@ -326,7 +326,7 @@ namespace Lantedor.Directory.StandIn
         public Guid PhysicalParent => Server.FindAll(EntityType.Unit).OfType<BOAccessControlUnit>().FirstOrDefault(u => u.Devices.Contains(EntityGuid))?.EntityGuid ?? Guid.Empty;
         public DeviceType DeviceType => Attribute("DeviceType") == null ? DeviceType.None : (DeviceType)Enum.Parse(typeof(DeviceType), Attribute("DeviceType"));
         public string XmlData { get { return Attribute("XmlData"); } set { Attributes["XmlData"] = value; } }
-        public string PhysicalName => Attribute("PhysicalName") ?? UniqueId;
+        public string PhysicalName { get { return Attribute("PhysicalName") ?? UniqueId; } set { Attributes["PhysicalName"] = value; } }
         public Guid InterfaceModule => AttributeGuid("InterfaceModule");
         public bool IsInput => DeviceType == DeviceType.Input;
         public bool IsOutput => DeviceType == DeviceType.Output;

@@ -24,7 +24,30 @@ namespace Lantedor.Directory.StandIn
 
     public partial class BODoor
     {
-        public List<Guid> Cameras => AttributeGuids("Cameras");
+        public List<Guid> Cameras
+        {
+            get { return AttributeGuids("Cameras"); }
+            set { Attributes["Cameras"] = string.Join(" ", value ?? new List<Guid>()); }
+        }
+
+        /// <summary>The door's children of that type (its access points); with recursive, their children of that type too.</summary>
+        public IEnumerable<Guid> GetChildren(EntityType type, bool recursive)
+        {
+            var found = new List<Guid>();
+            var pending = new Queue<Guid>(Children);
+            while (pending.Count > 0)
+            {
+                var child = Server.Find(pending.Dequeue());
+                if (child == null || found.Contains(child.EntityGuid))
+                    continue;
+                if (child.Type == type)
+                    found.Add(child.EntityGuid);
+                if (recursive)
+                    foreach (var grandChild in child.Children)
+                        pending.Enqueue(grandChild);
+            }
+            return found;
+        }
 
         public bool AddCardholder(Guid cardholder)
         {
@@ -43,6 +66,22 @@ namespace Lantedor.Directory.StandIn
                 return false;
             Attributes["Cardholders"] = string.Join(" ", cardholders);
             return true;
+        }
+    }
+
+    public partial class BOEntity
+    {
+        /// <summary>The entity's partitions; with recursive, the partitions that hold them too (their own partitions, up the tree).</summary>
+        public IEnumerable<Guid> GetPartitions(bool recursive)
+        {
+            var partitions = new List<Guid>(Partitions);
+            for (int i = 0; recursive && i < partitions.Count; i++)
+            {
+                var partition = Server.Find(partitions[i]);
+                if (partition != null)
+                    partitions.AddRange(partition.Partitions.Where(p => !partitions.Contains(p)));
+            }
+            return partitions;
         }
     }
 }

@@ -64,6 +64,7 @@ namespace Tests.ClientLibraries
         public bool IsReadOnly => false;
         public bool IsImportedFromExternalSystem => false;
         public bool IsDeletable => true;
+        public IEnumerable<Guid> GetPartitions(bool recursive) => Partitions;
     }
 
     class FakeArea : FakeEntity, IBOArea
@@ -216,6 +217,7 @@ namespace Tests.ClientLibraries
         public Guid InputAccessPoint { get; set; }
         public Guid OutputAccessPoint { get; set; }
         public TimeZoneInfo TimeZone => null;
+        public void SetDeviceState(bool disabled) { }
     }
 
     class FakeDoor : FakeEntity, IBODoor
@@ -248,7 +250,8 @@ namespace Tests.ClientLibraries
         public bool MaskAccessWhenUnlockedBySchedule { get; set; }
         public bool MaskDoorOpenTooLongWhenUnlockedBySchedule { get; set; }
         public Guid InterfaceModule { get; set; }
-        public List<Guid> Cameras { get; } = new List<Guid>();
+        public List<Guid> Cameras { get; set; } = new List<Guid>();
+        public IEnumerable<Guid> GetChildren(EntityType type, bool recursive) => new Guid[0];
         public bool AddCardholder(Guid cardholder) => false;
         public bool RemoveCardholder(Guid cardholder) => false;
         public List<Guid> Units => new List<Guid>();

@@ -30,6 +30,9 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
         /// <summary>The entity types searched, each with the sub types it is restricted to.</summary>
         public EntityTypeCollection EntityTypes { get { return m_entityTypes; } }
 
+        /// <summary>True when only the ids of the entities found are wanted (039's drill-downs).</summary>
+        public bool GuidsOnly { get; set; }
+
         /// <summary>The entities searched; empty for any entity.</summary>
         public List<Guid> EntityGuids
         {
@@ -123,9 +126,6 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
 
         /// <summary>How a text value is matched.</summary>
         public StringSearchMode SearchMode { get; set; }
-
-        /// <summary>True when only the ids of the entities found are wanted (039's drill-downs).</summary>
-        public bool GuidsOnly { get; set; }
     }
 
     /// <summary>The states an entity must have off.</summary>

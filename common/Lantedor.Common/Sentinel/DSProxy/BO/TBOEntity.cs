@@ -81,5 +81,6 @@ namespace Lantedor.Sentinel.DSProxy.BO
         public abstract void UpdateEvent2Action(Guid uniqueId, Lantedor.Synergis.Common.Config.EventTypeData eventType, Lantedor.Synergis.Routables.Actions.Action action);
         /// <summary>Removes the entity's event-to-action of that id.</summary>
         public abstract void RemoveEvent2Action(Guid uniqueId);
+        public abstract IEnumerable<Guid> GetPartitions(bool recursive);
     }
 }

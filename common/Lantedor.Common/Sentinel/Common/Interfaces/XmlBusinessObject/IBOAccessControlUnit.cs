@@ -10,17 +10,17 @@ namespace Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject
     /// <summary>An access-control unit entity (a door controller) as its extension reads and updates it.</summary>
     public interface IBOAccessControlUnit : IBOEntity
     {
-        IList<Guid> Doors { get; }
+        List<Guid> Doors { get; }
 
-        IList<Guid> Elevators { get; }
+        List<Guid> Elevators { get; }
 
         // A list: 039's door hardware tab counts it.
-        IList<Guid> InterfaceModules { get; }
+        List<Guid> InterfaceModules { get; }
 
         ReadOnlyCollection<IZoneLinkingMapping> ZoneLinkingMappings { get; }
 
         // Read by 040's reports.
-        IList<Guid> Devices { get; }
+        List<Guid> Devices { get; }
         /// <summary>The kind of extension that drives the unit.</summary>
         int ExtensionType { get; }
         /// <summary>The extension's own settings of the unit.</summary>
@@ -50,8 +50,8 @@ namespace Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject
         string GenericXml { get; set; }
         // Read and written by 039's unit swappers (a unit already configured is no destination; the swap pushes the
         // registers on the next connection) and its unit browser item.
-        IList<Guid> Areas { get; }
-        IList<Guid> Zones { get; }
+        List<Guid> Areas { get; }
+        List<Guid> Zones { get; }
         bool PushRegisterValuesOnNextConnect { get; set; }
         /// <summary>The entities below the unit in the network view (its interface modules and devices).</summary>
         IEnumerable<Guid> NetworkChildren { get; }

@@ -13,4 +13,16 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// <summary>True when the user may delete the entity (one another system owns is not).</summary>
         bool IsDeletable { get; }
     }
+
+    public partial interface IBOEntity
+    {
+        /// <summary>The partitions the entity is in; with <paramref name="recursive"/>, those of the partitions above them too.</summary>
+        IEnumerable<Guid> GetPartitions(bool recursive);
+    }
+
+    public partial interface IBOAccessPoint
+    {
+        /// <summary>Shunts (disables) the access point's device, or ends the shunt (039's door and elevator contents).</summary>
+        void SetDeviceState(bool disabled);
+    }
 }

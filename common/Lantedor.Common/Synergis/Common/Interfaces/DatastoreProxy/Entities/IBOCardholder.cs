@@ -7,8 +7,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     public interface IBOCardholder : IBOEntity
     {
         // Read by 040's reports.
-        string FirstName { get; }
-        string LastName { get; }
+        string FirstName { get; set; }
+        string LastName { get; set; }
         string EmailAddress { get; }
         AccessStatus AccessStatus { get; set; }
         DateTime ActivationDate { get; set; }
@@ -46,5 +46,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         bool CanActivate { get; }
         /// <summary>True when the cardholder's status may be set to inactive (it is active).</summary>
         bool CanDeactivate { get; }
+        // Read by 039's drill-downs: the access rules and access point groups of the default rule of the entity and of the
+        // groups it is in, and whether one of them comes to it through a group.
+        void GetAllRelatedAPRulesAndAPGFromDefaultRule(ref List<Guid> rules);
+        bool IsAPRuleAPGroupInherited(Guid rule);
     }
 }

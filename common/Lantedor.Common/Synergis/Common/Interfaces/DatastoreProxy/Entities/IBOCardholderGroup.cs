@@ -28,5 +28,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         bool IsImportedFromExternalSystem { get; }
         /// <summary>True when a shared group's local settings override the shared ones (it may not be changed here then).</summary>
         bool SharedOverride { get; }
+        // Read by 039's drill-downs: the access rules and access point groups of the default rule of the entity and of the
+        // groups it is in, and whether one of them comes to it through a group.
+        void GetAllRelatedAPRulesAndAPGFromDefaultRule(ref List<Guid> rules);
+        bool IsAPRuleAPGroupInherited(Guid rule);
     }
 }

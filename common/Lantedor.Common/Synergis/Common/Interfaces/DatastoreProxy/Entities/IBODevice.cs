@@ -16,7 +16,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// <summary>The device as its unit's extension describes it.</summary>
         string XmlData { get; set; }
         // Read by 040's IO configuration report.
-        string PhysicalName { get; }
+        string PhysicalName { get; set; }
         Guid InterfaceModule { get; }
         // Read by 043's device items, dialogs and pages.
         bool IsInput { get; }

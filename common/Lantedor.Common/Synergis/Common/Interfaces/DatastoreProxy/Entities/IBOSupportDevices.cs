@@ -9,5 +9,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     {
         /// <summary>The unit's devices (inputs and outputs).</summary>
         IEnumerable<Guid> Devices { get; }
+        /// <summary>The devices on the unit itself, not on its interface modules (039's unit swap and door hardware tab).</summary>
+        IEnumerable<Guid> UnitOnlyDevices { get; }
     }
 }
