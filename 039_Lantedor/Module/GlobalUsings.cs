@@ -22,3 +22,5 @@ global using CardholderRowToImageConverter = Lantedor.Synergis.Windows.Data.Conv
 // The unit kind its files name from Lantedor.Synergis.Common.Config.Enumerations (in full in some), where many also
 // import Lantedor.Sentinel.Common.Enumerations, which holds 040's list of the same name: the name is the first.
 global using AccessControlUnitType = Lantedor.Synergis.Common.Config.Enumerations.AccessControlUnitType;
+// The cardholder group loop check its cardholder configuration and identity tab name without importing its namespace.
+global using CardholderGroupParentHelper = Lantedor.Synergis.Common.CardholderGroupParentHelper;

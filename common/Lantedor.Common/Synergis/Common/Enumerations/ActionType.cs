@@ -77,5 +77,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         DisplayOnAnalogMonitorResponse,
         // Named by 039's unit enroller: the enrolment action (EnrollUnitAction) that 037 carries out.
         EnrollUnitAction = DiscoverUnits,
+        // Named by 039's support log actions: the custom task (AccessManagerCustomTask) 037 runs by its contract.
+        AccessManagerCustomTask = CustomTask,
     }
 }
