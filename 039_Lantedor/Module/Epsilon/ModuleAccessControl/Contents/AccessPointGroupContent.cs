@@ -27,6 +27,12 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Contents
             protected set { EntityGuid = value; }
         }
 
+        /// <summary>The access point group, under the name of the event field it is read from (the elevator content builder checks that field by it).</summary>
+        public Guid AccessPointGroupGuid
+        {
+            get { return AccessPointGroup; }
+        }
+
         /// <summary>What an access point group's contents are dragged as.</summary>
         [XmlType(nameof(AccessPointGroupContent))]
         public class AccessPointGroupContentGroupSerializationDragDropData : TileContentGroupSerializationDragDropData
