@@ -26,5 +26,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         int ElevatorRelayTimeout { get; set; }
         /// <summary>True when a floor in free access is given through the relay's normal (unenergized) output.</summary>
         bool IsFreeAccessOnNormalOutput { get; set; }
+        /// <summary>The cameras attached to the elevator: the one list both its bases name (cameras it supports, cameras of the access point group).</summary>
+        new List<Guid> Cameras { get; set; }
     }
 }
