@@ -67,6 +67,10 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         Guid CardKeypadCoverage { get; set; }
         /// <summary>The seconds the reader waits for the PIN after the card.</summary>
         int CardKeypadTimeout { get; set; }
+
+        // Called by 039's device editors.
+        /// <summary>Sends the device's enabled or disabled state to its unit.</summary>
+        void SetDeviceState(bool isDisabled);
     }
 
     public partial interface IBOArea
@@ -127,6 +131,10 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         Guid InputAccessPoint { get; set; }
         /// <summary>The output access point tied to this one (a floor's push button); empty for none.</summary>
         Guid OutputAccessPoint { get; set; }
+
+        // Read by 039's access diagnostics and authorized cardholder and location pages.
+        /// <summary>The time zone of the unit the access point is on; null when it is not known.</summary>
+        TimeZoneInfo TimeZone { get; }
     }
 
     public partial interface IBOSystemConfiguration
@@ -143,6 +151,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         // Kept for the user by 039's manual credential entry: the card format last entered and its fields' last values.
         Guid LastSelectedCredentialFormat { get; set; }
         System.Collections.Generic.IDictionary<string, string> LastSelectedFieldValues { get; }
+        /// <summary>The days of validity the user last gave a temporary card (039's assign temporary card dialog); 0 for none.</summary>
+        int LastSelectedTemporaryCardExpiration { get; set; }
     }
 
     public partial interface IBOServer
