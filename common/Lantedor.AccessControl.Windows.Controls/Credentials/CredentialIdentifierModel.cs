@@ -14,7 +14,11 @@ namespace Lantedor.AccessControl.Windows.Controls.Credentials
         public CredentialIdentifierModel(CredentialEntry credentialEntry)
             : this(credentialEntry?.Credential)
         {
+            IsNew = credentialEntry == null || credentialEntry.IsNew;
         }
+
+        /// <summary>True when the identifier is not yet a credential of the system (an entry control read or typed it); false for an existing credential chosen.</summary>
+        public bool IsNew { get; } = true;
 
         /// <summary>The credential the identifier holds; null when none was read or typed.</summary>
         public ICredential CardData { get; }

@@ -18,7 +18,7 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
 
         /// <summary>The credential types, as numbers; 0 for any.</summary>
         public int CredentialType { get; set; }
-        public List<AccessStatus> AccessStatus { get; set; }
+        public List<AccessStatus> AccessStatus { get; set; } = new List<AccessStatus>();
         public DataRange<DateTime> ExpirationDate { get; set; }
 
         /// <summary>True for the credentials assigned to a cardholder, false for the others; null for both.</summary>
@@ -29,5 +29,8 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
         /// <summary>Credential codes matched (SQL LIKE patterns), and the formats they must be of.</summary>
         public List<string> UniqueID { get; } = new List<string>();
         public List<Guid> FormatType { get; } = new List<Guid>();
+
+        /// <summary>True when only the number of credentials found is wanted (039's card request count).</summary>
+        public bool CountOnly { get; set; }
     }
 }

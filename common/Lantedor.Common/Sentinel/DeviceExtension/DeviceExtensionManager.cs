@@ -104,31 +104,5 @@ namespace Lantedor.Sentinel.DeviceExtension
                     m_manualEnrollmentControls.TryGetValue(descriptor.ExtensionType, out create);
             return create == null ? null : create();
         }
-
-        // Written from 039's device editors and door commands: a device of a unit, read from the device's XML by the
-        // unit's extension.
-        /// <summary>The input the device XML describes; null when no extension has that type or the XML is empty.</summary>
-        public IInput GetInput(int extensionType, string xmlData)
-        {
-            return GetDevice(extensionType, xmlData, typeof(IInput)) as IInput;
-        }
-
-        /// <summary>The output the device XML describes; null when no extension has that type or the XML is empty.</summary>
-        public IOutput GetOutput(int extensionType, string xmlData)
-        {
-            return GetDevice(extensionType, xmlData, typeof(IOutput)) as IOutput;
-        }
-
-        /// <summary>The reader the device XML describes; null when no extension has that type or the XML is empty.</summary>
-        public IReader GetReader(int extensionType, string xmlData)
-        {
-            return GetDevice(extensionType, xmlData, typeof(IReader)) as IReader;
-        }
-
-        private IDeviceExtensionDevice GetDevice(int extensionType, string xmlData, Type deviceType)
-        {
-            var descriptor = GetDescriptor(extensionType);
-            return descriptor == null || string.IsNullOrEmpty(xmlData) ? null : descriptor.BuildDeviceFromXml(xmlData, deviceType);
-        }
     }
 }

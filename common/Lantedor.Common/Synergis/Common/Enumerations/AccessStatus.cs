@@ -48,5 +48,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         Valid,
         // Named by 039's cardholder browser item: a cardholder in the normal state is active.
         Normal = Active,
+        // Named by 039's credential service for the credentials whose card request is pending, pointed at that status.
+        Pending = Requested,
     }
 }

@@ -144,7 +144,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Controls.Badges
         {
             // Clearing first lets Initialize be called again without duplicating printers.
             m_badgePrinters.Clear();
-            ReadOnlyCollection<IComponent> badgePrinters = m_workspace.Components[Components.BadgePrinter];
+            ReadOnlyCollection<IComponent> badgePrinters = m_workspace.Components[Lantedor.Synergis.Common.Interfaces.Components.Components.BadgePrinter];
             if (badgePrinters != null && badgePrinters.Count > 0)
             {
                 //Get the badge printer selected last time

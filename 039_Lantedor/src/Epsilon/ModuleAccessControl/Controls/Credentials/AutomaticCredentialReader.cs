@@ -276,7 +276,7 @@ public class AutomaticCredentialReader : UserControl, ICredentialEntryControl, I
 		if (m_credentialReaders != null)
 		{
 			m_credentialReaders.Clear();
-			ReadOnlyCollection<Workspace.Components.IComponent> readOnlyCollection = m_workspace.Components[Components.CredentialReader];
+			ReadOnlyCollection<Lantedor.Workspace.Components.IComponent> readOnlyCollection = m_workspace.Components[Lantedor.Synergis.Common.Interfaces.Components.Components.CredentialReader];
 			if (readOnlyCollection != null)
 			{
 				foreach (ICredentialReader current in readOnlyCollection.OfType<ICredentialReader>().OrderBy((ICredentialReader c) => c.Priority))

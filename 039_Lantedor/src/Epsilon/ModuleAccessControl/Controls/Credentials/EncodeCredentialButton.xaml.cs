@@ -143,7 +143,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Controls.Credentials
         private void InitializeCredentialEncoders()
         {
             m_credentialEncoders.Clear();
-            var credentialEncoders = ((Lantedor.Workspace.IWorkspace)m_workspace).Components[Components.CredentialEncoder];
+            var credentialEncoders = ((Lantedor.Workspace.IWorkspace)m_workspace).Components[Lantedor.Synergis.Common.Interfaces.Components.Components.CredentialEncoder];
             if (credentialEncoders != null && credentialEncoders.Count > 0)
             {
                 // Guid.Empty is used when options are absent, so no encoder matches and the first

@@ -202,7 +202,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Controls.Credentials
         {
             // Assumes the workspace is the Lantedor.Workspace implementation; any other IWorkspace
             // throws InvalidCastException here.
-            var badgePrinters = ((Lantedor.Workspace.IWorkspace)m_workspace).Components[Components.BadgePrinter];
+            var badgePrinters = ((Lantedor.Workspace.IWorkspace)m_workspace).Components[Lantedor.Synergis.Common.Interfaces.Components.Components.BadgePrinter];
             if (badgePrinters == null)
             {
                 return;

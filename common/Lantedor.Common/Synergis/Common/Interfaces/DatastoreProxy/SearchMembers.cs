@@ -111,6 +111,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs
         public bool Success { get; set; } = true;
 
         public SystemError Error { get; set; }
+
+        /// <summary>The number of entities found (all a count-only query gives).</summary>
+        public int Count => Result == null ? 0 : Result.Count;
     }
 
     /// <summary>Raised with the query of a search before it is sent, so that it can still be changed.</summary>
