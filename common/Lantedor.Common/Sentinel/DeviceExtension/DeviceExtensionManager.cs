@@ -104,5 +104,6 @@ namespace Lantedor.Sentinel.DeviceExtension
                     m_manualEnrollmentControls.TryGetValue(descriptor.ExtensionType, out create);
             return create == null ? null : create();
         }
+
     }
 }
