@@ -170,6 +170,8 @@ namespace Lantedor.Platform.Windows.Controls
                 return;
             if (ExcludedEntities != null && ExcludedEntities.Contains(chosen))
                 return;
+            if (!AllowSharedEntities && chosen != Guid.Empty && m_workspace?.Proxy?.EntityManager?.GetEntity<IBOEntity>(chosen)?.Shared == true)
+                return;
             SelectedEntity = chosen;
             m_popup.IsOpen = false;
         }
@@ -204,6 +206,23 @@ namespace Lantedor.Platform.Windows.Controls
         {
             get { return m_extraTextTag; }
             set { m_extraTextTag = value ?? string.Empty; ShowSelection(); }
+        }
+
+        // Called by 039's cardholder creator, credential wizard and action controls.
+        /// <summary>Raised as the list drops down (the cardholder creator fills it again then).</summary>
+        public event EventHandler DropDownOpened
+        {
+            add { m_popup.Opened += value; }
+            remove { m_popup.Opened -= value; }
+        }
+
+        /// <summary>Gets or sets whether an entity shared with other systems may be chosen.</summary>
+        public bool AllowSharedEntities { get; set; } = true;
+
+        /// <summary>Lets the browser choose its view (partitions, tree or flat list) from the entity types it browses.</summary>
+        public void AutoDetermineMode()
+        {
+            m_browser.AutoDetermineMode();
         }
     }
 }

@@ -46,5 +46,13 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         bool CanActivate { get; }
         /// <summary>True when the cardholder's status may be set to inactive (it is active).</summary>
         bool CanDeactivate { get; }
+
+        // Called by 039's assign card dialog and authorized locations page.
+        /// <summary>Assigns the credential to the cardholder (written by the next update).</summary>
+        void AddCredential(Guid credential);
+        /// <summary>Takes the credential from the cardholder (written by the next update).</summary>
+        void RemoveCredential(Guid credential);
+        /// <summary>Adds to the list the access rules that apply to the cardholder, directly or through its groups.</summary>
+        void GetAllRelatedAccessPointRules(ref List<Guid> rules);
     }
 }
