@@ -24,3 +24,6 @@ global using CardholderRowToImageConverter = Lantedor.Synergis.Windows.Data.Conv
 global using AccessControlUnitType = Lantedor.Synergis.Common.Config.Enumerations.AccessControlUnitType;
 // The cardholder group loop check its cardholder configuration and identity tab name without importing its namespace.
 global using CardholderGroupParentHelper = Lantedor.Synergis.Common.CardholderGroupParentHelper;
+// The credential identifier model the assign card dialog names from the card identifier namespace: the one model of
+// the access-control controls library.
+global using CredentialIdentifierModel = Lantedor.AccessControl.Windows.Controls.Credentials.CredentialIdentifierModel;
