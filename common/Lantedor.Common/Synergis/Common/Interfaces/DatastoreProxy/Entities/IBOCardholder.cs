@@ -50,5 +50,13 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         // groups it is in, and whether one of them comes to it through a group.
         void GetAllRelatedAPRulesAndAPGFromDefaultRule(ref List<Guid> rules);
         bool IsAPRuleAPGroupInherited(Guid rule);
+
+        // Called by 039's assign card dialog and authorized locations page.
+        /// <summary>Assigns the credential to the cardholder (written by the next update).</summary>
+        void AddCredential(Guid credential);
+        /// <summary>Takes the credential from the cardholder (written by the next update).</summary>
+        void RemoveCredential(Guid credential);
+        /// <summary>Adds to the list the access rules that apply to the cardholder, directly or through its groups.</summary>
+        void GetAllRelatedAccessPointRules(ref List<Guid> rules);
     }
 }
