@@ -63,12 +63,12 @@ namespace Lantedor.Directory.StandIn
 
         public IList<Guid> Doors { get; private set; }
         public IList<Guid> Elevators { get; private set; }
-        public IList<Guid> InterfaceModules { get; private set; }
+        public List<Guid> InterfaceModules { get; private set; }
         public ReadOnlyCollection<IZoneLinkingMapping> ZoneLinkingMappings => new ReadOnlyCollection<IZoneLinkingMapping>(new List<IZoneLinkingMapping>());
         public Dictionary<int, UnitStatisticsEntry> Statistics { get; private set; }
 
         // What 040's reports read of a unit: the attributes of the unit's element.
-        public IList<Guid> Devices => (Attribute("Devices") ?? string.Empty).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Guid.Parse).ToList();
+        public List<Guid> Devices => (Attribute("Devices") ?? string.Empty).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Guid.Parse).ToList();
         public int ExtensionType { get { int type; return int.TryParse(Attribute("ExtensionType"), out type) ? type : 0; } }
         public string SpecificExtensionXml { get { return Attribute("SpecificExtensionXml"); } set { Attributes["SpecificExtensionXml"] = value; } }
         public string GenericXml { get { return Attribute("GenericXml"); } set { Attributes["GenericXml"] = value; } }
@@ -296,7 +296,7 @@ namespace Lantedor.Directory.StandIn
         public string UniqueId { get; set; }
 
         /// <summary>The stand-in's modules list no devices.</summary>
-        public IEnumerable<Guid> Devices => (Attribute("Devices") ?? string.Empty).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Guid.Parse).ToList();
+        public IList<Guid> Devices => (Attribute("Devices") ?? string.Empty).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Guid.Parse).ToList();
 
         public Lantedor.Synergis.Common.Config.Enumerations.AccessControlInterfaceType InterfaceType
         {
@@ -309,6 +309,11 @@ namespace Lantedor.Directory.StandIn
         public Guid ParentInterfaceModule { get { return AttributeGuid("ParentInterfaceModule"); } set { Attributes["ParentInterfaceModule"] = value.ToString(); } }
         /// <summary>The modules of the stand-in that name this one as their parent.</summary>
         public IList<Guid> ChildInterfaceModules => Server.FindAll(EntityType.InterfaceModule).OfType<BOInterfaceModule>().Where(m => m.ParentInterfaceModule == EntityGuid).Select(m => m.EntityGuid).ToList();
+        /// <summary>The owners added to the module.</summary>
+        public List<Lantedor.Synergis.Common.EntityOwnershipInfo> OwnerList { get; } = new List<Lantedor.Synergis.Common.EntityOwnershipInfo>();
+        public void AddOwner(Lantedor.Synergis.Common.EntityOwnershipInfo owner) => OwnerList.Add(owner);
+        public Lantedor.Synergis.Common.XmlBusinessObjects.InterfaceModule.IInterfaceModuleSpecificXml SpecificXmlObject { get; set; }
+        public string Status => Attribute("Status");
     }
 
     /// <summary>An input, output or reader of a unit (the unit that lists it in its Devices), as its element gives it.</summary>

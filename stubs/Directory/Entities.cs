@@ -140,6 +140,13 @@ namespace Lantedor.Directory.StandIn
             public ICollection<Guid> Roles { get { return MasterRole == Guid.Empty ? new List<Guid>() : new List<Guid> { MasterRole }; } }
             /// <summary>The master role is the only owner the file names.</summary>
             public bool HasOwnerOfType(ExternalSystemType type) { return Count > 0 && MasterRoleType == type; }
+            /// <summary>The master role, as the one owner.</summary>
+            public IEnumerator<Lantedor.Synergis.Common.EntityOwnershipInfo> GetEnumerator()
+            {
+                if (Count > 0)
+                    yield return new Lantedor.Synergis.Common.EntityOwnershipInfo(MasterRole, MasterRoleType, MasterApplication, true);
+            }
+            System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
         }
         public bool Shared { get { return false; } }
         public bool Synchronised { get { return false; } }

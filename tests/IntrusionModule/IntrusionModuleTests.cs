@@ -69,6 +69,8 @@ namespace Tests.IntrusionModule
         public Guid MasterExternalEntity => Guid.Empty;
         public ICollection<Guid> Roles => new List<Guid> { MasterRole };
         public bool HasOwnerOfType(ExternalSystemType type) => type == MasterRoleType;
+        public IEnumerator<Lantedor.Synergis.Common.EntityOwnershipInfo> GetEnumerator() { yield return new Lantedor.Synergis.Common.EntityOwnershipInfo(MasterRole, MasterRoleType, MasterApplication, true); }
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     // A Directory connection that keeps the actions sent through it.

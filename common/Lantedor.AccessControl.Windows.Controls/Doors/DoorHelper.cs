@@ -13,11 +13,11 @@ namespace Lantedor.AccessControl.Windows.Controls.Doors
         /// Asks the operator for an incident report on what was done to the entities: runs the workspace's report
         /// incident command with the event and the entities it is about.
         /// </summary>
-        public static void ForceUserToWriteIndicentReport(Lantedor.Workspace.IWorkspace workspace, EventType eventType, List<Guid> entities)
+        public static void ForceUserToWriteIndicentReport(Lantedor.Workspace.IWorkspace workspace, EventType eventType, IList<Guid> entities)
         {
             if (workspace == null || workspace.CommandManager == null)
                 return;
-            workspace.CommandManager.ExecuteCommand(WorkspaceCommands.ReportIncident, new KeyValuePair<EventType, List<Guid>>(eventType, entities));
+            workspace.CommandManager.ExecuteCommand(WorkspaceCommands.ReportIncident, new KeyValuePair<EventType, List<Guid>>(eventType, new List<Guid>(entities)));
         }
     }
 }

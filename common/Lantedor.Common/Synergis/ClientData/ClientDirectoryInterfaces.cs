@@ -159,7 +159,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         new string Name { get; set; }
     }
 
-    public interface IEntityOwners
+    /// <summary>The roles that own an entity; enumerated, one owner each (039's pages look for the master or a kind).</summary>
+    public interface IEntityOwners : IEnumerable<Lantedor.Synergis.Common.EntityOwnershipInfo>
     {
         Guid MasterRole { get; }
         /// <summary>The external system type of the master role (what kind of role owns the entity).</summary>

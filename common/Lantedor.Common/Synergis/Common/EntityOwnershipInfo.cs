@@ -25,5 +25,9 @@ namespace Lantedor.Synergis.Common
         public Guid RoleGuid { get; private set; }
         public ExternalSystemType Type { get; private set; }
         public Guid ApplicationGuid { get; private set; }
+
+        // The names 039's pages read the owner under.
+        public bool Master => IsMaster;
+        public ExternalSystemType RoleType => Type;
     }
 }

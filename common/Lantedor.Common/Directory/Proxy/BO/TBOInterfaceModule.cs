@@ -11,7 +11,7 @@ namespace Lantedor.Directory.Proxy.BO
     /// <summary>The directory proxy's business object of an interface module; the proxy makes the concrete ones.</summary>
     public abstract class TBOInterfaceModule : TBOEntity, IBOInterfaceModule
     {
-        public abstract IEnumerable<Guid> Devices { get; }
+        public abstract IList<Guid> Devices { get; }
 
         public abstract string UniqueId { get; }
 
@@ -30,5 +30,7 @@ namespace Lantedor.Directory.Proxy.BO
         public abstract Guid Unit { get; set; }
 
         public abstract IList<Guid> ChildInterfaceModules { get; }
+
+        public abstract string Status { get; }
     }
 }

@@ -14,13 +14,13 @@ namespace Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject
 
         IList<Guid> Elevators { get; }
 
-        // A list: 039's door hardware tab counts it.
-        IList<Guid> InterfaceModules { get; }
+        // Lists: 039's door hardware tab counts them, its peripherals page and unit swappers hold them as List<Guid>.
+        List<Guid> InterfaceModules { get; }
 
         ReadOnlyCollection<IZoneLinkingMapping> ZoneLinkingMappings { get; }
 
         // Read by 040's reports.
-        IList<Guid> Devices { get; }
+        List<Guid> Devices { get; }
         /// <summary>The kind of extension that drives the unit.</summary>
         int ExtensionType { get; }
         /// <summary>The extension's own settings of the unit.</summary>

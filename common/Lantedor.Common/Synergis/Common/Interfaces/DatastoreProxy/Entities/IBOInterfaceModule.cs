@@ -6,7 +6,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     public partial interface IBOInterfaceModule : IBOEntity
     {
         /// <summary>The devices (inputs, outputs, readers) of the module.</summary>
-        IEnumerable<Guid> Devices { get; }
+        IList<Guid> Devices { get; }
 
         string UniqueId { get; }
 
@@ -23,5 +23,11 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         Guid ParentInterfaceModule { get; set; }
         /// <summary>The modules that hang under this one.</summary>
         IList<Guid> ChildInterfaceModules { get; }
+        // Read and written by 039's peripherals page: the module takes its unit's master owner, its settings and its status.
+        void AddOwner(Lantedor.Synergis.Common.EntityOwnershipInfo owner);
+        /// <summary>The module's extension-specific settings; null for none.</summary>
+        Lantedor.Synergis.Common.XmlBusinessObjects.InterfaceModule.IInterfaceModuleSpecificXml SpecificXmlObject { get; set; }
+        /// <summary>The status the module last reported, as XML.</summary>
+        string Status { get; }
     }
 }
