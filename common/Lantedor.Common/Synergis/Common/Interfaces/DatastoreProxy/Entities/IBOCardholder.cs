@@ -7,8 +7,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     public interface IBOCardholder : IBOEntity
     {
         // Read by 040's reports.
-        string FirstName { get; }
-        string LastName { get; }
+        string FirstName { get; set; }
+        string LastName { get; set; }
         string EmailAddress { get; }
         AccessStatus AccessStatus { get; set; }
         DateTime ActivationDate { get; set; }
@@ -46,5 +46,17 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         bool CanActivate { get; }
         /// <summary>True when the cardholder's status may be set to inactive (it is active).</summary>
         bool CanDeactivate { get; }
+        // Read by 039's drill-downs: the access rules and access point groups of the default rule of the entity and of the
+        // groups it is in, and whether one of them comes to it through a group.
+        void GetAllRelatedAPRulesAndAPGFromDefaultRule(ref List<Guid> rules);
+        bool IsAPRuleAPGroupInherited(Guid rule);
+
+        // Called by 039's assign card dialog and authorized locations page.
+        /// <summary>Assigns the credential to the cardholder (written by the next update).</summary>
+        void AddCredential(Guid credential);
+        /// <summary>Takes the credential from the cardholder (written by the next update).</summary>
+        void RemoveCredential(Guid credential);
+        /// <summary>Adds to the list the access rules that apply to the cardholder, directly or through its groups.</summary>
+        void GetAllRelatedAccessPointRules(ref List<Guid> rules);
     }
 }
