@@ -423,7 +423,7 @@ namespace Lantedor.AccessControl.Module.UnitEnrollment
         {
             AddUnitInfo ret;
 
-            var unitInfo = addUnitInfo as Extensions.HID.VertX.DataModel.VertXInfo.VertXAddUnitInfo;
+            var unitInfo = addUnitInfo as Lantedor.AccessControl.Extensions.HID.VertX.DataModel.VertXInfo.VertXAddUnitInfo;
 
             // if it is not a VertX general unit
             if (unitInfo == null || string.IsNullOrEmpty(conf))
@@ -450,7 +450,7 @@ namespace Lantedor.AccessControl.Module.UnitEnrollment
                     }
                 }
 
-                ret = new Extensions.HID.VertX.DataModel.VertXInfo.VertXAddUnitInfo(unitInfo.UnitEndpoint, unitInfo.MacAddress, unitInfo.Username, unitInfo.Password, unitInfo.SharedSeed, unitInfo.TranslatedHostIP, isSecureMode);
+                ret = new Lantedor.AccessControl.Extensions.HID.VertX.DataModel.VertXInfo.VertXAddUnitInfo(unitInfo.UnitEndpoint, unitInfo.MacAddress, unitInfo.Username, unitInfo.Password, unitInfo.SharedSeed, unitInfo.TranslatedHostIP, isSecureMode);
             }
 
             return ret;

@@ -188,10 +188,14 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension.Device
         /// <summary>No picture ships with this extension.</summary>
         public System.Drawing.Image Image => null;
 
-        /// <summary>A unit of this extension at that address, on this descriptor's control port.</summary>
+        /// <summary>A unit of this extension at that address, on this descriptor's control port, with the account given and
+        /// this descriptor's seed, NAT host and secure mode (039's enroller adds the unit's secure mode from its settings).</summary>
         public Lantedor.Synergis.Routables.Actions.Unit.AddUnitInfo GetAddUnitInfo(IPAddress address, string username, string password)
         {
-            return new Lantedor.Synergis.Routables.Actions.Unit.AddUnitInfo { UnitType = ExtensionType, Address = address?.ToString(), Port = ControlPort };
+            if (address == null)
+                return new Lantedor.Synergis.Routables.Actions.Unit.AddUnitInfo { UnitType = ExtensionType, Port = ControlPort };
+            return new Lantedor.AccessControl.Extensions.HID.VertX.DataModel.VertXInfo.VertXAddUnitInfo(new IPEndPoint(address, ControlPort), PhysicalAddress, username, password,
+                SharedSeed, TranslatedHostAddress, SecureMode) { UnitType = ExtensionType };
         }
 
         /// <summary>The unit's address, control port and credentials as this descriptor holds them.</summary>

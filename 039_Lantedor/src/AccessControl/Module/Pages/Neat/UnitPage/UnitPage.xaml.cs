@@ -10,6 +10,7 @@ using System.Windows.Media.Animation;
 using Lantedor.Diagnostics;
 using Lantedor.Platform.Interfaces.Services;
 using Lantedor.Platform.Interfaces.UnitDiscovery;
+using Lantedor.Platform.UnitDiscovery;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Windows.Data.Interfaces;
