@@ -224,5 +224,30 @@ namespace Lantedor.Platform.Windows.Controls
         {
             m_browser.AutoDetermineMode();
         }
+
+        /// <summary>The loaded items of the drop-down list that show this entity (039's hardware pickers expand them).</summary>
+        public IList<BrowserItem> GetItem(Guid entityGuid)
+        {
+            return m_browser.GetItem(entityGuid);
+        }
+
+        /// <summary>The roles whose entities the list browses (039's door control limits it to access managers).</summary>
+        public List<Guid> RoleTypes => m_browser.RoleTypes;
+
+        /// <summary>Clears the choice (039's remove buttons); the selection events follow as for a user's choice.</summary>
+        public void ClearValue()
+        {
+            SelectedEntity = Guid.Empty;
+        }
+
+        /// <summary>Whether the chosen entity may be opened for configuration from the list (039's access rule dialog sets it);
+        /// kept only: the list offers no configure command in the checkout.</summary>
+        public bool CanConfigure { get; set; }
+
+        /// <summary>The workspace given to <see cref="Initialize"/> (039's camera control prefetches through its proxy).</summary>
+        public IWorkspace Workspace => m_workspace;
+
+        /// <summary>The Directory proxy of that workspace (039's interface module pickers look their entities up with it).</summary>
+        protected Lantedor.Synergis.Common.Interfaces.DatastoreProxy.IDatastoreProxy Proxy => m_workspace?.Proxy;
     }
 }

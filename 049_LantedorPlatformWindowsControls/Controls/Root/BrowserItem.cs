@@ -575,5 +575,14 @@ namespace Lantedor.Platform.Windows.Controls
         {
             UpdateIcon();
         }
+
+        /// <summary>The children as the tree shows them (039's elevator floors page walks them to expand a whole branch).</summary>
+        public System.ComponentModel.ICollectionView VisibleChildren => System.Windows.Data.CollectionViewSource.GetDefaultView(m_children);
+
+        /// <summary>Opens the item; its first expansion loads its children (039's interface module pickers).</summary>
+        public void BeginExpand()
+        {
+            IsExpanded = true;
+        }
     }
 }

@@ -654,5 +654,11 @@ namespace Lantedor.Platform.Windows.Controls
         {
             Refresh();
         }
+
+        /// <summary>The loaded items (expanded children included) that show this entity (039's hardware pickers expand them).</summary>
+        public IList<BrowserItem> GetItem(Guid entityGuid)
+        {
+            return AllBrowserItems(m_presenter.RootItems).Where(item => item.Guid == entityGuid).ToList();
+        }
     }
 }

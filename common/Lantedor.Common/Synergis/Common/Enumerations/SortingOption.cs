@@ -20,5 +20,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         Name = SortByEntityName,
         // Named by 039 (its entity browser lists entities by name, ascending).
         Ascending = SortAscending,
+        // Named by 039 (its camera control prefetches the chosen camera as the browser's name-sorted list holds it).
+        SortedList = SortByEntityName,
     }
 }

@@ -4,5 +4,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Services
 {
     public interface IPlatformService
     {
+        // Called by 039's door and elevator pages; 054's video module supplies the picker through IPlatformServiceSetup.
+        /// <summary>Lets the user choose a PTZ preset of the camera, the current one shown; null when the choice is dismissed.</summary>
+        int? SelectPreset(Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOCamera camera, int existingPreset);
     }
 }
