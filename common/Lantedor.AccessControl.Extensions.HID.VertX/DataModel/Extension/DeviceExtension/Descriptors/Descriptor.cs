@@ -238,5 +238,78 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension.Device
                     : Lantedor.Synergis.Common.XmlBusinessObjects.MiscAttributes.WiegandExtensionSubType.V1000);
             }
         }
+
+        // The input editor's reads and writes of board settings (039). The disabled marks and the V1000's
+        // local channel values are held on this descriptor while it is edited; XmlData does not carry them.
+        private readonly HashSet<Tuple<BoardType, int, ushort>> m_disabledInputs = new HashSet<Tuple<BoardType, int, ushort>>();
+        private readonly Dictionary<V1000LocalA2DAddress, byte[]> m_localA2DLimits = new Dictionary<V1000LocalA2DAddress, byte[]>();
+        private readonly Dictionary<V1000LocalA2DAddress, bool> m_localA2DDisabled = new Dictionary<V1000LocalA2DAddress, bool>();
+        private readonly Dictionary<V1000LocalA2DAddress, byte> m_localDebounce = new Dictionary<V1000LocalA2DAddress, byte>();
+
+        /// <summary>The EEPROM value wanted at that address of a board; false (with the reason) when none is set.</summary>
+        public bool TryGetEEPROMSetting(BoardType interfaceType, int interfaceId, ushort address, out ushort value, out string error)
+        {
+            value = 0;
+            error = null;
+            EEPROMInterface eeprom;
+            if (m_eeprom.TryGetValue(Tuple.Create(interfaceType, interfaceId), out eeprom) && eeprom.Settings.TryGetValue(address, out value))
+                return true;
+            error = string.Format(CultureInfo.InvariantCulture, "No EEPROM value is set at address {0} of {1} interface {2}.", address, interfaceType, interfaceId);
+            return false;
+        }
+
+        /// <summary>Sets the EEPROM value and whether the input it belongs to is disabled.</summary>
+        public void SetEEPROMSetting(BoardType interfaceType, int interfaceId, ushort address, ushort value, bool disabled)
+        {
+            SetEEPROMSetting(interfaceType, interfaceId, address, value);
+            if (disabled)
+                m_disabledInputs.Add(Tuple.Create(interfaceType, interfaceId, address));
+            else
+                m_disabledInputs.Remove(Tuple.Create(interfaceType, interfaceId, address));
+        }
+
+        /// <summary>Whether the setting at that address was written with its input disabled.</summary>
+        public bool GetDisabledInputs(BoardType interfaceType, int interfaceId, ushort address)
+        {
+            return m_disabledInputs.Contains(Tuple.Create(interfaceType, interfaceId, address));
+        }
+
+        /// <summary>The analog value last read at that address of a board; false (with the reason) when none was read.</summary>
+        public bool TryGetADValue(BoardType interfaceType, int interfaceId, int address, out ushort value, out string error)
+        {
+            var read = GetA2DValue(interfaceType, interfaceId, (ushort)address);
+            value = read ?? 0;
+            error = read.HasValue ? null : string.Format(CultureInfo.InvariantCulture, "No analog value was read at address {0} of {1} interface {2}.", address, interfaceType, interfaceId);
+            return read.HasValue;
+        }
+
+        public bool TryGetLocalA2DLimits(V1000LocalA2DAddress channel, out byte hrul, out byte hrll, out byte lrul, out byte lrll, out bool disabled)
+        {
+            byte[] limits;
+            var found = m_localA2DLimits.TryGetValue(channel, out limits);
+            limits = limits ?? new byte[4];
+            hrul = limits[0];
+            hrll = limits[1];
+            lrul = limits[2];
+            lrll = limits[3];
+            m_localA2DDisabled.TryGetValue(channel, out disabled);
+            return found;
+        }
+
+        public void SetLocalA2DLimits(V1000LocalA2DAddress channel, byte hrul, byte hrll, byte lrul, byte lrll, bool disabled)
+        {
+            m_localA2DLimits[channel] = new[] { hrul, hrll, lrul, lrll };
+            m_localA2DDisabled[channel] = disabled;
+        }
+
+        public bool TryGetLocalDebounce(V1000LocalA2DAddress channel, out byte debounce)
+        {
+            return m_localDebounce.TryGetValue(channel, out debounce);
+        }
+
+        public void SetLocalDebounce(V1000LocalA2DAddress channel, byte debounce)
+        {
+            m_localDebounce[channel] = debounce;
+        }
     }
 }
