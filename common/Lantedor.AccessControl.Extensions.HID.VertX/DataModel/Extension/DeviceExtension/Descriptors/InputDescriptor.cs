@@ -21,5 +21,8 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension.Device
         public bool NormallyOpen { get; set; }
 
         public ESupervisedInput Supervised { get; set; }
+
+        /// <summary>The input's index on its board, as 039's input editor names it.</summary>
+        public int InputID => Index;
     }
 }

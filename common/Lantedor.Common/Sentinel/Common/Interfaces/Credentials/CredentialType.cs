@@ -22,5 +22,7 @@ namespace Lantedor.Sentinel.Common.Interfaces.Credentials
         VisitorPin,
         Wiegand,
         Yabadge,
+        // Named by 039's cardholder creator (a badge printed on paper, which it does not print again as a card).
+        PaperBadge,
     }
 }
