@@ -95,6 +95,8 @@ namespace ClientHost
         /// <summary>Options extensions by name; modules add none here.</summary>
         public IOptionsExtension this[string name] { get { return null; } }
         T IWorkspaceOptions.Get<T>() { return null; }
+        /// <summary>The host registers no options extension, so there is nothing to store.</summary>
+        void IWorkspaceOptions.Save() { }
 
         /// <summary>Registers the workspace's own commands (WorkspaceCommands): each is run by the active page.</summary>
         public void RegisterPageCommands()

@@ -279,5 +279,11 @@ namespace Lantedor.Synergis.Windows.Data.Layouts
 
             public Action<IWorkspaceCommand, ExecuteCommandEventArgs> Executed { get; private set; }
         }
+
+        /// <summary>Creates the page's view now if it is not created yet (039's management pages do on activation).</summary>
+        protected void EnsureViewIsCreated()
+        {
+            var view = View;
+        }
     }
 }

@@ -34,5 +34,8 @@ namespace Lantedor.Workspace.Options
 
         /// <summary>Gets the extension of the given type (054's option pages and services), or null when no module registered it.</summary>
         T Get<T>() where T : class, IOptionsExtension;
+
+        /// <summary>Stores the settings of every extension for the current user (039's door content keeps an opt-out).</summary>
+        void Save();
     }
 }

@@ -11,6 +11,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Contents
     using Lantedor.Epsilon.Common.Interfaces.Serialization;
     using Lantedor.Epsilon.Common.Interfaces.Workspace;
     using Lantedor.Epsilon.ModuleAccessControl.Commands;
+    using Lantedor.Platform.Windows.Controls;
     using Lantedor.Sentinel.Common.Config.Define;
     using Lantedor.Sentinel.Common.Interfaces.Control;
     using Lantedor.Sentinel.Common.Interfaces.DeviceExtension;

@@ -268,7 +268,8 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Notifications
 			{
 				DisplayName = Credential.Name;
 				Status = Credential.AccessStatus;
-				ExpirationDate = Credential.ExpirationDate;
+				// A credential without an expiration shows the property's default value.
+				ExpirationDate = Credential.ExpirationDate ?? DateTime.MinValue;
 				PictureSource = ImageProvider.GetImageSource(Images.LargeImage.CardReaderTray);
 			}
 		}

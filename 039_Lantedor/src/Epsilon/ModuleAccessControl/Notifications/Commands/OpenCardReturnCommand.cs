@@ -13,6 +13,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Notifications.Commands
     using Lantedor.Sentinel.Resources;
     using Lantedor.Synergis.Common.Enumerations;
     using Lantedor.Windows.Controls;
+    using Images = Lantedor.Sentinel.Common.Enumerations.Images;
 
     /// <summary>
     /// Opens the return card dialog for a given cardholder and temporary credential; the base
@@ -48,7 +49,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Notifications.Commands
 
                     if (taskService != null && PageService != null)
                     {
-                        canExecute = PageService.CanExecuteTask(taskService.Guid);
+                        canExecute = PageService.CanExecuteTask(taskService.Id);
                     }
                 }
             }

@@ -59,5 +59,11 @@ namespace Lantedor.Platform.Windows.Controls.Notifications
         {
             VisibilityChanged?.Invoke(this, EventArgs.Empty);
         }
+
+        /// <summary>The workspace's Directory connection (039's card requests tray follows its entity changes); null before Initialize.</summary>
+        protected Lantedor.Synergis.Common.Interfaces.DatastoreProxy.IDatastoreProxy Proxy
+        {
+            get { return Workspace == null ? null : Workspace.Proxy; }
+        }
     }
 }
