@@ -2,6 +2,7 @@
 
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using System.Linq;
 using System.Windows;
 
 #endregion
@@ -73,7 +74,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Pages.People
             HasCountingEnabled = area.PeopleCountEnabled;
             // When counting is off, the shown count is forced to 0 and the area's stored value is
             // ignored.
-            Count = HasCountingEnabled ? area.PeopleCount.Count : 0;
+            Count = HasCountingEnabled ? area.PeopleCount.Count() : 0;
         }
 
         #endregion

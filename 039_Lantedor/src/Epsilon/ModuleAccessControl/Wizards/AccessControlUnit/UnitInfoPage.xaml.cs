@@ -19,6 +19,7 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Platform.Windows.Controls;
 using Lantedor.Platform.Windows.Controls.Wizards;
 using Lantedor.Platform.Windows.Controls.Wizards.Pages;
+using Define = Lantedor.Sentinel.Common.Config.Define;
 using IDeviceExtensionDescriptor = Lantedor.Sentinel.Common.Interfaces.DeviceExtension.IDeviceExtensionDescriptor;
 
 namespace Lantedor.Epsilon.ModuleAccessControl.Wizards.AccessControlUnit
