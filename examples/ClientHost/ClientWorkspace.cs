@@ -386,7 +386,7 @@ namespace ClientHost
         public event EventHandler<Lantedor.Workspace.Monitors.ActivePageChangedEventArgs> ActivePageChanged;
         public Window Window { get; private set; }
         public bool IsDirty { get; set; }
-        public IEnumerable<object> Pages { get { return m_pages; } }
+        public ICollection<object> Pages { get { return m_pages; } }
         public object ActivePage
         {
             get { return m_activePage; }

@@ -92,8 +92,8 @@ namespace Lantedor.Epsilon.Common.Interfaces.Workspace
         Window Window { get; }
         /// <summary>Gets or sets whether the monitor's layout (its tasks and their state) changed since it was saved.</summary>
         bool IsDirty { get; set; }
-        /// <summary>Gets the pages (tasks) open in the monitor.</summary>
-        IEnumerable<object> Pages { get; }
+        /// <summary>Gets the pages (tasks) open in the monitor; 039's alert commands add the page they open.</summary>
+        ICollection<object> Pages { get; }
         /// <summary>Gets or sets the page shown.</summary>
         object ActivePage { get; set; }
         /// <summary>True while the monitor opens its saved pages.</summary>
