@@ -44,5 +44,20 @@ namespace Lantedor.Platform.Windows.Controls
             if (e.Property == SelectedItemProperty || e.Property == SelectedValueProperty)
                 OfferTypeOf(e.NewValue);
         }
+
+        private Type m_enumeration;
+
+        /// <summary>Gets or sets the enumeration type whose every value is offered while no values are added (039's
+        /// synchronization schedule dialog).</summary>
+        public Type Enumeration
+        {
+            get { return m_enumeration; }
+            set
+            {
+                m_enumeration = value;
+                if (value != null && Enumerations.Count == 0)
+                    ItemsSource = Enum.GetValues(value);
+            }
+        }
     }
 }
