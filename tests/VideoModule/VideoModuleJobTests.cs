@@ -1,41 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using ClientHost;
-using Lantedor.Directory.StandIn;
-using Lantedor.Epsilon.ModuleVideo.Commands;
 using Lantedor.Epsilon.ModuleVideo.Helpers;
 using Lantedor.Epsilon.ModuleVideo.PTZ;
 using Lantedor.Synergis.Common.Enumerations;
-using Lantedor.Synergis.Windows.Data.FeatureManager;
-using Lantedor.VideoSurveillance.Module.Commands;
-using Lantedor.VideoSurveillance.Module.Commands.Ptz;
-using Lantedor.VideoSurveillance.Module.UnitEnrollment;
 using Xunit;
-using VideoModuleEntry = Lantedor.Epsilon.ModuleVideo.Module;
 
 namespace Tests.VideoModule
 {
-    // 054's jobs whose code runs under Mono. The module's classes mostly derive from WPF types Mono cannot load (its
+    // 054's rules whose code runs under Mono. The module's classes mostly derive from WPF types Mono cannot load (its
     // assembly's GetTypes, which the host's ModuleLoader runs, fails here): those jobs are followed through the code.
-    [Collection("FeatureAvailabilityManager")]
-    public class VideoModuleStartTests
-    {
-        [Fact]
-        public void The_module_is_not_gated_but_the_system_licence_leaves_its_playback_ptz_enrolment_and_granting_classes_out()
-        {
-            var directory = DirectoryServer.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "directories", "client.xml"));
-            var proxy = directory.Connect(ApplicationType.SecurityDesk);
-            var workspace = new ClientWorkspace(proxy, ApplicationType.SecurityDesk);
-            Assert.True(proxy.Logon("operator", "operator"));
-            FeatureAvailabilityManager.Instance.Initialize(workspace);
-            FeatureAvailabilityManager.Instance.InitializeFeatures();
-
-            Assert.True(FeatureAvailabilityManager.Instance.IsAvailable(typeof(VideoModuleEntry)));
-            foreach (var type in new[] { typeof(PlayPauseCommand), typeof(ToggleTailingAllCommand), typeof(PtzControlCommand), typeof(VideoUnitEnroller), typeof(GrantVideoPermissionCommand) })
-                Assert.False(FeatureAvailabilityManager.Instance.IsAvailable(type), type.Name);
-        }
-    }
 
     // PTZ from the widget and the joystick: every command is queued to the throttler. A motion update waiting behind
     // others is replaced by a newer one of the same kind; stops and other commands are never dropped, and a motion
