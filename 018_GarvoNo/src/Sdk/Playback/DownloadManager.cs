@@ -116,8 +116,7 @@ namespace GarvoNo.Sdk.Playback
 					if (m_tcpListener != null)
 						m_tcpListener.Stop();
 
-					if (m_fileStream != null)
-						m_fileStream.Dispose();
+					CloseFile();
 				}
 
 				m_isDisposed = true;
@@ -162,17 +161,15 @@ namespace GarvoNo.Sdk.Playback
 				finally
 				{
 					m_stopwatch.Stop();
+
+					// The file is closed before the download is said to be over, so Close and
+					// Dispose never close it at the same time, and before the completion event so
+					// handlers can open it.
+					CloseFile();
 					m_downloadInProgress.Set();
 				}
 
 				FireOnDebugInfo("DownloadManager {3} complete Start={0} End={1} File={2}", m_startTime.ToString("u"), m_endTime.ToString("u"), localFile, m_id);
-
-				// The file is closed before the completion event so handlers can open it.
-				if (m_fileStream != null)
-				{
-					m_fileStream.Dispose();
-					m_fileStream = null;
-				}
 
 				downloadedFile = new DownloadedFile(localFile, m_startTime, m_endTime);
 				DownloadStarted = false;
@@ -265,12 +262,17 @@ namespace GarvoNo.Sdk.Playback
 			//Disconnect from the SDK Conductor
 			m_storageController.Disconnect();
 
-			if (m_fileStream != null)
-			{
-				m_fileStream.Dispose();
-				m_fileStream = null;
-			}
-				
+			CloseFile();
+		}
+
+		/// <summary>
+		/// Closes the downloaded file once, whichever thread gets to it first.
+		/// </summary>
+		private void CloseFile()
+		{
+			var fileStream = Interlocked.Exchange(ref m_fileStream, null);
+			if (fileStream != null)
+				fileStream.Dispose();
 		}
 
 		/// <summary>
