@@ -14,11 +14,16 @@ namespace Tests.ClientLibraries
 {
     // 050: feature availability by licence item and stored toggle (the manager is one per process).
     [Collection("FeatureAvailabilityManager")]
-    public class FeatureAvailabilityTests
+    public class FeatureAvailabilityTests : IDisposable
     {
-        static FeatureAvailabilityManager Start(FakeProxy proxy, out FakeWorkspace workspace)
+        FakeWorkspace m_workspace;
+
+        // The licences set here are dropped again for the tests that share the manager after these.
+        public void Dispose() => m_workspace?.Disconnect();
+
+        FeatureAvailabilityManager Start(FakeProxy proxy, out FakeWorkspace workspace)
         {
-            workspace = new FakeWorkspace(proxy);
+            workspace = m_workspace = new FakeWorkspace(proxy);
             var manager = FeatureAvailabilityManager.Instance;
             manager.Initialize(workspace);
             manager.InitializeFeatures(); // seeds the toggles, as the host's logon does

@@ -1,15 +1,43 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using ClientHost;
+using Lantedor.Directory.StandIn;
+using Lantedor.Epsilon.ModuleVideo.Commands;
 using Lantedor.Epsilon.ModuleVideo.Helpers;
 using Lantedor.Epsilon.ModuleVideo.PTZ;
+using Lantedor.Sentinel.Common.Config;
 using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Windows.Data.FeatureManager;
 using Xunit;
 
 namespace Tests.VideoModule
 {
     // 054's rules whose code runs under Mono. The module's classes mostly derive from WPF types Mono cannot load (its
     // assembly's GetTypes, which the host's ModuleLoader runs, fails here): those jobs are followed through the code.
+
+    // The module's start: the host gates each class it registers by its [FeatureAvailability]. With the video features
+    // switched on (as a configured system has them), the playback commands still read the system's licence, which
+    // licenses nothing here.
+    [Collection("FeatureAvailabilityManager")]
+    public class VideoModuleStartTests
+    {
+        [Fact]
+        public void Playback_commands_stay_out_while_the_system_licence_does_not_allow_video()
+        {
+            var directory = DirectoryServer.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "directories", "client.xml"));
+            var proxy = directory.Connect(ApplicationType.SecurityDesk);
+            var workspace = new ClientWorkspace(proxy, ApplicationType.SecurityDesk);
+            Assert.True(proxy.Logon("operator", "operator"));
+            var manager = FeatureAvailabilityManager.Instance;
+            manager.Initialize(workspace);
+            manager.InitializeFeatures();
+            manager.ChangeAvailability(FeaturesGuid.OMNICAST, true);
+            manager.ChangeAvailability(FeaturesGuid.OMNICAST_LICENSE, true);
+
+            Assert.False(manager.IsAvailable(typeof(PlayPauseCommand)));
+        }
+    }
 
     // PTZ from the widget and the joystick: every command is queued to the throttler. A motion update waiting behind
     // others is replaced by a newer one of the same kind; stops and other commands are never dropped, and a motion
