@@ -27,3 +27,6 @@ global using CardholderGroupParentHelper = Lantedor.Synergis.Common.CardholderGr
 // The credential identifier model the assign card dialog names from the card identifier namespace: the one model of
 // the access-control controls library.
 global using CredentialIdentifierModel = Lantedor.AccessControl.Windows.Controls.Credentials.CredentialIdentifierModel;
+// The card identifier namespace the credentials tab names the credential identifier model from: the access-control
+// controls library's credential namespace, which holds that one model.
+global using CardIdentifier = Lantedor.AccessControl.Windows.Controls.Credentials;

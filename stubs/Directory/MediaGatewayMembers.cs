@@ -198,6 +198,12 @@ namespace Lantedor.Directory.StandIn
                 return Task.FromResult(LogonResult.InvalidCredentials);
             }
         }
+
+        public void ClearFilter(TEventFilter filter)
+        {
+            lock (m_filter)
+                m_filter.InternalEventFilter.ExceptWith(filter);
+        }
     }
 
     public partial class BOCamera

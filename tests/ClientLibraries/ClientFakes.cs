@@ -406,6 +406,7 @@ namespace Tests.ClientLibraries
         public System.Threading.Tasks.Task DoWorkItemAsync(Action workItem) => throw new NotSupportedException();
         public System.Threading.Tasks.Task PrefetchAsync(IEnumerable<Guid> entities, ValidFlags flags) => throw new NotSupportedException();
         public System.Threading.Tasks.Task<WFEntityQueryResult> QueryAsync(EntityQuery query) => throw new NotSupportedException();
+        public void ClearFilter(TEventFilter filter) { }
     }
 
     class FakeWorkspace : Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace, IPrivileges, IServiceRegistry

@@ -72,5 +72,8 @@ namespace Lantedor.Platform.Windows.Controls.Model
         {
             ((EntityModel)d).IsDirty = true;
         }
+
+        /// <summary>The entity's custom field values; set by the model of each kind when it loads its entity.</summary>
+        public Lantedor.Platform.Windows.Controls.CustomFields.Editor.CustomFieldsModel CustomFields { get; protected set; }
     }
 }

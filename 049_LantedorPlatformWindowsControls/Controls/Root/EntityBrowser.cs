@@ -660,5 +660,19 @@ namespace Lantedor.Platform.Windows.Controls
         {
             return AllBrowserItems(m_presenter.RootItems).Where(item => item.Guid == entityGuid).ToList();
         }
+
+        /// <summary>Selects the items of these entities (the first only when one item at a time may be selected).</summary>
+        public void SelectEntities(IEnumerable<Guid> entities)
+        {
+            var wanted = new HashSet<Guid>(entities);
+            if (m_listBox.SelectionMode == SelectionMode.Single)
+            {
+                SelectEntity(wanted.FirstOrDefault());
+                return;
+            }
+            m_listBox.SelectedItems.Clear();
+            foreach (var item in m_listBox.Items.OfType<BrowserItem>().Where(item => wanted.Contains(item.Guid)))
+                m_listBox.SelectedItems.Add(item);
+        }
     }
 }

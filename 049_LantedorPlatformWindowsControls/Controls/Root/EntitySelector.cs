@@ -20,7 +20,14 @@ namespace Lantedor.Platform.Windows.Controls
 
         public EntitySelector()
         {
-            m_browser.SelectionChanged += (sender, e) => SelectedEntititesChanged?.Invoke(this, EventArgs.Empty);
+            m_browser.IsAllowMultipleSelection = true;
+            m_browser.SelectionChanged += (sender, e) =>
+            {
+                SelectedEntities.Clear();
+                foreach (var guid in m_browser.SelectedItems.Select(i => i.Guid).Where(g => !ExcludedEntitites.Contains(g)))
+                    SelectedEntities.Add(guid);
+                SelectedEntititesChanged?.Invoke(this, EventArgs.Empty);
+            };
             Content = m_browser;
         }
 
@@ -35,8 +42,9 @@ namespace Lantedor.Platform.Windows.Controls
 
         public bool AllowSynchronizedEntities { get; set; } = true;
 
-        /// <summary>The entities selected, less the excluded ones.</summary>
-        public IList<Guid> SelectedEntities => m_browser.SelectedItems.Select(i => i.Guid).Where(g => !ExcludedEntitites.Contains(g)).ToList();
+        /// <summary>The entities selected, less the excluded ones: kept as the user selects, and set by the callers, who
+        /// then show it with <see cref="UpdateSelection"/>.</summary>
+        public IList<Guid> SelectedEntities { get; } = new List<Guid>();
 
         public void Initialize(IWorkspace workspace)
         {
@@ -52,6 +60,19 @@ namespace Lantedor.Platform.Windows.Controls
         public void Dispose()
         {
             m_browser.Dispose();
+        }
+
+        /// <summary>Selects in the browser the entities <see cref="SelectedEntities"/> holds.</summary>
+        public void UpdateSelection()
+        {
+            m_browser.SelectEntities(SelectedEntities.ToList());
+        }
+
+        /// <summary>The view the browser shows its items in.</summary>
+        public Type ViewType
+        {
+            get => m_browser.ViewType;
+            set => m_browser.ViewType = value;
         }
     }
 }

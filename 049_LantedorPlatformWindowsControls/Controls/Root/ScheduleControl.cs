@@ -18,5 +18,34 @@ namespace Lantedor.Platform.Windows.Controls
         {
             m_coverage = coverage;
         }
+
+        // The schedules drawn in the grid by id, each with its name, colour and coverage (039's access rights tab
+        // draws a rule's schedule green or red).
+        private readonly System.Collections.Generic.Dictionary<int, SelectionSchedule> m_selectionSchedules = new System.Collections.Generic.Dictionary<int, SelectionSchedule>();
+
+        /// <summary>Removes every schedule drawn in the grid.</summary>
+        public void ClearSchedules()
+        {
+            m_selectionSchedules.Clear();
+        }
+
+        /// <summary>Adds a schedule to draw under the id, with no coverage yet.</summary>
+        public void AddSelectionSchedule(int id, string name, System.Windows.Media.Brush brush)
+        {
+            m_selectionSchedules[id] = new SelectionSchedule { Name = name, Brush = brush };
+        }
+
+        /// <summary>Sets the coverage of the schedule of that id, which must have been added.</summary>
+        public void SetCoverage(int id, WeeklyCoverage coverage)
+        {
+            m_selectionSchedules[id].Coverage = coverage;
+        }
+
+        private sealed class SelectionSchedule
+        {
+            public string Name;
+            public System.Windows.Media.Brush Brush;
+            public WeeklyCoverage Coverage;
+        }
     }
 }

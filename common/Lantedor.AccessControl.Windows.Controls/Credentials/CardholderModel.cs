@@ -122,6 +122,7 @@ namespace Lantedor.AccessControl.Windows.Controls.Credentials
                 foreach (var credential in cardholder.Credentials ?? new System.Collections.Generic.List<Guid>())
                     Credentials.Add(credential);
             }
+            CustomFields = new Lantedor.Platform.Windows.Controls.CustomFields.Editor.CustomFieldsModel(Workspace, entity, EntityType);
             base.Initialize(entity);
         }
 

@@ -27,5 +27,11 @@ namespace Lantedor.AccessControl.Windows.Controls.Credentials
         {
             return CardData;
         }
+
+        /// <summary>The existing credential entity the identifier is; empty for a new one.</summary>
+        public System.Guid Entity { get; set; }
+
+        /// <summary>The name of <see cref="Entity"/> in a binding or sort path (039's credentials list sorts by it).</summary>
+        public static readonly string EntityProperty = nameof(Entity);
     }
 }

@@ -78,9 +78,6 @@ namespace Lantedor.AccessControl.Windows.Controls.Credentials
 
         public bool IsFederated { get; private set; }
 
-        /// <summary>The credential's custom field values.</summary>
-        public CustomFieldsModel CustomFields { get; private set; }
-
         private Lantedor.Synergis.Common.Interfaces.DatastoreProxy.IDatastoreProxy Proxy => (Workspace as Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace)?.Proxy;
 
         /// <summary>Loads the model from the credential entity (an empty guid: a new credential, active from now, with no expiration).</summary>

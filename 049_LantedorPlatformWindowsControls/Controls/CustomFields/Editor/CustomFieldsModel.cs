@@ -26,5 +26,14 @@ namespace Lantedor.Platform.Windows.Controls.CustomFields.Editor
 
         /// <summary>The values entered, by custom field.</summary>
         public IDictionary<Guid, object> Values { get; } = new Dictionary<Guid, object>();
+
+        /// <summary>The field values the editor shows, one per custom field of the entity type (the editor fills it).</summary>
+        public List<Lantedor.Platform.Windows.Controls.TypedFields.TypedFieldItems.TypedFieldItemValueBase> CustomFieldItems { get; } = new List<Lantedor.Platform.Windows.Controls.TypedFields.TypedFieldItems.TypedFieldItemValueBase>();
+
+        /// <summary>True when every field value is valid (a mandatory field has a value).</summary>
+        public bool IsValid()
+        {
+            return CustomFieldItems.TrueForAll(item => item.IsValueValid());
+        }
     }
 }

@@ -45,6 +45,15 @@ namespace Lantedor.Platform.Windows.Controls.TypedFields.TypedFieldItems
         {
             return new XmlCustomField.ColumnKeyPair(CustomFieldGuid, CustomFieldType, Value);
         }
+
+        /// <summary>True when the field must be given a value.</summary>
+        public bool IsMandatory { get; set; }
+
+        /// <summary>False when the field is mandatory and left empty (no value, or an empty or blank text).</summary>
+        public virtual bool IsValueValid()
+        {
+            return !IsMandatory || !string.IsNullOrWhiteSpace(ValueAsText);
+        }
     }
 
     /// <summary>A field item that keeps data taken from the entity besides its value (e.g. a picture's id).</summary>

@@ -11,5 +11,9 @@ namespace Lantedor.Synergis.Common
         // choices); their ids are not in the checkout: ids of our choosing.
         public static readonly Guid LockdownRule = new Guid("8b0e5c2e-39d0-4a4e-9a51-3f0c6a1d2b01");
         public static readonly Guid AllOpenRule = new Guid("8b0e5c2e-39d0-4a4e-9a51-3f0c6a1d2b02");
+
+        // The system's group of visitors (039's identity tab keeps it out of a visitor's host choices); its id is not in
+        // the checkout: an id of our choosing.
+        public static readonly Guid Visitors = new Guid("8b0e5c2e-39d0-4a4e-9a51-3f0c6a1d2b03");
     }
 }

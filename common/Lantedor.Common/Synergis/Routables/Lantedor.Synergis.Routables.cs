@@ -11,6 +11,8 @@ namespace Lantedor.Synergis.Routables
         Action,
         // Named by 054.
         ResponseAction,
+        // Named by 039's door credential reader, for the events of the event bus: the same kind as Event.
+        V1Event = Event,
     }
 
     /// <summary>A message routed through the Directory's event bus: an event that happened or an action to carry out.</summary>
@@ -49,6 +51,8 @@ namespace Lantedor.Synergis.Routables.Events
         {
             return string.Format(CultureInfo.InvariantCulture, "{0} on {1} at {2:o}", GetType().Name, SourceEntity, Timestamp);
         }
+        /// <summary>The kind of the event within its type (an access denied event's reason, a parking session's cause), 0 when it has none.</summary>
+        public int SubType { get; set; }
     }
 
     /// <summary>A PTZ event caused by a user of an application.</summary>

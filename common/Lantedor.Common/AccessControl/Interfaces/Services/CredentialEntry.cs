@@ -18,5 +18,11 @@ namespace Lantedor.AccessControl.Interfaces.Services
         public Guid Entity { get; set; }
 
         public bool IsNew { get; set; }
+
+        /// <summary>An existing credential entity, found by the event that named it (039's door credential reader).</summary>
+        public CredentialEntry(Guid entity)
+        {
+            Entity = entity;
+        }
     }
 }

@@ -6,5 +6,10 @@ namespace Lantedor.Synergis.Common.Enumerations
     {
         /// <summary>The coverage says itself how it is laid out (the serialized coverage of a new schedule).</summary>
         Undefined = 0,
+        // Named by 039's access rights tab (the kinds of coverage it draws or lists): the compiler's values.
+        Daily,
+        Weekly,
+        Specific,
+        Ordinal,
     }
 }

@@ -7,5 +7,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         None = 0,
         Timeout,
         PermissionUpdated,
+        // Named by 039's credentials tab (a credential refused for the floors or simultaneous-use passages it would
+        // have): a distinct member, the compiler's value.
+        FloorsOrSimultaneousUsePassages,
     }
 }

@@ -258,6 +258,11 @@ namespace Lantedor.Synergis.Common.Enumerations
         // yet that a query reads the type of: names only, numbered on from the block above.
         InterfaceModuleOnUnit = Tenant + 1,
         UserBase,
+        // Named by 039's badge selector (the badge designs it lists) and access rights tab (the area views an area is
+        // seen in, both kinds of area view): pointed at the types above.
+        BadgeTemplate = Badge,
+        GlobalAreaView = AreaView,
+        LocalAreaView = AreaView,
     }
 
     /// <summary>

@@ -87,6 +87,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         VISOnIP,
         // Named by 039's contents: Omnicast is the name one file gives to the federation of that kind.
         Omnicast = OmnicastFederation,
+        // Named by 039's credentials tab (an owner whose credentials it may still take): a distinct member, numbered on.
+        LenelOnGuardOsdp = VISOnIP + 1,
     }
 
     /// <summary>Kinds of devices of a unit.</summary>

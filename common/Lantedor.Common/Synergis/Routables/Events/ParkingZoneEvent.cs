@@ -15,8 +15,6 @@ namespace Lantedor.Synergis.Routables.Events
             set => SourceEntity = value;
         }
 
-        public int SubType { get; set; }
-
         public TimeZoneInfo SourceTimeZone { get; set; }
 
         public DateTime TimestampLocal { get; set; }

@@ -30,7 +30,8 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Controls.CardholderCreator
         }
 
         /// <summary>Raised when the presenter edits another cardholder model.</summary>
-        public event EventHandler<CardholderModelEventArgs> EntityChanged;
+        // A delegate the credentials tab also reads (it detaches itself only when handlers are attached).
+        public EventHandler<CardholderModelEventArgs> EntityChanged;
 
         /// <summary>Raised when the cardholder's status or validity period changed.</summary>
         public event EventHandler<CardholderModelEventArgs> CardholderStatusExpirationChanged;

@@ -23,4 +23,14 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Controls.CardholderCreator
         ItemModified,
         SaveChanges,
     }
+
+    internal enum VisitorID
+    {
+        VisitorActivityReport,
+    }
+
+    internal enum CredentialID
+    {
+        Credentials,
+    }
 }

@@ -18,6 +18,7 @@ using Lantedor.Sentinel.Credentials;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
+using Lantedor.Synergis.Routables;
 using Lantedor.Synergis.Routables.Events;
 using Lantedor.Windows.Data.Diagnostics;
 using Lantedor.Workspace;

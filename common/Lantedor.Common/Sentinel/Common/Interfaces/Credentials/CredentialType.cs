@@ -24,5 +24,10 @@ namespace Lantedor.Sentinel.Common.Interfaces.Credentials
         Yabadge,
         // Named by 039's cardholder creator (a badge printed on paper, which it does not print again as a card).
         PaperBadge,
+        // Named by 039's badge browser (credentials with no badge to print) and credentials tab (a temporary card's
+        // request is cancelled when it is taken off the cardholder): distinct members, the compiler's values.
+        PriorityRecordLockout,
+        ExtendDoorTime,
+        TemporaryCard,
     }
 }

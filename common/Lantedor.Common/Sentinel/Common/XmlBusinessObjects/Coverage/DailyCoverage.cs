@@ -6,8 +6,10 @@ using System.Linq;
 namespace Lantedor.Sentinel.Common.XmlBusinessObjects.Coverage
 {
     /// <summary>The times of a day a schedule covers: ranges of the time of day, start included, end excluded.</summary>
-    public class DailyCoverage : ICloneable
+    public class DailyCoverage : Coverage, ICloneable
     {
+        public override Lantedor.Synergis.Common.Enumerations.CoverageType CoverageType => Lantedor.Synergis.Common.Enumerations.CoverageType.Daily;
+
         /// <summary>A new coverage of the whole day.</summary>
         public static DailyCoverage AllDay
         {
@@ -25,6 +27,18 @@ namespace Lantedor.Sentinel.Common.XmlBusinessObjects.Coverage
         public bool IsTimeCovered(TimeSpan timeOfDay)
         {
             return Ranges.Any(range => range.LowerBound <= timeOfDay && timeOfDay < range.UpperBound);
+        }
+
+        /// <summary>True when a range holds the time's time of day (every day is laid out alike).</summary>
+        public override bool IsTimeCovered(DateTime time)
+        {
+            return IsTimeCovered(time.TimeOfDay);
+        }
+
+        /// <summary>The ranges as "08:00:00-17:00:00", comma separated (039's access rights list shows a day's coverage so).</summary>
+        public override string ToString()
+        {
+            return string.Join(", ", Ranges.Select(range => range.LowerBound + "-" + range.UpperBound));
         }
 
         public object Clone()

@@ -39,6 +39,13 @@ namespace Lantedor.Synergis.Common
         {
             return "Error #" + ResourceId + (Origin == null ? string.Empty : ": " + Origin.Message);
         }
+
+        /// <summary>The error's translated message, formatted with its arguments when it has any (039's credentials tab shows it).</summary>
+        public string GetResourceMessage()
+        {
+            var message = Lantedor.Sentinel.Resources.TLanguage.GetString(ResourceId);
+            return ResourceArguments == null ? message : string.Format(message, ResourceArguments);
+        }
     }
 }
 

@@ -79,6 +79,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
 
         /// <summary>Adds the event types to the connection's filter (039's door credential reader).</summary>
         void AddFilter(TEventFilter filter);
+
+        /// <summary>Takes the event types out of the connection's filter again (039's door credential reader, on dispose).</summary>
+        void ClearFilter(TEventFilter filter);
     }
 
     public partial interface ISecurityManager
