@@ -75,5 +75,19 @@ namespace Lantedor.Platform.Windows.Controls.Model
 
         /// <summary>The entity's custom field values; set by the model of each kind when it loads its entity.</summary>
         public Lantedor.Platform.Windows.Controls.CustomFields.Editor.CustomFieldsModel CustomFields { get; protected set; }
+
+        /// <summary>True when an external system owns the entity (read from the entity; false while it is new).</summary>
+        public bool IsImportedFromExternalSystem => ReadEntity()?.IsImportedFromExternalSystem ?? false;
+
+        /// <summary>True for an entity shared from another system.</summary>
+        public bool Shared => ReadEntity()?.Shared ?? false;
+
+        /// <summary>True when the entity's running state is running.</summary>
+        public bool Running => ReadEntity()?.RunningState == Lantedor.Synergis.Common.Enumerations.RunningState.Running;
+
+        private Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOEntity ReadEntity()
+        {
+            return IsNew ? null : (Workspace as Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace)?.Proxy?.EntityManager?.GetEntity<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOEntity>(Entity);
+        }
     }
 }

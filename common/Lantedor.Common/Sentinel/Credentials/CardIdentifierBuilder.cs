@@ -121,5 +121,8 @@ namespace Lantedor.Sentinel.Credentials
         {
             return (FormatFieldValue.ValueRepresentation)Enum.Parse(typeof(FormatFieldValue.ValueRepresentation), text);
         }
+
+        /// <summary>A card of a card format.</summary>
+        public Lantedor.Sentinel.Common.Interfaces.Credentials.CredentialType CredentialType => Lantedor.Sentinel.Common.Interfaces.Credentials.CredentialType.Card;
     }
 }

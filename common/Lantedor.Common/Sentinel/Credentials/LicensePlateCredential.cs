@@ -20,5 +20,7 @@ namespace Lantedor.Sentinel.Credentials
         {
             return PlateId;
         }
+
+        public Lantedor.Sentinel.Common.Interfaces.Credentials.CredentialType CredentialType => Lantedor.Sentinel.Common.Interfaces.Credentials.CredentialType.LicensePlate;
     }
 }

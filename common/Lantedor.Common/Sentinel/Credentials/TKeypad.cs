@@ -19,5 +19,7 @@ namespace Lantedor.Sentinel.Credentials
         {
             return Code;
         }
+
+        public Lantedor.Sentinel.Common.Interfaces.Credentials.CredentialType CredentialType => Lantedor.Sentinel.Common.Interfaces.Credentials.CredentialType.Keypad;
     }
 }

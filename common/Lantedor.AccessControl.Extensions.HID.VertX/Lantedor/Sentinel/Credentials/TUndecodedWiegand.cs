@@ -54,5 +54,8 @@ namespace Lantedor.Sentinel.Credentials
 
         /// <summary>The bit count and the raw bytes in hexadecimal ("26:0A1B2C3D").</summary>
         public string UniqueID => BitLength + ":" + System.BitConverter.ToString(RawData ?? new byte[0]).Replace("-", string.Empty);
+
+        /// <summary>Raw Wiegand bits no format decoded yet (the automatic entry tries every format on them).</summary>
+        public Lantedor.Sentinel.Common.Interfaces.Credentials.CredentialType CredentialType => Lantedor.Sentinel.Common.Interfaces.Credentials.CredentialType.UndecodedWiegand;
     }
 }

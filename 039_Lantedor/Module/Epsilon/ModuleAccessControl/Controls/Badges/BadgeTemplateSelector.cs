@@ -23,5 +23,13 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Controls.Badges
                 Credential = new AccessControlModelFactory(Workspace).GetModel(EntityType.Credential, credential) as CredentialModel;
             }
         }
+
+        /// <summary>The cardholder whose badge is shown, as the credential entry controls hold it (the print-and-enrol
+        /// control hands its own on); the cardholder model is the one kind of cardholder model there is.</summary>
+        public new Lantedor.Synergis.Common.Interfaces.Entities.Models.ICardholderModel Cardholder
+        {
+            get => base.Cardholder;
+            set => base.Cardholder = (CardholderModel)value;
+        }
     }
 }

@@ -19,8 +19,26 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         public DateTime ExpirationDate { get; set; }
         public DateTime CheckinDate { get; set; }
         public DateTime CheckoutDate { get; set; }
-        public byte[] Picture { get; set; }
+        public Guid Picture { get; set; }
         public Guid Escort { get; set; }
         public bool MandatoryEscort { get; set; }
+
+        /// <summary>The picture kept with the archived visitor (its own copy, as it was when archived); null when none.</summary>
+        public byte[] ArchivedPicture { get; set; }
+
+        /// <summary>The archived picture as an image (039's cardholder creator copies it to a visitor matched with this
+        /// one); null when there is none.</summary>
+        public System.Windows.Media.ImageSource GetPicture()
+        {
+            if (ArchivedPicture == null || ArchivedPicture.Length == 0)
+                return null;
+            var image = new System.Windows.Media.Imaging.BitmapImage();
+            image.BeginInit();
+            image.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
+            image.StreamSource = new System.IO.MemoryStream(ArchivedPicture);
+            image.EndInit();
+            image.Freeze();
+            return image;
+        }
     }
 }

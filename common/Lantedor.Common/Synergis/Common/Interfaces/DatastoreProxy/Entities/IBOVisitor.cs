@@ -12,6 +12,6 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         new string EmailAddress { get; }
         new DateTime ActivationDate { get; }
         new DateTime ExpirationDate { get; }
-        new byte[] Picture { get; }
+        new Guid Picture { get; }
     }
 }

@@ -27,7 +27,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         DateTime ExpirationDate { get; }
         DateTime CheckinDate { get; }
         DateTime CheckoutDate { get; }
-        byte[] Picture { get; }
+        /// <summary>The id of the visitor's picture in the file cache (as a cardholder's); empty when it has none.</summary>
+        Guid Picture { get; }
         /// <summary>The cardholder who escorts the visitor; Guid.Empty for none.</summary>
         Guid Escort { get; }
         bool MandatoryEscort { get; }
