@@ -197,6 +197,12 @@ namespace Lantedor.Directory.StandIn
         /// <summary>The AccessControlUnitType attribute (a member's name); Unknown when not set.</summary>
         public Lantedor.Synergis.Common.Config.Enumerations.AccessControlUnitType AccessControlUnitType =>
             Enum.TryParse(Attribute("AccessControlUnitType"), out Lantedor.Synergis.Common.Config.Enumerations.AccessControlUnitType type) ? type : default;
+
+        /// <summary>Sends the unit's extension action (SendUnitAction) to the unit, which its Access Manager hands on.</summary>
+        public void ThrowDeviceSpecificAction(int eventTransaction, string xmlAction)
+        {
+            Server.Send(new Lantedor.Synergis.Routables.Actions.Unit.DeviceSpecificAction { Recipient = EntityGuid, XmlAction = xmlAction });
+        }
     }
 
     /// <summary>A card: its cardholder (Cardholder), its card as units know it (UniqueID, "facility:card") and its status (AccessStatus, Active by default).</summary>

@@ -162,6 +162,15 @@ namespace Lantedor.Directory.StandIn
         {
             IsDisabled = isDisabled;
         }
+
+        /// <summary>Sends the TriggerOutput action (the behavior its payload) with the device as recipient.</summary>
+        public void TriggerOutput(Guid outputBehavior)
+        {
+            var trigger = (Lantedor.Synergis.Routables.Actions.GuidAction)Lantedor.Synergis.Routables.Actions.ActionBuilder.Build(ActionType.TriggerOutput);
+            trigger.GuidPayload = outputBehavior;
+            trigger.Recipient = EntityGuid;
+            Server.Send(trigger);
+        }
     }
 
     public partial class BOSystemConfiguration

@@ -22,5 +22,7 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.Common.Enumerations
         V300,
         Edge,
         V100_3_1,
+        // Named by 039's VertX output editor (the Edge boards' outputs); the compiler's value.
+        MiFare,
     }
 }

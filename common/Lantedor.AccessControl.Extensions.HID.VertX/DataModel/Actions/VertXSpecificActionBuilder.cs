@@ -29,5 +29,18 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Actions
                     return null;
             }
         }
+
+        /// <summary>The action's XML, as Deserialize reads it (039's VertX input editor sends its A/D query so).</summary>
+        public static string Serialize(VertXSpecificAction action)
+        {
+            var adValue = action as QueryADValueAction;
+            var eeprom = action as QueryEEPROMAction;
+            if (adValue == null && eeprom == null)
+                throw new ArgumentException("Only the A/D value and EEPROM queries have an XML form.", nameof(action));
+            var root = new XElement(adValue != null ? "QueryADValue" : "QueryEEPROM",
+                (adValue != null ? adValue.Query : eeprom.Query).Select(item => new XElement("Item", new XAttribute("Type", item.InterfaceType),
+                    new XAttribute("Interface", item.InterfaceID), new XAttribute("Address", item.Address))));
+            return root.ToString(SaveOptions.DisableFormatting);
+        }
     }
 }

@@ -12,5 +12,10 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Queries
         }
 
         public List<InterfaceAndAddress> Query { get; private set; }
+
+        /// <summary>A query with no address yet (039's VertX input editor adds them one by one).</summary>
+        public QueryADValueAction() : this(new List<InterfaceAndAddress>())
+        {
+        }
     }
 }

@@ -79,5 +79,10 @@ namespace Lantedor.Synergis.Common.Enumerations
         EnrollUnitAction = DiscoverUnits,
         // Named by 039's support log actions: the custom task (AccessManagerCustomTask) 037 runs by its contract.
         AccessManagerCustomTask = CustomTask,
+        // Named by 039's action handlers: the antipassback exemption its action control configures (AntiPassback), the
+        // people count reset 037 carries out, and the import (a distinct value: its number is not in the checkout).
+        InitiateAntiPassbackExemption = AntiPassback,
+        ResetPeopleCount = AntipassbackResetPeopleCount,
+        Import = DisplayOnAnalogMonitorResponse + 1,
     }
 }

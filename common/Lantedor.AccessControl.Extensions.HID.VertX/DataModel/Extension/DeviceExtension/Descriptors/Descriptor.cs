@@ -220,6 +220,8 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension.Device
             if (deviceType == typeof(IInput))
             {
                 var input = new InputDescriptor(SerialNumber, interfaceId, index);
+                BoardType board;
+                input.Board = Enum.TryParse(parts[0], out board) ? board : BoardType.Unknown;
                 input.NormallyOpen = (bool?)root.Attribute("NormallyOpen") ?? false;
                 ESupervisedInput supervised;
                 if (Enum.TryParse((string)root.Attribute("Supervised"), out supervised))
@@ -227,7 +229,7 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension.Device
                 return input;
             }
             if (deviceType == typeof(IOutput))
-                return new OutputDescriptor(SerialNumber, interfaceId, index);
+                return new OutputDescriptor(SerialNumber, interfaceId, index) { XmlData = xmlData };
             if (deviceType == typeof(IReader))
                 return new ReaderDescriptor(PhysicalAddress, interfaceId, index, (BoardType)Enum.Parse(typeof(BoardType), parts[0]));
             throw new ArgumentException("A VertX unit has no device of type " + deviceType.Name + ".", nameof(deviceType));
@@ -315,5 +317,13 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension.Device
         {
             m_localDebounce[channel] = debounce;
         }
+
+        // 039's device editors, door commands and tiles: a device with no settings yet, which then takes a device's XML.
+        public IInput CreateEmptyInput() => new InputDescriptor(SerialNumber, 0, 0);
+
+        public IOutput CreateEmptyOutput() => new OutputDescriptor(SerialNumber, 0, 0);
+
+        /// <summary>A VertX reader has no settings of its own to edit: none.</summary>
+        public IDeviceSpecificXMLFormatter CreateEmptyReader() => null;
     }
 }

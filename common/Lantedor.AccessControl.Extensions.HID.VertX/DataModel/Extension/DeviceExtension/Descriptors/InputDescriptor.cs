@@ -1,3 +1,4 @@
+using Lantedor.AccessControl.Extensions.HID.VertX.Common.Enumerations;
 using Lantedor.Sentinel.Common.Interfaces.DeviceExtension;
 
 namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension.DeviceExtension.Descriptors
@@ -24,5 +25,8 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension.Device
 
         /// <summary>The input's index on its board, as 039's input editor names it.</summary>
         public int InputID => Index;
+
+        /// <summary>The board the input is on, as the first part of the device's UniqueID names it (039's VertX input editor); Unknown when it names none.</summary>
+        public BoardType Board { get; set; }
     }
 }

@@ -22,5 +22,8 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension.Device
         public BoardType BoardType { get; private set; }
 
         public string SpecificXmlInfo { get; set; }
+
+        /// <summary>A VertX reader has no settings XML of an interface's maker (039's SMC reader editor).</summary>
+        public System.Type GetXmlType(Lantedor.Synergis.Common.Config.Enumerations.AccessControlInterfaceType interfaceType) => null;
     }
 }

@@ -35,5 +35,11 @@ namespace Lantedor.Sentinel.Common.Interfaces.DeviceExtension
         // Read by 039's unit swappers.
         /// <summary>The kind of unit of the extension (a MiscAttributes sub type).</summary>
         byte ExtensionSubType { get; }
+
+        // Read by 039's device editors, door commands and tiles: a device of the extension with no settings yet,
+        // which takes a device's XML (XmlData); null when the extension has none of that kind to edit.
+        IInput CreateEmptyInput();
+        IOutput CreateEmptyOutput();
+        IDeviceSpecificXMLFormatter CreateEmptyReader();
     }
 }

@@ -89,5 +89,8 @@ namespace Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject
         void Reboot();
         /// <summary>Asks the unit's owner to restart the unit, in the event transaction given.</summary>
         void ThrowResetAction(int eventTransaction);
+        // Sent by 039's VertX input editor.
+        /// <summary>Asks the unit's owner to hand the unit an action of its extension (in the extension's XML), in the event transaction given.</summary>
+        void ThrowDeviceSpecificAction(int eventTransaction, string xmlAction);
     }
 }

@@ -71,6 +71,10 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         // Called by 039's device editors.
         /// <summary>Sends the device's enabled or disabled state to its unit.</summary>
         void SetDeviceState(bool isDisabled);
+
+        // Called by 039's peripherals page (an output's active and normal buttons).
+        /// <summary>Runs the output behavior given on the output (the TriggerOutput action its unit's Access Manager carries out).</summary>
+        void TriggerOutput(Guid outputBehavior);
     }
 
     public partial interface IBOArea
