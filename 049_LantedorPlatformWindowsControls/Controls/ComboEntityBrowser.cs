@@ -89,8 +89,16 @@ namespace Lantedor.Platform.Windows.Controls
         /// <summary>Gets or sets whether no entity is a valid choice.</summary>
         public bool IsEmptyGuidAllowed { get; set; }
 
+        /// <summary>Identifies <see cref="EmptySelectionMessage"/> (039's hardware pages restore its default from its metadata).</summary>
+        public static readonly DependencyProperty EmptySelectionMessageProperty = DependencyProperty.Register("EmptySelectionMessage", typeof(string), typeof(ComboEntityBrowser),
+            new PropertyMetadata(null, (d, e) => ((ComboEntityBrowser)d).ShowSelection()));
+
         /// <summary>Gets or sets what the button shows while no entity is chosen.</summary>
-        public string EmptySelectionMessage { get; set; }
+        public string EmptySelectionMessage
+        {
+            get { return (string)GetValue(EmptySelectionMessageProperty); }
+            set { SetValue(EmptySelectionMessageProperty, value); }
+        }
 
         /// <summary>Gets or sets whether entities synchronized from another system may be chosen.</summary>
         public bool AllowSynchronizedEntities { get; set; } = true;
@@ -232,7 +240,17 @@ namespace Lantedor.Platform.Windows.Controls
         }
 
         /// <summary>The roles whose entities the list browses (039's door control limits it to access managers).</summary>
-        public List<Guid> RoleTypes => m_browser.RoleTypes;
+        public List<Guid> RoleTypes
+        {
+            get { return m_browser.RoleTypes; }
+            // 039's unit wizard gives the list whole.
+            set
+            {
+                m_browser.RoleTypes.Clear();
+                if (value != null)
+                    m_browser.RoleTypes.AddRange(value);
+            }
+        }
 
         /// <summary>Clears the choice (039's remove buttons); the selection events follow as for a user's choice.</summary>
         public void ClearValue()
@@ -249,5 +267,32 @@ namespace Lantedor.Platform.Windows.Controls
 
         /// <summary>The Directory proxy of that workspace (039's interface module pickers look their entities up with it).</summary>
         protected Lantedor.Synergis.Common.Interfaces.DatastoreProxy.IDatastoreProxy Proxy => m_workspace?.Proxy;
+
+        // Called by 039's wizards, unit wizard and access troubleshooter.
+        /// <summary>The list's item of the chosen entity: the one the user picked, else the first loaded item showing it; null for none.</summary>
+        public BrowserItem SelectedItem
+        {
+            get
+            {
+                Guid selected = SelectedEntity;
+                if (selected == Guid.Empty)
+                    return null;
+                BrowserItem picked = m_browser.SelectedItems.FirstOrDefault();
+                if (picked != null && picked.Guid == selected)
+                    return picked;
+                return GetItem(selected)?.FirstOrDefault();
+            }
+        }
+
+        /// <summary>Gets or sets whether the list shows the entities that are offline.</summary>
+        public bool AreOfflineEntitiesShown
+        {
+            get { return m_browser.AreOfflineEntitiesShown; }
+            set { m_browser.AreOfflineEntitiesShown = value; }
+        }
+
+        /// <summary>Whether the user may narrow the list with a filter of their own (039's access troubleshooter sets it);
+        /// kept only: the list offers no such filter in the checkout.</summary>
+        public bool IsCustomFilterEnabled { get; set; }
     }
 }

@@ -228,6 +228,25 @@ namespace Lantedor.Synergis.Windows.Data.EntityRelations
                 result |= specificPartition.RemoveChild(child.EntityGuid);
             return result;
         }
+
+        /// <summary>Places the child in the area, in no specific partition, with no workspace at hand (039's area door list);
+        /// false when the parent is no area or already holds it.</summary>
+        public static new bool AddChild(IBOEntity parent, IBOEntity child)
+        {
+            if (!(parent is IBOArea) || child == null || parent.HierarchicalChildren.Contains(child.EntityGuid))
+                return false;
+            parent.AddHierarchicalChildren(child.EntityGuid);
+            return true;
+        }
+
+        /// <summary>Takes the child out of the area (039's area door list); false when the parent is no area or does not hold it.</summary>
+        public static new bool RemoveChild(IBOEntity parent, IBOEntity child)
+        {
+            if (!(parent is IBOArea) || child == null || !parent.HierarchicalChildren.Contains(child.EntityGuid))
+                return false;
+            parent.RemoveHierarchicalChildren(child.EntityGuid);
+            return true;
+        }
     }
 
     /// <summary>Cardholder groups take cardholders and other cardholder groups, nothing else.</summary>

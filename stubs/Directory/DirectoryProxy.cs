@@ -390,6 +390,12 @@ namespace Lantedor.Directory.StandIn
             return true;
         }
 
+        /// <summary>The entity's name as the file gives it; empty for an entity it does not hold.</summary>
+        public string GetEventSourceName(Guid source)
+        {
+            return m_server.Find(source)?.Name ?? string.Empty;
+        }
+
         // ISecurityManager: privileges as the Directory file grants them.
 
         /// <summary>Whether the user (or group) is granted the privilege; the entity must be one the user reaches.</summary>

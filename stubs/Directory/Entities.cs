@@ -245,6 +245,17 @@ namespace Lantedor.Directory.StandIn
         {
             return Type + " " + Name + " " + EntityGuid.ToString("B");
         }
+
+        /// <summary>Adds the entity's children (a group's members, the groups under it) at every depth.</summary>
+        public void GetAllChildren(ISet<Guid> children)
+        {
+            foreach (var child in Children.ToList())
+            {
+                if (!children.Add(child)) continue;
+                var entity = Server.Find(child);
+                if (entity != null) entity.GetAllChildren(children);
+            }
+        }
     }
 
     public partial class BOCamera : BOEntity, IBOCamera

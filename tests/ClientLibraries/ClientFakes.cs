@@ -65,6 +65,7 @@ namespace Tests.ClientLibraries
         public bool IsImportedFromExternalSystem => false;
         public bool IsDeletable => true;
         public IEnumerable<Guid> GetPartitions(bool recursive) => Partitions;
+        public void GetAllChildren(ISet<Guid> children) { foreach (var child in Children) children.Add(child); }
     }
 
     class FakeArea : FakeEntity, IBOArea

@@ -66,6 +66,8 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
             UpdateInProgress,
             Updating,
             ValidState,
+            // Named by 039's elevator access page (set once its values are written); a distinct member.
+            Up2Date,
         }
 
         public static readonly DependencyProperty EntityGuidProperty =
@@ -351,6 +353,14 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
         protected void RefreshPage()
         {
             RefreshData();
+        }
+
+        /// <summary>Drops the view's changes, the entity also dropped from the proxy's cache when asked (039's area page, on
+        /// another client's change), so that it is read again.</summary>
+        protected void RollbackConfiguration(bool removeFromCache)
+        {
+            HasConfigurationChanged = false;
+            ResetState(removeFromCache);
         }
     }
 }

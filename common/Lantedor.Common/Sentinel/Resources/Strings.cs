@@ -39,5 +39,7 @@ namespace Lantedor.Sentinel.Resources
         NoName,
         // Named by 054.
         Cancel = 1000,
+        // Named by 039 (the cardholder picture tab's title): a name only.
+        LgCardholderPicturePage,
     }
 }

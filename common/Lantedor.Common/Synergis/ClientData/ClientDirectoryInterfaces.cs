@@ -260,6 +260,9 @@ namespace Lantedor.Synergis.Common.Config.Enumerations
         MapProviders,
         // Named by 054.
         VideoQualityPreset = 1000,
+        // Named by 039's access-control tab; distinct values only (the product's numbers are not in the checkout).
+        CustomCardFormat = 39000,
+        CredentialRequest,
     }
 }
 

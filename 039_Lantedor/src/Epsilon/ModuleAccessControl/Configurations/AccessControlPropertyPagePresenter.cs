@@ -440,7 +440,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
 
                     // On failure the item stays New and an error is shown; the other items are
                     // still processed.
-                    if (!m_boSystemConfig.AddSystemConfigElement(Lantedor.Synergis.Common.Enumerations.SystemConfigurationType.CustomCardFormat, writer.ToString()))
+                    if (!m_boSystemConfig.AddSystemConfigElement(Lantedor.Synergis.Common.Config.Enumerations.SystemConfigurationType.CustomCardFormat, writer.ToString()))
                     {
                         string itemText = string.Format("{0} {1}", Lantedor.Sentinel.Resources.TLanguage.GetString(3385), item.Name);
                         Lantedor.Windows.Controls.EmoMessageBox.Show(string.Format(Lantedor.Sentinel.Resources.TLanguage.GetString(1505), itemText), string.Empty, Lantedor.Sentinel.Resources.TLanguage.GetString(25), Lantedor.Windows.Controls.EmoMessageBoxImage.Error, null);
@@ -465,7 +465,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
 
                         // Removal is by stored Id, which only items loaded from the configuration
                         // have.
-                        if (!m_boSystemConfig.RemoveSystemConfigElement(Lantedor.Synergis.Common.Enumerations.SystemConfigurationType.CustomCardFormat, item.Id, Guid.Empty))
+                        if (!m_boSystemConfig.RemoveSystemConfigElement(Lantedor.Synergis.Common.Config.Enumerations.SystemConfigurationType.CustomCardFormat, item.Id, Guid.Empty))
                         {
                             string itemText = string.Format("{0} {1}", Lantedor.Sentinel.Resources.TLanguage.GetString(3385), item.Name);
                             Lantedor.Windows.Controls.EmoMessageBox.Show(string.Format(Lantedor.Sentinel.Resources.TLanguage.GetString(867), itemText), string.Empty, Lantedor.Sentinel.Resources.TLanguage.GetString(25), Lantedor.Windows.Controls.EmoMessageBoxImage.Error, null);
@@ -482,7 +482,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
                             Logger.TraceError(ex);
                         }
 
-                        if (!m_boSystemConfig.UpdateSystemConfigElement(Lantedor.Synergis.Common.Enumerations.SystemConfigurationType.CustomCardFormat, item.Id, writer.ToString()))
+                        if (!m_boSystemConfig.UpdateSystemConfigElement(Lantedor.Synergis.Common.Config.Enumerations.SystemConfigurationType.CustomCardFormat, item.Id, writer.ToString()))
                         {
                             string itemText = string.Format("{0} {1}", Lantedor.Sentinel.Resources.TLanguage.GetString(3385), item.Name);
                             Lantedor.Windows.Controls.EmoMessageBox.Show(string.Format(Lantedor.Sentinel.Resources.TLanguage.GetString(1505), itemText), string.Empty, Lantedor.Sentinel.Resources.TLanguage.GetString(25), Lantedor.Windows.Controls.EmoMessageBoxImage.Error, null);
@@ -525,7 +525,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
             if (m_boSystemConfig != null)
             {
                 m_customCardFormatItems.Clear();
-                foreach (Lantedor.Sentinel.Common.Interfaces.DatastoreProxy.SystemConfigData data in m_boSystemConfig.GetSystemConfigElements(Lantedor.Synergis.Common.Enumerations.SystemConfigurationType.CustomCardFormat))
+                foreach (Lantedor.Sentinel.Common.Interfaces.DatastoreProxy.SystemConfigData data in m_boSystemConfig.GetSystemConfigElements(Lantedor.Synergis.Common.Config.Enumerations.SystemConfigurationType.CustomCardFormat))
                 {
                     CustomCardFormatItem item = new CustomCardFormatItem(new Lantedor.Sentinel.Credentials.CardFormatDefinition(Lantedor.Sentinel.Credentials.CardFormat.Deserialize(data.Data)), data.Id);
                     if (!m_customCardFormatItems.Contains(item))

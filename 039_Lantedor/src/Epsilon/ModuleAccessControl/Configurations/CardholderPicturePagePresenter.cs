@@ -9,6 +9,7 @@ using Lantedor.Sentinel.Common.Proxy.EntityManagement.Entities;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Synergis.Common.Interfaces.FileChache;
 using Lantedor.Synergis.Windows.Data.Configurations;
 
 namespace Lantedor.Epsilon.ModuleAccessControl.Configurations

@@ -556,7 +556,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
 
             foreach (var entityRole in excludedEntities2)
             {
-                var entity = this.Proxy.EntityManager.GetEntity<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOAccessControlUnit>(entityRole);
+                var entity = this.Proxy.EntityManager.GetEntity<Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject.IBOAccessControlUnit>(entityRole);
 
                 if (entity != null)
                 {

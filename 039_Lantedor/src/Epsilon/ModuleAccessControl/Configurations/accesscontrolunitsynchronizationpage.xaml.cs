@@ -9,6 +9,7 @@ using System.Windows.Threading;
 using Lantedor.Epsilon.ModuleAccessControl.Configurations.AccessControlUnit;
 using Lantedor.Platform.Windows.Controls.Configurations;
 using Lantedor.Sentinel.Resources;
+using Lantedor.Synergis.Common.Enumerations;
 using System.Threading;
 using Lantedor.Synergis.Common.Interfaces.Services;
 using Lantedor.Synergis.Windows.Data.Converters;

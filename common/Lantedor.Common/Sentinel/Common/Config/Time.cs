@@ -8,7 +8,7 @@ namespace Lantedor.Sentinel.Common.Config
     /// </summary>
     public class Time : IComparable<Time>, IComparable, IEquatable<Time>
     {
-        private readonly TimeSpan m_timeOfDay;
+        private TimeSpan m_timeOfDay;
 
         public Time(TimeSpan timeOfDay)
         {
@@ -27,7 +27,12 @@ namespace Lantedor.Sentinel.Common.Config
 
         public int Minute => m_timeOfDay.Minutes;
 
-        public int Second => m_timeOfDay.Seconds;
+        /// <summary>The seconds; 039's synchronization tab clears them so that times within one minute are one entry.</summary>
+        public int Second
+        {
+            get { return m_timeOfDay.Seconds; }
+            set { m_timeOfDay = new TimeSpan(m_timeOfDay.Hours, m_timeOfDay.Minutes, value); }
+        }
 
         public TimeSpan ToTimeSpan()
         {

@@ -26,15 +26,16 @@ namespace Lantedor.Sentinel.DSProxy.BO
         /// <summary>The largest cardholder picture accepted, in KB.</summary>
         public abstract int MaxImageFileSizeInKB { get; set; }
 
-        public abstract List<SystemConfigData> GetSystemConfigElements(SystemConfigurationType type);
+        /// <summary>The elements of the given type, each with its stored number.</summary>
+        public abstract List<Lantedor.Sentinel.Common.Interfaces.DatastoreProxy.SystemConfigData> GetSystemConfigElements(SystemConfigurationType type);
 
         /// <summary>Adds an element of the given type; false when it was refused.</summary>
         public abstract bool AddSystemConfigElement(SystemConfigurationType type, string data);
 
-        /// <summary>Replaces the element with this id; false when there is none.</summary>
-        public abstract bool UpdateSystemConfigElement(SystemConfigurationType type, Guid elementId, string data);
+        /// <summary>Replaces the element with this stored number; false when there is none.</summary>
+        public abstract bool UpdateSystemConfigElement(SystemConfigurationType type, int elementId, string data);
 
-        /// <summary>Removes the element with this id (of the given owner, empty for any); false when there is none.</summary>
-        public abstract bool RemoveSystemConfigElement(SystemConfigurationType type, Guid elementId, Guid ownerId);
+        /// <summary>Removes the element with this stored number (of the given owner, empty for any); false when there is none.</summary>
+        public abstract bool RemoveSystemConfigElement(SystemConfigurationType type, int elementId, Guid ownerId);
     }
 }

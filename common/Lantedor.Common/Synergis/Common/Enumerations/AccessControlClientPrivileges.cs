@@ -14,5 +14,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         public static readonly Privilege ModifyDoors = new Privilege(new Guid("a0fdc6ab-0887-4818-974f-077c9aff0e85"));
         public static readonly Privilege ViewAccessRules = new Privilege(new Guid("1564ffbe-495a-4288-bf07-0c85cc6f90b6"));
         public static readonly Privilege ViewCredentials = new Privilege(new Guid("37dbee62-1400-4bad-a3c4-d96c2b128be9"));
+        // Named by 039's area pages; a Guid of its own (the product's is not in the checkout).
+        public static readonly Privilege ModifyAreas = new Privilege(new Guid("5b8ef0c4-04bb-4597-93e9-ab4cb2d90d1f"));
     }
 }

@@ -743,6 +743,10 @@ namespace Lantedor.Synergis.Common.Enumerations
         TailingOff,
         // Named by 039 (an operator asked for a unit's offline synchronization).
         AccessSynchronizationRequest,
+        // Named by 039's access-control tab (custom card formats); distinct values only.
+        CustomCardFormatCreated,
+        CustomCardFormatUpdated,
+        CustomCardFormatDeleted,
     }
 
     /// <summary>Event types of the platform; NoEvent marks a trail entry that no event produced.</summary>

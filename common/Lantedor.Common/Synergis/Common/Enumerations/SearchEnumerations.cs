@@ -147,5 +147,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         DoorBypassed = 1 << 7,
         ReportError = 1 << 8,
         Invalid = 1 << 9,
+        // Named by 039's cardholder group and area tabs (a shared entity's browser queries), each its own bit.
+        Running = 1 << 10,
+        ActiveCustom1 = 1 << 11,
     }
 }

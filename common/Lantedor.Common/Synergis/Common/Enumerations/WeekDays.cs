@@ -12,5 +12,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         THU,
         FRI,
         SAT,
+        // Named by 039's synchronization tab, whose day-of-week list leaves it out of the days it offers: every day, ALL.
+        WeekDayFlags = ALL,
     }
 }

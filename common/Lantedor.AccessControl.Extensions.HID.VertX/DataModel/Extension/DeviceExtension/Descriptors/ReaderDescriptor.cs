@@ -22,5 +22,17 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension.Device
         public BoardType BoardType { get; private set; }
 
         public string SpecificXmlInfo { get; set; }
+
+        /// <summary>
+        /// A relay of the reader's own board for a door with one reader; any relay of the reader's unit for a door with two
+        /// (the two readers' boards may differ). The checkout gives no finer wiring of readers to relays.
+        /// </summary>
+        public bool IsPreferredDoorLock(IOutput doorLock, bool hasTwoReaders)
+        {
+            var output = doorLock as OutputDescriptor;
+            if (output == null || output.DeviceSerial != DeviceSerial)
+                return false;
+            return hasTwoReaders || output.InterfaceID == InterfaceID;
+        }
     }
 }

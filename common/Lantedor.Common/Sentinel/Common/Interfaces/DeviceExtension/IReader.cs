@@ -7,5 +7,9 @@ namespace Lantedor.Sentinel.Common.Interfaces.DeviceExtension
 
         /// <summary>The reader's own settings in its maker's XML (039's Mercury reader settings); null for none.</summary>
         string SpecificXmlInfo { get; set; }
+
+        /// <summary>Whether this output is a lock the reader's door should use (039's door hardware tab checks the chosen lock
+        /// against the door's readers, the rule differing for a door with one reader and with two).</summary>
+        bool IsPreferredDoorLock(IOutput doorLock, bool hasTwoReaders);
     }
 }

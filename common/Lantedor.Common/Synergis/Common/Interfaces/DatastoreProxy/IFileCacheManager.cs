@@ -8,5 +8,12 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
     {
         /// <summary>Stores the cardholder's picture; the image may be replaced by the one kept.</summary>
         void SetCardholderPicture(Guid cardholderGuid, ref Image picture);
+
+        // Called by 039's cardholder picture tab.
+        /// <summary>Stores the cardholder's picture as the file's bytes, unconverted.</summary>
+        void SetCardholderPicture(Guid cardholderGuid, byte[] picture);
+
+        /// <summary>Removes the cardholder's picture.</summary>
+        void RemoveCardholderPicture(Guid cardholderGuid);
     }
 }

@@ -64,6 +64,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         /// <summary>Opens an event transaction: the routables added to it go out together when it ends (054's enroller).</summary>
         int BeginEventTransaction();
         void EndEventTransaction(int transaction);
+        /// <summary>The name of the entity an event comes from (039's PTZ command list shows its camera's).</summary>
+        string GetEventSourceName(Guid source);
     }
 
     public partial interface ISecurityManager
@@ -156,6 +158,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         void EndEdit();
         /// <summary>Adds every ancestor of the entity (areas, folders) to the list.</summary>
         void GetAllHierarchicalParents(ref List<Guid> parents);
+        /// <summary>Adds the entity's children (a group's members) at every depth (039's door page reads a user group's).</summary>
+        void GetAllChildren(ISet<Guid> children);
     }
 
     public partial interface IBOCamera : IBOEntity
