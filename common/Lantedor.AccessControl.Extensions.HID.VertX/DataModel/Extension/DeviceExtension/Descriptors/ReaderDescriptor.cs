@@ -25,5 +25,17 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.DataModel.Extension.Device
 
         /// <summary>A VertX reader has no settings XML of an interface's maker (039's SMC reader editor).</summary>
         public System.Type GetXmlType(Lantedor.Synergis.Common.Config.Enumerations.AccessControlInterfaceType interfaceType) => null;
+
+        /// <summary>
+        /// A relay of the reader's own board for a door with one reader; any relay of the reader's unit for a door with two
+        /// (the two readers' boards may differ). The checkout gives no finer wiring of readers to relays.
+        /// </summary>
+        public bool IsPreferredDoorLock(IOutput doorLock, bool hasTwoReaders)
+        {
+            var output = doorLock as OutputDescriptor;
+            if (output == null || output.DeviceSerial != DeviceSerial)
+                return false;
+            return hasTwoReaders || output.InterfaceID == InterfaceID;
+        }
     }
 }
