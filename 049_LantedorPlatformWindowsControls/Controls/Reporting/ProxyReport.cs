@@ -307,6 +307,7 @@ namespace Lantedor.Synergis.Reporting
 
         protected void ThrowError(ReportQueryError error)
         {
+            Errors = error;
             Error?.Invoke(this, new ReportQueryErrorEventArgs(error));
         }
 
@@ -357,5 +358,8 @@ namespace Lantedor.Synergis.Reporting
                 UnsubscribeProxy();
             }
         }
+
+        /// <summary>The error the query ended with (039's troubleshooter reads it once the report completes); null when none.</summary>
+        public ReportQueryError Errors { get; private set; }
     }
 }

@@ -584,5 +584,12 @@ namespace Lantedor.Platform.Windows.Controls
         {
             IsExpanded = true;
         }
+
+        /// <summary>A flow that loads the entities in one query (039's unit item before it reads each of its children).</summary>
+        protected IEnumerator<IContinuation> PrefetchEntities(IEnumerable<Guid> entities)
+        {
+            Lantedor.Directory.Proxy.Helpers.PrefetchHelper.PrefetchEntitiesStandard(Proxy, entities);
+            yield break;
+        }
     }
 }

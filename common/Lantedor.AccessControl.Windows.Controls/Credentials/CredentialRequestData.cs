@@ -73,5 +73,14 @@ namespace Lantedor.AccessControl.Windows.Controls.Credentials
         protected virtual void OnSelectedBadgeChanged()
         {
         }
+
+        /// <summary>
+        /// The credential the request stands for (039's card request dialog writes its XML on the credential): a
+        /// requested card has no card data until it is read or printed, so there is none (its XML is empty).
+        /// </summary>
+        public Lantedor.AccessControl.Credentials.ICredential GetCredential()
+        {
+            return null;
+        }
     }
 }

@@ -175,6 +175,12 @@ namespace Lantedor.Windows.Controls
                 ListSortingChange?.Invoke(this, new SortingEventArgs(property, m_sortDirection));
             }
         }
+
+        /// <summary>Stops sorting on header clicks (039's troubleshooter pages call it when they are disposed).</summary>
+        public void Dispose()
+        {
+            RemoveHandler(GridViewColumnHeader.ClickEvent, new RoutedEventHandler(OnColumnHeaderClick));
+        }
     }
     /// <summary>Orders items by a property, texts with their digit runs compared as numbers (file2 before file10).</summary>
     internal sealed class NaturalPropertyComparer : IComparer

@@ -369,7 +369,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
                 ReportErrorToStringConverter converter = new ReportErrorToStringConverter();
                 converter.Initialize(Workspace.Proxy);
                 WorkspaceMessageBox.Show(converter.Convert(reportErrors, typeof(string), null, null) as string,
-                                         reportErrors.Details, TLanguage.GetString(19), EmoMessageBoxImage.Warning);
+                                         reportErrors.Message, TLanguage.GetString(19), EmoMessageBoxImage.Warning);
 
             }
         }

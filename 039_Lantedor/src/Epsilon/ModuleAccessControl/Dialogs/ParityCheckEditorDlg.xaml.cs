@@ -93,7 +93,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
             FormatValidator.ValidateParityCheck(EditedParityCheck.GetParityCheck(), m_formatLength, m_otherParityChecks, info);
             if (info.Count > 0)
             {
-                EmoMessageBox.Show(FormatValidator.BuildStringMessage(info), string.Empty, TLanguage.GetString(Tag.Ok), EmoMessageBoxImage.Information);
+                EmoMessageBox.Show(FormatValidator.BuildStringMessage(info), string.Empty, TLanguage.GetString(Tags.Ok), EmoMessageBoxImage.Information);
             }
             else
             {

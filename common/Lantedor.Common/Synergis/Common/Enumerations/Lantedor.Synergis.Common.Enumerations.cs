@@ -170,8 +170,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         VisitorInfo,
         // Named by 039 (the access-control module): badge designs and the access-control zones; BadgeDesign,
         // EntityTypeIOZone, AccessUnit, AccessControlUnitEntity, EntityTypeAccessControlUnit, EntityTypeArea,
-        // EntityTypeAccessPoint, EntityTypeDevice, CardholderEntity and CredentialHolderGroup are the names some of its
-        // files give to badges, I/O zones, units, areas, access points, devices, cardholders and their groups.
+        // EntityTypeAccessPoint, EntityTypeDevice and CredentialHolderGroup are the names some of its
+        // files give to badges, I/O zones, units, areas, access points, devices and cardholder groups.
         Badge,
         HardwareZone,
         IOZone,
@@ -183,7 +183,6 @@ namespace Lantedor.Synergis.Common.Enumerations
         EntityTypeArea = Area,
         EntityTypeAccessPoint = AccessPoint,
         EntityTypeDevice = Device,
-        CardholderEntity = Cardholder,
         CredentialHolderGroup = CardholderGroup,
         // Named by 054; numbered from 1100, past the 037, 040 and 039 members above (from 1000 they took the same values).
         Agent = 1100,
@@ -258,6 +257,16 @@ namespace Lantedor.Synergis.Common.Enumerations
         // yet that a query reads the type of: names only, numbered on from the block above.
         InterfaceModuleOnUnit = Tenant + 1,
         UserBase,
+        // Named by 039's troubleshooter pages and card format editor: other names of the types above (a floor of an
+        // elevator, a visitor, a cardholder group, a visitor's credential, the system configuration).
+        ElevatorFloor = Floor,
+        VisitorProfile = Visitor,
+        Group = CardholderGroup,
+        VisitorCredential = Credential,
+        SystemConfig = SystemConfiguration,
+        // Named by 039's cardholder copy provider as a type apart from Cardholder (both are cases of one switch): a name
+        // only, numbered on from the block of 039's names above.
+        CardholderEntity = UserBase + 1,
     }
 
     /// <summary>

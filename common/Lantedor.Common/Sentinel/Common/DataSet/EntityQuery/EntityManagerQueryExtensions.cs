@@ -18,5 +18,11 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
             count = 0;
             return entityManager.EntityQuery(query, ref results, ref error, ref count);
         }
+
+        /// <summary>Starts the query with no state for the callback (039's card requests dialog).</summary>
+        public static IAsyncResult BeginEntityQuery(this IEntityManager entityManager, EntityQuery query, AsyncCallback callback)
+        {
+            return entityManager.BeginEntityQuery(query, callback, null);
+        }
     }
 }

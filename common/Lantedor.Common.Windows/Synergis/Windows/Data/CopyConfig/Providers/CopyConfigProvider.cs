@@ -35,5 +35,22 @@ namespace Lantedor.Synergis.Windows.Data.CopyConfig.Providers
 
         /// <summary>The subtypes of the destinations' entity type a configuration may be copied to.</summary>
         public IList<byte> DestinationSubType { get; protected set; }
+
+        /// <summary>The entities by their type (039's cardholder provider); those the Directory does not know are left out.</summary>
+        protected static Dictionary<Lantedor.Synergis.Common.Enumerations.EntityType, List<Guid>> GroupByEntityType(IDatastoreProxy proxy, IList<Guid> entities)
+        {
+            var groups = new Dictionary<Lantedor.Synergis.Common.Enumerations.EntityType, List<Guid>>();
+            foreach (Guid guid in entities)
+            {
+                var entity = proxy.EntityManager.GetEntity<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOEntity>(guid);
+                if (entity == null)
+                    continue;
+                List<Guid> group;
+                if (!groups.TryGetValue(entity.Type, out group))
+                    groups[entity.Type] = group = new List<Guid>();
+                group.Add(guid);
+            }
+            return groups;
+        }
     }
 }
