@@ -17,7 +17,7 @@ namespace Lantedor.Platform.Windows.Controls
     /// Picks one entity: a button that shows the chosen entity's name and opens an entity browser of the types
     /// listed; choosing an entity of a selectable type there selects it and closes the browser.
     /// </summary>
-    public class ComboEntityBrowser : UserControl, IDisposable
+    public class ComboEntityBrowser : UserControl, IDisposable, IEntityBrowser
     {
         public static readonly DependencyProperty SelectedEntityProperty = DependencyProperty.Register("SelectedEntity", typeof(Guid), typeof(ComboEntityBrowser),
             new FrameworkPropertyMetadata(Guid.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((ComboEntityBrowser)d).OnSelectedEntityChanged()));

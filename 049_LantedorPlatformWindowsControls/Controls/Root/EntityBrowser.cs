@@ -25,7 +25,7 @@ namespace Lantedor.Platform.Windows.Controls
     /// Browser of the Directory's entities: a list of the items of its view (a tree shown with
     /// indentation), with selection, check boxes and drag and drop between items.
     /// </summary>
-    public class EntityBrowser : UserControl, IDisposable
+    public class EntityBrowser : UserControl, IDisposable, IEntityBrowser
     {
         #region Dependency properties
 
