@@ -27,3 +27,6 @@ global using CardholderGroupParentHelper = Lantedor.Synergis.Common.CardholderGr
 // The credential identifier model the assign card dialog names from the card identifier namespace: the one model of
 // the access-control controls library.
 global using CredentialIdentifierModel = Lantedor.AccessControl.Windows.Controls.Credentials.CredentialIdentifierModel;
+// The device its unit swapper builds from a device's XML (IDeviceExtensionDescriptor.BuildDeviceFromXml), which its
+// files name IDevice without importing a namespace that declares it: the name points them at that one type.
+global using IDevice = Lantedor.Sentinel.Common.Interfaces.DeviceExtension.IDeviceExtensionDevice;

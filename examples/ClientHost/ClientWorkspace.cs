@@ -309,9 +309,21 @@ namespace ClientHost
             return HasPrivilege(actionType);
         }
 
-        public void GetAccessLevelOnEntityType(EntityAccessLevel accessLevel, EntityType entityType, out Guid privilege)
+        /// <summary>The Directory file names no privilege per entity type: none is found.</summary>
+        public bool GetAccessLevelOnEntityType(EntityAccessLevel accessLevel, EntityType entityType, out Guid privilege)
         {
             privilege = Guid.Empty;
+            return false;
+        }
+
+        /// <summary>The Directory file names no privilege per entity type: only an administrator may create entities.</summary>
+        public bool IsEntityCreationEnabled(EntityType entityType)
+        {
+            Guid privilege;
+            if (GetAccessLevelOnEntityType(EntityAccessLevel.Add, entityType, out privilege))
+                return HasPrivilege(privilege);
+            var user = Proxy.EntityManager.GetEntity<Lantedor.Directory.StandIn.BOUser>(Proxy.CurrentUserGuid);
+            return user != null && user.IsAdministrator;
         }
 
         public void GetPartitionsWithPrivilege(Guid privilege, out ICollection<Guid> partitions)

@@ -69,6 +69,7 @@ namespace Lantedor.Directory.StandIn
 
         // What 040's reports read of a unit: the attributes of the unit's element.
         public List<Guid> Devices => (Attribute("Devices") ?? string.Empty).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Guid.Parse).ToList();
+        IEnumerable<Guid> IBOSupportDevices.Devices => Devices;
         public int ExtensionType { get { int type; return int.TryParse(Attribute("ExtensionType"), out type) ? type : 0; } }
         public string SpecificExtensionXml { get { return Attribute("SpecificExtensionXml"); } set { Attributes["SpecificExtensionXml"] = value; } }
         public string GenericXml { get { return Attribute("GenericXml"); } set { Attributes["GenericXml"] = value; } }

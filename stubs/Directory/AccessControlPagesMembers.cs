@@ -71,6 +71,15 @@ namespace Lantedor.Directory.StandIn
 
     public partial class BOEntity
     {
+        /// <summary>The entity's event-to-actions (kept in memory): the event and the action run when the entity raises it.</summary>
+        public List<KeyValuePair<Lantedor.Synergis.Common.Config.EventTypeData, Lantedor.Synergis.Routables.Actions.Action>> Event2Actions { get; }
+            = new List<KeyValuePair<Lantedor.Synergis.Common.Config.EventTypeData, Lantedor.Synergis.Routables.Actions.Action>>();
+
+        public void InsertEvent2Action(Lantedor.Synergis.Common.Config.EventTypeData eventType, Lantedor.Synergis.Routables.Actions.Action action)
+        {
+            Event2Actions.Add(new KeyValuePair<Lantedor.Synergis.Common.Config.EventTypeData, Lantedor.Synergis.Routables.Actions.Action>(eventType, action));
+        }
+
         /// <summary>The entity's partitions; with recursive, the partitions that hold them too (their own partitions, up the tree).</summary>
         public IEnumerable<Guid> GetPartitions(bool recursive)
         {

@@ -235,6 +235,13 @@ namespace Lantedor.Directory.StandIn
             return new WFEntityQueryResult(found.ToList());
         }
 
+        /// <summary>The query's own kind is run; a query of no kind the stand-in knows finds nothing.</summary>
+        public WFEntityQueryResult ExecuteEntityQuery(Lantedor.Sentinel.Common.Interfaces.ReportQuery.IEntityQuery query)
+        {
+            var entityQuery = query as EntityQuery;
+            return entityQuery != null ? ExecuteEntityQuery(entityQuery) : new WFEntityQueryResult(new List<Guid>());
+        }
+
         public IAsyncResult BeginEntityQuery(EntityQuery query, AsyncCallback callback, object state)
         {
             var result = new AsyncResult<WFEntityQueryResult>(callback, state);
@@ -428,6 +435,30 @@ namespace Lantedor.Directory.StandIn
         public bool AreAccessLevelsOnLoggedOnUserSufficient(EntityAccessLevel level, Guid entityGuid)
         {
             return IsLoggedOn && (m_user == null || m_user.HasAccess(entityGuid));
+        }
+
+        /// <summary>The file's partitions the user reaches (its grants name no access level per entity type).</summary>
+        public ICollection<Guid> GetAllPartitions(EntityAccessLevel level, EntityType entityType)
+        {
+            if (!IsLoggedOn)
+                return new List<Guid>();
+            return m_server.FindAll(EntityType.Partition).Select(p => p.EntityGuid).Where(p => m_user == null || m_user.HasAccess(p)).ToList();
+        }
+
+        /// <summary>The file's partitions the user reaches, when the user is granted the privilege; none otherwise.</summary>
+        public ICollection<Guid> GetAllPartitions(Guid privilege)
+        {
+            if (m_user != null && !m_user.IsGranted(privilege))
+                return new List<Guid>();
+            return GetAllPartitions(EntityAccessLevel.View, EntityType.Partition);
+        }
+
+        /// <summary>Those of the partitions the user reaches, when the user is granted the privilege.</summary>
+        public ICollection<Guid> GetAcceptedPartitions(IEnumerable<Guid> partitions, Privilege privilege)
+        {
+            if (!IsLoggedOn || (m_user != null && !m_user.IsGranted(privilege.Id)))
+                return new List<Guid>();
+            return partitions.Where(p => m_user == null || m_user.HasAccess(p)).ToList();
         }
 
         /// <summary>The Directory stand-in issues no access tokens.</summary>

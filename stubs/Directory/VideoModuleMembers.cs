@@ -216,7 +216,7 @@ namespace Lantedor.Directory.StandIn
 
     public partial class BOUser
     {
-        public string XmlData { get { return Attribute("XmlData"); } }
+        public string XmlData { get { return Attribute("XmlData"); } set { Attributes["XmlData"] = value; } }
         public Guid LastSelectedCameraForSnapshot { get; set; }
 
         /// <summary>The access-control module's last manual credential entry (kept in memory).</summary>

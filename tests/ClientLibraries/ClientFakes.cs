@@ -65,6 +65,7 @@ namespace Tests.ClientLibraries
         public bool IsImportedFromExternalSystem => false;
         public bool IsDeletable => true;
         public IEnumerable<Guid> GetPartitions(bool recursive) => Partitions;
+        public void InsertEvent2Action(Lantedor.Synergis.Common.Config.EventTypeData eventType, Lantedor.Synergis.Routables.Actions.Action action) { }
     }
 
     class FakeArea : FakeEntity, IBOArea
@@ -277,7 +278,7 @@ namespace Tests.ClientLibraries
         public bool HasAccess(Guid entityGuid) => true;
         public string EmailAddress => null;
         public bool QueryUsingDeviceTimeZones => false;
-        public string XmlData => null;
+        public string XmlData { get; set; }
         public Guid LastSelectedCameraForSnapshot { get; set; }
         public Guid LastSelectedCredentialFormat { get; set; }
         public IDictionary<string, string> LastSelectedFieldValues { get; } = new Dictionary<string, string>();
@@ -406,6 +407,10 @@ namespace Tests.ClientLibraries
         public System.Threading.Tasks.Task DoWorkItemAsync(Action workItem) => throw new NotSupportedException();
         public System.Threading.Tasks.Task PrefetchAsync(IEnumerable<Guid> entities, ValidFlags flags) => throw new NotSupportedException();
         public System.Threading.Tasks.Task<WFEntityQueryResult> QueryAsync(EntityQuery query) => throw new NotSupportedException();
+        public ICollection<Guid> GetAllPartitions(EntityAccessLevel level, EntityType entityType) => new List<Guid>();
+        public ICollection<Guid> GetAllPartitions(Guid privilege) => new List<Guid>();
+        public ICollection<Guid> GetAcceptedPartitions(IEnumerable<Guid> partitions, Privilege privilege) => new List<Guid>(partitions);
+        public WFEntityQueryResult ExecuteEntityQuery(Lantedor.Sentinel.Common.Interfaces.ReportQuery.IEntityQuery query) => throw new NotSupportedException();
     }
 
     class FakeWorkspace : Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace, IPrivileges, IServiceRegistry
@@ -433,8 +438,9 @@ namespace Tests.ClientLibraries
         public bool HasPrivilege(Guid entityGuid, EntityAccessLevel accessLevel) => true;
         public bool HasPrivilege(ActionType actionType) => true;
         public bool HasPrivilege(Guid entityGuid, ActionType actionType) => true;
-        public void GetAccessLevelOnEntityType(EntityAccessLevel accessLevel, EntityType entityType, out Guid privilege) { privilege = Guid.Empty; }
+        public bool GetAccessLevelOnEntityType(EntityAccessLevel accessLevel, EntityType entityType, out Guid privilege) { privilege = Guid.Empty; return false; }
         public void GetPartitionsWithPrivilege(Guid privilege, out ICollection<Guid> partitions) { partitions = new List<Guid>(); }
+        public bool IsEntityCreationEnabled(EntityType entityType) => true;
         public Lantedor.Workspace.Commands.ICommandManager CommandManager => null;
         public Lantedor.Workspace.Options.IWorkspaceOptions Options => null;
         public Lantedor.Workspace.Components.IComponentManager Components => null;

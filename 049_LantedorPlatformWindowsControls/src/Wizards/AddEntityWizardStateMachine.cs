@@ -539,5 +539,11 @@ namespace Lantedor.Platform.Windows.Controls.Wizards
                 CustomFieldHelper.GetRelatedCustomFields(Proxy, m_entityTypeToCreate);
             return (customFields != null && customFields.Count > 0);
         }
+
+        /// <summary>A wizard that starts from no input state (039's cardholder and cardholder group wizards).</summary>
+        protected AddEntityWizardStateMachine(Epsilon.Common.Interfaces.Workspace.IWorkspace workspace, EntityType entityTypeToCreate)
+            : this(workspace, entityTypeToCreate, null)
+        {
+        }
     }
 }

@@ -19,10 +19,13 @@ namespace Lantedor.Epsilon.Common.Interfaces.Workspace
         /// <summary>Indicates whether the logged-on user may run actions of the type on the entity (043's action editors).</summary>
         bool HasPrivilege(Guid entityGuid, ActionType actionType);
 
-        /// <summary>Gives the privilege that grants the access level on entities of the type.</summary>
-        void GetAccessLevelOnEntityType(EntityAccessLevel accessLevel, EntityType entityType, out Guid privilege);
+        /// <summary>Gives the privilege that grants the access level on entities of the type; false when no privilege grants it.</summary>
+        bool GetAccessLevelOnEntityType(EntityAccessLevel accessLevel, EntityType entityType, out Guid privilege);
 
         /// <summary>Gives the partitions on which the logged-on user holds the privilege.</summary>
         void GetPartitionsWithPrivilege(Guid privilege, out ICollection<Guid> partitions);
+
+        /// <summary>Whether the logged-on user may create entities of the type (holds the privilege that grants adding them; 039's wizards and browsers).</summary>
+        bool IsEntityCreationEnabled(EntityType entityType);
     }
 }

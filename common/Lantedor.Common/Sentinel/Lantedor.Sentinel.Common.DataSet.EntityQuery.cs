@@ -4,8 +4,8 @@ using Lantedor.Synergis.Common.Enumerations;
 
 namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
 {
-    /// <summary>A request for entities to load into the proxy's cache.</summary>
-    public abstract class EntityQuery
+    /// <summary>A request for entities to load into the proxy's cache (the query 039's callers name by its interface).</summary>
+    public abstract class EntityQuery : Lantedor.Sentinel.Common.Interfaces.ReportQuery.IEntityQuery
     {
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Sentinel.Common.Config.Define;
 using Lantedor.Synergis.Common.Enumerations;
@@ -66,6 +67,18 @@ namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
             }
 
             return true;
+        }
+
+        /// <summary>Whether the page offers the partitions (039's cardholder wizard hides them: a cardholder's credentials
+        /// take the cardholder's partitions).</summary>
+        public bool PartitionVisible { get; set; } = true;
+
+        /// <summary>The partition the entity goes into: the first desired partition the Directory holds, null when none;
+        /// this page makes no new partition, so newPartition is false.</summary>
+        public IBOPartition GetPartition(out bool newPartition)
+        {
+            newPartition = false;
+            return m_stateMachine.DesiredPartitions == null ? null : m_stateMachine.GetDesiredPartitions().FirstOrDefault();
         }
     }
 }

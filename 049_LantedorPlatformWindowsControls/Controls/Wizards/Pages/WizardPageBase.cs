@@ -56,9 +56,11 @@ namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
             get { return Workspace?.Proxy; }
         }
 
+        /// <summary>The step's title; setting it renames the step (039's cardholder wizard names its second custom field page).</summary>
         public virtual string StepTitle
         {
             get { return Step.Title; }
+            set { Step = new WizardStep(value); }
         }
 
         public static readonly System.Windows.DependencyProperty SpecificParentProperty =

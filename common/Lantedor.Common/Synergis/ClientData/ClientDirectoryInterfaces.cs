@@ -47,12 +47,25 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         /// <summary>Creates a new entity of the type, to be written by the next update.</summary>
         T CreateEntity<T>(EntityType type) where T : class, IBOEntity;
         IBOUser CurrentUser { get; }
+
+        /// <summary>Runs a query named by its interface (039's unit swap); as the query's own kind is run.</summary>
+        WFEntityQueryResult ExecuteEntityQuery(Lantedor.Sentinel.Common.Interfaces.ReportQuery.IEntityQuery query);
     }
 
     public partial interface ISecurityManager
     {
         /// <summary>True when the logged-on user holds the access level on the entity.</summary>
         bool AreAccessLevelsOnLoggedOnUserSufficient(EntityAccessLevel level, Guid entityGuid);
+
+        // Called by 039's wizards, unit enroller and credential privileges.
+        /// <summary>The partitions in which the logged-on user holds the access level on entities of the type.</summary>
+        ICollection<Guid> GetAllPartitions(EntityAccessLevel level, EntityType entityType);
+
+        /// <summary>The partitions in which the logged-on user holds the privilege.</summary>
+        ICollection<Guid> GetAllPartitions(Guid privilege);
+
+        /// <summary>Those of the partitions given in which the logged-on user holds the privilege.</summary>
+        ICollection<Guid> GetAcceptedPartitions(IEnumerable<Guid> partitions, Privilege privilege);
     }
 }
 

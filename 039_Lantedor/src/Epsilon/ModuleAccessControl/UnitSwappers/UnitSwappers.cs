@@ -20,7 +20,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.UnitSwappers
         /// <param name="sourceExtensionSubType">The source extension sub type.</param>
         /// <param name="destExtensionSubType">The dest extension sub type.</param>
         /// <returns>The unit swapper.</returns>
-        public static IAccessControlUnitSwapper GetUnitSwapper(byte extensionType, byte sourceExtensionSubType, byte destExtensionSubType)
+        public static IAccessControlUnitSwapper GetUnitSwapper(int extensionType, byte sourceExtensionSubType, byte destExtensionSubType)
         {
             switch (extensionType)
             {

@@ -8,5 +8,8 @@ namespace Lantedor.Platform.Interfaces.UnitDiscovery
     {
         /// <summary>The user and password the discovery logs on to the units with, and whether it reaches them over HTTPS.</summary>
         void ChangeUsernameAndPassword(string username, SecureString password, bool usesHttps);
+
+        /// <summary>The same with the password as typed (039's initial configuration page for access-control units).</summary>
+        void ChangeUsernameAndPassword(string username, string password, bool usesHttps);
     }
 }

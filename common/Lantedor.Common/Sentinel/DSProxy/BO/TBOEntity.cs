@@ -82,5 +82,6 @@ namespace Lantedor.Sentinel.DSProxy.BO
         /// <summary>Removes the entity's event-to-action of that id.</summary>
         public abstract void RemoveEvent2Action(Guid uniqueId);
         public abstract IEnumerable<Guid> GetPartitions(bool recursive);
+        public abstract void InsertEvent2Action(Lantedor.Synergis.Common.Config.EventTypeData eventType, Lantedor.Synergis.Routables.Actions.Action action);
     }
 }

@@ -9,6 +9,12 @@ namespace Lantedor.Sentinel.Common.Config.Define
         public static readonly ICollection<string> PlayableMediaExtensions = new HashSet<string> { ".g64", ".g64x" };
 
         /// <summary>
+        /// The characters a user's name may not hold (039's entity info page refuses a user's name with one and lists them). The
+        /// platform's own list is not in the checkout: these are the characters Windows refuses in an account name.
+        /// </summary>
+        public static readonly char[] InvalidUserNameCharacters = { '"', '/', '\\', '[', ']', ':', ';', '|', '=', ',', '+', '*', '?', '<', '>' };
+
+        /// <summary>
         /// The help file of the application in the culture: "Help\{culture}\{application}.chm" beside the program (this
         /// platform's own layout; the product's is not in the checkout).
         /// </summary>

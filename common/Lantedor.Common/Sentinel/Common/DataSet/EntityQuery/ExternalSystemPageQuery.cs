@@ -3,11 +3,10 @@ using Lantedor.Synergis.Common.Enumerations;
 
 namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
 {
-    /// <summary>Asks for the roles of the given external system types.</summary>
-    public class ExternalSystemPageQuery : EntityQuery
+    /// <summary>Asks for the roles of the given external system types: a page query (039's unit wizard also narrows it by
+    /// the owners' kinds, <see cref="EntityPageQuery.EntityExternalSystemTypes"/>).</summary>
+    public class ExternalSystemPageQuery : EntityPageQuery
     {
         public List<ExternalSystemType> ExternalSystemTypes { get; set; } = new List<ExternalSystemType>();
-
-        public ValidFlags ValidFlag { get; set; }
     }
 }

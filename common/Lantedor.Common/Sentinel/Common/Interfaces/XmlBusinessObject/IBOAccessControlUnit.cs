@@ -8,7 +8,7 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 namespace Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject
 {
     /// <summary>An access-control unit entity (a door controller) as its extension reads and updates it.</summary>
-    public interface IBOAccessControlUnit : IBOEntity
+    public interface IBOAccessControlUnit : IBOEntity, IBOSupportDevices
     {
         List<Guid> Doors { get; }
 
@@ -19,8 +19,8 @@ namespace Lantedor.Sentinel.Common.Interfaces.XmlBusinessObject
 
         ReadOnlyCollection<IZoneLinkingMapping> ZoneLinkingMappings { get; }
 
-        // Read by 040's reports.
-        List<Guid> Devices { get; }
+        // Read by 040's reports (the devices a unit supports, as a list).
+        new List<Guid> Devices { get; }
         /// <summary>The kind of extension that drives the unit.</summary>
         int ExtensionType { get; }
         /// <summary>The extension's own settings of the unit.</summary>

@@ -18,6 +18,10 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     {
         /// <summary>The partitions the entity is in; with <paramref name="recursive"/>, those of the partitions above them too.</summary>
         IEnumerable<Guid> GetPartitions(bool recursive);
+
+        /// <summary>Adds an event-to-action to the entity: the action run when the entity raises the event (039's unit swap
+        /// moves the old unit's onto the new one).</summary>
+        void InsertEvent2Action(Lantedor.Synergis.Common.Config.EventTypeData eventType, Lantedor.Synergis.Routables.Actions.Action action);
     }
 
     public partial interface IBOAccessPoint

@@ -277,8 +277,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 
     public partial interface IBOUser
     {
-        /// <summary>The user's own settings, as XML.</summary>
-        string XmlData { get; }
+        /// <summary>The user's own settings, as XML (039's unit swap rewrites the devices they name).</summary>
+        string XmlData { get; set; }
         Guid LastSelectedCameraForSnapshot { get; set; }
         /// <summary>The user's PTZ and blocking level on the camera.</summary>
         byte GetSecurityLevelForCamera(Guid camera);

@@ -9,9 +9,10 @@ namespace Lantedor.Synergis.Routables.Actions.Unit
         public Guid RequestId { get; set; }
         public ManualUnitEnrollmentState State { get; set; }
         public int ProgressPercent { get; set; }
-        /// <summary>The text of the notice: a string resource, with its format parameters.</summary>
+        /// <summary>The text of the notice: a string resource, with its format parameters (as text: the Access Manager
+        /// sends each as a string, and 039's enroller shows each warning parameter as a status line).</summary>
         public int ResourceId { get; set; }
-        public object[] FormatParameters { get; set; }
+        public string[] FormatParameters { get; set; }
         /// <summary>The extension's own error code (a <see cref="UnitEnrollmentError"/> for intrusion units).</summary>
         public int DeviceSpecificErrorCode { get; set; }
         /// <summary>The type number of the unit's extension.</summary>
