@@ -145,6 +145,13 @@ namespace Lantedor.Platform.Windows.Controls
             return SelectedEntity == entity;
         }
 
+        /// <summary>Chooses the entity as listed under the partition (039's cardholder wizard gives the one desired partition);
+        /// this list shows each entity once, so the entity is chosen wherever it is listed.</summary>
+        public bool SelectEntity(Guid entity, Guid partition)
+        {
+            return SelectEntity(entity);
+        }
+
         /// <summary>Chooses the first entity of the selectable types that the Directory holds.</summary>
         public void SelectFirstEntity()
         {
@@ -234,17 +241,7 @@ namespace Lantedor.Platform.Windows.Controls
         }
 
         /// <summary>The roles whose entities the list browses (039's door control limits it to access managers).</summary>
-        public List<Guid> RoleTypes
-        {
-            get { return m_browser.RoleTypes; }
-            set
-            {
-                // 039's unit wizard gives the list whole: the browser's own list takes its roles.
-                m_browser.RoleTypes.Clear();
-                if (value != null)
-                    m_browser.RoleTypes.AddRange(value);
-            }
-        }
+        public List<Guid> RoleTypes => m_browser.RoleTypes;
 
         /// <summary>Clears the choice (039's remove buttons); the selection events follow as for a user's choice.</summary>
         public void ClearValue()
@@ -261,12 +258,5 @@ namespace Lantedor.Platform.Windows.Controls
 
         /// <summary>The Directory proxy of that workspace (039's interface module pickers look their entities up with it).</summary>
         protected Lantedor.Synergis.Common.Interfaces.DatastoreProxy.IDatastoreProxy Proxy => m_workspace?.Proxy;
-
-        /// <summary>Chooses the entity as listed under the partition (039's cardholder wizard gives the one desired partition);
-        /// this list shows each entity once, so the entity is chosen wherever it is listed.</summary>
-        public bool SelectEntity(Guid entity, Guid partition)
-        {
-            return SelectEntity(entity);
-        }
     }
 }

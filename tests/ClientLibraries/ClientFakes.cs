@@ -58,6 +58,7 @@ namespace Tests.ClientLibraries
         public Guid UniqueId => Guid.Empty;
         public EntitySnapshot Snapshot => new EntitySnapshot(EntityGuid, UniqueId, RunningState);
         public void UpdateOwner(Guid role, Guid application, bool master) { }
+        public void InsertEvent2Action(Lantedor.Synergis.Common.Config.EventTypeData eventType, Lantedor.Synergis.Routables.Actions.Action action) { }
         public bool Running => true;
         public int? LogicalID => null;
         public int SubType => 0;
@@ -65,7 +66,6 @@ namespace Tests.ClientLibraries
         public bool IsImportedFromExternalSystem => false;
         public bool IsDeletable => true;
         public IEnumerable<Guid> GetPartitions(bool recursive) => Partitions;
-        public void InsertEvent2Action(Lantedor.Synergis.Common.Config.EventTypeData eventType, Lantedor.Synergis.Routables.Actions.Action action) { }
     }
 
     class FakeArea : FakeEntity, IBOArea
@@ -392,6 +392,10 @@ namespace Tests.ClientLibraries
         public System.Threading.Tasks.Task<Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims.EntityAccessTokenQueryResult> GetAccessTokenAsync(Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims.IAccessTokenDescriptor descriptor, List<Guid> entities) => throw new NotSupportedException();
         public System.Threading.Tasks.Task<Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims.SecurityCenterAccessTokenResponse> ObtainTokensAsync(Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims.SecurityCenterAccessTokenRequest request) => throw new NotSupportedException();
         public bool AreAccessLevelsOnLoggedOnUserSufficient(EntityAccessLevel level, Guid entityGuid) => !NoAccess.Contains(entityGuid);
+        public ICollection<Guid> GetAllPartitions(EntityAccessLevel level, EntityType entityType) => new List<Guid>();
+        public ICollection<Guid> GetAllPartitions(Guid privilege) => new List<Guid>();
+        public ICollection<Guid> GetAcceptedPartitions(IEnumerable<Guid> partitions, Privilege privilege) => new List<Guid>(partitions);
+        public WFEntityQueryResult ExecuteEntityQuery(Lantedor.Sentinel.Common.Interfaces.ReportQuery.IEntityQuery query) => throw new NotSupportedException();
         // The intrusion kit's entity manager (042): not used by the client libraries.
         public event EventHandler<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs.LogonFailedEventArgs> LogonFailed { add { } remove { } }
         public Guid ApplicationGuid => Guid.Empty;
@@ -407,10 +411,6 @@ namespace Tests.ClientLibraries
         public System.Threading.Tasks.Task DoWorkItemAsync(Action workItem) => throw new NotSupportedException();
         public System.Threading.Tasks.Task PrefetchAsync(IEnumerable<Guid> entities, ValidFlags flags) => throw new NotSupportedException();
         public System.Threading.Tasks.Task<WFEntityQueryResult> QueryAsync(EntityQuery query) => throw new NotSupportedException();
-        public ICollection<Guid> GetAllPartitions(EntityAccessLevel level, EntityType entityType) => new List<Guid>();
-        public ICollection<Guid> GetAllPartitions(Guid privilege) => new List<Guid>();
-        public ICollection<Guid> GetAcceptedPartitions(IEnumerable<Guid> partitions, Privilege privilege) => new List<Guid>(partitions);
-        public WFEntityQueryResult ExecuteEntityQuery(Lantedor.Sentinel.Common.Interfaces.ReportQuery.IEntityQuery query) => throw new NotSupportedException();
     }
 
     class FakeWorkspace : Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace, IPrivileges, IServiceRegistry
