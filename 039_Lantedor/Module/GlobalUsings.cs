@@ -30,3 +30,6 @@ global using CredentialIdentifierModel = Lantedor.AccessControl.Windows.Controls
 // The card identifier namespace the credentials tab names the credential identifier model from: the access-control
 // controls library's credential namespace, which holds that one model.
 global using CardIdentifier = Lantedor.AccessControl.Windows.Controls.Credentials;
+// The device its unit swapper builds from a device's XML (IDeviceExtensionDescriptor.BuildDeviceFromXml), which its
+// files name IDevice without importing a namespace that declares it: the name points them at that one type.
+global using IDevice = Lantedor.Sentinel.Common.Interfaces.DeviceExtension.IDeviceExtensionDevice;

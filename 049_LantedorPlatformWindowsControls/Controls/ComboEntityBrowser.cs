@@ -146,9 +146,18 @@ namespace Lantedor.Platform.Windows.Controls
             SelectEntity(entity);
         }
 
-        public void SelectEntity(Guid entity)
+        /// <summary>Chooses the entity; true when it is chosen (039's cardholder group wizard falls back to another when not).</summary>
+        public bool SelectEntity(Guid entity)
         {
             SelectedEntity = entity;
+            return SelectedEntity == entity;
+        }
+
+        /// <summary>Chooses the entity as listed under the partition (039's cardholder wizard gives the one desired partition);
+        /// this list shows each entity once, so the entity is chosen wherever it is listed.</summary>
+        public bool SelectEntity(Guid entity, Guid partition)
+        {
+            return SelectEntity(entity);
         }
 
         /// <summary>Chooses the first entity of the selectable types that the Directory holds.</summary>

@@ -58,6 +58,7 @@ namespace Tests.ClientLibraries
         public Guid UniqueId => Guid.Empty;
         public EntitySnapshot Snapshot => new EntitySnapshot(EntityGuid, UniqueId, RunningState);
         public void UpdateOwner(Guid role, Guid application, bool master) { }
+        public void InsertEvent2Action(Lantedor.Synergis.Common.Config.EventTypeData eventType, Lantedor.Synergis.Routables.Actions.Action action) { }
         public bool Running => true;
         public int? LogicalID => null;
         public int SubType => 0;
@@ -278,7 +279,7 @@ namespace Tests.ClientLibraries
         public bool HasAccess(Guid entityGuid) => true;
         public string EmailAddress => null;
         public bool QueryUsingDeviceTimeZones => false;
-        public string XmlData => null;
+        public string XmlData { get; set; }
         public Guid LastSelectedCameraForSnapshot { get; set; }
         public Guid LastSelectedCredentialFormat { get; set; }
         public IDictionary<string, string> LastSelectedFieldValues { get; } = new Dictionary<string, string>();
@@ -392,6 +393,10 @@ namespace Tests.ClientLibraries
         public System.Threading.Tasks.Task<Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims.EntityAccessTokenQueryResult> GetAccessTokenAsync(Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims.IAccessTokenDescriptor descriptor, List<Guid> entities) => throw new NotSupportedException();
         public System.Threading.Tasks.Task<Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims.SecurityCenterAccessTokenResponse> ObtainTokensAsync(Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims.SecurityCenterAccessTokenRequest request) => throw new NotSupportedException();
         public bool AreAccessLevelsOnLoggedOnUserSufficient(EntityAccessLevel level, Guid entityGuid) => !NoAccess.Contains(entityGuid);
+        public ICollection<Guid> GetAllPartitions(EntityAccessLevel level, EntityType entityType) => new List<Guid>();
+        public ICollection<Guid> GetAllPartitions(Guid privilege) => new List<Guid>();
+        public ICollection<Guid> GetAcceptedPartitions(IEnumerable<Guid> partitions, Privilege privilege) => new List<Guid>(partitions);
+        public WFEntityQueryResult ExecuteEntityQuery(Lantedor.Sentinel.Common.Interfaces.ReportQuery.IEntityQuery query) => throw new NotSupportedException();
         // The intrusion kit's entity manager (042): not used by the client libraries.
         public event EventHandler<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs.LogonFailedEventArgs> LogonFailed { add { } remove { } }
         public Guid ApplicationGuid => Guid.Empty;
@@ -435,8 +440,9 @@ namespace Tests.ClientLibraries
         public bool HasPrivilege(Guid entityGuid, EntityAccessLevel accessLevel) => true;
         public bool HasPrivilege(ActionType actionType) => true;
         public bool HasPrivilege(Guid entityGuid, ActionType actionType) => true;
-        public void GetAccessLevelOnEntityType(EntityAccessLevel accessLevel, EntityType entityType, out Guid privilege) { privilege = Guid.Empty; }
+        public bool GetAccessLevelOnEntityType(EntityAccessLevel accessLevel, EntityType entityType, out Guid privilege) { privilege = Guid.Empty; return false; }
         public void GetPartitionsWithPrivilege(Guid privilege, out ICollection<Guid> partitions) { partitions = new List<Guid>(); }
+        public bool IsEntityCreationEnabled(EntityType entityType) => true;
         public Lantedor.Workspace.Commands.ICommandManager CommandManager => null;
         public Lantedor.Workspace.Options.IWorkspaceOptions Options => null;
         public Lantedor.Workspace.Components.IComponentManager Components => null;

@@ -83,5 +83,6 @@ namespace Lantedor.Sentinel.DSProxy.BO
         public abstract void RemoveEvent2Action(Guid uniqueId);
         public abstract IEnumerable<Guid> GetPartitions(bool recursive);
         public abstract void GetAllChildren(ISet<Guid> children);
+        public abstract void InsertEvent2Action(Lantedor.Synergis.Common.Config.EventTypeData eventType, Lantedor.Synergis.Routables.Actions.Action action);
     }
 }
