@@ -383,6 +383,15 @@ namespace Lantedor.Directory.StandIn
         {
         }
 
+        /// <summary>Sends the forgiveness to the cardholder, whose owner role carries it out.</summary>
+        public void ThrowForgiveAntipassbackAction(int transaction, Guid cardholder)
+        {
+            var action = Lantedor.Synergis.Routables.Actions.ActionBuilder.Build<Lantedor.Synergis.Routables.Actions.GuidAction>(Lantedor.Synergis.Common.Enumerations.ActionType.ForgiveAntipassback);
+            action.Recipient = cardholder;
+            action.GuidPayload = cardholder;
+            AddRoutable(transaction, action);
+        }
+
         /// <summary>Routes the action to the file's other connections; it is always sent.</summary>
         public bool SendAction(Lantedor.Synergis.Routables.Actions.Action action)
         {

@@ -84,6 +84,7 @@ namespace Tests.IntrusionModule
         public int BeginEventTransaction() => 0;
         public void EndEventTransaction(int transaction) { }
         public Lantedor.Directory.Proxy.Helpers.DescriptionHelper BuildDescriptionHelper(List<Lantedor.Synergis.Common.Interfaces.Parameter> parameters, int template) => null;
+        public void ThrowForgiveAntipassbackAction(int transaction, Guid cardholder) { }
     }
 
     [Collection("FeatureAvailabilityManager")]

@@ -14,7 +14,7 @@ namespace Lantedor.Synergis.Tiles.Contents
         private Guid m_entityGuid;
 
         /// <summary>The fields the content was built from (a workspace content reader's), or null.</summary>
-        private readonly Lantedor.Synergis.Common.Interfaces.Fields.FieldsCollection m_fields;
+        private Lantedor.Synergis.Common.Interfaces.Fields.FieldsCollection m_fields;
 
         public EntityContent()
         {
@@ -78,6 +78,14 @@ namespace Lantedor.Synergis.Tiles.Contents
             {
                 content.EntityGuid = EntityGuid;
             }
+        }
+
+        /// <summary>Sets a field of the content's data (039's asset and cardholder contents keep their entity there), making the data when the content has none.</summary>
+        protected void EnsureFieldValue(string name, object value)
+        {
+            if (m_fields == null)
+                m_fields = new Lantedor.Synergis.Common.Interfaces.Fields.FieldsCollection();
+            m_fields.SetValue(name, value);
         }
     }
 }

@@ -44,7 +44,7 @@ namespace Lantedor.Platform.Windows.Controls.DrillDown
         /// <summary>
         /// Gets a value indicating whether the node can be selected.
         /// </summary>
-        public bool IsSelectable { get; }
+        public virtual bool IsSelectable { get; }
 
         /// <summary>
         /// Gets a value indicating whether the node leads to something the user can go to.

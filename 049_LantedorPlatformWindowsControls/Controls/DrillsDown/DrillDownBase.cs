@@ -201,5 +201,17 @@ namespace Lantedor.Synergis.Windows.Data.DrillsDown
                 Workspace.Privileges.GetPartitionsWithPrivilege(privilege, out partitions);
             return partitions == null ? new List<Guid>() : new List<Guid>(partitions);
         }
+
+        /// <summary>The category of the entity's actions (039's unit drill-down takes actions there); empty while none is registered.</summary>
+        protected Guid m_guidActionsCategory;
+
+        /// <summary>The category of the partitions the entity is in (039's unit drill-down); empty while none is registered.</summary>
+        protected Guid m_guidPartitionCategory;
+
+        /// <summary>The entity types the search for entities to insert into the category offers: those the category takes.</summary>
+        protected IEnumerable<EntityType> GetSelectedEntityTypeFilter(CategoryDrillDownTreeNode category)
+        {
+            return category.EntityTypeFilter;
+        }
     }
 }

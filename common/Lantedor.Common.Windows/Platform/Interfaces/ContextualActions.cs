@@ -209,5 +209,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Services
 
         /// <summary>What a drag of the entity from the source element carries, its content of the given type, or null.</summary>
         object BuildDraggableObject(Guid entityGuid, object source, ContentTypes type);
+
+        /// <summary>The contents shown with a content group for another entity (a door's cameras), built for the parent; current is the one to show first (039's door and access-control contents), or null.</summary>
+        System.Collections.Generic.IList<Lantedor.Synergis.Common.Interfaces.Tiles.ITileContent> BuildSubContents(Guid source, Lantedor.Synergis.Common.Interfaces.Tiles.ITileContentGroup parent, Lantedor.Synergis.Common.Interfaces.Fields.FieldsCollection fields, out Lantedor.Synergis.Common.Interfaces.Tiles.ITileContent current);
     }
 }

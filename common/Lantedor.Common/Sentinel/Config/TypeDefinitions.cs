@@ -87,5 +87,12 @@ namespace Lantedor.Synergis.Routables.Events
         private sealed class TypedEvent : Event
         {
         }
+
+        /// <summary>False for an event type whose [Enumeration] hides it from lists (039's event tiles show no such event).</summary>
+        public static bool IsVisible(EventType eventType)
+        {
+            EnumerationAttribute attribute = eventType.GetEnumerationAttribute();
+            return attribute == null || attribute.Visible;
+        }
     }
 }

@@ -12,7 +12,7 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
     /// A page of entities found by type, name, description, partition, owner role and custom field values;
     /// the Directory answers with the ids of the page (one more than the page size tells that a next page exists).
     /// </summary>
-    public class EntityPageQuery : EntityQuery, IQuery
+    public class EntityPageQuery : EntityQuery, IQuery, IEntityQuery
     {
         private readonly EntityTypeCollection m_entityTypes = new EntityTypeCollection();
         private List<ExternalSystemType> m_entityExternalSystemTypes = new List<ExternalSystemType>();

@@ -14,6 +14,7 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.XmlBusinessObjects.Unit;
 using Lantedor.Windows.Controls;
 using Lantedor.Synergis.Windows.Data.DrillsDown;
+using ExtensionType = Lantedor.Sentinel.Common.Enumerations.ExtensionType;
 #pragma warning disable 1591
 
 namespace Lantedor.Epsilon.ModuleAccessControl.DrillsDown

@@ -6,5 +6,9 @@ namespace Lantedor.Sentinel.Common.Enumerations
     public enum ExtensionType
     {
         VertX = 3,
+        // Named by 039's unit drill-down (units whose interfaces are removed after a question); their numbers are not in
+        // the checkout: the compiler's values.
+        Mercury,
+        OSDP,
     }
 }

@@ -79,5 +79,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         EnrollUnitAction = DiscoverUnits,
         // Named by 039's support log actions: the custom task (AccessManagerCustomTask) 037 runs by its contract.
         AccessManagerCustomTask = CustomTask,
+        // Named by 039's event tiles: forgives a cardholder's antipassback violation (the compiler's value).
+        ForgiveAntipassback,
     }
 }

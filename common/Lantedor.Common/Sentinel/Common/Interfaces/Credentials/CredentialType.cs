@@ -24,5 +24,7 @@ namespace Lantedor.Sentinel.Common.Interfaces.Credentials
         Yabadge,
         // Named by 039's cardholder creator (a badge printed on paper, which it does not print again as a card).
         PaperBadge,
+        // Named by 039's cardholder drill-down (a card template, whose credentials it does not list).
+        CardTemplate,
     }
 }

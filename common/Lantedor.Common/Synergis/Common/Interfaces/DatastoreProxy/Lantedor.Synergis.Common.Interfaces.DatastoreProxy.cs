@@ -64,6 +64,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         /// <summary>Opens an event transaction: the routables added to it go out together when it ends (054's enroller).</summary>
         int BeginEventTransaction();
         void EndEventTransaction(int transaction);
+        /// <summary>Adds to the transaction the action forgiving the cardholder's antipassback violation (039's event tiles).</summary>
+        void ThrowForgiveAntipassbackAction(int transaction, Guid cardholder);
     }
 
     public partial interface ISecurityManager

@@ -22,5 +22,6 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         public byte[] Picture { get; set; }
         public Guid Escort { get; set; }
         public bool MandatoryEscort { get; set; }
+        public string Description { get; set; }
     }
 }

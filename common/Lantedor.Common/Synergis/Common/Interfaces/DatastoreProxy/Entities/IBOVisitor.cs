@@ -13,5 +13,6 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         new DateTime ActivationDate { get; }
         new DateTime ExpirationDate { get; }
         new byte[] Picture { get; }
+        new string Description { get; set; }
     }
 }

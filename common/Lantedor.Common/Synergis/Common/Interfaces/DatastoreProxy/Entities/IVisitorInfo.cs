@@ -31,5 +31,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// <summary>The cardholder who escorts the visitor; Guid.Empty for none.</summary>
         Guid Escort { get; }
         bool MandatoryEscort { get; }
+        /// <summary>The visitor's description (039's visitor tile).</summary>
+        string Description { get; }
     }
 }
