@@ -85,6 +85,7 @@ namespace Tests.IntrusionModule
         public void EndEventTransaction(int transaction) { }
         public Lantedor.Directory.Proxy.Helpers.DescriptionHelper BuildDescriptionHelper(List<Lantedor.Synergis.Common.Interfaces.Parameter> parameters, int template) => null;
         public string GetEventSourceName(Guid source) => string.Empty;
+        public void ThrowForgiveAntipassbackAction(int transaction, Guid cardholder) { }
     }
 
     [Collection("FeatureAvailabilityManager")]

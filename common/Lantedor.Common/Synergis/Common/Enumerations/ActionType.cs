@@ -84,5 +84,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         InitiateAntiPassbackExemption = AntiPassback,
         ResetPeopleCount = AntipassbackResetPeopleCount,
         Import = DisplayOnAnalogMonitorResponse + 1,
+        // Named by 039's event tiles: forgives a cardholder's antipassback violation (the compiler's value).
+        ForgiveAntipassback,
     }
 }

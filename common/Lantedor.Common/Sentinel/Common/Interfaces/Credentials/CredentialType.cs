@@ -29,5 +29,7 @@ namespace Lantedor.Sentinel.Common.Interfaces.Credentials
         PriorityRecordLockout,
         ExtendDoorTime,
         TemporaryCard,
+        // Named by 039's cardholder drill-down (a card template, whose credentials it does not list).
+        CardTemplate,
     }
 }

@@ -66,6 +66,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         void EndEventTransaction(int transaction);
         /// <summary>The name of the entity an event comes from (039's PTZ command list shows its camera's).</summary>
         string GetEventSourceName(Guid source);
+        /// <summary>Adds to the transaction the action forgiving the cardholder's antipassback violation (039's event tiles).</summary>
+        void ThrowForgiveAntipassbackAction(int transaction, Guid cardholder);
     }
 
     public partial interface ISecurityManager

@@ -40,5 +40,6 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
             image.Freeze();
             return image;
         }
+        public string Description { get; set; }
     }
 }
