@@ -448,5 +448,18 @@ namespace Lantedor.Directory.StandIn
             source.SetException(new NotSupportedException("The Directory stand-in issues no access tokens."));
             return source.Task;
         }
+
+        /// <summary>The Directory file holds no event-to-actions, so the query completes with none.</summary>
+        public IAsyncResult BeginEvent2ActionPageQuery(Lantedor.Sentinel.Common.DataSet.Event2ActionQuery.Event2ActionPageQuery query, AsyncCallback callback, object state)
+        {
+            var result = new AsyncResult<Lantedor.Sentinel.Common.DataSet.Event2ActionQuery.Event2ActionInfoCollection>(callback, state);
+            Task.Run(() => result.Complete(new Lantedor.Sentinel.Common.DataSet.Event2ActionQuery.Event2ActionInfoCollection(new Lantedor.Sentinel.Common.DataSet.Event2ActionQuery.Event2ActionInfo[0])));
+            return result;
+        }
+
+        public Lantedor.Sentinel.Common.DataSet.Event2ActionQuery.Event2ActionInfoCollection EndEvent2ActionPageQuery(IAsyncResult asyncResult)
+        {
+            return ((AsyncResult<Lantedor.Sentinel.Common.DataSet.Event2ActionQuery.Event2ActionInfoCollection>)asyncResult).EndInvoke();
+        }
     }
 }

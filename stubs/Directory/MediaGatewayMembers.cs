@@ -276,7 +276,7 @@ namespace Lantedor.Directory.StandIn
         /// <summary>The role's whole configuration document; empty when the file gives none.</summary>
         public string XmlInfo { get; set; } = string.Empty;
         /// <summary>The entities the role holds: its children in the file.</summary>
-        public IEnumerable<Guid> NetworkChildren => Children;
+        public List<Guid> NetworkChildren => Children;
         public string PrivateXml { get; set; }
         /// <summary>The role's type, from the file's RoleType (or Type) attribute.</summary>
         public Guid RoleType { get; set; }

@@ -84,6 +84,8 @@ namespace Tests.IntrusionModule
         public int BeginEventTransaction() => 0;
         public void EndEventTransaction(int transaction) { }
         public Lantedor.Directory.Proxy.Helpers.DescriptionHelper BuildDescriptionHelper(List<Lantedor.Synergis.Common.Interfaces.Parameter> parameters, int template) => null;
+        public IAsyncResult BeginEvent2ActionPageQuery(Lantedor.Sentinel.Common.DataSet.Event2ActionQuery.Event2ActionPageQuery query, AsyncCallback callback, object state) => null;
+        public Lantedor.Sentinel.Common.DataSet.Event2ActionQuery.Event2ActionInfoCollection EndEvent2ActionPageQuery(IAsyncResult asyncResult) => null;
     }
 
     [Collection("FeatureAvailabilityManager")]

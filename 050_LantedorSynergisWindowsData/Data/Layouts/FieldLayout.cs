@@ -22,9 +22,6 @@ namespace Lantedor.Synergis.Windows.Data.Layouts
         /// <summary>Raised when a field of the page changed (its content, selection, tracking).</summary>
         public event EventHandler<ModifiedEventArgs> Modified;
 
-        /// <summary>Gets or sets whether the page changed since it was saved.</summary>
-        public bool IsDirty { get; set; }
-
         public double SelectorPaneWidth
         {
             get { return (double)GetValue(SelectorPaneWidthProperty); }

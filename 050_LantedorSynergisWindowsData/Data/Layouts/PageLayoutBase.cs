@@ -285,5 +285,8 @@ namespace Lantedor.Synergis.Windows.Data.Layouts
         {
             var view = View;
         }
+
+        /// <summary>Gets or sets whether the page changed since it was saved (moved up from the field layout: 039's access-control page clears it too).</summary>
+        public bool IsDirty { get; set; }
     }
 }

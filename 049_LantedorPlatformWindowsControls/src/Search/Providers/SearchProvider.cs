@@ -20,5 +20,11 @@ namespace Lantedor.Platform.Windows.Controls.Search.Providers
             // Requires a parameterless constructor so each query starts fresh from its type.
             return new TProvider();
         }
+
+        /// <summary>The provider's query, as its own query type (039's visitor search fills it so).</summary>
+        public new TProvider Query
+        {
+            get { return (TProvider)base.Query; }
+        }
     }
 }

@@ -443,7 +443,7 @@ namespace Lantedor.AccessControl.Module.SearchProviders
 
                 if (accessCriteria != null && accessCriteria.ItemsList != null)
                 {
-                    cardholderQuery.AccessStatus.AddRange(accessCriteria.ItemsList);
+                    cardholderQuery.AccessStatus.AddRange(accessCriteria.Value);
                 }
             }
 
@@ -464,7 +464,7 @@ namespace Lantedor.AccessControl.Module.SearchProviders
 
                 if (credentialStatusCriteria != null)
                 {
-                    cardholderQuery.CredentialStatus = credentialStatusCriteria.ItemsList;
+                    cardholderQuery.CredentialStatus = credentialStatusCriteria.Value;
                 }
             }
 
@@ -599,7 +599,7 @@ namespace Lantedor.AccessControl.Module.SearchProviders
 
                 if (credentialStatusCriteria != null && credentialStatusCriteria.ItemsList != null)
                 {
-                    credentialQuery.AccessStatus.AddRange(credentialStatusCriteria.ItemsList);
+                    credentialQuery.AccessStatus.AddRange(credentialStatusCriteria.Value);
                 }
             }
 

@@ -277,7 +277,7 @@ namespace Lantedor.AccessControl.Module.SearchProviders
 
                                     // The value is wrapped with the visitor and field ids so the
                                     // cell keeps which record and field it came from.
-                                    var wrapper = new CustomFieldValueWrapper(visitor.Guid, customField.Guid, customValue);
+                                    var wrapper = new Lantedor.Platform.Common.Core.CustomFields.CustomFieldValueWrapper(visitor.Guid, customField.Guid, customValue);
                                     row[customFieldColumn.Ordinal] = wrapper;
                                 }
                             }

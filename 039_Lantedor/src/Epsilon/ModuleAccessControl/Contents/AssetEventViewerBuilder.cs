@@ -29,7 +29,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Contents
         /// <inheritdoc />
         public override Guid Type
         {
-            get { return Components.EventViewerPlugin; }
+            get { return Lantedor.Synergis.Common.Interfaces.Components.Components.EventViewerPlugin; }
         }
 
         /// <inheritdoc />

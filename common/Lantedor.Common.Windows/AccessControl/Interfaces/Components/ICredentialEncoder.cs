@@ -12,7 +12,7 @@ namespace Lantedor.AccessControl.Interfaces.Components
         void Encode(ICredential credential);
 
         // Read by 039's encode action, which keeps the encoder last chosen in the workspace's options by it.
-        /// <summary>The encoder's id, the same from one session to the next.</summary>
-        string UniqueId { get; }
+        /// <summary>The encoder's id, the same from one session to the next (its component id, as the options keep it).</summary>
+        System.Guid UniqueId { get; }
     }
 }

@@ -75,5 +75,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         // Named by 054.
         Camera = 1000,
         Video,
+        // Named by 039 (its unit page counts the discovered units of this kind); the compiler's value, no enroller here
+        // lists a unit as New.
+        New,
     }
 }

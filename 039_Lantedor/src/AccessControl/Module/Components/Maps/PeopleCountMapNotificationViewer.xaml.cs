@@ -171,7 +171,7 @@ namespace Lantedor.AccessControl.Module.Components.Maps
             {
                 // With 10 or more people showNames is true, so names replace pictures; 9 people
                 // still show pictures.
-                peopleCount = area.PeopleCount.Count;
+                peopleCount = area.PeopleCount.Count();
 
                 // If there are a lot of people don't show the pictures
                 showNames = peopleCount >= 10;
@@ -284,9 +284,9 @@ namespace Lantedor.AccessControl.Module.Components.Maps
                 // Opens the people counting task; the area is preselected only when the page has
                 // the expected type.
                 var page = pageService.CreateTask(new Guid("{DFDB75A8-015F-4c82-988E-2219A88C74B1}"));
-                if (page is Epsilon.ModuleAccessControl.Pages.People.PeopleCountingPage)
+                if (page is Lantedor.Epsilon.ModuleAccessControl.Pages.People.PeopleCountingPage)
                 {
-                    (page as Epsilon.ModuleAccessControl.Pages.People.PeopleCountingPage).SelectArea(m_areaId);
+                    (page as Lantedor.Epsilon.ModuleAccessControl.Pages.People.PeopleCountingPage).SelectArea(m_areaId);
                 }
             }
         }

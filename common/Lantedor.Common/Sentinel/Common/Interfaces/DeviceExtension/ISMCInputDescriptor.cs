@@ -8,5 +8,8 @@ namespace Lantedor.Sentinel.Common.Interfaces.DeviceExtension
         string SpecificXmlInfo { get; set; }
 
         ESupervisedInput SupervisedCapability { get; }
+
+        /// <summary>Whether the input's normally open/closed setting may be changed (039's input settings lock it otherwise).</summary>
+        bool CanChangeNONC { get; }
     }
 }

@@ -8,8 +8,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
     {
         /// <summary>The role's whole configuration document (its XmlRole, which holds the specific XML).</summary>
         string XmlInfo { get; set; }
-        /// <summary>The entities the role holds (its units).</summary>
-        IEnumerable<Guid> NetworkChildren { get; }
+        /// <summary>The entities the role holds (its units), a list as 039 reads it.</summary>
+        List<Guid> NetworkChildren { get; }
     }
 }
 

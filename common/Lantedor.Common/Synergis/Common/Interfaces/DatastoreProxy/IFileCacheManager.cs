@@ -8,5 +8,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
     {
         /// <summary>Stores the cardholder's picture; the image may be replaced by the one kept.</summary>
         void SetCardholderPicture(Guid cardholderGuid, ref Image picture);
+
+        /// <summary>The cardholder's picture of that id in the cache (039's people count on a map); null when the cache has none.</summary>
+        Image GetCardholderPicture(Guid cardholderGuid, Guid pictureGuid);
     }
 }

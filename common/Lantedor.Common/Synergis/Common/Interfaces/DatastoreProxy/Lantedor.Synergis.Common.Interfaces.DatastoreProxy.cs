@@ -64,6 +64,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         /// <summary>Opens an event transaction: the routables added to it go out together when it ends (054's enroller).</summary>
         int BeginEventTransaction();
         void EndEventTransaction(int transaction);
+        /// <summary>Starts the query of the system's event-to-actions (039's unit swap); the result is read with <see cref="EndEvent2ActionPageQuery"/>.</summary>
+        IAsyncResult BeginEvent2ActionPageQuery(Lantedor.Sentinel.Common.DataSet.Event2ActionQuery.Event2ActionPageQuery query, AsyncCallback callback, object state);
+        Lantedor.Sentinel.Common.DataSet.Event2ActionQuery.Event2ActionInfoCollection EndEvent2ActionPageQuery(IAsyncResult asyncResult);
     }
 
     public partial interface ISecurityManager

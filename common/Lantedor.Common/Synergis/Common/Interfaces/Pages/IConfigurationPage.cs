@@ -34,5 +34,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Pages
 
         /// <summary>Shows the entity in the page; Guid.Empty clears it.</summary>
         void DisplayEntity(Guid entity);
+
+        /// <summary>The entity the page shows; Guid.Empty when none (039's add-credential action hands it to its wizard).</summary>
+        Guid DisplayedEntity { get; }
     }
 }

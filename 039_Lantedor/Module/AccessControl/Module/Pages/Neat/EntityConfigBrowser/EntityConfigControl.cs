@@ -18,12 +18,12 @@ namespace Lantedor.AccessControl.Module.Pages.Neat.EntityConfigBrowser
 
         public Guid Entity { get; private set; }
 
-        public void Initialize(IWorkspace workspace, EntityType entityType, Guid entity)
+        public void Initialize(IWorkspace workspace, EntityType entityType, IBOEntity entity)
         {
             Workspace = workspace;
             EntityType = entityType;
-            Entity = entity;
-            Content = workspace?.Proxy?.EntityManager?.GetEntity<IBOEntity>(entity)?.Name;
+            Entity = entity != null ? entity.EntityGuid : Guid.Empty;
+            Content = entity?.Name;
         }
 
         public void Dispose()

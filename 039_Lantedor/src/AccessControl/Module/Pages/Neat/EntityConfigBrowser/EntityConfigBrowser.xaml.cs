@@ -261,7 +261,7 @@ namespace Lantedor.AccessControl.Module.Pages.Neat.EntityConfigBrowser
                     using (var dialog = new WizardDialog(configurationService.CreateEntityWizard(EntityType.Cardholder)))
                     {
                         dialog.Initialize(Workspace);
-                        ((Lantedor.Windows.Controls.Wizards.WizardDialog)dialog).ShowDialog();
+                        ((Lantedor.Platform.Windows.Controls.Wizards.WizardDialog)dialog).ShowDialog();
                     }
                 }
             }

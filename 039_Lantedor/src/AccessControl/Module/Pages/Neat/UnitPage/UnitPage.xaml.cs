@@ -116,7 +116,7 @@ namespace Lantedor.AccessControl.Module.Pages.Neat.UnitPage
         public string Header
         {
             // Read by the tab header binding in the hosting view.
-            get { return Resources.GetString(5118); }
+            get { return Lantedor.Sentinel.Resources.TLanguage.GetString(5118); }
         }
 
         /// <summary>
