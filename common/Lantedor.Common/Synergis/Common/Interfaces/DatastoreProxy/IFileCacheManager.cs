@@ -15,5 +15,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
 
         /// <summary>Removes the cardholder's picture.</summary>
         void RemoveCardholderPicture(Guid cardholderGuid);
+        /// <summary>The cardholder's picture of that id in the cache (039's people count on a map); null when the cache has none.</summary>
+        Image GetCardholderPicture(Guid cardholderGuid, Guid pictureGuid);
     }
 }

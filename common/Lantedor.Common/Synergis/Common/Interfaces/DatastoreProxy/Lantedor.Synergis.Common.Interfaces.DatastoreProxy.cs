@@ -68,6 +68,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         string GetEventSourceName(Guid source);
         /// <summary>Adds to the transaction the action forgiving the cardholder's antipassback violation (039's event tiles).</summary>
         void ThrowForgiveAntipassbackAction(int transaction, Guid cardholder);
+        /// <summary>Starts the query of the system's event-to-actions (039's unit swap); the result is read with <see cref="EndEvent2ActionPageQuery"/>.</summary>
+        IAsyncResult BeginEvent2ActionPageQuery(Lantedor.Sentinel.Common.DataSet.Event2ActionQuery.Event2ActionPageQuery query, AsyncCallback callback, object state);
+        Lantedor.Sentinel.Common.DataSet.Event2ActionQuery.Event2ActionInfoCollection EndEvent2ActionPageQuery(IAsyncResult asyncResult);
     }
 
     public partial interface ISecurityManager
