@@ -23,6 +23,11 @@ namespace Lantedor.IntrusionDetection.Ddk
         /// <summary>
         /// Electrically opened channel or grounded channel.
         /// </summary>
-        Trouble
+        Trouble,
+
+        /// <summary>
+        /// The state cannot be read (039's peripherals page shows such an input as not available): the unknown state.
+        /// </summary>
+        NotAvailable = Unknown
     }
 }

@@ -85,3 +85,15 @@ namespace Lantedor.Directory.StandIn
         }
     }
 }
+
+namespace Lantedor.Directory.StandIn
+{
+    public partial class DirectoryProxy
+    {
+        public bool SafeUpdateDS(out Lantedor.Synergis.Common.SystemError error)
+        {
+            error = null;
+            return SafeUpdateDS();
+        }
+    }
+}

@@ -321,7 +321,7 @@ namespace Lantedor.Directory.StandIn
             return result;
         }
 
-        public SystemError EndUpdateDS(IAsyncResult asyncResult)
+        public EntityUpdateResult EndUpdateDS(IAsyncResult asyncResult)
         {
             return ((AsyncResult<SystemError>)asyncResult).EndInvoke();
         }

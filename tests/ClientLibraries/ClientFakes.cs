@@ -401,11 +401,12 @@ namespace Tests.ClientLibraries
         public object SyncRoot => this;
         public bool IsProxyThread() => true;
         public IAsyncResult BeginUpdateDS(AsyncCallback callback, object state) => throw new NotSupportedException();
-        public Lantedor.Synergis.Common.SystemError EndUpdateDS(IAsyncResult asyncResult) => throw new NotSupportedException();
+        public Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EntityUpdateResult EndUpdateDS(IAsyncResult asyncResult) => throw new NotSupportedException();
         public System.Threading.Tasks.Task<Lantedor.Synergis.Common.SystemError> DoUpdateAsync(Action updateAction) => throw new NotSupportedException();
         public System.Threading.Tasks.Task DoWorkItemAsync(Action workItem) => throw new NotSupportedException();
         public System.Threading.Tasks.Task PrefetchAsync(IEnumerable<Guid> entities, ValidFlags flags) => throw new NotSupportedException();
         public System.Threading.Tasks.Task<WFEntityQueryResult> QueryAsync(EntityQuery query) => throw new NotSupportedException();
+        public bool SafeUpdateDS(out Lantedor.Synergis.Common.SystemError error) { error = null; return SafeUpdateDS(); }
     }
 
     class FakeWorkspace : Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace, IPrivileges, IServiceRegistry

@@ -352,5 +352,12 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
         {
             RefreshData();
         }
+
+        /// <summary>Coerces a page's "is enabled" value to false while the page is read-only (039's I/O zone page).</summary>
+        protected static object CoerceIsEnabled(DependencyObject d, object baseValue)
+        {
+            var presenter = d as ConfigurationSubPagePresenter;
+            return presenter != null && presenter.IsReadOnly ? false : baseValue;
+        }
     }
 }

@@ -52,6 +52,16 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
             if (disposing && m_presenter != null)
                 UnsubscribePresenter();
         }
+
+        /// <summary>
+        /// Hands the view its presenter as it is created (039's peripherals page does so in CreateView); the presenter's
+        /// own hand-over that follows hands it over again (the view subscribes to it once).
+        /// </summary>
+        public void Initialize(Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace workspace, ConfigurationSubPagePresenter presenter)
+        {
+            if (!ReferenceEquals(m_presenter, presenter))
+                SetPresenter(presenter);
+        }
     }
 
     /// <summary>A tab view whose presenter is of one type.</summary>

@@ -660,5 +660,20 @@ namespace Lantedor.Platform.Windows.Controls
         {
             return AllBrowserItems(m_presenter.RootItems).Where(item => item.Guid == entityGuid).ToList();
         }
+
+        /// <summary>Selects the items of those entities: all of them when the browser allows several, else the first.</summary>
+        public void SelectEntities(IEnumerable<Guid> entities)
+        {
+            var ids = new HashSet<Guid>(entities ?? Enumerable.Empty<Guid>());
+            var items = m_listBox.Items.OfType<BrowserItem>().Where(item => ids.Contains(item.Guid)).ToList();
+            if (m_listBox.SelectionMode == SelectionMode.Single)
+            {
+                m_listBox.SelectedItem = items.FirstOrDefault();
+                return;
+            }
+            m_listBox.SelectedItems.Clear();
+            foreach (BrowserItem item in items)
+                m_listBox.SelectedItems.Add(item);
+        }
     }
 }

@@ -28,15 +28,27 @@ namespace Lantedor.Platform.Windows.Controls
 
         public EntityTypeCollection EntityTypes => m_browser.EntityTypes;
 
-        public ObservableCollection<EntityType> SelectableEntityTypes => m_browser.SelectableEntityTypes;
+        /// <summary>The types (with their sub types) the user may select; the browser takes them on Refresh.</summary>
+        public EntityTypeCollection SelectableEntityTypes { get; } = new EntityTypeCollection();
 
         /// <summary>The entities the selector does not offer.</summary>
         public List<Guid> ExcludedEntitites { get; } = new List<Guid>();
 
         public bool AllowSynchronizedEntities { get; set; } = true;
 
-        /// <summary>The entities selected, less the excluded ones.</summary>
-        public IList<Guid> SelectedEntities => m_browser.SelectedItems.Select(i => i.Guid).Where(g => !ExcludedEntitites.Contains(g)).ToList();
+        /// <summary>
+        /// The entities selected, less the excluded ones, read from the browser; a caller may change the list and give it
+        /// back to the browser with <see cref="UpdateSelection"/>.
+        /// </summary>
+        public IList<Guid> SelectedEntities
+        {
+            get
+            {
+                m_selectedEntities.Clear();
+                m_selectedEntities.AddRange(m_browser.SelectedItems.Select(i => i.Guid).Where(g => !ExcludedEntitites.Contains(g)));
+                return m_selectedEntities;
+            }
+        }
 
         public void Initialize(IWorkspace workspace)
         {
@@ -45,6 +57,14 @@ namespace Lantedor.Platform.Windows.Controls
 
         public void Refresh()
         {
+            m_browser.SelectableEntityTypes.Clear();
+            m_browser.SelectableEntitySubTypes.Clear();
+            foreach (EntityType type in SelectableEntityTypes)
+            {
+                m_browser.SelectableEntityTypes.Add(type);
+                foreach (byte subType in SelectableEntityTypes[type])
+                    m_browser.SelectableEntitySubTypes.Add(subType);
+            }
             m_browser.AutoDetermineMode();
             m_browser.Refresh();
         }
@@ -52,6 +72,14 @@ namespace Lantedor.Platform.Windows.Controls
         public void Dispose()
         {
             m_browser.Dispose();
+        }
+
+        private readonly List<Guid> m_selectedEntities = new List<Guid>();
+
+        /// <summary>Selects in the browser the entities of the list SelectedEntities gave (039's cardholder tab reverts a selection so).</summary>
+        public void UpdateSelection()
+        {
+            m_browser.SelectEntities(m_selectedEntities.ToList());
         }
     }
 }

@@ -77,6 +77,12 @@ namespace Lantedor.Synergis.Routables.Events
             return attribute != null ? attribute.ResourceId : 0;
         }
 
+        /// <summary>The number of the translated name of the event type (039's I/O zone page lists custom events by it).</summary>
+        public static int GetName(Lantedor.Synergis.Common.Enumerations.EventType eventType)
+        {
+            return GetName(new EventTypeData(eventType));
+        }
+
         /// <summary>A new event of the type, with no source yet; stamped now when <paramref name="timestamped"/>.</summary>
         public static Event Build(EventType eventType, bool timestamped)
         {

@@ -767,5 +767,11 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
         }
 
         #endregion
+
+        /// <summary>Releases the card reader entry control (039's credential configuration control disposes it so).</summary>
+        public void Dispose()
+        {
+            Dispose(true);
+        }
     }
 }

@@ -19,5 +19,8 @@ namespace Lantedor.AccessControl.Interfaces.UnitDiscovery
 
         /// <summary>What the panel (one GetManualAddUnitCtl gave) configured.</summary>
         IInterfaceModuleConfiguration GetInterfaceConfiguration(UIElement panel);
+
+        /// <summary>True when what the panel holds is a valid module (039's add interfaces dialog closes on OK only then).</summary>
+        bool Validate(UIElement panel);
     }
 }

@@ -653,6 +653,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         Version,
         VisibleFlag,
         XmlList,
+        // Named by 039's asset viewer (an invalidation that asks the asset to be read again): a name only, numbered on.
+        Invalidated,
     }
 
     /// <summary>Kinds of client or server applications connected to the Directory.</summary>

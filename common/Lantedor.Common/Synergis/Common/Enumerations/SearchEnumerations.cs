@@ -101,8 +101,9 @@ namespace Lantedor.Synergis.Common.Enumerations
         Input,
         Output,
         Reader,
-        // Named by 054.
-        AudioDecoder = 1000,
+        // Named by 054 (numbered past the block above; below 256, as the device's sub type is a byte that 039's zone
+        // pages and 040's filters give as (byte)DeviceType).
+        AudioDecoder = 100,
         AudioEncoder,
         Camera,
         InputUnit,

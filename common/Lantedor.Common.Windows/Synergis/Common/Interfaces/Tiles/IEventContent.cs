@@ -11,5 +11,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
         object Key { get; }
 
         FieldsCollection Fields { get; }
+
+        /// <summary>The entity the event is about (039's door widget finds the event's door by it).</summary>
+        Guid Source { get; }
     }
 }

@@ -4,8 +4,11 @@ using Lantedor.Workspace.Commands;
 
 namespace Lantedor.Synergis.Common.Interfaces.Tiles
 {
-    /// <summary>What a tile shows; workspace commands are routed to it (ICommandThunk).</summary>
-    public interface ITileContent : ICommandThunk
+    /// <summary>
+    /// What a tile shows; workspace commands are routed to it (ICommandThunk). Its fields are read by name as a
+    /// content's (039's asset viewer and door widget read a tile's current content so).
+    /// </summary>
+    public interface ITileContent : ICommandThunk, Lantedor.Synergis.Common.Interfaces.Contents.IContent
     {
         /// <summary>Gets the title shown for the content.</summary>
         string Title { get; }

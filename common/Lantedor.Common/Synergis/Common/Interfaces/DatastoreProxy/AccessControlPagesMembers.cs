@@ -26,3 +26,12 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         void SetDeviceState(bool disabled);
     }
 }
+
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
+{
+    public partial interface IEntityManager
+    {
+        /// <summary>Writes the proxy's changes; false, with the Directory's error, when they were refused (039's credential creator).</summary>
+        bool SafeUpdateDS(out SystemError error);
+    }
+}

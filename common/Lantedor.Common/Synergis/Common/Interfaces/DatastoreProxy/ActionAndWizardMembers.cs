@@ -39,6 +39,12 @@ namespace Lantedor.Synergis.Common
         {
             return "Error #" + ResourceId + (Origin == null ? string.Empty : ": " + Origin.Message);
         }
+
+        /// <summary>The error's translated message, formatted with its arguments (039's credential creator shows it).</summary>
+        public string GetResourceMessage()
+        {
+            return Lantedor.Sentinel.Resources.TLanguage.GetString(ResourceId, ResourceArguments ?? new object[0]);
+        }
     }
 }
 

@@ -30,7 +30,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         bool IsProxyThread();
 
         IAsyncResult BeginUpdateDS(AsyncCallback callback, object state);
-        SystemError EndUpdateDS(IAsyncResult asyncResult);
+        /// <summary>The result of the update begun by BeginUpdateDS (039's management pages, 044 and 054 read its Success).</summary>
+        EntityUpdateResult EndUpdateDS(IAsyncResult asyncResult);
 
         /// <summary>Runs the edits on the update queue, then writes them; the error is null on success.</summary>
         Task<SystemError> DoUpdateAsync(Action updateAction);

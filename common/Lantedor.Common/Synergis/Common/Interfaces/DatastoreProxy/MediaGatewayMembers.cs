@@ -62,6 +62,12 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         {
             return new EntityUpdateResult(error);
         }
+
+        /// <summary>The error the update ended with, or null (042's entity manager wraps it in its own result).</summary>
+        public static implicit operator SystemError(EntityUpdateResult result)
+        {
+            return result?.Error;
+        }
     }
 
     public partial interface IEntityManager

@@ -4,7 +4,7 @@ using Lantedor.Synergis.Common.XmlBusinessObjects.InterfaceModule;
 
 namespace Lantedor.Synergis.Common.XmlBusinessObjects.Unit
 {
-    public class InterfaceModuleXml
+    public class InterfaceModuleXml : Lantedor.Sentinel.Common.XmlBusinessObjects.XmlBusinessObjectBase
     {
         /// <summary>True when the module was configured here, so that the peripherals page may change and delete it.</summary>
         public bool SecurityCenterHasOwnership { get; set; }
@@ -15,7 +15,7 @@ namespace Lantedor.Synergis.Common.XmlBusinessObjects.Unit
         /// <summary>True until the unit's extension has deleted the module from the unit.</summary>
         public bool ToBeDeleted { get; set; }
 
-        public string Serialize() => SpecificXmlText.Serialize(this);
+        public override string Serialize() => SpecificXmlText.Serialize(this);
 
         public static InterfaceModuleXml Deserialize(string xml) => SpecificXmlText.Deserialize<InterfaceModuleXml>(xml);
     }

@@ -48,6 +48,12 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Pages.Credential.Management
             Presenter.InitializeCredential(credential);
         }
 
+        /// <summary>Edits the credential a reader or an entry control gave (the credential management page's new credential).</summary>
+        public void InitializeCredential(Lantedor.AccessControl.Interfaces.Services.CredentialEntry credential)
+        {
+            Presenter.InitializeCredential(credential);
+        }
+
         public void SetInitialFocus()
         {
             m_ok.Focus();
