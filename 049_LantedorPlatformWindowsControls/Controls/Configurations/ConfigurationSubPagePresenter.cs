@@ -362,5 +362,12 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
             HasConfigurationChanged = false;
             ResetState(removeFromCache);
         }
+
+        /// <summary>Coerces a page's "is enabled" value to false while the page is read-only (039's I/O zone page).</summary>
+        protected static object CoerceIsEnabled(DependencyObject d, object baseValue)
+        {
+            var presenter = d as ConfigurationSubPagePresenter;
+            return presenter != null && presenter.IsReadOnly ? false : baseValue;
+        }
     }
 }

@@ -35,7 +35,8 @@ namespace Lantedor.Platform.Windows.Controls
 
         public EntityTypeCollection EntityTypes => m_browser.EntityTypes;
 
-        public ObservableCollection<EntityType> SelectableEntityTypes => m_browser.SelectableEntityTypes;
+        /// <summary>The types (with their sub types) the user may select; the browser takes them on Refresh.</summary>
+        public EntityTypeCollection SelectableEntityTypes { get; } = new EntityTypeCollection();
 
         /// <summary>The entities the selector does not offer.</summary>
         public List<Guid> ExcludedEntitites { get; } = new List<Guid>();
@@ -53,6 +54,14 @@ namespace Lantedor.Platform.Windows.Controls
 
         public void Refresh()
         {
+            m_browser.SelectableEntityTypes.Clear();
+            m_browser.SelectableEntitySubTypes.Clear();
+            foreach (EntityType type in SelectableEntityTypes)
+            {
+                m_browser.SelectableEntityTypes.Add(type);
+                foreach (byte subType in SelectableEntityTypes[type])
+                    m_browser.SelectableEntitySubTypes.Add(subType);
+            }
             m_browser.AutoDetermineMode();
             m_browser.Refresh();
         }
