@@ -136,6 +136,36 @@ namespace Lantedor.Platform.Common.Core.CustomFields
 
             return value;
         }
+
+        /// <summary>The custom field of that id the system configuration defines; null when there is none (039's credential
+        /// enrolment copies a template's values by it).</summary>
+        public static ICustomField GetCustomField(IDatastoreProxy proxy, Guid customFieldGuid)
+        {
+            IBOSystemConfiguration configuration = proxy == null || proxy.EntityManager == null ? null : proxy.EntityManager.SystemConfiguration;
+            if (configuration == null || configuration.CustomFields == null)
+            {
+                return null;
+            }
+
+            foreach (ICustomField customField in configuration.CustomFields)
+            {
+                if (customField != null && customField.Guid == customFieldGuid)
+                {
+                    return customField;
+                }
+            }
+
+            return null;
+        }
+
+        /// <summary>Sets the entity's value of the custom field, converted to the type the field holds; nothing for no field.</summary>
+        public static void SetCustomFieldValue(ICustomField customField, IBOEntity entity, object value)
+        {
+            if (customField != null)
+            {
+                SetCustomFieldValue(customField.Guid, customField.ValueType, entity, value);
+            }
+        }
     }
 
     /// <summary>A custom field value in a result table, with the entity and field it belongs to.</summary>
