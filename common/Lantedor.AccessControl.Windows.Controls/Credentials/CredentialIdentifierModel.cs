@@ -15,6 +15,7 @@ namespace Lantedor.AccessControl.Windows.Controls.Credentials
             : this(credentialEntry?.Credential)
         {
             IsNew = credentialEntry == null || credentialEntry.IsNew;
+            Entity = credentialEntry == null ? System.Guid.Empty : credentialEntry.Entity;
         }
 
         /// <summary>True when the identifier is not yet a credential of the system (an entry control read or typed it); false for an existing credential chosen.</summary>
