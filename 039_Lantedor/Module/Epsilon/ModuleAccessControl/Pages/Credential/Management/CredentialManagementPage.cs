@@ -1,7 +1,8 @@
 // Written from its callers in 039 (the card reader alert's "open in credential manager" command opens it and shows
 // the alert's credential): the credential management task page over the presenter and view of this folder, in the
-// form of the cardholder management page beside it. The task's id is not in the checkout (a new id); its name
-// resource, images, feature and privilege are those of 040's credential manager report, the query this page runs.
+// form of the cardholder management page beside it. The task's id and order are not in the checkout (a new id, the
+// order after the cardholder page's); its name resource, images, feature and privilege are those of 040's credential
+// manager report, the query this page runs.
 namespace Lantedor.Epsilon.ModuleAccessControl.Pages.Credential.Management
 {
     using System;
