@@ -15,5 +15,12 @@ namespace Lantedor.Sentinel.DSProxy.Helpers
                 events = new List<EventTypeData>();
             events.AddRange(EntityEventsProvider.GetEntityReportedEvents(null, entityType));
         }
+
+        /// <summary>The name a new entity of the type is offered (039's door popup, between two doors it creates): the
+        /// type's name, the translated type names not being in the checkout.</summary>
+        public static string GetEntityDefaultName(EntityType entityType)
+        {
+            return entityType.ToString();
+        }
     }
 }
