@@ -27,6 +27,8 @@ namespace Lantedor.AccessControl.Windows.Controls.Credentials
             if (cardholder == null || badge == Guid.Empty)
                 return;
             var credential = manager.CreateEntity<IBOCredential>(EntityType.Credential);
+            if (credential == null)
+                return;
             credential.BeginEdit();
             credential.Name = cardholder.Name;
             credential.Cardholder = cardholder.EntityGuid;
