@@ -70,7 +70,7 @@ namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
         }
 
         /// <summary>Whether the page offers the partitions (039's cardholder wizard hides them: a cardholder's credentials
-        /// take the cardholder's partitions).</summary>
+        /// take the cardholder's partitions); kept only: this plain page lists no partitions, the wizard's desired ones decide.</summary>
         public bool PartitionVisible { get; set; } = true;
 
         /// <summary>The partition the entity goes into: the first desired partition the Directory holds, null when none;
