@@ -87,5 +87,17 @@ namespace Lantedor.Synergis.Tiles.Contents
                 m_fields = new Lantedor.Synergis.Common.Interfaces.Fields.FieldsCollection();
             m_fields.SetValue(name, value);
         }
+
+        /// <summary>True when the content's data (what it was built from, the fields it keeps) holds a field of this name.</summary>
+        public override bool Contains(string name)
+        {
+            return m_fields != null && m_fields.Contains(name);
+        }
+
+        /// <summary>The value of the content's field of this name, or null.</summary>
+        public override object this[string name]
+        {
+            get { return m_fields != null ? m_fields.GetValueOrDefault<object>(name) : null; }
+        }
     }
 }

@@ -27,8 +27,5 @@ namespace Lantedor.Synergis.Common.Interfaces.Tiles
 
         /// <summary>A copy of the content, to show it in another tile.</summary>
         ITileContent Clone();
-
-        /// <summary>Takes the workspace, then sets the content up (039's asset sub contents).</summary>
-        void Initialize(Lantedor.Workspace.IWorkspace workspace);
     }
 }
