@@ -15,5 +15,11 @@ namespace Lantedor.Sentinel.DSProxy.Helpers
                 events = new List<EventTypeData>();
             events.AddRange(EntityEventsProvider.GetEntityReportedEvents(null, entityType));
         }
+
+        /// <summary>The name a new entity of the type is shown with before the user names it (039's door popup): the type's name.</summary>
+        public static string GetEntityDefaultName(EntityType entityType)
+        {
+            return Lantedor.Sentinel.Resources.TLanguage.GetString(Lantedor.Sentinel.Common.Config.Define.GlobalTypes.GetEntityDefinition(entityType).NameResourceID);
+        }
     }
 }
