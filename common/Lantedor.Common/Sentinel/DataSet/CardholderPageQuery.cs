@@ -26,8 +26,8 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
         public string CredentialName { get; set; }
         public StringSearchMode CredentialNameSearchMode { get; set; }
 
-        /// <summary>The access statuses the cardholders and their credentials must have; null for any.</summary>
-        public List<AccessStatus> AccessStatus { get; set; }
+        /// <summary>The access statuses the cardholders and their credentials must have; empty or null for any (039's search adds to it).</summary>
+        public List<AccessStatus> AccessStatus { get; set; } = new List<AccessStatus>();
         public List<AccessStatus> CredentialStatus { get; set; }
 
         public DataRange<DateTime> CreationTime { get; set; }
