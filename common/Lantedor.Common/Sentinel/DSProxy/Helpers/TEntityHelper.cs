@@ -16,11 +16,10 @@ namespace Lantedor.Sentinel.DSProxy.Helpers
             events.AddRange(EntityEventsProvider.GetEntityReportedEvents(null, entityType));
         }
 
-        /// <summary>The name a new entity of the type is offered (039's door popup, between two doors it creates): the
-        /// type's name, the translated type names not being in the checkout.</summary>
+        /// <summary>The name a new entity of the type is shown with before the user names it (039's door popup): the type's name.</summary>
         public static string GetEntityDefaultName(EntityType entityType)
         {
-            return entityType.ToString();
+            return Lantedor.Sentinel.Resources.TLanguage.GetString(Lantedor.Sentinel.Common.Config.Define.GlobalTypes.GetEntityDefinition(entityType).NameResourceID);
         }
     }
 }
