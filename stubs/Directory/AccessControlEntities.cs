@@ -232,10 +232,10 @@ namespace Lantedor.Directory.StandIn
             get { return Attribute("ActivationDate") == null ? CreationTime : DateTime.Parse(Attribute("ActivationDate"), null, System.Globalization.DateTimeStyles.RoundtripKind); }
             set { Attributes["ActivationDate"] = value.ToString("o"); }
         }
-        public DateTime? ExpirationDate
+        public DateTime ExpirationDate
         {
-            get { return Attribute("ExpirationDate") == null ? (DateTime?)null : DateTime.Parse(Attribute("ExpirationDate"), null, System.Globalization.DateTimeStyles.RoundtripKind); }
-            set { if (value == null) Attributes.Remove("ExpirationDate"); else Attributes["ExpirationDate"] = value.Value.ToString("o"); }
+            get { return Attribute("ExpirationDate") == null ? DateTime.MinValue : DateTime.Parse(Attribute("ExpirationDate"), null, System.Globalization.DateTimeStyles.RoundtripKind); }
+            set { if (value == DateTime.MinValue) Attributes.Remove("ExpirationDate"); else Attributes["ExpirationDate"] = value.ToString("o"); }
         }
         public ExpirationMode ExpirationMode { get { return EnumAttribute<ExpirationMode>("ExpirationMode"); } set { Attributes["ExpirationMode"] = value.ToString(); } }
         public string XmlData { get { return Attribute("XmlData"); } set { Attributes["XmlData"] = value; } }

@@ -87,5 +87,18 @@ namespace Lantedor.Synergis.Tiles.Contents
                 m_fields = new Lantedor.Synergis.Common.Interfaces.Fields.FieldsCollection();
             m_fields.SetValue(name, value);
         }
+
+        /// <summary>True when the fields the content was built from (or given) hold a value of this name (039's asset
+        /// viewer reads the asset's id so).</summary>
+        public override bool Contains(string name)
+        {
+            return m_fields != null && m_fields.Contains(name);
+        }
+
+        /// <summary>The value of the content's field of this name, or null.</summary>
+        public override object this[string name]
+        {
+            get { return m_fields != null ? m_fields.GetValueOrDefault<object>(name) : null; }
+        }
     }
 }

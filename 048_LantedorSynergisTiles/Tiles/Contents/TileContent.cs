@@ -213,5 +213,8 @@ namespace Lantedor.Synergis.Tiles.Contents
         /// <summary>The value of the content's field of this name; a content that keeps no fields by name (all but the video
         /// content) has none.</summary>
         public virtual object this[string name] => null;
+
+        /// <summary>True when the content holds a field of this name; see the indexer.</summary>
+        public virtual bool Contains(string name) => false;
     }
 }

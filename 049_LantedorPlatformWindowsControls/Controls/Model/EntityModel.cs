@@ -89,5 +89,11 @@ namespace Lantedor.Platform.Windows.Controls.Model
         {
             return IsNew ? null : (Workspace as Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace)?.Proxy?.EntityManager?.GetEntity<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOEntity>(Entity);
         }
+
+        /// <summary>
+        /// True to save pictures as JPEG rather than lossless PNG (039's cardholder picture tab shrinks and converts them
+        /// so); a client setting like <see cref="KeepRawImage"/>, off unless set.
+        /// </summary>
+        public static bool SavePictureAsJpeg { get; set; }
     }
 }

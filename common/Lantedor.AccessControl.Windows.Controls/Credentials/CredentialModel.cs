@@ -100,7 +100,7 @@ namespace Lantedor.AccessControl.Windows.Controls.Credentials
             CredentialType = credential.CredentialType;
             AccessStatus = credential.AccessStatus;
             ActivationDate = credential.ActivationDate;
-            ExpirationDate = credential.ExpirationDate ?? DateTime.MinValue;
+            ExpirationDate = credential.ExpirationDate;
             ExpirationMode = credential.ExpirationMode;
             ExpirationDuration = credential.ExpirationDuration;
             LastSelectedBadgeTemplate = credential.LastSelectedBadgeTemplate;
@@ -166,7 +166,7 @@ namespace Lantedor.AccessControl.Windows.Controls.Credentials
                 credential.CredentialType = CredentialType;
             credential.AccessStatus = AccessStatus;
             credential.ActivationDate = ActivationDate;
-            credential.ExpirationDate = ExpirationDate == DateTime.MinValue ? (DateTime?)null : ExpirationDate;
+            credential.ExpirationDate = ExpirationDate;
             credential.ExpirationMode = ExpirationMode;
             credential.ExpirationDuration = ExpirationDuration;
             credential.LastSelectedBadgeTemplate = LastSelectedBadgeTemplate;

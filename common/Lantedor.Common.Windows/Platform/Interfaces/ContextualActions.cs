@@ -170,6 +170,9 @@ namespace Lantedor.Synergis.Common.Interfaces.Contents
 
         /// <summary>The value of the content's field of this name (054's camera widget reads a video's archive source so), or null.</summary>
         object this[string name] { get; }
+
+        /// <summary>True when the content holds a field of this name (039's asset viewer and door widget look for their entity's).</summary>
+        bool Contains(string name);
     }
 }
 

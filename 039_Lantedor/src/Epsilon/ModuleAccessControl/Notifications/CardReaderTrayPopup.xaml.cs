@@ -269,7 +269,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Notifications
 				DisplayName = Credential.Name;
 				Status = Credential.AccessStatus;
 				// A credential without an expiration shows the property's default value.
-				ExpirationDate = Credential.ExpirationDate ?? DateTime.MinValue;
+				ExpirationDate = Credential.ExpirationDate;
 				PictureSource = ImageProvider.GetImageSource(Images.LargeImage.CardReaderTray);
 			}
 		}

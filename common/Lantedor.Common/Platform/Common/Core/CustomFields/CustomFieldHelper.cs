@@ -136,6 +136,22 @@ namespace Lantedor.Platform.Common.Core.CustomFields
 
             return value;
         }
+
+        /// <summary>The custom field of that id the system configuration defines, or null (039's credential enrolment).</summary>
+        public static ICustomField GetCustomField(IDatastoreProxy proxy, Guid customFieldGuid)
+        {
+            IBOSystemConfiguration configuration = proxy == null || proxy.EntityManager == null ? null : proxy.EntityManager.SystemConfiguration;
+            return configuration == null ? null : configuration.GetCustomField(customFieldGuid);
+        }
+
+        /// <summary>Sets the entity's value of the custom field (see the overload by id); a field that is not known sets nothing.</summary>
+        public static void SetCustomFieldValue(ICustomField customField, IBOEntity entity, object value)
+        {
+            if (customField != null)
+            {
+                SetCustomFieldValue(customField.Guid, customField.ValueType, entity, value);
+            }
+        }
     }
 
     /// <summary>A custom field value in a result table, with the entity and field it belongs to.</summary>

@@ -13,7 +13,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         Lantedor.Sentinel.Common.Interfaces.Credentials.CredentialType CredentialType { get; set; }
         AccessStatus AccessStatus { get; set; }
         DateTime ActivationDate { get; set; }
-        DateTime? ExpirationDate { get; set; }
+        /// <summary>When the credential expires; DateTime.MinValue when it does not (039's pages and 040's reports read it so).</summary>
+        DateTime ExpirationDate { get; set; }
         ExpirationMode ExpirationMode { get; set; }
         /// <summary>The credential's card data in its XML form (TCredentialUtils.GetXml).</summary>
         string XmlData { get; set; }
