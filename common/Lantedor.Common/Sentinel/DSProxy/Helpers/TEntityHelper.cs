@@ -2,8 +2,9 @@ using System.Collections.Generic;
 using Lantedor.Synergis.Common.Config;
 using Lantedor.Synergis.Common.Enumerations;
 
-// Written from its callers in 039 (the I/O zone page lists the events a zone reports, to pick its custom events from):
-// the events of an entity type are those the platform's catalogue registers (EntityEventsProvider).
+// Written from its callers in 039 (the I/O zone page lists the events a zone reports, to pick its custom events from;
+// the unit page names a new door): the events of an entity type are those the platform's catalogue registers
+// (EntityEventsProvider).
 namespace Lantedor.Sentinel.DSProxy.Helpers
 {
     public static class TEntityHelper

@@ -137,28 +137,14 @@ namespace Lantedor.Platform.Common.Core.CustomFields
             return value;
         }
 
-        /// <summary>The custom field of that id the system configuration defines; null when there is none (039's credential
-        /// enrolment copies a template's values by it).</summary>
+        /// <summary>The custom field of that id the system configuration defines, or null (039's credential enrolment).</summary>
         public static ICustomField GetCustomField(IDatastoreProxy proxy, Guid customFieldGuid)
         {
             IBOSystemConfiguration configuration = proxy == null || proxy.EntityManager == null ? null : proxy.EntityManager.SystemConfiguration;
-            if (configuration == null || configuration.CustomFields == null)
-            {
-                return null;
-            }
-
-            foreach (ICustomField customField in configuration.CustomFields)
-            {
-                if (customField != null && customField.Guid == customFieldGuid)
-                {
-                    return customField;
-                }
-            }
-
-            return null;
+            return configuration == null ? null : configuration.GetCustomField(customFieldGuid);
         }
 
-        /// <summary>Sets the entity's value of the custom field, converted to the type the field holds; nothing for no field.</summary>
+        /// <summary>Sets the entity's value of the custom field (see the overload by id); a field that is not known sets nothing.</summary>
         public static void SetCustomFieldValue(ICustomField customField, IBOEntity entity, object value)
         {
             if (customField != null)
