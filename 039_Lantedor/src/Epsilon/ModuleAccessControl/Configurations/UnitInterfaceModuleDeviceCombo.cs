@@ -50,7 +50,13 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
                         return DeviceType.Input;
                 }
             }
+            set { SetValue(DeviceTypeProperty, value); }
         }
+
+        // The device connection control binds the connection's selection type here; the door hardware page
+        // fills the browser's entity types from that same type when it initializes the browser.
+        public static readonly DependencyProperty DeviceTypeProperty =
+            DependencyProperty.Register("DeviceType", typeof(DeviceType), typeof(UnitInterfaceModuleDeviceCombo), new PropertyMetadata(DeviceType.Input));
 
         private static readonly DependencyProperty PreferredInterfaceModuleProperty =
             DependencyProperty.Register("PreferredInterfaceModule", typeof(Guid), typeof(UnitInterfaceModuleDeviceCombo), new PropertyMetadata(Guid.Empty));
