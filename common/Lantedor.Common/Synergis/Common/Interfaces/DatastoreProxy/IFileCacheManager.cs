@@ -17,5 +17,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         void RemoveCardholderPicture(Guid cardholderGuid);
         /// <summary>The cardholder's picture of that id in the cache (039's people count on a map); null when the cache has none.</summary>
         Image GetCardholderPicture(Guid cardholderGuid, Guid pictureGuid);
+        /// <summary>The visitor's picture of that id in the cache (039's visitor tile); null when the cache has none.</summary>
+        Image GetVisitorPicture(Guid visitorGuid, Guid pictureGuid);
     }
 }
