@@ -50,6 +50,31 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
                         return DeviceType.Input;
                 }
             }
+            // The device connection's view binds the kind of device picked.
+            set { SetValue(DeviceTypeProperty, value); }
+        }
+
+        /// <summary>The kind of device picked, as the view binds it: the one sub type listed for InterfaceModuleOnUnit.</summary>
+        public static readonly DependencyProperty DeviceTypeProperty =
+            DependencyProperty.Register("DeviceType", typeof(DeviceType), typeof(UnitInterfaceModuleDeviceCombo),
+                new PropertyMetadata(DeviceType.Input, (d, e) => ((UnitInterfaceModuleDeviceCombo)d).ListDeviceType((DeviceType)e.NewValue)));
+
+        private void ListDeviceType(DeviceType deviceType)
+        {
+            EntityTypes.Remove(EntityType.InterfaceModuleOnUnit);
+            EntityTypes.Add(EntityType.InterfaceModuleOnUnit, new[] { (byte)deviceType });
+        }
+
+        /// <summary>The access manager the tree opens at, as the device connection's view binds it (AccessManagerId, which the
+        /// refresh reads).</summary>
+        public static readonly DependencyProperty RootDirectoryProperty =
+            DependencyProperty.Register("RootDirectory", typeof(Guid), typeof(UnitInterfaceModuleDeviceCombo),
+                new PropertyMetadata(Guid.Empty, (d, e) => ((UnitInterfaceModuleDeviceCombo)d).AccessManagerId = (Guid)e.NewValue));
+
+        public Guid RootDirectory
+        {
+            get { return (Guid)GetValue(RootDirectoryProperty); }
+            set { SetValue(RootDirectoryProperty, value); }
         }
 
         private static readonly DependencyProperty PreferredInterfaceModuleProperty =
