@@ -1,25 +1,8 @@
 // Written from its caller in 039 (CardholderEventViewerBuilder.CreateView): the view of a door access event in a tile's event viewer.
-// Its plainest form: the name the content gives, read from the content the tile gives it as its data context.
-using System.Windows.Controls;
-using System.Windows.Data;
-using Lantedor.Synergis.Common.Interfaces.Components;
-
+// Its plainest form is the asset event's view: the name the content gives, read from the content the tile gives it.
 namespace Lantedor.Epsilon.ModuleAccessControl.Controls
 {
-    public class CardholderEventViewer : UserControl, IEventViewerView
+    public class CardholderEventViewer : AssetEventViewer
     {
-        public CardholderEventViewer()
-        {
-            var name = new TextBlock();
-            name.SetBinding(TextBlock.TextProperty, new Binding("EntityName"));
-            Content = name;
-        }
-
-        public Lantedor.Workspace.IWorkspace Workspace { get; private set; }
-
-        public void Initialize(Lantedor.Workspace.IWorkspace workspace)
-        {
-            Workspace = workspace;
-        }
     }
 }
