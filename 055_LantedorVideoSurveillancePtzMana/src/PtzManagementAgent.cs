@@ -298,6 +298,7 @@ namespace Lantedor.VideoSurveillance.PtzManagement
                         {
                             TraceInformation(string.Format("Lock Timer Up. CameraId = {0}, UserId = {1}, UserAppId = {2}, OldLockState = {3}, NewLockState = {4}", cam, ProxyBuffer.GetUserLockingCamera(cam), ProxyBuffer.GetUserAppLockingCamera(cam), oldState, PtzLockState.Unlocked));
                             UnlockCamera(cam);
+                            ProxyBuffer.SetCameraTimeUp(cam, DateTime.MinValue);
                         }
                     });
 

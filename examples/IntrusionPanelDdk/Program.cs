@@ -186,6 +186,7 @@ namespace IntrusionPanelDdk
         /// <summary>Pushes the queued changes to the panel's processing thread and waits for it to raise them.</summary>
         private static void Push()
         {
+            s_batchDone.Reset();
             s_panel.UpdateAlarmPanel();
             s_batchDone.WaitOne(TimeSpan.FromSeconds(2));
         }

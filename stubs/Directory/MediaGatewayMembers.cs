@@ -261,6 +261,11 @@ namespace Lantedor.Directory.StandIn
         public Version MajorVersion => new Version(Attribute("Version", "5.6"));
         public Version ExactVersion => new Version(Attribute("Version", "5.6"));
 
+        /// <summary>The certificate (base 64) of the file the server's Certificate attribute names, read as the root's; empty when it names none.</summary>
+        public string Certificate => File.Exists(Attribute("Certificate", string.Empty))
+            ? Convert.ToBase64String(new System.Security.Cryptography.X509Certificates.X509Certificate2(Attribute("Certificate", string.Empty), string.Empty, System.Security.Cryptography.X509Certificates.X509KeyStorageFlags.Exportable).RawData)
+            : string.Empty;
+
         /// <summary>The stand-in runs no server process, so no server's information service answers.</summary>
         public Lantedor.Synergis.Common.Interfaces.Services.IServerInformationService GetServerInformationService() => null;
 

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Security.Cryptography.X509Certificates;
+using Lantedor.StreamManagement.Role.EntityManagement;
 using Xunit;
 using Host = global::ServerHost.ServerHost;
 
@@ -23,6 +25,23 @@ namespace Tests.MediaRouter
                 var item = role.HealthComponent.DiagnosticItems["Database"].ToString();
                 Assert.StartsWith("Error: Database 'StreamLocatorSQL' on server '(local)\\SQLExpress' is Disconnected", item);
                 Assert.EndsWith("(ConnectionFailed)", item);
+            }
+        }
+
+        [Fact]
+        public void A_servers_certificate_is_answered_as_the_Directory_file_names_it()
+        {
+            var baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            var router = new X509Certificate2(File.ReadAllBytes(Path.Combine(baseDirectory, "MediaRouter", "Data", "router.pfx")), "test", X509KeyStorageFlags.Exportable);
+            Directory.CreateDirectory("/tmp/053");
+            File.WriteAllBytes("/tmp/053/router.crt", router.RawData);
+            using (var host = new Host(Path.Combine(baseDirectory, "Lantedor.StreamManagement.Role.dll"), Path.Combine(baseDirectory, "directories", "053.xml"), TextWriter.Null))
+            {
+                // As the stream management context builds it on the role's Directory connection.
+                var provider = new SecurityCenterProxyInterface(host.Proxy, host.Role.RoleEntityGuid, router);
+                // With SecureServer, a redirector's token is bound to the certificate built from this answer.
+                var certificate = new X509Certificate2(Convert.FromBase64String(provider.GetLantedorServerCertificate(Guid.Parse("5b1f0a6e-2c44-4f3a-9d0e-1a2b3c4d5e01"))));
+                Assert.Equal(router.Thumbprint, certificate.Thumbprint);
             }
         }
     }

@@ -81,6 +81,22 @@ namespace Tests.ServerLibraries
             }
         }
 
+        [Fact]
+        public void The_first_command_after_an_explicit_lock_runs_out_holds_the_camera()
+        {
+            var directory = new DirectoryStandIn(lockDelay: TimeSpan.FromSeconds(1));
+            var strong = directory.AddUser(priority: 10);
+            var weak = directory.AddUser(priority: 50);
+            using (var agent = new PtzManagementAgent(directory, null))
+            {
+                Assert.Equal(PtzManagementCommandStatus.Ok, agent.ValidatePtzCommand(directory.Command(strong, PtzCommandType.SetExplicitLock)));
+                Assert.True(WaitFor(() => agent.ProxyBuffer.GetLockState(directory.CameraId) == PtzLockState.Unlocked));
+
+                Assert.Equal(PtzManagementCommandStatus.Ok, agent.ValidatePtzCommand(directory.Command(strong, PtzCommandType.GotoPreset)));
+                Assert.Equal(PtzManagementCommandStatus.LowerPriorityThanOtherUser, agent.ValidatePtzCommand(directory.Command(weak, PtzCommandType.GotoPreset)));
+            }
+        }
+
         private static bool WaitFor(Func<bool> condition)
         {
             var deadline = DateTime.UtcNow + TimeSpan.FromSeconds(10);

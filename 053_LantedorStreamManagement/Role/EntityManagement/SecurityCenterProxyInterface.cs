@@ -10,6 +10,7 @@ using Lantedor.StreamManagement.Interfaces;
 using Lantedor.StreamManagement.Role.DataLayer;
 using Lantedor.StreamManagement.Role.Extensions;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.VideoSurveillance.Common;
 
 namespace Lantedor.StreamManagement.Role.EntityManagement
@@ -18,8 +19,8 @@ namespace Lantedor.StreamManagement.Role.EntityManagement
     /// The role's view of the Directory (the "Security Center" proxy): the role's own certificate,
     /// the certificates of servers and owners, the subnet an address belongs to (from the stored
     /// IP ranges of the networks) and the servers' versions. Configuration changes of the
-    /// Directory's entities come through its events. The Directory stand-in holds no network,
-    /// route or certificate, so here the events stay quiet and certificates are empty.
+    /// Directory's entities come through its events. The Directory stand-in holds no network or
+    /// route, so here the events stay quiet.
     /// </summary>
     internal class SecurityCenterProxyInterface : IStaticConfigurationProvider
     {
@@ -113,10 +114,10 @@ namespace Lantedor.StreamManagement.Role.EntityManagement
             m_dataAccess = dataAccess;
         }
 
-        /// <summary>The entity's certificate (base 64); empty: the Directory stand-in keeps none.</summary>
+        /// <summary>The entity's certificate (base 64) as the Directory holds it; empty for an entity that holds none.</summary>
         public string GetCertificate(Guid entityId)
         {
-            return string.Empty;
+            return m_proxy?.EntityManager.GetEntity<IBOServer>(entityId)?.Certificate ?? string.Empty;
         }
 
         public string GetLantedorServerCertificate(Guid serverId)

@@ -13,5 +13,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 
         /// <summary>The roles the server runs (054's initial configuration finds the main server's archiver).</summary>
         IList<System.Guid> Roles { get; }
+
+        /// <summary>The server's certificate (base 64 of its DER encoding) as the Directory holds it (053 answers it to the servers it routes through); empty when it has none.</summary>
+        string Certificate { get; }
     }
 }
