@@ -131,9 +131,10 @@ namespace Tests.IntrusionDdk
         [Fact]
         public void TheExampleProgramPrintsACommandsEventsBeforeTheNextCommandRuns()
         {
-            // The delayed arming's own batch ends while the program waits; the bypass after it waits for its own.
+            // The delayed arming's own batch ends while the program waits; the bypass after it waits for its own
+            // (area 2's refusal is printed once before, so that it comes at once the second time).
             var script = System.IO.Path.GetTempFileName();
-            System.IO.File.WriteAllLines(script, new[] { "load", "connect 127.0.0.1 3101", "arm 1 delayed 0.2", "wait 0.6", "bypass 1-1", "arm 2 delayed-perimeter", "quit" });
+            System.IO.File.WriteAllLines(script, new[] { "load", "connect 127.0.0.1 3101", "arm 2 delayed-perimeter", "arm 1 delayed 0.2", "wait 0.6", "bypass 1-1", "arm 2 delayed-perimeter", "quit" });
             var output = new System.IO.StringWriter();
             var console = Console.Out;
             Console.SetOut(output);
@@ -147,7 +148,7 @@ namespace Tests.IntrusionDdk
             }
             var lines = output.ToString().Split('\n').Select(l => l.Trim()).ToList();
             Assert.True(lines.IndexOf("event: input 1-1 bypass Off -> On") >= 0, output.ToString());
-            Assert.True(lines.IndexOf("event: input 1-1 bypass Off -> On") < lines.IndexOf("refused: area 2 cannot DelayPerimeterArm"), output.ToString());
+            Assert.True(lines.IndexOf("event: input 1-1 bypass Off -> On") < lines.LastIndexOf("refused: area 2 cannot DelayPerimeterArm"), output.ToString());
         }
     }
 }
