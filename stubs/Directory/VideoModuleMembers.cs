@@ -1,13 +1,15 @@
 // Stand-in for the Directory server's entities (continued): the members the video client module (054) reads
 // and writes. Values come from the entity's attributes in the Directory file; what the module edits is kept.
-// The stand-in drives no camera and records nothing: PTZ moves, recordings and blocking go nowhere (recording requests
-// are kept, by who asked).
+// The stand-in drives no camera and records nothing: PTZ moves and blocking go nowhere, recording requests are kept
+// (by who asked); a camera's start and stop of recording, its pattern and its preset tour are sent as actions to the
+// camera, as the Directory hands them on to the role that runs it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance;
+using Lantedor.Synergis.Routables.Actions;
 using Lantedor.Sentinel.Common.Interfaces.Video;
 using Lantedor.VideoSurveillance.Common.Enumerations;
 
@@ -73,18 +75,27 @@ namespace Lantedor.Directory.StandIn
         public Guid AudioStreamIn { get { return m_audioStreamIn ?? AttributeGuid("AudioStreamIn"); } set { m_audioStreamIn = value; } }
         public Guid AudioStreamOut { get { return m_audioStreamOut ?? AttributeGuid("AudioStreamOut"); } set { m_audioStreamOut = value; } }
 
-        /// <summary>The stand-in has no archive: nothing is played back.</summary>
+        /// <summary>A camera with a Stream clip (recorded video the media engine stand-in plays) plays back with every capability.</summary>
         public bool IsPlaybackCapabilitiesSupported(CameraPlaybackCapabilties capabilities)
         {
-            return false;
+            return Stream != null;
         }
 
         public void StartRecording()
         {
+            SendAction(ActionBuilder.Build(ActionType.StartRecording));
         }
 
         public void StopRecording()
         {
+            SendAction(ActionBuilder.Build(ActionType.StopRecording));
+        }
+
+        /// <summary>Sends the camera the action, as the door sends its unlock.</summary>
+        private void SendAction(Lantedor.Synergis.Routables.Actions.Action action)
+        {
+            action.Recipient = EntityGuid;
+            Server.Send(action);
         }
 
         /// <summary>The recording requests taken, by the target that asked (none: Guid.Empty), and who asked.</summary>
@@ -145,14 +156,27 @@ namespace Lantedor.Directory.StandIn
 
         public void StartPattern(int pattern)
         {
+            var action = ActionBuilder.Build<RunPatternAction>(ActionType.RunPattern);
+            action.PatternId = pattern;
+            SendAction(action);
         }
 
         public void StartPresetTour(int presetTour)
         {
+            SendPtzCommand(PtzCommandType.DefineRunPresetTour, presetTour);
         }
 
         public void StopPresetTour()
         {
+            SendPtzCommand(PtzCommandType.DefineStopPresetTour, 0);
+        }
+
+        private void SendPtzCommand(PtzCommandType command, int parameter)
+        {
+            var action = (PtzCommandAction)ActionBuilder.Build(ActionType.PtzCommand);
+            action.CommandType = command;
+            action.Parameter1 = parameter;
+            SendAction(action);
         }
 
         /// <summary>The stand-in's units report no encoder commands of their own.</summary>

@@ -1,9 +1,11 @@
 // Written from its callers in 054 (the tile's video controls and the export range popup): the playback timeline
-// with its range, cursor, current time and selection, and the events its users follow. Its drawing and event
-// queries are the platform's timeline control, which the checkout does not hold: the range and times are kept,
-// and seeking moves the current time.
+// with its range, cursor, current time and selection, and the events its users follow. Its drawing is the platform's
+// timeline control, which the checkout does not hold: the range and times are kept, and seeking moves the current
+// time. Its events come from the providers the workspace's timeline provider builders make (054's camera and video
+// file providers): it asks them for the events of the range shown and moves its cursor from event to event.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using Lantedor.Synergis.Common.Interfaces.PlaybackTimeline;
 using System.Windows.Controls;
@@ -111,9 +113,22 @@ namespace Lantedor.Platform.Windows.Controls.Timeline
 
         public Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace Workspace { get; private set; }
 
+        private readonly List<ITimelineProvider> m_providers = new List<ITimelineProvider>();
+        private readonly List<ITimelineEvent> m_events = new List<ITimelineEvent>();
+
+        /// <summary>Takes the workspace and, once, a provider from each of its timeline provider builders.</summary>
         public void Initialize(Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace workspace)
         {
             Workspace = workspace;
+            if (workspace == null || m_providers.Count > 0)
+                return;
+            foreach (var builder in workspace.Components[Lantedor.Synergis.Common.Interfaces.Components.Components.TimelineProviderBuilder].OfType<ITimelineProviderBuilder>())
+            {
+                var provider = builder.CreateProvider();
+                provider.QueryResult += OnProviderQueryResult;
+                provider.EventsCleared += OnProviderEventsCleared;
+                m_providers.Add(provider);
+            }
         }
 
         private TimelineDataProvider m_dataProvider;
@@ -144,9 +159,16 @@ namespace Lantedor.Platform.Windows.Controls.Timeline
             TimeRangeChanged?.Invoke(this, EventArgs.Empty);
         }
 
-        /// <summary>Queries the events of the range shown (the platform's event query; nothing here).</summary>
+        /// <summary>Asks the providers that answer for the contents shown for the events of the range shown.</summary>
         public void LaunchQuery()
         {
+            var query = new EventsQuery { Content = ContentGroup, Start = BeginTime, End = EndTime };
+            foreach (var provider in m_providers.OfType<TimelineProviderBase>().Where(p => p.IsQuerySupported(query)))
+            {
+                // The timeline seeks from event to event among what the providers that can seek find.
+                provider.IsSeekingEvents = provider.CanSeekEvents;
+                provider.LaunchQuery(query);
+            }
         }
 
         /// <summary>The camera whose recorded sequences the timeline shows; Guid.Empty for a video file's.</summary>
@@ -178,18 +200,66 @@ namespace Lantedor.Platform.Windows.Controls.Timeline
             SelectionChanged?.Invoke(this, EventArgs.Empty);
         }
 
-        /// <summary>Moves to the next event of the range (the platform's event query; none here).</summary>
+        /// <summary>Moves the cursor to the first event of the range after the current time; stays when there is none.</summary>
         public void GetNextEvent()
         {
+            var next = EventTimes().Where(t => t > CurrentTime).DefaultIfEmpty(DateTime.MaxValue).Min();
+            if (next != DateTime.MaxValue)
+                MoveCursor(next);
         }
 
-        /// <summary>Moves to the previous event of the range (the platform's event query; none here).</summary>
+        /// <summary>Moves the cursor to the last event of the range before the current time; stays when there is none.</summary>
         public void GetPreviousEvent()
         {
+            var previous = EventTimes().Where(t => t < CurrentTime).DefaultIfEmpty(DateTime.MinValue).Max();
+            if (previous != DateTime.MinValue)
+                MoveCursor(previous);
+        }
+
+        /// <summary>The times of the providers' and inserted events in the range shown.</summary>
+        private IEnumerable<DateTime> EventTimes()
+        {
+            return m_events.Concat(InsertedEvents).Select(e => e.EventTime).Where(t => t >= BeginTime && t <= EndTime);
+        }
+
+        /// <summary>Moves the cursor as a drag of the user does (the tile seeks its video where the drag ends), and the current time with it.</summary>
+        private void MoveCursor(DateTime time)
+        {
+            CursorDragStarted?.Invoke(this, EventArgs.Empty);
+            IsDragging = true;
+            CursorTime = time;
+            IsDragging = false;
+            CurrentTime = time;
+            CursorDragCompleted?.Invoke(this, EventArgs.Empty);
+        }
+
+        private void OnProviderQueryResult(object sender, TimelineEventsEventArgs e)
+        {
+            m_events.AddRange(e.Events.Where(ev => !m_events.Contains(ev)).ToList());
+        }
+
+        private void OnProviderEventsCleared(object sender, TimelineEventsEventArgs e)
+        {
+            m_events.RemoveAll(e.Events.Contains);
         }
 
         public virtual void Dispose()
         {
+            foreach (var provider in m_providers)
+            {
+                provider.QueryResult -= OnProviderQueryResult;
+                provider.EventsCleared -= OnProviderEventsCleared;
+            }
+        }
+
+        /// <summary>The range shown of the contents shown, as the providers are asked for it.</summary>
+        private sealed class EventsQuery : ITimelineEventsQuery
+        {
+            public ITileContentGroup Content { get; set; }
+
+            public DateTime Start { get; set; }
+
+            public DateTime End { get; set; }
         }
 
         private static DependencyProperty Register(string name, DateTime value)

@@ -1,7 +1,10 @@
 // Written from its callers in 054 (the tile's playback commands, the jog wheel, the speed converters).
 // The speeds table behind the values (which speed each stands for) is not in the checkout: only the speeds whose
-// names state them (pause, normal, half, 0.1x, 1x back, 2x back, 32x) are known; the others (the slow motion, smooth
-// reverse and numbered speeds) are refused by ConvertEnumValueToSpeed rather than given a value of our own.
+// names state them are known: pause, normal, half, 0.1x, 1x back, 2x back, 32x, and the numbered names of the jog
+// wheel (__0_12x is 0.12x, __3_00x 3x; __1_4x ... __1_48x, its slow-motion steps, are a quarter ... a 48th). The
+// others (HighSlowMotion, SlowMotion, SlowMotion*Forward, ReverseSmooth1-3, PlayNormalFrame, PlayNormalFrameReverse,
+// TrickPlay, REALTIME_MINUS_ONE, Invalid, Unknown) are refused by ConvertEnumValueToSpeed rather than given a value
+// of our own.
 using System;
 using System.Collections.Generic;
 
@@ -86,6 +89,32 @@ namespace Lantedor.Synergis.Windows.Data
             { ePlaybackSpeed.Rewind_Normal, -1 },
             { ePlaybackSpeed.Backward2X, -2 },
             { ePlaybackSpeed.Forward32X, 32 },
+            { ePlaybackSpeed.__0_12x, 0.12 },
+            { ePlaybackSpeed.__0_16x, 0.16 },
+            { ePlaybackSpeed.__0_20x, 0.20 },
+            { ePlaybackSpeed.__0_24x, 0.24 },
+            { ePlaybackSpeed.__0_36x, 0.36 },
+            { ePlaybackSpeed.__0_50x, 0.50 },
+            { ePlaybackSpeed.__0_75x, 0.75 },
+            { ePlaybackSpeed.__1_00x, 1 },
+            { ePlaybackSpeed.__1x, 1 },
+            { ePlaybackSpeed.__1_50x, 1.50 },
+            { ePlaybackSpeed.__3_00x, 3 },
+            { ePlaybackSpeed.__4_00x, 4 },
+            { ePlaybackSpeed.__6_00x, 6 },
+            { ePlaybackSpeed.__8_00x, 8 },
+            { ePlaybackSpeed.__12_00x, 12 },
+            { ePlaybackSpeed.__16_00x, 16 },
+            { ePlaybackSpeed.__24_00x, 24 },
+            { ePlaybackSpeed.__32_00x, 32 },
+            { ePlaybackSpeed.__1_4x, 1.0 / 4 },
+            { ePlaybackSpeed.__1_6x, 1.0 / 6 },
+            { ePlaybackSpeed.__1_8x, 1.0 / 8 },
+            { ePlaybackSpeed.__1_12x, 1.0 / 12 },
+            { ePlaybackSpeed.__1_16x, 1.0 / 16 },
+            { ePlaybackSpeed.__1_24x, 1.0 / 24 },
+            { ePlaybackSpeed.__1_32x, 1.0 / 32 },
+            { ePlaybackSpeed.__1_48x, 1.0 / 48 },
         };
 
         /// <summary>The speed (times real time, negative backwards) a speed name stands for.</summary>

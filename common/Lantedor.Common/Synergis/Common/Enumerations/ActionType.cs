@@ -86,5 +86,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         Import = DisplayOnAnalogMonitorResponse + 1,
         // Named by 039's event tiles: forgives a cardholder's antipassback violation (the compiler's value).
         ForgiveAntipassback,
+        // A camera's start and stop of recording, which 054 asks of the camera and the Directory hands on to its role.
+        StartRecording,
+        StopRecording,
     }
 }

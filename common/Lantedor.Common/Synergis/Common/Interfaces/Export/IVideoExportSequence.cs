@@ -28,6 +28,7 @@ namespace Lantedor.Synergis.Common.Interfaces.Export
         string FilePath { get; set; }
         bool HasError { get; }
         bool IsStarted { get; }
+        double Progress { get; set; }
         VideoExportState State { get; set; }
         string Status { get; set; }
         List<IVideoExportSequence> SubSequences { get; set; }
