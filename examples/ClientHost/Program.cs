@@ -1,15 +1,17 @@
-// The client host: ClientHost.exe DIRECTORY.xml USER PASSWORD [MODULE.dll...]
-// Connects to the Directory stand-in, loads the modules, and opens the monitoring page (a TileLayout) in a window.
+// The client host: ClientHost.exe DIRECTORY.xml USER PASSWORD [MODULE.dll...] [--app APPLICATION] [--task NAME|ID] [--tile NAME]
+// Connects to the Directory stand-in as the application (SecurityDesk unless --app names another ApplicationType), loads
+// the modules, lists the tasks of the application, and opens the monitoring page in a window; --tile shows the entity of
+// that name in a tile of it, --task opens the task of that id or name (its own or its page class's) over it.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
-using System.Windows.Controls.Primitives;
 using Lantedor.Directory.StandIn;
+using Lantedor.Epsilon.Common.Interfaces.Tasks;
 using Lantedor.Synergis.Common.Enumerations;
-using Lantedor.Synergis.Common.Interfaces.Tiles;
-using Lantedor.Synergis.Tiles;
 using Lantedor.Synergis.Windows.Data.FeatureManager;
+using Lantedor.Workspace.Pages;
 
 namespace ClientHost
 {
@@ -18,16 +20,34 @@ namespace ClientHost
         [STAThread]
         public static int Main(string[] args)
         {
-            if (args.Length < 3)
+            var modules = new List<string>();
+            var application = ApplicationType.SecurityDesk;
+            string task = null, tile = null;
+            for (int i = 3; i < args.Length; i++)
             {
-                Console.Error.WriteLine("usage: ClientHost DIRECTORY.xml USER PASSWORD [MODULE.dll...]");
-                return 2;
+                if (args[i] == "--app" && i + 1 < args.Length && Enum.TryParse(args[i + 1], out application))
+                    i++;
+                else if (args[i] == "--task" && i + 1 < args.Length)
+                    task = args[++i];
+                else if (args[i] == "--tile" && i + 1 < args.Length)
+                    tile = args[++i];
+                else if (args[i].StartsWith("--", StringComparison.Ordinal))
+                    return Usage();
+                else
+                    modules.Add(args[i]);
             }
 
+            if (args.Length < 3)
+                return Usage();
+
             DirectoryServer directory = DirectoryServer.Load(args[0]);
-            DirectoryProxy proxy = directory.Connect(ApplicationType.SecurityDesk);
-            var workspace = new ClientWorkspace(proxy, ApplicationType.SecurityDesk);
+            DirectoryProxy proxy = directory.Connect(application);
+            var workspace = new ClientWorkspace(proxy, application);
             workspace.RegisterPageCommands();
+            var pages = new PageService(workspace);
+            var contents = new TileContentBuilderService(workspace);
+            workspace.Register(pages);
+            workspace.Register(contents);
             FeatureAvailabilityManager.Instance.Initialize(workspace);
             // The map library (047) reads the map licence through the logged-on connection.
             Lantedor.Platform.Maps.Controls.MappingHelper.Instance.Initialize(proxy);
@@ -43,27 +63,42 @@ namespace ClientHost
             var monitor = new ClientMonitor(window);
             workspace.AddMonitor(monitor);
 
-            ModuleLoader.Load(workspace, args.Skip(3).Select(Assembly.LoadFrom), Console.Out);
+            var loaded = ModuleLoader.Load(workspace, modules.Select(Assembly.LoadFrom), Console.Out);
+            contents.Add(loaded);
+            pages.Add(loaded);
+            foreach (TaskExtension each in pages.Tasks)
+                Console.WriteLine("task {0} {1}", each.Id, each.Name);
 
-            var layout = new TileLayout();
-            layout.Initialize(workspace);
-            monitor.Open(layout);
-            window.Content = CreateTiles(workspace, layout);
+            pages.CreateTask(TaskGuids.Monitoring, monitor.Id);
+            if (tile != null)
+            {
+                BOEntity entity = directory.FindByName(tile);
+                if (entity == null)
+                {
+                    Console.Error.WriteLine("no entity is named " + tile);
+                    return 1;
+                }
+
+                pages.DisplayEntities(new[] { entity.EntityGuid });
+            }
+
+            if (task != null)
+            {
+                TaskExtension found = pages.FindTask(task);
+                if (found == null || !found.Execute(found.Name))
+                {
+                    Console.Error.WriteLine("the application has no task {0} it can open", task);
+                    return 1;
+                }
+            }
+
             return app.Run(window);
         }
 
-        /// <summary>The tiles of the page: one a state, in the grid of its pattern.</summary>
-        private static UniformGrid CreateTiles(ClientWorkspace workspace, TileLayout layout)
+        private static int Usage()
         {
-            var grid = new UniformGrid { Rows = layout.Pattern.Rows, Columns = layout.Pattern.Columns };
-            for (int i = 0; i < layout.Pattern.Count && i < layout.States.Count; i++)
-            {
-                var tile = new Tile { Layout = layout, State = (TileState)layout.States[i] };
-                tile.Initialize(workspace);
-                grid.Children.Add(tile);
-            }
-
-            return grid;
+            Console.Error.WriteLine("usage: ClientHost DIRECTORY.xml USER PASSWORD [MODULE.dll...] [--app APPLICATION] [--task NAME|ID] [--tile NAME]");
+            return 2;
         }
     }
 }
