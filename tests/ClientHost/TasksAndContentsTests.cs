@@ -15,12 +15,11 @@ using Xunit;
 
 namespace Tests.ClientHost
 {
-    // The test module's content builders: each notes that it was asked and what; the one named answers.
+    // The test module's content builders: each notes that it was asked and what, and answers nothing (the content
+    // classes hold WPF types, which Mono cannot load).
     public abstract class NotingBuilder : IContentBuilderExtension
     {
         public static readonly List<string> Asked = new List<string>();
-        public static string Answering;
-        public static ITileContentGroup Answer;
         public static object Input;
         public abstract int Priority { get; }
         public virtual ContentTypes ContentTypes => ContentTypes.Default;
@@ -29,7 +28,7 @@ namespace Tests.ClientHost
         {
             Asked.Add(GetType().Name);
             Input = input;
-            return Answering == GetType().Name ? Answer : null;
+            return null;
         }
     }
 
@@ -70,13 +69,12 @@ namespace Tests.ClientHost
         }
 
         [Fact]
-        public void A_content_is_asked_of_the_builders_by_priority_and_the_first_answer_is_taken()
+        public void A_content_is_asked_of_the_builders_by_priority()
         {
             var modules = Load(ApplicationType.SecurityDesk);
             var service = new TileContentBuilderService((Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace)modules[0].Workspace);
             service.Add(modules);
             NotingBuilder.Asked.Clear();
-            NotingBuilder.Answering = null;
 
             // The camera of the Directory, by its id: every builder is asked, the higher first, the camera's id under its type's key.
             Guid lobby = new Guid("b7e0c7d4-2a61-4f0e-9c55-0d7a1c2e3f41");
