@@ -1,10 +1,12 @@
-// The client application's page service: the tasks of the application it runs as (the modules' [Task] pages that their
-// [TaskConfiguration] lets in, and the monitoring task), opened in a monitor and shown in its window; the entities and
-// contents the modules send go to the tiles of the monitoring task.
+// The client application's page service: the tasks of the application it runs as (the modules' [Task] pages and the
+// [Report] classes of the modules and report libraries that their [TaskConfiguration] lets in, and the monitoring task),
+// opened in a monitor and shown in its window; the entities and contents the modules send go to the tiles of the
+// monitoring task.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Reflection;
 using Lantedor.Epsilon.Common.Interfaces.Pages;
 using Lantedor.Epsilon.Common.Interfaces.Tasks;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
@@ -14,7 +16,9 @@ using Lantedor.Synergis.Common.Interfaces;
 using Lantedor.Synergis.Common.Interfaces.Services;
 using Lantedor.Synergis.Common.Interfaces.Tasks;
 using Lantedor.Synergis.Common.Interfaces.Tiles;
+using Lantedor.Synergis.Reporting;
 using Lantedor.Synergis.Windows.Data;
+using Lantedor.Synergis.Windows.Data.FeatureManager;
 using Lantedor.Synergis.Windows.Data.Layouts;
 using Lantedor.Synergis.Windows.Data.Tasks;
 using Lantedor.Workspace.Pages;
@@ -27,8 +31,9 @@ namespace ClientHost
         private readonly IWorkspace m_workspace;
         private readonly Dictionary<Guid, Type> m_pageTypes = new Dictionary<Guid, Type>();
         private readonly List<TaskExtension> m_tasks = new List<TaskExtension>();
-        // The id each open page was opened under: its task type, or the saved task it was opened from.
+        // The task type of each open page, and the saved task a page was opened from.
         private readonly Dictionary<object, Guid> m_openTasks = new Dictionary<object, Guid>();
+        private readonly Dictionary<object, Guid> m_savedTasks = new Dictionary<object, Guid>();
 
         public PageService(IWorkspace workspace)
         {
@@ -39,27 +44,25 @@ namespace ClientHost
         /// <summary>The tasks the application lists (the monitoring task is the host's own and is not among them).</summary>
         public IList<TaskExtension> Tasks { get { return m_tasks.AsReadOnly(); } }
 
-        /// <summary>The task pages of the modules that run in the application: their classes marked [Task] whose
-        /// [TaskConfiguration] names the application, or that have none.</summary>
+        /// <summary>The tasks of the modules that run in the application: their classes marked [Task] (pages) or [Report]
+        /// whose [TaskConfiguration] names the application, or that have none.</summary>
         public static IEnumerable<Type> TaskTypes(IEnumerable<ModuleBase> modules, ApplicationType application)
         {
-            return modules.SelectMany(m => m.GetTypes<TaskAttribute>()).Where(t =>
-            {
-                var configuration = Configuration(t);
-                return configuration == null || configuration.Applications.Contains(application);
-            });
+            return modules.SelectMany(m => m.GetTypes<TaskAttribute>().Concat(m.GetTypes<ReportAttribute>())).Where(t => RunsIn(t, application));
         }
 
         /// <summary>Adds the tasks of the modules that run in the workspace's application.</summary>
         public void Add(IEnumerable<ModuleBase> modules)
         {
-            foreach (Type type in TaskTypes(modules, m_workspace.ApplicationType))
-            {
-                var task = new UserTaskExtension(TaskProvider.GetTaskDescriptor(type));
-                task.Initialize(m_workspace);
-                m_pageTypes[task.Id] = type;
-                m_tasks.Add(task);
-            }
+            Add(TaskTypes(modules, m_workspace.ApplicationType));
+        }
+
+        /// <summary>Adds the reports of a report library (an assembly without a module: 040) that the licence makes
+        /// available and that run in the workspace's application.</summary>
+        public void AddReports(Assembly library)
+        {
+            Add(library.GetTypes().Where(t => t.IsDefined(typeof(ReportAttribute), false) && !t.IsAbstract
+                && FeatureAvailabilityManager.Instance.IsAvailable(t) && RunsIn(t, m_workspace.ApplicationType)));
         }
 
         /// <summary>The task of this id (its Guid) or name (its own or its page class's), or null.</summary>
@@ -91,9 +94,9 @@ namespace ClientHost
             return CreateTask(taskType, parent, name, null);
         }
 
-        /// <summary>Opens a page of the task in the monitor (the active one when the parent names none) and shows it; a
-        /// unique task's open page is shown again, in its monitor, instead. The configuration page opens on the sub-task given. Null when
-        /// the task cannot run.</summary>
+        /// <summary>Opens a page of the task (a report in a report page) in the monitor, the active one when the parent
+        /// names none, and shows it; a unique task's open page is shown again, in its monitor, instead. A configuration
+        /// page opens on the sub-task given. Null when the task cannot run.</summary>
         public object CreateTask(Guid taskType, Guid parent, string name, ISubTaskExtension subTask)
         {
             IMonitor monitor = m_workspace.Monitors.FirstOrDefault(m => m.Id == parent) ?? m_workspace.ActiveMonitor;
@@ -105,17 +108,17 @@ namespace ClientHost
             object page = null;
             if (configuration != null && configuration.IsUnique)
             {
-                IMonitor holding = m_workspace.Monitors.FirstOrDefault(m => m.Pages.Any(p => p.GetType() == type));
+                IMonitor holding = m_workspace.Monitors.FirstOrDefault(m => m.Pages.Any(p => IsOf(p, taskType)));
                 if (holding != null)
                 {
                     monitor = holding;
-                    page = holding.Pages.First(p => p.GetType() == type);
+                    page = holding.Pages.First(p => IsOf(p, taskType));
                 }
             }
 
             if (page == null)
             {
-                page = Activator.CreateInstance(type);
+                page = type.IsDefined(typeof(ReportAttribute), false) ? new ReportPage(type) : Activator.CreateInstance(type);
                 var layout = page as PageLayoutBase;
                 if (layout != null && !string.IsNullOrEmpty(name))
                     layout.Name = name;
@@ -174,12 +177,12 @@ namespace ClientHost
             m_workspace.Proxy.EventManager.SendAction(action);
         }
 
-        /// <summary>Shows the open page of this id (its task type or saved task); false when none is open.</summary>
+        /// <summary>Shows the open page of this id (the saved task it was opened from, or its task type); false when none is open.</summary>
         public bool DisplayTask(Guid taskId)
         {
             foreach (IMonitor monitor in m_workspace.Monitors)
             {
-                object page = monitor.Pages.FirstOrDefault(p => m_openTasks.ContainsKey(p) && m_openTasks[p] == taskId);
+                object page = monitor.Pages.FirstOrDefault(p => m_savedTasks.ContainsKey(p) && m_savedTasks[p] == taskId || IsOf(p, taskId));
                 if (page != null)
                 {
                     Show(monitor, page);
@@ -198,7 +201,7 @@ namespace ClientHost
                 return;
             object page = CreateTask(task.TaskType, Guid.Empty, task.Name);
             if (page != null)
-                m_openTasks[page] = taskId;
+                m_savedTasks[page] = taskId;
         }
 
         public void OpenFile(string path)
@@ -206,27 +209,58 @@ namespace ClientHost
             Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
         }
 
+        private void Add(IEnumerable<Type> types)
+        {
+            foreach (Type type in types)
+            {
+                var task = new UserTaskExtension(TaskProvider.GetTaskDescriptor(type));
+                task.Initialize(m_workspace);
+                m_pageTypes[task.Id] = type;
+                m_tasks.Add(task);
+            }
+        }
+
+        private bool IsOf(object page, Guid taskType)
+        {
+            Guid type;
+            return m_openTasks.TryGetValue(page, out type) && type == taskType;
+        }
+
+        private static bool RunsIn(Type task, ApplicationType application)
+        {
+            var configuration = Configuration(task);
+            return configuration == null || configuration.Applications.Contains(application);
+        }
+
         private static TaskConfigurationAttribute Configuration(Type page)
         {
             return (TaskConfigurationAttribute)Attribute.GetCustomAttribute(page, typeof(TaskConfigurationAttribute), false);
         }
 
-        /// <summary>Makes the page the monitor's active page, in the workspace's active monitor, its view the window's.</summary>
+        /// <summary>Shows in the monitor's window the page it makes active, whoever makes it so (this service, or a
+        /// module that sets the page itself: 054's vault, 047's smart click).</summary>
+        public void Watch(IMonitor monitor)
+        {
+            monitor.ActivePageChanged += (s, e) =>
+            {
+                foreach (PageLayoutBase open in monitor.Pages.OfType<PageLayoutBase>())
+                    open.IsActive = open == e.NewPage;
+                var layout = e.NewPage as PageLayoutBase;
+                if (layout == null)
+                    return;
+                if (monitor.Window != null)
+                    monitor.Window.Content = layout.View;
+                layout.OnActivated(monitor);
+            };
+        }
+
+        /// <summary>Makes the page the monitor's active page, in the workspace's active monitor.</summary>
         private void Show(IMonitor monitor, object page)
         {
             if (!monitor.Pages.Contains(page))
                 monitor.Pages.Add(page);
-            foreach (PageLayoutBase open in monitor.Pages.OfType<PageLayoutBase>())
-                open.IsActive = open == page;
             monitor.ActivePage = page;
             m_workspace.ActiveMonitor = monitor;
-            var layout = page as PageLayoutBase;
-            if (layout != null)
-            {
-                if (monitor.Window != null)
-                    monitor.Window.Content = layout.View;
-                layout.OnActivated(monitor);
-            }
         }
 
         /// <summary>The monitor's active page when it is a monitoring task, else its first one, else a new one.</summary>

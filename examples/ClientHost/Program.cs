@@ -1,7 +1,8 @@
 // The client host: ClientHost.exe DIRECTORY.xml USER PASSWORD [MODULE.dll...] [--app APPLICATION] [--task NAME|ID] [--tile NAME]
 // Connects to the Directory stand-in as the application (SecurityDesk unless --app names another ApplicationType), loads
-// the modules, lists the tasks of the application, and opens the monitoring page in a window; --tile shows the entity of
-// that name in a tile of it, --task opens the task of that id or name (its own or its page class's) over it.
+// the modules (an assembly without one, a report library such as 040, gives its reports as tasks), lists the tasks of the
+// application, and opens the monitoring page in a window; --tile shows the entity of that name in a tile of it, --task
+// opens the task of that id or name (its own or its page or report class's) over it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,6 +11,7 @@ using System.Windows;
 using Lantedor.Directory.StandIn;
 using Lantedor.Epsilon.Common.Interfaces.Tasks;
 using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Windows.Data;
 using Lantedor.Synergis.Windows.Data.FeatureManager;
 using Lantedor.Workspace.Pages;
 
@@ -62,10 +64,14 @@ namespace ClientHost
             window.Closing += (s, e) => workspace.Close();
             var monitor = new ClientMonitor(window);
             workspace.AddMonitor(monitor);
+            pages.Watch(monitor);
 
-            var loaded = ModuleLoader.Load(workspace, modules.Select(Assembly.LoadFrom), Console.Out);
+            var assemblies = modules.Select(Assembly.LoadFrom).ToList();
+            var loaded = ModuleLoader.Load(workspace, assemblies, Console.Out);
             contents.Add(loaded);
             pages.Add(loaded);
+            foreach (Assembly library in assemblies.Where(a => !a.GetTypes().Any(t => typeof(ModuleBase).IsAssignableFrom(t))))
+                pages.AddReports(library);
             foreach (TaskExtension each in pages.Tasks)
                 Console.WriteLine("task {0} {1}", each.Id, each.Name);
 

@@ -40,7 +40,7 @@ namespace Tests.ClientHost
         public override ContentTypes ContentTypes => ContentTypes.Video | ContentTypes.VideoContent;
     }
 
-    // The test module's task pages, each for the applications its configuration names (the last for any).
+    // The test module's task pages and report, each for the applications its configuration names (or any).
     [Task("{6f1c2a3b-0d4e-4f5a-9b6c-7d8e9f0a1b01}", 1, "{6f1c2a3b-0d4e-4f5a-9b6c-7d8e9f0a1b00}", null, null, 1, false)]
     [TaskConfiguration(ApplicationType.SecurityDesk)]
     public sealed class DeskTaskPage { }
@@ -51,6 +51,10 @@ namespace Tests.ClientHost
 
     [Task("{6f1c2a3b-0d4e-4f5a-9b6c-7d8e9f0a1b03}", 3, "{6f1c2a3b-0d4e-4f5a-9b6c-7d8e9f0a1b00}", null, null, 3, false)]
     public sealed class AnyApplicationTaskPage { }
+
+    [Lantedor.Synergis.Reporting.Report("{6f1c2a3b-0d4e-4f5a-9b6c-7d8e9f0a1b04}", 4, (Lantedor.Sentinel.Common.Enumerations.Images.SmallImage)0, null)]
+    [TaskConfiguration(ApplicationType.SecurityDesk)]
+    public sealed class DeskReport { }
 
     [Collection("FeatureAvailabilityManager")]
     public class TasksAndContentsTests
@@ -98,7 +102,7 @@ namespace Tests.ClientHost
         {
             var modules = Load(ApplicationType.SecurityDesk);
 
-            Assert.Equal(new[] { typeof(AnyApplicationTaskPage), typeof(DeskTaskPage) },
+            Assert.Equal(new[] { typeof(AnyApplicationTaskPage), typeof(DeskReport), typeof(DeskTaskPage) },
                 PageService.TaskTypes(modules, ApplicationType.SecurityDesk).OrderBy(t => t.Name));
             Assert.Equal(new[] { typeof(AnyApplicationTaskPage), typeof(ConfigTaskPage) },
                 PageService.TaskTypes(modules, ApplicationType.ConfigTool).OrderBy(t => t.Name));

@@ -9,12 +9,13 @@ using Lantedor.Sentinel.Resources;
 
 namespace Lantedor.Synergis.Common.Interfaces.Tasks
 {
-    /// <summary>The task descriptors of the page types the modules register with [Task].</summary>
+    /// <summary>The task descriptors of the page types the modules register with [Task], and of the reports (each a task
+    /// of its reporting category) registered with [Report].</summary>
     public static class TaskProvider
     {
         private static readonly ConcurrentDictionary<Type, ITaskDescriptor> s_descriptors = new ConcurrentDictionary<Type, ITaskDescriptor>();
 
-        /// <summary>The descriptor of the task page of that type; null when the type is not marked [Task].</summary>
+        /// <summary>The descriptor of the task page or report of that type; null when the type is marked neither [Task] nor [Report].</summary>
         public static ITaskDescriptor GetTaskDescriptor(Type pageType)
         {
             if (pageType == null)
@@ -24,7 +25,10 @@ namespace Lantedor.Synergis.Common.Interfaces.Tasks
             return s_descriptors.GetOrAdd(pageType, type =>
             {
                 var task = (TaskAttribute)Attribute.GetCustomAttribute(type, typeof(TaskAttribute), false);
-                return task == null ? null : new TaskDescriptor(task);
+                if (task != null)
+                    return new TaskDescriptor(task);
+                var report = (Lantedor.Synergis.Reporting.ReportAttribute)Attribute.GetCustomAttribute(type, typeof(Lantedor.Synergis.Reporting.ReportAttribute), false);
+                return report == null ? null : new TaskDescriptor(report);
             });
         }
 
@@ -38,6 +42,15 @@ namespace Lantedor.Synergis.Common.Interfaces.Tasks
                 Name = TLanguage.GetString(task.NameResourceId);
                 Description = task.DescriptionResourceId == 0 ? string.Empty : TLanguage.GetString(task.DescriptionResourceId);
                 Technology = task.Technology is TechnologyType technology ? technology : default(TechnologyType);
+            }
+
+            public TaskDescriptor(Lantedor.Synergis.Reporting.ReportAttribute report)
+            {
+                Identifier = report.TaskGuid;
+                Category = report.CategoryGuid.ToString();
+                Name = TLanguage.GetString(report.NameResourceId);
+                Description = report.DescriptionResourceId == 0 ? string.Empty : TLanguage.GetString(report.DescriptionResourceId);
+                Technology = report.Technology;
             }
 
             public Guid Identifier { get; }
