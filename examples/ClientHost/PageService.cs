@@ -45,7 +45,8 @@ namespace ClientHost
         public IList<TaskExtension> Tasks { get { return m_tasks.AsReadOnly(); } }
 
         /// <summary>The tasks of the modules that run in the application: their classes marked [Task] (pages) or [Report]
-        /// whose [TaskConfiguration] names the application, or that have none.</summary>
+        /// whose [TaskConfiguration] names the application, or that have none; a report that only backs another task (its
+        /// [ReportConfiguration] does not show it in clients) is not listed.</summary>
         public static IEnumerable<Type> TaskTypes(IEnumerable<ModuleBase> modules, ApplicationType application)
         {
             return modules.SelectMany(m => m.GetTypes<TaskAttribute>().Concat(m.GetTypes<ReportAttribute>())).Where(t => RunsIn(t, application));
@@ -229,7 +230,9 @@ namespace ClientHost
         private static bool RunsIn(Type task, ApplicationType application)
         {
             var configuration = Configuration(task);
-            return configuration == null || configuration.Applications.Contains(application);
+            var report = (ReportConfigurationAttribute)Attribute.GetCustomAttribute(task, typeof(ReportConfigurationAttribute), false);
+            return (configuration == null || configuration.Applications.Contains(application))
+                && (report == null || ((DefaultReportConfiguration)Activator.CreateInstance(report.ConfigurationType)).ShowInClients);
         }
 
         private static TaskConfigurationAttribute Configuration(Type page)

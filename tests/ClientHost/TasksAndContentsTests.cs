@@ -40,7 +40,8 @@ namespace Tests.ClientHost
         public override ContentTypes ContentTypes => ContentTypes.Video | ContentTypes.VideoContent;
     }
 
-    // The test module's task pages and report, each for the applications its configuration names (or any).
+    // The test module's task pages and reports, each for the applications its configuration names (or any); the last
+    // report only backs another task.
     [Task("{6f1c2a3b-0d4e-4f5a-9b6c-7d8e9f0a1b01}", 1, "{6f1c2a3b-0d4e-4f5a-9b6c-7d8e9f0a1b00}", null, null, 1, false)]
     [TaskConfiguration(ApplicationType.SecurityDesk)]
     public sealed class DeskTaskPage { }
@@ -55,6 +56,16 @@ namespace Tests.ClientHost
     [Lantedor.Synergis.Reporting.Report("{6f1c2a3b-0d4e-4f5a-9b6c-7d8e9f0a1b04}", 4, (Lantedor.Sentinel.Common.Enumerations.Images.SmallImage)0, null)]
     [TaskConfiguration(ApplicationType.SecurityDesk)]
     public sealed class DeskReport { }
+
+    [Lantedor.Synergis.Reporting.Report("{6f1c2a3b-0d4e-4f5a-9b6c-7d8e9f0a1b05}", 5, (Lantedor.Sentinel.Common.Enumerations.Images.SmallImage)0, null)]
+    [Lantedor.Synergis.Reporting.ReportConfiguration(typeof(BackingReport.Configuration))]
+    public sealed class BackingReport
+    {
+        public sealed class Configuration : Lantedor.Synergis.Reporting.ProxyReportConfiguration
+        {
+            public override bool ShowInClients => false;
+        }
+    }
 
     [Collection("FeatureAvailabilityManager")]
     public class TasksAndContentsTests
