@@ -1,14 +1,17 @@
 // The client host: ClientHost.exe DIRECTORY.xml USER PASSWORD [MODULE.dll...] [--app APPLICATION] [--task NAME|ID] [--tile NAME]
+//     [--command NAME]
 // Connects to the Directory stand-in as the application (SecurityDesk unless --app names another ApplicationType), loads
 // the modules (an assembly without one, a report library such as 040, gives its reports as tasks), lists the tasks of the
 // application, and opens the monitoring page in a window; --tile shows the entity of that name in a tile of it, --task
-// opens the task of that id or name (its own or its page or report class's) over it.
+// opens the task of that id or name (its own or its page or report class's) over it, --command runs the workspace command
+// of that name (a WorkspaceCommands field: BrowseVault) as its menu item would, when it can run.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
 using Lantedor.Directory.StandIn;
+using Lantedor.Epsilon.Common.Interfaces.Commands;
 using Lantedor.Epsilon.Common.Interfaces.Tasks;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Windows.Data;
@@ -24,7 +27,7 @@ namespace ClientHost
         {
             var modules = new List<string>();
             var application = ApplicationType.SecurityDesk;
-            string task = null, tile = null;
+            string task = null, tile = null, command = null;
             for (int i = 3; i < args.Length; i++)
             {
                 if (args[i] == "--app" && i + 1 < args.Length && Enum.TryParse(args[i + 1], out application))
@@ -33,6 +36,8 @@ namespace ClientHost
                     task = args[++i];
                 else if (args[i] == "--tile" && i + 1 < args.Length)
                     tile = args[++i];
+                else if (args[i] == "--command" && i + 1 < args.Length)
+                    command = args[++i];
                 else if (args[i].StartsWith("--", StringComparison.Ordinal))
                     return Usage();
                 else
@@ -98,12 +103,24 @@ namespace ClientHost
                 }
             }
 
+            if (command != null)
+            {
+                FieldInfo field = typeof(WorkspaceCommands).GetField(command, BindingFlags.Public | BindingFlags.Static);
+                if (field == null || !workspace.EvaluateCommand((Guid)field.GetValue(null), null).CanExecute)
+                {
+                    Console.Error.WriteLine("no command {0} can run", command);
+                    return 1;
+                }
+
+                workspace.ExecuteCommand((Guid)field.GetValue(null));
+            }
+
             return app.Run(window);
         }
 
         private static int Usage()
         {
-            Console.Error.WriteLine("usage: ClientHost DIRECTORY.xml USER PASSWORD [MODULE.dll...] [--app APPLICATION] [--task NAME|ID] [--tile NAME]");
+            Console.Error.WriteLine("usage: ClientHost DIRECTORY.xml USER PASSWORD [MODULE.dll...] [--app APPLICATION] [--task NAME|ID] [--tile NAME] [--command NAME]");
             return 2;
         }
     }
