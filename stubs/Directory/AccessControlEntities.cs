@@ -1,7 +1,9 @@
-// Part of the Directory server stand-in: the access-control entities a unit extension (038) reads,
+// Part of the Directory server stand-in: the access-control entities a unit extension (038) and the client module (039) read,
 // as the Directory file gives them:
 //   <Unit Id=".." Name=".." Doors="DOOR..." Elevators="" InterfaceModules="MODULE..." />
-//   <Door Id=".." Name=".." />
+//   <Door Id=".." Name=".." MainUnit="UNIT" />                             (runs while its main unit runs)
+//   <AccessPoint Id=".." Name=".." Parents="DOOR" AccessPointType="DoorLock" AccessPointSide="In" Device="DEVICE" />
+//   <Elevator Id=".." Name=".." MainUnit="UNIT" />                         (its floors and cabin reader: access points)
 //   <InterfaceModule Id=".." Name=".." UniqueId="V100_1" />
 //   <Credential Id=".." Cardholder=".." UniqueID="12:1001" />
 //   <Device Id=".." Name=".." DeviceType="Output" UniqueId="Output_1_4" />   (listed by its unit's Devices)
@@ -38,6 +40,21 @@ namespace Lantedor.Directory.StandIn
                     return new BODevice(server, id) { UniqueId = (string)element.Attribute("UniqueId") ?? string.Empty };
                 case EntityType.OutputBehavior:
                     return new BOOutputBehavior(server, id) { XmlData = element.Elements().Select(e => e.ToString()).FirstOrDefault() };
+                case EntityType.AccessPoint:
+                    return new BOAccessPoint(server, id);
+                case EntityType.Cardholder:
+                    return new BOCardholder(server, id);
+                case EntityType.Visitor:
+                    return new BOVisitor(server, id);
+                case EntityType.CardholderGroup:
+                    return new BOCardholderGroup(server, id);
+                case EntityType.AccessRule:
+                case EntityType.AccessPointRule:
+                    return new BOAccessPointRule(server, id, type);
+                case EntityType.Badge:
+                    return new BOBadge(server, id);
+                case EntityType.Elevator:
+                    return new BOElevator(server, id);
                 default:
                     return null;
             }
@@ -168,7 +185,8 @@ namespace Lantedor.Directory.StandIn
 
         private bool? NullableBool(string name) => bool.TryParse(Attribute(name), out var value) ? value : (bool?)null;
 
-        public bool Running => Attributes.TryGetValue("Running", out var running) && bool.Parse(running);
+        /// <summary>The Running attribute of the unit's element; without one, whether a role set the unit running (connected it).</summary>
+        public bool Running => Attributes.TryGetValue("Running", out var running) ? bool.Parse(running) : RunningState == RunningState.Running;
         /// <summary>The roles that own the unit, as edits set them.</summary>
         public List<Lantedor.Synergis.Common.EntityOwnershipInfo> OwnerList { get; } = new List<Lantedor.Synergis.Common.EntityOwnershipInfo>();
 
@@ -270,14 +288,23 @@ namespace Lantedor.Directory.StandIn
 
         public IDoorAutoUnlockOverride AutoUnlockOverride { get; set; }
 
-        public void FetchDoorSides(out IBOAccessPoint entrance, out IBOAccessPoint exit)
+        /// <summary>Running while the door's main unit runs (the unit is connected), unless a role set the door's own state.</summary>
+        public override RunningState RunningState
         {
-            entrance = null;
-            exit = null;
+            get { return base.RunningState == RunningState.NotRunning && (Server.Find(MainUnit) as BOAccessControlUnit)?.Running == true ? RunningState.Running : base.RunningState; }
         }
 
-        /// <summary>The stand-in's doors have no lock output.</summary>
-        public IBOAccessPoint DoorLock { get { return null; } }
+        /// <summary>The door's side readers: its reader access points on side In (entrance) and Out (exit); null for a side it has none on.</summary>
+        public void FetchDoorSides(out IBOAccessPoint entrance, out IBOAccessPoint exit)
+        {
+            entrance = AccessPoints.FirstOrDefault(ap => ap.AccessPointType == AccessPointType.Reader && ap.AccessPointSide == AccessPointSide.In);
+            exit = AccessPoints.FirstOrDefault(ap => ap.AccessPointType == AccessPointType.Reader && ap.AccessPointSide == AccessPointSide.Out);
+        }
+
+        /// <summary>The door's lock access point; null when it has none.</summary>
+        public IBOAccessPoint DoorLock { get { return AccessPoints.FirstOrDefault(ap => ap.AccessPointType == AccessPointType.DoorLock); } }
+
+        private IEnumerable<IBOAccessPoint> AccessPoints => Children.Select(Server.Find).OfType<IBOAccessPoint>();
 
         /// <summary>The Locked attribute of the door's element.</summary>
         public bool IsLocked { get { string value; return Attributes.TryGetValue("Locked", out value) && bool.Parse(value); } }
@@ -362,5 +389,143 @@ namespace Lantedor.Directory.StandIn
         }
 
         public string XmlData { get; set; }
+    }
+    /// <summary>
+    /// An access point of a door, elevator or zone (the one that lists it among its children): its kind, side and the device
+    /// it is wired to, as the attributes of its element (AccessPointType and AccessPointSide by name, Device an id).
+    /// </summary>
+    public class BOAccessPoint : BOEntity, IBOAccessPoint
+    {
+        private List<Guid> m_rules;
+
+        public BOAccessPoint(DirectoryServer server, Guid id)
+            : base(server, id, EntityType.AccessPoint)
+        {
+        }
+
+        public Guid Device { get { return AttributeGuid("Device"); } set { Attributes["Device"] = value.ToString(); } }
+        public AccessPointType AccessPointType { get { return Enum<AccessPointType>("AccessPointType"); } set { Attributes["AccessPointType"] = value.ToString(); } }
+        public AccessPointSide AccessPointSide { get { return Enum<AccessPointSide>("AccessPointSide"); } set { Attributes["AccessPointSide"] = value.ToString(); } }
+        public int LogicalOrder { get { int order; return int.TryParse(Attribute("LogicalOrder"), out order) ? order : 0; } set { Attributes["LogicalOrder"] = value.ToString(); } }
+        /// <summary>The DeviceState attribute; Normal when it has none.</summary>
+        public DeviceState DeviceState { get { return Attribute("DeviceState") == null ? DeviceState.Normal : Enum<DeviceState>("DeviceState"); } set { Attributes["DeviceState"] = value.ToString(); } }
+        public string XmlData { get { return Attribute("XmlData"); } set { Attributes["XmlData"] = value; } }
+        public bool TwoManRuleEnabled { get { return string.Equals(Attribute("TwoManRuleEnabled"), "true", StringComparison.OrdinalIgnoreCase); } set { Attributes["TwoManRuleEnabled"] = value ? "true" : "false"; } }
+        public Guid Area => AttributeGuid("Area");
+        public Guid InputAccessPoint { get { return AttributeGuid("InputAccessPoint"); } set { Attributes["InputAccessPoint"] = value.ToString(); } }
+        public Guid OutputAccessPoint { get { return AttributeGuid("OutputAccessPoint"); } set { Attributes["OutputAccessPoint"] = value.ToString(); } }
+        public List<Guid> UnlockingCoverages { get { return AttributeGuids("UnlockingCoverages"); } set { Attributes["UnlockingCoverages"] = string.Join(" ", value); } }
+        public List<Guid> UnlockingExceptionsCoverages { get { return AttributeGuids("UnlockingExceptionsCoverages"); } set { Attributes["UnlockingExceptionsCoverages"] = string.Join(" ", value); } }
+        public List<Guid> Cameras => AttributeGuids("Cameras");
+        public List<ICameraPtzCommand> AttachedCameras { get; set; } = new List<ICameraPtzCommand>();
+        /// <summary>The access rules granted on the access point (its AccessPointRule attribute, then as granted).</summary>
+        public List<Guid> AccessPointRule => m_rules ?? (m_rules = AttributeGuids("AccessPointRule"));
+
+        /// <summary>The door, elevator or zone that lists the access point among its children; empty for none.</summary>
+        public Guid GetParentAPG() => ParentGroup?.EntityGuid ?? Guid.Empty;
+        public EntityType ParentAccessPointType => ParentGroup?.Type ?? EntityType.None;
+        public Guid Door => ParentGroup?.Type == EntityType.Door ? ParentGroup.EntityGuid : Guid.Empty;
+        public Guid Elevator => ParentGroup?.Type == EntityType.Elevator ? ParentGroup.EntityGuid : Guid.Empty;
+        public Guid Zone => ParentGroup?.Type == EntityType.Zone ? ParentGroup.EntityGuid : Guid.Empty;
+
+        /// <summary>The time zone of the unit of the access point's device; null when it has none.</summary>
+        public TimeZoneInfo TimeZone => (Server.Find((Server.Find(Device) as BODevice)?.PhysicalParent ?? Guid.Empty) as BOAccessControlUnit)?.TimeZone;
+
+        public void AddCamera(Guid camera) { Attributes["Cameras"] = string.Join(" ", Cameras.Union(new[] { camera })); }
+        public void RemoveCamera(Guid camera) { Attributes["Cameras"] = string.Join(" ", Cameras.Where(c => c != camera)); }
+
+        public bool AddRule(Guid rule)
+        {
+            if (AccessPointRule.Contains(rule)) return false;
+            AccessPointRule.Add(rule);
+            return true;
+        }
+
+        public bool RemoveRule(Guid rule) => AccessPointRule.Remove(rule);
+        public bool AddCardholder(Guid cardholder) => AddRule(cardholder);
+        public bool RemoveCardholder(Guid cardholder) => RemoveRule(cardholder);
+
+        /// <summary>Shunts the wired device, or ends the shunt (the device keeps it).</summary>
+        public void SetDeviceState(bool disabled) => (Server.Find(Device) as BODevice)?.SetDeviceState(disabled);
+
+        private BOEntity ParentGroup => new[] { EntityType.Door, EntityType.Elevator, EntityType.Zone }.SelectMany(Server.FindAll).FirstOrDefault(g => g.Children.Contains(EntityGuid));
+
+        private T Enum<T>(string name) where T : struct
+        {
+            T value;
+            return System.Enum.TryParse(Attribute(name), out value) ? value : default(T);
+        }
+    }
+    /// <summary>An elevator: its cabin reader and floors are its access points (children), its unit and cameras attributes.</summary>
+    public class BOElevator : BOEntity, IBOElevator
+    {
+        public BOElevator(DirectoryServer server, Guid id)
+            : base(server, id, EntityType.Elevator)
+        {
+        }
+
+        public Guid MainUnit { get { return AttributeGuid("MainUnit"); } set { Attributes["MainUnit"] = value.ToString(); } }
+        public Guid InterfaceModule { get { return AttributeGuid("InterfaceModule"); } set { Attributes["InterfaceModule"] = value.ToString(); } }
+        public List<Guid> Units => MainUnit == Guid.Empty ? new List<Guid>() : new List<Guid> { MainUnit };
+        public List<Guid> Cameras { get { return AttributeGuids("Cameras"); } set { Attributes["Cameras"] = string.Join(" ", value ?? new List<Guid>()); } }
+        public int ElevatorRelayTimeout { get { int seconds; return int.TryParse(Attribute("ElevatorRelayTimeout"), out seconds) ? seconds : 0; } set { Attributes["ElevatorRelayTimeout"] = value.ToString(); } }
+        public bool IsFreeAccessOnNormalOutput { get { return string.Equals(Attribute("IsFreeAccessOnNormalOutput"), "true", StringComparison.OrdinalIgnoreCase); } set { Attributes["IsFreeAccessOnNormalOutput"] = value ? "true" : "false"; } }
+
+        void IBOElevator.AddChild(Guid child) => AddChild(child);
+
+        public bool GetChildren(List<Guid> children)
+        {
+            children.AddRange(Children);
+            return true;
+        }
+
+        public IEnumerable<Guid> GetChildren(EntityType type, bool recursive) => Children.Where(c => Server.Find(c)?.Type == type).ToList();
+
+        /// <summary>The floors: the elevator's access points of type Floor, in their logical order.</summary>
+        public List<Guid> GetFloors() => AccessPoints.Where(ap => ap.AccessPointType == AccessPointType.Floor).OrderBy(ap => ap.LogicalOrder).Select(ap => ap.EntityGuid).ToList();
+
+        /// <summary>A new floor access point of the elevator (written by the next update).</summary>
+        public IBOAccessPoint AddFloor(string name, int logicalOrder)
+        {
+            var floor = new BOAccessPoint(Server, Guid.NewGuid()) { Name = name, AccessPointType = AccessPointType.Floor, LogicalOrder = logicalOrder };
+            Server.Add(floor);
+            floor.ChangedFlags = ValidFlags.Entity;
+            Server.NoteChanged(floor);
+            AddChild(floor.EntityGuid);
+            return floor;
+        }
+
+        public void RemoveFloor(Guid floor)
+        {
+            if (RemoveChild(floor)) Server.Remove(floor);
+        }
+
+        /// <summary>The cabin's reader: the elevator's first reader access point; null when it has none.</summary>
+        public IBOAccessPoint FetchCabinReader() => AccessPoints.FirstOrDefault(ap => ap.AccessPointType == AccessPointType.Reader);
+
+        /// <summary>Adds the areas the elevator's access points lead into.</summary>
+        public void GetAreas(ref List<Guid> areas)
+        {
+            var known = areas;
+            areas.AddRange(AccessPoints.Select(ap => ap.Area).Where(a => a != Guid.Empty && !known.Contains(a)).Distinct().ToList());
+        }
+
+        public bool AddCardholder(Guid cardholder)
+        {
+            var cardholders = AttributeGuids("Cardholders");
+            if (cardholders.Contains(cardholder)) return false;
+            Attributes["Cardholders"] = string.Join(" ", cardholders.Concat(new[] { cardholder }));
+            return true;
+        }
+
+        public bool RemoveCardholder(Guid cardholder)
+        {
+            var cardholders = AttributeGuids("Cardholders");
+            if (!cardholders.Remove(cardholder)) return false;
+            Attributes["Cardholders"] = string.Join(" ", cardholders);
+            return true;
+        }
+
+        private IEnumerable<IBOAccessPoint> AccessPoints => Children.Select(Server.Find).OfType<IBOAccessPoint>();
     }
 }

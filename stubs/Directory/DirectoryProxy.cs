@@ -286,7 +286,8 @@ namespace Lantedor.Directory.StandIn
                 case EntityType.Application: entity = new BOApplication(m_server, id); break;
                 case EntityType.User:
                 case EntityType.UserGroup: entity = new BOUser(m_server, id, type); break;
-                default: entity = new BOEntity(m_server, id, type); break;
+                // The access-control kinds (a door, its access points, a cardholder, a credential, ...) as the file gives them, with no attribute yet.
+                default: entity = AccessControlEntityReader.Create(m_server, id, type, new System.Xml.Linq.XElement(type.ToString())) ?? new BOEntity(m_server, id, type); break;
             }
             m_server.Add(entity);
             entity.ChangedFlags = ValidFlags.Entity;
