@@ -90,7 +90,8 @@ namespace Lantedor.Directory.StandIn
         }
     }
 
-    /// <summary>A cardholder: names, status and validity, clearance; its credentials are those that name it.</summary>
+    /// <summary>A cardholder: names, status and validity, clearance; its credentials are those that name it. The stand-in keeps
+    /// no file cache, so it shows no picture.</summary>
     public class BOCardholder : BOCardholderEntity, IBOCardholder
     {
         public BOCardholder(DirectoryServer server, Guid id, EntityType type = EntityType.Cardholder) : base(server, id, type)
@@ -126,9 +127,6 @@ namespace Lantedor.Directory.StandIn
             var boCredential = Server.Find(credential) as BOCredential;
             if (boCredential != null && boCredential.Cardholder == EntityGuid) boCredential.Cardholder = Guid.Empty;
         }
-
-        /// <summary>The stand-in keeps no file cache, so no picture.</summary>
-        public System.Windows.Media.ImageSource GetPicture() => null;
     }
 
     /// <summary>A visitor: a cardholder with its visit (CheckinDate, CheckoutDate, Escort, MandatoryEscort attributes).</summary>

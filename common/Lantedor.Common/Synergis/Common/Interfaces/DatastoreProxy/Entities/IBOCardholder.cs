@@ -58,7 +58,6 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         void RemoveCredential(Guid credential);
         /// <summary>Adds to the list the access rules that apply to the cardholder, directly or through its groups.</summary>
         void GetAllRelatedAccessPointRules(ref List<Guid> rules);
-        /// <summary>The cardholder's picture (the file its Picture names); null when it has none (039's maps, pages and visitor creator show it).</summary>
-        System.Windows.Media.ImageSource GetPicture();
+        // The picture as an image (GetPicture) is a WPF member: Lantedor.Common.Windows declares it (CardholderPicture.cs).
     }
 }
