@@ -28,8 +28,8 @@ namespace Lantedor.Directory.StandIn
         public bool AntipassbackExemption { get { return Flag("AntipassbackExemption"); } set { SetFlag("AntipassbackExemption", value); } }
         public bool AntipassbackExemptionIsInherited { get { return Flag("AntipassbackExemptionIsInherited"); } set { SetFlag("AntipassbackExemptionIsInherited", value); } }
 
-        /// <summary>The cardholder groups the entity is a member of.</summary>
-        protected IEnumerable<BOCardholderGroup> Groups => Parents.Select(Server.Find).OfType<BOCardholderGroup>();
+        /// <summary>The cardholder groups the entity is a member of: those it names as parents, and those that added it as a child.</summary>
+        protected IEnumerable<BOCardholderGroup> Groups => Server.FindAll(EntityType.CardholderGroup).OfType<BOCardholderGroup>().Where(g => Parents.Contains(g.EntityGuid) || g.Children.Contains(EntityGuid));
 
         /// <summary>The lowest level the entity's groups give (their own, or the one their groups give them); null when they give none.</summary>
         public int? GetParentAccessPermission()
@@ -68,9 +68,10 @@ namespace Lantedor.Directory.StandIn
         /// <summary>The entity and the groups above it, at every depth.</summary>
         private List<Guid> Holders()
         {
-            var groups = new List<Guid>();
-            GetAllParents(ref groups);
-            return groups.Where(g => Server.Find(g) is BOCardholderGroup).Concat(new[] { EntityGuid }).ToList();
+            var holders = new List<BOCardholderEntity> { this };
+            for (int i = 0; i < holders.Count; i++)
+                holders.AddRange(holders[i].Groups.Where(g => !holders.Contains(g)));
+            return holders.Select(h => h.EntityGuid).ToList();
         }
 
         private IEnumerable<BOAccessPointRule> Rules() => Server.FindAll(EntityType.AccessRule).Concat(Server.FindAll(EntityType.AccessPointRule)).OfType<BOAccessPointRule>();
