@@ -196,7 +196,7 @@ namespace Lantedor.Directory.StandIn
         public T GetEntity<T>(Guid entityId) where T : class, IBOEntity
         {
             var entity = m_server.Find(entityId);
-            return entity == null || entity.Deleted ? null : entity as T;
+            return entity == null || entity.Deleted ? null : entity as T ?? entity.BusinessObject as T;
         }
 
         /// <summary>The entity as the user sees it: null when the file gives the user no access to it.</summary>
@@ -281,6 +281,7 @@ namespace Lantedor.Directory.StandIn
             var id = Guid.NewGuid();
             switch (type)
             {
+                case EntityType.IntrusionArea: entity = new BOIntrusionArea(m_server, id); break;
                 case EntityType.Camera: entity = new BOCamera(m_server, id); break;
                 case EntityType.VideoEncoderDevice: entity = new BOVideoEncoderDevice(m_server, id); break;
                 case EntityType.Application: entity = new BOApplication(m_server, id); break;

@@ -46,6 +46,10 @@ namespace Lantedor.Directory.StandIn
         {
             switch (type)
             {
+                case EntityType.IntrusionUnit:
+                case EntityType.IntrusionArea:
+                case EntityType.IntrusionUnitInput:
+                    return IntrusionEntityReader.Create(server, id, type, element);
                 case EntityType.Camera:
                     return new BOCamera(server, id)
                     {

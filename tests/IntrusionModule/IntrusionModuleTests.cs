@@ -73,23 +73,6 @@ namespace Tests.IntrusionModule
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    // A Directory connection that keeps the actions sent through it.
-    class RecordingProxy : FakeProxy, IDatastoreProxy, IEventManager
-    {
-        public readonly List<Lantedor.Synergis.Routables.Actions.Action> Actions = new List<Lantedor.Synergis.Routables.Actions.Action>();
-        IEventManager IDatastoreProxy.EventManager => this;
-        public bool SendAction(Lantedor.Synergis.Routables.Actions.Action action) { Actions.Add(action); return true; }
-        public void SendRoutable(Routable routable) { }
-        public void AddRoutable(int transaction, Routable routable) { }
-        public int BeginEventTransaction() => 0;
-        public void EndEventTransaction(int transaction) { }
-        public Lantedor.Directory.Proxy.Helpers.DescriptionHelper BuildDescriptionHelper(List<Lantedor.Synergis.Common.Interfaces.Parameter> parameters, int template) => null;
-        public string GetEventSourceName(Guid source) => string.Empty;
-        public void ThrowForgiveAntipassbackAction(int transaction, Guid cardholder) { }
-        public IAsyncResult BeginEvent2ActionPageQuery(Lantedor.Sentinel.Common.DataSet.Event2ActionQuery.Event2ActionPageQuery query, AsyncCallback callback, object state) => null;
-        public Lantedor.Sentinel.Common.DataSet.Event2ActionQuery.Event2ActionInfoCollection EndEvent2ActionPageQuery(IAsyncResult asyncResult) => null;
-    }
-
     [Collection("FeatureAvailabilityManager")]
     public class IntrusionModuleJobTests
     {
@@ -106,34 +89,63 @@ namespace Tests.IntrusionModule
             Assert.False(FeatureAvailabilityManager.Instance.IsAvailable(typeof(IntrusionDetectionModule)));
         }
 
+        // The client host's Directory file: its Intrusion Detection role, intrusion area and inputs (the front door's is bypassable).
+        static readonly Guid IntrusionRole = Guid.Parse("e5a20afc-c17e-4966-8fb3-958e7fc170ed");
+        static readonly Guid GroundFloor = Guid.Parse("153d750f-65dd-44d7-8005-84dc39dfb448");
+        static readonly Guid FrontDoorContact = Guid.Parse("94b48a4d-5903-402a-ae01-ee7b17b37368");
+        static readonly Guid HallMotion = Guid.Parse("0f8e88a1-284f-41b8-8bc4-80ab30489b42");
+
+        static (DirectoryServer, ClientWorkspace) ClientDirectory()
+        {
+            var directory = DirectoryServer.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "directories", "client.xml"));
+            var proxy = directory.Connect(ApplicationType.SecurityDesk);
+            var workspace = new ClientWorkspace(proxy, ApplicationType.SecurityDesk);
+            Assert.True(proxy.Logon("operator", "operator"));
+            return (directory, workspace);
+        }
+
         [Fact]
         public void Arming_from_system_status_sends_the_arm_action_as_the_user_and_writes_the_activity_trail()
         {
-            var proxy = new RecordingProxy();
-            var area = proxy.Add(new FakeIntrusionArea());
+            var (directory, workspace) = ClientDirectory();
+            var sent = new List<Routable>();
+            directory.RoutableSent += (s, e) => sent.Add(e.Routable);
 
-            Assert.True(new FakeWorkspace(proxy).TryArmIntrusionArea(area.EntityGuid, ArmingData.InstantMaster()));
+            Assert.True(workspace.TryArmIntrusionArea(GroundFloor, ArmingData.InstantMaster()));
 
-            var arm = Assert.IsType<ArmIntrusionAreaAction>(proxy.Actions[0]);
-            Assert.Equal(area.EntityGuid, arm.Recipient);
-            Assert.Equal(area.Role, arm.ExternalSystem);
+            var arm = Assert.IsType<ArmIntrusionAreaAction>(sent[0]);
+            Assert.Equal(GroundFloor, arm.Recipient);
+            Assert.Equal(IntrusionRole, arm.ExternalSystem);
             Assert.Equal(ArmingData.InstantMaster(), arm.Arming);
             Assert.Equal(EventType.ManualAction, arm.SourceEvent.Type);
-            Assert.Equal(proxy.CurrentUserGuid, arm.SourceEvent.SourceEntity);
+            Assert.Equal(workspace.Proxy.CurrentUserGuid, arm.SourceEvent.SourceEntity);
             Assert.Equal(Guids.AlwaysSchedule, arm.Schedule);
-            var trail = Assert.IsType<InsertActivityTrailsAction>(proxy.Actions[1]).InsertList.Single();
+            var trail = Assert.IsType<InsertActivityTrailsAction>(sent[1]).InsertList.Single();
             Assert.Equal(ActivityType.IntrusionAreaArmMaster, trail.Activity);
-            Assert.Equal(area.EntityGuid, trail.ImpactedEntityId);
+            Assert.Equal(GroundFloor, trail.ImpactedEntityId);
+        }
+
+        [Fact]
+        public void Bypass_is_offered_on_a_bypassable_input_to_a_user_who_may_modify_intrusion_units()
+        {
+            var (directory, workspace) = ClientDirectory();
+
+            Assert.True(IntrusionValidation.CanChangeInputBypass(workspace, FrontDoorContact));
+            Assert.False(IntrusionValidation.CanChangeInputBypass(workspace, HallMotion));
+            ((BOUser)directory.FindByName("operator")).Privileges.Remove(Privilege.ModifyIntrusionUnits.Id);
+            Assert.False(IntrusionValidation.CanChangeInputBypass(workspace, FrontDoorContact));
         }
 
         [Fact]
         public void Arming_an_area_the_checks_refuse_sends_nothing()
         {
-            var proxy = new RecordingProxy();
-            var area = proxy.Add(new FakeIntrusionArea { ArmingState = ArmingState.DisarmedNotReady });
+            var (directory, workspace) = ClientDirectory();
+            var sent = new List<Routable>();
+            directory.RoutableSent += (s, e) => sent.Add(e.Routable);
+            directory.Find(GroundFloor).Attributes["ArmingState"] = "DisarmedNotReady";
 
-            Assert.False(new FakeWorkspace(proxy).TryArmIntrusionArea(area.EntityGuid, ArmingData.InstantMaster()));
-            Assert.Empty(proxy.Actions);
+            Assert.False(workspace.TryArmIntrusionArea(GroundFloor, ArmingData.InstantMaster()));
+            Assert.Empty(sent);
         }
 
         [Fact]

@@ -32,6 +32,9 @@ namespace Lantedor.Synergis.Common.Enumerations
         IntrusionCancelPostponeArming,
         IntrusionBypassInput,
         IntrusionUnbypassInput,
+        /// <summary>Silences, or acknowledges, an intrusion area's alarm.</summary>
+        IntrusionSilenceAlarm,
+        IntrusionAcknowledgeAlarm,
         // The Access Manager's actions (037): doors, outputs, units and zones it carries out.
         AddCustomDevice,
         AntipassbackResetPeopleCount,
