@@ -135,6 +135,7 @@ namespace Lantedor.Directory.StandIn
         private IEnumerable<BOIntrusionUnitInput> AreaInputs => Inputs.Select(Server.Find).OfType<BOIntrusionUnitInput>();
 
         public void SetInputs(IEnumerable<Guid> inputs) => m_inputs = inputs.ToList();
+        /// <summary>The role becomes the area's master role, the one its actions are sent to.</summary>
         public void AddOwner(EntityOwnershipInfo owner) => UpdateOwner(owner.RoleGuid, owner.ApplicationGuid, true);
 
         public void ArmZone(ArmingData arming) => Send(new ArmIntrusionAreaAction { Arming = arming });
@@ -189,7 +190,7 @@ namespace Lantedor.Directory.StandIn
             public override InputAlarmState AlarmState => m_input.AlarmState;
             public override Guid PhysicalParent => m_input.PhysicalParent;
 
-            public override void AddOwner(EntityOwnershipInfo owner) => m_input.UpdateOwner(owner.RoleGuid, owner.ApplicationGuid, owner.IsMaster);
+            public override void AddOwner(EntityOwnershipInfo owner) => m_input.UpdateOwner(owner.RoleGuid, owner.ApplicationGuid, true);
             public override Guid EntityGuid => m_input.EntityGuid;
             public override string Name { get { return m_input.Name; } set { m_input.Name = value; } }
             public override string Description { get { return m_input.Description; } set { m_input.Description = value; } }

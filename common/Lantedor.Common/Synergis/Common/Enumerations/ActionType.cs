@@ -30,7 +30,8 @@ namespace Lantedor.Synergis.Common.Enumerations
         TriggerIntrusionAlarm = IntrusionTriggerAlert,
         PostponeIntrusionAreaArming,
         IntrusionCancelPostponeArming,
-        IntrusionBypassInput,
+        // 043's system status sends the bypass and unbypass by these numbers.
+        IntrusionBypassInput = 98314,
         IntrusionUnbypassInput,
         /// <summary>Silences, or acknowledges, an intrusion area's alarm.</summary>
         IntrusionSilenceAlarm,
