@@ -30,8 +30,12 @@ namespace Lantedor.Synergis.Common.Enumerations
         TriggerIntrusionAlarm = IntrusionTriggerAlert,
         PostponeIntrusionAreaArming,
         IntrusionCancelPostponeArming,
-        IntrusionBypassInput,
+        // 043's system status sends the bypass and unbypass by these numbers.
+        IntrusionBypassInput = 98314,
         IntrusionUnbypassInput,
+        /// <summary>Silences, or acknowledges, an intrusion area's alarm.</summary>
+        IntrusionSilenceAlarm,
+        IntrusionAcknowledgeAlarm,
         // The Access Manager's actions (037): doors, outputs, units and zones it carries out.
         AddCustomDevice,
         AntipassbackResetPeopleCount,
