@@ -34,6 +34,7 @@ namespace ClientHost
         private readonly List<IMonitor> m_monitors = new List<IMonitor>();
         private readonly List<ICommandManagerHandler> m_handlers = new List<ICommandManagerHandler>();
         private readonly List<object> m_inputManagers = new List<object>();
+        private readonly List<IOptionsExtension> m_options = new List<IOptionsExtension>();
         private int m_entity;
         private EntityType m_entityType;
 
@@ -92,11 +93,29 @@ namespace ClientHost
         public ICommandManagerContext Context { get { return this; } }
         public bool IsLocal { get { return true; } }
 
-        /// <summary>Options extensions by name; modules add none here.</summary>
-        public IOptionsExtension this[string name] { get { return null; } }
-        T IWorkspaceOptions.Get<T>() { return null; }
-        /// <summary>The host registers no options extension, so there is nothing to store.</summary>
-        void IWorkspaceOptions.Save() { }
+        /// <summary>Options extensions by name: those the modules declare with [OptionExtension]; null for another name.</summary>
+        public IOptionsExtension this[string name] { get { return m_options.FirstOrDefault(o => o.InternalName == name); } }
+        T IWorkspaceOptions.Get<T>() { return m_options.OfType<T>().FirstOrDefault(); }
+        /// <summary>Stores the settings of every options extension for the current user.</summary>
+        void IWorkspaceOptions.Save() { m_options.ForEach(o => o.Save()); }
+
+        /// <summary>Creates the options extensions among a module's classes, with the settings they stored.</summary>
+        public void AddOptions(IEnumerable<Type> types)
+        {
+            foreach (Type type in types.Where(t => t.IsDefined(typeof(Lantedor.Windows.Data.Options.OptionExtensionAttribute), false)))
+            {
+                var extension = (IOptionsExtension)Activator.CreateInstance(type);
+                ((IWorkspaceExtension)extension).Initialize(this);
+                extension.Load();
+                m_options.Add(extension);
+            }
+        }
+
+        /// <summary>The pages of the options dialog, under the names of their extensions.</summary>
+        public List<KeyValuePair<string, IOptionsPage>> CreateOptionPages()
+        {
+            return m_options.SelectMany(o => o.CreatePages().Select(p => new KeyValuePair<string, IOptionsPage>(o.InternalName, p))).ToList();
+        }
 
         /// <summary>Registers the workspace's own commands (WorkspaceCommands): each is run by the active page.</summary>
         public void RegisterPageCommands()

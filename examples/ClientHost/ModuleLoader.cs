@@ -36,7 +36,9 @@ namespace ClientHost
 
                 var module = (ModuleBase)Activator.CreateInstance(type);
                 module.Initialize(workspace);
+                workspace.AddOptions(module.DiscoveredTypes);
                 module.Load();
+                workspace.Get<UnitEnrollmentService>()?.AddEnrollers(module.DiscoveredTypes);
                 modules.Add(module);
                 log.WriteLine("{0}: {1} loaded, {2} classes discovered", module.Name, type.FullName, module.DiscoveredTypes.Count);
             }

@@ -43,7 +43,9 @@ namespace ClientHost
             var monitor = new ClientMonitor(window);
             workspace.AddMonitor(monitor);
 
+            workspace.Register(new UnitEnrollmentService(workspace, Console.Out));
             ModuleLoader.Load(workspace, args.Skip(3).Select(Assembly.LoadFrom), Console.Out);
+            OptionsDialog.Attach(workspace, window);
 
             var layout = new TileLayout();
             layout.Initialize(workspace);

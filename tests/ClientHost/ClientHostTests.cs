@@ -60,7 +60,7 @@ namespace Tests.ClientHost
     [Collection("FeatureAvailabilityManager")]
     public class ClientHostTests
     {
-        static ClientWorkspace Start()
+        internal static ClientWorkspace Start()
         {
             var directory = DirectoryServer.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "directories", "client.xml"));
             var proxy = directory.Connect(ApplicationType.SecurityDesk);

@@ -15,6 +15,15 @@ namespace Lantedor.Workspace.Options
         /// dependency object).</summary>
         void RegisterPropertyChangedCallback(string name, System.Windows.PropertyChangedCallback callback);
 
+        /// <summary>The name the workspace knows the extension by.</summary>
+        string InternalName { get; }
+
+        /// <summary>Reads the settings stored (the workspace does once it created the extension).</summary>
+        void Load();
+
+        /// <summary>The extension's pages for the options dialog, added the first time they are asked for.</summary>
+        System.Collections.Generic.IList<IOptionsPage> CreatePages();
+
         /// <summary>Stores the settings for the current user (054's conversion dialog keeps its column widths).</summary>
         void Save();
 

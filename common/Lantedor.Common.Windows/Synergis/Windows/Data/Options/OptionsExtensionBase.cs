@@ -49,6 +49,15 @@ namespace Lantedor.Synergis.Windows.Data.Options
             OptionsExtension.RegisterDependency(name, valueType, ownerType, defaultValue);
         }
 
+        public void Load() => LoadOptions();
+
+        public IList<Lantedor.Workspace.Options.IOptionsPage> CreatePages()
+        {
+            if (DisplayedPages.Count == 0)
+                AddPages(this);
+            return DisplayedPages;
+        }
+
         /// <summary>Reads the settings the extension keeps beside the workspace's ones: those <see cref="Save"/> stored.</summary>
         protected virtual void LoadOptions()
         {

@@ -1,0 +1,128 @@
+// The client application's unit enrolment service: the enrollers the modules hold (one a unit type), the units
+// discovery found, and the enrolments the enrollers send to the roles, kept as pending until the roles answer.
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Net;
+using Lantedor.Platform.Interfaces.Services;
+using Lantedor.Platform.Interfaces.Unit;
+using Lantedor.Platform.Interfaces.UnitDiscovery;
+using Lantedor.Platform.UnitDiscovery;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Synergis.Common.Interfaces.Unit;
+using Lantedor.Synergis.Routables.Actions.Unit;
+using IWorkspace = Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
+
+namespace ClientHost
+{
+    public class UnitEnrollmentService : IUnitEnrollmentService
+    {
+        private readonly IWorkspace m_workspace;
+        private readonly TextWriter m_log;
+        private readonly List<IUnitEnroller> m_enrollers = new List<IUnitEnroller>();
+        private readonly List<KeyValuePair<UnitType, IUnitExtension>> m_extensions = new List<KeyValuePair<UnitType, IUnitExtension>>();
+        private readonly Dictionary<Guid, DiscoveredUnit> m_units = new Dictionary<Guid, DiscoveredUnit>();
+        private readonly List<IUnitAddStatus> m_pending = new List<IUnitAddStatus>();
+
+        public UnitEnrollmentService(IWorkspace workspace, TextWriter log)
+        {
+            m_workspace = workspace;
+            m_log = log;
+        }
+
+        public event NotifyCollectionChangedEventHandler DiscoveredUnitsChanged;
+
+        public IEnumerable<DiscoveredUnit> DiscoveredUnits { get { return m_units.Values.ToList(); } }
+
+        public IEnumerable<IUnitEnroller> UnitEnrollers { get { return m_enrollers; } }
+
+        /// <summary>The enrolments the enrollers sent, as their enrollers show them, updated as the roles answer.</summary>
+        public IList<IUnitAddStatus> PendingEnrollments { get { return m_pending.AsReadOnly(); } }
+
+        /// <summary>
+        /// Creates and initializes the enrollers among a module's classes (the service must be registered first: they
+        /// ask the workspace for it), and its unit extensions, which serve the unit type of the module's enroller.
+        /// </summary>
+        public void AddEnrollers(IEnumerable<Type> types)
+        {
+            var added = new List<IUnitEnroller>();
+            foreach (Type type in types.Where(t => typeof(IUnitEnroller).IsAssignableFrom(t)))
+            {
+                var enroller = (IUnitEnroller)Activator.CreateInstance(type);
+                enroller.Initialize(m_workspace);
+                enroller.AddUnitStatusChanged += OnAddUnitStatusChanged;
+                m_enrollers.Add(enroller);
+                added.Add(enroller);
+                m_log.WriteLine("{0}: enrols {1} units", type.FullName, enroller.UnitType);
+            }
+
+            foreach (Type type in types.Where(t => typeof(IUnitExtension).IsAssignableFrom(t)))
+            {
+                var extension = (IUnitExtension)Activator.CreateInstance(type);
+                foreach (IUnitEnroller enroller in added)
+                    m_extensions.Add(new KeyValuePair<UnitType, IUnitExtension>(enroller.UnitType, extension));
+            }
+        }
+
+        /// <summary>Lists a unit discovery found (once by id) and tells the pages.</summary>
+        public void AddDiscoveredUnit(DiscoveredUnit unit)
+        {
+            if (m_units.ContainsKey(unit.Id))
+                return;
+            m_units.Add(unit.Id, unit);
+            DiscoveredUnitsChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, unit));
+        }
+
+        /// <summary>Hands the unit to the enroller of its type, which sends it to a role; false when no module enrols that type.</summary>
+        public bool Enroll(DiscoveredUnit unit)
+        {
+            IUnitEnroller enroller = m_enrollers.FirstOrDefault(e => e.UnitType == unit.UnitType);
+            if (enroller == null)
+                return false;
+            enroller.AddUnit(unit);
+            return true;
+        }
+
+        public IEnumerable<T> GetExtensions<T>(UnitType unitType) where T : class
+        {
+            return m_extensions.Where(pair => pair.Key == unitType).Select(pair => pair.Value).OfType<T>();
+        }
+
+        public void NotifyAddUnitAction(IBORole role, AddUnitInfo unitInfo, Guid partition, Guid user, Guid application, bool isManualAdd)
+        {
+            IUnitAddStatus status = m_enrollers.Select(e => e.BuildUnitAddStatus(unitInfo)).FirstOrDefault(s => s != null);
+            if (status != null)
+                m_pending.Add(status);
+            m_log.WriteLine("enrolment of {0}:{1} sent", unitInfo.Address, unitInfo.Port);
+        }
+
+        public string GetManufacturerName(Guid extensionId)
+        {
+            return m_extensions.Select(pair => pair.Value).Where(e => e.Id == extensionId).Select(e => e.Name).FirstOrDefault();
+        }
+
+        public bool CanUpgrade(Guid unitId, Guid extensionId, IPAddress address, int commandPort, bool firmwareUpgradeSupported)
+        {
+            return firmwareUpgradeSupported && address != null && commandPort > 0 && GetManufacturerName(extensionId) != null;
+        }
+
+        public bool CanRebootUnit(DiscoveredUnit unit)
+        {
+            return unit.RebootSupported && unit.Ip != null;
+        }
+
+        /// <summary>An enroller's statuses replace the pending ones of the same unit address and port.</summary>
+        private void OnAddUnitStatusChanged(object sender, IList<IUnitAddStatus> statuses)
+        {
+            foreach (IUnitAddStatus status in statuses)
+            {
+                m_pending.RemoveAll(s => s.UnitAddress == status.UnitAddress && s.UnitPort == status.UnitPort);
+                m_pending.Add(status);
+                m_log.WriteLine("enrolment of {0}: {1} {2}", status.UnitAddress, status.ProgressState, status.Status);
+            }
+        }
+    }
+}
