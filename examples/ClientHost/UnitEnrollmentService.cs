@@ -1,5 +1,7 @@
-// The client application's unit enrolment service: the enrollers the modules hold (one a unit type), the units
-// discovery found, and the enrolments the enrollers send to the roles, kept as pending until the roles answer.
+// The client application's unit enrolment service: the enrollers the modules hold (one a unit type), the units they
+// list as the system's, and the enrolments the enrollers send to the roles, kept as pending until the enrollers report
+// them. No unit discovery is in this checkout (the modules' UnitDiscovery assemblies are absent), so the units listed
+// are those the enrollers find in the Directory.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -25,6 +27,7 @@ namespace ClientHost
         private readonly List<IUnitEnroller> m_enrollers = new List<IUnitEnroller>();
         private readonly List<KeyValuePair<UnitType, IUnitExtension>> m_extensions = new List<KeyValuePair<UnitType, IUnitExtension>>();
         private readonly Dictionary<Guid, DiscoveredUnit> m_units = new Dictionary<Guid, DiscoveredUnit>();
+        private bool m_listed;
         private readonly List<IUnitAddStatus> m_pending = new List<IUnitAddStatus>();
 
         public UnitEnrollmentService(IWorkspace workspace, TextWriter log)
@@ -35,7 +38,21 @@ namespace ClientHost
 
         public event NotifyCollectionChangedEventHandler DiscoveredUnitsChanged;
 
-        public IEnumerable<DiscoveredUnit> DiscoveredUnits { get { return m_units.Values.ToList(); } }
+        /// <summary>The units each enroller lists as the system's, asked when first read after a change.</summary>
+        public IEnumerable<DiscoveredUnit> DiscoveredUnits
+        {
+            get
+            {
+                if (!m_listed)
+                {
+                    m_listed = true;
+                    m_units.Clear();
+                    foreach (DiscoveredUnit unit in m_enrollers.SelectMany(e => e.GetEnrolledUnits()))
+                        m_units[unit.Id] = unit;
+                }
+                return m_units.Values.ToList();
+            }
+        }
 
         public IEnumerable<IUnitEnroller> UnitEnrollers { get { return m_enrollers; } }
 
@@ -44,7 +61,7 @@ namespace ClientHost
 
         /// <summary>
         /// Creates and initializes the enrollers among a module's classes (the service must be registered first: they
-        /// ask the workspace for it), and its unit extensions, which serve the unit type of the module's enroller.
+        /// ask the workspace for it); the module's unit extensions serve the unit type of its enroller.
         /// </summary>
         public void AddEnrollers(IEnumerable<Type> types)
         {
@@ -65,25 +82,6 @@ namespace ClientHost
                 foreach (IUnitEnroller enroller in added)
                     m_extensions.Add(new KeyValuePair<UnitType, IUnitExtension>(enroller.UnitType, extension));
             }
-        }
-
-        /// <summary>Lists a unit discovery found (once by id) and tells the pages.</summary>
-        public void AddDiscoveredUnit(DiscoveredUnit unit)
-        {
-            if (m_units.ContainsKey(unit.Id))
-                return;
-            m_units.Add(unit.Id, unit);
-            DiscoveredUnitsChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, unit));
-        }
-
-        /// <summary>Hands the unit to the enroller of its type, which sends it to a role; false when no module enrols that type.</summary>
-        public bool Enroll(DiscoveredUnit unit)
-        {
-            IUnitEnroller enroller = m_enrollers.FirstOrDefault(e => e.UnitType == unit.UnitType);
-            if (enroller == null)
-                return false;
-            enroller.AddUnit(unit);
-            return true;
         }
 
         public IEnumerable<T> GetExtensions<T>(UnitType unitType) where T : class
@@ -114,7 +112,8 @@ namespace ClientHost
             return unit.RebootSupported && unit.Ip != null;
         }
 
-        /// <summary>An enroller's statuses replace the pending ones of the same unit address and port.</summary>
+        /// <summary>An enroller's statuses replace the pending ones of the same unit address and port; a unit enrolled
+        /// joins the system's, so the pages are told to read the units again.</summary>
         private void OnAddUnitStatusChanged(object sender, IList<IUnitAddStatus> statuses)
         {
             foreach (IUnitAddStatus status in statuses)
@@ -122,6 +121,12 @@ namespace ClientHost
                 m_pending.RemoveAll(s => s.UnitAddress == status.UnitAddress && s.UnitPort == status.UnitPort);
                 m_pending.Add(status);
                 m_log.WriteLine("enrolment of {0}: {1} {2}", status.UnitAddress, status.ProgressState, status.Status);
+            }
+
+            if (statuses.Any(s => s.IsFinished && s.IsSuccess))
+            {
+                m_listed = false;
+                DiscoveredUnitsChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             }
         }
     }
