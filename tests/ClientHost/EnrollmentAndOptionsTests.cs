@@ -17,7 +17,8 @@ using IWorkspace = Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
 namespace Tests.ClientHost
 {
     // A module's options extension, found by the host among the test module's classes; it stores its settings in
-    // memory.
+    // memory. (OptionsExtensionBase and DiscoveredUnit hold WPF image fields, which Mono cannot load: the modules' own
+    // extensions and a discovered unit are followed through the code.)
     [OptionExtension("ClientHostTestOptionsExtension.xml")]
     public sealed class TestOptionsExtension : IOptionsExtension, Lantedor.Workspace.IWorkspaceExtension
     {
