@@ -72,7 +72,9 @@ namespace ClientHost
             pages.Watch(monitor);
 
             var assemblies = modules.Select(Assembly.LoadFrom).ToList();
+            workspace.Register(new UnitEnrollmentService(workspace, Console.Out));
             var loaded = ModuleLoader.Load(workspace, assemblies, Console.Out);
+            OptionsDialog.Attach(workspace, window);
             contents.Add(loaded);
             pages.Add(loaded);
             foreach (Assembly library in assemblies.Where(a => !a.GetTypes().Any(t => typeof(ModuleBase).IsAssignableFrom(t))))
