@@ -22,6 +22,7 @@ using Lantedor.Archiver.Database.DataLayer;
 using Lantedor.Archiver.Encryption;
 using Lantedor.Archiver.Overlay;
 using Lantedor.Archiver.StreamProvider;
+using Lantedor.Concurrency;
 using Lantedor.Data;
 using Lantedor.DatabaseManagement;
 using Lantedor.Diagnostics;
@@ -118,6 +119,7 @@ namespace Lantedor.Archiver
             if (m_archiveGenerationManager != null)
                 m_omnicastArchiver.ArchiveGenerationManager = m_archiveGenerationManager;
             m_omnicastArchiver.ArchiveTransferManager = m_archiveTransferManager;
+            m_omnicastArchiver.SqlManager = m_sqlManager;
         }
 
         /// <summary>Another process of this program serving the same domain is reported (the agent keeps running).</summary>
@@ -442,7 +444,10 @@ namespace Lantedor.Archiver
             AvailableDiskSpace?.Invoke(this, e);
         }
 
-        /// <summary>The engine and the transfers learn whether the database is there.</summary>
+        /// <summary>
+        /// The engine and the transfers learn whether the database is there: the transfers go
+        /// online and start once it is connected, and stop (offline) when it disconnects.
+        /// </summary>
         private void OnDatabaseStateChanged(object sender, DatabaseStateEventArgs e)
         {
             var state = e.State;
@@ -450,6 +455,13 @@ namespace Lantedor.Archiver
             Push(() =>
             {
                 m_omnicastArchiver?.DatabaseLost(lost);
+                if (state == Lantedor.Synergis.Routables.Notifications.DatabaseState.Connected)
+                {
+                    m_archiveTransferManager.IsDatabaseOnline = true;
+                    Callflow.Execute(m_archiveTransferManager.StartAsync());
+                }
+                else if (state == Lantedor.Synergis.Routables.Notifications.DatabaseState.Disconnected)
+                    Callflow.Execute(m_archiveTransferManager.StopAsync());
                 SendHealthMonitorMessage(lost
                     ? HealthMessage.Warning("Archiver database", "The archiver database is not available (" + e.State + ").", AgentId)
                     : HealthMessage.Success("Archiver database", "The archiver database is available.", AgentId));

@@ -1,8 +1,9 @@
 // The archiver's wrapper of its recording engine (IOmnicastArchiver; missing from the first
 // commit, written from its callers: ArchiverAgent, ArchiverManager, QueryManager, the test hooks).
 // It creates the engine through OmnicastArchiverBuilder and configures it with the settings XML
-// (GxArchiverConfig), keeps the cameras it records with their mastership, and for each camera it
-// records hands the engine the camera's stream from the unit-control service.
+// (GxArchiverConfig), keeps the cameras with their mastership, records those it is master of,
+// and for each camera it records hands the engine the camera's stream from the unit-control
+// service. Archive queries go to the transfers or the archiver's database.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -73,6 +74,9 @@ namespace Lantedor.Archiver
         /// <summary>Runs the transfers the trickling actions ask for (restores, edge transfers); set by the agent once its transfers are there.</summary>
         public Lantedor.Archiver.ArchiveTransfer.ArchiveTransferManager ArchiveTransferManager { get; set; }
 
+        /// <summary>Answers the archive queries from the archiver's database; set by the agent with the transfers.</summary>
+        public IArchiverSqlManager SqlManager { get; set; }
+
         /// <summary>The cameras the archiver knows, and whether the engine records each.</summary>
         public IDictionary<Guid, bool> Cameras
         {
@@ -111,7 +115,7 @@ namespace Lantedor.Archiver
             return Task.Run(() => Start());
         }
 
-        /// <summary>Creates the engine, configures it with the settings XML and starts recording the cameras known so far.</summary>
+        /// <summary>Creates the engine, configures it with the settings XML and starts recording the cameras it is master of so far.</summary>
         public void Start()
         {
             Exception error = null;
@@ -134,6 +138,12 @@ namespace Lantedor.Archiver
                 HealthMessage?.Invoke(this, new OmnicastArchiverHealthEventArgs("Archiver start", "Archiver", ex.Message, HealthMessageType.Error));
             }
             SetState(error == null ? ArchiverRunningState.Running : ArchiverRunningState.NotRunning, error);
+            List<Guid> masters;
+            lock (m_lock)
+                masters = m_masters.Where(m_cameras.Contains).ToList();
+            if (error == null)
+                foreach (var camera in masters)
+                    StartRecording(camera, RecordingInitiator.None, TimeSpan.Zero);
         }
 
         public Task StopAsync()
@@ -291,20 +301,29 @@ namespace Lantedor.Archiver
                 EntityRemoved?.Invoke(this, new EntityRemovedByArchiverEventArgs(entity));
         }
 
-        /// <summary>The cameras this archiver is master of record, and those it stands by for.</summary>
+        /// <summary>
+        /// The cameras this archiver is master of record, and those it stands by for: a camera it
+        /// becomes master of is recorded as at the start, one it stands by for is no longer recorded.
+        /// </summary>
         public void SetRecordingMastership(MastershipChangeRequests mastership)
         {
             if (mastership == null)
                 return;
             foreach (var request in mastership)
             {
+                bool known;
                 lock (m_lock)
                 {
                     if (request.Master)
                         m_masters.Add(request.EntityId);
                     else
                         m_masters.Remove(request.EntityId);
+                    known = m_cameras.Contains(request.EntityId) && m_state == ArchiverRunningState.Running;
                 }
+                if (!request.Master)
+                    StopRecording(request.EntityId, RecordingInitiator.None, TimeSpan.Zero);
+                else if (known)
+                    StartRecording(request.EntityId, RecordingInitiator.None, TimeSpan.Zero);
                 OmnicastArchiverEventSent?.Invoke(this, new OmnicastEventArgs(request.EntityId, request.Master ? "MasterOfRecord" : "StandBy"));
             }
         }
@@ -433,18 +452,26 @@ namespace Lantedor.Archiver
         public event EventHandler<ArchiverQueryCompletedEventArgs> QueryCompleted;
 
         /// <summary>
-        /// A query the engine answers itself (the state of its own transfers): the engine
-        /// stand-in keeps none, so each is answered at once as failed.
+        /// A query is handed to where it is answered: the state of the transfers to the transfers,
+        /// the others (recorded sequences, events, files) to the archiver's database, whose answers
+        /// the agent's query manager passes on.
         /// </summary>
         public void LaunchQuery(IArchiverQuery query)
         {
             if (query == null)
                 throw new ArgumentNullException("query");
-            QueryCompleted?.Invoke(this, new ArchiverQueryCompletedEventArgs(ArchiverQueryType.GetVideoTransferStates, query.SourceApplication, query.QueryContext, true, ArchiverQueryError.Failed));
+            if (query is IArchiverTransferStateQuery)
+                ArchiveTransferManager.BeginStateQuery((IArchiverTransferStateQuery)query);
+            else
+                SqlManager.LaunchQuery(query);
         }
 
         public void CancelQuery(IArchiverQuery query)
         {
+            if (query is IArchiverTransferStateQuery)
+                ArchiveTransferManager.CancelQuery(query);
+            else
+                SqlManager.CancelQuery(query);
         }
 
         #endregion

@@ -102,14 +102,13 @@ namespace Tests.Archiver
             WaitFor(() => UnitControl.AssociatedAgents.Contains(Primary), "the agent's link to the unit-control service");
             var archiver = m_host.Portal.CreateServiceProxy<IArchiver>(AgentService(Primary, "Archiver"));
             var folder = Path.Combine(Path.GetTempPath(), "LantedorArchives", "Archiver", Lobby.ToString());
-            var before = Directory.Exists(folder) ? Directory.GetFiles(folder).Length : 0;
+            // Master of the camera, the primary records it already; the manual start finds it recording.
+            WaitFor(() => m_host.Portal.CreateServiceProxy<ArchiverAgent>(AgentService(Primary, "ArchiverAgent")).OmnicastArchiver.IsMasterOfRecord(Lobby), "the primary's mastership of the camera");
 
             archiver.StartRecording(Lobby, RecordingInitiator.Manual, TimeSpan.Zero);
-            Assert.Equal("Streaming", UnitControl.QueryStreamingState(Lobby, Guid.Empty));
-            string file = null;
-            WaitFor(() => Directory.Exists(folder) && Directory.GetFiles(folder).Length > before
-                          && (file = Directory.GetFiles(folder).OrderBy(File.GetCreationTimeUtc).Last()) != null
-                          && Encoding.ASCII.GetString(File.ReadAllBytes(file)).Contains("FRAME " + Lobby), "a frame of the camera in the engine's file");
+            WaitFor(() => UnitControl.QueryStreamingState(Lobby, Guid.Empty) == "Streaming", "the camera's stream");
+            var file = GrowingFile(folder, null);
+            Assert.Contains("FRAME " + Lobby, Encoding.ASCII.GetString(File.ReadAllBytes(file)));
             archiver.StopRecording(Lobby, RecordingInitiator.Manual, TimeSpan.Zero);
             Assert.Equal("Stopped", UnitControl.QueryStreamingState(Lobby, Guid.Empty));
             Assert.StartsWith("G64S", Encoding.ASCII.GetString(File.ReadAllBytes(file), 0, 4));
@@ -130,13 +129,17 @@ namespace Tests.Archiver
             var moves = 0;
             UnitControl.PtzCoordinates += (sender, e) => Interlocked.Increment(ref moves);
 
-            // The arbitration answers once its bridge reached the data proxy: the lock is sent until then.
+            // The arbitration answers once its bridge reached the data proxy: the lock is sent until
+            // then, each time waiting for the device's move (the first round trip takes a while).
             WaitFor(() =>
             {
                 m_host.Execute("call " + ptz + " ControlPtz alice - LobbyPtz \"Lobby encoder\" SetExplicitLock 0 0 -");
-                Thread.Sleep(500);
-                return moves == 1;
+                var sent = Stopwatch.StartNew();
+                while (moves == 0 && sent.Elapsed < TimeSpan.FromSeconds(5))
+                    Thread.Sleep(50);
+                return moves > 0;
             }, "alice's lock at the device");
+            Assert.Equal(1, moves);
             m_host.Execute("call " + ptz + " ControlPtz alice - LobbyPtz \"Lobby encoder\" GotoPreset 1 0 -");
             WaitFor(() => moves == 2, "alice's two commands at the device");
             m_host.Execute("call " + ptz + " ControlPtz bob - LobbyPtz \"Lobby encoder\" GotoPreset 2 0 -");
@@ -149,27 +152,46 @@ namespace Tests.Archiver
             Assert.DoesNotContain("-> 3 0 0", log);
         }
 
+        /// <summary>The camera's newest recording file but one, once it grows (frames come 5 a second).</summary>
+        private static string GrowingFile(string folder, string other)
+        {
+            string file = null;
+            WaitFor(() => Directory.Exists(folder)
+                          && (file = Directory.GetFiles(folder).Where(f => f != other).OrderBy(f => f).LastOrDefault()) != null
+                          && Grows(file), "a growing recording file");
+            return file;
+        }
+
+        private static bool Grows(string file)
+        {
+            var length = new FileInfo(file).Length;
+            Thread.Sleep(1000);
+            return new FileInfo(file).Length > length;
+        }
+
         [Fact]
         public void The_failover_archiver_takes_the_shared_camera_when_the_primary_loses_its_priority()
         {
+            // The failover server's unit-control service hands it the same device's frames.
+            m_host.Execute("service UnitControlService UnitControl UnitControl \"Failover server\"");
+            var folder = Path.Combine(Path.GetTempPath(), "LantedorArchives", "Archiver", Lobby.ToString());
             var authorization = GSpotProtocol.CreateUri(Primary, "ArchivingAuthorizationDomain", "ArchivingAuthorizationAgent");
-            string map = null;
             WaitFor(() => m_host.Portal.IsPublished(authorization), "the authorization agent");
-            WaitFor(() =>
+            Func<string, string, bool> settled = (primary, failover) =>
             {
                 m_host.Execute("call " + authorization + " Configuration");
-                map = (string)Next("Configuration")[0];
-                return map.Contains("AgentId:" + Failover) && map.Contains("AgentId:" + Primary);
-            }, "both agents registered with the authorization agent", 40);
-            Assert.Matches("AgentId:" + Primary + "\\s+Priority:1\\s+IsArchivingAllowed:True", map);
-            Assert.Matches("AgentId:" + Failover + "\\s+Priority:2\\s+IsArchivingAllowed:False", map);
+                var map = (string)Next("Configuration")[0];
+                return System.Text.RegularExpressions.Regex.IsMatch(map, "AgentId:" + Primary + "\\s+Priority:" + primary)
+                       && System.Text.RegularExpressions.Regex.IsMatch(map, "AgentId:" + Failover + "\\s+Priority:" + failover);
+            };
+            WaitFor(() => settled("1\\s+IsArchivingAllowed:True", "2\\s+IsArchivingAllowed:False"), "the primary archiving, the failover standing by", 40);
+            var primaryFile = GrowingFile(folder, null);
 
             m_host.Execute("call " + authorization + " SetPriority \"Archiver server\" 3");
             Next("SetPriority");
-            m_host.Execute("call " + authorization + " Configuration");
-            map = (string)Next("Configuration")[0];
-            Assert.Matches("AgentId:" + Failover + "\\s+Priority:2\\s+IsArchivingAllowed:True", map);
-            Assert.Matches("AgentId:" + Primary + "\\s+Priority:3\\s+IsArchivingAllowed:False", map);
+            WaitFor(() => settled("3\\s+IsArchivingAllowed:False", "2\\s+IsArchivingAllowed:True"), "the failover archiving, the primary standing by");
+            GrowingFile(folder, primaryFile);
+            Assert.False(Grows(primaryFile));
         }
 
         /// <summary>The state of the transfer groups, as the agent's Queryable service answers a details query.</summary>
@@ -236,6 +258,27 @@ namespace Tests.Archiver
             Assert.Equal("The archiver database is not connected.", refused.Message);
             var progress = archiver.GetArchiveGenerationProgress();
             Assert.Equal(progress.TotalStepCount, progress.CurrentStepIndex);
+        }
+
+        [Fact]
+        public void The_transfers_start_when_the_archiver_database_connects_and_stop_when_it_disconnects()
+        {
+            WaitFor(() => UnitControl.AssociatedAgents.Contains(Primary), "the agent's start");
+            var agent = m_host.Portal.CreateServiceProxy<ArchiverAgent>(AgentService(Primary, "ArchiverAgent"));
+            // The agent's database layer, moved as a SQL Server would move it once its first try failed.
+            const System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            var sqlManager = typeof(ArchiverAgent).GetField("m_sqlManager", hidden).GetValue(agent);
+            var database = (Lantedor.RoleManagement.Utilities.DatabaseManagement.DatabaseStateMachine)typeof(Lantedor.Archiver.Database.DataLayer.SqlManager).GetProperty("StateMachine", hidden).GetValue(sqlManager);
+            WaitFor(() => database.CurrentState == Lantedor.Synergis.Routables.Notifications.DatabaseState.Disconnected, "the first connection's failure");
+            Assert.False(agent.ArchiveTransferManager.Running);
+
+            database.SetState(Lantedor.Synergis.Routables.Notifications.DatabaseState.Connected, Lantedor.Synergis.Routables.Notifications.TransitionReason.Startup);
+            WaitFor(() => agent.ArchiveTransferManager.Running, "the transfers' start");
+            Assert.True(agent.ArchiveTransferManager.IsDatabaseOnline);
+
+            database.SetState(Lantedor.Synergis.Routables.Notifications.DatabaseState.Disconnected, Lantedor.Synergis.Routables.Notifications.TransitionReason.ConnectionFailed);
+            WaitFor(() => !agent.ArchiveTransferManager.Running, "the transfers' stop");
+            Assert.False(agent.ArchiveTransferManager.IsDatabaseOnline);
         }
 
         [Fact]
