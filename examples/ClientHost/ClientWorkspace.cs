@@ -11,6 +11,7 @@ using Lantedor.Platform.Interfaces.Commands;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
+using Lantedor.Synergis.Common.Interfaces.Tiles;
 using Lantedor.Workspace;
 using Lantedor.Workspace.Commands;
 using Lantedor.Workspace.Components;
@@ -24,7 +25,7 @@ namespace ClientHost
     /// <summary>
     /// The workspace the modules see. Services are found by any type they have; components are listed by category in
     /// the order registered; a command id has the commands the modules registered, asked from the highest priority,
-    /// after the active page (which handles the tile commands itself).
+    /// the active page's among them; what none of them runs goes to the current content of the tile it is for.
     /// </summary>
     public class ClientWorkspace : IWorkspace, IServiceRegistry, IComponentManager, IModuleManager, ICommandManager, ICommandManagerContext, IPrivileges, IWorkspaceOptions
     {
@@ -184,6 +185,8 @@ namespace ClientHost
             ExecuteCommand(commandId, parameter, (object)null);
         }
 
+        /// <summary>Runs the command through the registered commands; what none ran goes to the current content of the
+        /// tile it is for (see TileContentOf), then to the handlers a module added.</summary>
         public void ExecuteCommand(Guid commandId, object parameter, object context)
         {
             var args = new ExecuteCommandEventArgs(parameter, context);
@@ -193,8 +196,11 @@ namespace ClientHost
                 if (args.Handled)
                     break;
             }
-            // What no registered command ran goes to the handlers a module added (an analog monitor controller).
             IWorkspaceCommand first = ((ICommandManager)this)[commandId];
+            ICommandThunk content = args.Handled ? null : TileContentOf(context);
+            if (content != null)
+                content.ExecuteCommand(first, args);
+            // What no registered command nor content ran goes to the handlers a module added (an analog monitor controller).
             foreach (ICommandManagerHandler handler in m_handlers.ToList())
             {
                 if (args.Handled || first == null)
@@ -263,12 +269,16 @@ namespace ClientHost
 
         public event EventHandler EntityTypeChanged;
 
-        /// <summary>The workspace's handlers (the active page and its tiles) decide which targets the scope reaches.</summary>
+        /// <summary>A command for every tile (AllTiles, ActivePage, Global: the "...All" commands) is run by the active
+        /// page's synchronized handlers; one of a tile's scope (SelectedTile, ActiveTile, ContextMenu, ShortCut, Ribbon) that
+        /// no registered command runs goes to the current content of the active page's selected tile.</summary>
         public void ExecuteCommand(Guid commandId, object parameter, CommandScope scope)
         {
-            ExecuteCommand(commandId, parameter);
+            ExecuteCommand(commandId, parameter, (object)null);
         }
 
+        /// <summary>Asks the registered commands, then, when none answered, the current content of the tile the command
+        /// is for (see TileContentOf).</summary>
         public EvaluateCommandEventArgs EvaluateCommand(Guid commandId, object parameter, object context = null)
         {
             var args = new EvaluateCommandEventArgs(parameter);
@@ -278,7 +288,25 @@ namespace ClientHost
                 if (args.Handled)
                     break;
             }
+            ICommandThunk content = args.Handled ? null : TileContentOf(context);
+            if (content != null)
+                content.EvaluateCommand(((ICommandManager)this)[commandId], args);
             return args;
+        }
+
+        /// <summary>The content a command of a tile is for: the current content of the context's tile (a tile's state,
+        /// its content group, or a content itself: a tile button passes its content), else of the active page's selected
+        /// tile; null when that tile shows nothing.</summary>
+        private ICommandThunk TileContentOf(object context)
+        {
+            if (context == null)
+            {
+                var page = ActiveMonitor == null ? null : ActiveMonitor.ActivePage as ITileLayout;
+                context = page == null ? null : page.SelectedState;
+            }
+            var state = context as ITileState;
+            var group = state != null ? state.Content : context as ITileContentGroup;
+            return group != null ? group.Current : context as ICommandThunk;
         }
 
         public void InvalidateCommand(Guid commandId, object parameter = null)

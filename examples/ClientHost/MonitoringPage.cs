@@ -1,19 +1,25 @@
 // The client application's monitoring task: the page of tiles the modules find as IMonitorPage (054's vault and matrix
-// commands, 047's smart click) and the page service shows entities and contents in.
+// commands, 047's smart click) and the page service shows entities and contents in, with the selected tile's widgets.
 using System;
+using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Lantedor.Epsilon.Common.Interfaces.Commands;
 using Lantedor.Epsilon.Common.Interfaces.Pages;
 using Lantedor.Synergis.Common.Interfaces.Services;
 using Lantedor.Synergis.Common.Interfaces.Tiles;
 using Lantedor.Synergis.Tiles;
+using Lantedor.Synergis.Tiles.Plugins.Dashboard;
+using Components = Lantedor.Synergis.Common.Interfaces.Components.Components;
 
 namespace ClientHost
 {
     public class MonitoringPage : TileLayout, IMonitorPage, Lantedor.Workspace.Pages.IPage
     {
         private UniformGrid m_grid;
+        private StackPanel m_widgets;
+        private ITileState m_watched;
 
         /// <summary>The events shown on the page since it was last looked at.</summary>
         public int MissedEventCount { get; private set; }
@@ -45,13 +51,49 @@ namespace ClientHost
                 });
         }
 
-        /// <summary>The tiles of the page: one a state, in the grid of its pattern, laid out again when the pattern changes.</summary>
+        /// <summary>The tiles of the page: one a state, in the grid of its pattern, laid out again when the pattern changes;
+        /// beside them, the widgets of the selected tile.</summary>
         protected override UIElement CreateView()
         {
             m_grid = new UniformGrid();
+            m_widgets = new StackPanel { Width = 320 };
             PatternChanged += (s, e) => LayOutTiles();
+            SelectedStateChanged += (s, e) => ShowWidgets();
             LayOutTiles();
-            return m_grid;
+            ShowWidgets();
+            var view = new DockPanel();
+            DockPanel.SetDock(m_widgets, Dock.Right);
+            view.Children.Add(m_widgets);
+            view.Children.Add(m_grid);
+            return view;
+        }
+
+        /// <summary>Shows the widgets of the selected tile's content, again when the tile shows another: each widget builder
+        /// (Components.TileWidgetBuilder) that supports the tile's context, by priority (the lower first), under its header,
+        /// its view given that context. Their buttons' commands go to the selected tile's content (ClientWorkspace).</summary>
+        private void ShowWidgets()
+        {
+            if (m_watched != null)
+                m_watched.ContentChanged -= OnSelectedContentChanged;
+            m_watched = SelectedState;
+            if (m_watched != null)
+                m_watched.ContentChanged += OnSelectedContentChanged;
+            m_widgets.Children.Clear();
+            if (m_watched == null || m_watched.Content == null)
+                return;
+            var context = new TilePluginContext(this, m_watched, m_watched.Content, null);
+            foreach (TileWidgetBuilder builder in Workspace.Components[Components.TileWidgetBuilder].OfType<TileWidgetBuilder>()
+                .Where(b => b.IsSupported(context)).OrderBy(b => b.Priority))
+            {
+                IDashboardViewerView view = builder.CreateView();
+                view.Update(context);
+                m_widgets.Children.Add(new Expander { Header = builder.Header, IsExpanded = true, Content = view });
+            }
+        }
+
+        private void OnSelectedContentChanged(object sender, EventArgs e)
+        {
+            ShowWidgets();
         }
 
         private void LayOutTiles()

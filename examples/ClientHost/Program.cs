@@ -55,6 +55,8 @@ namespace ClientHost
             var contents = new TileContentBuilderService(workspace);
             workspace.Register(pages);
             workspace.Register(contents);
+            var actions = new ContextualActionsService(workspace);
+            workspace.Register(actions);
             FeatureAvailabilityManager.Instance.Initialize(workspace);
             // The map library (047) reads the map licence through the logged-on connection.
             Lantedor.Platform.Maps.Controls.MappingHelper.Instance.Initialize(proxy);
@@ -77,6 +79,7 @@ namespace ClientHost
             OptionsDialog.Attach(workspace, window);
             contents.Add(loaded);
             pages.Add(loaded);
+            actions.Add(loaded);
             foreach (Assembly library in assemblies.Where(a => !a.GetTypes().Any(t => typeof(ModuleBase).IsAssignableFrom(t))))
                 pages.AddReports(library);
             foreach (TaskExtension each in pages.Tasks)
