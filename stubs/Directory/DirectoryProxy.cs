@@ -70,10 +70,13 @@ namespace Lantedor.Directory.StandIn
         public bool IsAdministrator { get { return m_user != null && m_user.IsAdministrator; } }
         public bool ObfuscateEntityNames { get { return false; } }
         public ILogin Login { get { return m_login ?? (m_login = new DirectoryLogin(this)); } }
-        public IVisitorManager VisitorManager { get { return null; } }
+        /// <summary>The file's visitors.</summary>
+        public IVisitorManager VisitorManager { get { return m_visitorManager ?? (m_visitorManager = new VisitorManager(m_server, () => m_user)); } }
+        private IVisitorManager m_visitorManager;
 
-        /// <summary>No Access Manager role answers the IO configuration here.</summary>
-        public IIOConfigurationManager IOConfigurationManager { get { return null; } }
+        /// <summary>The inputs, outputs and readers of the file's units, as the Access Manager roles list them.</summary>
+        public IIOConfigurationManager IOConfigurationManager { get { return m_ioConfigurationManager ?? (m_ioConfigurationManager = new IOConfigurationManager(m_server)); } }
+        private IIOConfigurationManager m_ioConfigurationManager;
         public INetworkManager NetworkManager { get { return null; } }
         public IEntityManager EntityManager { get { return this; } }
 
@@ -227,9 +230,12 @@ namespace Lantedor.Directory.StandIn
             return EntityExist(entityGuid);
         }
 
-        /// <summary>The ids of the queried entities that the Directory holds.</summary>
+        /// <summary>The ids of the queried entities that the Directory holds; for a page query, those of its kinds and criteria the user reaches.</summary>
         public WFEntityQueryResult ExecuteEntityQuery(EntityQuery query)
         {
+            var pageQuery = query as EntityPageQuery;
+            if (pageQuery != null)
+                return new WFEntityQueryResult(EntityPageQueries.Run(m_server, pageQuery, m_user));
             var guidQuery = query as EntityGuidQuery;
             var found = guidQuery == null ? Enumerable.Empty<Guid>() : guidQuery.Entries.Where(e => EntityExist(e.EntityGuid)).Select(e => e.EntityGuid);
             return new WFEntityQueryResult(found.ToList());

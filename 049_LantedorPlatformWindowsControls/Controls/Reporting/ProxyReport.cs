@@ -246,17 +246,19 @@ namespace Lantedor.Synergis.Reporting
             return cookie != 0 && cookie == Cookie;
         }
 
-        /// <summary>Takes the replies of the report queries: each batch and the end of each query.</summary>
+        /// <summary>Takes the replies of the report queries: each batch and the end of each query; and the end of the entity queries.</summary>
         protected virtual void SubscribeProxy()
         {
             Proxy.ReportManager.ReportQueryResultReceived += OnProxyReportQueryResult;
             Proxy.ReportManager.ReportQueryCompleted += OnProxyReportQueryCompleted;
+            Proxy.EntityManager.EntityQueryCompleted += OnProxyEntityQueryCompleted;
         }
 
         protected virtual void UnsubscribeProxy()
         {
             Proxy.ReportManager.ReportQueryResultReceived -= OnProxyReportQueryResult;
             Proxy.ReportManager.ReportQueryCompleted -= OnProxyReportQueryCompleted;
+            Proxy.EntityManager.EntityQueryCompleted -= OnProxyEntityQueryCompleted;
         }
 
         /// <summary>Merges a batch of rows of the running query.</summary>
@@ -286,9 +288,11 @@ namespace Lantedor.Synergis.Reporting
             OnCompleted(new ReportCompletedEventArg(e));
         }
 
+        /// <summary>Ends the report when its own entity query ends.</summary>
         protected virtual void OnProxyEntityQueryCompleted(object sender, EntityQueryCompletedEventArgs args)
         {
-            OnCompleted();
+            if (VerifyCookie(args.UniqueId))
+                OnCompleted();
         }
 
         /// <summary>Merges every table of a batch into the result.</summary>
