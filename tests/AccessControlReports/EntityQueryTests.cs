@@ -64,7 +64,7 @@ namespace Tests.AccessControlReports
                 Cardholders = new List<Guid> { Alice }
             };
 
-            // The rows the report makes of the answer (one Guid column), merged by its result.
+            // The rows AccessStatusReportBase.OnProxyEntityQueryCompleted makes of the answer, merged by the report's result.
             var table = new DataTable();
             table.Columns.Add("Guid", typeof(Guid));
             foreach (var id in Run(proxy, query)) table.Rows.Add(id);
