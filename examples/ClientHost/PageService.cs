@@ -21,6 +21,7 @@ using Lantedor.Synergis.Windows.Data;
 using Lantedor.Synergis.Windows.Data.FeatureManager;
 using Lantedor.Synergis.Windows.Data.Layouts;
 using Lantedor.Synergis.Windows.Data.Tasks;
+using Lantedor.Windows.Data.Reflection;
 using Lantedor.Workspace.Pages;
 using IWorkspace = Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
 
@@ -34,6 +35,7 @@ namespace ClientHost
         // The task type of each open page, and the saved task a page was opened from.
         private readonly Dictionary<object, Guid> m_openTasks = new Dictionary<object, Guid>();
         private readonly Dictionary<object, Guid> m_savedTasks = new Dictionary<object, Guid>();
+        private readonly List<ModuleBase> m_modules = new List<ModuleBase>();
 
         public PageService(IWorkspace workspace)
         {
@@ -55,6 +57,7 @@ namespace ClientHost
         /// <summary>Adds the tasks of the modules that run in the workspace's application.</summary>
         public void Add(IEnumerable<ModuleBase> modules)
         {
+            m_modules.AddRange(modules);
             Add(TaskTypes(modules, m_workspace.ApplicationType));
         }
 
@@ -66,14 +69,41 @@ namespace ClientHost
                 && FeatureAvailabilityManager.Instance.IsAvailable(t) && RunsIn(t, m_workspace.ApplicationType)));
         }
 
-        /// <summary>The task of this id (its Guid) or name (its own or its page class's), or null.</summary>
+        /// <summary>The task of this id (its Guid) or name (its own or its page class's), or null. A page of the modules
+        /// that [Discoverable(false)] keeps out of the list (043's staging page) is found too, and opens, but stays unlisted.</summary>
         public TaskExtension FindTask(string idOrName)
+        {
+            return Find(m_tasks, idOrName) ?? Find(Unlisted(), idOrName);
+        }
+
+        private TaskExtension Find(IEnumerable<TaskExtension> tasks, string idOrName)
         {
             Guid id;
             if (Guid.TryParse(idOrName, out id))
-                return m_tasks.FirstOrDefault(t => t.Id == id);
-            return m_tasks.FirstOrDefault(t => string.Equals(t.Name, idOrName, StringComparison.OrdinalIgnoreCase)
+                return tasks.FirstOrDefault(t => t.Id == id);
+            return tasks.FirstOrDefault(t => string.Equals(t.Name, idOrName, StringComparison.OrdinalIgnoreCase)
                 || string.Equals(m_pageTypes[t.Id].Name, idOrName, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>The modules' [Task] pages that [Discoverable(false)] keeps out of the list (043's staging page) and that run
+        /// in the application: opened when named, never listed.</summary>
+        public static IEnumerable<Type> UnlistedTaskTypes(IEnumerable<ModuleBase> modules, ApplicationType application)
+        {
+            return modules.Select(m => m.GetType().Assembly).Distinct().SelectMany(a => a.GetTypes()).Where(t => t.IsDefined(typeof(TaskAttribute), false)
+                && Attribute.GetCustomAttribute(t, typeof(DiscoverableAttribute)) is DiscoverableAttribute discoverable && !discoverable.IsDiscoverable
+                && RunsIn(t, application));
+        }
+
+        /// <summary>The tasks of the unlisted pages that the licence makes available, made known to the service but not listed.</summary>
+        private IEnumerable<TaskExtension> Unlisted()
+        {
+            foreach (Type type in UnlistedTaskTypes(m_modules, m_workspace.ApplicationType).Where(t => FeatureAvailabilityManager.Instance.IsAvailable(t)))
+            {
+                var task = new UserTaskExtension(TaskProvider.GetTaskDescriptor(type));
+                task.Initialize(m_workspace);
+                m_pageTypes[task.Id] = type;
+                yield return task;
+            }
         }
 
         /// <summary>True for a task of the application whose page the user may open: connected when it needs the

@@ -122,7 +122,8 @@ namespace ClientHost
         }
 
         /// <summary>The fields an entity is built from: its id as the source entity and under its type's key (CameraGuid,
-        /// DoorGuid, ...: each name of its type); null when the Directory does not know it.</summary>
+        /// IntrusionAreaGuid, ...: each name of its type; a door's under AccessPointGroupGuid too, the key its content
+        /// reads); null when the Directory does not know it.</summary>
         private FieldsCollection FieldsOf(Guid entityGuid)
         {
             IBOEntity entity = m_workspace.Proxy.EntityManager.GetEntity<IBOEntity>(entityGuid);
@@ -135,6 +136,8 @@ namespace ClientHost
             fields.SetValue(FieldKeys.SourceEntityGuid, entity.EntityGuid);
             foreach (string name in Enum.GetNames(typeof(EntityType)).Where(n => Enum.Parse(typeof(EntityType), n).Equals(entity.Type)))
                 fields.SetValue(name + "Guid", entity.EntityGuid);
+            if (entity.Type == EntityType.Door)
+                fields.SetValue("AccessPointGroupGuid", entity.EntityGuid);
             return fields;
         }
 

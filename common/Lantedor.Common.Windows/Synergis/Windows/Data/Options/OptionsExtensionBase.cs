@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Lantedor.Windows.Data.Options;
 using Lantedor.Workspace.Options;
 
@@ -68,11 +69,14 @@ namespace Lantedor.Synergis.Windows.Data.Options
                 string name = (string)element.Attribute("Name");
                 object current = this[name];
                 var converter = System.ComponentModel.TypeDescriptor.GetConverter(current != null ? current.GetType() : typeof(string));
-                this[name] = converter.ConvertFromInvariantString(element.Value);
+                this[name] = element.HasElements
+                    ? new System.Xml.Serialization.XmlSerializer(Type.GetType((string)element.Attribute("Type"), true)).Deserialize(element.Elements().First().CreateReader())
+                    : converter.ConvertFromInvariantString(element.Value);
             }
         }
 
-        /// <summary>Stores the settings for the current user on this machine (read back by <see cref="LoadOptions"/>).</summary>
+        /// <summary>Stores the settings for the current user on this machine (read back by <see cref="LoadOptions"/>): as text
+        /// when their converter reads text back, else (a list, a dictionary) as the XML their serializer writes, with their type.</summary>
         public virtual void Save()
         {
             var root = new System.Xml.Linq.XElement("Options");
@@ -81,11 +85,25 @@ namespace Lantedor.Synergis.Windows.Data.Options
                 if (pair.Value != null)
                 {
                     var converter = System.ComponentModel.TypeDescriptor.GetConverter(pair.Value.GetType());
-                    root.Add(new System.Xml.Linq.XElement("Option", new System.Xml.Linq.XAttribute("Name", pair.Key), converter.ConvertToInvariantString(pair.Value)));
+                    var option = new System.Xml.Linq.XElement("Option", new System.Xml.Linq.XAttribute("Name", pair.Key));
+                    if (converter.CanConvertFrom(typeof(string)))
+                        option.Value = converter.ConvertToInvariantString(pair.Value);
+                    else
+                        option.Add(new System.Xml.Linq.XAttribute("Type", pair.Value.GetType().AssemblyQualifiedName), ToXml(pair.Value));
+                    root.Add(option);
                 }
             }
             System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(StorePath));
             root.Save(StorePath);
+        }
+
+        /// <summary>The value as the XML serializer of its type writes it.</summary>
+        private static System.Xml.Linq.XElement ToXml(object value)
+        {
+            var document = new System.Xml.Linq.XDocument();
+            using (var writer = document.CreateWriter())
+                new System.Xml.Serialization.XmlSerializer(value.GetType()).Serialize(writer, value);
+            return document.Root;
         }
 
         public void UnregisterPropertyChangedCallback(string name, System.Windows.PropertyChangedCallback callback)
@@ -123,7 +141,10 @@ namespace Lantedor.Synergis.Windows.Data.Options
         /// <summary>The name of the extension and of its page in the options dialog, and its icon.</summary>
         public string Title { get; protected set; }
         public string PageTitle { get; protected set; }
-        public System.Windows.Media.ImageSource Icon { get; protected set; }
+        public System.Windows.Media.ImageSource Icon { get { return (System.Windows.Media.ImageSource)m_icon; } protected set { m_icon = value; } }
+
+        // Kept as an object so that an extension without an icon loads where PresentationCore is not (Mono).
+        private object m_icon;
 
         /// <summary>The workspace the extension was initialized with, and its Directory connection.</summary>
         public Lantedor.Workspace.IWorkspace Workspace { get; private set; }
