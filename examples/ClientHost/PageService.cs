@@ -61,6 +61,12 @@ namespace ClientHost
             Add(TaskTypes(modules, m_workspace.ApplicationType));
         }
 
+        /// <summary>Adds the host's own map task (no module has one): the page of the map library's map host.</summary>
+        public void AddMapTask()
+        {
+            Add(new[] { typeof(MapPage) });
+        }
+
         /// <summary>Adds the reports of a report library (an assembly without a module: 040) that the licence makes
         /// available and that run in the workspace's application.</summary>
         public void AddReports(Assembly library)

@@ -2,9 +2,10 @@
 //     [--command NAME]
 // Connects to the Directory stand-in as the application (SecurityDesk unless --app names another ApplicationType), loads
 // the modules (an assembly without one, a report library such as 040, gives its reports as tasks), lists the tasks of the
-// application, and opens the monitoring page in a window; --tile shows the entity of that name in a tile of it, --task
-// opens the task of that id or name (its own or its page or report class's) over it, --command runs the workspace command
-// of that name (a WorkspaceCommands field: BrowseVault) as its menu item would, when it can run.
+// application (and the host's map task, MapPage), and opens the monitoring page in a window; --tile shows the entity of
+// that name in a tile of it, --task opens the task of that id or name (its own or its page or report class's; a module's
+// page that is not discoverable too, unlisted) over it, --command runs the workspace command of that name (a
+// WorkspaceCommands field: BrowseVault) as its menu item would, when it can run.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -77,6 +78,7 @@ namespace ClientHost
             OptionsDialog.Attach(workspace, window);
             contents.Add(loaded);
             pages.Add(loaded);
+            pages.AddMapTask();
             foreach (Assembly library in assemblies.Where(a => !a.GetTypes().Any(t => typeof(ModuleBase).IsAssignableFrom(t))))
                 pages.AddReports(library);
             foreach (TaskExtension each in pages.Tasks)
