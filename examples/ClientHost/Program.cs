@@ -48,7 +48,7 @@ namespace ClientHost
             if (args.Length < 3)
                 return Usage();
 
-            DirectoryServer directory = DirectoryServer.Load(args[0]);
+            DirectoryServer directory = DirectoryServer.Load(args[0], BOMap.Creators);
             DirectoryProxy proxy = directory.Connect(application);
             var workspace = new ClientWorkspace(proxy, application);
             workspace.RegisterPageCommands();
@@ -58,6 +58,8 @@ namespace ClientHost
             workspace.Register(contents);
             var actions = new ContextualActionsService(workspace);
             workspace.Register(actions);
+            var maps = new MapService(workspace);
+            workspace.Register(maps);
             FeatureAvailabilityManager.Instance.Initialize(workspace);
             // The map library (047) reads the map licence through the logged-on connection.
             Lantedor.Platform.Maps.Controls.MappingHelper.Instance.Initialize(proxy);
@@ -81,6 +83,7 @@ namespace ClientHost
             contents.Add(loaded);
             pages.Add(loaded);
             actions.Add(loaded);
+            maps.Add(loaded);
             pages.AddMapTask();
             foreach (Assembly library in assemblies.Where(a => !a.GetTypes().Any(t => typeof(ModuleBase).IsAssignableFrom(t))))
                 pages.AddReports(library);

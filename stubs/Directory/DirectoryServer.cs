@@ -30,6 +30,9 @@ namespace Lantedor.Directory.StandIn
 
         public BOSystemConfiguration SystemConfiguration { get; private set; }
 
+        /// <summary>The makers of the entities of the types the host declares; null when it declares none.</summary>
+        internal IDictionary<EntityType, Func<DirectoryServer, Guid, BOEntity>> Creators { get; private set; }
+
         /// <summary>An action or event a connection sent, with that connection.</summary>
         public event EventHandler<RoutableSentEventArgs> RoutableSent;
 
@@ -45,7 +48,16 @@ namespace Lantedor.Directory.StandIn
         /// <exception cref="InvalidDataException">An element names no entity type, or an entity has no Id.</exception>
         public static DirectoryServer Load(string path)
         {
-            var server = new DirectoryServer();
+            return Load(path, null);
+        }
+
+        /// <summary>
+        /// Reads a Directory file as <see cref="Load(string)"/>; the entities of the types named in creators are made by
+        /// them (a type whose interface the stand-in cannot declare, such as the client's map).
+        /// </summary>
+        public static DirectoryServer Load(string path, IDictionary<EntityType, Func<DirectoryServer, Guid, BOEntity>> creators)
+        {
+            var server = new DirectoryServer { Creators = creators };
             var root = XDocument.Load(path).Root;
             server.LoadCertificate((string)root.Attribute("Certificate"));
             foreach (var element in root.Elements())

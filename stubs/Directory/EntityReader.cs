@@ -44,6 +44,9 @@ namespace Lantedor.Directory.StandIn
 
         private static BOEntity Create(DirectoryServer server, Guid id, EntityType type, XElement element)
         {
+            Func<DirectoryServer, Guid, BOEntity> create;
+            if (server.Creators != null && server.Creators.TryGetValue(type, out create))
+                return create(server, id);
             switch (type)
             {
                 case EntityType.IntrusionUnit:
