@@ -225,7 +225,7 @@ namespace Lantedor.Directory.StandIn
     }
 
     /// <summary>A card: its cardholder (Cardholder), its card as units know it (UniqueID, "facility:card") and its status (AccessStatus, Active by default).</summary>
-    public class BOCredential : BOEntity, IBOCredential
+    public partial class BOCredential : BOEntity, IBOCredential
     {
         public BOCredential(DirectoryServer server, Guid id) : base(server, id, EntityType.Credential)
         {
@@ -304,7 +304,7 @@ namespace Lantedor.Directory.StandIn
         /// <summary>The door's lock access point; null when it has none.</summary>
         public IBOAccessPoint DoorLock { get { return AccessPoints.FirstOrDefault(ap => ap.AccessPointType == AccessPointType.DoorLock); } }
 
-        private IEnumerable<IBOAccessPoint> AccessPoints => Children.Select(Server.Find).OfType<IBOAccessPoint>();
+        private IEnumerable<IBOAccessPoint> AccessPoints => Children.Select(Server.Find).OfType<BOAccessPoint>().Select(ap => (IBOAccessPoint)ap.BusinessObject);
 
         /// <summary>The Locked attribute of the door's element.</summary>
         public bool IsLocked { get { string value; return Attributes.TryGetValue("Locked", out value) && bool.Parse(value); } }
@@ -394,7 +394,7 @@ namespace Lantedor.Directory.StandIn
     /// An access point of a door, elevator or zone (the one that lists it among its children): its kind, side and the device
     /// it is wired to, as the attributes of its element (AccessPointType and AccessPointSide by name, Device an id).
     /// </summary>
-    public class BOAccessPoint : BOEntity, IBOAccessPoint
+    public partial class BOAccessPoint : BOEntity, IBOAccessPoint
     {
         private List<Guid> m_rules;
 
@@ -492,7 +492,7 @@ namespace Lantedor.Directory.StandIn
             floor.ChangedFlags = ValidFlags.Entity;
             Server.NoteChanged(floor);
             AddChild(floor.EntityGuid);
-            return floor;
+            return (IBOAccessPoint)floor.BusinessObject;
         }
 
         public void RemoveFloor(Guid floor)
@@ -526,6 +526,6 @@ namespace Lantedor.Directory.StandIn
             return true;
         }
 
-        private IEnumerable<IBOAccessPoint> AccessPoints => Children.Select(Server.Find).OfType<IBOAccessPoint>();
+        private IEnumerable<IBOAccessPoint> AccessPoints => Children.Select(Server.Find).OfType<BOAccessPoint>().Select(ap => (IBOAccessPoint)ap.BusinessObject);
     }
 }

@@ -196,7 +196,7 @@ namespace Lantedor.Directory.StandIn
         public T GetEntity<T>(Guid entityId) where T : class, IBOEntity
         {
             var entity = m_server.Find(entityId);
-            return entity == null || entity.Deleted ? null : entity as T ?? entity.BusinessObject as T;
+            return entity == null || entity.Deleted ? null : entity.BusinessObject as T ?? entity as T;
         }
 
         /// <summary>The entity as the user sees it: null when the file gives the user no access to it.</summary>
@@ -293,7 +293,7 @@ namespace Lantedor.Directory.StandIn
             m_server.Add(entity);
             entity.ChangedFlags = ValidFlags.Entity;
             m_server.NoteChanged(entity);
-            return entity as T;
+            return entity.BusinessObject as T ?? entity as T;
         }
 
         public bool RemoveEntity(Guid entityGuid)

@@ -136,6 +136,14 @@ namespace Lantedor.Directory.StandIn
                 connection.RaiseEntityInvalidated(new EntityInvalidatedEventArgs(updates, connection == writer));
         }
 
+        /// <summary>Tells every connection at once that the entity's data groups changed (a state the Directory keeps itself).</summary>
+        internal void NoteStateChanged(BOEntity entity, ValidFlags flags)
+        {
+            var updates = new List<EntityUpdate> { new EntityUpdate(entity.EntityGuid, entity.Type, flags) };
+            foreach (var connection in Connections)
+                connection.RaiseEntityInvalidated(new EntityInvalidatedEventArgs(updates, false));
+        }
+
         internal void Rollback()
         {
             List<BOEntity> changed;

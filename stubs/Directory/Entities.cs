@@ -278,7 +278,14 @@ namespace Lantedor.Directory.StandIn
         /// <summary>True when the camera's element says IsPtz="true".</summary>
         public bool IsPtz { get { string value; return Attributes.TryGetValue("IsPtz", out value) && bool.Parse(value); } }
         public bool IsMotionThresholdExceeded { get { return false; } }
-        public RecordingState RecordingState { get { return RecordingState.NotRecording; } }
+        /// <summary>Started while a recording request the camera handed on is held (by any target), else None: no archiver reports more here.</summary>
+        public RecordingState RecordingState { get { return RecordingRequests.Count > 0 ? RecordingState.Started : RecordingState.None; } }
+
+        /// <summary>Running while the camera's unit (its Unit attribute) runs, unless a role set the camera's own state.</summary>
+        public override RunningState RunningState
+        {
+            get { return base.RunningState == RunningState.NotRunning && Server.Find(Unit)?.RunningState == RunningState.Running ? RunningState.Running : base.RunningState; }
+        }
 
         public bool IsFeatureSupported(CameraFeatureCapabilties feature)
         {

@@ -59,6 +59,12 @@ namespace Lantedor.Directory.StandIn
                         PtzIdleAction = EnumOf<PtzIdleActionType>(element, "PtzIdleAction"),
                         PtzIdleActionNumber = (int?)element.Attribute("PtzIdleActionNumber") ?? 0
                     };
+                case EntityType.VideoUnit:
+                    // A video unit runs when its element says Running="true"; its cameras run with it.
+                    var unit = new BOEntity(server, id, type);
+                    if ((bool?)element.Attribute("Running") == true) unit.SetRunningState(DateTime.UtcNow, RunningState.Running);
+                    unit.ChangedFlags = ValidFlags.None;
+                    return unit;
                 case EntityType.VideoEncoderDevice:
                     return new BOVideoEncoderDevice(server, id) { CameraId = GuidOf(element, "Camera") };
                 case EntityType.Application:

@@ -1,8 +1,8 @@
 // Stand-in for the Directory server's entities (continued): the members the video client module (054) reads
 // and writes. Values come from the entity's attributes in the Directory file; what the module edits is kept.
-// The stand-in drives no camera and records nothing: PTZ moves and blocking go nowhere, recording requests are kept
-// (by who asked); a camera's start and stop of recording, its pattern and its preset tour are sent as actions to the
-// camera, as the Directory hands them on to the role that runs it.
+// The stand-in drives no camera and records nothing: PTZ moves and blocking go nowhere; a camera's start and stop of
+// recording, its pattern and its preset tour are sent as actions to the camera, as the Directory hands them on to the
+// role that runs it, and its recording state follows the recording requests it handed on (kept by who asked).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -69,7 +69,8 @@ namespace Lantedor.Directory.StandIn
         public IDictionary<StreamUsage, Guid> StreamUsages { get; } = new Dictionary<StreamUsage, Guid>();
         public List<Guid> ArchivedStreams { get; } = new List<Guid>();
         public IList<MetadataStreamInfo> MetadataStreams { get; } = new List<MetadataStreamInfo>();
-        public IDictionary<Guid, RecordingState> OwnersRecordingStates { get; } = new Dictionary<Guid, RecordingState>();
+        /// <summary>The camera's recording state on each role that owns it (its MasterRole): the camera's own.</summary>
+        public IDictionary<Guid, RecordingState> OwnersRecordingStates { get { return Owners.Roles.ToDictionary(role => role, role => RecordingState); } }
         private Guid? m_audioStreamIn, m_audioStreamOut;
         /// <summary>The AudioStreamIn and AudioStreamOut attributes until set.</summary>
         public Guid AudioStreamIn { get { return m_audioStreamIn ?? AttributeGuid("AudioStreamIn"); } set { m_audioStreamIn = value; } }
@@ -83,12 +84,12 @@ namespace Lantedor.Directory.StandIn
 
         public void StartRecording()
         {
-            SendAction(ActionBuilder.Build(ActionType.StartRecording));
+            StartRecording(TimeSpan.Zero, Lantedor.Archiver.Entities.Entities.RecordingInitiator.Manual, Guid.Empty);
         }
 
         public void StopRecording()
         {
-            SendAction(ActionBuilder.Build(ActionType.StopRecording));
+            StopRecording(Guid.Empty);
         }
 
         /// <summary>Sends the camera the action, as the door sends its unlock.</summary>
@@ -101,16 +102,21 @@ namespace Lantedor.Directory.StandIn
         /// <summary>The recording requests taken, by the target that asked (none: Guid.Empty), and who asked.</summary>
         public Dictionary<Guid, Lantedor.Archiver.Entities.Entities.RecordingInitiator> RecordingRequests { get; } = new Dictionary<Guid, Lantedor.Archiver.Entities.Entities.RecordingInitiator>();
 
-        /// <summary>Takes the request; the stand-in has no archiver, so nothing is recorded.</summary>
+        /// <summary>Sends the camera the start of recording and keeps the request; the camera's recording state follows it.</summary>
         public bool StartRecording(TimeSpan length, Lantedor.Archiver.Entities.Entities.RecordingInitiator initiator, Guid target)
         {
+            SendAction(ActionBuilder.Build(ActionType.StartRecording));
             RecordingRequests[target] = initiator;
+            Server.NoteStateChanged(this, ValidFlags.RecordingState);
             return true;
         }
 
+        /// <summary>Sends the camera the stop of recording and drops the target's request.</summary>
         public void StopRecording(Guid target)
         {
+            SendAction(ActionBuilder.Build(ActionType.StopRecording));
             RecordingRequests.Remove(target);
+            Server.NoteStateChanged(this, ValidFlags.RecordingState);
         }
 
         /// <summary>The bookmarks added to the camera: message and time.</summary>
