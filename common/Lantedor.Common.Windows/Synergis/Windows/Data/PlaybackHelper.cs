@@ -4,7 +4,9 @@
 // wheel (__0_12x is 0.12x, __3_00x 3x; __1_4x ... __1_48x, its slow-motion steps, are a quarter ... a 48th). The
 // others (HighSlowMotion, SlowMotion, SlowMotion*Forward, ReverseSmooth1-3, PlayNormalFrame, PlayNormalFrameReverse,
 // TrickPlay, REALTIME_MINUS_ONE, Invalid, Unknown) are refused by ConvertEnumValueToSpeed rather than given a value
-// of our own.
+// of our own. The tile's whole-number speed branch hands a speed to SetPlaybackSpeed, which reads it back as a name, and
+// its live branch compares names as speeds: Backward2X, Forward1X and Forward32X are numbered by the speed they stand
+// for; the other names are numbered after them, each its own number.
 using System;
 using System.Collections.Generic;
 
@@ -15,10 +17,10 @@ namespace Lantedor.Synergis.Windows.Data
         /// <summary>The playback speeds, by the names the callers use.</summary>
         public enum ePlaybackSpeed
         {
-            Backward2X,
-            Forward1X,
+            Backward2X = -2,
+            Forward1X = 1,
             Forward1x,
-            Forward32X,
+            Forward32X = 32,
             Forward_Normal,
             HALF,
             HighSlowMotion,
