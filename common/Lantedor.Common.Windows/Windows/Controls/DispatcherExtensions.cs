@@ -15,14 +15,14 @@ namespace Lantedor.Windows.Controls
             if (dispatcher.CheckAccess())
                 action();
             else
-                dispatcher.Invoke(action);
+                dispatcher.Invoke(DispatcherPriority.Send, action);
         }
 
         /// <summary>Queues the action on the dispatcher's thread and returns.</summary>
         public static void SafeBeginInvoke(this Dispatcher dispatcher, Action action)
         {
             if (!dispatcher.HasShutdownStarted)
-                dispatcher.BeginInvoke(action);
+                dispatcher.BeginInvoke(DispatcherPriority.Normal, action);
         }
     }
 }
