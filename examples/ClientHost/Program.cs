@@ -63,6 +63,10 @@ namespace ClientHost
             FeatureAvailabilityManager.Instance.Initialize(workspace);
             // The map library (047) reads the map licence through the logged-on connection.
             Lantedor.Platform.Maps.Controls.MappingHelper.Instance.Initialize(proxy);
+            // The client process's own service domain, where services run out of process (054's CCTV keyboard bridge).
+            var portal = new Lantedor.ServiceModel.ServicePortal();
+            Lantedor.ServiceModel.Publishing.Core.GlobalServiceHost.SetServiceDomain(portal.AddHost(Guid.NewGuid()).GetOrCreateServiceDomain(
+                new Lantedor.ServiceModel.ServiceDomainCreationInfo(Lantedor.ServiceModel.ServiceInterfaces.AssemblySet.DefaultId, "ClientHost", Lantedor.ServiceModel.LoadingStrategyType.Dynamic, null)));
             if (!proxy.Logon(args[1], args[2]))
             {
                 Console.Error.WriteLine("logon refused");
