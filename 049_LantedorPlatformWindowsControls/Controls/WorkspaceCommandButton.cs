@@ -68,7 +68,8 @@ namespace Lantedor.Platform.Windows.Controls
                 Dispatcher.BeginInvoke(new Action(Evaluate));
         }
 
-        /// <summary>Enables the button while its command can run.</summary>
+        /// <summary>Enables the button while its command can run, evaluated as its click runs it: through the workspace
+        /// (the registered commands, then the selected tile's content).</summary>
         public void Evaluate()
         {
             var manager = m_workspace?.CommandManager;
@@ -78,9 +79,7 @@ namespace Lantedor.Platform.Windows.Controls
                 IsEnabled = false;
                 return;
             }
-            var args = new EvaluateCommandEventArgs(null);
-            command.Evaluate(args);
-            IsEnabled = args.CanExecute;
+            IsEnabled = manager.EvaluateCommand(m_command, null).CanExecute;
         }
 
         /// <summary>Re-evaluates the button's command (043's widgets call it when their area changes).</summary>

@@ -25,7 +25,7 @@ namespace ClientHost
     /// <summary>
     /// The workspace the modules see. Services are found by any type they have; components are listed by category in
     /// the order registered; a command id has the commands the modules registered, asked from the highest priority,
-    /// the active page's among them; what none of them runs goes to the current content of the tile it is for.
+    /// the active page's among them; what none of them runs goes to the content group of the tile it is for.
     /// </summary>
     public class ClientWorkspace : IWorkspace, IServiceRegistry, IComponentManager, IModuleManager, ICommandManager, ICommandManagerContext, IPrivileges, IWorkspaceOptions
     {
@@ -36,6 +36,7 @@ namespace ClientHost
         private readonly List<ICommandManagerHandler> m_handlers = new List<ICommandManagerHandler>();
         private readonly List<object> m_inputManagers = new List<object>();
         private readonly List<IOptionsExtension> m_options = new List<IOptionsExtension>();
+        private readonly List<ISharedComponent> m_sharedComponents = new List<ISharedComponent>();
         private int m_entity;
         private EntityType m_entityType;
 
@@ -112,6 +113,25 @@ namespace ClientHost
             }
         }
 
+        /// <summary>Creates the shared components among a module's classes (054's VideoSynchronizer), one a class, initialized
+        /// with the workspace as the module's components are; the monitors hand them out by type. The host has one
+        /// monitor, so a component of a monitor's session is the workspace's too.</summary>
+        public void AddSharedComponents(IEnumerable<Type> types)
+        {
+            foreach (Type type in types)
+            {
+                var component = (ISharedComponent)Activator.CreateInstance(type);
+                (component as IWorkspaceExtension)?.Initialize(this);
+                m_sharedComponents.Add(component);
+            }
+        }
+
+        /// <summary>The shared components of the type.</summary>
+        internal IEnumerable<ISharedComponent> SharedComponentsOf(Guid type)
+        {
+            return m_sharedComponents.Where(c => c.Type == type);
+        }
+
         /// <summary>The pages of the options dialog, under the names of their extensions.</summary>
         public List<KeyValuePair<string, IOptionsPage>> CreateOptionPages()
         {
@@ -127,6 +147,9 @@ namespace ClientHost
 
         public void AddMonitor(IMonitor monitor)
         {
+            var clientMonitor = monitor as ClientMonitor;
+            if (clientMonitor != null)
+                clientMonitor.Workspace = this;
             m_monitors.Add(monitor);
             if (ActiveMonitor == null)
                 ActiveMonitor = monitor;
@@ -185,7 +208,7 @@ namespace ClientHost
             ExecuteCommand(commandId, parameter, (object)null);
         }
 
-        /// <summary>Runs the command through the registered commands; what none ran goes to the current content of the
+        /// <summary>Runs the command through the registered commands; what none ran goes to the content group of the
         /// tile it is for (see TileContentOf), then to the handlers a module added.</summary>
         public void ExecuteCommand(Guid commandId, object parameter, object context)
         {
@@ -271,13 +294,13 @@ namespace ClientHost
 
         /// <summary>A command for every tile (AllTiles, ActivePage, Global: the "...All" commands) is run by the active
         /// page's synchronized handlers; one of a tile's scope (SelectedTile, ActiveTile, ContextMenu, ShortCut, Ribbon) that
-        /// no registered command runs goes to the current content of the active page's selected tile.</summary>
+        /// no registered command runs goes to the content group of the active page's selected tile.</summary>
         public void ExecuteCommand(Guid commandId, object parameter, CommandScope scope)
         {
             ExecuteCommand(commandId, parameter, (object)null);
         }
 
-        /// <summary>Asks the registered commands, then, when none answered, the current content of the tile the command
+        /// <summary>Asks the registered commands, then, when none answered, the content group of the tile the command
         /// is for (see TileContentOf).</summary>
         public EvaluateCommandEventArgs EvaluateCommand(Guid commandId, object parameter, object context = null)
         {
@@ -294,9 +317,10 @@ namespace ClientHost
             return args;
         }
 
-        /// <summary>The content a command of a tile is for: the current content of the context's tile (a tile's state,
-        /// its content group, or a content itself: a tile button passes its content), else of the active page's selected
-        /// tile; null when that tile shows nothing.</summary>
+        /// <summary>The content a command of a tile is for: the content group of the context's tile (a tile's state, its
+        /// content group, or a content itself: a tile button passes its content), else of the active page's selected
+        /// tile; null when that tile shows nothing. A group handles its own commands (a door, an area) and passes the
+        /// others on to its current content.</summary>
         private ICommandThunk TileContentOf(object context)
         {
             if (context == null)
@@ -305,8 +329,7 @@ namespace ClientHost
                 context = page == null ? null : page.SelectedState;
             }
             var state = context as ITileState;
-            var group = state != null ? state.Content : context as ITileContentGroup;
-            return group != null ? group.Current : context as ICommandThunk;
+            return state != null ? state.Content : context as ICommandThunk;
         }
 
         public void InvalidateCommand(Guid commandId, object parameter = null)
@@ -328,14 +351,18 @@ namespace ClientHost
             return user != null && (user.IsAdministrator || user.Privileges.Contains(privilege));
         }
 
+        /// <summary>The user's privilege on an entity, as the Directory grants it: the user (or a group of it) holds the
+        /// privilege and may see the entity's partitions.</summary>
         public bool HasPrivilege(Guid entityGuid, Privilege privilege)
         {
-            return HasPrivilege(privilege.Id);
+            return Proxy.SecurityManager.IsPrivilegeGranted(privilege.Id, Proxy.CurrentUserGuid, entityGuid);
         }
 
+        /// <summary>The Directory file names no access level per entity: an entity that exists in a partition the user may
+        /// see is reached at every level.</summary>
         public bool HasPrivilege(Guid entityGuid, EntityAccessLevel accessLevel)
         {
-            return Proxy.EntityManager.EntityExist(entityGuid);
+            return Proxy.EntityManager.EntityExist(entityGuid) && Proxy.SecurityManager.AreAccessLevelsOnLoggedOnUserSufficient(accessLevel, entityGuid);
         }
 
         public bool HasPrivileges(params Privilege[] privileges)
@@ -373,9 +400,10 @@ namespace ClientHost
             return user != null && user.IsAdministrator;
         }
 
+        /// <summary>The partitions the user may see, when it holds the privilege; none otherwise.</summary>
         public void GetPartitionsWithPrivilege(Guid privilege, out ICollection<Guid> partitions)
         {
-            partitions = new List<Guid>();
+            partitions = Proxy.SecurityManager.GetAllPartitions(privilege);
         }
 
         private static int Priority(IWorkspaceCommand command)
@@ -459,7 +487,14 @@ namespace ClientHost
         public bool IsLoadingPages { get { return false; } }
         public ISharedComponentManager SharedComponents { get { return this; } }
 
-        public IEnumerable<ISharedComponent> this[Guid type] { get { return Enumerable.Empty<ISharedComponent>(); } }
+        /// <summary>The workspace's shared components of the type (none before the monitor is added to a workspace).</summary>
+        public IEnumerable<ISharedComponent> this[Guid type]
+        {
+            get { return Workspace == null ? Enumerable.Empty<ISharedComponent>() : Workspace.SharedComponentsOf(type); }
+        }
+
+        /// <summary>The workspace the monitor was added to.</summary>
+        internal ClientWorkspace Workspace { get; set; }
 
         public void Open(object page)
         {

@@ -37,6 +37,7 @@ namespace ClientHost
                 var module = (ModuleBase)Activator.CreateInstance(type);
                 module.Initialize(workspace);
                 workspace.AddOptions(module.DiscoveredTypes);
+                workspace.AddSharedComponents(module.GetTypes<Lantedor.Workspace.SharedComponents.SharedComponentAttribute>());
                 module.Load();
                 workspace.Get<UnitEnrollmentService>()?.AddEnrollers(module.DiscoveredTypes);
                 modules.Add(module);

@@ -69,7 +69,7 @@ namespace ClientHost
         }
 
         /// <summary>Shows the widgets of the selected tile's content, again when the tile shows another: each widget builder
-        /// (Components.TileWidgetBuilder) that supports the tile's context, by priority (the lower first), under its header,
+        /// (Components.TileWidgetBuilder) that supports the tile's context, by priority (the higher first), under its header,
         /// its view given that context. Their buttons' commands go to the selected tile's content (ClientWorkspace).</summary>
         private void ShowWidgets()
         {
@@ -83,7 +83,7 @@ namespace ClientHost
                 return;
             var context = new TilePluginContext(this, m_watched, m_watched.Content, null);
             foreach (TileWidgetBuilder builder in Workspace.Components[Components.TileWidgetBuilder].OfType<TileWidgetBuilder>()
-                .Where(b => b.IsSupported(context)).OrderBy(b => b.Priority))
+                .Where(b => b.IsSupported(context)).OrderByDescending(b => b.Priority))
             {
                 IDashboardViewerView view = builder.CreateView();
                 view.Update(context);

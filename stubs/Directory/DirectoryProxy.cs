@@ -460,12 +460,13 @@ namespace Lantedor.Directory.StandIn
             return IsLoggedOn && (m_user == null || m_user.HasAccess(entityGuid));
         }
 
-        /// <summary>The file's partitions the user reaches (its grants name no access level per entity type).</summary>
+        /// <summary>The file's partitions the user may see: all for an administrator, else those the user is a member of (its
+        /// grants name no access level per entity type).</summary>
         public ICollection<Guid> GetAllPartitions(EntityAccessLevel level, EntityType entityType)
         {
             if (!IsLoggedOn)
                 return new List<Guid>();
-            return m_server.FindAll(EntityType.Partition).Select(p => p.EntityGuid).Where(p => m_user == null || m_user.HasAccess(p)).ToList();
+            return m_server.FindAll(EntityType.Partition).Select(p => p.EntityGuid).Where(p => m_user == null || m_user.IsAdministrator || m_user.Partitions.Contains(p)).ToList();
         }
 
         /// <summary>The file's partitions the user reaches, when the user is granted the privilege; none otherwise.</summary>

@@ -16,8 +16,8 @@ using Lantedor.Workspace.Commands;
 namespace Lantedor.Synergis.Tiles.Contents
 {
     /// <summary>
-    /// The contents a tile shows, one at a time (Current). Workspace-scoped commands go to the group, the others to
-    /// its current content. Groups of their own kind (a sequence, a monitor) derive from it and override the same
+    /// The contents a tile shows, one at a time (Current). A tile's commands go to the group, which handles its own
+    /// (a door's, an area's) and passes the others on to its current content. Groups of their own kind (a sequence, a monitor) derive from it and override the same
     /// surface as a content does (Initialize, CloneCore, title and image, the saved and drag-and-drop state).
     /// </summary>
     public class TileContentGroup : DependencyObject, ITileContentGroup
@@ -329,13 +329,13 @@ namespace Lantedor.Synergis.Tiles.Contents
 
         public virtual void EvaluateCommand(IWorkspaceCommand command, EvaluateCommandEventArgs args)
         {
-            if (command.Scope != CommandScope.Workspace && Current != null)
+            if (Current != null)
                 Current.EvaluateCommand(command, args);
         }
 
         public virtual void ExecuteCommand(IWorkspaceCommand command, ExecuteCommandEventArgs args)
         {
-            if (command.Scope != CommandScope.Workspace && Current != null)
+            if (Current != null)
                 Current.ExecuteCommand(command, args);
         }
 

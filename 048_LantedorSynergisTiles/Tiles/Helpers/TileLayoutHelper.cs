@@ -29,7 +29,8 @@ namespace Lantedor.Synergis.Tiles.Helpers
             }
         }
 
-        /// <summary>Runs the action on the content each tile of the displayed page shows, when it is a T.</summary>
+        /// <summary>Runs the action on the content each tile of the displayed page shows, when it is a T; else on the tile's
+        /// content group when that is a T (039's door contents are groups).</summary>
         public static void ForeachContent<T>(Lantedor.Workspace.IWorkspace workspace, Action<T> action) where T : class
         {
             ForeachTileState(workspace, state =>
@@ -37,6 +38,10 @@ namespace Lantedor.Synergis.Tiles.Helpers
                 if (state.Content?.Current is T content)
                 {
                     action(content);
+                }
+                else if (state.Content is T group)
+                {
+                    action(group);
                 }
             });
         }

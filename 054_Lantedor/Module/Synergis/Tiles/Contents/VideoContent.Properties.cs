@@ -89,13 +89,13 @@ namespace Lantedor.Synergis.Tiles.Contents
             DependencyProperty.Register(nameof(SelectionEnd), typeof(DateTime), typeof(VideoContent), new PropertyMetadata(DateTime.MinValue, OnPropertySelectionEndChanged));
 
         public static readonly DependencyProperty CanAddBookmarkProperty =
-            DependencyProperty.Register(nameof(CanAddBookmark), typeof(bool), typeof(VideoContent), new PropertyMetadata(false, OnPropertyCanAddBookmarkChanged));
+            DependencyProperty.Register(nameof(CanAddBookmark), typeof(bool), typeof(VideoContent), new PropertyMetadata(false, OnPropertyCanAddBookmarkChanged, OnPropertyCanAddBookmarkCoerceValue));
 
         public static readonly DependencyProperty CanListenProperty =
             DependencyProperty.Register(nameof(CanListen), typeof(bool), typeof(VideoContent), new PropertyMetadata(false, OnPropertyCanListenChanged));
 
         public static readonly DependencyProperty CanSaveAndPrintSnapshotsProperty =
-            DependencyProperty.Register(nameof(CanSaveAndPrintSnapshots), typeof(bool), typeof(VideoContent), new PropertyMetadata(false, OnPropertyCanSaveAndPrintSnapshotsChanged));
+            DependencyProperty.Register(nameof(CanSaveAndPrintSnapshots), typeof(bool), typeof(VideoContent), new PropertyMetadata(false, OnPropertyCanSaveAndPrintSnapshotsChanged, OnPropertyCanSaveAndPrintSnapshotsCoerceValue));
 
         public static readonly DependencyProperty CanTalkProperty =
             DependencyProperty.Register(nameof(CanTalk), typeof(bool), typeof(VideoContent), new PropertyMetadata(false, OnPropertyCanTalkChanged));
@@ -128,7 +128,7 @@ namespace Lantedor.Synergis.Tiles.Contents
             DependencyProperty.Register(nameof(StreamUsage), typeof(StreamUsage), typeof(VideoContent), new PropertyMetadata(default(StreamUsage), OnPropertyStreamUsageChanged));
 
         public static readonly DependencyProperty VideoModeProperty =
-            DependencyProperty.Register(nameof(VideoMode), typeof(VideoMode), typeof(VideoContent), new PropertyMetadata(default(VideoMode), OnPropertyVideoModeChanged));
+            DependencyProperty.Register(nameof(VideoMode), typeof(VideoMode), typeof(VideoContent), new PropertyMetadata(default(VideoMode), OnPropertyVideoModeChanged, OnPropertyVideoModeCoerceValue));
 
         public static readonly DependencyProperty StreamDimensionProperty =
             DependencyProperty.Register(nameof(StreamDimension), typeof(Size), typeof(VideoContent), new PropertyMetadata(Size.Empty, OnPropertyDimensionChanged));

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Lantedor.Synergis.Common.Interfaces.Tiles
 {
-    /// <summary>The contents a tile cycles through; it handles workspace-scoped commands itself.</summary>
+    /// <summary>The contents a tile cycles through; it handles its own commands and passes the others on to its current content.</summary>
     public interface ITileContentGroup : ITileContent, Lantedor.Synergis.Common.Interfaces.Contents.IContent
     {
         /// <summary>Gets or sets the title shown for the group.</summary>
