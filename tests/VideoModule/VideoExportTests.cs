@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -58,8 +59,10 @@ namespace Tests.VideoModule
             public Guid ArchiveSourceGuid { get; set; }
         }
 
-        /// <summary>The queue over a Directory whose camera's clip holds three pictures, noting the state each export ends in.</summary>
-        private VideoExportQueue Queue(List<string> ended, ManualResetEventSlim done)
+        /// <summary>The queue over a Directory whose camera's clip holds three pictures, noting the state each export ends in.
+        /// Its events may be posted one by one to the runner's context, which runs them in any order: a test waits for
+        /// the event whose result it asserts.</summary>
+        private VideoExportQueue Queue(BlockingCollection<string> ended, ManualResetEventSlim done)
         {
             var clip = Path.Combine(m_folder, "lobby.mjpeg");
             File.WriteAllBytes(clip, Enumerable.Range(1, 3).SelectMany(i => new byte[] { 0xFF, 0xD8, (byte)i, 0xFF, 0xD9 }).ToArray());
@@ -77,23 +80,25 @@ namespace Tests.VideoModule
         [Fact]
         public void A_camera_range_is_written_to_its_file_through_the_media_engine_exporter()
         {
-            var ended = new List<string>();
-            var started = new List<string>();
+            var ended = new BlockingCollection<string>();
+            var started = new BlockingCollection<string>();
             using (var done = new ManualResetEventSlim())
             {
                 var queue = Queue(ended, done);
                 queue.ExportStarted += (sender, e) => started.Add(e.FilePath);
                 var sequence = new Sequence { CameraGuid = Camera, BeginTime = Start, EndTime = Start.AddSeconds(2) };
 
-                // Asked from a thread with no synchronization context: the updates are made as the export goes (a
-                // dialog's thread has them posted to it).
+                // Asked from a thread with no synchronization context, the updates are made as the export goes; when Wait
+                // runs the task inline, they are posted to the runner's context (as to a dialog's thread).
                 Task.Run(() => queue.Export(new IVideoExportSequence[] { sequence }, Path.Combine(m_folder, "vault"))).Wait();
-                Assert.True(done.Wait(TimeSpan.FromSeconds(30)));
 
                 var path = Path.Combine(m_folder, "vault", "Lobby 2026-01-02 10.00.00.g64");
-                Assert.Equal(new[] { path }, started);
-                Assert.Equal(new[] { "Completed" }, ended);
+                Assert.True(started.TryTake(out var file, TimeSpan.FromSeconds(30)));
+                Assert.Equal(path, file);
+                Assert.True(ended.TryTake(out var state, TimeSpan.FromSeconds(30)));
+                Assert.Equal("Completed", state);
                 Assert.Equal(100, sequence.Progress);
+                Assert.True(done.Wait(TimeSpan.FromSeconds(30)));
                 Assert.False(queue.IsExportInProgress);
                 var frames = G64File.Read(path);
                 Assert.Equal(20, frames.Count);
@@ -105,16 +110,16 @@ namespace Tests.VideoModule
         [Fact]
         public void A_camera_the_Directory_does_not_know_fails_and_leaves_no_file()
         {
-            var ended = new List<string>();
+            var ended = new BlockingCollection<string>();
             using (var done = new ManualResetEventSlim())
             {
                 var queue = Queue(ended, done);
                 var sequence = new Sequence { CameraGuid = Guid.NewGuid(), BeginTime = Start, EndTime = Start.AddSeconds(2), ExportFileName = "gone" };
 
                 Task.Run(() => queue.Export(new IVideoExportSequence[] { sequence }, m_folder)).Wait();
-                Assert.True(done.Wait(TimeSpan.FromSeconds(30)));
 
-                Assert.Equal(new[] { "Failed" }, ended);
+                Assert.True(ended.TryTake(out var state, TimeSpan.FromSeconds(30)));
+                Assert.Equal("Failed", state);
                 Assert.False(File.Exists(Path.Combine(m_folder, "gone.g64")));
             }
         }
