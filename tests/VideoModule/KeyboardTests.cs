@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Concurrent;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Windows.Threading;
+using Lantedor.Directory.StandIn;
 using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.VideoSurveillance.KeyboardProtocols.Protocols;
 using Lantedor.VideoSurveillance.Module.Services;
 using Xunit;
@@ -19,7 +22,7 @@ namespace Tests.VideoModule
     // starts behind that gate, at CreateKeyboard's BuildKeyboardProtocol and the protocol's Connect (which opens the
     // port: the protocol class names the WPF settings view, which Mono cannot load). The service itself stops here under
     // Mono: it is a DependencyObject, whose Dispatcher Mono leaves null, and its command work names WPF input events; its
-    // handling (SelectMonitor 3: tile 3 of the keyboard's monitor) is followed through the code.
+    // handling (SelectMonitor 3: tile 3 of the keyboard's monitor; GotoMonitor 1: camera 1) is followed through the code.
     public class KeyboardTests
     {
         [Fact]
@@ -53,6 +56,14 @@ namespace Tests.VideoModule
                     Assert.Equal(MatrixCommand.SelectMonitor, command.MatrixCommand);
                     Assert.Equal(3, command.Arg1);
                     Assert.Equal(0, command.Arg2);
+
+                    // GotoMonitor 1 shows camera 1: CctvKeyboardService's GotoMonitor finds the entity by that number (its logical id).
+                    key = Encoding.ASCII.GetBytes("GotoMonitor 1\r\n");
+                    client.GetStream().Write(key, 0, key.Length);
+                    Assert.True(received.TryTake(out command, TimeSpan.FromSeconds(10)));
+                    var proxy = DirectoryServer.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "directories", "client.xml")).Connect(ApplicationType.SecurityDesk);
+                    Assert.True(proxy.Logon("operator", "operator"));
+                    Assert.Equal(new Guid("b7e0c7d4-2a61-4f0e-9c55-0d7a1c2e3f41"), proxy.EntityManager.GetEntity<IBOEntity>(command.Arg1).EntityGuid);
                 }
             }
             finally

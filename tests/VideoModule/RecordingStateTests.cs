@@ -48,6 +48,10 @@ namespace Tests.VideoModule
             Assert.Equal(Lobby, update.EntityGuid);
             Assert.True(update.IsFlagSet(ValidFlags.RecordingState));
             Assert.Equal(RecordingState.Started, camera.RecordingState);
+            // The viewer's recording menu (VideoContent.BuildAuxiliaryRecordingMenuItemsFromContent): a role owning the camera, by name and state.
+            var owner = camera.OwnersRecordingStates.Single();
+            Assert.Equal("Archiver", workspace.Proxy.EntityManager.GetEntity<IBOEntity>(owner.Key).Name);
+            Assert.Equal(RecordingState.Started, owner.Value);
 
             camera.StopRecording(Guid.Empty);
             Assert.Equal(ActionType.StopRecording, sent.Last().ActionType);
