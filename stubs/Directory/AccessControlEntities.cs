@@ -224,7 +224,8 @@ namespace Lantedor.Directory.StandIn
         }
     }
 
-    /// <summary>A card: its cardholder (Cardholder), its card as units know it (UniqueID, "facility:card") and its status (AccessStatus, Active by default).</summary>
+    /// <summary>A card: its cardholder (Cardholder), its card as units know it (UniqueID, "facility:card"), its status (AccessStatus, Active by default)
+    /// and its kind (CredentialType, a member's name).</summary>
     public partial class BOCredential : BOEntity, IBOCredential
     {
         public BOCredential(DirectoryServer server, Guid id) : base(server, id, EntityType.Credential)
@@ -233,7 +234,8 @@ namespace Lantedor.Directory.StandIn
 
         public Guid Cardholder { get { return AttributeGuid("Cardholder"); } set { Attributes["Cardholder"] = value.ToString(); } }
         public string UniqueID { get { return Attribute("UniqueID"); } set { Attributes["UniqueID"] = value; } }
-        public Lantedor.AccessControl.Credentials.ICredential Credential => null;
+        /// <summary>The credential its XmlData attribute holds (a keypad PIN, a licence plate, a card); null when it has none.</summary>
+        public Lantedor.AccessControl.Credentials.ICredential Credential => Lantedor.Sentinel.Credentials.TCredentialUtils.BuildFromXml(XmlData, CredentialType);
         public Lantedor.Sentinel.Common.Interfaces.Credentials.CredentialType CredentialType
         {
             get { return EnumAttribute<Lantedor.Sentinel.Common.Interfaces.Credentials.CredentialType>("CredentialType"); }

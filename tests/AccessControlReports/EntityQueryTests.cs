@@ -52,7 +52,7 @@ namespace Tests.AccessControlReports
         }
 
         [Fact]
-        public void The_credential_status_report_gets_the_files_credential_and_its_cardholder_as_a_row()
+        public void The_credential_status_report_gets_the_files_credentials_with_their_cardholder_and_on_a_pin_filter_the_pin_alone()
         {
             var proxy = Connect();
             ReportInitializer.Load();
@@ -64,18 +64,27 @@ namespace Tests.AccessControlReports
                 Cardholders = new List<Guid> { Alice }
             };
 
-            // The rows AccessStatusReportBase.OnProxyEntityQueryCompleted makes of the answer, merged by the report's result.
+            var row = CredentialRows(proxy, query).Single(r => (string)r["CredentialName"] == "Alice's card");
+            Assert.Equal(Alice, row["CardholderGuid"]);
+            Assert.Equal("Alice Martin", row["CardholderName"]);
+            Assert.Equal("Martin", row["CardholderLastName"]);
+
+            // Filtered on the PIN format, as CredentialStatusReport sets it (credential type 3): her PIN alone, with its code.
+            query.CredentialType = 3;
+            row = CredentialRows(proxy, query).Single();
+            Assert.Equal("Alice's PIN", row["CredentialName"]);
+            Assert.Equal("4321", row["CredentialStatus_PinCode"]);
+        }
+
+        // The rows AccessStatusReportBase.OnProxyEntityQueryCompleted makes of the answer, merged by the report's result.
+        private static IEnumerable<DataRow> CredentialRows(DirectoryProxy proxy, CredentialPageQuery query)
+        {
             var table = new DataTable();
             table.Columns.Add("Guid", typeof(Guid));
             foreach (var id in Run(proxy, query)) table.Rows.Add(id);
             var result = new CredentialStatusReportResult { Proxy = proxy };
             Assert.True(result.MergeResult(table));
-
-            var row = result.Data.Rows.Cast<DataRow>().Single();
-            Assert.Equal("Alice's card", row["CredentialName"]);
-            Assert.Equal(Alice, row["CardholderGuid"]);
-            Assert.Equal("Alice Martin", row["CardholderName"]);
-            Assert.Equal("Martin", row["CardholderLastName"]);
+            return result.Data.Rows.Cast<DataRow>();
         }
 
         [Fact]

@@ -4,7 +4,8 @@ namespace Lantedor.Sentinel.Common.Interfaces.Credentials
     public enum CredentialType
     {
         None,
-        Keypad,
+        // A PIN: the credential type code 040's credential status report filters PIN credentials by.
+        Keypad = 3,
         UndecodedWiegand,
         LicensePlate,
         // Named by 040 (the report tasks).
