@@ -307,6 +307,9 @@ namespace Lantedor.Media.Conversion
 
         public string OutputPath => Path.Combine(OutputDirectory, OutputName + Extension);
 
+        /// <summary>The part of the file to convert (054's conversion of a tile's range); the whole file when null.</summary>
+        public IDateTimeRange TimeRange { get; set; }
+
         /// <summary>Writes the frames in this format, reporting progress in percent.</summary>
         internal abstract void Write(List<KeyValuePair<DateTime, byte[]>> frames, Action<int> progress);
     }
@@ -338,6 +341,9 @@ namespace Lantedor.Media.Conversion
                 {
                     return new ConversionResultInfo(ConversionResult.UnsupportedVideoTypeOrCodec, null, e.Message, e);
                 }
+                var range = m_parameters.TimeRange;
+                if (range != null)
+                    frames = frames.Where(f => f.Key >= range.StartTime && f.Key < range.EndTime).ToList();
                 if (frames.Count == 0)
                     return new ConversionResultInfo(ConversionResult.NoVideo, null);
                 cancellationToken.ThrowIfCancellationRequested();

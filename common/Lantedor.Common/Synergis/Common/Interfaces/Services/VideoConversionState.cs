@@ -9,7 +9,6 @@ namespace Lantedor.Synergis.Common.Interfaces.Services
         Canceling,
         Cancelled,
         ControllerOverloaded,
-        Converting,
         ConvertingError,
         CopyFailed,
         CopyFinished,
@@ -26,6 +25,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Services
         Waiting,
         WaitingForCopyDestinationFolder,
         WaitingForDestination,
-        WaitingToConvert,
+        /// <summary>The conversion tray's names of a file conversion's Waiting and Started states (the conversion dialog's).</summary>
+        WaitingToConvert = Waiting,
+        Converting = Started,
     }
 }
