@@ -49,6 +49,8 @@ namespace ClientHost
                 return Usage();
 
             DirectoryServer directory = DirectoryServer.Load(args[0], BOMap.Creators);
+            // Connected with the UI thread's dispatcher context in place: the proxy's updates and events run on that thread.
+            System.Threading.SynchronizationContext.SetSynchronizationContext(new System.Windows.Threading.DispatcherSynchronizationContext());
             DirectoryProxy proxy = directory.Connect(application);
             var workspace = new ClientWorkspace(proxy, application);
             workspace.RegisterPageCommands();

@@ -1,12 +1,14 @@
 // Part of the Directory server stand-in: one connection to it, as a role or service holds it
 // through IDatastoreProxy. Entity edits and change notices run on the connection's own update
-// thread, as the platform's proxy does.
+// thread, as the platform's proxy does; a connection made on a WPF dispatcher's thread (the client's UI thread) runs
+// them on that dispatcher, after the call that asked for them returned.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Threading;
 using Lantedor.Directory.Proxy;
 using Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims;
 using Lantedor.Sentinel.Common.DataSet.EntityQuery;
@@ -26,12 +28,19 @@ namespace Lantedor.Directory.StandIn
         private readonly DirectoryServer m_server;
         private readonly BlockingCollection<Action> m_updateQueue = new BlockingCollection<Action>();
         private readonly Thread m_updateThread;
+        private readonly Dispatcher m_dispatcher;
         private BOUser m_user;
 
         internal DirectoryProxy(DirectoryServer server, ApplicationType applicationType)
         {
             m_server = server;
             ApplicationType = applicationType;
+            if (SynchronizationContext.Current is DispatcherSynchronizationContext)
+            {
+                m_dispatcher = Dispatcher.CurrentDispatcher;
+                m_updateThread = m_dispatcher.Thread;
+                return;
+            }
             m_updateThread = new Thread(RunUpdates) { IsBackground = true, Name = "Directory proxy updates" };
             m_updateThread.Start();
         }
@@ -152,9 +161,13 @@ namespace Lantedor.Directory.StandIn
             return Thread.CurrentThread == m_updateThread;
         }
 
+        /// <summary>Queues the work to the update thread, or posts it to the connecting thread's dispatcher.</summary>
         public void QueueUpdateWorkItem(Action workItem)
         {
-            m_updateQueue.Add(workItem);
+            if (m_dispatcher != null)
+                m_dispatcher.BeginInvoke(DispatcherPriority.Normal, workItem);
+            else
+                m_updateQueue.Add(workItem);
         }
 
         /// <summary>Runs the work on the update thread and waits for it; its exception is thrown here.</summary>
@@ -168,7 +181,7 @@ namespace Lantedor.Directory.StandIn
             Exception error = null;
             using (var done = new ManualResetEventSlim())
             {
-                m_updateQueue.Add(() =>
+                QueueUpdateWorkItem(() =>
                 {
                     try { workItem(); }
                     catch (Exception ex) { error = ex; }
@@ -260,11 +273,15 @@ namespace Lantedor.Directory.StandIn
             return ((AsyncResult<WFEntityQueryResult>)asyncResult).EndInvoke();
         }
 
-        /// <summary>Runs the query; its result comes through EntityQueryCompleted with the id returned.</summary>
+        /// <summary>Runs the query; its result comes through EntityQueryCompleted with the id returned (on the connecting thread's dispatcher, once returned).</summary>
         public int BeginEntityQuery(EntityQuery query)
         {
             var id = m_server.NextQueryId();
-            Task.Run(() => EntityQueryCompleted?.Invoke(this, new EntityQueryCompletedEventArgs(id, ExecuteEntityQuery(query).Results)));
+            Action answer = () => EntityQueryCompleted?.Invoke(this, new EntityQueryCompletedEventArgs(id, ExecuteEntityQuery(query).Results));
+            if (m_dispatcher != null)
+                QueueUpdateWorkItem(answer);
+            else
+                Task.Run(answer);
             return id;
         }
 
