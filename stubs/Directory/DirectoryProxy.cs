@@ -80,11 +80,11 @@ namespace Lantedor.Directory.StandIn
         public bool ObfuscateEntityNames { get { return false; } }
         public ILogin Login { get { return m_login ?? (m_login = new DirectoryLogin(this)); } }
         /// <summary>The file's visitors.</summary>
-        public IVisitorManager VisitorManager { get { return m_visitorManager ?? (m_visitorManager = new VisitorManager(m_server, () => m_user)); } }
+        public IVisitorManager VisitorManager { get { return m_visitorManager ?? (m_visitorManager = new VisitorManager(m_server, () => m_user, Answer)); } }
         private IVisitorManager m_visitorManager;
 
         /// <summary>The inputs, outputs and readers of the file's units, as the Access Manager roles list them.</summary>
-        public IIOConfigurationManager IOConfigurationManager { get { return m_ioConfigurationManager ?? (m_ioConfigurationManager = new IOConfigurationManager(m_server)); } }
+        public IIOConfigurationManager IOConfigurationManager { get { return m_ioConfigurationManager ?? (m_ioConfigurationManager = new IOConfigurationManager(m_server, Answer)); } }
         private IIOConfigurationManager m_ioConfigurationManager;
         public INetworkManager NetworkManager { get { return null; } }
         public IEntityManager EntityManager { get { return this; } }
@@ -277,12 +277,17 @@ namespace Lantedor.Directory.StandIn
         public int BeginEntityQuery(EntityQuery query)
         {
             var id = m_server.NextQueryId();
-            Action answer = () => EntityQueryCompleted?.Invoke(this, new EntityQueryCompletedEventArgs(id, ExecuteEntityQuery(query).Results));
+            Answer(() => EntityQueryCompleted?.Invoke(this, new EntityQueryCompletedEventArgs(id, ExecuteEntityQuery(query).Results)));
+            return id;
+        }
+
+        /// <summary>Raises a query's answer: on the connecting thread's dispatcher once the call returned, else from the pool.</summary>
+        internal void Answer(Action answer)
+        {
             if (m_dispatcher != null)
                 QueueUpdateWorkItem(answer);
             else
                 Task.Run(answer);
-            return id;
         }
 
         public void EntityQuery(EntityQuery query)

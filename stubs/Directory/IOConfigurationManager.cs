@@ -5,7 +5,6 @@
 using System;
 using System.Data;
 using System.Linq;
-using System.Threading.Tasks;
 using Lantedor.Sentinel.Common.DataSet.ReportQuery;
 using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Enumerations;
@@ -16,9 +15,12 @@ namespace Lantedor.Directory.StandIn
     internal sealed class IOConfigurationManager : IIOConfigurationManager
     {
         private readonly DirectoryServer m_server;
+        private readonly Action<Action> m_answer;
 
-        public IOConfigurationManager(DirectoryServer server)
+        /// <summary>The manager of a connection, which raises the queries' answers (answer: DirectoryProxy.Answer).</summary>
+        public IOConfigurationManager(DirectoryServer server, Action<Action> answer)
         {
+            m_answer = answer;
             m_server = server;
         }
 
@@ -28,7 +30,7 @@ namespace Lantedor.Directory.StandIn
         public int BeginIOConfigQuery(IOConfigReportQuery query)
         {
             var id = m_server.NextQueryId();
-            Task.Run(() => EventIOConfigQueryCompleted?.Invoke(id, true, Rows(query), null));
+            m_answer(() => EventIOConfigQueryCompleted?.Invoke(id, true, Rows(query), null));
             return id;
         }
 

@@ -88,12 +88,15 @@ namespace Lantedor.Directory.StandIn
                 if (IsCancelled(cookie))
                     return;
                 var results = task.Status == TaskStatus.RanToCompletion ? task.Result.Results : new List<ReportQueryResultReceivedEventArgs>();
-                foreach (var result in results)
+                Answer(() =>
                 {
-                    result.MessageId = cookie;
-                    ReportQueryResultReceived?.Invoke(this, result);
-                }
-                ReportQueryCompleted?.Invoke(this, Completion(task, cookie));
+                    foreach (var result in results)
+                    {
+                        result.MessageId = cookie;
+                        ReportQueryResultReceived?.Invoke(this, result);
+                    }
+                    ReportQueryCompleted?.Invoke(this, Completion(task, cookie));
+                });
             });
             return cookie;
         }

@@ -3,7 +3,6 @@
 // so a cached visitor is the visitor itself.
 using System;
 using System.Linq;
-using System.Threading.Tasks;
 using Lantedor.Directory.Proxy;
 using Lantedor.Sentinel.Common.DataSet.EntityQuery;
 using Lantedor.Sentinel.Common.Interfaces.DatastoreProxy.EventArgs;
@@ -15,9 +14,12 @@ namespace Lantedor.Directory.StandIn
     {
         private readonly DirectoryServer m_server;
         private readonly Func<BOUser> m_user;
+        private readonly Action<Action> m_answer;
 
-        public VisitorManager(DirectoryServer server, Func<BOUser> user)
+        /// <summary>The manager of a connection, which raises the queries' answers (answer: DirectoryProxy.Answer).</summary>
+        public VisitorManager(DirectoryServer server, Func<BOUser> user, Action<Action> answer)
         {
+            m_answer = answer;
             m_server = server;
             m_user = user;
         }
@@ -41,7 +43,7 @@ namespace Lantedor.Directory.StandIn
         {
             var id = m_server.NextQueryId();
             var user = m_user();
-            Task.Run(() => VisitorQueryCompleted?.Invoke(this, new VisitorQueryCompletedEventArgs(id, true,
+            m_answer(() => VisitorQueryCompleted?.Invoke(this, new VisitorQueryCompletedEventArgs(id, true,
                 EntityPageQueries.Run(m_server, query, user).Select(GetVisitor).ToList())));
             return id;
         }
