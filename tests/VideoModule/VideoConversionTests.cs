@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 using Lantedor.Epsilon.ModuleVideo.Conversion;
 using Lantedor.Epsilon.ModuleVideo.Services;
 using Lantedor.Media.Conversion.Asf;
@@ -47,7 +46,10 @@ namespace Tests.VideoModule
             using (var done = new ManualResetEventSlim())
             {
                 queue.ConversionsCompleted += (sender, e) => done.Set();
-                Task.Run(() => queue.Convert(conversions)).Wait();
+                // A thread of its own: a task may run inline on the test's thread, whose context posts the updates out of order.
+                var asking = new Thread(() => queue.Convert(conversions));
+                asking.Start();
+                asking.Join();
                 Assert.True(done.Wait(TimeSpan.FromSeconds(30)));
             }
         }
