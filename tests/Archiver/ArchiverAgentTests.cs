@@ -273,7 +273,9 @@ namespace Tests.Archiver
             Assert.False(agent.ArchiveTransferManager.Running);
 
             database.SetState(Lantedor.Synergis.Routables.Notifications.DatabaseState.Connected, Lantedor.Synergis.Routables.Notifications.TransitionReason.Startup);
-            WaitFor(() => agent.ArchiveTransferManager.Running, "the transfers' start");
+            // Going online first opens the absent server three times (transfer persistence, its invalid files, the
+            // archiver database), each up to the SQL client's 15 s connect timeout.
+            WaitFor(() => agent.ArchiveTransferManager.Running, "the transfers' start", 60);
             Assert.True(agent.ArchiveTransferManager.IsDatabaseOnline);
 
             database.SetState(Lantedor.Synergis.Routables.Notifications.DatabaseState.Disconnected, Lantedor.Synergis.Routables.Notifications.TransitionReason.ConnectionFailed);

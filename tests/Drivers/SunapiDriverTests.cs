@@ -280,7 +280,8 @@ namespace Tests.Drivers
         /// <summary>
         /// Discovery's scan goes to 127.0.0.1 (DeviceDiscoverIpAddress through SetDiscoverySpecificConfig,
         /// so the shipped file keeps its broadcast default); the recorder answers, then 10 s of silence
-        /// complete it.
+        /// complete it. The recorder's answer can come before the command's reply, so the test waits
+        /// for the discovery events alone (Next passes over the reply).
         /// </summary>
         [Fact]
         public void Discovery_at_the_configured_address_finds_the_recorder()
@@ -293,7 +294,6 @@ namespace Tests.Drivers
                 config.Params.Add(new ParamValuePair(ParameterType.DeviceDiscoverIpAddress, "127.0.0.1"));
                 session.Host.Discovery.SetDiscoverySpecificConfig(XmlInterfaceHelpers.SerializeObject(config));
                 session.Run("discover StartDiscovery");
-                Assert.Equal(StatusCode.OK, session.Next<OnDiscoveryCommand>("OnSendDiscoveryCommand").StatusCode);
                 string unitGuid;
                 var found = session.Next<OnDiscoveryEvent>("OnDiscoveryEvent", out unitGuid);
                 Assert.Equal(DiscoveryEventType.UnitDiscovered, found.DiscoveryEventType);
