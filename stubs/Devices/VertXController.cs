@@ -107,7 +107,6 @@ namespace Devices
             {
                 m_web = new HttpListener();
                 m_web.Prefixes.Add("http://" + address + ":" + ports[2] + "/setup/");
-                m_web.AuthenticationSchemes = AuthenticationSchemes.Basic;
                 m_web.Start();
                 new Thread(ServeWeb) { IsBackground = true, Name = "VertXController web" }.Start();
             }
@@ -440,11 +439,17 @@ namespace Devices
                 {
                     return;
                 }
-                var identity = context.User?.Identity as HttpListenerBasicIdentity;
+                // The login is checked here: Mono's listener, answering the Basic challenge itself,
+                // can lose the request that follows it (its GetContext never returns).
+                var authorization = context.Request.Headers["Authorization"] ?? string.Empty;
+                var login = authorization.StartsWith("Basic ") ? Encoding.ASCII.GetString(Convert.FromBase64String(authorization.Substring(6))) : null;
                 var response = context.Response;
                 string body = null;
-                if (identity == null || identity.Name != UserName || identity.Password != Password)
+                if (login != UserName + ":" + Password)
+                {
                     response.StatusCode = 401;
+                    response.AddHeader("WWW-Authenticate", "Basic realm=\"VertX\"");
+                }
                 else if (context.Request.Url.AbsolutePath == "/setup/config")
                 {
                     lock (m_lock)
