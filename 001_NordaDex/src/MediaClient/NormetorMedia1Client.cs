@@ -265,16 +265,16 @@ namespace NordaDex.MediaClient
                     }
                     else
                     {
-                        // Without options there is no retry. The call still reports OK, because
-                        // the status was reset above.
+                        // Without options there is no retry, and the call reports failure.
                         DebugTrace.Warning("Normetor", m_unitGuid,
                             "NormetorMedia1Client::SetConfig_VideoStream: " +
                             string.Format("Normetor Unable to get video encoder configuration options for video encoder configuration: {0}.", vec.token));
+                        responseMsg.SetErrorInfo(StatusCode.UnknownError, "Unable to get video encoder configuration options for video encoder configuration: " + vec.token);
+                        yield break;
                     }
                 }
 
-                // The extension update runs only after the VEC step succeeded, or after the retry
-                // was skipped for lack of options.
+                // The extension update runs only after the VEC step succeeded.
                 if (setProfileExtension)
                 {
                     yield return new SafeIterativeTask(() => UpdateMediaProfileExtension(responseMsg, profile));
@@ -850,8 +850,14 @@ namespace NordaDex.MediaClient
             base.GetNumberOfStreams(numberOfVEInstances, out h264Streams, out mpeg4Streams, out jpegStreams);
             jpegStreams = 0;
 
-            // Throws when the extended instance query failed, because its response is null in that
-            // case.
+            // When the extended instance query failed, its response is null and no JPEG2000
+            // streams are planned.
+            if (normetorNumberOfVEInstances == null)
+            {
+                jpeg2000Streams = 0;
+                return;
+            }
+
             jpeg2000Streams = normetorNumberOfVEInstances.JPEG2000Specified
                 ? normetorNumberOfVEInstances.JPEG2000
                 : normetorNumberOfVEInstances.TotalNumber;
