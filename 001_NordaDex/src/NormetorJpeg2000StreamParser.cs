@@ -114,6 +114,7 @@ namespace NordaDex
                         {
                             if (!isJPEG2000)
                             {
+                                m_currentDataBuffer.DropFirstBytes(HeaderPrefixSize);
                                 m_currentFrameSize = 0;
                             }
                             else
