@@ -43,7 +43,7 @@ namespace NordaDex
                 // distinct token.
                 var profile = new Profile
                 {
-                    token = string.Format("{0}{1}{2}jpeg2000S{3}", "OmniV4", "I", jpeg2000Index, 1),
+                    token = string.Format("{0}{1}{2}jpeg2000S{3}", "OmniV4", "I", jpeg2000Index, videoSourceNumber),
                     VideoSourceConfiguration = videoSourceConfig,
                 };
 
