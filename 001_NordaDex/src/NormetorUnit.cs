@@ -375,10 +375,10 @@ namespace NordaDex
 
                             // Failing to get PTZ parameters is not a failure in GetCapabilities, just clear the error.
                             responseMsg.ResetToOkStatus();
-                            // Clearing the whole lens control map drops every lens control, not
-                            // just the one added above. The PTZ caps then report no focus or iris
+                            // Only the lens control added above is removed from the map. The PTZ
+                            // caps then report no focus or iris
                             // support.
-                            m_lensControl = null;
+                            m_lensControl.Remove(ptzProfile.VideoSourceConfiguration.SourceToken);
                         }
                     }
                 }
