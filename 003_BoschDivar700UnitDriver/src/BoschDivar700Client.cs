@@ -768,6 +768,18 @@ namespace BoschDivar700UnitDriver
                 m_playbackEngine.LiveSequenceQueries.MergeSafe(SequenceList.QueryContextId, SequenceList);
                 m_playbackEngine.BeginReadTimeline(SequenceList);
             }
+            else
+            {
+                if (sequenceStream != null)
+                {
+                    sequenceStream.Close();
+                }
+
+                if (sequenceResponse != null)
+                {
+                    sequenceResponse.Close();
+                }
+            }
         }
 
         /// <summary>
