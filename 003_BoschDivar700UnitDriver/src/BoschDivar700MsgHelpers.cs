@@ -375,7 +375,7 @@ namespace BoschDivar700UnitDriver
         /// <returns>yyyy-MM-ddTHH:mm:ss:fff</returns>
         public static string ConvertDateTimeToUnitPlaybackFormat(DateTime time)
         {
-            return time.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss:fff");
+            return time.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss:fff", CultureInfo.InvariantCulture);
         }
 
         /// <summary>
