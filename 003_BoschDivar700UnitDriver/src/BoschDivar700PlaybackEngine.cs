@@ -172,7 +172,7 @@ namespace BoschDivar700UnitDriver
             {
                 if (sendCommandParams.Params.TryGetValue(UnitDriverCommon.ParameterType.IsReverse, out UnitDriverCommon.ParamValuePair param))
                 {
-                    playbackUnit.ReverseFlag = !Boolean.Parse(param.Value);
+                    playbackUnit.ReverseFlag = Boolean.Parse(param.Value);
                 }
                 else
                 {
@@ -440,7 +440,7 @@ namespace BoschDivar700UnitDriver
             }
             else if (sequenceList.DataRemaining > 0)
             {
-                sequenceList.AlignmentOffset = (sequenceList.AlignmentOffset + sequenceList.BufferUsed) % 4;
+                sequenceList.AlignmentOffset = lastTimeStamp - sequenceList.BufferUsed;
                 // The next read is issued only after this chunk is parsed, so each query has at
                 // most one read outstanding and Buffer is never overwritten mid-parse.
                 int countToRead = Math.Min(sequenceList.DataRemaining, 4096);
