@@ -276,7 +276,7 @@ namespace LanleZa.DigiprynSdk
                                 // A message counts only while a Connect is pending. Answering it
                                 // ends the connect attempt and also stops the data flow loop, so
                                 // Start must run again before any later connect.
-                                if (m_fWaitingForEvent)
+                                if (m_fWaitingForEvent && !m_fLoggedIn)
                                 {
                                     m_fWaitingForEvent = false;
                                     m_fLoggedIn = false;
@@ -473,7 +473,7 @@ namespace LanleZa.DigiprynSdk
             m_fDataFlowThreadInProgress = true;
             m_threadDataFlow = new Thread(DataFlow) { IsBackground = true };
             // The data flow thread is a background thread, so it never keeps the process alive.
-            // Stop ends it only through the flag, never by joining the thread.
+            // Stop clears the flag and then waits for the thread to end.
             m_threadDataFlow.SetApartmentState(ApartmentState.STA);
             m_threadDataFlow.Start(this);
 
@@ -483,6 +483,8 @@ namespace LanleZa.DigiprynSdk
         public void Stop()
         {
             m_fDataFlowThreadInProgress = false;
+            if (m_threadDataFlow != null && m_threadDataFlow != Thread.CurrentThread)
+                m_threadDataFlow.Join();
 
             if (m_pMessage != IntPtr.Zero)
             {
@@ -492,6 +494,7 @@ namespace LanleZa.DigiprynSdk
 
             foreach (DigiprynPTZ ptzCaps in m_ptzMap.Values)
                 ptzCaps.Dispose();
+            m_ptzMap.Clear();
 
             // Every camera is released here, including those still set to MaxNumberOfChannels.
             foreach (var picture in CurrentVideoPicture)
