@@ -55,7 +55,7 @@ namespace LanleZa.ZalsanixSdk
 
         ZalsanixSdkWrapper.PVDLL_S_Commande m_control = new ZalsanixSdkWrapper.PVDLL_S_Commande(0);
         private IntPtr m_pControlData;
-        private const UInt32 ControlDataSize = 0;
+        private static readonly UInt32 ControlDataSize = (UInt32)Marshal.SizeOf(typeof(ZalsanixSdkWrapper.PVDLL_S_Commande));
 
         /// <summary>
         /// Layout is preset number, camera number, enable flag: 3 ints, which is 12 bytes
@@ -134,6 +134,13 @@ namespace LanleZa.ZalsanixSdk
 
         protected virtual void Dispose(bool disposing)
         {
+            // The buffers are freed only once the PTZ lock is held, so a request still in flight
+            // gets its result first.
+            if (disposing && !m_isDisposed)
+            {
+                m_ccrDispatcherQueue.Enqueue(new SafeIterativeTask(() => DisposeUnderLock()));
+                return;
+            }
             // The flag keeps a second Dispose or the finalizer from freeing the buffers twice,
             // since the pointers are not reset to zero.
             if (!m_isDisposed)
@@ -156,6 +163,15 @@ namespace LanleZa.ZalsanixSdk
         ~ZalsanixPTZ()
         {
             Dispose(false);
+        }
+
+        private IEnumerator<ITask> DisposeUnderLock()
+        {
+            using (CcrLock @lock = new CcrLock(m_ptzLock))
+            {
+                yield return @lock.Lock();
+                Dispose(false);
+            }
         }
 
         /// <summary>
