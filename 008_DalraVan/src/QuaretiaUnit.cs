@@ -741,8 +741,8 @@ namespace DalraVan
                 }
 
                 // Each codec must end up with at least nbOfStreams stream caps before the index
-                // math below runs. If the template already holds more than nbOfStreams for one
-                // codec, the offsets below no longer line up.
+                // math below runs. The MJPEG and MPEG4 offsets are taken from where each codec's
+                // block starts, so extra template entries for a codec are allowed.
                 if (!CreateMissingStreamsCaps(encoderCaps, nbOfStreams, "h264") ||
                     !CreateMissingStreamsCaps(encoderCaps, nbOfStreams, "mpeg4") ||
                     !CreateMissingStreamsCaps(encoderCaps, nbOfStreams, "mjpeg"))
@@ -763,6 +763,19 @@ namespace DalraVan
                                                              return codecPair.Value;
                                                          })
                                                 .ToList();
+
+                int mjpegStart = streamCapsList.FindIndex(c =>
+                                                          {
+                                                              ParamValuePair codecPair;
+                                                              return c.Capabilities.TryGetValue(ParameterType.VideoCodecType, out codecPair) &&
+                                                                     "mjpeg".Equals(codecPair.Value);
+                                                          });
+                int mpeg4Start = streamCapsList.FindIndex(c =>
+                                                          {
+                                                              ParamValuePair codecPair;
+                                                              return c.Capabilities.TryGetValue(ParameterType.VideoCodecType, out codecPair) &&
+                                                                     "mpeg4".Equals(codecPair.Value);
+                                                          });
 
                 // Configure the H.264, MPEG4 and MJPEG streams.
                 for (int streamIndex = 0; streamIndex < nbOfStreams; ++streamIndex)
@@ -851,11 +864,9 @@ namespace DalraVan
                     if (responseMsg.IsOk() && !internalRespMsg.Contains(QuaretiaMsgParam.ErrorCode))
                     {
                         // Stream caps are sorted by codec name, so the list holds all "h264"
-                        // entries first, then "mjpeg", then "mpeg4". With nbOfStreams = 2, the
-                        // H.264 streams are at indexes 0-1, MJPEG at 2-3 and MPEG4 at 4-5, which
-                        // is why MPEG4 is offset by nbOfStreams * 2. This holds only when each
-                        // codec has exactly nbOfStreams entries.
-                        AddMpeg4Caps(streamCapsList[(nbOfStreams * 2) + streamIndex], internalRespMsg,
+                        // entries first, then "mjpeg", then "mpeg4". MPEG4 is therefore offset
+                        // by the index where the first "mpeg4" entry sits.
+                        AddMpeg4Caps(streamCapsList[mpeg4Start + streamIndex], internalRespMsg,
                                      fActive && codec.Equals("mpeg4"), encIndex, streamIndex);
                     }
                     else
@@ -884,8 +895,8 @@ namespace DalraVan
                     if (responseMsg.IsOk() && !internalRespMsg.Contains(QuaretiaMsgParam.ErrorCode))
                     {
                         // MJPEG sorts between "h264" and "mpeg4", so its block starts at
-                        // nbOfStreams. For example, with 2 streams, stream 1 is at index 3.
-                        AddMjpegCaps(streamCapsList[nbOfStreams + streamIndex], internalRespMsg,
+                        // the index of the first "mjpeg" entry.
+                        AddMjpegCaps(streamCapsList[mjpegStart + streamIndex], internalRespMsg,
                                      fActive && codec.Equals("mjpeg"), encIndex, streamIndex);
                     }
                     else
