@@ -194,6 +194,8 @@ namespace SunapiUnitDriver
             {
                 m_listening = false;
                 DebugTrace.Error(DiscoveryName, Guid.Empty, "Error while starting Sunapi discovery : ", e.Message);
+                // Still end the discovery so DiscoveryCompleted is raised.
+                m_discoveryCompletedTimer.Start();
             }
         }
 
