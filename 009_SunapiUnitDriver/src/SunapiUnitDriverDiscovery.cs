@@ -82,7 +82,13 @@ namespace SunapiUnitDriver
                         break;
 
                     case DiscoveryCommandType.RebootUnit:
+                        var statusBeforeReboot = responseMsg.ResponseParams.StatusCode;
                         yield return new SafeIterativeTask(() => RebootUnit(command, responseMsg));
+                        // Keep any status recorded by the request
+                        if (responseMsg.ResponseParams.StatusCode != statusBeforeReboot)
+                        {
+                            yield break;
+                        }
                         break;
                 }
                 // Everything went fine
