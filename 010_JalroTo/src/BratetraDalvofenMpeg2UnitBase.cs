@@ -344,7 +344,7 @@ namespace JalroTo
                 var client = udpState.Client;
                 var endPoint = udpState.EndPoint;
 
-                // The closed flag is checked before EndReceive so a socket that StopStream is
+                // The closed flag is checked before EndReceive so a socket that StopStreams is
                 // tearing down is not read again or re-armed.
                 if(client?.Client == null || udpState.Closed.Value)
                 {
@@ -386,6 +386,7 @@ namespace JalroTo
         {
             if(m_isDisposed || m_closed.Value || (m_videoDepacketizers == null))
             {
+                if(!m_isDisposed) Arbiter.Activate(m_dispatcherQueue, Arbiter.Receive(false, m_ccrPort, Depacketize));
                 return;
             }
 
@@ -395,6 +396,7 @@ namespace JalroTo
             var depackedBufferLength = packet.Buffer.Length - PACKET_HEADER_SIZE;
             if(depackedBufferLength < 0)
             {
+                Arbiter.Activate(m_dispatcherQueue, Arbiter.Receive(false, m_ccrPort, Depacketize));
                 return;
             }
 
@@ -544,7 +546,7 @@ namespace JalroTo
             var udpState = new UdpState { CameraId = cameraId, EndPoint = endPoint, Client = client, Pinged = m_pinged, Closed = m_closed, CcrPort = m_ccrPort};
 
             // This flag is shared by every stream and by Depacketize. Clearing it re-enables
-            // handling for all of them, and StopStream sets it for all of them.
+            // handling for all of them, and StopStreams sets it for all of them.
             m_closed.Value = false;
             // Address reuse lets this socket bind a port that another socket may already hold,
             // such as another receiver on the same multicast port.
@@ -562,6 +564,7 @@ namespace JalroTo
 
         private void StopStreams()
         {
+            m_closed.Value = true;
             foreach(var vTInfo in m_videoTransmitterInfos)
             {
                 StopStream(vTInfo.CameraId);
@@ -583,7 +586,6 @@ namespace JalroTo
                 udpClient.DropMulticastGroup(m_videoTransmitterInfos[cameraId].VtAddr);
             }
 
-            m_closed.Value = true;
             udpClient.Close();
             m_videoTransmitterInfos[cameraId].RxUdpClient = null;
         }
