@@ -146,9 +146,11 @@ namespace JalroTo
                 }
 
                 // No MAC reply leaves an empty GUID; connect then ends without processing and
-                // without setting an error.
+                // reports an error.
                 if (generatedGuid.Equals(Guid.Empty))
                 {
+                    DebugTrace.Warning(UnitDriverName, System.Guid.Empty, "No MAC address received for " + connectParams.ModelName);
+                    responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.UnitConnectionFailure, "Error no MAC address received");
                     yield break;
                 }
 
