@@ -142,7 +142,7 @@ namespace SeldeTix
             paramContainer.TryGetValueList(UnitDriverCommon.ParameterType.MotionDetectionRoiPosition,out values);
             // Nothing is written unless all four coordinates are present. A list with more than
             // four entries uses only the first four.
-            if (values.Count < 4)
+            if (values == null || values.Count < 4)
             {
                 return;
             }
