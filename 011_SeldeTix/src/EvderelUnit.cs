@@ -699,7 +699,7 @@ namespace SeldeTix
 
             if (!responseMsg.IsOk())
             {
-                responseMsg.SetErrorInfo(StatusCode.OK, "EvderelUnit::DoSendCommand_Ptz: Could not Send Ptz command to unit: " +
+                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "EvderelUnit::DoSendCommand_Ptz: Could not Send Ptz command to unit: " +
                     sendCommandParams.CommandType.ToString());
             }
         }
