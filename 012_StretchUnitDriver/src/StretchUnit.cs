@@ -241,6 +241,10 @@ namespace StretchUnitDriver
         {
             // Handlers are attached here rather than in the constructor, so no events are relayed
             // before caps and entity GUIDs exist. Dispose detaches the same four handlers.
+            m_stretchSDK.InputPinEventReceived -= ProcessInputPinEvent;
+            m_stretchSDK.VideoSignalChangeEventReceived -= ProcessVideoSignalChangeEvent;
+            m_stretchSDK.MotionDetectionEventReceived -= ProcessMotionDetectionEvent;
+            m_stretchSDK.ReadUartDataEventReceived -= ProcessSerialDataEvent;
             m_stretchSDK.InputPinEventReceived += ProcessInputPinEvent;
             m_stretchSDK.VideoSignalChangeEventReceived += ProcessVideoSignalChangeEvent;
             m_stretchSDK.MotionDetectionEventReceived += ProcessMotionDetectionEvent;
@@ -541,9 +545,9 @@ namespace StretchUnitDriver
         #region SetConfig_AudioEncoder
         protected IEnumerator<ITask> SetConfig_AudioEncoder(ResponseMsg responseMsg, SetConfigParams setConfigParams, EntityCaps streamCaps)
         {
-            // The channel comes from the parent caps, which unlike StartStream addresses this
-            // entity through its parent. The success result is captured but produces no error.
-            var channelId = streamCaps.ParentCaps.NumberZeroBased;
+            // The channel comes from the encoder's own index, as in StartStream. The success
+            // result is captured but produces no error.
+            var channelId = streamCaps.NumberZeroBased;
 
             bool success = false;
             yield return new SafeIterativeTask(() => AsyncAction.Execute(responseMsg, () =>
@@ -675,7 +679,7 @@ namespace StretchUnitDriver
                 if (serialPortGuid != Guid.Empty)
                 {
                     OnEvent evnt = new OnEvent(EventType.GenericData, serialPortGuid);
-                    evnt.Params.Add(new ParamValuePair(ParameterType.Data, data.ToString()));
+                    evnt.Params.Add(new ParamValuePair(ParameterType.Data, string.Concat(data.Take(dataCount).Select(b => b.ToString("X2")))));
                     m_driverCallbacks.SendBackEvent(Caps.Guid, evnt);
                 }
             }
