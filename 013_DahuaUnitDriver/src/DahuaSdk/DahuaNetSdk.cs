@@ -1004,10 +1004,10 @@ namespace DahuaUnitDriver.DahuaSdk
             {
                 int error = 0;
                 int restart = 0;
-                // The length is counted in UTF-16 characters while the string is marshalled as
-                // ANSI, so they agree only for single-byte text. restart reports whether the
+                // The length is counted in bytes of the ANSI code page, the same encoding the
+                // string is marshalled with. restart reports whether the
                 // device wants a reboot, but it is discarded.
-                result = CLIENT_SetNewDevConfig(lLoginID, sCommand, lChannel, outBuffer, (uint)outBuffer.Length, ref error, ref restart, 3000);
+                result = CLIENT_SetNewDevConfig(lLoginID, sCommand, lChannel, outBuffer, (uint)Encoding.Default.GetByteCount(outBuffer), ref error, ref restart, 3000);
                 if (!result)
                     TraceLastError("SetNewDevConfig failed.");
             }
