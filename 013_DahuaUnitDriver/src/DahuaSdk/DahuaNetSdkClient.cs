@@ -522,7 +522,7 @@ namespace DahuaUnitDriver.DahuaSdk
             NET_TIME devTime = new NET_TIME();
             if(CLIENT_QueryDeviceTime(m_loginId, ref devTime, 2000))
             {
-                time = ConvertDateTime(devTime);
+                time = ConvertDateTime(devTime) + TimeZone;
             }
             TimeSpan diff = time - DateTime.UtcNow;
             TimeZone = new TimeSpan(diff.Hours, diff.Minutes, diff.Seconds);
