@@ -1138,7 +1138,7 @@ namespace DahuaUnitDriver
                 var forwarder = new Forwarder(m_connectParams.ArchiverIPv4, int.Parse(portPair.Value), ConnectionType.Tcp, null);
 
                 // The forwarder is registered before connecting; if the connect fails the entry
-                // stays and later starts for this guid stop at the "already started" check.
+                // is removed so a later start for this guid is not refused.
                 m_forwarders.TryAdd(sendCommandParams.EntityGuid, forwarder);
                 if (!forwarder.IsConnected())
                 {
@@ -1146,6 +1146,8 @@ namespace DahuaUnitDriver
                     if (!connected)
                     {
                         DebugTrace.Error("Dahua Driver", UnitGuid, "Could not connect to the forwarder.");
+                        CloseAndRemoveForwarder(sendCommandParams.EntityGuid);
+                        responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "Could not connect to the forwarder.");
                         yield break;
                     }
                 }
@@ -1189,6 +1191,10 @@ namespace DahuaUnitDriver
                         // The audio encoder maps to the same handle as its video stream, which the
                         // stop path uses to know whether the stream is still in use.
                         m_audioPlayHandles.Add(entityCaps.Guid, playHandle);
+                    }
+                    else
+                    {
+                        CloseAndRemoveForwarder(entityCaps.Guid);
                     }
                 }
             }
