@@ -90,6 +90,11 @@ namespace DahuaUnitDriver
                     // Without a network config no unit Guid can be made, so the session opened by
                     // Login is closed again.
                     yield return new SafeIterativeTask(() => { return AsyncAction.Execute(responseMsg, sdkClient.Logout); });
+
+                    if (responseMsg.IsOk())
+                    {
+                        responseMsg.SetErrorInfo(StatusCode.UnknownError, "Couldn't retrieve the network config of the device.");
+                    }
                 }
             }
             else
