@@ -217,6 +217,8 @@ namespace DahuaUnitDriver
                     }
                 }
 
+                m_paused = false;
+
                 yield return new SafeIterativeTask(() => AsyncAction.Execute(responseMsg,
                                                                              () =>
                                                                                  DahuaUnit.SdkClient.ResumePlayback(
