@@ -522,22 +522,18 @@ namespace OnvifProfileSUnitDriver
 
                 #region Gop
 
-                // Each codec block runs separately, so an H264 stream ends with Gop set but
-                // GopEnabled false from the MPEG4 else branch. This order decides the final flags.
+                // Each codec block sets its own Gop length; Gop is disabled only when there is
+                // neither an H264 nor an MPEG4 section.
                 if (profile.VideoEncoderConfiguration.H264 != null)
                 {
                     parameters.UpdateOrAdd(ParameterType.Gop, profile.VideoEncoderConfiguration.H264.GovLength);
-                }
-                else
-                {
-                    parameters.UpdateOrAdd(ParameterType.GopEnabled, false);
                 }
 
                 if (profile.VideoEncoderConfiguration.MPEG4 != null)
                 {
                     parameters.UpdateOrAdd(ParameterType.Gop, profile.VideoEncoderConfiguration.MPEG4.GovLength);
                 }
-                else
+                else if (profile.VideoEncoderConfiguration.H264 == null)
                 {
                     parameters.UpdateOrAdd(ParameterType.GopEnabled, false);
                 }
