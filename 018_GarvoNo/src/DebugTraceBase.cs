@@ -24,8 +24,8 @@ namespace GarvoNo
         }
 
         /// <summary>
-        /// Relays a child's message. The text goes through string.Format again with no arguments,
-        /// so braces in it are read as format items.
+        /// Relays a child's message. The text is passed to string.Format as a single argument,
+        /// so braces in it are kept as they are.
         /// </summary>
         protected void onDebugInfoFromMember(string message)
         {
@@ -34,7 +34,7 @@ namespace GarvoNo
 
             try
             {
-                FireOnDebugInfo(message);
+                FireOnDebugInfo("{0}", message);
             }
             catch (Exception e)
             {
@@ -52,7 +52,7 @@ namespace GarvoNo
 
             try
             {
-                FireOnDebugWarning(message);
+                FireOnDebugWarning("{0}", message);
             }
             catch (Exception e)
             {
@@ -68,7 +68,7 @@ namespace GarvoNo
 
             try
             {
-                FireOnDebugError(message);
+                FireOnDebugError("{0}", message);
             }
             catch (Exception e)
             {
