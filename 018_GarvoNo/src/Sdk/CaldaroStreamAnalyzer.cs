@@ -68,6 +68,7 @@ namespace GarvoNo.Sdk
             // Start clears the time range; Stop only resets the position and keeps the range
             // readable.
             m_headerIndex = 0;
+            m_tempHeader = null;
             m_firstFrame = null;
             m_lastFrame = null;
         }
@@ -75,6 +76,7 @@ namespace GarvoNo.Sdk
         public void Stop()
         {
             m_headerIndex = 0;
+            m_tempHeader = null;
         }
 
         /// <summary>
@@ -116,6 +118,12 @@ namespace GarvoNo.Sdk
                 // A split header has been rebuilt and consumed, so the next buffer starts normal
                 // parsing again.
                 m_tempHeader = null;
+            }
+
+            // The next header lies in a later buffer; carry its offset over.
+            if (index >= bytesRead)
+            {
+                return index - bytesRead;
             }
 
             // Verify if detected header is not split by buffer.
@@ -161,9 +169,9 @@ namespace GarvoNo.Sdk
             }
 
             // A frame running past the buffer end gives its offset into the next buffer; for
-            // example, with 1000 bytes read and the next header at 1300, it returns 300, and this
-            // is only correct if the next buffer is also 1000 bytes long.
-            nextHeaderBuffIdx %= bytesRead;
+            // example, with 1000 bytes read and the next header at 1300, it returns 300; an offset
+            // still past the next buffer is carried on by the next call.
+            nextHeaderBuffIdx -= bytesRead;
 
             return nextHeaderBuffIdx;
         }
