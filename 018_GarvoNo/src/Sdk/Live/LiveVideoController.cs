@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Net;
 using Microsoft.Ccr.Core;
@@ -57,11 +58,18 @@ namespace GarvoNo.Sdk.Live
             BITMAPINFOHEADER res = new BITMAPINFOHEADER(); 
             if (responseMsg.IsOk())
             {
-                m_getParamResponse = new GetParamResponse(getParamsResults);
-                var bmpInfo = m_getParamResponse.BitmapHeaderInfo;
-                if (bmpInfo != null)
+                try
                 {
-                    res = GetBitmapInfoHeader(bmpInfo);
+                    m_getParamResponse = new GetParamResponse(getParamsResults);
+                    var bmpInfo = m_getParamResponse.BitmapHeaderInfo;
+                    if (bmpInfo != null)
+                    {
+                        res = GetBitmapInfoHeader(bmpInfo);
+                    }
+                }
+                catch (Exception)
+                {
+                    res = new BITMAPINFOHEADER();
                 }
             }
 
