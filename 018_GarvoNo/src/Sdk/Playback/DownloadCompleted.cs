@@ -9,11 +9,13 @@ namespace GarvoNo.Sdk.Playback {
         public DownloadedFile File { get; private set; }
         public int SequenceId { get; private set; }
         public int DownloadId { get; private set; }
+        public bool Succeeded { get; private set; }
 
-        public DownloadCompleted(DownloadedFile file, int sequenceId, int downloadId) {
+        public DownloadCompleted(DownloadedFile file, int sequenceId, int downloadId, bool succeeded) {
             File = file;
             SequenceId = sequenceId;
             DownloadId = downloadId;
+            Succeeded = succeeded;
         }
     }
 }

@@ -134,6 +134,7 @@ namespace GarvoNo.Sdk.Playback
 			{
 				var localFile = string.Empty;
 				DownloadedFile downloadedFile;
+				var succeeded = false;
 
 				try
 				{
@@ -153,6 +154,7 @@ namespace GarvoNo.Sdk.Playback
 					CcrHelpers.CcrSyncTask(m_dispatcherQueue, new SafeIterativeTask( () => m_storageController.RemoteCopy(InputName, m_startTime, m_endTime, Fps, Port, s => downloadResponse = s, responseMsg) ));
 
 					Response.Validate(downloadResponse, "Could not seek sequence at the specified time.");
+					succeeded = true;
 				}
 				catch (Exception ex)
 				{
@@ -176,7 +178,7 @@ namespace GarvoNo.Sdk.Playback
 
 				var downloadedHandler = DownloadCompleted;
 				if (downloadedHandler != null)
-					downloadedHandler(this, new DownloadCompleted(downloadedFile, m_sequenceId, m_downloadId));
+					downloadedHandler(this, new DownloadCompleted(downloadedFile, m_sequenceId, m_downloadId, succeeded));
 			}
 			catch (Exception ex)
 			{
