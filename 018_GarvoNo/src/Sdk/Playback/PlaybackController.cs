@@ -178,9 +178,15 @@ namespace GarvoNo.Sdk.Playback
                     {
                         lock (m_downloadManagers)
                         {
+                            // A failed download is left out like a lost one; the downloads below
+                            // still go on.
+                            if (!downloadCompleted.Succeeded)
+                            {
+                                FireOnDebugInfo("Playback {2} download failed (input {0} fps {1})", InputName, Fps, m_id);
+                            }
                             // A download started before the latest seek belongs to an old sequence
                             // and is dropped.
-                            if (downloadCompleted.SequenceId == m_sequenceId)
+                            else if (downloadCompleted.SequenceId == m_sequenceId)
                             {
                                 try
                                 {
@@ -189,7 +195,7 @@ namespace GarvoNo.Sdk.Playback
                                     // With the buffer full, the lowest buffered id is used next,
                                     // skipping ids that have not arrived, so playback does not
                                     // stall on a lost download.
-                                    if (m_outoforderFile.Count > NbMinPendingFile - 1)
+                                    if (m_outoforderFile.Count > NbMinPendingFile - 1 && downloadCompleted.DownloadId >= m_waitingDownloadId)
                                     {
                                         m_outoforderFile.Add(downloadCompleted.DownloadId, downloadCompleted);
 
@@ -232,7 +238,7 @@ namespace GarvoNo.Sdk.Playback
                                             m_outoforderFile.RemoveAt(0);
                                         }
                                     }
-                                    else
+                                    else if (downloadCompleted.DownloadId > m_waitingDownloadId)
                                     {
                                         m_outoforderFile.Add(downloadCompleted.DownloadId, downloadCompleted);
                                     }
@@ -240,6 +246,10 @@ namespace GarvoNo.Sdk.Playback
                                 catch (Exception e)
                                 {
                                     FireOnDebugError("Playback {1} Error while downloading.  Details: {0}", e.ToString(), m_id);
+                                    if (m_needFileOpen)
+                                    {
+                                        m_seekInProgress.Set();
+                                    }
                                 }
                             }
                             else
