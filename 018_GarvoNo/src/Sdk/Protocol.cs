@@ -48,8 +48,8 @@ namespace GarvoNo.Sdk
         }
 
         /// <summary>
-        /// Unlike GetRemoteCopyCommand, the dates are formatted with DateTime's default text form
-        /// instead of Converter.DateTimeToLong, and the backup port is fixed.
+        /// Like GetRemoteCopyCommand, the dates are converted with Converter.DateTimeToLong, but
+        /// the backup port is fixed.
         /// </summary>
         public static byte[] GetBackup(string source, int fps, DateTime startTime, DateTime endTime)
         {
@@ -58,7 +58,7 @@ namespace GarvoNo.Sdk
             var response = string.Format(
                 "rpc_remoteCopy(ProtocolVersion=\"VW_RCPY30\", WithAuthentication=true, BackupPort=57081, TsBackupEndDate={2}, TsBackupStartDate={3}, Fps={0}, SourceName=\"{1}\")\r\n",
                 fps,
-                source, endTime, startTime);
+                source, Converter.DateTimeToLong(endTime), Converter.DateTimeToLong(startTime));
             return Encoding.ASCII.GetBytes(response);
         }
 
