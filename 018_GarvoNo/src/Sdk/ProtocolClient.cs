@@ -28,6 +28,7 @@ namespace GarvoNo.Sdk
 		private DispatcherQueue m_dispatcherQueue;
 		private bool m_disconnect;
 		private readonly bool m_disconnectOnInactivity;
+		private System.TimeSpan m_receiveTimeout;
 		#endregion
 
 		#region Properties
@@ -115,6 +116,21 @@ namespace GarvoNo.Sdk
 				m_disconnect = true;
 		}
 
+		private Choice ReadWithTimeout(PortSet<int, System.Exception> read, Handler<int> onRead, Handler<System.Exception> onFailed)
+		{
+			var timeoutPort = new Port<System.DateTime>();
+			m_dispatcherQueue.EnqueueTimer(m_receiveTimeout, timeoutPort);
+			return Arbiter.Choice(
+				Arbiter.Receive(false, (Port<int>)read, onRead),
+				Arbiter.Receive(false, (Port<System.Exception>)read, onFailed),
+				Arbiter.Receive(false, timeoutPort, time =>
+				{
+					// Closing the client ends the pending read.
+					m_tcpClient.Close();
+					onFailed(new System.TimeoutException("Receive timed out."));
+				}));
+		}
+
 		#endregion
 
 		#region Public Methods
@@ -140,6 +156,7 @@ namespace GarvoNo.Sdk
 			m_tcpClient					= new TcpClient();
 			// The timeout applies to synchronous receives; 120 seconds gives 120000 ms.
 			m_tcpClient.ReceiveTimeout	= System.Convert.ToInt32(System.TimeSpan.FromSeconds(timeoutInSeconds).TotalMilliseconds);
+			m_receiveTimeout			= System.TimeSpan.FromSeconds(timeoutInSeconds);
 
 			Port<EmptyValue> connectedPort = null;
 			var failedPort = new Port<System.Exception>();
@@ -192,7 +209,7 @@ namespace GarvoNo.Sdk
 			var bytesRead	= 0;
 
 			var read = ApmToCcrAdapters.Read(stream, m_receptionBuffer, 0, m_receptionBuffer.Length);
-			yield return Arbiter.Choice(read,
+			yield return ReadWithTimeout(read,
 				numberOfBytes => bytesRead = numberOfBytes,
 				exception =>
 				{
@@ -225,7 +242,7 @@ namespace GarvoNo.Sdk
 				{
 					var continuationReceptionBuffer = new byte[ReceptionBufferSize];
 					read = ApmToCcrAdapters.Read(stream, continuationReceptionBuffer, 0, continuationReceptionBuffer.Length);
-					yield return Arbiter.Choice(read,
+					yield return ReadWithTimeout(read,
 						numberOfBytes => bytesRead = numberOfBytes,
 						exception =>
 						{
