@@ -187,9 +187,9 @@ namespace GarvoNo.Sdk.Ptz {
                 if (ptzParams.TryGetValue(Types.ZOOM_SPEED, out speedParam)) {
                     speedParam.TryGetIntValue(ref m_zoomSpeed);
                 }
-                // The sign is flipped on whatever value is stored. If zoom_speed is missing on a
-                // "wide" request, a stored -30 becomes 30, so the direction depends on the earlier
-                // state.
+                // The sign is set from the direction alone. If zoom_speed is missing, the magnitude
+                // of the stored value is used.
+                m_zoomSpeed = Math.Abs(m_zoomSpeed);
                 if (param.Value == "wide") {
                     m_zoomSpeed = -m_zoomSpeed;
                 }
