@@ -22,9 +22,10 @@ namespace GarvoNo.Sdk
         public Response(string connectionResult)
         {
             RawValue = connectionResult;
-            // A reply with no space gives -1 here and Substring then throws, so every reply must
-            // contain a space after the status.
+            // A reply with no space is taken whole as the status, with no payload.
             m_baseIndex = connectionResult.IndexOf(' ');
+            if (m_baseIndex < 0)
+                m_baseIndex = connectionResult.Length;
             // Status comparison ignores case and surrounding whitespace.
             string status = connectionResult.Substring(0, m_baseIndex).Trim().ToUpper();
             if (status != "OK")
