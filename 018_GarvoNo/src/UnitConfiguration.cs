@@ -116,6 +116,10 @@ namespace GarvoNo
 				m_dispatcherQueue = dispatcherQueue;
 			}
 
+			public VideoPort()
+			{
+			}
+
 			public override string ToString()
 			{
 				// Unnamed ports fall back to their slot and port numbers.
