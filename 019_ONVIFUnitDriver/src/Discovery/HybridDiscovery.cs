@@ -30,11 +30,11 @@ namespace ONVIFUnitDriver.Discovery
                         break;
                     default:
                         yield return new SafeIterativeTask(() => base.SendDiscoveryCommand(unitGuid, command, responseMsg));
-                        break;
+                        yield break;
                 }
 
-                // Set after every handled command, so it replaces any status the base handler
-                // wrote.
+                // Set after commands handled here; forwarded commands keep the status the base
+                // handler wrote.
                 responseMsg.ResponseParams.StatusCode = StatusCode.OK;
             }
         }
