@@ -1389,9 +1389,9 @@ namespace ONVIFUnitDriver.Events
                 {
                     var videoAnalyticsEventInfo = new OnvifInternalVideoAnalyticsEventInfo();
 
-                    // The action parser is dereferenced without a null check; any exception here
+                    // The action parser is optional; any exception here
                     // turns the whole result into an empty event.
-                    var actionText = m_actionParser.GetValue(message);
+                    var actionText = m_actionParser?.GetValue(message);
                     if (!String.IsNullOrEmpty(actionText))
                     {
                         // Case-insensitive match; unlisted actions leave Type at its default.
