@@ -354,6 +354,7 @@ namespace ONVIFUnitDriver.Events
 
                         var response = new ResponseMsg();
                         yield return new SafeIterativeTask(() => RemoveSubscription(response));
+                        response.ResetToOkStatus();
                         // Both calls share one ResponseMsg. If AddSubscription fails,
                         // m_subscriptionReference stays null and the loop exits.
                         yield return new SafeIterativeTask(() => AddSubscription(response));
