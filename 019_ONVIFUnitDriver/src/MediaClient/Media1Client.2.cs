@@ -148,6 +148,9 @@ namespace ONVIFUnitDriver.MediaClient
                             profileCreated = true;
                         }
                     }
+
+                    // Metadata is optional: a failure for this source must not affect the next ones.
+                    responseMsg.ResetToOkStatus();
                 }
 
                 // if we were successful in getting/creating a matching profile, add metadata configuration to it
