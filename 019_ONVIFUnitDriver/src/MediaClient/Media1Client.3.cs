@@ -535,9 +535,9 @@ namespace ONVIFUnitDriver.MediaClient
                 }
 
                 // The medaia service might not report AAC option, we should not update the caps then.
-                aacSupported = aacSupported && generalAecOption != null;
+                bool aacOptionSupported = aacSupported && generalAecOption != null;
 
-                if (aacSupported)
+                if (aacOptionSupported)
                 {
                     // Build sample rate list
                     string sampleRateListCaps =
