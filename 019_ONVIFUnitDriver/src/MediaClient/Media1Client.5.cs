@@ -170,6 +170,7 @@ namespace ONVIFUnitDriver.MediaClient
                     if (!responseMsg.IsOk() || encodersCaps == null || encodersCaps.Count == 0)
                     {
                         responseMsg.ResetToOkStatus();
+                        encodersCaps.Clear();
                         DebugTrace.Warning("ONVIF", m_unitGuid, "Media1Client::GetVideoStreamSpecificCaps: No encoder caps were created for new profiles. Will try again with existing profiles.");
                     }
                 }
@@ -216,7 +217,7 @@ namespace ONVIFUnitDriver.MediaClient
 
             // Indexed directly rather than with TryGetValue, so this key must be present in
             // InternalCapabilities.
-            ParamValuePair paramDeleteUnusedProfiles = m_capsBuilder.Configuration.InternalCapabilities[ParameterType.DeleteUnusedProfilesAfterGetVideoStreamSpecificCaps];
+            ParamValuePair paramDeleteUnusedProfiles = m_capsBuilder.Configuration == null ? null : m_capsBuilder.Configuration.InternalCapabilities[ParameterType.DeleteUnusedProfilesAfterGetVideoStreamSpecificCaps];
             bool deleteUnusedProfiles = false;
             // Deletion happens only when the parameter exists, parses as a boolean and is true.
             if (paramDeleteUnusedProfiles != null && paramDeleteUnusedProfiles.TryGetBoolValue(ref deleteUnusedProfiles) && deleteUnusedProfiles)
