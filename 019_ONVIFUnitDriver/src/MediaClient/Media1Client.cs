@@ -766,7 +766,7 @@ namespace ONVIFUnitDriver.MediaClient
 
                     chosenPtzConfToken.Reference = chosenToken;
                 }
-                else
+                else if (channelProfile != null && channelProfile.PTZConfiguration != null)
                 {
                     // using the association of ptz conf and the profile as in the meta data
                     chosenToken = channelProfile.PTZConfiguration.token;
