@@ -323,7 +323,7 @@ namespace ONVIFUnitDriver.MediaClient
                 AudioEncoder2Configuration aec = null;
                 // Cached configurations are used first; the device is queried only for a token
                 // this session has not initialized.
-                if (!m_initializedAudioEncoders.TryGetValue(aecToken, out aec))
+                if (!m_initializedAudioEncoders.TryGetValue(aecToken, out aec) || aec == null)
                 {
                     yield return
                         this.m_mediaClient.GetAudioEncoderConfigurationsCcr(
@@ -343,13 +343,22 @@ namespace ONVIFUnitDriver.MediaClient
                     // settings differ from the current ones.
                     if (BuildAudioEncoderConfiguration(currentEntityCaps, setConfigParams, ref aec))
                     {
-                        // The cache is updated before the device commit, so it holds the requested
-                        // values even if that commit fails.
-                        m_initializedAudioEncoders[aecToken] = aec;
                         onSetConfigParams.StreamNeedsToBeRestarted = true;
 
                         // commit changes on server
                         yield return new SafeIterativeTask(() => SetAudioEncoderConfigOrCap(aec, responseMsg));
+
+                        // The cache is updated only after the device accepted the commit, so it
+                        // keeps matching the device. A cached copy changed in place above is
+                        // emptied on failure, so the next call reads it from the device again.
+                        if (responseMsg.IsOk())
+                        {
+                            m_initializedAudioEncoders[aecToken] = aec;
+                        }
+                        else if (m_initializedAudioEncoders.ContainsKey(aecToken))
+                        {
+                            m_initializedAudioEncoders[aecToken] = null;
+                        }
                     }
 
                     // Expects the entity to carry a profile token; the indexer throws if it does
