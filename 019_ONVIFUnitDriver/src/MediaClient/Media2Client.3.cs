@@ -156,6 +156,7 @@ namespace ONVIFUnitDriver.MediaClient
                     // Metadata is attached further down.
                     if (metadataProfile == null)
                     {
+                        responseMsg.ResetToOkStatus();
                         CreateProfileResponse createResponse = null;
                         yield return m_mediaClient.CreateProfileCcr(new CreateProfile()
                         {
