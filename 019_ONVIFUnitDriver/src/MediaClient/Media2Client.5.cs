@@ -325,6 +325,7 @@ namespace ONVIFUnitDriver.MediaClient
                 {
                     if (!encoder.ChooseBestCompatibleEncoding(sortedVecTokens, indexedVecos, compatibleVecs, out string chosenVecToken, out string chosenEncoding))
                     {
+                        responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "couldn't choose a compatible encoding.");
                         yield break;
                     }
 
@@ -363,6 +364,7 @@ namespace ONVIFUnitDriver.MediaClient
                             else
                             {
                                 DebugTrace.Warning("ONVIF", m_unitGuid, string.Format("Media2Client::AddCompatibleVecToProfile: failed the update for VideoEncoderConfiguration {0}:{1}", chosenVecToken, mediaProfile.Name));
+                                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "couldn't update the video encoder configuration.");
                                 yield break;
                             }
                         }
@@ -384,6 +386,10 @@ namespace ONVIFUnitDriver.MediaClient
                 }
             }
             DebugTrace.Error("ONVIF", m_unitGuid, string.Format("Media2Client::AddCompatibleVecToProfile: no compatible VideoEncoderConfiguration found for the profile {0}", mediaProfile.token));
+            if (responseMsg.IsOk())
+            {
+                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "no compatible video encoder configuration found.");
+            }
         }
     }
 }
