@@ -93,11 +93,14 @@ namespace ONVIFUnitDriver.MediaClient
                     result => sourceConfigurations = result.ToList(),
                     exception => SoapFaultHelper.HandleServiceException(responseMsg, exception));
 
-            m_videoState.InitializeEncoders(sourceTokens, sourceConfigurations);
+            if (sourceTokens != null && sourceConfigurations != null)
+            {
+                m_videoState.InitializeEncoders(sourceTokens, sourceConfigurations);
+            }
 
             // Per-configuration adjustment only runs when the unit reports at least one available
             // source token; an empty set skips straight to reading the encoder limits.
-            if (sourceTokens.Count() > 0)
+            if (sourceTokens != null && sourceConfigurations != null && sourceTokens.Count() > 0)
             {
                 foreach (var sourceConfiguration in sourceConfigurations)
                 {
