@@ -103,6 +103,7 @@ namespace ONVIFUnitDriver.MediaClient
                     // cached configuration is left as it is.
                     if (didUpdate && updateTried)
                     {
+                        var setFailed = false;
                         yield return
                             m_mediaClient.SetVideoEncoderConfigurationCcr(
                                     new SetVideoEncoderConfiguration()
@@ -111,9 +112,13 @@ namespace ONVIFUnitDriver.MediaClient
                                     })
                                 .Choice(
                                     setVideoEncoderResult => { /* No result expected */ },
-                                    exception => SoapFaultHelper.HandleServiceException(responseMsg, exception));
+                                    exception =>
+                                    {
+                                        setFailed = true;
+                                        SoapFaultHelper.HandleServiceException(responseMsg, exception);
+                                    });
 
-                        if (!responseMsg.IsOk())
+                        if (setFailed)
                         {
                             // Rollback: the requested codec is replaced by the encoding still on
                             // the device, so the configuration saved below matches what the unit
