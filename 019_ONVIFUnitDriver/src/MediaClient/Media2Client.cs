@@ -297,7 +297,7 @@ namespace ONVIFUnitDriver.MediaClient
                     aProfile = aProfileRef.Reference;
 
                     // AddAudioDecoder receives a non-null list, so it can fill in the options.
-                    adco = adco ?? new List<AudioEncoder2ConfigurationOptions>();
+                    adco = new List<AudioEncoder2ConfigurationOptions>();
                     if (aProfile?.Configurations != null && aProfile.Configurations.AudioDecoder == null)
                     {
                         yield return new SafeIterativeTask(
