@@ -19,7 +19,7 @@ namespace ONVIFUnitDriver.MediaClient.Media2Helpers
         {
             get
             {
-                return Stream.Any();
+                return Stream.Values.Any(item => item != null);
             }
         }
 
@@ -31,8 +31,8 @@ namespace ONVIFUnitDriver.MediaClient.Media2Helpers
             if (encoder != null)
             {
                 // A stream template is used only if it has an entity type. When no stream matches
-                // a codec, that codec's key is still added with a null value, so Any is true as
-                // soon as the encoder is not null.
+                // a codec, that codec's key is still added with a null value, so Any is true only
+                // when at least one codec has a stream template.
                 Stream["h264"] = encoder.SubEntitiesCapsConfiguration.FirstOrDefault(item => item != null && item.Capabilities.Contains(ParameterType.EntityType) && item.Capabilities.GetPairOfType(ParameterType.VideoEncodingSupported).Value.ToLower() == "h264");
                 Stream["hevc"] = encoder.SubEntitiesCapsConfiguration.FirstOrDefault(item => item != null && item.Capabilities.Contains(ParameterType.EntityType) && item.Capabilities.GetPairOfType(ParameterType.VideoEncodingSupported).Value.ToLower() == "hevc");
                 Stream["mpeg4"] = encoder.SubEntitiesCapsConfiguration.FirstOrDefault(item => item != null && item.Capabilities.Contains(ParameterType.EntityType) && item.Capabilities.GetPairOfType(ParameterType.VideoEncodingSupported).Value.ToLower() == "mpeg4");
