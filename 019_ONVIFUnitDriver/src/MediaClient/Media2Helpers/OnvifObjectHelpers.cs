@@ -240,9 +240,9 @@ namespace ONVIFUnitDriver.MediaClient.Media2Helpers
 
             if (streamOptions.Where(so => so.FrameRatesSupported != null).Any())
             {
-                // Null frame rate arrays reach the array Merge, where Union throws on them. This
-                // is safe only when every option has a list.
-                result.FrameRatesSupported = Merge(streamOptions.Select(so => so.FrameRatesSupported));
+                // Options without a frame rate list are skipped, and the lists of the rest are
+                // merged.
+                result.FrameRatesSupported = Merge(streamOptions.Where(so => so.FrameRatesSupported != null).Select(so => so.FrameRatesSupported));
             }
 
             var constantBitRateSupportedOptions = streamOptions.Where(so => so.ConstantBitRateSupportedSpecified);
