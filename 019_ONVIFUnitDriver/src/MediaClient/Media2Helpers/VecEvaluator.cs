@@ -83,6 +83,7 @@ namespace ONVIFUnitDriver.MediaClient.Media2Helpers
                 //Used to know how many different encoding is supported
                 Dictionary<Qualities, HashSet<VideoResolution2>> qualitySupported = new Dictionary<Qualities, HashSet<VideoResolution2>>();
                 Dictionary<Qualities, HashSet<float>> qualityFPSSupported = new Dictionary<Qualities, HashSet<float>>();
+                bool firstOptions = true;
 
                 //Compute quality
                 foreach (VideoEncoder2ConfigurationOptions vecos in vec.Value)
@@ -93,11 +94,12 @@ namespace ONVIFUnitDriver.MediaClient.Media2Helpers
                         // as a filter.
                         score[qual] = 1;
                         score[Qualities.HighResolution] = GetBestResolution(score[Qualities.HighResolution], vecos.ResolutionsAvailable, true);
-                        score[Qualities.LowResolution] = GetBestResolution(score[Qualities.LowResolution], vecos.ResolutionsAvailable, false);
+                        score[Qualities.LowResolution] = GetBestResolution(firstOptions ? int.MaxValue : score[Qualities.LowResolution], vecos.ResolutionsAvailable, false);
                         score[Qualities.HighFramerate] = GetBestFramerate(score[Qualities.HighFramerate], vecos.FrameRatesSupported, true);
-                        // Seeded with the HighFramerate score, so the minimum can never be below
-                        // the highest frame rate seen so far.
-                        score[Qualities.LowFramerate] = GetBestFramerate(score[Qualities.HighFramerate], vecos.FrameRatesSupported, false);
+                        // Low scores are seeded from their own previous value, starting at the
+                        // largest int for the first option set.
+                        score[Qualities.LowFramerate] = GetBestFramerate(firstOptions ? int.MaxValue : score[Qualities.LowFramerate], vecos.FrameRatesSupported, false);
+                        firstOptions = false;
 
                         //For multi codec compatibility, we stock the codec support HashSet
                         if (!qualitySupported.ContainsKey(qual))
@@ -149,8 +151,8 @@ namespace ONVIFUnitDriver.MediaClient.Media2Helpers
                         m_sortedScores[quality] = new Queue<Score>(m_scores.OrderByDescending(score => score[Qualities.Flexible]).Where(score => score[quality] > 0)); break;
                     case Qualities.LowResolution:
                     case Qualities.LowFramerate:
-                        // Low scores start at 0 and GetBestValue takes the minimum, so
-                        // LowResolution stays 0 and every score ties here.
+                        // Low scores hold the minimum value across all option sets, so
+                        // the smallest values come first here.
                         m_sortedScores[quality] = new Queue<Score>(m_scores.OrderBy(score => score[quality])); break;
                     default:
                         m_sortedScores[quality] = new Queue<Score>(m_scores.OrderByDescending(score => score[quality])); break;
