@@ -90,9 +90,9 @@ namespace ONVIFUnitDriver.MediaClient.Media2Helpers
             // Picks the merged resolution whose pixel count is nearest the desired one.
             Clip<Tuple<int, int>> clip = () =>
             {
-                // ToDictionary throws if two resolutions share a pixel count, e.g. 640x480 and
-                // 480x640.
-                var allRatios = OnvifObjectHelpers.Merge(m_options).ResolutionsAvailable.ToDictionary(r => (long)r.Width * r.Height, r => new Tuple<int, int>(r.Width, r.Height));
+                // Resolutions that share a pixel count, e.g. 640x480 and 480x640, keep the first
+                // one listed.
+                var allRatios = OnvifObjectHelpers.Merge(m_options).ResolutionsAvailable.GroupBy(r => (long)r.Width * r.Height).ToDictionary(g => g.Key, g => new Tuple<int, int>(g.First().Width, g.First().Height));
                 var keys = allRatios.Keys.ToList();
                 keys.Sort();
                 var value = (long)desired.Item1 * desired.Item2;
