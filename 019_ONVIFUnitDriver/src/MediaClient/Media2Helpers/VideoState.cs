@@ -79,6 +79,7 @@ namespace ONVIFUnitDriver.MediaClient.Media2Helpers
                     {
                         InitializeEncoder(configurations[i]);
                         sourceConfigToRemove.Add(configurations[i].SourceToken);
+                        videoSourceConfigurationNotUsed.Remove(configurations[i].SourceToken);
                     }
                     else
                         configToKeep.Add(configurations[i]);
