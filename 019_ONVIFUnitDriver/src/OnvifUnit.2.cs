@@ -243,6 +243,12 @@ namespace ONVIFUnitDriver
                     return;
                 });
 
+            if (!responseMsg.IsOk())
+            {
+                DebugTrace.Error("ONVIF", "SetConfig_NetworkInterfaces : Failed to query network interfaces");
+                yield break;
+            }
+
             // The interface must be known, have a hardware address and be enabled; otherwise there
             // is nothing valid to reconfigure.
             if (m_networkInterface == null || m_networkInterface.Info == null || m_networkInterface.Info.HwAddress == null || !m_networkInterface.Enabled)
