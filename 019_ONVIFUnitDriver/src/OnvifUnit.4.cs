@@ -371,8 +371,8 @@ namespace ONVIFUnitDriver
                 }
                 else
                 {
-                    // A new instance is added to m_ptz only when both preset and lens
-                    // initialization succeed. A failed one is dropped, and its error status stays
+                    // A new instance is added to m_ptz only when preset initialization
+                    // succeeds. A failed one is dropped, and its error status stays
                     // in responseMsg for the next iteration and the caller.
                     IOnvifPtz ptz = CreatePtzInstance(m_connectParams, mediaProfToken, m_eventManSettings);
                     yield return TaskForIterator(ptz.InitializePresets(responseMsg));
@@ -385,23 +385,20 @@ namespace ONVIFUnitDriver
 
                         yield return TaskForIterator(lensCtrl.Initialize(responseMsg));
 
-                        if (responseMsg.IsOk())
+                        // Lens control is attached only when the camera reports it can be
+                        // controlled. Otherwise the PTZ works without it.
+                        if (responseMsg.IsOk() && lensCtrl.CanControlLens())
                         {
-                            // Lens control is attached only when the camera reports it can be
-                            // controlled. Otherwise the PTZ works without it.
-                            if (lensCtrl.CanControlLens())
-                            {
-                                ptz.LensCtrl = lensCtrl;
-                            }
-
-                            // We don't always want to relay errors which occur in the lens control class. 
-                            // Indeed if do try to initialize a static lens to handle fish eyes, and the fish eye initialization sequence 
-                            // causes an internal error on the camera, we merely do not want the lens capabilities. We do not want to throw the 
-                            // entire intialization sequence off.
-                            responseMsg.ResetToOkStatus();
-
-                            m_ptz.Add(vsToken, ptz);
+                            ptz.LensCtrl = lensCtrl;
                         }
+
+                        // We don't always want to relay errors which occur in the lens control class. 
+                        // Indeed if do try to initialize a static lens to handle fish eyes, and the fish eye initialization sequence 
+                        // causes an internal error on the camera, we merely do not want the lens capabilities. We do not want to throw the 
+                        // entire intialization sequence off.
+                        responseMsg.ResetToOkStatus();
+
+                        m_ptz.Add(vsToken, ptz);
                     }
                 }
             }
