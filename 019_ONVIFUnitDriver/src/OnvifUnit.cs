@@ -189,13 +189,14 @@ namespace ONVIFUnitDriver
 
             // CreateMediaClient runs only after a successful device-capabilities parse that lists
             // a media service. If that step fails or lists none, m_mediaClient stays null and the
-            // switch below throws after this assert.
+            // media calls below are skipped after this assert.
             Trace.Assert(m_mediaClient != null, "m_mediaClient should not be null.");
 
             RetrievedMediaCapabilities mediaCapabilities = new RetrievedMediaCapabilities();
 
             // Both media versions make the same call. The switch exists only so an unknown API
             // version is reported by Trace.Fail, and then capabilities are simply not merged.
+            if (m_mediaClient != null)
             switch (m_mediaClient.ApiVersion)
             {
                 case MediaApiVersion.Media1:
@@ -223,7 +224,8 @@ namespace ONVIFUnitDriver
             
             // The video encoders come from the media profiles (a step of the GetCapabilitiesIterator
             // piece, which is left out of the build), before the steps that read them.
-            yield return new SafeIterativeTask(() => m_mediaClient.GetVideoStreamSpecificCaps(responseMsg));
+            if (m_mediaClient != null)
+                yield return new SafeIterativeTask(() => m_mediaClient.GetVideoStreamSpecificCaps(responseMsg));
 
             yield return new SafeIterativeTask(() => GetEventCaps(responseMsg));
             yield return new SafeIterativeTask(() => GetImagingCaps(responseMsg));
@@ -494,12 +496,12 @@ namespace ONVIFUnitDriver
                 // With more than one input pin and token-based input events, an event cannot be
                 // tied to a pin without the tokens from GetDigitalInputs, so all input pin
                 // entities are removed. With exactly one pin, events are attributed to that pin.
-                if (inputPinCapsConfiguration.NumberOfInstances > 1 && m_eventParser.SupportsInputPin && m_eventParser.InputEventsRequireToken)
+                if (inputPinCapsConfiguration.NumberOfInstances > 1 && m_eventParser != null && m_eventParser.SupportsInputPin && m_eventParser.InputEventsRequireToken)
                 {
                     DebugTrace.Error("ONVIF", m_unitGuid, "GetInputCaps: Cannot support input pins because tokens cannot be retrieved.");
                     m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.RemoveAll(item => item.Type == EntityType.InputPin); // Remove input pins.
                 }
-                else if (m_eventParser.SupportsInputPin && m_eventParser.InputEventsRequireToken)
+                else if (m_eventParser != null && m_eventParser.SupportsInputPin && m_eventParser.InputEventsRequireToken)
                 {
                     // Workaround: If the unit has only one input, we know that the event raised by the unit is that of the only entity.
                     // This should actually be supported by a unit providing tokens and dumping the sender ID, but at this moment, we are not receiving the sender ID.
