@@ -335,10 +335,11 @@ namespace ONVIFUnitDriver
                     .Choice(
                         resp =>
                         {
-                            // Before the comparisons, the requested HTTP port is overwritten with
-                            // the default port. As a result, the port block further down normally
-                            // finds a match and marks the parameter for deletion.
-                            setConfigParams.Params[ParameterType.HttpPortNumber] = m_defaultHttpPort.ToString();
+                            // Before the comparisons, a missing HTTP port is filled in with the
+                            // default port. As a result, the port block further down finds a
+                            // match and marks the parameter for deletion.
+                            if (!setConfigParams.Params.Contains(ParameterType.HttpPortNumber))
+                                setConfigParams.Params[ParameterType.HttpPortNumber] = m_defaultHttpPort.ToString();
 
                             var nwiReq = new SetNetworkInterfaces(m_deviceClient.Timeout)
                             {
@@ -529,12 +530,11 @@ namespace ONVIFUnitDriver
                             var gatewayAddress = setConfigParams.Params[ParameterType.AD_GatewayIP]?.Value;
                             if (!string.IsNullOrWhiteSpace(gatewayAddress)) 
                             {
-                                // The gateway is only sent when the defaults already hold a
-                                // non-blank first gateway that differs from the requested one. A
-                                // camera with no stored gateway never receives one from this path.
-                                if (!string.IsNullOrWhiteSpace(cameraDefaults.NetworkInterface?.IPv4Configuration
+                                // The gateway is only sent when the defaults hold no gateway or a
+                                // first gateway that differs from the requested one.
+                                if (string.IsNullOrWhiteSpace(cameraDefaults.NetworkInterface?.IPv4Configuration
                                                                    ?.ManualGateway?.FirstOrDefault())
-                                    && (cameraDefaults.NetworkInterface
+                                    || (cameraDefaults.NetworkInterface
                                             .IPv4Configuration.ManualGateway.FirstOrDefault() != gatewayAddress))
                                 {
                                     if (nwiReq.NetworkInterface == null)
@@ -595,10 +595,9 @@ namespace ONVIFUnitDriver
                                          new OnvifServices11.EnabledAndPortInt(m_deviceClient.Timeout);
 
 
-                                    // HTTP is enabled only when the camera reports it disabled and
-                                    // the requested port is not "0". In every other case it is
-                                    // sent as disabled.
-                                    if (!resp.Enabled && setConfigParams.Params.GetValue(ParameterType.HttpPortNumber) != "0")
+                                    // HTTP is enabled whenever the requested port is not "0". In
+                                    // that case only it is sent as disabled.
+                                    if (setConfigParams.Params.GetValue(ParameterType.HttpPortNumber) != "0")
                                     {
                                         enabledAndPort.Enabled = true;
                                     }
