@@ -346,11 +346,11 @@ namespace ONVIFUnitDriver.Ptz
                     // On a negative iris scale, "open" moves the value up toward zero; otherwise
                     // it moves it down. Any value that does not contain "open" is treated as close
                     // and moves the opposite way.
-                    position = position + (actualAperture < 0 ? m_irisStep : - m_irisStep);
+                    position = position + (m_imagingOptions.Exposure.Iris.Min < 0 ? m_irisStep : - m_irisStep);
                 }
                 else
                 {
-                    position = position + (actualAperture < 0 ? - m_irisStep : m_irisStep);
+                    position = position + (m_imagingOptions.Exposure.Iris.Min < 0 ? - m_irisStep : m_irisStep);
                 }
 
                 // Clamps to the range reported by GetOptions. Example: current -1.0, step 2.2,
