@@ -516,6 +516,7 @@ namespace ONVIFUnitDriver.Ptz
             if (workSpace != null
                 && !Single.IsInfinity(workSpace.XRange.Max) && !Single.IsInfinity(workSpace.XRange.Min)
                 && workSpace.XRange.Min < 0 && workSpace.XRange.Max > 0
+                && m_absoluteZoomPositionSpace != null
                 && m_absoluteZoomPositionSpace.URI == "http://www.onvif.org/ver10/tptz/ZoomSpaces/PositionSpaceMillimeter")
             {
                 // Configure positioning delegates
