@@ -299,7 +299,7 @@ namespace ONVIFUnitDriver.Ptz
         {
             // Presets are only fetched after Initialize succeeded and the node reports at least
             // one preset slot. Otherwise both collections stay empty.
-            if (this.m_ptzInitialized && this.m_ptzNode.MaximumNumberOfPresets > 0)
+            if (this.m_ptzInitialized && this.m_ptzNode != null && this.m_ptzNode.MaximumNumberOfPresets > 0)
             {
                 PTZPreset[] presets = null;
 
