@@ -216,6 +216,7 @@ namespace ONVIFUnitDriver.Ptz
                 DebugTrace.Info("ONVIF", responseMsg.UnitGuid, "GetPresetTours succeeded");
                 // Tours are supported only when the camera returns at least one.
                 // UpdatePresetTourState then picks up a tour already running on the camera.
+                if (m_presetTours == null) m_presetTours = new PresetTour[0];
                 IsPresetTourSupported = m_presetTours.Length != 0;
 
                 UpdatePresetTourState();
@@ -438,7 +439,7 @@ namespace ONVIFUnitDriver.Ptz
         {
             // Presets are read only after Initialize has loaded the node, and only when the node
             // allows at least one preset.
-            if (m_ptzInitialized && m_ptzNode.MaximumNumberOfPresets > 0)
+            if (m_ptzInitialized && m_ptzNode != null && m_ptzNode.MaximumNumberOfPresets > 0)
             {
                 PTZPreset[] presets = null;
                 yield return m_ptzClientCcr.GetPresetsCcr(new GetPresets { ProfileToken = m_profileToken }).Choice(
@@ -1047,6 +1048,8 @@ namespace ONVIFUnitDriver.Ptz
                         yield return m_ptzClientCcr.OperatePresetTourCcr(new OperatePresetTour { ProfileToken = m_profileToken, PresetTourToken = presetTourToken, Operation = PTZPresetTourOperation.Start }).Choice(
                             CcrServiceBase.EmptyHandler<OperatePresetTourResponse>,
                             exception => SoapFaultHelper.HandleServiceException(responseMsg, exception));
+
+                        m_runningPresetTour = patternNumber;
 
                         if (responseMsg.IsOk() == false)
                         {
