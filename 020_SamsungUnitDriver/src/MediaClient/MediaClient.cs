@@ -176,8 +176,9 @@ namespace SamsungUnitDriver.MediaClient
                     // is still tried.
                     if (!responseMsg.IsOk() || (videoEncoderConfigurationOptions == null)) continue;
 
-                    // This throws when the camera reports no H264 audio encoding options, because
-                    // Min and Max have no value for an empty sequence.
+                    // A configuration whose options report no H264 audio encoding entries is
+                    // skipped, because Min and Max have no value for an empty sequence.
+                    if (!videoEncoderConfigurationOptions.H264.AudioEncodingOptions.Any()) continue;
                     var lowRes = videoEncoderConfigurationOptions.H264.AudioEncodingOptions.Select(r => r.resolution.Height * r.resolution.Width).Min();
                     var highRes = videoEncoderConfigurationOptions.H264.AudioEncodingOptions.Select(r => r.resolution.Height * r.resolution.Width).Max();
                     var availableResolutions = videoEncoderConfigurationOptions.H264.ResolutionsAvailable.OrderByDescending(r => r.Height * r.Width).ToArray();
@@ -194,7 +195,7 @@ namespace SamsungUnitDriver.MediaClient
                     // Keeps the configuration whose current resolution is the smallest so far. The
                     // candidate's own current resolution is compared, not the selected resolution
                     // of the one before.
-                    if (vec == null || (vec.Resolution.Height * vec.Resolution.Width > selectedConfResult.Height * selectedConfResult.Width))
+                    if (vec == null || (vec.Resolution.Height * vec.Resolution.Width > v.Resolution.Height * v.Resolution.Width))
                     {
                         vec = v;
                         DebugTrace.Info(
