@@ -576,6 +576,9 @@ namespace SamsungUnitDriver.Ptz
             // parameters end up in one list for SetType2PtzLimits.
             yield return new SafeIterativeTask(() => m_pageRetriever.GetWebPage(requestMsg, responseMsg, internalResponseMsg));
 
+            if (!responseMsg.IsOk())
+                yield break;
+
             //Get Iris Capabilities
             var paramsIrisList = new SamsungValuePairList
             {
