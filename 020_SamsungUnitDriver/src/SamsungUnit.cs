@@ -629,7 +629,14 @@ namespace SamsungUnitDriver
 
             // m_samsungPtz is null if CreatePtzType reached its default case. GetPtzType only
             // produces the three known constants or an XML-supplied PtzControlType1 value, so an
-            // unexpected value in the XML would fail here.
+            // unexpected value in the XML leaves the unit without PTZ.
+            if (m_samsungPtz == null)
+            {
+                DebugTrace.Warning(MODULE, m_unitGuid, "SamsungUnit::GetPtzCaps: Unknown PTZ type " + ptzType.Reference + ", no PTZ created.");
+                responseMsg.ResetToOkStatus();
+                yield break;
+            }
+
             yield return new SafeIterativeTask(() => m_samsungPtz.GetPtzCaps(responseMsg));
 
             // PTZ capabilities are published only when the device reports PTZ and the model did
@@ -1158,7 +1165,8 @@ namespace SamsungUnitDriver
 
                         yield return new SafeIterativeTask(() => tempCapsConfig.UpdateLensCapabilities(responseMsg, this));
 
-                        m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.Remove(capsConfiguration);
+                        m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.Remove(
+                            m_capsBuilder.Configuration.GetSubEntityCapsConfiguration(EntityType.PtzMotor));
                         m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.Add(tempCapsConfig);
 
                         // This reassigns only the local parameter; the caller's tempCapsConfig
