@@ -97,21 +97,22 @@ namespace CaldaRoUnitDriver
       List<EntityCaps> encoderCapsList = Caps.GetSubEntityCapsList(EntityType.VideoEncoder);
       List<EntityCaps> ptzCapsList = Caps.GetSubEntityCapsList(EntityType.PtzMotor);
       Port<EmptyValue> ptzCheckCompletionPort = new Port<EmptyValue>();
+      var inputVideoPorts = Array.FindAll(m_sdkUnit.Capabilites.VideoPorts, p => p.IsInput);
 
       for (int videoPortIndex = 0; videoPortIndex < encoderCapsList.Count; videoPortIndex++)
       {
         var encoderCaps = encoderCapsList[videoPortIndex];
 
-        // The caps list can be longer than the port array the unit reports. Extra encoders get no
+        // The caps list can be longer than the input ports the unit reports. Extra encoders get no
         // video standard but still get a PTZ check.
-        if (videoPortIndex < m_sdkUnit.Capabilites.VideoPorts.Length)
+        if (videoPortIndex < inputVideoPorts.Length)
         {
           // PAL is the default. NTSC is chosen only when the port format contains "ntsc", in any
           // case.
           var tvStandard = "pal";
           var vidStandard = ParameterType.VidStandardPAL;
 
-          if (m_sdkUnit.Capabilites.VideoPorts[videoPortIndex].Format.ToLower().Contains("ntsc".ToLower()))
+          if (inputVideoPorts[videoPortIndex].Format.ToLower().Contains("ntsc".ToLower()))
           {
             tvStandard = "ntsc";
             vidStandard = ParameterType.VidStandardNTSC;
