@@ -658,6 +658,7 @@ namespace PelcoVMSUnitDriver
                             Uri deviceXmlUriClosure = deviceXmlUri;
 
                             // We want to isolate the error, so we are creating using an internal responseMsg         
+                            responseMsg.ResetToOkStatus();
                             yield return new SafeIterativeTask(() => m_retriever.SendRequestMsg(responseMsg, internalResponseMsg, (out RequestMsg msg) =>
                             {
                                 PelcoConnectParams connectParams = new PelcoConnectParams();
