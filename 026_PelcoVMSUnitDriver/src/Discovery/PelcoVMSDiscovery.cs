@@ -525,12 +525,12 @@ namespace PelcoVMSUnitDriver.Discovery
         }
 
         /// <summary>
-        /// Resolves the folder of the assembly that calls this method, which is this driver's
-        /// assembly, because only this class calls it.
+        /// Resolves the folder of the assembly that contains this class, which is this driver's
+        /// assembly.
         /// </summary>
         private string GetDriverAssemblyPath()
         {
-            string codeBase = Assembly.GetCallingAssembly().Location;
+            string codeBase = typeof(PelcoVMSDiscovery).Assembly.Location;
             string directoryName = Path.GetDirectoryName(codeBase);
             return directoryName;
         }
