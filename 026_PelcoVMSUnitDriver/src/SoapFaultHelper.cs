@@ -158,18 +158,10 @@ namespace PelcoVMSUnitDriver
                 {
                     if (webExceptionStream.CanRead)
                     {
-                        // Length must be supported by the response stream, and buffer size equals
-                        // that length.
-                        StringBuilder exceptionString = 
-                            new StringBuilder("", (int)webExceptionStream.Length);
-                        byte[] buf = new byte[webExceptionStream.Length];
-                        int count = int.MaxValue;
-                        // Reads until Read returns 0; each chunk is decoded separately as UTF-8.
-                        while (count != 0)
-                        {
-                            count = webExceptionStream.Read(buf, 0, buf.Length);
-                            exceptionString.Append(Encoding.UTF8.GetString(buf, 0, count));
-                        }
+                        // Reads the whole response stream as UTF-8; its length need not be known.
+                        System.IO.StreamReader exceptionReader = 
+                            new System.IO.StreamReader(webExceptionStream, Encoding.UTF8);
+                        StringBuilder exceptionString = new StringBuilder(exceptionReader.ReadToEnd());
 
                         soapFault = SoapFault.ParseXml(exceptionString.ToString());
                     }
