@@ -132,7 +132,7 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix
                 catch (Exception e)
                 {
                     resultPort.Post(e);
-                    // Tells the code after the yield to skip closing the channel on this path.
+                    // Tells the code after the yield to abort the channel instead of closing it.
                     failed = true;
                 }
             },
@@ -152,6 +152,11 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix
             {
                 // Close channel if the operation doesn't throw an exception
                 CcrHelpers.SafeCloseChannel(serviceChannel);
+            }
+            else
+            {
+                // Abort channel if the operation throws an exception
+                serviceChannel.Abort();
             }
 
             // Break from enumerator.
@@ -222,6 +227,11 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix
                 // Close channel if the operation doesn't throw an exception
                 CcrHelpers.SafeCloseChannel(serviceChannel);
             }
+            else
+            {
+                // Abort channel if the operation throws an exception
+                serviceChannel.Abort();
+            }
 
             // Break from enumerator.
             yield break;
@@ -290,6 +300,11 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix
             {
                 // Close channel if the operation doesn't throw an exception
                 CcrHelpers.SafeCloseChannel(serviceChannel);
+            }
+            else
+            {
+                // Abort channel if the operation throws an exception
+                serviceChannel.Abort();
             }
 
             // Break from enumerator.
@@ -360,6 +375,11 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix
                 // Close channel if the operation doesn't throw an exception
                 CcrHelpers.SafeCloseChannel(serviceChannel);
             }
+            else
+            {
+                // Abort channel if the operation throws an exception
+                serviceChannel.Abort();
+            }
 
             // Break from enumerator.
             yield break;
@@ -428,6 +448,11 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix
             {
                 // Close channel if the operation doesn't throw an exception
                 CcrHelpers.SafeCloseChannel(serviceChannel);
+            }
+            else
+            {
+                // Abort channel if the operation throws an exception
+                serviceChannel.Abort();
             }
 
             // Break from enumerator.
@@ -498,6 +523,11 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix
                 // Close channel if the operation doesn't throw an exception
                 CcrHelpers.SafeCloseChannel(serviceChannel);
             }
+            else
+            {
+                // Abort channel if the operation throws an exception
+                serviceChannel.Abort();
+            }
 
             // Break from enumerator.
             yield break;
@@ -566,6 +596,11 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix
             {
                 // Close channel if the operation doesn't throw an exception
                 CcrHelpers.SafeCloseChannel(serviceChannel);
+            }
+            else
+            {
+                // Abort channel if the operation throws an exception
+                serviceChannel.Abort();
             }
 
             // Break from enumerator.
