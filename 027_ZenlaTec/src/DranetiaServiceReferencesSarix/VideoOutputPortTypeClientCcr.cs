@@ -116,7 +116,10 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix
 					resultPort.Post(failureException);
 					failed = true;
 				});
-			((System.ServiceModel.IClientChannel)serviceChannel).Close();
+			if (failed)
+				((System.ServiceModel.IClientChannel)serviceChannel).Abort();
+			else
+				((System.ServiceModel.IClientChannel)serviceChannel).Close();
 		}
 		#endregion
 
@@ -154,7 +157,10 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix
 					resultPort.Post(failureException);
 					failed = true;
 				});
-			((System.ServiceModel.IClientChannel)serviceChannel).Close();
+			if (failed)
+				((System.ServiceModel.IClientChannel)serviceChannel).Abort();
+			else
+				((System.ServiceModel.IClientChannel)serviceChannel).Close();
 		}
 		#endregion
 
@@ -192,7 +198,10 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix
 					resultPort.Post(failureException);
 					failed = true;
 				});
-			((System.ServiceModel.IClientChannel)serviceChannel).Close();
+			if (failed)
+				((System.ServiceModel.IClientChannel)serviceChannel).Abort();
+			else
+				((System.ServiceModel.IClientChannel)serviceChannel).Close();
 		}
 		#endregion
 
@@ -230,7 +239,10 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix
 					resultPort.Post(failureException);
 					failed = true;
 				});
-			((System.ServiceModel.IClientChannel)serviceChannel).Close();
+			if (failed)
+				((System.ServiceModel.IClientChannel)serviceChannel).Abort();
+			else
+				((System.ServiceModel.IClientChannel)serviceChannel).Close();
 		}
 		#endregion
 
@@ -269,7 +281,10 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix
 					resultPort.Post(failureException);
 					failed = true;
 				});
-			((System.ServiceModel.IClientChannel)serviceChannel).Close();
+			if (failed)
+				((System.ServiceModel.IClientChannel)serviceChannel).Abort();
+			else
+				((System.ServiceModel.IClientChannel)serviceChannel).Close();
 		}
 		#endregion
 
@@ -306,7 +321,10 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix
 					resultPort.Post(failureException);
 					failed = true;
 				});
-			((System.ServiceModel.IClientChannel)serviceChannel).Close();
+			if (failed)
+				((System.ServiceModel.IClientChannel)serviceChannel).Abort();
+			else
+				((System.ServiceModel.IClientChannel)serviceChannel).Close();
 		}
 		#endregion
 
@@ -345,7 +363,10 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix
 					resultPort.Post(failureException);
 					failed = true;
 				});
-			((System.ServiceModel.IClientChannel)serviceChannel).Close();
+			if (failed)
+				((System.ServiceModel.IClientChannel)serviceChannel).Abort();
+			else
+				((System.ServiceModel.IClientChannel)serviceChannel).Close();
 		}
 		#endregion
 	}
