@@ -139,6 +139,7 @@ namespace ZenlaTec.PelcoServiceReferencesSarix
             // Stopping here ends this attempt once the exception has been posted.
             if (failed)
             {
+                ((ICommunicationObject)serviceChannel).Abort();
                 yield break;
             }
 
@@ -187,6 +188,7 @@ namespace ZenlaTec.PelcoServiceReferencesSarix
                 });
             if (failed)
             {
+                ((ICommunicationObject)serviceChannel).Abort();
                 yield break;
             }
 
@@ -236,6 +238,7 @@ namespace ZenlaTec.PelcoServiceReferencesSarix
                 });
             if (failed)
             {
+                ((ICommunicationObject)serviceChannel).Abort();
                 yield break;
             }
 
@@ -285,6 +288,7 @@ namespace ZenlaTec.PelcoServiceReferencesSarix
                 });
             if (failed)
             {
+                ((ICommunicationObject)serviceChannel).Abort();
                 yield break;
             }
 
@@ -334,6 +338,7 @@ namespace ZenlaTec.PelcoServiceReferencesSarix
                 });
             if (failed)
             {
+                ((ICommunicationObject)serviceChannel).Abort();
                 yield break;
             }
 
@@ -383,6 +388,7 @@ namespace ZenlaTec.PelcoServiceReferencesSarix
                 });
             if (failed)
             {
+                ((ICommunicationObject)serviceChannel).Abort();
                 yield break;
             }
 
@@ -432,6 +438,7 @@ namespace ZenlaTec.PelcoServiceReferencesSarix
                 });
             if (failed)
             {
+                ((ICommunicationObject)serviceChannel).Abort();
                 yield break;
             }
 
