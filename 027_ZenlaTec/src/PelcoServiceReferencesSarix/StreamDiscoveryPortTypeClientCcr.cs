@@ -125,6 +125,7 @@ namespace ZenlaTec.PelcoServiceReferencesSarix
             // suspend this iterator forever.
             if (failed)
             {
+                CcrHelpers.SafeClose(serviceChannel);
                 yield break;
             }
 
@@ -143,6 +144,7 @@ namespace ZenlaTec.PelcoServiceReferencesSarix
             {
                 failureHandler(exception);
             }
+            CcrHelpers.SafeClose(serviceChannel);
         }
 
         #endregion
