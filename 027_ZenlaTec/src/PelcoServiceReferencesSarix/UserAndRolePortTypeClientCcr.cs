@@ -145,6 +145,7 @@ namespace ZenlaTec.PelcoServiceReferencesSarix
             // the iterator would hang.
             if (failed)
             {
+                CcrHelpers.SafeClose(serviceChannel);
                 yield break;
             }
 
@@ -163,6 +164,7 @@ namespace ZenlaTec.PelcoServiceReferencesSarix
             {
                 failureHandler(exception);
             }
+            CcrHelpers.SafeClose(serviceChannel);
         }
     
         /// <summary>
@@ -204,6 +206,7 @@ namespace ZenlaTec.PelcoServiceReferencesSarix
             // port that stays empty.
             if (failed)
             {
+                CcrHelpers.SafeClose(serviceChannel);
                 yield break;
             }
 
@@ -220,6 +223,7 @@ namespace ZenlaTec.PelcoServiceReferencesSarix
             {
                 failureHandler(exception);
             }
+            CcrHelpers.SafeClose(serviceChannel);
         }
 
         #endregion
