@@ -60,8 +60,10 @@ namespace OnSSIService
                         switch (webEx.Status)
                         {
                             // These cases are to catch when the Ocularis server is refusing or isn't answering the request.
+                            case WebExceptionStatus.ConnectFailure:
+                            case WebExceptionStatus.NameResolutionFailure:
                             case WebExceptionStatus.ReceiveFailure:
-                            // A receive failure or a timeout means the server did not answer, so
+                            // A connect, name, receive failure or a timeout means the server did not answer, so
                             // it is reported as ConnectionError rather than as a fault.
                             case WebExceptionStatus.Timeout:
                                 responseMsg.Exception = webEx;
@@ -152,6 +154,12 @@ namespace OnSSIService
                 Stream respStream = webException.Response.GetResponseStream();
                 if (respStream.CanRead)
                 {
+                    MemoryStream bodyStream = new MemoryStream();
+                    respStream.CopyTo(bodyStream);
+                    respStream.Close();
+                    bodyStream.Position = 0;
+                    respStream = bodyStream;
+
                     StringBuilder exceptionMessage = new StringBuilder(String.Empty, (int)respStream.Length);
 
                     byte[] buffer = new byte[respStream.Length];
