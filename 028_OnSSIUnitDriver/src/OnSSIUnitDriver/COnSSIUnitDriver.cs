@@ -137,7 +137,7 @@ namespace OnSSIUnitDriver
         protected IEnumerator<ITask> HandleConnectException(Exception ex, ResponseMsg responseMsg)
         {
             yield return new SafeIterativeTask(() => base.HandleConnectException(ex, responseMsg));
-            yield return new SafeIterativeTask(() => CheckUnusedServers(responseMsg));
+            yield return new SafeIterativeTask(() => CheckUnusedServers(new ResponseMsg()));
         }
 
         public override IEnumerator<ITask> Disconnect(Guid unitGuid, ResponseMsg responseMsg)
