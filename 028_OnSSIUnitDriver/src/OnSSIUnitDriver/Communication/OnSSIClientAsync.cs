@@ -39,9 +39,9 @@ namespace OnSSIUnitDriver.Communication
 
             try
             {
-                // The returned task is created inside this using block, so the client is disposed
-                // when the method returns, before the caller runs the task.
-                using (client = BuildClient())
+                // The returned task is created here and run later by the caller, so the client
+                // is left open when the method returns.
+                client = BuildClient();
                 {
                     LoginRequest credentials = BuildLoginRequest(connectParams);
 
@@ -84,7 +84,7 @@ namespace OnSSIUnitDriver.Communication
 
             try
             {
-                using (client = BuildClient())
+                client = BuildClient();
                 {
                     // The reply is ignored; success is judged only by what the CCR wrapper records
                     // in responseMsg.
@@ -112,7 +112,7 @@ namespace OnSSIUnitDriver.Communication
 
             try
             {
-                using (client = BuildClient())
+                client = BuildClient();
                 {
                     return client.GetChannelsCcr(responseMsg,
                         delegate(object sender) { client.GetChannelsAsync(SessionToken); },
@@ -151,7 +151,7 @@ namespace OnSSIUnitDriver.Communication
 
             try
             {
-                using (client = BuildClient())
+                client = BuildClient();
                 {
                     return client.SubscribeChannelCcr(responseMsg,
                         delegate(object sender) { client.SubscribeChannelAsync(channelRequest); },
@@ -189,7 +189,7 @@ namespace OnSSIUnitDriver.Communication
 
             try
             {
-                using (client = BuildClient())
+                client = BuildClient();
                 {
                     return client.UnsubscribeChannelCcr(responseMsg,
                         delegate(object sender) { client.UnsubscribeChannelAsync(channelRequest); },
@@ -218,7 +218,7 @@ namespace OnSSIUnitDriver.Communication
 
             try
             {
-                using (client = BuildClient())
+                client = BuildClient();
                 {
                     return client.HeartbeatCcr(responseMsg,
                         delegate(object sender) { client.HeartbeatAsync(SessionToken); },
