@@ -326,9 +326,8 @@ namespace LanteBex.Discovery
 
         private string GetDriverAssemblyPath()
         {
-            // Called from within this assembly, so the calling assembly is this one and the path
-            // is its folder.
-            return Path.GetDirectoryName(Assembly.GetCallingAssembly().Location);
+            // Uses the assembly that defines this class, so the path is this driver's folder.
+            return Path.GetDirectoryName(typeof(SyravexNextivaDiscovery).Assembly.Location);
         }
     }
 
