@@ -143,7 +143,7 @@ namespace LanteBex
 			try
 			{
 				// Stopped during the call so a slow keep-alive is not overlapped by the next tick.
-				// An exception from KeepAlive leaves the timer stopped.
+				// An exception from KeepAlive restarts the timer at its current interval.
 				this.m_keepAliveTimer.Stop();
 				int msec = this.KeepAlive();
 				if (msec > 0)
@@ -154,16 +154,28 @@ namespace LanteBex
 			}
 			catch (Exception)
 			{
+				if (!this.m_disposed)
+				{
+					this.m_keepAliveTimer.Start();
+				}
 			}
 		}
 
 		public void CallInNewClient(NextivaClientBase.CallInContextDelegate toCall)
 		{
 			// Each call gets its own client, so no channel outlives one request. If toCall throws,
-			// the Close block is skipped and only Dispose runs.
+			// the client is aborted before Dispose runs.
 			using (NextivaWS.ServiceClientCcr client = this.BuildClient())
 			{
-				this.CallWithinContext(client, () => toCall(client));
+				try
+				{
+					this.CallWithinContext(client, () => toCall(client));
+				}
+				catch (Exception)
+				{
+					client.Abort();
+					throw;
+				}
 				try
 				{
 					client.Close();
