@@ -365,11 +365,11 @@ namespace BCamUnitDriver
         {
             if (null != m_webServicesServiceHost)
             {
-                m_webServicesServiceHost.Close();
+                if (m_webServicesServiceHost.State == CommunicationState.Faulted) m_webServicesServiceHost.Abort(); else m_webServicesServiceHost.Close();
             }
             if (null != m_uploadServiceHost)
             {
-                m_uploadServiceHost.Close();
+                if (m_uploadServiceHost.State == CommunicationState.Faulted) m_uploadServiceHost.Abort(); else m_uploadServiceHost.Close();
             }
         }
     }
