@@ -49,9 +49,9 @@ namespace ONVIFProfileG.Playback
                 });
             }
 
-            // Sequences closed at the search end but lacking a start are still returned, since
-            // only EndTimeIsSet is checked here.
-            return sequences.Where(recordingSequence => recordingSequence.EndTimeIsSet).ToList();
+            // Sequences closed at the search end but lacking a start are dropped, since both
+            // StartTimeIsSet and EndTimeIsSet are checked here.
+            return sequences.Where(recordingSequence => recordingSequence.StartTimeIsSet && recordingSequence.EndTimeIsSet).ToList();
         }
 
         private RecordingSequence BuildRecordingEvent(FindEventResult findEventResult)
@@ -72,7 +72,7 @@ namespace ONVIFProfileG.Playback
                 {
                     var message = ParseFindEventResultXml(findEventResult);
 
-                    var messageDataItems = message?.Data.SimpleItem.Where(s => s != null && !string.IsNullOrEmpty(s.Name) && s.Name.Equals("IsDataPresent", StringComparison.InvariantCultureIgnoreCase));
+                    var messageDataItems = message?.Data?.SimpleItem?.Where(s => s != null && !string.IsNullOrEmpty(s.Name) && s.Name.Equals("IsDataPresent", StringComparison.InvariantCultureIgnoreCase));
                     foreach (var dataItem in messageDataItems ?? new ItemListSimpleItem[] { })
                     {
                         bool isDataPresent;
