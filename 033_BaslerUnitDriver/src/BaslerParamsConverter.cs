@@ -825,7 +825,7 @@ namespace BaslerUnitDriver
                     ConvertLantedorMapToBaslerMap(extPair.Value));
             }
 
-            var coords = extPair.Value.Split(',').Select(Convert.ToDouble).ToArray();
+            var coords = extPair.Value.Split(',').Select(s => Convert.ToDouble(s, CultureInfo.InvariantCulture)).ToArray();
 
             // Expects four fractions in the order top,left,bottom,right. An empty or inverted
             // rectangle yields null, so ConvertMotion adds neither a selector nor a value.
