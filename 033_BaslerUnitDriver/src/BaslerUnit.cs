@@ -1012,7 +1012,7 @@ namespace BaslerUnitDriver
             if (eventString.Url.AbsolutePath.Contains("Off"))
             {
                 var previousAlarm = m_PreviousAlarm;
-                if (previousAlarm != null)
+                if (previousAlarm != null && previousAlarm.InfoEvent != null)
                 {
                     m_PreviousAlarm = null;
                     previousAlarm.InfoEvent.Params.UpdateOrAdd(ParameterType.State, "Off".ToLower());
