@@ -52,7 +52,8 @@ namespace HoneywellUnitDriver
         if (streamerCaps.CompQualityList != null)
         {
           // The compression list is kept for mapping percentages in DoSetConfig_VideoStream. It is
-          // appended, not replaced, so each call to GetCapabilities adds the entries again.
+          // replaced on each call to GetCapabilities.
+          m_compressionRatioList.Clear();
           m_compressionRatioList.AddRange(streamerCaps.CompQualityList.Select(compQuality => compQuality.Value));
         }
 
@@ -164,8 +165,8 @@ namespace HoneywellUnitDriver
         if (deviceSettings != null)
         {
           // The unit GUID is derived from the MAC address, so a matching ping proves this is the
-          // same device rather than another one at the same address. On a mismatch the status is
-          // left unchanged.
+          // same device rather than another one at the same address. On a mismatch an error
+          // status is set.
           Guid receivedDeviceGuid = CommonGuidHelpers.GenerateGuidFromMacAddr(150u, deviceSettings.MACAddress);
           if (UnitGuid == receivedDeviceGuid)
           {
@@ -174,6 +175,7 @@ namespace HoneywellUnitDriver
           else
           {
             DebugTrace.Error("Honeywell", UnitGuid, "Ping failed. Received Guid: ", receivedDeviceGuid.ToString(), " Mac: ", deviceSettings.MACAddress, ". Expected Guid: ", UnitGuid.ToString());
+            responseMsg.SetErrorInfo(StatusCode.UnrecognizedUnit, "Device answering does not match the expected unit");
           }
         }
         else
