@@ -164,13 +164,13 @@ namespace TelroVex
       {
          get
                 {
-                    //115200, 56600, 38400, 19200, 9600, 4800, 2400, 1200, 600, 300
+                    //115200, 57600, 38400, 19200, 9600, 4800, 2400, 1200, 600, 300
                     switch (m_BaudRate)
                     {
                         case 1:
                             return 115200;
                         case 2:
-                            return 56600;
+                            return 57600;
                         case 3:
                             return 38400;
                         case 6:
@@ -200,6 +200,7 @@ namespace TelroVex
                         case 115200:
                             m_BaudRate = 1;
                             break;
+                        case 57600:
                         case 56600:
                             m_BaudRate = 2;
                             break;
