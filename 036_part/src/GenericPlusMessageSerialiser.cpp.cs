@@ -4001,7 +4001,7 @@ internal partial class Module1 {
 
 							*(int*)__pexit_list_size = (int)(listSize + growEntries);
 						} catch (OutOfMemoryException) {
-							IntPtr newSize = new IntPtr(*(int*)__pexit_list_size * 4 + 8);
+							IntPtr newSize = new IntPtr(*(int*)__pexit_list_size * 4 + 16);
 							IntPtr oldBlock = new IntPtr(begin);
 							IntPtr newBlock = Marshal.ReAllocHGlobal(oldBlock, newSize);
 							end = (delegate* <void>*)((byte*)newBlock.ToPointer() + ((byte*)end - (byte*)begin));
