@@ -164,8 +164,8 @@ namespace Lantedor.AccessControl.AccessManager.Config.Backup
         /// </summary>
         private ConfigFileInfo GetBoRoleConfigInfo()
         {
-            // Stays null when the node is missing, the file id is not a Guid, or any read fails,
-            // and callers treat null as nothing stored in the directory.
+            // Stays null when the node is missing or the file id is not a Guid, and callers treat
+            // null as nothing stored in the directory; read failures are logged and rethrown.
             ConfigFileInfo info = null;
             try
             {
@@ -183,9 +183,8 @@ namespace Lantedor.AccessControl.AccessManager.Config.Backup
                         FileCacheCategories.Undefined);
 
                     // The cached entry is an XML wrapper holding the settings text and its
-                    // timestamp, decoded as ASCII, so non-ASCII characters do not survive the
-                    // round trip.
-                    var xmlFile = XElement.Parse(Encoding.ASCII.GetString(fCacheInfo.FileContents));
+                    // timestamp, decoded as UTF-8 so non-ASCII characters survive the round trip.
+                    var xmlFile = XElement.Parse(Encoding.UTF8.GetString(fCacheInfo.FileContents));
                     Guard.NotNull(xmlFile, "file node");
                     Guard.NotNull(xmlFile.Element(Helper.FILE_CONTENTS), "contents node of file node");
                     Guard.NotNull(xmlFile.Element(Helper.LAST_MODIFICATION_DATETIME), "lastmodificationtime node of file node");
@@ -203,6 +202,7 @@ namespace Lantedor.AccessControl.AccessManager.Config.Backup
             catch (Exception e)
             {
                 _logger.TraceError(e, $"{_settingsFileName}: Error getting configuration form DB");
+                throw;
             }
 
             return info;
@@ -345,8 +345,7 @@ namespace Lantedor.AccessControl.AccessManager.Config.Backup
         }
 
         /// <summary>
-        /// The refresh runs right after queueing, so it can run before the queued write has reached
-        /// the disk.
+        /// The refresh runs inside the queued work, after the write has reached the disk.
         /// </summary>
         private void FromDirectoryToDisk()
         {
@@ -365,6 +364,7 @@ namespace Lantedor.AccessControl.AccessManager.Config.Backup
                             // equal, so the next Synchronize does nothing instead of uploading the
                             // same content again.
                             File.SetLastWriteTime(_configFilePath, info.LastModificationTime);
+                            RefreshConfigurations();
                             _logger.TraceDebug($"{_settingsFileName}: File is restored");
                         }
                         else
@@ -378,7 +378,6 @@ namespace Lantedor.AccessControl.AccessManager.Config.Backup
                     }
                 }
                 );
-                RefreshConfigurations();
             }
             _logger.TraceDebug($"{_settingsFileName}: FromDirectoryToDisk - end");
         }
@@ -429,7 +428,7 @@ namespace Lantedor.AccessControl.AccessManager.Config.Backup
                             return;
                         }
 
-                        var xmlFile = XElement.Parse(Encoding.ASCII.GetString(fCacheInfo.FileContents));
+                        var xmlFile = XElement.Parse(Encoding.UTF8.GetString(fCacheInfo.FileContents));
                         if (xmlFile.Element(Helper.FILE_CONTENTS) == null)
                         {
                             log.AppendLine("Wrong entry type");
@@ -523,7 +522,7 @@ namespace Lantedor.AccessControl.AccessManager.Config.Backup
                 return "Wrong parameter - the entry does not exist";
             }
 
-            var xmlFile = XElement.Parse(Encoding.ASCII.GetString(fCacheInfo.FileContents));
+            var xmlFile = XElement.Parse(Encoding.UTF8.GetString(fCacheInfo.FileContents));
             if (xmlFile.Element(Helper.FILE_CONTENTS) == null)
             {
                 return "Wrong entry type";
