@@ -60,9 +60,9 @@ namespace Lantedor.AccessControl.AccessManager.Config
 		{
 			get
 			{
-				// Encoded as ASCII, so any non-ASCII character in the contents or date becomes '?'
+				// Encoded as UTF-8, so every character in the contents or date is kept
 				// in the bytes.
-				return Encoding.ASCII.GetBytes(Content.ToString());
+				return Encoding.UTF8.GetBytes(Content.ToString());
 			}
 		}
 
