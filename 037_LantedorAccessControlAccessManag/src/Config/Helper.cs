@@ -143,6 +143,10 @@ namespace Lantedor.AccessControl.AccessManager.Config
 					el.Remove();
 				}
 
+			// store the trimmed list so it no longer names the removed files
+			if (concurrentConfigVersions > 50)
+				fileCache.SetFile(roleGuid, versionsListId, Encoding.ASCII.GetBytes(existingTopNode.ToString()), FileCacheCategories.ModuleConfiguration);
+
 			// update the cache pointer
 			atVer.Value = versionsListId.ToString();
 		}
