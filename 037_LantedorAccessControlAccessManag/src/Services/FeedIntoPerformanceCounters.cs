@@ -244,7 +244,7 @@ namespace Lantedor.AccessControl.AccessManager.Services
                     var counter =
                             (T)m_instanceSpecifiedCounters.GetOrAdd(
                                 $"{counterName} {sourceIdentifier}:{m_instanceName}",
-                                b => prepareSingleInstance(sourceIdentifier));
+                                b => prepareSingleInstance($"{sourceIdentifier}:{m_instanceName}"));
 
                     doit(counter, m);
                 }
