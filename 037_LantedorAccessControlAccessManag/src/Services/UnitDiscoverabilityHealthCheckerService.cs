@@ -54,8 +54,8 @@ namespace Lantedor.AccessControl.AccessManager.Services
 				// This loop go on with the service.  We won't break it.
 				while (!m_disposed)
 				{
-					// One try block covers the whole pass, so an exception on one unit skips the
-					// remaining units until the next minute.
+					// One try block covers the whole pass, and each unit has its own try block so an
+					// exception on one unit does not skip the remaining units.
 					try
 					{
 						var units = m_unitRepository.Units.Select(g => m_unitRepository.GetUnitByGuid(g)).Where(u => u != null);
@@ -63,6 +63,8 @@ namespace Lantedor.AccessControl.AccessManager.Services
 						// For each unit in the list
 						foreach (Unit unit in units)
 						{
+							try
+							{
 							// State of the discoverability, warning by default
 							bool UnitIsDiscoverable = false;
 
@@ -86,6 +88,11 @@ namespace Lantedor.AccessControl.AccessManager.Services
 								VerificationResults =
 									new[] { new UnitDiscoverabilityTestReport.UnitIsDiscoverable(reason ?? string.Empty, VerificationResultItem.WarnIf(!UnitIsDiscoverable)) },
 							});
+							}
+							catch (Exception ex)
+							{
+								m_logger.TraceInformation(ex, "In unit discoverability checker: {0}", ex.Message);
+							}
 						}
 					}
 					catch (ThreadAbortException ex)
