@@ -92,8 +92,13 @@ namespace Lantedor.AccessControl.AccessManager.Strategies
                 // comes first.
                 Array.Sort(runningAccessManagers); // Always sort the array in ascending order.
 
-                return m_configurationSource.GeneralConfig.CustomEventMasterRole == m_roleGuid
-                       || runningAccessManagers.FirstOrDefault() == m_roleGuid; // Return true if this role is the first in the sorted array of running roles.
+                var masterRole = m_configurationSource.GeneralConfig.CustomEventMasterRole;
+                if (runningAccessManagers.Contains(masterRole))
+                {
+                    return masterRole == m_roleGuid;
+                }
+
+                return runningAccessManagers.FirstOrDefault() == m_roleGuid; // Return true if this role is the first in the sorted array of running roles.
             }
 
             return true;
