@@ -171,7 +171,7 @@ namespace Lantedor.AccessControl.AccessManager.Workflows
                 // Devices are grouped by ID within one unit only, so the same ID on different
                 // units is not reported; devices without an ID group under one key and count as
                 // duplicates too.
-                foreach (var duplicateId in unit.Devices.BOEntityOfType<IBODevice>(m_proxy).GroupBy(d => d.UniqueId).Where(g => g.Count() > 1))
+                foreach (var duplicateId in unit.Devices.BOEntityOfType<IBODevice>(m_proxy).Where(d => d != null).GroupBy(d => d.UniqueId).Where(g => g.Count() > 1))
                 {
                     m_logger.Info?.Trace(
                         $"Duplicate UniqueID device found : {duplicateId.Key} in unit {unit.Name} ({unit.EntityGuid})");
