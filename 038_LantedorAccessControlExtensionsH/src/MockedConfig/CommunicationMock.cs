@@ -59,7 +59,7 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.Secure.MockedConfig
             // id must parse as an IPv4 address; GetMac returns colon-separated hex, and
             // PhysicalAddress.Parse here is given the dash-separated form.
             macAddress = PhysicalAddress.Parse(GetMac(id).Replace(":", "-"));
-            // The loop never ends and nothing cancels it, so it keeps running after Dispose.
+            // The loop runs until Dispose is called.
             Task.Run(() => RaiseEventsAsync());
         }
 
@@ -86,6 +86,7 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.Secure.MockedConfig
 
         public void Dispose()
         {
+            m_disposed = true;
             Interlocked.Decrement(ref s_extensionCount);
             s_delay = null;
         }
@@ -466,6 +467,7 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.Secure.MockedConfig
         private static int s_extensionCount;
         private uint m_credentialIdForAlarms;
         private bool m_raiseAccessEvents;
+        private volatile bool m_disposed;
 
         /// <summary>
         /// Produces "HH:mm:ss UTC MM/dd/yyyy;&lt;mac&gt;". The slashes are escaped so they are not
@@ -496,7 +498,7 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.Secure.MockedConfig
 
         private void RaiseEventsAsync()
         {
-            while (true)
+            while (!m_disposed)
             {
                 if (m_raiseAccessEvents)
                 {
