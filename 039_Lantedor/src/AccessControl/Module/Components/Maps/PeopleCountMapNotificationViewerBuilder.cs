@@ -96,9 +96,9 @@ namespace Lantedor.AccessControl.Module.Components.Maps
             IBOArea area2 = Workspace.Proxy.EntityManager.GetEntity<IBOArea>(id);
             if (area2 != null)
             {
-                // An area id passed directly does not need people count enabled, unlike an area
+                // An area id passed directly needs people count enabled, like an area
                 // reached through a map.
-                return area2.AccessControlSupport && !area2.IsFederated;
+                return area2.AccessControlSupport && area2.PeopleCountEnabled && !area2.IsFederated;
             }
 
             return false;
