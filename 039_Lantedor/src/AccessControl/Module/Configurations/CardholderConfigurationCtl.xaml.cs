@@ -162,7 +162,7 @@ namespace Lantedor.AccessControl.Module.Configurations
             // Both selectors are reloaded from the presenter after a refresh; the combo shows only
             // the first credential.
             m_selCardholderGroups.SelectedEntities.Clear();
-            m_selCardholderGroups.SelectedEntities.AddRange(m_presenter.Cardholder.CardholderGroups.ToArray());
+            m_selCardholderGroups.SelectedEntities.AddRange(m_presenter.Cardholder.CardholderGroups?.ToArray() ?? Array.Empty<Guid>());
             m_selCredentials.SelectedEntities.Clear();
             m_selCredentials.SelectedEntities.AddRange(m_presenter.Credentials.ToArray());
             m_cboCredential.SelectedEntity = m_presenter.Credentials.FirstOrDefault();
