@@ -80,7 +80,7 @@ namespace Lantedor.AccessControl.Module.Configurations.Zone
             // Selection changes raised while the presenter is loading or applying state are
             // ignored, so filling the selector from SetSchedules does not echo the same schedules
             // back into the presenter.
-            if (m_presenter.State == ConfigurationSubPagePresenter.ModelState.Changing)
+            if (m_presenter.State != ConfigurationSubPagePresenter.ModelState.Updating)
             {
                 m_presenter.SetSchedules(m_scheduleSelector.SelectedEntities);
             }
