@@ -330,6 +330,7 @@ namespace Lantedor.AccessControl.Module.Configurations.Zone
         {
             Name = TLanguage.GetString(5051);
             Icon = ImageProvider.GetImageSource(Sentinel.Common.Enumerations.Images.SmallImage.Arming);
+            ArmingSourceExclusions = new List<Guid>();
         }
 
         #endregion
