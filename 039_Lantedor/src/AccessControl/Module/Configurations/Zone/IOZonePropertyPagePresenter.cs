@@ -1233,9 +1233,15 @@ namespace Lantedor.AccessControl.Module.Configurations.Zone
             UpdateWarnings();
             string tempFormula;
             string formula = CompileFormula(out tempFormula);
-            // The compiled text is stored whether or not compilation succeeded; see CompileFormula
-            // for what it holds on failure.
-            if (m_zone != null)
+            // The compiled text is stored only when compilation succeeded or the formula is empty
+            // (no inputs left); otherwise the error is shown with the warnings and the zone keeps
+            // its previous formula.
+            if (formula != null && !string.IsNullOrEmpty(FormulaValue))
+            {
+                WarningMessage = string.IsNullOrEmpty(WarningMessage) ? formula : WarningMessage + Environment.NewLine + formula;
+                IsWarningMessageVisible = true;
+            }
+            else if (m_zone != null)
             {
                 m_zone.ZoneFormula = tempFormula;
                 FireConfigurationChanged();
@@ -1248,8 +1254,8 @@ namespace Lantedor.AccessControl.Module.Configurations.Zone
         /// </summary>
         private string CompileFormula(out string formula)
         {
-            // Returns null on success or a localized error message. The error is only returned
-            // here, never shown or stored.
+            // Returns null on success or a localized error message, which OnFormulaChanged shows
+            // with the warnings.
             string source = FormulaValue;
             string strError = null;
             // formula stays empty if ZoneHelper.CompileFormula throws. It holds the compiled text
