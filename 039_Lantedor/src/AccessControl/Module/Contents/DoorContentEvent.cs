@@ -24,6 +24,7 @@ namespace Lantedor.AccessControl.Module.Contents
 			// Door identifies the door this event belongs to, while Key returns EntityGuid; the
 			// two are separate values here.
 			Door = doorGuid;
+			Fields = fields;
 		}
 
 		/// <summary>
