@@ -88,11 +88,11 @@ namespace Lantedor.AccessControl.Module.ContextualActions
                 // enumerate them.
                 var servers = roleServers.Concat(unitServers);
 
-                // Every selected entity must be a running server or role; every role must be an
+                // Every selected entity must be a running server, role or unit; every role must be an
                 // access manager; every server reached through roles or units must be out of
                 // backward compatibility mode; every unit must be a Synergis unit. All holds on an
                 // empty sequence, so a selection of only servers passes the role and unit checks.
-                found = entities.All(entity => (entity.Type == EntityType.Server || entity.Type == EntityType.Role) && entity.Running)
+                found = entities.All(entity => (entity.Type == EntityType.Server || entity.Type == EntityType.Role || entity is IBOAccessControlUnit) && entity.Running)
                     && roles.All(role => role.RoleType == RoleGuids.AccessManager)
                     && servers.All(server => !server.IsInBackwardCompatibilityMode)
                     && units.All(unit => unit.AccessControlUnitType == AccessControlUnitType.Synergis);
