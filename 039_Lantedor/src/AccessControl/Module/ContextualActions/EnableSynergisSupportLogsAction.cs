@@ -65,9 +65,9 @@ namespace Lantedor.AccessControl.Module.ContextualActions
                 IEnumerable<IBOServer> serverList = roleList.SelectMany(role => role.RoleServers.Keys).Select(guid => Proxy.EntityManager.GetEntity<IBOServer>(GetUnderlyingGuid(guid))).Where(server => server != null);
 
                 IEnumerable<IBOAccessControlUnit> unitList = context.SelectedEntities.Select(guid => Proxy.EntityManager.GetEntity<IBOAccessControlUnit>(GetUnderlyingGuid(guid))).Where(entity => entity != null);
-                // Unlike the other lookups, the master role of a unit is not null-filtered before
+                // Like the other lookups, the master role of a unit is null-filtered before
                 // RoleServers is read.
-                IEnumerable<IBOServer> unitServer = unitList.Select(unit => unit.Owners.MasterRole).Select(guid => Proxy.EntityManager.GetEntity<IBORole>(GetUnderlyingGuid(guid)))
+                IEnumerable<IBOServer> unitServer = unitList.Select(unit => unit.Owners.MasterRole).Select(guid => Proxy.EntityManager.GetEntity<IBORole>(GetUnderlyingGuid(guid))).Where(role => role != null)
                             .SelectMany(role => role.RoleServers.Keys).Select(guid => Proxy.EntityManager.GetEntity<IBOServer>(GetUnderlyingGuid(guid))).Where(server => server != null);
 
                 // All over an empty sequence is true, so a selection that resolves to no entities
