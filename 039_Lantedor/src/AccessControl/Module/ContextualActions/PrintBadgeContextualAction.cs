@@ -67,6 +67,11 @@ namespace Lantedor.AccessControl.Module.ContextualActions
                     foreach (Guid cred in context.SelectedEntities)
                     {
                         IBOCredential iboCred = Proxy.EntityManager.GetEntity<IBOCredential>(cred);
+                        if (iboCred == null)
+                        {
+                            continue;
+                        }
+
                         switch (iboCred.CredentialType)
                         {
                             case CredentialType.Pin:
@@ -105,10 +110,15 @@ namespace Lantedor.AccessControl.Module.ContextualActions
             bool soleCardholder = true;
             bool soleCredential = true;
 
-            // Every selected entity is resolved here, so each one must load.
+            // Every selected entity is resolved here; one that does not load is skipped.
             foreach (Guid selectedGuid in context.SelectedEntities)
             {
                 var baseEntity = Proxy.EntityManager.GetEntity<IBOEntity>(selectedGuid);
+                if (baseEntity == null)
+                {
+                    continue;
+                }
+
                 EntityType type = baseEntity.Type;
                 if (type != EntityType.Cardholder)
                 {
