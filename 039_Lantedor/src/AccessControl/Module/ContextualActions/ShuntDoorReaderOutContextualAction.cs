@@ -68,7 +68,7 @@ namespace Lantedor.AccessControl.Module.ContextualActions
         /// <returns>True if allowed, false otherwise</returns>
         public override bool CanExecute(IContextualActionContext context)
         {
-            // Stays false unless an exit-side input reader with a device is found; only then is
+            // Stays false unless an exit-side reader with a device is found; only then is
             // the base check consulted.
             var foundAccessPointEntityWithName = false;
 
@@ -121,7 +121,7 @@ namespace Lantedor.AccessControl.Module.ContextualActions
                 foreach (var entity in myDoor.Children)
                 {
                     var child = this.Proxy.EntityManager.GetEntity<IBOAccessPoint>(entity);
-                    if (child == null || child.AccessPointType != AccessPointType.InputReader)
+                    if (child == null || child.AccessPointType != AccessPointType.Reader)
                     {
                         continue;
                     }
@@ -130,7 +130,7 @@ namespace Lantedor.AccessControl.Module.ContextualActions
                     if (device != null && device.PhysicalParent != Guid.Empty)
                     {
                         var accessControlUnit = this.Proxy.EntityManager.GetEntity<IBOAccessControlUnit>(device.PhysicalParent);
-                        // Any input reader on a unit of extension type 3 hides the action for the
+                        // Any reader on a unit of extension type 3 hides the action for the
                         // whole door, whichever side the reader is on, so this check runs before
                         // the side filter.
                         if (accessControlUnit != null && accessControlUnit.ExtensionType == 3)
