@@ -163,8 +163,8 @@ namespace Lantedor.AccessControl.Module.ContextualActions
                 }
             }
 
-            // Unlike the door actions, the result is not combined with the base class check.
-            return isApplicable;
+            // As with the door actions, the result is combined with the base class check.
+            return isApplicable && base.CanExecute(context);
         }
     }
 }
