@@ -203,9 +203,9 @@ namespace Lantedor.AccessControl.Module.ContextualActions.SystemStatus
                                 if (Proxy.EntityManager.SystemConfiguration.ForceIncidentToOverrideDoor)
                                 {
                                     // The incident event type follows the dialog choice: a
-                                    // permanent open maps to ManuallySetToSecured, anything else
-                                    // to ManuallySetToNormal.
-                                    DoorHelper.ForceUserToWriteIndicentReport(Workspace, myDlg.DoorAction == OverrideDoorUserAction.OpenDoorPermanently ? EventType.ManuallySetToSecured : EventType.ManuallySetToNormal, doorsToOverride);
+                                    // permanent open maps to ManuallySetToNormal, anything else
+                                    // to ManuallySetToSecured.
+                                    DoorHelper.ForceUserToWriteIndicentReport(Workspace, myDlg.DoorAction == OverrideDoorUserAction.OpenDoorPermanently ? EventType.ManuallySetToNormal : EventType.ManuallySetToSecured, doorsToOverride);
                                 }
                             }
                             else
