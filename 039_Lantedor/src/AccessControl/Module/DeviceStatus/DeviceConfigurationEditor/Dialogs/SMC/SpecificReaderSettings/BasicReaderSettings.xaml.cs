@@ -51,7 +51,7 @@ namespace Lantedor.AccessControl.Module.DeviceStatus.DeviceConfigurationEditor.D
 		{
 			if (d is BasicReaderSettings basicReaderSettings)
 			{
-				basicReaderSettings.m_presenter.OnPropertyChanged();
+				basicReaderSettings.m_presenter?.OnPropertyChanged();
 			}
 		}
 
