@@ -121,14 +121,15 @@ namespace Lantedor.AccessControl.Module.Dialogs
                         // StreamSource is set between BeginInit and EndInit, so the stream has to
                         // be filled and rewound before EndInit reads it.
                         bimage.BeginInit();
+                        bimage.CacheOption = BitmapCacheOption.OnLoad;
                         deviceExtensionDescriptor.Image.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
                         // Save leaves the position at the end of the stream, and without the
                         // rewind the decoder would read nothing.
                         ms.Seek(0, SeekOrigin.Begin);
                         bimage.StreamSource = ms;
                         // The stream is disposed as soon as the using block ends, so the bitmap
-                        // must be decoded from it here. CacheOption is not set, so any change to
-                        // this load order has to keep that working.
+                        // must be decoded from it here. CacheOption is OnLoad, so EndInit reads
+                        // the whole stream before it is disposed.
                         bimage.EndInit();
                         ExtensionImage = bimage;
                     }
@@ -380,6 +381,7 @@ namespace Lantedor.AccessControl.Module.Dialogs
             if (ManualAddUnitControl != null)
             {
                 ManualAddUnitControl.StateChanged += OnManualAddUniControlStateChanged;
+                IsManualAddUnitControlStateValid = ManualAddUnitControl.IsStateValid;
             }
         }
 
