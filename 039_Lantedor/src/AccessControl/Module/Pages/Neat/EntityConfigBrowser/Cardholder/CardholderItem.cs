@@ -194,7 +194,7 @@ namespace Lantedor.AccessControl.Module.Pages.Neat.EntityConfigBrowser.Cardholde
                         {
                             if (Proxy.EntityManager.GetEntity<IBOCredential>(entity) != null && flags.HasFlag(ValidFlags.Status))
                             {
-                                UpdateCardholderStatus();
+                                Dispatcher.BeginInvoke((Action)UpdateCardholderStatus);
                             }
                         }
 
