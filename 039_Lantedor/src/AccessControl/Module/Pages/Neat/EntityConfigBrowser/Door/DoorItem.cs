@@ -165,6 +165,11 @@ namespace Lantedor.AccessControl.Module.Pages.Neat.EntityConfigBrowser.Door
           Dispatcher.BeginInvoke((Action) (() => LoadingAccessPoints = false), new object[0]);
           break;
         case EntityType.Door:
+          if (!entity.Children.Any())
+          {
+            BuildAccessPointsList();
+            Dispatcher.BeginInvoke((Action) (() => LoadingAccessPoints = false), new object[0]);
+          }
           FetchConfigs(entity.Children, EntityType.AccessPoint, ValidFlags.Name | ValidFlags.Node);
           break;
       }
