@@ -264,7 +264,7 @@ namespace Lantedor.AccessControl.Module.Pages.Neat.EntityConfigBrowser
         RefreshCommands();
         RefreshOfflineEntityCount();
 
-        CanShowMore = guids.Count > PageSize;
+        CanShowMore = CurrentPage * PageSize < SearchedEntityCount;
         LoadingEntities = false;
         LoadingNextPage = false;
       }
@@ -325,13 +325,13 @@ namespace Lantedor.AccessControl.Module.Pages.Neat.EntityConfigBrowser
     {
       // Additions are ignored until the first page has been shown. LoadingEntities starts true and
       // is cleared only in OnEntityGuidQueryCompleted.
-      if (LoadingEntities)
-      {
-        return;
-      }
-      else if (!Dispatcher.CheckAccess())
+      if (!Dispatcher.CheckAccess())
       {
         Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => OnProxyEntityAdded(sender, e)));
+      }
+      else if (LoadingEntities)
+      {
+        return;
       }
       else
       {
