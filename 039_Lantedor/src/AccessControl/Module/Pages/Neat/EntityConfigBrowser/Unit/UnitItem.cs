@@ -167,6 +167,10 @@ namespace Lantedor.AccessControl.Module.Pages.Neat.EntityConfigBrowser.Unit
         /// </summary>
         private EntityType m_currentTypeFetched;
         /// <summary>
+        /// Number of replies still awaited for the current fetch step.
+        /// </summary>
+        private int m_pendingFetches;
+        /// <summary>
         /// Set once the whole unit-to-door fetch chain has finished; door events are ignored until
         /// then.
         /// </summary>
@@ -300,6 +304,9 @@ namespace Lantedor.AccessControl.Module.Pages.Neat.EntityConfigBrowser.Unit
 
             if (request.Type != m_currentTypeFetched) return;
 
+            // The step moves on only once every reply it awaits has arrived.
+            if (System.Threading.Interlocked.Decrement(ref m_pendingFetches) > 0) return;
+
             // The step is cleared before the next fetch; FetchConfigs sets it again only when it
             // sends at least one request. A step with nothing to fetch leaves it Empty and ends
             // the chain.
@@ -309,7 +316,7 @@ namespace Lantedor.AccessControl.Module.Pages.Neat.EntityConfigBrowser.Unit
             if (unit != null)
             {
                 // The steps run as a chain: unit, then its device groups, then their access
-                // points, then its doors, then the door list is built. Each response for the
+                // points, then its doors, then the door list is built. The last response for the
                 // awaited type starts the next step.
                 switch (request.Type)
                 {
@@ -317,19 +324,12 @@ namespace Lantedor.AccessControl.Module.Pages.Neat.EntityConfigBrowser.Unit
                         FetchConfigs(unit.Devices, EntityType.AccessPointGroup, (ValidFlags)17);
                         break;
                     case EntityType.AccessPointGroup:
-                        // The type is cleared after the first response of a step, so a step that
-                        // fetches several entities moves on at the first reply, not the last.
-                        foreach (var apgGuid in unit.Devices)
-                        {
-                            var apg = Proxy.EntityManager.GetEntity<IBODevice>(apgGuid);
-
-                            if (apg != null)
-                            {
-                                //Fetch APs on the unit
-                                FetchConfigs(apg.AccessPoint, EntityType.AccessPoint,
-                                    (ValidFlags)8);
-                            }
-                        }
+                        // The access points of all the device groups are fetched in one call, so
+                        // the step awaits all their replies and moves on at the last one.
+                        //Fetch APs on the unit
+                        FetchConfigs(unit.Devices.Select(apgGuid => Proxy.EntityManager.GetEntity<IBODevice>(apgGuid))
+                            .Where(apg => apg != null).SelectMany(apg => apg.AccessPoint), EntityType.AccessPoint,
+                            (ValidFlags)8);
                         break;
                     case EntityType.AccessPoint:
                         FetchConfigs(unit.Doors, EntityType.Door, ValidFlags.Common
@@ -427,7 +427,9 @@ namespace Lantedor.AccessControl.Module.Pages.Neat.EntityConfigBrowser.Unit
         /// <param name="flags">The flags.</param>
         private void FetchConfigs(System.Collections.Generic.IEnumerable<Guid> entities, EntityType type, ValidFlags flags)
         {
-            foreach (var entity in entities)
+            var entityList = entities.ToList();
+            System.Threading.Interlocked.Add(ref m_pendingFetches, entityList.Count);
+            foreach (var entity in entityList)
             {
                 //Set the entity currently fetched
                 m_currentTypeFetched = type;
@@ -443,6 +445,7 @@ namespace Lantedor.AccessControl.Module.Pages.Neat.EntityConfigBrowser.Unit
         private void LoadDoors()
         {
             LoadingDoors = true;
+            m_pendingFetches = 0;
             // The chain starts by fetching the unit itself; its response, of type
             // AccessControlUnit, starts the device group step.
             FetchConfigs(new System.Collections.Generic.List<Guid>() { Guid }, Type, (ValidFlags)4);
