@@ -55,7 +55,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Commands
             var workspace = Workspace;
             // When there is no workspace or no logged-on proxy, args is left untouched so the
             // framework's default evaluation applies.
-            if (workspace?.Proxy.IsLoggedOn == true)
+            if (workspace?.Proxy?.IsLoggedOn == true)
             {
                 var canPrintBadges = workspace.Privileges.HasPrivilege(Privilege.PrintBadges);
 
