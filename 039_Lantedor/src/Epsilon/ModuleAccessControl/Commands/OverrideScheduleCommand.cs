@@ -162,9 +162,9 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Commands
             if (door != null)
             {
                 var behavior = door.GetBehavior(BehaviorType.AutoUnlockOverridable);
-                // This reads behavior without a null check, unlike Evaluate, which uses ?. on the
+                // A missing behavior counts as inactive, as in Evaluate, which uses ?. on the
                 // same call.
-                var active = behavior.Active;
+                var active = behavior?.Active == true;
                 var doorAutoUnlockOverride = door.AutoUnlockOverride;
                 // Undo unlock
                 if (doorAutoUnlockOverride != null || active)
