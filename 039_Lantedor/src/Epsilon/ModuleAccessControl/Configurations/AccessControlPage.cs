@@ -91,9 +91,8 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
                 return typeof(EntityBrowserCardholderPartitionView);
             }
 
-            // Sub-tasks other than Badging get the base default view type here, not the base
-            // partition view type.
-            return base.GetDefaultViewType(subTask);
+            // Sub-tasks other than Badging get the base partition view type.
+            return base.GetPartitionViewType(subTask);
         }
         #endregion
 
