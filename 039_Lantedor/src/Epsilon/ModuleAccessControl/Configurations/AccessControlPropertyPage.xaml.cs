@@ -192,7 +192,11 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
         {
             // The filter sits on the shared default view, so any other control bound to the same
             // collection also hides deleted formats.
-            System.Windows.Data.CollectionViewSource.GetDefaultView(m_lvCustomCardFormats.ItemsSource).Filter = new Predicate<object>(FilterCriteria);
+            var view = System.Windows.Data.CollectionViewSource.GetDefaultView(m_lvCustomCardFormats.ItemsSource);
+            if (view != null)
+            {
+                view.Filter = new Predicate<object>(FilterCriteria);
+            }
         }
 
         private void OnMoveDownCardRequestReasonCanExecute(object sender, CanExecuteRoutedEventArgs e)
