@@ -319,7 +319,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
         public void MoveDownCardRequestReason(string cardRequestReason)
         {
             int index = m_credentialRequestReasons.IndexOf(cardRequestReason);
-            if (index >= 0)
+            if (index >= 0 && index < m_credentialRequestReasons.Count - 1)
             {
                 m_credentialRequestReasons.Move(index, index + 1);
                 FireConfigurationChanged();
@@ -329,7 +329,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
         public void MoveUpCardRequestReason(string cardRequestReason)
         {
             int index = m_credentialRequestReasons.IndexOf(cardRequestReason);
-            if (index >= 0)
+            if (index > 0)
             {
                 m_credentialRequestReasons.Move(index, index - 1);
                 FireConfigurationChanged();
