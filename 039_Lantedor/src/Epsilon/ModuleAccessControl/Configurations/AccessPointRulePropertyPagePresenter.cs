@@ -44,7 +44,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
             new PropertyMetadata(true, OnPropertyGrantAccessToCardHolderChanged));
 
         /// <summary>
-        /// This also runs when RefreshData loads the value, not only on user edits.
+        /// This also runs when RefreshData loads the value; the handler ignores that load.
         /// </summary>
         public static void OnPropertyGrantAccessToCardHolderChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -213,7 +213,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
 
         private void OnGrantAccessToCardHolderChanged()
         {
-            if (m_boAccessPointRule == null)
+            if (m_boAccessPointRule == null || State == ModelState.Refreshing)
                 return;
 
             m_boAccessPointRule.Positive = GrantAccessToCardHolder;
@@ -226,7 +226,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
             // A change is reported only when the guid resolves to a schedule. An unknown guid
             // reports nothing.
             var schedule = Proxy.EntityManager.GetEntity<IBOSchedule>(SelectedSchedule);
-            if (schedule != null)
+            if (schedule != null && State != ModelState.Refreshing)
             {
                 FireConfigurationChanged();
             }
