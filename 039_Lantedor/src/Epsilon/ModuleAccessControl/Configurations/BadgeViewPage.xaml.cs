@@ -77,9 +77,9 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
         /// <param name="e">Event arguments</param>
         private void OnPresenterRefreshBadge(object sender, EventArgs e)
         {
-            // Refreshes that happen while the presenter is refreshing itself are skipped, as are
-            // refreshes while it is inactive, so they do not reload the selector again.
-            if (this.Presenter != null && this.Presenter.IsActive && !this.Presenter.IsRefreshing && this.m_badgeTemplateSelector != null)
+            // Refreshes while the presenter is inactive are skipped, so they do not reload the
+            // selector.
+            if (this.Presenter != null && this.Presenter.IsActive && this.m_badgeTemplateSelector != null)
             {
                 this.m_badgeTemplateSelector.SetCardholderAndCredential(this.Presenter.EntityGuid);
             }

@@ -238,9 +238,8 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
             bool result;
             try
             {
-                // IsRefreshing stays true for the whole reset, so badge refresh requests from the
-                // view are ignored until it ends; the finally block clears it even if the reset
-                // throws.
+                // IsRefreshing stays true for the whole reset; the finally block clears it even
+                // if the reset throws.
                 IsRefreshing = true;
                 result = base.ResetState(removeFromCache);
 
@@ -282,8 +281,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
         {
             try
             {
-                // IsRefreshing is cleared in the finally block, so an exception during the refresh
-                // cannot leave the view ignoring badge refresh requests for good.
+                // IsRefreshing is cleared in the finally block, even if the refresh throws.
                 IsRefreshing = true;
                 RefreshPage();
             }
