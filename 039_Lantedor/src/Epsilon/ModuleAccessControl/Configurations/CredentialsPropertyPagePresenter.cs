@@ -541,6 +541,8 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
 
                 UpdateExpirationStatusControlState();
             }
+
+            CanModifyCardholder = Credential != null && CanModifyAssociation;
         }
 
         private void UpdateExpirationStatusControlState()
