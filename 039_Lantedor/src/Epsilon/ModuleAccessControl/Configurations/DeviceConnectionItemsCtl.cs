@@ -187,6 +187,9 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
         /// </summary>
         private void OnAccessManagerIdChanged()
         {
+            if (ItemsSource == null)
+                return;
+
             // This walks ItemsSource rather than Items, so only bound data is updated. Every entry
             // must be a DeviceConnection or null; any other type makes the cast in the foreach
             // throw. Null entries and entries without a control are skipped.
@@ -204,6 +207,9 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
         /// </summary>
         private void OnPreferredUnitChanged()
         {
+            if (ItemsSource == null)
+                return;
+
             // The same rules as for the access manager apply: entries are cast to
             // DeviceConnection, and null entries or entries without a control are skipped.
             foreach (DeviceConnection connection in ItemsSource)
@@ -220,6 +226,9 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
         /// </summary>
         private void OnPreferredInterfaceModuleChanged()
         {
+            if (ItemsSource == null)
+                return;
+
             // The same rules as for the access manager apply: entries are cast to
             // DeviceConnection, and null entries or entries without a control are skipped.
             foreach (DeviceConnection connection in ItemsSource)
@@ -236,6 +245,9 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
         /// </summary>
         public void DisposeItems()
         {
+            if (ItemsSource == null)
+                return;
+
             // The handlers are detached before each item is disposed, so a disposed control cannot
             // raise events through this container. Entries with a null control are still disposed.
             foreach (DeviceConnection connection in ItemsSource)
