@@ -338,7 +338,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations {
             boDoor.InterfaceModule = m_presenter.PreferredInterfaceModule;
 
             var currentInterfaceModule = Proxy.EntityManager.GetEntity<IBOInterfaceModule>(m_preferredInterfaceModuleEntityBrowser.SelectedEntity);
-            if (currentInterfaceModule != null && m_preferredUnitEntityBrowser.SelectedEntity == currentInterfaceModule.Unit) {
+            if (currentInterfaceModule != null && m_preferredUnitEntityBrowser.SelectedEntity != currentInterfaceModule.Unit) {
                 // Unit changed : because the unit selection also update the interface module selection
                 m_preferredUnitEntityBrowser.SelectedEntity = currentInterfaceModule.Unit;
             }
@@ -369,7 +369,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations {
             }
 
             var boDoor = (IBOAccessPointGroup)m_presenter.Door;
-            if (boDoor.MainUnit == m_presenter.PreferredInterfaceModule) {
+            if (boDoor.MainUnit == m_presenter.PreferredUnit) {
                 return;
             }
 
@@ -782,7 +782,9 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations {
                                     preferredDeviceExclusions.Remove(parentInterfaceModule.ParentInterfaceModule);
                                 }
                                 var grandParentInterfaceModule = Proxy.EntityManager.GetEntity<IBOInterfaceModule>(parentInterfaceModule.ParentInterfaceModule);
-                                preferredDeviceExclusions.AddRange(grandParentInterfaceModule.Devices);
+                                if (grandParentInterfaceModule != null) {
+                                    preferredDeviceExclusions.AddRange(grandParentInterfaceModule.Devices);
+                                }
                             }
                             preferredDeviceExclusions.AddRange(parentInterfaceModule.Devices);
                         }
