@@ -2322,8 +2322,14 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
                     SideBHeader = TLanguage.GetString(6738);
                 }
 
-                APSideA.Name = SideAHeader;
-                APSideB.Name = SideBHeader;
+                if (APSideA != null)
+                {
+                    APSideA.Name = SideAHeader;
+                }
+                if (APSideB != null)
+                {
+                    APSideB.Name = SideBHeader;
+                }
                 // The page's unit and module choices overwrite the door's, including Guid.Empty
                 // when none is selected.
                 Door.MainUnit = PreferredUnit;
@@ -2331,8 +2337,14 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
                 SaveAccessPoints(Door);
             }
 
-            SaveCameras(APSideA, SideACameraConnections);
-            SaveCameras(APSideB, SideBCameraConnections);
+            if (APSideA != null)
+            {
+                SaveCameras(APSideA, SideACameraConnections);
+            }
+            if (APSideB != null)
+            {
+                SaveCameras(APSideB, SideBCameraConnections);
+            }
         }
 
         /// <summary>
