@@ -957,7 +957,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
             {
                 // Only a basic change to one of the door's own access points reloads the page. One
                 // reload covers all updates in the batch.
-                if ((m_door.Children.Contains(update.EntityGuid)) && (update.IsFlagSet(ValidFlags.Basic)))
+                if ((m_door != null) && (m_door.Children.Contains(update.EntityGuid)) && (update.IsFlagSet(ValidFlags.Basic)))
                 {
                     RefreshData();
                     break;
