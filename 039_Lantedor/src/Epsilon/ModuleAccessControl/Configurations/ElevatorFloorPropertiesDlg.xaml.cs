@@ -579,7 +579,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
             foreach (var deviceRole in devices)
             {
                 var entity = this.Proxy.EntityManager.GetEntity<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IBODevice>(deviceRole);
-                if (this.IsDeviceUsedByDoorAccessPoint(entity))
+                if (entity != null && this.IsDeviceUsedByDoorAccessPoint(entity))
                 {
                     excludedEntities1.Add(deviceRole);
                 }
