@@ -88,8 +88,9 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
 
 				proxy.EntityManager.ExecuteEntityQuery(guidQuery);
 
-				needToWarnUser = result.Results.Select(unitId => proxy.EntityManager.GetEntity<IBOAccessControlUnit>(unitId)).
-					Any(unit => unit == null || unit.OfflineSyncMode == OfflineSynchronizationMode.None);
+				needToWarnUser = result.Results.Select(groupId => proxy.EntityManager.GetEntity<IBOAccessPointGroup>(groupId)).
+					Any(group => group == null || group.Units.Select(unitId => proxy.EntityManager.GetEntity<IBOAccessControlUnit>(unitId)).
+						Any(unit => unit == null || unit.OfflineSyncMode == OfflineSynchronizationMode.None));
 			}
 			if (!needToWarnUser)
 			{
