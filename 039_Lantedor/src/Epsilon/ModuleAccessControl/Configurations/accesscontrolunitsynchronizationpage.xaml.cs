@@ -260,8 +260,8 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
                 converter.TimeZoneService = Workspace.Services.Get<ITimeZoneService>();
             }
 
-            // Calls the base directly, so the override below is not run from here.
-            base.SubscribePresenter();
+            // Calls the override below so the presenter handlers are attached.
+            SubscribePresenter();
         }
 
         protected override void SubscribePresenter()
