@@ -163,16 +163,20 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Contents
                 var tileContentBuilderService = Workspace.Services.Get<ITileContentBuilderService>();
                 if (tileContentBuilderService != null)
                 {
-                    // The same variable also receives the out value of every BuildSubContents
-                    // call, so a candidate chosen for an earlier child is overwritten by the next
-                    // call.
+                    // The first selection candidate found across the children is kept; later
+                    // BuildSubContents calls do not replace it.
                     ITileContent externalCurrent = null;
 
                     // Each child of the group is offered to the sub-content builder service, so
                     // all sub-devices of one entrance end up in a single tile group.
                     foreach (var accessPointGuidChild in accessPointGroup.Children)
                     {
-                        IList<ITileContent> tiles = tileContentBuilderService.BuildSubContents(accessPointGuidChild, content, fields, out externalCurrent);
+                        ITileContent childCurrent;
+                        IList<ITileContent> tiles = tileContentBuilderService.BuildSubContents(accessPointGuidChild, content, fields, out childCurrent);
+                        if (externalCurrent == null)
+                        {
+                            externalCurrent = childCurrent;
+                        }
 
                         if (tiles != null)
                         {
