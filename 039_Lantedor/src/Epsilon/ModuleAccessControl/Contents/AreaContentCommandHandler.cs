@@ -91,8 +91,17 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Contents
                     {
                         switch (dialog.DoorAction)
                         {
-                            // These two actions make no change to the area here.
                             case OverrideDoorUserAction.UnlockSchedule:
+                                area.OverrideDoorSchedule(dialog.DoorAutoUnlockOverride);
+
+                                if (m_workspace.Proxy.EntityManager.SystemConfiguration.ForceIncidentToOverrideDoor)
+                                {
+                                    DoorHelper.ForceUserToWriteIndicentReport(m_workspace, EventType.DoorUnlocked, new List<Guid> { area.EntityGuid });
+                                }
+
+                                break;
+
+                            // This action makes no change to the area here.
                             case OverrideDoorUserAction.LockDown:
                                 break;
 
