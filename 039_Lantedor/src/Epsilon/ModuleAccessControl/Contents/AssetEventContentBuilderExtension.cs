@@ -164,11 +164,10 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Contents
             {
                 var eventType = fields.GetValueOrDefault<EventType>("EventType");
 
-                if (IsSupportedEvent(eventType))
+                if (!IsSupportedEvent(eventType) || !EventBuilder.IsVisible(eventType))
                 {
-                    // For a supported event type the result depends only on visibility, and the
-                    // asset fallback below is skipped.
-                    return EventBuilder.IsVisible(eventType);
+                    // Only visible asset event types continue to the asset handling below.
+                    return false;
                 }
             }
 
@@ -198,13 +197,14 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Contents
                         fields.Add("SourceEntityGuid", asset.Area);
                     }
 
-                    // True only when the asset exists and has an area. Assets without an area are
-                    // rejected.
+                    // True when the asset exists and has an area.
                     return true;
                 }
             }
 
-            return false;
+            // A visible asset event is still built when it names no asset with an area; the
+            // content then finds the asset through AssetGuid or the source.
+            return fields.Contains("EventType");
         }
 
         /// <summary>
