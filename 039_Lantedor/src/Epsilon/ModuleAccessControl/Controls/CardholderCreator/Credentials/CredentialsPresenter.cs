@@ -554,7 +554,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Controls.CardholderCreator.Creden
                     hasError = true;
                     errorResourceId = 4551;
                 }
-                else if (Items.Where(credentials => credentials.CredentialIdentifier != null && credentials.CredentialIdentifier.CardData.UniqueID == credentialEntry.Credential.UniqueID).Any())
+                else if (Items.Where(credentials => credentials.CredentialIdentifier != null && credentials.CredentialIdentifier.CardData != null && credentials.CredentialIdentifier.CardData.UniqueID == credentialEntry.Credential.UniqueID).Any())
                 {
                     hasError = true;
                     errorResourceId = 862;
@@ -585,7 +585,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Controls.CardholderCreator.Creden
                         errorResourceId = credentialDescriptor.Cardholder != Cardholder.Entity ? 4184 : 4487;
                     }
                 }
-                else if (Items.Where(credentials => credentials.CredentialIdentifier != null && credentials.CredentialIdentifier.CardData.UniqueID == credentialEntry.Credential.UniqueID).Any())
+                else if (Items.Where(credentials => credentials.CredentialIdentifier != null && credentials.CredentialIdentifier.CardData != null && credentials.CredentialIdentifier.CardData.UniqueID == credentialEntry.Credential.UniqueID).Any())
                 {
                     hasError = true;
                     errorResourceId = 4487;
