@@ -156,7 +156,7 @@ public class AutomaticCredentialReader : UserControl, ICredentialEntryControl, I
 
 	private void OnCredentialRetrieved(object sender, CredentialEntryEventArgs e)
 	{
-		if (CredentialRetrieved == null || Interlocked.CompareExchange(ref m_lock, 1, 0) != m_lock)
+		if (CredentialRetrieved == null || Interlocked.CompareExchange(ref m_lock, 1, 0) != 0)
 		{
 			return;
 		}
