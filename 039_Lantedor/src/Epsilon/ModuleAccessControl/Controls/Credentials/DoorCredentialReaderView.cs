@@ -154,7 +154,7 @@ public class DoorCredentialReaderView : UserControl, IDisposable, IComponentConn
 			switch (@event.Type)
 			{
 			case EventType.AccessGranted:
-				if (e.Routable is AccessEvent accessEvent)
+				if (e.Routable is AccessEvent accessEvent && accessEvent.Credentials.Any())
 				{
 					ProcessCredentialRetrieved(accessEvent.Credentials[0]);
 				}
@@ -164,7 +164,7 @@ public class DoorCredentialReaderView : UserControl, IDisposable, IComponentConn
 				switch ((AccessPointDeniedEventSubType)@event.SubType)
 				{
 				case AccessPointDeniedEventSubType.CardholderInactive:
-					if (e.Routable is AccessPointCardholderInactiveEvent accessPointCardholderInactiveEvent)
+					if (e.Routable is AccessPointCardholderInactiveEvent accessPointCardholderInactiveEvent && accessPointCardholderInactiveEvent.Credentials.Any())
 					{
 						ProcessCredentialRetrieved(accessPointCardholderInactiveEvent.Credentials[0]);
 					}
