@@ -109,7 +109,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Controls.Credentials
             // Each menu item's DataContext is the encoder it was generated from through
             // ItemsSource.
             SelectedCredentialEncoder = menuItem.DataContext as ICredentialEncoder;
-            if (SelectedCredentialEncoder == null)
+            if (SelectedCredentialEncoder == null || ((Lantedor.Workspace.IWorkspace)m_workspace).Options == null)
             {
                 return;
             }
