@@ -64,6 +64,14 @@ namespace Lantedor.Epsilon.ModuleAccessControl.CopyConfig.Providers
         /// <returns>the children.</returns>
         protected override IList<Guid> GetChildren(Lantedor.Synergis.Common.Interfaces.DatastoreProxy.IDatastoreProxy proxy, IList<Guid> entities)
         {
+            return CollectChildren(proxy, entities, new HashSet<Guid>());
+        }
+
+        /// <summary>
+        /// Gets the children of a list of entities, reading each cardholder group's members only once.
+        /// </summary>
+        private IList<Guid> CollectChildren(Lantedor.Synergis.Common.Interfaces.DatastoreProxy.IDatastoreProxy proxy, IList<Guid> entities, HashSet<Guid> visitedGroups)
+        {
             // Group entities by their type.
             Dictionary<EntityType, List<Guid>> queryAllEntities = GroupByEntityType(proxy, entities);
             var children = new List<Guid>();
@@ -93,7 +101,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.CopyConfig.Providers
                         {
                             var cardholderGroup = proxy.EntityManager.GetEntity<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOCardholderGroup>(cardholderGroupGuid);
 
-                            if (cardholderGroup != null)
+                            if (cardholderGroup != null && visitedGroups.Add(cardholderGroupGuid))
                             {
                                 foreach (var cardholderOrCardholderGroupGuid in cardholderGroup.Children)
                                 {
@@ -110,10 +118,10 @@ namespace Lantedor.Epsilon.ModuleAccessControl.CopyConfig.Providers
                         IList<Guid> recursiveChildren = null;
                         try
                         {
-                            // Nested groups are walked by recursion. A group cycle would recurse
-                            // with no limit, and in .NET a StackOverflowException cannot be
+                            // Nested groups are walked by recursion. Groups already visited are
+                            // skipped, so a group cycle ends; in .NET a StackOverflowException cannot be
                             // caught, so the catch below does not stop that case.
-                            recursiveChildren = GetChildren(proxy, allMembers);
+                            recursiveChildren = CollectChildren(proxy, allMembers, visitedGroups);
                         }
                         catch (StackOverflowException ex)
                         {
