@@ -220,7 +220,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.DeviceStatus.DeviceConfigurationE
         #region #3 - Private methods
         private void LoadSpecificInputSettings()
         {
-            if (m_inputDescriptor == null)
+            if (AccessControlUnit == null)
             {
                 return;
             }
