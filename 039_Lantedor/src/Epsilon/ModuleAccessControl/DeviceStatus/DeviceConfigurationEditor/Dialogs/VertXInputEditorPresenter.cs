@@ -689,6 +689,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.DeviceStatus.DeviceConfigurationE
             using (m_inputEditor)
             {
                 var dialogResult = m_inputEditor.ShowDialog();
+                UnsubscribeProxy();
                 // A null result, as when the window is closed by its title bar, counts as cancel.
                 if (dialogResult.HasValue && dialogResult.Value)
                 {
