@@ -132,8 +132,8 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
                         IBOCardholder cardholder = boCardholder as IBOCardholder;
                         if (cardholder != null)
                         {
-                            // AddCredentials ignores a null or empty list, so a cardholder with no
-                            // credentials leaves the previous holder's credentials listed.
+                            // AddCredentials clears the list first, so a cardholder with no
+                            // credentials leaves the list empty.
                             AddCredentials(cardholder.Credentials);
                             CheckVisuals();
                         }
@@ -437,11 +437,11 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
         /// <param name="list">The credentials to add.</param>
         private void AddCredentials(List<Guid> list)
         {
+            Credentials.Clear();
             if (list != null && list.Count > 0)
             {
-                // The list is cleared only when there is something to replace it with. Each
+                // The list is cleared even when there is nothing to replace it with. Each
                 // credential is fetched by guid and shown by name.
-                Credentials.Clear();
                 foreach (Guid guid in list)
                 {
                     IBOCredential boCredential = Proxy.EntityManager.GetEntity<IBOCredential>(guid);
@@ -692,7 +692,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
         {
             m_cebWhoCardholder.SelectedEntity = credential1;
 
-            foreach (var comboItem in SidesOrFloors)
+            foreach (var comboItem in Credentials)
             {
                 if (comboItem.Guid == credential2)
                 {
