@@ -400,6 +400,10 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
                         newCredential.LastSelectedBadgeTemplate = request.BadgeTemplate;
 
                         newCredential.CompleteCredentialRequest(request);
+
+                        // An existing credential replaces a single old card credential.
+                        credentialReplaced = true;
+                        break;
                     }
                 }
 
