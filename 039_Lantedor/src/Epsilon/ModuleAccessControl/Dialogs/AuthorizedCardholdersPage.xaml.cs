@@ -316,7 +316,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
                     Guid guid = (Guid)row["CardholderGuid"];
                     // A row with no denied rules counts as granted; any text in DeniedRules marks
                     // the cardholder as denied.
-                    string deniedRules = (string)row["DeniedRules"];
+                    string deniedRules = row["DeniedRules"] as string;
                     var creadential =
                         Proxy.EntityManager.GetEntity<IBOEntity>(guid);
                     if (creadential != null)
@@ -340,7 +340,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
                 report.Dispose();
             }
 
-            if (m_btnGo.IsEnabled)
+            if (m_btnGo.IsEnabled && m_parentWindow != null)
             {
                 m_parentWindow.Cursor = System.Windows.Input.Cursors.Arrow;
             }
