@@ -392,9 +392,9 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
                 }
                 else
                 {
-                    // Denied cardholders that are not in Period mode still go on to the location
+                    // Denied cardholders that are not in Period mode do not go on to the location
                     // search.
-                    bReportFromDatabase = true;
+                    InsertItem(TLanguage.GetString(InternalId.DialogTroubleShooter_SelectTitle14), ImageIndex.Error);
                 }
             }
 
