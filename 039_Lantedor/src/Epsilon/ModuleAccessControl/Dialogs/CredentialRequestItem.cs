@@ -171,6 +171,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
                     ActivationDate = request.ActivationDate;
                     ActivationPeriod = request.ActivationPeriod;
                     SelectedBadge = request.BadgeTemplate;
+                    SendEmailWhenReady = request.SendEmailWhenReady;
                     // Creation time is read only here, because Refresh does not change it.
                     CreationTime = credential.CreationTime;
                 }
@@ -179,7 +180,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
 
         /// <summary>
         /// Called on invalidation to re-read the request fields into this row; name and icon are
-        /// not reloaded. It also updates SendEmailWhenReady, which Initialize does not set.
+        /// not reloaded. It also updates SendEmailWhenReady.
         /// </summary>
         public void Refresh()
         {
