@@ -104,6 +104,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
         }
 
         public CustomCardFormatEditorDlg(IWorkspace workspace)
+            : this()
         {
             Initialize(workspace);
             // Convert the mutable card format to a format wrapper
