@@ -41,9 +41,10 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
 
             // Checks with the same mask as the edited one are left out of validation. With an
             // empty mask, every other check is kept.
-            m_otherParityChecks = string.IsNullOrEmpty(parityCheck.Mask)
+            var originalMask = parityCheck.Mask;
+            m_otherParityChecks = string.IsNullOrEmpty(originalMask)
                                               ? otherParityChecks
-                                              : otherParityChecks.Where(field => !field.Mask.Equals(parityCheck.Mask));
+                                              : otherParityChecks.Where(field => !field.Mask.Equals(originalMask));
 
             FlowDirection = TLanguage.CultureFlowDirection;
         }
