@@ -74,7 +74,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
 
         /// <summary>
         /// Runs after the base so the FieldFixedValue it wrote, which is empty when not fixed, is
-        /// replaced by FixedValue's text, e.g. 0 becomes "0". The cast relies on a
+        /// replaced by FixedValue's text when fixed, e.g. 0 becomes "0". The cast relies on a
         /// SizedABAFieldDefinition, which both constructors supply.
         /// </summary>
         public override void AcceptChanges()
@@ -82,7 +82,8 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
             base.AcceptChanges();
 
             ((SizedABAFieldDefinition)Definition).FieldLength = FieldLength;
-            Definition.FieldFixedValue = FixedValue.ToString();
+            if (Definition.Fixed)
+                Definition.FieldFixedValue = FixedValue.ToString();
         }
 
         public override object Clone()
