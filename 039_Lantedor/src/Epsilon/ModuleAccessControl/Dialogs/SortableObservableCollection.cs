@@ -7,7 +7,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
     {
         /// <summary>
         /// Stable insertion sort through the indexer, raising a Replace notification for each move.
-        /// An item shifts only when Compare returns exactly 1.
+        /// An item shifts only when Compare returns a positive value.
         /// </summary>
         public void Sort(IComparer<T> comparer)
         {
@@ -16,7 +16,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
             {
                 T item = base[i];
                 int j;
-                for (j = i; j > 0 && comparer.Compare(base[j - 1], item) == 1; j--)
+                for (j = i; j > 0 && comparer.Compare(base[j - 1], item) > 0; j--)
                 {
                     base[j] = base[j - 1];
                 }
