@@ -165,13 +165,13 @@ namespace Lantedor.Epsilon.ModuleAccessControl.DrillsDown
                         // Cardholders and rules go only to an access point bound to a device
                         // (Device not Guid.Empty); a side with no device is skipped, so a door
                         // with a single wired side still accepts the entry on that side.
-                        if (m_boAlphaAP.Device != Guid.Empty && m_boAlphaAP.AddRule(guid)) bResult = true;
-                        if (m_boOmegaAP.Device != Guid.Empty && m_boOmegaAP.AddRule(guid)) bResult = true;
+                        if (m_boAlphaAP != null && m_boAlphaAP.Device != Guid.Empty && m_boAlphaAP.AddRule(guid)) bResult = true;
+                        if (m_boOmegaAP != null && m_boOmegaAP.Device != Guid.Empty && m_boOmegaAP.AddRule(guid)) bResult = true;
                     }
                     else
                     {
-                        if (m_boAlphaAP.Device != Guid.Empty && m_boAlphaAP.AddCardholder(guid)) bResult = true;
-                        if (m_boOmegaAP.Device != Guid.Empty && m_boOmegaAP.AddCardholder(guid)) bResult = true;
+                        if (m_boAlphaAP != null && m_boAlphaAP.Device != Guid.Empty && m_boAlphaAP.AddCardholder(guid)) bResult = true;
+                        if (m_boOmegaAP != null && m_boOmegaAP.Device != Guid.Empty && m_boOmegaAP.AddCardholder(guid)) bResult = true;
                     }
                 }
             }
@@ -197,13 +197,13 @@ namespace Lantedor.Epsilon.ModuleAccessControl.DrillsDown
                     {
                         // Unlike insertion, removal applies to both sides without checking Device,
                         // so an entry added to only one side is still cleared from both.
-                        if (m_boAlphaAP.RemoveRule(oNode.EntityGuid)) bResult = true;
-                        if (m_boOmegaAP.RemoveRule(oNode.EntityGuid)) bResult = true;
+                        if (m_boAlphaAP != null && m_boAlphaAP.RemoveRule(oNode.EntityGuid)) bResult = true;
+                        if (m_boOmegaAP != null && m_boOmegaAP.RemoveRule(oNode.EntityGuid)) bResult = true;
                     }
                     else
                     {
-                        if (m_boAlphaAP.RemoveCardholder(oNode.EntityGuid)) bResult = true;
-                        if (m_boOmegaAP.RemoveCardholder(oNode.EntityGuid)) bResult = true;
+                        if (m_boAlphaAP != null && m_boAlphaAP.RemoveCardholder(oNode.EntityGuid)) bResult = true;
+                        if (m_boOmegaAP != null && m_boOmegaAP.RemoveCardholder(oNode.EntityGuid)) bResult = true;
                     }
                 }
             }
