@@ -386,7 +386,7 @@ namespace BoschDivar700UnitDriver
         /// <returns>yyyy-MM-ddTHH:mm:ss.fffZ"</returns>
         public static string ConvertDateTimeToOmnicastPlaybackFormat(DateTime time)
         {
-            return time.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+            return time.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture);
         }
 
         #endregion
