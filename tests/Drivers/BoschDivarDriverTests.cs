@@ -218,7 +218,7 @@ namespace Tests.Drivers
                 Assert.Equal(StatusCode.OK, open.StatusCode);
                 Assert.Equal("h264", open.Params.Single(p => p.ParamEnum == ParameterType.VideoInput_Stream_Codec).Value);
                 var start = now.AddMinutes(-100);
-                Assert.Equal(StatusCode.OK, Command(session, playback, $"OnPlaybackStart PlaybackStartTime={iso(start)} SequenceNumberEnds={iso(start.AddSeconds(1))} IsReverse=true").StatusCode);
+                Assert.Equal(StatusCode.OK, Command(session, playback, $"OnPlaybackStart PlaybackStartTime={iso(start)} SequenceNumberEnds={iso(start.AddSeconds(1))} IsReverse=false").StatusCode);
                 Assert.Equal("True", NextEvent(session, EventType.PlaybackStartOrResumed).Params.Single(p => p.ParamEnum == ParameterType.PlaybackStartSent).Value, ignoreCase: true);
                 archiver.Client.ReceiveTimeout = 5000;
                 var from = new IPEndPoint(IPAddress.Any, 0);
