@@ -136,6 +136,27 @@ namespace Tests.Drivers
         }
 
         [Fact]
+        public void The_stream_parser_skips_a_frame_of_another_codec_and_passes_the_jpeg2000_frames_after_it()
+        {
+            Func<byte, byte, byte[]> frame = (id, fill) =>
+            {
+                var bytes = new byte[32 + 100];
+                new byte[] { 0x33, 0x72, 0x31, 0x28, 0, 0, 0, id, 0, 0, 0, 100 }.CopyTo(bytes, 0);
+                for (int i = 32; i < bytes.Length; i++)
+                    bytes[i] = fill;
+                return bytes;
+            };
+            var parser = new NordaDex.NormetorJpeg2000StreamParser();
+            var received = new System.Collections.Generic.List<byte[]>();
+            parser.OnDataReceived += (buffer, size) => received.Add(buffer.Take(size).ToArray());
+            parser.StartReceiving();
+            parser.ReceiveStreamData(frame(0, 0xAA));
+            parser.ReceiveStreamData(frame(1, 0xB1));
+            parser.ReceiveStreamData(frame(1, 0xB2));
+            Assert.Equal(new byte[] { 0xB1, 0xB2 }, received.Select(f => f.Distinct().Single()));
+        }
+
+        [Fact]
         public void Start_stream_over_another_transport_is_an_invalid_parameter()
         {
             var reply = Command(J2kStream(), "OnFullStreamStart SetupStreamingType=rtsp_tcp Port=5000");
