@@ -306,6 +306,25 @@ namespace Tests.Drivers
         }
 
         /// <summary>
+        /// Only one discovery can listen on the reply port: one started while it is taken still completes.
+        /// </summary>
+        [Fact]
+        public void Discovery_completes_when_its_reply_port_is_taken()
+        {
+            using (var taken = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            using (var session = new HostSession(Driver))
+            {
+                taken.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false);
+                taken.Bind(new IPEndPoint(IPAddress.Any, 7613));
+                var config = new SetConfigParams();
+                config.Params.Add(new ParamValuePair(ParameterType.DeviceDiscoverIpAddress, "127.0.0.1"));
+                session.Host.Discovery.SetDiscoverySpecificConfig(XmlInterfaceHelpers.SerializeObject(config));
+                session.Run("discover StartDiscovery");
+                Assert.Equal(DiscoveryEventType.DiscoveryCompleted, session.Next<OnDiscoveryEvent>("OnDiscoveryEvent").DiscoveryEventType);
+            }
+        }
+
+        /// <summary>
         /// The reboot a discovery client sends to one unit.
         /// </summary>
         [Fact]
@@ -317,6 +336,18 @@ namespace Tests.Drivers
                 session.Run($"discover RebootUnit IPv4=127.0.0.1 UnitSpecific_ControlPort={recorder.Port} UserName=admin UserPassword=4321");
                 Assert.Equal(StatusCode.OK, session.Next<OnDiscoveryCommand>("OnSendDiscoveryCommand").StatusCode);
                 Assert.Equal(1, recorder.Restarts);
+            }
+        }
+
+        [Fact]
+        public void Reboot_from_discovery_with_a_wrong_password_fails()
+        {
+            using (var recorder = StartRecorder())
+            using (var session = new HostSession(Driver))
+            {
+                session.Run($"discover RebootUnit IPv4=127.0.0.1 UnitSpecific_ControlPort={recorder.Port} UserName=admin UserPassword=wrong");
+                Assert.Equal(StatusCode.Unauthorized, session.Next<OnDiscoveryCommand>("OnSendDiscoveryCommand").StatusCode);
+                Assert.Equal(0, recorder.Restarts);
             }
         }
 
