@@ -55,7 +55,7 @@ namespace GarvoNo.Sdk.Ptz {
                 return false;
             }
             // Success message format: "<ok> =<control parameter value>"
-            string[] contents = resultString.Substring(resultString.IndexOf(' ')).Trim().Split('=');
+            string[] contents = resultString.Substring(resultString.IndexOf(' ') + 1).Trim().Split('=');
             if (2 > contents.Length) {
                 returnValue = -1;
                 return false;
