@@ -264,7 +264,7 @@ namespace PelcoVMSUnitDriver
         protected IEnumerator<ITask> HandleConnectException(Exception ex, ResponseMsg responseMsg)
         {
             yield return new SafeIterativeTask(() => base.HandleConnectException(ex, responseMsg));
-            yield return new SafeIterativeTask(() => CheckUnusedServers(responseMsg));
+            yield return new SafeIterativeTask(() => CheckUnusedServers(new ResponseMsg()));
         }
 
         /// <summary>
