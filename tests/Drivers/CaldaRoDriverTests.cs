@@ -113,6 +113,16 @@ namespace Tests.Drivers
         }
 
         [Fact]
+        public void An_input_name_with_braces_does_not_fail_the_connect()
+        {
+            using (var caldaro = new CaldaRoFixture())
+            {
+                caldaro.Recorder.Inputs[1].Name = "Gate {2}";
+                Assert.Equal(StatusCode.OK, caldaro.Connect().StatusCode);
+            }
+        }
+
+        [Fact]
         public void A_recorder_that_does_not_answer_fails_the_connect()
         {
             using (var caldaro = new CaldaRoFixture(startRecorder: false))
@@ -186,6 +196,38 @@ namespace Tests.Drivers
                 caldaro.AssertRequested("ptz1 moveCam(vP=10, vT=5, vZ=0)");
                 Assert.Equal(StatusCode.OK, caldaro.Command(CaldaRoFixture.Ptz1, "OnUnitGotoPresetPosition", "GOTO_PRESET=3").StatusCode);
                 caldaro.AssertRequested("ptz1 showPrepos(position=3)");
+            }
+        }
+
+        [Fact]
+        public void Zoom_tele_after_wide_zooms_in()
+        {
+            using (var caldaro = new CaldaRoFixture())
+            {
+                caldaro.ConnectAndGetCaps();
+                Assert.Equal(StatusCode.OK, caldaro.Command(CaldaRoFixture.Ptz1, "StartZoom", "ZOOM_DIRECTION=wide ZOOM_SPEED=30").StatusCode);
+                Assert.Equal(StatusCode.OK, caldaro.Command(CaldaRoFixture.Ptz1, "StartZoom", "ZOOM_DIRECTION=tele").StatusCode);
+                caldaro.AssertRequested("ptz1 moveCam(vP=0, vT=0, vZ=30)");
+            }
+        }
+
+        [Fact]
+        public void A_ptz_port_that_does_not_answer_fails_the_command()
+        {
+            using (var caldaro = new CaldaRoFixture())
+            {
+                // Input 2's PTZ port accepts connections and never replies.
+                var silent = new TcpListener(IPAddress.Loopback, CaldaRoRecorder.PtzBase + 2);
+                silent.Start();
+                try
+                {
+                    caldaro.ConnectAndGetCaps();
+                    Assert.NotEqual(StatusCode.OK, caldaro.Command(CaldaRoFixture.Ptz2, "StartPanTilt", "PAN_SPEED=10").StatusCode);
+                }
+                finally
+                {
+                    silent.Stop();
+                }
             }
         }
 
