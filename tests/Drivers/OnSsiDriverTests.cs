@@ -74,6 +74,20 @@ namespace Tests.Drivers
         }
 
         [Fact]
+        public void Connect_to_a_server_that_does_not_answer_fails()
+        {
+            var closed = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            closed.Start();
+            int port = ((IPEndPoint)closed.LocalEndpoint).Port;
+            closed.Stop();
+            using (var session = new HostSession(Driver))
+            {
+                session.Run($"connect {Lobby} ServiceUri=http://127.0.0.1:{port}/ChannelService.svc UserName=admin Password=admin");
+                Assert.Equal(StatusCode.UnitConnectionFailure, session.Next<OnConnect>("OnConnect").StatusCode);
+            }
+        }
+
+        [Fact]
         public void A_heartbeat_keeps_the_session_alive_every_10_seconds_and_disconnect_logs_out()
         {
             using (var server = StartServer())
