@@ -206,13 +206,13 @@ namespace ONVIFUnitDriver.Discovery
                         {
                             yield return new SafeIterativeTask(() => RebootUnit(command, responseMsg));
                         }
-                        break;
+                        yield break;
 
                     case DiscoveryCommandType.ChangeIP:
                         {
                             yield return new SafeIterativeTask(() => ChangeIP(command, responseMsg));
                         }
-                        break;
+                        yield break;
                 }
 
                 responseMsg.ResponseParams.StatusCode = UnitDriverCommon.StatusCode.OK;
