@@ -163,6 +163,7 @@ namespace ONVIFUnitDriver.Events
                     // An existing subscription for this unit is removed first, so the map never
                     // holds two entries for one Guid.
                     yield return new SafeIterativeTask(() => RemoveSubscription(unitGuid, responseMsg));
+                    responseMsg.ResetToOkStatus();
                 }
 
                 // Create the Notification Producer Client
