@@ -78,9 +78,8 @@ namespace ONVIFUnitDriver.MediaClient
                     // delete this profile
                     if (metadataProfile.MetadataConfiguration == null || metadataProfile.VideoSourceConfiguration?.token != videoSourceConfigToken)
                     {
-                        // A failed delete is only recorded in responseMsg; the create call that
-                        // follows then fails on the status check at line 100 and this source is
-                        // skipped.
+                        // A failed delete is only recorded in responseMsg; the status is reset
+                        // before the create call that follows.
                         yield return m_mediaService.DeleteProfileCcr(new DeleteProfile() { ProfileToken = metadataProfile.token }).Choice(result => { }, exception =>
                         {
                             ONVIFCommunicationLayer.ServiceWrappers.SoapFaultHelper.HandleServiceException(responseMsg, exception);
@@ -99,6 +98,7 @@ namespace ONVIFUnitDriver.MediaClient
                 if (metadataProfile == null)
                 {
                     // create profile with profileName                                                
+                    responseMsg.ResetToOkStatus();
                     CreateProfileResponse createResponse = null;
 
                     yield return m_mediaService.CreateProfileCcr(new CreateProfile() { Name = profileName }).Choice(result => { createResponse = result; }, exception =>
@@ -107,8 +107,7 @@ namespace ONVIFUnitDriver.MediaClient
                         return;
                     });
 
-                    // Covers both a failed create and an error left over from the delete above;
-                    // either way no token is set and the source gets no caps.
+                    // After a failed create no token is set and the source gets no caps.
                     if (responseMsg.IsOk())
                     {
                         // The token comes from the device response, not from profileName, because
