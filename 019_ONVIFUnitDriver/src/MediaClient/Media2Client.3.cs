@@ -301,6 +301,7 @@ namespace ONVIFUnitDriver.MediaClient
                     else
                     {
                         DebugTrace.Warning(DebugTrace.locOnvif, m_unitGuid, $"Media2Client::GetMetadataStreamCaps: Couldn't create or find an appropriate Metadata profile for this video source: {videoSourceConfigToken}");
+                        responseMsg.ResetToOkStatus();
                     }
 
                     metadataProfileToken = null;
