@@ -104,6 +104,12 @@ namespace ONVIFUnitDriver.MediaClient
             {
                 foreach (var sourceConfiguration in sourceConfigurations)
                 {
+                    // A source that already has an encoder gets no second one.
+                    if (m_videoState.GetEncoder(TokenType.VideoSource, sourceConfiguration.SourceToken) != null)
+                    {
+                        continue;
+                    }
+
                     VideoSourceConfigurationOptions options = null;
                     yield return
                         m_mediaClient.GetVideoSourceConfigurationOptionsCcr(new GetConfiguration { ConfigurationToken = sourceConfiguration.token })
