@@ -137,6 +137,19 @@ namespace Tests.Drivers
         }
 
         [Fact]
+        public void Discovery_reboot_refused_by_the_camera_reports_the_failure()
+        {
+            var port = OnvifProxyTests.FreePort();
+            using (var device = StartDevice(port))
+            using (var session = new HostSession("PelcoUnitDriver.dll"))
+            {
+                session.Run($"discover RebootUnit DeviceDiscoverIpAddress=127.0.0.1 DeviceDiscoverControlPort={port} DeviceDiscoverLogin=admin DeviceDiscoverPassword=wrong");
+                Assert.Equal(StatusCode.Unauthorized, session.Next<OnDiscoveryCommand>("OnSendDiscoveryCommand").StatusCode);
+                Assert.Equal(0, device.Reboots);
+            }
+        }
+
+        [Fact]
         public void Stream_uri_request_gives_the_profile_rtsp_uri()
         {
             var port = OnvifProxyTests.FreePort();
