@@ -122,7 +122,7 @@ namespace Lantedor.AccessControl.Module.ContextualActions
                 }
             }
 
-            return result;
+            return result && base.CanExecute(context);
         }
     }
 }
