@@ -4,7 +4,11 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Lantedor.AccessControl.AccessManager;
+using Lantedor.AccessControl.AccessManager.Config;
 using Lantedor.AccessControl.AccessManager.RoleEntity;
+using Lantedor.AccessControl.AccessManager.Strategies;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Xunit;
 using Host = global::ServerHost.ServerHost;
 
@@ -58,6 +62,39 @@ namespace Tests.AccessManager
                     Assert.DoesNotContain(printed, l => l.Contains("Port 4051"));
                 }
             }
+        }
+
+        private sealed class Settings : IConfigurationSource
+        {
+            public AccessControlOfflineSyncConfig SyncConfig => null;
+            public AccessControlGeneralConfig GeneralConfig { get; } = new AccessControlGeneralConfig();
+            public AccessControlAcaasConfig AcaasConfig => null;
+        }
+
+        [Fact]
+        public void ACustomEventOfADoorReaderIsLoggedByTheMasterRoleAloneWhenTwoAccessManagersRun()
+        {
+            // Two running Access Managers; the configured master is not the one whose guid sorts first.
+            var first = new Guid("c0a37a11-0000-4000-8000-000000000001");
+            var master = new Guid("c0a37a11-0000-4000-8000-000000000002");
+            var type = Lantedor.Synergis.Common.Config.Define.RoleGuids.AccessManager;
+            var path = Path.Combine(Path.GetTempPath(), "037-custom-events.xml");
+            new XDocument(new XElement("Directory",
+                new XElement("Role", new XAttribute("Id", first), new XAttribute("Name", "Access Manager 1"), new XAttribute("Type", type)),
+                new XElement("Role", new XAttribute("Id", master), new XAttribute("Name", "Access Manager 2"), new XAttribute("Type", type)))).Save(path);
+            var proxy = Lantedor.Directory.StandIn.DirectoryServer.Load(path).Connect(ApplicationType.Undefined);
+            var logged = new List<Guid>();
+            foreach (var role in new[] { first, master })
+                proxy.GetEntity<IBORole>(role).SetRunningState(DateTime.UtcNow, RunningState.Started);
+            foreach (var role in new[] { first, master })
+            {
+                var settings = new Settings();
+                settings.GeneralConfig.CustomEventMasterRole = master;
+                if (new CustomEventLoggingStrategy(role, settings, proxy).ShouldLogCustomEventForEntity(new Tests.ClientLibraries.FakeEntity(EntityType.DoorReader)))
+                    logged.Add(role);
+            }
+
+            Assert.Equal(new[] { master }, logged);
         }
     }
 }
