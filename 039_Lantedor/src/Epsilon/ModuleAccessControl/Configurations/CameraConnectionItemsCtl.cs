@@ -50,8 +50,12 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
 
         public void DisposeItems()
         {
-            // ItemsSource must be set, and only CameraConnection entries are unhooked and
-            // disposed; other entries are skipped.
+            if (this.ItemsSource == null)
+            {
+                return;
+            }
+
+            // Only CameraConnection entries are unhooked and disposed; other entries are skipped.
             foreach (var itemSource in this.ItemsSource)
             {
                 if (itemSource is CameraConnection connection)
