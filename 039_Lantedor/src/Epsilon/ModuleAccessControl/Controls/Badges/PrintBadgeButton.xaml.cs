@@ -85,7 +85,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Controls.Badges
             if (menuItem != null)
             {
                 SelectedBadgePrinter = menuItem.DataContext as IBadgePrinter;
-                if (SelectedBadgePrinter != null)
+                if (SelectedBadgePrinter != null && m_workspace.Options != null)
                 {
                     // Persists the choice so InitializeBadgePrinters can restore it next time;
                     // requires Initialize to have set the workspace.
