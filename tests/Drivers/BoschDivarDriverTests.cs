@@ -49,7 +49,15 @@ namespace Tests.Drivers
         private static OnCommand Command(HostSession session, string entity, string command)
         {
             session.Run($"command {Unit} {entity} {command}");
-            return session.Next<OnCommand>("OnSendCommand");
+            while (true)
+            {
+                // The reply of an earlier command to another entity (the sequence query's) may come first.
+                var reply = session.Next<OnCommand>("OnSendCommand");
+                if (entity == "-" || reply.EntityGuid == new Guid(entity))
+                {
+                    return reply;
+                }
+            }
         }
 
         private static OnEvent NextEvent(HostSession session, EventType type, int seconds = 10)
