@@ -252,8 +252,8 @@ namespace UnitDriverBase
 
         protected string GetCallingAssemblyPath()
         {
-            // Gives the directory of the assembly that called this method, not this base assembly.
-            return Path.GetDirectoryName(Assembly.GetCallingAssembly().Location);
+            // Gives the directory of the driver's own assembly, not this base assembly.
+            return Path.GetDirectoryName(GetType().Assembly.Location);
         }
         #endregion
 
