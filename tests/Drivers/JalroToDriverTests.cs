@@ -151,6 +151,31 @@ namespace Tests.Drivers
         }
 
         [Fact]
+        public void Mpeg2_an_empty_datagram_on_a_transmitter_port_does_not_stop_the_forwarding()
+        {
+            using (var encoder = StartEncoder())
+            using (var archiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            using (var sender = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            using (var session = new HostSession(Driver))
+            {
+                int archiverPort = ((IPEndPoint)archiver.Client.LocalEndPoint).Port;
+                string unitGuid;
+                Assert.Equal(StatusCode.OK, Connect(session, encoder.Port, "C-23e", out unitGuid).StatusCode);
+                Caps(session, unitGuid);
+
+                // Shorter than the unit's 32-byte header: dropped, and the packets after it are still handled.
+                sender.Send(new byte[0], 0, new IPEndPoint(IPAddress.Loopback, encoder.TransportStreamPorts[1]));
+                Assert.Equal(StatusCode.OK, Command(session, unitGuid, $"{Transmitter2} OnFullStreamStart TransportProtocol=unicast_udp DestinationPort={archiverPort}").StatusCode);
+                var any = new IPEndPoint(IPAddress.Any, 0);
+                for (int i = 0; i < 5; i++)
+                {
+                    Assert.True(archiver.Client.Poll(5000000, SelectMode.SelectRead));
+                    Assert.Equal(32, archiver.Receive(ref any)[1] & 0x7F);
+                }
+            }
+        }
+
+        [Fact]
         public void Mpeg2_SetConfig_sets_the_uart_over_mxip_and_a_rate_the_unit_refuses_is_reported()
         {
             using (var encoder = StartEncoder())
