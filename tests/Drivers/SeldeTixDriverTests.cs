@@ -202,6 +202,20 @@ namespace Tests.Drivers
         }
 
         [Fact]
+        public void SetConfig_with_the_hardware_preference_but_no_zone_still_turns_motion_off()
+        {
+            using (var camera = StartCamera())
+            using (var session = NewSession())
+            {
+                Connect(session, camera);
+                Caps(session);
+                session.Run($"setconfig {Unit} {Unit} MotionDetectionEnabled=false HardwarePreferenceMotionDetectionRoiPosition=1");
+                Assert.Equal(StatusCode.OK, session.Next<OnSetConfigParams>("OnSetConfig").StatusCode);
+                Assert.Equal("no", camera["Motion.M0.Enabled"]);
+            }
+        }
+
+        [Fact]
         public void The_stream_uri_is_the_cameras_rtsp_path_for_the_stream()
         {
             using (var camera = StartCamera())
