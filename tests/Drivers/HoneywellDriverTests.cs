@@ -158,6 +158,19 @@ namespace Tests.Drivers
         }
 
         [Fact]
+        public void Ping_fails_when_another_unit_answers_at_the_address()
+        {
+            using (var encoder = StartEncoder())
+            using (var session = new HostSession(Driver))
+            {
+                session.Run(ConnectLine(encoder));
+                Assert.Equal(StatusCode.OK, session.Next<OnConnect>("OnConnect").StatusCode);
+                encoder.MacAddress = "00:40:84:00:00:35";
+                Assert.Equal(StatusCode.UnrecognizedUnit, Command(session, UnitGuid, "OnUnitPing").StatusCode);
+            }
+        }
+
+        [Fact]
         public void SetConfig_of_a_stream_writes_the_whole_codec_block_back()
         {
             using (var encoder = StartEncoder())
