@@ -139,6 +139,7 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix {
                     resultPort.Post(failureException);
                     failed = true;
                 }));
+                CcrHelpers.HandleCommunicationState(serviceChannel, failed);
             } // if
         }
 
@@ -186,6 +187,7 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix {
                     resultPort.Post(failureException);
                     failed = true;
                 }));
+                CcrHelpers.HandleCommunicationState(serviceChannel, failed);
             } // if
         }
 
@@ -232,6 +234,7 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix {
                     resultPort.Post(failureException);
                     failed = true;
                 }));
+                CcrHelpers.HandleCommunicationState(serviceChannel, failed);
             } // if
         }
 
@@ -278,6 +281,7 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix {
                     resultPort.Post(failureException);
                     failed = true;
                 }));
+                CcrHelpers.HandleCommunicationState(serviceChannel, failed);
             } // if
         }
 
@@ -324,6 +328,7 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix {
                     resultPort.Post(failureException);
                     failed = true;
                 }));
+                CcrHelpers.HandleCommunicationState(serviceChannel, failed);
             } // if
         }
 
@@ -370,6 +375,7 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix {
                     resultPort.Post(failureException);
                     failed = true;
                 }));
+                CcrHelpers.HandleCommunicationState(serviceChannel, failed);
             } // if
         }
 
@@ -416,6 +422,7 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix {
                     resultPort.Post(failureException);
                     failed = true;
                 }));
+                CcrHelpers.HandleCommunicationState(serviceChannel, failed);
             } // if
         }
 
@@ -462,6 +469,7 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix {
                     resultPort.Post(failureException);
                     failed = true;
                 }));
+                CcrHelpers.HandleCommunicationState(serviceChannel, failed);
             } // if
         }
 
@@ -508,6 +516,7 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix {
                     resultPort.Post(failureException);
                     failed = true;
                 }));
+                CcrHelpers.HandleCommunicationState(serviceChannel, failed);
             } // if
         }
 
@@ -554,6 +563,7 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix {
                     resultPort.Post(failureException);
                     failed = true;
                 }));
+                CcrHelpers.HandleCommunicationState(serviceChannel, failed);
             } // if
         }
 
@@ -601,6 +611,7 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix {
                     resultPort.Post(failureException);
                     failed = true;
                 }));
+                CcrHelpers.HandleCommunicationState(serviceChannel, failed);
             } // if
         }
 
@@ -647,6 +658,7 @@ namespace ZenlaTec.DranetiaServiceReferencesSarix {
                     resultPort.Post(failureException);
                     failed = true;
                 }));
+                CcrHelpers.HandleCommunicationState(serviceChannel, failed);
             } // if
         }
     }
