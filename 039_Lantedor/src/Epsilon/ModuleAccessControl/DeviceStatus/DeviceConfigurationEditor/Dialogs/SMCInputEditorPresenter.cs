@@ -107,8 +107,8 @@ namespace Lantedor.Epsilon.ModuleAccessControl.DeviceStatus.DeviceConfigurationE
                     DeviceExtensionDescriptor = DeviceExtensionManager.Instance.GetDescriptor(AccessControlUnit.ExtensionType, AccessControlUnit.SpecificExtensionXml);
                 }
 
-                // This subscribes even when no descriptor was found, and CloseDlg is the only
-                // place that unsubscribes.
+                // This subscribes even when no descriptor was found; CloseDlg and the end of
+                // ShowDialog unsubscribe.
                 SubscribeProxy();
 
                 // Manufacturer and Description are filled in only when the descriptor is an SMC
@@ -205,6 +205,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.DeviceStatus.DeviceConfigurationE
             using (m_inputEditor)
             {
                 bool? result = m_inputEditor.ShowDialog();
+                UnsubscribeProxy();
                 // ShowDialog returns a nullable bool; a null result, such as a window closed
                 // without a result, counts as not changed.
                 if (result.HasValue && result.Value)
