@@ -55,5 +55,20 @@ namespace Tests.AccessControlModule
             Assert.Equal(new List<Guid> { alice, bob, carol }, children);
             Assert.Equal(2, proxy.Queries.Count);
         }
+
+        [Fact]
+        public void A_copy_to_cardholder_groups_that_hold_each_other_ends_with_their_members()
+        {
+            var proxy = new LoadingProxy();
+            var alice = proxy.Add(new FakeEntity(EntityType.Cardholder)).EntityGuid;
+            var first = proxy.Add(new FakeCardholderGroup(alice));
+            var second = proxy.Add(new FakeCardholderGroup(first.EntityGuid));
+            first.Children.Add(second.EntityGuid);
+
+            var getChildren = typeof(CopyConfigCardholderProvider).GetMethod("GetChildren", BindingFlags.Instance | BindingFlags.NonPublic);
+            var children = (IList<Guid>)getChildren.Invoke(new CopyConfigCardholderProvider(), new object[] { proxy, new List<Guid> { first.EntityGuid } });
+
+            Assert.Equal(new List<Guid> { alice }, children);
+        }
     }
 }
