@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Lantedor.Epsilon.ModuleAccessControl.Dialogs;
 using Lantedor.Sentinel.Credentials;
 using Xunit;
 
@@ -43,6 +44,17 @@ namespace Tests.AccessControlModule
             var delimitersOnly = new CardFormatDefinition(Guid.NewGuid(), "Stripe", "", "", 0, CardFormatType.DelimitedABA,
                 new FormatFieldDefinition[] { new ABADelimiterDefinition() }, new CardFormatDefinition.ParityCheck[0]);
             Assert.Contains(FormatValidator.ValidateCardFormat(delimitersOnly), e => e.Message == "The format has no field.");
+        }
+
+        [Fact]
+        public void A_variable_length_field_stays_variable_once_the_editor_saved_it()
+        {
+            var field = new SizedABAFieldDefinition { Name = "Id", FieldLength = 8, Order = 1, FieldFixedValue = "", MinRange = "", MaxRange = "" };
+            var saved = (SizedABAFieldDefinition)new SizedABAFieldWrapper(field).GetFormatField();
+
+            var reopened = new SizedABAFieldWrapper(saved);
+
+            Assert.False(reopened.Fixed || reopened.Definition.Fixed);
         }
     }
 }
