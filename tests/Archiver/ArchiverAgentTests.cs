@@ -280,7 +280,8 @@ namespace Tests.Archiver
 
             database.SetState(Lantedor.Synergis.Routables.Notifications.DatabaseState.Disconnected, Lantedor.Synergis.Routables.Notifications.TransitionReason.ConnectionFailed);
             WaitFor(() => !agent.ArchiveTransferManager.Running, "the transfers' stop");
-            Assert.False(agent.ArchiveTransferManager.IsDatabaseOnline);
+            // The stop clears Running before it marks the database offline.
+            WaitFor(() => !agent.ArchiveTransferManager.IsDatabaseOnline, "the database marked offline");
         }
 
         [Fact]
