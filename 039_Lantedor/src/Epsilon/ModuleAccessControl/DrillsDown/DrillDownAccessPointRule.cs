@@ -197,9 +197,9 @@ namespace Lantedor.Epsilon.ModuleAccessControl.DrillsDown
 
                             // && binds tighter than ||, so this reads as (door release under a
                             // door) or (input under a door input).
-                            if (oCurrentAccessPoint.AccessPointType == AccessPointType.DoorRelease &&
+                            if (oCurrentAccessPoint != null && (oCurrentAccessPoint.AccessPointType == AccessPointType.DoorRelease &&
                                     oAccessPointGroup.Type == EntityType.Door || oCurrentAccessPoint.AccessPointType == AccessPointType.Input &&
-                                    oAccessPointGroup.Type == EntityType.DoorInput)
+                                    oAccessPointGroup.Type == EntityType.DoorInput))
                             {
                                 if (!excludedGuids.Contains(oCurrentGuid))
                                 {
@@ -510,8 +510,8 @@ namespace Lantedor.Epsilon.ModuleAccessControl.DrillsDown
                 {
                     Guid guidFinalParentToShow = oCurrentAP.GetParentAPG();
                     var oCurrentParent = Proxy.EntityManager.GetEntity<IBOEntity>(guidFinalParentToShow);
-                    // No null check on oCurrentParent here, unlike the first pass; this relies on
-                    // the parent having been loaded by the query above.
+                    // As in the first pass, a parent that cannot be loaded is skipped.
+                    if (oCurrentParent == null) continue;
                     if (oCurrentParent.Type == EntityType.Door || oCurrentParent.Type == EntityType.DoorInput)
                     {
                         if (!lstAPG.Contains(oCurrentAP.EntityGuid))
@@ -522,9 +522,9 @@ namespace Lantedor.Epsilon.ModuleAccessControl.DrillsDown
                         foreach (Guid currentEntityGuid in oCurrentParent.Children)
                         {
                             IBOAccessPoint oCurrentChild = Proxy.EntityManager.GetEntity<IBOAccessPoint>(currentEntityGuid);
-                            if ((oCurrentChild.AccessPointType == AccessPointType.Input &&
+                            if (oCurrentChild != null && ((oCurrentChild.AccessPointType == AccessPointType.Input &&
                                 oCurrentParent.Type == EntityType.DoorInput) || (oCurrentChild.AccessPointType == AccessPointType.DoorRelease &&
-                                oCurrentParent.Type == EntityType.Door))
+                                oCurrentParent.Type == EntityType.Door)))
                             {
                                 lstAccessPoints.Add(currentEntityGuid);
                             }
