@@ -32,10 +32,10 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Notifications.Commands
             if (Workspace.Privileges.HasPrivilege(Privilege.ChangeWorkspace))
             {
                 var descriptor = TaskProvider.GetTaskDescriptor(typeof(CardholderManagementPage));
-                if (descriptor != null)
+                if (descriptor != null && PageService != null)
                 {
-                    // PageService is dereferenced here without a null check, while Execute checks
-                    // it only after CanExecute has run.
+                    // PageService is checked here as well, since Execute checks it only after
+                    // CanExecute has run.
                     canExecute = PageService.CanExecuteTask(descriptor.Identifier);
                 }
             }
