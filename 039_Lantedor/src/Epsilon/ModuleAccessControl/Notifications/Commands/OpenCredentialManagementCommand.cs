@@ -33,9 +33,8 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Notifications.Commands
                 var descriptor = TaskProvider.GetTaskDescriptor(typeof(CredentialManagementPage));
                 if (descriptor != null)
                 {
-                    // PageService is used here before Execute makes its null check, so a missing
-                    // page service fails in CanExecute first.
-                    canExecute = PageService.CanExecuteTask(descriptor.Identifier);
+                    // A missing page service means the task cannot be executed.
+                    canExecute = PageService != null && PageService.CanExecuteTask(descriptor.Identifier);
                 }
             }
 
