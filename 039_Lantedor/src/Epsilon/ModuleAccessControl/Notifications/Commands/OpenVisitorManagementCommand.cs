@@ -33,7 +33,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Notifications.Commands
             if (Workspace.Privileges.HasPrivilege(Privilege.ChangeWorkspace))
             {
                 var descriptor = TaskProvider.GetTaskDescriptor(typeof(VisitorManagementPage));
-                if (descriptor != null)
+                if (descriptor != null && PageService != null)
                 {
                     // The page service is needed here, before the null check that Execute makes.
                     canExecute = PageService.CanExecuteTask(descriptor.Identifier);
