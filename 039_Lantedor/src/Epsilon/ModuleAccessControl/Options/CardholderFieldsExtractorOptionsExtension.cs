@@ -49,9 +49,8 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Options
 
         private static void RegisterDependencies()
         {
-            // Registered against CredentialEncoderOptionsExtension rather than this type, so the
-            // owner type here differs from the class that reads the key.
-            RegisterDependency("SelectedCardholderFieldsExtractor", typeof(Guid), typeof(CredentialEncoderOptionsExtension), Guid.Empty);
+            // Registered against this type, the class that reads the key.
+            RegisterDependency("SelectedCardholderFieldsExtractor", typeof(Guid), typeof(CardholderFieldsExtractorOptionsExtension), Guid.Empty);
         }
         #endregion
     }
