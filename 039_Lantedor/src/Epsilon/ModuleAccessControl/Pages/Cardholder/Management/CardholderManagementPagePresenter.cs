@@ -278,11 +278,10 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Pages.Cardholder.Management
                     }
                 }
 
-                // The update starts asynchronously before the modal waiting dialog opens, so the
+                // The update starts asynchronously once the modal waiting dialog is open, so the
                 // dialog blocks input until OnProxyDeleteCompleted closes it.
-                Workspace.Proxy.EntityManager.BeginUpdateDS(OnProxyDeleteCompleted, null);
-
                 m_waitingDlg = new EmoWaitingDlg(TLanguage.GetString(3440));
+                Dispatcher.BeginInvoke(new Action(() => Workspace.Proxy.EntityManager.BeginUpdateDS(OnProxyDeleteCompleted, null)));
 
                 //Give focus back to the right monitor that initialized the deletion
                 var window = Workspace.ActiveMonitor.Window;
