@@ -495,6 +495,8 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Pages.Credential.Management
                 {
                     foreach (DataRow row in proxyResult.Data.AsEnumerable())
                     {
+                        if (row.IsNull("CardholderGuid"))
+                            continue;
                         Guid cardholderGuid = (Guid)row["CardholderGuid"];
                         cardholderGuids.Add(cardholderGuid);
                     }
