@@ -477,6 +477,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Pages.CredentialEnrollment
             else
             // add credentials scanned
             {
+                RenameAllCredentials();
                 int nCount = GetCanEnrollCredentials().Count;
 
                 // The new card is numbered after the entries that can currently enroll.
