@@ -206,6 +206,24 @@ namespace Lantedor.Epsilon.ModuleAccessControl.UnitSwappers
 
             IBODevice unitLevelInputDevice = null;
 
+            foreach (Guid destinationDeviceGuid in destinationUnit.Devices)
+            {
+                IBODevice possibleDestinationDevice = proxy.EntityManager.GetEntity<IBODevice>(destinationDeviceGuid);
+                if (possibleDestinationDevice == null)
+                {
+                    continue;
+                }
+
+                DeviceIdentification destinationDeviceIdentifcation = DeviceIdentification.Parse(possibleDestinationDevice.XmlData);
+                if (destinationDeviceIdentifcation.DeviceType == DeviceType.Reader
+                    && destinationDeviceIdentifcation.InterfaceID == 0
+                    && destinationDeviceIdentifcation.DeviceID == 1)
+                {
+                    unitLevelInputDevice = possibleDestinationDevice;
+                    alreadyMatched.Add(destinationDeviceGuid);
+                }
+            }
+
             foreach (Guid sourceDeviceGuid in sourceUnit.Devices)
             {
                 IBODevice sourceDevice = proxy.EntityManager.GetEntity<IBODevice>(sourceDeviceGuid);
@@ -244,9 +262,8 @@ namespace Lantedor.Epsilon.ModuleAccessControl.UnitSwappers
                     }
 
                     // A destination reader at interface 0, number 1 is never paired; it is held
-                    // aside and deleted after the loop. Because the loop breaks at the first
-                    // match, this reader is only noticed when it comes up before the matching
-                    // device.
+                    // aside and deleted after the loop. It is found in a pass over all
+                    // destination devices before this loop, so the early break cannot hide it.
                     if (destinationDeviceIdentifcation.DeviceType == DeviceType.Reader
                         && destinationDeviceIdentifcation.InterfaceID == 0
                         && destinationDeviceIdentifcation.DeviceID == 1)
