@@ -157,22 +157,23 @@ namespace Lantedor.Epsilon.ModuleAccessControl.UnitSwappers.VertXToSMCUnitSwappe
         /// <returns></returns>
         public static bool UnitHasSubunit(AccessControlUnitSwapBaseClass unit, ChannelEnumeration channel)
         {
-            // Interfaces 0-15 count as channel A and 16 and above as channel B; for channels C and
+            // List positions 0-15 count as channel A and 16-31 as channel B; for channels C and
             // D this always returns false.
-            foreach (var subunit in unit.SubUnitsCollection)
+            for (int i = 0; i < unit.SubUnitsCollection.Count; i++)
             {
+                var subunit = unit.SubUnitsCollection[i];
                 switch (channel)
                 {
                     case ChannelEnumeration.A:
                         // Only typed sub-units count, so a slot holding devices that never reached
                         // a type threshold is treated as empty.
-                        if (subunit.Interface < 16 && subunit.Type != null)
+                        if (i < 16 && subunit.Type != null)
                         {
                             return true;
                         }
                         break;
                     case ChannelEnumeration.B:
-                        if (subunit.Interface >= 16 && subunit.Type != null)
+                        if (i >= 16 && i < 32 && subunit.Type != null)
                             return true;
                         break;
                 }
