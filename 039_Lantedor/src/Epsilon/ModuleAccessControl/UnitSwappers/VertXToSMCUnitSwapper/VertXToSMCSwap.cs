@@ -449,6 +449,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.UnitSwappers.VertXToSMCUnitSwappe
                         {
                             var modifiedFormula = string.Copy(zone.ZoneFormula);
                             var interfaceModule = Guid.Empty;
+                            var formulaChanged = false;
                             foreach (var guidString in enumerable)
                             {
                                 Guid guidOfDevice;
@@ -482,15 +483,14 @@ namespace Lantedor.Epsilon.ModuleAccessControl.UnitSwappers.VertXToSMCUnitSwappe
                                         }
                                     }
 
+                                    formulaChanged = true;
                                     hasUpdateOccured = true;
                                 }
                             }
 
-                            // hasUpdateOccured also covers earlier zones and this zone's sounder
-                            // or input. A zone whose formula had no replaced guid can still have
-                            // its InterfaceModule overwritten, with Guid.Empty if nothing was
-                            // found.
-                            if (hasUpdateOccured)
+                            // Only a zone whose own formula had a replaced guid takes the new
+                            // formula and interface module.
+                            if (formulaChanged)
                             {
                                 zone.ZoneFormula = modifiedFormula;
                                 zone.InterfaceModule = interfaceModule;
