@@ -694,16 +694,16 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Wizards.Cardholder
                                     "0x00103 - ({0})",
                                     oCredentialTagInfoCollection[i].EntityName);
                             }
-                            else
-                            {
-                                sCurrentError = string.Format(TLanguage.GetString((int)Language.IdAccessControlAutomaticAddEntity), oCredential.Name);
-
-                                // The credential is recorded as created inside the partition loop,
-                                // once for each partition that accepts it. A cardholder with no
-                                // partitions therefore records no created credential here.
-                                oOutcome.CreatedEntities.Add(new AddEntityWizardStateMachineOutput.EntityCreationInfo(oCredential.EntityGuid, EntityType.Credential));
-                            }
                         }
+                    }
+
+                    if (bSucceeded)
+                    {
+                        sCurrentError = string.Format(TLanguage.GetString((int)Language.IdAccessControlAutomaticAddEntity), oCredential.Name);
+
+                        // The credential is recorded as created once, after its partitions are
+                        // assigned, whatever the number of partitions.
+                        oOutcome.CreatedEntities.Add(new AddEntityWizardStateMachineOutput.EntityCreationInfo(oCredential.EntityGuid, EntityType.Credential));
                     }
                 }
                 else
