@@ -564,7 +564,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Wizards.Credential
             
             // One credential is created per selected item. With no selected items, no credential
             // and no per-item row are produced.
-            for (var i = 0; i < lstSelectedItems.Count; i++)
+            for (var i = 0; bSuccess && i < lstSelectedItems.Count; i++)
             {
                 var oCredential = Proxy.EntityManager.CreateEntity<TBOCredential>(EntityType.Credential);
                 if (oCredential != null)
