@@ -28,8 +28,8 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Wizards.Credential
         }
 
         /// <summary>
-        /// These cached values are written only by OnCardholderChanged, and only when the lookup
-        /// succeeds.
+        /// These cached values are written only by OnCardholderChanged, and are cleared when the
+        /// lookup fails.
         /// </summary>
         private Guid m_cardholderGuid = Guid.Empty;
         private string m_cardholderName = string.Empty;
@@ -121,9 +121,8 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Wizards.Credential
         private void OnCardholderChanged()
         {
             IBOCardholder card = this.Proxy.EntityManager.GetEntity<IBOCardholder>(this.Cardholder);
-            // When the lookup returns null, the previously cached id and name stay unchanged
-            // rather than being cleared.
-            if (card == null) { return; }
+            // When the lookup returns null, the previously cached id and name are cleared.
+            if (card == null) { m_cardholderGuid = Guid.Empty; m_cardholderName = string.Empty; return; }
 
             m_cardholderName = card.Name;
             m_cardholderGuid = card.EntityGuid;
