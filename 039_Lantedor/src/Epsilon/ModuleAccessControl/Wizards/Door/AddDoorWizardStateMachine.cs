@@ -187,7 +187,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Wizards.Door
             var oTreeNodeOmegaAccessRight = new TreeViewItem();
             oTreeNodeOmegaAccessRight.Style = (Style)Application.Current.FindResource("PianoGlassTreeViewItem");
             oTreeNodeOmegaAccessRight.Header = string.Format("{0} ({1})", TLanguage.GetString(239), m_wpDoorInfo.OmegaDoorSide);
-            oTreeNodeUnlockSchedule.Items.Add(oTreeNodeOmegaAccessRight);
+            oTreeNodeAccess.Items.Add(oTreeNodeOmegaAccessRight);
 
             // The partition node is shown only when the feature with this id is available.
             if (FeatureAvailabilityManager.Instance.IsAvailable(new[] { "9260e773-4d06-4778-99e6-a638b2e4e6e1" }))
@@ -274,7 +274,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Wizards.Door
 
                 oOmegaREX.Name = TLanguage.GetString(1026);
                 oOmegaREX.AccessPointSide = AccessPointSide.Undefined;
-                oOmegaREX.AccessPointType = AccessPointType.RequestToTurnstile;
+                oOmegaREX.AccessPointType = AccessPointType.RequestToExit;
                 oOmegaREX.XmlData = sXmlData;
 
                 oAlphaUnlockSchedule.Name = string.Format(TLanguage.GetString(8982), TLanguage.GetString(6737));
