@@ -401,7 +401,8 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Wizards.Door
             else
                 InterfaceModuleComboBoxEnabled = false;
 
-            m_oWSM.StateChanged(this.Identifier);
+            if (m_oWSM != null)
+                m_oWSM.StateChanged(this.Identifier);
 
         }
 
@@ -432,7 +433,8 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Wizards.Door
 
         private void OnPreferredInterfaceModuleChanged(object sender, EventArgs e)
         {
-            m_oWSM.StateChanged(this.Identifier);
+            if (m_oWSM != null)
+                m_oWSM.StateChanged(this.Identifier);
         }
         #endregion
     }
