@@ -225,7 +225,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Wizards
             // Prefetch devices and access controls to avoid a serie of independent request on iandler's event panel.
             PrefetchDevicesAndAccessPoints(accessControlUnit);
 
-            foreach (var deviceGuid in accessControlUnit.Devices)
+            foreach (var deviceGuid in accessControlUnit?.Devices ?? Enumerable.Empty<Guid>())
             {
                 var device = Proxy.EntityManager.GetEntity<IBODevice>(deviceGuid);
                 // Only sensors, readers and discrete lock outputs can serve a door. Other device
