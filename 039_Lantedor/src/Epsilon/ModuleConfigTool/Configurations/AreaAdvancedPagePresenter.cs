@@ -1067,8 +1067,11 @@ namespace Lantedor.Epsilon.ModuleConfigTool.Configurations
                 }
             }
 
-            Area.InheritEnforceVisitorEscortRules = InheritEnforceVisitorRuleFromParent;
-            Area.EnforceVisitorEscortRules = EnforceVisitorEscortRule;
+            if (m_boArea != null)
+            {
+                Area.InheritEnforceVisitorEscortRules = InheritEnforceVisitorRuleFromParent;
+                Area.EnforceVisitorEscortRules = EnforceVisitorEscortRule;
+            }
 
             // The base save runs last, after every field has been copied onto the area.
             return base.SaveState(beforeUnloading);
@@ -1439,8 +1442,8 @@ namespace Lantedor.Epsilon.ModuleConfigTool.Configurations
 
             // These are the entity types the pickers allow for the supervisor and bypass lists.
             m_attachedEntityTypes.Clear();
-            m_attachedEntityTypes.Add(EntityType.User);
-            m_attachedEntityTypes.Add(EntityType.UserGroup);
+            m_attachedEntityTypes.Add(EntityType.Cardholder);
+            m_attachedEntityTypes.Add(EntityType.CardholderGroup);
 
             // Both lists are cleared before refilling, so a reload replaces their contents instead
             // of appending to them.
