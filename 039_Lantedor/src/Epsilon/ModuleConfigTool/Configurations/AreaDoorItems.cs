@@ -481,7 +481,8 @@ namespace Lantedor.Epsilon.ModuleConfigTool.Configurations
             }
 
             // Skipped when an edit throws, since the exception leaves the method after the
-            // finally. SideA and SideB keep their old values until RefreshSides is called.
+            // finally. SideA and SideB are re-read from the groups here.
+            RefreshSides();
             OnModified();
         }
 
@@ -564,6 +565,7 @@ namespace Lantedor.Epsilon.ModuleConfigTool.Configurations
                 m_boCaptive.EndEdit();
             }
 
+            RefreshSides();
             OnModified();
         }
 
