@@ -241,8 +241,9 @@ namespace Lantedor.Epsilon.ModuleConfigTool.Configurations
         public void Refresh(Guid guidArea)
         {
             lock (m_dicItems) {
-                m_boArea = Proxy.EntityManager.GetEntity<IBOArea>(guidArea);
-                if (m_boArea != null) {
+                var boArea = Proxy.EntityManager.GetEntity<IBOArea>(guidArea);
+                if (boArea != null) {
+                    m_boArea = boArea;
                     m_dicItems.Clear();
                     m_hashMembers.Clear();
                     m_items.Clear();
@@ -447,7 +448,9 @@ namespace Lantedor.Epsilon.ModuleConfigTool.Configurations
         private void InternalUpdateItemsSafe(IEnumerable<EventUpdateData> updates)
         {
             Action a = () => {
-                InternalUpdateItems(updates);
+                if (m_proxy != null) {
+                    InternalUpdateItems(updates);
+                }
             };
             if (Dispatcher.CheckAccess()) {
                 a();
@@ -485,10 +488,12 @@ namespace Lantedor.Epsilon.ModuleConfigTool.Configurations
 
             Guid guidArea = m_boArea.EntityGuid;
             var lstRelevantUpdates = new List<EventUpdateData>();
-            foreach (EventUpdateData item in e.Updates) {
-                Guid guidItem = item.EntityGuid;
-                if (guidItem == guidArea || m_dicItems.ContainsKey(guidItem)) {
-                    lstRelevantUpdates.Add(item);
+            lock (m_dicItems) {
+                foreach (EventUpdateData item in e.Updates) {
+                    Guid guidItem = item.EntityGuid;
+                    if (guidItem == guidArea || m_dicItems.ContainsKey(guidItem)) {
+                        lstRelevantUpdates.Add(item);
+                    }
                 }
             }
 
