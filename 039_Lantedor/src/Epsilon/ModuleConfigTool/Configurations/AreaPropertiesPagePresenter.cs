@@ -132,6 +132,7 @@ namespace Lantedor.Epsilon.ModuleConfigTool.Configurations
         {
             SideAMembers = new List<Guid>();
             SideBMembers = new List<Guid>();
+            AccessMembersList = new List<AccessMember>();
             Name = TLanguage.GetString(216);
             Icon = Lantedor.Sentinel.Resources.ImageProvider.GetImageSource(Lantedor.Sentinel.Common.Enumerations.Images.SmallImage.ACCESS_RULE_SEARCH);
         }
@@ -386,8 +387,10 @@ namespace Lantedor.Epsilon.ModuleConfigTool.Configurations
             {
                 // Edits on both access points are opened together and always closed in the finally
                 // block, even if adding or removing throws.
-                m_accessPointSideA.BeginEdit();
-                m_accessPointSideB.BeginEdit();
+                if (m_accessPointSideA != null)
+                    m_accessPointSideA.BeginEdit();
+                if (m_accessPointSideB != null)
+                    m_accessPointSideB.BeginEdit();
 
                 // First removing all access member from the access points in order to reset them
                 foreach (Guid entityId in sideAMembersAlwaysSelected)
@@ -436,8 +439,10 @@ namespace Lantedor.Epsilon.ModuleConfigTool.Configurations
             }
             finally
             {
-                m_accessPointSideA.EndEdit();
-                m_accessPointSideB.EndEdit();
+                if (m_accessPointSideA != null)
+                    m_accessPointSideA.EndEdit();
+                if (m_accessPointSideB != null)
+                    m_accessPointSideB.EndEdit();
             }
 
             return base.SaveState(beforeUnloading);
@@ -472,6 +477,9 @@ namespace Lantedor.Epsilon.ModuleConfigTool.Configurations
         bool AddMemberToAccessPoint(IBOAccessPoint accessPoint, IBOEntity entity)
         {
             bool wasMemberAdded = false;
+
+            if (accessPoint == null)
+                return wasMemberAdded;
 
             switch (entity.Type)
             {
@@ -673,6 +681,9 @@ namespace Lantedor.Epsilon.ModuleConfigTool.Configurations
         bool RemoveMemberFromAccessPoint(IBOAccessPoint accessPoint, IBOEntity entity)
         {
             bool wasMemberRemoved = false;
+
+            if (accessPoint == null || entity == null)
+                return wasMemberRemoved;
 
             switch (entity.Type)
             {
