@@ -275,7 +275,7 @@ namespace Lantedor.Synergis.Reporting.AccessControl
 									}
 									else
 									{
-										loadedData.Add(new RuleMemberInfo(rule.EntityGuid, rule.Name, accessPolarity, cardholder.EntityGuid, cardholder.Type, cardholder.Name, "", Guid.Empty, cardholder.EntityGuid, Guid.Empty, Guid.Empty, default(AccessStatus)));
+										loadedData.Add(new RuleMemberInfo(rule.EntityGuid, rule.Name, accessPolarity, cardholder.EntityGuid, cardholder.Type, cardholder.Name, "", Guid.Empty, cardholder.EntityGuid, Guid.Empty, Guid.Empty, cardholder.AccessStatus));
 									}
 								}
 							}
@@ -303,7 +303,7 @@ namespace Lantedor.Synergis.Reporting.AccessControl
 								}
 								else
 								{
-									loadedData.Add(new RuleMemberInfo(rule.EntityGuid, rule.Name, accessPolarity, cardholder.EntityGuid, cardholder.Type, cardholder.Name, "", Guid.Empty, cardholder.EntityGuid, Guid.Empty, Guid.Empty, default(AccessStatus)));
+									loadedData.Add(new RuleMemberInfo(rule.EntityGuid, rule.Name, accessPolarity, cardholder.EntityGuid, cardholder.Type, cardholder.Name, "", Guid.Empty, cardholder.EntityGuid, Guid.Empty, Guid.Empty, cardholder.AccessStatus));
 								}
 							}
 							else
