@@ -181,12 +181,13 @@ namespace Lantedor.Synergis.Reporting.AccessControl
             if (filter.Areas != null) 
             {
                 orgEntries.AddRange(filter.Areas.IncludedEntities);
-                // _filtersSelected is set only by the branches below; if neither criteria is set
-                // it keeps its previous value.
+                // _filtersSelected is set by the branches below; without cardholder criteria it
+                // stays OnlyAreas, so every row passes.
                 _filtersSelected = AreaPresenceFilterSelected.OnlyAreas;
             }
             else
             {
+                _filtersSelected = AreaPresenceFilterSelected.OnlyAreas;
                 orgEntries.AddRange(Proxy.EntityManager.GetEntityList(EntityType.OrgEntry));
             }
             if (filter.CardholdersAndOrCardholderGroups != null)
