@@ -167,8 +167,7 @@ public class CardholderStatusReport : AccessStatusReportBase, IEntityManagementR
 			}
 			var reportQueryAsyncResult = (Lantedor.Synergis.Common.Interfaces.DatastoreProxy.AsyncResults.ReportQueryAsyncResult)base.Proxy.ReportManager.BeginReportQuery(unusedCardholderQuery);
 			// Waits up to 120000 ms, which is two minutes, for the unused-cards query. If that
-			// time elapses, none of the branches below run and filtering goes on without a Guid
-			// restriction.
+			// time elapses, a timeout error is raised and the report is completed.
 			if (reportQueryAsyncResult.AsyncWaitHandle.WaitOne(120000))
 			{
 				if (!reportQueryAsyncResult.CompletionResult.Successful)
@@ -241,6 +240,12 @@ public class CardholderStatusReport : AccessStatusReportBase, IEntityManagementR
 					OnCompleted();
 					return false;
 				}
+			}
+			else
+			{
+				ThrowError(new Lantedor.Synergis.Reporting.ReportQueryError(Lantedor.Sentinel.Common.Config.Enumerations.Severity.Error, Lantedor.Sentinel.Common.Config.Enumerations.ReportError.Error_TimeOut, TLanguage.GetString(11638), null));
+				OnCompleted();
+				return false;
 			}
 		}
 		if (filter.FirstName != null)
