@@ -178,8 +178,8 @@ namespace Lantedor.Synergis.Reporting.AccessControl
                     // below.
                     var unusedCredentialIndicationResult = (ReportQueryAsyncResult)Proxy.ReportManager.BeginReportQuery(unusedCredentialReportQuery);
 
-                    // The wait lasts at most 120000 ms, that is 2 minutes. On timeout this block
-                    // is skipped and the main query runs without the unused-card restriction.
+                    // The wait lasts at most 120000 ms, that is 2 minutes. On timeout an error is
+                    // reported and the report ends without running the main query.
                     if (unusedCredentialIndicationResult.AsyncWaitHandle.WaitOne(120000))
                     {
                         if (!unusedCredentialIndicationResult.CompletionResult.Successful)
@@ -257,6 +257,12 @@ namespace Lantedor.Synergis.Reporting.AccessControl
                             OnCompleted();
                             return false;
                         }
+                    }
+                    else
+                    {
+                        ThrowError(new ReportQueryError(Severity.Error, Sentinel.Common.Config.Enumerations.ReportError.Error_TimeOut, Sentinel.Resources.TLanguage.GetString(11638), null));
+                        OnCompleted();
+                        return false;
                     }
                 }
 
