@@ -96,8 +96,12 @@ namespace Lantedor.Synergis.Reporting.AccessControl.Filters
         /// </summary>
         public CredentialCriteria(CredentialCriteria clone)
         {
+            if (clone == null) return;
+
+            WildcardFieldNames = clone.WildcardFieldNames?.ToList();
+
             // Copying a criteria with no builder leaves this one without a builder too.
-            if (clone == null || clone.Builder == null) return;
+            if (clone.Builder == null) return;
 
             // A new builder is made from the source's definition and values rather than sharing
             // the source instance.
