@@ -23,7 +23,7 @@ namespace Lantedor.Synergis.Reporting.AccessControl.Filters
 
         /// <summary>
         /// Stays null when the workspace has no credential management service or the created
-        /// control is not a ManualCardEntry; later members read it without a null check.
+        /// control is not a ManualCardEntry; the members below check it before reading it.
         /// </summary>
         ManualCardEntry m_credentialControl;
 
@@ -90,7 +90,7 @@ namespace Lantedor.Synergis.Reporting.AccessControl.Filters
         {
             base.InitializeValue();
 
-            if (this.Value is CredentialCriteria)
+            if (this.Value is CredentialCriteria && m_credentialControl != null)
             {
                 // The copy is made from the stored criteria, and only its card format is pushed
                 // back into the control.
@@ -102,6 +102,9 @@ namespace Lantedor.Synergis.Reporting.AccessControl.Filters
         protected override void RefreshValue()
         {
             base.RefreshValue();
+
+            if (m_credentialControl == null)
+                return;
 
             CredentialCriteria credentialCriteria = new CredentialCriteria();
             credentialCriteria.Builder = m_credentialControl.CardFormat;
@@ -117,7 +120,7 @@ namespace Lantedor.Synergis.Reporting.AccessControl.Filters
         protected override void UpdateWarnings()
         {
             // Validity comes entirely from the card entry control, not from the stored value.
-            IsStateValid = m_credentialControl.IsValid;
+            IsStateValid = m_credentialControl != null && m_credentialControl.IsValid;
         }
 
         #endregion
@@ -154,7 +157,7 @@ namespace Lantedor.Synergis.Reporting.AccessControl.Filters
         {
             // The card format text is shown only when the filter is applied and holds credential
             // criteria; otherwise the summary reads as matching all.
-            Summary = IsApplied && this.Value is CredentialCriteria ? m_credentialControl.CardFormat.ToString() : TLanguage.GetString(Tkey.Report_FilterCommon_All);
+            Summary = IsApplied && this.Value is CredentialCriteria && m_credentialControl != null ? m_credentialControl.CardFormat.ToString() : TLanguage.GetString(Tkey.Report_FilterCommon_All);
         }
 
         public static FilterBase GetCredentialDataFilter(IWorkspace workspace)
