@@ -164,6 +164,10 @@ namespace Lantedor.Synergis.Reporting.AccessControl
                 Summary = objGroup.Name;
                 m_comboDoorSide.IsEnabled = true;
 
+                // Clearing the list raises the combobox selection event, which overwrites the saved
+                // access point, so it is kept here first.
+                Guid guidSavedAccessPoint = m_objValue.AccessPoint;
+
                 m_colAccessPoints.Clear();
                 m_dicAccessPoints.Clear();
 
@@ -218,9 +222,9 @@ namespace Lantedor.Synergis.Reporting.AccessControl
                 // The previously saved access point is kept if it belongs to this group; otherwise
                 // the first item added is chosen, which is not necessarily the first item in
                 // sorted order.
-                if (m_dicAccessPoints.ContainsKey(m_objValue.AccessPoint))
+                if (m_dicAccessPoints.ContainsKey(guidSavedAccessPoint))
                 {
-                    m_comboDoorSide.SelectedItem = m_dicAccessPoints[m_objValue.AccessPoint];
+                    m_comboDoorSide.SelectedItem = m_dicAccessPoints[guidSavedAccessPoint];
                     IsStateValid = true;
                     return;
                 }
