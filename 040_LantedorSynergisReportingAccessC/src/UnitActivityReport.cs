@@ -152,6 +152,8 @@ namespace Lantedor.Synergis.Reporting.AccessControl
                 case "UnitModel":
                 case "OfflinePeriodType":
                     return ProxyReport.BuildField(workspace, fieldName);
+                case TamperColumn:
+                    return new Field(TamperColumn, typeof(string), true) { Security = FieldSecurity.VisitorPII };
                 default:
                     // Any name not listed becomes an integer field, so a new text column must be
                     // added to the cases above.
