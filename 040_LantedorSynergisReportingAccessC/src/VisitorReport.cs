@@ -245,9 +245,9 @@ namespace Lantedor.Synergis.Reporting.AccessControl
                         };
                         break;
                     case VisitorEscortField:
-                        // The column is declared as Guid here, while the result classes fill it
+                        // The column is declared as string here, as the result classes fill it
                         // with the escort's name as a string.
-                        field = new Field(fieldName, typeof(Guid), true, TLanguage.GetString(1164));
+                        field = new Field(fieldName, typeof(string), true, TLanguage.GetString(1164));
                         break;
                     // Literal column name; it must match the name inserted in the result classes.
                     case "EscortMandatory":
