@@ -51,12 +51,15 @@ namespace Lantedor.AccessControl.Tools
 			{
 				m_isDisposed = true;
 
-				// Enqueued without the lock, bypassing the size limit; consumers that take this
+				// Enqueued under the lock, bypassing the size limit; consumers that take this
 				// default value are expected to exit.
-				queue.Enqueue(default(T));
-				// Waiters are pulsed only if the lock is free right now; otherwise they are not
-				// woken here.
-				if (Monitor.TryEnter(Change))
+				lock (Change)
+				{
+					queue.Enqueue(default(T));
+					UpdateNonEmptyState();
+				}
+				// Waiters are pulsed once the lock can be taken.
+				if (Monitor.TryEnter(Change, Timeout.Infinite))
 				{
 					try
 					{
