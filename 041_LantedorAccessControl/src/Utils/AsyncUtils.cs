@@ -7,14 +7,16 @@ namespace Lantedor.AccessControl.Utils
     public static class AsyncUtils
     {
         /// <summary>
-        /// The original task is returned, not tcs.Task. A fault or cancel sets tcs through
-        /// SetException with t.Exception.
+        /// The original task is returned, not tcs.Task. A fault sets tcs through
+        /// SetException with t.Exception; a cancel sets tcs through SetCanceled.
         /// </summary>
         public static Task<T> ContinueWithTaskCompletionSource<T>(this Task<T> task, TaskCompletionSource<T> tcs, CancellationToken? cancellationToken = default)
         {
             task.ContinueWith(t =>
             {
-                if (t.IsFaultedOrCancelled())
+                if (t.IsCanceled)
+                    tcs.SetCanceled();
+                else if (t.IsFaultedOrCancelled())
                     tcs.SetException(t.Exception);
                 else
                     tcs.SetResult(t.Result);
