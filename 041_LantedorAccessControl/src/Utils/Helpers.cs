@@ -28,12 +28,13 @@ namespace Lantedor.AccessControl.Utils
         public static async Task WithTimeout(this Task t, TimeSpan timeout, string details)
         {
             var timeoutTask = Task.Delay(timeout);
-            // Unlike the generic overload, this version never awaits t. A faulted or cancelled t
-            // therefore completes this call without throwing.
+            // t is awaited once it has completed, so a faulted or cancelled t rethrows its
+            // original exception.
             if (await Task.WhenAny(t, timeoutTask) == timeoutTask)
             {
                 throw new TimeoutException("Timeout: " + details);
             }
+            await t;
         }
 
         public static void disposeAndClear(ref IDisposable res)
