@@ -106,11 +106,12 @@ namespace Lantedor.AccessControl.Utils
         }
 
         /// <summary>
-        /// Installs the context on the calling thread, so every continuation of tasks started from
-        /// this factory is posted back to the wrapped pool.
+        /// Builds the scheduler over a context that posts to the wrapped pool, so every continuation
+        /// of tasks started from this factory is posted back to the wrapped pool.
         /// </summary>
         private TaskFactory TaskFactory()
         {
+            var previousContext = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(new SynchronizationFromEnqueuer(
                 (f) =>
                 {
@@ -130,12 +131,29 @@ namespace Lantedor.AccessControl.Utils
                     });
                 }));
 
-            return new TaskFactory(TaskScheduler.FromCurrentSynchronizationContext());
+            try
+            {
+                return new TaskFactory(TaskScheduler.FromCurrentSynchronizationContext());
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previousContext);
+            }
         }
 
         public void QueueWorkItem(Func<Task> work)
         {
-            this.TaskFactory().StartNew(work);
+            this.TaskFactory().StartNew(async () =>
+            {
+                try
+                {
+                    await work();
+                }
+                catch (Exception ex)
+                {
+                    this.UnhandledException(ex);
+                }
+            });
         }
 
         public void QueueWorkItem(Action work)
