@@ -1354,11 +1354,16 @@ namespace Lantedor.IntrusionDetection.Ddk
                 {
                     // The enqueue handle is reset only when the queue is found empty. A handle
                     // left signalled just costs one more pass that finds nothing to do.
-                    if (m_eventsQueue.Count == 0)
+                    bool queueEmpty;
+                    lock (m_eventsQueue)
                     {
-                        m_enqueueEvent.Reset();
+                        queueEmpty = m_eventsQueue.Count == 0;
+                        if (queueEmpty)
+                        {
+                            m_enqueueEvent.Reset();
+                        }
                     }
-                    else
+                    if (!queueEmpty)
                     {
                         OnStartProcessingEvents();
                         // The whole backlog is drained inside one Start/Stop pair. Listeners
@@ -1388,8 +1393,12 @@ namespace Lantedor.IntrusionDetection.Ddk
                             else if (eventArgs is CustomEventUpdatedEventArgs)
                             {
                                 var updatedEventArgs = eventArgs as CustomEventUpdatedEventArgs;
-                                OnCustomEventUpdated(GetSpecificCustomEvent(updatedEventArgs.CustomEventUniqueId), updatedEventArgs);
-                                AddCustomEvent(GetSpecificCustomEvent(updatedEventArgs.CustomEventUniqueId));
+                                var updatedCustomEvent = GetSpecificCustomEvent(updatedEventArgs.CustomEventUniqueId);
+                                OnCustomEventUpdated(updatedCustomEvent, updatedEventArgs);
+                                if (updatedCustomEvent != null)
+                                {
+                                    AddCustomEvent(updatedCustomEvent);
+                                }
                             }
                             else if (eventArgs is IntrusionAreaChangedEventArgs)
                             {
