@@ -153,9 +153,8 @@ namespace Lantedor.IntrusionDetection.Ddk.Diagnostics
                 double total = times.Aggregate(0L, (a, c) => a + c);
                 Average = total / Received;
 
-                // StdDev uses all replies, including failed ones, while Min, Max and Average use
-                // only successful ones.
-                StdDev = CalculateStdDev(pingReplys.Select(x => (double)x.RoundtripTime));
+                // StdDev, like Min, Max and Average, uses only successful replies.
+                StdDev = CalculateStdDev(times.Select(x => (double)x));
             }
         }
 
