@@ -127,11 +127,12 @@ namespace Lantedor.IntrusionDetection.Ddk
             // eighth field (InputId) is never read back.
             var eventLogs = eventLog.Split(',');
             // Parsing throws on a bad date, an unknown enum name, a non-integer change or an
-            // invalid Guid. The time is parsed with DateTimeKind.Unspecified even though ToString
-            // writes UTC.
+            // invalid Guid. The time is parsed as UTC, matching what ToString
+            // writes.
             var newEvent = new Event()
             {
-                GeneratedTime = DateTime.ParseExact(eventLogs[0], "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture),
+                GeneratedTime = DateTime.ParseExact(eventLogs[0], "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture,
+                    DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal),
                 EntityType = (CustomEventTargetEntityType)Enum.Parse(typeof(CustomEventTargetEntityType), eventLogs[1]),
                 EntityName = eventLogs[2],
                 EventTypes = (EventTypes)Enum.Parse(typeof(EventTypes), eventLogs[3]),
