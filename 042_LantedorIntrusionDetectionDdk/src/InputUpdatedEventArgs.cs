@@ -12,8 +12,8 @@ namespace Lantedor.IntrusionDetection.Ddk
         /// Source and destination area ids describe the input's move between areas; all three are
         /// only settable internally.
         /// </summary>
-        internal string InputUniqueId { get; set; }
-        internal string SourceAreaUniqueId { get; set; }
-        internal string DestinationAreaUniqueId { get; set; }
+        public string InputUniqueId { get; internal set; }
+        public string SourceAreaUniqueId { get; internal set; }
+        public string DestinationAreaUniqueId { get; internal set; }
     }
 }
