@@ -14,7 +14,7 @@ namespace Lantedor.IntrusionDetection.Ddk.Services
         private static readonly IDictionary<Guid, ExtensionDescriptor> s_descriptors = new Dictionary<Guid, ExtensionDescriptor>();
         /// <summary>
         /// This lock guards s_descriptors during the check-and-fill step. The final read at the
-        /// return happens outside the lock.
+        /// return also happens inside the lock.
         /// </summary>
         private static readonly object s_lock = new object();
 
@@ -33,10 +33,12 @@ namespace Lantedor.IntrusionDetection.Ddk.Services
                 {
                     // If we didn't find it, load all the known intrusion unit types in the DDK plug-ins folder
                     IEnumerable<ExtensionDescriptor> exts = DdkExtensionLoader.GetDescriptors();
-                    // A descriptor from a failed load has a null AlarmPanelAttribute, so the
-                    // indexer below throws NullReferenceException for it.
+                    // A descriptor from a failed load has a null AlarmPanelAttribute, so it is
+                    // skipped.
                     foreach (ExtensionDescriptor ext in exts)
                     {
+                        if (ext.AlarmPanelAttribute == null)
+                            continue;
                         // The indexer overwrites on duplicate ids, so the last descriptor returned
                         // for an id replaces any earlier one.
                         s_descriptors[ext.AlarmPanelAttribute.ExtensionId] = ext;
@@ -47,11 +49,11 @@ namespace Lantedor.IntrusionDetection.Ddk.Services
                         throw new Exception(
                             $"Intrusion Detection Panel with Extension Id {extensionId} is unknown.");
                 }
-            }
 
-            // This read is outside the lock. It is reached only after the key has been confirmed,
-            // and entries are never removed from this cache.
-            return s_descriptors[extensionId];
+                // This read is inside the lock. It is reached only after the key has been confirmed,
+                // and entries are never removed from this cache.
+                return s_descriptors[extensionId];
+            }
         }
     }
 }
