@@ -314,7 +314,12 @@ namespace Lantedor.Epsilon.ModuleIntrusionDetection.Components.TileWidgets
             TroubledInputs.Clear();
             BypassedInputs.Clear();
 
-            // This dereferences m_boIntrusionArea without a null check, unlike UpdateAreaStates.
+            // With no resolved area, both lists stay empty.
+            if (m_boIntrusionArea == null)
+            {
+                return;
+            }
+
             foreach (Guid inputGuid in m_boIntrusionArea.Inputs)
             {
                 RefreshInput(inputGuid);
@@ -406,9 +411,15 @@ namespace Lantedor.Epsilon.ModuleIntrusionDetection.Components.TileWidgets
 
         private void UpdateArmingButton()
         {
-            // Requires a resolved area and a non-null ArmingData; ArmingData defaults to null and
-            // is never set in this class, so it has to be supplied through binding before any
-            // refresh runs.
+            // With no resolved area, no popup is offered. Otherwise a non-null ArmingData is
+            // required; ArmingData defaults to null and is never set in this class, so it has to
+            // be supplied through binding before any refresh runs.
+            if (m_boIntrusionArea == null)
+            {
+                IsArmingPopupRequired = false;
+                return;
+            }
+
             var validArmings = IntrusionValidation.FilterInvalidArmings(Workspace, m_boIntrusionArea.EntityGuid, ArmingData.OrderedArmings.ToList());
 
             // The popup is only offered when at least one arming option is still valid for this
