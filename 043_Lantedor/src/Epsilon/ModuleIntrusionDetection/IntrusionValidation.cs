@@ -151,10 +151,18 @@ namespace Lantedor.Epsilon.ModuleIntrusionDetection
             if (area is null)
                 return false;
 
-            // This privilege check always goes through the workspace's privileges, even when
-            // impersonating.
-            if (!workspace.Privileges.HasPrivilege(intrusionArea, Privilege.ArmDisarmIntrusionArea))
-                return false;
+            // This privilege check goes through the workspace's privileges for Guid.Empty, and
+            // the server's check for the impersonated user otherwise.
+            if (userToImpersonate == Guid.Empty)
+            {
+                if (!workspace.Privileges.HasPrivilege(intrusionArea, Privilege.ArmDisarmIntrusionArea))
+                    return false;
+            }
+            else
+            {
+                if (!(workspace.Proxy.SecurityManager.IsPrivilegeGranted(Privilege.ArmDisarmIntrusionArea, userToImpersonate, intrusionArea)))
+                    return false;
+            }
 
             var caps = area.Capabilities;
             if (!caps.HasFlag(IntrusionAreaCapabilities.IdsDisarm))
