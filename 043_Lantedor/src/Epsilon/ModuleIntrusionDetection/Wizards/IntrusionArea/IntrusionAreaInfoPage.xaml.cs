@@ -188,7 +188,7 @@ namespace Lantedor.Epsilon.ModuleIntrusionDetection.Wizards.IntrusionArea
                 var intrusionUnitEntity = Proxy.EntityManager.GetEntity<IBOUnit>(IntrusionUnit);
                 if (intrusionUnitEntity != null)
                 {
-                    alarmPanelExtension.GetIntrusionAreaWizardControl(intrusionUnitEntity.Manufacturer,
+                    return alarmPanelExtension.GetIntrusionAreaWizardControl(intrusionUnitEntity.Manufacturer,
                                                                   intrusionUnitEntity.Model);
                 }
             }
