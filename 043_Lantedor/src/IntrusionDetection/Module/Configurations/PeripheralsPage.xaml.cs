@@ -99,10 +99,14 @@ namespace Lantedor.IntrusionDetection.Module.Configurations
                 // selected object that is not an IntrusionDeviceItem also disables editing.
                 canEdit = selectedItems.Count(s => s.IsEditable) == selectedItemsCount;
                 
-                var firstDeviceType = selectedItems.First().Device.DeviceType;
-                // Every device must share the first one's type. For example, selecting three
-                // devices of two types disables editing.
-                canEdit = canEdit && selectedItems.Skip(1).All(x => x.Device.DeviceType == firstDeviceType);
+                canEdit = canEdit && selectedItems.All(x => x.Device != null);
+                if (canEdit)
+                {
+                    var firstDeviceType = selectedItems.First().Device.DeviceType;
+                    // Every device must share the first one's type. For example, selecting three
+                    // devices of two types disables editing.
+                    canEdit = canEdit && selectedItems.Skip(1).All(x => x.Device.DeviceType == firstDeviceType);
+                }
             }
             e.CanExecute = canEdit;
         }
