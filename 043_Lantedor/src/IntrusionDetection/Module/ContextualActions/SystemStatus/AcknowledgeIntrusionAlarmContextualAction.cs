@@ -69,8 +69,9 @@ namespace Lantedor.IntrusionDetection.Module.ContextualActions.SystemStatus
                         zone?.AcknowledgeIntrusionAlarm();
                     }
                 }
+                return true;
             }
-            // This always reports false, even when alarms were acknowledged.
+            // Nothing was executed when there is no logged-on proxy or no selection.
             return false;
         }
     }
