@@ -32,9 +32,14 @@ namespace Lantedor.IntrusionDetection.Module.Controls.Actions
         /// <returns>Parameter.</returns>
         public object ConvertBack(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // Returns the parameter whatever the incoming value is, even false, so the source is
-            // set to the parameter each time the target pushes back.
-            return parameter;
+            // Returns the parameter only when the target becomes checked; an unchecked target
+            // leaves the source as it is.
+            if (value is bool && (bool)value)
+            {
+                return parameter;
+            }
+
+            return System.Windows.Data.Binding.DoNothing;
         }
 
         #endregion
