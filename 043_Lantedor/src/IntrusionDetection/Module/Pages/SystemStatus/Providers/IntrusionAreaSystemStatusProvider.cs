@@ -187,9 +187,9 @@ namespace Lantedor.IntrusionDetection.Module.Pages.SystemStatus.Providers
             foreach (var et in EntityTypes)
             {
                 var af = new AppFilter();
-                // Areas are subscribed on State changes. Their inputs reach
+                // Areas are subscribed on State changes and their monitored flags. Their inputs reach
                 // OnProxyEntityInvalidated through the IntrusionUnitInput branch instead.
-                af.InternalEntityTypeFilter.Add(et, ValidFlags.State);
+                af.InternalEntityTypeFilter.Add(et, ValidFlags.State | MonitoredValidFlags);
                 AppFilters.Add(af);
             }
         }
