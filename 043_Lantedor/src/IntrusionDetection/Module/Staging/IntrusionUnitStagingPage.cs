@@ -70,9 +70,8 @@ namespace Lantedor.IntrusionDetection.Module.Staging
 
             if (data is IntrusionUnitStagingSerializationData stagingData)
             {
-                // Writes null when the view has not been created yet, because the state is read
-                // through the shell.
-                stagingData.SerializedViewModel = m_shell?.ViewModel.GetSerializedState();
+                // Writes null when no view model has been created yet.
+                stagingData.SerializedViewModel = m_viewModel?.GetSerializedState();
             }
         }
 
