@@ -377,6 +377,8 @@ namespace Lantedor.IntrusionDetection.Module.Staging.ViewModels
         private void AddStagedUnit()
         {
             // Needs a non-null DefaultManufacturer; the product is null if it has no products.
+            if (DefaultManufacturer == null)
+                return;
             var defaultProduct = DefaultManufacturer.Products.FirstOrDefault();
             // Names are numbered by count, so after a removal a name can repeat, e.g. removing one
             // of three and adding gives "Config 3" twice.
