@@ -448,6 +448,7 @@ public sealed class IntrusionUnitEnroller : IUnitEnroller, IDisposable
             }
 
             var isSuccess = action.UnitAddResult.Result == AddUnitResultsAction.AddResult.Success;
+            var progressState = enrollment.MostRecentProgressAction?.State ?? (isSuccess ? ManualUnitEnrollmentState.Succeeded : ManualUnitEnrollmentState.Failed);
 
             var status = new UnitAddStatus(m_workspace.Proxy)
             {
@@ -456,14 +457,14 @@ public sealed class IntrusionUnitEnroller : IUnitEnroller, IDisposable
                 UnitPort = (ushort)enrollment.AddInfo.Port,
                 EndPointType = enrollment.AddInfo.EndPointType,
                 Type = EntityType.IntrusionDetectionUnit,
-                ProgressState = enrollment.MostRecentProgressAction.State,
+                ProgressState = progressState,
                 Guid = action.UnitAddResult.Guid,
                 UnitId = action.UnitAddResult.Guid,
                 IsFinished = true,
                 IsSuccess = isSuccess,
-                HasWarning = enrollment.MostRecentProgressAction.State == ManualUnitEnrollmentState.SucceededWithWarning,
+                HasWarning = progressState == ManualUnitEnrollmentState.SucceededWithWarning,
                 Image = GetAddStatusImage(enrollment.AddInfo.Extension),
-                Status = GetProgressMessage(enrollment.MostRecentProgressAction),
+                Status = enrollment.MostRecentProgressAction != null ? GetProgressMessage(enrollment.MostRecentProgressAction) : isSuccess ? TLanguage.GetString(1764) : progressState.ToString(),
                 Result = action.UnitAddResult.Result,
                 SerialPort = enrollment.AddInfo.SerialPort,
                 UnitAddress = enrollment.AddInfo.Address
