@@ -151,6 +151,24 @@ namespace Lantedor.Media.Gateway.Agent
         }
 
         /// <summary>
+        /// Replaces every character that is not allowed in a file name with an underscore.
+        /// </summary>
+        private static string ToSafeFileName(string name)
+        {
+            if (string.IsNullOrEmpty(name))
+                return name;
+
+            var invalidChars = Path.GetInvalidFileNameChars();
+            var chars = name.ToCharArray();
+            for (int i = 0; i < chars.Length; i++)
+            {
+                if (Array.IndexOf(invalidChars, chars[i]) >= 0)
+                    chars[i] = '_';
+            }
+            return new string(chars);
+        }
+
+        /// <summary>
         /// Opens and return the stream of the exported file. 
         /// </summary>
         /// <remarks>
@@ -300,7 +318,7 @@ namespace Lantedor.Media.Gateway.Agent
                         throw new ExportException(ExportResult.CameraNotFound, "No stream url could be retrieved.");
                     }
 
-                    var cameraName = await m_proxy.GetCameraNameAsync(m_cameraId).ConfigureAwait(false);
+                    var cameraName = ToSafeFileName(await m_proxy.GetCameraNameAsync(m_cameraId).ConfigureAwait(false));
 
                     var exportDirectory = Path.GetFullPath(m_exportDirectory);
                     // The camera name becomes part of the file names, so both the raw export and
