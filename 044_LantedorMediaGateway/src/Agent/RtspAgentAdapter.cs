@@ -99,7 +99,7 @@ namespace Lantedor.Media.Gateway.Agent
                 if (antecedent.Exception != null)
                 {
                     Logger.TraceError(antecedent.Exception, e.ToString());
-                    SendResponse(callback, e, RtspResponseStatusCodes.InternalServerError, antecedent.Exception.ToString());
+                    SendResponse(callback, e, RtspResponseStatusCodes.InternalServerError);
                 }
             };
 
@@ -160,7 +160,7 @@ namespace Lantedor.Media.Gateway.Agent
             catch (Exception x)
             {
                 Logger.TraceWarning(x, "Internal server error on message {0}...",e.Message.FirstLine);
-                SendResponse(callback, e, RtspResponseStatusCodes.InternalServerError, x.ToString());
+                SendResponse(callback, e, RtspResponseStatusCodes.InternalServerError);
             }
         }
 
@@ -391,7 +391,9 @@ namespace Lantedor.Media.Gateway.Agent
                     // If the request is on a provided range, we also provide a header in the response
                     if (requestedRange != null)
                     {
-                        response.Header.AddHeaderField(ToRtspHeaderRange(streamRequest.Range));
+                        var rangeHeader = ToRtspHeaderRange(streamRequest.Range);
+                        if (rangeHeader != null)
+                            response.Header.AddHeaderField(rangeHeader);
                     }
                 }
 
