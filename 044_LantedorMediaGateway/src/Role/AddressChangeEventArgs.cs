@@ -16,7 +16,12 @@ namespace Lantedor.Media.Gateway.Role
         /// <summary>
         /// The new list of addresses.
         /// </summary>
-        public List<IPAddress> IpAddresses { get; } = new List<IPAddress>();
+        public List<IPAddress> IpAddresses
+        {
+            get { return ipAddresses ?? (ipAddresses = new List<IPAddress>()); }
+        }
+
+        private List<IPAddress> ipAddresses = new List<IPAddress>();
         
         [DataMember]
         private List<string> Serialized
