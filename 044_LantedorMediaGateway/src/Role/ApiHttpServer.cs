@@ -290,7 +290,6 @@ namespace Lantedor.Media.Gateway.Role
                 config.Properties[AgentConfiguration.DefaultCallTimeout] = apiHttpServer.DefaultCallTimeout;
                 config.Properties[AgentConfiguration.LongCallTimeout] = apiHttpServer.LongCallTimeout;
 
-                appBuilder.UseCors(new CorsOptions { PolicyProvider = corsProvider });
                 appBuilder.UseWebApi(config);
                 // message handlers
                 config.MessageHandlers.Add(new OptionHandler());
@@ -303,6 +302,8 @@ namespace Lantedor.Media.Gateway.Role
                 // SignalR keeps up to this many messages per connection in memory and drops the
                 // oldest ones beyond that.
                 GlobalHost.Configuration.DefaultMessageBufferSize = signalrMessageQueueCount;
+                // CORS for what no Web API route takes (SignalR): Web API adds its own.
+                appBuilder.UseCors(new CorsOptions { PolicyProvider = corsProvider });
                 appBuilder.MapSignalR();
             }
             catch (Exception ex)
