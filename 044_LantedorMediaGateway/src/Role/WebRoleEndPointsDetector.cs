@@ -250,6 +250,14 @@ namespace Lantedor.Media.Gateway.Role
             {
                 IBORole role = m_proxy.EntityManager.GetEntity<IBORole>(roleGuid);
                 ServiceLogger.Debug?.Trace($"{nameof(OnEntityInvalidated)} > Role {roleGuid} requires update.");
+                if (role != null && role.RoleType != Sentinel.Common.Config.Define.RoleGuids.WebApplication)
+                {
+                    lock (m_syncRoot)
+                    {
+                        m_knownWebRoles.Remove(roleGuid);
+                    }
+                    continue;
+                }
                 await RefreshWebRoleServersAsync(role);
             }
 
