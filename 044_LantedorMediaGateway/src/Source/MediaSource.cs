@@ -581,8 +581,8 @@ namespace Lantedor.Media.Gateway.Source
             var requestTime = DateTime.MinValue;
             // For a relative range, a range override has priority over the previous start. The
             // default start of now minus RelativeSequenceLength seconds is used only when there is
-            // no previous start. Otherwise requestTime stays MinValue and is passed to GetSpan as
-            // is. For an absolute range, the span start becomes the new sequence start.
+            // no previous start. Otherwise the previous start is reused and passed to GetSpan.
+            // For an absolute range, the span start becomes the new sequence start.
             if (request.Range.IsRelative)
             {
                 if (request.HasRangeOverride)
@@ -592,6 +592,10 @@ namespace Lantedor.Media.Gateway.Source
                 else if (previousStartTime == DateTime.MinValue)
                 {
                     requestTime = DateTime.UtcNow - TimeSpan.FromSeconds(m_agentConfiguration.RelativeSequenceLength);
+                }
+                else
+                {
+                    requestTime = previousStartTime;
                 }
 
                 playbackSpan = request.Range.GetSpan(requestTime);
