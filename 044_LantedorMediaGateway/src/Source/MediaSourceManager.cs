@@ -517,10 +517,17 @@ namespace Lantedor.Media.Gateway.Source
 		/// <param name="sessionId">The id of the session to teardown</param>
 		public async Task TeardownAsync(StringId<SessionId> sessionId)
 		{
-			// The session is looked up without the lock; a null result means a second teardown for
+			// The session is looked up and removed under the lock; a null result means a second teardown for
 			// the same session (channel drop, stop event and command failure can all trigger one),
 			// which is then ignored.
-			m_sessions.TryGetValue(sessionId, out var mediaSession);
+			MediaOutputSession mediaSession;
+			using (await m_sessionLock.LockAsync())
+			{
+				if (m_sessions.TryGetValue(sessionId, out mediaSession))
+				{
+					m_sessions.Remove(sessionId);
+				}
+			}
 			if (mediaSession == null)
 			{
 				m_logger.Debug?.Trace($"Received two teardowns for session {sessionId}");
