@@ -92,7 +92,7 @@ namespace Lantedor.Media.Gateway.Source.Timeline
             // Remove entity to receive bookmarks
             AppFilter filter = m_proxy.EntityManager.GetFilter();
             filter.InternalEntityFilter.Remove(camera);
-            m_proxy.EntityManager.AddFilter(filter);
+            m_proxy.EntityManager.SetFilter(filter);
         }
     }
 }
