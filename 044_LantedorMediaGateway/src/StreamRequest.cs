@@ -118,6 +118,7 @@ namespace Lantedor.Media.Gateway
             StreamUsage = streamRequest.StreamUsage;
             File = streamRequest.File;
             RangeOverride = streamRequest.RangeOverride;
+            UserGuid = streamRequest.UserGuid;
             Range = range;
             Format = streamRequest.Format;
             PlaySpeedChange = streamRequest.PlaySpeedChange;
