@@ -18,7 +18,7 @@ namespace Lantedor.Media.Gateway
             get
             {
                 if (!IsRelative || !IsRelativeStopSet) throw new InvalidOperationException();
-                return RelativeStart - RelativeStop;
+                return RelativeStop - RelativeStart;
             }
         }
 
