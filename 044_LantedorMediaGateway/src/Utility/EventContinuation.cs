@@ -48,16 +48,16 @@ namespace Lantedor.Media.Gateway.Utility
         {
             try
             {
-                if (m_waitTask != null)
-                {
-                    // The timeout is cancelled on any event, even one the predicate rejects, so a
-                    // non-matching event also stops the timeout.
-                    m_waitTask.Cancel();
-                }
-
                 if (!m_predicate(e))
                 {
                     return;
+                }
+
+                if (m_waitTask != null)
+                {
+                    // The timeout is cancelled only once an event matches the predicate, so a
+                    // non-matching event leaves the timeout running.
+                    m_waitTask.Cancel();
                 }
 
                 Callback(e);
@@ -66,6 +66,11 @@ namespace Lantedor.Media.Gateway.Utility
             {
                 // A throwing predicate or callback completes the continuation with that exception
                 // and a default argument.
+                if (m_waitTask != null)
+                {
+                    m_waitTask.Cancel();
+                }
+
                 CallbackException = e1;
                 Callback(default(T));
             }
