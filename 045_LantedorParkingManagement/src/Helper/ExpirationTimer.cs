@@ -92,7 +92,8 @@ namespace Lantedor.ParkingManagement.Helper
 
             // A fresh token source is needed for each run because the previous one is disposed in
             // the finally block.
-            m_cancellationTokenSource = new CancellationTokenSource();
+            var cancellationTokenSource = new CancellationTokenSource();
+            m_cancellationTokenSource = cancellationTokenSource;
             IsStarted = true;
 
             Task.Run(
@@ -132,7 +133,7 @@ namespace Lantedor.ParkingManagement.Helper
                             // Clearing IsStarted here is what ends the wait loop in a concurrent
                             // Start.
                             IsStarted = false;
-                            m_cancellationTokenSource.Dispose();
+                            cancellationTokenSource.Dispose();
                         }
                     });
         }
