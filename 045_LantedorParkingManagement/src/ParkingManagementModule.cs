@@ -175,9 +175,9 @@ using IConfigurationManager = Lantedor.ParkingManagement.Configuration.IConfigur
             Description = "Activates all parking management traces.")]
         internal void ActivateAllTraces()
         {
-            // This subscribes one name, the root namespace, instead of subscribing each type in
-            // AllLoggers.
+            // This subscribes the root namespace, plus each type in AllLoggers that lies outside it.
             SubscribeLogger(Severity, RootParkingManagementNamespace);
+            SubscribeLoggers(Severity, AllLoggers.Where(t => !t.FullName.StartsWith(RootParkingManagementNamespace + ".", StringComparison.Ordinal)));
             DebugMethodContext.Output.AppendLine(CompleteString);
         }
 
@@ -251,9 +251,9 @@ using IConfigurationManager = Lantedor.ParkingManagement.Configuration.IConfigur
             Description = "Deactivates all parking management traces.")]
         internal void DesactiveAllTrace()
         {
-            // This mirrors ActivateAllTraces by unsubscribing the same root namespace name at the
-            // same severity.
+            // This mirrors ActivateAllTraces by unsubscribing the same names at the same severity.
             UnsubscribeLogger(Severity, RootParkingManagementNamespace);
+            UnsubscribeLoggers(Severity, AllLoggers.Where(t => !t.FullName.StartsWith(RootParkingManagementNamespace + ".", StringComparison.Ordinal)));
             DebugMethodContext.Output.AppendLine(CompleteString);
         }
 
