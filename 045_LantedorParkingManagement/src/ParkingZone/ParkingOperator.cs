@@ -130,6 +130,7 @@ namespace Lantedor.ParkingManagement.ParkingZone
 
             m_isDisposed = true;
 
+            m_configurationManager.PropertyChanged -= OnConfigurationChanged;
             m_occupancyTimer.Dispose();
 
             // Sessions are disposed but left in the list and their completion handlers stay
@@ -164,7 +165,7 @@ namespace Lantedor.ParkingManagement.ParkingZone
         {
             // Stops the timer while this tick runs so a slow tick cannot overlap the next one; the
             // finally block restarts it.
-            m_occupancyTimer.Change(0, 0);
+            m_occupancyTimer.Change(Timeout.Infinite, Timeout.Infinite);
 
             try
             {
