@@ -433,7 +433,7 @@ namespace Lantedor.ParkingManagement.Proxy
             foreach (var lot in lots)
             {
                 var plate = m_proxy.EntityManager.GetEntity<IBOParkingZone>(lot);
-                if (plate.LprManager == RoleId)
+                if (plate != null && plate.LprManager == RoleId)
                 {
                     lock (m_parkingZonesCacheLock)
                     {
