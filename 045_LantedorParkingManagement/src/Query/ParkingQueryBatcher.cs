@@ -32,9 +32,8 @@ namespace Lantedor.ParkingManagement.Query
 
         public AutoVuDataSet GetResultSet()
         {
-            // A maxResults of zero or less skips this early return. In that case rows beyond index
-            // maxResults are removed, so with 0 every row is removed.
-            if (m_maxResults > 0 && ResultsCount <= m_maxResults)
+            // A maxResults of zero or less means no limit, so every row is returned as is.
+            if (m_maxResults <= 0 || ResultsCount <= m_maxResults)
             {
                 return m_resultSet;
             }
