@@ -104,7 +104,15 @@ namespace Lantedor.ParkingManagement.Services
             // Stops the periodic schedule that Start set, so a slow update cannot overlap another
             // tick. ReinitiateTimer then rearms the timer as a one-shot.
             m_updateHotlistsTimer.Change(Timeout.Infinite, Timeout.Infinite);
-            this.UpdateHotlists();
+            try
+            {
+                this.UpdateHotlists();
+            }
+            catch (Exception ex)
+            {
+                m_logger.TraceError("Can't update hotlists : {0}", ex.Message);
+            }
+
             this.ReinitiateTimer();
         }
 
