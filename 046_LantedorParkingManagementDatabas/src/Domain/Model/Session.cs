@@ -66,11 +66,11 @@ namespace Lantedor.ParkingManagement.Database.Domain.Model
         public DateTime? GraceTime => Events.SingleOrDefault(e => e.EventType == (int)EventType.ParkingGrace)?.TimestampUtc;
         public TimeSpan PaidDuration => ComputePaidTimeDuration();
         /// <summary>
-        /// Events are in ascending order, so the last ParkingPaid event is taken here and the first
+        /// Events are in ascending order, so the first ParkingPaid event is taken here and the last
         /// in LastPaidTime.
         /// </summary>
-        public DateTime? FirstPaidTime => Events.LastOrDefault(e => e.EventType == (int) EventType.ParkingPaid)?.TimestampUtc;
-        public DateTime? LastPaidTime => Events.FirstOrDefault(e => e.EventType == (int) EventType.ParkingPaid)?.TimestampUtc;
+        public DateTime? FirstPaidTime => Events.FirstOrDefault(e => e.EventType == (int) EventType.ParkingPaid)?.TimestampUtc;
+        public DateTime? LastPaidTime => Events.LastOrDefault(e => e.EventType == (int) EventType.ParkingPaid)?.TimestampUtc;
         public DateTime? StartTime => Events.SingleOrDefault(e => e.EventType == (int)EventType.ParkingStart)?.TimestampUtc;
         public TimeSpan TotalDuration => ComputeTotalDuration();
         public TimeSpan ViolationDuration => ComputeSessionStateDuration(EventType.ParkingViolation);
