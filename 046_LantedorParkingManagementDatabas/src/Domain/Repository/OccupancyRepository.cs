@@ -84,7 +84,7 @@ namespace Lantedor.ParkingManagement.Database.Domain.Repository
           if (data.Any())
           {
             // Among equal vehicle counts, the first sample in query order is kept.
-            var occupancy = data.Where(d => d.TimestampUtc >= date && d.TimestampUtc < date + increment).OrderByDescending(d => d.Vehicles).First();
+            var occupancy = data.Where(d => d.TimestampUtc >= dtLowerBoundUtc && d.TimestampUtc < dtLowerBoundUtc + increment).OrderByDescending(d => d.Vehicles).First();
             occupancy.Timestamp = dtLowerBoundUtc.ToLocalTime();
             occupancy.TimestampUtc = dtLowerBoundUtc;
 
