@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Lantedor.ParkingManagement.Database.Repository
 {
@@ -14,7 +15,7 @@ namespace Lantedor.ParkingManagement.Database.Repository
         /// <returns></returns>
         public static string ToSqlString(this DateTime timestamp)
         {
-            return $"CONVERT(DATETIME, '{timestamp.ToString("yyyy-MM-dd HH:mm:ss.fff")}', 21)";
+            return $"CONVERT(DATETIME, '{timestamp.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)}', 21)";
         }
 
         /// <summary>
@@ -27,7 +28,7 @@ namespace Lantedor.ParkingManagement.Database.Repository
             if (!timestamp.HasValue)
                 return string.Empty;
 
-            return $"CONVERT(DATETIME, '{timestamp.Value.ToString("yyyy-MM-dd HH:mm:ss.fff")}', 21)";
+            return $"CONVERT(DATETIME, '{timestamp.Value.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)}', 21)";
         }
     }
 }
