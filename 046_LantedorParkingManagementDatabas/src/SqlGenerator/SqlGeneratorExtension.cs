@@ -1,6 +1,7 @@
 using MicroOrm.Pocos.SqlGenerator;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -143,7 +144,10 @@ namespace Lantedor.ParkingManagement.Database.SqlGenerator
             }
             if (value != null)
             {
-                return $"'{value.ToString().Replace("'", "''")}'";
+                var text = value is DateTime
+                    ? ((DateTime)value).ToString("yyyy-MM-ddTHH:mm:ss.fff", CultureInfo.InvariantCulture)
+                    : Convert.ToString(value, CultureInfo.InvariantCulture);
+                return $"'{text.Replace("'", "''")}'";
             }
             return "null";
         }
