@@ -362,8 +362,8 @@ namespace Lantedor.Platform.Maps.Controls
             // We set pan, tilt and zoom depending on the location of the mouse in relation to FoV item.
             double x = mouseLocation.X;
             double y = mouseLocation.Y;
-            var centerItem = new Point(m_fieldOfViewMapItem.ActualHeight / 2,
-               m_fieldOfViewMapItem.ActualWidth / 2);
+            var centerItem = new Point(m_fieldOfViewMapItem.ActualWidth / 2,
+               m_fieldOfViewMapItem.ActualHeight / 2);
 
             // When x equals the centre, the division gives an infinite value and Atan returns plus
             // or minus 90 degrees, so straight up and down drags still give an angle.
@@ -399,7 +399,7 @@ namespace Lantedor.Platform.Maps.Controls
 
             //Computation of the value of tilt
             var distanceInPixel = Math.Sqrt(Math.Pow(x - m_fieldOfViewMapItem.ActualWidth / 2, 2) +
-               Math.Pow(y, 2));
+               Math.Pow(y - m_fieldOfViewMapItem.ActualHeight / 2, 2));
 
             // The distance is clamped to MaxDistance before it drives the tilt, so dragging past
             // the range does not lower the tilt any further.
