@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Spatial;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows;
@@ -552,7 +553,7 @@ namespace Lantedor.Platform.Maps.Controls
                     return;
                 }
 
-                testOffset = MovedOffset;
+                testOffset = m_mapEngine.CoordinateToPixel(m_movedLocation) ?? MovedOffset;
                 var mapBounds = boundingRectangle.Bounds;
                 // Index 0 is read as the top-left corner and index 2 as the bottom-right.
                 var topLeft = mapBounds[0];
@@ -1235,10 +1236,10 @@ namespace Lantedor.Platform.Maps.Controls
                 var list = corners.Distinct();
                 list.ForEach(item =>
                 {
-                    sb.Append(item.X + " " + item.Y + ",");
+                    sb.Append(string.Format(CultureInfo.InvariantCulture, "{0} {1},", item.X, item.Y));
                 });
 
-                sb.Append(corners[0].X + " " + corners[0].Y);
+                sb.Append(string.Format(CultureInfo.InvariantCulture, "{0} {1}", corners[0].X, corners[0].Y));
 
                 // If DbGeometry rejects the text, the bubble falls back to pixel (0,0). A null
                 // centroid coordinate becomes 0.
