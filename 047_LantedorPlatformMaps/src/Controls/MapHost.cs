@@ -2181,7 +2181,7 @@ namespace Lantedor.Platform.Maps.Controls
 				{
 					m_bubbleManager.AssignTileBubble(view, m_viewboxContainer).Attach(view, this, content);
 
-					m_currentlyMonitoring.Add(view.UniqueId, content);
+					m_currentlyMonitoring[view.UniqueId] = content;
 					RefreshDisplayedContent();
 				}
 			}
@@ -2826,7 +2826,7 @@ namespace Lantedor.Platform.Maps.Controls
 						}
 
 						double longitudeToAdd = longitudeMax - longitudeMin;
-						double latitudeToAdd = latitudeMin - latitudeMax;
+						double latitudeToAdd = latitudeMax - latitudeMin;
 						// The longitude span grows by 20 percent on each side. A span of 10
 						// becomes 14, while a zero span stays zero.
 						longitudeMin -= longitudeToAdd * 0.2;
