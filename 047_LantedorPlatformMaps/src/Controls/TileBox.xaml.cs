@@ -543,11 +543,12 @@ namespace Lantedor.Platform.Maps.Controls
                 return;
 
             // Scale
-            double diff = height - Tile.ActualHeight;
+            double targetHeight = Math.Min(height, Tile.ActualHeight * (width / Tile.ActualWidth));
+            double diff = targetHeight - Tile.ActualHeight;
             // Scales by the height difference while keeping the current ratio. Example: actual
-            // 320×240 with height 180 gives diff -60 and width 320 + (-60)(320/240) = 240.
+            // 320×240 with height 180 and width 320 gives diff -60 and width 320 + (-60)(320/240) = 240.
             Tile.Width = Tile.ActualWidth + diff * (Tile.ActualWidth / Tile.ActualHeight);
-            Tile.Height = height;
+            Tile.Height = targetHeight;
         }
 
         private void ResizeTileBox(double verticalDelta, double horizontalDelta, bool isPositive = true)
