@@ -120,7 +120,13 @@ namespace Lantedor.Platform.Maps.Designer.ToolbarItems
 
         private void OnDesignerMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            // Any left click in the designer closes the popup.
+            // Any left click in the designer outside the main button closes the popup.
+            var button = Template.FindName(@"PART_MainButton", this) as Button;
+            var source = e.OriginalSource as Visual;
+            if (button != null && source != null && button.IsAncestorOf(source))
+            {
+                return;
+            }
             IsPopupOpen = false;
         }
 
