@@ -32,7 +32,7 @@ namespace Lantedor.Platform.Maps.Designer.ToolbarItems
             {
                 if (Workspace != null && Workspace.Proxy != null && base.IsEnabledCore && Designer != null)
                 {
-                    return false;
+                    return Designer.IsMapLoaded;
                 }
                 else
                 {
