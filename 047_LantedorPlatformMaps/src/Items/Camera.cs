@@ -367,7 +367,7 @@ namespace Lantedor.Platform.Maps.Items
                     Latitude,
                     Longitude,
                     MaxDistance,
-                    m_boCamera.IsPtz,
+                    m_boCamera != null && m_boCamera.IsPtz,
                     Offset,
                     AngleOfView,
                     ShowFieldOfView);
