@@ -841,7 +841,7 @@ namespace Lantedor.Platform.Maps.Items
 
             if (!m_templateApplied)
             {
-                var style = Style ?? new Style();
+                var style = Style != null ? new Style(Style.TargetType, Style) : new Style();
                 var setter = new Setter
                 {
                     Property = IsMouseOverShapeProperty,
@@ -989,9 +989,10 @@ namespace Lantedor.Platform.Maps.Items
             if (m_inputsTimer != null)
             {
                 var mapBounds = MapEngine?.GetViewArea() ?? LatLngRectangle.Empty;
-                // Compares against the view area recorded on mouse down. If the map was panned or
-                // zoomed in between, the press was a map gesture, so it is not counted as a click.
-                if (m_mouseDownViewArea != mapBounds)
+                // A left release is compared against the view area recorded on left mouse down. If
+                // the map was panned or zoomed in between, the press was a map gesture, so it is not
+                // counted as a click.
+                if (e.ChangedButton == MouseButton.Left && m_mouseDownViewArea != mapBounds)
                 {
                     return;
                 }
