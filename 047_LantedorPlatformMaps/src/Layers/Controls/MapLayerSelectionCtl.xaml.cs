@@ -218,10 +218,10 @@ namespace Lantedor.Platform.Maps.Layers.Controls
                 if (item is MapTreeItem)
                 {
                     var mapItem = item as MapTreeItem;
-                    // Only the top-level nodes are cleared here. The layers below are hidden
-                    // through EnableLayer's recursion.
+                    // The top-level nodes and every node below them are cleared here.
                     mapItem.IsChecked = false;
                     mapItem.IsPartialChecked = false;
+                    UncheckChildren(mapItem);
 
                     CheckParents(mapItem.Parent);
 
@@ -616,6 +616,16 @@ namespace Lantedor.Platform.Maps.Layers.Controls
             }
         }
 
+        private static void UncheckChildren(MapTreeItem item)
+        {
+            foreach (var child in item.Items.OfType<MapTreeItem>())
+            {
+                child.IsPartialChecked = false;
+                child.IsChecked = false;
+                UncheckChildren(child);
+            }
+        }
+
         /// <summary>
         /// Walks up to the root, assuming every ancestor is a MapTreeItem.
         /// </summary>
@@ -969,6 +979,7 @@ namespace Lantedor.Platform.Maps.Layers.Controls
         {
             // Counts this retry before rebuilding, so RefreshDelayedNeeded stops asking for
             // another retry once MaxRefreshRetriesCount is reached.
+            (sender as DispatcherTimer)?.Stop();
             m_refreshRetriesCount++;
             BuildTreeView();
         }
