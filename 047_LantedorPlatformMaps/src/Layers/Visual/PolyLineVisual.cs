@@ -339,7 +339,6 @@ namespace Lantedor.Platform.Maps.Layers.Visual
                 var points = mapPoints as MapPoint[] ?? mapPoints.ToArray();
                 var mapPoint = points.First();
                 var coordinate = new Coordinate(mapPoint.Latitude, mapPoint.Longitude);
-                this.Coordinates.Add(coordinate);
                 var begordinate = MapEngine.CoordinateToPixel(coordinate);
                 var hasBeginAndDidBeginFigure = false;
                 if (begordinate.HasValue)
@@ -353,7 +352,6 @@ namespace Lantedor.Platform.Maps.Layers.Visual
                 {
                     coordinate = new Coordinate(syreonPoint.Latitude, syreonPoint.Longitude);
                     var point = MapEngine.CoordinateToPixel(coordinate);
-                    this.Coordinates.Add(coordinate);
 
                     if (point.HasValue)
                     {
