@@ -144,8 +144,8 @@ namespace Lantedor.Platform.Maps.Layers.Visual
 
             if (!desiredPosition.IsEmpty)
             {
-                this.RenderVisual(new Point(desiredPosition.X, desiredPosition.Y), true);
                 this.Visibility = Visibility.Visible;
+                this.RenderVisual(new Point(desiredPosition.X, desiredPosition.Y), true);
                 this.VisualOpacity = 1;
             }
             else
@@ -278,6 +278,7 @@ namespace Lantedor.Platform.Maps.Layers.Visual
             catch
             {
                 // supress any exception
+                retImageSource = s_defaultImage;
             }
 
             return retImageSource;
@@ -318,7 +319,7 @@ namespace Lantedor.Platform.Maps.Layers.Visual
                     case Lantedor.Synergis.Common.XmlBusinessObjects.ExternalSystem.HotSpotUnits.Fraction:
                         // With a Fraction hotspot of 0.5, scale 1 and width 32, the image starts
                         // 16 px left of the anchor, which centres it.
-                        result = result - (hotX * width);
+                        result = result - (m_symbol.IconUri.HotSpotX * width);
                         break;
                     case Lantedor.Synergis.Common.XmlBusinessObjects.ExternalSystem.HotSpotUnits.RightOrBottom:
                         // The hotspot is measured inward from the right edge. Any other unit
@@ -353,7 +354,7 @@ namespace Lantedor.Platform.Maps.Layers.Visual
                     case Lantedor.Synergis.Common.XmlBusinessObjects.ExternalSystem.HotSpotUnits.Fraction:
                         // With a Fraction hotspot of 0.5, scale 1 and height 32, the image starts
                         // 16 px above the anchor, which centres it vertically.
-                        result = (result - height) + (hotY * height);
+                        result = (result - height) + (m_symbol.IconUri.HotSpotY * height);
                         break;
                     case Lantedor.Synergis.Common.XmlBusinessObjects.ExternalSystem.HotSpotUnits.RightOrBottom:
                         // The hotspot is measured down from the top edge. Any other unit leaves
