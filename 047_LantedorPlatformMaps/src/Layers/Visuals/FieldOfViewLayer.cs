@@ -90,6 +90,7 @@ namespace Lantedor.Platform.Maps.Layers.Visuals
             Workspace = (Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace)workspace;
             m_fovMonitoring = new MapFieldOfViewsMonitoring();
             m_fovMonitoring.Initialize(workspace);
+            m_fovMonitoring.IsMonitoring = IsMonitoring;
         }
 
         /// <summary>
