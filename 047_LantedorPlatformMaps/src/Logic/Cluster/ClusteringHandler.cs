@@ -694,7 +694,7 @@ namespace Lantedor.Platform.Maps.Logic.Cluster
                         if (cluster.Items.Count < density)
                         {
                             // When expanding merged other items that are part of another cluster, this cluster is not valid anymore.
-                            result.Add(item.MapObject);
+                            result.AddRange(cluster.Items);
                         }
                         else
                         {
@@ -752,7 +752,7 @@ namespace Lantedor.Platform.Maps.Logic.Cluster
                 {
                     neighborItem.Status = Status.CorePoint;
                     AddItem(cluster, neighborItem);
-                    var itemsInRange = item.GetItemsInRange();
+                    var itemsInRange = neighborItem.GetItemsInRange();
                     if (itemsInRange.Count() + 1 >= density)
                     {
                         foreach (Item matchingItem in GetItemsFromMatchingIds(itemsInRange, items))
