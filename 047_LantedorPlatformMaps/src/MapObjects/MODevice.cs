@@ -14,7 +14,7 @@ namespace Lantedor.Platform.Maps.MapObjects
     /// The serializer named here must stay DeviceSerializedData, because GetSerializedData casts
     /// the base result to it.
     /// </summary>
-    [MapObject("DC2D9DD8-4E9F-4F84-9E3C-3A187C6FE113", EntityType.Door, typeof(DeviceSerializedData))]
+    [MapObject("DC2D9DD8-4E9F-4F84-9E3C-3A187C6FE113", EntityType.Device, typeof(DeviceSerializedData))]
     public class MODevice : MOEntity
     {
         public override Guid LayerId
