@@ -174,6 +174,7 @@ namespace Lantedor.Platform.Maps.Monitoring
             // Both the licence and the privilege are read once here. Later changes are not seen
             // until Initialize runs again.
             CanUsePtz = FeatureAvailabilityManager.Instance.IsAvailable("39889E92-6622-44E2-B08D-3D7C3FC50D03") 
+                && Workspace.Proxy != null
                 && Workspace.Proxy.SecurityManager.IsPrivilegeGranted(Privilege.BasicPtzOperations);
 
             // Initialize id of client network
@@ -409,6 +410,11 @@ namespace Lantedor.Platform.Maps.Monitoring
                     if (this.Items.ContainsKey(cameraIdentityOld))
                     {
                         this.Items[cameraIdentityOld].AddRange(items);
+                    }
+                    else
+                    {
+                        // The new camera is not registered yet, so the adorner is added as a new item.
+                        AddItem(item);
                     }
                 }
             }
