@@ -35,12 +35,15 @@ namespace Lantedor.Platform.Maps.Storage
             {
                 // Upload the stream before releasing it
                 // Seek needed in order to work
-                this.Flush();
-                // Rewinds so the upload reads from the first byte; without the rewind it would
-                // start at the end of the written data.
-                this.Seek(0, SeekOrigin.Begin);
+                if (this.CanSeek)
+                {
+                    this.Flush();
+                    // Rewinds so the upload reads from the first byte; without the rewind it would
+                    // start at the end of the written data.
+                    this.Seek(0, SeekOrigin.Begin);
 
-                m_blob.UploadFromStream(this);
+                    m_blob.UploadFromStream(this);
+                }
                 base.Dispose(disposing);
             }
         }
