@@ -581,7 +581,10 @@ namespace Lantedor.Platform.Maps.Tiles {
         #region Private
         private long GetAvailableMemory()
         {
-            return Process.GetCurrentProcess().PrivateMemorySize64;
+            using (var counter = new PerformanceCounter("Memory", "Available Bytes"))
+            {
+                return counter.RawValue;
+            }
         }
 
 
@@ -649,6 +652,10 @@ namespace Lantedor.Platform.Maps.Tiles {
         /// <param name="queue">Next objects to crunch.</param>
         private bool ExecuteQueue(PriorityQueue<CruncherTask> queue) {
             bool errorOccured = false;
+            // Tile tasks hold the read side while they run and a status task takes the write side,
+            // so a level is recorded only after every tile dequeued before it has finished.
+            var levelLock = new ReaderWriterLockSlim();
+            CancellationTokenSource cancellation = m_cancellationToken;
 
             Action pFunc = () =>
             {
@@ -656,8 +663,16 @@ namespace Lantedor.Platform.Maps.Tiles {
                 {
                     while (true)
                     {
+                        // A stopped crunch takes no further work and does not report success.
+                        if (cancellation == null || cancellation.IsCancellationRequested)
+                        {
+                            errorOccured = true;
+                            break;
+                        }
+
                         CruncherTask task = null;
                         int sizeQueue;
+                        bool isStatus = false;
                         // The count check and the dequeue share one lock, so two workers never
                         // both take the last item.
                         lock (queue)
@@ -667,14 +682,46 @@ namespace Lantedor.Platform.Maps.Tiles {
                             {
                                 task = (CruncherTask)queue.Dequeue();
                                 m_processedImagesCount++;
+                                isStatus = task is UpdateStatusAction;
+                                if (!isStatus)
+                                {
+                                    levelLock.EnterReadLock();
+                                }
                             }
                         }
 
                         if (task != null)
                         {
-                            if (!task.Execute())
+                            if (isStatus)
                             {
-                                errorOccured = true;
+                                levelLock.EnterWriteLock();
+                                try
+                                {
+                                    // After a failed tile the level is left unrecorded, so a later
+                                    // run renders it again.
+                                    if (!errorOccured && !task.Execute())
+                                    {
+                                        errorOccured = true;
+                                    }
+                                }
+                                finally
+                                {
+                                    levelLock.ExitWriteLock();
+                                }
+                            }
+                            else
+                            {
+                                try
+                                {
+                                    if (!task.Execute())
+                                    {
+                                        errorOccured = true;
+                                    }
+                                }
+                                finally
+                                {
+                                    levelLock.ExitReadLock();
+                                }
                             }
                             OnProgressChanged();
                         }
@@ -723,6 +770,7 @@ namespace Lantedor.Platform.Maps.Tiles {
                 Parallel.For(0, queue.Count, parallelOptions, action);
             }
 
+            levelLock.Dispose();
             return !errorOccured;
         }
 
