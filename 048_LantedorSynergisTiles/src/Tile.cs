@@ -1693,7 +1693,7 @@ namespace Lantedor.Synergis.Tiles
                             layout.MoveContent(dragSource.m_sequencer.Content, selectedTileNumber);
                         }
                     }
-                    else if (sourceLayout != null && sourceLayout.SelectedState != null)
+                    else if (sourceLayout != layout && sourceLayout != null && sourceLayout.SelectedState != null)
                     {
                         // Across layouts, the source layout's selected state is copied and then
                         // emptied. That is the layout's selected state, not necessarily the
