@@ -2087,7 +2087,9 @@ namespace Lantedor.Synergis.Tiles
                 var newStates = new List<ITileState>();
                 foreach (var state in m_states)
                 {
-                    newStates.Add(state.Clone());
+                    var clonedState = state.Clone();
+                    newTileLayout.SubscribeState(clonedState);
+                    newStates.Add(clonedState);
                 }
 
                 newTileLayout.States = newStates;
