@@ -380,7 +380,7 @@ namespace Lantedor.Platform.Windows.Controls
                         // below.
                         bool isSelf = PrivilegedEntity.EntityGuid == Proxy.CurrentUserGuid;
 
-                        if (PrivilegedEntity.Type == EntityType.User) // If we are dealing with users, we need to validate if the current user is a member of any of the assigned user groups.
+                        if (PrivilegedEntity.Type == EntityType.UserGroup) // If we are dealing with user groups, we need to validate if the current user is a member of the group.
                         {
                             IBOPrivilegedEntity currentUser = Proxy.EntityManager.GetEntity<IBOPrivilegedEntity>(Proxy.CurrentUserGuid);
                             isSelf |= currentUser.IsMemberOfGroup(PrivilegedEntity.EntityGuid, true);
