@@ -22,7 +22,7 @@ namespace Lantedor.Platform.Windows.Controls
         public override bool CanUserModifyPartition
         {
             // The root partition can also be modified only when it can be loaded.
-            get => base.CanUserModifyPartition && Proxy.EntityManager.GetEntity<IBOPartition>(Guids.RootPartition) != null;
+            get => Proxy.EntityManager.GetEntity<IBOPartition>(Guids.RootPartition) != null && base.CanUserModifyPartition;
         }
 
         /// <summary>
