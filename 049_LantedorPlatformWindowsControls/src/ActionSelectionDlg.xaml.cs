@@ -150,9 +150,9 @@ namespace Lantedor.Platform.Windows.Controls
             }
 
             Action = m_actionSelectionCtl.Action;
-            // Validity is recomputed from the control here. A typed description only affects
-            // validity through OnDescriptionChanged.
-            IsActionValid = m_actionSelectionCtl.IsActionConfigCtlStateValid;
+            // Validity is recomputed from the control here, and an empty description blocks OK
+            // when the description box is shown.
+            IsActionValid = (!SupportsDescription || !string.IsNullOrEmpty(Description)) && m_actionSelectionCtl.IsActionConfigCtlStateValid;
         }
 
         private void OnButtonOkClicked(object sender, RoutedEventArgs e)
