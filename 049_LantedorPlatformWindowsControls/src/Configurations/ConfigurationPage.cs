@@ -1054,9 +1054,10 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
 						}
 						catch (Exception ex2)
 						{
-							// Any other commit failure is swallowed and the method falls through
-							// to return false, so callers keep the current state.
+							// Any other commit failure is shown to the user and the method falls
+							// through to return false, so callers keep the current state.
 							string errorMessage = $"Exception occured while commiting the changes: {ex2.Message}";
+							EmoMessageBox.Show(ex2.Message, string.Empty, TLanguage.GetString(25), EmoMessageBoxImage.Exclamation);
 						}
 						return false;
 					case EmoMessageBoxInput.No:
