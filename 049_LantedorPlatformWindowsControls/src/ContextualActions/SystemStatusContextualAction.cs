@@ -93,9 +93,9 @@ namespace Lantedor.Platform.Windows.Controls.ContextualActions
         /// <returns>true if the provider is of the desired type, false if not.</returns>
         protected bool ProviderIsOfType(ISystemStatusProvider provider, Type type)
         {
-            // This matches the provider's exact type, or a provider that derives from the given
-            // type.
-            return provider.GetType().IsAssignableFrom(type) || provider.GetType().IsSubclassOf(type);
+            // This matches the provider's exact type, or a provider that derives from or implements
+            // the given type.
+            return type.IsAssignableFrom(provider.GetType()) || provider.GetType().IsSubclassOf(type);
         }
 
         #endregion
