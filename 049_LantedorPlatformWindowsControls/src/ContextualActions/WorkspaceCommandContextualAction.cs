@@ -87,9 +87,9 @@ namespace Lantedor.Platform.Windows.Controls.ContextualActions
                                 // If the there is no current or the current is the group command thunk the command
                                 // cannot be handled.
                                 var tileContent = commandThunk.Current;
-                                // This throws when the thunk has no current content, because
-                                // Current is not checked for null.
-                                tileContent.EvaluateCommand(m_command, commandEventArgs);
+                                // Nothing is evaluated when the thunk has no current content.
+                                if (tileContent != null)
+                                    tileContent.EvaluateCommand(m_command, commandEventArgs);
                                 break;
                         }
 
@@ -139,7 +139,8 @@ namespace Lantedor.Platform.Windows.Controls.ContextualActions
                                 // If the there is no current or the current is the group command thunk the command
                                 // cannot be handled.
                                 var tileContent = commandThunk.Current;
-                                tileContent.ExecuteCommand(m_command, commandEventArgs);
+                                if (tileContent != null)
+                                    tileContent.ExecuteCommand(m_command, commandEventArgs);
                                 break;
                         }
 
