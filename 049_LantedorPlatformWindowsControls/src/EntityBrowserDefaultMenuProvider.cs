@@ -61,7 +61,7 @@ namespace Lantedor.Platform.Windows.Controls
         public virtual void AddMenuItems(IList items, IList<Guid> selectedEntities, UIElement target, bool supportSorting, bool addCustom)
         {
             //add custom entity menu
-            bool customMenusAdded = AddCustomMenuItems(items, selectedEntities, target);
+            bool customMenusAdded = addCustom && AddCustomMenuItems(items, selectedEntities, target);
 
             //add common entity browser management menu
             if(customMenusAdded)
