@@ -53,10 +53,10 @@ namespace Lantedor.Platform.Windows.Controls.Filters
         /// <param name="value">The value.</param>
         public EntityCriteria(EntityCriteria value)
         {
-            // The lists are shared with the source, not copied, so adding or removing a guid on
-            // either criteria affects both.
-            this.IncludedEntities = value.IncludedEntities;
-            this.ExcludedEntities = value.ExcludedEntities;
+            // The lists are copied from the source, so adding or removing a guid on
+            // either criteria does not affect the other.
+            this.IncludedEntities = value.IncludedEntities == null ? null : new List<Guid>(value.IncludedEntities);
+            this.ExcludedEntities = value.ExcludedEntities == null ? null : new List<Guid>(value.ExcludedEntities);
             this.RequiresExpansion = value.RequiresExpansion;
         }
 
@@ -168,9 +168,9 @@ namespace Lantedor.Platform.Windows.Controls.Filters
                     if (this.IncludedEntities != null)
                     {
                         this.IncludedEntities.Add(guid);
-                        // Each field sets RequiresExpansion from that entity's type alone, so the
-                        // last initialized entity decides the flag.
-                        this.RequiresExpansion = GlobalTypes.HierarchichalEntityTypes.Contains(entity.Type);
+                        // RequiresExpansion stays set once any initialized entity is of a
+                        // hierarchical type.
+                        this.RequiresExpansion = this.RequiresExpansion || GlobalTypes.HierarchichalEntityTypes.Contains(entity.Type);
                     }
                 }
             }
