@@ -435,9 +435,9 @@ namespace Lantedor.Platform.Windows.Controls.Filters
         {
             foreach (EnumerationItem item in m_items)
             {
-                // The match is on item.Value. For a subtype item that is the AccessPointType, so a
-                // saved list of EntityType values never re-checks subtype items.
-                item.IsSelected = lst != null && lst.Contains(item.Value);
+                // The match is on item.Value, or on the parent type for a subtype item, matching
+                // the values reported by GetSelectedItems.
+                item.IsSelected = lst != null && lst.Contains(item.ParentType == null ? item.Value : item.ParentType);
             }
         }
 
