@@ -412,6 +412,7 @@ namespace Lantedor.Platform.Windows.Controls.Search
                 {
                     #region RS-26697
 
+                    m_searchPresenterActivated = true;
                     OnSearchCompleted(this, null);
 
                     #endregion
