@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Windows;
@@ -60,6 +61,8 @@ namespace Lantedor.Platform.Windows.Controls.Tools.Categories
 
         private readonly ObservableCollection<DesignerTool> m_tools = new ObservableCollection<DesignerTool>();
 
+        private readonly List<object> m_logicalTools = new List<object>();
+
         /// <summary>
         /// Initializes a new instance of the <see cref="DesignerToolCategory"/> class.
         /// </summary>
@@ -86,6 +89,7 @@ namespace Lantedor.Platform.Windows.Controls.Tools.Categories
                 foreach (object o in e.NewItems)
                 {
                     AddLogicalChild(o);
+                    m_logicalTools.Add(o);
                 }
             }
             else if (e.Action == NotifyCollectionChangedAction.Remove)
@@ -93,18 +97,18 @@ namespace Lantedor.Platform.Windows.Controls.Tools.Categories
                 foreach (object o in e.OldItems)
                 {
                     RemoveLogicalChild(o);
+                    m_logicalTools.Remove(o);
                 }
             }
             else if (e.Action == NotifyCollectionChangedAction.Reset)
             {
                 // A Reset from Clear carries no OldItems, so the items to remove are taken from
-                // the logical children instead.
-                if (LogicalChildren == null)
-                    return;
-                while (LogicalChildren.MoveNext())
+                // the tools added as logical children instead.
+                foreach (object o in m_logicalTools)
                 {
-                    RemoveLogicalChild(LogicalChildren.Current);
+                    RemoveLogicalChild(o);
                 }
+                m_logicalTools.Clear();
             }
         }
 
