@@ -107,11 +107,14 @@ namespace Lantedor.Platform.Windows.Controls.Tools
             // Offsets go back to zero so the next OnOpened measures from the default placement,
             // not from the previous shift.
             VerticalOffset = 0;
+            base.OnClosed(e);
         }
 
         /// <inheritdoc />
         protected override void OnOpened(EventArgs e)
         {
+            base.OnOpened(e);
+
             // Unpin the popup if it's pinned when opening it.
             if (IsPinned)
                 IsPinned = false;
