@@ -162,7 +162,8 @@ namespace Lantedor.Synergis.Windows.Data.EntityRelations
                {
                   // The continuation runs on a pool thread; only closing the dialog is marshalled
                   // back to the UI scheduler captured above.
-                  var entitiesAndChildren = expandChildrenTask.Result;
+                  // A failed expansion still lets the child itself go through, so the dialog closes.
+                  var entitiesAndChildren = x.Exception != null ? new List<Guid>() : expandChildrenTask.Result;
                   // Adding child last keeps the entity itself in the set even when expansion
                   // returns nothing.
                   entitiesAndChildren.Add(child.EntityGuid);
@@ -303,7 +304,7 @@ namespace Lantedor.Synergis.Windows.Data.EntityRelations
                   var entitiesAndChildren = new HashSet<Guid>();
                   entitiesAndChildren.Add(child.EntityGuid);
 
-                  foreach (var e in expandChildrenTask.Result)
+                  foreach (var e in x.Exception != null ? new HashSet<Guid>() : expandChildrenTask.Result)
                   {
                      entitiesAndChildren.Add(e);
                   }
