@@ -191,6 +191,7 @@ namespace Lantedor.Archiver.ArchiveGeneration
                 lock (m_taskLock)
                 {
                     m_task = null;
+                    m_archiveGenerationTasks = null;
                 }
                 m_logger.TraceInformation("Archive generation finished.");
             }
