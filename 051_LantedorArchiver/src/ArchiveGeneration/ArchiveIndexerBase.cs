@@ -166,8 +166,13 @@ namespace Lantedor.Archiver.ArchiveGeneration
                         }).Batch(BatchSize))
                 {
                     // Each batch of at most 100 events waits up to one minute; a batch still
-                    // running after that is not awaited, and no error is raised for it.
-                    m_database.BeginAddEvents(source, events.ToList(), dummy => { }, null).AsyncWaitHandle.WaitOne(TimeSpan.FromMinutes(1));
+                    // running after that raises a timeout error.
+                    var asyncResult = m_database.BeginAddEvents(source, events.ToList(), dummy => { }, null);
+                    if (!asyncResult.AsyncWaitHandle.WaitOne(TimeSpan.FromMinutes(1)))
+                    {
+                        throw new TimeoutException("Adding the recording events to the database did not complete in time");
+                    }
+                    m_database.EndAddEvents(asyncResult);
                 }
             }
             catch (Exception exception)
