@@ -263,7 +263,7 @@ namespace Lantedor.Archiver.ArchiveGeneration
                     {
                         var analogClockGenerator = new AnalogClockScenario(m_bitRate, m_frameRate, sequence.SpanBetweenBoundaries);
                         // To be sure to hit the edge frames, increase the precision by amplifying the target duration before dividing by the real number of frames.
-                        var intervalBetweenFrame = TimeSpan.FromMilliseconds(sequence.SpanBetweenBoundaries.TotalMilliseconds / Math.Floor(sequence.SpanBetweenBoundaries.TotalSeconds) / m_frameRate).Ticks;
+                        var intervalBetweenFrame = TimeSpan.FromMilliseconds(sequence.SpanBetweenBoundaries.TotalMilliseconds / Math.Max(1.0, Math.Floor(sequence.SpanBetweenBoundaries.TotalSeconds)) / m_frameRate).Ticks;
                         var frameTime = sequence.StartTime;
 
                         while (frameTime < sequence.EndTime)
