@@ -196,7 +196,10 @@ namespace Lantedor.Archiver.ArchiveTransfer.ArchiveImporter
                             ? (int)OriginType.ArchiveTransferFam
                             : (int)OriginType.ArchiveTransfer);
 
-                    m_differentSources.Add(source);
+                    if (source != null)
+                    {
+                        m_differentSources.Add(source);
+                    }
                 }
 
                 if (source != null && source.IsValid())
