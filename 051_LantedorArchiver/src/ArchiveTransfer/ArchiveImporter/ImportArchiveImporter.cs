@@ -594,19 +594,19 @@ namespace Lantedor.Archiver.ArchiveTransfer.ArchiveImporter
                 switch (filePathInfo.Status)
                 {
                     case ExportFilePathStatus.NotEnoughSpace:
-                        Logger.TraceError("Error while importing file: {0}. Not enough space to write the destination file: {1}", fileName);
+                        Logger.TraceError("Error while importing file: {0}. Not enough space to write the destination file: {1}", FileToImport, fileName);
                         context.TransferResult.Code = TransferResultCode.NotEnoughSpaceOnDestination;
                         context.TransferResult.Exception = TLanguage.GetString(ST.ArchiveTransferNeedMoreSpaceOnDestination, approxFileSize);
                         break;
 
                     case ExportFilePathStatus.CannotAllocateClusters:
-                        Logger.TraceError("Error while importing file: {0}. Cannot find a place to allocate the file: {1}", fileName);
+                        Logger.TraceError("Error while importing file: {0}. Cannot find a place to allocate the file: {1}", FileToImport, fileName);
                         context.TransferResult.Code = TransferResultCode.ArchiveTransferFileCannotFindProperCluster;
                         context.TransferResult.Exception = TLanguage.GetString(ST.ArchiveTransferNotEnoughSpaceOnDestination, fileName);
                         break;
 
                     default:
-                        Logger.TraceError("Error while importing file: {0}. Cannot allocate the file: {1} {2}", fileName, filePathInfo.Status);
+                        Logger.TraceError("Error while importing file: {0}. Cannot allocate the file: {1} {2}", FileToImport, fileName, filePathInfo.Status);
                         context.TransferResult.Code = TransferResultCode.ArchiveTransferFileCannotBeAllocated;
                         context.TransferResult.Exception = TLanguage.GetString(ST.ArchiveTransferDestinationCannotBeOpened, filePathInfo.Status);
                         break;
