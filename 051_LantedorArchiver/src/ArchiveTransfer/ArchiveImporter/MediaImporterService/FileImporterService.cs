@@ -305,12 +305,12 @@ namespace Lantedor.Archiver.ArchiveTransfer.ArchiveImporter.MediaImporterService
                 if ( DateTime.UtcNow > reportProgressTime )
                 {
                     reportProgressTime = DateTime.UtcNow.AddSeconds( 3 );
-                    // Invoke throws NullReferenceException if nothing is subscribed to
+                    // Nothing is raised if nothing is subscribed to
                     // TransferProgressEvent.
-                    TransferProgressEvent.Invoke( this, new TransferProgressEventArgs( importedByteCount ) );
+                    TransferProgressEvent?.Invoke( this, new TransferProgressEventArgs( importedByteCount ) );
                 }
             }
-            TransferProgressEvent.Invoke( this, new TransferProgressEventArgs( importedByteCount ) );
+            TransferProgressEvent?.Invoke( this, new TransferProgressEventArgs( importedByteCount ) );
 
             var endDate = m_videoImporter.EndImport();
 
@@ -371,7 +371,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.ArchiveImporter.MediaImporterService
                     RealVideoEndDate = endDate,
                     AudioFileSize = importedAudioSize,
                     VideoFileSize = importedVideoSize,
-                    AudioImported = (!removeAudio && !m_errorOnAudio),
+                    AudioImported = (m_audioImporter != null && !removeAudio && !m_errorOnAudio),
                     VideoImported = importSucceded,
                     AudioTruncated = m_audioDatesMismatched
                 };
