@@ -1463,7 +1463,10 @@ namespace Lantedor.Archiver.ArchiveTransfer
                     m_archiverConfig = newConfig;
                     //if the config changed then we need to reset the databse connection otherwise we will not be able to use the getedgedata correctlyz
                     if (databaseChanged)
+                    {
+                        m_archiverDatabase.Disconnect();
                         ReconnectArchiverDb();
+                    }
                 });
         }
 
@@ -2420,9 +2423,9 @@ namespace Lantedor.Archiver.ArchiveTransfer
 
             if (type == TransferGroup.Type.BackupTransfer)
             {
-                // First throws when no backup disk group is configured, so the null check after it
-                // never catches that case.
-                var backupGroup = m_diskManager.Managers.First(m => m.Id.Equals(DiskGroupManagerConfiguration.BackupDiskGroupId));
+                // FirstOrDefault gives null when no backup disk group is configured, and the null
+                // check after it handles that case.
+                var backupGroup = m_diskManager.Managers.FirstOrDefault(m => m.Id.Equals(DiskGroupManagerConfiguration.BackupDiskGroupId));
 
                 // For backups, an unavailable path flags every backup group, not only those with a
                 // NoPathAvailable transfer.
