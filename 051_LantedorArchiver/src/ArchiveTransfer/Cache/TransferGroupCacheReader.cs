@@ -96,6 +96,8 @@ namespace Lantedor.Archiver.ArchiveTransfer.Cache
 
                     if (isGuid)
                     {
+                        try
+                        {
                         using (var ms = new MemoryStream(File.ReadAllBytes(file)))
                         {
                             // Deserialize config object
@@ -104,6 +106,11 @@ namespace Lantedor.Archiver.ArchiveTransfer.Cache
                             {
                                 transferConfig.Add(config);
                             }
+                        }
+                        }
+                        catch (Exception e)
+                        {
+                            Logger.TraceError("Error while loading temporary transfer group from cache file {0}. Exception: {1}", file, e);
                         }
                     }
                 }
