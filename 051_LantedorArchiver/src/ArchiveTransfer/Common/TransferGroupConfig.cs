@@ -169,6 +169,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.Common
             lock (m_lock)
             {
                 bool configChanged = false;
+                bool renewalInputsChanged = false;
                 
                 // Update the start time
                 DateTime newStartTime = transferGroup.Config.Schedule.StartTime;
@@ -259,6 +260,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.Common
                 {
                     ArchiveTransferType = newArchiveTransferType;
                     configChanged = true;
+                    renewalInputsChanged = true;
                 }
 
                 string certificate = string.Empty;
@@ -277,6 +279,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.Common
                 {
                     Certificate = certificate;
                     configChanged = true;
+                    renewalInputsChanged = true;
                 }
 
                 // Update the archive sources
@@ -313,7 +316,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.Common
                     // MaxValue as the start time marks this mode.
                     if (transferGroup.Config.Criterias.AdditionalTimeRange.LastPeriodInMinute > 0)
                     {
-                        if (SequenceFilter.AdditionnalRangeInMinutes != transferGroup.Config.Criterias.AdditionalTimeRange.LastPeriodInMinute)
+                        if (SequenceFilter.AdditionnalRangeInMinutes != transferGroup.Config.Criterias.AdditionalTimeRange.LastPeriodInMinute || !SequenceFilter.AdditionnaRangeIsLastXMinutes)
                         {
                             SequenceFilter.AdditionnalRangeInMinutes = transferGroup.Config.Criterias.AdditionalTimeRange.LastPeriodInMinute;
                             SequenceFilter.AdditionnalRangeStartTime = DateTime.MaxValue;
@@ -415,6 +418,10 @@ namespace Lantedor.Archiver.ArchiveTransfer.Common
 
                     // Must run after ArchiveTransferType and Certificate are updated above,
                     // because the strategies are built from both.
+                    UpdateRenewalStrategies();
+                }
+                else if (renewalInputsChanged)
+                {
                     UpdateRenewalStrategies();
                 }
 
