@@ -193,6 +193,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.Common
                     if (group is TransferGroupConfig config)
                     {
                         config.Requester = m_requester;
+                        config.ConfigUpdated += OnTransferGroupChanged;
 
                         config.UpdateRenewalStrategies();
                     }
