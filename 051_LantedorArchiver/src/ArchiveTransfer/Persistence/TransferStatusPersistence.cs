@@ -129,13 +129,13 @@ namespace Lantedor.Archiver.ArchiveTransfer.Persistence
 			if (eventsList.Any(x => x.Type == (int)EventType.StartStopRecording) && eventOverlap.Any())
 			{
 				// A stored Start and an incoming Stop at the batch end time mean the two ranges
-				// meet. Dropping the incoming events at that exact time, while the stored Start is
+				// meet. Dropping the incoming start/stop events at that exact time, while the stored Start is
 				// deleted below, joins them into one recording. The check matches with
 				// FuzzyEqualsSQL, but the removal needs an exact timestamp.
 				if (eventOverlap.Any(x => x.Timestamp.FuzzyEqualsSQL(endTime) && x.Type == (int)EventType.StartStopRecording && x.Value == (int)StartStop.Start) &&
 					 eventsList.Any(x => x.Timestamp.FuzzyEqualsSQL(endTime) && x.Type == (int)EventType.StartStopRecording && x.Value == (int)StartStop.Stop))
 				{
-					eventsList.RemoveAll(x => x.Timestamp == endTime);
+					eventsList.RemoveAll(x => x.Timestamp == endTime && x.Type == (int)EventType.StartStopRecording);
 				}
 				// Mirror case at the batch start time: a stored Stop meets an incoming Start. Only
 				// the incoming start/stop events at that time are dropped, and other types stay.
