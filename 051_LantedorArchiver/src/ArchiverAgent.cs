@@ -304,11 +304,9 @@ namespace Lantedor.Archiver
                     sb.AppendLine();
 
                     result = sb.ToString();
-                    m_sqlManager.QueryCompleted -= eh;
+                    m_queryManager.QueryCompleted -= eh;
                     sync.Set();
                 }
-                m_queryManager.QueryCompleted -= eh;
-                sync.Set();
             };
 
             m_queryManager.QueryCompleted += eh;
