@@ -360,7 +360,7 @@ namespace Lantedor.Archiver
             var enumerator = events.GetEnumerator();
             var moveNext = true;
             var sequenceRange = new DateTimeRange();
-            var encrypted = false;
+            var encrypted = encryptedEvent;
 
             if (firstRecordingEvent != null)
             {
