@@ -592,6 +592,12 @@ namespace Lantedor.Archiver.ArchivingAuthorizationAgent
             {
                 if (disposing)
                 {
+                    if (ArchivingAuthorizationAgent != null)
+                    {
+                        ArchivingAuthorizationAgent.ArchivingChanged -= OnArchivingChanged;
+                        ServiceProxy.UnsubscribeServiceLost(ArchivingAuthorizationAgent, OnArchivingAuthorizationAgentLost);
+                        ArchivingAuthorizationAgent = null;
+                    }
                     Logger.Dispose();
                     StartTimer.Dispose();
                 }
