@@ -902,12 +902,12 @@ namespace Lantedor.Archiver
 
         public bool IsDbInstanceSame(OmnicastArchiverConfig config)
         {
-            // The instance, name, user and password must be non-null on this side, even though
-            // AddArchivers allows a null user and password.
+            // The instance and name must be non-null on this side, while the user and password
+            // may be null, as AddArchivers allows.
             return DatabaseConfiguration.DatabaseInstance.Equals(config.DatabaseConfiguration.DatabaseInstance)
                 && DatabaseConfiguration.DatabaseName.Equals(config.DatabaseConfiguration.DatabaseName)
-                && DatabaseConfiguration.DatabaseUser.Equals(config.DatabaseConfiguration.DatabaseUser)
-                && DatabaseConfiguration.DatabasePassword.Equals(config.DatabaseConfiguration.DatabasePassword);
+                && string.Equals(DatabaseConfiguration.DatabaseUser, config.DatabaseConfiguration.DatabaseUser)
+                && string.Equals(DatabaseConfiguration.DatabasePassword, config.DatabaseConfiguration.DatabasePassword);
         }
 
         /// <summary>
