@@ -65,14 +65,17 @@ namespace Lantedor.Archiver
         {
             // The first ping from a thread creates its watch; later pings only refresh the last
             // ping time, so the watch name keeps the first description given.
-            SubscribeThreadId(threadId, description);
-
-            if (m_logger.IsPerformanceEnabled)
+            lock (m_subscribedThread)
             {
-                m_logger.TracePerformance("PingThread {0}", GetWatchName(threadId));
-            }
+                SubscribeThreadId(threadId, description);
 
-            m_responsivenessWatcher.KeepAlive(GetWatchName(threadId));
+                if (m_logger.IsPerformanceEnabled)
+                {
+                    m_logger.TracePerformance("PingThread {0}", GetWatchName(threadId));
+                }
+
+                m_responsivenessWatcher.KeepAlive(GetWatchName(threadId));
+            }
         }
 
         public void Reset()
