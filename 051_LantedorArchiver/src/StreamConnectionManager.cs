@@ -245,7 +245,7 @@ namespace Lantedor.Archiver
             try
             {
                 Logger.TraceDebug("DisconnectImpl: Stream:{0} Context:{1}", stream, context);
-                m_setupRequests.Remove(context);
+                m_actionPort.Post(() => m_setupRequests.Remove(context));
                 // Teardown must come before Stop, which drops and disposes the accessor. On a
                 // stopped coordinator this read creates a new accessor just to tear it down.
                 streamCoordinator.StreamAccessor.Teardown(false);
