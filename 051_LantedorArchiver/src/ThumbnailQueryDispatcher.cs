@@ -276,6 +276,10 @@ namespace Lantedor.Archiver
                 // callback per item.
                 ThumbnailAsyncQuery query = new ThumbnailAsyncQuery(camera, timestamps.Count, result);
 
+                // With no items there is no callback, so the query completes here with its empty results.
+                if (timestamps.Count == 0)
+                    result.Complete(query.Results);
+
                 foreach (var timestamp in timestamps)
                 {
                     // Each item gets its own context so its user Guid tags the results it
