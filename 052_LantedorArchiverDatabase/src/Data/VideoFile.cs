@@ -287,9 +287,9 @@ namespace Lantedor.Archiver.Database.Data
         /// </returns>
         public override int GetHashCode()
         {
-            return ((((((((unchecked (17 * 29) + Source.GetHashCode()) * 29 + StartTime.GetHashCode()) * 29 + EndTime.GetHashCode()) * 29 +
+            return ((((((unchecked (17 * 29) + Source.GetHashCode()) * 29 +
                           Drive.GetHashCode()) * 29 + Path.GetHashCode()) * 29 + Size.GetHashCode()) * 29 + ProtectionStatus.GetHashCode()) * 29 +
-                        ProtectionEndTime.GetHashCode()) * 29 + Encrypted.GetHashCode();
+                        ProtectionEndTime.HasValue.GetHashCode()) * 29 + Encrypted.GetHashCode();
         }
 
         /// <summary>
@@ -517,7 +517,7 @@ namespace Lantedor.Archiver.Database.Data
                 // Single quotes in Path and Drive are doubled so they stay inside their SQL
                 // literals, and N'' keeps Path as Unicode. The empty literal fills the metadata
                 // path argument. Null dates become the NULL keyword.
-                return string.Format("exec [InsertVideoFile] {0}, '{1}', '{2}', N'{3}', {4}, '', {5}, {6}, {7}, '{8}', {9}",
+                return string.Format("exec [InsertVideoFile] {0}, '{1}', '{2}', N'{3}', {4}, '', {5}, {6}, {7}, '{8}', {9}, {10}",
                           sourceID,
                           StartTime.ToStringSql(),
                           EndTime.ToStringSql(),
@@ -527,7 +527,8 @@ namespace Lantedor.Archiver.Database.Data
                           ProtectionEndTime.HasValue ? "'" + ProtectionEndTime.Value.ToStringSql() + "'" : "NULL",
                           IsInfiniteProtection ? "1" : "0",
                           Drive.Replace("'", "''"),
-                          LostDateTime.HasValue ? "'" + LostDateTime.Value.ToStringSql() + "'" : "NULL");
+                          LostDateTime.HasValue ? "'" + LostDateTime.Value.ToStringSql() + "'" : "NULL",
+                          Encrypted ? "1" : "0");
             }
             // Invalid data throws here, while BuildInsertCommandSQL returns null in the same case.
             throw new System.IO.InvalidDataException("Cannot build Insert command (invalid data) :" + ToString());
@@ -593,7 +594,7 @@ namespace Lantedor.Archiver.Database.Data
                 if (sourceID != null)
                 {
                     // This text form always writes every column, whatever UpdateType holds.
-                    return string.Format("exec [UpdateVideoFile] {0}, {1}, '{2}', '{3}', N'{4}', {5}, '', {6}, {7}, {8}, '{9}', {10}",
+                    return string.Format("exec [UpdateVideoFile] {0}, {1}, '{2}', '{3}', N'{4}', {5}, '', {6}, {7}, {8}, '{9}', {10}, {11}",
                                          RowNo,
                                          sourceID,
                                          StartTime.ToStringSql(),
@@ -604,7 +605,8 @@ namespace Lantedor.Archiver.Database.Data
                                          ProtectionEndTime.HasValue ? "'" + ProtectionEndTime.Value.ToStringSql() + "'" : "NULL",
                                          IsInfiniteProtection ? "1" : "0",
                                          Drive.Replace("'", "''"),
-                                         LostDateTime.HasValue ? "'" + LostDateTime.Value.ToStringSql() + "'" : "NULL");
+                                         LostDateTime.HasValue ? "'" + LostDateTime.Value.ToStringSql() + "'" : "NULL",
+                                         Encrypted ? "1" : "0");
                 }
                 return null;
             }
