@@ -338,6 +338,8 @@ namespace Lantedor.Archiver.Database.DataLayer
                     return EventType.VideoUnitTailgating;
                 case QueryEventType.QueryEventType_CameraTampering:
                     return EventType.VideoUnitTampering;
+                case QueryEventType.QueryEventType_CameraTamperingOff:
+                    return EventType.VideoUnitTamperingDisabled;
                 // Undefined maps back to VideoUnitUndefined, which is distinct from the
                 // default(EventType) returned for unmapped kinds.
                 case QueryEventType.QueryEventType_Undefined:
@@ -358,6 +360,8 @@ namespace Lantedor.Archiver.Database.DataLayer
                     return EventType.VideoUnitObjectCountReached;
                 case QueryEventType.QueryEventType_CrowdDetected:
                     return EventType.VideoUnitCrowdDetected;
+                case QueryEventType.QueryEventType_FaceRecognized:
+                    return EventType.VideoUnitFaceRecognized;
                 case QueryEventType.QueryEventType_ObjectDetected:
                     return EventType.VideoUnitObjectDetected;
                 case QueryEventType.QueryEventType_HeatMapChanged:
