@@ -784,8 +784,9 @@ namespace Lantedor.Archiver.Database.DataLayer
                                                                          .Select(srcWithUsage => srcWithUsage.UniqueSource)
                                                                          .ToList());
                                     }
-                                    catch (Exception)
+                                    catch (Exception ex)
                                     {
+                                        asyncResult.Complete(ex);
                                     }
                                 }));
 
