@@ -333,11 +333,35 @@ namespace Lantedor.Archiver.Database.DataLayer
             // read finishes first. asyncResult is reused, so each EndGetData must run before the
             // next yield overwrites it.
             yield return extentsPortCallback.Receive(ar => asyncResult = ar);
-            extentsList = Lantedor.Archiver.Database.ArchiverDatabase.EndGetData<Extent>(asyncResult);
+            try
+            {
+                extentsList = Lantedor.Archiver.Database.ArchiverDatabase.EndGetData<Extent>(asyncResult);
+            }
+            catch (Exception ex)
+            {
+                Logger.TraceWarning(ex, "SqlManager: Error getting extents.");
+                extentsList = new List<Extent>();
+            }
             yield return uniqueSourcesPortCallback.Receive(ar => asyncResult = ar);
-            sourcesList = Lantedor.Archiver.Database.ArchiverDatabase.EndGetData<UniqueSource>(asyncResult);
+            try
+            {
+                sourcesList = Lantedor.Archiver.Database.ArchiverDatabase.EndGetData<UniqueSource>(asyncResult);
+            }
+            catch (Exception ex)
+            {
+                Logger.TraceWarning(ex, "SqlManager: Error getting sources.");
+                sourcesList = new List<UniqueSource>();
+            }
             yield return sourceEncoderPortCallback.Receive(ar => asyncResult = ar);
-            uniqueSourcesWithEncoder = Lantedor.Archiver.Database.ArchiverDatabase.EndGetData<KeyValuePair<UniqueSource, KeyValuePair<Guid, ReachabilityType>>>(asyncResult).ToList();
+            try
+            {
+                uniqueSourcesWithEncoder = Lantedor.Archiver.Database.ArchiverDatabase.EndGetData<KeyValuePair<UniqueSource, KeyValuePair<Guid, ReachabilityType>>>(asyncResult).ToList();
+            }
+            catch (Exception ex)
+            {
+                Logger.TraceWarning(ex, "SqlManager: Error getting source encoders.");
+                uniqueSourcesWithEncoder = new List<KeyValuePair<UniqueSource, KeyValuePair<Guid, ReachabilityType>>>();
+            }
             
             IEnumerable<ExtentInfo> sourcesExtent;
             // This Select is deferred. Every enumeration of sourcesExtent, including the three
