@@ -482,6 +482,18 @@ namespace Lantedor.Archiver.Database.DataLayer
                 yield break;
             }
 
+            if (foundFiles.Count == 0)
+            {
+                Logger.TraceWarning("SqlManager: Transfer aborted, no video file found for source {0}", query.Source);
+                var emptyResult = new TransferVideoQueryResult(query, FileCopy.FileCopyStatus.Aborted, null, 0, null)
+                {
+                    CancellationDetails = "No video file found to copy",
+                    CancellationType = FileCopy.CancellationType.Database
+                };
+                ReturnQueryResult(query, emptyResult);
+                yield break;
+            }
+
             foreach (VideoFile file in foundFiles)
             {
                 // Files flagged for delete may still be transferred when the query has a
@@ -500,7 +512,7 @@ namespace Lantedor.Archiver.Database.DataLayer
 
                     // An aborted result is returned for each rejected file, and the loop then
                     // tries the next one. A query can therefore receive several aborted results
-                    // before a success. If no files are found, no result is returned at all.
+                    // before a success. If no files are found, an aborted result is returned.
                     ReturnQueryResult(query, result);
                 }
                 else if (!file.IsShared) // Aborting due to file not shared
