@@ -36,6 +36,7 @@ namespace Lantedor.Archiver.Database.DataLayer
                 // A previous update is still running, replace the pending end time update of this source
                 m_pendingQueries.Pop(x => x.QueryType == SqlQueryType.UpdateVideoFile
                                           && x.Source.Equals(query.Source)
+                                          && query.FieldToUpdate == UpdateType.EndDateTimeAndSize
                                           && ((UpdateVideoFileQuery)x).FieldToUpdate == UpdateType.EndDateTimeAndSize);
                 // Popping the older end time update first keeps at most one such update per source
                 // in the queue, so the newest end time and size win.
