@@ -65,7 +65,9 @@ namespace Lantedor.Archiver.Database.Management.Upgrades
                         sqlCommand.Connection.InfoMessage += Connection_InfoMessage;
                         sqlCommand.CommandText = command;
                         // Prepare takes too much time on very large tables
-                        sqlCommand.ExecuteReader();
+                        using (sqlCommand.ExecuteReader())
+                        {
+                        }
                     }
                     finally
                     {
