@@ -31,7 +31,7 @@ namespace Lantedor.Archiver.Database.Management.Upgrades
                 // Sent whole, so the script must contain no GO separators.
                 sqlCommand.CommandText = Resources.Upgrade_530001_to_530002;
                 // Prepare takes too much time on very large tables
-                sqlCommand.ExecuteReader();
+                sqlCommand.ExecuteNonQuery();
             }
             finally
             {
