@@ -418,7 +418,10 @@ using Lantedor.VideoSurveillance.DataModel.Claims;
                 streamFilterNode.LantedorServerInfo = lantedorServerInfo;
                 // The server's version string is parsed with System.Version. A malformed string
                 // throws here and aborts the whole route.
-                streamFilterNode.Version = new Version(lantedorServerInfo.LantedorServer.Version);
+                if (lantedorServerInfo.LantedorServer != null)
+                {
+                    streamFilterNode.Version = new Version(lantedorServerInfo.LantedorServer.Version);
+                }
             }
 
             foreach (var streamFilterNode in nodes.OfType<StreamFilterNode>())
