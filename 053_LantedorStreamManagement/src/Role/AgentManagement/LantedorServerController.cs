@@ -241,7 +241,7 @@ namespace Lantedor.StreamManagement.Role.AgentManagement
 
             try
             {
-                servicePresent = stopState.HostProxy.EndIsHostAvailable(result);
+                servicePresent = stopState.HostProxy.EndServiceDomainExists(result);
             }
             catch (Exception ex)
             {
