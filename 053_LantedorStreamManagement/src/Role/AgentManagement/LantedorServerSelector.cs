@@ -131,7 +131,7 @@ namespace Lantedor.StreamManagement.Role.AgentManagement
             }
 
             // Only shareable routes may reuse a cached redirection.
-            if(info.LantedorServer == null && streamRoute.IsShareableRoute)
+            if(streamRoute.IsShareableRoute)
             {
                 SelectLantedorServerFromCache(info, streamFilterNode, availableLantedorServers);
                 // The result is ignored here; a failed cache pick leaves the server null and load
