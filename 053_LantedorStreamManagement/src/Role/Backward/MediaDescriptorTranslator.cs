@@ -83,9 +83,9 @@ namespace Lantedor.StreamManagement.Role.Backward
 						yield return new Tuple<MediaDescriptor, string>(updatedMedia, sdpDescription);
 					}
 				}
-				// This is a separate if, not an else-if, so after an encryption key the chain
-				// below still runs and the same descriptor can be emitted again as metadata.
-				if (uriBuilder.PathBuilder.ElementaryId == StreamingType.Export)
+				// This is an else-if, so after an encryption key the chain below is skipped
+				// and the same descriptor is not emitted again.
+				else if (uriBuilder.PathBuilder.ElementaryId == StreamingType.Export)
 				{
 					uriBuilder.PathBuilder.MediaType = StreamingType.Export;
 
