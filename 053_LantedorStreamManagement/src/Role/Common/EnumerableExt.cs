@@ -20,17 +20,23 @@ namespace Lantedor.StreamManagement.Role.Common
         }
 
         /// <summary>
-        /// The sequence never ends, so callers must bound it, e.g. with Take. The source is
+        /// For a non-empty source the sequence never ends, so callers must bound it, e.g. with Take. The source is
         /// enumerated anew on each pass.
         /// </summary>
         public static IEnumerable<T> Loop<T>(this IEnumerable<T> source)
         {
             while (true)
             {
+                bool any = false;
                 IEnumerator<T> sourceEnumerator = source.GetEnumerator();
                 while (sourceEnumerator.MoveNext())
                 {
+                    any = true;
                     yield return sourceEnumerator.Current;
+                }
+                if (!any)
+                {
+                    yield break;
                 }
             }
         }
