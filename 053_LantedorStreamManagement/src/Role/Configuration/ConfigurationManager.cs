@@ -1178,7 +1178,7 @@ namespace Lantedor.StreamManagement.Role.Configuration
                     // An owner whose server is not stored locally has that server fetched from the
                     // datastore proxy and converted. If the datastore does not know it either, the
                     // owner is skipped.
-                    var localGs = DataAccess.LantedorServer.Get(server);
+                    var localGs = DataAccess.LantedorServer.Get(server) ?? gsAdded.FirstOrDefault(x => x.Id.Equals(server));
                     if (localGs == null)
                     {
                         var bos = m_datastoreProxy.EntityManager.GetEntity<IBOServer>(server);
