@@ -182,7 +182,17 @@ namespace Lantedor.StreamManagement.Role.DataLayer
         lock (m_connectionPool)
         {
           ClearPool();
-          FillPool();
+          // A database that cannot be reached makes FillPool throw; the error is logged here
+          // rather than raised into the code that closed the connection, and GetConnection
+          // opens fresh connections while the pool is short.
+          try
+          {
+            FillPool();
+          }
+          catch (Exception e)
+          {
+            Logger.TraceWarning(e, "Error while refilling the connection pool. Details: {0}", e.Message);
+          }
         }
       }
     }
