@@ -287,7 +287,33 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
 
                 // Matching rows are read before the delete so that their identities can drive the
                 // cascade into dependent tables and be returned to the caller.
-                IList<TDataObject> dependencies = GetWhereIN(columnName, columnValues);
+                IList<TDataObject> dependencies;
+                if (not)
+                {
+                    IList<SqlParameter> selectParam = new List<SqlParameter>();
+                    string selectStatement = new StringBuilder(s_sqlStatements.SelectWhereIn).Append(columnName).Append(" NOT IN (").Append(BuildInList(columnValues, selectParam)).Append(")").ToString();
+                    dependencies = new List<TDataObject>();
+                    using (var selectConnection = Context.GetConnection())
+                    using (var selectCommand = selectConnection.CreateSqlTextCommand(IsolationLevel.ReadCommitted, selectStatement, selectParam))
+                    {
+                        using (SqlDataReader dataReader = ExecuteReader(selectCommand))
+                        {
+                            var reader = new SqlDataObjectReader(dataReader);
+                            while (dataReader.Read())
+                            {
+                                var @object = new TDataObject();
+                                @object.Fill(reader);
+                                dependencies.Add(@object);
+                            }
+                        }
+
+                        CommitTransaction(selectCommand);
+                    }
+                }
+                else
+                {
+                    dependencies = GetWhereIN(columnName, columnValues);
+                }
                 DeleteDependencies(dependencies.Select(del => (TId)del.Identity).ToList());
 
                 // Builds "column IN (list)" or "column NOT IN (list)", which is appended to the
