@@ -51,7 +51,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer.Helpers
                     if (!(attribute is PrivateKeyDataMemberAttribute) || withId)
                     {
                         string name = string.IsNullOrEmpty(attribute.Name) ? property.Name : attribute.Name;
-                        mapping.Columns.Add(new DataColumn(name, property.PropertyType));
+                        mapping.Columns.Add(new DataColumn(name, Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType));
                     }
                 }
             }
