@@ -421,12 +421,11 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Pages.Credential.Management
                     if (credential != null && (credential.Owners.MasterRole == Guid.Empty || credential.Owners.HasOwnerOfType(ExternalSystemType.Alpha)))
                         Workspace.Proxy.EntityManager.RemoveEntity(guid);
                 }
-                // The update is started asynchronously before the modal wait dialog opens, because
+                // The update is started asynchronously once the modal wait dialog is open, because
                 // ShowDialog blocks this method until OnProxyDeleteCompleted closes it or the user
                 // dismisses it.
-                this.Workspace.Proxy.EntityManager.BeginUpdateDS(OnProxyDeleteCompleted, null);
-
                 m_waitingDlg = new EmoWaitingDlg(TLanguage.GetString(3440));
+                Dispatcher.BeginInvoke(new Action(() => this.Workspace.Proxy.EntityManager.BeginUpdateDS(OnProxyDeleteCompleted, null)));
                 // Gives the wait dialog the active monitor's window as its owner when there is
                 // one, so it stays on top of that window.
                 Window window = this.Workspace.ActiveMonitor.Window;
