@@ -101,6 +101,29 @@ namespace Tests.AccessControlModule
             Assert.NotNull(eeprom.Element("EvoModules").Element("Module"));
         }
 
+        [Fact]
+        public void An_edge_unit_going_to_an_EH400_drops_the_EH400s_unit_reader_also_when_it_is_listed_after_the_paired_reader()
+        {
+            Guid edgeReader = Guid.NewGuid(), eh400UnitReader = Guid.NewGuid(), eh400Reader = Guid.NewGuid();
+            var path = Path.Combine(Path.GetTempPath(), "t39-edge-" + Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(path,
+                "<Directory>" +
+                EdgeUnit(OldUnit, "Edge", edgeReader.ToString(), "") +
+                EdgeUnit(NewUnit, "EH400", eh400Reader + " " + eh400UnitReader, "") +
+                Reader(edgeReader, "Front", 1, 1) + Reader(eh400UnitReader, "Unit reader", 0, 1) + Reader(eh400Reader, "Reader 1", 1, 1) +
+                "</Directory>");
+            DirectoryProxy proxy;
+            try { proxy = DirectoryServer.Load(path).Connect(ApplicationType.SecurityDesk); }
+            finally { File.Delete(path); }
+
+            UnitSwappers.GetUnitSwapper((byte)MiscAttributes.ExtensionTypes.WiegandExtension,
+                (byte)MiscAttributes.WiegandExtensionSubType.V1000, (byte)MiscAttributes.WiegandExtensionSubType.EH400)
+                .SwapUnit(proxy, proxy.EntityManager.GetEntity<IBOAccessControlUnit>(OldUnit), proxy.EntityManager.GetEntity<IBOAccessControlUnit>(NewUnit));
+
+            Assert.Equal("Front", proxy.EntityManager.GetEntity<IBODevice>(eh400Reader).Name);
+            Assert.Null(proxy.EntityManager.GetEntity<IBODevice>(eh400UnitReader));
+        }
+
         private static string EdgeUnit(Guid id, string name, string devices, string eeprom)
         {
             return "<Unit Id=\"" + id + "\" Name=\"" + name + "\" SerialNumber=\"" + name + "\" Devices=\"" + devices + "\"" +
