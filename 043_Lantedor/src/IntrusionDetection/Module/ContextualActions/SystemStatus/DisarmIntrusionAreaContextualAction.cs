@@ -74,8 +74,9 @@ namespace Lantedor.IntrusionDetection.Module.ContextualActions.SystemStatus
                     if(IntrusionValidation.CanDisarmIntrusionArea(Workspace, intrusionAreaGuid, context.Provider.UserToImpersonate))
                         Proxy.GetSecureEntity<IBOIntrusionArea>(intrusionAreaGuid, context.Provider.UserToImpersonate)?.DisarmZone();
                 }
+                return true;
             }
-            // This always reports false, even when areas were disarmed.
+            // Nothing was executed when there is no logged-on proxy or no selection.
             return false;
         }
     }
