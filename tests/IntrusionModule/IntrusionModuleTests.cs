@@ -95,12 +95,12 @@ namespace Tests.IntrusionModule
         static readonly Guid FrontDoorContact = Guid.Parse("94b48a4d-5903-402a-ae01-ee7b17b37368");
         static readonly Guid HallMotion = Guid.Parse("0f8e88a1-284f-41b8-8bc4-80ab30489b42");
 
-        static (DirectoryServer, ClientWorkspace) ClientDirectory()
+        static (DirectoryServer, ClientWorkspace) ClientDirectory(string user = "operator")
         {
             var directory = DirectoryServer.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "directories", "client.xml"));
             var proxy = directory.Connect(ApplicationType.SecurityDesk);
             var workspace = new ClientWorkspace(proxy, ApplicationType.SecurityDesk);
-            Assert.True(proxy.Logon("operator", "operator"));
+            Assert.True(proxy.Logon(user, user));
             return (directory, workspace);
         }
 
@@ -134,6 +134,18 @@ namespace Tests.IntrusionModule
             Assert.False(IntrusionValidation.CanChangeInputBypass(workspace, HallMotion));
             ((BOUser)directory.FindByName("operator")).Privileges.Remove(Privilege.ModifyIntrusionUnits.Id);
             Assert.False(IntrusionValidation.CanChangeInputBypass(workspace, FrontDoorContact));
+        }
+
+        [Fact]
+        public void Disarming_for_an_impersonated_user_needs_that_users_privilege()
+        {
+            var (directory, workspace) = ClientDirectory("admin");
+            directory.Find(GroundFloor).Attributes["ArmingState"] = "Armed";
+            var user = (BOUser)directory.FindByName("operator");
+
+            Assert.True(IntrusionValidation.CanDisarmIntrusionArea(workspace, GroundFloor, user.EntityGuid));
+            user.Privileges.Remove(Privilege.ArmDisarmIntrusionArea.Id);
+            Assert.False(IntrusionValidation.CanDisarmIntrusionArea(workspace, GroundFloor, user.EntityGuid));
         }
 
         [Fact]
