@@ -1,5 +1,6 @@
 using Lantedor.IntrusionDetection.Common.Enumerations;
 using System;
+using System.Reflection;
 using System.Threading;
 using Lantedor.IntrusionDetection.Ddk;
 using Xunit;
@@ -89,6 +90,25 @@ namespace Tests.IntrusionDdk
                 for (int i = 0; i < 50 && session.Events.Count == 0; i++)
                     Thread.Sleep(20);
                 Assert.Equal(new[] { "area 1 Disarmed->MasterArmed" }, session.Events);
+            }
+        }
+
+        [Fact]
+        public void ACustomEventRemovedWhileItsUpdateWaitsIsNotAddedBack()
+        {
+            using (var session = new PanelSession())
+            {
+                var custom = new CustomEvent(Guid.NewGuid(), "door forced", CustomEventTargetEntityType.AlarmPanel);
+                session.Panel.AddCustomEvent(custom);
+                custom.Changes.Enqueue(CustomEventUpdatedChange.Create(custom, DateTime.UtcNow));
+                session.Panel.OfflineLogsProcessed = false;
+                session.Push(TimeSpan.FromMilliseconds(300));
+                typeof(AlarmPanel).GetMethod("RemoveCustomEvent", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(session.Panel, new object[] { custom });
+                var done = new ManualResetEventSlim();
+                session.Panel.StopProcessingEvents += (s, e) => done.Set();
+                session.Panel.OfflineLogsProcessed = true;
+                Assert.True(done.Wait(TimeSpan.FromSeconds(5)));
+                Assert.Null(session.Panel.GetSpecificCustomEvent(custom.UniqueId));
             }
         }
 
