@@ -113,6 +113,15 @@ namespace Tests.IntrusionDdk
         }
 
         [Fact]
+        public void ALogLineReadBackIsWrittenAgainAtTheSameUtcTime()
+        {
+            var written = EventBuilder.BuildIntrusionAreaCustomEvent(new DateTime(2026, 3, 4, 5, 6, 7, DateTimeKind.Utc), "2", Guid.NewGuid());
+            var read = EventBuilder.BuildEventLog(written.ToString());
+            Assert.Equal(DateTimeKind.Utc, read.GeneratedTime.Kind);
+            Assert.Equal(written.ToString(), read.ToString());
+        }
+
+        [Fact]
         public void ALogLineReadsBackIntoTheEventItWasWrittenFrom()
         {
             var id = Guid.NewGuid();
