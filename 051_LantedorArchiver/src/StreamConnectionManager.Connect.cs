@@ -52,7 +52,7 @@ namespace Lantedor.Archiver
                 // A context connected again drops the stream it had.
                 if (streamCoordinator.StreamAccessor.IsPlaying)
                     streamCoordinator.StreamAccessor.Teardown(false);
-                m_setupRequests[context] = request;
+                m_actionPort.Post(() => m_setupRequests[context] = request);
                 streamCoordinator.StreamAccessor.Setup(request);
                 InvokeStartDevice(context, endPoint);
                 Logger.TraceInformation("Connect successfully: {0}", request.Uri);
