@@ -646,8 +646,8 @@ namespace Lantedor.Archiver
                 var sameDatabaseConfiguration =
                     DatabaseConfiguration.DatabaseInstance.Equals(setConfigurationMessage.Configuration.DatabaseInstance) &&
                     DatabaseConfiguration.DatabaseName.Equals(setConfigurationMessage.Configuration.DatabaseName) &&
-                    DatabaseConfiguration.DatabaseUser.Equals(setConfigurationMessage.Configuration.DatabaseUser) &&
-                    DatabaseConfiguration.DatabasePassword.Equals(setConfigurationMessage.Configuration.DatabasePassword);
+                    string.Equals(DatabaseConfiguration.DatabaseUser, setConfigurationMessage.Configuration.DatabaseUser) &&
+                    string.Equals(DatabaseConfiguration.DatabasePassword, setConfigurationMessage.Configuration.DatabasePassword);
 
                 // The thumbnail dispatcher is rebuilt only when the enable flag or the database
                 // connection settings change. The old one is disposed first so its resources are
