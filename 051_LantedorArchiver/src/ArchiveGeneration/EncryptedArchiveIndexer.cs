@@ -141,12 +141,17 @@ namespace Lantedor.Archiver.ArchiveGeneration
 					new Event(ArchiverEventType.MotionStart, videoSequence.EndTime, 0, "", "")
 				}).Batch(100))
 				{
-					// The wait is capped at 60 seconds per batch, and the loop continues whether
-					// or not the batch has completed.
-					m_database.BeginAddEvents(source, sourceEventBatch.ToList(), dummy =>
+					// The wait is capped at 60 seconds per batch; a batch still running after that
+					// raises a timeout error.
+					var asyncResult = m_database.BeginAddEvents(source, sourceEventBatch.ToList(), dummy =>
 					{
 						return;
-					}, null).AsyncWaitHandle.WaitOne(60000);
+					}, null);
+					if (!asyncResult.AsyncWaitHandle.WaitOne(60000))
+					{
+						throw new TimeoutException("Adding the encryption key events to the database did not complete in time");
+					}
+					m_database.EndAddEvents(asyncResult);
 				}
 			}
 		}
