@@ -143,5 +143,16 @@ namespace Tests.Archiver
             Assert.Equal(TransferStateStatus.Failed, ArchiveTransferGroupController.GroupResult(new[] { TransferStateStatus.Success, TransferStateStatus.Failed, TransferStateStatus.Aborting }));
             Assert.Equal(TransferStateStatus.Aborting, ArchiveTransferGroupController.GroupResult(new[] { TransferStateStatus.Aborting, TransferStateStatus.Success }));
         }
+
+        [Fact]
+        public void A_database_without_a_sql_user_is_the_same_database_again()
+        {
+            // Integrated security: the user and password are not set.
+            Func<OmnicastArchiverConfig> config = () => new OmnicastArchiverConfig
+            {
+                DatabaseConfiguration = new Lantedor.Archiver.Common.DatabaseConfigurationXml { DatabaseInstance = @"(local)\sqlexpress", DatabaseName = "Archiver" }
+            };
+            Assert.True(config().IsDbInstanceSame(config()));
+        }
     }
 }
