@@ -154,5 +154,32 @@ namespace Tests.Archiver
             };
             Assert.True(config().IsDbInstanceSame(config()));
         }
+
+        private sealed class GenerationTask : Lantedor.Archiver.ArchiveGeneration.IArchiveGenerationTask
+        {
+            public int Generated, Reverted;
+            public int StepCount => 2;
+            public int CurrentStepIndex => Generated * 2;
+            public void Abort(bool revert) { if (revert) Reverted++; }
+            public void Generate() { Generated++; }
+            public bool IsArchiveExistent() { return false; }
+        }
+
+        [Fact]
+        public void An_abort_after_a_finished_archive_generation_reverts_nothing()
+        {
+            var manager = new Lantedor.Archiver.ArchiveGeneration.ArchiveGenerationManager(Lantedor.Diagnostics.Logging.GlobalLogManager.CreateInstanceLogger(this), Guid.NewGuid(), null);
+            var task = new GenerationTask();
+            const System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            // The run BeginGeneration starts on the thread pool, here with one camera's task, run to its end.
+            typeof(Lantedor.Archiver.ArchiveGeneration.ArchiveGenerationManager).GetField("m_archiveGenerationTasks", hidden)
+                .SetValue(manager, new List<Lantedor.Archiver.ArchiveGeneration.IArchiveGenerationTask> { task });
+            typeof(Lantedor.Archiver.ArchiveGeneration.ArchiveGenerationManager).GetMethod("InternalBeginGeneration", hidden).Invoke(manager, null);
+            Assert.Equal(1, task.Generated);
+
+            // No run is active any more: the archive just written stays indexed.
+            manager.Abort(revert: true);
+            Assert.Equal(0, task.Reverted);
+        }
     }
 }
