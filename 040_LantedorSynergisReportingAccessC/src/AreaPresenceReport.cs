@@ -112,7 +112,7 @@ namespace Lantedor.Synergis.Reporting.AccessControl
                         break;
 
                     case VisitorEscortField:
-                        field = new Field(fieldName, typeof(Guid), true, TLanguage.GetString(1164));
+                        field = new Field(fieldName, typeof(string), true, TLanguage.GetString(1164));
                         break;
                     default:
                         field = base.GetField(fieldName);
