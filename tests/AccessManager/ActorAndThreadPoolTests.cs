@@ -53,6 +53,19 @@ namespace Tests.AccessManager
         }
 
         [Fact]
+        public void ExceptionOfAnAsyncItemOnABoundedPoolReachesUnhandledException()
+        {
+            var seen = new BlockingCollection<Exception>();
+            using (var bounded = new LantedorBoundedThreadPool(1, "test"))
+            {
+                bounded.UnhandledException += seen.Add;
+                bounded.QueueWorkItem(async () => { await Task.Yield(); throw new InvalidOperationException("async"); });
+                Assert.True(seen.TryTake(out var exception, 5000));
+                Assert.Equal("async", exception.Message);
+            }
+        }
+
+        [Fact]
         public async Task WithTimeoutThrowsWhenTheTaskIsLateAndGivesTheResultOtherwise()
         {
             await Assert.ThrowsAsync<TimeoutException>(() => Task.Delay(5000).ContinueWith(_ => 1).WithTimeout(TimeSpan.FromMilliseconds(50), "late"));
