@@ -66,6 +66,14 @@ namespace Tests.AccessManager
         }
 
         [Fact]
+        public async Task WithTimeoutOfATaskWithoutResultRethrowsItsFault()
+        {
+            var failed = Task.FromException(new InvalidOperationException("failed"));
+            var thrown = await Assert.ThrowsAsync<InvalidOperationException>(() => failed.WithTimeout(TimeSpan.FromSeconds(5), "failed"));
+            Assert.Equal("failed", thrown.Message);
+        }
+
+        [Fact]
         public async Task WithTimeoutThrowsWhenTheTaskIsLateAndGivesTheResultOtherwise()
         {
             await Assert.ThrowsAsync<TimeoutException>(() => Task.Delay(5000).ContinueWith(_ => 1).WithTimeout(TimeSpan.FromMilliseconds(50), "late"));
