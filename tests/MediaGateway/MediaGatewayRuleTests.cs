@@ -182,6 +182,20 @@ namespace Tests.MediaGateway
             }
         }
 
+        [Fact]
+        public void An_address_change_sent_to_an_agent_keeps_its_addresses_through_serialization()
+        {
+            var sent = new Lantedor.Media.Gateway.Role.AddressChangeEventArgs(new[] { IPAddress.Parse("10.0.0.5"), IPAddress.Parse("fe80::1") });
+            var serializer = new System.Runtime.Serialization.DataContractSerializer(typeof(Lantedor.Media.Gateway.Role.AddressChangeEventArgs));
+            using (var stream = new System.IO.MemoryStream())
+            {
+                serializer.WriteObject(stream, sent);
+                stream.Position = 0;
+                var received = (Lantedor.Media.Gateway.Role.AddressChangeEventArgs)serializer.ReadObject(stream);
+                Assert.Equal(sent.IpAddresses, received.IpAddresses);
+            }
+        }
+
         /// <summary>A timeline source of fixed events for the tests.</summary>
         private sealed class TimelineSource : ITimelineSource
         {
