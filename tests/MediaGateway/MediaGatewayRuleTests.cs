@@ -196,6 +196,22 @@ namespace Tests.MediaGateway
             }
         }
 
+        [Fact]
+        public void A_camera_whose_last_timeline_is_gone_leaves_the_connections_bookmark_filter()
+        {
+            var proxy = new Lantedor.Directory.StandIn.DirectoryProxy();
+            using (var registry = new BookmarkProxyRegistry(proxy))
+            {
+                registry.RegisterEntity(Camera);
+                registry.RegisterEntity(Camera);
+                registry.UnregisterEntity(Camera);
+                Assert.True(proxy.EntityManager.GetFilter().InternalEntityFilter.ContainsKey(Camera));
+
+                registry.UnregisterEntity(Camera);
+                Assert.False(proxy.EntityManager.GetFilter().InternalEntityFilter.ContainsKey(Camera));
+            }
+        }
+
         /// <summary>A timeline source of fixed events for the tests.</summary>
         private sealed class TimelineSource : ITimelineSource
         {
