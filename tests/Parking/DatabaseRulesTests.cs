@@ -69,6 +69,14 @@ namespace Tests.Parking
         }
 
         [Fact]
+        public void FirstPaidTimeIsTheEarliestPaymentAndLastPaidTimeTheLatest()
+        {
+            var session = new Session(new[] { E(EventType.ParkingStart, 0), E(EventType.ParkingPaid, 10), E(EventType.ParkingEnd, 70), E(EventType.ParkingPaid, 71) });
+            Assert.Equal(T0.AddMinutes(10), session.FirstPaidTime);
+            Assert.Equal(T0.AddMinutes(71), session.LastPaidTime);
+        }
+
+        [Fact]
         public void SessionQuerySqlCarriesEachFilter()
         {
             var query = new SessionQuery
@@ -153,6 +161,26 @@ namespace Tests.Parking
             connection.Results.Enqueue(rows);
             query.Granularity = ParkingOccupancyGranularity.OneDay;
             Assert.Equal(new[] { 7, 1 }, repository.GetAsync(query).Result.Select(b => b.Vehicles));
+        }
+
+        [Fact]
+        public void OccupancyRangeStartingWithinASecondKeepsTheSampleTakenOnTheHour()
+        {
+            var rows = FakeDbConnection.Table(("ZoneId", typeof(Guid)), ("TimestampUtc", typeof(DateTime)), ("Timestamp", typeof(DateTime)),
+                                              ("Vehicles", typeof(int)), ("Capacity", typeof(int)));
+            rows.Rows.Add(Zone, T0.AddMinutes(30), T0, 5, 10);
+            rows.Rows.Add(Zone, T0.AddHours(1), T0, 3, 10);
+            var connection = new FakeDbConnection();
+            connection.Results.Enqueue(rows);
+
+            var query = new OccupancyQuery
+            {
+                Granularity = ParkingOccupancyGranularity.OneHour,
+                TimeRange = new DataRange<DateTime>(T0.AddMilliseconds(500), T0.AddHours(2)),
+            };
+            var buckets = new OccupancyRepository(connection.BeginTransaction()).GetAsync(query).Result;
+
+            Assert.Equal(new[] { (T0, 5), (T0.AddHours(1), 3) }, buckets.Select(b => (b.TimestampUtc, b.Vehicles)));
         }
     }
 }
