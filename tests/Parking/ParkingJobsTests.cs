@@ -255,6 +255,22 @@ namespace Tests.Parking
             Assert.IsType<EventQuery>(factory.CreateDatabaseQuery<ParkingReportQuery>(new EventsQuery()));
             Assert.Throws<ArgumentException>(() => factory.CreateDatabaseQuery<ParkingReportQuery>(new ParkingSessionByIdQuery()));
         }
+
+        [Fact]
+        public void ReportWithoutALimitKeepsEveryRow()
+        {
+            var partial = new Lantedor.Sentinel.Common.DataSet.AutoVuDataSet();
+            foreach (var id in new[] { Guid.NewGuid(), Guid.NewGuid() })
+            {
+                var row = (Lantedor.Sentinel.Common.DataSet.AutoVuDataSet.ParkingSessionsRow)partial.ParkingSessions.NewRow();
+                row.SessionId = id;
+                partial.ParkingSessions.AddParkingSessionsRow(row);
+            }
+            var batcher = new ParkingQueryBatcher(ReportQueryType.ParkingSessionsReportQuery, -1);
+            batcher.MergePartialResult(partial);
+
+            Assert.Equal(2, batcher.GetResultSet().ParkingSessions.Count);
+        }
     }
 }
 
