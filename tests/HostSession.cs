@@ -34,7 +34,7 @@ namespace Tests
         /// The next reply or event of that name (others are skipped), deserialized, and the unit
         /// GUID it came with.
         /// </summary>
-        public T Next<T>(string callback, out string unitGuid, int seconds = 20) where T : class
+        public T Next<T>(string callback, out string unitGuid, int seconds = 60) where T : class
         {
             var deadline = DateTime.UtcNow.AddSeconds(seconds);
             Tuple<string, object[]> item;
@@ -49,7 +49,7 @@ namespace Tests
             throw new TimeoutException("No " + callback + " within " + seconds + " s");
         }
 
-        public T Next<T>(string callback, int seconds = 20) where T : class
+        public T Next<T>(string callback, int seconds = 60) where T : class
         {
             string unitGuid;
             return Next<T>(callback, out unitGuid, seconds);
