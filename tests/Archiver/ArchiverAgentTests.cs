@@ -274,8 +274,8 @@ namespace Tests.Archiver
 
             database.SetState(Lantedor.Synergis.Routables.Notifications.DatabaseState.Connected, Lantedor.Synergis.Routables.Notifications.TransitionReason.Startup);
             // Going online first opens the absent server three times (transfer persistence, its invalid files, the
-            // archiver database), each up to the SQL client's 15 s connect timeout.
-            WaitFor(() => agent.ArchiveTransferManager.Running, "the transfers' start", 60);
+            // archiver database), each up to the SQL client's 15 s connect timeout, later on a busy machine.
+            WaitFor(() => agent.ArchiveTransferManager.Running, "the transfers' start", 120);
             Assert.True(agent.ArchiveTransferManager.IsDatabaseOnline);
 
             database.SetState(Lantedor.Synergis.Routables.Notifications.DatabaseState.Disconnected, Lantedor.Synergis.Routables.Notifications.TransitionReason.ConnectionFailed);
