@@ -102,7 +102,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer
         {
             // Only servers marked unavailable in the store are returned. Those that the getter
             // alone reports as down are left out.
-            return GetWhere(genServer => !genServer.Available && IsNotFilteredOut(genServer));
+            return GetWhere(genServer => !genServer.Available);
         }
 
         public bool IsAgentSupportedOnSubnet(Guid subnet, AgentTypes type)
