@@ -444,17 +444,29 @@ namespace Lantedor.StreamManagement.Role.DataLayer
         #region Cache management inside lock
 
         /// <summary>
-        /// An update is a delete followed by an add, so a route whose endpoints changed is
-        /// re-indexed. This relies on the removal keying by route Id under the new endpoints;
-        /// entries under the old endpoints are not located by this path.
+        /// An update removes the route by Id from every index entry and then adds it, so a route
+        /// whose endpoints changed is re-indexed.
         /// </summary>
         protected override void OnUpdateLocked(NetworkRoute obj)
         {
             if (obj == null)
                 return;
 
-            OnDeleteLocked(obj);
+            DeleteByIdHelper(obj.Id, m_subnetFromTo);
+            DeleteByIdHelper(obj.Id, m_subnetAny);
             OnAddLocked(obj);
+        }
+
+        private static void DeleteByIdHelper<TopKey>(System.Guid id, Dictionary<TopKey, Dictionary<System.Guid, NetworkRoute>> topDictio)
+        {
+            var emptied = new List<TopKey>();
+            foreach (var pair in topDictio)
+            {
+                if (pair.Value != null && pair.Value.Remove(id) && pair.Value.Count == 0)
+                    emptied.Add(pair.Key);
+            }
+            foreach (var topKey in emptied)
+                topDictio.Remove(topKey);
         }
 
         private static void AddHelper<TopKey>(NetworkRoute obj, TopKey topKey, Dictionary<TopKey, Dictionary<System.Guid, NetworkRoute>> topDictio)
