@@ -43,9 +43,9 @@ namespace Lantedor.StreamManagement.Role.DataLayer
 
         public static PrivateAddressList Parse(string list)
         {
-            // Each '|'-separated piece becomes one entry, kept in order, so Parse and ToString
+            // Each non-empty '|'-separated piece becomes one entry, kept in order, so Parse and ToString
             // round-trip.
-            return new PrivateAddressList(list.Split('|').Select(o => new PrivateAddress(o)));
+            return new PrivateAddressList(list.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries).Select(o => new PrivateAddress(o)));
         }
 
         public IEnumerable<IPEndPoint> GetIpEndPoints(int port)
