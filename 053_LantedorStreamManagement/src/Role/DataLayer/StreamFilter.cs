@@ -136,9 +136,8 @@ namespace Lantedor.StreamManagement.Role.DataLayer
                     inputNode.Attributes.Append(idAttribute);
 
                     var valueAttribute = doc.CreateAttribute("value");
-                    // Values are written without URL encoding, while the getter URL-decodes them,
-                    // so a value such as "a+b" reads back as "a b".
-                    valueAttribute.Value = entry.Value;
+                    // Values are URL-encoded here because the getter URL-decodes them.
+                    valueAttribute.Value = System.Web.HttpUtility.UrlEncode(entry.Value);
                     inputNode.Attributes.Append(valueAttribute);
                     rootNode.AppendChild(inputNode);
                 }
