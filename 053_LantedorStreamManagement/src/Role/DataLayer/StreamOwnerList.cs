@@ -16,10 +16,15 @@ namespace Lantedor.StreamManagement.Role.DataLayer
         #region fields
 
         /// <summary>
-        /// Replaced rather than changed in AddStreamOwners, so the lock there is taken on the old
-        /// instance. The first entry is the master owner.
+        /// Replaced rather than changed in AddStreamOwners and RemoveStreamOwners, so access is
+        /// guarded by m_lock. The first entry is the master owner.
         /// </summary>
         private List<StreamOwnerInfo> m_streamOwners;
+
+        /// <summary>
+        /// Guards every replacement of m_streamOwners.
+        /// </summary>
+        private readonly object m_lock = new object();
 
         #endregion fields
 
@@ -55,8 +60,8 @@ namespace Lantedor.StreamManagement.Role.DataLayer
         /// <param name="priorizeNewSources">are new data sources priority</param>
         public void AddStreamOwners(IEnumerable<StreamOwnerInfo> newStreamOwners, bool priorizeNewSources = true)
         {
-            // The locked object is the list that is replaced at the end of this block.
-            lock (m_streamOwners)
+            // The list is replaced at the end of this block, so a separate lock object is used.
+            lock (m_lock)
             {
                 var newSourceOwnersParsed = new List<StreamOwnerInfo>();
                 // Owners that share an id with a new owner are dropped, so each id appears once
@@ -89,7 +94,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer
         /// <returns>An enumerable of the streamOwners</returns>
         public IEnumerator<StreamOwnerInfo> GetEnumerator()
         {
-            lock (m_streamOwners)
+            lock (m_lock)
             {
                 // Only the creation of the enumerator is locked; iteration happens after the lock
                 // is released.
@@ -103,12 +108,12 @@ namespace Lantedor.StreamManagement.Role.DataLayer
         /// <param name="streamOwners">The ids of the StreamOwners to remove</param>
         public void RemoveStreamOwners(IEnumerable<Guid> streamOwners)
         {
-            lock (m_streamOwners)
+            lock (m_lock)
             {
                 // Copies the ids once so a lazy sequence is not enumerated again for every owner
                 // checked.
                 var ownersList = streamOwners as ICollection<Guid> ?? streamOwners.ToList();
-                m_streamOwners.RemoveAll(ownerInfo => ownersList.Contains(ownerInfo.OwnerId));
+                m_streamOwners = m_streamOwners.Where(ownerInfo => !ownersList.Contains(ownerInfo.OwnerId)).ToList();
             }
         }
 
@@ -126,7 +131,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer
         /// </summary>
         public string ToString(Version requestVersion)
         {
-            lock (m_streamOwners)
+            lock (m_lock)
             {
                 // The requested version selects the serialization format given to SerializeList.
                 return StreamOwnerInfo.SerializeList(m_streamOwners, requestVersion);
