@@ -365,9 +365,8 @@ namespace Lantedor.StreamManagement.Role.DataLayer
 
         public override string ToString()
         {
-            // The "B" format is a Guid format specifier and is not valid for long, so this call
-            // throws FormatException.
-            return Id.ToString("B");
+            // Returns the Id in its default decimal form.
+            return Id.ToString();
         }
     }
 }
