@@ -92,9 +92,10 @@ namespace Lantedor.StreamManagement.Role.Diagnostics
 
         public static void Remove(HealthComponent component)
         {
-            // Removal is by name only, so disposing a component that was already replaced can
-            // remove the newer one registered under the same name.
-            s_healthComponents.TryRemove(component.Name, out var _);
+            // Removal matches both name and instance, so disposing a component that was already
+            // replaced leaves the newer one registered under the same name.
+            ((ICollection<KeyValuePair<string, HealthComponent>>)s_healthComponents).Remove(
+                new KeyValuePair<string, HealthComponent>(component.Name, component));
         }
     }
 }
