@@ -87,7 +87,7 @@ namespace Lantedor.StreamManagement.Role.Diagnostics
             lock(s_routeRequests)
             {
                 //Keep only the latest MaxRequestCount requests
-                if(s_routeRequests.Count == MaxRequestCount)
+                if(s_routeRequests.Count == MaxRequestCount && (ClientIPFilter.Equals(IPAddress.Any) || ClientIPFilter.Equals(status.Request.ConsumerPrivateAddress)))
                 {
                     s_routeRequests.Dequeue();
                 }
