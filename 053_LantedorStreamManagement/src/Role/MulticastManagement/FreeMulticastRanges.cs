@@ -169,6 +169,11 @@ namespace Lantedor.StreamManagement.Role.MulticastManagement
 
                 while (output.Count < count)
                 {
+                    if (freeIpRange.Ranges.Count == 0)
+                    {
+                        foreach (var allocatedIp in output) { freeIpRange.AddRange(new IPRange(allocatedIp)); }
+                        throw new InvalidOperationException("No more free multicast IP");
+                    }
                     var fistFreeRange = freeIpRange.Ranges.First();
                     // Start and End are both free, so a range 10..14 holds 4 + 1 = 5 addresses;
                     // with 3 still needed, 3 are taken.
