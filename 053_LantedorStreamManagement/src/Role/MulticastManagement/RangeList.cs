@@ -82,12 +82,12 @@ namespace Lantedor.StreamManagement.Role.MulticastManagement
             int nbOfraneToRemove = endRangesToRemove - startRangesToRemove;
 
             //Eleminates all overlaping ranges
-            if (nbOfraneToRemove > 0 && startRangeIndex >= 0)
+            if (nbOfraneToRemove > 0)
             {
                 //Copy last range and then remove it
                 var end = Ranges[endRangesToRemove].End;
                 Ranges.RemoveRange(startRangesToRemove + 1, nbOfraneToRemove);
-                Ranges[startRangeIndex].End = end;
+                Ranges[startRangesToRemove].End = end;
             }
         }
 
@@ -181,7 +181,7 @@ namespace Lantedor.StreamManagement.Role.MulticastManagement
             }
 
             // A start or end below every range is ignored, so the call does nothing.
-            if (startRangeIndex < 0 || endRangeIndex < 0)
+            if (startRangeIndex < 0 || endRangeIndex < 0 || Ranges.Count == 0)
             {
                 return;
             }
