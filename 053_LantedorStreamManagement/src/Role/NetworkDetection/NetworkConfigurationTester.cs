@@ -194,7 +194,7 @@ namespace Lantedor.StreamManagement.Role.NetworkDetection
                    let udpEndpointTos = lantedorServerLookupBySubnet[e.route.SubnetTo]
                        .SelectMany(
                            server =>
-                           Enumerable.Range(server.UdpPortMin, server.UdpPortMax - server.UdpPortMin).Take(maxNumberOfPort).Select(port => new IPEndPoint(getServerIp(server), port))).ToList()
+                           Enumerable.Range(server.UdpPortMin, server.UdpPortMax - server.UdpPortMin + 1).Take(maxNumberOfPort).Select(port => new IPEndPoint(getServerIp(server), port))).ToList()
                    select new NetworkRouteConfig(e.route, e.endPointFroms, e.tcpEndPointTos, udpEndpointTos);
         }
 
