@@ -107,8 +107,19 @@ namespace Lantedor.StreamManagement.Role.NetworkDetection.Services
 
                     StartListener(sourceGuidDictionnary, testTimout, client);
                 }
-                catch
+                catch (Exception e)
                 {
+                    ServiceLogger.TraceInformation(e);
+                    lock (sourceGuidDictionnary)
+                    {
+                        foreach (var config in group)
+                        {
+                            if (sourceGuidDictionnary.Remove(config.Guid))
+                            {
+                                InvokeOnResult(new NetworkTestEventArg(config, false));
+                            }
+                        }
+                    }
                     // A failure in one group sets m_stop, which also ends the receive loops
                     // already running for other groups after their next packet.
                     if (client != null)
