@@ -127,7 +127,7 @@ namespace Lantedor.StreamManagement.Role.NetworkDetection.Services
             else
             {
                 // Multicast uses an unbound client and names the group on each send instead.
-                result = new UdpClientInfo(new UdpClient(), linkConfiguration);
+                result = new UdpClientInfo(new UdpClient(multicastConfig.MulticastEndPoint.Address.AddressFamily), linkConfiguration);
                 var level = multicastConfig.MulticastEndPoint.Address.IsIPv6()
                     ? SocketOptionLevel.IPv6
                     : SocketOptionLevel.IP;
