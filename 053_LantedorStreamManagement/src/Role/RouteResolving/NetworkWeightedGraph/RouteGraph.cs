@@ -26,6 +26,11 @@ namespace Lantedor.StreamManagement.Role.RouteResolving.NetworkWeightedGraph
         private bool m_disposed;
 
         /// <summary>
+        /// The graph last handed to the cache, with the root subnet and forced transport used to build it
+        /// </summary>
+        private Tuple<WeightedGraph<Guid, RouteWeight>, Guid, NetworkTransports> m_cachedGraphBuild;
+
+        /// <summary>
         /// Lock object
         /// </summary>
         protected object m_lock = new object();
@@ -124,15 +129,20 @@ namespace Lantedor.StreamManagement.Role.RouteResolving.NetworkWeightedGraph
             using (var graphRequest = GetRouteGraphFromCache())
             {
                 graph = graphRequest.Graph;
-                // Only a missing graph is built from this context; a graph handed back by the
-                // cache is used as it is, whatever the root subnet or forced transport of this
-                // call.
-                if (graph == null)
+                var cachedGraphBuild = m_cachedGraphBuild;
+                // A missing graph, or one built for another root subnet or forced transport, is
+                // built from this context; otherwise the graph handed back by the cache is used.
+                if (graph == null || cachedGraphBuild == null || cachedGraphBuild.Item1 != graph
+                    || cachedGraphBuild.Item2 != context.RootSubnet || cachedGraphBuild.Item3 != context.ForcedTransport)
                 {
+                    // Only a missing graph is a rebuild that the cache keeps.
+                    bool cached = graph == null;
                     graph = new WeightedGraph<Guid, RouteWeight>();
                     // Only subnets reachable from the root through stored routes end up in the
                     // graph.
                     BuildGraph(dataAccess, context, context.RootSubnet, graph);
+                    if (cached)
+                        m_cachedGraphBuild = Tuple.Create(graph, context.RootSubnet, context.ForcedTransport);
                     // Set on the request inside the using block, while the request is still open.
                     graphRequest.Graph = graph;
                 }
