@@ -359,7 +359,7 @@ namespace Lantedor.StreamManagement.Role.RouteResolving.RouteResolvingLayers
         {
             StreamSubRoute inputRoute = node.Inputs[0];
 
-            StreamSourceNode rootNode = (StreamSourceNode)subRoute.Root.Node;
+            StreamSourceNode rootNode = (StreamSourceNode)inputRoute.Root.Node;
 
             return !CanSendMulticastFromSubnet( subRoute, node ) || !CanSendMulticastFromSubnet( inputRoute, rootNode );
         }
