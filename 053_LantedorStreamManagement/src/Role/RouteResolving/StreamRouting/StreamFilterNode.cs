@@ -73,11 +73,11 @@ namespace Lantedor.StreamManagement.Role.RouteResolving.StreamRouting
         /// <param name="copy">Node to copy.</param>
         public StreamFilterNode(StreamFilterNode copy): base(copy)
         {
-            // FilterInputs is copied, but ProxyServers is the same list object in both nodes, so
-            // edits through one node show in the other.
+            // FilterInputs and ProxyServers are copied into new collections, so
+            // edits through one node do not show in the other.
             FilterInputs = new Dictionary<int, string>(copy.FilterInputs);
             StreamFilter = copy.StreamFilter;
-            ProxyServers = copy.ProxyServers;
+            ProxyServers = new List<Guid>(copy.ProxyServers);
         }
 
         /// <summary>
