@@ -736,7 +736,7 @@ namespace Lantedor.StreamManagement.Role.Rtsp
 
             Logger.TraceRtspInformation(
                 response,
-                "Request {0} [{2}] - Sending getparameter response for {1}",
+                "Request {0} [{1}] - Sending getparameter response",
                 getParameterContext.Request.Header.CSeq, DateTime.UtcNow.ToString("HH:mm:ss.fffffff"));
             getParameterContext.Callback.BeginSendResponse(getParameterContext.RequestArgs, response, OnResponseSent, getParameterContext);
 
