@@ -1439,6 +1439,9 @@ namespace Lantedor.StreamManagement.Role
                     yield break;
                 }
             }
+
+            streamConsumerInterface.SendErrorResponse(RouteRequestErrorCode.Failed, "Setup requested => Unable to get redirection information", routeRequestEventArgs.Context);
+            MediaRouterStatus.AddRouteRequestStatusError(request.Status, "Unable to get redirection information");
         }
 
         /// <summary>
@@ -1833,6 +1836,7 @@ namespace Lantedor.StreamManagement.Role
                             DetailedMessage = tokenResult?.ErrorDescription
                         });
                         streamConsumerInterface.SendErrorResponse(RouteRequestErrorCode.InvalidSecurityToken, $"Token renewal requested => Unable to get token from remote system: {tokenResult?.ErrorDescription}", routeRequestEventArgs.Context);
+                        yield break;
                     }
                 }
             }
@@ -1880,6 +1884,7 @@ namespace Lantedor.StreamManagement.Role
                             DetailedMessage = response?.ErrorDescription
                         });
                         streamConsumerInterface.SendErrorResponse(RouteRequestErrorCode.InvalidSecurityToken, $"Token renewal requested => Unable to get token from remote system: {response?.ErrorDescription}", routeRequestEventArgs.Context);
+                        yield break;
                     }
                 }
             }
