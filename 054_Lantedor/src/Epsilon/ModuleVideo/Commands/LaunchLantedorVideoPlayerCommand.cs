@@ -74,10 +74,9 @@ namespace Lantedor.Epsilon.ModuleVideo.Commands
         public override void Execute(ExecuteCommandEventArgs args)
         {
             System.Diagnostics.Process lantedorVideoPlayer = new System.Diagnostics.Process();
-            // The relative file name is resolved by Process.Start through the usual Windows
-            // search, including the working directory and PATH. It is not resolved from the
-            // application folder.
-            lantedorVideoPlayer.StartInfo = new System.Diagnostics.ProcessStartInfo("LantedorVideoPlayer.exe");
+            // The file name is resolved from the application folder rather than through the
+            // usual Windows search of the working directory and PATH.
+            lantedorVideoPlayer.StartInfo = new System.Diagnostics.ProcessStartInfo(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LantedorVideoPlayer.exe"));
             // Start throws a Win32Exception if the executable cannot be found. The Process object
             // is not kept or disposed here.
             lantedorVideoPlayer.Start();
