@@ -283,6 +283,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.ImageExtractors
                         m_videoViewer.Stop();
                         UnsubscribeVideo();
                         m_videoViewer.Dispose();
+                        m_videoViewer = null;
                     }
 
                     // initialize video source
@@ -331,9 +332,14 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.ImageExtractors
             // no video : reset last known camera
             if (!success && camera != Guid.Empty)
             {
-                // When no new viewer was built for a non-empty selection, the viewer reference and
-                // the displayed source are cleared, leaving nothing to capture.
-                UnsubscribeVideo();
+                // When no new viewer was built for a non-empty selection, any remaining viewer is
+                // stopped and released, and the displayed source is cleared, leaving nothing to capture.
+                if (m_videoViewer != null)
+                {
+                    m_videoViewer.Stop();
+                    UnsubscribeVideo();
+                    m_videoViewer.Dispose();
+                }
                 m_videoViewer = null;
                 VideoSource = null;
             }
