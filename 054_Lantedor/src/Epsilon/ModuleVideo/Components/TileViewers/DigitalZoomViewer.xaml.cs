@@ -343,6 +343,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileViewers
                 // resolved falls back to the file or default branches.
                 camera = Proxy.EntityManager.GetEntity<IBOCamera>(_content.Camera);
                 VideoOptions = Workspace.Options["Video"];
+                m_digitalZoom.IsOfflineMode = false;
 
                 if (camera != null)
                 {
@@ -354,8 +355,8 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileViewers
                 else if (_content is IVideoFileContent)
                 {
                     // Video files have no camera to steer, so pan-tilt is always denied and
-                    // digital zoom is always allowed. IsOfflineMode is set to true here and is not
-                    // reset in the other branches on a later content change.
+                    // digital zoom is always allowed. IsOfflineMode is set to true here and is
+                    // reset above for any other content.
                     HasPtzOperationsPrivileges = false;
                     HasDigitalZoomPrivileges = true;
                     m_digitalZoom.IsOfflineMode = true;
