@@ -773,7 +773,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileViewers
 						m_wheelCumulativeDelta = (int)(e.Delta / UnitToMouseWheelDeltaFactor);
 
 						// Update current wheel speed.
-						SetZoomSpeed(m_wheelCumulativeDelta);
+						SetZoomSpeed(m_wheelCumulativeDelta * WheelDeltaFactor);
 
 						// Setup timer for initial interval, and interval increment.
 						m_wheelActivityTimer.Interval = WheelTimerInitialInterval;
