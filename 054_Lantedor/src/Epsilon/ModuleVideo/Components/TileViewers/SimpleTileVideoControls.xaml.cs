@@ -1509,6 +1509,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileViewers
                 // Tracks the cursor only while dragging. This is the target for both the drag
                 // timer and the final seek on drag completion.
                 m_datetimeSeek = m_timeline.CursorTime;
+                m_seekNeeded = true;
             }
         }
 
@@ -1712,11 +1713,11 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileViewers
                     {
                         if (videoContent != VideoContent)
                         {
-                            videoContent.Pause();
                             if (videoContent.State == VideoState.Play || videoContent.State == VideoState.Rewind)
                             {
                                 m_playingBeforeDragContents.Add(videoContent);
                             }
+                            videoContent.Pause();
                         }
                     });
                 }
@@ -1777,6 +1778,14 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileViewers
         {
             if (disposing)
             {
+                StopRefreshTimers();
+                UnsubscribeContent(VideoContent);
+                if (m_videoSynchronizer != null)
+                {
+                    m_videoSynchronizer.TimelineSnapToCursorChanged -= OnSynchronizerTimelineSnapToCursorChanged;
+                    m_videoSynchronizer.TimelineMovingChanged -= OnSynchronizerTimelineMovingChanged;
+                }
+
                 // Nulled so a second Dispose skips it.
                 if (m_tileControlsExpander != null)
                 {
