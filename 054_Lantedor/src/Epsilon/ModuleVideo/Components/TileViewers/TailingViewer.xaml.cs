@@ -144,6 +144,10 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileViewers
             m_tailingPanel.Dispose();
             UnsubscribeContent();
             UnsubscribeProxy();
+
+            s_prepareCountTotal -= m_preparedVideoContents.Count;
+            m_preparedVideoContents.Clear();
+            m_preparedTileContents.Clear();
         }
 
         /// <summary>
