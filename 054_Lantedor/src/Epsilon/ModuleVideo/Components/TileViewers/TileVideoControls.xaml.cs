@@ -1109,9 +1109,9 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileViewers
                     }
                     else
                     {
-                        // Nothing to snap to. The loop is turned off only when the synchronizer
-                        // reports no current videos. Either way, nothing is applied.
-                        if (m_videoSynchronizer.CurrentVideoCount == 0)
+                        // Nothing to snap to. The loop is turned off only when there is no
+                        // synchronizer or it reports no current videos. Either way, nothing is applied.
+                        if (m_videoSynchronizer == null || m_videoSynchronizer.CurrentVideoCount == 0)
                         {
                             m_timeline.IsLoopEnabled = false;
                         }
@@ -1138,7 +1138,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileViewers
                     }
                     else
                     {
-                        if (m_videoSynchronizer.CurrentVideoCount == 0)
+                        if (m_videoSynchronizer == null || m_videoSynchronizer.CurrentVideoCount == 0)
                         {
                             m_timeline.IsLoopEnabled = false;
                         }
@@ -1440,6 +1440,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileViewers
         /// </summary>
         private void OnDisplayTilesOverlayButtonsChanged()
         {
+            ApplyDisplayMode();
             EvaluateVisibility();
         }
 
