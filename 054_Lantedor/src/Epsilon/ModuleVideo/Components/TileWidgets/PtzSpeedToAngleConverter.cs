@@ -12,7 +12,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileWidgets
         public object Convert(object value, Type typeTarget, object parameter, CultureInfo culture)
         {
             // Maps speed to a dial angle: 0 gives -120, 50 gives 0 and 100 gives 120 degrees.
-            return (double)value * 2.4 - 120.0;
+            return System.Convert.ToDouble(value, culture) * 2.4 - 120.0;
         }
 
         public object ConvertBack(object value, Type typeTarget, object parameter, CultureInfo culture)
