@@ -543,7 +543,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Configurations
                     }
 
                     //Removing Auto stream connection type if other connection types are available
-                    if (SupportedConnectionTypes.Any(x => (x.Value != StreamConnectionType.Auto)))
+                    if (SupportedConnectionTypes.Any(x => (x.Value != StreamConnectionType.Auto && x.Value != StreamConnectionType.Default)))
                     {
                         ConnectionTypeItem auto = SupportedConnectionTypes.FirstOrDefault(x => x.Value == StreamConnectionType.Auto);
                         _ = SupportedConnectionTypes.Remove(auto);
@@ -587,12 +587,11 @@ namespace Lantedor.Epsilon.ModuleVideo.Configurations
                     StarveMode = (AnalogMonitorStarveMode)m_analogMonitorDevice.StarveMode;
                     DisplayCameraName = m_analogMonitorDevice.DisplayCameraName;
                     UdpPort = m_analogMonitorDevice.UdpPort;
-                    // This replaces the selection made in the loop above. It matches
-                    // ConfiguredConnection exactly, so a combined value that only includes
-                    // Encapsulate finds no entry and the selection becomes null, which
-                    // UpdateEntityConfig later dereferences through
+                    // This replaces the selection made in the loop above when an entry matches
+                    // ConfiguredConnection exactly; otherwise the loop's selection is kept, so
+                    // UpdateEntityConfig never dereferences a null
                     // SelectedStreamConnectionType.Value.
-                    SelectedStreamConnectionType = SupportedConnectionTypes.FirstOrDefault(conn => conn.Value == m_analogMonitorDevice.ConfiguredConnection);
+                    SelectedStreamConnectionType = SupportedConnectionTypes.FirstOrDefault(conn => conn.Value == m_analogMonitorDevice.ConfiguredConnection) ?? SelectedStreamConnectionType;
                     Speaker = AnalogMonitor.AudioStreamOut;
                     Microphone = AnalogMonitor.AudioStreamIn;
                 }
