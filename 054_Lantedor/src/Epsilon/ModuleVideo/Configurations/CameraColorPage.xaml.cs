@@ -108,9 +108,10 @@ namespace Lantedor.Epsilon.ModuleVideo.Configurations
             {
                 // Removing the tab raises OnScheduleRemoved; the flag stops that handler from
                 // removing a schedule the device never received.
+                bool refreshing = this.m_refreshing;
                 this.m_refreshing = true;
                 m_scheduleTabControl.RemoveSchedule(e.EntityGuid);
-                this.m_refreshing = false;
+                this.m_refreshing = refreshing;
                 EmoMessageBox.Show(TLanguage.GetString(6934), TLanguage.GetString(6935) + "\r\n" +
                                                             "- " + TLanguage.GetString(6936) + "\r\n" +
                                                             "- " + TLanguage.GetString(6937) + "\r\n" +
