@@ -788,7 +788,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Configurations
                 return false;
             }
 
-            CalibrationPresenter.SaveConfig();
+            CalibrationPresenter?.SaveConfig();
             var result = base.SaveState(beforeUnloading);
             // Reloading after the save rebuilds every presenter and control from the stored
             // entity.
@@ -942,7 +942,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Configurations
                 SpecifyRotationAndDirectionOffsets = CalibrationPresenter.IsPanTiltModified;
 
                 //Transform Camera.PtzProtocol into a SupportedProtocol. By default the protocol is the first index
-                foreach (var supportedProtocol in PtzProtocols)
+                foreach (var supportedProtocol in PtzProtocols ?? new List<SupportedProtocol>())
                 {
                     if (supportedProtocol.LegacyProtocolId == Camera.PtzProtocol)
                     {
@@ -954,7 +954,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Configurations
 
                 // A stored protocol id that matches no listed protocol falls back to the first
                 // entry, which after sorting is the lowest protocol.
-                if (!protocolFound && PtzProtocols.Count > 0)
+                if (!protocolFound && PtzProtocols?.Count > 0)
                 {
                     PtzProtocol = PtzProtocols[0];
                 }
@@ -1084,7 +1084,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Configurations
             // camera's current lens, so they can be shown but not newly chosen.
             CameraLensTypes =
                 new ObservableCollection<LensType>(GetSupportedLensTypes().Where(lensType => !lensType.OnlyAvailableWhenSpecified ||
-                              (Camera.Lens != null && Camera.Lens.Type.Id == lensType.Id)));
+                              (Camera.Lens != null && Camera.Lens.Type?.Id == lensType.Id)));
 
             CanChangeLens = true;
             if (CameraLensConfiguration != null)
@@ -1115,7 +1115,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Configurations
 
 
                 //get an instance of the appropriate lens configuration presenter
-                if (m_unitExtensionService != null)
+                if (m_unitExtensionService != null && Camera.Lens.Type != null)
                 {
                     m_cameraLensExtension = m_unitExtensionService.GetLensExtension(Camera.Lens.Type.Id);
 
