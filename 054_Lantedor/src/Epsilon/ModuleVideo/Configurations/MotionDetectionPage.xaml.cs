@@ -216,9 +216,8 @@ namespace Lantedor.Epsilon.ModuleVideo.Configurations
                 m_motionZoneConfigurationCtl.MotionDetection = m_presenter.MotionDetections[m_presenter.CurrentSchedule];
                 m_motionZoneConfigurationCtl.Capabilities = m_presenter.MotionDetectionCapabilities;
 
-                // Encryption is derived here from the stream's compression algorithm, whereas the
-                // rebuild reads the device's EncryptionEnabled flag.
-                bool encryptionEnabled = m_presenter.Stream != null && m_presenter.Stream.VideoCompressionAlgorithm == VideoCompressionAlgorithm.Protege_w;
+                // Encryption is read from the device's EncryptionEnabled flag, as in the rebuild.
+                bool encryptionEnabled = m_presenter.Device != null && m_presenter.Device.EncryptionEnabled;
 
                 m_motionDetecionConfigurationCtl.UpdateMotionDetection(
                     m_presenter.MotionDetections[m_presenter.CurrentSchedule],
