@@ -257,6 +257,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Configurations
 				// and selection goes through SelectedIndex. Without them it is set to the main
 				// archiver item.
 				ArchiverConfigurationItem = null;
+				m_archiverConfigurationItem = null;
 
 				// Main Archiver
 				m_boVideoEncoder = this.Proxy.EntityManager.GetEntity<TBOVideoEncoderDevice>(this.m_boCamera.VideoEncoderDevice);
@@ -295,7 +296,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Configurations
 				HasArchivedStream = m_boCamera.ArchivedStreams != null && m_boCamera.ArchivedStreams.Count > 0;
 				if (HasArchivedStream)
 				{
-					if (m_boVideoEncoder != null)
+					if (m_archiverConfigurationItem != null)
 					{
 						// The main archiver must be at index 0 so that the default selection below
 						// picks it. Without an encoder, the list holds only auxiliary items.
@@ -396,7 +397,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Configurations
 			{
 				// A remote change to any role owning the camera triggers one refresh, regardless
 				// of how many matching updates arrive.
-				if (m_boCamera.Owners.Roles.Contains(update.EntityGuid))
+				if (m_boCamera != null && m_boCamera.Owners.Roles.Contains(update.EntityGuid))
 				{
 					// Archiver was updated
 					if (update.IsFlagSet(ValidFlags.ConfigurationData) || update.IsFlagSet(ValidFlags.CreateUpdate))
