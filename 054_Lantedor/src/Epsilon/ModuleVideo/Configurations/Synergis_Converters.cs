@@ -169,7 +169,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Configurations
                         return TLanguage.GetString(8842);
                     }
                     // Boundaries or the field-of-view flag set, but focal length 1 or less.
-                    if (isLensType && !isFieldOfViewParameters && !areBoundaries)
+                    if (isLensType && !isFieldOfViewParameters)
                     {
                         return TLanguage.GetString(8843);
                     }
