@@ -730,7 +730,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Configurations
 
             // Whether the address is IPv4 decides whether the subnet mask or the prefix length is
             // saved at line 745.
-            IsIPv4 = LocalIp.AddressFamily.Equals(AddressFamily.InterNetwork);
+            IsIPv4 = LocalIp == null || LocalIp.AddressFamily.Equals(AddressFamily.InterNetwork);
 
             if (SubnetMask.GetAddressBytes().Length >= 3)
             {
@@ -762,7 +762,8 @@ namespace Lantedor.Epsilon.ModuleVideo.Configurations
          }
          finally
          {
-            State = ModelState.Normal;
+            if (State != ModelState.Faulted)
+               State = ModelState.Normal;
          }
       }
 
@@ -786,7 +787,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Configurations
          m_boVideoUnit.CommandPort = CommandPort;
          m_boVideoUnit.SubnetMask = IsIPv4 ? SubnetMask : IPAddress.Parse($"0.0.0.{PrefixLength}");
          m_boVideoUnit.Gateway = Gateway;
-         m_boVideoUnit.IPAddress = LocalIp.ToString();
+         m_boVideoUnit.IPAddress = LocalIp?.ToString() ?? m_boVideoUnit.IPAddress;
          m_boVideoUnit.Dhcp = UseDhcp;
          m_boVideoUnit.SecureConnection = UseSecureCommunications;
          m_boVideoUnit.SecureCommandPort = SecureCommandPort;
