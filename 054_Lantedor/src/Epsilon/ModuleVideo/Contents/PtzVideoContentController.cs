@@ -1038,7 +1038,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Contents
             // Fires for every element in the application. It acts only while a continuous command
             // is tracked, the element and controller are still alive, and focus is moving to a
             // different element.
-            if (null != s_focusedElement && null != s_controller && s_focusedElement.IsAlive && s_controller.IsAlive && Keyboard.FocusedElement != s_focusedElement.Target)
+            if (null != s_focusedElement && null != s_controller && s_focusedElement.IsAlive && s_controller.IsAlive && e.NewFocus != s_focusedElement.Target)
             {
                 // The tile has remove keyboard focus, we're sending the move stop command
                 var controller = (PtzVideoContentController)s_controller.Target;
@@ -1049,7 +1049,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Contents
                     case VideoPTZCommand.PanTilt:
                         // This call goes through EnqueuePtzCommand, which already resets the
                         // static tracking because stop commands are not continuous.
-                        controller.EnqueuePtzCommand(VideoPTZCommand.StopPanTilt, 0, 0);
+                        controller.ExecutePanTiltCommand(0, 0);
                         break;
                     case VideoPTZCommand.Zoom:
                         controller.EnqueuePtzCommand(VideoPTZCommand.StopZoom, 0, 0);
