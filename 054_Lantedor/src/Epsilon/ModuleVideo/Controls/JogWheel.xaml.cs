@@ -396,10 +396,11 @@ namespace Lantedor.Epsilon.ModuleVideo.Controls
             // Spring back animation to 0
             m_ignoreSliderChange = true;
             DoubleAnimation animation = new DoubleAnimation(0, new Duration(TimeSpan.FromMilliseconds(300)));
+            animation.FillBehavior = FillBehavior.Stop;
             Storyboard.SetTarget(animation, m_slider);
             Storyboard.SetTargetProperty(animation, new PropertyPath(Slider.ValueProperty));
-            // The storyboard keeps holding Value at 0 after completing, so later programmatic sets
-            // of m_slider.Value may have no visible effect.
+            // The storyboard releases Value after completing; EndSpringBack then sets the base
+            // value to 0.
             Storyboard storyboard = new Storyboard() { Children = { animation } };
             storyboard.Completed += EndSpringBack;
             storyboard.Begin();
@@ -407,6 +408,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Controls
 
         private void EndSpringBack(object sender, EventArgs e)
         {
+            m_slider.Value = 0;
             m_ignoreSliderChange = false;
         }
 
