@@ -348,7 +348,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Controls
         private void OnVideoViewerInitializeVideoCompleted(object sender, EventArgs e)
         {
             m_isPlayerInitialized = true;
-            if (m_isPreparePending)
+            if (m_isPreparePending && m_videoContent != null)
             {
                 PrepareCameras();
             }
@@ -500,7 +500,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Controls
                     m_isPreparePending = true;
                 }
 
-                if (!m_videoContent.SynchronizeVideo)
+                if (m_videoContent != null && !m_videoContent.SynchronizeVideo)
                 {
                     PlayVideo();
                 }
