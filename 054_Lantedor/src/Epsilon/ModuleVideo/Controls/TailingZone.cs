@@ -198,6 +198,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Controls
             zoneXml.StrokeColor = shape.Stroke.ToString();
 
             // Angle
+            zoneXml.RenderTransformOrigin = shape.RenderTransformOrigin;
             RotateTransform rotateTransform = shape.RenderTransform as RotateTransform;
             if (rotateTransform != null)
             {
