@@ -20,8 +20,8 @@ namespace Lantedor.Epsilon.ModuleVideo.Conversion
     public partial class VideoConversionSettingsCtl : UserControl, IVideoConversionSettingsCtl
     {
         /// <summary>
-        /// Because the change callback is not raised for the default value, the options' Profile
-        /// stays at its own default until SelectedProfile is assigned.
+        /// The change callback is not raised for the default value, so the constructor copies
+        /// the default Profile into the options.
         /// </summary>
         public static readonly DependencyProperty SelectedProfileProperty =
             DependencyProperty.Register("SelectedProfile", typeof(AsfProfile), typeof(VideoConversionSettingsCtl),
@@ -84,6 +84,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Conversion
         {
             SupportsAudio = !FeatureAvailabilityManager.IsSecurityCenterCompact;
             InitializeComponent();
+            OnSelectedProfileChanged();
         }
 
 
