@@ -33,8 +33,8 @@ namespace Lantedor.Epsilon.ModuleVideo.Conversion
         private List<IVideoFileConversion> m_lstConversions;
 
         /// <summary>
-        /// Assigned only when Initialize receives a conversion service, yet loading and saving
-        /// settings always call it.
+        /// Assigned only when Initialize receives a conversion service; loading and saving
+        /// settings skip it while it is null.
         /// </summary>
         private IVideoConversionSettingsCtl m_settingsCtl;
 
@@ -196,7 +196,8 @@ namespace Lantedor.Epsilon.ModuleVideo.Conversion
                 this.Destination = (string)options["VideoExportFolder"];
             }
 
-            m_settingsCtl.LoadSettings();
+            if (m_settingsCtl != null)
+                m_settingsCtl.LoadSettings();
         }
 
         private void SaveUserSetting()
@@ -208,13 +209,14 @@ namespace Lantedor.Epsilon.ModuleVideo.Conversion
                 options["VideoExportFolder"] = this.Destination;
             }
 
-            m_settingsCtl.SaveSettings();
+            if (m_settingsCtl != null)
+                m_settingsCtl.SaveSettings();
         }
         private void UpdateConversionSettings()
         {
             // Cloned once, so every waiting conversion shares this one snapshot, and later edits
             // in the settings control do not reach them.
-            IVideoConversionOptions options = (IVideoConversionOptions) m_settingsCtl.Settings.Clone();
+            IVideoConversionOptions options = m_settingsCtl != null ? (IVideoConversionOptions) m_settingsCtl.Settings.Clone() : null;
 
             foreach (var conversion in this.m_lstConversions)
             {
@@ -222,7 +224,8 @@ namespace Lantedor.Epsilon.ModuleVideo.Conversion
                 // that state keep their options and destination.
                 if (conversion.State == Lantedor.Synergis.Common.Interfaces.Services.VideoConversionState.WaitingForDestination)
                 {
-                    conversion.ConversionOptions = options;
+                    if (options != null)
+                        conversion.ConversionOptions = options;
                     conversion.Destination = this.Destination;
                 }
             }
