@@ -41,9 +41,8 @@ namespace Lantedor.Epsilon.ModuleVideo.Converters
                 // closing test below the speed tests would hide the buffering icon while seeking.
                 if (videoMode == VideoMode.Live)
                 {
-                    // In live mode this converter shows the not-connected image rather than a
-                    // playback state.
-                    imageName = SmallImage.NotConnected;
+                    // In live mode this converter shows no playback-state image.
+                    imageName = 0;
                 }
                 else if (videoState == VideoState.Closing)
                 {
