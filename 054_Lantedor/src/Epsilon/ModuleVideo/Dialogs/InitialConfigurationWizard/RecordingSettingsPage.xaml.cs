@@ -607,6 +607,14 @@ namespace Lantedor.Epsilon.ModuleVideo.Dialogs.InitialConfigurationWizard
 
                 if (xmlArchiverRole != null)
                 {
+                    if (xmlArchiverRole.Recording == null)
+                    {
+                        xmlArchiverRole.Recording = new VideoRecordingXml();
+                    }
+                    if (xmlArchiverRole.Encryption == null)
+                    {
+                        xmlArchiverRole.Encryption = new EncryptionXml();
+                    }
                     VideoRecording.ExportTo(xmlArchiverRole.Recording);
                     xmlArchiverRole.Encryption.Enabled = VideoRecording.IsEncryptionEnabled;
                     // The check passes only if at least one certificate expires after the current
