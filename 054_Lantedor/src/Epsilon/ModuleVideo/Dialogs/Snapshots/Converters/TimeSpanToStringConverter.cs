@@ -44,13 +44,13 @@ namespace Lantedor.Epsilon.ModuleVideo.Dialogs.Snapshots.Converters
 
             if (ShortenString)
             {
-                // Comparisons are strict, so exactly one day falls to the hour branch and shows as
-                // "0:00:00", and exactly one hour shows as "0:00".
-                if (timeSpan.TotalDays > 1)
+                // Comparisons are inclusive, so exactly one day shows as "1:00:00:00" and exactly
+                // one hour shows as "1:00:00".
+                if (timeSpan.TotalDays >= 1)
                 {
                     format = @"d\:hh\:mm\:ss";
                 }
-                else if (timeSpan.TotalHours > 1)
+                else if (timeSpan.TotalHours >= 1)
                 {
                     format = @"h\:mm\:ss";
                 }
