@@ -114,6 +114,11 @@ namespace Lantedor.Epsilon.ModuleVideo.Dialogs
         /// </summary>
         private VaultItem m_itemToSelect;
 
+        /// <summary>
+        /// The m_sort parameter changed handler
+        /// </summary>
+        private EventHandler m_sortParameterChangedHandler;
+
         #endregion
 
         #region Dependency properties
@@ -224,6 +229,12 @@ namespace Lantedor.Epsilon.ModuleVideo.Dialogs
                 // this window.
                 m_presenter.UpdateBreadCrumbs -= OnUpdateBreadCrumbs;
                 m_presenter.VaultItemsRefreshCompleted -= OnVaultItemsRefreshed;
+                if (m_sortParameterChangedHandler != null)
+                {
+                    var sortParameterDpd = DependencyPropertyDescriptor.FromProperty(VaultPresenter.SortParameterProperty, typeof(VaultPresenter));
+                    sortParameterDpd?.RemoveValueChanged(m_presenter, m_sortParameterChangedHandler);
+                    m_sortParameterChangedHandler = null;
+                }
                 m_presenter.Dispose();
             }
             m_nextElementQueue = null;
@@ -1171,7 +1182,8 @@ namespace Lantedor.Epsilon.ModuleVideo.Dialogs
             var sortParameterDpd = DependencyPropertyDescriptor.FromProperty(VaultPresenter.SortParameterProperty, typeof(VaultPresenter));
             if (sortParameterDpd != null)
             {
-                sortParameterDpd.AddValueChanged(m_presenter, (sender, args) => SortThumnbails());
+                m_sortParameterChangedHandler = (sender, args) => SortThumnbails();
+                sortParameterDpd.AddValueChanged(m_presenter, m_sortParameterChangedHandler);
             }
 
             DateTimeToStringConverter converter = Resources["DateTimeToStringConverter"] as DateTimeToStringConverter;
