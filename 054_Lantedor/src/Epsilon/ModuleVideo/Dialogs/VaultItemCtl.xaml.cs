@@ -106,12 +106,12 @@ namespace Lantedor.Epsilon.ModuleVideo.Dialogs
                 FrameUpdateTimer.Stop();
 
                 // Frames may have been set only from the preview cache, so an empty list or null
-                // first frame falls back to the icon.
-                if (Frames.Count > 0 && Frames[0] != null)
+                // first frame falls back to the icon; an item without frames keeps its image.
+                if (Frames != null && Frames.Count > 0 && Frames[0] != null)
                 {
                     Image = Frames[0];
                 }
-                else
+                else if (Frames != null)
                 {
                     Image = ImageProvider.GetImage(Images.LargeImage.Video);
                 }
@@ -144,6 +144,9 @@ namespace Lantedor.Epsilon.ModuleVideo.Dialogs
 
             if (DataContext is VaultItem item)
             {
+                Frames = null;
+                m_frameIndex = 0;
+
                 if (item.ItemType == VaultItem.VaultItemType.Snapshot)
                 {
                     VaultImageManager.GetImage(this, item);
@@ -174,11 +177,14 @@ namespace Lantedor.Epsilon.ModuleVideo.Dialogs
         }
 
         /// <summary>
-        /// Wraps around the frame list, e.g. with 3 frames the index goes 1, 2, 0, 1. An empty list
-        /// makes the modulo divide by zero.
+        /// Wraps around the frame list, e.g. with 3 frames the index goes 1, 2, 0, 1. A null or
+        /// empty list leaves the current image as it is.
         /// </summary>
         private void LoadNextFrame()
         {
+            if (Frames == null || Frames.Count == 0)
+                return;
+
             m_frameIndex++;
             m_frameIndex %= Frames.Count;
             Image = Frames[m_frameIndex];
