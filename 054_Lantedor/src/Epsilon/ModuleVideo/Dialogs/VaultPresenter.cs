@@ -894,7 +894,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Dialogs
                 // During an export a deletion is queued without starting the timer. It is applied
                 // by the next ProcessDirectoryElementsUpdates, for example the one run on export
                 // completion.
-                if (!m_videoExportService.IsExportInProgress)
+                if (m_videoExportService == null || !m_videoExportService.IsExportInProgress)
                 {
                     StartFilesUpdateTimer();
                 }
@@ -1147,18 +1147,26 @@ namespace Lantedor.Epsilon.ModuleVideo.Dialogs
             }
 
             DirectoryInfo[] destDirs = destDir.GetDirectories();
-            foreach (var destChildDirectory in destDirs)
+            foreach (var sourceChildDirectory in sourceDirDirs)
             {
-                DirectoryInfo sourceChildDirectory = null;
-                sourceChildDirectory = sourceDirDirs.ToList().Find(di => di.Name == destChildDirectory.Name);
-                if (sourceChildDirectory != null
+                DirectoryInfo destChildDirectory = null;
+                destChildDirectory = destDirs.ToList().Find(di => di.Name == sourceChildDirectory.Name);
+                if (destChildDirectory != null
                     && AskForDirectoryReplacementConfirmation(destChildDirectory))
                 {
                     CombineDirectories(destChildDirectory, sourceChildDirectory, keepOriginalDirItems);
                 }
-                else if (sourceChildDirectory == null)
+                else if (destChildDirectory == null)
                 {
-                    CopyDirectory(destDir, sourceDir);
+                    var newDestDir = new DirectoryInfo(Path.Combine(destDir.FullName, sourceChildDirectory.Name));
+                    if (keepOriginalDirItems)
+                    {
+                        CopyDirectory(newDestDir, sourceChildDirectory);
+                    }
+                    else
+                    {
+                        sourceChildDirectory.MoveTo(newDestDir.FullName);
+                    }
                 }
             }
 
@@ -2038,7 +2046,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Dialogs
         {
             m_dictItemsToUpdate.Clear();
             // Called from dependency property, might be null
-            m_currentSearchFilter = text;
+            m_currentSearchFilter = text?.ToLower();
             if (string.IsNullOrEmpty(m_currentSearchFilter))
             {
                 m_searchStartDelayTimer.Stop();
@@ -2807,7 +2815,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Dialogs
                 if (!m_killThread)
                 {
                     // We run in the main thread (Task.Factory) so no need to run this task async.
-                    TaskEx.FireAndForget(PopulateVaultItems(m_currentSearchFilter, m_currentFolder, recursive));
+                    TaskEx.FireAndForget(PopulateVaultItems(m_currentSearchFilter, m_currentFolder, !string.IsNullOrEmpty(m_currentSearchFilter)));
                 }
             }
             else if (!m_threadRunning)
@@ -2904,6 +2912,10 @@ namespace Lantedor.Epsilon.ModuleVideo.Dialogs
 
                                             foreach (VaultItem vaultItem in m_dictItemsToUpdate[itemData.Name])
                                             {
+                                                if (vaultItem.FilePath != itemData.FilePath)
+                                                {
+                                                    continue;
+                                                }
                                                 vaultItem.Size = itemData.Size;
                                                 vaultItem.DateModified = itemData.DateModified;
                                             }
@@ -3463,7 +3475,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Dialogs
                 }
 
                 // With an empty filter every name matches, so the renamed item is always listed.
-                if (addItem.Name.ToLower().Contains(m_currentSearchFilter))
+                if (string.IsNullOrEmpty(m_currentSearchFilter) || addItem.Name.ToLower().Contains(m_currentSearchFilter))
                 {
                     VaultItems.Add(addItem);
                 }
