@@ -226,11 +226,11 @@ namespace Lantedor.Epsilon.ModuleVideo.Encryption
         private VideoEncryptionItem m_currentEncryptionItem;
         private bool m_isEncryption;
         /// <summary>
-        /// Set when the item at position 0 starts. The elapsed time is measured from here.
+        /// Set when the first item of the batch starts. The elapsed time is measured from here.
         /// </summary>
         private DateTime m_startTime;
         /// <summary>
-        /// Created only when the item at position 0 starts.
+        /// Created only when the first item of the batch starts.
         /// </summary>
         private DispatcherTimer m_timerUpdate;
         private IVideoService m_videoService;
@@ -427,7 +427,8 @@ namespace Lantedor.Epsilon.ModuleVideo.Encryption
 
             foreach (VideoEncryptionItem encryptionItem in m_lvItems.SelectedItems)
             {
-                itemsToDelete.Add(m_videoEncryptionItems.IndexOf(encryptionItem));
+                if (CanCancel(encryptionItem))
+                    itemsToDelete.Add(m_videoEncryptionItems.IndexOf(encryptionItem));
             }
 
             CancelItems(itemsToDelete);
@@ -692,9 +693,9 @@ namespace Lantedor.Epsilon.ModuleVideo.Encryption
             if (null == m_currentEncryptionItem)
                 return; // No item to encrypt
 
-            // The batch is taken to begin when position 0 starts. This is the only place that sets
+            // The batch is taken to begin at the first Started event. This is the only place that sets
             // IsInProgress and creates the timer.
-            if (m_videoEncryptionItems.IndexOf(m_currentEncryptionItem) == 0)
+            if (!IsInProgress)
             {
                 // First item is encrypting
                 IsInProgress = true;
