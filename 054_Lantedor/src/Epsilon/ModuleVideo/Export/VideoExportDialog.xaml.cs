@@ -404,7 +404,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Export
             if (this.Dispatcher.CheckAccess())
                 ExportProcessCompleted(sender, e);
             else
-                this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new DirectoryCopyStatisticsReceivedEventHandler(this.ExportProcessCompleted), sender, e);
+                this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new EventHandler(this.ExportProcessCompleted), sender, e);
         }
 
         /// <summary>
