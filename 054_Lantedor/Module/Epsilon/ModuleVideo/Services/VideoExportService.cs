@@ -138,6 +138,13 @@ namespace Lantedor.Epsilon.ModuleVideo.Services
 
         public event EventHandler ExportProcessCompleted;
 
+        // No portable player is copied here, so these are never raised.
+        public event DirectoryCopyStartedEventHandler PortableAPCopyStarted;
+
+        public event DirectoryCopyCompletedEventHandler PortableAPCopyCompleted;
+
+        public event DirectoryCopyStatisticsReceivedEventHandler PortableAPCopyStatisticsReceived;
+
         public static string GetVideoExportStateString(VideoExportState state)
         {
             return state.ToString();

@@ -195,6 +195,9 @@ namespace Lantedor.Epsilon.ModuleVideo.Export
             // alive as long as the service is, until Dispose removes them.
             VideoExportService.ExportStarted += OnExportStarted;
             VideoExportService.ExportProcessCompleted += OnExportProcessCompleted;
+            VideoExportService.PortableAPCopyStarted += OnPortableAPCopyStarted;
+            VideoExportService.PortableAPCopyCompleted += OnPortableAPCopyCompleted;
+            VideoExportService.PortableAPCopyStatisticsReceived += OnPortableAPCopyStatisticsReceived;
         }
 
         /// <summary>
@@ -204,6 +207,9 @@ namespace Lantedor.Epsilon.ModuleVideo.Export
         {
             VideoExportService.ExportStarted -= OnExportStarted;
             VideoExportService.ExportProcessCompleted -= OnExportProcessCompleted;
+            VideoExportService.PortableAPCopyStarted -= OnPortableAPCopyStarted;
+            VideoExportService.PortableAPCopyCompleted -= OnPortableAPCopyCompleted;
+            VideoExportService.PortableAPCopyStatisticsReceived -= OnPortableAPCopyStatisticsReceived;
         }
 
         // ----------------------------------------------------------------------

@@ -28,6 +28,13 @@ namespace Lantedor.VideoSurveillance.Interfaces.Services
         /// <summary>The exports asked together all ended.</summary>
         event EventHandler ExportProcessCompleted;
 
+        /// <summary>The copy of the portable player beside the exported files.</summary>
+        event DirectoryCopyStartedEventHandler PortableAPCopyStarted;
+
+        event DirectoryCopyCompletedEventHandler PortableAPCopyCompleted;
+
+        event DirectoryCopyStatisticsReceivedEventHandler PortableAPCopyStatisticsReceived;
+
         /// <summary>Cancels the exports of those indexes in Sequences, deleting what they wrote when asked.</summary>
         void CancelExports(IList<int> exports, bool deleteFiles);
 
