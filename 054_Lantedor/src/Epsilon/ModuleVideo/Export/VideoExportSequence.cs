@@ -39,8 +39,8 @@ namespace Lantedor.Epsilon.ModuleVideo.Export
         public static readonly DependencyProperty FilePathProperty = DependencyProperty.Register("FilePath", typeof(string), typeof(VideoExportSequence), new PropertyMetadata(string.Empty, OnFilePathPropertyChanged));
         public static readonly DependencyProperty ProgressProperty = DependencyProperty.Register("Progress", typeof(double), typeof(VideoExportSequence));
         /// <summary>
-        /// This default collection is a single instance shared by every sequence that never assigns
-        /// Results; adding to it on one job shows on all of them.
+        /// This default collection is a single shared instance, so every constructor assigns each
+        /// sequence its own Results.
         /// </summary>
         public static readonly DependencyProperty ResultsProperty = DependencyProperty.Register("Results", typeof(ObservableCollection<ResultItem>), typeof(VideoExportSequence), new PropertyMetadata(new ObservableCollection<ResultItem>()));
         
@@ -280,7 +280,8 @@ namespace Lantedor.Epsilon.ModuleVideo.Export
 
         public VideoExportSequence(IWorkspace workspace, Guid cameraGuid, Guid archiveSourceGuid, DateTime dtBeginTime, DateTime dtEndTime)
         {
-            // With no workspace, no proxy or no camera, nothing is set: Id stays empty, the
+            Results = new ObservableCollection<ResultItem>();
+            // With no workspace, no proxy or no camera, nothing else is set: Id stays empty, the
             // archive source map stays null, and the times keep their registered defaults.
             if (workspace != null && workspace.Proxy != null)
             {
@@ -343,6 +344,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Export
             Id = Guid.NewGuid();
             CameraName = string.Empty;
             CameraGuid = Guid.NewGuid();
+            Results = new ObservableCollection<ResultItem>();
             CameraTimeZone = TimeZoneInfo.Local;
             ExportFileName = packageName;
             SubSequences = subSequences;
@@ -370,6 +372,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Export
                     videoFile.EntityId :
                     CameraHelper.TransformEncoderGuid(videoFile.EntityId, CameraHelper.VideoEncoderGuidTypes.VideoNetworkSource);
 
+            Results = new ObservableCollection<ResultItem>();
             FilePath = videoFile.FilePath;
             CameraName = videoFile.CameraName;
             CameraTimeZone = videoFile.TimeZone;
