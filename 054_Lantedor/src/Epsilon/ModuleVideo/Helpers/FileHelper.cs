@@ -148,6 +148,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Helpers
                 // Only the file name of destFilePath is used; its directory is replaced by the
                 // destination directory.
                 newDestPath = Path.Combine(destinationDirectory.FullName, destFile.Name);
+                destFile = new FileInfo(newDestPath);
             }
 
             try
@@ -160,6 +161,8 @@ namespace Lantedor.Epsilon.ModuleVideo.Helpers
                         fileToMove.CopyTo(newDestPath);
                     else
                         fileToMove.MoveTo(newDestPath);
+
+                    resultFilePath = newDestPath;
                 }
                 else if (fileToMove.Exists && destFile.Exists)
                 {
