@@ -60,6 +60,8 @@ namespace Lantedor.Epsilon.ModuleVideo.Helpers
                         return PlaybackControlStatesHelper.Playing;
                     else if (videoContent.PlaybackSpeed.IsSlowMotionMaxSpeed())
                         return PlaybackControlStatesHelper.SlowMotionMaxSpeed;
+                    else if (videoContent.PlaybackSpeed.IsForwardSlowMotion())
+                        return PlaybackControlStatesHelper.PlayingInSlowMotion;
                     else if (videoContent.PlaybackSpeed.IsFastForward())
                         return PlaybackControlStatesHelper.FastForwarding;
                     // A forward speed matching none of the tests is shown as normal play.
