@@ -304,7 +304,10 @@ namespace Lantedor.Epsilon.ModuleVideo.Options
             m_snapshotFileFormatSelector.GetBindingExpression( Selector.SelectedItemProperty).UpdateSource();
 
             var selectedFormat = SelectedVideoFormat;
-            PropertiesContainer["DefaultVideoExportFormat"] = selectedFormat.Name;
+            if (selectedFormat != null)
+            {
+                PropertiesContainer["DefaultVideoExportFormat"] = selectedFormat.Name;
+            }
             foreach (var format in VideoExportFormats)
             {
                 // Settings are saved for every listed format, not only the selected one.
