@@ -181,12 +181,14 @@ namespace Lantedor.Epsilon.ModuleVideo.Options.VideoExportFormats.G64
             if (m_g64xOptions)
             {
                 VideoExportOptions.EncryptFiles = (bool)PropertiesContainer["G64XEncryptFiles"];
+                VideoExportOptions.DeleteIntermediaryFiles = (bool)PropertiesContainer["G64XDeleteIntermediaryFiles"];
                 string encryptionKey = (string)PropertiesContainer["G64XEncryptionKey"];
                 LoadEncryptionKey(encryptionKey);
             }
             else
             {
                 VideoExportOptions.EncryptFiles = (bool)PropertiesContainer["G64EncryptFiles"];
+                VideoExportOptions.DeleteIntermediaryFiles = (bool)PropertiesContainer["G64DeleteIntermediaryFiles"];
                 string encryptionKey = (string)PropertiesContainer["G64EncryptionKey"];
                 LoadEncryptionKey(encryptionKey);
             }
