@@ -158,6 +158,14 @@ namespace Lantedor.Epsilon.ModuleVideo.PTZ.PtzCalibration
         public override void DoPageShowActions()
         {
             m_isCancelRequested = false;
+            m_minimumTiltBound = null;
+            m_maximumTiltBound = null;
+            m_minimumPanBound = null;
+            m_maximumPanBound = null;
+            m_invertTiltAxis = false;
+            m_invertPanAxis = false;
+            m_wrapPan = false;
+            m_tiltFlipMode = FlipMode.None;
             IsCalculationCompleted = false;
             // The calibration runs through Callflow off the UI thread, so every presenter access
             // in it goes through Dispatcher.Invoke and the waits below block only this flow.
@@ -880,7 +888,7 @@ namespace Lantedor.Epsilon.ModuleVideo.PTZ.PtzCalibration
                 var targetSpeed = Math.Sqrt(Math.Pow(m_ptzSpeed.X, 2) + Math.Pow(m_ptzSpeed.Y, 2) + Math.Pow(m_ptzSpeed.Z, 2));
 
                 //Clamps speed to suboptimal levels only
-                if (Math.Abs(speed) < 15 && targetSpeed > 0)
+                if (Math.Abs(speed) < 15 && speed > 0 && targetSpeed > 0)
                 {
                     var newSpeed = new Media3D.Point3D((int)(m_ptzSpeed.X / speed * 15), (int)(m_ptzSpeed.Y / speed * 15), (int)(m_ptzSpeed.Z / speed * 15));
                     newSpeed = new Media3D.Point3D(newSpeed.X < 0 ? Math.Max(newSpeed.X, -100) : Math.Min(newSpeed.X, 100), newSpeed.Y < 0 ? Math.Max(newSpeed.Y, -100) : Math.Min(newSpeed.Y, 100), newSpeed.Z < 0 ? Math.Max(newSpeed.Z, -100) : Math.Min(newSpeed.Z, 100));
