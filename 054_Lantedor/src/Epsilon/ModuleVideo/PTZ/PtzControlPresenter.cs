@@ -691,9 +691,17 @@ namespace Lantedor.Epsilon.ModuleVideo.PTZ
                     // A missing "CameraGuid" yields Guid.Empty. Initialize must have run first;
                     // otherwise Proxy is null and the failure is caught and shown below.
                     Guid cameraGuid = currentData.GetValueOrDefault<Guid>("CameraGuid");
+                    Guid previousCameraGuid = m_boCamera != null ? m_boCamera.EntityGuid : Guid.Empty;
                     m_boCamera = Proxy.EntityManager.GetEntity<IBOCamera>(cameraGuid);
                     UpdatePtzCapabilities();
-                    UpdateCoordinateManager();
+                    if ((m_boCamera != null ? m_boCamera.EntityGuid : Guid.Empty) != previousCameraGuid)
+                    {
+                        ResetCoordinatesManager();
+                    }
+                    else
+                    {
+                        UpdateCoordinateManager();
+                    }
                 }
                 else
                 {
