@@ -81,9 +81,11 @@ namespace Lantedor.Epsilon.ModuleVideo.Providers
         /// <param name="end">End time</param>
         public void SetCurrentFile(IVideoFile videoFile, string playbackSourceUri, DateTime start, DateTime end)
         {
-            // The file is replaced but m_fileRead is not reset here, so events already read from a
-            // previous file are reused until Reset, RefreshEvents or a LaunchQuery with a
-            // different file.
+            // A different file clears m_fileRead, so events already read from a previous file
+            // are not reused.
+            if (File != videoFile)
+                m_fileRead = false;
+
             File = videoFile;
             Collection = Guid.Empty;
 
