@@ -536,10 +536,22 @@ namespace Lantedor.Epsilon.ModuleVideo.Services
                     }
                 }
 
-                // Completes this action's own result with a null image on every path, including
-                // logged off, timeout and an empty reply. For a batched action this is what
-                // releases its waiter and invokes its callback.
-                ProcessResult(this, null);
+                // Requests still pending at this point are completed with a null image.
+                foreach (RetrieveThumbnailAction pending in actions)
+                {
+                    if (!pending.AsyncResult.IsCompleted)
+                    {
+                        ProcessResult(pending, null);
+                    }
+                }
+
+                // Completes this action's own result with a null image, unless it is already
+                // completed, on every path, including logged off, timeout and an empty reply. For
+                // a batched action this is what releases its waiter and invokes its callback.
+                if (!AsyncResult.IsCompleted)
+                {
+                    ProcessResult(this, null);
+                }
             }
 
             private static void ProcessResult(RetrieveThumbnailActionBase action, ImageSource image)
@@ -1191,52 +1203,58 @@ namespace Lantedor.Epsilon.ModuleVideo.Services
         /// </summary>
         private void Add(Guid source, DateTime timestamp, ThumbnailItem item)
         {
-            SortedList<long, ThumbnailItem> list;
-            if (!m_thumbs.TryGetValue(source, out list))
+            lock (m_thumbs)
             {
-                list = new SortedList<long, ThumbnailItem>();
-                m_thumbs.Add(source, list);
-            }
+                SortedList<long, ThumbnailItem> list;
+                if (!m_thumbs.TryGetValue(source, out list))
+                {
+                    list = new SortedList<long, ThumbnailItem>();
+                    m_thumbs.Add(source, list);
+                }
 
-            long ticks = timestamp.Ticks;
-            if (!list.ContainsKey(ticks))
-            {
-                list.Add(ticks, item);
-            }
-            else
-            {
-                list[ticks] = item;
+                long ticks = timestamp.Ticks;
+                if (!list.ContainsKey(ticks))
+                {
+                    list.Add(ticks, item);
+                }
+                else
+                {
+                    list[ticks] = item;
+                }
             }
         }
 
         private void Remove(Guid source, DateTime timestamp, bool removeFromCache)
         {
-            SortedList<long, ThumbnailItem> list;
-            if (m_thumbs.TryGetValue(source, out list))
+            lock (m_thumbs)
             {
-                long ticks = timestamp.Ticks;
-                ThumbnailItem item;
-                if (list.TryGetValue(ticks, out item))
+                SortedList<long, ThumbnailItem> list;
+                if (m_thumbs.TryGetValue(source, out list))
                 {
-                    list.Remove(ticks);
-
-                    if (removeFromCache)
+                    long ticks = timestamp.Ticks;
+                    ThumbnailItem item;
+                    if (list.TryGetValue(ticks, out item))
                     {
-                        try
-                        {
-                            File.Delete(item.Filename);
-                        }
-                        catch (Exception ex)
-                        {
-                            LogError(string.Format("Unable to delete thumbnail from cache ({0})", item.Filename), ex);
-                        }
-                    }
+                        list.Remove(ticks);
 
-                    // Empty source lists are dropped, so a UseLatest lookup for that source falls
-                    // back to the disk file and DisplayCache counts only sources that hold items.
-                    if (list.Count == 0)
-                    {
-                        m_thumbs.Remove(source);
+                        if (removeFromCache)
+                        {
+                            try
+                            {
+                                File.Delete(item.Filename);
+                            }
+                            catch (Exception ex)
+                            {
+                                LogError(string.Format("Unable to delete thumbnail from cache ({0})", item.Filename), ex);
+                            }
+                        }
+
+                        // Empty source lists are dropped, so a UseLatest lookup for that source falls
+                        // back to the disk file and DisplayCache counts only sources that hold items.
+                        if (list.Count == 0)
+                        {
+                            m_thumbs.Remove(source);
+                        }
                     }
                 }
             }
@@ -1247,25 +1265,28 @@ namespace Lantedor.Epsilon.ModuleVideo.Services
             LogInfo(string.Format("Clearing cache (on disk: {0})", removeFromCache));
             // With removeFromCache false only memory is emptied, and the files stay for the next
             // logon scan.
-            if (removeFromCache)
+            lock (m_thumbs)
             {
-                foreach (var kvp in m_thumbs)
+                if (removeFromCache)
                 {
-                    foreach (var kvp2 in kvp.Value)
+                    foreach (var kvp in m_thumbs)
                     {
-                        try
+                        foreach (var kvp2 in kvp.Value)
                         {
-                            File.Delete(kvp2.Value.Filename);
-                        }
-                        catch (Exception ex)
-                        {
-                            LogError(string.Format("Unable to delete thumbnail from cache ({0})", kvp2.Value.Filename), ex);
+                            try
+                            {
+                                File.Delete(kvp2.Value.Filename);
+                            }
+                            catch (Exception ex)
+                            {
+                                LogError(string.Format("Unable to delete thumbnail from cache ({0})", kvp2.Value.Filename), ex);
+                            }
                         }
                     }
                 }
-            }
 
-            m_thumbs.Clear();
+                m_thumbs.Clear();
+            }
         }
         #endregion
 
@@ -1331,6 +1352,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Services
                         image.BeginInit();
                         image.StreamSource = stream;
                         image.EndInit();
+                        image.Freeze();
                     }
                     catch (Exception ex)
                     {
@@ -1421,24 +1443,30 @@ namespace Lantedor.Epsilon.ModuleVideo.Services
             DateTime timestamp = key.Timestamp;
 
             SortedList<long, ThumbnailItem> list;
-            if (m_thumbs.TryGetValue(guid, out list))
+            bool hasList;
+            lock (m_thumbs)
             {
-                if (key.UseLatest)
+                hasList = m_thumbs.TryGetValue(guid, out list);
+                if (hasList)
                 {
-                    if (list.Count > 0)
+                    if (key.UseLatest)
                     {
-                        item = list.OrderByDescending(x => x.Key).FirstOrDefault().Value;
+                        if (list.Count > 0)
+                        {
+                            item = list.OrderByDescending(x => x.Key).FirstOrDefault().Value;
+                        }
+                    }
+                    else
+                    {
+                        long key2 = timestamp.Ticks;
+                        list.TryGetValue(key2, out item);
                     }
                 }
-                else
-                {
-                    long key2 = timestamp.Ticks;
-                    list.TryGetValue(key2, out item);
-                }
             }
-            else if (key.UseLatest)
+
+            if (!hasList && key.UseLatest)
             {
-                string filePath = GetFilename(key);
+                string filePath = Path.Combine(CacheFolder, GetFilename(key));
                 BitmapImage image = CreateImage(filePath);
                 if (image != null)
                 {
