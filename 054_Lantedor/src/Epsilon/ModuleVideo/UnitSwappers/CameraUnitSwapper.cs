@@ -98,7 +98,9 @@ namespace Lantedor.Epsilon.ModuleVideo.UnitSwappers
             }
             // Blocks the calling thread, polling every 250 ms, until a progress message sets
             // m_isCompleted. If no archiver role owns the source camera, no transfer is sent and
-            // this loop never ends.
+            // the swap completes at once without success.
+            if (!m_actionContexts.Any())
+                m_isCompleted = true;
             while (!m_isCompleted)
             {
                 Thread.Sleep(250);
