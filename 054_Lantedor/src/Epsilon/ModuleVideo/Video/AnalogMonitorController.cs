@@ -615,7 +615,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Video
             else if (command.Id == Epsilon.Common.Interfaces.Commands.WorkspaceCommands.ToggleStartStopCycling
                 || command.Id == Epsilon.Common.Interfaces.Commands.WorkspaceCommands.StopCycling)
             {
-                if (IsSequenceRunning)
+                if (IsSequenceRunning || command.Id == Epsilon.Common.Interfaces.Commands.WorkspaceCommands.StopCycling)
                 {
                     SequencePause();
                 }
@@ -1237,9 +1237,9 @@ namespace Lantedor.Epsilon.ModuleVideo.Video
                 }
                 else
                 {
-                    // A directly connected camera leaves CurrentCamera empty; CurrentCamera only
-                    // tracks the camera shown inside a sequence or an alarm.
-                    CurrentCamera = Guid.Empty;
+                    // A directly connected camera is itself the current camera; with no camera
+                    // connected, CurrentCamera is empty.
+                    CurrentCamera = boCameraToDisplay != null ? boCameraToDisplay.EntityGuid : Guid.Empty;
                 }
 
                 ConnectedAlarmInstance = boAnalogMonitor.ConnectedAlarmInstance;
