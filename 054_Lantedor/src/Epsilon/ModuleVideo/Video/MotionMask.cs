@@ -261,9 +261,9 @@ namespace Lantedor.Epsilon.ModuleVideo.Video
         /// <returns>The converted array of UInt16.</returns>
         private static UInt16[] ToUInt16(bool[] boolArray)
         {
-            // Integer division drops trailing flags when the count is not a multiple of 8; for
-            // example 20 flags give 2 words and 4 are lost.
-            UInt16[] result = new UInt16[boolArray.Length / BitsPerBytes];
+            // The word count rounds up so trailing flags are kept in a final partial word; for
+            // example 20 flags give 3 words, the last holding 4 flags.
+            UInt16[] result = new UInt16[(boolArray.Length + BitsPerBytes - 1) / BitsPerBytes];
             for (int i = 0; i < result.Length; i++)
             {
                 const int mostSignificantBitMask = 0x80;
@@ -273,7 +273,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Video
                 // The clear mask moves with the current bit, so a false value clears exactly that
                 // bit; the result fits in 8 bits, so the conversion never overflows.
                 int maskExclud = withoutMostSignificantBitMask;     // Start by removing the most significative bit
-                for (int j = i * BitsPerBytes, maxBitIdx = j + BitsPerBytes; j < maxBitIdx; j++)
+                for (int j = i * BitsPerBytes, maxBitIdx = Math.Min(j + BitsPerBytes, boolArray.Length); j < maxBitIdx; j++)
                 {
                     if (boolArray[j])
                     {
