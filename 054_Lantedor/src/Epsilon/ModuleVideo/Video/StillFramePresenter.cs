@@ -658,6 +658,10 @@ namespace Lantedor.Epsilon.ModuleVideo.Video
                 Animate(true);
                 SetCurrentFrameForRender();
             }
+            else if (m_content == null)
+            {
+                Animate(false);
+            }
         }
 
         private void SetConverter()
