@@ -462,6 +462,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Video
                 // of detecting.
                 if (this.IsLearningMode == false && this.IsMotionDetectionEnabled == true)
                 {
+                    IList<IMotionDetectionZone> motionOnZones = this.m_motionOnZones == null ? null : new List<IMotionDetectionZone>(this.m_motionOnZones);
                     Action action = (Action)(() =>
                     {
                         if (this.MotionDetected != null)
@@ -474,7 +475,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Video
                                     // motionBlocks and zoneMotionBlockCount are new objects on
                                     // each call, so the queued action can pass them to listeners
                                     // without a later map overwriting them.
-                                    this.MotionDetected(this, new MotionDetectedEventArgs(motionBlocks, zoneMotionBlockCount, this.m_motionOnZones, motionCount));
+                                    this.MotionDetected(this, new MotionDetectedEventArgs(motionBlocks, zoneMotionBlockCount, motionOnZones, motionCount));
                                 }
                             }
                             catch (NullReferenceException)
@@ -1052,6 +1053,10 @@ namespace Lantedor.Epsilon.ModuleVideo.Video
         /// <param name="zoneBlockCount">The zone block count.</param>
         private void GetMotionOnMap(System.Collections.BitArray motionMap, ref System.Collections.BitArray motionOnMap, ref IDictionary<IMotionDetectionZone, int> zoneBlockCount)
         {
+            if (this.m_motionDetectionZones == null)
+            {
+                return;
+            }
             // The keys are copied because the loop writes dictionary values, and writing through
             // the indexer would invalidate a live enumerator over the dictionary.
             foreach (IMotionDetectionZone zone in new List<IMotionDetectionZone>(this.m_motionDetectionZones.Keys))
@@ -1110,6 +1115,10 @@ namespace Lantedor.Epsilon.ModuleVideo.Video
                                 //Raise motion On/Off
                                 this.m_motionOnZones.Add(zone);
                             }
+                        }
+                        else
+                        {
+                            this.m_motionDetectionZones[zone] = 0;
                         }
                     }
                     // Each zone is a unique dictionary key, so Add cannot meet a duplicate here.
