@@ -262,9 +262,12 @@ namespace Lantedor.Epsilon.ModuleVideo.Video
         /// </summary>
         public void Dispose()
         {
-            // In master mode Core is the shared MasterCore, so disposing any one instance disposes
-            // the core that all other instances still hold.
-            this.Core.Dispose();
+            // In master mode Core is the shared MasterCore that all other instances still hold,
+            // so only a core owned by this instance is disposed here.
+            if (!UseMasterSynchronizer)
+            {
+                this.Core.Dispose();
+            }
         }
         #endregion
 
