@@ -189,9 +189,16 @@ namespace Lantedor.Synergis.Tiles.Contents
         {
             base.UpdateParentGroup(group);
             ParentContent = group;
-            // This reads m_videoContent's speed and pause state, so a video content must already
-            // be loaded at this point.
-            LoadSequence(0);
+            // With a video content loaded, its speed and pause state are kept; otherwise the
+            // defaults are used.
+            if (m_videoContent == null)
+            {
+                LoadSequence(0, DateTime.MinValue, 1, false, false, false);
+            }
+            else
+            {
+                LoadSequence(0);
+            }
         }
 
         /// What to do when the content sequence changes
@@ -556,7 +563,7 @@ namespace Lantedor.Synergis.Tiles.Contents
             // Attached the recording without the missing camera.
             AttachedData = new List<IncidentDataEntry>()
             {
-                new IncidentDataEntry("tileRecordingData", m_tileRecording.AttachedData)
+                new IncidentDataEntry("tileRecording", m_tileRecording.AttachedData)
             };
 
             return null;
