@@ -38,9 +38,9 @@ namespace Lantedor.Synergis.Windows.Controls
                     // An initial request is made before subscribing so the item shows a thumbnail
                     // without waiting for the first update notification.
                     this.RefreshThumbnail();
-                    // The subscription is never removed here, so the service keeps this item alive
-                    // and calls it for as long as the service lives.
-                    service.ThumbnailsUpdated += this.OnThumbnailServiceThumbnailsUpdated;
+                    // The subscription is held weakly, so the service does not keep this item alive
+                    // once it is discarded.
+                    global::System.Windows.WeakEventManager<IThumbnailService, EventArgs>.AddHandler(service, "ThumbnailsUpdated", this.OnThumbnailServiceThumbnailsUpdated);
                 }
             }
         }
