@@ -730,10 +730,10 @@ namespace Lantedor.VideoSurveillance.Module.Components.HardwareInformation
                 {
                     d2.cb = Marshal.SizeOf(d2);
                     // Flag 1 queries the monitor attached to this adapter. Its DeviceString
-                    // becomes the description shown, and a null value stops the loop.
+                    // becomes the description shown.
                     EnumDisplayDevices(d.DeviceName, 0, ref d2, 1);
                 }
-            } while (d.DeviceName != null && d.DeviceString != null && d.DeviceName != logicalName && d2.DeviceString != null && i < 500);
+            } while (d.DeviceName != null && d.DeviceString != null && d.DeviceName != logicalName && i < 500);
 
             // We found the hardware.
             if (d.DeviceName == logicalName)
