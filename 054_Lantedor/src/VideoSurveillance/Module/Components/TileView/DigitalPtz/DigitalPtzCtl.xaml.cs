@@ -867,8 +867,10 @@ namespace Lantedor.VideoSurveillance.Module.Components.TileView.DigitalPtz
         private void PopUpLensNotConfiguredMessage()
         {
             // Shows the warning at most once in a row per camera. An empty camera GUID never
-            // suppresses it, so such cameras are asked every time. This dereferences m_camera, so
-            // it expects a camera to have been set through Update.
+            // suppresses it, so such cameras are asked every time. Nothing is shown until a
+            // camera has been set through Update.
+            if (m_camera == null)
+                return;
             if (m_lastCameraPopUpErrorGuid == m_camera.EntityGuid && m_camera.EntityGuid != Guid.Empty )
                 return;
 
