@@ -197,6 +197,7 @@ namespace Lantedor.VideoSurveillance.Module.Components.TileView.DigitalPtz
                 ReleaseMouseCapture();
                 IsSizingBox = false;
                 CalculateCenterPositionRatio();
+                m_initialMouseDownPosition = null;
             }
         }
 
