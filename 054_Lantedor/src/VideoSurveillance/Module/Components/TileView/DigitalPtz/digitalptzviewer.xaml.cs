@@ -99,8 +99,8 @@ namespace Lantedor.VideoSurveillance.Module.Components.TileView.DigitalPtz
         {
             if (disposing)
             {
-                // Detaches from the overlay's events only; content events are removed when the
-                // content changes.
+                // Detaches from the overlay's events and from the current content's events.
+                UnsubscribeContent(m_content);
                 UnsubscribeDigitalPtz();
                 m_digitalPtz.SubscribeDigitalPtz -= OnSubscribeDigitalPtz;
                 m_digitalPtz.UnsubscribeDigitalPtz -= OnUnsubscribeDigitalPtz;
