@@ -148,6 +148,7 @@ namespace Lantedor.VideoSurveillance.Module.Components.TileWidgets {
                     m_quickBrowserHost.Dispose();
                 }
             }
+            StopTimer(m_timerRelativeTime);
             UnsubscribeProxy();
             UnsubscribeTimeZoneService();
             m_serviceTimeZone = null;
@@ -317,7 +318,7 @@ namespace Lantedor.VideoSurveillance.Module.Components.TileWidgets {
                     CanBrowseArchives = false;
                     CanBrowseBookmarks = true;
                 } else {
-                    IBOCamera camera = Proxy.EntityManager.GetEntity<IBOCamera>(m_content.Camera);
+                    IBOCamera camera = Proxy != null ? Proxy.EntityManager.GetEntity<IBOCamera>(m_content.Camera) : null;
                     bool isPluginCamera = camera != null && camera.IsPluginCamera;
                     bool videoCanBePlayed = m_content.IsPlaybackAvailable;
                     CanBrowseArchives = videoCanBePlayed && !m_content.IsPartOfASequentialPlayback;
