@@ -268,6 +268,8 @@ namespace Lantedor.VideoSurveillance.Module.Components.TileWidgets
                     this.m_quickBrowserHost.Browser.SelectionChanged -= this.OnQuickArchiveSelectionChanged;
                     this.m_quickBrowserHost.Dispose();
                 }
+
+                this.StopTimer(this.m_timerRelativeTime);
             }
 
             // These run whether or not disposing is true. They stop the proxy and the time-zone
@@ -371,7 +373,7 @@ namespace Lantedor.VideoSurveillance.Module.Components.TileWidgets
                 }
                 else
                 {
-                    IBOCamera camera = this.Proxy.EntityManager.GetEntity<IBOCamera>(this.m_content.Camera);
+                    IBOCamera camera = this.Proxy != null ? this.Proxy.EntityManager.GetEntity<IBOCamera>(this.m_content.Camera) : null;
                     bool isPluginCamera = camera != null && camera.IsPluginCamera;
                     bool canPlayback = this.Workspace.Privileges.HasPrivilege(this.m_content.Camera, Privilege.AllowPlaybackVideo);
                     this.CanBrowseArchives = canPlayback && !this.m_content.IsPartOfASequentialPlayback;
@@ -686,7 +688,7 @@ namespace Lantedor.VideoSurveillance.Module.Components.TileWidgets
         {
             if (IsSynchronizedModifierPressed())
             {
-                this.Workspace.CommandManager.ExecuteCommand(WorkspaceCommands.ToggleRecordingAll, null, CommandScope.SelectedTile);
+                this.Workspace.CommandManager.ExecuteCommand(WorkspaceCommands.ToggleRecordingAll, null, CommandScope.AllTiles);
                 return;
             }
 
@@ -897,7 +899,7 @@ namespace Lantedor.VideoSurveillance.Module.Components.TileWidgets
                     this.Workspace.CommandManager.ExecuteCommand(
                         this.m_isSynchronizedFramByFrameCommand ? WorkspaceCommands.PreviousFrameAll : WorkspaceCommands.PreviousFrame,
                         null,
-                        CommandScope.SelectedTile);
+                        this.m_isSynchronizedFramByFrameCommand ? CommandScope.AllTiles : CommandScope.SelectedTile);
                     return;
                 }
 
@@ -906,7 +908,7 @@ namespace Lantedor.VideoSurveillance.Module.Components.TileWidgets
                     this.Workspace.CommandManager.ExecuteCommand(
                         this.m_isSynchronizedFramByFrameCommand ? WorkspaceCommands.NextFrameAll : WorkspaceCommands.NextFrame,
                         null,
-                        CommandScope.SelectedTile);
+                        this.m_isSynchronizedFramByFrameCommand ? CommandScope.AllTiles : CommandScope.SelectedTile);
                     return;
                 }
 
