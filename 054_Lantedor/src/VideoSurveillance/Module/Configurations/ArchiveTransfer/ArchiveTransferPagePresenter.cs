@@ -154,6 +154,7 @@ namespace Lantedor.VideoSurveillance.Module.Configurations.ArchiveTransfer
                             RefreshData();
                             // RefreshData rebuilds every item, so the rest of the updates need no
                             // handling.
+                            editTransferGroupItem = null;
                             break;
                         }
                     }
@@ -361,7 +362,7 @@ namespace Lantedor.VideoSurveillance.Module.Configurations.ArchiveTransfer
                     {
                         RefreshData();
                     }
-                    else if (m_transferGroupItemGuids.ContainsKey(error.GuidParam))
+                    else if (error != null && m_transferGroupItemGuids.ContainsKey(error.GuidParam))
                     {
                         // Edit current transfer group
                         EditTransferGroup(m_transferGroupItemGuids[error.GuidParam]);
