@@ -201,9 +201,9 @@ namespace Lantedor.VideoSurveillance.Module.Configurations.ArchiveTransfer
 			{
 				// Stop needs at least one item. Consolidation groups also need
 				// ViewArchiveConsolidationTransfer to be set.
-				e.CanExecute = (m_transferGroupItem.TransferStatus.Status != TransferStateStatus.InProgress ||
-								m_transferGroupItem.LastTransferStatus == TransferStateStatus.Stopping ||
-								m_transferGroupItem.LastTransferStatus == TransferStateStatus.Stopped) &&
+				e.CanExecute = (m_transferGroupItem.TransferStatus.Status == TransferStateStatus.InProgress &&
+								m_transferGroupItem.LastTransferStatus != TransferStateStatus.Stopping &&
+								m_transferGroupItem.LastTransferStatus != TransferStateStatus.Stopped) &&
 							   (m_transferDetailsItems.Count > 0 &&
 								(m_transferGroupItem.Type != TransferGroupType.ArchiveConsolidation ||
 								 ArchiveTransferConfiguration.Default.ViewArchiveConsolidationTransfer));
