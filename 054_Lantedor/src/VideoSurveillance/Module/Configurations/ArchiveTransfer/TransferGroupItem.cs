@@ -587,7 +587,7 @@ namespace Lantedor.VideoSurveillance.Module.Configurations.ArchiveTransfer
 
             // Existing states are replayed so the aggregates are recomputed for the new name and
             // type.
-            Update(name, type, sources, transferGroupXmlClass, TransferGroupStates);
+            Update(name, type, sources, transferGroupXmlClass, TransferGroupStates.ToList());
         }
 
         /// <summary>
