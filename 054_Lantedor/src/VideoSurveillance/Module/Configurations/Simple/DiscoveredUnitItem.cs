@@ -218,11 +218,10 @@ namespace Lantedor.VideoSurveillance.Module.Configurations.Simple
         private string m_password;
         private string m_username;
         /// <summary>
-        /// Shared by all instances and set once by the private constructor. UpdateAddStatus and
-        /// UpdateUnit call through it, so an item built with a null service works only after
-        /// another item has stored a non-null one.
+        /// Held by each instance and set by the private constructor. UpdateAddStatus and
+        /// UpdateUnit call through it.
         /// </summary>
-        private static IUnitEnrollmentService s_unitEnrollmentService;
+        private IUnitEnrollmentService m_unitEnrollmentService;
 
         #endregion
 
@@ -581,14 +580,8 @@ namespace Lantedor.VideoSurveillance.Module.Configurations.Simple
                 Proxy = workspace.Proxy;
             }
 
-            // The enrollment service is held in a static field shared by every item, so only the
-            // first non-null service passed to any constructor is kept. Services passed to later
-            // constructors are ignored, and while the field is still null, any step that calls the
-            // service will throw.
-            if (s_unitEnrollmentService == null)
-            {
-                s_unitEnrollmentService = unitEnrollmentService;
-            }
+            // Each item keeps the enrollment service passed to its own constructor.
+            m_unitEnrollmentService = unitEnrollmentService;
 
             // Credentials start as empty strings rather than null.
             m_username = string.Empty;
@@ -878,12 +871,12 @@ namespace Lantedor.VideoSurveillance.Module.Configurations.Simple
                         // leaves it unchanged.
                         Username = addVideoUnitInfo.UserName;
                         Password = addVideoUnitInfo.Password;
-                        // An empty manufacturer name is looked up by extension id through the
-                        // shared service.
+                        // An empty manufacturer name is looked up by extension id through this
+                        // item's service.
                         if (string.IsNullOrEmpty(addVideoUnitInfo.ManufacturerName))
                         {
                             ManufacturerName =
-                                s_unitEnrollmentService.GetManufacturerName(addVideoUnitInfo.ExtensionId);
+                                m_unitEnrollmentService.GetManufacturerName(addVideoUnitInfo.ExtensionId);
                         }
                         else
                         {
@@ -979,7 +972,7 @@ namespace Lantedor.VideoSurveillance.Module.Configurations.Simple
                 // or it supports upgrade, the service allows it for this id, extension, address
                 // and port, and the unit reports AddUnitSupported. Any one false clears the flag.
                 if ((entity != null && !entity.SupportsFirmwareUpgrade) ||
-                    !s_unitEnrollmentService.CanUpgrade(id, unit.ExtensionId, unit.Ip, unit.CommandPort,
+                    !m_unitEnrollmentService.CanUpgrade(id, unit.ExtensionId, unit.Ip, unit.CommandPort,
                         unit.FirmwareUpgradeSupported) || !unit.AddUnitSupported)
                 {
                     success = false;
@@ -988,7 +981,7 @@ namespace Lantedor.VideoSurveillance.Module.Configurations.Simple
                 IsFirmwareUpgradeSupported = success;
                 // Reboot comes straight from the service. No privilege is checked on this path,
                 // unlike UpdateAddStatus.
-                IsRebootSupported = s_unitEnrollmentService.CanRebootUnit(unit);
+                IsRebootSupported = m_unitEnrollmentService.CanRebootUnit(unit);
                 DisplayGroup = TLanguage.GetString(335);
             }
         }
