@@ -49,7 +49,7 @@ namespace Lantedor.VideoSurveillance.Module.ContextualActions
                 return false;
             }
 
-            // Every entity must be a Direct entity or a camera that passes the filters below. The
+            // Every entity must be a unit or a camera that passes the filters below. The
             // first entity that fails disables the action.
             var isDevice = true;
 
@@ -65,9 +65,9 @@ namespace Lantedor.VideoSurveillance.Module.ContextualActions
                     {
                         switch (entity.Type)
                         {
-                            // For a Direct entity, continue skips the reset below, so the entity
+                            // For a unit, continue skips the reset below, so the entity
                             // is accepted.
-                            case EntityType.Direct:
+                            case EntityType.Unit:
                                 continue;
                             case EntityType.Camera:
                                 var camera = (IBOCamera)entity;
