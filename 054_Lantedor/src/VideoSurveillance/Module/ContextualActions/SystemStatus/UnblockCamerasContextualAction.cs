@@ -120,7 +120,7 @@ namespace Lantedor.VideoSurveillance.Module.ContextualActions.SystemStatus
                 var guidList = new List<Guid>();
                 foreach (var row in  cameraSystemStatusProvider.SelectedEntities)
                 {
-                    if (CanBlockCamera(row))
+                    if (CanUnblockCamera(row))
                     {
                         guidList.Add((Guid)row["SourceEntityGuid"]);
                     }
