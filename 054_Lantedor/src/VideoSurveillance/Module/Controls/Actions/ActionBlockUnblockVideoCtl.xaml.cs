@@ -208,6 +208,11 @@ namespace Lantedor.VideoSurveillance.Module.Controls.Actions
             // The action's recipient follows the property whether the change came from the browser
             // or from code.
             m_action.Recipient = SelectedCamera;
+            var videoService = ((Lantedor.Workspace.IWorkspace)Workspace).Services.Get<IVideoService>();
+            if (videoService != null)
+            {
+                m_action.UserLevel = (int) videoService.GetUserBlockingSecurityLevel(SelectedCamera);
+            }
             OnModified();
         }
 
