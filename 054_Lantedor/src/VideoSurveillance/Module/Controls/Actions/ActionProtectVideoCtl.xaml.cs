@@ -545,13 +545,12 @@ namespace Lantedor.VideoSurveillance.Module.Controls.Actions
 		/// </summary>
 		private void UpdateVideoProtectionMode()
 		{
-			// The list is rebuilt on every UpdateAction, because the wording of the Infinite entry
-			// depends on the action type. The combo selections are set again below.
+			// The list is rebuilt on every UpdateAction. The combo selections are set again below.
 			m_durationMode.Clear();
 
 			if (Action is StartFileProtectionAction)
 			{
-				AddElement(DurationTimeMode.Infinite, TLanguage.GetString((int)Tokens.IDS_STRING_BZ_READ_LAST_12_HOURS));
+				AddElement(DurationTimeMode.Infinite, TLanguage.GetString((int)Tokens.IDS_ACTION_INDEFINITELY));
 				AddElement(DurationTimeMode.Specific, TLanguage.GetString((int)Tokens.IDS_SPECIFIC_PROTECTION_DURATION));
 
 				var action = (StartFileProtectionAction)Action;
