@@ -276,7 +276,16 @@ namespace Lantedor.VideoSurveillance.Module.Granting
             {
                 IsWaiting = true;
                 IsEnabled = false;
-                await GrantCameras();
+                try
+                {
+                    await GrantCameras();
+                }
+                catch (Exception)
+                {
+                    IsWaiting = false;
+                    IsEnabled = true;
+                    return;
+                }
             }
             // Setting DialogResult closes a modal dialog on its own; the owner then reads
             // GrantParameters.
@@ -409,7 +418,7 @@ namespace Lantedor.VideoSurveillance.Module.Granting
             }
             // SelectedItems is a live view of the selection, and removing an item from the bound
             // collection also deselects it.
-            foreach (CertificateItem item in m_lvCertificates.SelectedItems)
+            foreach (CertificateItem item in m_lvCertificates.SelectedItems.Cast<CertificateItem>().ToList())
             {
                 m_certificates.Remove(item);
             }
