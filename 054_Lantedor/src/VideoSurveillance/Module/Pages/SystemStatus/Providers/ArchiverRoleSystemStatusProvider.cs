@@ -215,10 +215,10 @@ namespace Lantedor.VideoSurveillance.Module.Pages.SystemStatus.Providers
                         updateData.ValidFlag.HasFlag(ValidFlags.EntityPrivileges)) //Role maintenance mode was started/exited or its command queue state changed
                     {
                         IBORole role = Proxy.GetSecureEntity<IBORole>(updateData.EntityGuid, UserToImpersonate);
-                        // Stops scanning the remaining updates, not just this one, when the role
-                        // is not accessible.
+                        // A role that is not accessible is skipped; the remaining updates are
+                        // still handled.
                         if (role == null)
-                            break;
+                            continue;
 
                         if (role.RoleType == RoleGuids.Archiver)
                         {
@@ -236,9 +236,6 @@ namespace Lantedor.VideoSurveillance.Module.Pages.SystemStatus.Providers
                         {
                             tmp.Add(role.EntityGuid);
                         }
-                        // Only the first matching role update in the batch is handled; later ones
-                        // are skipped.
-                        break;
                     }
                 }
             }
