@@ -2657,8 +2657,8 @@ namespace Lantedor.VideoSurveillance.Module.Services
                         {
                             var specificXml = XmlArchiverRole.Deserialize(role.SpecificXml);
                             Guid? primaryArchiverId = specificXml?.PrimaryArchiverId;
-                            // The cast throws when the role has no readable primary archiver id.
-                            isNeeded = Proxy.EntityManager.GetEntity<IBOArchiverAgent>((Guid)primaryArchiverId)?.Running ?? false;
+                            // A role with no readable primary archiver id is not needed.
+                            isNeeded = primaryArchiverId != null && (Proxy.EntityManager.GetEntity<IBOArchiverAgent>((Guid)primaryArchiverId)?.Running ?? false);
                         }
                     }
 
