@@ -295,14 +295,15 @@ namespace Lantedor.VideoSurveillance.Module.Services
             // Stays null until the dispatcher thread starts, and every call is skipped while it is
             // null.
             m_dispatcher = null;
+            var dispatcherReady = new ManualResetEvent(false);
 
             var dispatcherThread = new Thread(() =>
             {
                 // Runs on the new thread. Until this line has run, m_dispatcher is still null and
-                // every SafeInvoke or SafeBeginInvoke call quietly does nothing. So a caller that
-                // uses the parameterless constructor and calls in at once can get defaults or lose
-                // calls.
+                // every SafeInvoke or SafeBeginInvoke call quietly does nothing. The constructor
+                // waits for this line before returning, so callers see the dispatcher at once.
                 m_dispatcher = Dispatcher.CurrentDispatcher;
+                dispatcherReady.Set();
                 // Blocks and pumps this thread's queue until InvokeShutdown in OnDispose stops it.
                 Dispatcher.Run();
             })
@@ -315,6 +316,8 @@ namespace Lantedor.VideoSurveillance.Module.Services
             // it is running.
             dispatcherThread.SetApartmentState(ApartmentState.STA);
             dispatcherThread.Start();
+            dispatcherReady.WaitOne();
+            dispatcherReady.Dispose();
         }
 
         /// <summary>
@@ -463,9 +466,12 @@ namespace Lantedor.VideoSurveillance.Module.Services
         protected override void OnDispose()
         {
             // The pump is shut down before the keyboard is disposed, so the keyboard's Dispose
-            // runs on the calling thread, not the dispatcher. With the constructor that takes a
-            // dispatcher, this also shuts down the dispatcher that was passed in.
-            m_dispatcher.InvokeShutdown();
+            // runs on the calling thread, not the dispatcher. A dispatcher passed to the
+            // constructor belongs to the caller and is left running.
+            if (m_isExternal)
+            {
+                m_dispatcher.InvokeShutdown();
+            }
             (m_keyboard as IDisposable)?.Dispose();
 
             base.OnDispose();
@@ -560,7 +566,7 @@ namespace Lantedor.VideoSurveillance.Module.Services
             {
                 var handler = IdValidationRequested;
 
-                if (handler != null)
+                if (m_isExternal || handler != null)
                 {
                     var keyboardIDValidation = new KeyboardIdValidationEventArgs(id, typeOfIdToCheck);
 
@@ -568,7 +574,7 @@ namespace Lantedor.VideoSurveillance.Module.Services
                     // m_cctvKeyboardClientService is still null.
                     if (m_isExternal)
                     {
-                        // The handler check above only decides whether validation happens at all.
+                        // External mode does not need a subscriber to validate.
                         // In external mode the answer comes from the client service proxy, and the
                         // event is never raised. The uint-to-int cast is unchecked by default, so
                         // 4294967295 arrives as -1.
@@ -585,7 +591,7 @@ namespace Lantedor.VideoSurveillance.Module.Services
             });
 
             // The out parameter and the return value always carry the same result. It is false
-            // when nobody is subscribed or the dispatcher is missing.
+            // when nobody is subscribed outside external mode or the dispatcher is missing.
             valid = isValid;
             return isValid;
         }
