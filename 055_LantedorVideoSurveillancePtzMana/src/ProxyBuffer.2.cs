@@ -520,21 +520,27 @@ namespace Lantedor.VideoSurveillance.PtzManagement
             // question for each pair goes to the proxy, and the cached answer lasts until that
             // user is dropped from the cache.
             var user = GetUser(privilegedEntityId);
-            // The lookup result is used without a null check, so the user must be resolvable. The
-            // privilege map is changed outside the user lock.
-            if (!user.Privileges.TryGetValue(privilege, out var entityList))
-            {
-                entityList = new Dictionary<Guid, bool>();
-                user.Privileges.Add(privilege, entityList);
-            }
+            // A user that cannot be resolved is denied. The privilege map is changed under its
+            // own lock.
+            if (user == null)
+                return false;
 
-            if (!entityList.TryGetValue(entityId, out var isPrivilegeGranted))
+            lock (user.Privileges)
             {
-                isPrivilegeGranted = m_ptzProxy.GetIsPrivilegeGranted(privilege, privilegedEntityId, entityId);
-                entityList.Add(entityId, isPrivilegeGranted);
-            }
+                if (!user.Privileges.TryGetValue(privilege, out var entityList))
+                {
+                    entityList = new Dictionary<Guid, bool>();
+                    user.Privileges.Add(privilege, entityList);
+                }
 
-            return isPrivilegeGranted;
+                if (!entityList.TryGetValue(entityId, out var isPrivilegeGranted))
+                {
+                    isPrivilegeGranted = m_ptzProxy.GetIsPrivilegeGranted(privilege, privilegedEntityId, entityId);
+                    entityList.Add(entityId, isPrivilegeGranted);
+                }
+
+                return isPrivilegeGranted;
+            }
         }
 
         /// <summary>
@@ -579,9 +585,12 @@ namespace Lantedor.VideoSurveillance.PtzManagement
             if (camera.PtzLockTimeUp != timeUp)
             {
                 camera.PtzLockTimeUp = timeUp;
-                if (!m_editedCameras.ContainsKey(camera.Id))
+                lock (m_editedCameras)
                 {
-                    m_editedCameras.Add(camera.Id, camera);
+                    if (!m_editedCameras.ContainsKey(camera.Id))
+                    {
+                        m_editedCameras.Add(camera.Id, camera);
+                    }
                 }
             }
         }
@@ -608,9 +617,12 @@ namespace Lantedor.VideoSurveillance.PtzManagement
                 camera.LockingUserAppId = userAppId;
                 // The cached instance is edited in place and registered once. Later edits before
                 // ReleaseProxyUpdates go out in the same update.
-                if (!m_editedCameras.ContainsKey(camera.Id))
+                lock (m_editedCameras)
                 {
-                    m_editedCameras.Add(camera.Id, camera);
+                    if (!m_editedCameras.ContainsKey(camera.Id))
+                    {
+                        m_editedCameras.Add(camera.Id, camera);
+                    }
                 }
             }
         }
@@ -656,6 +668,8 @@ namespace Lantedor.VideoSurveillance.PtzManagement
                     // added to its batch rather than starting a second writer.
                     startTask = m_pendingUpdates.Count == 0;
 
+                    lock (m_editedCameras)
+                    {
                     foreach(var camera in m_editedCameras)
                     {
                         // Indexing by camera id means a camera edited again before the batch is
@@ -665,6 +679,7 @@ namespace Lantedor.VideoSurveillance.PtzManagement
                     }
 
                     m_editedCameras.Clear();                    
+                    }
                 }
 
                 if (startTask)
