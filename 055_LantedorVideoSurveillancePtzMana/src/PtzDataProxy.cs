@@ -225,16 +225,18 @@ namespace Lantedor.VideoSurveillance.PtzManagement
                 switch (update.EntityType)
                 {
                     case EntityType.User:
-                        // Raised without a null check: if nobody subscribed to UserRemoved,
-                        // CameraRemoved or EncoderRemoved, this throws NullReferenceException and
-                        // stops the remaining updates.
-                        UserRemoved(this, new EntityDeletedEventArgs(update.EntityGuid));
+                        // Each removed event is raised only when it has subscribers, so the
+                        // remaining updates are still processed.
+                        if (UserRemoved != null)
+                            UserRemoved(this, new EntityDeletedEventArgs(update.EntityGuid));
                         break;
                     case EntityType.Camera:
-                        CameraRemoved(this, new EntityDeletedEventArgs(update.EntityGuid));
+                        if (CameraRemoved != null)
+                            CameraRemoved(this, new EntityDeletedEventArgs(update.EntityGuid));
                         break;
                     case EntityType.VideoEncoderDevice:
-                        EncoderRemoved(this, new EntityDeletedEventArgs(update.EntityGuid));
+                        if (EncoderRemoved != null)
+                            EncoderRemoved(this, new EntityDeletedEventArgs(update.EntityGuid));
                         break;
                 }
             }
