@@ -333,9 +333,16 @@ namespace Lantedor.VideoSurveillance.PtzManagement
                 // continue until one succeeds or the bridge is disposed.
                 ChangeReconnectionTimer(ReconnectDelay, Timeout.Infinite);
 
-                m_proxyConnected = false;
+                try
+                {
+                    DisconnectProxy();
+                }
+                catch (Exception)
+                {
+                    m_proxyConnected = false;
 
-                m_realProxy = null;
+                    m_realProxy = null;
+                }
 
                 // ConnectionLost is raised here only if this attempt replaced a working
                 // connection.
