@@ -200,8 +200,8 @@ namespace Lantedor.VideoSurveillance.PtzManagement
                         // hit once before any event reads from the cache.
                         foreach (var updateCamera in updateCameras)
                         {
-                            // The camera query asks for the same flags GetCamera later reads, plus
-                            // idle data, so the getters below find the entity already loaded.
+                            // The camera query asks for the same flags GetCamera later reads,
+                            // idle data included, so the getters below find the entity already loaded.
                             entityQuery.AddQuery(updateCamera.EntityGuid, EntityType.Camera, ValidFlags.ValidOutOfBounds | ValidFlags.ValidCameraLock | ValidFlags.ValidPtz | ValidFlags.ValidUserWrite | ValidFlags.ValidCameraPtzIdle);
                         }
 
@@ -406,7 +406,7 @@ namespace Lantedor.VideoSurveillance.PtzManagement
 
             // This uses the same flags queried in OnEntityInvalidated, so after that query the
             // entity is served from the cache.
-            var camera = m_proxy.EntityManager.GetEntity<IBOCamera>(cameraGuid, EntityType.Camera, ValidFlags.ValidOutOfBounds | ValidFlags.ValidCameraLock | ValidFlags.ValidPtz | ValidFlags.ValidUserWrite);
+            var camera = m_proxy.EntityManager.GetEntity<IBOCamera>(cameraGuid, EntityType.Camera, ValidFlags.ValidOutOfBounds | ValidFlags.ValidCameraLock | ValidFlags.ValidPtz | ValidFlags.ValidUserWrite | ValidFlags.ValidCameraPtzIdle);
 
             if (camera == null)
             {
