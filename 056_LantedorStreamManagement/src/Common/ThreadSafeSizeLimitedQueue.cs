@@ -90,6 +90,7 @@ namespace Lantedor.StreamManagement.Common
 
         public IEnumerator<T> GetEnumerator()
         {
+            List<T> snapshot;
             lock (m_internalQueueLock)
             {
                 if (m_isDiposed)
@@ -98,13 +99,13 @@ namespace Lantedor.StreamManagement.Common
                 }
 
                 // The iteration walks a copy, so callers never enumerate the live queue; the lock
-                // is still held until enumeration finishes or the enumerator is disposed.
-                var snapshot = m_internalqueue.ToList();
+                // is released before the first item is yielded.
+                snapshot = m_internalqueue.ToList();
+            }
 
-                foreach (var item in snapshot)
-                {
-                    yield return item;
-                }
+            foreach (var item in snapshot)
+            {
+                yield return item;
             }
         }
 
