@@ -15,7 +15,7 @@ namespace Lantedor.StreamManagement
         /// Holds the wrapped range by reference, so changes made through any other reference to it
         /// show through this wrapper.
         /// </summary>
-        private readonly IPrecisionDateTimeRange m_precisionDateTimeRange;
+        private IPrecisionDateTimeRange m_precisionDateTimeRange;
         /// <summary>
         /// These private members carry the data through DataContract serialization; their setters
         /// write straight to the inner range, bypassing the public setters that throw.
@@ -115,6 +115,12 @@ namespace Lantedor.StreamManagement
         public ImmutablePrecisionDateTimeRange()
         {
             // Without this, the serialization setters would have no inner range to write into.
+            m_precisionDateTimeRange = new PrecisionDateTimeRange();
+        }
+
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context)
+        {
             m_precisionDateTimeRange = new PrecisionDateTimeRange();
         }
 
