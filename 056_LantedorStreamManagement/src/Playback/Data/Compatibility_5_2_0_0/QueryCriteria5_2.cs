@@ -248,7 +248,7 @@ namespace Lantedor.StreamManagement.Playback.Data.Compatibility_5_2_0_0
                     StartTimeSearchComparison = StartTimeSearchComparison,
                     StartTimeUpperLimit = StartTimeUpperLimit,
                     StartTimeUpperLimitSearchComparison = StartTimeUpperLimitSearchComparison,
-                    Types = new List<Video.IO.ArchiverEventType>(TypesArray)
+                    Types = new List<Video.IO.ArchiverEventType>(TypesArray ?? new Video.IO.ArchiverEventType[0])
                 };
         }
     }
@@ -372,8 +372,8 @@ namespace Lantedor.StreamManagement.Playback.Data.Compatibility_5_2_0_0
             {
                 var serializer = new XmlSerializer(criteria5_2.GetType());
                 serializer.Serialize(writer, criteria5_2);
-                // The stream starts with the UTF-8 byte order mark written by XmlSerializer, so
-                // the returned string begins with U+FEFF.
+                // XmlSerializer writes no byte order mark to a stream, so the returned string
+                // starts with the XML declaration.
                 return Encoding.UTF8.GetString(writer.ToArray());
             }
         }
