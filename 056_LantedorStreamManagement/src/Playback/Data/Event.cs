@@ -95,10 +95,11 @@ namespace Lantedor.StreamManagement.Playback.Data
         /// <returns></returns>
         public int CompareTo(object obj)
         {
-            // The order comes from hash codes, so it is not chronological and two unequal events
-            // can compare as 0. The subtraction can also overflow and flip the sign; for example
-            // int.MinValue - 1 wraps to int.MaxValue.
-            return obj == null ? 1 : GetHashCode() - obj.GetHashCode();
+            // Events are ordered by timestamp; ties and non-event objects are ordered by hash code.
+            if (obj == null) return 1;
+            Event other = obj as Event;
+            int result = other == null ? 0 : Timestamp.CompareTo(other.Timestamp);
+            return result != 0 ? result : GetHashCode().CompareTo(obj.GetHashCode());
         }
 
         #endregion
