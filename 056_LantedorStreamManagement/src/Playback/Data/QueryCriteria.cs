@@ -104,18 +104,27 @@ namespace Lantedor.StreamManagement.Playback.Data
                 return QueryCriteria5_2.Serialize(criteria);
             }
 
+            var originalFilter = criteria.Filter;
             if (clientVersion < FeatureVersions.UnitReplacementOrigin)
             {
-                // This changes the filter of the criteria that was passed in, not a copy, so the
-                // caller's object loses the UnitReplacement origin.
+                // A copy of the filter is changed, so the caller's object keeps the
+                // UnitReplacement origin once serialization is done.
+                criteria.Filter = new StreamSourceFilter(originalFilter);
                 criteria.Filter.OriginTypes.Remove(OriginType.UnitReplacement);
             }
 
-            using (var stream = new System.IO.MemoryStream())
+            try
             {
-                var serializer = new XmlSerializer(criteria.GetType());
-                serializer.Serialize(stream, criteria);
-                return System.Text.Encoding.UTF8.GetString(stream.ToArray());
+                using (var stream = new System.IO.MemoryStream())
+                {
+                    var serializer = new XmlSerializer(criteria.GetType());
+                    serializer.Serialize(stream, criteria);
+                    return System.Text.Encoding.UTF8.GetString(stream.ToArray());
+                }
+            }
+            finally
+            {
+                criteria.Filter = originalFilter;
             }
         }
 
@@ -149,9 +158,8 @@ namespace Lantedor.StreamManagement.Playback.Data
         [XmlIgnore]
         public bool IsEndTimeSet
         {
-            // The end time counts as set only when it lies in the past. The default of
-            // DateTime.MaxValue is never counted as set.
-            get { return EndTime < DateTime.UtcNow; }
+            // DateTime.MaxValue is the value that means the end time was not set.
+            get { return EndTime != DateTime.MaxValue; }
         }
 
         /// <summary>
@@ -230,14 +238,26 @@ namespace Lantedor.StreamManagement.Playback.Data
         {
             // Initialize variables
             StartTime = DateTime.MinValue;
-            // Only the base fields are copied from the source; all time fields go back to their
-            // defaults.
+            // When the source is a date-time criteria its time fields are copied below; otherwise
+            // they keep these defaults.
             StartTimeSearchComparison = SearchComparison.Invalid;
             EndTime = DateTime.MaxValue;
             EndTimeSearchComparison = SearchComparison.Invalid;
             StartTimeUpperLimit = DateTime.MinValue;
             StartTimeUpperLimitSearchComparison = SearchComparison.Invalid;
             DateTimePrecision = new TimeSpan(0, 0, 0, 1);
+
+            var dateTimeCopy = copy as DateTimeSearchCriteria;
+            if (dateTimeCopy != null)
+            {
+                StartTime = dateTimeCopy.StartTime;
+                StartTimeSearchComparison = dateTimeCopy.StartTimeSearchComparison;
+                EndTime = dateTimeCopy.EndTime;
+                EndTimeSearchComparison = dateTimeCopy.EndTimeSearchComparison;
+                StartTimeUpperLimit = dateTimeCopy.StartTimeUpperLimit;
+                StartTimeUpperLimitSearchComparison = dateTimeCopy.StartTimeUpperLimitSearchComparison;
+                DateTimePrecision = dateTimeCopy.DateTimePrecision;
+            }
         }
 
         /// <summary>
