@@ -77,6 +77,9 @@ namespace Lantedor.StreamManagement
                 var t = stopTime;
                 stopTime = startTime;
                 startTime = t;
+                var r = rtpStop;
+                rtpStop = rtpStart;
+                rtpStart = r;
             }
 
             // A MinValue start means an unbounded start, so an RTP stamp there would be
