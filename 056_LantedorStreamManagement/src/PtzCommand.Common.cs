@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Xml;
 using System.Xml.Linq;
 
 using Lantedor.Synergis.Common.Enumerations;
@@ -106,8 +107,20 @@ namespace Lantedor.StreamManagement
             var result = false;
             ptzCommand = null;
 
-            // Malformed or null XML throws rather than returning false.
-            var xmlDoc = XDocument.Parse(xmlPtzCommand);
+            // Malformed, empty or null XML returns false.
+            XDocument xmlDoc;
+            try
+            {
+                xmlDoc = XDocument.Parse(xmlPtzCommand);
+            }
+            catch (XmlException)
+            {
+                return false;
+            }
+            catch (ArgumentNullException)
+            {
+                return false;
+            }
             var commandElement = xmlDoc.Element(CommandElement);
 
             if (commandElement != null)
