@@ -29,7 +29,7 @@ public class ExternalRenewalStrategy : ITokenRenewalStrategyFactory, ITokenRenew
 
     public ITokenRenewalStrategy Create()
     {
-        return new ExternalRenewalStrategy();
+        return this;
     }
 
     #endregion ITokenRenewalStrategyFactory Members
