@@ -85,6 +85,7 @@ namespace Lantedor.StreamManagement.Security
                            {
                                return iface != null;
                            })
+                       .ToList()
                        .Select(
                            iface =>
                            {
