@@ -453,9 +453,9 @@ namespace Lantedor.StreamManagement.Security
 
             this.m_additionalStrategies.Clear();
 
-            if (resetOriginalStrategy)
+            if (resetOriginalStrategy && this.m_renewalStrategy != null)
             {
-                // This throws if no renewal strategy has been set.
+                // Skipped if no renewal strategy has been set.
                 await this.m_renewalStrategy.ResetAsync();
             }
         }
