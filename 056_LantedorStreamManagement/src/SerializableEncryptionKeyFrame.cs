@@ -39,18 +39,23 @@ namespace Lantedor.StreamManagement
       if (!reader.IsEmptyElement)
       {
         var time = reader.GetAttribute("FrameTimeStamp");
-        // The timestamp is written with the invariant culture but parsed with the current culture,
-        // and the time zone kind is not kept.
-        EncryptionKeyFrame.Timestamp = DateTime.Parse(time);
+        // The timestamp is written and parsed with the invariant culture, and the time zone kind
+        // is not kept.
+        EncryptionKeyFrame.Timestamp = DateTime.Parse(time, CultureInfo.InvariantCulture);
 
-        // ReadToFollowing searches past the end of this element, so key elements that come later
-        // in the document are also added to this frame.
-        while (reader.ReadToFollowing("Base64StringKeyData"))
+        // Only key elements inside this frame are read, and the reader is left after the end
+        // of the wrapper element.
+        if (reader.ReadToDescendant("Base64StringKeyData"))
         {
-          reader.Read();
-          var encryptionKeyData = EncryptionKeyData.Read(Convert.FromBase64String(reader.ReadString()));
-          EncryptionKeyFrame.AddKey(encryptionKeyData);
+          do
+          {
+            reader.Read();
+            var encryptionKeyData = EncryptionKeyData.Read(Convert.FromBase64String(reader.ReadString()));
+            EncryptionKeyFrame.AddKey(encryptionKeyData);
+          } while (reader.ReadToNextSibling("Base64StringKeyData"));
         }
+        reader.ReadEndElement();
+        reader.ReadEndElement();
       }
     }
     public void WriteXml(XmlWriter writer)
