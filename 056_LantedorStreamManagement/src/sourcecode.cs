@@ -204,6 +204,7 @@ namespace Lantedor.StreamManagement
       ushort firstPort = UnicastPorkAllocator.Pull();
 
       ushort currentPort = firstPort;
+      int attempts = 0;
       m_logger.Debug?.Trace($"Received port {firstPort} from the port allocator.");
 
       do
@@ -221,9 +222,9 @@ namespace Lantedor.StreamManagement
 
           // Returning to the first port means the whole cycle was tried, so the loop stops and -1
           // is returned to the caller. If another process pulls from the shared counter at the
-          // same time, this exact port may be skipped, and the loop then goes on until it finds a
-          // free port.
-          if (currentPort == firstPort)
+          // same time, this exact port may be skipped, so the loop also stops once as many ports
+          // as the range holds have been tried.
+          if (currentPort == firstPort || ++attempts > UnicastPorkAllocator.MaxPort - UnicastPorkAllocator.MinPort)
           {
             // This can only happen if the port dispenser returns all ports in the allocated range
             break;
