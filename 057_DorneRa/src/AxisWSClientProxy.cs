@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -117,7 +118,7 @@ namespace DorneRa
                     }
                     finally
                     {
-                        DisposeCancellationToken(requestContext.UnitGuid);
+                        DisposeOwnCancellationToken(requestContext.UnitGuid, token);
                     }
                 }, token);
             }
@@ -177,7 +178,7 @@ namespace DorneRa
                     }
                     finally
                     {
-                        DisposeCancellationToken(requestContext.UnitGuid);
+                        DisposeOwnCancellationToken(requestContext.UnitGuid, token);
                     }
                 }, token);
             }
@@ -303,6 +304,19 @@ namespace DorneRa
         {
             CancellationTokenSource cancellationTokenSource;
             if (m_pendingTasks.TryRemove(unitGuid, out cancellationTokenSource))
+            {
+                cancellationTokenSource.Cancel();
+                cancellationTokenSource.Dispose();
+            }
+        }
+
+        private void DisposeOwnCancellationToken(Guid unitGuid, CancellationToken token)
+        {
+            CancellationTokenSource cancellationTokenSource;
+            if (m_pendingTasks.TryGetValue(unitGuid, out cancellationTokenSource)
+                && cancellationTokenSource.Token == token
+                && ((ICollection<KeyValuePair<Guid, CancellationTokenSource>>)m_pendingTasks).Remove(
+                    new KeyValuePair<Guid, CancellationTokenSource>(unitGuid, cancellationTokenSource)))
             {
                 cancellationTokenSource.Cancel();
                 cancellationTokenSource.Dispose();
