@@ -28,7 +28,7 @@ namespace DorneRa
             UnitGuid = new Guid(other.UnitGuid.ToByteArray());
             EntityGuid = new Guid(other.EntityGuid.ToByteArray());
             MessageId = other.MessageId;
-            ConnectionInfo = new ConnectionInfo(other.ConnectionInfo);
+            ConnectionInfo = other.ConnectionInfo == null ? null : new ConnectionInfo(other.ConnectionInfo);
         }
     }
 }
