@@ -223,13 +223,13 @@ namespace DorneRa.WebServices.AsyncRequests
                         {
                             simpleItemNode,
                             name = simpleItemNode?.Attributes?.GetNamedItem("Name")
-                                .Value
+                                ?.Value
                         })
                         .Select(e => new
                         {
                             e,
                             type = e.simpleItemNode?.Attributes?.GetNamedItem("Type")
-                                .Value.Remove(0, 4) //Remove "xsd:" in Type
+                                ?.Value is string t && t.Length >= 4 ? t.Remove(0, 4) : null //Remove "xsd:" in Type
                         })
                         .Where(e => e.e.name != null && e.type != null && !e.e.name.Equals("dummy"))
                         //These data instances don't provide any value
