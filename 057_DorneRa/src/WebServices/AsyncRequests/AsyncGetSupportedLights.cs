@@ -70,8 +70,15 @@ namespace DorneRa.WebServices.AsyncRequests
                 Url = m_url
             };
 
-            return await Task.Factory.FromAsync(m_entryBinding.BeginGetServices(false, null, null),
-                m_entryBinding.EndGetServices);
+            try
+            {
+                return await Task.Factory.FromAsync(m_entryBinding.BeginGetServices(false, null, null),
+                    m_entryBinding.EndGetServices);
+            }
+            catch (System.Exception) when (m_cancellationToken.IsCancellationRequested)
+            {
+                return null;
+            }
         }
 
         private async Task<LightInformation[]> GetLightsInformation(Service entryService)
@@ -87,8 +94,15 @@ namespace DorneRa.WebServices.AsyncRequests
                 Url = entryService.XAddr
             };
 
-            return await Task.Factory.FromAsync(m_commonBinding.BeginGetLightInformation(null, null),
-                m_commonBinding.EndGetLightInformation);
+            try
+            {
+                return await Task.Factory.FromAsync(m_commonBinding.BeginGetLightInformation(null, null),
+                    m_commonBinding.EndGetLightInformation);
+            }
+            catch (System.Exception) when (m_cancellationToken.IsCancellationRequested)
+            {
+                return null;
+            }
         }
 
         private SharedConstants.ELightType GetLightTypes(LightInformation[] lightInformations)
