@@ -116,7 +116,7 @@ namespace DorneRa.WebServices.AsyncRequests
             // Find the IR Led. It is the first and only control for extra light.
             // Important! All other light types are supported via another SOAP interface.
             foreach (var lightElement in lightInformations?.Where(le => le?.LightType == SharedConstants.strLightTypeIR &&
-                m_lightType == (int)SharedConstants.ELightType.E_AXIS_LIGHT_TYPE_IR))
+                m_lightType == (int)SharedConstants.ELightType.E_AXIS_LIGHT_TYPE_IR) ?? Enumerable.Empty<LightInformation>())
             {
                 // Reuses the common binding's URL and credentials, since both bindings talk to the
                 // same light service endpoint.
