@@ -55,9 +55,9 @@ namespace OfflineUnitDriver.OfflineFilesWatcher
                     try
                     {
                         FileInfo f = new FileInfo(uploadedFile.FullPath);
-                        // Opening for write fails while another process holds the file, and that
+                        // Opening without sharing fails while another process holds the file, and that
                         // failure is treated as an upload still in progress.
-                        f.OpenWrite().Dispose();
+                        f.Open(FileMode.Open, FileAccess.Read, FileShare.None).Dispose();
                         uploadFinished = true;
                     }
                     catch (Exception)
@@ -86,9 +86,9 @@ namespace OfflineUnitDriver.OfflineFilesWatcher
                     throw new NotImplementedException(String.Format("{0} support is not implemented.", connectParams.ModelName));
                 }
 
-                // Only OnNext is forwarded. Errors from the folder listing escape the subscribe
+                // Only OnNext and OnCompleted are forwarded. Errors from the folder listing escape the subscribe
                 // call rather than travelling as OnError.
-                return source.Subscribe(sourceObserver.OnNext);
+                return source.Subscribe(sourceObserver.OnNext, sourceObserver.OnCompleted);
             });
         }
 
@@ -114,7 +114,7 @@ namespace OfflineUnitDriver.OfflineFilesWatcher
                             return new FileChangedEvent(file, len);
                         })
                         .ToList())
-                    .Subscribe(filesStateObserver.OnNext);
+                    .Subscribe(filesStateObserver.OnNext, filesStateObserver.OnCompleted);
             });
         }
         #endregion
