@@ -85,7 +85,7 @@ namespace OnvifCommon
                 if (currentNetworkInterface.IPv4.Config.Manual == null || currentNetworkInterface.IPv4.Config.Manual.Any() == false || currentNetworkInterface.IPv4.Config.Manual[0] == null)
                 {
                     // seed the values of the current manually configured value
-                    currentNetworkInterface.IPv4.Config.Manual = new PrefixedIPv4Address[1];
+                    currentNetworkInterface.IPv4.Config.Manual = new PrefixedIPv4Address[1] { new PrefixedIPv4Address() };
                     if (currentNetworkInterface.IPv4.Config.FromDHCP != null)
                     {
                         // there can also be a few manual fields from ip assignment
@@ -137,11 +137,11 @@ namespace OnvifCommon
                 // the first router-advertised address.
                 if (currentNetworkInterface.IPv6.Config.Manual == null || currentNetworkInterface.IPv6.Config.Manual.Any() == false || currentNetworkInterface.IPv6.Config.Manual[0] == null)
                 {
-                    currentNetworkInterface.IPv6.Config.Manual = new PrefixedIPv6Address[1];
-                    if (currentNetworkInterface.IPv6.Config.FromDHCP != null)
+                    currentNetworkInterface.IPv6.Config.Manual = new PrefixedIPv6Address[1] { new PrefixedIPv6Address() };
+                    if (currentNetworkInterface.IPv6.Config.FromDHCP != null || currentNetworkInterface.IPv6.Config.FromRA != null)
                     {
                         // there can also be a few manually configured fields from ip assignment
-                        PrefixedIPv6Address currentIpv6Address = (currentNetworkInterface.IPv6.Config.FromDHCP.FirstOrDefault() ?? currentNetworkInterface.IPv6.Config.FromRA.FirstOrDefault());
+                        PrefixedIPv6Address currentIpv6Address = (currentNetworkInterface.IPv6.Config.FromDHCP?.FirstOrDefault() ?? currentNetworkInterface.IPv6.Config.FromRA?.FirstOrDefault());
                         if (currentIpv6Address != null)
                         {
                             currentNetworkInterface.IPv6.Config.Manual[0] = new PrefixedIPv6Address()
