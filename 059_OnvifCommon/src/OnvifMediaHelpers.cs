@@ -1314,7 +1314,7 @@ namespace OnvifCommon
 
                         if (aec.Bitrate == 0)
                         {
-                            aec.Bitrate = bitrateList.First();
+                            aec.Bitrate = bitrateList.Last();
                         }
                     }
 
@@ -1331,7 +1331,7 @@ namespace OnvifCommon
 
                         if (aec.SampleRate == 0)
                         {
-                            aec.SampleRate = sampleRateList.First();
+                            aec.SampleRate = sampleRateList.Last();
                         }
                     }
                 }
