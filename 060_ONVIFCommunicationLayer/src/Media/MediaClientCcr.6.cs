@@ -62,6 +62,7 @@ namespace ONVIFCommunicationLayer.Media
                     resultPort.Post(failureException);
                     failed = true;
                 }));
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
         }
 
         /// <summary>
@@ -96,6 +97,7 @@ namespace ONVIFCommunicationLayer.Media
                     resultPort.Post(failureException);
                     failed = true;
                 }));
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
         }
 
         /// <summary>
@@ -129,6 +131,7 @@ namespace ONVIFCommunicationLayer.Media
                     resultPort.Post(failureException);
                     failed = true;
                 }));
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
         }
 
         /// <summary>
@@ -162,6 +165,7 @@ namespace ONVIFCommunicationLayer.Media
                     resultPort.Post(failureException);
                     failed = true;
                 }));
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
         }
     }
 }
