@@ -116,6 +116,9 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesSoap
                 {
                     resultPort.Post(failureException);
                 }));
+
+            // The attempt has finished, so release this attempt's channel.
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
         }
 
         #endregion
