@@ -178,6 +178,8 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
 
              }
 
+            CcrServiceHelpers.CloseServiceChannel( serviceChannel );
+
             yield break;
         }
 
