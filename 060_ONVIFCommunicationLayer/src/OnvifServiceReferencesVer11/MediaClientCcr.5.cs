@@ -41,21 +41,17 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
 
 
 
-            // The result is passed straight on to the caller's port without change.
-            var success = new ActionReceiver<SetSynchronizationPointResponse>(true, task, (SetSynchronizationPointResponse result) =>
-            {
-                resultPort.Post(result);
-            });
-            // A channel or device fault arrives as an Exception on the task port and is posted to
-            // the caller's port.
-            var failure = new ActionReceiver<Exception>(true, task, delegate(Exception failureException)
-            {
-                resultPort.Post(failureException);
-                failed = true;
-            });
-
-            yield return success;
-            yield return failure;
+            yield return Arbiter.Choice(
+                task,
+                // The result is passed straight on to the caller's port without change.
+                (SetSynchronizationPointResponse result) => resultPort.Post(result),
+                // A channel or device fault arrives as an Exception on the task port and is posted
+                // to the caller's port.
+                (Exception failureException) =>
+                {
+                    resultPort.Post(failureException);
+                    failed = true;
+                });
         }
 
         /// <summary>
