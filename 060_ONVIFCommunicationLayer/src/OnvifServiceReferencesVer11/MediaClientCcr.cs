@@ -113,6 +113,44 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
         #endregion
 
         /// <summary>
+        /// Runs one call on a channel and then releases the channel. A faulted channel, or one
+        /// that cannot be closed cleanly, is aborted.
+        /// </summary>
+        private static TResponse InvokeAndClose<TResponse>(MediaChannel proxy, Func<MediaChannel, TResponse> call)
+        {
+            try
+            {
+                return call(proxy);
+            }
+            finally
+            {
+                ICommunicationObject channel = proxy as ICommunicationObject;
+                if (channel != null)
+                {
+                    if (channel.State == CommunicationState.Faulted)
+                    {
+                        channel.Abort();
+                    }
+                    else
+                    {
+                        try
+                        {
+                            channel.Close();
+                        }
+                        catch (CommunicationException)
+                        {
+                            channel.Abort();
+                        }
+                        catch (TimeoutException)
+                        {
+                            channel.Abort();
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
         /// A CCR way of invoking GetVideoSources()
         /// </summary>
         public PortSet<GetVideoSourcesResponse, Exception> GetVideoSourcesCcr(GetVideoSourcesRequest request)
@@ -149,7 +187,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
                 // This is a synchronous call. It holds the dispatcher thread until the device
                 // replies or the binding's timeout fires, so long calls can delay other work
                 // queued on the same DispatcherQueue.
-                response = MediaProxy.GetVideoSources(request);
+                response = InvokeAndClose(MediaProxy, p => p.GetVideoSources(request));
             }
             catch (Exception ex)
             {
@@ -202,7 +240,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
             try
             {
                 MediaChannel MediaProxy = MediaChannelFactory.CreateChannel();
-                response = MediaProxy.GetAudioSources(request);
+                response = InvokeAndClose(MediaProxy, p => p.GetAudioSources(request));
             }
             catch (Exception ex)
             {
@@ -247,7 +285,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
             {
                 MediaChannel MediaProxy = MediaChannelFactory.CreateChannel();
                 // Every attempt builds a fresh channel and sends the whole request.
-                response = MediaProxy.CreateProfile(request);
+                response = InvokeAndClose(MediaProxy, p => p.CreateProfile(request));
             }
             catch (Exception ex)
             {
@@ -290,7 +328,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
             try
             {
                 MediaChannel MediaProxy = MediaChannelFactory.CreateChannel();
-                response = MediaProxy.GetProfile(request);
+                response = InvokeAndClose(MediaProxy, p => p.GetProfile(request));
             }
             catch (Exception ex)
             {
@@ -334,7 +372,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
             try
             {
                 MediaChannel MediaProxy = MediaChannelFactory.CreateChannel();
-                response = MediaProxy.GetProfiles(request);
+                response = InvokeAndClose(MediaProxy, p => p.GetProfiles(request));
             }
             catch (Exception ex)
             {
@@ -381,7 +419,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
                 MediaChannel MediaProxy = MediaChannelFactory.CreateChannel();
                 // Each of these device calls runs inside the try, so a communication failure or a
                 // fault returned by the device ends up on the port.
-                response = MediaProxy.AddVideoEncoderConfiguration(request);
+                response = InvokeAndClose(MediaProxy, p => p.AddVideoEncoderConfiguration(request));
             }
             catch (Exception ex)
             {
@@ -425,7 +463,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
             try
             {
                 MediaChannel MediaProxy = MediaChannelFactory.CreateChannel();
-                response = MediaProxy.RemoveVideoEncoderConfiguration(request);
+                response = InvokeAndClose(MediaProxy, p => p.RemoveVideoEncoderConfiguration(request));
             }
             catch (Exception ex)
             {
@@ -469,7 +507,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
             try
             {
                 MediaChannel MediaProxy = MediaChannelFactory.CreateChannel();
-                response = MediaProxy.AddVideoSourceConfiguration(request);
+                response = InvokeAndClose(MediaProxy, p => p.AddVideoSourceConfiguration(request));
             }
             catch (Exception ex)
             {
@@ -513,7 +551,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
             try
             {
                 MediaChannel MediaProxy = MediaChannelFactory.CreateChannel();
-                response = MediaProxy.RemoveVideoSourceConfiguration(request);
+                response = InvokeAndClose(MediaProxy, p => p.RemoveVideoSourceConfiguration(request));
             }
             catch (Exception ex)
             {
@@ -558,7 +596,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
             try
             {
                 MediaChannel MediaProxy = MediaChannelFactory.CreateChannel();
-                response = MediaProxy.AddAudioEncoderConfiguration(request);
+                response = InvokeAndClose(MediaProxy, p => p.AddAudioEncoderConfiguration(request));
             }
             catch (Exception ex)
             {
@@ -603,7 +641,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
                 MediaChannel MediaProxy = MediaChannelFactory.CreateChannel();
                 // Same as the other Remove calls: the outcome reaches the caller only as a message
                 // on the port.
-                response = MediaProxy.RemoveAudioEncoderConfiguration(request);
+                response = InvokeAndClose(MediaProxy, p => p.RemoveAudioEncoderConfiguration(request));
             }
             catch (Exception ex)
             {
@@ -647,7 +685,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
             try
             {
                 MediaChannel MediaProxy = MediaChannelFactory.CreateChannel();
-                response = MediaProxy.AddAudioSourceConfiguration(request);
+                response = InvokeAndClose(MediaProxy, p => p.AddAudioSourceConfiguration(request));
             }
             catch (Exception ex)
             {
@@ -692,7 +730,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
             try
             {
                 MediaChannel MediaProxy = MediaChannelFactory.CreateChannel();
-                response = MediaProxy.RemoveAudioSourceConfiguration(request);
+                response = InvokeAndClose(MediaProxy, p => p.RemoveAudioSourceConfiguration(request));
             }
             catch (Exception ex)
             {
