@@ -92,6 +92,30 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
             return resultPort;
         }
 
+        private static void CloseChannel(NotificationConsumerChannel channel)
+        {
+            var communicationObject = channel as ICommunicationObject;
+            if (communicationObject == null)
+            {
+                return;
+            }
+            try
+            {
+                if (communicationObject.State == CommunicationState.Faulted)
+                {
+                    communicationObject.Abort();
+                }
+                else
+                {
+                    communicationObject.Close();
+                }
+            }
+            catch (Exception)
+            {
+                communicationObject.Abort();
+            }
+        }
+
         private IEnumerator<ITask> NotifyCcrInternal(Notify1 request, PortSet<EmptyValue, Exception> resultPort)
         {
             bool failed = false;
@@ -99,6 +123,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
             // channel never carries over to the next run.
             var serviceChannel = NotificationConsumerChannelFactory.CreateChannel();
 
+            try
             {
                 IAsyncResult asyncResult = null;
                 var asyncResultPort = new PortSet<IAsyncResult, Exception>();
@@ -144,6 +169,10 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
                 {
                     yield break;
                 }
+            }
+            finally
+            {
+                CloseChannel(serviceChannel);
             }
         
             if(request != null)
