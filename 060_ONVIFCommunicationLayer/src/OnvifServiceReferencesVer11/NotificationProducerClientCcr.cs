@@ -73,6 +73,30 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
         }
         #endregion
 
+        private static void CloseChannel(object channel)
+        {
+            var communicationObject = channel as ICommunicationObject;
+            if (communicationObject == null)
+            {
+                return;
+            }
+            try
+            {
+                if (communicationObject.State == CommunicationState.Faulted)
+                {
+                    communicationObject.Abort();
+                }
+                else
+                {
+                    communicationObject.Close();
+                }
+            }
+            catch (Exception)
+            {
+                communicationObject.Abort();
+            }
+        }
+
         /// <summary>
         /// Creates a subscription in the notification producer.
         /// </summary>        
@@ -99,6 +123,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
             // the next.
             var serviceChannel = NotificationProducerChannelFactory.CreateChannel();
 
+            try
             {
                 IAsyncResult asyncResult = null;
                 var asyncResultPort = new PortSet<IAsyncResult, Exception>();
@@ -147,6 +172,10 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
                     yield break;
                 }
             }
+            finally
+            {
+                CloseChannel(serviceChannel);
+            }
 
             // A null response is reported as an Exception, so callers only ever receive a non-null
             // SubscribeResponse1.
@@ -184,6 +213,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
             // result, and End inside a try.
             var serviceChannel = NotificationProducerChannelFactory.CreateChannel();
 
+            try
             {
                 IAsyncResult asyncResult = null;
                 var asyncResultPort = new PortSet<IAsyncResult, Exception>();
@@ -225,6 +255,10 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
                 {
                     yield break;
                 }
+            }
+            finally
+            {
+                CloseChannel(serviceChannel);
             }
 
             // A null response becomes an Exception, so a successful post always carries a
