@@ -98,6 +98,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
             // is never reused.
             var serviceChannel = PullPointChannelFactory.CreateChannel();
 
+            try
             {
                 IAsyncResult asyncResult = null;
                 var asyncResultPort = new PortSet<IAsyncResult, Exception>();
@@ -145,6 +146,10 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
                 {
                     yield break;
                 }
+            }
+            finally
+            {
+                CcrServiceHelpers.CloseServiceChannel(serviceChannel);
             }
 
             // An empty response is turned into an Exception, so a success post always carries a
