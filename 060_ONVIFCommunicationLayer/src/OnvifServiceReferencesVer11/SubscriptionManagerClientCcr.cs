@@ -177,6 +177,9 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
 
              }
 
+            // The result has been posted, so this attempt's channel is no longer needed.
+            CcrServiceHelpers.CloseServiceChannel( serviceChannel );
+
             yield break;
         }
         /// <summary>
