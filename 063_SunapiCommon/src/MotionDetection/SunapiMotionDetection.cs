@@ -221,12 +221,12 @@ namespace SunapiCommon.MotionDetection
                     yield return new SafeIterativeTask(() => SetMotionMode(responseMsg, newDetectionType));
                     // SetMotionMode also updates DetectionType on success. On failure it clears
                     // the supported flag, and responseMsg is already reset to OK by then.
-                    if (responseMsg.IsOk()) m_motionCaps.DetectionType = newDetectionType;
+                    if (m_motionCaps.HardwareMotionConfigurationSupported) m_motionCaps.DetectionType = newDetectionType;
                 }
 
                 // Checked after any mode change, so zones are applied only when the unit ended up
                 // in a motion-detection mode.
-                if (m_motionCaps.DetectionType == DetectionType.MotionDetection || m_motionCaps.DetectionType == DetectionType.MDAndIV)
+                if (m_motionCaps.HardwareMotionConfigurationSupported && (m_motionCaps.DetectionType == DetectionType.MotionDetection || m_motionCaps.DetectionType == DetectionType.MDAndIV))
                 {
                     // Apply all motion config that was changed.
                     var filteredParams = setConfigParams.Params.Where(p => p.NumSpecified).GroupBy(p => p.Num);
@@ -361,8 +361,8 @@ namespace SunapiCommon.MotionDetection
                         {
                             // Each fraction is scaled into the unit's ROI coordinate range taken
                             // from the attributes or from the largest stream resolution.
-                            int x1 = Convert.ToInt32(MsgHelpers.ConvertExtensionRangeToDriverRangeValue(0, 1, m_motionCaps.RoiWidth.Item1, m_motionCaps.RoiWidth.Item2, dy1));
-                            int y1 = Convert.ToInt32(MsgHelpers.ConvertExtensionRangeToDriverRangeValue(0, 1, m_motionCaps.RoiHeight.Item1, m_motionCaps.RoiHeight.Item2, dx1));
+                            int x1 = Convert.ToInt32(MsgHelpers.ConvertExtensionRangeToDriverRangeValue(0, 1, m_motionCaps.RoiWidth.Item1, m_motionCaps.RoiWidth.Item2, dx1));
+                            int y1 = Convert.ToInt32(MsgHelpers.ConvertExtensionRangeToDriverRangeValue(0, 1, m_motionCaps.RoiHeight.Item1, m_motionCaps.RoiHeight.Item2, dy1));
                             config.TopLeft = new Point(x1, y1);
 
                             int h = Convert.ToInt32(MsgHelpers.ConvertExtensionRangeToDriverRangeValue(0, 1, m_motionCaps.RoiWidth.Item1, m_motionCaps.RoiWidth.Item2, dw));
