@@ -377,6 +377,10 @@ namespace SunapiCommon.Ptz {
                 // used as the fallback.
                 var errorDetails = internalResponseMsg.Params.GetValue(SunapiMsgParam.ErrorDetails) ?? responseMsg.ResponseParams.StatusDetails;
                 DebugTrace.Info(m_unitInfo.DriverName, m_unitInfo.Guid, $"SunapiPtz::DoEnableAutoRun: Cannot execute EnableAutoRun since config is invalid. {errorDetails}");
+                if (responseMsg.IsOk())
+                {
+                    responseMsg.SetErrorInfo(StatusCode.InvalidResponseFromUnit, $"SunapiPtz::DoEnableAutoRun: Cannot execute EnableAutoRun since config is invalid. {errorDetails}");
+                }
             }
         }
 
