@@ -37,6 +37,8 @@ namespace SunapiCommon.Ptz
         private int m_irisIndexMin;
         private int m_irisIndexMax;
         private bool m_irisActive;
+        private bool m_irisChainPending;
+        private readonly object m_irisLock = new object();
         private string m_irisDirection;
         private Port<DateTime> m_irisPort;
         private bool m_isDisposed;
@@ -238,10 +240,17 @@ namespace SunapiCommon.Ptz
             if (sendCommandParams.Params.TryGetValue(ParameterType.PTZIrisDir, out paramValuePair))
             {
                 m_irisDirection = paramValuePair.Value;
-                m_irisActive = true;
-                // A zero delay runs the first step at once. Each later step is scheduled by
-                // IrisMoveCallback itself.
-                m_dispatcherQueue.EnqueueTimer(TimeSpan.Zero, m_irisPort);
+                lock (m_irisLock)
+                {
+                    m_irisActive = true;
+                    // A zero delay runs the first step at once. Each later step is scheduled by
+                    // IrisMoveCallback itself.
+                    if (!m_irisChainPending)
+                    {
+                        m_irisChainPending = true;
+                        m_dispatcherQueue.EnqueueTimer(TimeSpan.Zero, m_irisPort);
+                    }
+                }
             }
             else
             {
@@ -357,6 +366,7 @@ namespace SunapiCommon.Ptz
             if (availableIrisFnoEntries.Any())
             {
                 processedSuccessfully = true;
+                m_irisPositions.Clear();
 
                 foreach (var availableIrisFnoEntry in availableIrisFnoEntries)
                 {
@@ -420,7 +430,13 @@ namespace SunapiCommon.Ptz
 
             // StopIris only clears the flag, so one timer post is still pending. It lands here,
             // exits without enqueueing another, and so ends the chain.
-            if (!m_irisActive) yield break;
+            bool active;
+            lock (m_irisLock)
+            {
+                active = m_irisActive;
+                if (!active) m_irisChainPending = false;
+            }
+            if (!active) yield break;
 
             if (UpdateCurrentIrisIndex())
             {
@@ -454,7 +470,11 @@ namespace SunapiCommon.Ptz
                 DebugTrace.Info(m_unitInfo.DriverName, m_unitInfo.Guid,
                     "SunapiIris::IrisMoveCallback: Iris cannot move further, it will be stopped.");
 
-                StopIris();
+                lock (m_irisLock)
+                {
+                    StopIris();
+                    m_irisChainPending = false;
+                }
             }
 
             DebugTrace.Info(m_unitInfo.DriverName, m_unitInfo.Guid,
