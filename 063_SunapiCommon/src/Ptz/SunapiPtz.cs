@@ -1122,7 +1122,7 @@ namespace SunapiCommon.Ptz
             var internalResponseMsg = new SunapiHttpResponseMsg();
             var paramList = new SunapiValuePairList
             {
-                SunapiValuePairBuilder.Build(SunapiMsgParam.Channel, 0)
+                SunapiValuePairBuilder.Build(SunapiMsgParam.Channel, ChannelNumber)
             };
 
             var paramlist = new List<string>();
@@ -1447,16 +1447,16 @@ namespace SunapiCommon.Ptz
         }
         
         /// <summary>
-        /// Here the value is read as an integer and cast to PTZSpecificCommandCode. An integer
-        /// matching none of the three codes sends Manual.
+        /// Here the value is matched to a PTZSpecificCommandCode by name or number, ignoring case.
+        /// A value matching none of the three codes sends Manual.
         /// </summary>
         protected IEnumerator<ITask> DoAutoFocus(ResponseMsg responseMsg, Command sendCommandParams)
         {
             ParamValuePair param;
             if (sendCommandParams.Params.TryGetValue(ParameterType.SpecificCommandValue, out param))
             {
-                int mode = 0;
-                if (param.TryGetIntValue(ref mode))
+                PTZSpecificCommandCode mode;
+                if (Enum.TryParse(param.Value, true, out mode))
                 {
                     var internalResponseMsg = new SunapiHttpResponseMsg();
 
