@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using System.Xml.XPath;
@@ -250,9 +251,9 @@ namespace SunapiCommon
                 var temp = element.Attribute(attributeName);
                 if (temp != null)
                 {
-                    // Parses with the current culture, so a comma decimal separator in the thread
-                    // culture changes how "1.5" is read.
-                    ret = float.TryParse(temp.Value, out value);
+                    // Parses with the invariant culture, so the thread culture does not change how
+                    // "1.5" is read.
+                    ret = float.TryParse(temp.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value);
                 }
             }
 
