@@ -223,7 +223,10 @@ namespace UnitDriverBase
             m_argsSent.SetBuffer(data, 0, data.Length);
 
             // Async call.  
-            return m_client.SendAsync(m_argsSent);
+            bool pending = m_client.SendAsync(m_argsSent);
+            if (!pending)
+                SentCallback(m_client, m_argsSent);
+            return pending;
         }
 
         /// <summary>  
@@ -255,7 +258,7 @@ namespace UnitDriverBase
         public virtual bool Start(IPAddress ipAddress, int m_port)
         {
             // False is returned on an exception or when the connect completed synchronously, in
-            // which case ConnectCallback is not raised for this attempt and the timer retries it.
+            // which case ConnectCallback is not raised for this attempt and is called directly.
             bool returnValue = false;
             try
             {
@@ -278,6 +281,8 @@ namespace UnitDriverBase
 
                 // Async call.  
                 returnValue = m_client.ConnectAsync(m_argsConnected);
+                if (!returnValue)
+                    ConnectCallback(m_client, m_argsConnected);
             }
             catch (Exception ex)
             {
@@ -372,7 +377,8 @@ namespace UnitDriverBase
         protected void BeginReceive()
         {
             m_ReadyToReceive = true;
-            m_client.ReceiveAsync(m_argsReceived);
+            if (!m_client.ReceiveAsync(m_argsReceived))
+                ReceiveCallback(m_client, m_argsReceived);
         }
 
         /// <summary>  
@@ -470,8 +476,8 @@ namespace UnitDriverBase
                         // Allow the Application to handle the received data.  
                         InvokeOnDataReceived(temp);
                         // Post a receive again to attack the next message from server. if conneceted.  
-                        if (m_ReadyToReceive)
-                            m_client.ReceiveAsync(m_argsReceived);
+                        if (m_ReadyToReceive && !m_client.ReceiveAsync(m_argsReceived))
+                            System.Threading.ThreadPool.QueueUserWorkItem(state => ReceiveCallback(m_client, m_argsReceived));
                     }
                     else
                     {
@@ -499,9 +505,9 @@ namespace UnitDriverBase
                 {
                     // Reuses m_argsConnected, whose remote endpoint was set by Start; the timer
                     // only runs after Start.
-                    if (!m_client.Connected)
+                    if (!m_client.Connected && !m_client.ConnectAsync(m_argsConnected))
                     {
-                        m_client.ConnectAsync(m_argsConnected);
+                        ConnectCallback(m_client, m_argsConnected);
                     }
                 }
                 catch (Exception ex)
