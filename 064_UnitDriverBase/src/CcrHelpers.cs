@@ -50,6 +50,7 @@ namespace UnitDriverBase
                     var message = contextDescription + "\n\n" +
                                   " Root Exception: \n" + ex.Message + "\n\n" +
                                   " StackTrace: \n" + trace;
+                    Trace.TraceError(message);
                 }));
 
             Dispatcher.AddCausality(new Causality(contextDescription, exceptionPort));
@@ -176,6 +177,8 @@ namespace UnitDriverBase
             var resultPort = new PortSet<EmptyValue, Exception>();
             var task = Task.Factory.StartNew(() => DoBeginCancellableOperation(action, resultPort, cancellationToken), cancellationToken,
                                              TaskCreationOptions.None, TaskScheduler.Default);
+            task.ContinueWith(t => resultPort.Post(new OperationCanceledException(cancellationToken)),
+                              TaskContinuationOptions.OnlyOnCanceled);
             return resultPort;
         }
 
