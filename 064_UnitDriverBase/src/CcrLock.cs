@@ -27,13 +27,16 @@ namespace UnitDriverBase
 
         public ITask Lock()
         {
-            m_Locked = true;
-            return Arbiter.Receive(false, m_port, x => { });
+            return Arbiter.Receive(false, m_port, x => { m_Locked = true; });
         }
 
         void IDisposable.Dispose()
         {
-            m_port.Post(null);
+            if (m_Locked)
+            {
+                m_Locked = false;
+                m_port.Post(null);
+            }
         }
 
 
