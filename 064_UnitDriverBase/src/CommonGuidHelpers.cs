@@ -188,8 +188,11 @@ namespace UnitDriverBase
                     case EntityType.AudioDecoder:
                         nNumberOfEntities = GENERICPLUS_AUDIO_DECODER_START + nNumDesc - 1;
                         break;
+                    case EntityType.VideoDecoder:
+                        nNumberOfEntities = GENERICPLUS_VIDEO_DECODER_START + nNumDesc - 1;
+                        break;
                  
-                    // Types without a block, such as VideoDecoder, Unit and MetadataStream, get
+                    // Types without a block, such as Unit and MetadataStream, get
                     // Guid.Empty. Callers have to handle this.
                     default:
                         return Guid.Empty;
