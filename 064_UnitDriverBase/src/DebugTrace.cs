@@ -17,10 +17,13 @@ namespace UnitDriverBase
 
         public static bool SubscribeListener(DebugTraceListener listener, string name)
         {
-            if (string.IsNullOrEmpty(name) || dict_.ContainsKey(name))
-                return false;
+            lock (dict_)
+            {
+                if (string.IsNullOrEmpty(name) || dict_.ContainsKey(name))
+                    return false;
 
-            dict_.Add(name, listener);
+                dict_.Add(name, listener);
+            }
             return true;
         }
         public static bool UnsubscribeListener(string name)
@@ -28,13 +31,22 @@ namespace UnitDriverBase
             if (string.IsNullOrEmpty(name))
                 return false;
 
-            return dict_.Remove(name);
+            lock (dict_)
+            {
+                return dict_.Remove(name);
+            }
         }
 
         public static void NotifyListener(Guid unitGuid, ResponseParams responseParams, string UnitName)
         {
-            if(dict_.ContainsKey(UnitName))
-                dict_[UnitName].WriteLine(unitGuid, responseParams);
+            DebugTraceListener listener;
+            bool found;
+            lock (dict_)
+            {
+                found = dict_.TryGetValue(UnitName, out listener);
+            }
+            if (found)
+                listener.WriteLine(unitGuid, responseParams);
         }
 
         /// <summary>
