@@ -135,6 +135,7 @@ namespace UnitDriverBase
                 // scheme is kept.
                 if (cas.Type == EntityType.Unit && connectParams != null &&
                     !string.IsNullOrEmpty(connectParams.GuidScheme) &&
+                    conf.InternalCapabilities != null &&
                     conf.InternalCapabilities.TryGetValue(ParameterType.SupportedGuidSchemes, out var supportedGuidSchemes) &&
                     supportedGuidSchemes.Value.Split(';').Contains(connectParams.GuidScheme) &&
                     Enum.TryParse<GuidScheme>(connectParams.GuidScheme, out var userGuidScheme))
@@ -194,6 +195,8 @@ namespace UnitDriverBase
                                         subEntityCas.Params.UpdateOrAdd(ParameterType.StreamCapabilities, counter.GetCurrentNumberForCodec(codecType));
                                     }
                                 }
+                                else
+                                    counter.GetNextNumberForCodec(codecType);
 
                                 if (guidScheme == GuidScheme.Plus)
                                 {
