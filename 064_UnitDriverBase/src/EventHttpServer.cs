@@ -103,8 +103,11 @@ namespace UnitDriverBase
                         {
                             string bufferedText = "";
                             char[] rBuffer = new char[10000];
-                            int rReaded = eventStreamReader.Read(rBuffer, 0, 10000);
-                            bufferedText = new string(rBuffer, 0, rReaded);
+                            int rReaded;
+                            while ((rReaded = eventStreamReader.Read(rBuffer, 0, rBuffer.Length)) > 0)
+                            {
+                                bufferedText += new string(rBuffer, 0, rReaded);
+                            }
 
                             m_eventCallBackList[manufacturerKey].OnInternalEvent(guid, bufferedText, httpListenerContext.Request);
                         }
