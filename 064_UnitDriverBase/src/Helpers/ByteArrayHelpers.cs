@@ -14,7 +14,7 @@ namespace UnitDriverBase.Helpers
             int len = Marshal.SizeOf(obj);
             byte[] arr = new byte[len];
             IntPtr ptr = Marshal.AllocHGlobal(len);
-            Marshal.StructureToPtr(obj, ptr, true);
+            Marshal.StructureToPtr(obj, ptr, false);
             Marshal.Copy(ptr, arr, 0, len);
             Marshal.FreeHGlobal(ptr);
             return arr;
