@@ -148,13 +148,18 @@ namespace UnitDriverBase
             {
                 using (new WriteLock(m_dictionaryLock))
                 {
+                    TValue oldValue;
+                    if (null != m_convertKey && m_dict.TryGetValue(key, out oldValue))
+                    {
+                        m_dictLinked.Remove(m_convertKey(key, oldValue));
+                    }
                     m_dict[key] = value;
 
                     //add pair to linked dictionary
                     if (null != m_convertKey)
                     {
                         // When a key is overwritten, the linked entry made from its old value is
-                        // left in place, because only the new converted key is written.
+                        // removed above, before the new converted key is written.
                         m_dictLinked[m_convertKey(key, value)] = value;
                     }
                 }
