@@ -71,8 +71,9 @@ namespace UnitDriverBase
                     return false;
                 }
             }
-            // Each call adds another handler, so data is packetized once per StartStreaming not
-            // undone by StopStreaming.
+            // Any earlier handler is removed first, so data is packetized once however often
+            // StartStreaming is called.
+            m_dataReceiver.OnDataReceived -= m_packetizer.Packetize;
             m_dataReceiver.OnDataReceived += m_packetizer.Packetize;
             return m_dataReceiver.StartReceiving();
         }
