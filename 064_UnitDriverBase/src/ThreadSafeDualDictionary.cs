@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using System.Threading;
 
 namespace UnitDriverBase
@@ -17,7 +18,13 @@ namespace UnitDriverBase
         readonly Dictionary<TKey, UKey> m_first;
         readonly Dictionary<UKey, TKey> m_second;
         [NonSerialized]
-        private readonly ReaderWriterLockSlim dictionaryLock = Locks.GetLockInstance(LockRecursionPolicy.NoRecursion);
+        private ReaderWriterLockSlim dictionaryLock = Locks.GetLockInstance(LockRecursionPolicy.NoRecursion);
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            dictionaryLock = Locks.GetLockInstance(LockRecursionPolicy.NoRecursion);
+        }
 
         #region Construction
 
@@ -40,11 +47,19 @@ namespace UnitDriverBase
         public virtual void Add(TKey firstKey, UKey secondKey)
         {
             // Adding a first key or second key that is already present throws. A throw from the
-            // second Add leaves the pair in the first map only.
+            // second Add takes the pair back out of the first map.
             using (new WriteLock(dictionaryLock))
             {
                 m_first.Add(firstKey, secondKey);
-                m_second.Add(secondKey, firstKey);
+                try
+                {
+                    m_second.Add(secondKey, firstKey);
+                }
+                catch
+                {
+                    m_first.Remove(firstKey);
+                    throw;
+                }
             }
         }
 
@@ -172,8 +187,11 @@ namespace UnitDriverBase
             {
                 using (new WriteLock(dictionaryLock))
                 {
-                    // Overwriting an existing first key leaves its old second key in the reverse
-                    // map, still pointing at this key.
+                    // Overwriting an existing first key removes its old second key from the
+                    // reverse map.
+                    UKey oldValue;
+                    if (m_first.TryGetValue(key, out oldValue))
+                        m_second.Remove(oldValue);
                     m_first[key] = value;
                     m_second[value] = key;
                 }
@@ -195,8 +213,11 @@ namespace UnitDriverBase
             {
                 using (new WriteLock(dictionaryLock))
                 {
-                    // This mirrors the first-key setter, and the reverse map can keep stale
-                    // entries in the same way.
+                    // This mirrors the first-key setter, and removes the old first key from the
+                    // forward map in the same way.
+                    TKey oldValue;
+                    if (m_second.TryGetValue(key, out oldValue))
+                        m_first.Remove(oldValue);
                     m_first[value] = key;
                     m_second[key] = value;
                 }
