@@ -78,12 +78,20 @@ namespace UnitDriverBase
         /// <param name="value">Value.</param>
         public void Add(TKeyMain mainKey, TKeyAlternate alternateKey, TValue value)
         {
-            // A duplicate alternate key throws after the main entry was added, leaving the two
-            // maps out of step.
+            // A duplicate alternate key throws after the main entry is taken back out, keeping the
+            // two maps in step.
             using (new WriteLock(m_dictionaryLock))
             {
                 m_dictMain.Add(mainKey, value);
-                m_dictAlternate.Add(alternateKey, value);
+                try
+                {
+                    m_dictAlternate.Add(alternateKey, value);
+                }
+                catch
+                {
+                    m_dictMain.Remove(mainKey);
+                    throw;
+                }
             }
         }
 
