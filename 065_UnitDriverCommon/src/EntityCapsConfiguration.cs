@@ -198,14 +198,14 @@ namespace UnitDriverCommon
                         else
                         {
                             //Add remaining parent's sub-entities directly
-                            SubEntitiesCapsConfiguration.Add(parentConfigurations[i]);
+                            SubEntitiesCapsConfiguration.Add(new EntityCapsConfiguration(parentConfigurations[i]));
                         }
                     }
                 }
                 else
                 {
                     //If sub-types don't match, add sub-entities directly from parent
-                    SubEntitiesCapsConfiguration.AddRange(parentConfigurations);
+                    SubEntitiesCapsConfiguration.AddRange(parentConfigurations.Select(c => new EntityCapsConfiguration(c)));
                 }
             }
         }
