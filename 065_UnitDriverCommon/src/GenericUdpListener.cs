@@ -38,7 +38,7 @@ namespace UnitDriverCommon
 
 		public bool IsReceiving()
 		{
-			return m_udpListener != null && m_udpListener.Client != null && m_udpListener.Client.Connected;
+			return m_udpListener != null && m_udpListener.Client != null && m_udpListener.Client.IsBound;
 		}
 
 		public bool StartReceiving()
@@ -92,8 +92,8 @@ namespace UnitDriverCommon
 		}
 
 		/// <summary>
-		/// Each datagram is passed on and a new receive is posted; any exception ends the loop
-		/// silently, so a failed EndReceive stops reception.
+		/// Each datagram is passed on and a new receive is posted; after an exception a new
+		/// receive is still posted unless the listener has been closed.
 		/// </summary>
 		public static void ReceiveCallback(IAsyncResult ar)
 		{
@@ -122,6 +122,17 @@ namespace UnitDriverCommon
 			}
 			catch (Exception)
 			{
+				var state = ar.AsyncState as UdpState;
+				if (state != null && state.Client != null && !state.Closed.Value)
+				{
+					try
+					{
+						state.Client.BeginReceive(ReceiveCallback, state);
+					}
+					catch (Exception)
+					{
+					}
+				}
 			}
 		}
 
