@@ -35,6 +35,15 @@ namespace Tests.MediaRouter
         }
 
         [Fact]
+        public void A_batch_larger_than_the_free_addresses_fails_and_leaves_them_free()
+        {
+            var ranges = new FreeMulticastRanges(IPAddress.Parse("239.192.0.1"), IPAddress.Parse("239.192.0.4"));
+            ranges.AllocateMulticastAddresses(3, 5000);
+            Assert.Throws<InvalidOperationException>(() => ranges.AllocateMulticastAddresses(2, 5000));
+            Assert.Equal("239.192.0.4", ranges.AllocateMulticastAddresses(1, 5000).Single().ToString());
+        }
+
+        [Fact]
         public void Announced_streams_get_distinct_end_points_from_the_start_and_stored_ones_keep_theirs()
         {
             var manager = new MulticastAddressManager(null, new IPEndPoint(IPAddress.Parse("239.192.0.1"), 47806));
