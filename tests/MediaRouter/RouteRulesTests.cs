@@ -123,6 +123,22 @@ namespace Tests.MediaRouter
         }
 
         [Fact]
+        public void Owners_removed_while_the_owners_are_walked_leave_the_walk_going()
+        {
+            var owners = new StreamOwnerList();
+            Guid first = Guid.NewGuid(), second = Guid.NewGuid();
+            owners.AddStreamOwners(new[] { first, second }.Select(id => new Lantedor.Net.Streaming.Sdp.Media.StreamOwnerInfo(id, Lantedor.Net.Streaming.Sdp.Media.StreamProviderType.Archiver, 0, true, null)));
+            var walked = new System.Collections.Generic.List<Guid>();
+            foreach (var owner in owners)
+            {
+                walked.Add(owner.OwnerId);
+                owners.RemoveStreamOwners(new[] { owner.OwnerId });
+            }
+            Assert.Equal(new[] { first, second }, walked);
+            Assert.Empty(owners);
+        }
+
+        [Fact]
         public void Round_robin_turns_through_a_subnets_servers_and_keeps_each_subnet_apart()
         {
             var balancing = new RoundRobinLoadBalancing();
