@@ -334,7 +334,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Dialogs
                     }
                     else
                     {
-                        Process.Start(new ProcessStartInfo("LantedorVideoPlayer.exe", "\"" + fi.FullName + "\""));
+                        Process.Start(new ProcessStartInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LantedorVideoPlayer.exe"), "\"" + fi.FullName + "\""));
                     }
                 }
                 catch (Exception)
