@@ -42,7 +42,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Controls
         private static readonly int MaxPrepareCountTotal;
         /// <summary>
         /// Total number of cameras held for preparation across all tailing boxes. Each box adds its
-        /// own count and removes it in Clear or PrepareContents.
+        /// own count and removes it in Clear, PrepareContents or Dispose.
         /// </summary>
         private static int s_prepareCountTotal;
 
@@ -131,6 +131,8 @@ namespace Lantedor.Epsilon.ModuleVideo.Controls
             UnsubscribeVideoViewer();
             m_videoViewer.Stop();
             m_videoViewer.Dispose();
+            s_prepareCountTotal -= m_contentCameras.Count;
+            m_contentCameras.Clear();
             base.Dispose();
         }
 
