@@ -577,11 +577,11 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileViewers
                         {
                             if (videoContent != m_content)
                             {
-                                videoContent.Pause();
                                 if (videoContent.State == VideoState.Playing || videoContent.State == VideoState.Rewinding)
                                 {
                                     m_playingBeforeDragContents.Add(videoContent);
                                 }
+                                videoContent.Pause();
                             }
                         }
                         );
@@ -847,6 +847,8 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileViewers
             {
                 // Handlers are removed before the references are dropped, so the services, timers
                 // and controls no longer call back into this control.
+                UnsubscribeContent(m_content);
+
                 if (m_serviceTimeZone != null)
                 {
                     m_serviceTimeZone.Modified -= OnTimeZoneServiceModified;
