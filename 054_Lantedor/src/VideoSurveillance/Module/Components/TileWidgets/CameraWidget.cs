@@ -586,7 +586,7 @@ namespace Lantedor.VideoSurveillance.Module.Components.TileWidgets {
 
         private void OnButtonRecordClick(object sender, EventArgs e) {
             if ((Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl)) && (Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift)))
-                Workspace.CommandManager.ExecuteCommand(WorkspaceCommands.ToggleRecordingAll, null, CommandScope.ActiveTile);
+                Workspace.CommandManager.ExecuteCommand(WorkspaceCommands.ToggleRecordingAll, null, CommandScope.ActivePage);
             else
                 Workspace.CommandManager.ExecuteCommand(WorkspaceCommands.ToggleRecording, null, CommandScope.ActiveTile);
         }
@@ -844,9 +844,9 @@ namespace Lantedor.VideoSurveillance.Module.Components.TileWidgets {
         private void OnTimerFrameByFrame(object sender, EventArgs e) {
             if (m_content != null && m_content.VideoMode == VideoMode.Playback) {
                 if (m_rewind.IsMouseCaptured) {
-                    Workspace.CommandManager.ExecuteCommand(m_isSynchronizedFramByFrameCommand ? WorkspaceCommands.PreviousFrameAll : WorkspaceCommands.PreviousFrame, null, CommandScope.ActiveTile);
+                    Workspace.CommandManager.ExecuteCommand(m_isSynchronizedFramByFrameCommand ? WorkspaceCommands.PreviousFrameAll : WorkspaceCommands.PreviousFrame, null, m_isSynchronizedFramByFrameCommand ? CommandScope.ActivePage : CommandScope.ActiveTile);
                 } else if (m_fastForward.IsMouseCaptured) {
-                    Workspace.CommandManager.ExecuteCommand(m_isSynchronizedFramByFrameCommand ? WorkspaceCommands.NextFrameAll : WorkspaceCommands.NextFrame, null, CommandScope.ActiveTile);
+                    Workspace.CommandManager.ExecuteCommand(m_isSynchronizedFramByFrameCommand ? WorkspaceCommands.NextFrameAll : WorkspaceCommands.NextFrame, null, m_isSynchronizedFramByFrameCommand ? CommandScope.ActivePage : CommandScope.ActiveTile);
                 } else {
                     StopTimer(sender as DispatcherTimer);
                 }
