@@ -48,7 +48,7 @@ namespace Lantedor.VideoSurveillance.Module.ContextualActions
                 return false;
             }
 
-            // A selection counts as devices only while every entity is either a Direct entity or a
+            // A selection counts as devices only while every entity is either a unit or a
             // camera that passes the filters below. The first entity that fails clears this flag
             // and ends the loop.
             var isDevice = true;
@@ -65,9 +65,9 @@ namespace Lantedor.VideoSurveillance.Module.ContextualActions
                     {
                         switch (entity.Type)
                         {
-                            // For a Direct entity, continue skips the reset below, so the entity
+                            // For a unit, continue skips the reset below, so the entity
                             // is accepted.
-                            case Lantedor.Synergis.Common.Enumerations.EntityType.Direct:
+                            case Lantedor.Synergis.Common.Enumerations.EntityType.Unit:
                                 continue;
                             case Lantedor.Synergis.Common.Enumerations.EntityType.Camera:
                                 var camera = (IBOCamera)entity;
