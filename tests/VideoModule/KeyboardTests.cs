@@ -72,5 +72,24 @@ namespace Tests.VideoModule
                 keyboardThread.InvokeShutdown();
             }
         }
+
+        [Fact]
+        public void Disposing_the_bridge_leaves_the_dispatcher_it_was_given_running()
+        {
+            Dispatcher keyboardThread = null;
+            var started = new ManualResetEventSlim();
+            new Thread(() => { keyboardThread = Dispatcher.CurrentDispatcher; started.Set(); Dispatcher.Run(); }) { IsBackground = true }.Start();
+            started.Wait();
+            try
+            {
+                new CctvExternalKeyboard(keyboardThread).Dispose();
+
+                Assert.False(keyboardThread.HasShutdownStarted);
+            }
+            finally
+            {
+                keyboardThread.InvokeShutdown();
+            }
+        }
     }
 }
