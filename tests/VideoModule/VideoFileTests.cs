@@ -1,10 +1,19 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using Lantedor;
+using Lantedor.Directory.StandIn;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Video.IO;
 using Lantedor.VideoSurveillance.BusinessObjects;
+using Lantedor.VideoSurveillance.Interfaces.Services;
 using Lantedor.VideoSurveillance.Interfaces.Video;
+using Lantedor.VideoSurveillance.Module.Configurations.ArchiveTransfer;
 using Xunit;
 
 namespace Tests.VideoModule
@@ -151,6 +160,33 @@ namespace Tests.VideoModule
             copy.Criterias.Alarms = false;
             copy.Schedule.Monday = false;
             Assert.True(read.Criterias.Alarms && read.Schedule.Monday);
+        }
+
+        // The archive transfer page updates a listed group from its entity when another workstation changes it.
+        [Fact]
+        public void A_listed_group_with_a_state_takes_the_sources_of_its_changed_entity()
+        {
+            var proxy = DirectoryServer.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "directories", "client.xml")).Connect(ApplicationType.SecurityDesk);
+            var item = new TransferGroupItem(new TransferGroupState { ArchiveSourceId = Guid.NewGuid(), Name = "Nightly" }, proxy);
+
+            item.Update((IBOTransferGroup)new ChangedGroup().GetTransparentProxy());
+
+            Assert.Equal(ChangedGroup.Source, item.Sources.Single());
+        }
+
+        private sealed class ChangedGroup : RealProxy
+        {
+            public static readonly Guid Source = Guid.NewGuid();
+
+            public ChangedGroup() : base(typeof(IBOTransferGroup)) { }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                var type = ((MethodInfo)call.MethodBase).ReturnType;
+                object value = call.MethodName == "get_Name" ? "Offsite" : call.MethodName == "get_Sources" ? new List<Guid> { Source } : type.IsValueType ? Activator.CreateInstance(type) : null;
+                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
+            }
         }
     }
 }
