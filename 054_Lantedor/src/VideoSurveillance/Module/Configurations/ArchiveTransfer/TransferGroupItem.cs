@@ -17,7 +17,7 @@ namespace Lantedor.VideoSurveillance.Module.Configurations.ArchiveTransfer
     {
         #region Fields
         //Proxy used to retrieve the source names
-        private static Synergis.Common.Interfaces.DatastoreProxy.IDatastoreProxy s_proxy;
+        private readonly Synergis.Common.Interfaces.DatastoreProxy.IDatastoreProxy m_proxy;
 
         //The states associated with the transfer group.
         private readonly Dictionary<Guid, TransferGroupState> m_transferGroupStates = new Dictionary<Guid, TransferGroupState>();
@@ -443,12 +443,8 @@ namespace Lantedor.VideoSurveillance.Module.Configurations.ArchiveTransfer
         /// <param name="proxy"></param>
         private TransferGroupItem(Guid entityGuid, string name, TransferGroupType type, IList<Guid> sources, string transferGroupXml, IDatastoreProxy proxy)
         {
-            // The proxy is static and only the first instance's proxy is kept; later instances
-            // ignore theirs.
-            if (s_proxy == null)
-            {
-                s_proxy = proxy;
-            }
+            // Each item keeps the proxy passed to its own constructor.
+            m_proxy = proxy;
 
             // TransferStatus must exist before Update, because Update can reach
             // UpdateTransferStatusData through UpdateState.
@@ -545,7 +541,7 @@ namespace Lantedor.VideoSurveillance.Module.Configurations.ArchiveTransfer
         /// <returns>True if the transfer group timezone is relative, false otherwise</returns>
         private bool IsTimeZoneRelative()
         {
-            var transferGroup = s_proxy.EntityManager.GetEntity<Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOTransferGroup>(TransferGroupId);
+            var transferGroup = m_proxy.EntityManager.GetEntity<Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOTransferGroup>(TransferGroupId);
 
             //Check if the transfer group is owned by more than one role
             if (transferGroup != null && transferGroup.Owners.Roles.Count > 1)
