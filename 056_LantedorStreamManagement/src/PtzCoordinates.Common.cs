@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Text;
+using System.Xml;
 using System.Xml.Linq;
 
 
@@ -133,9 +134,20 @@ namespace Lantedor.StreamManagement
             // Set first so every false return leaves the out value null.
             ptzCoordinates = null;
 
-            // Malformed XML is not caught here: XDocument.Parse throws instead of returning false,
-            // as does a null string.
-            var xmlDoc = XDocument.Parse(xmlPtzPosition);
+            // Malformed, empty or null XML returns false.
+            XDocument xmlDoc;
+            try
+            {
+                xmlDoc = XDocument.Parse(xmlPtzPosition);
+            }
+            catch (XmlException)
+            {
+                return false;
+            }
+            catch (ArgumentNullException)
+            {
+                return false;
+            }
             var positionElement = xmlDoc.Element(PositionElement);
             if (positionElement == null)
             {
