@@ -97,6 +97,16 @@ namespace Tests.ServerLibraries
             }
         }
 
+        [Fact]
+        public void A_privilege_asked_for_a_user_the_directory_does_not_know_is_denied()
+        {
+            var directory = new DirectoryStandIn();
+            using (var agent = new PtzManagementAgent(directory, null))
+            {
+                Assert.False(agent.ProxyBuffer.IsPrivilegeGranted(Privilege.UsePtzPresets, Guid.NewGuid(), directory.CameraId));
+            }
+        }
+
         private static bool WaitFor(Func<bool> condition)
         {
             var deadline = DateTime.UtcNow + TimeSpan.FromSeconds(10);
