@@ -4,16 +4,22 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.Serialization;
 using System.Text;
 using System.Threading.Tasks;
+using System.Xml.Serialization;
 using Lantedor.Net.Streaming.Rtsp;
 using Lantedor.Net.Streaming.Rtsp.Header;
 using Lantedor.StreamManagement;
 using Lantedor.StreamManagement.Admittance;
+using Lantedor.StreamManagement.Common;
 using Lantedor.StreamManagement.Playback.Data;
 using Lantedor.StreamManagement.Playback.Managers;
 using Lantedor.StreamManagement.Security;
 using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Video.IO.Metadata;
+using Lantedor.VideoSurveillance.Common;
+using Lantedor.VideoSurveillance.Common.Enumerations;
 using Xunit;
 
 namespace Tests.ServerLibraries
@@ -178,6 +184,80 @@ namespace Tests.ServerLibraries
         }
     }
 
+    /// <summary>056's playback search criteria, as written for older clients and read back.</summary>
+    public class PlaybackQueryCriteriaTests
+    {
+        [Fact]
+        public void Criteria_written_for_a_5_2_client_read_back()
+        {
+            var source = Guid.NewGuid();
+            var back = (EventSearchCriteria)QueryCriteria.Deserialize(QueryCriteria.Serialize(new EventSearchCriteria(source), null), null);
+            Assert.Equal(source, back.SourceCollection);
+            Assert.Empty(back.Types);
+        }
+
+        [Fact]
+        public void Writing_for_a_client_before_unit_replacement_keeps_the_callers_filter()
+        {
+            var criteria = new SequenceSearchCriteria(Guid.NewGuid(), new StreamSourceFilter { OriginTypes = { OriginType.Device, OriginType.UnitReplacement } });
+            Assert.DoesNotContain("UnitReplacement", QueryCriteria.Serialize(criteria, FeatureVersions.NStream));
+            Assert.Contains(OriginType.UnitReplacement, criteria.Filter.OriginTypes);
+        }
+    }
+
+    /// <summary>056's small data types: ranges, key frames and PTZ commands as they are written and read.</summary>
+    public class StreamManagementDataTests
+    {
+        private static readonly DateTime T = new DateTime(2026, 1, 5, 10, 0, 0, DateTimeKind.Utc);
+
+        [Fact]
+        public void A_read_only_precision_range_reads_back_from_its_data_contract()
+        {
+            var range = new ImmutablePrecisionDateTimeRange(new PrecisionDateTimeRange(T, 10u, T.AddMinutes(1), 20u));
+            var serializer = new DataContractSerializer(typeof(ImmutablePrecisionDateTimeRange));
+            using (var stream = new MemoryStream())
+            {
+                serializer.WriteObject(stream, range);
+                stream.Position = 0;
+                Assert.Equal(range, serializer.ReadObject(stream));
+            }
+        }
+
+        [Fact]
+        public void Each_key_frame_of_a_list_reads_back_its_own_keys()
+        {
+            var frames = Enumerable.Range(0, 2).Select(i =>
+            {
+                var frame = new EncryptionKeyFrame { Timestamp = T.AddSeconds(i) };
+                frame.AddKey(new EncryptionKeyData(Guid.NewGuid(), new[] { (byte)i }));
+                return new SerializableEncryptionKeyFrame(frame);
+            }).ToList();
+            var serializer = new XmlSerializer(typeof(List<SerializableEncryptionKeyFrame>));
+            var writer = new StringWriter();
+            serializer.Serialize(writer, frames);
+            Assert.Equal(frames, (List<SerializableEncryptionKeyFrame>)serializer.Deserialize(new StringReader(writer.ToString())));
+        }
+
+        [Fact]
+        public void Text_that_is_not_xml_is_refused_by_the_ptz_parsers()
+        {
+            Assert.False(PtzCommand.TryParse("not xml", out _));
+            Assert.False(PtzCoordinates.TryParse("not xml", out _));
+        }
+
+        [Fact]
+        public void Another_thread_can_add_to_the_latest_messages_while_they_are_read()
+        {
+            using (var queue = new ThreadSafeSizeLimitedQueue<int>(3))
+            {
+                queue.Enqueue(1);
+                foreach (var item in queue)
+                    Assert.True(Task.Run(() => queue.Enqueue(2)).Wait(5000));
+                Assert.Equal(2, queue.Count);
+            }
+        }
+    }
+
     /// <summary>056's admittance rules: a limit on live sessions, and a playback limit that counts each playback once.</summary>
     public class AdmittanceTests
     {
@@ -271,6 +351,14 @@ namespace Tests.ServerLibraries
             Assert.Contains("X-SecurityToken: original-token", requests[0]);
             Assert.EndsWith("\n\nSecurityToken\r\n", requests[0]);
             Assert.Contains("X-SecurityToken: forced-token", requests[1]);
+        }
+
+        [Fact]
+        public async Task A_token_set_on_an_external_factory_is_served_by_its_strategy()
+        {
+            var factory = new ExternalRenewalStrategy();
+            factory.SetToken("pushed-token");
+            Assert.Equal("pushed-token", (await factory.Create().AcquireTokenAsync()).TokenString);
         }
     }
 }
