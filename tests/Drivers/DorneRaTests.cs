@@ -57,6 +57,19 @@ namespace Tests.Drivers
         }
 
         [Fact]
+        public void Events_job_skips_a_field_without_a_name()
+        {
+            using (var camera = StartCamera())
+            {
+                camera.TopicSet.Descendants(DorneRaCamera.Aev + "SimpleItemInstance").Last().Attribute("Name").Remove();
+                int rc;
+                var output = Run(camera, out rc, "events", "tnsaxis:CameraApplicationPlatform");
+                Assert.Equal(0, rc);
+                Assert.Contains("Namespace=\"tnsaxis:CameraApplicationPlatform/tnsaxis:VMD/Camera1Profile1\"", output);
+            }
+        }
+
+        [Fact]
         public void Lights_job_reports_the_ir_light_flag()
         {
             using (var camera = StartCamera())
