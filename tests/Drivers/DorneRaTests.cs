@@ -70,6 +70,28 @@ namespace Tests.Drivers
         }
 
         [Fact]
+        public void A_second_lights_request_for_a_unit_is_not_failed_when_the_first_one_ends()
+        {
+            using (var camera = StartCamera())
+            {
+                var proxy = new DorneRa.AxisWSClientProxy { TransactionTimeout = 10000 };
+                var replies = new System.Collections.Concurrent.BlockingCollection<string>();
+                proxy.OnSupportedLightsReceived += (ok, context, lights) => replies.Add(context.MessageId + "=" + ok);
+                var unit = System.Guid.NewGuid();
+                foreach (ushort id in new ushort[] { 1, 2 })
+                {
+                    // The second request starts while the first one is at the camera.
+                    System.Threading.SpinWait.SpinUntil(() => camera.Calls.Count >= id - 1, 5000);
+                    proxy.GetSupportedLightsAsync(new DorneRa.RequestContext { UnitGuid = unit, MessageId = id, ConnectionInfo = new DorneRa.ConnectionInfo
+                        { IpAddress = "127.0.0.1", Port = (ushort)camera.Port, UserName = "root", Password = "pass", IsUsingDigest = true } });
+                }
+                string reply;
+                do Assert.True(replies.TryTake(out reply, 15000)); while (!reply.StartsWith("2="));
+                Assert.Equal("2=True", reply);
+            }
+        }
+
+        [Fact]
         public void Lights_job_reports_the_ir_light_flag()
         {
             using (var camera = StartCamera())
