@@ -80,18 +80,14 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
 
 
 
-            var success = new ActionReceiver<GetSnapshotUriResponse>(true, task, (GetSnapshotUriResponse result) =>
-            {
-                resultPort.Post(result);
-            });
-            var failure = new ActionReceiver<Exception>(true, task, delegate(Exception failureException)
-            {
-                resultPort.Post(failureException);
-                failed = true;
-            });
-
-            yield return success;
-            yield return failure;
+            yield return Arbiter.Choice(
+                task,
+                (GetSnapshotUriResponse result) => resultPort.Post(result),
+                (Exception failureException) =>
+                {
+                    resultPort.Post(failureException);
+                    failed = true;
+                });
         }
     }
 }
