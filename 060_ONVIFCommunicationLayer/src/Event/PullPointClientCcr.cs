@@ -173,7 +173,7 @@ namespace ONVIFCommunicationLayer.Event
 					DispatcherQueue),
 				delegate (SuccessResult success) { return; },
 				delegate (Exception ex) { resultPort.Post(ex); });
-			((IClientChannel)serviceChannel).Close();
+			CcrServiceHelpers.CloseServiceChannel(serviceChannel);
 		}
 	}
 }
