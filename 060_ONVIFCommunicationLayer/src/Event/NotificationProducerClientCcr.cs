@@ -136,7 +136,7 @@ namespace ONVIFCommunicationLayer.Event
 					DispatcherQueue),
 				delegate (SuccessResult success) { return; },
 				delegate (Exception ex) { resultPort.Post(ex); });
-			((IClientChannel)serviceChannel).Close();
+			CcrServiceHelpers.CloseServiceChannel(serviceChannel);
 		}
 
 		/// <summary>
@@ -176,7 +176,7 @@ namespace ONVIFCommunicationLayer.Event
 					DispatcherQueue),
 				delegate (SuccessResult success) { return; },
 				delegate (Exception ex) { resultPort.Post(ex); });
-			((IClientChannel)serviceChannel).Close();
+			CcrServiceHelpers.CloseServiceChannel(serviceChannel);
 		}
 	}
 }
