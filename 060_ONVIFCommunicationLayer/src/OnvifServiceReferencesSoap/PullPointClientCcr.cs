@@ -305,6 +305,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesSoap
                     resultPort.Post(failureException);
                     failed = true;
                 });
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
             //failed at some point, throw exception to abort the retry loop.
             if (failed)
                 throw new Exception("Failure in task.");
