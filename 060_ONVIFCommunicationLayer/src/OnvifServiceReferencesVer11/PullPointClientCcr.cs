@@ -188,6 +188,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
             // A new channel per run, as in GetMessages.
             var serviceChannel = PullPointChannelFactory.CreateChannel();
 
+            try
             {
                 IAsyncResult asyncResult = null;
                 var asyncResultPort = new PortSet<IAsyncResult, Exception>();
@@ -230,6 +231,10 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
                     yield break;
                 }
             }
+            finally
+            {
+                CcrServiceHelpers.CloseServiceChannel(serviceChannel);
+            }
 
             // A null response is reported as an Exception, not as success.
             if (response != null)
@@ -267,6 +272,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
             // Each run uses its own channel, so a faulted one is not carried into a retry.
             var serviceChannel = PullPointChannelFactory.CreateChannel();
 
+            try
             {
                 IAsyncResult asyncResult = null;
                 var asyncResultPort = new PortSet<IAsyncResult, Exception>();
@@ -310,6 +316,10 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
                 {
                     yield break;
                 }
+            }
+            finally
+            {
+                CcrServiceHelpers.CloseServiceChannel(serviceChannel);
             }
 
             if (request != null)
