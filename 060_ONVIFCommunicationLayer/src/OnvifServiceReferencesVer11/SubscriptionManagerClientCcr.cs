@@ -260,6 +260,8 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
 
              }
 
+            CcrServiceHelpers.CloseServiceChannel( serviceChannel );
+
             yield break;
         }
         
