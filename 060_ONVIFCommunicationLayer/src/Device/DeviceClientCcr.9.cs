@@ -41,6 +41,7 @@ namespace ONVIFCommunicationLayer.Device
                     resultPort.Post(failureException);
                     failed = true;
                 });
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
         }
         /// <summary>
         /// Same pattern as SetRelayOutputStateResponse. The payload is unwrapped from
@@ -61,6 +62,7 @@ namespace ONVIFCommunicationLayer.Device
                     resultPort.Post(failureException);
                     failed = true;
                 });
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
         }
         /// <summary>
         /// Here the naming is reversed. The generated wrapper is GetCACertificatesResponse and the
@@ -82,6 +84,7 @@ namespace ONVIFCommunicationLayer.Device
                     resultPort.Post(failureException);
                     failed = true;
                 });
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
         }
         /// <summary>
         /// The request carries the certificate and key to the device. The port receives only the
@@ -102,6 +105,7 @@ namespace ONVIFCommunicationLayer.Device
                     resultPort.Post(failureException);
                     failed = true;
                 });
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
         }
         public IEnumerator<ITask> GetCertificateInformationCcrInternal(GetCertificateInformationRequest request, PortSet<GetCertificateInformationResponse, Exception> resultPort)
         {
@@ -118,6 +122,7 @@ namespace ONVIFCommunicationLayer.Device
                     resultPort.Post(failureException);
                     failed = true;
                 });
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
         }
         /// <summary>
         /// The port receives the inner LoadCACertificatesResponse unwrapped from the generated
@@ -138,6 +143,7 @@ namespace ONVIFCommunicationLayer.Device
                     resultPort.Post(failureException);
                     failed = true;
                 });
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
         }
         /// <summary>
         /// This posts the inner CreateDot1XConfigurationResponse on success. Faults raised by the
@@ -158,6 +164,7 @@ namespace ONVIFCommunicationLayer.Device
                     resultPort.Post(failureException);
                     failed = true;
                 });
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
         }
         public IEnumerator<ITask> SetDot1XConfigurationCcrInternal(SetDot1XConfigurationRequest request, PortSet<SetDot1XConfigurationResponse, Exception> resultPort)
         {
@@ -174,6 +181,7 @@ namespace ONVIFCommunicationLayer.Device
                     resultPort.Post(failureException);
                     failed = true;
                 });
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
         }
         public IEnumerator<ITask> GetDot1XConfigurationCcrInternal(GetDot1XConfigurationRequest request, PortSet<GetDot1XConfigurationResponse, Exception> resultPort)
         {
@@ -190,6 +198,7 @@ namespace ONVIFCommunicationLayer.Device
                     resultPort.Post(failureException);
                     failed = true;
                 });
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
         }
         /// <summary>
         /// As with the certificate list, the wrapper type has no suffix and the array sits in the
@@ -210,6 +219,7 @@ namespace ONVIFCommunicationLayer.Device
                     resultPort.Post(failureException);
                     failed = true;
                 });
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
         }
         /// <summary>
         /// This unwraps DeleteDot1XConfigurationResponse from the wrapper with suffix 1. A null
@@ -230,6 +240,7 @@ namespace ONVIFCommunicationLayer.Device
                     resultPort.Post(failureException);
                     failed = true;
                 });
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
         }
         public IEnumerator<ITask> GetDot11CapabilitiesCcrInternal(GetDot11CapabilitiesRequest request, PortSet<GetDot11CapabilitiesResponse, Exception> resultPort)
         {
@@ -246,6 +257,7 @@ namespace ONVIFCommunicationLayer.Device
                     resultPort.Post(failureException);
                     failed = true;
                 });
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
         }
         public IEnumerator<ITask> GetDot11StatusCcrInternal(GetDot11StatusRequest request, PortSet<GetDot11StatusResponse, Exception> resultPort)
         {
@@ -262,6 +274,7 @@ namespace ONVIFCommunicationLayer.Device
                     resultPort.Post(failureException);
                     failed = true;
                 });
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
         }
         /// <summary>
         /// The scan result reaches the port as a Dot11AvailableNetworks array taken from the field
@@ -283,6 +296,7 @@ namespace ONVIFCommunicationLayer.Device
                     resultPort.Post(failureException);
                     failed = true;
                 });
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
         }
         /// <summary>
         /// This suppression names the rule against catching general exception types. Failures
@@ -304,6 +318,7 @@ namespace ONVIFCommunicationLayer.Device
                     resultPort.Post(failureException);
                     failed = true;
                 });
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
         }
             /// <summary>
         /// Same pattern as SetRelayOutputStateCcrInternal: the relay's settings, unwrapped from
@@ -324,6 +339,7 @@ namespace ONVIFCommunicationLayer.Device
                     resultPort.Post(failureException);
                     failed = true;
                 });
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
         }
 }
 }
