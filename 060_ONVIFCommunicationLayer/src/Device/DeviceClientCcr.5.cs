@@ -43,6 +43,7 @@ namespace ONVIFCommunicationLayer.Device
             // ExecuteToCompletion suspends this iterator until the wrapped APM call has invoked
             // end or fail. Nothing after this line runs before the port has been posted to.
             yield return Arbiter.ExecuteToCompletion(DispatcherQueue, Iterator<GetSystemUrisRequest>.Wrap(request, Wrapper.WrapApm(end, begin, fail)));
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
 
             // When the flag is set, the exception is already on the port, and the iterator stops
             // here.
@@ -84,6 +85,7 @@ namespace ONVIFCommunicationLayer.Device
             Action<Exception> fail = (Exception failureException) => {resultPort.Post(failureException);failed = true;};
 
             yield return Arbiter.ExecuteToCompletion(DispatcherQueue, Iterator<StartFirmwareUpgradeRequest>.Wrap(request, Wrapper.WrapApm(end, begin, fail)));
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
 
             if (failed)
             {
@@ -117,6 +119,7 @@ namespace ONVIFCommunicationLayer.Device
             Action<Exception> fail = (Exception failureException) => {resultPort.Post(failureException);failed = true;};
 
             yield return Arbiter.ExecuteToCompletion(DispatcherQueue, Iterator<StartSystemRestoreRequest>.Wrap(request, Wrapper.WrapApm(end, begin, fail)));
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
 
             if (failed)
             {
@@ -152,6 +155,7 @@ namespace ONVIFCommunicationLayer.Device
             Action<Exception> fail = (Exception failureException) => {resultPort.Post(failureException);failed = true;};
 
             yield return Arbiter.ExecuteToCompletion(DispatcherQueue, Iterator<GetStorageConfigurationsRequest>.Wrap(request, Wrapper.WrapApm(end, begin, fail)));
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
 
             if (failed)
             {
@@ -189,6 +193,7 @@ namespace ONVIFCommunicationLayer.Device
             Action<Exception> fail = (Exception failureException) => {resultPort.Post(failureException);failed = true;};
 
             yield return Arbiter.ExecuteToCompletion(DispatcherQueue, Iterator<CreateStorageConfigurationRequest>.Wrap(request, Wrapper.WrapApm(end, begin, fail)));
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
 
             if (failed)
             {
@@ -220,6 +225,7 @@ namespace ONVIFCommunicationLayer.Device
             Action<Exception> fail = (Exception failureException) => {resultPort.Post(failureException);failed = true;};
 
             yield return Arbiter.ExecuteToCompletion(DispatcherQueue, Iterator<GetStorageConfigurationRequest>.Wrap(request, Wrapper.WrapApm(end, begin, fail)));
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
 
             if (failed)
             {
@@ -250,6 +256,7 @@ namespace ONVIFCommunicationLayer.Device
             Action<Exception> fail = (Exception failureException) => {resultPort.Post(failureException);failed = true;};
 
             yield return Arbiter.ExecuteToCompletion(DispatcherQueue, Iterator<SetStorageConfigurationRequest>.Wrap(request, Wrapper.WrapApm(end, begin, fail)));
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
 
             if (failed)
             {
@@ -280,6 +287,7 @@ namespace ONVIFCommunicationLayer.Device
             Action<Exception> fail = (Exception failureException) => {resultPort.Post(failureException);failed = true;};
 
             yield return Arbiter.ExecuteToCompletion(DispatcherQueue, Iterator<DeleteStorageConfigurationRequest>.Wrap(request, Wrapper.WrapApm(end, begin, fail)));
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
 
             if (failed)
             {
