@@ -189,6 +189,17 @@ namespace Tests.Onvif
         }
 
         [Fact]
+        public void An_ipv4_address_is_set_on_an_interface_with_neither_a_manual_nor_a_dhcp_address()
+        {
+            var nic = new NetworkInterface { IPv4 = new IPv4NetworkInterface { Config = new IPv4Configuration() } };
+            var request = new SetConfigParams();
+            request.Params.UpdateOrAdd(ParameterType.IpAddress, "10.0.0.9");
+
+            var set = OnvifDeviceHelpers.BuildNetworkInterfaceSetConfiguration(request, ref nic);
+            Assert.Equal("10.0.0.9", set.IPv4.Manual[0].Address);
+        }
+
+        [Fact]
         public void An_ipv6_change_takes_a_prefix_length_and_dhcp_auto()
         {
             var nic = new NetworkInterface
