@@ -167,6 +167,15 @@ namespace Tests.Onvif
         }
 
         [Fact]
+        public void An_audio_request_below_every_allowed_value_takes_the_lowest_one()
+        {
+            var aec = new AudioEncoderConfiguration { Encoding = AudioEncoding.G711, Bitrate = 8, SampleRate = 4 };
+            var option = new AudioEncoderConfigurationOption { Encoding = AudioEncoding.G711, BitrateList = new[] { 64, 32, 16 }, SampleRateList = new[] { 8, 16 } };
+            OnvifMediaHelpers.CapAECAccordingToAECOptions(new AudioEncoderConfigurationOptions { Options = new[] { option } }, ref aec);
+            Assert.Equal("16 8", $"{aec.Bitrate} {aec.SampleRate}");
+        }
+
+        [Fact]
         public void An_ipv4_change_keeps_the_link_mtu_and_dhcp_prefix()
         {
             var link = new NetworkInterfaceConnectionSetting { AutoNegotiation = true, Speed = 100, Duplex = Duplex.Full };
