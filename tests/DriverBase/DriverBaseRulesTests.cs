@@ -31,6 +31,17 @@ namespace Tests.DriverBase
         }
 
         [Fact]
+        public void A_configuration_merged_with_its_parent_gets_copies_of_the_parents_sub_entities()
+        {
+            var parent = new EntityCapsConfiguration { Type = EntityType.Unit };
+            parent.SubEntitiesCapsConfiguration.Add(new EntityCapsConfiguration { Type = EntityType.VideoEncoder });
+            var merged = new EntityCapsConfiguration(new EntityCapsConfiguration { Type = EntityType.Unit }, parent);
+
+            merged.SubEntitiesCapsConfiguration[0].Capabilities.UpdateOrAdd(ParameterType.FPS, 5);
+            Assert.Empty(parent.SubEntitiesCapsConfiguration[0].Capabilities);
+        }
+
+        [Fact]
         public void Connect_refuses_another_units_guid_and_a_unit_already_connected()
         {
             using (var folder = new TempFolder())
