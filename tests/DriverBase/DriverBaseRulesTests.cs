@@ -1,5 +1,11 @@
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
 using System.Reflection;
+using System.Threading;
+using Microsoft.Ccr.Core;
 using Tests.Offline;
 using UnitDriverBase;
 using UnitDriverCommon;
@@ -92,6 +98,67 @@ namespace Tests.DriverBase
                 System.Threading.Thread.Sleep(500);
                 session.Run($"command {unitGuid} {unitGuid} OnUnitPing");
                 Assert.Equal(StatusCode.EntityNotFound, session.Next<OnCommand>("OnSendCommand").StatusCode);
+            }
+        }
+
+        [Fact]
+        public void Plus_scheme_streams_without_a_codec_each_get_their_own_guid()
+        {
+            var stream = new EntityCapsConfiguration { Type = EntityType.VideoStream, NumberOfInstances = 2, NumberOfInstancesSpecified = true };
+            var encoder = new EntityCapsConfiguration { Type = EntityType.VideoEncoder, SubEntitiesCapsConfiguration = { stream } };
+            var unit = new EntityCapsConfiguration { Type = EntityType.Unit, InternalCapabilities = null, SubEntitiesCapsConfiguration = { encoder } };
+            var unitGuid = CommonGuidHelpers.GenerateGuidFromMacAddr("00:11:22:33:44:55");
+
+            var caps = new EntityCapsBuilder(unit).BuildEntityCaps(unitGuid, EntityCapsBuilder.GuidScheme.Plus, new ConnectParams { GuidScheme = "Plus" });
+
+            Assert.Equal(unitGuid, caps.Guid);
+            Assert.Equal(2, caps.SubEntities.Single().SubEntities.Select(s => s.Guid).Distinct().Count());
+        }
+
+        [Fact]
+        public void A_cancellable_operation_whose_token_is_already_cancelled_still_answers()
+        {
+            var cancelled = new CancellationTokenSource();
+            cancelled.Cancel();
+            Port<Exception> failures = CcrHelpers.DoCancellableAsyncOperation(() => { }, cancelled.Token);
+
+            Exception e = null;
+            var deadline = DateTime.UtcNow.AddSeconds(10);
+            while (!failures.Test(out e) && DateTime.UtcNow < deadline)
+            {
+                Thread.Sleep(20);
+            }
+            Assert.IsAssignableFrom<OperationCanceledException>(e);
+        }
+
+        private class EventSink : IEventCallBack
+        {
+            public readonly BlockingCollection<string> Texts = new BlockingCollection<string>();
+            public void OnInternalEvent(Guid unitGuid, string eventString, HttpListenerRequest eventRequest) { Texts.Add(eventString); }
+            public void OnInternalError(Guid unitGuid, ResponseParams responseParams) { Texts.Add("error: " + responseParams.StatusDetails); }
+        }
+
+        [Fact]
+        public void An_event_body_longer_than_one_read_reaches_the_handler_whole()
+        {
+            EventHttpServer.Instance.CleanUpServerForTests();
+            try
+            {
+                var sink = new EventSink();
+                EventHttpServer.Instance.AddEventHandler("rulesevents", sink);
+                var body = new string('e', 25000);
+                using (var client = new WebClient { Proxy = null })
+                {
+                    client.UploadString($"http://127.0.0.1:{EventHttpServer.Instance.GetPort()}/rulesevents/?guid={Guid.NewGuid()}", body);
+                }
+
+                string text;
+                Assert.True(sink.Texts.TryTake(out text, 20000));
+                Assert.Equal(body, text);
+            }
+            finally
+            {
+                EventHttpServer.Instance.CleanUpServerForTests();
             }
         }
     }
