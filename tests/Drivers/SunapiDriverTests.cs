@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -379,6 +380,23 @@ namespace Tests.Drivers
                 Assert.True(CcrHelpers.CcrSyncTask(new DispatcherQueue("Sunapi", dispatcher), new SafeIterativeTask(() => new SunapiHttpPageRetriever().GetWebPage(request, responseMsg, page)), 20000));
                 Assert.Equal("608", page.Params.GetValue(SunapiMsgParam.ErrorCode));
                 Assert.Equal("Preset not found", page.Params.GetValue(SunapiMsgParam.ErrorDetails));
+            }
+        }
+
+        [Fact]
+        public void A_decimal_attribute_is_read_with_its_point_whatever_the_thread_culture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                float value;
+                Assert.True(SunapiCommon.SunapiXmlExplorer.Build("<attribute name=\"Max\" value=\"1.5\"/>").GetAttribute("value", out value));
+                Assert.Equal(1.5f, value);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
             }
         }
     }
