@@ -149,6 +149,21 @@ namespace Tests.Drivers
         }
 
         [Fact]
+        public void A_motion_zone_keeps_its_x_and_y_fractions_apart()
+        {
+            var stream = Entity(Caps(), EntityType.VideoEncoder).SubEntities.First(e => e.Type == EntityType.VideoStream);
+            var config = new SetConfigParams { EntityGuid = stream.Guid };
+            config.Params.Add(new ParamValuePair(ParameterType.MotionDetection, true));
+            config.Params.Add(new ParamValuePair(ParameterType.MotionHardwareEnabled, true));
+            config.Params.Add(new ParamValuePair(ParameterType.MotionDetectEnabled, 1, true));
+            config.Params.Add(new ParamValuePair(ParameterType.MotionRoiCoordinates, 1, "0.1,0.5,0.2,0.6"));
+            m_session.Host.Driver.SetConfig(Unit, XmlInterfaceHelpers.SerializeObject(config), 1);
+            Assert.Equal(StatusCode.OK, m_session.Next<OnSetConfigParams>("OnSetConfig").StatusCode);
+            // The camera's ROI range is 0..1919 by 0..1079.
+            Assert.StartsWith("192,540,", m_camera.Rois["1"]);
+        }
+
+        [Fact]
         public void Setconfig_of_an_encoder_sets_its_image_brightness_through_onvif_imaging()
         {
             var encoder = Entity(Caps(), EntityType.VideoEncoder);
