@@ -596,12 +596,12 @@ namespace ONVIFUnitDriver.MediaClient.Media2Helpers
             {
                 // Picks the highest supported bitrate not above the current one. Example: list
                 // {128, 64, 32} and current 100 gives 64. A current value below every entry finds
-                // no match, FirstOrDefault yields 0, and the next step falls back to the highest
+                // no match, FirstOrDefault yields 0, and the next step falls back to the lowest
                 // entry.
                 configuration.Bitrate = supportedBitrates.FirstOrDefault(bitrate => bitrate <= configuration.Bitrate);
                 if (configuration.Bitrate == 0)
                 {
-                    configuration.Bitrate = supportedBitrates.First();
+                    configuration.Bitrate = supportedBitrates.Last();
                 }
             }
 
@@ -609,12 +609,12 @@ namespace ONVIFUnitDriver.MediaClient.Media2Helpers
             if (supportedSampleRates != null && supportedSampleRates.Any())
             {
                 // Same rounding as for bitrate. Example: rates {48000, 16000, 8000} and current
-                // 22050 give 16000. A current rate below every entry falls back to the highest
+                // 22050 give 16000. A current rate below every entry falls back to the lowest
                 // rate.
                 configuration.SampleRate = supportedSampleRates.FirstOrDefault(samplerate => samplerate <= configuration.SampleRate);
                 if (configuration.SampleRate == 0)
                 {
-                    configuration.SampleRate = supportedSampleRates.First();
+                    configuration.SampleRate = supportedSampleRates.Last();
                 }
             }
         }
