@@ -43,11 +43,12 @@ namespace JVCUnitDriver
             {
                 if (m_client.Connected == true)
                 {
-                    m_client.SendAsync(m_argsSent);
+                    if (m_client.SendAsync(m_argsSent) == false)
+                        SentCallback(m_client, m_argsSent);
                 }
-                else
+                else if (m_client.ConnectAsync(m_argsConnected) == false)
                 {
-                    m_client.ConnectAsync(m_argsConnected);
+                    ConnectCallback(m_client, m_argsConnected);
                 }
             }
             catch (Exception ex)
