@@ -898,10 +898,7 @@ namespace DahuaUnitDriver.DahuaSdk
                 buffer = Marshal.AllocHGlobal(Marshal.SizeOf(typeName));
                 if (buffer != IntPtr.Zero)
                 {
-                    // fDeleteOld is true on a buffer from AllocHGlobal, so DestroyStructure runs
-                    // on uninitialised memory. Any reference-type fields could make it free
-                    // garbage pointers.
-                    Marshal.StructureToPtr(obj, buffer, true);
+                    Marshal.StructureToPtr(obj, buffer, false);
                     result = CLIENT_SetDevConfig(
                         lLoginID, 
                         (uint)dwCommand,
@@ -1030,7 +1027,7 @@ namespace DahuaUnitDriver.DahuaSdk
                 buffer = Marshal.AllocHGlobal(JsonStringMaxLength);
                 // Called after both allocations, so no exception can leave one buffer unreleased.
                 // The finally block frees both either way.
-                Marshal.StructureToPtr(obj, inBuffer, true);
+                Marshal.StructureToPtr(obj, inBuffer, false);
                 result = CLIENT_PacketData(sCommand, inBuffer, (uint) Marshal.SizeOf(typeName), buffer, JsonStringMaxLength);
                 // The result of CLIENT_PacketData is overwritten only if the read string is null.
                 // On a failed pack this may return whatever bytes the uninitialised buffer held.
@@ -1342,9 +1339,8 @@ namespace DahuaUnitDriver.DahuaSdk
                
                 if (buffer != IntPtr.Zero)
                 {
-                    // fDeleteOld true on uninitialised memory has the same effect as in
-                    // PSetDevConfig. For all-value structs like ALARMCTRL_PARAM there is nothing
-                    // to destroy.
+                    // fDeleteOld true makes DestroyStructure run on uninitialised memory. For
+                    // all-value structs like ALARMCTRL_PARAM there is nothing to destroy.
                     Marshal.StructureToPtr(obj, buffer, true);
                     result = setFunc.Invoke(buffer);
 
