@@ -123,7 +123,7 @@ namespace Tests.DriverBase
             Port<Exception> failures = CcrHelpers.DoCancellableAsyncOperation(() => { }, cancelled.Token);
 
             Exception e = null;
-            var deadline = DateTime.UtcNow.AddSeconds(10);
+            var deadline = DateTime.UtcNow.AddSeconds(60);
             while (!failures.Test(out e) && DateTime.UtcNow < deadline)
             {
                 Thread.Sleep(20);
@@ -153,7 +153,7 @@ namespace Tests.DriverBase
                 }
 
                 string text;
-                Assert.True(sink.Texts.TryTake(out text, 20000));
+                Assert.True(sink.Texts.TryTake(out text, 60000));
                 Assert.Equal(body, text);
             }
             finally

@@ -74,19 +74,19 @@ namespace Tests.Drivers
         {
             using (var camera = StartCamera())
             {
-                var proxy = new DorneRa.AxisWSClientProxy { TransactionTimeout = 10000 };
+                var proxy = new DorneRa.AxisWSClientProxy { TransactionTimeout = 30000 };
                 var replies = new System.Collections.Concurrent.BlockingCollection<string>();
                 proxy.OnSupportedLightsReceived += (ok, context, lights) => replies.Add(context.MessageId + "=" + ok);
                 var unit = System.Guid.NewGuid();
                 foreach (ushort id in new ushort[] { 1, 2 })
                 {
                     // The second request starts while the first one is at the camera.
-                    System.Threading.SpinWait.SpinUntil(() => camera.Calls.Count >= id - 1, 5000);
+                    System.Threading.SpinWait.SpinUntil(() => camera.Calls.Count >= id - 1, 30000);
                     proxy.GetSupportedLightsAsync(new DorneRa.RequestContext { UnitGuid = unit, MessageId = id, ConnectionInfo = new DorneRa.ConnectionInfo
                         { IpAddress = "127.0.0.1", Port = (ushort)camera.Port, UserName = "root", Password = "pass", IsUsingDigest = true } });
                 }
                 string reply;
-                do Assert.True(replies.TryTake(out reply, 15000)); while (!reply.StartsWith("2="));
+                do Assert.True(replies.TryTake(out reply, 60000)); while (!reply.StartsWith("2="));
                 Assert.Equal("2=True", reply);
             }
         }

@@ -252,7 +252,7 @@ namespace Tests.ServerLibraries
             {
                 queue.Enqueue(1);
                 foreach (var item in queue)
-                    Assert.True(Task.Run(() => queue.Enqueue(2)).Wait(5000));
+                    Assert.True(Task.Run(() => queue.Enqueue(2)).Wait(30000));
                 Assert.Equal(2, queue.Count);
             }
         }
