@@ -30,24 +30,6 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesSoap
             PullPointChannelFactory = ONVIFCommunicationLayer.ServiceWrappers.ClientBuilder.BuildChannelFactory<PullPointChannel>(ConnectParams, ServiceAddress, useWSAddressing);
         }
 
-        private static void CloseChannel(object channel)
-        {
-            var communicationObject = channel as System.ServiceModel.ICommunicationObject;
-            if (communicationObject == null)
-                return;
-            try
-            {
-                if (communicationObject.State == System.ServiceModel.CommunicationState.Faulted)
-                    communicationObject.Abort();
-                else
-                    communicationObject.Close();
-            }
-            catch (Exception)
-            {
-                communicationObject.Abort();
-            }
-        }
-
         #region IDisposable
         public void Dispose()
         {
@@ -122,7 +104,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesSoap
                     resultPort.Post(failureException);
                     failed = true;
                 });
-            CloseChannel(serviceChannel);
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
             //failed at some point, throw exception to abort the retry loop.
             if (failed)
                 throw new Exception("Failure in task.");
@@ -165,7 +147,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesSoap
                     resultPort.Post(failureException);
                     failed = true;
                 });
-            CloseChannel(serviceChannel);
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
             //failed at some point, throw exception to abort the retry loop.
             if (failed)
                 throw new Exception("Failure in task.");
@@ -208,7 +190,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesSoap
                     resultPort.Post(failureException);
                     failed = true;
                 });
-            CloseChannel(serviceChannel);
+            CcrServiceHelpers.CloseServiceChannel(serviceChannel);
             //failed at some point, throw exception to abort the retry loop.
             if (failed)
                 throw new Exception("Failure in task.");

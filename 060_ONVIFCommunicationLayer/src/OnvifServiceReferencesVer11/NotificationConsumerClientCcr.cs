@@ -92,30 +92,6 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
             return resultPort;
         }
 
-        private static void CloseChannel(NotificationConsumerChannel channel)
-        {
-            var communicationObject = channel as ICommunicationObject;
-            if (communicationObject == null)
-            {
-                return;
-            }
-            try
-            {
-                if (communicationObject.State == CommunicationState.Faulted)
-                {
-                    communicationObject.Abort();
-                }
-                else
-                {
-                    communicationObject.Close();
-                }
-            }
-            catch (Exception)
-            {
-                communicationObject.Abort();
-            }
-        }
-
         private IEnumerator<ITask> NotifyCcrInternal(Notify1 request, PortSet<EmptyValue, Exception> resultPort)
         {
             bool failed = false;
@@ -172,7 +148,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
             }
             finally
             {
-                CloseChannel(serviceChannel);
+                CcrServiceHelpers.CloseServiceChannel(serviceChannel);
             }
         
             if(request != null)

@@ -73,30 +73,6 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
         }
         #endregion
 
-        private static void CloseChannel(object channel)
-        {
-            var communicationObject = channel as ICommunicationObject;
-            if (communicationObject == null)
-            {
-                return;
-            }
-            try
-            {
-                if (communicationObject.State == CommunicationState.Faulted)
-                {
-                    communicationObject.Abort();
-                }
-                else
-                {
-                    communicationObject.Close();
-                }
-            }
-            catch (Exception)
-            {
-                communicationObject.Abort();
-            }
-        }
-
         /// <summary>
         /// Creates a subscription in the notification producer.
         /// </summary>        
@@ -174,7 +150,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
             }
             finally
             {
-                CloseChannel(serviceChannel);
+                CcrServiceHelpers.CloseServiceChannel(serviceChannel);
             }
 
             // A null response is reported as an Exception, so callers only ever receive a non-null
@@ -258,7 +234,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
             }
             finally
             {
-                CloseChannel(serviceChannel);
+                CcrServiceHelpers.CloseServiceChannel(serviceChannel);
             }
 
             // A null response becomes an Exception, so a successful post always carries a
