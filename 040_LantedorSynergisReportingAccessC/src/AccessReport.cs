@@ -112,12 +112,12 @@ public class AccessReport : ProxyReport
     {
         // Prefetch access point group and retrieve the its children
         EntityGuidQuery entityGuidQuery = new EntityGuidQuery();
-        foreach (Guid item in accessPointGroupList)
+        foreach (Guid groupGuid in accessPointGroupList)
         {
-            IBOAccessPointGroup secureEntity = GetSecureEntity<IBOAccessPointGroup>(item);
-            if (secureEntity != null)
+            IBOAccessPointGroup group = GetSecureEntity<IBOAccessPointGroup>(groupGuid);
+            if (group != null)
             {
-                entityGuidQuery.AddQuery(secureEntity.EntityGuid, secureEntity.Type, ValidFlags.Children);
+                entityGuidQuery.AddQuery(group.EntityGuid, group.Type, ValidFlags.Children);
             }
         }
 
@@ -125,28 +125,28 @@ public class AccessReport : ProxyReport
 
         // Loop on the retrieved access point group children and prefetch related access points, access point groups, and areas
         entityGuidQuery = new EntityGuidQuery();
-        foreach (Guid item2 in accessPointGroupList)
+        foreach (Guid groupGuid in accessPointGroupList)
         {
-            IBOAccessPointGroup secureEntity2 = GetSecureEntity<IBOAccessPointGroup>(item2);
-            if (secureEntity2 == null)
+            IBOAccessPointGroup group = GetSecureEntity<IBOAccessPointGroup>(groupGuid);
+            if (group == null)
             {
                 continue;
             }
 
-            foreach (Guid child in secureEntity2.Children)
+            foreach (Guid child in group.Children)
             {
-                IBOEntity secureEntity3 = GetSecureEntity<IBOEntity>(child);
-                if (secureEntity3 != null)
+                IBOEntity childEntity = GetSecureEntity<IBOEntity>(child);
+                if (childEntity != null)
                 {
                     // Children of an access point group also get settings and children loaded;
                     // children of other entity types only need manager and parents.
-                    if (secureEntity2.Type == EntityType.AccessPointGroup)
+                    if (group.Type == EntityType.AccessPointGroup)
                     {
-                        entityGuidQuery.AddQuery(secureEntity3.EntityGuid, secureEntity3.Type, ValidFlags.None | ValidFlags.Settings | ValidFlags.Children | ValidFlags.Manager | ValidFlags.Parents);
+                        entityGuidQuery.AddQuery(childEntity.EntityGuid, childEntity.Type, ValidFlags.None | ValidFlags.Settings | ValidFlags.Children | ValidFlags.Manager | ValidFlags.Parents);
                     }
                     else
                     {
-                        entityGuidQuery.AddQuery(secureEntity3.EntityGuid, secureEntity3.Type, ValidFlags.None | ValidFlags.Manager | ValidFlags.Parents);
+                        entityGuidQuery.AddQuery(childEntity.EntityGuid, childEntity.Type, ValidFlags.None | ValidFlags.Manager | ValidFlags.Parents);
                     }
                 }
             }
@@ -168,10 +168,10 @@ public class AccessReport : ProxyReport
 
             foreach (Guid accessPointGuid in ((TBOArea)ibo).PerimeterAccessPoints)
             {
-                IBOAccessPoint secureEntity4 = GetSecureEntity<IBOAccessPoint>(accessPointGuid);
-                if (secureEntity4 != null)
+                IBOAccessPoint accessPoint = GetSecureEntity<IBOAccessPoint>(accessPointGuid);
+                if (accessPoint != null)
                 {
-                    entityGuidQuery.AddQuery(secureEntity4.EntityGuid, secureEntity4.Type, ValidFlags.None | ValidFlags.Manager | ValidFlags.Parents);
+                    entityGuidQuery.AddQuery(accessPoint.EntityGuid, accessPoint.Type, ValidFlags.None | ValidFlags.Manager | ValidFlags.Parents);
                 }
             }
         }
@@ -187,12 +187,12 @@ public class AccessReport : ProxyReport
         EntityGuidQuery entityGuidQuery = new EntityGuidQuery();
 
         // Prefetch all rules
-        foreach (Guid item3 in rules)
+        foreach (Guid ruleGuid in rules)
         {
-            IBOAccessPointRule secureEntity4 = GetSecureEntity<IBOAccessPointRule>(item3);
-            if (secureEntity4 != null)
+            IBOAccessPointRule rule = GetSecureEntity<IBOAccessPointRule>(ruleGuid);
+            if (rule != null)
             {
-                entityGuidQuery.AddQuery(secureEntity4.EntityGuid, secureEntity4.Type, ValidFlags.Settings | ValidFlags.Children | ValidFlags.RelationshipInformation | ValidFlags.AgentConfiguration);
+                entityGuidQuery.AddQuery(rule.EntityGuid, rule.Type, ValidFlags.Settings | ValidFlags.Children | ValidFlags.RelationshipInformation | ValidFlags.AgentConfiguration);
             }
         }
 
@@ -201,18 +201,18 @@ public class AccessReport : ProxyReport
         // Prefetch all schedules and access points
         List<Guid> cardholderList = new List<Guid>();
         entityGuidQuery = new EntityGuidQuery();
-        foreach (Guid item4 in rules)
+        foreach (Guid ruleGuid in rules)
         {
-            IBOAccessPointRule ibo = GetSecureEntity<IBOAccessPointRule>(item4);
+            IBOAccessPointRule ibo = GetSecureEntity<IBOAccessPointRule>(ruleGuid);
             if (ibo == null)
             {
                 continue;
             }
 
-            IBOSchedule secureEntity5 = GetSecureEntity<IBOSchedule>(ibo.Schedule);
-            if (secureEntity5 != null)
+            IBOSchedule schedule = GetSecureEntity<IBOSchedule>(ibo.Schedule);
+            if (schedule != null)
             {
-                entityGuidQuery.AddQuery(secureEntity5.EntityGuid, EntityType.Schedule, ValidFlags.AgentConfiguration);
+                entityGuidQuery.AddQuery(schedule.EntityGuid, EntityType.Schedule, ValidFlags.AgentConfiguration);
             }
 
             List<Guid> accessPoint = ibo.AccessPoint;
@@ -320,7 +320,7 @@ public class AccessReport : ProxyReport
                 continue;
             }
 
-            IBOSchedule secureEntity = GetSecureEntity<IBOSchedule>(ibo.Schedule);
+            IBOSchedule schedule = GetSecureEntity<IBOSchedule>(ibo.Schedule);
 
             // Verify if the rule is effective at the filtered time
             var accessReportFilter = base.Filter as global::Lantedor.Synergis.Reporting.AccessControl.AccessReportFilter;
@@ -328,9 +328,9 @@ public class AccessReport : ProxyReport
             {
                 // With no timestamp, or a rule without a resolvable schedule, the rule is kept
                 // regardless of time.
-                if (accessReportFilter.Timestamp != null && secureEntity != null)
+                if (accessReportFilter.Timestamp != null && schedule != null)
                 {
-                    var coverage = global::Lantedor.Sentinel.Common.XmlBusinessObjects.Coverage.CoverageSerializer.Deserialize(secureEntity.XmlData);
+                    var coverage = global::Lantedor.Sentinel.Common.XmlBusinessObjects.Coverage.CoverageSerializer.Deserialize(schedule.XmlData);
 
                     if (!coverage.IsTimeCovered(accessReportFilter.Timestamp.Value))
                         continue;
@@ -339,41 +339,41 @@ public class AccessReport : ProxyReport
 
             // Each rule is shown as "RuleName (ScheduleName)", with a resource string standing in
             // when the schedule cannot be read.
-            string text = ((secureEntity != null) ? secureEntity.Name : TLanguage.GetString(708));
-            string item = ibo.Name + " (" + text + ")";
-            foreach (Guid item2 in ibo.GetAllCardholder(true))
+            string scheduleName = ((schedule != null) ? schedule.Name : TLanguage.GetString(708));
+            string ruleLabel = ibo.Name + " (" + scheduleName + ")";
+            foreach (Guid cardholderGuid in ibo.GetAllCardholder(true))
             {
                 // Entries hidden by security are left out of the result entirely.
-                if (ApplySecurity("CardholderGuid", item2) == Guid.Empty)
+                if (ApplySecurity("CardholderGuid", cardholderGuid) == Guid.Empty)
                 {
                     continue;
                 }
 
                 // Membership is computed once per cardholder, on first sight.
-                if (!dictionary.ContainsKey(item2))
+                if (!dictionary.ContainsKey(cardholderGuid))
                 {
-                    dictionary.Add(item2, new CardholderResultInfo());
-                    dictionary[item2].GroupMembership = GetMemebrshipInfo(item2);
+                    dictionary.Add(cardholderGuid, new CardholderResultInfo());
+                    dictionary[cardholderGuid].GroupMembership = GetMemebrshipInfo(cardholderGuid);
                 }
 
                 if (ibo.Positive)
                 {
                     // Rule names are joined with ", ", e.g. "Rule A (Sched1), Rule B (Sched2)".
-                    if (dictionary[item2].GrantedRules.Length > 0)
+                    if (dictionary[cardholderGuid].GrantedRules.Length > 0)
                     {
-                        dictionary[item2].GrantedRules.Append(", ");
+                        dictionary[cardholderGuid].GrantedRules.Append(", ");
                     }
 
-                    dictionary[item2].GrantedRules.Append(item);
+                    dictionary[cardholderGuid].GrantedRules.Append(ruleLabel);
                 }
                 else
                 {
-                    if (dictionary[item2].DeniedRules.Length > 0)
+                    if (dictionary[cardholderGuid].DeniedRules.Length > 0)
                     {
-                        dictionary[item2].DeniedRules.Append(", ");
+                        dictionary[cardholderGuid].DeniedRules.Append(", ");
                     }
 
-                    dictionary[item2].DeniedRules.Append(item);
+                    dictionary[cardholderGuid].DeniedRules.Append(ruleLabel);
                 }
             }
         }
@@ -381,11 +381,11 @@ public class AccessReport : ProxyReport
         // Keys are copied first because the dictionary is modified while looping.
         List<Guid> list = new List<Guid>();
         list.AddRange(dictionary.Keys);
-        foreach (Guid item3 in list)
+        foreach (Guid cardholderGuid in list)
         {
-            if (!ValidateCardholder(item3))
+            if (!ValidateCardholder(cardholderGuid))
             {
-                dictionary.Remove(item3);
+                dictionary.Remove(cardholderGuid);
             }
         }
 
@@ -400,11 +400,11 @@ public class AccessReport : ProxyReport
                 int parentPermissionLevel = Lantedor.Platform.Common.Core.Troubleshooter.TroubleshooterLogic.GetParentPermissionLevel(base.Proxy, entity);
                 // Iterates the copied key list; removing a key already removed by validation does
                 // nothing.
-                foreach (Guid item4 in list)
+                foreach (Guid cardholderGuid in list)
                 {
-                    if (!PermissionLevelSufficient(parentPermissionLevel, item4))
+                    if (!PermissionLevelSufficient(parentPermissionLevel, cardholderGuid))
                     {
-                        dictionary.Remove(item4);
+                        dictionary.Remove(cardholderGuid);
                     }
                 }
             }
@@ -500,25 +500,25 @@ public class AccessReport : ProxyReport
     private string GetMemebrshipInfo(Guid cardholderId)
     {
         StringBuilder stringBuilder = new StringBuilder();
-        IBOCardholder secureEntity = GetSecureEntity<IBOCardholder>(cardholderId);
-        if (secureEntity == null)
+        IBOCardholder cardholder = GetSecureEntity<IBOCardholder>(cardholderId);
+        if (cardholder == null)
         {
             return string.Empty;
         }
 
         List<Guid> parents = new List<Guid>();
-        secureEntity.GetAllParents(ref parents);
+        cardholder.GetAllParents(ref parents);
         foreach (Guid guid in parents)
         {
-            IBOCardholderGroup secureEntity2 = GetSecureEntity<IBOCardholderGroup>(guid);
-            if (secureEntity2 != null)
+            IBOCardholderGroup group = GetSecureEntity<IBOCardholderGroup>(guid);
+            if (group != null)
             {
                 if (stringBuilder.Length > 0)
                 {
                     stringBuilder.Append(", ");
                 }
 
-                stringBuilder.Append(secureEntity2.Name);
+                stringBuilder.Append(group.Name);
             }
         }
 

@@ -18,17 +18,17 @@ public class AccessReportResult : ProxyReportResult
         string columnName = dataColumn.ColumnName;
         if (columnName == "CardholderGuid")
         {
-            DataColumn dataColumn2 = InsertColumn(dataTable, "CardholderName", typeof(string));
-            DataColumn dataColumn3 = InsertColumn(dataTable, "CardholderFirstName", typeof(string));
-            DataColumn dataColumn4 = InsertColumn(dataTable, "CardholderLastName", typeof(string));
+            DataColumn nameColumn = InsertColumn(dataTable, "CardholderName", typeof(string));
+            DataColumn firstNameColumn = InsertColumn(dataTable, "CardholderFirstName", typeof(string));
+            DataColumn lastNameColumn = InsertColumn(dataTable, "CardholderLastName", typeof(string));
             foreach (DataRow dataRow in dataTable.Rows)
             {
                 object obj = dataRow[dataColumn.Ordinal];
                 if (obj is Guid && (Guid)obj == Guids.AllCardholders)
                 {
-                    dataRow[dataColumn2.Ordinal] = TLanguage.GetString(260);
-                    dataRow[dataColumn3.Ordinal] = string.Empty;
-                    dataRow[dataColumn4.Ordinal] = string.Empty;
+                    dataRow[nameColumn.Ordinal] = TLanguage.GetString(260);
+                    dataRow[firstNameColumn.Ordinal] = string.Empty;
+                    dataRow[lastNameColumn.Ordinal] = string.Empty;
                 }
             }
         }

@@ -354,11 +354,11 @@ namespace Lantedor.Synergis.Reporting.AccessControl
 												if (!loadedAccessPointGuid.ContainsKey(apGuidTwiceInDb))
 												{
 													loadedAccessPointGuid.Add(apGuidTwiceInDb, 0);
-													IBOAccessPointGroup apg2 = this.GetSecureEntity<IBOAccessPointGroup>(ap.GetParentAPG());
+													IBOAccessPointGroup parentApg = this.GetSecureEntity<IBOAccessPointGroup>(ap.GetParentAPG());
 
-													if (apg2 != null)
+													if (parentApg != null)
 													{
-														loadedData.Add(new RuleMemberInfo(rule.EntityGuid, rule.Name, accessPolarity, ap.EntityGuid, apg2.Type, apg2.Name, EventHelper.GetAccessPointInfo(this.Proxy, apGuidTwiceInDb), apg2.EntityGuid, Guid.Empty, Guid.Empty, Guid.Empty, default(AccessStatus)));
+														loadedData.Add(new RuleMemberInfo(rule.EntityGuid, rule.Name, accessPolarity, ap.EntityGuid, parentApg.Type, parentApg.Name, EventHelper.GetAccessPointInfo(this.Proxy, apGuidTwiceInDb), parentApg.EntityGuid, Guid.Empty, Guid.Empty, Guid.Empty, default(AccessStatus)));
 													}
 												}
 											}

@@ -224,9 +224,9 @@ public class CardholderStatusReport : AccessStatusReportBase, IEntityManagementR
 					// query at all. The same applies when no results arrive.
 					if (hashSet != null && hashSet.Any())
 					{
-						foreach (var item2 in hashSet)
+						foreach (var cardholderGuid in hashSet)
 						{
-							query.EntityGuids.Add(item2);
+							query.EntityGuids.Add(cardholderGuid);
 						}
 					}
 					else
