@@ -447,7 +447,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.DrillsDown
 
                     var message = string.Format(L.GetString(1198),
                                     namesFormatting);
-                    var result2 = EmoMessageBox.Show(message, string.Empty,
+                    var answer = EmoMessageBox.Show(message, string.Empty,
                                 L.GetString(3382),
                                 L.GetString(3383),
                                 EmoMessageBoxImage.Warning);
@@ -455,7 +455,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.DrillsDown
                     // Only an explicit accept moves the listed credentials; any other answer
                     // leaves them with their current cardholder and result unchanged by this
                     // prompt.
-                    if (result2.Input == EmoMessageBoxInput.Accept)
+                    if (answer.Input == EmoMessageBoxInput.Accept)
                     {
                         result = true;
                         foreach (var otherCred in connectedCredentials)

@@ -394,8 +394,8 @@ namespace Lantedor.Epsilon.ModuleConfigTool.Configurations
                             item.Name = entity.Name;
                         }
 
-                        if (nFlags.HasFlag(ValidFlags.Icon) && m_dicItems.TryGetValue(guidEntity, out AreaChildItem item2)) {
-                            item2.UpdateIcon();
+                        if (nFlags.HasFlag(ValidFlags.Icon) && m_dicItems.TryGetValue(guidEntity, out AreaChildItem iconItem)) {
+                            iconItem.UpdateIcon();
                         }
 
                         // Membership is recomputed once after the loop, however many updates carry
@@ -410,8 +410,8 @@ namespace Lantedor.Epsilon.ModuleConfigTool.Configurations
                                         var boAccessPoint = (IBOAccessPoint)entity;
                                         // The entry is looked up by the access point's Door, not
                                         // by its own guid, because the list is keyed by the group.
-                                        if (m_dicItems.TryGetValue(boAccessPoint.Door, out AreaChildItem item3)) {
-                                            if (item3 is DoorItem doorItem) {
+                                        if (m_dicItems.TryGetValue(boAccessPoint.Door, out AreaChildItem parentItem)) {
+                                            if (parentItem is DoorItem doorItem) {
                                                 doorItem.RefreshSides();
                                             }
                                         }
@@ -421,8 +421,8 @@ namespace Lantedor.Epsilon.ModuleConfigTool.Configurations
                                 }
 
                             case EntityType.AccessPointGroup: {
-                                    if (nFlags.HasFlag(ValidFlags.ChildrenUpdated) && m_dicItems.TryGetValue(guidEntity, out AreaChildItem item4)) {
-                                        if (item4 is DoorItem doorItem) {
+                                    if (nFlags.HasFlag(ValidFlags.ChildrenUpdated) && m_dicItems.TryGetValue(guidEntity, out AreaChildItem groupItem)) {
+                                        if (groupItem is DoorItem doorItem) {
                                             doorItem.RefreshSides();
                                         }
                                     }
@@ -511,18 +511,18 @@ namespace Lantedor.Epsilon.ModuleConfigTool.Configurations
         {
             lock (m_dicItems) {
                 bool bModified = false;
-                var expression1 = new HashSet<Guid>();
-                expression1.UnionWith(GetAllAccessPointGroups());
-                expression1.ExceptWith(m_hashMembers);
-                foreach (Guid item in expression1) {
+                var addedGroups = new HashSet<Guid>();
+                addedGroups.UnionWith(GetAllAccessPointGroups());
+                addedGroups.ExceptWith(m_hashMembers);
+                foreach (Guid item in addedGroups) {
                     bModified |= ProcessItem(item, true);
                 }
 
-                var expression2 = new HashSet<Guid>(m_hashMembers);
-                var expression3 = new HashSet<Guid>();
-                expression3.UnionWith(GetAllAccessPointGroups());
-                expression2.ExceptWith(expression3);
-                foreach (Guid item in expression2) {
+                var removedGroups = new HashSet<Guid>(m_hashMembers);
+                var allGroups = new HashSet<Guid>();
+                allGroups.UnionWith(GetAllAccessPointGroups());
+                removedGroups.ExceptWith(allGroups);
+                foreach (Guid item in removedGroups) {
                     bModified |= ProcessItem(item, false);
                 }
 

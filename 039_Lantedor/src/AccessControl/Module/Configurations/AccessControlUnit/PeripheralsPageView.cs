@@ -142,8 +142,8 @@ public class PeripheralsPageView : ConfigurationSubPageView<PeripheralsPagePrese
 		{
 			return;
 		}
-		bool flag = base.Presenter.InBackwardCompatibilityMode(boAccessControlUnit.Owners.MasterRole);
-		bool flag2 = base.Workspace.Privileges.HasPrivilege(base.Presenter.EntityGuid, Privilege.ModifyAccessControlUnits) && !flag;
+		bool inBackwardCompatibilityMode = base.Presenter.InBackwardCompatibilityMode(boAccessControlUnit.Owners.MasterRole);
+		bool canModify = base.Workspace.Privileges.HasPrivilege(base.Presenter.EntityGuid, Privilege.ModifyAccessControlUnits) && !inBackwardCompatibilityMode;
 		if (m_lstInterfaceModules.SelectedItem is InterfaceModuleItem interfaceModuleItem)
 		{
 			IBOInterfaceModule entity = base.Proxy.EntityManager.GetEntity<IBOInterfaceModule>(interfaceModuleItem.Guid);
@@ -152,18 +152,18 @@ public class PeripheralsPageView : ConfigurationSubPageView<PeripheralsPagePrese
 				e.Handled = true;
 				return;
 			}
-			bool flag3 = true;
+			bool useEntityEditor = true;
 			InterfaceModuleXml interfaceModuleXml = InterfaceModuleXml.Deserialize(entity.XmlInfo);
 			if (interfaceModuleXml != null && base.Presenter.SupportsInterfaceModuleConfiguration && interfaceModuleXml.SecurityCenterHasOwnership && !interfaceModuleXml.ToBeDeleted)
 			{
-				flag3 = false;
+				useEntityEditor = false;
 			}
-			if (!flag3)
+			if (!useEntityEditor)
 			{
 				using AddInterfacesDlg addInterfacesDlg = new AddInterfacesDlg();
 				addInterfacesDlg.Owner = base.Workspace.ActiveMonitor.Window;
 				addInterfacesDlg.Initialize(base.Workspace, entity);
-				addInterfacesDlg.IsReadOnly = !flag2;
+				addInterfacesDlg.IsReadOnly = !canModify;
 				if (addInterfacesDlg.ShowDialog() == true)
 				{
 					base.Presenter.ApplyConfiguration(addInterfacesDlg.SelectedInterface, addInterfacesDlg.InterfaceConfiguration as InterfaceModuleConfiguration);
@@ -174,7 +174,7 @@ public class PeripheralsPageView : ConfigurationSubPageView<PeripheralsPagePrese
 			using EntityEditorDlg entityEditorDlg = new EntityEditorDlg(entity);
 			entityEditorDlg.Initialize(base.Workspace);
 			entityEditorDlg.Owner = base.Workspace.ActiveMonitor.Window;
-			entityEditorDlg.IsReadOnly = !flag2;
+			entityEditorDlg.IsReadOnly = !canModify;
 			if (entityEditorDlg.ShowDialog() == true)
 			{
 				base.Presenter.FireConfigurationChanged();
@@ -187,11 +187,11 @@ public class PeripheralsPageView : ConfigurationSubPageView<PeripheralsPagePrese
 			e.Handled = true;
 			return;
 		}
-		IBODevice entity2 = base.Proxy.EntityManager.GetEntity<IBODevice>(deviceItem.Guid);
-		if (entity2 != null)
+		IBODevice device = base.Proxy.EntityManager.GetEntity<IBODevice>(deviceItem.Guid);
+		if (device != null)
 		{
-			DeviceConfigurationManager deviceConfigurationManager = new DeviceConfigurationManager(base.Workspace, entity2.EntityGuid);
-			deviceConfigurationManager.OpenConfigurationEditor(flag2);
+			DeviceConfigurationManager deviceConfigurationManager = new DeviceConfigurationManager(base.Workspace, device.EntityGuid);
+			deviceConfigurationManager.OpenConfigurationEditor(canModify);
 		}
 		e.Handled = true;
 	}
@@ -273,9 +273,9 @@ public class PeripheralsPageView : ConfigurationSubPageView<PeripheralsPagePrese
 			stack.Push(m_lstInterfaceModules.SelectedItem);
 			while (stack.Count > 0)
 			{
-				if (stack.Pop() is InterfaceModuleItem interfaceModuleItem2)
+				if (stack.Pop() is InterfaceModuleItem moduleItem)
 				{
-					if (interfaceModuleItem2.Entity is IBOInterfaceModule iBOInterfaceModule)
+					if (moduleItem.Entity is IBOInterfaceModule iBOInterfaceModule)
 					{
 						InterfaceModuleXml interfaceModuleXml = InterfaceModuleXml.Deserialize(iBOInterfaceModule.XmlInfo);
 						if (interfaceModuleXml != null && !interfaceModuleXml.ToBeDeleted)
@@ -285,7 +285,7 @@ public class PeripheralsPageView : ConfigurationSubPageView<PeripheralsPagePrese
 							hasChanged = true;
 						}
 					}
-					foreach (DeviceItem child in interfaceModuleItem2.Children)
+					foreach (DeviceItem child in moduleItem.Children)
 					{
 						stack.Push(child);
 					}
@@ -493,20 +493,20 @@ public class PeripheralsPageView : ConfigurationSubPageView<PeripheralsPagePrese
 			{
 				return;
 			}
-			Stack<DeviceItem> stack2 = new Stack<DeviceItem>(base.Presenter.Devices);
-			while (stack2.Count > 0)
+			Stack<DeviceItem> stack = new Stack<DeviceItem>(base.Presenter.Devices);
+			while (stack.Count > 0)
 			{
-				DeviceItem deviceItem2 = stack2.Pop();
-				if (deviceItem2.Type == EntityType.InterfaceModule)
+				DeviceItem deviceItem = stack.Pop();
+				if (deviceItem.Type == EntityType.InterfaceModule)
 				{
-					foreach (DeviceItem child2 in ((InterfaceModuleItem)deviceItem2).Children)
+					foreach (DeviceItem child in ((InterfaceModuleItem)deviceItem).Children)
 					{
-						stack2.Push(child2);
+						stack.Push(child);
 					}
 					continue;
 				}
-				deviceItem2.TrimName = true;
-				deviceItem2.UpdateStatus();
+				deviceItem.TrimName = true;
+				deviceItem.UpdateStatus();
 			}
 			m_lstInterfaceModules.AllowSorting = false;
 			m_lstInterfaceModules.ItemsSource = base.Presenter.Devices;

@@ -70,83 +70,83 @@ namespace Lantedor.AccessControl.Module.ContextualActions.SystemStatus
 				// Only doors the impersonated user can resolve are collected; unresolved
 				// selections are dropped silently and take no further part in the refresh or
 				// unlock.
-				List<Guid> list = new List<Guid>();
+				List<Guid> doorGuids = new List<Guid>();
 				EntityGuidQuery entityGuidQuery = new EntityGuidQuery();
 				foreach (Guid selectedEntity in context.SelectedEntities)
 				{
-					IBODoor secureEntity = Proxy.GetSecureEntity<IBODoor>(selectedEntity, context.Provider.UserToImpersonate);
-					if (secureEntity != null)
+					IBODoor door = Proxy.GetSecureEntity<IBODoor>(selectedEntity, context.Provider.UserToImpersonate);
+					if (door != null)
 					{
-						list.Add(secureEntity.EntityGuid);
+						doorGuids.Add(door.EntityGuid);
 						// First round trip refreshes the door entities themselves so their
 						// Children list is current before the access points are read from it.
-						entityGuidQuery.AddQuery(secureEntity.EntityGuid, EntityType.Door, ValidFlags.Obsolete);
+						entityGuidQuery.AddQuery(door.EntityGuid, EntityType.Door, ValidFlags.Obsolete);
 					}
 				}
 				Proxy.EntityManager.ExecuteEntityQuery(entityGuidQuery);
 				// Each stage needs the results of the previous query, so a fresh query is built
 				// and executed in order: doors, then access points, then the readers behind them.
 				entityGuidQuery = new EntityGuidQuery();
-				foreach (Guid item in list)
+				foreach (Guid doorGuid in doorGuids)
 				{
-					IBODoor secureEntity2 = Proxy.GetSecureEntity<IBODoor>(item, context.Provider.UserToImpersonate);
-					if (secureEntity2 == null)
+					IBODoor door = Proxy.GetSecureEntity<IBODoor>(doorGuid, context.Provider.UserToImpersonate);
+					if (door == null)
 					{
 						continue;
 					}
-					foreach (Guid child in secureEntity2.Children)
+					foreach (Guid child in door.Children)
 					{
-						IBOAccessPoint secureEntity3 = Proxy.GetSecureEntity<IBOAccessPoint>(child, context.Provider.UserToImpersonate);
-						if (secureEntity3 != null)
+						IBOAccessPoint accessPoint = Proxy.GetSecureEntity<IBOAccessPoint>(child, context.Provider.UserToImpersonate);
+						if (accessPoint != null)
 						{
 							// Access point type is taken from the entity itself, because a door's
 							// children are not all of one type.
-							entityGuidQuery.AddQuery(secureEntity3.EntityGuid, secureEntity3.Type, ValidFlags.Name | ValidFlags.Control);
+							entityGuidQuery.AddQuery(accessPoint.EntityGuid, accessPoint.Type, ValidFlags.Name | ValidFlags.Control);
 						}
 					}
 				}
 				Proxy.EntityManager.ExecuteEntityQuery(entityGuidQuery);
 				entityGuidQuery = new EntityGuidQuery();
-				foreach (Guid item2 in list)
+				foreach (Guid doorGuid in doorGuids)
 				{
-					IBODoor secureEntity4 = Proxy.GetSecureEntity<IBODoor>(item2, context.Provider.UserToImpersonate);
-					if (secureEntity4 == null)
+					IBODoor door = Proxy.GetSecureEntity<IBODoor>(doorGuid, context.Provider.UserToImpersonate);
+					if (door == null)
 					{
 						continue;
 					}
-					foreach (Guid child2 in secureEntity4.Children)
+					foreach (Guid child in door.Children)
 					{
-						IBOAccessPoint secureEntity5 = Proxy.GetSecureEntity<IBOAccessPoint>(child2, context.Provider.UserToImpersonate);
-						if (secureEntity5 != null)
+						IBOAccessPoint accessPoint = Proxy.GetSecureEntity<IBOAccessPoint>(child, context.Provider.UserToImpersonate);
+						if (accessPoint != null)
 						{
 							// Device is queried as a reader, so its name and control state are
 							// loaded before the doors are forced open.
-							entityGuidQuery.AddQuery(secureEntity5.Device, EntityType.Reader, ValidFlags.Name | ValidFlags.Control);
+							entityGuidQuery.AddQuery(accessPoint.Device, EntityType.Reader, ValidFlags.Name | ValidFlags.Control);
 						}
 					}
 				}
 				Proxy.EntityManager.ExecuteEntityQuery(entityGuidQuery);
 				Proxy.EntityManager.BeginEntityQuery(entityGuidQuery);
-				if (list.Count > 0)
+				if (doorGuids.Count > 0)
 				{
 					// All unlocks share one event transaction number, so they are grouped as one
 					// operation; the transaction is closed even when no door resolves in this
 					// pass.
-					int num = Proxy.EventManager.BeginEventTransaction();
-					foreach (Guid item3 in list)
+					int transactionId = Proxy.EventManager.BeginEventTransaction();
+					foreach (Guid doorGuid in doorGuids)
 					{
-						IBODoor secureEntity6 = Proxy.GetSecureEntity<IBODoor>(item3, context.Provider.UserToImpersonate);
-						if (secureEntity6 != null)
+						IBODoor door = Proxy.GetSecureEntity<IBODoor>(doorGuid, context.Provider.UserToImpersonate);
+						if (door != null)
 						{
-							secureEntity6.ForceOpenDoor(num);
+							door.ForceOpenDoor(transactionId);
 						}
 					}
-					Proxy.EventManager.EndEventTransaction(num);
+					Proxy.EventManager.EndEventTransaction(transactionId);
 					// The incident report is requested after the unlock has been sent and covers
 					// every collected door, including any that failed to resolve in the last pass.
 					if (Proxy.EntityManager.SystemConfiguration.ForceIncidentToOverrideDoor)
 					{
-						DoorHelper.ForceUserToWriteIndicentReport(Workspace, EventType.ExplicitDoorUnlocked, list);
+						DoorHelper.ForceUserToWriteIndicentReport(Workspace, EventType.ExplicitDoorUnlocked, doorGuids);
 					}
 				}
 				// Returns true whenever the user is logged on, even if nothing was unlocked.

@@ -154,9 +154,9 @@ public class DoorCredentialReaderView : UserControl, IDisposable, IComponentConn
 			switch (@event.Type)
 			{
 			case EventType.AccessGranted:
-				if (e.Routable is AccessEvent accessEvent && accessEvent.Credentials.Any())
+				if (e.Routable is AccessEvent grantedEvent && grantedEvent.Credentials.Any())
 				{
-					ProcessCredentialRetrieved(accessEvent.Credentials[0]);
+					ProcessCredentialRetrieved(grantedEvent.Credentials[0]);
 				}
 				break;
 			case EventType.AccessDenied:
@@ -199,9 +199,9 @@ public class DoorCredentialReaderView : UserControl, IDisposable, IComponentConn
 					break;
 				default:
 				{
-					if (e.Routable is AccessEvent accessEvent2 && accessEvent2.Credentials.Any())
+					if (e.Routable is AccessEvent deniedEvent && deniedEvent.Credentials.Any())
 					{
-						ProcessCredentialRetrieved(accessEvent2.Credentials[0]);
+						ProcessCredentialRetrieved(deniedEvent.Credentials[0]);
 					}
 					break;
 				}
@@ -296,9 +296,9 @@ public class DoorCredentialReaderView : UserControl, IDisposable, IComponentConn
 	{
 		try
 		{
-			bool flag = OperationMode == CardEntryControlType.Automatic || OperationMode == CardEntryControlType.CardInput;
-			bool flag2 = OperationMode == CardEntryControlType.Automatic || OperationMode == CardEntryControlType.Username;
-			IsValid = (flag2 && entity != Guid.Empty) || (flag && credential != null);
+			bool acceptsCardInput = OperationMode == CardEntryControlType.Automatic || OperationMode == CardEntryControlType.CardInput;
+			bool acceptsUsername = OperationMode == CardEntryControlType.Automatic || OperationMode == CardEntryControlType.Username;
+			IsValid = (acceptsUsername && entity != Guid.Empty) || (acceptsCardInput && credential != null);
 			CardDetected = entity != Guid.Empty || credential != null;
 			if (CredentialRetrieved == null)
 			{

@@ -235,9 +235,9 @@ namespace Lantedor.Epsilon.ModuleAccessControl.DeviceStatus.DeviceConfigurationE
             }
             else
             {
-                var control2 = new BasicReaderSettings(this);
-                ((ISpecificSettings)control2).RefreshData();
-                m_readerEditor.m_specificUserControl.Content = control2;
+                var basicReaderSettings = new BasicReaderSettings(this);
+                ((ISpecificSettings)basicReaderSettings).RefreshData();
+                m_readerEditor.m_specificUserControl.Content = basicReaderSettings;
             }
         }
 

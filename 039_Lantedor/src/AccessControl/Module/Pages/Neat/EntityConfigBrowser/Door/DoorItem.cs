@@ -195,11 +195,11 @@ namespace Lantedor.AccessControl.Module.Pages.Neat.EntityConfigBrowser.Door
         return;
       // Both commands need the maintenance privilege on this door and a local entity; exactly one
       // of them is enabled, depending on whether the unlock behavior is active.
-      bool flag1 = Workspace.Privileges.HasPrivilege(Guid, Privilege.MaintenanceMode) && !Entity.IsFederated;
-      bool flag2 = Entity is IBODoor entity &&
+      bool canUseMaintenanceMode = Workspace.Privileges.HasPrivilege(Guid, Privilege.MaintenanceMode) && !Entity.IsFederated;
+      bool isUnlockedForMaintenance = Entity is IBODoor entity &&
                    (entity.GetBehavior(BehaviorType.UnlockForMaintenance) is IBehavior behavior && behavior.Active);
-      CanUnlockForMaintenance = flag1 && !flag2;
-      CanCancelOverride = flag1 && flag2;
+      CanUnlockForMaintenance = canUseMaintenanceMode && !isUnlockedForMaintenance;
+      CanCancelOverride = canUseMaintenanceMode && isUnlockedForMaintenance;
     }
 
     /// <summary>
