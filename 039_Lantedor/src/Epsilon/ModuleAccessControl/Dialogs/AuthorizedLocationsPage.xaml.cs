@@ -249,7 +249,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
                             if (boCredential.ExpirationMode == ExpirationMode.Period
                                 && boCredential.ActivationDate <= m_originalDateTimeUtc)
                             {
-                                if (boCredential.ExpirationDate > m_originalDateTimeUtc // Bug 14591: Expiration date is in UTC in Cred and Vis
+                                if (boCredential.ExpirationDate > m_originalDateTimeUtc // Expiration date is in UTC in Cred and Vis
                                     || boCredential.ExpirationDate == DateTime.MinValue)
                                 {
                                     bReportFromDatabase = true;
@@ -380,7 +380,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
                     // expiration equal to it does not. ExpirationDate == DateTime.MinValue is
                     // treated as no end.
                     if (boCardholder.ActivationDate <= m_originalDateTimeUtc
-                        && (boCardholder.ExpirationDate > m_originalDateTimeUtc // Bug 14591
+                        && (boCardholder.ExpirationDate > m_originalDateTimeUtc
                             || boCardholder.ExpirationDate == DateTime.MinValue))
                     {
                         bReportFromDatabase = true;
@@ -515,7 +515,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
                         // A denied credential in Period mode still counts when the query time
                         // falls in [ActivationDate, ExpirationDate). It also counts when the
                         // expiration date is DateTime.MinValue, regardless of activation.
-                        if ((boCredential.ActivationDate <= dtQuery && boCredential.ExpirationDate > dtQuery) // Bug 14591
+                        if ((boCredential.ActivationDate <= dtQuery && boCredential.ExpirationDate > dtQuery)
                             || boCredential.ExpirationDate == DateTime.MinValue)
                             return true;
                     }

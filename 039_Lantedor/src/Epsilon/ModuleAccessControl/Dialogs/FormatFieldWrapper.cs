@@ -225,7 +225,6 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
                         switch (ValueRepresentation)
                         {
                             case FormatFieldValue.ValueRepresentation.Decimal:
-                                // ..Issue #1160 - Improve value representation, range and always-inc validation on ID format editor dialog - SPECIAL FORMATS.qa
                                 // No validation needed.
                                 break;
                             case FormatFieldValue.ValueRepresentation.Hexadecimal:

@@ -30,7 +30,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
 
         #region Public methods
 
-        //FR #109421: wrap basic type instead of references (Constructor changed accordingly)
+        // wrap basic type instead of references (Constructor changed accordingly)
         public ParityCheckEditorDlg(ParityCheckWrapper parityCheck, int formatLength, IEnumerable<ParityCheck> otherParityChecks)
         {
             InitializeComponent();

@@ -58,7 +58,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
             Type = ParityCheck.Type.Even;
         }
 
-        //FR #109421: wrap basic type instead of references (Constructor changed accordingly)
+        // wrap basic type instead of references (Constructor changed accordingly)
         public ParityCheckWrapper(ParityCheck parityCheck)
         {
             if (parityCheck == null)
@@ -71,7 +71,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
             Priority = parityCheck.Priority;
             Type = parityCheck.ParityType;
         }
-        //FR #109421: wrap basic type instead of references (Constructor changed accordingly)
+        // wrap basic type instead of references (Constructor changed accordingly)
         public ParityCheckWrapper(CardFormatDefinition.ParityCheck parityCheck)
         { 
             if (parityCheck == null)

@@ -19,7 +19,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
             set { SetValue(FieldLengthProperty, value); }
         }
 
-        //FR #108726: wrap basic type instead of references
+        // wrap basic type instead of references
         public long FixedValue
         {
             get { return (long)GetValue(FixedValueProperty); }
@@ -31,7 +31,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
         #region Dependency properties
 
         public static readonly DependencyProperty FieldLengthProperty = DependencyProperty.Register("FieldLength", typeof(int), typeof(SizedABAFieldWrapper), new PropertyMetadata(0));
-        //FR #108726: wrap basic type instead of references
+        // wrap basic type instead of references
         public static readonly DependencyProperty FixedValueProperty = DependencyProperty.Register("FixedValue", typeof(long), typeof(SizedABAFieldWrapper), new PropertyMetadata(0L));
         #endregion
 
@@ -55,10 +55,9 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
         {
             FieldLength = sizedABAField.FieldLength;
 
-            //FR #108726: wrap basic type instead of references
+            // wrap basic type instead of references
             // The way sizedABAField is being instantiated on the server side causes the FieldFixedValue to not be set.
             // A fix is needed on the server side, but this mitigates the effects while not being a purely visual fix
-            // See task 89139: Credential Format - Variable length formats always keep their fixed fields when edited
             long fixedValue = 0;
             if (!string.IsNullOrWhiteSpace(sizedABAField.FieldFixedValue))
             {

@@ -429,7 +429,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Controls.CardholderCreator
                     {
                         foreach (Type cardEntryType in currentCardEntryControls)
                         {
-                            // eSTratus 23577 Ensure that this command is only shown for a cardholder that has the required privileges.
+                            // Ensure that this command is only shown for a cardholder that has the required privileges.
                             if (cardEntryType == typeof(RequestCardEntry) && !CanRequestCredential())
                             {
                                 continue;
@@ -576,7 +576,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Controls.CardholderCreator
 
                             if (result != null)
                             {
-                                // eSTratus 27462: Let the presenter do the checks before editing the credential. If it can be added to the list, edit it.
+                                // Let the presenter do the checks before editing the credential. If it can be added to the list, edit it.
                                 // The presenter will display the error message if any.
                                 int errorID;
                                 // A null result means the presenter rejected the credential, and
@@ -773,7 +773,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Controls.CardholderCreator
                     if (Presenter.IsEntityDirty() &&
                         Presenter.SaveEntity())
                     {
-                        // eSTratus 26946 - need to ensure that the UI is correctly updated in this case
+                        // Need to ensure that the UI is correctly updated in this case
                         Entity = Presenter.Cardholder.Entity;
                     }
                 }
@@ -900,7 +900,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Controls.CardholderCreator
         }
 
         /// <summary>
-        /// eSTratus #24721 - Match with archived visitor execute.
+        /// Match with archived visitor execute.
         /// </summary>
         private void OnCommandMatchWithArchivedVisitorExecuted(object sender, ExecutedRoutedEventArgs e)
         {
@@ -969,7 +969,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Controls.CardholderCreator
             {
                 Presenter.SelectedCardholderFieldsExtractor = cardholderFieldsExtractor;
 
-                // eSTratus 25297: Save current extractor for the next creation of a cardholder. Do not overwrite the Default one
+                // Save current extractor for the next creation of a cardholder. Do not overwrite the Default one
                 Workspace.Options["CardholderFieldsExtractor"]["SelectedCardholderFieldsExtractor"] = cardholderFieldsExtractor.UniqueId;
             }
         }
