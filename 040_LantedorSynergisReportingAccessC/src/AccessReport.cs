@@ -574,17 +574,17 @@ public class AccessReport : ProxyReport
         {
             // Prefers the exception text, then the resource message; otherwise the error carries
             // an empty string.
-            string text = string.Empty;
+            string errorMessage = string.Empty;
             if (!string.IsNullOrEmpty(e.Error.ExceptionMessage))
             {
-                text = e.Error.ExceptionMessage;
+                errorMessage = e.Error.ExceptionMessage;
             }
             else if (e.Error.ResourceId != -1)
             {
-                text = TLanguage.GetString(e.Error.ResourceId);
+                errorMessage = TLanguage.GetString(e.Error.ResourceId);
             }
 
-            ThrowError(new ReportQueryError(Lantedor.Sentinel.Common.Config.Enumerations.ReportError.QueryError, text));
+            ThrowError(new ReportQueryError(Lantedor.Sentinel.Common.Config.Enumerations.ReportError.QueryError, errorMessage));
             // The report is marked complete after an error so it does not stay pending.
             OnCompleted();
         }

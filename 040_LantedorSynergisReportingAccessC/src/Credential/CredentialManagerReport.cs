@@ -110,8 +110,8 @@ namespace Lantedor.Synergis.Reporting.AccessControl.Credential
         {
             // The base filter runs first; if it rejects the query, none of the report-specific
             // criteria are applied and false is returned.
-            bool flag = base.ApplyFilter(query);
-            if (flag) {
+            bool filterApplied = base.ApplyFilter(query);
+            if (filterApplied) {
                 CredentialManagerReportFilter credentialManagerReportFilter = base.Filter as CredentialManagerReportFilter;
                 if (credentialManagerReportFilter != null) {
                     // An empty description is treated as no filter, so the query keeps matching
@@ -153,9 +153,9 @@ namespace Lantedor.Synergis.Reporting.AccessControl.Credential
                 }
             }
             else {
-                flag = false;
+                filterApplied = false;
             }
-            return flag;
+            return filterApplied;
         }
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace Lantedor.Synergis.Reporting.AccessControl.Credential
         {
             // The access status column is added only while the credential GUID column is merged;
             // every other column goes only through the base merge.
-            bool flag = base.MergeAssociatedColumns(dataTable, dataColumn);
+            bool result = base.MergeAssociatedColumns(dataTable, dataColumn);
             if (dataColumn.ColumnName == "CredentialGuid") {
                 DataColumn accessStatusColumn = this.InsertColumn(dataTable, "CredentialAccessStatus", typeof(AccessStatus));
                 List<Guid> credentialGuids = new List<Guid>();
@@ -67,7 +67,7 @@ namespace Lantedor.Synergis.Reporting.AccessControl.Credential
                     }
                 }
             }
-            return flag;
+            return result;
         }
 
         #endregion
