@@ -95,8 +95,8 @@ public class PeripheralsPageView : ConfigurationSubPageView<PeripheralsPagePrese
 
 	private void OnCommandAddCanExecute(object sender, CanExecuteRoutedEventArgs e)
 	{
-		bool flag = base.Workspace.Privileges.HasPrivilege(base.Presenter.EntityGuid, Privilege.AddAccessControlUnits);
-		e.CanExecute = flag && base.Presenter.SupportsInterfaceModuleConfiguration;
+		bool canAdd = base.Workspace.Privileges.HasPrivilege(base.Presenter.EntityGuid, Privilege.AddAccessControlUnits);
+		e.CanExecute = canAdd && base.Presenter.SupportsInterfaceModuleConfiguration;
 		e.Handled = true;
 	}
 
@@ -439,7 +439,7 @@ public class PeripheralsPageView : ConfigurationSubPageView<PeripheralsPagePrese
 		{
 			return false;
 		}
-		int num = 0;
+		int mercuryInterfaceCount = 0;
 		foreach (Guid interfaceModule in boAccessControlUnit.InterfaceModules)
 		{
 			IBOInterfaceModule entity = proxy.EntityManager.GetEntity<IBOInterfaceModule>(interfaceModule);
@@ -449,9 +449,9 @@ public class PeripheralsPageView : ConfigurationSubPageView<PeripheralsPagePrese
 			}
 			if (AccessControlInterfaceTypeHelper.MercuryBusInterfaceTypes.Contains(entity.InterfaceType))
 			{
-				num++;
+				mercuryInterfaceCount++;
 			}
-			if (num >= GetMaximumSupportedInterface())
+			if (mercuryInterfaceCount >= GetMaximumSupportedInterface())
 			{
 				return true;
 			}
