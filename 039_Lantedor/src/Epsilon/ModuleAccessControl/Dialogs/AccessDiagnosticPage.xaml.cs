@@ -456,8 +456,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
             // wall-clock time in timeZoneInfo. With a Local kind it throws whenever timeZoneInfo
             // is not the local zone.
             dt = new DateTime(dt.Ticks, DateTimeKind.Unspecified);
-            DateTime universalDatetime = TimeZoneInfo.ConvertTimeToUtc(dt, timeZoneInfo);
-            return universalDatetime;
+            return TimeZoneInfo.ConvertTimeToUtc(dt, timeZoneInfo);
         }
 
         private void SetWhenAndAccessPoint(DateTime dateTime, Guid accessPointGuid)

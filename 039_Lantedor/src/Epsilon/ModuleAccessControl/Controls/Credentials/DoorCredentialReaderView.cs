@@ -28,11 +28,11 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Controls.Credentials;
 
 public class DoorCredentialReaderView : UserControl, IDisposable, IComponentConnector
 {
-	public static readonly DependencyProperty CardDetectedProperty = DependencyProperty.Register("CardDetected", typeof(bool), typeof(DoorCredentialReaderView), new PropertyMetadata((object)false, OnPropertyCardDetectedChanged));
+	public static readonly DependencyProperty CardDetectedProperty = DependencyProperty.Register("CardDetected", typeof(bool), typeof(DoorCredentialReaderView), new PropertyMetadata(false, OnPropertyCardDetectedChanged));
 
 	private readonly DispatcherTimer m_cardDetectedTimer;
 
-	public static readonly DependencyProperty StatusProperty = DependencyProperty.Register("Status", typeof(CardReaderStatus), typeof(DoorCredentialReaderView), new PropertyMetadata((object)CardReaderStatus.SelectADoor));
+	public static readonly DependencyProperty StatusProperty = DependencyProperty.Register("Status", typeof(CardReaderStatus), typeof(DoorCredentialReaderView), new PropertyMetadata(CardReaderStatus.SelectADoor));
 
 	private IBOAccessPoint m_accessPointAlpha;
 
