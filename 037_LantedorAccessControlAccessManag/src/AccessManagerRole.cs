@@ -1043,7 +1043,7 @@ namespace Lantedor.AccessControl.AccessManager
 
         /// <summary>
         /// Checks that if we received a Diagnose query for an entity, we should be an information provider. This could happens
-        /// if we haven't saved the entity yet, but have built the UI. See TFS 589621:somecontrols show that Access Control capability
+        /// if we haven't saved the entity yet, but have built the UI: some controls show that Access Control capability
         /// is supported whereas it is not
         /// </summary>
         void EnsureWeShouldBeInformationProvider(Guid entity)

@@ -83,7 +83,7 @@ namespace Lantedor.AccessControl.AccessManager
         {
             string value = string.Empty;
 
-            // [FORTRACLETS-2051]: Ensure that empty values are printed rather than the type of the object.
+            // Ensure that empty values are printed rather than the type of the object.
             var objValue = propertyInfo.GetValue(obj, null);
             if (objValue == null)
             {
@@ -92,7 +92,7 @@ namespace Lantedor.AccessControl.AccessManager
 
             value = objValue.ToString();
 
-            // [FORTRACLETS-2052]: Type descriptors have "sensitive" ToString. We must parse values accordingly
+            // Type descriptors have "sensitive" ToString. We must parse values accordingly
             if (propertyInfo.PropertyType == typeof(TimeSpan)) value = TimeSpan.Parse(value).ToString();
             if (propertyInfo.PropertyType == typeof(Guid)) value = Guid.Parse(value).ToString();
 
@@ -107,7 +107,7 @@ namespace Lantedor.AccessControl.AccessManager
                 return string.Empty;
             }
 
-            // [FORTRACLETS-2052]: Type descriptors have "sensitive" ToString. We must parse values accordingly
+            // Type descriptors have "sensitive" ToString. We must parse values accordingly
             if (propertyInfo.PropertyType == typeof(TimeSpan)) value = TimeSpan.Parse(value.ToString());
             if (propertyInfo.PropertyType == typeof(Guid)) value = Guid.Parse(value.ToString());
 

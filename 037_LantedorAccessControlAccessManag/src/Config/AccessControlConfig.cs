@@ -60,14 +60,14 @@ namespace Lantedor.AccessControl.AccessManager.Config
 		public bool EnableMixedModeAccessValidation { get; set; }
 
 		/// <summary>
-		/// Gets or sets a value indicating whether the unit's state should be saved. Default value is false, because of SDK-35534.
+		/// Gets or sets a value indicating whether the unit's state should be saved. Default value is false.
 		/// </summary>
 		[ConfigurationProperty(Name = "SaveUnitState", DefaultValue = false, IsRequired = false)]
 		public bool SaveUnitState { get; set; }
 
 		/// <summary>
 		/// Gets or sets the time span to consider Rex (input monitoring area) still active.
-		/// If Rex is still active, any unlock request will not trigger SDK-35805 (Egress Event).
+		/// If Rex is still active, any unlock request will not trigger an Egress Event.
 		/// </summary>
 		[ConfigurationProperty(Name = "ConsiderRexActiveTimespan", DefaultValue = "0:0:05", IsRequired = false)]
 		public TimeSpan ConsiderRexActiveTimespan { get; set; }
