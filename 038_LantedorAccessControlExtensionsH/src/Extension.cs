@@ -1434,7 +1434,7 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.Secure
 
             if (engage)
             {
-                VoidDelegate abc = () =>
+                VoidDelegate clearDoorsAutoUnlockOverride = () =>
                 {
                     foreach (var guid in ProxyUnit.Doors)
                     {
@@ -1447,7 +1447,7 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.Secure
 
                     Proxy.EntityManager.SafeUpdateDS();
                 };
-                Proxy.EntityManager.QueueAndWaitUpdateWorkItem(abc);
+                Proxy.EntityManager.QueueAndWaitUpdateWorkItem(clearDoorsAutoUnlockOverride);
             }
 
             if (!onlyIfDifferent | fSentChange)
@@ -1465,7 +1465,7 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.Secure
 
             if (engage)
             {
-                VoidDelegate abc = () =>
+                VoidDelegate clearDoorsAutoUnlockOverride = () =>
                 {
                     foreach (var guid in ProxyUnit.Doors)
                     {
@@ -1478,7 +1478,7 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.Secure
 
                     Proxy.EntityManager.SafeUpdateDS();
                 };
-                Proxy.EntityManager.QueueAndWaitUpdateWorkItem(abc);
+                Proxy.EntityManager.QueueAndWaitUpdateWorkItem(clearDoorsAutoUnlockOverride);
             }
 
             if (!onlyIfDifferent | fSentChange)

@@ -125,7 +125,7 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.Secure.MockedConfig
         {
         }
 
-        public string DiscoverIVertXInterfaces(int obj0)
+        public string DiscoverIVertXInterfaces(int chain)
         {
             return "1092;0029;0; 0 1 ffffffff a:;";
         }
