@@ -39,19 +39,19 @@ namespace Lantedor.AccessControl.Utils
             return m_actions.GetEnumerator();
         }
 
-        public bool Run(T b1)
+        public bool Run(T dispatchValue)
         {
             m_ran = true;
 
             Action<T> action;
             // Lookup uses the exact runtime type, so a value whose type derives from a registered
-            // V finds no handler unless that subtype is registered too. A null b1 throws
+            // V finds no handler unless that subtype is registered too. A null dispatchValue throws
             // NullReferenceException here.
-            var res = m_actions.TryGetValue(b1.GetType(), out action);
+            var res = m_actions.TryGetValue(dispatchValue.GetType(), out action);
 
             if (res)
             {
-                action(b1);
+                action(dispatchValue);
             }
 
             // Returns false without running anything when no handler matches. Callers must check
@@ -95,18 +95,18 @@ namespace Lantedor.AccessControl.Utils
             return m_actions.GetEnumerator();
         }
 
-        public async Task<bool> Run(TParam b1)
+        public async Task<bool> Run(TParam dispatchValue)
         {
             m_ran = true;
 
             Func<TParam, Task> action;
             // Lookup uses the exact runtime type, as in the synchronous form. A null argument
             // throws before any handler runs.
-            var handled = m_actions.TryGetValue(b1.GetType(), out action);
+            var handled = m_actions.TryGetValue(dispatchValue.GetType(), out action);
 
             if (handled)
             {
-                await action(b1);
+                await action(dispatchValue);
             }
 
             return handled;
