@@ -161,7 +161,7 @@ namespace Lantedor.AccessControl.AccessManager
         }
 
         void OnRefreshUnitDevicesActionReceived(RefreshUnitDevicesAction job,
-            IRequestCompletion<RefreshUnitDevicesActionResult> arg2)
+            IRequestCompletion<RefreshUnitDevicesActionResult> completion)
         {
             // The completion handle is not used here; the original request travels with the
             // command so it can be answered later.
