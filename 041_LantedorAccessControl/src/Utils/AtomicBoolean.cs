@@ -14,14 +14,14 @@ namespace Lantedor.AccessControl.Utils
         /// </summary>
         public bool CompareAndSwap(bool newValue, bool comparand)
         {
-            var c = comparand ? (int)1 : (int)0;
-            var n = newValue ? (int)1 : (int)0;
+            var c = comparand ? 1 : 0;
+            var n = newValue ? 1 : 0;
             return Interlocked.CompareExchange(ref m_value, n, c) == c;
         }
 
         public void Set(bool value)
         {
-            m_value = value ? (int)1 : (int)0;
+            m_value = value ? 1 : 0;
         }
     }
 }
