@@ -682,8 +682,7 @@ namespace Lantedor.AccessControl.AccessManager
         /// </summary>
         private IEnumerable<Guid> ConvertCommaSeparatedStringToGuids(string text)
         {
-            var guids = text.Split(new[]{','}, StringSplitOptions.RemoveEmptyEntries).ToList().ConvertAll(Guid.Parse);
-            return guids;
+            return text.Split(new[]{','}, StringSplitOptions.RemoveEmptyEntries).ToList().ConvertAll(Guid.Parse);
         }
     }
 }

@@ -254,7 +254,7 @@ namespace Lantedor.AccessControl.AccessManager.Services
 
                         DiscoveryHelpers.InitializeManualAction(addUnitProgressAction, m_proxy.ApplicationGuid, m_proxy.CurrentUserGuid);
 
-                        m_proxy.EventManager.AddRoutable((int)tid, addUnitProgressAction);
+                        m_proxy.EventManager.AddRoutable(tid, addUnitProgressAction);
                     }}); 
 
                 // A commit is queued after each subscriber's transaction; the commit result is

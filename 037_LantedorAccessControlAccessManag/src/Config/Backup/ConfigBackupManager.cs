@@ -396,8 +396,7 @@ namespace Lantedor.AccessControl.AccessManager.Config.Backup
             var xmlDoc = XDocument.Parse(role.XmlInfo);
             var accRole = xmlDoc.Element(Helper.ACCESS_MANAGER);
             Guard.NotNull(accRole, "Role - XmlAccessManager");
-            var configNode = Helper.Node(accRole, ConfigurationNodeName);
-            return configNode;
+            return Helper.Node(accRole, ConfigurationNodeName);
 
         }
 
