@@ -2366,8 +2366,7 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.Secure
             // Force an update of the applied descriptor.
             AppliedDescriptor = (Descriptor)CurrentDescriptor.Clone();
 
-            var creationResult = await Task.Run(() => m_connectionResult.Task, cancellationToken);
-            return creationResult;
+            return await Task.Run(() => m_connectionResult.Task, cancellationToken);
         }
 
         private class AlarmProcessorActor : ReceiveActor
