@@ -129,8 +129,7 @@ namespace Lantedor.ParkingManagement.Query
         /// <returns>An empty report dataset</returns>
         public DataSet CreateEmptyResult()
         {
-            var queryResult = new AutoVuDataSet();
-            return queryResult;
+            return new AutoVuDataSet();
         }
 
         /// <summary>

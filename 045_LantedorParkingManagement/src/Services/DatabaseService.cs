@@ -117,8 +117,7 @@ namespace Lantedor.ParkingManagement.Services
                         ZoneIds = new[] { parkingZoneId }
                     };
 
-                    var sessions = await repository.GetAsync(query);
-                    return sessions;
+                    return await repository.GetAsync(query);
                 }
             }
             catch (Exception e)
