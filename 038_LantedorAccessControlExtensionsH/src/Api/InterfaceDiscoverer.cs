@@ -83,7 +83,7 @@ namespace Lantedor.AccessControl.Extensions.HID.VertX.Secure.Api
                     // The wait must be prepared before waiting on chain 0, so that a reset
                     // signalled between the two calls is not missed.
                     Home.PrepareWaitOnInterfaceReset(0);
-                    Home.WaitOnInterfaceReset(0, Convert.ToInt32(pingMessageTimeout));
+                    Home.WaitOnInterfaceReset(0, pingMessageTimeout);
                     discoveryResult = DiscoverInterfaces(true);
                     retryCount--;
                     if (retryCount <= 0)
