@@ -34,7 +34,7 @@ namespace Lantedor.ParkingManagement.ParkingZone
             ImmutableDictionary.Create<Guid, IParkingOperator>();
         private readonly IParkingOperatorFactory m_parkingOperatorFactory;
         private readonly IParkingManagementProxy m_pmProxy;
-        private readonly RelativeMotionParser m_relationMotionParser;
+        private readonly RelativeMotionParser m_relativeMotionParser;
         private bool m_disposed;
 
         public ParkingsManager(IParkingManagementProxy pmProxy, IParkingOperatorFactory parkingOperatorFactory)
@@ -42,7 +42,7 @@ namespace Lantedor.ParkingManagement.ParkingZone
             m_logger = LoggerFactory.Build(this);
             m_pmProxy = pmProxy;
             m_parkingOperatorFactory = parkingOperatorFactory;
-            m_relationMotionParser = new RelativeMotionParser(m_logger);
+            m_relativeMotionParser = new RelativeMotionParser(m_logger);
         }
 
         public void Dispose()
@@ -161,7 +161,7 @@ namespace Lantedor.ParkingManagement.ParkingZone
 
             // Parsed once per read and reused for every operator, since each zone decides the
             // camera direction from the device and the motion together.
-            var relativeMotion = m_relationMotionParser.Parse(lprReadEvent.AttributesXml);
+            var relativeMotion = m_relativeMotionParser.Parse(lprReadEvent.AttributesXml);
             var readTasks = new List<Task>();
             // Evaluate at runtime which parking operator owns the camera that the read came from
             foreach (var parkingOperator in ParkingOperators)
