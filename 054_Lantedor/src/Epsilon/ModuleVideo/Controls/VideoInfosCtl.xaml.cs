@@ -91,25 +91,25 @@ public partial class VideoInfosCtl : UserControl, IVideoInfosCtl, IWorkspaceExte
 
     private void EvaluateControlAvailability()
     {
-        bool flag = false;
-        bool flag2 = false;
-        bool flag3 = false;
+        bool isLive = false;
+        bool canOverrideVideoQuality = false;
+        bool hasCamera = false;
         // With no content or before Initialize sets Workspace, all three flags stay false, so the
         // selector and diagnostic button are collapsed.
         if (VideoContent != null && Workspace != null)
         {
-            flag = VideoContent.VideoMode == Lantedor.Sentinel.Common.Config.Enumerations.VideoMode.Live;
+            isLive = VideoContent.VideoMode == Lantedor.Sentinel.Common.Config.Enumerations.VideoMode.Live;
             // The quality selector is usable only for live video from a non-plugin camera and only
             // when the workspace grants OverrideVideoQuality on that camera.
-            flag2 = flag && !VideoContent.IsPluginCamera && Workspace.Privileges.HasPrivilege(VideoContent.Camera, Lantedor.Synergis.Common.Enumerations.Privilege.OverrideVideoQuality);
-            flag3 = VideoContent.Camera != Guid.Empty;
+            canOverrideVideoQuality = isLive && !VideoContent.IsPluginCamera && Workspace.Privileges.HasPrivilege(VideoContent.Camera, Lantedor.Synergis.Common.Enumerations.Privilege.OverrideVideoQuality);
+            hasCamera = VideoContent.Camera != Guid.Empty;
         }
 
-        m_cbStreamUsage.Visibility = (flag ? Visibility.Visible : Visibility.Collapsed);
+        m_cbStreamUsage.Visibility = (isLive ? Visibility.Visible : Visibility.Collapsed);
         // Even with the privilege, the selector stays disabled when the compact feature set is
         // active.
-        m_cbStreamUsage.IsEnabled = flag2 && !Lantedor.Synergis.Windows.Data.FeatureManager.FeatureAvailabilityManager.IsSecurityCenterCompact;
-        m_diagnosticButton.Visibility = (flag3 ? Visibility.Visible : Visibility.Collapsed);
+        m_cbStreamUsage.IsEnabled = canOverrideVideoQuality && !Lantedor.Synergis.Windows.Data.FeatureManager.FeatureAvailabilityManager.IsSecurityCenterCompact;
+        m_diagnosticButton.Visibility = (hasCamera ? Visibility.Visible : Visibility.Collapsed);
     }
 
     private void UnsubcribeContent(IVideoContent content)

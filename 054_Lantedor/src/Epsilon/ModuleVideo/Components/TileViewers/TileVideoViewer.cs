@@ -831,17 +831,17 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileViewers
 	        if (m_content != null)
 	        {
 		        Rect viewWindow = m_content.ViewWindow;
-		        DigitalPtzCoordinates obj = m_content.DigitalPtzCoordinates != null ? new DigitalPtzCoordinates(m_content.DigitalPtzCoordinates) : null;
+		        DigitalPtzCoordinates digitalPtzCoordinates = m_content.DigitalPtzCoordinates != null ? new DigitalPtzCoordinates(m_content.DigitalPtzCoordinates) : null;
 		        // A zero-size window with no digital zoom of at least 1, or content without valid
 		        // rendering dimensions, cannot be mapped to pixels. The viewer is cleared only if
 		        // nothing is stored to restore later.
-		        bool flag = viewWindow.Height == 0.0 || viewWindow.Width == 0.0;
-		        bool flag2 = m_content.RenderingDimension.IsEmpty || m_content.RenderingDimension.Width <= 0.0 || m_content.RenderingDimension.Height <= 0.0;
-		        bool flag3 = obj == null || obj.Zoom < 1.0;
+		        bool isViewWindowEmpty = viewWindow.Height == 0.0 || viewWindow.Width == 0.0;
+		        bool hasNoRenderingDimension = m_content.RenderingDimension.IsEmpty || m_content.RenderingDimension.Width <= 0.0 || m_content.RenderingDimension.Height <= 0.0;
+		        bool hasNoDigitalZoom = digitalPtzCoordinates == null || digitalPtzCoordinates.Zoom < 1.0;
 		        // Overlays are refreshed before the early return, so a zoom change alone still
 		        // re-subscribes or drops them.
 		        UpdateOverlayContent();
-		        if ((flag & flag3) | flag2)
+		        if ((isViewWindowEmpty & hasNoDigitalZoom) | hasNoRenderingDimension)
 		        {
 			        if (!m_content.HasStoredViewWindow)
 			        {
@@ -855,7 +855,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileViewers
 		        {
 			        // If the viewer rejects the window while digital zoom is off, the window is
 			        // stored on the content so it can be restored later.
-			        if (!m_videoViewer.SetViewWindow(new AbsoluteViewWindow(viewWindow, (int)m_content.RenderingDimension.Width, (int)m_content.RenderingDimension.Height, m_content.ViewingMode, obj, isCausedbyUserInput)) && !m_content.IsDigitalZoomActive)
+			        if (!m_videoViewer.SetViewWindow(new AbsoluteViewWindow(viewWindow, (int)m_content.RenderingDimension.Width, (int)m_content.RenderingDimension.Height, m_content.ViewingMode, digitalPtzCoordinates, isCausedbyUserInput)) && !m_content.IsDigitalZoomActive)
 			        {
 				        m_content.StoreViewWindow();
 			        }
