@@ -470,7 +470,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Components.TileViewers
                 return false;
             }
 
-            // Bug #350340 - It was decided that the Tailing should be visible if the camera is in playback also (same condition than the
+            // It was decided that the Tailing should be visible if the camera is in playback also (same condition than the
             // SPOT buttons). In fact it seems there is no case where the video control will be in playback and the tailing 
             // visible. Since the tailing is only supported by cameras that doesn't support playback, I suspect the retrieval of 
             // the property to be problematic because the video control cannot give it back to the component.
