@@ -402,7 +402,7 @@ namespace Lantedor.Epsilon.ModuleGeneral.ActionHandlers
             // This is false only when the tile content builder service is unavailable.
             bool result = false;
 
-            ITileContentBuilderService svr = (ITileContentBuilderService)base.Workspace.Services.Get<ITileContentBuilderService>();
+            ITileContentBuilderService svr = base.Workspace.Services.Get<ITileContentBuilderService>();
             if (svr != null)
             {
                 ITileLayout layout = GetCurrentTileLayout();
@@ -464,7 +464,7 @@ namespace Lantedor.Epsilon.ModuleGeneral.ActionHandlers
             // Only entities of the sequence type are looked up. With an unknown id, or no builder
             // service, the result is false.
             seq = base.Workspace.Proxy.EntityManager.GetEntity<IBOEntity>(seqId, EntityType.VideoCamSequenceObject, true);
-            ITileContentBuilderService svr = (ITileContentBuilderService)base.Workspace.Services.Get<ITileContentBuilderService>();
+            ITileContentBuilderService svr = base.Workspace.Services.Get<ITileContentBuilderService>();
             if (svr != null && seq != null)
             {
                 IMonitorPage monitorTask = GetSurveillancePage();

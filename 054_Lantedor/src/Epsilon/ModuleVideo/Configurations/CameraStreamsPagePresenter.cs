@@ -141,8 +141,7 @@ namespace Lantedor.Epsilon.ModuleVideo.Configurations
 		/// <returns>A new view instance</returns>
 		public override IConfigurationSubPageView CreateView()
 		{
-			var view = new CameraStreamsPage();
-			return view;
+			return new CameraStreamsPage();
 		}
 
 		/// <summary>

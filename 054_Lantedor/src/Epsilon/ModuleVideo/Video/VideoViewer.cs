@@ -4503,8 +4503,7 @@ public partial class VideoViewer : UserControl, IVideoViewer, IDisposable, IWork
         }
 
         localPathFigure.IsClosed = true;
-        PathGeometry pathGeo = new PathGeometry { Figures = { localPathFigure } };
-        return pathGeo;
+        return new PathGeometry { Figures = { localPathFigure } };
     }
 
     #region Display actions

@@ -196,8 +196,7 @@ namespace Lantedor.Synergis.Tiles.Contents
                 return ((AsyncResult<List<IDateTimeRange>>)asyncResult).EndInvoke();
             }
 
-            var result = VideoViewer.EndGetVideoCache(asyncResult);
-            return result;
+            return VideoViewer.EndGetVideoCache(asyncResult);
         }
 
         /// <summary>
