@@ -225,13 +225,13 @@ namespace Lantedor.Epsilon.ModuleVideo.Commands
 
                         if (cameraEntity != null)
                         {
-                            var time2 = videoContent.Item2;
+                            var bookmarkTime = videoContent.Item2;
                             var isPlaying = videoContent.Item3;
                             var isRecording = videoContent.Item4;
 
                             if (result == true)
                             {
-                                cameraEntity.AddBookmark(bookmarkDlg.Message, time2, videoContent.Item1.VideoMode == VideoMode.Playback);
+                                cameraEntity.AddBookmark(bookmarkDlg.Message, bookmarkTime, videoContent.Item1.VideoMode == VideoMode.Playback);
                             }
 
                             // resume if it was playing

@@ -19,14 +19,14 @@ namespace Lantedor.Epsilon.ModuleVideo.Controls
             // Returns 0 when the value is not a double or the parameter is not a parseable string,
             // so a bad binding collapses the target size rather than throwing.
             double ret = 0;
-            double ret2;
+            double divisor;
             // The parameter is parsed with the current thread culture, not the culture argument,
             // so a decimal separator in it depends on the machine settings.
-            if (value is double && parameter is string && double.TryParse(parameter as string, out ret2))
+            if (value is double && parameter is string && double.TryParse(parameter as string, out divisor))
             {
                 // Divides the parent's size by the parameter, e.g. a parent width of 300 with
                 // parameter "4" gives 75. A parameter of "0" yields infinity or NaN, not 0.
-                ret = ((double)value) / ret2;
+                ret = ((double)value) / divisor;
             }
             return ret;
         }

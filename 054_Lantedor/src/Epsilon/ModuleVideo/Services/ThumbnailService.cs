@@ -1565,11 +1565,11 @@ namespace Lantedor.Epsilon.ModuleVideo.Services
         {
             QueriesCount = 0;
 
-            ScanCacheFolderThumbnailAction action = new ScanCacheFolderThumbnailAction(this);
-            m_queueMsgThread.QueueMessage(action);
+            ScanCacheFolderThumbnailAction scanAction = new ScanCacheFolderThumbnailAction(this);
+            m_queueMsgThread.QueueMessage(scanAction);
 
-            CleanCacheThumbnailAction action2 = new CleanCacheThumbnailAction(this);
-            m_queueMsgThread.QueueMessage(action2);
+            CleanCacheThumbnailAction cleanAction = new CleanCacheThumbnailAction(this);
+            m_queueMsgThread.QueueMessage(cleanAction);
         }
 
         private void OnProxyLogOff(object sender, LoggedOffEventArgs e)

@@ -547,14 +547,14 @@ namespace Lantedor.Epsilon.ModuleVideo.Video
             // receive the absolute number of seconds from the alarm.
             if (currentFrameTime < m_content.AlarmTime)
             {
-                var format = TLanguage.GetString(10044);
-                return string.Format(format,
+                var beforeAlarmFormat = TLanguage.GetString(10044);
+                return string.Format(beforeAlarmFormat,
                     m_timeToStringConverter.Convert(currentFrameTime, typeof(string), "Time", null),
                     (currentFrameTime - m_content.AlarmTime).Duration().TotalSeconds);
             }
 
-            var format2 = TLanguage.GetString(10045);
-            return string.Format(format2,
+            var afterAlarmFormat = TLanguage.GetString(10045);
+            return string.Format(afterAlarmFormat,
                 m_timeToStringConverter.Convert(currentFrameTime, typeof(string), "Time", null),
                 (currentFrameTime - m_content.AlarmTime).Duration().TotalSeconds);
         }

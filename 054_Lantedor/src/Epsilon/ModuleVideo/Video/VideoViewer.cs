@@ -2166,9 +2166,9 @@ public partial class VideoViewer : UserControl, IVideoViewer, IDisposable, IWork
         {
             Logger.TraceWarning("Unhandled unknown exception occured");
             {
-                var exception2 = new Exception("Unknown exception.");
+                var unknownException = new Exception("Unknown exception.");
                 // A thrown object that is not an Exception still produces a message.
-                ShowException(exception2);
+                ShowException(unknownException);
             }
         }
     }

@@ -76,13 +76,13 @@ namespace Lantedor.VideoSurveillance.Module.ContextualActions
 						// each carrying its own ArchiverAgentId; a role with no agents gets none.
 						foreach (Guid agent in entity.Agents)
 						{
-							RefreshRoleStatisticsAction refreshRoleStatisticsAction2 = ActionBuilder.Build(ActionType.RefreshRoleStatistics) as RefreshRoleStatisticsAction;
-							if (refreshRoleStatisticsAction2 != null)
+							RefreshRoleStatisticsAction agentRefreshAction = ActionBuilder.Build(ActionType.RefreshRoleStatistics) as RefreshRoleStatisticsAction;
+							if (agentRefreshAction != null)
 							{
-								refreshRoleStatisticsAction2.QuickRefresh = true;
-								refreshRoleStatisticsAction2.Recipient = guid;
-								refreshRoleStatisticsAction2.ArchiverAgentId = agent;
-								entity.SendAction(refreshRoleStatisticsAction2);
+								agentRefreshAction.QuickRefresh = true;
+								agentRefreshAction.Recipient = guid;
+								agentRefreshAction.ArchiverAgentId = agent;
+								entity.SendAction(agentRefreshAction);
 							}
 						}
 					}

@@ -357,10 +357,10 @@ namespace Lantedor.VideoSurveillance.Module.Services
 
             foreach (ReportQueryResultReceivedEventArgs e in eventArgs)
             {
-                var result1 = e.Result as VideoBackupDataSet;
-                if (result1 != null)
+                var backupDataSet = e.Result as VideoBackupDataSet;
+                if (backupDataSet != null)
                 {
-                    foreach (var table in result1.Tables)
+                    foreach (var table in backupDataSet.Tables)
                     {
                         foreach (VideoBackupDataSet.VideoBackupDataSetRow row in ((VideoBackupDataSet.VideoBackupDataSetDataTable)table).Rows)
                         {

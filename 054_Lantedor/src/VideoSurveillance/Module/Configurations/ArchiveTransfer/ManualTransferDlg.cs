@@ -329,20 +329,20 @@ namespace Lantedor.VideoSurveillance.Module.Configurations.ArchiveTransfer
             switch (TransferType)
             {
                 case TransferGroupType.ArchiverTrickling:
-                    TransferResultCode resultPayload;
-                    var pair = BuildTricklingAction(out resultPayload);
-                    if (pair != null && resultPayload == TransferResultCode.Successful)
+                    TransferResultCode tricklingResultCode;
+                    var tricklingAction = BuildTricklingAction(out tricklingResultCode);
+                    if (tricklingAction != null && tricklingResultCode == TransferResultCode.Successful)
                     {
-                        action = pair;
+                        action = tricklingAction;
                     }
                     break;
 
                 case TransferGroupType.ArchiverBackup:
-                    TransferResultCode resultPayload2;
-                    var pair2 = BuildBackupAction(out resultPayload2);
-                    if (pair2 != null && resultPayload2 == TransferResultCode.Successful)
+                    TransferResultCode backupResultCode;
+                    var backupAction = BuildBackupAction(out backupResultCode);
+                    if (backupAction != null && backupResultCode == TransferResultCode.Successful)
                     {
-                        action = pair2;
+                        action = backupAction;
                     }
                     break;
             }

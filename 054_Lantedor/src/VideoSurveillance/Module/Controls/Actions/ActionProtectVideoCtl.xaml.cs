@@ -312,9 +312,9 @@ namespace Lantedor.VideoSurveillance.Module.Controls.Actions
 			}
 			else
 			{
-				if (Action is StopFileProtectionAction action1)
+				if (Action is StopFileProtectionAction stopProtectionAction)
 				{
-					action1.StopApplyingProtectionLength = Duration;
+					stopProtectionAction.StopApplyingProtectionLength = Duration;
 				}
 			}
 
@@ -406,11 +406,11 @@ namespace Lantedor.VideoSurveillance.Module.Controls.Actions
 
 			// Each combo gets its own view over the shared list, so picking a mode in one combo
 			// does not move the current item of the other.
-			var view = new ListCollectionView(m_durationMode);
-			m_comboFirstDuration.ItemsSource = view;
+			var firstDurationView = new ListCollectionView(m_durationMode);
+			m_comboFirstDuration.ItemsSource = firstDurationView;
 
-			var view2 = new ListCollectionView(m_durationMode);
-			m_comboSecondDuration.ItemsSource = view2;
+			var secondDurationView = new ListCollectionView(m_durationMode);
+			m_comboSecondDuration.ItemsSource = secondDurationView;
 
 			// This must run after ItemsSource is set, so the selected values set in
 			// UpdateVideoProtectionMode find matching items in the combos.
