@@ -857,12 +857,12 @@ namespace Lantedor.Platform.Maps.Controls
 				Point position = e.GetPosition(this);
 				LassoRectangle.Width = Math.Abs(m_lassoInitialPosition.X - position.X);
 				LassoRectangle.Height = Math.Abs(m_lassoInitialPosition.Y - position.Y);
-				double num = Math.Min(position.Y, m_lassoInitialPosition.Y);
-				double num2 = Math.Min(position.X, m_lassoInitialPosition.X);
-				Canvas.SetTop(LassoRectangle, num);
-				Canvas.SetLeft(LassoRectangle, num2);
+				double lassoTop = Math.Min(position.Y, m_lassoInitialPosition.Y);
+				double lassoLeft = Math.Min(position.X, m_lassoInitialPosition.X);
+				Canvas.SetTop(LassoRectangle, lassoTop);
+				Canvas.SetLeft(LassoRectangle, lassoLeft);
 				var itemsHit = new List<Guid>();
-				HitTestParameters hitTestParameters = new GeometryHitTestParameters(new RectangleGeometry(new Rect(new Point(num2, num), new Size(LassoRectangle.Width, LassoRectangle.Height))));
+				HitTestParameters hitTestParameters = new GeometryHitTestParameters(new RectangleGeometry(new Rect(new Point(lassoLeft, lassoTop), new Size(LassoRectangle.Width, LassoRectangle.Height))));
 
 				VisualTreeHelper.HitTest(this, null, delegate (HitTestResult result)
 				{

@@ -45,19 +45,19 @@ namespace Lantedor.Platform.Maps.Tiles
         {
             var ret = GPoint.Empty;
 
-            // 12.566... is 4π and 3.14159... is π. Latitude 0, longitude 0 maps to the centre
+            // 12.566... is 4π. Latitude 0, longitude 0 maps to the centre
             // pixel. Adding 0.5 rounds non-negative values to the nearest pixel.
-            var num = (lng + 180.0) / 360.0;
-            var num2 = Math.Sin((lat * 3.1415926535897931) / 180.0);
-            var num3 = 0.5 - (Math.Log((1.0 + num2) / (1.0 - num2)) / 12.566370614359172);
+            var fractionX = (lng + 180.0) / 360.0;
+            var sinLatitude = Math.Sin((lat * Math.PI) / 180.0);
+            var fractionY = 0.5 - (Math.Log((1.0 + sinLatitude) / (1.0 - sinLatitude)) / 12.566370614359172);
 
             var sz = GetTileMatrixSizePixel(zoom);
 
-            var num4 = sz.Width;
-            var num5 = sz.Height;
+            var matrixWidth = sz.Width;
+            var matrixHeight = sz.Height;
 
-            ret.X = (long)(num * num4 + 0.5);
-            ret.Y = (long)(num3 * num5 + 0.5);
+            ret.X = (long)(fractionX * matrixWidth + 0.5);
+            ret.Y = (long)(fractionY * matrixHeight + 0.5);
 
             return ret;
         }
