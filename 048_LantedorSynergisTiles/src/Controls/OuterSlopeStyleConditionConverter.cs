@@ -30,8 +30,8 @@ namespace Lantedor.Synergis.Tiles.Controls
                 bool value1 = (bool)values[0];
                 bool value2 = (bool)values[1];
                 bool value3 = (bool)values[2];
-                IPage value4 = (IPage)values[3];
-                result = value1 && value2 && value3 && value4 is IMonitorPage;
+                IPage page = (IPage)values[3];
+                result = value1 && value2 && value3 && page is IMonitorPage;
             }
             return result;
         }
