@@ -118,11 +118,11 @@ namespace Lantedor.Platform.Windows.Controls
 			// StopRefresh sits in the finally block, so it runs whether the callflow succeeds or
 			// throws.
 			StartRefresh();
-			m_callflowExecutor.BeginExecute(RefreshAsync(filter, callback, state), delegate(IAsyncResult ar2)
+			m_callflowExecutor.BeginExecute(RefreshAsync(filter, callback, state), delegate(IAsyncResult callflowResult)
 			{
 				try
 				{
-					m_callflowExecutor.EndExecute(ar2);
+					m_callflowExecutor.EndExecute(callflowResult);
 					ar.Complete(null);
 				}
 				catch (Exception error)
@@ -204,13 +204,13 @@ namespace Lantedor.Platform.Windows.Controls
 			}
 			// Walks up one level of parents per round trip, adding each level to the set; it stops
 			// once a level has no parents.
-			HashSet<Guid> hashSet = new HashSet<Guid>(m_loggedOnEntities);
-			while (hashSet.Count > 0)
+			HashSet<Guid> fetchers = new HashSet<Guid>(m_loggedOnEntities);
+			while (fetchers.Count > 0)
 			{
 				// The query lists the entries as users, though from the second round on they are
 				// parent groups.
 				guidQuery = new EntityGuidQuery();
-				hashSet.ForEach(delegate(Guid item)
+				fetchers.ForEach(delegate(Guid item)
 				{
 					guidQuery.AddQuery(item, EntityType.User, ValidFlags.Parents);
 				});
@@ -218,19 +218,19 @@ namespace Lantedor.Platform.Windows.Controls
 				Proxy.EntityManager.BeginEntityQuery(guidQuery, asyncContinuation.Callback, null);
 				yield return asyncContinuation;
 				HashSet<Guid> newFetchers = new HashSet<Guid>();
-				foreach (Guid item in hashSet)
+				foreach (Guid item in fetchers)
 				{
-					IBOEntity entity2 = Proxy.EntityManager.GetEntity<IBOEntity>(item);
-					if (entity2 != null)
+					IBOEntity fetcher = Proxy.EntityManager.GetEntity<IBOEntity>(item);
+					if (fetcher != null)
 					{
-						entity2.Parents.ForEach(delegate(Guid parent)
+						fetcher.Parents.ForEach(delegate(Guid parent)
 						{
 							newFetchers.Add(parent);
 						});
 					}
 				}
-				hashSet = newFetchers;
-				hashSet.ForEach(delegate(Guid item)
+				fetchers = newFetchers;
+				fetchers.ForEach(delegate(Guid item)
 				{
 					m_loggedOnEntities.Add(item);
 				});

@@ -862,12 +862,12 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
 		/// </summary>
 		public bool CanAlterEntitiesInPartition(Guid currentUserGuid, IList<IBOEntity> entities, IBOPartition partition, bool insert)
 		{
-			bool flag = false;
+			bool sharedPartitionConfirmed = false;
 			foreach (IBOEntity entity in entities)
 			{
 				if (Proxy.SecurityManager.AreAccessLevelsOnLoggedOnUserSufficient(EntityAccessLevel.Operate, entity.EntityGuid))
 				{
-					if (partition.Shared && !flag)
+					if (partition.Shared && !sharedPartitionConfirmed)
 					{
 						string message = TLanguage.GetString(7819);
 						if (insert)
@@ -883,7 +883,7 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
 						{
 							return false;
 						}
-						flag = true;
+						sharedPartitionConfirmed = true;
 					}
 					continue;
 				}
@@ -1052,12 +1052,12 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
 						{
 							EntityConfigurationHelper.HandleProxyException(ex, currentTabPage);
 						}
-						catch (Exception ex2)
+						catch (Exception ex)
 						{
 							// Any other commit failure is shown to the user and the method falls
 							// through to return false, so callers keep the current state.
-							string errorMessage = $"Exception occured while commiting the changes: {ex2.Message}";
-							EmoMessageBox.Show(ex2.Message, string.Empty, TLanguage.GetString(25), EmoMessageBoxImage.Exclamation);
+							string errorMessage = $"Exception occured while commiting the changes: {ex.Message}";
+							EmoMessageBox.Show(ex.Message, string.Empty, TLanguage.GetString(25), EmoMessageBoxImage.Exclamation);
 						}
 						return false;
 					case EmoMessageBoxInput.No:
