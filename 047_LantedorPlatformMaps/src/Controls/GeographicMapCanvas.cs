@@ -1089,7 +1089,7 @@ namespace Lantedor.Platform.Maps.Controls
             if (defaultView.ViewArea != LatLngRectangle.Empty)
             {
                 // Fix for tile maps (15% on each side): applied here to make sure any existing MapView will keep the same (computed) view area.
-                // The problem was introduced by : Defect 120996 - When adding a map to the MapView of a report in the designer, annotation is truncated. 
+                // The problem was introduced by the fix for annotations being truncated when adding a map to the MapView of a report in the designer.
                 // We might investigate tilemap map viewporting instead to avoid this situation
                 LatLngRectangle viewArea = defaultView.ViewArea;
                 IBOMap map = Proxy.EntityManager.GetEntity<IBOMap>(m_mapId);
@@ -1209,7 +1209,7 @@ namespace Lantedor.Platform.Maps.Controls
             // requires.
             m_mapCtl.Add(mapObjects);
 
-            // Repositioning is done after we add he map objects. Was a long standing bug : Defect 99091
+            // Repositioning is done after we add he map objects. Was a long standing bug.
             Reposition(items);
         }
 
