@@ -613,7 +613,7 @@ namespace Lantedor.Platform.Windows.Controls
             // is called.
             if (AccessDefinedThroughUnavailableAncestor)
             {
-                // Override ancestors information, see bug #69364.
+                // Override ancestors information.
                 return TLanguage.GetString(10871);
             }
 
