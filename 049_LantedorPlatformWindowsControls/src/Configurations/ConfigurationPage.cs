@@ -735,10 +735,9 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
 		/// </summary>
 		private void OnProxyLoggingOff(object sender, LoggingOffEventArgs e)
 		{
-			if (!((CancelEventArgs)e).Cancel)
+			if (!e.Cancel)
 			{
-				bool? flag = EndModifications();
-				((CancelEventArgs)e).Cancel = !flag.GetValueOrDefault();
+				e.Cancel = !EndModifications().GetValueOrDefault();
 			}
 		}
 
@@ -1513,8 +1512,7 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
 		/// </summary>
 		protected override bool OnClosing()
 		{
-			bool? flag = EndModifications();
-			return !flag.HasValue;
+			return !EndModifications().HasValue;
 		}
 
 		/// <summary>
@@ -1601,8 +1599,7 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
 		/// </summary>
 		private ConfigToolNavigationBarItem OnNavigationBarItemCoerceValue(ConfigToolNavigationBarItem newValue)
 		{
-			bool? flag = EndModifications();
-			if (!flag.GetValueOrDefault())
+			if (!EndModifications().GetValueOrDefault())
 			{
 				return NavigationBarItem;
 			}

@@ -205,8 +205,7 @@ namespace Lantedor.Platform.Windows.Controls.Search.Filters
         /// </summary>
         public static EnumerationFilter GetEntityFilter(string title, string name, IEnumerable<EntityType> entityTypes, IWorkspace workspace)
         {
-            EnumerationFilter filter = GetEnumerationFilter<EntityType>(title, name, typeof(EntityType), entityTypes, workspace);
-            return filter;
+            return GetEnumerationFilter<EntityType>(title, name, typeof(EntityType), entityTypes, workspace);
         }
 
         /// <summary>
@@ -366,8 +365,7 @@ namespace Lantedor.Platform.Windows.Controls.Search.Filters
         /// <returns>The instance of the filter.</returns>
         public static FilterBase GetPartitionFilter(IWorkspace workspace)
         {
-            var filter = GetEntityFilter<PartitionFilterConfig>(TLanguage.GetString(100), "PartitionName", workspace);
-            return filter;
+            return GetEntityFilter<PartitionFilterConfig>(TLanguage.GetString(100), "PartitionName", workspace);
         }
 
 
