@@ -128,8 +128,7 @@ namespace Lantedor.Synergis.Windows.Data.Search
 								// The column name is rebuilt in canonical form, so converters
 								// receive the normalized name rather than the input string.
 								var modelColumnName = GetCustomFieldUniqueColumnName(customField, (EntityType)entityTypeInt);
-								var retVal = BuildCustomFieldField(workspace, customField, modelColumnName);
-								return retVal;
+								return BuildCustomFieldField(workspace, customField, modelColumnName);
 							}
 						}
 					}
