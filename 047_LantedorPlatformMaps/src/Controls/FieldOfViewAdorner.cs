@@ -610,7 +610,7 @@ namespace Lantedor.Platform.Maps.Controls
             // exist the call does nothing.
             if (m_mapEngine != null && m_rtArc != null)
             {
-                var distance1 = ComputeCurrentDistance();
+                var distance = ComputeCurrentDistance();
                 m_path.Data = m_pathGeometry;
                 UpdateTransformGroup();
                 // The sector is drawn from the +X axis. Rotating by 270 turns it upward, and
@@ -618,16 +618,16 @@ namespace Lantedor.Platform.Maps.Controls
                 // 60 gives 240, so at zoom 1 the sector spans 240 to 300 degrees, centred straight
                 // up.
                 m_rtArc.Angle = (270 + Angle - m_fieldOfViewMapItem.AngleOfView / 2) % 360;
-                m_lineSegment.Point = new Point(distance1, 0);
+                m_lineSegment.Point = new Point(distance, 0);
                 // An ArcSegment needs IsLargeArc to take the long way round for sweeps of 180
                 // degrees or more.
                 m_arcSegment.IsLargeArc = m_fieldOfViewMapItem.AngleOfView / m_fieldOfViewMapItem.Zoom >= 180;
-                m_arcSegment.Size = new Size(Math.Abs(distance1), Math.Abs(distance1));
-                m_arcSegment.Point = GetArcPointToDisplay(distance1);
+                m_arcSegment.Size = new Size(Math.Abs(distance), Math.Abs(distance));
+                m_arcSegment.Point = GetArcPointToDisplay(distance);
                 // The gradient ellipse shares the cone radius, so the fade ends at the edge of the
                 // range.
-                m_ellipseGeometry.RadiusX = distance1;
-                m_ellipseGeometry.RadiusY = distance1;
+                m_ellipseGeometry.RadiusX = distance;
+                m_ellipseGeometry.RadiusY = distance;
                 RefreshArcPoints();
                 InvalidateVisual();
             }
