@@ -94,11 +94,11 @@ namespace Lantedor.Platform.Windows.Controls.Filters
             m_items.Clear();
             m_enumType = type;
 
-            IEnumerable<Enum> values2 = accepted != null
+            IEnumerable<Enum> offeredValues = accepted != null
                 ? accepted.Cast<object>().Where(v => v != null && v.GetType() == type).Cast<Enum>()
                 : Enum.GetValues(type).Cast<Enum>();
 
-            foreach (Enum value in values2.Distinct())
+            foreach (Enum value in offeredValues.Distinct())
             {
                 EnumerationItem item = EnumerationItem.BuildEnumerationItem(value);
                 if (item != null)
