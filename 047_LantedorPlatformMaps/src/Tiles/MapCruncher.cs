@@ -556,7 +556,7 @@ namespace Lantedor.Platform.Maps.Tiles {
 
             // The cost of one tile times the level's tile count. Example: 2 KB at level 6 gives 2
             // KB * 64 * 64 = 8 MB.
-            var memEstimate = Math.Abs((long)memAfter - (long)memBefore) * (levelTilesNumber * levelTilesNumber);
+            var memEstimate = Math.Abs(memAfter - memBefore) * (levelTilesNumber * levelTilesNumber);
 
             if (this.GetAvailableMemory() < memEstimate)
             {
