@@ -66,8 +66,7 @@ namespace Lantedor.Platform.Maps.Common
         {
             // GetType returns the runtime type, which is always MapContext because the class is
             // sealed. Output looks like "MapContext: {map guid}, Edit=True, Type={type guid}".
-            var type = GetType();
-            return $"{type.Name}: {MapId}, Edit={EditMode}, Type={MapType}";
+            return $"{GetType().Name}: {MapId}, Edit={EditMode}, Type={MapType}";
         }
         #endregion
     }
