@@ -797,8 +797,7 @@ namespace Lantedor.Synergis.Tiles
 
         public override string ToString()
         {
-            string typeName = GetType().Name;
-            return string.Format("{0} #{1}", typeName, TileNumber);
+            return string.Format("{0} #{1}", GetType().Name, TileNumber);
         }
 
         /// <summary>
