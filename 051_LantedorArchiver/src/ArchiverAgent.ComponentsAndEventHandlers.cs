@@ -1,5 +1,5 @@
 // The members the agent's pieces call and no file of the first commit holds, after
-// ArchiverAgent.3.cs: the components it builds once the role has handed it its configuration,
+// ArchiverAgent.WorkerThreadAndAgentCalls.cs: the components it builds once the role has handed it its configuration,
 // the handlers OnInitialize and OnDispose attach to its components' events, the stream
 // provider's start, and the process helpers. Written from those callers.
 using System;
