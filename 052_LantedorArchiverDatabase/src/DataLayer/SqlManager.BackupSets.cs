@@ -146,7 +146,7 @@ namespace Lantedor.Archiver.Database.DataLayer
         }
 
         // The decompiled state machine 'cx' of an iterator only repeats the iterator that
-        // SqlManager.4.cs's ExecuteQuery holds in source form, and is left out of the build.
+        // SqlManager.QueryExecution.cs's ExecuteQuery holds in source form, and is left out of the build.
 #if REPEAT_BUILT_ELSEWHERE
         private
             sealed partial class cx :

@@ -292,7 +292,7 @@ namespace Lantedor.Archiver.Database.DataLayer
 
         // GetSources and ExecuteGetSourcesQuery below are written against another revision's
         // GetSourcesQuery (several search criteria, filter flags, archiving sources) and its
-        // extent results, which this checkout does not hold; SqlManager.6.cs's DoGetSources
+        // extent results, which this checkout does not hold; SqlManager.SourceAndFileQueries.cs's DoGetSources
         // answers this checkout's GetSourcesQuery. They stay out of the build.
 #if SQLMANAGER_OTHER_REVISION
         public void GetSources(GetSourcesQuery query)
