@@ -743,14 +743,13 @@ namespace Lantedor.Archiver.ArchiveTransfer.ArchiveImporter
                 .Select(c => new { c, sourceSql = new UniqueSource(c.ownerRanges.Source.Collection, c.ownerRanges.Source.Encoder, c.ownerRanges.Source.Usage, c.ownerRanges.Source.Origin, c.ownerRanges.Source.MediaType, (int)c.ownerRanges.Source.OriginType)})
                 .Select(x => new { x, source = x.c.ownerRanges.Source }))
             {
-                var item1 = item;
                 // One task runs per source. Errors are only logged, so a failed query leaves that
                 // source out of the result and does not fail the call.
                 var bgworker = new Task(() =>
                 {
                     try
                     {
-                        var asyncResult = GlobalArchiveTransferContext.TransferStatusPersistence.GetSequences(item1.x.sourceSql, item1.x.c.rangeToQuery.StartTime, item1.x.c.rangeToQuery.EndTime);
+                        var asyncResult = GlobalArchiveTransferContext.TransferStatusPersistence.GetSequences(item.x.sourceSql, item.x.c.rangeToQuery.StartTime, item.x.c.rangeToQuery.EndTime);
                         if (asyncResult == null)
                         {
                             if (Logger.IsWarningEnabled)
@@ -760,7 +759,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.ArchiveImporter
                         {
                             if (Logger.IsInformationEnabled)
                                 Logger.TraceInformation(string.Format("No owned sequence for UniqueSource: {0} in Range starting from: {1} To: {2}",
-                                    item1.x.sourceSql, item1.x.c.rangeToQuery.StartTime, item1.x.c.rangeToQuery.EndTime));
+                                    item.x.sourceSql, item.x.c.rangeToQuery.StartTime, item.x.c.rangeToQuery.EndTime));
                         }
                         else
                         {
@@ -768,7 +767,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.ArchiveImporter
                             // mutated and returned. Separate tasks use separate sources, so no two
                             // tasks touch the same set.
                             asyncResult.ForEach(x => ownedSequenceBySource.AddOrUpdate(
-                                item1.source,
+                                item.source,
                                 new HashSet<DateTimeRange> { new DateTimeRange(x.StartTime, x.EndTime) },
                                 oldValue =>
                                 {

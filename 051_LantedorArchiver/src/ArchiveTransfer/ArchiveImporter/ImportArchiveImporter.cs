@@ -295,10 +295,10 @@ namespace Lantedor.Archiver.ArchiveTransfer.ArchiveImporter
                     }
 
                     // Prepare audio destination file
-                    var result1 = Callflow.CreateContinuation(
+                    var audioFilePreparation = Callflow.CreateContinuation(
                         PrepareDestinationFile(context, audioSource, audioStartDate, audioEndDate, totalBytesCopied, fileImporter, serviceLostHandler));
-                    yield return result1;
-                    audioDstFile = result1.GetCallflowResult().Result as VideoFile;
+                    yield return audioFilePreparation;
+                    audioDstFile = audioFilePreparation.GetCallflowResult().Result as VideoFile;
                     if (audioDstFile == null)
                     {
                         Logger.TraceWarning("Error while importing audio of import file {0}. The original file will be moved to FailedAudioImports.", this.FileToImport);
@@ -316,10 +316,10 @@ namespace Lantedor.Archiver.ArchiveTransfer.ArchiveImporter
                 }
             }
 
-            var result2 = Callflow.CreateContinuation(
+            var videoFilePreparation = Callflow.CreateContinuation(
                 PrepareDestinationFile(context, videoSource, videoStartDate, videoEndDate, totalBytesCopied, fileImporter, serviceLostHandler));
-            yield return result2;
-            var videoDstFile = result2.GetCallflowResult().Result as VideoFile;
+            yield return videoFilePreparation;
+            var videoDstFile = videoFilePreparation.GetCallflowResult().Result as VideoFile;
 
             // No failure code is set here because PrepareDestinationFile already wrote one to the
             // context before it stopped.

@@ -503,15 +503,15 @@ namespace Lantedor.Archiver.ArchiveTransfer.Common
             }
         }
 
-        private static bool AreDifferent(TransferGroup.StreamOwner[] list1, TransferGroup.StreamOwner[] list2)
+        private static bool AreDifferent(TransferGroup.StreamOwner[] owners, TransferGroup.StreamOwner[] otherOwners)
         {
             // Compares owner ids as sets in both directions, after checking lengths. Order does
             // not matter, and both arrays must not be null.
-            if (list1.Length != list2.Length)
+            if (owners.Length != otherOwners.Length)
                 return true;
-            if (list1.Select(x => x.OwnerId).Except(list2.Select(y => y.OwnerId)).Any())
+            if (owners.Select(x => x.OwnerId).Except(otherOwners.Select(y => y.OwnerId)).Any())
                 return true;
-            return list2.Select(x => x.OwnerId).Except(list1.Select(y => y.OwnerId)).Any();
+            return otherOwners.Select(x => x.OwnerId).Except(owners.Select(y => y.OwnerId)).Any();
         }
     }
 }
