@@ -202,16 +202,16 @@ namespace Lantedor.StreamManagement.Playback.Data
         /// Merges overlapping or touching sequences in start order and returns new copies, so the
         /// input list is left unchanged. An empty input returns an empty list.
         /// </summary>
-        public static List<Sequence> Flatten(IList<Sequence> list1)
+        public static List<Sequence> Flatten(IList<Sequence> sequences)
         {
-            if (list1.Count == 0)
+            if (sequences.Count == 0)
             {
                 return new List<Sequence>();
             }
 
             // OrderBy is deferred, so the sort runs again on each enumeration; First and Skip(1)
             // each sort the list separately.
-            var listClone = list1.OrderBy(x => x.StartTime);
+            var listClone = sequences.OrderBy(x => x.StartTime);
             var result = new List<Sequence>();
 
             var current = new Sequence(listClone.First());
