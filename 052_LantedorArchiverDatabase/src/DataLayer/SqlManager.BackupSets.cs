@@ -21,7 +21,7 @@ namespace Lantedor.Archiver.Database.DataLayer
     /// </summary>
     public partial class SqlManager : SessionActivity, ISqlManager, IArchiverDatabaseContainer
     {
-        private sealed partial class cu
+        private sealed partial class LinqSelectors
         {
             internal UniqueSource GetGroupKey(IGrouping<UniqueSource, VideoFile> x)
             {
@@ -145,11 +145,11 @@ namespace Lantedor.Archiver.Database.DataLayer
             ReturnQueryResult(query, new GetBackupFilesQueryResult(query, backupSets));
         }
 
-        // The decompiled state machine 'cx' of an iterator only repeats the iterator that
+        // The decompiled state machine ExecuteQueryStateMachine of an iterator only repeats the iterator that
         // SqlManager.QueryExecution.cs's ExecuteQuery holds in source form, and is left out of the build.
 #if REPEAT_BUILT_ELSEWHERE
         private
-            sealed partial class cx :
+            sealed partial class ExecuteQueryStateMachine :
                 IEnumerator<ITask>,
                 IDisposable,
                 IEnumerator
@@ -172,7 +172,7 @@ namespace Lantedor.Archiver.Database.DataLayer
                 stopwatch;
 
             [DebuggerHidden]
-            public cx(int initialState)
+            public ExecuteQueryStateMachine(int initialState)
             {
                 // The state value selects where MoveNext resumes.
                 state = initialState;
