@@ -90,189 +90,189 @@ namespace Lantedor.Archiver.Database.DataLayer
             {
                 case SqlQueryType.AddVideoFile:
                     {
-                        var info = ((object)query) as AddVideoFileQuery;
+                        var info = query as AddVideoFileQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<AddVideoFileQuery>(info, AddVideoFile);
                     }
                     break;
                 case SqlQueryType.AddEvent:
                     {
-                        var info = ((object)query) as AddEventQuery;
+                        var info = query as AddEventQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<AddEventQuery>(info, AddEvent);
                     }
                     break;
                 case SqlQueryType.UpdateEvent:
                     {
-                        var info = ((object)query) as UpdateEventQuery;
+                        var info = query as UpdateEventQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<UpdateEventQuery>(info, UpdateEvent);
                     }
                     break;
                 case SqlQueryType.UpdateVideoFile:
                     {
-                        var info = ((object)query) as UpdateVideoFileQuery;
+                        var info = query as UpdateVideoFileQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<UpdateVideoFileQuery>(info, BeginUpdateVideoFile);
                     }
                     break;
                 case SqlQueryType.DeleteEvent:
                     {
-                        var info = ((object)query) as DeleteEventQuery;
+                        var info = query as DeleteEventQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<DeleteEventQuery>(info, DeleteEvent);
                     }
                     break;
                 case SqlQueryType.DeleteVideoFiles:
                     {
-                        var info = ((object)query) as DeleteVideoFilesQuery;
+                        var info = query as DeleteVideoFilesQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<DeleteVideoFilesQuery>(info, DeleteVideoFiles);
                     }
                     break;
                 case SqlQueryType.DeleteExpiredEvents:
                     {
-                        var info = ((object)query) as DeleteExpiredEventsQuery;
+                        var info = query as DeleteExpiredEventsQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<DeleteExpiredEventsQuery>(info, DeleteExpiredEvents);
                     }
                     break;
                 case SqlQueryType.GetSources:
                     {
-                        var info = ((object)query) as GetSourcesQuery;
+                        var info = query as GetSourcesQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<GetSourcesQuery>(info, DoGetSources);
                     }
                     break;
                 case SqlQueryType.GetCollections:
                     {
-                        var info = ((object)query) as GetCollectionsQuery;
+                        var info = query as GetCollectionsQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<GetCollectionsQuery>(info, ExecuteGetCollectionsQuery);
                     }
                     break;
                 case SqlQueryType.GetAllVideoFiles:
                     {
-                        var info = ((object)query) as GetAllVideoFilesQuery;
+                        var info = query as GetAllVideoFilesQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<GetAllVideoFilesQuery>(info, ExecuteAllVideoFilesQuery);
                     }
                     break;
                 case SqlQueryType.GetVideoFileFromPath:
                     {
-                        var info = ((object)query) as GetVideoFileFromPathQuery;
+                        var info = query as GetVideoFileFromPathQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<GetVideoFileFromPathQuery>(info, DoGetVideoFileFromPath);
                     }
                     break;
                 case SqlQueryType.GetVideoFilesToDelete:
                     {
-                        var info = ((object)query) as GetVideoFilesToDeleteQuery;
+                        var info = query as GetVideoFilesToDeleteQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<GetVideoFilesToDeleteQuery>(info, GetVideoFilesToDelete);
                     }
                     break;
                 case SqlQueryType.GetExpiredVideoFiles:
                     {
-                        var info = ((object)query) as GetExpiredVideoFilesQuery;
+                        var info = query as GetExpiredVideoFilesQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<GetExpiredVideoFilesQuery>(info, ExecuteExpiredVideoFilesQuery);
                     }
                     break;
                 case SqlQueryType.GetLostVideoFiles:
                     {
-                        var info = ((object)query) as GetLostVideoFilesQuery;
+                        var info = query as GetLostVideoFilesQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<GetLostVideoFilesQuery>(info, ExecuteGetLostVideoFilesQuery);
                     }
                     break;
                 case SqlQueryType.CheckForGhostArchives:
                     {
-                        var info = ((object)query) as CheckForGhostArchivesQuery;
+                        var info = query as CheckForGhostArchivesQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<CheckForGhostArchivesQuery>(info, CheckForGhostArchives);
                     }
                     break;
                 case SqlQueryType.GetProtectionInfo:
                     {
-                        var info = ((object)query) as GetProtectionInfoQuery;
+                        var info = query as GetProtectionInfoQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<GetProtectionInfoQuery>(info, ExecuteGetProtectionInfoQuery);
                     }
                     break;
                 case SqlQueryType.ProtectVideoFile:
                     {
-                        var info = ((object)query) as ProtectVideoFileQuery;
+                        var info = query as ProtectVideoFileQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<ProtectVideoFileQuery>(info, ProtectVideoFiles);
                     }
                     break;
                 case SqlQueryType.TransferVideo:
                     {
-                        var info = ((object)query) as TransferVideoQuery;
+                        var info = query as TransferVideoQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<TransferVideoQuery>(info, TransferVideo);
                     }
                     break;
                 case SqlQueryType.UnprotectVideoFile:
                     {
-                        var info = ((object)query) as UnprotectVideoFileQuery;
+                        var info = query as UnprotectVideoFileQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<UnprotectVideoFileQuery>(info, UnprotectVideoFiles);
                     }
                     break;
                 case SqlQueryType.GetDiskUsage:
                     {
-                        var info = ((object)query) as GetDiskUsageQuery;
+                        var info = query as GetDiskUsageQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<GetDiskUsageQuery>(info, ExecuteDiskUsageQuery);
                     }
                     break;
                 case SqlQueryType.GetEncoderStats:
                     {
-                        var info = ((object)query) as GetEncoderStatsQuery;
+                        var info = query as GetEncoderStatsQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<GetEncoderStatsQuery>(info, ExecuteEncoderStatsQuery);
                     }
                     break;
                 case SqlQueryType.UpdateBlockingInfo:
                     {
-                        var info = ((object)query) as UpdateBlockingInfoQuery;
+                        var info = query as UpdateBlockingInfoQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<UpdateBlockingInfoQuery>(info, UpdateBlockingInfo);
                     }
                     break;
                 case SqlQueryType.GetBackupSetFilesToDelete:
                     {
-                        var info = ((object)query) as GetBackupFilesQuery;
+                        var info = query as GetBackupFilesQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<GetBackupFilesQuery>(info, GetBackupSets);
                     }
                     break;
                 case SqlQueryType.DeleteBackupSetFiles:
                     {
-                        var info = ((object)query) as DeleteBackupSetsQuery;
+                        var info = query as DeleteBackupSetsQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<DeleteBackupSetsQuery>(info, DeleteBackupSets);
                     }
                     break;
                 case SqlQueryType.DeleteEmptySource:
                     {
-                        var info = ((object)query) as DeleteEmptySourceQuery;
+                        var info = query as DeleteEmptySourceQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<DeleteEmptySourceQuery>(info, DeleteEmptySource);
                     }
                     break;
                 case SqlQueryType.DeleteEmptyCollection:
                     {
-                        var info = ((object)query) as DeleteEmptyCollectionQuery;
+                        var info = query as DeleteEmptyCollectionQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<DeleteEmptyCollectionQuery>(info, DeleteEmptyCollection);
                     }
                     break;
                 case SqlQueryType.GetExcessiveRetentionEvent:
                     {
-                        var info = ((object)query) as GetExcessiveRetentionEventQuery;
+                        var info = query as GetExcessiveRetentionEventQuery;
                         if (info != null)
                             yield return new SafeIterativeTask<GetExcessiveRetentionEventQuery>(info, ExecuteGetExcessiveRetentionEventQuery);
                     }
