@@ -90,7 +90,7 @@ namespace Lantedor.Media.Gateway.Controllers
                     new TraceEntry("PostStream > failure...")
                     {
                         Exception = exception,
-                        DetailedMessage = (string)stream.ToString()
+                        DetailedMessage = stream.ToString()
                     });
 
                 return ToHttpErrorCode(exception);
