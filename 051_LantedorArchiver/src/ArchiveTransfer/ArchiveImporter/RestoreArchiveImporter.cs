@@ -63,7 +63,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.ArchiveImporter
 			Guard.ArgumentNotNull(restoreConfig, "restoreConfig");
 			FileToRestore = streamConfig.StreamId;
 			m_fileAllocator = fileAllocator;
-			m_timer = new System.Timers.Timer(100.0);
+			m_timer = new System.Timers.Timer(ProgressTimerPeriodMs);
 			m_timer.Elapsed += OnTimerElapsed;
 		}
 
