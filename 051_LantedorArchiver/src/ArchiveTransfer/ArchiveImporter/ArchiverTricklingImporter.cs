@@ -183,7 +183,7 @@ namespace Lantedor.Archiver.ArchiveTransfer.ArchiveImporter
             byte userSecurityLevel = context.IsFederated ? context.FederatedUserLevel : (byte)1;
             config.AdditionalParameters.Add("UserSecurityLevel", userSecurityLevel);
 
-            // BUG#356913 - Setting export reason to scheduled on archiver
+            // Setting export reason to scheduled on archiver
             config.AdditionalParameters["~~~ArchiverExportReason~~~"] = ArchiverExportReasons.Scheduled;
 
             UpdateSecurityInformationSource(context);
