@@ -293,7 +293,7 @@ namespace Lantedor.StreamManagement.Playback.Data.Compatibility_5_2_0_0
         /// (if applicable to the type of result - ie: ascending timestamp order)
         /// </summary>
         /// <value>If <c>true</c> ascending otherwise descending.</value>
-        /// <remarks>Sorting with date/time is supported since 4.2, STR #9609</remarks>
+        /// <remarks>Sorting with date/time is supported since 4.2</remarks>
         public bool DateTimeAscending { get; set; }
 
         /// <summary>
