@@ -29,8 +29,8 @@ namespace Lantedor.StreamManagement.Role.DataLayer
         /// <param name="dataAccesss"></param>
         private static void ValidateLantedorServerPrivateAddresses(IDataAccess dataAccesss)
         {
-            var gss = dataAccesss.LantedorServer.GetAll();
-            foreach (var lantedorServer in gss)
+            var lantedorServers = dataAccesss.LantedorServer.GetAll();
+            foreach (var lantedorServer in lantedorServers)
             {
                 string address;
                 int port;
@@ -49,7 +49,7 @@ namespace Lantedor.StreamManagement.Role.DataLayer
                         }
             }
             // Every server is written back, including those that were not changed.
-            dataAccesss.LantedorServer.Update(gss);
+            dataAccesss.LantedorServer.Update(lantedorServers);
         }
     }
 }

@@ -87,10 +87,10 @@ namespace Lantedor.StreamManagement.Role.DataLayer
         {
             // Copy to a local so a listener removed by another thread between the check and the
             // call cannot cause a null invocation.
-            var lvt = SubnetsModified;
-            if (lvt != null)
+            var handler = SubnetsModified;
+            if (handler != null)
             {
-                lvt(this, e);
+                handler(this, e);
             }
         }
 
