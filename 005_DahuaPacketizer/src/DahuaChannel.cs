@@ -84,10 +84,10 @@ namespace DahuaPacketizer
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected unsafe virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected unsafe virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // Both paths free native resources, so a call with false frees them too.
-            if (A_0)
+            if (disposing)
             {
                 UnmanagedDispose();
             }

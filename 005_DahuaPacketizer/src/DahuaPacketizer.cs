@@ -234,10 +234,10 @@ namespace DahuaPacketizer
             return result;
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // Cleanup runs only when called with true.
-            if (A_0)
+            if (disposing)
             {
                 Cleanup();
             }
