@@ -64,8 +64,8 @@ namespace DahuaUnitDriver
             }
 
             //get Forwarder port in
-            if (!sendCommandParams.Params.TryGetValue(ParameterType.ArchiverPort, out var value1) ||
-                !int.TryParse(value1.Value, out var forwarderPort))
+            if (!sendCommandParams.Params.TryGetValue(ParameterType.ArchiverPort, out var archiverPort) ||
+                !int.TryParse(archiverPort.Value, out var forwarderPort))
             {
                 var text = "No archiver port for playback.";
                 responseMsg.SetErrorInfo(StatusCode.InvalidParameter, text);
@@ -73,7 +73,7 @@ namespace DahuaUnitDriver
                 yield break;
             }
 
-            if (!sendCommandParams.Params.TryGetValue(ParameterType.EncoderGuid, out var value2))
+            if (!sendCommandParams.Params.TryGetValue(ParameterType.EncoderGuid, out var encoderGuid))
             {
                 responseMsg.SetErrorInfo(StatusCode.InvalidParameter, "Playback request for unknown encoder.");
                 yield break;
@@ -99,13 +99,13 @@ namespace DahuaUnitDriver
 
                 // The end time may come as either PlaybackEndTime or MediaExportEndTime. If any
                 // required value is missing or unparsable, nothing is done and no event is sent.
-                if (sendCommandParams.Params.TryGetValue(ParameterType.PlaybackSeekTime, out var value1) &&
-                    (sendCommandParams.Params.TryGetValue(ParameterType.PlaybackEndTime, out var value2) ||
-                     sendCommandParams.Params.TryGetValue(ParameterType.MediaExportEndTime, out value2)) &&
-                    (sendCommandParams.Params.TryGetValue(ParameterType.EncoderGuid, out var value3) &&
-                     DateTime.TryParse(value1.Value, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal,
+                if (sendCommandParams.Params.TryGetValue(ParameterType.PlaybackSeekTime, out var seekTime) &&
+                    (sendCommandParams.Params.TryGetValue(ParameterType.PlaybackEndTime, out var endTime) ||
+                     sendCommandParams.Params.TryGetValue(ParameterType.MediaExportEndTime, out endTime)) &&
+                    (sendCommandParams.Params.TryGetValue(ParameterType.EncoderGuid, out var encoderGuid) &&
+                     DateTime.TryParse(seekTime.Value, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal,
                                        out psSeekTime) &&
-                     DateTime.TryParse(value2.Value, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal,
+                     DateTime.TryParse(endTime.Value, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal,
                                        out psSeekEndTime)))
                 {
                     var startReplayResponse = new OnEvent(EventType.PlaybackStartOrResumed, sendCommandParams.EntityGuid);
@@ -138,12 +138,12 @@ namespace DahuaUnitDriver
 
                     bool forward = true;
 
-                    if (sendCommandParams.Params.TryGetValue(ParameterType.PlaybackForward, out var value4))
+                    if (sendCommandParams.Params.TryGetValue(ParameterType.PlaybackForward, out var playbackForward))
                     {
-                        forward = bool.Parse(value4.Value);
+                        forward = bool.Parse(playbackForward.Value);
                     }
 
-                    var channel = DahuaUnit.GetEntityNumberZeroBased(Guid.Parse(value3.Value));
+                    var channel = DahuaUnit.GetEntityNumberZeroBased(Guid.Parse(encoderGuid.Value));
                     var playHandle = 0;
                     yield return new SafeIterativeTask(() => AsyncAction.Execute(responseMsg,
                                                                                  () => playHandle =
