@@ -73,7 +73,7 @@ namespace LanteBex
 
 		public NextivaClientBase()
 		{
-			this.m_keepAliveTimer = new Timer(20000);
+			this.m_keepAliveTimer = new Timer(m_defaultKeepAliveTimerInterval);
 			this.m_keepAliveTimer.Elapsed += new ElapsedEventHandler(this.keepAliveTimer_Elapsed);
 			this.m_lockingPort = CcrLock.BuildLockPort();
 		}
@@ -131,7 +131,7 @@ namespace LanteBex
 			{
 				return TTL * 1000 / 3;
 			}
-			return 20000;
+			return m_defaultKeepAliveTimerInterval;
 		}
 
 		protected void keepAliveTimer_Elapsed(object sender, ElapsedEventArgs e)
@@ -210,7 +210,7 @@ namespace LanteBex
 
 		protected string Encrypt(string str, string strModulus, string strExponent)
 		{
-			string str1;
+			string encrypted;
 			using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider())
 			{
 				RSAParameters rsaParams = new RSAParameters()
@@ -223,9 +223,9 @@ namespace LanteBex
 				// must fit in the modulus length minus 11 bytes, e.g. 58 characters for a 1024-bit
 				// key.
 				byte[] clean = (new UnicodeEncoding()).GetBytes(str);
-				str1 = Convert.ToBase64String(rsa.Encrypt(clean, false));
+				encrypted = Convert.ToBase64String(rsa.Encrypt(clean, false));
 			}
-			return str1;
+			return encrypted;
 		}
 
 		protected ServiceClientCcr BuildClient()
