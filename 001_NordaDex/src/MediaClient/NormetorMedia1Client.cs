@@ -732,8 +732,7 @@ namespace NordaDex.MediaClient
             // Try to find exact match.
             foreach (Profile profile in initialProfileList.Where(p => NormetorMediaHelpers.IsNormetorVECSet(p)))
             {
-                Profile profile1 = profile;
-                NormetorMedia.NormetorVideoEncoderConfiguration vec = normetorVideoEncoderConfigurations.FirstOrDefault(vec1 => vec1.Encoding == NormetorMediaHelpers.GetVideoEncoderConfiguration(profile1).Encoding);
+                NormetorMedia.NormetorVideoEncoderConfiguration vec = normetorVideoEncoderConfigurations.FirstOrDefault(candidate => candidate.Encoding == NormetorMediaHelpers.GetVideoEncoderConfiguration(profile).Encoding);
                 if (vec != null)
                 {
                     NormetorMediaHelpers.SetVideoEncoderConfiguration(profile, vec);
