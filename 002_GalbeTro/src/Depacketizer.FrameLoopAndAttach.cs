@@ -35,7 +35,7 @@ namespace GalbeTro
                 else
                 {
                     previous = m_forwarders[camId];
-                    if ((object)target != null)
+                    if (target != null)
                     {
                         target.Connect();
                         if (m_rtpBuilders[camId] == null)
@@ -52,7 +52,7 @@ namespace GalbeTro
                     int count = 0;
                     for (int t = 0; t < m_forwarders.Length; t++)
                     {
-                        if ((object)m_forwarders[t] != null)
+                        if (m_forwarders[t] != null)
                         {
                             count++;
                         }
@@ -60,11 +60,11 @@ namespace GalbeTro
                     m_forwardersCount = count;
                 }
             }
-            if (rejected && (object)target != null)
+            if (rejected && target != null)
             {
                 target.Close();
             }
-            if ((object)previous != null && !ReferenceEquals(previous, target))
+            if (previous != null && !ReferenceEquals(previous, target))
             {
                 previous.Close();
             }
@@ -117,7 +117,7 @@ namespace GalbeTro
                     if (m_forwardersCount > 0 && camera >= 0 && camera < m_numberOfStreams && m_rtpBuilders != null)
                     {
                         TIxdalinDivarH264ToRTP* builder = m_rtpBuilders[camera];
-                        if (builder != null && (object)m_forwarders[camera] != null)
+                        if (builder != null && m_forwarders[camera] != null)
                         {
                             builder->Packetize(m_buffer, header->PayloadSize, (uint)ticks, frameTime);
                         }

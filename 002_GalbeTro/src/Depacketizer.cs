@@ -315,7 +315,7 @@ namespace GalbeTro
             {
                 Forwarder forwarder = m_forwarders[t];
 
-                if ((object) forwarder != null)
+                if (forwarder != null)
                 {
                     forwarder.Close();
                     m_forwarders[t] = null;

@@ -41,7 +41,7 @@ namespace GalbeTro
         {
             Forwarder target = Depacketizer.GetForwarderForKey(Key);
             IBufferPool pool = Depacketizer.GetBufferPool(Key);
-            if ((object)target == null || pool == null)
+            if (target == null || pool == null)
             {
                 return;
             }
