@@ -227,10 +227,10 @@ namespace BoschDivar700UnitDriver
                 }
 
                 var divarResponse = new HttpWebResponseContainer();
-                var divarResponse2 = new BoschDivar700ClientMsg();
-                yield return new SafeIterativeTask(() => m_client.StartLiveStream(responseMsg, divarResponse2, divarResponse));
+                var liveStreamMsg = new BoschDivar700ClientMsg();
+                yield return new SafeIterativeTask(() => m_client.StartLiveStream(responseMsg, liveStreamMsg, divarResponse));
 
-                string id = divarResponse2.Result;
+                string id = liveStreamMsg.Result;
                 // On failure, any open HTTP response is closed so the connection is not held. The
                 // new depacketizer has been created but not started, so later calls see it as not
                 // running.
