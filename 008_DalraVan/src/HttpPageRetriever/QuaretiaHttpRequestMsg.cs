@@ -75,7 +75,7 @@ namespace DalraVan.HttpPageRetriever
             string s = string.Empty;
             if (m_paramValuePairList != null && m_paramValuePairList.Any())
             {
-                s = string.Join("&", m_paramValuePairList.Select(s1 => s1.Serialize()).ToArray());
+                s = string.Join("&", m_paramValuePairList.Select(pair => pair.Serialize()).ToArray());
             }
 
             if (!string.IsNullOrEmpty(s))
