@@ -243,8 +243,7 @@ namespace SeldeTix
                 return m_zoomFactorConversion[19];
             }
 
-            double zoomFactor0 = zoomFactor;
-            double wholeZoomFactor = Math.Truncate(zoomFactor0);
+            double wholeZoomFactor = Math.Truncate(zoomFactor);
             int conversionIndex = (int)wholeZoomFactor - 1;
             // A factor of exactly 20.0 truncates to index 19, which has no following entry. It is
             // handled here as the last table value.
@@ -256,13 +255,13 @@ namespace SeldeTix
             // The steps are interpolated linearly between neighbouring entries. For example, a
             // factor of 2.5 gives 488 + (697-488)*0.5 = 592.5, truncated to 592 with an error of
             // 0.5.
-            double dZoomSteps0 = m_zoomFactorConversion[conversionIndex] +
-                (m_zoomFactorConversion[conversionIndex + 1] - m_zoomFactorConversion[conversionIndex]) * (zoomFactor0 - wholeZoomFactor);
+            double zoomSteps = m_zoomFactorConversion[conversionIndex] +
+                (m_zoomFactorConversion[conversionIndex + 1] - m_zoomFactorConversion[conversionIndex]) * (zoomFactor - wholeZoomFactor);
 
             // The fractional step lost to truncation is returned, so a caller can pass it back to
             // GetZoomFactorFromZoomSteps and recover the exact factor.
-            zoomFactorCalculationError = dZoomSteps0 - Math.Truncate(dZoomSteps0);
-            return (int)Math.Truncate(dZoomSteps0);
+            zoomFactorCalculationError = zoomSteps - Math.Truncate(zoomSteps);
+            return (int)Math.Truncate(zoomSteps);
         }
         #endregion
     }
