@@ -587,22 +587,22 @@ namespace GarvoNo
         /// </summary>
         private static bool ExtractIndexedSetting(string key, out string keyValue, out int index)
         {
-            int pos = key.IndexOf('[');
-            if (pos == -1)
+            int openPos = key.IndexOf('[');
+            if (openPos == -1)
             {
                 keyValue = string.Empty;
                 index = -1;
                 return false;
             }
-            int pos2 = key.IndexOf(']');
-            if (pos2 <= pos)
+            int closePos = key.IndexOf(']');
+            if (closePos <= openPos)
             {
                 keyValue = string.Empty;
                 index = -1;
                 return false;
             }
-            Int32.TryParse(key.Substring(pos + 1, pos2 - pos - 1), out index);
-            keyValue = key.Substring(0, pos);
+            Int32.TryParse(key.Substring(openPos + 1, closePos - openPos - 1), out index);
+            keyValue = key.Substring(0, openPos);
             return true;
         }
 
