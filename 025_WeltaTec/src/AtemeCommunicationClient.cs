@@ -305,7 +305,7 @@ namespace WeltaTec
                 if (currentMulticastAddress != address || currentVideoIndex != port)
                 {
                     config.IsMulticast = false; // Need to disable tranmission in order to change multicast IP and port
-                    config.EnableTcp = true;  // When updating address , Since tcp false , Need to set it to true ( bug found in troubleshooting for AS-275)
+                    config.EnableTcp = true;  // When updating address , Since tcp false , Need to set it to true
                     address = address + "\0"; // Need to have an exact multiple of 4 bytes, since trimmed \0 is essential, it is subtituted with a \0
                     config.MulticastAddress = Encoding.ASCII.GetBytes(address);
                     config.MulticastPort = port;
