@@ -531,8 +531,7 @@ namespace PelcoVMSUnitDriver.Discovery
         private string GetDriverAssemblyPath()
         {
             string codeBase = typeof(PelcoVMSDiscovery).Assembly.Location;
-            string directoryName = Path.GetDirectoryName(codeBase);
-            return directoryName;
+            return Path.GetDirectoryName(codeBase);
         }
         #endregion
     }
