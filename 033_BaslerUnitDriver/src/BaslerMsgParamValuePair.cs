@@ -14,7 +14,7 @@ namespace BaslerUnitDriver
         /// </summary>
         public static BaslerMsgParamValuePair Build(EBaslerMsgParam param, EBaslerMsgAction msgAction, string value, params System.Object[] formatItemValues)
         {
-            BaslerMsgParamValuePair outVal = ParamValuePairBuilder<EBaslerMsgParam, BaslerMsgParamValuePair>.Build(param, (object)value, formatItemValues);
+            BaslerMsgParamValuePair outVal = ParamValuePairBuilder<EBaslerMsgParam, BaslerMsgParamValuePair>.Build(param, value, formatItemValues);
             outVal.MsgAction = msgAction;
             return outVal;
         }
