@@ -530,11 +530,11 @@ namespace BaslerUnitDriver
             // Maps the 1..100 threshold onto 0..100000 and scales it by the share of active mask
             // blocks, so a smaller region needs proportionally fewer changed pixels. Example:
             // value 50 with ratio 0.25 gives floor(0.5 * 100000 * 0.25) = 12500.
-            var value2 = Math.Floor(value / 100.0 * 100000 * activeBlocksRatio);
+            var scaledThreshold = Math.Floor(value / 100.0 * 100000 * activeBlocksRatio);
             return
                 ParamValuePairBuilder<EBaslerMsgParam, BaslerMsgParamValuePair>.Build(
                     ConvertParam(sourcePair.ParamEnum),
-                    (int)value2);
+                    (int)scaledThreshold);
         }
 
         private ParamValuePair ConvertAsIs(BaslerMsgParamValuePair sourcePair, EntityCaps caps)
