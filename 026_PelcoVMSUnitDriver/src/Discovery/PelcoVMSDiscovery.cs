@@ -530,8 +530,8 @@ namespace PelcoVMSUnitDriver.Discovery
         /// </summary>
         private string GetDriverAssemblyPath()
         {
-            string codeBase = typeof(PelcoVMSDiscovery).Assembly.Location;
-            return Path.GetDirectoryName(codeBase);
+            string assemblyLocation = typeof(PelcoVMSDiscovery).Assembly.Location;
+            return Path.GetDirectoryName(assemblyLocation);
         }
         #endregion
     }
