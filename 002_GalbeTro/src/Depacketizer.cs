@@ -41,7 +41,7 @@ namespace GalbeTro
             // One pointer per camera (4 bytes in a 32-bit process, 8 in a 64-bit one), only when
             // the product cannot overflow; larger or negative counts pass -1, which becomes
             // 0xFFFFFFFF when cast to uint. For example, camNum 16 asks for 128 bytes in 64 bits.
-            m_rtpBuilders = (TIxdalinDivarH264ToRTP**) Module1.apx((uint) buildersSize);
+            m_rtpBuilders = (TIxdalinDivarH264ToRTP**) Module1.newArray((uint) buildersSize);
             for (int t = 0; t < camNum; t++)
             {
                 m_rtpBuilders[t] = null;
@@ -69,7 +69,7 @@ namespace GalbeTro
             try
             {
                 if (rawPacket != null)
-                    passthroughPacket = Module1.apw(rawPacket);
+                    passthroughPacket = Module1.ConstructPassthroughMsg(rawPacket);
                 else
                     passthroughPacket = null;
                 constructed = true;

@@ -11,7 +11,7 @@ namespace GalbeTro
     internal static unsafe class Module1
     {
         /// <summary>new[]: a zeroed block of size bytes.</summary>
-        public static void* apx(uint size)
+        public static void* newArray(uint size)
         {
             return Allocate(size);
         }
@@ -23,7 +23,7 @@ namespace GalbeTro
         }
 
         /// <summary>The passthrough message's constructor: clears it and returns it.</summary>
-        public static TRTPDecoderPassthroughMsg* apw(TRTPDecoderPassthroughMsg* msg)
+        public static TRTPDecoderPassthroughMsg* ConstructPassthroughMsg(TRTPDecoderPassthroughMsg* msg)
         {
             *msg = default(TRTPDecoderPassthroughMsg);
             return msg;
