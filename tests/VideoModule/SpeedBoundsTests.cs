@@ -5,8 +5,9 @@ namespace Tests.VideoModule
 {
     // The tile's whole-number speed (the CCTV keyboard's speed key) is clamped to Backward2X and Forward32X: the tile
     // hands the bound's speed to its SetPlaybackSpeed, which reads the number back as a speed name and plays at that
-    // name's speed (VideoContent.2.cs OnSetPlaybackSpeedCommandExecuted, VideoContent.6.cs SetPlaybackSpeed; the tile is
-    // a WPF object, so its conversion is run here as it runs it).
+    // name's speed (VideoContent.CommandHandlers.cs OnSetPlaybackSpeedCommandExecuted,
+    // VideoContent.PlaybackHelpersAndSynchronization.cs SetPlaybackSpeed; the tile is a WPF object, so its conversion
+    // is run here as it runs it).
     public class SpeedBoundsTests
     {
         [Theory]
