@@ -7,7 +7,7 @@ namespace ONVIFCommunicationLayer
 {
     /// <summary>
     /// One blocking operation of a service client, run on a pool thread so that no dispatcher
-    /// thread waits for the device (Ver11 MediaClientCcr.3). Its reply, or its exception, is the
+    /// thread waits for the device (Ver11 MediaClientCcr.ConfigurationCalls). Its reply, or its exception, is the
     /// one message of the port <see cref="ExecuteCcrTask"/> returns (through the synchronization
     /// context when there is one). When no reply came within the time allowed, a TimeoutException
     /// is posted instead and the client is aborted, which ends the call.

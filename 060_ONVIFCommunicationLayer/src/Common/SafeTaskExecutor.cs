@@ -4,7 +4,7 @@ using Microsoft.Ccr.Core;
 namespace ONVIFCommunicationLayer
 {
     /// <summary>
-    /// Runs one call of an iterator (Ver11 DeviceClientCcr.2) for the caller's result port: the
+    /// Runs one call of an iterator (Ver11 DeviceClientCcr.DiscoveryAndUserCalls) for the caller's result port: the
     /// call's answer or its exception, one thrown while starting it included, goes to that port.
     /// </summary>
     public class SafeTaskExecutor

@@ -7,7 +7,7 @@ using OnvifServicesLatest.Device;
 namespace ONVIFCommunicationLayer.Device
 {
     /// <summary>
-    /// What the DeviceClientCcr.3 and .9 operations call: one channel kept for the client (made again
+    /// What the DeviceClientCcr.SecurityCalls and .RelayAndDot1XInternals operations call: one channel kept for the client (made again
     /// when it faulted) and the CCR form of a Begin/End pair. Disposing the client closes the
     /// factory, which ends a call still out (its End throws, and that is posted).
     /// </summary>
@@ -37,13 +37,13 @@ namespace ONVIFCommunicationLayer.Device
             }
         }
 
-        /// <summary>A new channel for one call (.9): each attempt has its own.</summary>
+        /// <summary>A new channel for one call (RelayAndDot1XInternals): each attempt has its own.</summary>
         private DeviceChannel CreateChannel()
         {
             return DeviceChannelFactory.CreateChannel();
         }
 
-        /// <summary>The outcome of a Begin/End pair on a port: End's result or the exception (.9).</summary>
+        /// <summary>The outcome of a Begin/End pair on a port: End's result or the exception (RelayAndDot1XInternals).</summary>
         private static PortSet<T, Exception> FromAsync<T>(Action<AsyncCallback> begin, Func<IAsyncResult, T> end)
         {
             return Arbiter.FromIAsyncResult(begin, end);
@@ -82,7 +82,7 @@ namespace ONVIFCommunicationLayer.Device
             }
         }
     
-        /// <summary>The APM form the DeviceClientCcr.5 operations build (WrapApm, then Iterator.Wrap).</summary>
+        /// <summary>The APM form the DeviceClientCcr.FirmwareAndStorageCalls operations build (WrapApm, then Iterator.Wrap).</summary>
         private static class Wrapper
         {
             /// <summary>
@@ -111,7 +111,7 @@ namespace ONVIFCommunicationLayer.Device
             }
         }
 
-        /// <summary>The task of one request's steps (DeviceClientCcr.5).</summary>
+        /// <summary>The task of one request's steps (DeviceClientCcr.FirmwareAndStorageCalls).</summary>
         private static class Iterator<TRequest>
         {
             public static ITask Wrap(TRequest request, Func<IEnumerator<ITask>> steps)

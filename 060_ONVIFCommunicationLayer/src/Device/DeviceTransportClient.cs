@@ -8,7 +8,7 @@ using OnvifServicesLatest.Device;
 namespace ONVIFCommunicationLayer.Device
 {
     /// <summary>
-    /// What the DeviceClientCcr.2 operations call: a transport client built per attempt on the
+    /// What the DeviceClientCcr.DiscoveryAndUserCalls operations call: a transport client built per attempt on the
     /// client's binding and credentials, whose XxxCcr calls post their one outcome (the response
     /// or the exception) on a <see cref="ResultPort"/>.
     /// </summary>

@@ -10,7 +10,9 @@ namespace ONVIFCommunicationLayer.Media
 {
     /// <summary>
     /// The channel and CCR helpers the MediaClientCcr pieces call, each piece in its own words:
-    /// a channel per call (.6, .11), a pool (.7), the client's shared channel (.8, .9, .10), the
+    /// a channel per call (OSDCalls, StreamingAndOSDIterators), a pool (AddRemoveConfigurationIterators),
+    /// the client's shared channel (ConfigurationQueryIterators, CompatibleAndSetIterators,
+    /// SetConfigurationAndOptionsIterators), the
     /// Begin/End adapters, and the client's own Activate/Choice/Interleave.
     /// </summary>
     public partial class MediaClientCcr
@@ -18,31 +20,31 @@ namespace ONVIFCommunicationLayer.Media
         private ServiceChannelPool m_serviceChannelPool;
         private SharedChannel m_sharedChannel;
 
-        /// <summary>Channels kept for reuse between calls (.7).</summary>
+        /// <summary>Channels kept for reuse between calls (AddRemoveConfigurationIterators).</summary>
         private ServiceChannelPool serviceChannelPool
         {
             get { return m_serviceChannelPool ?? (m_serviceChannelPool = new ServiceChannelPool(MediaChannelFactory)); }
         }
 
-        /// <summary>The client's shared channel, made again when it faulted (.10).</summary>
+        /// <summary>The client's shared channel, made again when it faulted (SetConfigurationAndOptionsIterators).</summary>
         private SharedChannel _currentChannel
         {
             get { return m_sharedChannel ?? (m_sharedChannel = new SharedChannel(MediaChannelFactory)); }
         }
 
-        /// <summary>The shared channel itself (.9).</summary>
+        /// <summary>The shared channel itself (CompatibleAndSetIterators).</summary>
         private MediaChannel ServiceChannel { get { return _currentChannel.Channel; } }
 
-        /// <summary>The shared channel and the address it talks to (.8).</summary>
+        /// <summary>The shared channel and the address it talks to (ConfigurationQueryIterators).</summary>
         private Tuple<MediaChannel, EndpointAddress> channelAndEndpoint
         {
             get { return Tuple.Create(_currentChannel.Channel, MediaChannelFactory.Endpoint.Address); }
         }
 
-        /// <summary>A channel of its own for one call (.6).</summary>
+        /// <summary>A channel of its own for one call (OSDCalls).</summary>
         private MediaChannel CreateChannel() { return MediaChannelFactory.CreateChannel(); }
 
-        /// <summary>A channel of its own for one call (.11).</summary>
+        /// <summary>A channel of its own for one call (StreamingAndOSDIterators).</summary>
         private MediaChannel GetMediaChannel() { return MediaChannelFactory.CreateChannel(); }
 
         /// <summary>

@@ -7,7 +7,7 @@ using OnvifServicesLatest.Media;
 namespace ONVIFCommunicationLayer.Media
 {
     /// <summary>
-    /// What the MediaClientCcr.3 operations run through a ClientOperation: from a request's body
+    /// What the MediaClientCcr.ConfigurationQueryInternals operations run through a ClientOperation: from a request's body
     /// parts (its Items), steps that make the call on a channel of their own and keep its outcome
     /// (the answer, or the exception) for RunToCompletion to post.
     /// </summary>

@@ -8,7 +8,7 @@ namespace ONVIFCommunicationLayer.Media
 {
     /// <summary>
     /// The attempts of the MediaClientCcr operations whose wrappers (MediaClientCcr.cs) had no
-    /// body in any piece, written as the .7 siblings are: a pooled channel, the Begin/End pair,
+    /// body in any piece, written as the AddRemoveConfigurationIterators siblings are: a pooled channel, the Begin/End pair,
     /// the response (or the array it carries) or the exception posted once.
     /// </summary>
     public partial class MediaClientCcr

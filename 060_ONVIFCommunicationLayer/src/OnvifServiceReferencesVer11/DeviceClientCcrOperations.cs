@@ -11,7 +11,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
 {
     /// <summary>
     /// What the pieces of the Ver11 device client call: the device operations as ports (the Do
-    /// operations of .cs, the XxxAsync operations of .2, the channel operations of .4), each on a
+    /// operations of .cs, the XxxAsync operations of DiscoveryAndUserCalls, the channel operations of SecurityCalls), each on a
     /// channel of its own from the client's factory, and what the relay operations of the Auto
     /// piece build their channels with.
     /// </summary>
@@ -144,7 +144,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
             get { return new DeviceChannelsV11(this); }
         }
 
-        /// <summary>The device service's operations that .4 calls, as ports.</summary>
+        /// <summary>The device service's operations that SecurityCalls calls, as ports.</summary>
         private class DeviceChannelsV11
         {
             private readonly DeviceClientCcr m_owner;

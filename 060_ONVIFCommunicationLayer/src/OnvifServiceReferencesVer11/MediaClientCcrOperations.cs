@@ -8,9 +8,9 @@ using UnitDriverBase;
 namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
 {
     /// <summary>
-    /// What the pieces of the Ver11 media client call: the client's own channel (.3's tasks, .4's
-    /// and .5's Begin/End calls), made again after it faulted or closed and when the credentials or
-    /// the address changed, and the callback form of the media operations (.2).
+    /// What the pieces of the Ver11 media client call: the client's own channel (ConfigurationCalls' tasks,
+    /// OptionsAndStreamingCalls' and SyncPointAndSnapshotCalls' Begin/End calls), made again after it faulted or closed and when the credentials or
+    /// the address changed, and the callback form of the media operations (ProfileConfigurationCalls).
     /// </summary>
     public partial class MediaClientCcr : CcrHelpers.ICredentialsUpdate
     {
@@ -18,7 +18,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
         private MediaChannel m_mediaClient;
         private string m_credentialsKey;
 
-        /// <summary>Outcomes of .3's tasks are posted from the pool thread that made the call (no context).</summary>
+        /// <summary>Outcomes of ConfigurationCalls' tasks are posted from the pool thread that made the call (no context).</summary>
         private SynchronizationContext _synchronizationContext;
 
         private MediaChannel MediaClient
@@ -168,7 +168,7 @@ namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
         }
     }
 
-    /// <summary>The media calls in the form .4 starts them: Begin with a callback and no state.</summary>
+    /// <summary>The media calls in the form OptionsAndStreamingCalls starts them: Begin with a callback and no state.</summary>
     internal static class MediaChannelExtensions
     {
         public static IAsyncResult BeginGetAudioEncoderConfigurationOptions(this MediaChannel channel, GetAudioEncoderConfigurationOptionsRequest request, AsyncCallback callback)

@@ -1,8 +1,0 @@
-using System;
-
-namespace ONVIFCommunicationLayer.OnvifServiceReferencesVer11
-{
-    public partial class DeviceClientCcr : IDisposable
-    {
-    }
-}
