@@ -34,7 +34,7 @@ namespace ONVIFCommunicationLayer.Device
             // A new transport client is built each time this method runs, so the service URL and
             // the WS-Security header are fetched fresh for every attempt. A retry never reuses a
             // client or credentials from an earlier, failed attempt.
-            Device xportClient = new Device(this.eedbc, this.epdc, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
+            Device xportClient = new Device(this.channelBinding, this.channelConnectParams, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
             ResultPort result = xportClient.GetDiscoveryModeCcr(request);
             // The iterator stops here and resumes on the dispatcher queue only once the result
             // port holds a message. Nothing below may run before then, because each branch tests
@@ -97,7 +97,7 @@ namespace ONVIFCommunicationLayer.Device
             string serviceAddress = this.getServiceUrl();
             // The same pattern applies in every operation: a fresh client, an authentication
             // header for this exact address, and then the call.
-            Device xportClient = new Device(this.eedbc, this.epdc, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
+            Device xportClient = new Device(this.channelBinding, this.channelConnectParams, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
             ResultPort result = xportClient.SetDiscoveryModeCcr(request);
             yield return result;
 
@@ -138,7 +138,7 @@ namespace ONVIFCommunicationLayer.Device
         {
             string serviceAddress = this.getServiceUrl();
             // The client is built per attempt here as well, so credentials are refreshed on retry.
-            Device xportClient = new Device(this.eedbc, this.epdc, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
+            Device xportClient = new Device(this.channelBinding, this.channelConnectParams, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
             ResultPort result = xportClient.GetRemoteDiscoveryModeCcr(request);
             yield return result;
 
@@ -182,7 +182,7 @@ namespace ONVIFCommunicationLayer.Device
         private IEnumerator<ITask> SetRemoteDiscoveryModeCcrInternal(SetRemoteDiscoveryModeRequest request, PortSet<SetRemoteDiscoveryModeResponse, Exception> resultPort)
         {
             string serviceAddress = this.getServiceUrl();
-            Device xportClient = new Device(this.eedbc, this.epdc, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
+            Device xportClient = new Device(this.channelBinding, this.channelConnectParams, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
             ResultPort result = xportClient.SetRemoteDiscoveryModeCcr(request);
             yield return result;
 
@@ -226,7 +226,7 @@ namespace ONVIFCommunicationLayer.Device
             string serviceAddress = this.getServiceUrl();
             // The client is built per attempt. The ticket from this client is the one stored on
             // success.
-            Device xportClient = new Device(this.eedbc, this.epdc, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
+            Device xportClient = new Device(this.channelBinding, this.channelConnectParams, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
             ResultPort result = xportClient.GetDPAddressesCcr(request);
             yield return result;
 
@@ -277,7 +277,7 @@ namespace ONVIFCommunicationLayer.Device
         {
             string serviceAddress = this.getServiceUrl();
             // The client is built per attempt, as in the other operations.
-            Device xportClient = new Device(this.eedbc, this.epdc, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
+            Device xportClient = new Device(this.channelBinding, this.channelConnectParams, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
             ResultPort result = xportClient.SetDPAddressesCcr(request);
             yield return result;
 
@@ -319,7 +319,7 @@ namespace ONVIFCommunicationLayer.Device
             string serviceAddress = this.getServiceUrl();
             // The client is built per attempt, with authentication tied to the address read just
             // above.
-            Device xportClient = new Device(this.eedbc, this.epdc, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
+            Device xportClient = new Device(this.channelBinding, this.channelConnectParams, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
             ResultPort result = xportClient.GetEndpointReferenceCcr(request);
             yield return result;
 
@@ -362,7 +362,7 @@ namespace ONVIFCommunicationLayer.Device
         {
             string serviceAddress = this.getServiceUrl();
             // The client is built per attempt, as in the other operations.
-            Device xportClient = new Device(this.eedbc, this.epdc, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
+            Device xportClient = new Device(this.channelBinding, this.channelConnectParams, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
             ResultPort result = xportClient.GetRemoteUserCcr(request);
             yield return result;
 
@@ -405,7 +405,7 @@ namespace ONVIFCommunicationLayer.Device
         private IEnumerator<ITask> SetRemoteUserCcrInternal(SetRemoteUserRequest request, PortSet<SetRemoteUserResponse, Exception> resultPort)
         {
             string serviceAddress = this.getServiceUrl();
-            Device xportClient = new Device(this.eedbc, this.epdc, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
+            Device xportClient = new Device(this.channelBinding, this.channelConnectParams, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
             ResultPort result = xportClient.SetRemoteUserCcr(request);
             yield return result;
 
@@ -449,7 +449,7 @@ namespace ONVIFCommunicationLayer.Device
             string serviceAddress = this.getServiceUrl();
             // The client is built per attempt. The ticket is stored only if the user list comes
             // back.
-            Device xportClient = new Device(this.eedbc, this.epdc, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
+            Device xportClient = new Device(this.channelBinding, this.channelConnectParams, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
             ResultPort result = xportClient.GetUsersCcr(request);
             yield return result;
 
@@ -498,7 +498,7 @@ namespace ONVIFCommunicationLayer.Device
         private IEnumerator<ITask> CreateUsersCcrInternal(CreateUsersRequest request, PortSet<CreateUsersResponse, Exception> resultPort)
         {
             string serviceAddress = this.getServiceUrl();
-            Device xportClient = new Device(this.eedbc, this.epdc, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
+            Device xportClient = new Device(this.channelBinding, this.channelConnectParams, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
             ResultPort result = xportClient.CreateUsersCcr(request);
             yield return result;
 
@@ -543,7 +543,7 @@ namespace ONVIFCommunicationLayer.Device
         private IEnumerator<ITask> DeleteUsersCcrInternal(DeleteUsersRequest request, PortSet<DeleteUsersResponse, Exception> resultPort)
         {
             string serviceAddress = this.getServiceUrl();
-            Device xportClient = new Device(this.eedbc, this.epdc, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
+            Device xportClient = new Device(this.channelBinding, this.channelConnectParams, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
             ResultPort result = xportClient.DeleteUsersCcr(request);
             yield return result;
 
@@ -585,7 +585,7 @@ namespace ONVIFCommunicationLayer.Device
         private IEnumerator<ITask> SetUserCcrInternal(SetUserRequest request, PortSet<SetUserResponse, Exception> resultPort)
         {
             string serviceAddress = this.getServiceUrl();
-            Device xportClient = new Device(this.eedbc, this.epdc, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
+            Device xportClient = new Device(this.channelBinding, this.channelConnectParams, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
             ResultPort result = xportClient.SetUserCcr(request);
             yield return result;
 
@@ -626,7 +626,7 @@ namespace ONVIFCommunicationLayer.Device
         {
             string serviceAddress = this.getServiceUrl();
             // The client is built per attempt, as in the other operations.
-            Device xportClient = new Device(this.eedbc, this.epdc, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
+            Device xportClient = new Device(this.channelBinding, this.channelConnectParams, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
             ResultPort result = xportClient.GetWsdlUrlCcr(request);
             yield return result;
 
@@ -670,7 +670,7 @@ namespace ONVIFCommunicationLayer.Device
             string serviceAddress = this.getServiceUrl();
             // The client is built per attempt. Capabilities are often read early, so a ticket
             // returned here is stored for the calls that follow.
-            Device xportClient = new Device(this.eedbc, this.epdc, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
+            Device xportClient = new Device(this.channelBinding, this.channelConnectParams, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
             ResultPort result = xportClient.GetCapabilitiesCcr(request);
             yield return result;
 
@@ -713,7 +713,7 @@ namespace ONVIFCommunicationLayer.Device
         {
             string serviceAddress = this.getServiceUrl();
             // The client is built per attempt, as in the other operations.
-            Device xportClient = new Device(this.eedbc, this.epdc, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
+            Device xportClient = new Device(this.channelBinding, this.channelConnectParams, new EndpointAddress(serviceAddress), this.PerformWsSecurityAuthentication(serviceAddress));
             ResultPort result = xportClient.GetHostnameCcr(request);
             yield return result;
 

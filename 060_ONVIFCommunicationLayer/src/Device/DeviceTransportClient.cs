@@ -15,10 +15,10 @@ namespace ONVIFCommunicationLayer.Device
     public partial class DeviceClientCcr
     {
         /// <summary>The binding every channel of this client uses.</summary>
-        private Binding eedbc { get { return DeviceChannelFactory.Endpoint.Binding; } }
+        private Binding channelBinding { get { return DeviceChannelFactory.Endpoint.Binding; } }
 
         /// <summary>The connect parameters (credentials, clock offset) of every call.</summary>
-        private OnvifConnectParams epdc { get { return ConnectParams; } }
+        private OnvifConnectParams channelConnectParams { get { return ConnectParams; } }
 
         /// <summary>Where the device service answers.</summary>
         private string getServiceUrl() { return ServiceAddress; }
