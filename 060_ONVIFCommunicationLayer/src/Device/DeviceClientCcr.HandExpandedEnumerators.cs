@@ -14,18 +14,18 @@ namespace ONVIFCommunicationLayer.Device
     public partial class DeviceClientCcr : IDisposable
     {
         
-        private sealed partial class aah : IEnumerator<ITask>, IDisposable, IEnumerator
+        private sealed partial class TaskEnumerator : IEnumerator<ITask>, IDisposable, IEnumerator
         {
             
             /// <summary>
-            /// The non-generic view returns efv directly.
+            /// The non-generic view returns _current directly.
             /// </summary>
             object IEnumerator.Current
             {
                 [DebuggerHidden]
                 get
                 {
-                    return this.efv;
+                    return this._current;
                 }
             }
         }
