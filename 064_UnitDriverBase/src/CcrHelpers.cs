@@ -139,7 +139,7 @@ namespace UnitDriverBase
         public static PortSet<T, Exception> DoAsyncOperation<T>(Action<AsyncCallback> beginAction, Func<IAsyncResult, T> endAction)
         {
             var resultPort = new PortSet<T, Exception>();
-            var task = Task.Factory.StartNew(() => DoBeginOperation(beginAction, endAction, resultPort));
+            Task.Factory.StartNew(() => DoBeginOperation(beginAction, endAction, resultPort));
             return resultPort;
         }
 

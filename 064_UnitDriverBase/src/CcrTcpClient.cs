@@ -345,7 +345,7 @@ namespace UnitDriverBase
                     var totalTransfer = (int)asyncArgs.UserToken;
                     asyncArgs.SetBuffer(asyncArgs.Buffer, totalTransfer, asyncArgs.Buffer.Length - totalTransfer);
                     yield return new SafeIterativeTask(() => MakeAsyncCall(asyncArgs, asyncCallData.asyncCall));
-                    asyncArgs.UserToken = (int)asyncArgs.BytesTransferred + totalTransfer;
+                    asyncArgs.UserToken = asyncArgs.BytesTransferred + totalTransfer;
                 }
             }
             // Called exactly once, after success or the first failure; on failure UserToken holds

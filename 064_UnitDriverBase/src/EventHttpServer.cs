@@ -55,7 +55,7 @@ namespace UnitDriverBase
             try
             {
                 var fileContent = File.ReadAllText(xmlFileName);
-                m_serverConfig = (EventHttpServerConfiguration)(object)XmlInterfaceHelpers.XMLDeSerializeObject(fileContent, typeof(EventHttpServerConfiguration));
+                m_serverConfig = (EventHttpServerConfiguration)XmlInterfaceHelpers.XMLDeSerializeObject(fileContent, typeof(EventHttpServerConfiguration));
             }
             catch (Exception)
             {
