@@ -779,10 +779,9 @@ namespace SunapiCommon
                 fSupports = ptz.IsPresetSupported;
                 if (ptz.IsPresetSupported)
                 {
-                    // The casts truncate toward zero, so fractional limits lose their decimals.
-                    var nb = (int)ptz.MaxNbPresets;
+                    var nb = ptz.MaxNbPresets;
                     UpdateNegativeSupportCheck(cameraConfig, ParameterType.PtzMaxNbPresets, nb);
-                    nb = (int)ptz.PresetBase;
+                    nb = ptz.PresetBase;
                     UpdateNegativeSupportCheck(cameraConfig, ParameterType.PtzPresetBase, nb);
                 }
                 UpdateNegativeSupportCheck(cameraConfig, ParameterType.PtzPreset, ref fSupports);
