@@ -119,14 +119,14 @@ namespace ONVIFCommunicationLayer.Device
 
             public bool failed;
             
-            internal void Notify1(AsyncCallback callback)
+            internal void BeginCall(AsyncCallback callback)
             {
                 // The async state argument is null, so the callback cannot recover request data
                 // from IAsyncResult.AsyncState. Anything it needs has to be held on this object.
                 this.serviceChannel.BeginGetEndpointReference(this.request, callback, null);
             }
             
-            internal void OnResult2(GetEndpointReferenceResponse1 result)
+            internal void PostResult(GetEndpointReferenceResponse1 result)
             {
                 // A null wrapper posts a null response on the success branch, not an exception.
                 // Receivers of resultPort must treat a null GetEndpointReferenceResponse as a
@@ -134,7 +134,7 @@ namespace ONVIFCommunicationLayer.Device
                 this.resultPort.Post((null != result) ? result.GetEndpointReferenceResponse : null);
             }
             
-            internal void OnFailure3(Exception failureException)
+            internal void PostFailure(Exception failureException)
             {
                 this.resultPort.Post(failureException);
                 // The exception is posted before this flag is set, so a receiver woken by the post
@@ -214,7 +214,7 @@ namespace ONVIFCommunicationLayer.Device
 
             public bool failed;
             
-            internal void Notify1(AsyncCallback callback)
+            internal void BeginCall(AsyncCallback callback)
             {
                 this.serviceChannel.BeginSetRemoteUser(this.request, callback, null);
             }
@@ -222,7 +222,7 @@ namespace ONVIFCommunicationLayer.Device
             /// <summary>
             /// A missing wrapper becomes a null SetRemoteUserResponse on the success branch.
             /// </summary>
-            internal void OnResult2(SetRemoteUserResponse1 result)
+            internal void PostResult(SetRemoteUserResponse1 result)
             {
                 this.resultPort.Post((null != result) ? result.SetRemoteUserResponse : null);
             }
@@ -230,7 +230,7 @@ namespace ONVIFCommunicationLayer.Device
             /// <summary>
             /// Posts first, then marks failed. The flag lags the message.
             /// </summary>
-            internal void OnFailure3(Exception failureException)
+            internal void PostFailure(Exception failureException)
             {
                 this.resultPort.Post(failureException);
                 this.failed = true;
@@ -302,12 +302,12 @@ namespace ONVIFCommunicationLayer.Device
 
             public bool failed;
             
-            internal void Notify1(AsyncCallback callback)
+            internal void BeginCall(AsyncCallback callback)
             {
                 this.serviceChannel.BeginGetRemoteUser(this.request, callback, null);
             }
             
-            internal void OnResult2(GetRemoteUserResponse1 result)
+            internal void PostResult(GetRemoteUserResponse1 result)
             {
                 // A null wrapper yields a null response, not an exception. This can look like "no
                 // remote user" to a receiver.
@@ -317,7 +317,7 @@ namespace ONVIFCommunicationLayer.Device
             /// <summary>
             /// The flag is set only after the exception is posted.
             /// </summary>
-            internal void OnFailure3(Exception failureException)
+            internal void PostFailure(Exception failureException)
             {
                 this.resultPort.Post(failureException);
                 this.failed = true;
@@ -394,12 +394,12 @@ namespace ONVIFCommunicationLayer.Device
 
             public bool failed;
             
-            internal void Notify1(AsyncCallback callback)
+            internal void BeginCall(AsyncCallback callback)
             {
                 this.serviceChannel.BeginGetUsers(this.request, callback, null);
             }
             
-            internal void OnResult2(GetUsersResponse result)
+            internal void PostResult(GetUsersResponse result)
             {
                 // Unlike the other operations, the unwrapped payload is the User array itself. A
                 // null wrapper posts a null array, so the success handler must tell "no reply
@@ -410,7 +410,7 @@ namespace ONVIFCommunicationLayer.Device
             /// <summary>
             /// Failure is posted before failed is set.
             /// </summary>
-            internal void OnFailure3(Exception failureException)
+            internal void PostFailure(Exception failureException)
             {
                 this.resultPort.Post(failureException);
                 this.failed = true;
@@ -482,12 +482,12 @@ namespace ONVIFCommunicationLayer.Device
 
             public bool failed;
             
-            internal void Notify1(AsyncCallback callback)
+            internal void BeginCall(AsyncCallback callback)
             {
                 this.serviceChannel.BeginCreateUsers(this.request, callback, null);
             }
             
-            internal void OnResult2(CreateUsersResponse1 result)
+            internal void PostResult(CreateUsersResponse1 result)
             {
                 // A null wrapper posts a null CreateUsersResponse as success.
                 this.resultPort.Post((null != result) ? result.CreateUsersResponse : null);
@@ -496,7 +496,7 @@ namespace ONVIFCommunicationLayer.Device
             /// <summary>
             /// Posts the exception, then sets the flag.
             /// </summary>
-            internal void OnFailure3(Exception failureException)
+            internal void PostFailure(Exception failureException)
             {
                 this.resultPort.Post(failureException);
                 this.failed = true;
@@ -568,12 +568,12 @@ namespace ONVIFCommunicationLayer.Device
 
             public bool failed;
             
-            internal void Notify1(AsyncCallback callback)
+            internal void BeginCall(AsyncCallback callback)
             {
                 this.serviceChannel.BeginDeleteUsers(this.request, callback, null);
             }
             
-            internal void OnResult2(DeleteUsersResponse1 result)
+            internal void PostResult(DeleteUsersResponse1 result)
             {
                 // A null wrapper posts a null DeleteUsersResponse as success.
                 this.resultPort.Post((null != result) ? result.DeleteUsersResponse : null);
@@ -582,7 +582,7 @@ namespace ONVIFCommunicationLayer.Device
             /// <summary>
             /// Posts the exception, then sets the flag.
             /// </summary>
-            internal void OnFailure3(Exception failureException)
+            internal void PostFailure(Exception failureException)
             {
                 this.resultPort.Post(failureException);
                 this.failed = true;
@@ -654,12 +654,12 @@ namespace ONVIFCommunicationLayer.Device
 
             public bool failed;
             
-            internal void Notify1(AsyncCallback callback)
+            internal void BeginCall(AsyncCallback callback)
             {
                 this.serviceChannel.BeginSetUser(this.request, callback, null);
             }
             
-            internal void OnResult2(SetUserResponse1 result)
+            internal void PostResult(SetUserResponse1 result)
             {
                 // A null wrapper posts a null SetUserResponse as success.
                 this.resultPort.Post((null != result) ? result.SetUserResponse : null);
@@ -668,7 +668,7 @@ namespace ONVIFCommunicationLayer.Device
             /// <summary>
             /// Posts the exception, then sets the flag.
             /// </summary>
-            internal void OnFailure3(Exception failureException)
+            internal void PostFailure(Exception failureException)
             {
                 this.resultPort.Post(failureException);
                 this.failed = true;
@@ -740,12 +740,12 @@ namespace ONVIFCommunicationLayer.Device
 
             public bool failed;
             
-            internal void Notify1(AsyncCallback callback)
+            internal void BeginCall(AsyncCallback callback)
             {
                 this.serviceChannel.BeginGetWsdlUrl(this.request, callback, null);
             }
             
-            internal void OnResult2(GetWsdlUrlResponse1 result)
+            internal void PostResult(GetWsdlUrlResponse1 result)
             {
                 // A null wrapper posts a null GetWsdlUrlResponse. Receivers must null-check before
                 // reading the address.
@@ -755,7 +755,7 @@ namespace ONVIFCommunicationLayer.Device
             /// <summary>
             /// Posts the exception, then sets the flag.
             /// </summary>
-            internal void OnFailure3(Exception failureException)
+            internal void PostFailure(Exception failureException)
             {
                 this.resultPort.Post(failureException);
                 this.failed = true;
@@ -827,12 +827,12 @@ namespace ONVIFCommunicationLayer.Device
 
             public bool failed;
             
-            internal void Notify1(AsyncCallback callback)
+            internal void BeginCall(AsyncCallback callback)
             {
                 this.serviceChannel.BeginGetCapabilities(this.request, callback, null);
             }
             
-            internal void OnResult2(GetCapabilitiesResponse1 result)
+            internal void PostResult(GetCapabilitiesResponse1 result)
             {
                 // A null wrapper posts a null GetCapabilitiesResponse as success.
                 this.resultPort.Post((null != result) ? result.GetCapabilitiesResponse : null);
@@ -841,7 +841,7 @@ namespace ONVIFCommunicationLayer.Device
             /// <summary>
             /// Posts the exception, then sets the flag.
             /// </summary>
-            internal void OnFailure3(Exception failureException)
+            internal void PostFailure(Exception failureException)
             {
                 this.resultPort.Post(failureException);
                 this.failed = true;
@@ -913,12 +913,12 @@ namespace ONVIFCommunicationLayer.Device
 
             public bool failed;
             
-            internal void Notify1(AsyncCallback callback)
+            internal void BeginCall(AsyncCallback callback)
             {
                 this.serviceChannel.BeginGetHostname(this.request, callback, null);
             }
             
-            internal void OnResult2(GetHostnameResponse1 result)
+            internal void PostResult(GetHostnameResponse1 result)
             {
                 // A null wrapper posts a null GetHostnameResponse as success.
                 this.resultPort.Post((null != result) ? result.GetHostnameResponse : null);
@@ -927,7 +927,7 @@ namespace ONVIFCommunicationLayer.Device
             /// <summary>
             /// Posts the exception, then sets the flag.
             /// </summary>
-            internal void OnFailure3(Exception failureException)
+            internal void PostFailure(Exception failureException)
             {
                 this.resultPort.Post(failureException);
                 this.failed = true;
@@ -999,12 +999,12 @@ namespace ONVIFCommunicationLayer.Device
 
             public bool failed;
             
-            internal void Notify1(AsyncCallback callback)
+            internal void BeginCall(AsyncCallback callback)
             {
                 this.serviceChannel.BeginSetHostname(this.request, callback, null);
             }
             
-            internal void OnResult2(SetHostnameResponse1 result)
+            internal void PostResult(SetHostnameResponse1 result)
             {
                 // A null wrapper posts a null SetHostnameResponse as success.
                 this.resultPort.Post((null != result) ? result.SetHostnameResponse : null);
@@ -1013,7 +1013,7 @@ namespace ONVIFCommunicationLayer.Device
             /// <summary>
             /// Posts the exception, then sets the flag.
             /// </summary>
-            internal void OnFailure3(Exception failureException)
+            internal void PostFailure(Exception failureException)
             {
                 this.resultPort.Post(failureException);
                 this.failed = true;
@@ -1085,12 +1085,12 @@ namespace ONVIFCommunicationLayer.Device
 
             public bool failed;
             
-            internal void Notify1(AsyncCallback callback)
+            internal void BeginCall(AsyncCallback callback)
             {
                 this.serviceChannel.BeginSetHostnameFromDHCP(this.request, callback, null);
             }
             
-            internal void OnResult2(SetHostnameFromDHCPResponse1 result)
+            internal void PostResult(SetHostnameFromDHCPResponse1 result)
             {
                 // A null wrapper posts a null SetHostnameFromDHCPResponse as success.
                 this.resultPort.Post((null != result) ? result.SetHostnameFromDHCPResponse : null);
@@ -1099,7 +1099,7 @@ namespace ONVIFCommunicationLayer.Device
             /// <summary>
             /// Posts the exception, then sets the flag.
             /// </summary>
-            internal void OnFailure3(Exception failureException)
+            internal void PostFailure(Exception failureException)
             {
                 this.resultPort.Post(failureException);
                 this.failed = true;
@@ -1171,12 +1171,12 @@ namespace ONVIFCommunicationLayer.Device
 
             public bool failed;
             
-            internal void Notify1(AsyncCallback callback)
+            internal void BeginCall(AsyncCallback callback)
             {
                 this.serviceChannel.BeginGetDNS(this.request, callback, null);
             }
             
-            internal void OnResult2(GetDNSResponse1 result)
+            internal void PostResult(GetDNSResponse1 result)
             {
                 // A null wrapper posts a null GetDNSResponse as success.
                 this.resultPort.Post((null != result) ? result.GetDNSResponse : null);
@@ -1185,7 +1185,7 @@ namespace ONVIFCommunicationLayer.Device
             /// <summary>
             /// Posts the exception, then sets the flag.
             /// </summary>
-            internal void OnFailure3(Exception failureException)
+            internal void PostFailure(Exception failureException)
             {
                 this.resultPort.Post(failureException);
                 this.failed = true;
@@ -1257,12 +1257,12 @@ namespace ONVIFCommunicationLayer.Device
 
             public bool failed;
             
-            internal void Notify1(AsyncCallback callback)
+            internal void BeginCall(AsyncCallback callback)
             {
                 this.serviceChannel.BeginSetDNS(this.request, callback, null);
             }
             
-            internal void OnResult2(SetDNSResponse1 result)
+            internal void PostResult(SetDNSResponse1 result)
             {
                 // A null wrapper posts a null SetDNSResponse as success.
                 this.resultPort.Post((null != result) ? result.SetDNSResponse : null);
@@ -1271,7 +1271,7 @@ namespace ONVIFCommunicationLayer.Device
             /// <summary>
             /// Posts the exception, then sets the flag.
             /// </summary>
-            internal void OnFailure3(Exception failureException)
+            internal void PostFailure(Exception failureException)
             {
                 this.resultPort.Post(failureException);
                 this.failed = true;
@@ -1279,8 +1279,8 @@ namespace ONVIFCommunicationLayer.Device
         }
         
         /// <summary>
-        /// Per-call state for GetNTP. Notify1 starts the call, OnResult2 unwraps the reply onto the
-        /// port, and OnFailure3 posts the exception and marks the call as failed.
+        /// Per-call state for GetNTP. BeginCall starts the call, PostResult unwraps the reply onto the
+        /// port, and PostFailure posts the exception and marks the call as failed.
         /// </summary>
         private sealed class GetNTPImplThunkDelegates
         {
@@ -1293,21 +1293,21 @@ namespace ONVIFCommunicationLayer.Device
 
             public bool failed;
             
-            internal void Notify1(AsyncCallback callback)
+            internal void BeginCall(AsyncCallback callback)
             {
                 // Passes no async state. Completion handling depends on the fields of this
                 // instance rather than on IAsyncResult.AsyncState.
                 this.serviceChannel.BeginGetNTP(this.request, callback, null);
             }
             
-            internal void OnResult2(GetNTPResponse1 result)
+            internal void PostResult(GetNTPResponse1 result)
             {
                 // A null wrapper reaches the receiver as a null GetNTPResponse through the success
                 // branch of the port.
                 this.resultPort.Post((null != result) ? result.GetNTPResponse : null);
             }
             
-            internal void OnFailure3(Exception failureException)
+            internal void PostFailure(Exception failureException)
             {
                 this.resultPort.Post(failureException);
                 // Set after the exception is posted, so handlers running off that post cannot rely
