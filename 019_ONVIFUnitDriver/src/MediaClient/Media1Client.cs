@@ -543,7 +543,7 @@ namespace ONVIFUnitDriver.MediaClient
         /// </summary>
         /// <returns></returns>
         // Left out of the build: SetConfig_VideoStream and Start/StopMulticastStreaming are built once, from
-        // Media1Client.6.cs (there SendCommand/StopSendingCommand, which act per stream entity); these copies
+        // Media1Client.StreamConfigAndMulticast.cs (there SendCommand/StopSendingCommand, which act per stream entity); these copies
         // check a VideoStreamCaps type and use a simple-configuration profile token that this code never has.
 #if REPEAT_BUILT_ELSEWHERE
         public virtual IEnumerator<ITask> SetConfig_VideoStream(
@@ -722,7 +722,7 @@ namespace ONVIFUnitDriver.MediaClient
             }
         }
 
-        // Left out of the build: AddPtzConfiguration is built once, from Media1Client.6.cs (there
+        // Left out of the build: AddPtzConfiguration is built once, from Media1Client.StreamConfigAndMulticast.cs (there
         // AddUsedConfigurationToProfile); this copy uses a profile token format and a status list this code never has.
 #if REPEAT_BUILT_ELSEWHERE
         /// <summary>

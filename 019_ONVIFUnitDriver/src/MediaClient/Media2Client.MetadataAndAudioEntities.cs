@@ -54,7 +54,7 @@ namespace ONVIFUnitDriver.MediaClient
             DebugTrace.Info(DebugTrace.locOnvif, m_unitGuid, "Media2Client::SetSynchronizationPoint: Exit.");
         }
 
-        // Left out of the build: Start/StopMulticastStreaming are built once, from Media2Client.7.cs (same signatures), which does the work; these two did nothing.
+        // Left out of the build: Start/StopMulticastStreaming are built once, from Media2Client.CodecsAndMulticast.cs (same signatures), which does the work; these two did nothing.
 #if REPEAT_BUILT_ELSEWHERE
         /// <summary>
         /// This function starts streaming of all multicast streams

@@ -169,7 +169,7 @@ namespace ONVIFUnitDriver.MediaClient
             DebugTrace.Info(ONVIFTraceLabels.INIT, m_unitGuid, "Media2Client::SetAudioEncoderConfigOrCap: Exit.");
             yield break;
         }
-        // Left out of the build: ActivateEncoders is built once, from Media2Client.8.cs, the one GetVideoStreamSpecificCaps needs (it builds the video encoder caps).
+        // Left out of the build: ActivateEncoders is built once, from Media2Client.EncoderActivation.cs, the one GetVideoStreamSpecificCaps needs (it builds the video encoder caps).
 #if REPEAT_BUILT_ELSEWHERE
         private IEnumerator<ITask> ActivateEncoders(ResponseMsg responseMsg)
         {
