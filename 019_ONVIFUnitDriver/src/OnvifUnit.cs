@@ -648,7 +648,7 @@ namespace ONVIFUnitDriver
             DebugTrace.Info("ONVIF", m_unitGuid, "GetImagingCaps: Exit.");
         }
 
-        // Left out of the build: GetPlaybackCaps is built once, from OnvifUnit.4.cs, whose callees (032's OnvifUnitPlayback constructor) exist.
+        // Left out of the build: GetPlaybackCaps is built once, from OnvifUnit.PlaybackCaps.cs, whose callees (032's OnvifUnitPlayback constructor) exist.
 #if REPEAT_BUILT_ELSEWHERE
         private IEnumerator<ITask> GetPlaybackCaps(ResponseMsg responseMsg)
         {
@@ -772,7 +772,7 @@ namespace ONVIFUnitDriver
 
         #region Events
 
-        // Left out of the build: GetEventCaps is built once, from OnvifUnitDriver.2.cs, whose callees exist.
+        // Left out of the build: GetEventCaps is built once, from OnvifUnit.EventCapsImagingAndOutputPins.cs, whose callees exist.
 #if REPEAT_BUILT_ELSEWHERE
         private IEnumerator<ITask> GetEventCaps(ResponseMsg responseMsg)
         {

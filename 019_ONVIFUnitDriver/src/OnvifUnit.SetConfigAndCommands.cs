@@ -141,7 +141,7 @@ namespace ONVIFUnitDriver
             yield return new SafeIterativeTask(() => SetConfig_VideoImagingAndAttributes(responseMsg, setConfigParams));
         }
 
-        // Left out of the build: SetConfig_OutputPins is built once, from OnvifUnitDriver.2.cs (DeviceClientCcr.SetRelayOutputStateCcr); this copy calls a playback member that does not exist.
+        // Left out of the build: SetConfig_OutputPins is built once, from OnvifUnit.EventCapsImagingAndOutputPins.cs (DeviceClientCcr.SetRelayOutputStateCcr); this copy calls a playback member that does not exist.
 #if REPEAT_BUILT_ELSEWHERE
         /// <summary>
         /// Used to set configuration Unit Output Pin Name
@@ -219,7 +219,7 @@ namespace ONVIFUnitDriver
         }
 #endif
 
-        // Left out of the build: repeated, in a generation whose helpers exist nowhere, by DoSetConfig_NetworkSettings (OnvifUnit.5.cs), which is built.
+        // Left out of the build: repeated, in a generation whose helpers exist nowhere, by DoSetConfig_NetworkSettings (OnvifUnit.NetworkSettingsAndPtzCommands.cs), which is built.
 #if REPEAT_BUILT_ELSEWHERE
         /// <summary>
         /// Used to set configuration on unit network settings parameters: IP_ADDR, SUBNET_MASK, DNS1_ADDR, DNS2_ADDR, auto_dns 
@@ -374,7 +374,7 @@ namespace ONVIFUnitDriver
         }
 #endif
 
-        // Left out of the build: repeated by DoSetConfig_NetworkGatewaySettings (OnvifUnit.5.cs), which is built.
+        // Left out of the build: repeated by DoSetConfig_NetworkGatewaySettings (OnvifUnit.NetworkSettingsAndPtzCommands.cs), which is built.
 #if REPEAT_BUILT_ELSEWHERE
         /// <summary>
         /// Used to set configuration on Unit Default Gateway Attributes
@@ -845,7 +845,7 @@ namespace ONVIFUnitDriver
             DebugTrace.Info("ONVIF", m_unitGuid, "DoSendCommand_UnitPlayback: Exit.");
         }
 
-        // Left out of the build: DoSendCommand_EncoderCommand is built once, from OnvifUnit.5.cs, whose callee (SendAuxiliaryCommandCcr) exists.
+        // Left out of the build: DoSendCommand_EncoderCommand is built once, from OnvifUnit.NetworkSettingsAndPtzCommands.cs, whose callee (SendAuxiliaryCommandCcr) exists.
 #if REPEAT_BUILT_ELSEWHERE
         /// <summary>
         /// Handles unit specific encoder commands

@@ -317,7 +317,7 @@ namespace ONVIFUnitDriver
             DebugTrace.Info("ONVIF", m_unitGuid, "SetConfig_OutputPins: Exit.");
         }
 
-        // Left out of the build: repeats SetConfig_NetworkSettings (OnvifUnit.2.cs) in another generation's types; nothing calls it.
+        // Left out of the build: repeats SetConfig_NetworkSettings (OnvifUnit.SetConfigAndCommands.cs) in another generation's types; nothing calls it.
 #if REPEAT_BUILT_ELSEWHERE
         /// <summary>
         /// Builds a single SetNetworkInterfaces request from the requested address settings,
