@@ -1,270 +1,423 @@
-using Cameras.Common.Parameters;
-using Microsoft.Ccr.Core;
-using ONVIFCommunicationLayer.Device;
-using ONVIFCommunicationLayer.ServiceWrappers;
-using ONVIFProfileG.Playback;
-using TrackKey = ONVIFProfileG.Playback.Track.TrackKey;
-using ONVIFUnitDriver.CapabilitiesHelpers;
-using OnvifCommon;
-using OnvifServicesLatest;
-using OnvifServicesLatest.Device;
-using OnvifServicesSoap;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using IPAddress = System.Net.IPAddress;
+using System.Xml;
+
+using Microsoft.Ccr.Core;
+
 using UnitDriverBase;
+using ONVIFCommunicationLayer;
+
+using OnvifCommon;
+using OnvifServicesLatest;
+using OnvifServicesSoap;
+
+using ONVIFCommunicationLayer.Device;
+using ONVIFUnitDriver.Events;
 using UnitDriverCommon;
 
 namespace ONVIFUnitDriver
 {
-    public partial class OnvifUnit :
-      AbstractUnit, IProfileGCallbacks
+    /// <summary>
+    /// Driver for ONVIF cameras. It connects units, derives their identity, forwards camera events
+    /// to the matching unit and starts firmware uploads.
+    /// </summary>
+    public class OnvifUnitDriver : AbstractUnitDriver, IEventCallBack
     {
-        public void SendBackSequences(
-          SearchSession searchSession,
-          bool fEndOfList,
-          params RecordingSequence[] sequences)
+        /// <summary>
+        /// This lock is static because event manager initialization goes through shared singletons.
+        /// Several driver instances may race to set them up.
+        /// </summary>
+        private static readonly object _InitializationLockObj = new object();
+
+        private const ushort ListeningHttpPort = 8082;
+        private bool m_eventManagerInitialized;
+        private OnvifDriverConfiguration m_driverConfig;
+        private OnvifFirmwareUpgradeEngine m_firmwareUpgradeEngine;
+
+        public const string UnitDriverName = "ONVIF";
+
+        private bool m_isDisposed;
+
+        public OnvifDriverConfiguration DriverConfig
         {
-            // One result event is built per call; each sequence inside the search window adds
-            // three parameters sharing one running index.
-            OnEvent onEvent = new OnEvent(EventType.SendSequenceData, searchSession.EntityGuid);
-            onEvent.Params.UpdateOrAdd(ParameterType.GUID, searchSession.QueryContextId);
-            // Sequences outside the session's start and end times are dropped and do not advance
-            // RecordingNumber.
-            foreach (RecordingSequence sequence in ((IEnumerable<RecordingSequence>)sequences).Where<RecordingSequence>((Func<RecordingSequence, bool>)(sequence => OnvifPlaybackHelpers.PartOf(sequence, searchSession.StartTime, searchSession.EndTime))))
-            {
-                // RecordingNumber persists across calls on the same session, so indexes keep
-                // rising over several batches instead of restarting at one.
-                ++searchSession.RecordingNumber;
-                List<ParamValuePair> paramValuePairList1 = onEvent.Params;
-                ParamValuePair paramValuePair1 = new ParamValuePair(ParameterType.TIMESTAMP, searchSession.RecordingNumber, OnvifPlaybackHelpers.ConvertDateTimeToOmnicastPlaybackFormat(sequence.Start));
-                paramValuePairList1.Add(paramValuePair1);
-                List<ParamValuePair> paramValuePairList2 = onEvent.Params;
-                ParamValuePair paramValuePair2 = new ParamValuePair(ParameterType.TIMESTAMP_1, searchSession.RecordingNumber, OnvifPlaybackHelpers.ConvertDateTimeToOmnicastPlaybackFormat(sequence.End));
-                paramValuePairList2.Add(paramValuePair2);
-                TrackKey trackKey = new TrackKey(searchSession.VideoSourceToken, sequence.RecordingToken, sequence.TrackToken);
-                // The channel name packs the track key and the time span, in the form
-                // "key;start-end", so the sequence can be identified from this one value.
-                string str = string.Format("{0};{1}-{2}", (object)trackKey, (object)sequence.Start, (object)sequence.End);
-                List<ParamValuePair> paramValuePairList3 = onEvent.Params;
-                ParamValuePair paramValuePair3 = new ParamValuePair(ParameterType.VIDEO_CHANNEL_NAME, searchSession.RecordingNumber, str);
-                paramValuePairList3.Add(paramValuePair3);
-            }
-            // The end-of-list flag is set even when no sequence passed the filter, so an empty
-            // batch can still close the search.
-            onEvent.Params.UpdateOrAdd(ParameterType.SWITCH, fEndOfList);
-            this.m_driverCallbacks.SendBackEvent(this.m_unitGuid, onEvent);
+            get { return m_driverConfig; }
         }
 
-        public void SendBackRecordingStreamUri(
-          Guid entityGuid,
-          string recordingStreamUri,
-          string recordingStreamTrack,
-          string customPlayRequest,
-          bool fIsOk)
+        #region Constructors
+
+        public OnvifUnitDriver()
         {
-            OnEvent onEvent = new OnEvent(EventType.PlaybackStreamInfo, entityGuid);
-            // The status flag is always sent; the stream URI, track and play request are added
-            // only on success.
-            onEvent.Params.UpdateOrAdd(ParameterType.SWITCH_0, fIsOk);
-            if (fIsOk)
+            // The event port is set to the default only when the configuration file fails to load.
+            // A file that loads without a port keeps whatever value it parsed.
+            if (!LoadDriverConfiguration(Path.Combine(GetSpecificDriverAssemblyPath(), "ONVIFDriverConfiguration.xml"),
+                                         out m_driverConfig))
             {
-                onEvent.Params.UpdateOrAdd(ParameterType.CERTIFICATE_FILE_EXTENSION, recordingStreamUri);
-                onEvent.Params.UpdateOrAdd(ParameterType.CERTIFICATE_FILE, recordingStreamTrack);
-                onEvent.Params.UpdateOrAdd(ParameterType.NAME, customPlayRequest);
+                m_driverConfig.EventServerPort = ListeningHttpPort;
             }
-            this.m_driverCallbacks.SendBackEvent(this.m_unitGuid, onEvent);
+
+            LoadUnitsConfiguration(Path.Combine(GetSpecificDriverAssemblyPath(), "ONVIFUnitConfiguration.xml"));
+
+            // These process-wide settings are only loosened toward the configured values. The
+            // connection limit is only ever raised and the idle time only ever lowered, so another
+            // component's setting is never reduced.
+            if (m_driverConfig.WCFConnectionLimit > ServicePointManager.DefaultConnectionLimit)
+                ServicePointManager.DefaultConnectionLimit = (int)m_driverConfig.WCFConnectionLimit;
+            
+            if (m_driverConfig.WCFMaxServicePointIdleTime < ServicePointManager.MaxServicePointIdleTime)
+                ServicePointManager.MaxServicePointIdleTime = m_driverConfig.WCFMaxServicePointIdleTime;
+
+            // A value of zero or less leaves the communication layer's own send timeout unchanged.
+            if (m_driverConfig.WCFSendTimeout > 0)
+                ONVIFCommunicationLayer.ServiceWrappers.ClientBuilder.OnvifWCFSendTimeout = TimeSpan.FromSeconds(m_driverConfig.WCFSendTimeout);
+
+            // Minutes are converted to milliseconds, so 5 gives 300000. Values of 0 or 1 leave the
+            // base default in place.
+            if (m_driverConfig.CleanUpExpiredUnitsPeriodInMinutes > 1)
+                UnitExpiredPeriod = m_driverConfig.CleanUpExpiredUnitsPeriodInMinutes*60*1000;
         }
 
-        private IEnumerator<ITask> ValidateIPv4Interface(ResponseMsg responseMsg)
+        protected override void Dispose(bool disposing)
         {
+            if (!m_isDisposed)
+            {
+                // The upgrade engine exists only after a firmware upgrade has started, so it may
+                // be null here.
+                if (disposing && (m_firmwareUpgradeEngine != null))
+                    m_firmwareUpgradeEngine.Dispose();
+
+                m_isDisposed = true;
+
+                base.Dispose(disposing);
+            }
+        }
+
+        #endregion
+
+        #region Overrides of AbstractUnitDriver
+
+        protected sealed override string GetSpecificDriverAssemblyPath()
+        {
+            return GetCallingAssemblyPath();
+        }
+
+        /// <summary>
+        /// This value is embedded in every unit GUID the driver generates. Connect treats a GUID
+        /// carrying any other value as foreign.
+        /// </summary>
+        protected override UInt32 GetDriverGuidDisambiguator()
+        {
+            return 7;
+        }
+
+        public override string DriverName
+        {
+            get { return UnitDriverName; }
+        }
+
+        public override bool DriverCreatesCaps
+        {
+            get { return false; }
+        }
+
+        protected override AbstractUnit CreateUnit(ConnectParams connectParams, object optionnal)
+        {
+            // The event manager must be set up before the unit exists, so that notifications for
+            // the new unit have a listener.
+            InitializeEventManager(connectParams.ArchiverIPv4);
+            return new OnvifUnit(connectParams, m_comAdapter, m_dispatcherQueue);
+        }
+
+        public override IEnumerator<ITask> Connect(Guid unitGuid, ConnectParams connectParams, ResponseMsg responseMsg)
+        {
+            // A GUID from another driver is discarded, and the unit then receives the newly
+            // derived GUID below.
+            if (CommonGuidHelpers.GetDisambiguator(unitGuid) != GetDriverGuidDisambiguator())
+                unitGuid = Guid.Empty;
+
+            DebugTrace.Info(DriverName, unitGuid, "Connect: Entry.");
+
+            OnvifConnectParams onvifConnectParams = new OnvifConnectParams(connectParams);
             NetworkInterface[] networkInterfaces = null;
-            // On a service fault the exception handler records the error in responseMsg and
-            // networkInterfaces stays null, so the checks below fall through to the error
-            // branches.
-            yield return (ITask)this.m_deviceService.GetNetworkInterfacesCcr(new GetNetworkInterfaces()).Choice<NetworkInterface[], Exception>((Handler<NetworkInterface[]>)(result => networkInterfaces = result), (Handler<Exception>)(exception => SoapFaultHelper.HandleServiceException(responseMsg, exception)));
-            GenericParamValuePairContainer<ParamValuePair, ParameterType> capabilities = this.m_capsBuilder.Configuration.Capabilities;
-            ParameterType paramName = ParameterType.SWITCH_2;
-            NetworkInterface[] networkInterfaceArray = networkInterfaces;
-            int num;
-            if (networkInterfaceArray == null)
+
+            yield return new SafeIterativeTask(() => OnvifCommonHelpers.EstablishConnection(m_dispatcherQueue, onvifConnectParams, responseMsg, results =>
             {
-                num = 0;
-            }
-            else
+                networkInterfaces = results;
+            }));
+
+            // at this point, we know if we need to upgrade the authentication scheme (for those who can)
+            if (responseMsg.IsOk())
             {
-                // The IPv6 capability is true when any interface, enabled or not, carries an IPv6
-                // configuration; the null-conditional operators tolerate null entries in the
-                // array.
-                num = ((IEnumerable<NetworkInterface>)networkInterfaceArray).Any<NetworkInterface>((Func<NetworkInterface, bool>)(nic => nic?.IPv6?.Config != null)) ? 1 : 0;
-            }
-            bool val = num != 0;
-            capabilities.UpdateOrAdd(paramName, val);
-            NetworkInterface[] networkInterfaceArray1 = networkInterfaces;
-            NetworkInterface enabledInterface;
-            if (networkInterfaceArray1 == null)
-            {
-                enabledInterface = (NetworkInterface)null;
-            }
-            else
-            {
-                // Only the first enabled interface with an IPv4 configuration is used; later
-                // interfaces are ignored.
-                enabledInterface = ((IEnumerable<NetworkInterface>)networkInterfaceArray1).FirstOrDefault<NetworkInterface>((Func<NetworkInterface, bool>)(nic => nic.Enabled && nic.IPv4 != null && nic.IPv4.Config != null));
-            }
-            NetworkInterface networkInterface = enabledInterface;
-            IPAddress ipAddress = (IPAddress)null;
-            // responseMsg.IsOk() is false when the interface query failed, so capabilities are
-            // only written from a successful response.
-            if (networkInterface != null && responseMsg.IsOk())
-            {
-                this.m_networkInterface = networkInterface;
-                bool DHCP = networkInterface.IPv4.Config.DHCP;
-                this.m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.CHECK, DHCP);
-                // The DHCP address is used only when it parses as an IP address; otherwise this
-                // falls to the final error branch rather than trying manual addresses.
-                if (DHCP && networkInterface.IPv4.Config.FromDHCP != null && !string.IsNullOrEmpty(networkInterface.IPv4.Config.FromDHCP.Address) && IPAddress.TryParse(networkInterface.IPv4.Config.FromDHCP.Address, out ipAddress) && ipAddress != (IPAddress)null)
+                // Only this exact class upgrades the authentication scheme; subclasses opt out
+                // unless they override this property.
+                if (UsesOnvifAuthenticationExclusively)
+                    UpgradeAuthSchemeIfNeeded(OnvifCommonHelpers.AuthenticationMethodToScheme(onvifConnectParams.AuthMethod), onvifConnectParams, responseMsg);
+
+                if ((networkInterfaces != null) && (networkInterfaces.Count() > 0))
                 {
-                    this.m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.CERTIFICATE_NAME, networkInterface.IPv4.Config.FromDHCP.Address);
-                    // The prefix length is turned into dotted mask notation, e.g. 24 becomes
-                    // 255.255.255.0.
-                    IPAddress networkSubnetAddress = MsgHelpers.ConvertFromPrefixLenghtToSubnetMaskNotation(networkInterface.IPv4.Config.FromDHCP.PrefixLength);
-                    this.m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.CERTIFICATE_FRIENDLY_NAME, networkSubnetAddress.ToString());
-                }
-                else if (!DHCP && networkInterface.IPv4.Config.Manual != null)
-                {
-                    // The first manual entry whose address parses is chosen; entries with empty or
-                    // unparsable addresses are skipped.
-                    PrefixedIPv4Address prefixedIpV4Address = ((IEnumerable<PrefixedIPv4Address>)networkInterface.IPv4.Config.Manual).FirstOrDefault<PrefixedIPv4Address>((Func<PrefixedIPv4Address, bool>)(item => !string.IsNullOrEmpty(item.Address) && IPAddress.TryParse(item.Address, out ipAddress) && ipAddress != (IPAddress)null));
-                    if (prefixedIpV4Address != null)
+                    Guid newUnitGuid;
+                    // The first interface with a valid MAC address gives the unit a GUID that
+                    // survives IP changes.
+                    NetworkInterface networkInterface =
+                        networkInterfaces.FirstOrDefault(
+                            nic =>
+                            nic != null && nic.Info != null && !String.IsNullOrEmpty(nic.Info.HwAddress) &&
+                            CommonGuidHelpers.IsValidMac(nic.Info.HwAddress));
+
+                    if (networkInterface != null)
                     {
-                        this.m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.CERTIFICATE_NAME, prefixedIpV4Address.Address);
-                        IPAddress networkSubnetAddress = MsgHelpers.ConvertFromPrefixLenghtToSubnetMaskNotation((int)prefixedIpV4Address.PrefixLength);
-                        this.m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.CERTIFICATE_FRIENDLY_NAME, networkSubnetAddress.ToString());
+                        newUnitGuid = CommonGuidHelpers.GenerateGuidFromMacAddr(GetDriverGuidDisambiguator(),
+                                                                                networkInterface.Info.HwAddress);
+                        DebugTrace.Info(DriverName, newUnitGuid, "MAC address: " + networkInterface.Info.HwAddress);
+                        DebugTrace.Info(DriverName, newUnitGuid, "Guid: " + newUnitGuid);
                     }
                     else
                     {
-                        responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "DHCP is disabled but cannot found a manual address.");
-                        DebugTrace.Error("ONVIF", this.m_unitGuid, new string[1]
-                        {
-              "GetNetworkSettingsCaps: DHCP is disabled but cannot found a manual address."
-                        });
+                        uint port = onvifConnectParams.ControlPort;
+                        // When no MAC address is usable, the GUID comes from the IP address and
+                        // control port, so it changes if either changes. IPAddress.Parse throws if
+                        // IP is not a literal address.
+                        IPAddress ip = IPAddress.Parse(onvifConnectParams.IP);
+
+                        newUnitGuid = CommonGuidHelpers.GenerateGuidFromIpAddrAndPort(GetDriverGuidDisambiguator(), ip,
+                                                                                      port);
+                        DebugTrace.Warning(DriverName, newUnitGuid, "No MAC address could be found.");
+                        DebugTrace.Info(DriverName, newUnitGuid, "Guid: " + newUnitGuid);
                     }
+
+                    yield return new SafeIterativeTask(
+                        delegate
+                        {
+                            return
+                                ProcessConnectResponse(
+                                    unitGuid,
+                                    onvifConnectParams,
+                                    responseMsg,
+                                    newUnitGuid,
+                                    GenerateConfigurationKey(connectParams.Manufacturer, connectParams.ModelName),
+                                    null);
+                        }
+                        );
                 }
                 else
-                {
-                    responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "No DHCP or manual address found.");
-                    DebugTrace.Error("ONVIF", this.m_unitGuid, new string[1]
-                    {
-            "GetNetworkSettingsCaps: No DHCP or manual address found."
-                    });
-                }
+                    responseMsg.SetErrorInfo(StatusCode.UnknownError,
+                                             "No network interface returned from " + onvifConnectParams.IP);
+            }
+
+            DebugTrace.Info(DriverName, unitGuid, "Connect: Exit.");
+        }
+
+        public override IEnumerator<ITask> FirmwareUpgrade(FirmwareUpgradeParams firmwareUpgradeParams, ResponseMsg responseMsg)
+        {
+            if (firmwareUpgradeParams == null)
+            {
+                DebugTrace.Error(DriverName, Guid.Empty, "Firmware upgrade params are empty!");
+                responseMsg.SetErrorInfo(StatusCode.FirmwareUpgradeError, "Firmware upgrade params are empty!");
+            }
+            else if (!File.Exists(firmwareUpgradeParams.FirmwarePath))
+            {
+                DebugTrace.Error(DriverName, Guid.Empty, "Firmware upgrade cannot proceed. File does not exist.");
+                responseMsg.SetErrorInfo(StatusCode.FirmwareUpgradeError, "Firmware file does not exist!");
             }
             else
             {
-                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "No enabled network interface card with IPv4 configuration found.");
-                DebugTrace.Error("ONVIF", this.m_unitGuid, new string[1]
+                OnvifConnectParams connectParams = new OnvifConnectParams()
                 {
-          "GetNetworkSettingsCaps: No enabled network interface card with IPv4 configuration found."
-                });
+                    IPv4 = firmwareUpgradeParams.IPv4,
+                    ControlPort = firmwareUpgradeParams.ControlPort,
+                    UserName = firmwareUpgradeParams.UserName,
+                    Password = firmwareUpgradeParams.Password,
+                    RefuseUnsecureAuth = firmwareUpgradeParams.RefuseBasicAuthentication,
+                    AuthMethod = AuthenticationMethod.HttpDigest
+                };
+                
+                string serviceAddress = OnvifCommonHelpers.BuildDeviceServiceAddress(connectParams);
+
+                OnvifServicesLatest.Device.StartFirmwareUpgradeResponse startFirmwareUpgradeResponse = null;
+
+                using (DeviceClientCcr deviceClient = new DeviceClientCcr(m_dispatcherQueue, connectParams, serviceAddress, false))
+                {
+                    // The response is captured by the Choice handlers; the client is disposed
+                    // after the yield completes.
+                    yield return
+                        deviceClient.StartFirmwareUpgradeCcr(new OnvifServicesLatest.Device.StartFirmwareUpgrade()).Choice(
+                            (result) =>
+                            {
+                                startFirmwareUpgradeResponse = result;
+                            },
+                            exception =>
+                            {
+                                ONVIFCommunicationLayer.ServiceWrappers.SoapFaultHelper.HandleServiceException(
+                                    responseMsg, exception);
+                            });
+                }
+
+                if (!responseMsg.IsOk())
+                {
+                    responseMsg.ResetToOkStatus();
+                    connectParams.AuthMethod = AuthenticationMethod.UsernameToken;
+
+                    using (DeviceClientCcr deviceClient = new DeviceClientCcr(m_dispatcherQueue, connectParams, serviceAddress, false))
+                    {
+                        yield return
+                            deviceClient.StartFirmwareUpgradeCcr(new OnvifServicesLatest.Device.StartFirmwareUpgrade()).Choice(
+                                (result) =>
+                                {
+                                    startFirmwareUpgradeResponse = result;
+                                },
+                                exception =>
+                                {
+                                    ONVIFCommunicationLayer.ServiceWrappers.SoapFaultHelper.HandleServiceException(
+                                        responseMsg, exception);
+                                });
+                    }
+                }
+
+                if (!responseMsg.IsOk())
+                {
+                    DebugTrace.Error(DriverName, Guid.Empty, "Firmware upgrade cannot proceed. StartFirmwareUpgrade call failed.");
+                    responseMsg.SetErrorInfo(StatusCode.FirmwareUpgradeError, "StartFirmwareUpgrade call failed.");
+                }
+                else if (startFirmwareUpgradeResponse == null || startFirmwareUpgradeResponse.UploadUri == null || startFirmwareUpgradeResponse.UploadUri.Length <= 0)
+                {
+                    DebugTrace.Error(DriverName, Guid.Empty, "Firmware upgrade cannot proceed. Not enough information in StartFirmwareUpgradeResponse.");
+                    responseMsg.SetErrorInfo(StatusCode.FirmwareUpgradeError, "Not enough information in StartFirmwareUpgradeResponse.");
+                }
+                else
+                {
+                    double uploadDelaySec = 0;
+                    if (startFirmwareUpgradeResponse.UploadDelay != null)
+                    {
+                        try
+                        {
+                            // The delays are ISO 8601 durations, so "PT30S" gives 30. A missing or
+                            // malformed value falls back to 0 and the upgrade still proceeds.
+                            uploadDelaySec = XmlConvert.ToTimeSpan(startFirmwareUpgradeResponse.UploadDelay).TotalSeconds;
+                        }
+                        catch (System.Exception exception)
+                        {
+                            DebugTrace.Info(DriverName, Guid.Empty, "Bad time format for UploadDelay: " + exception.Message);
+                        }
+                    }
+                    else
+                    {
+                        DebugTrace.Info(DriverName, Guid.Empty, "UploadDelay absent from unit reply.");
+                    }
+
+                    double expectedDownTimeSec = 0.0;
+                    if (startFirmwareUpgradeResponse.ExpectedDownTime != null)
+                    {
+                        try
+                        {
+                            expectedDownTimeSec = XmlConvert.ToTimeSpan(startFirmwareUpgradeResponse.ExpectedDownTime).TotalSeconds;
+                        }
+                        catch (System.Exception exception)
+                        {
+                            DebugTrace.Info(DriverName, Guid.Empty, "Bad time format for ExpectedDownTime: " + exception.Message);
+                        }
+                    }
+                    else
+                    {
+                        DebugTrace.Info(DriverName, Guid.Empty, "ExpectedDownTime absent StartFirmwareUpgradeResponse.");
+                    }
+
+                    // Each upgrade replaces the previous engine reference without disposing it.
+                    // Dispose only releases the latest one.
+                    m_firmwareUpgradeEngine = new OnvifFirmwareUpgradeEngine(DriverName,
+                                                                             m_comAdapter,
+                                                                             firmwareUpgradeParams.FirmwarePath,
+                                                                             startFirmwareUpgradeResponse.UploadUri,
+                                                                             uploadDelaySec,
+                                                                             expectedDownTimeSec,
+                                                                             connectParams);
+
+                    m_firmwareUpgradeEngine.UpgradeFirmware();
+                }
             }
         }
 
-        private IEnumerator<ITask> ValidateIPv6Interface(ResponseMsg responseMsg)
+        protected override string GenerateConfigurationKey(string manufacturerName, string modelName)
         {
-            NetworkInterface networkInterface = null;
-            // The handler only keeps the first enabled NIC that has an IPv6 configuration; a null
-            // array leaves networkInterface null, which is reported below as no usable interface.
-            yield return (ITask)this.m_deviceService.GetNetworkInterfacesCcr(new GetNetworkInterfaces()).Choice<NetworkInterface[], Exception>((Handler<NetworkInterface[]>)(result => networkInterface = result == null ? (NetworkInterface)null : ((IEnumerable<NetworkInterface>)result).FirstOrDefault<NetworkInterface>((Func<NetworkInterface, bool>)(nic => nic.Enabled && nic.IPv6 != null && nic.IPv6.Config != null))), (Handler<Exception>)(exception => SoapFaultHelper.HandleServiceException(responseMsg, exception)));
-            GenericParamValuePairContainer<ParamValuePair, ParameterType> capabilities = this.m_capsBuilder.Configuration.Capabilities;
-            ParameterType paramName = ParameterType.SWITCH_2;
-            // IPv6 support is reported as true unconditionally here, even before the interface
-            // lookup is checked, unlike the IPv4 path which derives it from the returned
-            // interfaces.
-            bool val = true;
-            capabilities.UpdateOrAdd(paramName, val);
-            IPAddress connectParamsIpAddress;
-            // The connection IP must parse, because each candidate below is only accepted when it
-            // matches the address the unit was connected through.
-            if (networkInterface != null && responseMsg.IsOk() && IPAddress.TryParse(this.m_connectParams.IP, out connectParamsIpAddress))
+            return manufacturerName + modelName;
+        }
+
+        #endregion
+
+        #region IEventCallBack
+
+        public void OnInternalEvent(Guid unitGuid, OnvifServicesSoap.OnvifServiceReferencesSoap.NotificationMessageHolderType notification)
+        {
+            // The cast throws if the GUID maps to a unit of another type. Events for unknown units
+            // are dropped.
+            OnvifUnit unit = (OnvifUnit)GetUnit(unitGuid);
+
+            if (unit != null)
             {
-                this.m_networkInterface = networkInterface;
-                if (!networkInterface.IPv6.Enabled)
-                {
-                    responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "IPv6 network interface is disabled.");
-                    DebugTrace.Error("ONVIF", this.m_unitGuid, new string[1] { "GetNetworkSettingsCaps: IPv6 network interface is disabled." });
-                }
-                else
-                {
-                    PrefixedIPv6Address ipv6Address = null;
-                    bool DHCP = false;
-                    // Candidates are tried in order DHCP, then router advertisement, then manual;
-                    // only the first entry of each list is examined.
-                    if (networkInterface.IPv6.Config.DHCP != IPv6DHCPConfiguration.Off && networkInterface.IPv6.Config.FromDHCP != null)
-                    {
-                        PrefixedIPv6Address prefixedIpV6Address = ((IEnumerable<PrefixedIPv6Address>)networkInterface.IPv6.Config.FromDHCP).FirstOrDefault<PrefixedIPv6Address>();
-                        // ipv6Address is assigned even when the match fails, so the last examined
-                        // candidate is reported below if none matched the connection IP.
-                        ipv6Address = prefixedIpV6Address;
-                        if (prefixedIpV6Address != null && OnvifUnit.ValidateOnvifIpAddress(ipv6Address.Address) && connectParamsIpAddress.ToString().Equals(ipv6Address.Address))
-                        {
-                            DebugTrace.Info("ONVIF", this.m_unitGuid, new string[1] { string.Format("ONVIFUnit::ValidateIPv6Interface: FromDHCP address was taken {0}", (object)ipv6Address.Address) });
-                            DHCP = true;
-                        }
-                    }
-                    // A router-advertised address counts as DHCP for the CHECK capability, since
-                    // it is also not configured by hand.
-                    if (!DHCP && networkInterface.IPv6.Config.DHCP != IPv6DHCPConfiguration.Off && networkInterface.IPv6.Config.FromRA != null)
-                    {
-                        PrefixedIPv6Address prefixedIpV6Address = ((IEnumerable<PrefixedIPv6Address>)networkInterface.IPv6.Config.FromRA).FirstOrDefault<PrefixedIPv6Address>();
-                        ipv6Address = prefixedIpV6Address;
-                        if (prefixedIpV6Address != null && OnvifUnit.ValidateOnvifIpAddress(ipv6Address.Address) && connectParamsIpAddress.ToString().Equals(ipv6Address.Address))
-                        {
-                            DebugTrace.Info("ONVIF", this.m_unitGuid, new string[1] { string.Format("ONVIFUnit::ValidateIPv6Interface: FromRA address was taken {0}", (object)ipv6Address.Address) });
-                            DHCP = true;
-                        }
-                    }
-                    if (!DHCP && networkInterface.IPv6.Config.Manual != null)
-                    {
-                        PrefixedIPv6Address prefixedIpV6Address = ((IEnumerable<PrefixedIPv6Address>)networkInterface.IPv6.Config.Manual).FirstOrDefault<PrefixedIPv6Address>();
-                        ipv6Address = prefixedIpV6Address;
-                        if (prefixedIpV6Address != null && OnvifUnit.ValidateOnvifIpAddress(ipv6Address.Address) && connectParamsIpAddress.ToString().Equals(ipv6Address.Address))
-                        {
-                            DebugTrace.Info("ONVIF", this.m_unitGuid, new string[1] { string.Format("ONVIFUnit::ValidateIPv6Interface: Manual address was taken {0}", (object)ipv6Address.Address) });
-                            // A manual match forces DHCP to false, overriding nothing because this
-                            // branch only runs when no earlier source matched.
-                            DHCP = false;
-                        }
-                    }
-                    if (ipv6Address != null)
-                    {
-                        this.m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.CHECK, DHCP);
-                        this.m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.CERTIFICATE_NAME, ipv6Address.Address);
-                        this.m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.CERTIFICATE_FRIENDLY_NAME, string.Format("0.0.0.{0}", (object)ipv6Address.PrefixLength));
-                    }
-                    else
-                    {
-                        responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "No DHCP or manual address found.");
-                        DebugTrace.Error("ONVIF", this.m_unitGuid, new string[1] { "GetNetworkSettingsCaps: No DHCP or manual address found." });
-                    }
-                }
-            }
-            else
-            {
-                responseMsg.SetErrorInfo(StatusCode.DriverInternalError, "No enabled network interface card with IPv6 configuration found.");
-                DebugTrace.Error("ONVIF", this.m_unitGuid, new string[1] { "GetNetworkSettingsCaps: No enabled network interface card with IPv6 configuration found." });
+                // Event processing is queued on the dispatcher, which keeps the notification
+                // listener thread from blocking.
+                Arbiter.Activate(m_dispatcherQueue,
+                                 new SafeIterativeTask(() => unit.ProcessEvent(notification))
+                    );
             }
         }
 
         /// <summary>
-        /// Returns true only for a non-empty string that parses as an IPv4 or IPv6 address.
+        /// Raw HTTP events are ignored by this driver.
         /// </summary>
-        private static bool ValidateOnvifIpAddress(string onvifAddress)
+        public void OnInternalEvent(Guid unitGuid, string eventString, HttpListenerRequest eventRequest)
         {
-            IPAddress ipAddress;
-            return !string.IsNullOrEmpty(onvifAddress) && IPAddress.TryParse(onvifAddress, out ipAddress);
+        }
+
+        public void OnInternalError(Guid unitGuid, ResponseParams responseParams)
+        {
+            DebugTrace.NotifyListener(unitGuid, responseParams, UnitDriverName);
+        }
+
+        #endregion
+
+        #region Protected methods.
+
+        protected void InitializeEventManager(string archiverAddress)
+        {
+            // Double-checked locking keeps the common already-initialized path lock-free. The flag
+            // stays false if Initialize fails, so a later connect retries.
+            if (!m_eventManagerInitialized)
+            {
+                lock (_InitializationLockObj)
+                {
+                    if (!m_eventManagerInitialized)
+                    {
+                        // The local machine's name, resolved as the network names it (Mono's
+                        // GetHostEntry(string.Empty) gives an empty HostName). Cameras are told to
+                        // send notifications to this machine's name.
+                        var localHostName = Dns.GetHostEntry(Dns.GetHostName()).HostName;
+                        Uri notificationListenerAddress = OnvifEventHelpers.CreateEventUri(localHostName,
+                                                                                          m_driverConfig.EventServerPort);
+                        
+                        // The consumer filter uses the archiver's address on the same event port.
+                        Uri consumerFilterAddress = OnvifEventHelpers.CreateEventUri(archiverAddress,
+                                                                                    m_driverConfig.EventServerPort);
+
+                        m_eventManagerInitialized =
+                            OnvifBaseNotificationEventManager.Instance.Initialize(notificationListenerAddress,
+                                                                                  consumerFilterAddress, this,
+                                                                                  m_dispatcherQueue);
+                        // This runs even when the manager's Initialize returns false, so it can
+                        // execute again on a retry.
+                        OnvifEventParserGenerator.Instance.Initialize(m_driverConfig.EventDefinitions);
+                    }
+                }
+            }
+        }
+
+        #endregion
+
+        protected virtual bool UsesOnvifAuthenticationExclusively
+        {
+            get { return GetType() == typeof(OnvifUnitDriver); }
         }
     }
 }
