@@ -1,4 +1,4 @@
-// The event-args classes of the light service proxy, which Reference.cs and Reference.2.cs
+// The event-args classes of the light service proxy, which Reference.cs and Reference.AngleOfIlluminationDayNightAndDataTypes.cs
 // construct in their *Async completions and LightService.Reference.cs's delegates name.
 #pragma warning disable 1591
 
