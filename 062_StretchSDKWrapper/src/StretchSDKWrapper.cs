@@ -184,27 +184,27 @@ namespace StretchSDKWrapper
             }
         }
 
-        protected void raise_InputPinEventReceived(int value0, UInt64 value1)
+        protected void raise_InputPinEventReceived(int nBoardId, UInt64 nInputPinTriggeredMap)
         {
             // The local copy keeps the null test and the call on the same delegate if another
             // thread unsubscribes in between.
             var handler = InputPinEventReceived;
-            if (handler != null) { handler(value0, value1); }
+            if (handler != null) { handler(nBoardId, nInputPinTriggeredMap); }
         }
-        protected void raise_VideoSignalChangeEventReceived(int value0, int value1, [MarshalAs(UnmanagedType.U1)] bool value2)
+        protected void raise_VideoSignalChangeEventReceived(int nBoardId, int nChannelId, [MarshalAs(UnmanagedType.U1)] bool fHasSignal)
         {
             var handler = VideoSignalChangeEventReceived;
-            if (handler != null) { handler(value0, value1, value2); }
+            if (handler != null) { handler(nBoardId, nChannelId, fHasSignal); }
         }
-        protected void raise_MotionDetectionEventReceived(int value0, int value1, _sdvr_video_alarm_e value2, int value3, int value4)
+        protected void raise_MotionDetectionEventReceived(int nBoardId, int nChannelId, _sdvr_video_alarm_e eAlarmType, int nMotionZone, int nMotionQty)
         {
             var handler = MotionDetectionEventReceived;
-            if (handler != null) { handler(value0, value1, value2, value3, value4); }
+            if (handler != null) { handler(nBoardId, nChannelId, eAlarmType, nMotionZone, nMotionQty); }
         }
-        protected void raise_ReadUartDataEventReceived(int value0, int value1, byte[] value2)
+        protected void raise_ReadUartDataEventReceived(int nBoardId, int dataCount, byte[] data)
         {
             var handler = ReadUartDataEventReceived;
-            if (handler != null) { handler(value0, value1, value2); }
+            if (handler != null) { handler(nBoardId, dataCount, data); }
         }
         #endregion
         public unsafe void ReleaseFrame(_sdvr_av_buffer_t * h264Buffer)
