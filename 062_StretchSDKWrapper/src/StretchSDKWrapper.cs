@@ -210,15 +210,13 @@ namespace StretchSDKWrapper
         public unsafe void ReleaseFrame(_sdvr_av_buffer_t * h264Buffer)
         {
             // The SDK result is only logged; the caller cannot tell whether the release failed.
-            int retVal = (int)Module1.sdvr_release_av_buffer(h264Buffer);
-            CheckError(retVal);
+            CheckError(Module1.sdvr_release_av_buffer(h264Buffer));
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public bool IsAudioSupported()
         {
             // This always reports false.
-            bool retVal = false;
-            return retVal;
+            return false;
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool IsNtsc(_sdvr_video_std_e resolution)
@@ -263,7 +261,7 @@ namespace StretchSDKWrapper
             // Board key -1 (the value of SDKBoardId) files SDK close failures under their own
             // counter. That key must be present in both dictionaries. The result is 1 on success
             // and 0 on failure, the reverse of the SDK's zero-means-success code.
-            int retVal = CheckError(-1, StretchCalls.sdvr_sdk_close, (int)Module1.sdvr_sdk_close()) ? 1 : 0;
+            int retVal = CheckError(-1, StretchCalls.sdvr_sdk_close, Module1.sdvr_sdk_close()) ? 1 : 0;
             if (retVal != 0)
             {
                 DebugTrace.Info(StretchDebugTraceSource, Guid.Empty, "sdvr_sdk_close succeeded");
@@ -352,7 +350,7 @@ namespace StretchSDKWrapper
             {
                 // Destroy failures count towards this board's restart counter under
                 // sdvr_destroy_chan.
-                if (CheckError(channelInfo.m_nBoardId, StretchCalls.sdvr_destroy_chan, (int)Module1.sdvr_destroy_chan(channelInfo.m_channelHandle)) == true)
+                if (CheckError(channelInfo.m_nBoardId, StretchCalls.sdvr_destroy_chan, Module1.sdvr_destroy_chan(channelInfo.m_channelHandle)) == true)
                 {
                     DebugTrace.Info(StretchDebugTraceSource, Guid.Empty, "sdvr_destroy_chan succeeded. Board: " + channelInfo.m_nBoardId + " Channel: " + channelInfo.m_nChannelNumber + " Stream: " + channelInfo.m_nStreamNumber);
                 }
@@ -407,7 +405,7 @@ namespace StretchSDKWrapper
             {
                 // The plain CheckError is used here, so relay failures never count towards the
                 // process restart.
-                if(CheckError((int)Module1.sdvr_trigger_relay((uint)nBoardId, (uint)nRelayId, (uint)(fTriggered ? 1 : 0))))
+                if(CheckError(Module1.sdvr_trigger_relay((uint)nBoardId, (uint)nRelayId, (uint)(fTriggered ? 1 : 0))))
                 {
                     DebugTrace.Info(StretchDebugTraceSource, Guid.Empty, "sdvr_trigger_relay succeeded. Board: " + nBoardId + " Relay: " + nRelayId+ " Triggered: " + fTriggered);
                 }
@@ -427,7 +425,7 @@ namespace StretchSDKWrapper
             if (fDelete == false)
             {
                 // Sensor configuration failures also bypass the per-board failure counter.
-                if (CheckError((int)Module1.sdvr_config_sensors_64((uint)nBoardId, ullInputPinEnabledMask)) == true)
+                if (CheckError(Module1.sdvr_config_sensors_64((uint)nBoardId, ullInputPinEnabledMask)) == true)
                 {
                     DebugTrace.Info(StretchDebugTraceSource, Guid.Empty, "sdvr_config_sensors_64 succeeded. Board: " + nBoardId + " EnabledMask: " + ullInputPinEnabledMask);
                 }
