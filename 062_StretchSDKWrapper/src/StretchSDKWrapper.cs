@@ -258,10 +258,10 @@ namespace StretchSDKWrapper
             if (m_bufferPool != null)
                 m_bufferPool.Dispose();
 
-            // Board key -1 (the value of SDKBoardId) files SDK close failures under their own
+            // Board key SDKBoardId (-1) files SDK close failures under their own
             // counter. That key must be present in both dictionaries. The result is 1 on success
             // and 0 on failure, the reverse of the SDK's zero-means-success code.
-            int retVal = CheckError(-1, StretchCalls.sdvr_sdk_close, Module1.sdvr_sdk_close()) ? 1 : 0;
+            int retVal = CheckError(SDKBoardId, StretchCalls.sdvr_sdk_close, Module1.sdvr_sdk_close()) ? 1 : 0;
             if (retVal != 0)
             {
                 DebugTrace.Info(StretchDebugTraceSource, Guid.Empty, "sdvr_sdk_close succeeded");
