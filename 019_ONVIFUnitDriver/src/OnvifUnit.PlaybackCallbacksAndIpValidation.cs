@@ -33,24 +33,18 @@ namespace ONVIFUnitDriver
             onEvent.Params.UpdateOrAdd(ParameterType.GUID, searchSession.QueryContextId);
             // Sequences outside the session's start and end times are dropped and do not advance
             // RecordingNumber.
-            foreach (RecordingSequence sequence in ((IEnumerable<RecordingSequence>)sequences).Where<RecordingSequence>((Func<RecordingSequence, bool>)(sequence => OnvifPlaybackHelpers.PartOf(sequence, searchSession.StartTime, searchSession.EndTime))))
+            foreach (RecordingSequence sequence in sequences.Where<RecordingSequence>(sequence => OnvifPlaybackHelpers.PartOf(sequence, searchSession.StartTime, searchSession.EndTime)))
             {
                 // RecordingNumber persists across calls on the same session, so indexes keep
                 // rising over several batches instead of restarting at one.
                 ++searchSession.RecordingNumber;
-                List<ParamValuePair> paramValuePairList1 = onEvent.Params;
-                ParamValuePair paramValuePair1 = new ParamValuePair(ParameterType.TIMESTAMP, searchSession.RecordingNumber, OnvifPlaybackHelpers.ConvertDateTimeToOmnicastPlaybackFormat(sequence.Start));
-                paramValuePairList1.Add(paramValuePair1);
-                List<ParamValuePair> paramValuePairList2 = onEvent.Params;
-                ParamValuePair paramValuePair2 = new ParamValuePair(ParameterType.TIMESTAMP_1, searchSession.RecordingNumber, OnvifPlaybackHelpers.ConvertDateTimeToOmnicastPlaybackFormat(sequence.End));
-                paramValuePairList2.Add(paramValuePair2);
+                onEvent.Params.Add(new ParamValuePair(ParameterType.TIMESTAMP, searchSession.RecordingNumber, OnvifPlaybackHelpers.ConvertDateTimeToOmnicastPlaybackFormat(sequence.Start)));
+                onEvent.Params.Add(new ParamValuePair(ParameterType.TIMESTAMP_1, searchSession.RecordingNumber, OnvifPlaybackHelpers.ConvertDateTimeToOmnicastPlaybackFormat(sequence.End)));
                 TrackKey trackKey = new TrackKey(searchSession.VideoSourceToken, sequence.RecordingToken, sequence.TrackToken);
                 // The channel name packs the track key and the time span, in the form
                 // "key;start-end", so the sequence can be identified from this one value.
-                string str = string.Format("{0};{1}-{2}", (object)trackKey, (object)sequence.Start, (object)sequence.End);
-                List<ParamValuePair> paramValuePairList3 = onEvent.Params;
-                ParamValuePair paramValuePair3 = new ParamValuePair(ParameterType.VIDEO_CHANNEL_NAME, searchSession.RecordingNumber, str);
-                paramValuePairList3.Add(paramValuePair3);
+                string str = string.Format("{0};{1}-{2}", trackKey, sequence.Start, sequence.End);
+                onEvent.Params.Add(new ParamValuePair(ParameterType.VIDEO_CHANNEL_NAME, searchSession.RecordingNumber, str));
             }
             // The end-of-list flag is set even when no sequence passed the filter, so an empty
             // batch can still close the search.
@@ -84,7 +78,7 @@ namespace ONVIFUnitDriver
             // On a service fault the exception handler records the error in responseMsg and
             // networkInterfaces stays null, so the checks below fall through to the error
             // branches.
-            yield return (ITask)this.m_deviceService.GetNetworkInterfacesCcr(new GetNetworkInterfaces()).Choice<NetworkInterface[], Exception>((Handler<NetworkInterface[]>)(result => networkInterfaces = result), (Handler<Exception>)(exception => SoapFaultHelper.HandleServiceException(responseMsg, exception)));
+            yield return this.m_deviceService.GetNetworkInterfacesCcr(new GetNetworkInterfaces()).Choice<NetworkInterface[], Exception>(result => networkInterfaces = result, exception => SoapFaultHelper.HandleServiceException(responseMsg, exception));
             GenericParamValuePairContainer<ParamValuePair, ParameterType> capabilities = this.m_capsBuilder.Configuration.Capabilities;
             ParameterType paramName = ParameterType.SWITCH_2;
             NetworkInterface[] networkInterfaceArray = networkInterfaces;
@@ -98,24 +92,23 @@ namespace ONVIFUnitDriver
                 // The IPv6 capability is true when any interface, enabled or not, carries an IPv6
                 // configuration; the null-conditional operators tolerate null entries in the
                 // array.
-                num = ((IEnumerable<NetworkInterface>)networkInterfaceArray).Any<NetworkInterface>((Func<NetworkInterface, bool>)(nic => nic?.IPv6?.Config != null)) ? 1 : 0;
+                num = networkInterfaceArray.Any<NetworkInterface>(nic => nic?.IPv6?.Config != null) ? 1 : 0;
             }
-            bool val = num != 0;
-            capabilities.UpdateOrAdd(paramName, val);
+            capabilities.UpdateOrAdd(paramName, num != 0);
             NetworkInterface[] networkInterfaceArray1 = networkInterfaces;
             NetworkInterface enabledInterface;
             if (networkInterfaceArray1 == null)
             {
-                enabledInterface = (NetworkInterface)null;
+                enabledInterface = null;
             }
             else
             {
                 // Only the first enabled interface with an IPv4 configuration is used; later
                 // interfaces are ignored.
-                enabledInterface = ((IEnumerable<NetworkInterface>)networkInterfaceArray1).FirstOrDefault<NetworkInterface>((Func<NetworkInterface, bool>)(nic => nic.Enabled && nic.IPv4 != null && nic.IPv4.Config != null));
+                enabledInterface = networkInterfaceArray1.FirstOrDefault<NetworkInterface>(nic => nic.Enabled && nic.IPv4 != null && nic.IPv4.Config != null);
             }
             NetworkInterface networkInterface = enabledInterface;
-            IPAddress ipAddress = (IPAddress)null;
+            IPAddress ipAddress = null;
             // responseMsg.IsOk() is false when the interface query failed, so capabilities are
             // only written from a successful response.
             if (networkInterface != null && responseMsg.IsOk())
@@ -125,7 +118,7 @@ namespace ONVIFUnitDriver
                 this.m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.CHECK, DHCP);
                 // The DHCP address is used only when it parses as an IP address; otherwise this
                 // falls to the final error branch rather than trying manual addresses.
-                if (DHCP && networkInterface.IPv4.Config.FromDHCP != null && !string.IsNullOrEmpty(networkInterface.IPv4.Config.FromDHCP.Address) && IPAddress.TryParse(networkInterface.IPv4.Config.FromDHCP.Address, out ipAddress) && ipAddress != (IPAddress)null)
+                if (DHCP && networkInterface.IPv4.Config.FromDHCP != null && !string.IsNullOrEmpty(networkInterface.IPv4.Config.FromDHCP.Address) && IPAddress.TryParse(networkInterface.IPv4.Config.FromDHCP.Address, out ipAddress) && ipAddress != null)
                 {
                     this.m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.CERTIFICATE_NAME, networkInterface.IPv4.Config.FromDHCP.Address);
                     // The prefix length is turned into dotted mask notation, e.g. 24 becomes
@@ -137,11 +130,11 @@ namespace ONVIFUnitDriver
                 {
                     // The first manual entry whose address parses is chosen; entries with empty or
                     // unparsable addresses are skipped.
-                    PrefixedIPv4Address prefixedIpV4Address = ((IEnumerable<PrefixedIPv4Address>)networkInterface.IPv4.Config.Manual).FirstOrDefault<PrefixedIPv4Address>((Func<PrefixedIPv4Address, bool>)(item => !string.IsNullOrEmpty(item.Address) && IPAddress.TryParse(item.Address, out ipAddress) && ipAddress != (IPAddress)null));
+                    PrefixedIPv4Address prefixedIpV4Address = networkInterface.IPv4.Config.Manual.FirstOrDefault<PrefixedIPv4Address>(item => !string.IsNullOrEmpty(item.Address) && IPAddress.TryParse(item.Address, out ipAddress) && ipAddress != null);
                     if (prefixedIpV4Address != null)
                     {
                         this.m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.CERTIFICATE_NAME, prefixedIpV4Address.Address);
-                        IPAddress networkSubnetAddress = MsgHelpers.ConvertFromPrefixLenghtToSubnetMaskNotation((int)prefixedIpV4Address.PrefixLength);
+                        IPAddress networkSubnetAddress = MsgHelpers.ConvertFromPrefixLenghtToSubnetMaskNotation(prefixedIpV4Address.PrefixLength);
                         this.m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.CERTIFICATE_FRIENDLY_NAME, networkSubnetAddress.ToString());
                     }
                     else
@@ -177,14 +170,13 @@ namespace ONVIFUnitDriver
             NetworkInterface networkInterface = null;
             // The handler only keeps the first enabled NIC that has an IPv6 configuration; a null
             // array leaves networkInterface null, which is reported below as no usable interface.
-            yield return (ITask)this.m_deviceService.GetNetworkInterfacesCcr(new GetNetworkInterfaces()).Choice<NetworkInterface[], Exception>((Handler<NetworkInterface[]>)(result => networkInterface = result == null ? (NetworkInterface)null : ((IEnumerable<NetworkInterface>)result).FirstOrDefault<NetworkInterface>((Func<NetworkInterface, bool>)(nic => nic.Enabled && nic.IPv6 != null && nic.IPv6.Config != null))), (Handler<Exception>)(exception => SoapFaultHelper.HandleServiceException(responseMsg, exception)));
+            yield return this.m_deviceService.GetNetworkInterfacesCcr(new GetNetworkInterfaces()).Choice<NetworkInterface[], Exception>(result => networkInterface = result == null ? null : result.FirstOrDefault<NetworkInterface>(nic => nic.Enabled && nic.IPv6 != null && nic.IPv6.Config != null), exception => SoapFaultHelper.HandleServiceException(responseMsg, exception));
             GenericParamValuePairContainer<ParamValuePair, ParameterType> capabilities = this.m_capsBuilder.Configuration.Capabilities;
             ParameterType paramName = ParameterType.SWITCH_2;
             // IPv6 support is reported as true unconditionally here, even before the interface
             // lookup is checked, unlike the IPv4 path which derives it from the returned
             // interfaces.
-            bool val = true;
-            capabilities.UpdateOrAdd(paramName, val);
+            capabilities.UpdateOrAdd(paramName, true);
             IPAddress connectParamsIpAddress;
             // The connection IP must parse, because each candidate below is only accepted when it
             // matches the address the unit was connected through.
@@ -204,13 +196,13 @@ namespace ONVIFUnitDriver
                     // only the first entry of each list is examined.
                     if (networkInterface.IPv6.Config.DHCP != IPv6DHCPConfiguration.Off && networkInterface.IPv6.Config.FromDHCP != null)
                     {
-                        PrefixedIPv6Address prefixedIpV6Address = ((IEnumerable<PrefixedIPv6Address>)networkInterface.IPv6.Config.FromDHCP).FirstOrDefault<PrefixedIPv6Address>();
+                        PrefixedIPv6Address prefixedIpV6Address = networkInterface.IPv6.Config.FromDHCP.FirstOrDefault<PrefixedIPv6Address>();
                         // ipv6Address is assigned even when the match fails, so the last examined
                         // candidate is reported below if none matched the connection IP.
                         ipv6Address = prefixedIpV6Address;
                         if (prefixedIpV6Address != null && OnvifUnit.ValidateOnvifIpAddress(ipv6Address.Address) && connectParamsIpAddress.ToString().Equals(ipv6Address.Address))
                         {
-                            DebugTrace.Info("ONVIF", this.m_unitGuid, new string[1] { string.Format("ONVIFUnit::ValidateIPv6Interface: FromDHCP address was taken {0}", (object)ipv6Address.Address) });
+                            DebugTrace.Info("ONVIF", this.m_unitGuid, new string[1] { string.Format("ONVIFUnit::ValidateIPv6Interface: FromDHCP address was taken {0}", ipv6Address.Address) });
                             DHCP = true;
                         }
                     }
@@ -218,21 +210,21 @@ namespace ONVIFUnitDriver
                     // it is also not configured by hand.
                     if (!DHCP && networkInterface.IPv6.Config.DHCP != IPv6DHCPConfiguration.Off && networkInterface.IPv6.Config.FromRA != null)
                     {
-                        PrefixedIPv6Address prefixedIpV6Address = ((IEnumerable<PrefixedIPv6Address>)networkInterface.IPv6.Config.FromRA).FirstOrDefault<PrefixedIPv6Address>();
+                        PrefixedIPv6Address prefixedIpV6Address = networkInterface.IPv6.Config.FromRA.FirstOrDefault<PrefixedIPv6Address>();
                         ipv6Address = prefixedIpV6Address;
                         if (prefixedIpV6Address != null && OnvifUnit.ValidateOnvifIpAddress(ipv6Address.Address) && connectParamsIpAddress.ToString().Equals(ipv6Address.Address))
                         {
-                            DebugTrace.Info("ONVIF", this.m_unitGuid, new string[1] { string.Format("ONVIFUnit::ValidateIPv6Interface: FromRA address was taken {0}", (object)ipv6Address.Address) });
+                            DebugTrace.Info("ONVIF", this.m_unitGuid, new string[1] { string.Format("ONVIFUnit::ValidateIPv6Interface: FromRA address was taken {0}", ipv6Address.Address) });
                             DHCP = true;
                         }
                     }
                     if (!DHCP && networkInterface.IPv6.Config.Manual != null)
                     {
-                        PrefixedIPv6Address prefixedIpV6Address = ((IEnumerable<PrefixedIPv6Address>)networkInterface.IPv6.Config.Manual).FirstOrDefault<PrefixedIPv6Address>();
+                        PrefixedIPv6Address prefixedIpV6Address = networkInterface.IPv6.Config.Manual.FirstOrDefault<PrefixedIPv6Address>();
                         ipv6Address = prefixedIpV6Address;
                         if (prefixedIpV6Address != null && OnvifUnit.ValidateOnvifIpAddress(ipv6Address.Address) && connectParamsIpAddress.ToString().Equals(ipv6Address.Address))
                         {
-                            DebugTrace.Info("ONVIF", this.m_unitGuid, new string[1] { string.Format("ONVIFUnit::ValidateIPv6Interface: Manual address was taken {0}", (object)ipv6Address.Address) });
+                            DebugTrace.Info("ONVIF", this.m_unitGuid, new string[1] { string.Format("ONVIFUnit::ValidateIPv6Interface: Manual address was taken {0}", ipv6Address.Address) });
                             // A manual match forces DHCP to false, overriding nothing because this
                             // branch only runs when no earlier source matched.
                             DHCP = false;
@@ -242,7 +234,7 @@ namespace ONVIFUnitDriver
                     {
                         this.m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.CHECK, DHCP);
                         this.m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.CERTIFICATE_NAME, ipv6Address.Address);
-                        this.m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.CERTIFICATE_FRIENDLY_NAME, string.Format("0.0.0.{0}", (object)ipv6Address.PrefixLength));
+                        this.m_capsBuilder.Configuration.Capabilities.UpdateOrAdd(ParameterType.CERTIFICATE_FRIENDLY_NAME, string.Format("0.0.0.{0}", ipv6Address.PrefixLength));
                     }
                     else
                     {
