@@ -43,8 +43,8 @@ namespace ONVIFUnitDriver
                 TrackKey trackKey = new TrackKey(searchSession.VideoSourceToken, sequence.RecordingToken, sequence.TrackToken);
                 // The channel name packs the track key and the time span, in the form
                 // "key;start-end", so the sequence can be identified from this one value.
-                string str = string.Format("{0};{1}-{2}", trackKey, sequence.Start, sequence.End);
-                onEvent.Params.Add(new ParamValuePair(ParameterType.VIDEO_CHANNEL_NAME, searchSession.RecordingNumber, str));
+                string channelName = string.Format("{0};{1}-{2}", trackKey, sequence.Start, sequence.End);
+                onEvent.Params.Add(new ParamValuePair(ParameterType.VIDEO_CHANNEL_NAME, searchSession.RecordingNumber, channelName));
             }
             // The end-of-list flag is set even when no sequence passed the filter, so an empty
             // batch can still close the search.
@@ -81,23 +81,23 @@ namespace ONVIFUnitDriver
             yield return this.m_deviceService.GetNetworkInterfacesCcr(new GetNetworkInterfaces()).Choice<NetworkInterface[], Exception>(result => networkInterfaces = result, exception => SoapFaultHelper.HandleServiceException(responseMsg, exception));
             GenericParamValuePairContainer<ParamValuePair, ParameterType> capabilities = this.m_capsBuilder.Configuration.Capabilities;
             ParameterType paramName = ParameterType.SWITCH_2;
-            NetworkInterface[] networkInterfaceArray = networkInterfaces;
-            int num;
-            if (networkInterfaceArray == null)
+            NetworkInterface[] interfacesForIPv6 = networkInterfaces;
+            int anyIPv6Config;
+            if (interfacesForIPv6 == null)
             {
-                num = 0;
+                anyIPv6Config = 0;
             }
             else
             {
                 // The IPv6 capability is true when any interface, enabled or not, carries an IPv6
                 // configuration; the null-conditional operators tolerate null entries in the
                 // array.
-                num = networkInterfaceArray.Any<NetworkInterface>(nic => nic?.IPv6?.Config != null) ? 1 : 0;
+                anyIPv6Config = interfacesForIPv6.Any<NetworkInterface>(nic => nic?.IPv6?.Config != null) ? 1 : 0;
             }
-            capabilities.UpdateOrAdd(paramName, num != 0);
-            NetworkInterface[] networkInterfaceArray1 = networkInterfaces;
+            capabilities.UpdateOrAdd(paramName, anyIPv6Config != 0);
+            NetworkInterface[] interfacesForIPv4 = networkInterfaces;
             NetworkInterface enabledInterface;
-            if (networkInterfaceArray1 == null)
+            if (interfacesForIPv4 == null)
             {
                 enabledInterface = null;
             }
@@ -105,7 +105,7 @@ namespace ONVIFUnitDriver
             {
                 // Only the first enabled interface with an IPv4 configuration is used; later
                 // interfaces are ignored.
-                enabledInterface = networkInterfaceArray1.FirstOrDefault<NetworkInterface>(nic => nic.Enabled && nic.IPv4 != null && nic.IPv4.Config != null);
+                enabledInterface = interfacesForIPv4.FirstOrDefault<NetworkInterface>(nic => nic.Enabled && nic.IPv4 != null && nic.IPv4.Config != null);
             }
             NetworkInterface networkInterface = enabledInterface;
             IPAddress ipAddress = null;

@@ -234,11 +234,11 @@ namespace ONVIFUnitDriver
                   if (responseMsg.IsOk())
                   {
                      bool isAbsoluteCaps = false;
-                     ParamValuePair flag;
+                     ParamValuePair focusAndOpticsParam;
                      // Absolute focus is claimed from the internal flag only when the lens also
                      // reports absolute focus support.
                      if (ptzCaps.InternalCapabilities.TryGetValue(ParameterType.ImagingFocusAndOpticsControl,
-                        out flag) && flag.TryGetBoolValue(ref isAbsoluteCaps))
+                        out focusAndOpticsParam) && focusAndOpticsParam.TryGetBoolValue(ref isAbsoluteCaps))
                      {
                         isAbsoluteCaps &= lensCtrl.IsAbsoluteFocusSupported();
                      }
