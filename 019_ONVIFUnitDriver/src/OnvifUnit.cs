@@ -686,7 +686,7 @@ namespace ONVIFUnitDriver
             yield break;
         }
 
-        // Left out of the build: GetPtzCaps is built once, from OnvifUnitPtz.cs (there named EntC213_UnitEnvironment_PtzCaps), whose callees (OnvifPtzVer12, OnvifLensControl) exist; this copy's PTZ service creator exists nowhere.
+        // Left out of the build: GetPtzCaps is built once, from OnvifUnitPtz.cs, whose callees (OnvifPtzVer12, OnvifLensControl) exist; this copy's PTZ service creator exists nowhere.
 #if REPEAT_BUILT_ELSEWHERE
         protected virtual IEnumerator<ITask> GetPtzCaps(ResponseMsg responseMsg)
         {
