@@ -47,9 +47,7 @@ namespace EvdeRix
             var h264Config = videoEncoderConfig.SubEntitiesCapsConfiguration.FirstOrDefault(item =>
                 item != null && item.Capabilities.Contains(ParameterType.EntityType) && (string)item.Capabilities.GetPairOfType(ParameterType.VideoEntityType).Value.ToLower() == "h264");
 
-            // Despite the name, this picks the template whose type is "mpeg4", and it is used for
-            // MPEG4 profiles.
-            var h265Config = videoEncoderConfig.SubEntitiesCapsConfiguration.FirstOrDefault(item =>
+            var mpeg4Config = videoEncoderConfig.SubEntitiesCapsConfiguration.FirstOrDefault(item =>
                 item != null && item.Capabilities.Contains(ParameterType.EntityType) && (string)item.Capabilities.GetPairOfType(ParameterType.VideoEntityType).Value.ToLower() == "mpeg4");
 
             var mJpegConfig = videoEncoderConfig.SubEntitiesCapsConfiguration.FirstOrDefault(item =>
@@ -77,7 +75,7 @@ namespace EvdeRix
                     case VideoEncoding.MPEG4:
                         // A missing template for the encoding passes null into the copy
                         // constructor.
-                        newEncoderConfig = new EntityCapsConfiguration(h265Config);
+                        newEncoderConfig = new EntityCapsConfiguration(mpeg4Config);
                         break;
                     case VideoEncoding.H264:
                         newEncoderConfig = new EntityCapsConfiguration(h264Config);
