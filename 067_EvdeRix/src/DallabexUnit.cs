@@ -45,13 +45,13 @@ namespace EvdeRix
 
             //Get the config subnode for each type so we can grab a copy and append the new type
             var h264Config = videoEncoderConfig.SubEntitiesCapsConfiguration.FirstOrDefault(item =>
-                item != null && item.Capabilities.Contains(ParameterType.EntityType) && (string)item.Capabilities.GetPairOfType(ParameterType.VideoEntityType).Value.ToLower() == "h264");
+                item != null && item.Capabilities.Contains(ParameterType.EntityType) && item.Capabilities.GetPairOfType(ParameterType.VideoEntityType).Value.ToLower() == "h264");
 
             var mpeg4Config = videoEncoderConfig.SubEntitiesCapsConfiguration.FirstOrDefault(item =>
-                item != null && item.Capabilities.Contains(ParameterType.EntityType) && (string)item.Capabilities.GetPairOfType(ParameterType.VideoEntityType).Value.ToLower() == "mpeg4");
+                item != null && item.Capabilities.Contains(ParameterType.EntityType) && item.Capabilities.GetPairOfType(ParameterType.VideoEntityType).Value.ToLower() == "mpeg4");
 
             var mJpegConfig = videoEncoderConfig.SubEntitiesCapsConfiguration.FirstOrDefault(item =>
-                item != null && item.Capabilities.Contains(ParameterType.EntityType) && (string)item.Capabilities.GetPairOfType(ParameterType.VideoEntityType).Value.ToLower() == "mjpeg");
+                item != null && item.Capabilities.Contains(ParameterType.EntityType) && item.Capabilities.GetPairOfType(ParameterType.VideoEntityType).Value.ToLower() == "mjpeg");
 
             //Create a temp config to hold the new encoders so we can remove and re-add the entire element
             var tempVideoEncoderConfig = new EntityCapsConfiguration(videoEncoderConfig)
@@ -212,7 +212,7 @@ namespace EvdeRix
 
                     // Maps the host's stream type names onto media service stream setups;
                     // "rtsp_tcp" asks for RTSP transport.
-                    switch (((string)sendCommandParams.Params.GetPairOfType(ParameterType.CommStreamType).Value))
+                    switch (sendCommandParams.Params.GetPairOfType(ParameterType.CommStreamType).Value)
                     {
                         case "unicast_udp":
                             streamSetup = new StreamSetup
