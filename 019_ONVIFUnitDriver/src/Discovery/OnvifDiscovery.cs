@@ -443,7 +443,7 @@ namespace ONVIFUnitDriver.Discovery
         {
             // ONVIF discovery driver's disambiguator number is 7
 
-            return (uint)7;
+            return 7;
         }
 
         protected string GetCallingAssemblyPath()

@@ -22,7 +22,7 @@ namespace ONVIFUnitDriver.Discovery
     {
         public OnvifDiscoveryComAdapter()
             :
-                base((IUnitDriverDiscoveryImpl)new OnvifDiscovery())
+                base(new OnvifDiscovery())
         {
             //setting reference to driver's adapter to receive callbacks
             m_discovery.Init(this, m_dispatcherQueue);

@@ -97,7 +97,7 @@ namespace ONVIFUnitDriver.Events
                     source.Declaration,
                     from n in source.Nodes()
                     select (n is XComment || n is XProcessingInstruction || n is XText) ? null :
-                             (n is XElement) ? NormalizeElement((XElement)n, havePSVI) as XNode : n);
+                             (n is XElement) ? NormalizeElement((XElement)n, havePSVI) : n);
             }
 
             /// <summary>

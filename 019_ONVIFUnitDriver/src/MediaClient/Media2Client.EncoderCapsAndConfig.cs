@@ -318,7 +318,7 @@ namespace ONVIFUnitDriver.MediaClient
 
             if (currentEntityCaps.InternalParams.TryGetValue(ParameterType.AudioEncoderToken, out var aecParam))
             {
-                string aecToken = ((ParamValuePair)aecParam).Value;
+                string aecToken = aecParam.Value;
 
                 AudioEncoder2Configuration aec = null;
                 // Cached configurations are used first; the device is queried only for a token
@@ -363,7 +363,7 @@ namespace ONVIFUnitDriver.MediaClient
 
                     // Expects the entity to carry a profile token; the indexer throws if it does
                     // not.
-                    DebugTrace.Info("ONVIF", m_unitGuid, "Media2Client::SetConfig_AudioEncoder: Profile: " + ((GenericParamValuePair<ParameterType>)currentEntityCaps.InternalParams[ParameterType.Internal_ONVIF_ProfileToken]).Value + " AEC: " + aec.token + ".");
+                    DebugTrace.Info("ONVIF", m_unitGuid, "Media2Client::SetConfig_AudioEncoder: Profile: " + currentEntityCaps.InternalParams[ParameterType.Internal_ONVIF_ProfileToken].Value + " AEC: " + aec.token + ".");
                 }
                 else
                 {
