@@ -66,7 +66,7 @@ namespace OfflineUnitDriver
                 yield break;
             }
 
-            switch ((EntityType)entityCaps.Type)
+            switch (entityCaps.Type)
             {
                 case EntityType.File:
                     foreach (var paramValue in setConfigParams.Params)
