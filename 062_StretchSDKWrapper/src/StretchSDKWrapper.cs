@@ -330,7 +330,7 @@ namespace StretchSDKWrapper
                     {
                         // The trace line is written and the thread sleeps 2000 ms before the kill,
                         // so nothing after this point returns to the caller.
-                        DebugTrace.Info(StretchDebugTraceSource, Guid.Empty, "Call " + (StretchCalls)stretchCall + " returned an error 4 times in a row. Restarting the agent process. Board:" + boardId);
+                        DebugTrace.Info(StretchDebugTraceSource, Guid.Empty, "Call " + stretchCall + " returned an error 4 times in a row. Restarting the agent process. Board:" + boardId);
                         Thread.Sleep(2000);
                         Process.GetCurrentProcess().Kill();
                         Module1.abort();
