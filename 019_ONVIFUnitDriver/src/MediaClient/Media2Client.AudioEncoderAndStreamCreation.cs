@@ -149,7 +149,7 @@ namespace ONVIFUnitDriver.MediaClient
                 {
                     if (aec.Multicast.TTL <= 0)
                     {
-                        aec.Multicast.TTL = 20;
+                        aec.Multicast.TTL = defaultTTL;
                     }
                 }
                 foundConfigurationToSet = true;
