@@ -83,8 +83,7 @@ namespace ONVIFUnitDriver
                if (vsPtzSupport)
                {
                   PTZConfiguration[] compatiblePtzConfigurations = null;
-                  var op1 = ptzClient.GetCompatibleConfigurationsCcr(new PtzService.GetCompatibleConfigurations { ProfileToken = profToken1 });
-                  yield return PortSetExtensions.Choice(op1,
+                  yield return PortSetExtensions.Choice(ptzClient.GetCompatibleConfigurationsCcr(new PtzService.GetCompatibleConfigurations { ProfileToken = profToken1 }),
                      delegate(PTZConfiguration[] res) { compatiblePtzConfigurations = res; },
                      e => SoapFaultHelper.HandleServiceException(responseMsg, e)
                      );
