@@ -199,16 +199,15 @@ namespace ONVIFUnitDriver.MediaClient
             var encoders = m_videoState.GetAllEncoders().Where(e => e.HasRemainingInitializableStream()).ToList();
 
             // Initialization stop criteria: Either no encoders remaining or a full encoder loop was completed without sucessfully initializing a single encoder.
-            int lastEncoderCount = int.MaxValue;
+            int lastUnusedVecTokenCount = int.MaxValue;
             // The loop ends when no encoder is left, no unused VEC token is left, or a full pass
             // over the encoders consumed no token; the last test compares the token count with the
             // count taken at the start of the previous pass, so a pass that leaves it unchanged
             // stops the loop.
-            while (encoders.Any() && sortedVecTokens.Any() && sortedVecTokens.Count < lastEncoderCount)
+            while (encoders.Any() && sortedVecTokens.Any() && sortedVecTokens.Count < lastUnusedVecTokenCount)
             {
-                // Despite its name this holds the number of unused VEC tokens before this pass,
-                // which is what the stop test compares against.
-                lastEncoderCount = sortedVecTokens.Count;
+                // The stop test compares against this count of unused VEC tokens before the pass.
+                lastUnusedVecTokenCount = sortedVecTokens.Count;
 
                 // List encoders, that still have remaining streams after this loop iteration.
                 var newEncoders = new List<Encoder>();
