@@ -72,18 +72,18 @@ namespace ONVIFUnitDriver
                // Incremented before any skip below, so instance numbers can have gaps when a
                // source is skipped after this point.
                ptzInstanceId++;
-               var vsToken1 = ptzConfiguration.InternalCapabilities.GetPairOfType(ParameterType.VideoSourceToken).Value;
+               var vsToken = ptzConfiguration.InternalCapabilities.GetPairOfType(ParameterType.VideoSourceToken).Value;
                // Assumes each video source entry has at least one sub-entity carrying a
                // profile token (Internal_ONVIF_ProfileToken); First() and the indexer throw otherwise.
-               var profToken1 = ptzConfiguration.SubEntitiesCapsConfiguration.First().InternalCapabilities[ParameterType.Internal_ONVIF_ProfileToken].Value;
-               string ptzConfToken1 = null;
+               var profToken = ptzConfiguration.SubEntitiesCapsConfiguration.First().InternalCapabilities[ParameterType.Internal_ONVIF_ProfileToken].Value;
+               string ptzConfToken = null;
                // Each video source starts from an OK status so a failure on an earlier source does
                // not block this one.
                responseMsg.ResetToOkStatus();
                if (vsPtzSupport)
                {
                   PTZConfiguration[] compatiblePtzConfigurations = null;
-                  yield return PortSetExtensions.Choice(ptzClient.GetCompatibleConfigurationsCcr(new PtzService.GetCompatibleConfigurations { ProfileToken = profToken1 }),
+                  yield return PortSetExtensions.Choice(ptzClient.GetCompatibleConfigurationsCcr(new PtzService.GetCompatibleConfigurations { ProfileToken = profToken }),
                      delegate(PTZConfiguration[] res) { compatiblePtzConfigurations = res; },
                      e => SoapFaultHelper.HandleServiceException(responseMsg, e)
                      );
@@ -92,28 +92,28 @@ namespace ONVIFUnitDriver
                      // Only configurations the device reported in GetConfigurations and not yet
                      // assigned qualify; if none remain compatible with this profile, the video
                      // source gets no PTZ entity.
-                     var ptzConfiguration1 = compatiblePtzConfigurations.FirstOrDefault(c => ptzConfigurationsTokens.Contains(c.token));
-                     if (ptzConfiguration1 == null)
+                     var compatiblePtzConfiguration = compatiblePtzConfigurations.FirstOrDefault(c => ptzConfigurationsTokens.Contains(c.token));
+                     if (compatiblePtzConfiguration == null)
                      {
                         continue;
                      }
-                     ptzConfToken1 = ptzConfiguration1.token;
+                     ptzConfToken = compatiblePtzConfiguration.token;
                   }
                }
 
                if (m_mediaClient != null)
                {
-                  ReferenceWrapper<string> ptzConfTokenReference = new ReferenceWrapper<string>(ptzConfToken1);
+                  ReferenceWrapper<string> ptzConfTokenReference = new ReferenceWrapper<string>(ptzConfToken);
                   // The token is passed by reference because adding the configuration to the
                   // profile may choose or replace it; with vsPtzSupport off it starts as null.
-                  startInitPtzTask = new SafeIterativeTask(() => m_mediaClient.AddPtzConfiguration(responseMsg, ptzConfTokenReference, vsToken1, ptzConfigurationsTokens, profToken1));
+                  startInitPtzTask = new SafeIterativeTask(() => m_mediaClient.AddPtzConfiguration(responseMsg, ptzConfTokenReference, vsToken, ptzConfigurationsTokens, profToken));
                   yield return startInitPtzTask;
-                  ptzConfToken1 = ptzConfTokenReference.Reference;
+                  ptzConfToken = ptzConfTokenReference.Reference;
                }
 
                if (!responseMsg.IsOk())
                {
-                  DebugTrace.Warning("ONVIF", m_unitGuid, String.Format("GetPtzCaps: Unable to add ptz configuration {0} to profile {1}.", ptzConfToken1, profToken1));
+                  DebugTrace.Warning("ONVIF", m_unitGuid, String.Format("GetPtzCaps: Unable to add ptz configuration {0} to profile {1}.", ptzConfToken, profToken));
                   continue;
                }
                bool isPtzSingleton = false;
@@ -123,77 +123,77 @@ namespace ONVIFUnitDriver
                   // Each PTZ configuration is handed to only one video source unless the unit
                   // declares PtzSingletonPerVideoSource as true; removing the token keeps a later
                   // source from picking it again through the Contains check.
-                  ptzConfigurationsTokens.Remove(ptzConfToken1);
+                  ptzConfigurationsTokens.Remove(ptzConfToken);
                }
 
                // Copies the template PTZ caps so each video source gets its own capability set.
                var ptzCaps = new EntityCapsConfiguration(ptzEntityConf);
 
-               m_ptz[vsToken1] = new OnvifPtzVer12(ptzClient, ptzCaps, profToken1, ptzConfToken1);
+               m_ptz[vsToken] = new OnvifPtzVer12(ptzClient, ptzCaps, profToken, ptzConfToken);
 
                responseMsg.ResetToOkStatus();
                // The lambda reads m_ptz on execution, so the entry must be stored before this task
                // runs.
-               startInitPtzTask = new SafeIterativeTask(() => m_ptz[vsToken1].Initialize(responseMsg));
+               startInitPtzTask = new SafeIterativeTask(() => m_ptz[vsToken].Initialize(responseMsg));
                yield return startInitPtzTask;
                if (!responseMsg.IsOk())
                {
-                  DebugTrace.Warning("ONVIF", m_unitGuid, String.Format("GetPtzCaps: Unable to initialize Ptz (PTZ Conf {0}, Video Source {1})", ptzConfToken1, vsToken1));
+                  DebugTrace.Warning("ONVIF", m_unitGuid, String.Format("GetPtzCaps: Unable to initialize Ptz (PTZ Conf {0}, Video Source {1})", ptzConfToken, vsToken));
                   // An initialization failure stops the whole scan, unlike profile errors, which
                   // only skip this source; entities already added stay in the builder.
                   yield break;
                }
-               var ptz = m_ptz[vsToken1];
-               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzPanTiltContSupportedDirections, m_ptz[vsToken1].IsContinuousPanTiltSupported);
-               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzRelativeMovementContSupportedDirections, m_ptz[vsToken1].IsContinuousPanTiltSupported);
-               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzZoomContSupportedDirections, m_ptz[vsToken1].IsContinuousZoomSupported);
-               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzRelativeMovementContZoomSupportedDirections, m_ptz[vsToken1].IsContinuousZoomSupported);
-               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzNumOfPresets, m_ptz[vsToken1].MaximumNumberOfPresets);
-               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzSupportedAux, m_ptz[vsToken1].NumberOfAuxiliaryCommands);
-               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzHomePositionSupported, m_ptz[vsToken1].IsHomeSupported);
+               var ptz = m_ptz[vsToken];
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzPanTiltContSupportedDirections, m_ptz[vsToken].IsContinuousPanTiltSupported);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzRelativeMovementContSupportedDirections, m_ptz[vsToken].IsContinuousPanTiltSupported);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzZoomContSupportedDirections, m_ptz[vsToken].IsContinuousZoomSupported);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzRelativeMovementContZoomSupportedDirections, m_ptz[vsToken].IsContinuousZoomSupported);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzNumOfPresets, m_ptz[vsToken].MaximumNumberOfPresets);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzSupportedAux, m_ptz[vsToken].NumberOfAuxiliaryCommands);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzHomePositionSupported, m_ptz[vsToken].IsHomeSupported);
                // The casts truncate toward zero, for example a MaxPan of 1.9 is reported as 1.
-               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzcapsPanMin, (int)m_ptz[vsToken1].MinPan);
-               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzcapsPanMax, (int)m_ptz[vsToken1].MaxPan);
-               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzcapsTiltMin, (int)m_ptz[vsToken1].MinTilt);
-               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzcapsTiltMax, (int)m_ptz[vsToken1].MaxTilt);
-               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzcapsZoomMax, (int)m_ptz[vsToken1].MaxZoomFactor);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzcapsPanMin, (int)m_ptz[vsToken].MinPan);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzcapsPanMax, (int)m_ptz[vsToken].MaxPan);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzcapsTiltMin, (int)m_ptz[vsToken].MinTilt);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzcapsTiltMax, (int)m_ptz[vsToken].MaxTilt);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzcapsZoomMax, (int)m_ptz[vsToken].MaxZoomFactor);
                ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzFormatDecimalSupported, true);
-               if (!m_ptz[vsToken1].IsAbsolutePositionSupported)
+               if (!m_ptz[vsToken].IsAbsolutePositionSupported)
                {
                   ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzAbsoluteMovementSupportedDirections, false);
                }
-               if (!m_ptz[vsToken1].IsRelativePositionSupported)
+               if (!m_ptz[vsToken].IsRelativePositionSupported)
                {
                   ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzRelativeMovementSupportedDirections, false);
                }
-               if (!m_ptz[vsToken1].IsGetPositionSupported)
+               if (!m_ptz[vsToken].IsGetPositionSupported)
                {
                   ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzGetStatusSupported, false);
                }
 
-               if (m_ptz[vsToken1].IsSphericalSpaceSupported)
+               if (m_ptz[vsToken].IsSphericalSpaceSupported)
                {
-                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzSpacePanRangeMax, m_ptz[vsToken1].SphericalSpacePanMax);
-                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzSpacePanRangeMin, m_ptz[vsToken1].SphericalSpacePanMin);
-                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzSpaceTiltRangeMax, m_ptz[vsToken1].SphericalSpaceTiltMax);
-                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzSpaceTiltRangeMin, m_ptz[vsToken1].SphericalSpaceTiltMin);
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzSpacePanRangeMax, m_ptz[vsToken].SphericalSpacePanMax);
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzSpacePanRangeMin, m_ptz[vsToken].SphericalSpacePanMin);
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzSpaceTiltRangeMax, m_ptz[vsToken].SphericalSpaceTiltMax);
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzSpaceTiltRangeMin, m_ptz[vsToken].SphericalSpaceTiltMin);
                }
-               if (m_ptz[vsToken1].IsUnknownSpacePanTiltSupported)
+               if (m_ptz[vsToken].IsUnknownSpacePanTiltSupported)
                {
-                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzUnknownSpacePanRangeMax, m_ptz[vsToken1].UnknownSpacePanMax);
-                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzUnknownSpacePanRangeMin, m_ptz[vsToken1].UnknownSpacePanMin);
-                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzUnknownSpaceTiltRangeMax, m_ptz[vsToken1].UnknownSpaceTiltMax);
-                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzUnknownSpaceTiltRangeMin, m_ptz[vsToken1].UnknownSpaceTiltMin);
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzUnknownSpacePanRangeMax, m_ptz[vsToken].UnknownSpacePanMax);
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzUnknownSpacePanRangeMin, m_ptz[vsToken].UnknownSpacePanMin);
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzUnknownSpaceTiltRangeMax, m_ptz[vsToken].UnknownSpaceTiltMax);
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzUnknownSpaceTiltRangeMin, m_ptz[vsToken].UnknownSpaceTiltMin);
                }
-               if (m_ptz[vsToken1].IsZoomFactorSpaceSupported)
+               if (m_ptz[vsToken].IsZoomFactorSpaceSupported)
                {
-                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzSpaceZoomRangeMax, m_ptz[vsToken1].ZoomFactorSpaceMax);
-                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzSpaceZoomRangeMin, m_ptz[vsToken1].ZoomFactorSpaceMin);
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzSpaceZoomRangeMax, m_ptz[vsToken].ZoomFactorSpaceMax);
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzSpaceZoomRangeMin, m_ptz[vsToken].ZoomFactorSpaceMin);
                }
-               if (m_ptz[vsToken1].IsUnknownSpaceZoomSupported)
+               if (m_ptz[vsToken].IsUnknownSpaceZoomSupported)
                {
-                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzUnknownSpaceZoomRangeMax, m_ptz[vsToken1].UnknownSpaceZoomMax);
-                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzUnknownSpaceZoomRangeMin, m_ptz[vsToken1].UnknownSpaceZoomMin);
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzUnknownSpaceZoomRangeMax, m_ptz[vsToken].UnknownSpaceZoomMax);
+                  ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzUnknownSpaceZoomRangeMin, m_ptz[vsToken].UnknownSpaceZoomMin);
                }
                // Preset discovery failure is not fatal: preset and absolute movement caps are
                // switched off and the status is reset so the scan goes on.
@@ -209,15 +209,15 @@ namespace ONVIFUnitDriver
                else
                {
                   // A device reporting zero presets gets the same result as a failed query.
-                  var isSupported = (m_ptz[vsToken1].MaximumNumberOfPresets > 0);
+                  var isSupported = (m_ptz[vsToken].MaximumNumberOfPresets > 0);
                   ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PtzPanTiltAbsoluteMovementSupported, isSupported);
                   ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PresetWrite, isSupported);
                   ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PresetRecallByToken, isSupported);
                }
                ptzCaps.Capabilities.UpdateOrAdd(ParameterType.DeviceEntityCommandMaxConcurrentCommands, 0);
-               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PresetTourMaxTours, m_ptz[vsToken1].NumberOfPresetTours);
-               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.EntitySecondaryStateManual, m_ptz[vsToken1].IsPresetTourSupported);
-               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.EntitySecondaryStateManualPause, m_ptz[vsToken1].IsPresetTourSupported);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.PresetTourMaxTours, m_ptz[vsToken].NumberOfPresetTours);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.EntitySecondaryStateManual, m_ptz[vsToken].IsPresetTourSupported);
+               ptzCaps.Capabilities.UpdateOrAdd(ParameterType.EntitySecondaryStateManualPause, m_ptz[vsToken].IsPresetTourSupported);
                ptzCaps.Capabilities.UpdateOrAdd(ParameterType.EntitySecondaryStateSchedule, false);
                ptzCaps.Capabilities.UpdateOrAdd(ParameterType.EntitySecondaryStateSchedulePause, false);
 
@@ -226,8 +226,8 @@ namespace ONVIFUnitDriver
 
                if (m_imagingService != null)
                {
-                  OnvifLensControl lensCtrl = new OnvifLensControl(m_imagingService, vsToken1);
-                  m_lensControl[vsToken1] = lensCtrl;
+                  OnvifLensControl lensCtrl = new OnvifLensControl(m_imagingService, vsToken);
+                  m_lensControl[vsToken] = lensCtrl;
                   startInitPtzTask = new SafeIterativeTask(() => lensCtrl.CapabilitiesInitialization(responseMsg));
                   yield return startInitPtzTask;
                   if (responseMsg.IsOk())
@@ -279,7 +279,7 @@ namespace ONVIFUnitDriver
                         DebugTrace.Warning("ONVIF", responseMsg.UnitGuid, responseMsg.Exception.Message, CommandType.GetDeviceEntityCaps.ToString());
                      }
                      responseMsg.ResetToOkStatus();
-                     m_lensControl[vsToken1] = null;
+                     m_lensControl[vsToken] = null;
                   }
                }
 
@@ -287,7 +287,7 @@ namespace ONVIFUnitDriver
                // running count.
                ptzCaps.NumberOfInstances = 1;
                ptzCaps.Capabilities.UpdateOrAdd(ParameterType.NumberOfPtzInstances, ptzInstanceId);
-               ptzCaps.InternalCapabilities.UpdateOrAdd(ParameterType.VideoSourcesToken, vsToken1);
+               ptzCaps.InternalCapabilities.UpdateOrAdd(ParameterType.VideoSourcesToken, vsToken);
                m_capsBuilder.Configuration.SubEntitiesCapsConfiguration.Add(ptzCaps);
                // Once every device configuration has been handed out, stop, so later entries
                // (including caps appended in this loop) get no PTZ.
