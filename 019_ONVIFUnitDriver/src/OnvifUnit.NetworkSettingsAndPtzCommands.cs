@@ -194,8 +194,8 @@ namespace ONVIFUnitDriver
             // the command code and the exception message.
             if(!responseMsg.IsOk() && (responseMsg.Exception != null) )
             {
-                string exception = responseMsg.Exception.Message;
-                responseMsg.SetErrorInfo(StatusCode.UnknownError, "DoSendCommand_EncoderCommand Send Auxiliary encoder command:" + auxCommand.Value + " FAILURE.\r\n" + exception);
+                string exceptionMessage = responseMsg.Exception.Message;
+                responseMsg.SetErrorInfo(StatusCode.UnknownError, "DoSendCommand_EncoderCommand Send Auxiliary encoder command:" + auxCommand.Value + " FAILURE.\r\n" + exceptionMessage);
             }
         }
 
