@@ -95,8 +95,7 @@ namespace DorneRa
 
                     try
                     {
-                        var response = await request.DoRequestAsync();
-                        var responseLightType = response;
+                        var responseLightType = await request.DoRequestAsync();
 
                         var callback = OnSupportedLightsReceived;
 
