@@ -15,8 +15,7 @@ namespace OfflineUnitDriver.OfflineFilesWatcher
         {
             Regex filter = new Regex(filterRegex, RegexOptions.IgnoreCase);
             IObservable<FileChangedEvent> fileNamesSource = ObserveFilesChanges(CreateSource(connectParams), throttle, filter);
-            IObservable<string> uploadedFullPaths = fileNamesSource.Select(fileChangeEvent => fileChangeEvent.FullPath);
-            return uploadedFullPaths;
+            return fileNamesSource.Select(fileChangeEvent => fileChangeEvent.FullPath);
         }
 
         private static IObservable<FileChangedEvent> ObserveFilesChanges(IObservable<IEnumerable<FileChangedEvent>> folderChangesSource, TimeSpan throttle, Regex fileTypeRegex)
