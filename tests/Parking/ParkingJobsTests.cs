@@ -67,7 +67,8 @@ namespace Tests.Parking
                 }
                 Thread.Sleep(100);
             }
-            throw new Xunit.Sdk.XunitException("no line with: " + text);
+            lock (output.All)
+                throw new Xunit.Sdk.XunitException("no line with: " + text + "\n" + string.Join("\n", output.All));
         }
 
         static string Folder() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "parking-" + Guid.NewGuid().ToString("N"))).FullName;
