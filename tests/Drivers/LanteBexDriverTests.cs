@@ -73,7 +73,7 @@ namespace Tests.Drivers
         }
 
         [Fact]
-        public void Connect_with_a_wrong_password_or_to_an_offline_camera_fails()
+        public void Connect_with_a_wrong_password_to_an_offline_camera_or_to_a_connected_one_fails()
         {
             using (var server = StartServer())
             using (var session = new HostSession(Driver))
@@ -81,6 +81,9 @@ namespace Tests.Drivers
                 Assert.Equal(StatusCode.Unauthorized, ConnectStatus(session, server, Lobby, "wrong"));
                 server.Cameras[0].Online = false;
                 Assert.Equal(StatusCode.UnitConnectionFailure, ConnectStatus(session, server, Lobby));
+                server.Cameras[0].Online = true;
+                Assert.Equal(StatusCode.OK, ConnectStatus(session, server, Lobby));
+                Assert.Equal(StatusCode.UnitGuidInUse, ConnectStatus(session, server, Lobby));
             }
         }
 

@@ -189,9 +189,6 @@ namespace LanteBex
                            " Camera resource ID: ",
                            status.ResourceID);
                        yield return new SafeIterativeTask(delegate() { return ProcessConnectResponse(unitGuid, connectParams, responseMsg, unitGuid, "Nextiva", status); });
-                       // The status is set back to OK once the online camera has been handed to
-                       // ProcessConnectResponse.
-                       responseParams.StatusCode = StatusCode.OK;
                    }
                    else
                    {
