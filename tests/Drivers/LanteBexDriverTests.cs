@@ -123,7 +123,7 @@ namespace Tests.Drivers
         }
 
         [Fact]
-        public void Ping_follows_the_camera_status_and_reports_a_lost_video_signal()
+        public void Ping_follows_the_camera_status_and_reports_a_lost_video_signal_once_and_its_return()
         {
             using (var server = StartServer())
             using (var session = new HostSession(Driver))
@@ -138,6 +138,12 @@ namespace Tests.Drivers
                 Assert.Equal(StatusCode.OK, session.Next<OnCommand>("OnSendCommand").StatusCode);
                 Assert.Equal(EventType.VideoEncoderSignalChanged, signal.EventType);
                 Assert.Equal("lost", signal.Params.GetPairOfType(ParameterType.StateString).Value);
+
+                Assert.Equal(StatusCode.OK, Command(session, Lobby, Lobby, "OnUnitPing").StatusCode);
+                server.Cameras[0].Signal = "ColorVideoSignal";
+                session.Run($"command {Lobby} {Lobby} OnUnitPing");
+                Assert.Equal("present", session.Next<OnEvent>("OnEvent").Params.GetPairOfType(ParameterType.StateString).Value);
+                Assert.Equal(StatusCode.OK, session.Next<OnCommand>("OnSendCommand").StatusCode);
 
                 server.Cameras[0].Online = false;
                 Assert.Equal(StatusCode.EntityNotFound, Command(session, Lobby, Lobby, "OnUnitPing").StatusCode);

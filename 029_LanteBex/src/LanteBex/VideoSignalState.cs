@@ -18,11 +18,7 @@ namespace LanteBex {
                     current == CameraStatusVideoSignalStates.Unknown) {
                     callback(false);
                 }
-                // Unknown is never stored, so once a signal has been seen the state keeps the last
-                // color or black-and-white value.
-                if (current != CameraStatusVideoSignalStates.Unknown) {
-                    m_videoSignalState = current;
-                }
+                m_videoSignalState = current;
             }
         }
 
