@@ -246,12 +246,12 @@ namespace TelroVex
                             || mgChannel.VideoStandard.value.Equals(VideoStandardValue.NTSCVGA))
                         {
                             channelCapabilities.Params.Add(new ParamValuePair(ParameterType.MediaMode, "ntsc"));
-                            analogValuesToGet = ParameterType.E_VideoEncoderDefaultPALValuesEnum;
+                            analogValuesToGet = ParameterType.E_VideoEncoderDefaultNTSCValuesEnum;
                         }
                         else
                         {
                             channelCapabilities.Params.Add(new ParamValuePair(ParameterType.MediaMode, "pal"));
-                            analogValuesToGet = ParameterType.E_VideoEncoderDefaultNTSCValuesEnum;
+                            analogValuesToGet = ParameterType.E_VideoEncoderDefaultPALValuesEnum;
                         }
 
                         foreach (EntityCaps cameraCapabilities in channelCapabilities.SubEntities)
