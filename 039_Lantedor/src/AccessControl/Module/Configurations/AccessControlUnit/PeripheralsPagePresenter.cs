@@ -577,10 +577,10 @@ namespace Lantedor.AccessControl.Module.Configurations.AccessControlUnit
                             List<Guid> interfaceModuleList = unit.InterfaceModules;
                             PrefetchInterfaceModules(interfaceModuleList);
 
-                            // rootDeviceList is the same list instance as unit.Devices, so the
-                            // Remove calls below also change the unit's own Devices list. Removing
-                            // a Guid that is not present is a no-op.
-                            List<Guid> rootDeviceList = deviceList;
+                            // rootDeviceList is a copy of unit.Devices, so the Remove calls below
+                            // leave the unit's own Devices list whole. Removing a Guid that is not
+                            // present is a no-op.
+                            List<Guid> rootDeviceList = new List<Guid>(deviceList);
                             foreach (Guid identifier in interfaceModuleList)
                             {
                                 IBOInterfaceModule extraInterface = Proxy.EntityManager.GetEntity<IBOInterfaceModule>(identifier);
