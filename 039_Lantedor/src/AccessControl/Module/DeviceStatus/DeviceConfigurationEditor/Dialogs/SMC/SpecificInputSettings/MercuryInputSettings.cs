@@ -122,10 +122,9 @@ namespace Lantedor.AccessControl.Module.DeviceStatus.DeviceConfigurationEditor.D
             {
                 // On these two interface types the contact type comes from the input's position in
                 // its Href, not from stored XML. Any other input name leaves the current contact
-                // type unchanged. This reads m_interfaceModule without a null check, though the
-                // constructor allows it to be null.
-                if (m_interfaceModule.InterfaceType == AccessControlInterfaceType.SargentWifi || 
-                     m_interfaceModule.InterfaceType == AccessControlInterfaceType.SargentSe)
+                // type unchanged. Without an interface module the contact type comes from stored XML.
+                if (m_interfaceModule?.InterfaceType == AccessControlInterfaceType.SargentWifi || 
+                     m_interfaceModule?.InterfaceType == AccessControlInterfaceType.SargentSe)
                 {
                     switch (GetInputName(m_inputDescriptor))
                     {
