@@ -274,8 +274,16 @@ namespace Lantedor.AccessControl.Module.Components.Maps
 
                 var converter = new BrushConverter();
                 // ConvertFromString accepts the usual colour strings such as "#80FF0000" or "Red";
-                // a null or unparsable string throws rather than falling back.
-                var colorConverted = converter.ConvertFromString(content.GetValueOrDefault<string>("EventColor"));
+                // a null or unparsable string throws and leaves colorConverted null, so the colour
+                // falls back to DodgerBlue below.
+                object colorConverted = null;
+                try
+                {
+                    colorConverted = converter.ConvertFromString(content.GetValueOrDefault<string>("EventColor"));
+                }
+                catch (Exception)
+                {
+                }
 
                 if (colorConverted is SolidColorBrush solidColorBrush)
                 {
