@@ -228,12 +228,12 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Pages.Credential.Management
             Guard.ArgumentNotNull(workspace, "Workspace");
             Guard.ArgumentNotNull(workspace.Proxy, "Proxy");
 
-            Credential = new CredentialModel(workspace);
-
             Workspace = workspace;
 
             UserPrivileges = new CredentialUserPrivilege(Workspace);
             CredentialPrivileges = new CredentialUserPrivilege(Workspace);
+
+            Credential = new CredentialModel(workspace);
 
             Proxy = Workspace.Proxy;
             ApplicationType = Proxy.ApplicationType;
