@@ -578,6 +578,15 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
         /// <returns>True if the saving state contains an acceptable value.</returns>
         protected override bool SaveState(bool beforeUnloading)
         {
+            // An empty address is accepted. A non-empty one must pass the validator, otherwise an
+            // error is shown and the save returns false before anything is written to the entity,
+            // so the pending edits are applied once, on the next save.
+            if (!string.IsNullOrEmpty(EmailAddress) && !Lantedor.Net.EmailValidator.IsValid(EmailAddress))
+            {
+                EmoMessageBox.Show(TLanguage.GetString(4759), string.Empty, TLanguage.GetString(19), EmoMessageBoxImage.Error);
+                return false;
+            }
+
             var returnState = false;
             if (CardholderGroup != null)
             {
@@ -637,14 +646,6 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
                 {
                     returnState &= CardholderGroup.AddChild(guid);
                 }
-            }
-
-            // An empty address is accepted. A non-empty one must pass the validator, otherwise an
-            // error is shown and the save returns false.
-            if (!string.IsNullOrEmpty(EmailAddress) && !Lantedor.Net.EmailValidator.IsValid(EmailAddress))
-            {
-                EmoMessageBox.Show(TLanguage.GetString(4759), string.Empty, TLanguage.GetString(19), EmoMessageBoxImage.Error);
-                return false;
             }
 
             // && short-circuits, so base.SaveState runs only when CardholderGroup is set and every
