@@ -234,6 +234,7 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Configurations
             }
 
             Sentinel.Common.DataSet.EntityQuery.EntityGuidQuery query = new Sentinel.Common.DataSet.EntityQuery.EntityGuidQuery();
+            query.AddQuery(entityGuid, EntityType.Cardholder);
             this.Proxy.EntityManager.EntityQuery(query);
 
             IBOCardholder cardholder = this.Workspace.Proxy.EntityManager.GetEntity<IBOCardholder>(entityGuid);
