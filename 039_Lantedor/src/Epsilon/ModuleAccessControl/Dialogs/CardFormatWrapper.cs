@@ -410,14 +410,13 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
         public void RemoveField(FormatFieldWrapper formatField)
         {
             int order = formatField.Order;
-            // Each field after the removed one moves up a place by swapping with whichever field
-            // holds the order just before it. This closes the gap before the field is taken out of
-            // the collection.
+            // Each field after the removed one moves up a place. This closes the gap before the
+            // field is taken out of the collection, whatever the collection's own order.
             foreach (FormatFieldWrapper field in FormatFields)
             {
                 if (field.Order > order)
                 {
-                    MoveFieldUp(field);
+                    field.Order -= 1;
                 }
             }
             FormatFields.Remove(formatField);
@@ -426,14 +425,12 @@ namespace Lantedor.Epsilon.ModuleAccessControl.Dialogs
         public void RemoveParityCheck(ParityCheckWrapper parityCheck)
         {
             int priority = parityCheck.Priority;
-            // Same gap closing for priorities. Any errors returned by the individual moves are not
-            // passed on by this method.
+            // Same gap closing for priorities.
             foreach (ParityCheckWrapper ptyChk in ParityChecks)
             {
                 if (ptyChk.Priority > priority)
                 {
-                    List<FormatValidator.FormatError> moveErrors;
-                    MoveParityCheckUp(ptyChk, out moveErrors);
+                    ptyChk.Priority -= 1;
                 }
             }
             ParityChecks.Remove(parityCheck);
