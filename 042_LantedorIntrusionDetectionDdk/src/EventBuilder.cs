@@ -124,7 +124,7 @@ namespace Lantedor.IntrusionDetection.Ddk
         {
             // Expects the field order written by Event.ToString. Fewer than seven fields throws
             // IndexOutOfRangeException, and a comma inside a name shifts every later field. The
-            // eighth field (InputId) is never read back.
+            // eighth field (InputId) is read back when present.
             var eventLogs = eventLog.Split(',');
             // Parsing throws on a bad date, an unknown enum name, a non-integer change or an
             // invalid Guid. The time is parsed as UTC, matching what ToString
@@ -139,10 +139,11 @@ namespace Lantedor.IntrusionDetection.Ddk
                 EventChange = Convert.ToInt32(eventLogs[4]),
                 CustomEventId = new Guid(eventLogs[5]),
                 InputBypassedName = eventLogs[6],
+                InputId = eventLogs.Length > 7 ? eventLogs[7].TrimEnd('\r', '\n') : null,
             };
 
-            // A trailing "\r\n" from ToString ends up in the last field read only if exactly seven
-            // fields exist.
+            // A trailing "\r\n" from ToString is trimmed from InputId; it ends up in
+            // InputBypassedName only if exactly seven fields exist.
             return newEvent;
         }
 

@@ -92,6 +92,7 @@ namespace Tests.IntrusionDdk
                 Assert.Equal(EventTypes.StateChanged, alarm.EventTypes);
                 Assert.Equal((int)IntrusionAreaState.AlarmActive, alarm.EventChange);
                 Assert.Equal("1", alarm.EntityName);
+                Assert.Equal("1-1", alarm.InputId);
             }
         }
 
