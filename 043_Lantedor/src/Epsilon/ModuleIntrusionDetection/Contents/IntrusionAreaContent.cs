@@ -94,6 +94,10 @@ namespace Lantedor.Epsilon.ModuleIntrusionDetection.Contents
             IntrusionAreaContent retVal = null;
 
             Guid intrusionAreaID = data.GetValueOrDefault<Guid>("IntrusionAreaGuid");
+            if (intrusionAreaID == Guid.Empty)
+            {
+                intrusionAreaID = data.GetValueOrDefault<Guid>("SourceEntityGuid");
+            }
 
             IBOIntrusionArea intrusionArea = workspace.Proxy.EntityManager.GetEntity<IBOIntrusionArea>(intrusionAreaID);
             if (intrusionArea != null)

@@ -51,8 +51,8 @@ namespace Lantedor.Epsilon.ModuleIntrusionDetection.Contents
                 {
 
                     // EventType.None means a plain area tile; any real event type gets the
-                    // event-specific content. Both read "IntrusionAreaGuid", so the
-                    // SourceEntityGuid fallback above is not passed on to them.
+                    // event-specific content. Both fall back to "SourceEntityGuid" the same way
+                    // as above.
                     if (eventType == EventType.None)
                     {
                         // Create the content holder
