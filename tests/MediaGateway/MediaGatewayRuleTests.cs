@@ -212,6 +212,46 @@ namespace Tests.MediaGateway
             }
         }
 
+        [Fact]
+        public void A_udp_writer_sends_an_rtp_packet_from_where_its_data_starts_in_the_buffer()
+        {
+            using (var client = new System.Net.Sockets.UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                client.Client.ReceiveTimeout = 5000;
+                var port = (ushort)((IPEndPoint)client.Client.LocalEndPoint).Port;
+                var configuration = new AgentConfiguration(Guid.Empty, null, null, false, new List<Guid>(), null) { MaxQueuePacketCount = 10 };
+                var packet = new byte[] { 0x80, 26, 0, 1, 0, 0, 0, 9, 0, 0, 0, 7, 0xAB, 0xCD };
+                var data = new byte[4 + packet.Length];
+                Buffer.BlockCopy(packet, 0, data, 4, packet.Length);
+                var frame = new Lantedor.Media.Activities.RtpFrameData(new List<Lantedor.Media.Activities.RtpPacket> { new Lantedor.Media.Activities.RtpPacket(new OffsetBuffer(data, 4)) }, DateTime.UtcNow);
+
+                using (var writer = new Lantedor.Media.Gateway.Source.Writers.Rtsp.UdpRtspStreamWriter(configuration, new StringId<SessionId>("udp"), null, new AllocatedAddress(IPAddress.Loopback), port, null))
+                {
+                    writer.Enqueue(new Lantedor.Media.Gateway.Source.Writers.StreamableContent(frame, Lantedor.Media.Gateway.Source.Writers.StreamChannel.PrimaryData));
+                    var from = new IPEndPoint(IPAddress.Any, 0);
+                    Assert.Equal(packet, client.Receive(ref from));
+                }
+            }
+        }
+
+        /// <summary>A buffer whose data starts past its array's first bytes.</summary>
+        private sealed class OffsetBuffer : Lantedor.Memory.IBuffer
+        {
+            public OffsetBuffer(byte[] data, int offset)
+            {
+                Data = data;
+                DataOffset = offset;
+                DataSize = data.Length - offset;
+            }
+
+            public byte[] Data { get; }
+            public int DataOffset { get; }
+            public int DataSize { get; set; }
+            public int AllocatedSize => Data.Length - DataOffset;
+            public DateTime FrameTime { get; set; }
+            public void Release() { }
+        }
+
         /// <summary>A timeline source of fixed events for the tests.</summary>
         private sealed class TimelineSource : ITimelineSource
         {

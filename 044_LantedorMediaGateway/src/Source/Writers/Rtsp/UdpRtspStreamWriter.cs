@@ -99,12 +99,12 @@ namespace Lantedor.Media.Gateway.Source.Writers.Rtsp
             {
                 if (IsMulticast)
                 {
-                    m_socket.Send(rtpPacket.Buffer.Data, rtpPacket.Buffer.DataSize, SocketFlags.None);
+                    m_socket.Send(rtpPacket.Buffer.Data, rtpPacket.Buffer.DataOffset, rtpPacket.Buffer.DataSize, SocketFlags.None);
                 }
                 else
                 {
                     // Unicast sockets stay unconnected, so each packet names its endpoint.
-                    m_socket.SendTo(rtpPacket.Buffer.Data, rtpPacket.Buffer.DataSize, SocketFlags.None, m_remoteEndPoint);
+                    m_socket.SendTo(rtpPacket.Buffer.Data, rtpPacket.Buffer.DataOffset, rtpPacket.Buffer.DataSize, SocketFlags.None, m_remoteEndPoint);
                 }
             }
 
