@@ -11,7 +11,7 @@ namespace Lantedor.Platform.Maps.MapObjects
     /// <summary>
     /// LPR devices store only the shared field-of-view data; no extra members are added.
     /// </summary>
-    [MapObject("38DA933C-2B98-4B99-ADA4-A7DD2EF87CD2", EntityType.Door, typeof(LprDeviceSerializedData))]
+    [MapObject("38DA933C-2B98-4B99-ADA4-A7DD2EF87CD2", EntityType.LPRCamera, typeof(LprDeviceSerializedData))]
     public class MOLprDevice : MOFieldOfViewEntity
     {
 
