@@ -197,10 +197,10 @@ namespace Lantedor.Platform.Windows.Controls
             }
 
             // When the type is unchanged the existing control is updated in place and is not
-            // rebuilt. This relies on m_actionCtl being set whenever ActionType is not Unknown.
+            // rebuilt. A type for which the action service made no control has none to update.
             if (ActionType == Action.ActionType)
             {
-                m_actionCtl.UpdateAction(action);
+                m_actionCtl?.UpdateAction(action);
                 return;
             }
 
