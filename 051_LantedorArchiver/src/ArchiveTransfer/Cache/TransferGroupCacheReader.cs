@@ -2,8 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Text.RegularExpressions;
 using Lantedor.Archiver.ArchiveTransfer.Common;
+using Lantedor.Archiver.Entities;
 using Lantedor.Diagnostics.Logging;
 
 namespace Lantedor.Archiver.ArchiveTransfer.Cache
@@ -100,8 +103,8 @@ namespace Lantedor.Archiver.ArchiveTransfer.Cache
                         {
                         using (var ms = new MemoryStream(File.ReadAllBytes(file)))
                         {
-                            // Deserialize config object
-                            var formatter = new BinaryFormatter();
+                            // Deserialize config object, binding only the types the cache files hold
+                            var formatter = new BinaryFormatter { Binder = new CacheTypesBinder() };
                             if (formatter.Deserialize(ms) is ITransferGroupConfig config)
                             {
                                 transferConfig.Add(config);
@@ -121,6 +124,40 @@ namespace Lantedor.Archiver.ArchiveTransfer.Cache
             }
 
             return transferConfig;
+        }
+
+        /// <summary>
+        /// Binds the types a cache file holds (the transfer group configs written above and the
+        /// types of their members) by name, whatever the assembly versions, and refuses any other.
+        /// </summary>
+        private sealed class CacheTypesBinder : SerializationBinder
+        {
+            private static readonly Dictionary<string, Type> s_cacheTypes = new[]
+            {
+                typeof(TransferGroupConfig), typeof(ImportGroupConfig), typeof(RestoreGroupConfig), typeof(object),
+                typeof(TransferStreamConfig), typeof(ImportStreamConfig), typeof(List<TransferStreamConfig>), typeof(ImportStrategy),
+                typeof(TransferGroup.Type), typeof(TransferGroup.StreamOwner), typeof(TransferGroup.StreamOwner[]),
+                typeof(SequenceFilter), typeof(SequenceFilterFlags), typeof(DataRange<DateTime>), typeof(List<DataRange<DateTime>>), typeof(FieldRangeType),
+                typeof(Entities.Entities.Application.VideoRestoreAction.Restore), typeof(Entities.Entities.VideoRestoreAction.Restore),
+                typeof(List<Entities.Entities.Application.VideoRestoreAction.Restore>),
+                typeof(Guid), typeof(List<Guid>), typeof(DayOfWeek), typeof(HashSet<DayOfWeek>), EqualityComparer<DayOfWeek>.Default.GetType(),
+                typeof(TimeZoneInfo), typeof(TimeZoneInfo.AdjustmentRule), typeof(TimeZoneInfo.AdjustmentRule[]), typeof(TimeZoneInfo.TransitionTime)
+            }.ToDictionary(type => WithoutVersions(type.FullName));
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                if (s_cacheTypes.TryGetValue(WithoutVersions(typeName), out var type))
+                {
+                    return type;
+                }
+
+                throw new SerializationException($"Type {typeName} is not one a transfer group cache file holds.");
+            }
+
+            private static string WithoutVersions(string typeName)
+            {
+                return Regex.Replace(typeName, @", Version=[^\]]*", "");
+            }
         }
     }
 }
