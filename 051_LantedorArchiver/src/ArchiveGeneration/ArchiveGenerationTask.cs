@@ -91,8 +91,8 @@ namespace Lantedor.Archiver.ArchiveGeneration
             bool isSuccessful = true;
 
             m_done = false;
-            // The archive is recorded only after it is finalized, so a block that fails partway
-            // through is never added to this list.
+            // The archive is recorded once its index entry is created, so a block that fails
+            // partway through is reverted with the others.
             m_persistedArchives = new List<T>();
 
             CurrentStepIndex = 0;
@@ -106,6 +106,7 @@ namespace Lantedor.Archiver.ArchiveGeneration
                     m_logger.TraceDebug("Persisted archive obtained for block : {0}", block);
 
                     m_indexer.InitializeIndexingArchive(persistedArchive);
+                    m_persistedArchives.Add(persistedArchive);
                     m_logger.TraceDebug("Candidate index created for block : {0}", block);
 
                     // The index entry is created before the file is written and finalized after
@@ -114,7 +115,6 @@ namespace Lantedor.Archiver.ArchiveGeneration
                     m_logger.TraceDebug("Archive written for block : {0}", block);
 
                     m_indexer.FinalizeIndexingArchive(persistedArchive);
-                    m_persistedArchives.Add(persistedArchive);
 
                 }
                 catch (Exception ex)
