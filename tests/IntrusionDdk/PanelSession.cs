@@ -17,6 +17,8 @@ namespace Tests.IntrusionDdk
     sealed class PanelSession : IDisposable
     {
         readonly AutoResetEvent m_batchDone = new AutoResetEvent(false);
+        readonly Queue<DdkEventArgs> m_queue;
+        volatile bool m_inBatch;
         public readonly List<string> Events = new List<string>();
         public readonly ExamplePanel Panel;
 
@@ -24,7 +26,9 @@ namespace Tests.IntrusionDdk
         {
             var attribute = typeof(ExamplePanel).Assembly.GetCustomAttribute<AlarmPanelExtensionAttribute>();
             Panel = (ExamplePanel)Activator.CreateInstance(attribute.AlarmPanelType);
-            Panel.StopProcessingEvents += (s, e) => m_batchDone.Set();
+            m_queue = (Queue<DdkEventArgs>)typeof(AlarmPanel).GetField("m_eventsQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Panel);
+            Panel.StartProcessingEvents += (s, e) => m_inBatch = true;
+            Panel.StopProcessingEvents += (s, e) => { m_inBatch = false; m_batchDone.Set(); };
             Panel.AlarmPanelChanged += (s, e) => Add($"panel {((IntrusionUnitOnlineStateChange)e).OnlineState}");
             Panel.IntrusionAreaStateChanged += (s, e) => Add(Describe(e));
             Panel.InputStateChanged += (s, e) => Add(Describe(e));
@@ -33,16 +37,26 @@ namespace Tests.IntrusionDdk
             Push();
         }
 
-        /// <summary>Pushes the queued changes and waits until the processing thread has raised them.</summary>
+        /// <summary>
+        /// Pushes the queued changes and waits until the processing thread has raised them all: a batch may end
+        /// while the push is still queueing, and the rest then comes in the next one.
+        /// </summary>
         public List<string> Push(TimeSpan? wait = null)
         {
             lock (Events)
                 Events.Clear();
-            m_batchDone.Reset();
             Panel.UpdateAlarmPanel();
-            m_batchDone.WaitOne(wait ?? TimeSpan.FromSeconds(5));
+            var deadline = DateTime.UtcNow + (wait ?? TimeSpan.FromSeconds(5));
+            while (!Drained() && DateTime.UtcNow < deadline)
+                m_batchDone.WaitOne(TimeSpan.FromMilliseconds(20));
             lock (Events)
                 return new List<string>(Events);
+        }
+
+        bool Drained()
+        {
+            lock (m_queue)
+                return m_queue.Count == 0 && !m_inBatch;
         }
 
         public IntrusionArea Area(string id) => Panel.GetSpecificInstrusionArea(id);
