@@ -181,5 +181,27 @@ namespace Tests.Archiver
             manager.Abort(revert: true);
             Assert.Equal(0, task.Reverted);
         }
+
+        [Fact]
+        public void A_generated_archive_file_names_the_local_time_zone_it_is_dated_in()
+        {
+            var drive = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ArchiverRulesTests_" + Guid.NewGuid().ToString("N"));
+            var block = new Lantedor.Archiver.ArchiveGeneration.ArchiveBlock(TimeSpan.FromMinutes(1));
+            var start = new DateTime(2026, 3, 1, 10, 0, 0, DateTimeKind.Utc);
+            block.AddSequence(new Lantedor.DateTimeRange(start, start.AddSeconds(1)));
+            var writer = new Lantedor.Archiver.ArchiveGeneration.VideoFileArchiveWriter(new List<string> { drive }, Camera, Guid.NewGuid(), "Lobby", 2, 8000);
+            try
+            {
+                writer.Write(block);
+                ulong local;
+                Lantedor.Video.IO.Helpers.OmnicastTimezoneHashGenerator.TryGenerateOmnicastTimezoneHash(TimeZoneInfo.Local.Id, out local);
+                using (var reader = Lantedor.Video.IO.ArchiveFile.OpenG64Archive(writer.GetPersistedArchive(block).FilePath))
+                    Assert.Equal(local, reader.Header.TheOcTimeZoneInfo.TimezoneIndex);
+            }
+            finally
+            {
+                System.IO.Directory.Delete(drive, true);
+            }
+        }
     }
 }

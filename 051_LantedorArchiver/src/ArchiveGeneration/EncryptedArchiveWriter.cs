@@ -48,6 +48,9 @@ namespace Lantedor.Archiver.ArchiveGeneration
 
             public KeyWriter(Func<string, G64FileInfo, IG64FileWriter> fileWriterFactory, IBufferPool bufferPool, JpegGenerator frameBuilder, X509Certificate2 certificate, string path, Guid videoEncoderId, string cameraName, Guid originId)
             {
+                // The header names the local time zone, the one the key file's path is dated in.
+                ulong timezoneIndex;
+                OmnicastTimezoneHashGenerator.TryGenerateOmnicastTimezoneHash(TimeZoneInfo.Local.Id, out timezoneIndex);
                 var encryptionFileInfo = new G64FileInfo
                 {
                     EncoderGuid = videoEncoderId,
@@ -57,7 +60,7 @@ namespace Lantedor.Archiver.ArchiveGeneration
                     UsageGuid = certificate.GetCertificateGuid(),
                     OriginGuid = originId,
                     MediaTypeGuid = StreamingType.EncryptionKey,
-                    OcTimeZoneInfo = new OCTimeZoneInfo { DaylightDate = new ushort[4], StandardDate = new ushort[4], TimezoneIndex = 0x9B67289DD }
+                    OcTimeZoneInfo = new OCTimeZoneInfo { DaylightDate = new ushort[4], StandardDate = new ushort[4], TimezoneIndex = timezoneIndex }
                 };
                 m_encryptionKeysWriter = fileWriterFactory(path, encryptionFileInfo);
                 m_bufferPool = bufferPool;
@@ -222,6 +225,9 @@ namespace Lantedor.Archiver.ArchiveGeneration
         public void Write(ArchiveBlock block)
         {
             var path = GetPath(block);
+            // The header names the local time zone, the one GetPath dates the file in.
+            ulong timezoneIndex;
+            OmnicastTimezoneHashGenerator.TryGenerateOmnicastTimezoneHash(TimeZoneInfo.Local.Id, out timezoneIndex);
 
             var fileInfo = new G64FileInfo
             {
@@ -233,7 +239,7 @@ namespace Lantedor.Archiver.ArchiveGeneration
                 OriginGuid = m_originId,
                 MediaTypeGuid = StreamingType.Video,
                 Encrypted = true,
-                OcTimeZoneInfo = new OCTimeZoneInfo { DaylightDate = new ushort[4], StandardDate = new ushort[4], TimezoneIndex = 0x9B67289DD }
+                OcTimeZoneInfo = new OCTimeZoneInfo { DaylightDate = new ushort[4], StandardDate = new ushort[4], TimezoneIndex = timezoneIndex }
             };
 
             using (var bufferPool = new MemoryBufferPool("Archive Generator Buffer Pool"))

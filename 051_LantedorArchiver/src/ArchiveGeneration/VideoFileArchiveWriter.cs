@@ -52,6 +52,9 @@ namespace Lantedor.Archiver.ArchiveGeneration
 
         public void Write(ArchiveBlock block)
         {
+            // The header names the local time zone, the one GetPath dates the file in.
+            ulong timezoneIndex;
+            OmnicastTimezoneHashGenerator.TryGenerateOmnicastTimezoneHash(TimeZoneInfo.Local.Id, out timezoneIndex);
             var archiveFileInfo = new G64FileInfo
             {
                 EncoderGuid = m_videoEncoderId,
@@ -61,7 +64,7 @@ namespace Lantedor.Archiver.ArchiveGeneration
                 UsageGuid = StreamingType.Archiving,
                 OriginGuid = m_originId,
                 MediaTypeGuid = StreamingType.Video,
-                OcTimeZoneInfo = new OCTimeZoneInfo { DaylightDate = new ushort[4], StandardDate = new ushort[4], TimezoneIndex = 41715665373ul }
+                OcTimeZoneInfo = new OCTimeZoneInfo { DaylightDate = new ushort[4], StandardDate = new ushort[4], TimezoneIndex = timezoneIndex }
             };
             var filePath = GetPath(block);
             var fileName = Path.GetFileName(filePath);
