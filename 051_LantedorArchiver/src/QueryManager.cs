@@ -23,8 +23,7 @@ namespace Lantedor.Archiver
     public class QueryManager : LantedorService, IQueryable
     {
         /// <summary>
-        /// Receives motion queries and cancellations for every query that is not a transfer state
-        /// query.
+        /// Receives motion queries and their cancellations.
         /// </summary>
         private IQueryable m_transferState;
         private IArchiverSqlManager m_sqlManager;
@@ -121,10 +120,14 @@ namespace Lantedor.Archiver
                             // cancelled on the backend that launched it.
                             m_archiveTransferManager.CancelQuery(query);
                         }
+                        else if(query is IArchiverMotionQuery)
+                        {
+                            m_transferState.CancelQuery( query );
+                        }
                         else
                         {
                             // Do the work.
-                            m_transferState.CancelQuery( query );
+                            m_sqlManager.CancelQuery( query );
                         }
                     }
                     catch ( Exception e )

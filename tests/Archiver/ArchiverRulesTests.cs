@@ -135,6 +135,36 @@ namespace Tests.Archiver
             }
         }
 
+        /// <summary>A query backend that records the cancels it is given, and a worker thread that runs its work at once.</summary>
+        private sealed class Backend : Lantedor.Archiver.Entities.Interfaces.IQueryable, IArchiverSqlManager, IArchiverAgentWorkerThread
+        {
+            public readonly List<IArchiverQuery> Cancelled = new List<IArchiverQuery>();
+            public event EventHandler<ArchiverQueryCompletedEventArgs> QueryCompleted { add { } remove { } }
+            public void LaunchQuery(IArchiverQuery query) { }
+            public void CancelQuery(IArchiverQuery query) { Cancelled.Add(query); }
+            public void Push(Action functor) { functor(); }
+            public void PushAndBlock(Action functor) { functor(); }
+            public void SendHealthMonitorMessage(Lantedor.Archiver.Common.HeathMonitoring.HealthMessage message) { }
+            public void RemoveHealthMonitorMessageContaining(string contextPattern) { }
+        }
+
+        [Fact]
+        public void A_sequence_query_is_cancelled_on_the_database_that_runs_it()
+        {
+            var engine = new Backend();
+            var database = new Backend();
+            var manager = new QueryManager { WorkerThread = engine };
+            const System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            // The backends SetOmnicastArchiver sets, without its transfer manager.
+            typeof(QueryManager).GetField("m_transferState", hidden).SetValue(manager, engine);
+            typeof(QueryManager).GetField("m_sqlManager", hidden).SetValue(manager, database);
+
+            var query = new ArchiverSequenceQuery();
+            manager.CancelQuery(query);
+            Assert.Same(query, database.Cancelled.Single());
+            Assert.Empty(engine.Cancelled);
+        }
+
         [Fact]
         public void A_transfer_group_succeeds_only_when_every_stream_did_else_it_takes_the_worst_state()
         {
