@@ -48,7 +48,7 @@ namespace Lantedor.Archiver.ArchiveTransfer
             Id = controller.Id;
             Collection = controller.CollectionId;
             TransferGuid = controller.TransferGuid;
-            CameraName = controller.CurrentFile;
+            CameraName = (controller as TransferController.ArchiveTransferController)?.CameraName;
             CurrentFile = controller.CurrentFile;
             Status = controller.Status;
             LastTransferStart = controller.LastTransferStart;
