@@ -149,6 +149,17 @@ namespace Tests.Archiver
         }
 
         [Fact]
+        public void Segments_a_few_milliseconds_apart_are_one_key_in_a_hash_set()
+        {
+            var source = new UniqueSource(Camera, Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), 1);
+            var start = new DateTime(2024, 5, 6, 10, 0, 0, 997);
+            var saved = new ArchiveDays(source, start, start.AddHours(1), "D:\\a.g64");
+            var read = new ArchiveDays(source, start.AddMilliseconds(3), start.AddHours(1).AddMilliseconds(3), "D:\\a.g64");
+
+            Assert.Contains(read, new HashSet<ArchiveDays> { saved });
+        }
+
+        [Fact]
         public void Pending_queries_merge_repeats_and_hand_back_the_oldest_matches_first()
         {
             var pending = new PendingQueries();

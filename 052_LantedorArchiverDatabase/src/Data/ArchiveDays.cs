@@ -98,8 +98,8 @@ namespace Lantedor.Archiver.Database.Data
         {
             int hash = 17;
             hash = (hash * 29) + Source.GetHashCode();
-            hash = (hash * 29) + StartTime.GetHashCode();
-            hash = (hash * 29) + EndTime.GetHashCode();
+            // The times are left out: Equals lets them differ by up to 4 ms, so segments it calls
+            // equal could hash differently.
             // A null Path makes this throw.
             hash = (hash * 29) + Path.GetHashCode();
 
