@@ -160,6 +160,16 @@ namespace Tests.Archiver
         }
 
         [Fact]
+        public void A_marker_read_back_rounded_finds_the_one_written_in_a_dictionary()
+        {
+            var written = new DateTime(2024, 5, 6, 10, 0, 0, 998);
+            Func<DateTime, TransferMarker> marker = at => new TransferMarker(Camera, Camera, Camera, Camera, Camera, Camera, Camera, at);
+            var markers = new Dictionary<TransferMarker, int> { { marker(written), 1 } };
+
+            Assert.True(markers.ContainsKey(marker(written.AddMilliseconds(-1))));
+        }
+
+        [Fact]
         public void Pending_queries_merge_repeats_and_hand_back_the_oldest_matches_first()
         {
             var pending = new PendingQueries();

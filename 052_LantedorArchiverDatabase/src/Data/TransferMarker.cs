@@ -229,7 +229,8 @@ namespace Lantedor.Archiver.Database.Data
             hash = (hash*29) + OriginId.GetHashCode();
             hash = (hash*29) + MediaTypeId.GetHashCode();
             hash = (hash*29) + ArchiveSourceId.GetHashCode();
-            hash = (hash*29) + CompletionMarker.GetHashCode();
+            // The marker is left out: Equals lets it differ by up to 4 ms, so markers it calls
+            // equal could hash differently.
 
             return hash;
         }
