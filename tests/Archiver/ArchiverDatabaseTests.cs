@@ -149,6 +149,21 @@ namespace Tests.Archiver
         }
 
         [Fact]
+        public void A_file_grown_then_protected_sends_its_new_end_and_size_with_the_protection()
+        {
+            var source = new UniqueSource(Camera, Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), 2);
+            var start = new DateTime(2024, 5, 6);
+            var file = new VideoFile(source, start, start.AddMinutes(1), "D:\\a.g64", "D:");
+            file.UpdateEndTimeAndSize(start.AddMinutes(5), 5000);
+            file.UpdateProtection(null, 2, true);
+
+            var update = ((IWritableArchiverData)file).BuildUpdateCommandSQL(new SourceNumbers(), 0);
+            Assert.Equal(start.AddMinutes(5), update.Parameters["@EndDateTime0"].Value);
+            Assert.Equal(5000L, update.Parameters["@Size0"].Value);
+            Assert.Equal(2, update.Parameters["@ProtectionStatus0"].Value);
+        }
+
+        [Fact]
         public void Segments_a_few_milliseconds_apart_are_one_key_in_a_hash_set()
         {
             var source = new UniqueSource(Camera, Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), 1);

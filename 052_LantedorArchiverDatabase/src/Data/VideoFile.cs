@@ -183,6 +183,17 @@ namespace Lantedor.Archiver.Database.Data
         private UpdateTypeEnum UpdateType { get; set; }
 
         /// <summary>
+        /// Records the kind of change an Update method made. A change of another kind than one
+        /// already recorded needs every column written, which StartDateTime selects, so the save
+        /// leaves out none of the changed fields. A save does not reset it, so from then on every
+        /// update of this object writes every column.
+        /// </summary>
+        private void SetUpdateType(UpdateTypeEnum updateType)
+        {
+            UpdateType = UpdateType == UpdateTypeEnum.None || UpdateType == updateType ? updateType : UpdateTypeEnum.StartDateTime;
+        }
+
+        /// <summary>
         /// This should only be used by <see cref="ArchiverData.Instantiate{t}"/>. It is required for generics
         /// </summary>
         [Obsolete("This should only be used by ArchiverData.Instantiate. It is required for generics", true)]
@@ -421,7 +432,7 @@ namespace Lantedor.Archiver.Database.Data
         {
             // StartDateTime has no dedicated procedure, so this change is written through a full
             // update of every column.
-            UpdateType = UpdateTypeEnum.StartDateTime;
+            SetUpdateType(UpdateTypeEnum.StartDateTime);
             StartTime = startTimeNew;
         }
 
@@ -430,10 +441,9 @@ namespace Lantedor.Archiver.Database.Data
         /// </summary>
         public void UpdateEndTimeAndSize(DateTime endTimeNew, long sizeNew)
         {
-            // Each Update method overwrites UpdateType, so only the last call decides which fields
-            // BuildUpdateCommandSQL sends. For example, calling this and then UpdateProtection
-            // sends only the protection fields, and the new end time and size are not written.
-            UpdateType = UpdateTypeEnum.EndDateTimeAndSize;
+            // Calling this and then UpdateProtection makes BuildUpdateCommandSQL send every column,
+            // so the new end time and size are written with the protection.
+            SetUpdateType(UpdateTypeEnum.EndDateTimeAndSize);
             EndTime = endTimeNew;
             Size = sizeNew;
         }
@@ -443,7 +453,7 @@ namespace Lantedor.Archiver.Database.Data
         /// </summary>
         public void UpdateLostDateTime(DateTime? lostTimeNew)
         {
-            UpdateType = UpdateTypeEnum.LostDateTime;
+            SetUpdateType(UpdateTypeEnum.LostDateTime);
             LostDateTime = lostTimeNew;
         }
 
@@ -454,7 +464,7 @@ namespace Lantedor.Archiver.Database.Data
         {
             // Status, end time and the infinite flag are replaced together. A null end time is
             // later written as SQL NULL.
-            UpdateType = UpdateTypeEnum.Protection;
+            SetUpdateType(UpdateTypeEnum.Protection);
             ProtectionEndTime = protectEndTimeNew;
             ProtectionStatus = protectStatusNew;
             IsInfiniteProtection = fInfiniteProtection;
