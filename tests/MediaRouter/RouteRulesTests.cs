@@ -14,6 +14,8 @@ using Lantedor.StreamManagement.Role.RouteResolving.NetworkWeightedGraph;
 using Lantedor.StreamManagement.Role.RouteResolving.NetworkWeightedGraph.Weight;
 using Lantedor.StreamManagement.Role.RouteResolving.RouteResolvingLayers;
 using Lantedor.StreamManagement.Role.RouteResolving.StreamRouting;
+using Lantedor.StreamManagement.Role.AgentManagement;
+using Lantedor.StreamManagement.Role.Interfaces;
 using Lantedor.VideoSurveillance.Common.WeightedGraph;
 using Xunit;
 
@@ -73,6 +75,17 @@ namespace Tests.MediaRouter
             const System.Reflection.BindingFlags field = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
             cached.GetField("m_lock", field).SetValue(access, new System.Threading.ReaderWriterLockSlim());
             cached.GetField("m_oValues", field).SetValue(access, routes.ToDictionary(r => r.Id));
+            return access;
+        }
+
+        /// <summary>A data layer cache filled with the objects, as StoredRoutes fills the routes.</summary>
+        private static TAccess Stored<TAccess, TObject>(params TObject[] objects) where TAccess : DataAccessObjectCached<TObject, Guid> where TObject : IDataObject, new()
+        {
+            var access = (TAccess)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(TAccess));
+            var cached = typeof(DataAccessObjectCached<TObject, Guid>);
+            const System.Reflection.BindingFlags field = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            cached.GetField("m_lock", field).SetValue(access, new System.Threading.ReaderWriterLockSlim());
+            cached.GetField("m_oValues", field).SetValue(access, objects.ToDictionary(o => (Guid)o.Identity));
             return access;
         }
 
@@ -151,6 +164,41 @@ namespace Tests.MediaRouter
             Assert.Equal(servers[0], balancing.SelectBestLantedorServer(A, servers));
             Assert.Equal(Guid.Empty, balancing.SelectBestLantedorServer(C, new Guid[0]));
             Assert.Equal(Guid.Empty, new NoLoadBalancing().SelectBestLantedorServer(C, new Guid[0]));
+        }
+
+        private sealed class AllAvailable : ILantedorServerAvailabilityGetter
+        {
+            public int UnavailableLantedorServerCount => 0;
+            public System.Collections.Generic.IEnumerable<Guid> UnavailableLantedorServers => new Guid[0];
+            public bool IsAvailable(Guid lantedorServerId) => true;
+        }
+
+        [Fact]
+        public void A_source_owners_server_that_hosts_no_agent_leaves_the_choice_to_load_balancing()
+        {
+            Guid ownerId = Guid.NewGuid();
+            var ownersServer = new LantedorServer { Id = Guid.NewGuid(), Subnet = A, SupportedAgentTypes = 0 };
+            var other = new LantedorServer { Id = Guid.NewGuid(), Subnet = A, SupportedAgentTypes = 1 };
+            var data = (DataAccess)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DataAccess));
+            var sources = (StreamSourceDataAccess)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(StreamSourceDataAccess));
+            sources.DataAccess = data;
+            typeof(DataAccess).GetProperty("LantedorServer").SetValue(data, Stored<LantedorServerDataAccess, LantedorServer>(other, ownersServer));
+            typeof(DataAccess).GetProperty("StreamOwner").SetValue(data, Stored<StreamOwnerDataAccess, StreamOwner>(new StreamOwner { Id = ownerId, LantedorServer = ownersServer.Id }));
+            typeof(DataAccess).GetProperty("StreamSource").SetValue(data, sources);
+
+            // A camera in subnet A whose owner's server is in A too, redirected in A.
+            var route = new StreamRoute();
+            var uri = Lantedor.Net.Streaming.FusionStreamUriBuilder.Create("rtsp://127.0.0.1/Live/" + Guid.NewGuid().ToString("N") + "/" + Guid.NewGuid().ToString("N")).Build();
+            var camera = new StreamSourceNode(route, uri, A) { StreamLocatorIds = new Guid[0] };
+            camera.StreamOwners.AddStreamOwners(new[] { new Lantedor.Net.Streaming.Sdp.Media.StreamOwnerInfo(ownerId, Lantedor.Net.Streaming.Sdp.Media.StreamProviderType.Archiver, 0, true, null) });
+            var redirector = new StreamRedirectorNode(route, uri, A);
+            route.AddNodeToRoute(camera);
+            route.AddNodeToRoute(redirector, true);
+            route.Connect(camera, 0, redirector, 0);
+
+            // Round robin starts with the first server listed.
+            var info = new LantedorServerSelector(data, new RoundRobinLoadBalancing(), null, new AllAvailable()).SelectBestLantedorServer(route, A, redirector);
+            Assert.Equal(other.Id, info.LantedorServer?.Id);
         }
 
         [Fact]

@@ -124,10 +124,9 @@ namespace Lantedor.StreamManagement.Role.AgentManagement
 
             if(info.LantedorServer != null)
             {
-                // A closest-to-source server that fails validation ends the search: the caller
-                // gets a null server and no service id is extracted.
-                if(!ValidateLantedorServer(info))
-                    return info;
+                // A closest-to-source server that fails validation is dropped, and the cache and
+                // load balancing choose as when there is none.
+                ValidateLantedorServer(info);
             }
 
             // Only shareable routes may reuse a cached redirection.
