@@ -14,8 +14,11 @@ using Lantedor.StreamManagement.Role.RouteResolving.NetworkWeightedGraph;
 using Lantedor.StreamManagement.Role.RouteResolving.NetworkWeightedGraph.Weight;
 using Lantedor.StreamManagement.Role.RouteResolving.RouteResolvingLayers;
 using Lantedor.StreamManagement.Role.RouteResolving.StreamRouting;
+using Lantedor.StreamManagement.Interfaces;
 using Lantedor.StreamManagement.Role.AgentManagement;
 using Lantedor.StreamManagement.Role.Interfaces;
+using Lantedor.StreamManagement.Role.RouteResolving;
+using Lantedor.VideoSurveillance.Common;
 using Lantedor.VideoSurveillance.Common.WeightedGraph;
 using Xunit;
 
@@ -133,6 +136,25 @@ namespace Tests.MediaRouter
                 chain.Add(node);
             Assert.All(chain, node => Assert.IsType<StreamRedirectorNode>(node));
             Assert.Equal(new[] { top, parent }, chain.Select(node => node.Subnet));
+        }
+
+        private sealed class OneCachedRoute : IRouteResolvingCache
+        {
+            public IStreamRoute Route;
+            public void AddStreamRoute(IStreamRouteRequest request, IStreamRoute streamRoute) { }
+            public IStreamRoute TryGetStreamRoute(IStreamRouteRequest request) => Route;
+            public bool RemoveStreamRoute(IStreamRouteRequest request) => false;
+            public void ClearCache() { }
+        }
+
+        [Fact]
+        public void The_synchronous_lookup_answers_a_cached_route_at_the_current_version()
+        {
+            var route = new StreamRoute();
+            route.AddNodeToRoute(new StreamConsumerNode(route, A, NetworkTransports.Tcp) { Version = new Version(5, 2) }, true);
+            var resolver = new StreamRouteResolver(null, new OneCachedRoute { Route = route });
+            var request = new StreamRouteRequest(Lantedor.Net.Streaming.FusionStreamUriBuilder.Create("rtsp://127.0.0.1/Live/" + Guid.NewGuid().ToString("N") + "/" + Guid.NewGuid().ToString("N")).Build(), string.Empty, "test");
+            Assert.Equal(FeatureVersions.Current, resolver.GetStreamRoute(request).TargetEndPoint.Version);
         }
 
         [Fact]

@@ -48,10 +48,9 @@ namespace Lantedor.StreamManagement.Role.RouteResolving
 
         public IStreamRoute GetStreamRoute(IStreamRouteRequest request)
         {
-            // Runs the asynchronous call flow to completion and returns its result. Passing null
-            // event args means a cache hit here would fail when the request version is copied onto
-            // the target endpoint.
-            return Callflow.Execute(GetStreamRouteAsync(request, null)) as IStreamRoute;
+            // Runs the asynchronous call flow to completion and returns its result. Default event
+            // args carry the current request version onto the route's target endpoint.
+            return Callflow.Execute(GetStreamRouteAsync(request, new RouteRequestEventArgs())) as IStreamRoute;
         }
 
         /// <summary>
