@@ -237,6 +237,36 @@ namespace Tests.MediaRouter
             }
         }
 
+        private sealed class ServersAfterOneFailure : IDataAccess
+        {
+            private int m_reads;
+            public LantedorServerDataAccess Servers;
+            public NetworkRouteDataAccess NetworkRoute => null;
+            public LantedorServerDataAccess LantedorServer => m_reads++ == 0 ? throw new InvalidOperationException("The database is unreachable.") : Servers;
+            public IpRangeDataAccess IpRange => null;
+            public StreamFilterDataAccess StreamFilter => null;
+            public StreamFilterAgentDataAccess StreamFilterAgent => null;
+            public StreamOwnerDataAccess StreamOwner => null;
+            public StreamSourceDataAccess StreamSource => null;
+            public SubnetDataAccess Subnet => null;
+            public StreamLocatorDataAccess StreamLocator => null;
+        }
+
+        [Fact]
+        public void A_server_check_whose_first_pass_fails_tells_the_server_available_on_a_later_pass()
+        {
+            var server = new LantedorServer { Id = Guid.NewGuid() };
+            var portal = new Lantedor.ServiceModel.ServicePortal();
+            portal.AddHost(server.Id);
+            var available = new System.Threading.ManualResetEventSlim();
+            using (var checker = new LantedorServerAvailabilityChecker(server.Id, new ServersAfterOneFailure { Servers = Stored<LantedorServerDataAccess, LantedorServer>(server) }, portal))
+            {
+                checker.LantedorServerAvailable += (sender, e) => available.Set();
+                // The next pass follows the checker's 10 s wait.
+                Assert.True(available.Wait(TimeSpan.FromSeconds(30)));
+            }
+        }
+
         [Fact]
         public void The_throttler_refuses_requests_beyond_the_pending_limit()
         {

@@ -91,8 +91,9 @@ namespace Lantedor.StreamManagement.Role.AgentManagement
                                                                      }
                                                                      catch (System.Exception ex)
                                                                      {
-                                                                         // Loop failures outside the inner try are only
-                                                                         // logged; no further checks happen after that.
+                                                                         // Each pass catches its own failures, so only a
+                                                                         // failure outside them is logged here; no further
+                                                                         // checks happen after that.
                                                                          Logger.TraceError(ex, 
                                                                              "Asynchronous exception occurred while checking server availability...");
                                                                      }
@@ -115,26 +116,36 @@ namespace Lantedor.StreamManagement.Role.AgentManagement
 
             while(!IsDisposed)
             {   
-                var lantedorServerIds = m_dataAccess.LantedorServer.GetLantedorServerIds();
-
-                // Re-read on every pass so a server removed from the directory stops its watchdog.
-                if (!lantedorServerIds.Contains(m_lantedorServerId))
+                try
                 {
-                    // The Lantedor Server is no longer in the Directory
+                    var lantedorServerIds = m_dataAccess.LantedorServer.GetLantedorServerIds();
 
-                    // Notify main thread
-                    LantedorServerDeleted.Raise(this, new LantedorServerAvailabilityEventArgs(m_lantedorServerId));
-                    break;
+                    // Re-read on every pass so a server removed from the directory stops its watchdog.
+                    if (!lantedorServerIds.Contains(m_lantedorServerId))
+                    {
+                        // The Lantedor Server is no longer in the Directory
+
+                        // Notify main thread
+                        LantedorServerDeleted.Raise(this, new LantedorServerAvailabilityEventArgs(m_lantedorServerId));
+                        break;
+                    }
+
+                    State = LantedorServerAvailabilityCheckerState.Checking;
+
+                    Logger.TraceInformation("CheckServerAvailability => Checking if server is available. LantedorServerId={0}", m_lantedorServerId);
+
+                    hostProxy = m_servicePortal.GetHostProxy(m_lantedorServerId);
+
+                    ac = new AsyncContinuation();
+                    hostProxy.BeginIsHostAvailable(ac.Callback, null);
                 }
-
-                State = LantedorServerAvailabilityCheckerState.Checking;
-
-                Logger.TraceInformation("CheckServerAvailability => Checking if server is available. LantedorServerId={0}", m_lantedorServerId);
-
-                hostProxy = m_servicePortal.GetHostProxy(m_lantedorServerId);
-
-                ac = new AsyncContinuation();
-                hostProxy.BeginIsHostAvailable(ac.Callback, null);
+                catch (System.Exception ex)
+                {
+                    // A failed lookup or call start ends only this pass; the next one follows the
+                    // wait.
+                    Logger.TraceInformation(ex, "CheckServerAvailability => Exception while starting the availability check. LantedorServerId={0}... ", m_lantedorServerId);
+                    goto Wait;
+                }
                 // Yields until the availability callback fires, without blocking a thread.
                 yield return ac;
 
@@ -173,6 +184,7 @@ namespace Lantedor.StreamManagement.Role.AgentManagement
                 hostProxy = null;
                 ac = null;
 
+            Wait:
                 // Take a break until next try
                 Logger.TraceInformation("CheckServerAvailability => Preparing to wait before next check. LantedorServerId={0}", m_lantedorServerId);
 
