@@ -161,11 +161,12 @@ namespace Lantedor.Epsilon.ModuleConfigTool.Configurations
         public void MoveDownCamera(EntityItem item)
         {
             int index = Cameras.IndexOf(item);
-            // At the edge of the list nothing moves, but the list is still written back.
-            if (index > 0)
+            // For the last item, index + 1 equals Count, so nothing moves; an item not in the list
+            // has index -1 and is inserted at 0.
+            if (index + 1 < Cameras.Count)
             {
                 Cameras.Remove(item);
-                Cameras.Insert(index - 1, item);
+                Cameras.Insert(index + 1, item);
             }
 
             UpdateCameraList();
@@ -178,12 +179,11 @@ namespace Lantedor.Epsilon.ModuleConfigTool.Configurations
         public void MoveUpCamera(EntityItem item)
         {
             int index = Cameras.IndexOf(item);
-            // For the last item, index + 1 equals Count, so nothing moves; an item not in the list
-            // has index -1 and is inserted at 0.
-            if (index + 1 < Cameras.Count)
+            // At the edge of the list nothing moves, but the list is still written back.
+            if (index > 0)
             {
                 Cameras.Remove(item);
-                Cameras.Insert(index + 1, item);
+                Cameras.Insert(index - 1, item);
             }
 
             UpdateCameraList();
