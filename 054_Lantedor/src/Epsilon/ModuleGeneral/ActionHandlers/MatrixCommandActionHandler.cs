@@ -44,9 +44,9 @@ namespace Lantedor.Epsilon.ModuleGeneral.ActionHandlers
 
                         case MatrixCommand.SelectTask:
                             // The argument is tried as a camera or sequence id first. The task
-                            // lookup runs only when MatrixCommandSelectCamera returns false, which
-                            // in the shown code happens only when no tile content builder service
-                            // is available.
+                            // lookup runs only when MatrixCommandSelectCamera returns false: when
+                            // no tile content builder service is available, or when a tile layout
+                            // is shown and the id is no camera or sequence.
                             if (!this.MatrixCommandSelectCamera(matrixCommandAction.Argument1))
                                 this.MatrixCommandSelectTask(matrixCommandAction.Argument1);
                             break;
@@ -399,7 +399,8 @@ namespace Lantedor.Epsilon.ModuleGeneral.ActionHandlers
         /// </summary>
         private bool MatrixCommandSelectCamera(int camId)
         {
-            // This is false only when the tile content builder service is unavailable.
+            // This is false when the tile content builder service is unavailable, or when a tile
+            // layout is shown and the id is no camera or sequence.
             bool result = false;
 
             ITileContentBuilderService svr = base.Workspace.Services.Get<ITileContentBuilderService>();
@@ -438,10 +439,12 @@ namespace Lantedor.Epsilon.ModuleGeneral.ActionHandlers
                             // command still counts as handled.
                             return true;
                         }
+                        ITileContentGroup newContentGroup = svr.Build(entity, ContentTypes.Live);
+                        layout.ShowInActiveTile(newContentGroup);
+                        return true;
                     }
-                    ITileContentGroup newContentGroup = svr.Build(entity, ContentTypes.Live);
-                    layout.ShowInActiveTile(newContentGroup);
-                    return true;
+                    // An id that is no camera or sequence is left to the task lookup.
+                    return false;
                 }
                 // With the service present but no tile layout, the command still counts as
                 // handled, so the task lookup is skipped.
