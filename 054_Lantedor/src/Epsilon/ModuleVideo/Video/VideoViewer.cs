@@ -1862,7 +1862,7 @@ public partial class VideoViewer : UserControl, IVideoViewer, IDisposable, IWork
                 case PlayerState.PlaybackReachedEnd:
                     if (!IsLooping)
                     {
-                        DisplayBeginReachedMessage();
+                        DisplayEndReachedMessage();
                     }
                     else if (IsVideoSynchronized)
                     {
@@ -1875,7 +1875,7 @@ public partial class VideoViewer : UserControl, IVideoViewer, IDisposable, IWork
                 case PlayerState.PlaybackReachedBegin:
                     if (!IsLooping)
                     {
-                        DisplayEndReachedMessage();
+                        DisplayBeginReachedMessage();
                     }
                     else if (IsVideoSynchronized)
                     {
