@@ -258,12 +258,12 @@ namespace Lantedor.Epsilon.ModuleVideo.Video
                 var status = (VideoStatusState)value;
                 switch (status)
                 {
-                    // Previous items show the accepted icon; both the current InProgress and Done
-                    // states show the wait icon.
+                    // Previous and Done items show the accepted icon; only the current InProgress
+                    // item shows the wait icon.
                     case VideoStatusState.Previous:
+                    case VideoStatusState.Done:
                         return ImageProvider.GetImageSource(Images.SmallImage.Accepted);
                     case VideoStatusState.InProgress:
-                    case VideoStatusState.Done:
                         return ImageProvider.GetImageSource(Images.SmallImage.Wait);
                 }
             }
