@@ -1723,10 +1723,10 @@ namespace Lantedor.VideoSurveillance.Module.Services
                         wsCommand = WorkspaceCommands.AckAlarm;
                         break;
                     case MatrixCommand.Listen:
-                        wsCommand = WorkspaceCommands.ToggleTalk;
+                        wsCommand = WorkspaceCommands.ToggleListen;
                         break;
                     case MatrixCommand.Talk:
-                        wsCommand = WorkspaceCommands.ToggleListen;
+                        wsCommand = WorkspaceCommands.ToggleTalk;
                         break;
                     case MatrixCommand.FullscreenTile:
                         wsCommand = WorkspaceCommands.ToggleFullscreenTile;
