@@ -460,6 +460,8 @@ namespace Lantedor.VideoSurveillance.Module.Wizards.RestoreArchives
                     query.AddQuery(archiveInfo.ArchiveSourceId, EntityType.All, Synergis.Common.Enumerations.ValidFlags.LocalName);
                 }
             }
+
+            Proxy.EntityManager.ExecuteEntityQuery(query);
         }
         #endregion
     }
