@@ -9,6 +9,7 @@ using Lantedor.Epsilon.ModuleVideo.PTZ;
 using Lantedor.Sentinel.Common.Config;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Windows.Data.FeatureManager;
+using Lantedor.VideoSurveillance.Module.Configurations.Simple;
 using Xunit;
 
 namespace Tests.VideoModule
@@ -74,6 +75,20 @@ namespace Tests.VideoModule
             {
                 PtzCommandsThrottler.Interval = interval;
             }
+        }
+    }
+
+    // The simple cameras page's discovery statuses: a unit already in the Directory counts as added and finished, not
+    // failed; one waiting to be added by hand is neither failed nor finished.
+    public class DiscoveredUnitStatusTests
+    {
+        [Fact]
+        public void Already_added_and_manual_units_are_not_in_error()
+        {
+            Assert.False(DiscoveredUnitItemStatus.AlreadyAdded.IsInError());
+            Assert.True(DiscoveredUnitItemStatus.AlreadyAdded.IsFinished());
+            Assert.False(DiscoveredUnitItemStatus.Manual.IsInError());
+            Assert.False(DiscoveredUnitItemStatus.Manual.IsFinished());
         }
     }
 

@@ -14,8 +14,7 @@ namespace Lantedor.VideoSurveillance.Module.Configurations.Simple
 		/// </returns>
 		public static bool IsAdded(this DiscoveredUnitItemStatus status)
 		{
-			// AlreadyAdded counts as added here, yet IsInError also reports it. Callers that test
-			// both get a result that depends on which test they run first.
+			// AlreadyAdded counts as added: the unit is already in the Directory.
 			return status == DiscoveredUnitItemStatus.Added || status == DiscoveredUnitItemStatus.AlreadyAdded;
 		}
 
@@ -28,8 +27,7 @@ namespace Lantedor.VideoSurveillance.Module.Configurations.Simple
 		/// </returns>
 		public static bool IsFinished(this DiscoveredUnitItemStatus status)
 		{
-			// IsInError already covers Manual and AlreadyAdded, so this is true for Added,
-			// AlreadyAdded, Error, InvalidCredentials, Manual and LicenseError.
+			// This is true for Added, AlreadyAdded, Error, InvalidCredentials and LicenseError.
 			return status.IsAdded() || status.IsInError();
 		}
 
@@ -42,13 +40,9 @@ namespace Lantedor.VideoSurveillance.Module.Configurations.Simple
 		/// </returns>
 		public static bool IsInError(this DiscoveredUnitItemStatus status)
 		{
-			// Manual and AlreadyAdded are grouped with the true errors, so they count as finished
-			// and the converter shows AlreadyAdded in crimson.
 			return
 				status == DiscoveredUnitItemStatus.Error
 				|| status == DiscoveredUnitItemStatus.InvalidCredentials
-				|| status == DiscoveredUnitItemStatus.Manual
-				|| status == DiscoveredUnitItemStatus.AlreadyAdded
 				|| status == DiscoveredUnitItemStatus.LicenseError;
 		}
 
@@ -75,8 +69,8 @@ namespace Lantedor.VideoSurveillance.Module.Configurations.Simple
 		/// </returns>
 		public static bool CanBeIgnored(this DiscoveredUnitItemStatus status)
 		{
-			// LicenseError and AlreadyAdded are left out here, although both count as errors
-			// above.
+			// LicenseError is left out here, although it counts as an error above, and so is
+			// AlreadyAdded.
 			return status == DiscoveredUnitItemStatus.Error ||
 				   status == DiscoveredUnitItemStatus.InvalidCredentials ||
 				   status == DiscoveredUnitItemStatus.Manual ||

@@ -19,15 +19,13 @@ namespace Lantedor.VideoSurveillance.Module.Configurations.Simple
 
             DiscoveredUnitItemStatus discoveredUnitItemStatus = (DiscoveredUnitItemStatus)value;
 
-            // Manual must be checked before the error test below, because IsInError also counts
-            // Manual; otherwise Manual would show in crimson.
+            // Manual, a unit waiting to be added by hand, shows in the themed foreground brush.
             if (discoveredUnitItemStatus == DiscoveredUnitItemStatus.Manual)
             {
                 return Application.Current.FindResource("ForegroundBrush") as Brush;
             }
 
-            // This test runs before IsAdded, and IsInError includes AlreadyAdded, so AlreadyAdded
-            // shows in crimson. Only Added reaches the green branch.
+            // Offline and the error statuses show in crimson; Added and AlreadyAdded in green.
             if (discoveredUnitItemStatus == DiscoveredUnitItemStatus.Offline || discoveredUnitItemStatus.IsInError())
             {
                 return Brushes.Crimson;
