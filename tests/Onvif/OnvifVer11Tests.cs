@@ -4,18 +4,20 @@ using System.Threading;
 using Devices;
 using Microsoft.Ccr.Core;
 using ONVIFCommunicationLayer;
+using ONVIFCommunicationLayer.Media;
 using UnitDriverBase;
 using Xunit;
 using Ptz11 = ONVIFCommunicationLayer.OnvifServiceReferencesVer11;
 using Soap = ONVIFCommunicationLayer.OnvifServiceReferencesSoap;
 using V11 = OnvifServicesVer11.OnvifServiceReferencesVer11;
+using Med = OnvifServicesLatest.Media;
 using Wsn = OnvifServicesSoap.OnvifServiceReferencesSoap;
 
 namespace Tests.Onvif
 {
     /// <summary>
-    /// 060's ONVIF 1.1 PTZ client and WS-BaseNotification (Soap) clients, as 019 uses them, against
-    /// the ONVIF device stand-in.
+    /// 060's ONVIF 1.1 PTZ client, WS-BaseNotification (Soap) clients and media client, as 019 uses
+    /// them, against the ONVIF device stand-in.
     /// </summary>
     public class OnvifVer11Tests : IDisposable
     {
@@ -57,6 +59,18 @@ namespace Tests.Onvif
                 // The stand-in's first subscription; ending it succeeds only when the Subscribe made it.
                 using (var manager = new Soap.SubscriptionManagerClientCcr(queue, connectParams, m_device.BaseAddress + "onvif/subscription/sub1"))
                     Assert.IsType<Wsn.UnsubscribeResponse1>(Outcome(queue, manager.UnsubscribeCcr(new Wsn.UnsubscribeRequest(new Wsn.Unsubscribe()))));
+            }
+        }
+
+        [Fact]
+        public void A_media_configuration_the_device_refuses_comes_back_as_its_fault()
+        {
+            using (var dispatcher = new Dispatcher(0, ThreadPriority.Normal, true, "OnvifVer11Tests"))
+            {
+                var queue = new DispatcherQueue("OnvifVer11Tests", dispatcher);
+                // The stand-in does not support AddAudioEncoderConfiguration and answers with a SOAP fault.
+                using (var media = new MediaClientCcr(queue, new OnvifConnectParams(), m_device.BaseAddress + "onvif/media_service"))
+                    Assert.IsAssignableFrom<System.ServiceModel.FaultException>(Outcome(queue, media.AddAudioEncoderConfiguration(new Med.AddAudioEncoderConfigurationRequest(new Med.AddAudioEncoderConfiguration()))));
             }
         }
     }

@@ -16,7 +16,7 @@ namespace ONVIFCommunicationLayer.Media
         /// <param name="request">Request</param>
         /// <returns>OnvifServicesLatest.Media.AddAudioEncoderConfigurationResponse - returned message</returns>
 
-        public Port<AddAudioEncoderConfigurationResponse> AddAudioEncoderConfiguration(AddAudioEncoderConfigurationRequest request)
+        public PortSet<AddAudioEncoderConfigurationResponse, Exception> AddAudioEncoderConfiguration(AddAudioEncoderConfigurationRequest request)
         {
             // The port carries either the response or an Exception; callers must receive on both
             // types, since a failure is posted rather than thrown.
@@ -24,8 +24,8 @@ namespace ONVIFCommunicationLayer.Media
             // Activate only schedules the iterator, so this method returns before the camera has
             // answered and the caller waits on the returned port.
             Activate(Arbiter.FromIteratorHandler(() => AddAudioEncoderConfigurationIterator(request, resultPort)));
-            // Returned as a single-type Port, but the object is the PortSet, so the exception
-            // branch is still reachable by casting back.
+            // Returned as the PortSet, so the caller can receive the exception as well as the
+            // response.
             return resultPort;
         }
 
@@ -72,7 +72,7 @@ namespace ONVIFCommunicationLayer.Media
         /// <param name="request">Request</param>
         /// <returns>OnvifServicesLatest.Media.RemoveAudioEncoderConfigurationResponse - returned message</returns>
 
-        public Port<RemoveAudioEncoderConfigurationResponse> RemoveAudioEncoderConfiguration(RemoveAudioEncoderConfigurationRequest request)
+        public PortSet<RemoveAudioEncoderConfigurationResponse, Exception> RemoveAudioEncoderConfiguration(RemoveAudioEncoderConfigurationRequest request)
         {
             PortSet<RemoveAudioEncoderConfigurationResponse, Exception> resultPort = new PortSet<RemoveAudioEncoderConfigurationResponse, Exception>();
             Activate(Arbiter.FromIteratorHandler(() => RemoveAudioEncoderConfigurationIterator(request, resultPort)));
@@ -111,7 +111,7 @@ namespace ONVIFCommunicationLayer.Media
         /// <param name="request">Request</param>
         /// <returns>OnvifServicesLatest.Media.AddAudioSourceConfigurationResponse - returned message</returns>
 
-        public Port<AddAudioSourceConfigurationResponse> AddAudioSourceConfiguration(AddAudioSourceConfigurationRequest request)
+        public PortSet<AddAudioSourceConfigurationResponse, Exception> AddAudioSourceConfiguration(AddAudioSourceConfigurationRequest request)
         {
             PortSet<AddAudioSourceConfigurationResponse, Exception> resultPort = new PortSet<AddAudioSourceConfigurationResponse, Exception>();
             Activate(Arbiter.FromIteratorHandler(() => AddAudioSourceConfigurationIterator(request, resultPort)));
@@ -150,7 +150,7 @@ namespace ONVIFCommunicationLayer.Media
         /// <param name="request">Request</param>
         /// <returns>OnvifServicesLatest.Media.RemoveAudioSourceConfigurationResponse - returned message</returns>
 
-        public Port<RemoveAudioSourceConfigurationResponse> RemoveAudioSourceConfiguration(RemoveAudioSourceConfigurationRequest request)
+        public PortSet<RemoveAudioSourceConfigurationResponse, Exception> RemoveAudioSourceConfiguration(RemoveAudioSourceConfigurationRequest request)
         {
             PortSet<RemoveAudioSourceConfigurationResponse, Exception> resultPort = new PortSet<RemoveAudioSourceConfigurationResponse, Exception>();
             Activate(Arbiter.FromIteratorHandler(() => RemoveAudioSourceConfigurationIterator(request, resultPort)));
@@ -187,7 +187,7 @@ namespace ONVIFCommunicationLayer.Media
         /// <param name="request">Request</param>
         /// <returns>OnvifServicesLatest.Media.AddPTZConfigurationResponse - returned message</returns>
 
-        public Port<AddPTZConfigurationResponse> AddPTZConfiguration(AddPTZConfigurationRequest request)
+        public PortSet<AddPTZConfigurationResponse, Exception> AddPTZConfiguration(AddPTZConfigurationRequest request)
         {
             PortSet<AddPTZConfigurationResponse, Exception> resultPort = new PortSet<AddPTZConfigurationResponse, Exception>();
             Activate(Arbiter.FromIteratorHandler(() => AddPTZConfigurationIterator(request, resultPort)));
@@ -223,7 +223,7 @@ namespace ONVIFCommunicationLayer.Media
         /// <param name="request">Request</param>
         /// <returns>OnvifServicesLatest.Media.RemovePTZConfigurationResponse - returned message</returns>
 
-        public Port<RemovePTZConfigurationResponse> RemovePTZConfiguration(RemovePTZConfigurationRequest request)
+        public PortSet<RemovePTZConfigurationResponse, Exception> RemovePTZConfiguration(RemovePTZConfigurationRequest request)
         {
             PortSet<RemovePTZConfigurationResponse, Exception> resultPort = new PortSet<RemovePTZConfigurationResponse, Exception>();
             Activate(Arbiter.FromIteratorHandler(() => RemovePTZConfigurationIterator(request, resultPort)));
@@ -259,7 +259,7 @@ namespace ONVIFCommunicationLayer.Media
         /// <param name="request">Request</param>
         /// <returns>OnvifServicesLatest.Media.AddVideoAnalyticsConfigurationResponse - returned message</returns>
 
-        public Port<AddVideoAnalyticsConfigurationResponse> AddVideoAnalyticsConfiguration(AddVideoAnalyticsConfigurationRequest request)
+        public PortSet<AddVideoAnalyticsConfigurationResponse, Exception> AddVideoAnalyticsConfiguration(AddVideoAnalyticsConfigurationRequest request)
         {
             PortSet<AddVideoAnalyticsConfigurationResponse, Exception> resultPort = new PortSet<AddVideoAnalyticsConfigurationResponse, Exception>();
             Activate(Arbiter.FromIteratorHandler(() => AddVideoAnalyticsConfigurationIterator(request, resultPort)));
@@ -294,7 +294,7 @@ namespace ONVIFCommunicationLayer.Media
         /// <param name="request">Request</param>
         /// <returns>OnvifServicesLatest.Media.RemoveVideoAnalyticsConfigurationResponse - returned message</returns>
 
-        public Port<RemoveVideoAnalyticsConfigurationResponse> RemoveVideoAnalyticsConfiguration(RemoveVideoAnalyticsConfigurationRequest request)
+        public PortSet<RemoveVideoAnalyticsConfigurationResponse, Exception> RemoveVideoAnalyticsConfiguration(RemoveVideoAnalyticsConfigurationRequest request)
         {
             PortSet<RemoveVideoAnalyticsConfigurationResponse, Exception> resultPort = new PortSet<RemoveVideoAnalyticsConfigurationResponse, Exception>();
             Activate(Arbiter.FromIteratorHandler(() => RemoveVideoAnalyticsConfigurationIterator(request, resultPort)));
@@ -329,7 +329,7 @@ namespace ONVIFCommunicationLayer.Media
         /// <param name="request">Request</param>
         /// <returns>OnvifServicesLatest.Media.AddMetadataConfigurationResponse - returned message</returns>
 
-        public Port<AddMetadataConfigurationResponse> AddMetadataConfiguration(AddMetadataConfigurationRequest request)
+        public PortSet<AddMetadataConfigurationResponse, Exception> AddMetadataConfiguration(AddMetadataConfigurationRequest request)
         {
             PortSet<AddMetadataConfigurationResponse, Exception> resultPort = new PortSet<AddMetadataConfigurationResponse, Exception>();
             Activate(Arbiter.FromIteratorHandler(() => AddMetadataConfigurationIterator(request, resultPort)));
@@ -366,7 +366,7 @@ namespace ONVIFCommunicationLayer.Media
         /// <param name="request">Request</param>
         /// <returns>OnvifServicesLatest.Media.RemoveMetadataConfigurationResponse - returned message</returns>
 
-        public Port<RemoveMetadataConfigurationResponse> RemoveMetadataConfiguration(RemoveMetadataConfigurationRequest request)
+        public PortSet<RemoveMetadataConfigurationResponse, Exception> RemoveMetadataConfiguration(RemoveMetadataConfigurationRequest request)
         {
             PortSet<RemoveMetadataConfigurationResponse, Exception> resultPort = new PortSet<RemoveMetadataConfigurationResponse, Exception>();
             Activate(Arbiter.FromIteratorHandler(() => RemoveMetadataConfigurationIterator(request, resultPort)));
@@ -401,7 +401,7 @@ namespace ONVIFCommunicationLayer.Media
         /// <param name="request">Request</param>
         /// <returns>OnvifServicesLatest.Media.AddAudioOutputConfigurationResponse - returned message</returns>
 
-        public Port<AddAudioOutputConfigurationResponse> AddAudioOutputConfiguration(AddAudioOutputConfigurationRequest request)
+        public PortSet<AddAudioOutputConfigurationResponse, Exception> AddAudioOutputConfiguration(AddAudioOutputConfigurationRequest request)
         {
             PortSet<AddAudioOutputConfigurationResponse, Exception> resultPort = new PortSet<AddAudioOutputConfigurationResponse, Exception>();
             Activate(Arbiter.FromIteratorHandler(() => AddAudioOutputConfigurationIterator(request, resultPort)));
@@ -436,7 +436,7 @@ namespace ONVIFCommunicationLayer.Media
         /// <param name="request">Request</param>
         /// <returns>OnvifServicesLatest.Media.RemoveAudioOutputConfigurationResponse - returned message</returns>
 
-        public Port<RemoveAudioOutputConfigurationResponse> RemoveAudioOutputConfiguration(RemoveAudioOutputConfigurationRequest request)
+        public PortSet<RemoveAudioOutputConfigurationResponse, Exception> RemoveAudioOutputConfiguration(RemoveAudioOutputConfigurationRequest request)
         {
             PortSet<RemoveAudioOutputConfigurationResponse, Exception> resultPort = new PortSet<RemoveAudioOutputConfigurationResponse, Exception>();
             Activate(Arbiter.FromIteratorHandler(() => RemoveAudioOutputConfigurationIterator(request, resultPort)));
@@ -471,7 +471,7 @@ namespace ONVIFCommunicationLayer.Media
         /// <param name="request">Request</param>
         /// <returns>OnvifServicesLatest.Media.AddAudioDecoderConfigurationResponse - returned message</returns>
 
-        public Port<AddAudioDecoderConfigurationResponse> AddAudioDecoderConfiguration(AddAudioDecoderConfigurationRequest request)
+        public PortSet<AddAudioDecoderConfigurationResponse, Exception> AddAudioDecoderConfiguration(AddAudioDecoderConfigurationRequest request)
         {
             PortSet<AddAudioDecoderConfigurationResponse, Exception> resultPort = new PortSet<AddAudioDecoderConfigurationResponse, Exception>();
             Activate(Arbiter.FromIteratorHandler(() => AddAudioDecoderConfigurationIterator(request, resultPort)));
@@ -507,7 +507,7 @@ namespace ONVIFCommunicationLayer.Media
         /// <param name="request">Request</param>
         /// <returns>OnvifServicesLatest.Media.RemoveAudioDecoderConfigurationResponse - returned message</returns>
 
-        public Port<RemoveAudioDecoderConfigurationResponse> RemoveAudioDecoderConfiguration(RemoveAudioDecoderConfigurationRequest request)
+        public PortSet<RemoveAudioDecoderConfigurationResponse, Exception> RemoveAudioDecoderConfiguration(RemoveAudioDecoderConfigurationRequest request)
         {
             PortSet<RemoveAudioDecoderConfigurationResponse, Exception> resultPort = new PortSet<RemoveAudioDecoderConfigurationResponse, Exception>();
             Activate(Arbiter.FromIteratorHandler(() => RemoveAudioDecoderConfigurationIterator(request, resultPort)));
