@@ -232,6 +232,8 @@ namespace UnitDriverBase
             }
             catch (Exception)
             {
+                // A half-built entity is not returned: the caller gets the failure.
+                throw;
             }
 
             return cas;

@@ -116,6 +116,15 @@ namespace Tests.DriverBase
         }
 
         [Fact]
+        public void Caps_whose_sub_entity_fails_to_build_are_not_returned_half_built()
+        {
+            var encoder = new EntityCapsConfiguration { Type = EntityType.VideoEncoder, SubEntitiesCapsConfiguration = { null } };
+            var unit = new EntityCapsConfiguration { Type = EntityType.Unit, SubEntitiesCapsConfiguration = { encoder } };
+
+            Assert.ThrowsAny<Exception>(() => new EntityCapsBuilder(unit).BuildEntityCaps(Guid.NewGuid()));
+        }
+
+        [Fact]
         public void A_cancellable_operation_whose_token_is_already_cancelled_still_answers()
         {
             var cancelled = new CancellationTokenSource();
