@@ -127,7 +127,7 @@ namespace ONVIFCommunicationLayer.Discovery
 
 		/// <summary>
 		/// Only the first call builds the client. Later calls reuse it, so a different timeout or
-		/// ip has no effect and m_pendingDiscoveryCommand keeps the first command.
+		/// ip has no effect; each call's command becomes the pending one that CancelProbe cancels.
 		/// </summary>
 		public void SendProbe(DiscoveryCommand command, double timeoutsSeconds, string ip)
 		{
@@ -157,9 +157,10 @@ namespace ONVIFCommunicationLayer.Discovery
 				// Devices may delay their reply by up to this long, 20 seconds by default.
 				probeEndpoint.MaxResponseDelay = TimeSpan.FromSeconds(timeoutsSeconds);
 
-				m_pendingDiscoveryCommand = command;
 				m_serviceFinder = new DiscoveryClient(probeEndpoint);
 			}
+
+			m_pendingDiscoveryCommand = command;
 
 			// Earlier results are cleared so a device already seen is reported again on this
 			// probe.
