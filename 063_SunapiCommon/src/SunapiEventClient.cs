@@ -176,6 +176,7 @@ namespace SunapiCommon
                         {
                             Stream = stream,
                             Buffer = new byte[BufferSize],
+                            Client = sender as SunapiWebClient,
                         };
 
                         // Reports a fresh expiry as soon as the stream opens, so the manager does
@@ -229,12 +230,12 @@ namespace SunapiCommon
                 {
                     var read = eventState.Stream.EndRead(result);
                     // A zero-byte read means the server closed the stream. The error carries
-                    // m_client so that RestartEventStream can ignore the report if a newer client
-                    // has already replaced this one.
+                    // the client that made the read so that RestartEventStream can ignore the
+                    // report if a newer client has already replaced this one.
                     if (read == 0)
                     {
                         // There is a problem - either a bad client (not supporting HTTP 1.1 or sockets are closed?)
-                        RaiseError(new SunapiEventException("Stream has been closed and should not have.", null, m_client));
+                        RaiseError(new SunapiEventException("Stream has been closed and should not have.", null, eventState.Client));
                         return;
                     }
 
@@ -263,9 +264,10 @@ namespace SunapiCommon
             {
                 DebugTrace.Error(m_unitInfo.DriverName, m_unitInfo.Guid,
                                  $"SunapiEvent::OnReceiveEvents: Exception occurred: {ex.Message}{Environment.NewLine}{ex.StackTrace}");
-                // RaiseError does nothing after StopEventStream clears CanRaiseError, so
-                // exceptions from a stream being torn down do not trigger another restart.
-                RaiseError(ex);
+                // RaiseError does nothing after StopEventStream clears CanRaiseError, and the
+                // error carries the client that made the read, so an exception from a stream
+                // that a restart has replaced does not trigger another restart.
+                RaiseError(new SunapiEventException(ex.Message, ex, eventState.Client));
             }
         }
 

@@ -17,5 +17,10 @@ namespace SunapiCommon
         /// Gets or sets the buffer
         /// </summary>
         public byte[] Buffer { get; set; }
+
+        /// <summary>
+        /// Gets or sets the web client whose stream is read
+        /// </summary>
+        public SunapiWebClient Client { get; set; }
     }
 }

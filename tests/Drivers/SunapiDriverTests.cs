@@ -234,6 +234,36 @@ namespace Tests.Drivers
         }
 
         [Fact]
+        public void A_restarted_event_stream_is_kept_when_the_stream_it_replaced_ends_its_last_read()
+        {
+            using (var recorder = StartRecorder())
+            using (var manager = new SunapiCommon.SunapiEventManager(null, "Sunapi", 60000, 60))
+            using (var data = new AutoResetEvent(false))
+            using (var stale = new ManualResetEvent(false))
+            {
+                var connectParams = new ConnectParams { IPv4 = "127.0.0.1", ControlPort = (uint)recorder.Port, UserName = "admin", Password = "4321" };
+                var client = manager.Create(new SunapiCommon.SunapiUnitInfo(connectParams, "Sunapi", Guid.NewGuid(), null), 15);
+                client.GetEventCaps(SunapiCommon.SunapiXmlExplorer.Build("<cgis><cgi name=\"eventstatus\"><submenu name=\"eventstatus\"><action name=\"monitor\">" +
+                    "<parameter name=\"AlarmInput\"><dataType><csv><entry value=\"1\"/></csv></dataType></parameter></action></submenu></cgi></cgis>"));
+                client.EntityCaps = new EntityCaps();
+                client.ExpiryTimeUpdated += (s, e) => data.Set();
+                client.Error += (s, e) => stale.Set();
+                client.StartEventStream();
+                Assert.True(data.WaitOne(20000));
+                int opened = recorder.Requests.Count(r => r.Contains("action=monitor"));
+
+                // As the expiry timer does; the first stream's pending read then ends with an error.
+                client.RestartEventStream(null);
+                Assert.True(stale.WaitOne(20000));
+                data.Reset();
+                recorder.SetEvent("AlarmInput.1", true);
+                Assert.True(data.WaitOne(20000));
+                // One more stream, opened as the first one was.
+                Assert.Equal(2 * opened, recorder.Requests.Count(r => r.Contains("action=monitor")));
+            }
+        }
+
+        [Fact]
         public void Recordings_are_searched_on_the_timeline_and_replayed_from_the_record_profile()
         {
             using (var recorder = StartRecorder())
