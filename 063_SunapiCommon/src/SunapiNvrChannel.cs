@@ -330,7 +330,7 @@ namespace SunapiCommon
             }
 
             string spText = string.Join(",", dataTypes);
-            SunapiHelpers.UpdateNegativeSupportCheck(config, ParameterType.AUDIO_ENCODER_ENCODE_TYPE, 
+            SunapiHelpers.UpdateNegativeSupportCheck(config, ParameterType.SupportedAudioFormats, 
                 ref spText, ',');
 
             // If channel configured with a profile that has audio input enabled, it becomes possible to enable connection capability.

@@ -133,6 +133,19 @@ namespace Tests.Drivers
         }
 
         [Fact]
+        public void Audio_decoders_list_the_recorders_decoding_types()
+        {
+            using (var recorder = StartRecorder())
+            using (var session = new HostSession(Driver))
+            {
+                Connect(session, recorder);
+                var decoders = Capabilities(session).SubEntities.Where(e => e.Type == EntityType.AudioDecoder).ToList();
+                Assert.Equal(2, decoders.Count);
+                Assert.All(decoders, d => Assert.Equal("g711", d.Params.Single(p => p.ParamEnum == ParameterType.SupportedAudioFormats).Value));
+            }
+        }
+
+        [Fact]
         public void Stream_uri_is_the_recorders_rtsp_uri_for_the_channels_network_profile()
         {
             using (var recorder = StartRecorder())
