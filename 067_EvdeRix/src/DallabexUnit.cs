@@ -151,9 +151,9 @@ namespace EvdeRix
                 }
             }
 
-            // SubEntitiesCapsConfiguration was cleared and nothing adds to it, so this always sets
-            // 0 instances.
-            tempAudioEncoderConfig.NumberOfInstances = tempAudioEncoderConfig.SubEntitiesCapsConfiguration.Any() ? 1 : 0;
+            // The audio encoder is exposed once a profile has given it an audio encoder
+            // configuration (and with it a profile token).
+            tempAudioEncoderConfig.NumberOfInstances = tempAudioEncoderConfig.InternalCapabilities.Contains(ParameterType.Internal_ONVIF_ProfileToken) ? 1 : 0;
 
             CapsBuilder.Configuration.SubEntitiesCapsConfiguration.Add(tempAudioEncoderConfig);
         }

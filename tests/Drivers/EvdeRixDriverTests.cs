@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Net;
+using System.Xml.Linq;
 using Devices;
 using Tests.Onvif;
 using UnitDriverCommon;
@@ -55,6 +56,33 @@ namespace Tests.Drivers
                 var streams = caps.UnitCaps.SubEntities.Single(e => e.Type == EntityType.VideoEncoder).SubEntities;
                 Assert.Equal(new[] { "H264 stream", "MJPEG stream" }, streams.Select(s => s.Name));
                 Assert.Equal(new[] { LobbyMain, LobbySub }, streams.Select(s => s.Guid.ToString("B")));
+            }
+        }
+
+        [Fact]
+        public void Caps_give_the_audio_encoder_of_a_camera_whose_profile_has_one()
+        {
+            var port = OnvifProxyTests.FreePort();
+            using (var server = StartServer(port))
+            using (var session = new HostSession(Driver))
+            {
+                XNamespace tt = "http://www.onvif.org/ver10/schema";
+                server.Onvif.VendorProfile = (profile, xml) =>
+                {
+                    if (profile.Token == "lobby_main")
+                    {
+                        xml.Element(tt + "VideoEncoderConfiguration").AddAfterSelf(new XElement(tt + "AudioEncoderConfiguration", new XAttribute("token", "aenc0"),
+                            new XElement(tt + "Name", "Audio"), new XElement(tt + "UseCount", 1), new XElement(tt + "Encoding", "G711"),
+                            new XElement(tt + "Bitrate", 64), new XElement(tt + "SampleRate", 8)));
+                    }
+                };
+                Assert.Equal(StatusCode.OK, Connect(session, Lobby, port));
+
+                session.Run($"caps {Lobby}");
+                var caps = session.Next<OnGetCapabilitiesParams>("OnGetCapabilities");
+                Assert.Equal(StatusCode.OK, caps.StatusCode);
+                var audio = caps.UnitCaps.SubEntities.Single(e => e.Type == EntityType.AudioEncoder);
+                Assert.Equal("64", audio.Params[ParameterType.AudioEncoderBitrate].Value);
             }
         }
 
