@@ -152,8 +152,9 @@ namespace SanyoUnitDriver
 
                             IPacketizer packetizer = new JPEGPacketizer.JPEGPacketizer();
 
-                            // Replaces any existing streamer without stopping it, so a second
-                            // start while streaming leaves the old one running.
+                            // A streamer left by an earlier start is stopped and disposed
+                            // before it is replaced.
+                            yield return new SafeIterativeTask(() => DoSendCommand_StopStream(responseMsg, sendCommandParams));
                             m_jpegStreamer = new Streamer(forwarder, dataReceiver, packetizer);
 
                             // Configure the streamer

@@ -134,6 +134,26 @@ namespace Tests.Drivers
         }
 
         [Fact]
+        public void StartStream_twice_replaces_the_first_streamer_so_StopStream_stops_all_polling()
+        {
+            using (var camera = StartCamera())
+            using (var session = new HostSession(Driver))
+            {
+                Assert.Equal(StatusCode.OK, Connect(session, camera.Port).StatusCode);
+                session.Run($"caps {UnitGuid}");
+                session.Next<OnGetCapabilitiesParams>("OnGetCapabilities");
+                Assert.Equal(StatusCode.OK, Command(session, StreamGuid, "OnFullStreamStart StreamProtocol=unicast_udp StreamDestPort=5000 FPS=10").StatusCode);
+                Assert.Equal(StatusCode.OK, Command(session, StreamGuid, "OnFullStreamStart StreamProtocol=unicast_udp StreamDestPort=5002 FPS=10").StatusCode);
+
+                Assert.Equal(StatusCode.OK, Command(session, StreamGuid, "OnFullStreamStop").StatusCode);
+                Thread.Sleep(500);
+                int served = camera.SnapshotsServed;
+                Thread.Sleep(1000);
+                Assert.InRange(camera.SnapshotsServed, served, served + 1);
+            }
+        }
+
+        [Fact]
         public void StartStream_without_a_delivery_protocol_is_an_invalid_parameter()
         {
             using (var camera = StartCamera())
