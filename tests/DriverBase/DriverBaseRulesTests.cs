@@ -140,6 +140,27 @@ namespace Tests.DriverBase
             Assert.IsAssignableFrom<OperationCanceledException>(e);
         }
 
+        [Fact]
+        public void A_refused_connect_reaches_the_exception_port_made_for_a_null_one()
+        {
+            var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int closedPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            Port<EmptyValue> connected = null;
+            Port<Exception> failures = null;
+            UnitDriverBase.CCR.ApmToCcrAdapters.Connect(new System.Net.Sockets.TcpClient(), IPAddress.Loopback, closedPort, ref connected, ref failures);
+
+            Exception e = null;
+            var deadline = DateTime.UtcNow.AddSeconds(60);
+            while (!failures.Test(out e) && DateTime.UtcNow < deadline)
+            {
+                Thread.Sleep(20);
+            }
+            Assert.IsAssignableFrom<System.Net.Sockets.SocketException>(e);
+        }
+
         private class EventSink : IEventCallBack
         {
             public readonly BlockingCollection<string> Texts = new BlockingCollection<string>();

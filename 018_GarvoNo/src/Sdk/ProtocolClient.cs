@@ -160,7 +160,7 @@ namespace GarvoNo.Sdk
 
 			Port<EmptyValue> connectedPort = null;
 			var failedPort = new Port<System.Exception>();
-			ApmToCcrAdapters.Connect(m_tcpClient, remoteIp, controlPort, ref connectedPort, failedPort);
+			ApmToCcrAdapters.Connect(m_tcpClient, remoteIp, controlPort, ref connectedPort, ref failedPort);
 
 			yield return Arbiter.Choice
 			(

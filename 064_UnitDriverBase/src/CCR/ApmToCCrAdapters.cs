@@ -184,10 +184,8 @@ namespace UnitDriverBase.CCR
         /// <param name="socketPort">The socket port.</param>
         /// <param name="portEmptyValue">The port empty value.</param>
         /// <param name="portException">The port exception.</param>
-        public static void Connect(TcpClient client, IPAddress address, int socketPort, ref Port<EmptyValue> portEmptyValue, Port<Exception> portException)
+        public static void Connect(TcpClient client, IPAddress address, int socketPort, ref Port<EmptyValue> portEmptyValue, ref Port<Exception> portException)
         {
-            // portException is not passed by ref here, so a port created for a null argument never
-            // reaches the caller and failures posted to it are not visible.
             EnsurePortsExist(ref portEmptyValue, ref portException);
             client.BeginConnect(address, socketPort, ApmResultToCcrResultFactory.Create(portEmptyValue, portException, ar => { client.EndConnect(ar); return EmptyValue.SharedInstance; }), null);
         }
@@ -200,7 +198,7 @@ namespace UnitDriverBase.CCR
         /// <param name="socketPort">The socket port.</param>
         /// <param name="portEmptyValue">The port empty value.</param>
         /// <param name="portException">The port exception.</param>
-        public static void Connect(TcpClient client, IPAddress[] addresses, int socketPort, ref Port<EmptyValue> portEmptyValue, Port<Exception> portException)
+        public static void Connect(TcpClient client, IPAddress[] addresses, int socketPort, ref Port<EmptyValue> portEmptyValue, ref Port<Exception> portException)
         {
             // The TcpClient tries the addresses in order and completes on the first one that
             // connects.
