@@ -1,7 +1,7 @@
 // Written from its callers in 054: the matrix commands the client's action handler names in its own words.
 // Each is the code the CCTV keyboard service sends for it (CctvKeyboardService.SendGenericMatrixCommandAction);
 // where the names differ, the workspace command the keyboard service runs for that code on an analog monitor
-// decides (Talk runs ToggleListen, FullscreenTile runs ToggleFullscreenTile, ...), so both paths do the same.
+// decides (Listen runs ToggleListen, FullscreenTile runs ToggleFullscreenTile, ...), so both paths do the same.
 using Lantedor.Synergis.Common.Enumerations;
 
 namespace Lantedor.Epsilon.Common.Interfaces.Routables
@@ -10,9 +10,9 @@ namespace Lantedor.Epsilon.Common.Interfaces.Routables
     {
         public const MatrixCommand SelectTilePattern = MatrixCommand.SelectTilePattern;
 
-        public const MatrixCommand ToggleListen = MatrixCommand.Talk;
+        public const MatrixCommand ToggleListen = MatrixCommand.Listen;
 
-        public const MatrixCommand ToggleTalk = MatrixCommand.Listen;
+        public const MatrixCommand ToggleTalk = MatrixCommand.Talk;
 
         public const MatrixCommand AcknowledgeAlarm = MatrixCommand.AckAlarmOnSelectedMonitor;
 
