@@ -73,15 +73,10 @@ namespace Tests.MediaRouter
         /// </summary>
         private static NetworkRouteDataAccess StoredRoutes(params NetworkRoute[] routes)
         {
-            var access = (NetworkRouteDataAccess)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(NetworkRouteDataAccess));
-            var cached = typeof(DataAccessObjectCached<NetworkRoute, Guid>);
-            const System.Reflection.BindingFlags field = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-            cached.GetField("m_lock", field).SetValue(access, new System.Threading.ReaderWriterLockSlim());
-            cached.GetField("m_oValues", field).SetValue(access, routes.ToDictionary(r => r.Id));
-            return access;
+            return Stored<NetworkRouteDataAccess, NetworkRoute>(routes);
         }
 
-        /// <summary>A data layer cache filled with the objects, as StoredRoutes fills the routes.</summary>
+        /// <summary>A data layer cache filled with the objects, as its load would fill it.</summary>
         private static TAccess Stored<TAccess, TObject>(params TObject[] objects) where TAccess : DataAccessObjectCached<TObject, Guid> where TObject : IDataObject, new()
         {
             var access = (TAccess)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(TAccess));
