@@ -600,15 +600,9 @@ namespace BoschDivar700UnitDriver
             } 
             else 
             {
-                // One failed poll marks the unit unreachable and disposes the timer. Polling then
-                // stays off until capabilities are requested again; that call also reaches a
-                // disposed timer, or a null one, which throws on Change.
+                // A failed poll marks the unit unreachable. The timer keeps polling, so the next
+                // successful poll marks it reachable again.
                 m_pingReply = false;
-                if (m_videoLostTimer != null) 
-                {
-                    m_videoLostTimer.Dispose ();
-                    m_videoLostTimer = null;
-                }
             }
             yield break;
         }

@@ -197,6 +197,26 @@ namespace Tests.Drivers
         }
 
         [Fact]
+        public void A_failed_video_loss_poll_leaves_polling_on_so_caps_and_the_ping_recover()
+        {
+            using (var dvr = StartDvr())
+            using (var session = new HostSession(Driver))
+            {
+                ConnectAndCaps(session, dvr);
+                // The recorder stops answering for one poll (5 s after caps), then answers again.
+                dvr.Dispose();
+                System.Threading.Thread.Sleep(7000);
+                Assert.Equal(StatusCode.UnitConnectionFailure, Command(session, "-", "OnUnitPing").StatusCode);
+                dvr.Start(IPAddress.Loopback, new[] { dvr.Port });
+
+                session.Run($"caps {Unit}");
+                Assert.Equal(StatusCode.OK, session.Next<OnGetCapabilitiesParams>("OnGetCapabilities").StatusCode);
+                System.Threading.Thread.Sleep(7000);
+                Assert.Equal(StatusCode.OK, Command(session, "-", "OnUnitPing").StatusCode);
+            }
+        }
+
+        [Fact]
         public void Timeline_query_reports_the_recorded_sequences_and_playback_streams_until_the_sequence_end()
         {
             using (var dvr = StartDvr())
