@@ -51,9 +51,8 @@ namespace SanyoUnitDriver
             // as an expired session: fetch a fresh cookie and read the MAC again.
             if (Caps.Guid != guid.Guid)
             {
-                // A new Cookie object is used, so holders of the old instance keep the stale
-                // cookie.
-                m_cookie = new System.Net.Cookie();
+                // The cookie is refilled in place, so a running poller holding it sends the new
+                // session too.
                 yield return new SafeIterativeTask(() => m_httpPageRetriever.GetCookie(responseMsg, m_connectParams, m_cookie));
                 KeepCurrentSessionTransactionAlive(responseMsg);
                 if (responseMsg.IsOk())

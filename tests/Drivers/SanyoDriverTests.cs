@@ -154,6 +154,27 @@ namespace Tests.Drivers
         }
 
         [Fact]
+        public void A_ping_that_logs_in_anew_gives_the_running_stream_the_new_session()
+        {
+            using (var camera = StartCamera())
+            using (var session = new HostSession(Driver))
+            {
+                Assert.Equal(StatusCode.OK, Connect(session, camera.Port).StatusCode);
+                session.Run($"caps {UnitGuid}");
+                session.Next<OnGetCapabilitiesParams>("OnGetCapabilities");
+                Assert.Equal(StatusCode.OK, Command(session, StreamGuid, "OnFullStreamStart StreamProtocol=unicast_udp StreamDestPort=5000 FPS=10").StatusCode);
+
+                camera.ExpireSessions();
+                Assert.Equal(StatusCode.OK, Command(session, UnitGuid, "OnUnitPing").StatusCode);
+                Thread.Sleep(500);
+                int served = camera.SnapshotsServed;
+                Thread.Sleep(1000);
+                Assert.True(camera.SnapshotsServed > served);
+                Assert.Equal(StatusCode.OK, Command(session, StreamGuid, "OnFullStreamStop").StatusCode);
+            }
+        }
+
+        [Fact]
         public void StartStream_without_a_delivery_protocol_is_an_invalid_parameter()
         {
             using (var camera = StartCamera())
