@@ -166,6 +166,11 @@ namespace SanyoUnitDriver
                                         "An error occurred while starting the stream.");
                                 }
                             }
+                            else
+                            {
+                                responseMsg.SetErrorInfo(UnitDriverCommon.StatusCode.InvalidParameter,
+                                    "The stream configuration was refused.");
+                            }
                         }
                         else
                         {
