@@ -140,6 +140,74 @@ namespace Tests.Drivers
         {
             var port = OnvifProxyTests.FreePort();
             using (var device = StartDevice(port))
+            {
+                RunBaseNotificationHost(port, lines =>
+                {
+                    device.NotifyConsumers("tns1:VideoSource/MotionAlarm", "Source", "vsrc0", "State", "true");
+                    LineAfter(lines, "<EventType>MotionDetected</EventType>", 0);
+                });
+            }
+        }
+
+        /// <summary>
+        /// The camera restarts and has since made and ended one subscription of its own, so the
+        /// driver's next renewal fails and it subscribes again under another address; a motion
+        /// pushed from that subscription still reaches the host.
+        /// </summary>
+        [Fact]
+        public void Motion_pushed_after_a_failed_renewal_resubscribes_reaches_the_host()
+        {
+            var port = OnvifProxyTests.FreePort();
+            var device = StartDevice(port);
+            try
+            {
+                RunBaseNotificationHost(port, lines =>
+                {
+                    device.NotifyConsumers("tns1:VideoSource/MotionAlarm", "Source", "vsrc0", "State", "true");
+                    LineAfter(lines, "<EventType>MotionDetected</EventType>", 0);
+
+                    device.Dispose();
+                    device = StartDevice(port);
+                    var pullPoint = Soap(device.BaseAddress + "onvif/event_service", new XElement(OnvifDevice.Tev + "CreatePullPointSubscription"));
+                    Soap((string)pullPoint.Descendants(OnvifDevice.Wsa + "Address").First(), new XElement(OnvifDevice.Wsnt + "Unsubscribe"));
+
+                    // The renewal runs within about 10 s; until the new subscription is made, there is no one to push to.
+                    var deadline = DateTime.UtcNow.AddSeconds(40);
+                    string line = null;
+                    while (line == null && DateTime.UtcNow < deadline)
+                    {
+                        device.NotifyConsumers("tns1:VideoSource/MotionAlarm", "Source", "vsrc0", "State", "true");
+                        var next = DateTime.UtcNow.AddSeconds(2);
+                        string taken;
+                        while (line == null && lines.TryTake(out taken, Math.Max(0, (int)(next - DateTime.UtcNow).TotalMilliseconds)))
+                            if (taken.TrimStart().StartsWith("<EventType>MotionDetected</EventType>"))
+                                line = taken;
+                    }
+                    Assert.NotNull(line);
+                });
+            }
+            finally
+            {
+                device.Dispose();
+            }
+        }
+
+        /// <summary>A SOAP 1.2 call of the stand-in, as a client of the camera makes it; returns the reply's envelope.</summary>
+        private static XElement Soap(string address, XElement request)
+        {
+            using (var client = new System.Net.WebClient())
+            {
+                client.Headers[HttpRequestHeader.ContentType] = "application/soap+xml; charset=utf-8";
+                return XElement.Parse(client.UploadString(address, new XElement(OnvifDevice.S + "Envelope", new XElement(OnvifDevice.S + "Body", request)).ToString()));
+            }
+        }
+
+        /// <summary>
+        /// Runs the example host (in a process of its own, see above) with base notification, connects it
+        /// to the stand-in on port and reads the caps, then runs the steps with the host's output lines.
+        /// </summary>
+        private static void RunBaseNotificationHost(int port, Action<System.Collections.Concurrent.BlockingCollection<string>> steps)
+        {
             using (var folder = new TempFolder())
             {
                 var bin = AppDomain.CurrentDomain.BaseDirectory;
@@ -168,8 +236,7 @@ namespace Tests.Drivers
                         host.StandardInput.WriteLine($"caps {Unit}");
                         Assert.Contains("<StatusCode>Ok</StatusCode>", LineAfter(lines, "OnGetCapabilities:"));
 
-                        device.NotifyConsumers("tns1:VideoSource/MotionAlarm", "Source", "vsrc0", "State", "true");
-                        LineAfter(lines, "<EventType>MotionDetected</EventType>", 0);
+                        steps(lines);
                     }
                     finally
                     {

@@ -461,8 +461,18 @@ namespace ONVIFUnitDriver.Events
             if (client.State == ServiceClientMapping.ClientState.RenewFailed)
             {
                 m_eventHandler.OnInternalError(client.EntityGuid, new ResponseParams(StatusCode.UnknownError, "Event connection failed on subscription renewal"));
+                string previousAddress = client.EndPointAddress;
                 yield return new SafeIterativeTask(() => UnsubscribeClient(client, responseMsg));
                 yield return new SafeIterativeTask(() => SubscribeClient(client, responseMsg));
+
+                // The new subscription has an address of its own, so a client still mapped is
+                // keyed by it from now on.
+                ServiceClientMapping mappedClient;
+                if (m_subscriptionMap.Alternate.TryGetValue(client.EntityGuid, out mappedClient) && mappedClient == client)
+                {
+                    m_subscriptionMap.Remove(previousAddress, client.EntityGuid);
+                    m_subscriptionMap.Add(client.EndPointAddress, client.EntityGuid, client);
+                }
             }
         }
 
