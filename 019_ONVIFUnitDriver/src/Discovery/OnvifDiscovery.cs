@@ -829,6 +829,10 @@ namespace ONVIFUnitDriver.Discovery
                     SoapFaultHelper.HandleServiceException(responseMsg, exception);
                 });
 
+                // The address in use (DHCP's while DHCP is on, else the first manual one) gives the
+                // prefix length that a new manual address keeps.
+                PrefixedIPv4Address currentAddress = currentNetworkInterface.IPv4.Config.DHCP ? currentNetworkInterface.IPv4.Config.FromDHCP : currentNetworkInterface.IPv4.Config.Manual?.FirstOrDefault();
+
                 // DHCP is turned off on every path. When DeviceIPAddress is absent or empty, the
                 // interface is sent back with DHCP off and its existing manual addresses.
                 currentNetworkInterface.IPv4.Config.DHCP = false;
@@ -843,7 +847,8 @@ namespace ONVIFUnitDriver.Discovery
                         currentNetworkInterface.IPv4.Config.Manual[0] = new PrefixedIPv4Address()
                         {
                             Address = manualIpParameter.Value,
-                            PrefixLength = 8
+                            // 8 when the camera reports no address in use.
+                            PrefixLength = currentAddress?.PrefixLength ?? 8
                         };
                     }
                 }
