@@ -118,10 +118,11 @@ namespace GarvoNo.Sdk.Playback
                 FireOnDebugInfo("FileStreamManager Adding {0} file in sequence.", file.Name);
                 m_sequenceId = sequenceId;
                 m_pendingDownloads.Add(file.StartTime, file);
-            }
 
-            // Signalled outside the lock so a waiting reader wakes once the file is in the list.
-            m_waitForFile.Set();
+                // Signalled inside the lock, with the file in the list, so a reader that takes the
+                // file cannot be left this signal once the list is empty again.
+                m_waitForFile.Set();
+            }
         }
 
         /// <summary>
