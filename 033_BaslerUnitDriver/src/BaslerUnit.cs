@@ -1437,8 +1437,9 @@ namespace BaslerUnitDriver
                     return Convert.ToUInt32(i);
                 }
             }
-            // Dummy value to avoid errors when camera object does not exist yet
-            return extStreamNumber - 1;
+            // Dummy slot for a stream with no encoder slot (disabled, or caps not read yet): it
+            // stays within the camera's slots, since DoSetConfig indexes its slot list with it
+            return extStreamNumber % Convert.ToUInt32(m_BaslerStreamMap.Length);
         }
 
         /// <summary>

@@ -171,6 +171,22 @@ namespace Tests.Drivers
         }
 
         [Fact]
+        public void SetConfig_on_a_stream_with_no_encoder_slot_is_ok_and_sends_nothing()
+        {
+            int port;
+            using (var camera = StartCamera(out port))
+            using (var session = new HostSession(Driver))
+            {
+                ConnectAndGetCaps(session, port);
+
+                // Encoder slots H_264, JPEG, Off: the second MJPEG stream has no slot and is off.
+                session.Run($"setconfig {UnitGuid} 00000001-0000-0005-0000-0030530a0b0c VideoChannelQuality=60");
+                Assert.Equal(StatusCode.OK, session.Next<OnSetConfigParams>("OnSetConfig", 40).StatusCode);
+                Assert.Equal("70", camera.Get("Stream.Quality[1]"));
+            }
+        }
+
+        [Fact]
         public void Motion_mask_of_a_stream_reaches_the_camera_placed_by_the_stream_cropping()
         {
             int port;
