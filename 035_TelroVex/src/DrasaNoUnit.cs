@@ -149,6 +149,8 @@ namespace TelroVex
                 // The lists are cleared so that when this object is later sent back in a set
                 // request, it carries only the output pin list.
                 m_outputPinStatus = internalResponseMsgTTLStatus.DeserializedObj as TTL_Status;
+                // A failed request leaves its error on responseMsg and no status to cache.
+                if (m_outputPinStatus == null) yield break;
 
                 //remove the input/output list from the output pin
                 m_outputPinStatus.INPUT_TTLS = null;

@@ -120,6 +120,20 @@ namespace Tests.Drivers
         }
 
         [Fact]
+        public void Capabilities_of_a_unit_that_stopped_answering_report_the_failed_request()
+        {
+            using (var encoder = StartEncoder())
+            using (var session = new HostSession(Driver))
+            {
+                session.Run(ConnectLine(encoder.Port));
+                Assert.Equal(StatusCode.OK, session.Next<OnConnect>("OnConnect").StatusCode);
+                encoder.Dispose();
+                session.Run("caps " + Unit);
+                Assert.Equal(StatusCode.RequestTimeout, session.Next<OnGetCapabilitiesParams>("OnGetCapabilities").StatusCode);
+            }
+        }
+
+        [Fact]
         public void Stream_uri_is_the_rtsp_address_of_the_stream_codec_with_its_converted_parameters()
         {
             using (var encoder = StartEncoder())
