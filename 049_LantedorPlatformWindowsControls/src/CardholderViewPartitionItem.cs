@@ -11,7 +11,7 @@ namespace Lantedor.Platform.Windows.Controls
 {
     /// <summary>
     /// Partition browser item whose pages list the partition's cardholders first and, once those
-    /// run out, its credentials.
+    /// run out, its credentials when the browser shows credentials.
     /// </summary>
     public class CardholderViewPartitionItem : PageBrowserItem
     {
@@ -124,10 +124,10 @@ namespace Lantedor.Platform.Windows.Controls
                     // More pages exist only when the server returned more than PageSize results,
                     // so an exact page of PageSize ends paging.
                     CanShowMore = result != null && result.Results.Count > PageSize;
-                    // When the cardholder pages are done, the first credential page is fetched in
-                    // the same call, so the last cardholder page and the first credential page are
-                    // returned together.
-                    if (!m_queryCredentials && !CanShowMore && Presenter != null && Presenter.Provider != null && Presenter.Provider.EntityTypes.Contains(EntityType.Cardholder))
+                    // When the cardholder pages are done and the browser shows credentials, the first
+                    // credential page is fetched in the same call, so the last cardholder page and the
+                    // first credential page are returned together.
+                    if (!m_queryCredentials && !CanShowMore && Presenter != null && Presenter.Provider != null && Presenter.Provider.EntityTypes.Contains(EntityType.Credential))
                     {
                         m_queryCredentials = true;
                         CurrentPage = 1;
