@@ -826,37 +826,59 @@ namespace Lantedor.Epsilon.ModuleVideo.Configurations
 				{
 					// Only auxiliary items are written. The main archiver item is saved through
 					// the encoder in SaveState.
-					TBOArchivedStream boArchivedStream = Proxy.EntityManager.GetEntity<IBOArchivedStream>(item.EntityGuid, EntityType.ArchivedStream, ValidFlags.ArchivedStreamConfiguration) as TBOArchivedStream;
+					TBOArchivedStream boItemArchivedStream = Proxy.EntityManager.GetEntity<IBOArchivedStream>(item.EntityGuid, EntityType.ArchivedStream, ValidFlags.ArchivedStreamConfiguration) as TBOArchivedStream;
 
-					if (boArchivedStream != null && boArchivedStream.ArchivedStreamConfiguration != null)
+					if (boItemArchivedStream != null && boItemArchivedStream.ArchivedStreamConfiguration != null)
 					{
-						boArchivedStream.UseCustomRecordingSettings = item.UseCustomSettings;
-						boArchivedStream.AudioRecording = item.VideoRecording.RecordAudio;
-						boArchivedStream.MetadataRecording = item.VideoRecording.RecordMetadata;
-						boArchivedStream.AutomaticCleanup = item.VideoRecording.AutomaticCleanup;
-						boArchivedStream.RetentionPeriod = item.VideoRecording.RetentionPeriod;
-						boArchivedStream.PreEventRecordingTime = item.VideoRecording.PreEventRecordingTime;
-						boArchivedStream.PostEventRecordingTime = item.VideoRecording.PostEventRecordingTime;
-						boArchivedStream.DefaultManualRecordingTime = item.VideoRecording.DefaultManualRecordingTime;
-
-						// Schedules missing from the edited list are removed first. The update
-						// loop then adds or updates every remaining schedule with its mode.
-						foreach (Guid schedule in boArchivedStream.ArchivingSchedules.Keys)
+						// The item's settings also go to the stream that the same auxiliary archiver records
+						// of each camera picked for the copy.
+						List<TBOArchivedStream> boArchivedStreams = new List<TBOArchivedStream> { boItemArchivedStream };
+						foreach (Guid copyCameraGuid in m_cameraCopyList)
 						{
-							if (item.VideoRecording.ScheduledArchivingModes.Any(x => x.ScheduleId == schedule) == false)
+							IBOCamera boCopyCamera = Proxy.EntityManager.GetEntity<IBOCamera>(copyCameraGuid);
+							if (boCopyCamera != null && boCopyCamera.ArchivedStreams != null)
 							{
-								// Remove archiving schedule
-								boArchivedStream.RemoveArchivingSchedule(schedule);
+								foreach (Guid copyArchivedStreamGuid in boCopyCamera.ArchivedStreams)
+								{
+									TBOArchivedStream boCopyArchivedStream = Proxy.EntityManager.GetEntity<IBOArchivedStream>(copyArchivedStreamGuid, EntityType.ArchivedStream, ValidFlags.ArchivedStreamConfiguration) as TBOArchivedStream;
+									if (boCopyArchivedStream != null && boCopyArchivedStream.ArchivedStreamConfiguration != null && boCopyArchivedStream.Owners.MasterRole == boItemArchivedStream.Owners.MasterRole)
+									{
+										boArchivedStreams.Add(boCopyArchivedStream);
+									}
+								}
 							}
 						}
 
-						// Update current archiving schedule
-						foreach (ScheduledArchivingMode archivingSchedule in item.VideoRecording.ScheduledArchivingModes)
+						foreach (TBOArchivedStream boArchivedStream in boArchivedStreams)
 						{
-							boArchivedStream.UpdateArchivingSchedule(archivingSchedule.ScheduleId, archivingSchedule.ArchivingMode);
-						}
+							boArchivedStream.UseCustomRecordingSettings = item.UseCustomSettings;
+							boArchivedStream.AudioRecording = item.VideoRecording.RecordAudio;
+							boArchivedStream.MetadataRecording = item.VideoRecording.RecordMetadata;
+							boArchivedStream.AutomaticCleanup = item.VideoRecording.AutomaticCleanup;
+							boArchivedStream.RetentionPeriod = item.VideoRecording.RetentionPeriod;
+							boArchivedStream.PreEventRecordingTime = item.VideoRecording.PreEventRecordingTime;
+							boArchivedStream.PostEventRecordingTime = item.VideoRecording.PostEventRecordingTime;
+							boArchivedStream.DefaultManualRecordingTime = item.VideoRecording.DefaultManualRecordingTime;
 
-						boArchivedStream.Stream = item.VideoStream;
+							// Schedules missing from the edited list are removed first. The update
+							// loop then adds or updates every remaining schedule with its mode.
+							foreach (Guid schedule in boArchivedStream.ArchivingSchedules.Keys)
+							{
+								if (item.VideoRecording.ScheduledArchivingModes.Any(x => x.ScheduleId == schedule) == false)
+								{
+									// Remove archiving schedule
+									boArchivedStream.RemoveArchivingSchedule(schedule);
+								}
+							}
+
+							// Update current archiving schedule
+							foreach (ScheduledArchivingMode archivingSchedule in item.VideoRecording.ScheduledArchivingModes)
+							{
+								boArchivedStream.UpdateArchivingSchedule(archivingSchedule.ScheduleId, archivingSchedule.ArchivingMode);
+							}
+
+							boArchivedStream.Stream = item.VideoStream;
+						}
 					}
 				}
 			}
