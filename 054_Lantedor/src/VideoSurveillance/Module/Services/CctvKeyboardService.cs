@@ -647,7 +647,7 @@ namespace Lantedor.VideoSurveillance.Module.Services
 
         private void OnPtzCommandReceived(object sender, KeyboardPtzCommandReceivedEventArgs eventArgs)
         {
-            Dispatcher.SafeBeginInvoke(() =>
+            Action handleCommand = () =>
             {
                 PtzCommandType commandCode = eventArgs.PtzCommandType;
                 int arg1 = eventArgs.Arg1;
@@ -799,7 +799,13 @@ namespace Lantedor.VideoSurveillance.Module.Services
                         }
                     }
                 }
-            });
+            };
+            // A stop that StopStartedPtz replays (sent by this service) runs at once, while the
+            // context fields still name the camera it was started on; keyboard commands are queued.
+            if (sender == this)
+                handleCommand();
+            else
+                Dispatcher.SafeBeginInvoke(handleCommand);
         }
 
         private void OnWorkspaceInitialized(object sender, InitializedEventArgs e)
