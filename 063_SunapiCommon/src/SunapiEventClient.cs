@@ -120,6 +120,12 @@ namespace SunapiCommon
         private readonly object m_networkLock = new object();
 
         /// <summary>
+        /// Set by a read callback that handled its data, so that a loop whose read completed
+        /// synchronously issues the next one; read and written under the network lock
+        /// </summary>
+        private bool m_readNext;
+
+        /// <summary>
         /// Initializes a new instance of the SunapiEventClient class
         /// </summary>
         /// <param name="unitInfo">The information for the unit to create the client for</param>
@@ -186,11 +192,13 @@ namespace SunapiCommon
                         IAsyncResult result;
                         // A read that completes synchronously has already run OnReceiveEvents
                         // inline, and that callback does not issue the next read in that case;
-                        // this loop issues it instead so the chain of reads never stops.
+                        // this loop issues it instead, unless the callback ended the chain (the
+                        // stream closed, no EntityCaps, an error).
                         do
                         {
+                            m_readNext = false;
                             result = m_stream.BeginRead(state.Buffer, 0, state.Buffer.Length, OnReceiveEvents, state);
-                        } while (result.CompletedSynchronously);
+                        } while (result.CompletedSynchronously && m_readNext);
                     }
                 }
             }
@@ -248,15 +256,17 @@ namespace SunapiCommon
                     // When this callback ran synchronously, the caller's do/while loop issues the
                     // next read, so issuing one here as well would start two reads on the same
                     // stream.
+                    m_readNext = true;
                     if (!result.CompletedSynchronously)
                     {
                         // Start reading
                         IAsyncResult asyncResult;
                         do
                         {
+                            m_readNext = false;
                             asyncResult = eventState.Stream.BeginRead(eventState.Buffer, 0, eventState.Buffer.Length,
                                                                       OnReceiveEvents, eventState);
-                        } while (asyncResult.CompletedSynchronously);
+                        } while (asyncResult.CompletedSynchronously && m_readNext);
                     }
                 }
             }

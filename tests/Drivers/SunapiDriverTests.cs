@@ -276,6 +276,45 @@ namespace Tests.Drivers
             }
         }
 
+        // A unit that answers the monitor request with a finished page (its length given) ends the stream at once:
+        // the reads then complete synchronously, and the end must be reported once and end the reading.
+        [Fact]
+        public void A_monitor_stream_that_ends_is_reported_once_and_is_no_longer_read()
+        {
+            var unit = new TcpListener(IPAddress.Loopback, 0);
+            unit.Start();
+            new Thread(() =>
+            {
+                using (var connection = unit.AcceptTcpClient())
+                {
+                    var stream = connection.GetStream();
+                    stream.Read(new byte[4096], 0, 4096);
+                    byte[] page = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 20\r\n\r\nAlarmInput.1=False\r\n");
+                    stream.Write(page, 0, page.Length);
+                    Thread.Sleep(3000);
+                }
+            }) { IsBackground = true }.Start();
+            try
+            {
+                var connectParams = new ConnectParams { IPv4 = "127.0.0.1", ControlPort = (uint)((IPEndPoint)unit.LocalEndpoint).Port, UserName = "admin", Password = "4321" };
+                var client = new SunapiCommon.SunapiEventClient(new SunapiCommon.SunapiUnitInfo(connectParams, "Sunapi", Guid.NewGuid(), null), 15);
+                client.GetEventCaps(SunapiCommon.SunapiXmlExplorer.Build("<cgis><cgi name=\"eventstatus\"><submenu name=\"eventstatus\"><action name=\"monitor\">" +
+                    "<parameter name=\"AlarmInput\"><dataType><csv><entry value=\"1\"/></csv></dataType></parameter></action></submenu></cgi></cgis>"));
+                client.EntityCaps = new EntityCaps();
+                int errors = 0;
+                client.Error += (s, e) => Interlocked.Increment(ref errors);
+                client.StartEventStream();
+                Thread.Sleep(2000);
+
+                Assert.Equal(1, errors);
+                Assert.True(System.Threading.Tasks.Task.Run(() => client.StopEventStream()).Wait(5000));
+            }
+            finally
+            {
+                unit.Stop();
+            }
+        }
+
         [Fact]
         public void Recordings_are_searched_on_the_timeline_and_replayed_from_the_record_profile()
         {
