@@ -27,6 +27,12 @@ namespace JalroTo
         uint m_currentRequestId = 0;
         bool m_isDisposed = false;
 
+        /// <summary>
+        /// How long a sender waits for the reply to its request: the 10 s that an HTTP request
+        /// to a unit is given.
+        /// </summary>
+        private const int MXIP_REQUEST_TIMEOUT_MS = 10000;
+
         readonly DispatcherQueue m_dispatcherQueue;
 
         readonly UdpClient m_client = new UdpClient();
@@ -111,6 +117,7 @@ namespace JalroTo
                 var ccrPortSet = new PortSet<EmptyValue, Exception>();
                 // IPAddress.Parse throws on a malformed IPv4 string before anything is registered.
                 var ipEndPoint = new IPEndPoint(IPAddress.Parse(connectParams.IPv4), (int)connectParams.ControlPort);
+                uint requestId;
 
                 using (var ccrLock = new CcrLock(m_mapLockPort))
                 {
@@ -118,7 +125,8 @@ namespace JalroTo
 
                     // The request is registered before it is sent, so a fast reply can always find
                     // its context.
-                    m_nfkMxIpRequests.Add(m_currentRequestId, new RequestMessageContext(unitCallback, ccrPortSet, DateTime.UtcNow));
+                    requestId = m_currentRequestId;
+                    m_nfkMxIpRequests.Add(requestId, new RequestMessageContext(unitCallback, ccrPortSet, DateTime.UtcNow));
 
                     // Send failures are only logged. The id is still incremented and the request
                     // stays in the map.
@@ -139,8 +147,25 @@ namespace JalroTo
                 }
 
                 // Waits after the lock is released until the receive loop posts to this PortSet.
-                // With no reply this wait never ends, and the map entry keeps its RequestTime.
-                yield return Arbiter.Choice(ccrPortSet, delegate (EmptyValue c) { /* We are here if a response to the Request arived*/ }, ProcessException);
+                // With no reply the wait ends after MXIP_REQUEST_TIMEOUT_MS and the request is
+                // removed from the map.
+                var timedOut = false;
+                var timeoutPort = new Port<DateTime>();
+                m_dispatcherQueue.EnqueueTimer(TimeSpan.FromMilliseconds(MXIP_REQUEST_TIMEOUT_MS), timeoutPort);
+                yield return Arbiter.Choice(
+                                Arbiter.Receive(false, (Port<EmptyValue>)ccrPortSet, delegate (EmptyValue c) { /* We are here if a response to the Request arived*/ }),
+                                Arbiter.Receive(false, (Port<Exception>)ccrPortSet, ProcessException),
+                                Arbiter.Receive(false, timeoutPort, delegate (DateTime t) { timedOut = true; })
+                            );
+
+                if (timedOut)
+                {
+                    using (var ccrLock = new CcrLock(m_mapLockPort))
+                    {
+                        yield return ccrLock.Lock();
+                        m_nfkMxIpRequests.Remove(requestId);
+                    }
+                }
 
             }
       

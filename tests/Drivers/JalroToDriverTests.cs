@@ -216,6 +216,28 @@ namespace Tests.Drivers
             }
         }
 
+        /// <summary>A unit on 127.0.0.1 that takes the MxIp requests and never answers.</summary>
+        private static UdpClient SilentUnit(int port)
+        {
+            var unit = new UdpClient { ExclusiveAddressUse = false };
+            unit.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            unit.Client.Bind(new IPEndPoint(IPAddress.Loopback, port));
+            return unit;
+        }
+
+        [Fact]
+        public void Mpeg2_connect_to_a_unit_whose_replies_are_lost_ends_with_an_error()
+        {
+            using (var unit = SilentUnit(0))
+            using (var session = new HostSession(Driver))
+            {
+                int port = ((IPEndPoint)unit.Client.LocalEndPoint).Port;
+                session.Run($"connect - IPv4=127.0.0.1 ControlPort={port} UserName=admin Password=admin ModelName=C-23e ArchiverIPv4=127.0.0.1");
+                // The MAC and the model name requests each wait 10 s for their reply.
+                Assert.NotEqual(StatusCode.OK, session.Next<OnConnect>("OnConnect", 30).StatusCode);
+            }
+        }
+
         [Fact]
         public void H264_connect_reads_the_web_page_and_gives_the_rtsp_address_ping_and_raw_serial_data()
         {
