@@ -128,8 +128,8 @@ namespace JalroTo
                     requestId = m_currentRequestId;
                     m_nfkMxIpRequests.Add(requestId, new RequestMessageContext(unitCallback, ccrPortSet, DateTime.UtcNow));
 
-                    // Send failures are only logged. The id is still incremented and the request
-                    // stays in the map.
+                    // A failed send gets no reply: the request leaves the map and its exception goes to
+                    // the PortSet, where the wait below logs it. The id is still incremented.
                     yield return Arbiter.Choice(
                                 ApmToCcrAdapters.Send(
                                         m_client,
@@ -138,7 +138,7 @@ namespace JalroTo
 
                                         ),
                                 delegate (EmptyValue c) { /* We are  here if the Sending is completed*/ },
-                                ProcessException
+                                delegate (Exception e) { m_nfkMxIpRequests.Remove(requestId); ccrPortSet.Post(e); }
                             );
 
                     // The id advances inside the lock, after the send, so concurrent senders never

@@ -239,6 +239,17 @@ namespace Tests.Drivers
         }
 
         [Fact]
+        public void Mpeg2_connect_whose_request_cannot_be_sent_ends_with_an_error_at_once()
+        {
+            using (var session = new HostSession(Driver))
+            {
+                // No datagram can be sent to port 0.
+                session.Run("connect - IPv4=127.0.0.1 ControlPort=0 UserName=admin Password=admin ModelName=C-23e ArchiverIPv4=127.0.0.1");
+                Assert.NotEqual(StatusCode.OK, session.Next<OnConnect>("OnConnect", 5).StatusCode);
+            }
+        }
+
+        [Fact]
         public void H264_connect_reads_the_web_page_and_gives_the_rtsp_address_ping_and_raw_serial_data()
         {
             using (var encoder = StartEncoder())
