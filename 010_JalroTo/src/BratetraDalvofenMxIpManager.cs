@@ -82,16 +82,16 @@ namespace JalroTo
       
         public IEnumerator<ITask> RemoveUnitPendingRequest(Guid unitGuid)
         {
-            // The matching ids are collected before the lock is taken, so a request added between
-            // this query and the lock stays in the map. Each pending request's PortSet is dropped
-            // without a post.
-            var requestIds = m_nfkMxIpRequests.Where(msg => msg.Value.UnitCallback.GetUnitGuid() == unitGuid).Select(msg => msg.Key).ToList();
+            // The matching ids are collected under the lock. Each removed request's PortSet gets an
+            // exception, so its sender stops waiting.
             using (var ccrLock = new CcrLock(m_mapLockPort))
             {
                 yield return ccrLock.Lock();
 
+                var requestIds = m_nfkMxIpRequests.Where(msg => msg.Value.UnitCallback.GetUnitGuid() == unitGuid).Select(msg => msg.Key).ToList();
                 foreach (var requestId in requestIds)
                 {
+                    m_nfkMxIpRequests[requestId].PortSet.Post(new OperationCanceledException("MxIp request " + requestId + " removed for unit " + unitGuid));
                     m_nfkMxIpRequests.Remove(requestId);
                 }
             }

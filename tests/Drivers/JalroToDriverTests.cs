@@ -250,6 +250,28 @@ namespace Tests.Drivers
         }
 
         [Fact]
+        public void Mpeg2_StopStream_ends_a_ping_that_still_waits_for_the_unit()
+        {
+            var encoder = StartEncoder();
+            using (var session = new HostSession(Driver))
+            {
+                string unitGuid;
+                Assert.Equal(StatusCode.OK, Connect(session, encoder.Port, "C-23e", out unitGuid).StatusCode);
+                encoder.Dispose();
+                using (SilentUnit(encoder.Port))
+                {
+                    session.Run($"command {unitGuid} {unitGuid} OnUnitPing");
+                    Thread.Sleep(500);
+                    session.Run($"command {unitGuid} {Transmitter2} OnFullStreamStop");
+                    // The ping's request is dropped by the stop, so the ping answers with it, well
+                    // before its 10 s wait for the reply is over.
+                    var answers = new[] { session.Next<OnCommand>("OnSendCommand", 5), session.Next<OnCommand>("OnSendCommand", 5) };
+                    Assert.Contains(answers, a => a.CommandType == CommandType.OnUnitPing);
+                }
+            }
+        }
+
+        [Fact]
         public void H264_connect_reads_the_web_page_and_gives_the_rtsp_address_ping_and_raw_serial_data()
         {
             using (var encoder = StartEncoder())
