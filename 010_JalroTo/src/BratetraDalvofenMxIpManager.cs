@@ -39,8 +39,7 @@ namespace JalroTo
         readonly UdpClient m_responseClient;
 
         /// <summary>
-        /// This map is read and changed under m_mapLockPort in several places, but some reads
-        /// happen outside the lock.
+        /// This map is read and changed under m_mapLockPort; only Dispose clears it without the lock.
         /// </summary>
         readonly Dictionary<uint, RequestMessageContext> m_nfkMxIpRequests = new Dictionary<uint, RequestMessageContext>();
 
@@ -110,63 +109,62 @@ namespace JalroTo
 
         IEnumerator<ITask> SendMxIpMessage(ConnectParams connectParams, byte msgGroup, byte msgVar, IBratetraDalvofenMxIpUnitCallback unitCallback, int value = 0, bool set = false)
         {
-            // When the current id is still pending, for example after the uint wraps, nothing is
-            // sent and the call returns straight away.
-            if(!m_nfkMxIpRequests.ContainsKey(m_currentRequestId))
-            {
-                var ccrPortSet = new PortSet<EmptyValue, Exception>();
-                // IPAddress.Parse throws on a malformed IPv4 string before anything is registered.
-                var ipEndPoint = new IPEndPoint(IPAddress.Parse(connectParams.IPv4), (int)connectParams.ControlPort);
-                uint requestId;
+            var ccrPortSet = new PortSet<EmptyValue, Exception>();
+            // IPAddress.Parse throws on a malformed IPv4 string before anything is registered.
+            var ipEndPoint = new IPEndPoint(IPAddress.Parse(connectParams.IPv4), (int)connectParams.ControlPort);
+            uint requestId;
 
+            using (var ccrLock = new CcrLock(m_mapLockPort))
+            {
+                yield return ccrLock.Lock();
+
+                // When the current id is still pending, for example after the uint wraps, nothing is
+                // sent and the call returns straight away.
+                if (m_nfkMxIpRequests.ContainsKey(m_currentRequestId))
+                    yield break;
+
+                // The request is registered before it is sent, so a fast reply can always find
+                // its context.
+                requestId = m_currentRequestId;
+                m_nfkMxIpRequests.Add(requestId, new RequestMessageContext(unitCallback, ccrPortSet, DateTime.UtcNow));
+
+                // A failed send gets no reply: the request leaves the map and its exception goes to
+                // the PortSet, where the wait below logs it. The id is still incremented.
+                yield return Arbiter.Choice(
+                            ApmToCcrAdapters.Send(
+                                    m_client,
+                                    ipEndPoint,
+                                    set == false ? BratetraDalvofenMessageHelper.BuildMxIpGetMsgReq(m_currentRequestId, msgGroup, msgVar, m_currentSeqNumber) : BratetraDalvofenMessageHelper.BuildMxIpSetMsgReq(m_currentRequestId, msgGroup, msgVar, m_currentSeqNumber, value)
+
+                                    ),
+                            delegate (EmptyValue c) { /* We are  here if the Sending is completed*/ },
+                            delegate (Exception e) { m_nfkMxIpRequests.Remove(requestId); ccrPortSet.Post(e); }
+                        );
+
+                // The id advances inside the lock, after the send, so concurrent senders never
+                // reuse it while the send is running.
+                m_currentRequestId++;
+            }
+
+            // Waits after the lock is released until the receive loop posts to this PortSet.
+            // With no reply the wait ends after MXIP_REQUEST_TIMEOUT_MS and the request is
+            // removed from the map.
+            var timedOut = false;
+            var timeoutPort = new Port<DateTime>();
+            m_dispatcherQueue.EnqueueTimer(TimeSpan.FromMilliseconds(MXIP_REQUEST_TIMEOUT_MS), timeoutPort);
+            yield return Arbiter.Choice(
+                            Arbiter.Receive(false, (Port<EmptyValue>)ccrPortSet, delegate (EmptyValue c) { /* We are here if a response to the Request arived*/ }),
+                            Arbiter.Receive(false, (Port<Exception>)ccrPortSet, ProcessException),
+                            Arbiter.Receive(false, timeoutPort, delegate (DateTime t) { timedOut = true; })
+                        );
+
+            if (timedOut)
+            {
                 using (var ccrLock = new CcrLock(m_mapLockPort))
                 {
                     yield return ccrLock.Lock();
-
-                    // The request is registered before it is sent, so a fast reply can always find
-                    // its context.
-                    requestId = m_currentRequestId;
-                    m_nfkMxIpRequests.Add(requestId, new RequestMessageContext(unitCallback, ccrPortSet, DateTime.UtcNow));
-
-                    // A failed send gets no reply: the request leaves the map and its exception goes to
-                    // the PortSet, where the wait below logs it. The id is still incremented.
-                    yield return Arbiter.Choice(
-                                ApmToCcrAdapters.Send(
-                                        m_client,
-                                        ipEndPoint,
-                                        set == false ? BratetraDalvofenMessageHelper.BuildMxIpGetMsgReq(m_currentRequestId, msgGroup, msgVar, m_currentSeqNumber) : BratetraDalvofenMessageHelper.BuildMxIpSetMsgReq(m_currentRequestId, msgGroup, msgVar, m_currentSeqNumber, value)
-
-                                        ),
-                                delegate (EmptyValue c) { /* We are  here if the Sending is completed*/ },
-                                delegate (Exception e) { m_nfkMxIpRequests.Remove(requestId); ccrPortSet.Post(e); }
-                            );
-
-                    // The id advances inside the lock, after the send, so concurrent senders never
-                    // reuse it while the send is running.
-                    m_currentRequestId++;
+                    m_nfkMxIpRequests.Remove(requestId);
                 }
-
-                // Waits after the lock is released until the receive loop posts to this PortSet.
-                // With no reply the wait ends after MXIP_REQUEST_TIMEOUT_MS and the request is
-                // removed from the map.
-                var timedOut = false;
-                var timeoutPort = new Port<DateTime>();
-                m_dispatcherQueue.EnqueueTimer(TimeSpan.FromMilliseconds(MXIP_REQUEST_TIMEOUT_MS), timeoutPort);
-                yield return Arbiter.Choice(
-                                Arbiter.Receive(false, (Port<EmptyValue>)ccrPortSet, delegate (EmptyValue c) { /* We are here if a response to the Request arived*/ }),
-                                Arbiter.Receive(false, (Port<Exception>)ccrPortSet, ProcessException),
-                                Arbiter.Receive(false, timeoutPort, delegate (DateTime t) { timedOut = true; })
-                            );
-
-                if (timedOut)
-                {
-                    using (var ccrLock = new CcrLock(m_mapLockPort))
-                    {
-                        yield return ccrLock.Lock();
-                        m_nfkMxIpRequests.Remove(requestId);
-                    }
-                }
-
             }
       
         }
@@ -218,19 +216,19 @@ namespace JalroTo
                     ProcessException
                 );
 
-                if (respEndPoint != null && respMsg != null && m_nfkMxIpRequests.ContainsKey(respMsg.RequestId))
+                if (respEndPoint != null && respMsg != null)
                 {
-                    
-                    // Bratetra seems to return wrong SequenceNumber to the unit enforce the unit to Inc the SeqNumber.
-                    m_currentSeqNumber = (byte)(respMsg.SequenceNumber + 1); 
-
                     using (var ccrLock = new CcrLock(m_mapLockPort))
                     {
 
                         yield return ccrLock.Lock();
 
                         RequestMessageContext requestContext;
-                        m_nfkMxIpRequests.TryGetValue(respMsg.RequestId, out requestContext);
+                        if (m_nfkMxIpRequests.TryGetValue(respMsg.RequestId, out requestContext))
+                        {
+                            // Bratetra seems to return wrong SequenceNumber to the unit enforce the unit to Inc the SeqNumber.
+                            m_currentSeqNumber = (byte)(respMsg.SequenceNumber + 1); 
+                        }
                         // The entry is removed before the unit handles the reply, so a duplicate
                         // reply with the same id is ignored.
                         m_nfkMxIpRequests.Remove(respMsg.RequestId); // Remove from the send requests
