@@ -33,7 +33,7 @@ namespace UnitDriverBase
         private IDictionary<TLinkedKey, TValue> m_dictLinked;
         private KeyConversionDelegate m_convertKey;
 
-        [NonSerialized] private ReaderWriterLockSlim m_dictionaryLock;
+        [NonSerialized] internal ReaderWriterLockSlim m_dictionaryLock;
 
         public LinkedDictionaries(IDictionary<TKey, TValue> mainDictionary,
                                   IDictionary<TLinkedKey, TValue> linkedDictionary,

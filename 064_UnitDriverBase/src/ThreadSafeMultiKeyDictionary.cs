@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using System.Threading;
 
 namespace UnitDriverBase
@@ -22,6 +23,15 @@ namespace UnitDriverBase
 
         [NonSerialized]
         ReaderWriterLockSlim m_dictionaryLock = Locks.GetLockInstance(LockRecursionPolicy.NoRecursion);
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            // A new shared lock, handed to both views as the constructor does.
+            m_dictionaryLock = Locks.GetLockInstance(LockRecursionPolicy.NoRecursion);
+            m_main.m_dictionaryLock = m_dictionaryLock;
+            m_alternate.m_dictionaryLock = m_dictionaryLock;
+        }
 
         /// <summary>
         /// Multi key dictionary instance.

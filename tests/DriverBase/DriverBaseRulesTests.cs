@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using Microsoft.Ccr.Core;
 using Tests.Offline;
@@ -34,6 +36,27 @@ namespace Tests.DriverBase
             Assert.Equal("12.5", back.Params[ParameterType.PTZMotor_PanOffset].Value);
             Assert.False(back.Params[ParameterType.AssumeVideoDateAsLocal].NumSpecified);
             Assert.Equal("true", back.Params[ParameterType.AssumeVideoDateAsLocal].Value);
+        }
+
+        private static int KeyToNumber(string key, string value) => key[0] - 'a' + 1;
+        private static string NumberToKey(int number, string value) => ((char)('a' + number - 1)).ToString();
+
+        // The map 019's event manager files its subscriptions in, read back from a binary copy.
+        [Fact]
+        public void A_multi_key_map_read_back_from_a_binary_copy_still_adds_and_removes_through_it_and_its_views()
+        {
+            var map = new ThreadSafeMultiKeyDictionary<string, int, string>(KeyToNumber, NumberToKey);
+            map.Add("a", 1, "first");
+            var stream = new MemoryStream();
+            new BinaryFormatter().Serialize(stream, map);
+            stream.Position = 0;
+            var copy = (ThreadSafeMultiKeyDictionary<string, int, string>)new BinaryFormatter().Deserialize(stream);
+
+            copy.Add("b", 2, "second");
+            copy.Main["c"] = "third";
+            Assert.Equal("third", copy.Alternate[3]);
+            Assert.True(copy.Remove("a", 1));
+            Assert.False(copy.Alternate.ContainsKey(1));
         }
 
         [Fact]
