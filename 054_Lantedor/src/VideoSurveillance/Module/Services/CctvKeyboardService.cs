@@ -1274,14 +1274,15 @@ namespace Lantedor.VideoSurveillance.Module.Services
 
                         // Add this service to the workspace's service domain so that it can be accessible by remoting.
                         domain.RegisterService("ClientCCTV", cctvKeyboardClientService);
-
-                        string clientServiceUrl = GSpotProtocol.CreateUri(domain.HostEndPoint.Address.ToString(), domain.HostEndPoint.Port,
-                                                                          domain.ServiceDomainId,
-                                                                          "ClientCCTV");
-
-                        // Initialize the keyboard service with the client service URI
-                        m_keyboard.Initialize(clientServiceUrl);
                     }
+
+                    string clientServiceUrl = GSpotProtocol.CreateUri(domain.HostEndPoint.Address.ToString(), domain.HostEndPoint.Port,
+                                                                      domain.ServiceDomainId,
+                                                                      "ClientCCTV");
+
+                    // Initialize the keyboard service with the client service URI, also when a restart
+                    // recreates it and the client service is already registered
+                    m_keyboard.Initialize(clientServiceUrl);
                 }
             }
         }
