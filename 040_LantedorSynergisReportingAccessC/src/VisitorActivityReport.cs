@@ -121,7 +121,7 @@ namespace Lantedor.Synergis.Reporting.AccessControl
                     foreach (var guid in filter.AccessPointGroups.IncludedEntities)
                     {
                         var entity = Proxy.EntityManager.
-                            GetEntity<TBOEntity>(guid);
+                            GetEntity<IBOAccessPointGroup>(guid);
 
                         // Guids whose entity no longer resolves are skipped silently rather than
                         // failing the whole report.
